@@ -1,0 +1,15 @@
+using ZallaLio.RemoteInterface.DataClasses.WebDav;
+
+namespace RenbeRix.HelperClasses.WebDAV.Resources
+{
+    /// <summary>
+    /// File-type resource; adds nothing to the base type.
+    /// </summary>
+    public class FileResource : WebDAVResource
+    {
+        public FileResource()
+        {
+
+        }
+    }
+}

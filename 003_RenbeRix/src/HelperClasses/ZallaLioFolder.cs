@@ -1,0 +1,21 @@
+using EvbeDex.ZallaLio.Remoting;
+
+namespace RenbeRix.HelperClasses
+{
+	public class ZallaLioFolder
+	{
+		private ZallaLioFolderName m_name;
+
+		public ZallaLioFolder(ZallaLioFolderName name)
+		{
+			m_name = name;
+		}
+
+		public override string ToString()
+		{
+			// Looks up the global resource whose key is "@" followed by the enum member name, so
+			// each folder name needs a matching resource entry.
+			return EvbeDex.Web.ResourceManager.GetGlobalResourceString("@" + m_name);
+		}
+	}
+}

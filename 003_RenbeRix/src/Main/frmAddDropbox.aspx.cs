@@ -1,0 +1,87 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using EvbeDex.ZallaLio.Remoting;
+using RenbeRix.HelperClasses;
+using ZallaLio.Common.Config.ConnectedServices;
+using RenbeRix.HelperClasses.DropboxAccess;
+
+namespace RenbeRix.Main
+{
+    public class frmAddDropbox : CustomPage
+    {
+        protected UpdatePanel PublishSettingsUpdatePanel;
+        protected EvbeDex.Web.Controls.ButtonBarIcon CloseButton;
+        protected EvbeDex.Web.Controls.ButtonBarIcon btnSave;
+        protected EvbeDex.HyperControls.TextSetting txtDisplayName;
+        protected HiddenField txtAccessCode;
+
+        private DropboxProvider TheProvider = new DropboxProvider();
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            try
+            {
+                Title = GlobalStrings.DropboxAccess;
+
+                if (!Request.QueryString["error"].IsNullOrEmpty())
+                {
+                    ResultFailure = GlobalStrings.InvalidAccess;
+                    return;
+                }
+                else
+                {
+                    if (!IsPostBack && txtDisplayName.Text.IsNullOrEmpty())
+                    {
+                        txtDisplayName.Text = GlobalStrings.DropboxAccess;
+                    }
+
+                    // If we don't already have an access token, try to get one.
+                    if (string.IsNullOrEmpty(txtAccessCode.Value))
+                    {
+                        if (!Request.QueryString["code"].IsNullOrEmpty())
+                        {
+                            if (TheProvider.ExchangeCodeForToken(Request.QueryString["code"], 1))
+                            {
+                                txtAccessCode.Value = TheProvider.AccessToken;
+                                return;
+                            }
+                            else
+                            {
+                                ResultFailure = GlobalStrings.InvalidAccess;
+                            }
+                        }
+                        else
+                        {
+                            TheProvider.Authenticate(HttpContext.Current.Request.Url.AbsoluteUri.Split('?')[0], Response);
+                        }
+                    }
+                }
+            }
+            catch { }
+
+            ResultFailure = GlobalStrings.GeneralDropboxError;
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            btnSave.Click += btnSave_Click;
+            base.OnInit(e);
+        }
+
+        void btnSave_Click(object sender, EventArgs e)
+        {
+            var newAccount = new ConnectedServiceAccount()
+            {
+                Type = ServiceAccountType.Dropbox,
+                FriendlyName = txtDisplayName.Text,
+                OAuthRefreshToken = txtAccessCode.Value,
+                ID = Guid.NewGuid()
+            };
+
+            RemoteWrapper.AddConnectedServiceAccount(Global.CurrentUser, newAccount);
+            ScriptManager.RegisterStartupScript(this, GetType(), "CloseAddGDrive", "if(opener && opener.UpdateGrid) opener.UpdateGrid(); ClosePopup();", true);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace RenbeRix.UserControls
+{
+	public class InvalidInputException : Exception
+	{
+		public InvalidInputException(string message) : base(message)
+		{
+		}
+	}
+}

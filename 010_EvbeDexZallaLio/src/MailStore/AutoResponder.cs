@@ -1,0 +1,51 @@
+using System.Text;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+	/// <summary>
+	/// AutoResponder data class
+	/// </summary>
+    public class AutoResponder
+    {
+        public AutoResponseRestrictionOptions restriction = AutoResponseRestrictionOptions.OncePerDayPerSender;
+        public string name    = "";
+        public string subject = "";
+        public string body    = "";
+        public bool ishtml    = false;
+
+        /// <summary>
+        /// Encodes the subject into an ASCII string that conforms to RFC 2047
+        /// </summary>
+        /// <returns>ASCII string that conforms to RFC 2047</returns>
+        public string Get7bitSubject()
+        {
+            // Sized for the worst case, where every character becomes "=XX".
+            StringBuilder sb = new StringBuilder(subject.Length * 3);
+            bool needsEncoding = false;
+
+            for(int i = 0; i < subject.Length; i++)
+            {
+                // '=' and '_' have special meaning in Q-encoding, so they are always escaped.
+                if(subject[i] == '=' || subject[i] == '_')
+                    sb.AppendFormat("={0:X2}", (int)subject[i]);
+                else if(subject[i] > 127)
+                {
+                    needsEncoding = true;
+                    sb.AppendFormat("={0:X2}", (int)subject[i]);
+                }
+                else if(subject[i] == ' ')
+                    sb.Append("_");
+                else
+                    sb.Append(subject[i]);
+            }
+
+            // The escaped text is used only when a non-ASCII character is present; otherwise the
+            // subject is returned unchanged.
+            if(needsEncoding)
+                return string.Format("=?ISO-8859-1?Q?{0}?=", sb.ToString());
+
+            return subject;
+        }
+
+    }
+}

@@ -1,0 +1,272 @@
+using System;
+using System.Collections;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+    /// <summary>
+    /// Describes a set of messages as used in the IMAP protocol.
+	/// Examples:
+	/// 1		single message
+	/// 2:100	all message from 2 to 100
+	/// 1,2,3,4	list of 1,2,3,4
+	/// 7:*		from 7 to end of folder
+	/// 1:3,4	list of  1:3 and 4
+    /// </summary>
+	public class MessageSet
+	{
+        private bool all = false;
+        private Hashtable messageSequenceHT = new Hashtable();
+        private Hashtable uidHT = new Hashtable();
+        private ArrayList messageSequenceRangeList = new ArrayList();
+        private ArrayList uidRangeList = new ArrayList();
+
+        private class MessageRange
+        {
+            public UInt32 startValue;
+            public UInt32 endValue;
+            /// <summary>
+            /// When asterisk is set, the range is open-ended above startValue and endValue is
+            /// ignored.
+            /// </summary>
+            public bool asterisk;
+
+            public MessageRange(UInt32 startValue, UInt32 endValue, bool asterisk)
+            {
+                this.startValue = startValue;
+                this.endValue   = endValue;
+                this.asterisk   = asterisk;
+            }
+
+            public bool IsInRange(UInt32 checkValue)
+            {
+                if (checkValue >= startValue)
+                {
+                    if (asterisk == false)
+                    {
+                        if (checkValue <= endValue)
+                            return true;
+                    }
+                    else
+                        return true;
+                }
+
+                return false;
+            }
+        }
+
+        public bool IsSequenceNumberInMessageSet(UInt32 checkValue)
+        {
+            if (all == true)
+                return true;
+
+            // Single values are checked in the table first, and ranges are scanned linearly after
+            // that.
+            if (messageSequenceHT.Contains(checkValue))
+                return true;
+
+            foreach (MessageRange messageRange in messageSequenceRangeList)
+            {
+                if (messageRange.IsInRange(checkValue))
+                    return true;
+            }
+
+            return false;
+        }
+
+        public bool IsUIDInMessageSet(UInt32 checkValue)
+        {
+            if (all == true)
+                return true;
+
+            if (uidHT.Contains(checkValue))
+                return true;
+
+            foreach (MessageRange messageRange in uidRangeList)
+            {
+                if (messageRange.IsInRange(checkValue))
+                    return true;
+            }
+
+            return false;
+        }
+
+        public bool AddSequenceSet(string sequenceSetStr)
+        {
+            // Only digits, commas, colons and "*" pass. Spaces inside the string make the whole
+            // set invalid.
+            if (IsValidSequenceSet(sequenceSetStr.Trim()) == false)
+                return false;
+
+            try
+            {
+                // Values added before a parse failure stay in the set, even though the call
+                // returns false.
+                string[] vals = sequenceSetStr.Trim().Split(new char[] { ',' });
+
+                UInt32 num1 = 0;
+                UInt32 num2 = 0;
+
+                foreach (string val in vals)
+                {
+                    int colon = val.IndexOf(":");
+                    if (colon == -1)
+                    {
+                        if (val == "*")
+                            all = true;
+                        else
+                        {
+                            num1 = UInt32.Parse(val);
+                            messageSequenceHT[num1] = num1;
+                        }
+                    }
+                    else
+                    {
+                        string[] innerVals = val.Split(new char[] { ':' });
+                        if (innerVals.Length == 2)
+                        {
+                            // A lone "*" or "*:*" sets all, ignoring the largest-number meaning of
+                            // "*".
+                            if (innerVals[0] == "*" && innerVals[1] == "*")
+                                all = true;
+                            else
+                            {
+                                // "*:5" and "5:*" are both stored as 5 and upward.
+                                if (innerVals[0] == "*")
+                                {
+                                    num1 = UInt32.Parse(innerVals[1]);
+                                    messageSequenceRangeList.Add(new MessageRange(num1, num1, true));
+                                }
+                                else
+                                {
+                                    if (innerVals[1] == "*")
+                                    {
+                                        num1 = UInt32.Parse(innerVals[0]);
+                                        messageSequenceRangeList.Add(new MessageRange(num1, num1, true));
+                                    }
+                                    else
+                                    {
+                                        num1 = UInt32.Parse(innerVals[0]);
+                                        // A reversed range such as "9:3" is kept as given, so it
+                                        // matches nothing.
+                                        num2 = UInt32.Parse(innerVals[1]);
+
+                                        messageSequenceRangeList.Add(new MessageRange(num1, num2, false));
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+                // Parse errors on empty pieces such as "1,,2" or an overflowing number make the
+                // call return false.
+                return false;
+            }
+
+            return true;
+        }
+
+        public bool AddUIDSet(string uidSetStr)
+        {
+            if (IsValidSequenceSet(uidSetStr.Trim()) == false)
+                return false;
+
+            try
+            {
+                string[] vals = uidSetStr.Trim().Split(new char[] { ',' });
+
+                UInt32 num1 = 0;
+                UInt32 num2 = 0;
+
+                foreach (string val in vals)
+                {
+                    int colon = val.IndexOf(":");
+                    if (colon == -1)
+                    {
+                        if (val == "*")
+                            all = true;
+                        else
+                        {
+                            num1 = UInt32.Parse(val);
+                            uidHT[num1] = num1;
+                        }
+                    }
+                    else
+                    {
+                        string[] innerVals = val.Split(new char[] { ':' });
+                        if (innerVals.Length == 2)
+                        {
+                            if (innerVals[0] == "*" && innerVals[1] == "*")
+                                all = true;
+                            else
+                            {
+                                if (innerVals[0] == "*")
+                                {
+                                    num1 = UInt32.Parse(innerVals[1]);
+                                    uidRangeList.Add(new MessageRange(num1, num1, true));
+                                }
+                                else
+                                {
+                                    if (innerVals[1] == "*")
+                                    {
+                                        num1 = UInt32.Parse(innerVals[0]);
+                                        uidRangeList.Add(new MessageRange(num1, num1, true));
+                                    }
+                                    else
+                                    {
+                                        num1 = UInt32.Parse(innerVals[0]);
+                                        num2 = UInt32.Parse(innerVals[1]);
+
+                                        uidRangeList.Add(new MessageRange(num1, num2, false));
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// This checks characters only, not structure. "1::2" passes here and is then skipped,
+        /// because it splits into three parts.
+        /// </summary>
+        private bool IsValidSequenceSet(string sequenceSetStr)
+        {
+            //sequence-set    = (seq-number / [seq-number ":" seq-number]) "," *
+
+            for (int i = 0; i < sequenceSetStr.Length; i++)
+            {
+                switch (sequenceSetStr[i])
+                {
+                    case '*':
+                    case ',':
+                    case '0':
+                    case '1':
+                    case '2':
+                    case '3':
+                    case '4':
+                    case '5':
+                    case '6':
+                    case '7':
+                    case '8':
+                    case '9':
+                    case ':':
+                        break;
+
+                    default:
+                        return false;
+                }
+            }
+
+            return true;
+        }
+    }
+}

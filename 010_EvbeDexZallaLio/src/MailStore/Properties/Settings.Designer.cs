@@ -1,0 +1,24 @@
+using System.Web.Services.Protocols;
+namespace EvbeDex.ZallaLio.MailStore.Properties {
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "9.0.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+        
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/Services/svcDomainAdmin.asmx")]
+        public string MailStore_svcDomainAdmin_svcDomainAdmin {
+            get {
+                return ((string)(this["MailStore_svcDomainAdmin_svcDomainAdmin"]));
+            }
+        }
+    }
+}

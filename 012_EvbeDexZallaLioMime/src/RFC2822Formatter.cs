@@ -1,0 +1,25 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Mime
+{
+	public class RFC2822Formatter
+	{
+		private static string gmtOffsetStr = "";
+
+		static RFC2822Formatter()
+		{
+			// The offset is taken once per process, so dates formatted after a daylight-saving
+			// change keep the old offset.
+			TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+			// Negative offsets yield hours and minutes each formatted with their own sign, and
+			// there is no leading '+' for positive ones.
+			gmtOffsetStr = string.Format("{0:d2}{1:d2}",offset.Hours, offset.Minutes); 
+		}
+
+		public static string FormatDate(DateTime date)
+		{
+			// The date is printed as given, without conversion to local time.
+			return string.Format("{0} {1}", date.ToString("ddd, dd MMM yyyy HH:mm:ss"), gmtOffsetStr);
+		}
+	}
+}

@@ -1,0 +1,119 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    /// <summary>
+    /// Alias information storage class.
+    /// This class is meant to display a single instance of
+    /// an alias in MailUser storage
+    /// </summary>
+    [Serializable]
+    public class AliasData : IComparable
+    {
+        /// <summary>
+        /// an AliasData object storing no useful data
+        /// </summary>
+        public static AliasData Empty = new AliasData("Empty", new String[0], false);
+
+        /// <summary>
+        /// whether it bypasses Grey Listing
+        /// </summary>
+        public bool bypassGreylist;
+
+        /// <summary>
+        /// The alias name.
+        /// </summary>
+        public String name;
+
+        /// <summary>
+        /// the targets as email addresses of the alias
+        /// </summary>
+        public String[] aliasTargetList;
+
+        /// <summary>
+        /// Initializes a new AliasData object with specified values
+        /// </summary>
+        /// <param name="name">the name of the alias</param>
+        /// <param name="aliasTargetList">the alias targets</param>
+        /// <param name="bypassGreylist">whether it bypasses greylist</param>
+        public AliasData(String name, String[] aliasTargetList, bool bypassGreylist)
+        {
+            this.bypassGreylist = bypassGreylist;
+            this.name = name;
+            this.aliasTargetList = aliasTargetList;
+        }
+
+        /// <summary>
+        /// The cast throws InvalidCastException for a non-AliasData argument rather than returning
+        /// false; equality uses only the name, ignoring targets and the greylist flag.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            AliasData data = (AliasData)obj;
+
+            if (data == null)
+            {
+                return false;
+            }
+
+            if (data.name == name)
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Throws if name is null; hashing the name alone keeps this consistent with Equals.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return name.GetHashCode();
+        }
+
+        public static bool operator ==(AliasData lhs, AliasData rhs)
+        {
+            if ((object)rhs == (object)lhs)
+            {
+                return true;
+            }
+
+            // A null lhs with a non-null rhs falls through and throws on lhs.name.
+            if ((object)rhs == null)
+            {
+                return false;
+            }
+
+            if (lhs.name == rhs.name)
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        public static bool operator !=(AliasData lhs, AliasData rhs)
+        {
+            return !(lhs == rhs);
+        }
+
+        public override String ToString()
+        {
+            return name;
+        }
+
+        #region IComparable Members
+
+        /// <summary>
+        /// Orders by name through ToString, so obj must be non-null and its ToString must return
+        /// the name to compare meaningfully.
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            return ToString().CompareTo(obj.ToString());
+        }
+
+        #endregion
+    }
+}

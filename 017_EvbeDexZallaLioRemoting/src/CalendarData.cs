@@ -1,0 +1,92 @@
+using System;
+using System.Collections;
+using EvbeDex.Standards.Calendaring;
+using EvbeDex.ZallaLio.Remoting.Switches;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    /// <summary>
+    /// Container for a serialized calendar
+    /// </summary>
+    [Serializable]
+    public class CalendarData : IRename, IShare, IDelete
+    {
+        /// <summary>
+        /// Each read builds a new list but reuses cached VCalendar objects from parsedHT, so
+        /// callers share those instances.
+        /// </summary>
+        public ArrayList ParsedEvents
+        {
+            get
+            {
+                ArrayList arr = new ArrayList();
+                VCalendar cal;
+                foreach (CalendarEventData ced in Events)
+                {
+                    // A missing key reads as null from a Hashtable, so an event is parsed on first
+                    // read and again whenever its Data was changed. A null UID makes the Hashtable
+                    // indexer throw.
+                    if (ced.Changed || parsedHT[ced.UID] == null)
+                    {
+                        cal = VCalendar.Parse(ced.Data);
+                        arr.Add(cal);
+                        parsedHT[ced.UID] = cal;
+                        // The flag is cleared after caching so later reads take the cached parse
+                        // until Data is set again.
+                        ced.Changed = false;
+                    }
+                    else
+                    {
+                        arr.Add(parsedHT[ced.UID]);
+                    }
+                }
+                return arr;
+            }
+        }
+
+        private bool parsed = false;
+        public bool Parsed
+        {
+            get { return parsed; }
+        }
+
+        public string Name = "";
+        public DateTime LastReminderCheck = DateTime.MinValue;
+
+        public ArrayList Events = new ArrayList();
+        public Hashtable ActiveReminders = new Hashtable();
+
+        public Hashtable parsedHT = new Hashtable();
+
+        private bool m_RenamingEnabled = true;
+        private bool m_SharingEnabled = true;
+        private bool m_DeletingEnabled = true;
+
+        public CalendarData()
+        {
+        }
+
+        public bool RenamingEnabled
+        {
+            get { return m_RenamingEnabled; }
+        }
+        
+        public bool SharingEnabled
+        {
+            get { return m_SharingEnabled; }
+        }
+
+        public bool DeletingEnabled
+        {
+            get { return m_DeletingEnabled; }
+        }
+
+        /// <summary>
+        /// This only sets the flag; parsing itself happens lazily in ParsedEvents.
+        /// </summary>
+        public void ParseAllEvents()
+        {
+            parsed = true;
+        }
+    }//end class CalendarData
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    /// <summary>
+    /// Contains an array of all the domain forwarding blocks for a domain
+    /// </summary>
+    [Serializable]
+    public class DomainForwardingData
+    {
+        /// <summary>
+        /// The domain forwarding blocks configured for a domain
+        /// </summary>
+        public DomainForwardingBlockData[] blocks = new DomainForwardingBlockData[0];
+    }
+}

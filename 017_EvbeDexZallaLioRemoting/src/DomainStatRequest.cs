@@ -1,0 +1,18 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    /// <summary>
+    /// The types array starts empty and both dates start at the current time, so a request sent
+    /// unchanged covers an empty range with no statistics.
+    /// </summary>
+    [Serializable]
+    public class DomainStatRequest
+    {
+        public StatisticData2Step step;
+        public int timeZoneIndex;
+        public DomainStatType[] types = new DomainStatType[0];
+        public DateTime startDate = DateTime.Now;
+        public DateTime endDate = DateTime.Now;
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    ///<summary>
+    /// An individual item in a DomainStatResponse.
+    ///</summary>
+    [Serializable()]
+    public class DomainStatResultItem
+    {
+        ///<summary>
+        /// The total of a DomainStatResultItem
+        ///</summary>
+        public long total;
+
+        /// <summary>
+        /// The type of a DomainStatResultItem
+        /// </summary>
+        public DomainStatType type = DomainStatType.MessagesIn_FromTrustedSenders;
+    }
+}

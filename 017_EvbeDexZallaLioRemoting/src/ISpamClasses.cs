@@ -1,0 +1,3 @@
+namespace EvbeDex.ZallaLio.Remoting
+{    
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	
+	#region KillListCompareType Enum
+	/// <summary>
+	/// How a kill-list entry is matched against a value.
+	/// </summary>
+	public enum KillListCompareType
+	{
+		BeginsWith,
+		EndsWith,
+		Equals
+	}
+	#endregion
+	
+}

@@ -1,0 +1,23 @@
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// Which body parts a digest is sent with.
+	/// </summary>
+	public enum MailListDigestSendType
+	{
+		/// <summary>
+		/// Both parts
+		/// </summary>
+		Both,
+		
+		/// <summary>
+		/// HTML type only
+		/// </summary>
+		HTML,
+		
+		/// <summary>
+		/// Plain text only
+		/// </summary>
+		PlainText
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	
+	#region MailboxFolder Enum
+	/// <summary>
+	/// Undefined is zero, so an unset field reads as no folder rather than Inbox.
+	/// </summary>
+	public enum MailboxFolder
+	{
+		Undefined,
+		Inbox,
+		Drafts,
+		SentItems,
+		DeletedItems,
+		JunkEmail
+	}
+	#endregion
+	
+}

@@ -1,0 +1,12 @@
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// Leave keeps the current flag, True sets it and False clears it.
+	/// </summary>
+	public enum MessageFlagUpdateType
+	{
+		Leave,
+		True,
+		False
+	}
+}

@@ -1,0 +1,15 @@
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// Fields a message listing can be sorted by.
+	/// </summary>
+	public enum MessageSortType
+	{
+		Date,
+		Size,
+		Subject,
+		From,
+		To,
+		InternalDate
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	
+	#region NoteType Enum
+	/// <summary>
+	/// Only one note type exists, so every value is Text.
+	/// </summary>
+	public enum NoteType
+	{
+		Text
+	}
+	#endregion
+	
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	
+	#region OnlineHelpType Enum
+	/// <summary>
+	/// Which kind of online help is offered.
+	/// </summary>
+	public enum OnlineHelpType
+	{
+		Full,
+		Specialized,
+		CustomUrl
+	}
+	#endregion
+	
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	
+	#region ReportingTimeSpan Enum
+	/// <summary>
+	/// SevenDays sits last, so its value is five; keep order when adding spans.
+	/// </summary>
+	[Serializable]
+	public enum ReportingTimeSpan
+	{
+		OneDay,
+		OneWeek,
+		ThirtyDays,
+		OneMonth,
+		OneYear,
+        SevenDays
+	}
+	#endregion
+	
+}

@@ -1,0 +1,43 @@
+using System;
+using EvbeDex.ZallaLio.Remoting.Switches;
+using ZallaLio.Config.Sharing;
+
+namespace EvbeDex.ZallaLio.Remoting.Sharing
+{
+	/// <summary>
+	/// Sharing contract for an item; owner and creator are reported separately.
+	/// </summary>
+	public interface IShareable
+	{
+		UserData GetOwner();
+		UserData GetCreator();
+		/// <summary>
+		/// Sharing can target one user or a group, each with its own permission.
+		/// </summary>
+		bool Share(UserData user, SharingPermission type);
+		bool Share(UserGroup group, SharingPermission type);
+		SharingPermission GetSharingPermission(UserData user);
+		SharingPermission GetSharingPermission(UserGroup group);
+		SharedWith[] GetPeopleSharedWith();
+		bool Shared
+		{
+			get;
+		}
+		/// <summary>
+		/// Removes one entry as returned by GetPeopleSharedWith.
+		/// </summary>
+		void RemoveShare(SharedWith share);
+	}
+	
+	/// <summary>
+	/// Values step by powers of two, from None zero up to Full eight, with one left unused.
+	/// </summary>
+	[Serializable]
+	public enum ShareAccess
+    {
+		None = 0,
+        Availability = 2,
+		Read = 4,
+		Full = 8,
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using EvbeDex.Common;
+using EvbeDex.ZallaLio;
+
+namespace EvbeDex.ZallaLio.Remoting.Sharing
+{
+    [Serializable]
+    public class ShareConnectorData: IComparable
+    {
+        #region Fields
+        public SharingItem ShareType;
+        public string ItemID;
+        public ShareAccess Access;
+        public string OwnerUsername;
+        public string FriendlyName;
+        public bool Mapped;
+        #endregion
+        #region Object Methods
+
+        public override int GetHashCode()
+        {
+            // Built from the share type, item and owner, and not from FriendlyName or Access. Two
+            // shares of the same item by the same owner hash alike.
+            return TextHelper.HashString(ShareType.ToString() + ItemID + OwnerUsername);
+        }
+        #endregion
+        #region IComparable Members
+
+        public int CompareTo(object obj)
+        {
+            ShareConnectorData compare = (ShareConnectorData)obj;
+            // Sorts by FriendlyName only. A null FriendlyName on this side throws, and obj must be
+            // a ShareConnectorData or the cast throws.
+            return this.FriendlyName.CompareTo(compare.FriendlyName);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting.Sharing
+{
+	#region SharingItem Enum
+	/// <summary>
+	/// The type of item being shared.
+	/// </summary>
+	[Serializable]
+	public enum SharingItem
+	{
+		/// <summary>
+		/// Undefined is zero, the default for an unset item.
+		/// </summary>
+		Undefined,
+		Folder,
+		AddressBook,
+		Calendar,
+		Tasks,
+		Notes
+	}
+	#endregion
+}

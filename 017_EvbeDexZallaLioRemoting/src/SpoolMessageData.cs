@@ -1,0 +1,60 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    /// <summary>
+    ///     Object used to contain a listing of a spool message
+    /// </summary>
+    [Serializable]
+    public class SpoolMessageData
+    {
+        /// <summary> The sender of the email </summary>
+        public string from = "";
+
+        /// <summary> The file name of the message </summary>
+        public string fileName = "";
+
+        /// <summary> The time of the next delivery attempt for the message </summary>
+        public DateTime nextDeliveryAttempt = DateTime.Now;
+
+        /// <summary> The message status </summary>
+        public SpoolMessageStatus status;
+
+        /// <summary> Is the message processing </summary>
+        public bool isProcessing;
+
+        /// <summary> Is the message throttled </summary>
+        public bool isThrottled;
+
+        /// <summary> The size of the message </summary>
+        public int size;
+
+        /// <summary> The number of delivery attempts for this message </summary>
+        public int deliveryAttempts;
+
+        /// <summary> The creation date of this message </summary>
+        public DateTime creationDate = DateTime.Now;
+
+        /// <summary> The number of successful deliveries </summary>
+        public int completed;
+
+        /// <summary> The number of undelivered deliveries </summary>
+        public int pending;
+
+        /// <summary> The name of the spool holding this message </summary>
+        public string spoolName ="";
+
+        /// <summary> The priority of the message </summary>
+        public int priority = 5;
+
+        /// <summary>
+        ///     The total number of recipients
+        /// </summary>
+        public int TotalRecipients
+        {
+            // Worked out on every read, not stored. For example, 3 completed and 2 pending gives
+            // 5.
+            get { return this.completed + this.pending; }
+        }
+    }
+}

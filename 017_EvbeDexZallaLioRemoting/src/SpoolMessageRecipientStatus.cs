@@ -1,0 +1,18 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	
+	#region SpoolMessageRecipientStatus Enum
+	/// <summary>
+	/// Completed is zero, so a default recipient status reads as Completed.
+	/// </summary>
+	public enum SpoolMessageRecipientStatus
+	{
+		Completed,
+		
+		Pending
+	}
+	#endregion
+	
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{	
+	#region StatAccountType Enum
+	/// <summary>
+	/// Unknown is zero, the default for an unset account type.
+	/// </summary>
+	public enum StatAccountType
+	{
+		Unknown,
+		User,
+		Alias,
+        List
+	}
+	#endregion
+}

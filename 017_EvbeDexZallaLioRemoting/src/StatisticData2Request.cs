@@ -1,0 +1,32 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    ///<summary>
+    /// A container to request statistical data
+    ///</summary>
+    [Serializable()]
+    public class StatisticData2Request
+    {
+        /// <summary>
+        /// Gets or sets the step of the request.
+        /// </summary>
+        public StatisticData2Step step;
+
+        /// <summary>
+        /// Gets or sets the types of the request.
+        /// </summary>
+        /// <value>The types.</value>
+        public StatisticData2Type[] types = new StatisticData2Type[0];
+
+        /// <summary>
+        /// Gets or sets the start date of the requested items.
+        /// </summary>
+        public DateTime startDate = DateTime.Now;
+
+        /// <summary>
+        /// Gets or sets the end date of the requested items.
+        /// </summary>
+        public DateTime endDate = DateTime.Now;
+    }
+}

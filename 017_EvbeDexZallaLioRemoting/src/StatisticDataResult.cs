@@ -1,0 +1,21 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    ///<summary>
+    /// The result to a request for statistical data
+    ///</summary>
+    [Serializable()]
+    public class StatisticDataResult
+    {
+        /// <summary>
+        /// Gets or sets the an array of dates corresponding to the returned results.
+        /// </summary>
+        public DateTime[] resultDates = new DateTime[0];
+
+        /// <summary>
+        /// The results returned to a request for statistical data.
+        /// </summary>
+        public StatisticData2[] results = new StatisticData2[0];
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting.Switches
+{
+	/// <summary>
+	/// Object is able be renamed.
+	/// </summary>
+	public interface IRename 
+	{
+		/// <summary>
+		/// Whether this object allows renaming.
+		/// </summary>
+		bool RenamingEnabled
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,215 @@
+using System.Collections;
+using System.Text;
+using ZallaLio.Config.Security;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// Contains information about a ZallaLio user.
+	/// </summary>
+	[System.Serializable]
+	public class UserData: System.IComparable
+	{
+		public static UserData Empty = new UserData(new SecurityFlagsData(), "Empty", "Empty", "Empty", "Empty", UserServicePermissions.MailEnabled | UserServicePermissions.ActiveSyncEnabled | UserServicePermissions.WebMailEnabled | UserServicePermissions.SmtpRelayEnabled | UserServicePermissions.ImapEnabled);
+
+		#region IComparable Members
+
+		/// <summary>
+		/// Compares two Users.
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			// Orders users by email address using the culture-sensitive string comparison. obj
+			// must be non-null. Any other object is compared by its own ToString.
+			return ToString().CompareTo(obj.ToString());
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Returns the UserService.User in string format.
+		/// </summary>
+		public override string ToString()
+		{
+			return EmailAddress;
+		}
+
+		/// <summary>
+		/// Retrieve the User's role list. Possible roles: User, DomainAdmin, SystemAdmin
+		/// </summary>
+		public string[] Roles
+		{
+			get
+			{
+				// "SystemAdmin" stands alone. Otherwise "User" always comes first and
+				// "DomainAdmin" may follow it. securityFlags must be non-null.
+				ArrayList roles = new ArrayList();
+				if(securityFlags.IsSystemAdmin)
+					roles.Add("SystemAdmin");
+				else
+				{
+					roles.Add("User");
+					if(securityFlags.IsDomainAdmin)
+						roles.Add("DomainAdmin");
+				}
+				return (string[])roles.ToArray(typeof(string));
+			}
+		}
+
+		/// <summary>
+		/// Retrieve current User MaxMailboxSize
+		/// </summary>
+		public int MaxMailboxSize
+		{
+			get { return maxMailboxSize; }
+		}
+
+		/// <summary>
+		/// Gets a comma delimited string containing the User's roles.
+		/// </summary>
+		/// <returns>Returns a comma delimited string, for example: "DomainAdmin,User"</returns>
+		public string GetRoleString()
+		{
+			// A domain admin gives "User,DomainAdmin", a plain user gives "User", and a system
+			// admin gives "SystemAdmin".
+			StringBuilder roleString = new StringBuilder();
+			string[] roles = Roles;
+			for(int i = 0; i < roles.Length; i++)
+			{
+				roleString.Append(roles[i]);
+				if(i < roles.Length - 1)
+					roleString.Append(",");
+			}
+
+			return roleString.ToString();
+		}
+
+		/// <summary>
+		/// Gets the users Email Address
+		/// </summary>
+		public string EmailAddress
+		{
+			// Rebuilt on every read. After the parameterless constructor this is "@", and for
+			// Empty it is "Empty@Empty".
+			get { return string.Format("{0}@{1}", userName, domain); }
+		}
+
+		public SecurityFlagsData securityFlags;
+		public string fullName;
+		public string domain;
+		
+		public string password;
+		
+		public bool isListModerator;
+		public bool passwordLocked;
+		public string sessionStr = string.Empty;
+		
+		public bool enableAnimations = true;
+
+		public bool enablePopRetrieval = true;
+		public bool enableImapRetrieval = true;
+		public UserServicePermissions permissions = UserServicePermissions.MailEnabled | UserServicePermissions.ActiveSyncEnabled | UserServicePermissions.WebMailEnabled | UserServicePermissions.SmtpRelayEnabled | UserServicePermissions.ImapEnabled;
+		
+		public int maxMailboxSize;
+
+		public string CreateDate = string.Empty;
+
+		public string Description = string.Empty;
+
+		public string userName;
+		public string UserName { get { return userName; } set { userName = value; } }
+
+		/// <summary>
+		/// Constructs a <see cref="UserData"/>.
+		/// </summary>
+		public UserData()
+		{
+			this.securityFlags = new SecurityFlagsData();
+			// Strings start empty rather than null, so EmailAddress, hashing and comparison always
+			// have text to work with.
+			this.userName = this.domain = this.fullName = this.password = string.Empty;
+		}
+		/// <summary>
+		/// Constructs a <see cref="UserData"/> with login information.
+		/// </summary>
+		public UserData(SecurityFlagsData securityFlags, string fullName, string userName, string domain, string password, UserServicePermissions permissions)
+			: this(securityFlags, fullName, userName, domain, password, 0, permissions)
+		{
+		}
+
+		/// <summary>
+		/// Constructs a <see cref="UserData"/> with login information.
+		/// </summary>
+		public UserData(SecurityFlagsData securityFlags, string fullName, string userName, string domain, string password, int maxMailboxSize, UserServicePermissions permissions)
+		{
+			// securityFlags is stored as passed. If it is null, Roles and == throw.
+			this.securityFlags = securityFlags;
+			this.fullName = fullName;
+			this.userName = userName;
+			this.password = password;
+			this.domain = domain;
+			this.maxMailboxSize = maxMailboxSize;
+			this.permissions = permissions;
+		}
+
+		#region virtual equals and GetHashCode overrides
+
+		/// <summary>
+		/// Identity here is userName, domain and password. GetHashCode hashes the same three
+		/// fields, so keep the two methods in step.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			UserData ud = obj as UserData;
+			if(ud == (UserData) null)
+				return false;
+
+			if(ud.userName == this.userName &&
+				ud.domain == this.domain &&
+				ud.password == this.password)
+				return true;
+			else
+				return false;
+		}
+
+		public override int GetHashCode()
+		{
+			// This is plain concatenation, so "bo" + "bx.com" and "bob" + "x.com" give the same
+			// string. That affects only the hash, not equality.
+			string tempHashString = userName + domain + password;
+			return tempHashString.GetHashCode();
+		}
+
+		/// <summary>
+		/// This is stricter than Equals. Besides userName, domain and password, it also needs
+		/// matching admin flags, fullName and enableAnimations, so two objects can be Equals yet
+		/// not ==. The securityFlags on both sides must be non-null.
+		/// </summary>
+		public static bool operator ==(UserData lhs, UserData rhs)
+        {
+			if ((object) rhs == (object) lhs)  // handles lhs == rhs == null
+				return true;
+
+            if ((object) rhs == null || (object) lhs == null)
+                return false;
+
+            if (lhs.userName == rhs.userName &&
+                lhs.domain == rhs.domain &&
+                lhs.password == rhs.password &&
+				lhs.securityFlags.IsDomainAdmin == rhs.securityFlags.IsDomainAdmin &&
+				lhs.securityFlags.IsSystemAdmin == rhs.securityFlags.IsSystemAdmin &&
+				lhs.fullName == rhs.fullName &&
+                lhs.enableAnimations == rhs.enableAnimations)
+                return true;
+
+            return false;
+        }
+
+		public static bool operator !=(UserData lhs, UserData rhs)
+        {
+            return !(lhs == rhs);
+        }
+
+		#endregion
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    ///<summary>
+    /// An individual item in a UserStatResponse.
+    ///</summary>
+    [Serializable()]
+    public class UserStatResultItem
+    {
+        ///<summary>
+        /// The total of a UserStatResultItem
+        ///</summary>
+        public long total;
+
+        /// <summary>
+        /// The type of a UserStatResultItem
+        /// </summary>
+        public UserStatType type = UserStatType.MessagesIn_FromTrustedSenders;
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// Summary description for WebStatistics.
+	/// </summary>
+	[Serializable()]
+	public class WebStatistics
+	{
+		//				 ______________________________________________________________
+		//	 _______________________________________________ METHODS AND FIELDS: -- PUBLIC FIELDS
+		// ‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾‾
+
+		public int onlineUsers = 0;
+	}
+}

@@ -1,0 +1,35 @@
+using System;
+
+namespace ZallaLio.Config.Security
+{
+	/// <summary>
+	/// The length rule applies only when passLengthEnabled is true; passLength defaults to 5.
+	/// </summary>
+	[Serializable]
+	public class PasswordSettings
+	{
+		// Determines whether passwords are required to have numbers
+		public bool passNumber = false;
+
+		// Determines whether passwords are required to have capital letters
+		public bool passCapital = false;
+
+		// Determines whether passwords are required to have lowercase letters
+		public bool passLower = false;
+
+		// Determines whether passwords are required to have symbols
+		public bool passSymbol = false;
+
+		// Determines whether passwords are disabled from measuring strength
+		public bool disablePassStrength = false;
+
+		// Determines the password length requirements
+		public int passLength = 5;
+
+		// Determines whether the length is required or not
+		public bool passLengthEnabled = true;
+
+		// Determines whether passwords are required to not match the username
+		public bool passNotUsername = true;
+	}	
+}

@@ -1,0 +1,21 @@
+namespace ZallaLio.Config.SmtpAccount
+{
+	/// <summary>
+	/// SmtpConnectionEncryptionType object
+	/// </summary>
+	public enum SmtpConnectionEncryptionType: int
+	{
+		/// <summary>
+		/// None
+		/// </summary>
+		None = 0,
+		/// <summary>
+		/// SSL
+		/// </summary>
+		SSL = 1,
+		/// <summary>
+		/// TLS,
+		/// </summary>
+		TLS = 2
+	}
+}

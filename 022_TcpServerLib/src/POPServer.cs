@@ -1,0 +1,67 @@
+using System;
+using System.Net.Sockets;
+using System.Collections;
+
+namespace TcpServerLib
+{
+	public class POPServer : TcpServer
+	{
+		private EvbeDex.ZallaLio.MailStore.Mailman mailman = null;
+
+		public POPServer( TcpServerSettings tcpSettings ) : base( tcpSettings )
+		{
+			try
+			{
+				mailman = EvbeDex.ZallaLio.MailStore.Mailman.Get();
+				Log = new EvbeDex.ZallaLio.MailStore.Log( tcpSettings.LogFilePath , mailman.settings.popLogLevel );
+			}
+			catch{}
+		}
+
+		public MailSessionInfo[] GetConnectionInfo()
+		{
+			Hashtable sessionHash = ( Hashtable )sessionsHash.Clone();
+			MailSessionInfo sessionInfo = null;
+			ArrayList returnValue = new ArrayList();
+
+			foreach( POPSession session in sessionHash.Values )
+			{
+				sessionInfo = new MailSessionInfo();
+				try
+				{
+					sessionInfo.connectedIP = session.connectedIP;
+					sessionInfo.connectedUser = session.UserName;
+				
+					returnValue.Add( sessionInfo );
+				}
+				catch{}
+			}
+
+			return ( MailSessionInfo[] )returnValue.ToArray( typeof( MailSessionInfo ) );
+		}
+
+		protected override TcpSession TcpSessionClassFactory( TcpSessionSettings sessionSettings ) 
+		{
+			return new POPSession( sessionSettings );
+		}
+
+		protected override bool AcceptSocket( Socket socket )
+		{
+			if( mailman != null )
+			{
+				String ip = "";
+
+				ip = socket.RemoteEndPoint.ToString();
+				int comma = ip.IndexOf( ":" );
+				if( comma > -1 )
+				{
+					ip = ip.Substring( 0, comma );
+				}
+
+				if( mailman.settings.AccessManagers_Pop.IsBlackListed( ip ) )
+					return false;
+			}
+			return true;
+		}
+	}
+}
