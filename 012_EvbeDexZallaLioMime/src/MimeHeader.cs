@@ -83,5 +83,31 @@ namespace EvbeDex.ZallaLio.Mime
 			}
 			return null;
 		}
+
+		private void Parse()
+		{
+			fields = new MimeHeaderFieldCollection();
+			contentType = defaultType;
+			contentSubtype = defaultSubtype;
+
+			foreach (MimeHeaderField field in MimeHeaderField.ParseHeader(text))
+			{
+				if (field.Name.ToLower().StartsWith("content-"))
+				{
+					fields.Add(field);
+				}
+			}
+
+			MimeHeaderField typeField = GetField("Content-Type");
+			if (typeField != null)
+			{
+				string[] typeParts = typeField.PrimaryValue.Split('/');
+				if (typeParts.Length == 2)
+				{
+					contentType = typeParts[0];
+					contentSubtype = typeParts[1];
+				}
+			}
+		}
 	}//end class
 }//end namespace

@@ -77,6 +77,12 @@ namespace EvbeDex.ZallaLio.Mime
 			}
 		}
 
+		private string[] Lines
+		{
+			// Each line keeps its line break, so a folded field keeps its folding.
+			get { return System.Text.RegularExpressions.Regex.Split(text, "(?<=\n)"); }
+		}
+
 		public int Size
 		{
 			get

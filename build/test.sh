@@ -1,0 +1,14 @@
+#!/usr/bin/env bash
+# Builds every project of the solution, then runs the tests under mono with xunit's console runner.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+dotnet build ZallaLio.sln -nologo -v quiet
+runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+status=0
+mono "$runner" tests/ZallaLio.Tests/bin/Debug/ZallaLio.Tests.dll -noshadow -xml tests/ZallaLio.Tests/bin/results.xml || status=$?
+python3 - <<'PY'
+import xml.etree.ElementTree as ET
+a = ET.parse('tests/ZallaLio.Tests/bin/results.xml').getroot().find('assembly')
+print(f"{a.get('passed')} passed, {a.get('failed')} failed, {a.get('skipped')} skipped")
+PY
+exit $status
