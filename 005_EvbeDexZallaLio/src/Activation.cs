@@ -10,6 +10,7 @@ using EvbeDex.DNS;
 using EvbeDex.LicensingEx;
 using EvbeDex.LicensingEx.Storage;
 using EvbeDex.LicensingEx.Storage.ActivationDetails;
+using ControlPanelDetection = EvbeDex.LicensingEx.ControlPanelDetection;
 
 using EvbeDex.Events;
 using EvbeDex.Common.Text;

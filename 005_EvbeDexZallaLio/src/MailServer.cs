@@ -35,6 +35,8 @@ namespace EvbeDex.ZallaLio
     using TcpServerLib;
     using TcpServerLib.LDAP;
     using TcpServerLib.Pooled;
+    using IntrusionDetectionType = EvbeDex.ZallaLio.MailStore.IntrusionDetectionType;
+    using LoggedInUserInfo = TcpServerLib.LoggedInUserInfo;
 
     /// <summary>
     /// MailServer main class
@@ -3659,8 +3661,8 @@ namespace EvbeDex.ZallaLio
                 int dosCount = 0;
                 // Only the harvesting and DoS types are recorded. Other intrusion detection types
                 // keep their stored totals untouched.
-                GetIntrusionDetectionCount(IntrusionDetectionType.HarvestingAttack, out harvestCount);
-                GetIntrusionDetectionCount(IntrusionDetectionType.DoSAttack, out dosCount);
+                GetIntrusionDetectionCount(IntrusionDetectionType.EmailHarvesting, out harvestCount);
+                GetIntrusionDetectionCount(IntrusionDetectionType.DenialOfService, out dosCount);
                 currentStatsFrame.harvestingViolations += harvestCount;
                 currentStatsFrame.dosViolations += dosCount;
             }

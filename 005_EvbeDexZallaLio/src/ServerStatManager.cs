@@ -225,48 +225,48 @@ namespace EvbeDex.ZallaLio
 
             // Averaged gauges such as connections, CPU and memory are written as they are, without
             // the +1 offset used for counters.
-            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ActiveTcpConnections, slot, statFrameToWrite.activeConnections.AveragedValue));
+            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ActiveConnections, slot, statFrameToWrite.activeConnections.AveragedValue));
 
             if (statFrameToWrite.blackListedConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.BlackListConnecions, slot, statFrameToWrite.blackListedConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.BlackListedConnections, slot, statFrameToWrite.blackListedConnections + 1));
             }
 
-            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ClamAvTotalConnections, slot, statFrameToWrite.clamAv_ActiveConnections.AveragedValue));
+            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ClamAv_ActiveConnections, slot, statFrameToWrite.clamAv_ActiveConnections.AveragedValue));
 
             if (statFrameToWrite.clamAv_FailedConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.VirtusInFailures, slot, statFrameToWrite.clamAv_FailedConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ClamAv_FailedConnections, slot, statFrameToWrite.clamAv_FailedConnections + 1));
             }
 
             if (statFrameToWrite.clamAv_NewConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.VirtusInRequests, slot, statFrameToWrite.clamAv_NewConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ClamAv_NewConnections, slot, statFrameToWrite.clamAv_NewConnections + 1));
             }
 
-            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.CpuUsage, slot, statFrameToWrite.cpu.AveragedValue));
-            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.MemoryUsage, slot, statFrameToWrite.memory.AveragedValue));
+            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.CPU, slot, statFrameToWrite.cpu.AveragedValue));
+            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Memory, slot, statFrameToWrite.memory.AveragedValue));
 
             if (statFrameToWrite.messagesIncoming != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.IncomingMessages, slot, statFrameToWrite.messagesIncoming + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.MessagesIn, slot, statFrameToWrite.messagesIncoming + 1));
             }
 
             if (statFrameToWrite.messagesOutgoing != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.OutgoingMessages, slot, statFrameToWrite.messagesOutgoing + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.MessagesOut, slot, statFrameToWrite.messagesOutgoing + 1));
             }
 
             if (statFrameToWrite.newConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.NewTcpConnections, slot, statFrameToWrite.newConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.NewConnections, slot, statFrameToWrite.newConnections + 1));
             }
 
-            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.PopTotalConnections, slot, statFrameToWrite.pop_ActiveConnections.AveragedValue));
+            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Pop_ActiveConnections, slot, statFrameToWrite.pop_ActiveConnections.AveragedValue));
 
             if (statFrameToWrite.pop_BadCommands != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.PopBadCommands, slot, statFrameToWrite.pop_BadCommands + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Pop_BadCommands, slot, statFrameToWrite.pop_BadCommands + 1));
             }
 
             // Bandwidth is divided by 1024 and capped at int.MaxValue, because the stored value is
@@ -275,143 +275,143 @@ namespace EvbeDex.ZallaLio
             {
                 temp = statFrameToWrite.pop_Bandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.PopBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Pop_Bandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.pop_BlockedConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.PopBlockedConnections, slot, statFrameToWrite.pop_BlockedConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Pop_BlockedConnections, slot, statFrameToWrite.pop_BlockedConnections + 1));
             }
 
             if (statFrameToWrite.pop_NewConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.PopNewConnections, slot, statFrameToWrite.pop_NewConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Pop_NewConnections, slot, statFrameToWrite.pop_NewConnections + 1));
             }
 
             if (statFrameToWrite.pop_Terminations != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.PopTerminations, slot, statFrameToWrite.pop_Terminations + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Pop_Terminations, slot, statFrameToWrite.pop_Terminations + 1));
             }
 
-            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ImapTotalConnections, slot, statFrameToWrite.imap_ActiveConnections.AveragedValue));
+            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Imap_ActiveConnections, slot, statFrameToWrite.imap_ActiveConnections.AveragedValue));
 
             if (statFrameToWrite.imap_BadCommands != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ImapBadCommands, slot, statFrameToWrite.imap_BadCommands + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Imap_BadCommands, slot, statFrameToWrite.imap_BadCommands + 1));
             }
 
             if (statFrameToWrite.imap_Bandwidth != -1)
             {
                 temp = statFrameToWrite.imap_Bandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ImapBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Imap_Bandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.imap_BlockedConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ImapBlockedConnections, slot, statFrameToWrite.imap_BlockedConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Imap_BlockedConnections, slot, statFrameToWrite.imap_BlockedConnections + 1));
             }
 
             if (statFrameToWrite.imap_NewConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ImapNewConnections, slot, statFrameToWrite.imap_NewConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Imap_NewConnections, slot, statFrameToWrite.imap_NewConnections + 1));
             }
 
             if (statFrameToWrite.imap_Terminations != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ImapTerminations, slot, statFrameToWrite.imap_Terminations + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Imap_Terminations, slot, statFrameToWrite.imap_Terminations + 1));
             }
 
             writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ProcessThreads, slot, statFrameToWrite.processThreads.AveragedValue));
 
-            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpInTotalConnections, slot, statFrameToWrite.smtpIn_ActiveConnections.AveragedValue));
+            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpIn_ActiveConnections, slot, statFrameToWrite.smtpIn_ActiveConnections.AveragedValue));
 
             if (statFrameToWrite.smtpIn_BadCommands != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpInBadCommands, slot, statFrameToWrite.smtpIn_BadCommands + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpIn_BadCommands, slot, statFrameToWrite.smtpIn_BadCommands + 1));
             }
 
             if (statFrameToWrite.smtpIn_Bandwidth != -1)
             {
                 temp = statFrameToWrite.smtpIn_Bandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpInBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpIn_Bandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.smtpIn_BlockedConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpInBlockedConnections, slot, statFrameToWrite.smtpIn_BlockedConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpIn_BlockedConnections, slot, statFrameToWrite.smtpIn_BlockedConnections + 1));
             }
 
             if (statFrameToWrite.smtpIn_NewConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpInNewConnections, slot, statFrameToWrite.smtpIn_NewConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpIn_NewConnections, slot, statFrameToWrite.smtpIn_NewConnections + 1));
             }
 
             if (statFrameToWrite.smtpIn_Terminations != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpInTerminations, slot, statFrameToWrite.smtpIn_Terminations + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpIn_Terminations, slot, statFrameToWrite.smtpIn_Terminations + 1));
             }
 
-            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOutTotalConnections, slot, statFrameToWrite.smtpOut_ActiveConnections.AveragedValue));
+            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOut_ActiveConnections, slot, statFrameToWrite.smtpOut_ActiveConnections.AveragedValue));
 
             if (statFrameToWrite.smtpOut_Bandwidth != -1)
             {
                 temp = statFrameToWrite.smtpOut_Bandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOut_Bandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.smtpOut_FailedConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOutFailedConnections, slot, statFrameToWrite.smtpOut_FailedConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOut_FailedConnections, slot, statFrameToWrite.smtpOut_FailedConnections + 1));
             }
 
             if (statFrameToWrite.smtpOut_NewConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOutNewConnections, slot, statFrameToWrite.smtpOut_NewConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOut_NewConnections, slot, statFrameToWrite.smtpOut_NewConnections + 1));
             }
 
             if (statFrameToWrite.smtpOut_Terminations != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOutTerminations, slot, statFrameToWrite.smtpOut_Terminations + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOut_Terminations, slot, statFrameToWrite.smtpOut_Terminations + 1));
             }
 
-            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamAssassinTotalConnections, slot, statFrameToWrite.spamAssassin_ActiveConnections.AveragedValue));
+            writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamAssassin_ActiveConnections, slot, statFrameToWrite.spamAssassin_ActiveConnections.AveragedValue));
 
             if (statFrameToWrite.spamAssassin_FailedConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamAssassinFailures, slot, statFrameToWrite.spamAssassin_FailedConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamAssassin_FailedConnections, slot, statFrameToWrite.spamAssassin_FailedConnections + 1));
             }
 
             if (statFrameToWrite.spamAssassin_NewConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamAssassinRequests, slot, statFrameToWrite.spamAssassin_NewConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamAssassin_NewConnections, slot, statFrameToWrite.spamAssassin_NewConnections + 1));
             }
 
             if (statFrameToWrite.spamIn_High != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamInHigh, slot, statFrameToWrite.spamIn_High + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamIn_High, slot, statFrameToWrite.spamIn_High + 1));
             }
 
             if (statFrameToWrite.spamIn_Low != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamInLow, slot, statFrameToWrite.spamIn_Low + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamIn_Low, slot, statFrameToWrite.spamIn_Low + 1));
             }
 
             if (statFrameToWrite.spamIn_Medium != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamInMedium, slot, statFrameToWrite.spamIn_Medium + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamIn_Medium, slot, statFrameToWrite.spamIn_Medium + 1));
             }
 
             if (statFrameToWrite.spamIn_Total != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamInTotal, slot, statFrameToWrite.spamIn_Total + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamIn_Total, slot, statFrameToWrite.spamIn_Total + 1));
             }
 
             if (statFrameToWrite.spamOut_Blocked != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamOutBlocked, slot, statFrameToWrite.spamOut_Blocked + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpamOut_Blocked, slot, statFrameToWrite.spamOut_Blocked + 1));
             }
 
             writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SpoolCount, slot, statFrameToWrite.spoolCount.AveragedValue));
@@ -423,22 +423,22 @@ namespace EvbeDex.ZallaLio
 
             if (statFrameToWrite.whiteListedConnections != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.WhiteListConnections, slot, statFrameToWrite.whiteListedConnections + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.WhiteListedConnections, slot, statFrameToWrite.whiteListedConnections + 1));
             }
 
             if (statFrameToWrite.greyListing_Allowed != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.GreyListingAllowed, slot, statFrameToWrite.greyListing_Allowed + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.GreyListing_Passed, slot, statFrameToWrite.greyListing_Allowed + 1));
             }
 
             if (statFrameToWrite.greyListing_Blocked != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.GreyListingBlocked, slot, statFrameToWrite.greyListing_Blocked + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.GreyListing_Blocked, slot, statFrameToWrite.greyListing_Blocked + 1));
             }
 
             if (statFrameToWrite.greyListing_Total != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.GreyListingTotal, slot, statFrameToWrite.greyListing_Total + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.GreyListing_Total, slot, statFrameToWrite.greyListing_Total + 1));
             }
 
             if (statFrameToWrite.messageDataReceived != -1)
@@ -457,154 +457,154 @@ namespace EvbeDex.ZallaLio
 
             if (statFrameToWrite.priority1_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority1MessagesSent, slot, statFrameToWrite.priority1_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority1_MessagesSent, slot, statFrameToWrite.priority1_MessagesSent + 1));
             }
 
             if (statFrameToWrite.priority2_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority2MessagesSent, slot, statFrameToWrite.priority2_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority2_MessagesSent, slot, statFrameToWrite.priority2_MessagesSent + 1));
             }
 
             if (statFrameToWrite.priority3_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority3MessagesSent, slot, statFrameToWrite.priority3_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority3_MessagesSent, slot, statFrameToWrite.priority3_MessagesSent + 1));
             }
 
             if (statFrameToWrite.priority4_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority4MessagesSent, slot, statFrameToWrite.priority4_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority4_MessagesSent, slot, statFrameToWrite.priority4_MessagesSent + 1));
             }
 
             if (statFrameToWrite.priority5_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority5MessagesSent, slot, statFrameToWrite.priority5_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority5_MessagesSent, slot, statFrameToWrite.priority5_MessagesSent + 1));
             }
 
             if (statFrameToWrite.priority6_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority6MessagesSent, slot, statFrameToWrite.priority6_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority6_MessagesSent, slot, statFrameToWrite.priority6_MessagesSent + 1));
             }
 
             if (statFrameToWrite.priority7_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority7MessagesSent, slot, statFrameToWrite.priority7_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority7_MessagesSent, slot, statFrameToWrite.priority7_MessagesSent + 1));
             }
 
             if (statFrameToWrite.priority8_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority8MessagesSent, slot, statFrameToWrite.priority8_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority8_MessagesSent, slot, statFrameToWrite.priority8_MessagesSent + 1));
             }
 
             if (statFrameToWrite.priority9_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority9MessagesSent, slot, statFrameToWrite.priority9_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority9_MessagesSent, slot, statFrameToWrite.priority9_MessagesSent + 1));
             }
 
             if (statFrameToWrite.priority10_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority10MessagesSent, slot, statFrameToWrite.priority10_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority10_MessagesSent, slot, statFrameToWrite.priority10_MessagesSent + 1));
             }
 
             if (statFrameToWrite.priority1_SmtpOutBandwidth != -1)
             {
                 temp = statFrameToWrite.priority1_SmtpOutBandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority1SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority1_SmtpOutBandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.priority2_SmtpOutBandwidth != -1)
             {
                 temp = statFrameToWrite.priority2_SmtpOutBandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority2SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority2_SmtpOutBandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.priority3_SmtpOutBandwidth != -1)
             {
                 temp = statFrameToWrite.priority3_SmtpOutBandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority3SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority3_SmtpOutBandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.priority4_SmtpOutBandwidth != -1)
             {
                 temp = statFrameToWrite.priority4_SmtpOutBandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority4SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority4_SmtpOutBandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.priority5_SmtpOutBandwidth != -1)
             {
                 temp = statFrameToWrite.priority5_SmtpOutBandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority5SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority5_SmtpOutBandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.priority6_SmtpOutBandwidth != -1)
             {
                 temp = statFrameToWrite.priority6_SmtpOutBandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority6SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority6_SmtpOutBandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.priority7_SmtpOutBandwidth != -1)
             {
                 temp = statFrameToWrite.priority7_SmtpOutBandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority7SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority7_SmtpOutBandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.priority8_SmtpOutBandwidth != -1)
             {
                 temp = statFrameToWrite.priority8_SmtpOutBandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority8SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority8_SmtpOutBandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.priority9_SmtpOutBandwidth != -1)
             {
                 temp = statFrameToWrite.priority9_SmtpOutBandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority9SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority9_SmtpOutBandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.priority10_SmtpOutBandwidth != -1)
             {
                 temp = statFrameToWrite.priority10_SmtpOutBandwidth / (1024);
                 int writeValue = temp > int.MaxValue ? int.MaxValue : (int)temp;
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority10SmtpOutBandwidth, slot, writeValue));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.Priority10_SmtpOutBandwidth, slot, writeValue));
             }
 
             if (statFrameToWrite.throttledConnections_BouncesReceived != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.BouncesReceivedThrottled, slot, statFrameToWrite.throttledConnections_BouncesReceived + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ThrottledConnections_BouncesReceived, slot, statFrameToWrite.throttledConnections_BouncesReceived + 1));
             }
 
             if (statFrameToWrite.throttledMessages_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.MessagesSentThrottled, slot, statFrameToWrite.throttledMessages_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ThrottledMessages_MessagesSent, slot, statFrameToWrite.throttledMessages_MessagesSent + 1));
             }
 
             if (statFrameToWrite.throttledMessages_SmtpOutBandwidth != -1)
             {
                 // This throttling figure is written with the counter +1 offset and is not divided
                 // by 1024, unlike the other bandwidth items.
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOutBandwidthThrottled, slot, statFrameToWrite.throttledMessages_SmtpOutBandwidth + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ThrottledMessages_SmtpOutBandwidth, slot, statFrameToWrite.throttledMessages_SmtpOutBandwidth + 1));
             }
 
             if (statFrameToWrite.throttleViolations_BouncesReceived != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.BouncesReceivedThrottleViolations, slot, statFrameToWrite.throttleViolations_BouncesReceived + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ThrottleViolations_BouncesReceived, slot, statFrameToWrite.throttleViolations_BouncesReceived + 1));
             }
 
             if (statFrameToWrite.throttleViolations_MessagesSent != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.MessagesSentThrottleViolations, slot, statFrameToWrite.throttleViolations_MessagesSent + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ThrottleViolations_MessagesSent, slot, statFrameToWrite.throttleViolations_MessagesSent + 1));
             }
 
             if (statFrameToWrite.throttleViolations_SmtpOutBandwidth != -1)
             {
-                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.SmtpOutBandwidthThrottleViolations, slot, statFrameToWrite.throttleViolations_SmtpOutBandwidth + 1));
+                writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.ThrottleViolations_SmtpOutBandwidth, slot, statFrameToWrite.throttleViolations_SmtpOutBandwidth + 1));
             }
 
             writeItems.Add(new MailStore.Stats.StatisticFileWriteItem((int)ServerStatType.NonPagedMemory, slot, statFrameToWrite.nonPagedMemory.AveragedValue));

@@ -10,6 +10,8 @@ namespace EvbeDex.HyperControls
 
         public static void RegisterCSSFile(System.Web.UI.Page page, string fileName, string color = "")
         {
+            if (RegisterCSSFiles != null)
+                RegisterCSSFiles(page, fileName, color);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace EvbeDex.Web
 				
 				if (_o == null)
 				{
-					_mrm = new ResourceManager(WebPath.PhysicalAppPath + @"Skins\_languages");
+					_mrm = new ResourceManager(System.IO.Path.Combine(WebPath.PhysicalAppPath, "Skins", "_languages"));
 					_o = _mrm;
 				}
 

@@ -199,6 +199,60 @@ namespace EvbeDex.ZallaLio.Mime
 			return false;
 		}
 		
+		/// <summary>
+		/// Whether a text part holds any of the search texts, or with wildcards, whether any of
+		/// its lines matches one of the patterns as a whole.
+		/// </summary>
+		public bool ContainsText(string[] searchArgs, bool wildcardSearch)
+		{
+			foreach (string searchArg in searchArgs)
+			{
+				try
+				{
+					if (wildcardSearch ? ContainsMatch(MainPart, new EvbeDex.ZallaLio.MailStore.WildCard(searchArg)) : Contains(searchArg))
+					{
+						return true;
+					}
+				}
+				catch
+				{
+				}
+			}
+			return false;
+		}
+
+		private bool ContainsMatch(MimePart mimePart, EvbeDex.ZallaLio.MailStore.WildCard wildCard)
+		{
+			if (mimePart.Header.ContentType.ToLower()=="text")
+			{
+				using(StreamReader sr = new StreamReader(filePath, Encoding.Default))
+				{
+					sr.BaseStream.Seek(mimePart.BodyStartFilePosition, SeekOrigin.Begin);
+					int i = 0;
+					string line = sr.ReadLine();
+					while (line != null && i++ < mimePart.BodyLineCount)
+					{
+						if (wildCard.Match(ref line))
+						{
+							return true;
+						}
+						line = sr.ReadLine();
+					}
+				}
+			}
+			else if (mimePart.Header.ContentType.ToLower()=="multipart")
+			{
+				for (int i=0; i < mimePart.Parts.Count; i++)
+				{
+					if (ContainsMatch(mimePart.Parts[i], wildCard))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+		
 		public MimePart GetParts()
 		{
 			if (mainPart == null)

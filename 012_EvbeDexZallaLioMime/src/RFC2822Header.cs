@@ -56,6 +56,19 @@ namespace EvbeDex.ZallaLio.Mime
 				SetField(fieldName, value);
 			}
 		}
+		/// <summary>
+		/// The Received fields, newest first.
+		/// </summary>
+		public RFC2822HeaderField[] TraceFields
+		{
+			get
+			{
+				if(traceFields == null)
+					Parse();
+
+				return traceFields;
+			}
+		}
 		public string ReturnPath
 		{
 			get
@@ -250,6 +263,35 @@ namespace EvbeDex.ZallaLio.Mime
 				if(octets.Length != 4)
 					sendersIp = "";
 			}
+		}
+		/// <summary>
+		/// The address of the first Received line that is not one of the given ranges (the
+		/// server's own gateways), or "" when there is none.
+		/// </summary>
+		public string GetSendersIP(EvbeDex.ZallaLio.MailStore.IPRange[] skipIPs)
+		{
+			if(traceFields == null)
+				Parse();
+
+			foreach(RFC2822HeaderField traceField in traceFields)
+			{
+				string t = traceField.ToUnfoldedString();
+				int start = t.IndexOf('[');
+				int end = t.IndexOf(']', (start == -1)?0:start);
+				if(start == -1 || end <= start+1)
+					continue;
+
+				string ip = t.Substring(start+1, end-start-1);
+				if(ip.Split('.').Length != 4)
+					continue;
+
+				bool skip = false;
+				foreach(EvbeDex.ZallaLio.MailStore.IPRange range in skipIPs)
+					skip = skip || range.CheckIP(ip);
+				if(!skip)
+					return ip;
+			}
+			return "";
 		}
 		private void ExtractReturnPath()
 		{

@@ -26,7 +26,7 @@ namespace EvbeDex.ZallaLio.RelayServer
     using EvbeDex.Events;
     using EvbeDex.MailSigning.DKIM;
     using EvbeDex.MailSigning.DomainKeys;
-    using EvbeDex.ZallaLio.GroupFileAccess;
+    using GroupFileCorruptException = EvbeDex.ZallaLio.GroupFileAccess.GroupFileCorruptException;
     using EvbeDex.ZallaLio.MailStore;
     using EvbeDex.ZallaLio.MailStore.MailingLists;
     using EvbeDex.ZallaLio.MailStore.MessageArchive;
@@ -558,12 +558,12 @@ namespace EvbeDex.ZallaLio.RelayServer
             MailboxManager mailboxManager = null;
             string sessionID = "Manual Digest Send";
 
-            if (!mailman.GetMailingListManager(listAddress, ref listManager))
+            if (!mailman.GetMailingListManager(listAddress, out listManager))
                 throw new Exception(string.Format("The mailing list {0} could not be found.", listAddress));
 
             // Any reply other than FolderUnlocked means another session holds the mailbox. The
             // code then falls back to an existing manager or builds one on the list directory.
-            MailboxAccessReplyType replyType = mailman.RequestMailbox(listAddress, sessionID, false, ref mailboxManager);
+            MailboxAccessReplyType replyType = mailman.RequestMailbox(listAddress, sessionID, false, out mailboxManager);
 
             if (replyType != MailboxAccessReplyType.FolderUnlocked)
             {
@@ -584,7 +584,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 if (this.listDigestProcessor != null)
                 {
                     if (this.log != null)
-                        this.log.Add(string.Format("Processing digest for the '{0}' mailing list", listAddress), LogLevels.All);
+                        this.log.Add(string.Format("Processing digest for the '{0}' mailing list", listAddress), LogLevels.Detailed);
 
                     this.listDigestProcessor.ProcessDigest(listAddress, listManager, mailboxManager);
                 }
@@ -652,7 +652,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             try
             {
                 if (log != null)
-                    log.Add(string.Format("[{3}] Delivery finished for {0} at {1}\t[id:{2}]", spoolMessage.HeaderFile.ReturnPath, DateTime.Now.ToLongTimeString(), spoolMessage.FileName, spoolMessage.ID), LogLevels.Information);
+                    log.Add(string.Format("[{3}] Delivery finished for {0} at {1}\t[id:{2}]", spoolMessage.HeaderFile.ReturnPath, DateTime.Now.ToLongTimeString(), spoolMessage.FileName, spoolMessage.ID), LogLevels.Normal);
 
                 HandleVirus(spoolMessage);
             }
@@ -699,7 +699,7 @@ namespace EvbeDex.ZallaLio.RelayServer
         public void ProcessSpoolMessages()
         {
             if (log != null)
-                log.Add(string.Format("Delivery server started at {0}", DateTime.Now), LogLevels.Information);
+                log.Add(string.Format("Delivery server started at {0}", DateTime.Now), LogLevels.Normal);
 
             try
             {
@@ -749,7 +749,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 // that the thread has gone.
                 this.isRunning = false;
                 if (log != null)
-                    log.Add(string.Format("Relay server stopped at {0}", DateTime.Now), LogLevels.Information);
+                    log.Add(string.Format("Relay server stopped at {0}", DateTime.Now), LogLevels.Normal);
             }
         }
 
@@ -838,7 +838,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                         if (spoolMessage != null)
                         {
                             if (log != null)
-                                log.Add(string.Format("[{2}] Delivery started for {0} at {1}", spoolMessage.HeaderFile.ReturnPath, DateTime.Now.ToLongTimeString(), spoolMessage.ID), LogLevels.Information);
+                                log.Add(string.Format("[{2}] Delivery started for {0} at {1}", spoolMessage.HeaderFile.ReturnPath, DateTime.Now.ToLongTimeString(), spoolMessage.ID), LogLevels.Normal);
 
                             AddSpoolMessage(spoolMessage);
                         }
@@ -1283,7 +1283,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             try
             {
                 MessageArchive messageArchive = null;
-                if (!MessageArchiveManager.TryGetArchive(archiveName, ref messageArchive))
+                if (!MessageArchiveManager.TryGetArchive(archiveName, out messageArchive))
                     return;
 
                 messageArchive.ArchiveMessage(spoolMessage.MessageFilePath, spoolMessage.HeaderFile.ReturnPath, spoolMessage.Message);
@@ -1344,7 +1344,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                         if (archiveRule != null && archiveRule.incoming && !spoolMessage.IsArchived(archiveRule.domain))
                         {
                             if (log != null)
-                                log.Add(string.Format("[{0}] Archiving Message Per Domain Archive Rule (Archive Path {1})", spoolMessage.ID, archiveRule.archivePath), LogLevels.All);
+                                log.Add(string.Format("[{0}] Archiving Message Per Domain Archive Rule (Archive Path {1})", spoolMessage.ID, archiveRule.archivePath), LogLevels.Detailed);
 
                             this.Archive(spoolMessage, archiveRule.archivePath, archiveRule.domain);
                         }
@@ -1355,7 +1355,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                         if (archiveRule != null && archiveRule.outgoing && !spoolMessage.IsArchived(archiveRule.domain))
                         {
                             if (log != null)
-                                log.Add(string.Format("[{0}] Archiving Message Per User Archive Rule (Archive Path {1})", spoolMessage.ID, archiveRule.archivePath), LogLevels.All);
+                                log.Add(string.Format("[{0}] Archiving Message Per User Archive Rule (Archive Path {1})", spoolMessage.ID, archiveRule.archivePath), LogLevels.Detailed);
 
                             this.Archive(spoolMessage, archiveRule.archivePath, archiveRule.domain);
                         }
@@ -1365,14 +1365,14 @@ namespace EvbeDex.ZallaLio.RelayServer
                         if (localRecipient.User.maxMailboxSize > 0 && localRecipient.MailboxManager.Size / 1024 / 1024 >= localRecipient.User.maxMailboxSize)
                         {
                             if (log != null)
-                                log.Add(string.Format("[{0}] Checking mailbox size limit", spoolMessage.ID), LogLevels.All);
+                                log.Add(string.Format("[{0}] Checking mailbox size limit", spoolMessage.ID), LogLevels.Detailed);
 
                             // Catch-all recipients only get a bounce when system responses to
                             // catch-all mail are allowed. The recipient is completed either way.
                             if (!localRecipient.irs.catchAllDescendant || mailman.settings.DeliverySettings.allowSystemResponsesToCatchallMessages)
                             {
                                 if (log != null)
-                                    log.Add(string.Format("[{0}] Bouncing ", spoolMessage.ID), LogLevels.All);
+                                    log.Add(string.Format("[{0}] Bouncing ", spoolMessage.ID), LogLevels.Detailed);
 
                                 this.Bounce(spoolMessage, localRecipient, BounceReason.MailboxSizeLimitExceeded);
                             }
@@ -1406,7 +1406,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                             try
                             {
                                 if (log != null)
-                                    log.Add(string.Format("[{0}] Processing list command for the {1} mailing list", spoolMessage.ID, localRecipient.RecipientAddress), LogLevels.All);
+                                    log.Add(string.Format("[{0}] Processing list command for the {1} mailing list", spoolMessage.ID, localRecipient.RecipientAddress), LogLevels.Detailed);
 
                                 MailingList.MailingListProcessor.ProcessCommand(spoolMessage.Message, localRecipient.RecipientAddress);
                             }
@@ -1417,7 +1417,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                             
                             continue;
                         }
-                        else if (mailman.IsListBounce(localRecipient.RecipientAddress, spoolMessage.Message, ref bad))
+                        else if (mailman.IsListBounce(localRecipient.RecipientAddress, spoolMessage.Message, out bad))
                         {
                             try
                             {
@@ -1440,13 +1440,13 @@ namespace EvbeDex.ZallaLio.RelayServer
                                 // instead of the list, so a bounce cannot reach every member.
                                 if (spoolMessage.HeaderFile.ReturnPath.Trim().Length == 0)
                                 {
-                                    if (mailman.GetMailingListManager(localRecipient.RecipientAddress, ref listManager))
+                                    if (mailman.GetMailingListManager(localRecipient.RecipientAddress, out listManager))
                                         spoolMessage.AddRecipient("", listManager.List.ModeratorAddress, listManager.List.ModeratorAddress);
                                 }
                                 else
                                 {
                                     if (log != null)
-                                        log.Add(string.Format("[{0}] Processing Mailing List: {1}", spoolMessage.ID, localRecipient.RecipientAddress), LogLevels.All);
+                                        log.Add(string.Format("[{0}] Processing Mailing List: {1}", spoolMessage.ID, localRecipient.RecipientAddress), LogLevels.Detailed);
 
                                     MailingList.MailingListProcessor mailingListProcessor = new MailingList.MailingListProcessor(spoolMessage, localRecipient.Domain.directory, localRecipient.RecipientAddress);
                                     mailingListProcessor.Process();
@@ -1490,7 +1490,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                 localRecipient.LoadActions(new ContentFilterAction2[1] { new ContentFilterAction2(true, ContentFilterActionType2.Delete, "") });
                                 
                                 if (log != null)
-                                    log.Add(string.Format("[{0}] recipient {1} does not exist.  Message directed to the domains catchall.", spoolMessage.ID, localRecipient.RecipientAddress), LogLevels.All);
+                                    log.Add(string.Format("[{0}] recipient {1} does not exist.  Message directed to the domains catchall.", spoolMessage.ID, localRecipient.RecipientAddress), LogLevels.Detailed);
                             }
                             else if (localRecipient.RecipientAddress.ToLowerInvariant().StartsWith("postmaster@"))
                             {
@@ -1655,7 +1655,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                                 // When the target is an alias, the expanded alias
                                                 // recipients inherit the settings instead.
                                                 Alias targetAlias = null;
-                                                if (mailman.GetAlias(deliveryAction.action.argument, ref targetAlias))
+                                                if (mailman.GetAlias(deliveryAction.action.argument, out targetAlias))
                                                 {
                                                     string[] aliasTargets = targetAlias.AliasTargetList;
                                                     foreach (string aliasTargetAddress in aliasTargets)
@@ -1674,7 +1674,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                         else
                                         {
                                             if (log != null)
-                                                log.Add(string.Format("[{0}] Forwarding to '{1}' is not allowed", spoolMessage.ID, recipientDomain), LogLevels.All);
+                                                log.Add(string.Format("[{0}] Forwarding to '{1}' is not allowed", spoolMessage.ID, recipientDomain), LogLevels.Detailed);
                                         }
 
                                         deletedOrForwarded = deliveryAction.isCompleted = true;
@@ -1787,7 +1787,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                                 // later pass.
                                                 deliveryLocked = true;
                                                 if (log != null)
-                                                    log.Add(string.Format("[{0}] Delivery attempt to {1} to folder '{2}' failed.  Mailbox is locked.", spoolMessage.ID, localRecipient.RecipientAddress, deliveryFolder), LogLevels.All);
+                                                    log.Add(string.Format("[{0}] Delivery attempt to {1} to folder '{2}' failed.  Mailbox is locked.", spoolMessage.ID, localRecipient.RecipientAddress, deliveryFolder), LogLevels.Detailed);
                                             }
                                         }
                                         else
@@ -1796,7 +1796,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                             // account deletes the message instead.
                                             deletedOrForwarded = deliveryAction.isCompleted = localRecipient.deleted = true;
                                             if (log != null)
-                                                log.Add(string.Format("[{0}] Delivery attempt to {1} to folder '{2}' failed.  User does not exist.  Message deleted.", spoolMessage.ID, localRecipient.RecipientAddress, deliveryAction.action.argument), LogLevels.All);
+                                                log.Add(string.Format("[{0}] Delivery attempt to {1} to folder '{2}' failed.  User does not exist.  Message deleted.", spoolMessage.ID, localRecipient.RecipientAddress, deliveryAction.action.argument), LogLevels.Detailed);
                                         }
                                     }
 
@@ -1826,7 +1826,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     LocalRecipientCompleted(spoolMessage, localRecipient);
 
                     if (log != null)
-                        log.Add(string.Format("[{0}] End delivery to {1}", spoolMessage.ID, localRecipient.RecipientAddress), LogLevels.All);
+                        log.Add(string.Format("[{0}] End delivery to {1}", spoolMessage.ID, localRecipient.RecipientAddress), LogLevels.Detailed);
                 }
                 catch (GroupFileCorruptException gfce)
                 {
@@ -2062,7 +2062,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                             else
                             {
                                 if (log != null)
-                                    log.Add(string.Format("[{0}] Forwarding to '{1}' is not allowed", spoolMessage.ID, StripDomain(forwardAddress)), LogLevels.All);
+                                    log.Add(string.Format("[{0}] Forwarding to '{1}' is not allowed", spoolMessage.ID, StripDomain(forwardAddress)), LogLevels.Detailed);
 
                                 ForwardProhibited(localRecipient.RecipientAddress, localRecipient.DomainName, forwardAddress, ForwardType.UserSetting);
                             }
@@ -2428,12 +2428,12 @@ namespace EvbeDex.ZallaLio.RelayServer
                             outMessage = null;
 
                             if (log != null)
-                                log.Add(string.Format("[{0}] Autoresponse for {1} to {2} queued. Filename: {3}.eml", spoolMessage.ID, recipient.RecipientAddress, sendTo, fileName), LogLevels.All);
+                                log.Add(string.Format("[{0}] Autoresponse for {1} to {2} queued. Filename: {3}.eml", spoolMessage.ID, recipient.RecipientAddress, sendTo, fileName), LogLevels.Detailed);
                         }
                         catch (Exception e)
                         {
                             if (log != null)
-                                log.Add(string.Format("[{0}] Unable to autorespond for {1} to {2}: {3}", spoolMessage.ID, recipient.RecipientAddress, sendTo, e.ToString()), LogLevels.All);
+                                log.Add(string.Format("[{0}] Unable to autorespond for {1} to {2}: {3}", spoolMessage.ID, recipient.RecipientAddress, sendTo, e.ToString()), LogLevels.Detailed);
                         }
                     }
                 }
@@ -2452,7 +2452,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             {
                 // The message file path serves as the lock session ID, and the same value releases
                 // it.
-                MailboxAccessReplyType replyType = mailman.RequestMailbox(localRecipient.RecipientAddress, message.FilePath, false, ref mailboxManager);
+                MailboxAccessReplyType replyType = mailman.RequestMailbox(localRecipient.RecipientAddress, message.FilePath, false, out mailboxManager);
                 if (replyType != MailboxAccessReplyType.FolderUnlocked)
                     return false;
 
@@ -2488,7 +2488,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             long newMailboxSize = -1;
             try
             {
-                MailboxAccessReplyType replyType = mailman.RequestMailbox(localRecipient.RecipientAddress, message.FilePath, false, ref mailboxManager);
+                MailboxAccessReplyType replyType = mailman.RequestMailbox(localRecipient.RecipientAddress, message.FilePath, false, out mailboxManager);
                 if (replyType != MailboxAccessReplyType.FolderUnlocked)
                     return false;
 
@@ -2527,7 +2527,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
             try
             {
-                MailboxAccessReplyType replyType = mailman.RequestMailbox(localRecipientAddress, sessionID, false, ref mailboxManager);
+                MailboxAccessReplyType replyType = mailman.RequestMailbox(localRecipientAddress, sessionID, false, out mailboxManager);
                 if (replyType != MailboxAccessReplyType.FolderUnlocked)
                     return;
 
@@ -3457,7 +3457,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             Alias alias = null;
 
             if (domain.settings.caRestrictionLevel == CatchAllRestrictionLevel.Enable &&
-                domain.GetAlias(domain.settings.catchAll, ref alias))
+                domain.GetAlias(domain.settings.catchAll, out alias))
             {
                 return alias.AliasTargetList;
             }
@@ -3839,7 +3839,7 @@ NotifyClamd {3}".Replace("\r\n", "\n"),
                 catch (Exception ex)
                 {
                     if (log != null)
-                        log.Add("Exception " + ex.ToString(), LogLevels.All);
+                        log.Add("Exception " + ex.ToString(), LogLevels.Detailed);
                 }
 
                 // Retry offsets are reparsed only when the setting text changes. Each
@@ -4160,7 +4160,7 @@ NotifyClamd {3}".Replace("\r\n", "\n"),
             User user = null;
 
             if (!mailman.GetDomain(StripDomain(userName), out domain) ||
-                !mailman.GetUser(userName, ref user))
+                !mailman.GetUser(userName, out user))
             {
                 return;
             }
@@ -4234,7 +4234,7 @@ NotifyClamd {3}".Replace("\r\n", "\n"),
                 bool goodToReportToPostmaster = false;
                 string postmasterEmail = "";
 
-                if (localAddress.Length > 0 && mailman.GetUser(localAddress, ref user))
+                if (localAddress.Length > 0 && mailman.GetUser(localAddress, out user))
                 {
                     if (!forwardProhibitedHT.Contains(localAddress))
                         goodToReport = true;
@@ -4249,7 +4249,7 @@ NotifyClamd {3}".Replace("\r\n", "\n"),
                 if (mailman.GetDomain(localDomain, out domain))
                 {
                     postmasterEmail = domain.MainDomainAdminEmail.Trim().ToLowerInvariant();
-                    if (postmasterEmail.Length > 0 && mailman.GetUser(postmasterEmail, ref user))
+                    if (postmasterEmail.Length > 0 && mailman.GetUser(postmasterEmail, out user))
                     {
                         if (!forwardProhibitedHT.Contains(postmasterEmail))
                             goodToReportToPostmaster = true;

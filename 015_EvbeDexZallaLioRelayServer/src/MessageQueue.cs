@@ -221,7 +221,7 @@ namespace EvbeDex.ZallaLio.RelayServer
         protected void AddTrace(SpoolMessage spoolMessage, string text)
         {
             if (Log != null)
-                Log.Add(string.Format("[{0}] {1}", spoolMessage.ID, text), LogLevels.Debug);
+                Log.Add(string.Format("[{0}] {1}", spoolMessage.ID, text), LogLevels.Detailed);
         }
 
         /// <summary>

@@ -164,7 +164,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 string msg = string.Format("[{0}] Exception: {1}", workItem.spoolMessage.ID, ex.Message);
 
                 if(Log != null)
-                    Log.Add(msg, global::ZallaLio.Config.Logging.LogLevels.Error);
+                    Log.Add(msg, global::ZallaLio.Config.Logging.LogLevels.Exception);
             }
 
             return success;

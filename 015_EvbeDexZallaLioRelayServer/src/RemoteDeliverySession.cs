@@ -13,6 +13,7 @@ using EvbeDex.Events;
 using EvbeDex.Spam;
 using EvbeDex.ZallaLio.Utilities;
 using ZallaLio.Config;
+using Logging = ZallaLio.Config.Logging;
 
 namespace EvbeDex.ZallaLio.RelayServer
 {
@@ -196,7 +197,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
             switch (type)
             {
-                case SmtpClientStatType.RemoteDelivery:
+                case SmtpClientStatType.Bandwidth:
 
                     domainStatType = DomainStatType.DeliveredMessage;
                     userStatType = UserStatType.DeliveredMessage;
@@ -209,7 +210,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     break;
 
-                case SmtpClientStatType.BadNewConnections:
+                case SmtpClientStatType.FailedConnection:
 
                     domainStatType = DomainStatType.MessageDeliveryNewConnectionFailed;
                     userStatType = UserStatType.MessageDeliveryNewConnectionFailed;
@@ -222,7 +223,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     break;
 
-                case SmtpClientStatType.NewConnections:
+                case SmtpClientStatType.NewConnection:
 
                     domainStatType = DomainStatType.MessageDeliveryNewConnection;
                     userStatType = UserStatType.MessageDeliveryNewConnection;
@@ -235,7 +236,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     break;
 
-                case SmtpClientStatType.TerminatedConnections:
+                case SmtpClientStatType.Termination:
 
                     domainStatType = DomainStatType.MessageDeliveryUnexpectedTermination;
                     userStatType = UserStatType.MessageDeliveryUnexpectedTermination;
@@ -257,7 +258,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                 // Report sent mail for throttling after it is delivered successfully.  Other cases
                 // below took authenticated users into account by setting reportDomainAndUserStats above
-                if (type == SmtpClientStatType.RemoteDelivery)
+                if (type == SmtpClientStatType.Bandwidth)
                     ThrottleHelper.ReportThrottleValue(spoolMessage, ThrottleType.MsgsSentRelative, (int)total);
             }
         }
@@ -277,7 +278,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             try
             {
                 if (log != null)
-                    log.Add(string.Format("[{1}] Sending remote mail for {0}", spoolMessage.HeaderFile.ReturnPath, spoolMessage.ID), Logging.LogLevels.Full);
+                    log.Add(string.Format("[{1}] Sending remote mail for {0}", spoolMessage.HeaderFile.ReturnPath, spoolMessage.ID), Logging.LogLevels.Detailed);
             }
             catch { }
 
@@ -467,7 +468,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             catch (Exception ex)
             {
                 if (log != null)
-                    log.Add(String.Format("[{2}] {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID), Logging.LogLevels.Errors);
+                    log.Add(String.Format("[{2}] {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID), Logging.LogLevels.Exception);
             }
             finally
             {
@@ -518,7 +519,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             catch (Exception ex)
             {
                 if (log != null)
-                    log.Add(String.Format("[{2}] {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID), Logging.LogLevels.Errors);
+                    log.Add(String.Format("[{2}] {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID), Logging.LogLevels.Exception);
             }
             finally
             {
@@ -543,7 +544,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 // The gateway recorded in the header file for this recipient comes first. Only
                 // when it has none is the manager asked to match the recipient and its domain.
                 if (smartHost == null)
-                    this.mailman.settings.smartHostManager.AcceptMailFor(remoteRecipient.RecipientAddress, EvbeDex.Common.Parser.StripDomain(remoteRecipient.RecipientAddress), ref smartHost);
+                    this.mailman.settings.smartHostManager.AcceptMailFor(remoteRecipient.RecipientAddress, EvbeDex.Common.Parser.StripDomain(remoteRecipient.RecipientAddress), out smartHost);
 
                 if (smartHost != null)
                 {
@@ -585,7 +586,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                                 this.BlockSmartHostedMessage(remoteRecipient, blockList, spamWeight);
                                 if (this.log != null)
-                                    this.log.Add(String.Format("[{0}] {1}", spoolMessage.ID, "This message is being rerouted from " + remoteRecipient.RecipientAddress + " to " + customSpamHeader + " due to incoming gateway spam settings. Weight: " + spamWeight.ToString()), Logging.LogLevels.Full);
+                                    this.log.Add(String.Format("[{0}] {1}", spoolMessage.ID, "This message is being rerouted from " + remoteRecipient.RecipientAddress + " to " + customSpamHeader + " due to incoming gateway spam settings. Weight: " + spamWeight.ToString()), Logging.LogLevels.Detailed);
                                 // The reroute target is added as a new recipient of the spool
                                 // message. The original recipient is blocked just above.
                                 this.spoolMessage.AddRecipient(this.spoolMessage.HeaderFile.ReturnPath, customSpamHeader, "");
@@ -628,7 +629,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             blockList.Add(recip);
 
             if (this.log != null)
-                this.log.Add(String.Format("[{0}] {1}", spoolMessage.ID, "This message is not being delivered to " + remoteRecipient.RecipientAddress + " due to an incoming gateway's spam settings. Weight: " + spamWeight.ToString()), Logging.LogLevels.Full);
+                this.log.Add(String.Format("[{0}] {1}", spoolMessage.ID, "This message is not being delivered to " + remoteRecipient.RecipientAddress + " due to an incoming gateway's spam settings. Weight: " + spamWeight.ToString()), Logging.LogLevels.Detailed);
         }
 
         private void BlockForwardMessage(List<Recipient> blockedList, RemoteRecipient remoteRecipient)
@@ -644,7 +645,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             blockedList.Add(recip);
 
             if (log != null)
-                log.Add(String.Format("[{0}] {1}", spoolMessage.ID, recip.result.errorText), Logging.LogLevels.Full);
+                log.Add(String.Format("[{0}] {1}", spoolMessage.ID, recip.result.errorText), Logging.LogLevels.Detailed);
 
             if (this.forwardProhibitedEvent != null)
                 this.forwardProhibitedEvent(remoteRecipient.irs.fwdDomain, remoteRecipient.RecipientAddress);
@@ -687,7 +688,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             // the log once per message and not once per recipient.
             if (log != null && !loggedSpam)
             {
-                log.Add(String.Format("[{0}] {1}", spoolMessage.ID, recip.result.errorText + " Weight: " + spamWeight.ToString()), Logging.LogLevels.Full);
+                log.Add(String.Format("[{0}] {1}", spoolMessage.ID, recip.result.errorText + " Weight: " + spamWeight.ToString()), Logging.LogLevels.Detailed);
                 loggedSpam = true;
             }
         }
@@ -759,7 +760,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                         return "";
 
                     User usr = null;
-                    if (mailman.GetUser(fromAddr, ref usr))
+                    if (mailman.GetUser(fromAddr, out usr))
                     {
                         if (usr.Settings.enableDomainKeySigning == false)
                             return "";
@@ -884,7 +885,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     return "";
 
                 User usr = null;
-                if (mailman.GetUser(fromAddr, ref usr))
+                if (mailman.GetUser(fromAddr, out usr))
                 {
                     // The per-user switch checked here is the DomainKeys one, and it also controls
                     // DKIM signing for this user.
@@ -1032,7 +1033,7 @@ namespace EvbeDex.ZallaLio.RelayServer
         private void messageSender_logEvent(string logLine)
         {
             if (log != null)
-                log.Add(String.Format("[{0}] {1}", spoolMessage.ID, logLine), Logging.LogLevels.Transactions);
+                log.Add(String.Format("[{0}] {1}", spoolMessage.ID, logLine), Logging.LogLevels.Detailed);
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 if (Log != null)
                 {
                     string message = string.Format("[{0}] Exception: {1}", workItem.spoolMessage.ID, ex.Message);
-                    Log.Add(message, LogLevels.Debug);
+                    Log.Add(message, LogLevels.Detailed);
                 }
             }
 

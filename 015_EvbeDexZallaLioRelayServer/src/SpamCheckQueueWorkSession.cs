@@ -109,7 +109,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			{
 				if (trace && log != null)
 				{
-					this.log.Add(string.Format("[{0}] Starting ClamD Check", this.workItem.spoolMessage.ID), ZallaLio.Config.Logging.LogLevels.Critical);
+					this.log.Add(string.Format("[{0}] Starting ClamD Check", this.workItem.spoolMessage.ID), global::ZallaLio.Config.Logging.LogLevels.Exception);
 				}
 
 				bool processVirus = DoClamDCheck();
@@ -123,7 +123,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 				if (trace && log != null)
 				{
-					this.log.Add(string.Format("[{0}] ClamD Check Completed.  Starting Command Line Checks.", this.workItem.spoolMessage.ID), ZallaLio.Config.Logging.LogLevels.Critical);
+					this.log.Add(string.Format("[{0}] ClamD Check Completed.  Starting Command Line Checks.", this.workItem.spoolMessage.ID), global::ZallaLio.Config.Logging.LogLevels.Exception);
 				}
 
 				// Command line checks are skipped when ClamD already deleted the message.
@@ -135,7 +135,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 				if (trace && log != null)
 				{
-					this.log.Add(string.Format("[{0}] Command Line Checks Completed.  Starting Spam Checks.", this.workItem.spoolMessage.ID), ZallaLio.Config.Logging.LogLevels.Critical);
+					this.log.Add(string.Format("[{0}] Command Line Checks Completed.  Starting Spam Checks.", this.workItem.spoolMessage.ID), global::ZallaLio.Config.Logging.LogLevels.Exception);
 				}
 
 				if (processVirus)
@@ -145,7 +145,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 				if (trace && log != null)
 				{
-					this.log.Add(string.Format("[{0}] Spam Checks Completed.", this.workItem.spoolMessage.ID), ZallaLio.Config.Logging.LogLevels.Critical);
+					this.log.Add(string.Format("[{0}] Spam Checks Completed.", this.workItem.spoolMessage.ID), global::ZallaLio.Config.Logging.LogLevels.Exception);
 				}
 
 				// Completion fires even when the message was deleted as a virus, so listeners must
@@ -159,7 +159,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			{
 				string errorText = string.Format("[{0}] Exception: {1}", this.workItem.spoolMessage.ID, ex.Message);
 				if (this.log != null)
-					this.log.Add(errorText, ZallaLio.Config.Logging.LogLevels.Critical);
+					this.log.Add(errorText, global::ZallaLio.Config.Logging.LogLevels.Exception);
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 				{
 					if (log != null)
 					{
-						log.Add(string.Format("[{0}] Skipping spam checks: {1}", spoolMessage.ID, skipReason), MailStore.Config.Logging.LogLevels.CommunicationTrace);
+						log.Add(string.Format("[{0}] Skipping spam checks: {1}", spoolMessage.ID, skipReason), global::ZallaLio.Config.Logging.LogLevels.Detailed);
 					}
 					return;
 				}
@@ -247,7 +247,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 					}
 					if (log != null)
 					{
-						log.Add(string.Format("[{0}] Spam check results: {1}", spoolMessage.ID, resultList.ToString().TrimEnd(new char[] { ',', ' ' })), MailStore.Config.Logging.LogLevels.CommunicationTrace);
+						log.Add(string.Format("[{0}] Spam check results: {1}", spoolMessage.ID, resultList.ToString().TrimEnd(new char[] { ',', ' ' })), global::ZallaLio.Config.Logging.LogLevels.Detailed);
 					}
 				}
 				catch
@@ -260,7 +260,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			{
 				string errorText = string.Format("[{0}] Exception: {1}", this.workItem.spoolMessage.ID, ex.Message);
 				if (this.log != null)
-					this.log.Add(errorText, ZallaLio.Config.Logging.LogLevels.Critical);
+					this.log.Add(errorText, global::ZallaLio.Config.Logging.LogLevels.Exception);
 			}
 						
 		}
@@ -280,12 +280,12 @@ namespace EvbeDex.ZallaLio.RelayServer
 			{
 				// The variable is always null at this point, so the recorded smart host is looked
 				// up first and the smart host manager second.
-				ZallaLio.Config.Smarthost.SmartHost smartHostBeingUsed = null;
+				global::ZallaLio.Config.Smarthost.SmartHost smartHostBeingUsed = null;
 				if (smartHostBeingUsed == null)
 					spoolMessage.HeaderFile.GetSmartHostForRecipient(recipient.RecipientAddress, out smartHostBeingUsed);
 
 				if (smartHostBeingUsed == null)
-					mailman.settings.smartHostManager.AcceptMailFor(recipient.RecipientAddress, Common.Parser.StripDomain(recipient.RecipientAddress), ref smartHostBeingUsed);
+					mailman.settings.smartHostManager.AcceptMailFor(recipient.RecipientAddress, EvbeDex.Common.Parser.StripDomain(recipient.RecipientAddress), out smartHostBeingUsed);
 
 				if (smartHostBeingUsed != null && smartHostBeingUsed.SpamChecksEnabled)
 				{
@@ -347,7 +347,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			if (result.Error)
 			{
 				if (log != null)
-					log.Add(string.Format("[{0}] Unable to run Commtouch check: {1}", spoolMessage.ID, result.ErrorText), MailStore.Config.Logging.LogLevels.Critical);
+					log.Add(string.Format("[{0}] Unable to run Commtouch check: {1}", spoolMessage.ID, result.ErrorText), global::ZallaLio.Config.Logging.LogLevels.Exception);
 
 				// This is marked so later consumers of the result know the error was already
 				// written to the log.
@@ -388,7 +388,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 					{
 						if (log != null)
 						{
-							log.Add(string.Format("[{0}] Unable to run Clam virus checks: {1}", spoolMessage.ID, clamVirus.result.errorText), MailStore.Config.Logging.LogLevels.VeryCriticalWarning);
+							log.Add(string.Format("[{0}] Unable to run Clam virus checks: {1}", spoolMessage.ID, clamVirus.result.errorText), global::ZallaLio.Config.Logging.LogLevels.Exception);
 						}
 
 						Interlocked.Increment(ref clamFailedConnections);
@@ -456,7 +456,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 							File.Delete(spoolMessage.MessageFilePath);
 
 						if (log != null)
-							log.Add(string.Format("[{0}] This message has been deleted because Clam found the following virus: {1}", spoolMessage.ID, clamVirus.result.virusName), MailStore.Config.Logging.LogLevels.VeryCriticalWarning);
+							log.Add(string.Format("[{0}] This message has been deleted because Clam found the following virus: {1}", spoolMessage.ID, clamVirus.result.virusName), global::ZallaLio.Config.Logging.LogLevels.Exception);
 
 						return false;
 					}
@@ -465,7 +465,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 				{
 					string errorText = string.Format("[{0}] Exception: {1}", this.workItem.spoolMessage.ID, ex.Message);
 					if (log != null)
-						log.Add(errorText, MailStore.Config.Logging.LogLevels.Critical);
+						log.Add(errorText, global::ZallaLio.Config.Logging.LogLevels.Exception);
 
 				}
 				finally
@@ -499,7 +499,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			if (!File.Exists(spoolMessage.MessageFilePath))
 			{
 				if (log != null)
-					log.Add(string.Format("[{0}] This message no longer exists in the spool", spoolMessage.ID), MailStore.Config.Logging.LogLevels.VeryCriticalWarning);
+					log.Add(string.Format("[{0}] This message no longer exists in the spool", spoolMessage.ID), global::ZallaLio.Config.Logging.LogLevels.Exception);
 
 				return false;
 			}
@@ -528,13 +528,13 @@ namespace EvbeDex.ZallaLio.RelayServer
 			// DoClamDCheck, after the events have fired and before the file is deleted.
 			if (authenticatedUser.Trim().Length > 0)
 			{
-				localDomainForStats = Common.Parser.StripDomain(authenticatedUser);
+				localDomainForStats = EvbeDex.Common.Parser.StripDomain(authenticatedUser);
 				mailman.AddDomainStat(localDomainForStats, DomainStatType.BlockedVirus, 1);
 				mailman.AddUserStat(authenticatedUser, UserStatType.BlockedVirus, 1);
 			}
 			else if (returnPath.Trim().Length > 0)
 			{
-				localDomainForStats = Common.Parser.StripDomain(returnPath);
+				localDomainForStats = EvbeDex.Common.Parser.StripDomain(returnPath);
 				mailman.AddDomainStat(localDomainForStats, DomainStatType.BlockedVirus, 1);
 				mailman.AddUserStat(returnPath, UserStatType.BlockedVirus, 1);
 			}
@@ -561,20 +561,20 @@ namespace EvbeDex.ZallaLio.RelayServer
 			{
 				string errorText = string.Format("[{2}] CommandLine AV Exception: {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID);
 				if (log != null)
-					log.Add(errorText, MailStore.Config.Logging.LogLevels.Critical);
+					log.Add(errorText, global::ZallaLio.Config.Logging.LogLevels.Exception);
 			}
 		}
 
 		private void LaunchCommandAV_errorEvent(SpoolMessage spoolMessage, Exception ex)
 		{
 			if (log != null)
-				log.Add(string.Format("[{2}] CommandLine AV Exception: {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID), MailStore.Config.Logging.LogLevels.Critical);
+				log.Add(string.Format("[{2}] CommandLine AV Exception: {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID), global::ZallaLio.Config.Logging.LogLevels.Exception);
 		}
 
 		private void LaunchCommandAV_logEvent(SpoolMessage spoolMessage, string logText)
 		{
 			if (log != null)
-				log.Add(string.Format("[{0}] {1}", spoolMessage.ID, logText), MailStore.Config.Logging.LogLevels.Normal);
+				log.Add(string.Format("[{0}] {1}", spoolMessage.ID, logText), global::ZallaLio.Config.Logging.LogLevels.Normal);
 		}
 
 
@@ -592,20 +592,20 @@ namespace EvbeDex.ZallaLio.RelayServer
 			catch (Exception ex)
 			{
 				if (log != null)
-					log.Add(string.Format("[{2}] CommandLine Exe Exception: {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID), MailStore.Config.Logging.LogLevels.Critical);
+					log.Add(string.Format("[{2}] CommandLine Exe Exception: {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID), global::ZallaLio.Config.Logging.LogLevels.Exception);
 			}
 		}
 
 		private void spoolExe_errorEvent(SpoolMessage spoolMessage, Exception ex)
 		{
 			if (log != null)
-				log.Add(string.Format("[{2}] CommandLine Exe Exception: {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID), MailStore.Config.Logging.LogLevels.Critical);
+				log.Add(string.Format("[{2}] CommandLine Exe Exception: {0}\r\n{1}", ex.Message, ex.StackTrace, spoolMessage.ID), global::ZallaLio.Config.Logging.LogLevels.Exception);
 		}
 
 		private void spoolExe_logEvent(SpoolMessage spoolMessage, string logText)
 		{
 			if (log != null)
-				log.Add(string.Format("[{0}] {1}", spoolMessage.ID, logText), MailStore.Config.Logging.LogLevels.Normal);
+				log.Add(string.Format("[{0}] {1}", spoolMessage.ID, logText), global::ZallaLio.Config.Logging.LogLevels.Normal);
 		}
 
 	}

@@ -210,7 +210,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			catch(Exception e)
 			{
 				if(log!=null)
-				log.Add(string.Format("{0}\r\n{1}",e.Message,e.StackTrace),global::ZallaLio.Config.Logging.LogLevels.Error);
+				log.Add(string.Format("{0}\r\n{1}",e.Message,e.StackTrace),global::ZallaLio.Config.Logging.LogLevels.Exception);
 			}
 			finally
 			{

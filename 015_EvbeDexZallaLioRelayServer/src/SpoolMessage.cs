@@ -10,6 +10,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
     using EvbeDex.Common;
     using EvbeDex.Common.MIME;
+    using MimePart = EvbeDex.Common.MIME.MimePart;
     using EvbeDex.ZallaLio.Mime;
     using EvbeDex.ZallaLio.MailStore;
     using EvbeDex.ZallaLio.MailStore.Stats;
@@ -273,7 +274,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                         return null;
 
 					User user = null;
-					if (mailman.GetUser(HeaderFile.SmtpAccountUserAddress, ref user))
+					if (mailman.GetUser(HeaderFile.SmtpAccountUserAddress, out user))
 						_smtpAccount = user.smtpAccountCollection.GetSmtpAccount(HeaderFile.SmtpAccountGuid);
                 }
 
@@ -1225,7 +1226,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             // Strips plus-address suffixes only while the address is local and does not already
             // resolve to a user. Each pass tries the longest prefix first: "a+b+c@d" tries "a+b@d"
             // with mailbox "c", then "a@d" with mailbox "b c".
-            while (mailman.IsLocalAddress(serverRecipient) && !mailman.GetUser(serverRecipient, ref tempUser))
+            while (mailman.IsLocalAddress(serverRecipient) && !mailman.GetUser(serverRecipient, out tempUser))
             {
                 // Stops when no '+' is left, so an address with no plus part exits after one check
                 // and stays as it was passed in.
@@ -1252,7 +1253,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     // A shorter address only counts when that user has plus addressing turned on.
                     // Otherwise the search goes on with a shorter prefix.
-                    if (mailman.GetUser(serverRecipient, ref tempUser) && tempUser.Settings.plusAddressingEnabled)
+                    if (mailman.GetUser(serverRecipient, out tempUser) && tempUser.Settings.plusAddressingEnabled)
                     {
                         foundPlus = true;
                         break;
@@ -1298,7 +1299,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     // set for one alias's targets do not leak back to the caller's settings.
                     InheritedRecipientSettings.CopyInheritedRecipientSettings(irs, childIrs);
 
-                    if (mailman.GetAlias(serverRecipient, ref fwdalias))
+                    if (mailman.GetAlias(serverRecipient, out fwdalias))
                     {
                         string[] forwardees = fwdalias.AliasTargetList;
                         childIrs.isForward = true;

@@ -373,7 +373,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             {
                 string domain1 = Parser.StripDomain(listAddress);
                 string name = Parser.StripUserName(listAddress);
-                mailman.GetMailingListManager(domain1, name, ref list);
+                mailman.GetMailingListManager(domain1, name, out list);
             }
             // A user is sought only when no list was found, so list messages never reach user
             // limits.
@@ -387,7 +387,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     // An empty or non-local authenticated name falls back to the return path.
                     if (string.IsNullOrEmpty(possibleAuthenticatedUser) || possibleAuthenticatedUser == "bypass" || !mailman.IsLocalAddress(possibleAuthenticatedUser))
                         possibleAuthenticatedUser = spoolMessage.HeaderFile.ReturnPath;
-                    mailman.GetUser(possibleAuthenticatedUser, ref user);
+                    mailman.GetUser(possibleAuthenticatedUser, out user);
                 }
             }
             string domainName = "";

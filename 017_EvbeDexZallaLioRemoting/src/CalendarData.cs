@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using EvbeDex.Standards.Calendaring;
+using ZallaLio.Config.Calendaring;
 using EvbeDex.ZallaLio.Remoting.Switches;
 
 namespace EvbeDex.ZallaLio.Remoting

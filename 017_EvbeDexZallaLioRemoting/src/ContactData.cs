@@ -1222,6 +1222,13 @@ namespace EvbeDex.ZallaLio.Remoting
     #endregion
 
 
+    /// <summary>
+    /// The group a ContactDataFieldCollection's fields belong to; no caller names a value.
+    /// </summary>
+    public enum Category
+    {
+    }
+
     #region Comparers
     public class ContactDataDisplayComparer : IComparer<ContactData>
     {

@@ -47,6 +47,16 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <value>The GUID.</value>
         public string guid = string.Empty;
 
+        /// <summary>
+        /// The field's ID, by which CsvFieldCollection.Add keeps one field per ID.
+        /// </summary>
+        public int ID;
+
+        /// <summary>
+        /// The contact field this column is mapped to.
+        /// </summary>
+        public ContactDataField MatchingField;
+
         #endregion
     }
 }

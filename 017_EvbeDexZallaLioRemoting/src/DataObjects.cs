@@ -4,6 +4,7 @@ using System.Text;
 using EvbeDex.Standards.Email;
 
 using EvbeDex.Common;
+using ZallaLio.Config.Messages;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
@@ -36,6 +37,10 @@ namespace EvbeDex.ZallaLio.Remoting
 		public uint lastMessageUid = 4294967295;
 		public uint nextMessageUid = 4294967295;
 		public int size = 0;
+		/// <summary>
+		/// Delivery priority of a spooled message, as RemoteSpool.GetSpoolMessage sets it.
+		/// </summary>
+		public int priority;
 
 		//! Empty message data...
 		public static MessageData Empty = new MessageData("Empty", "Empty", "Empty", "Empty", "Empty");

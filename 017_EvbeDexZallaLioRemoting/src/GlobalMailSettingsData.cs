@@ -243,7 +243,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Minutes between retry attempts
         /// </summary>
-        [Obsolete("Replaced with relayRetryWait1-4", true)]
+        [Obsolete("Replaced with relayRetryWait1-4")]
         public int timeBetweenRetriesInMinutes;
         /// <summary>
         /// Minutes
@@ -504,7 +504,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Global spam check to enable/disable sender verification.
         /// </summary>
-        [Obsolete("Verify Sender is no longer a supported option due to its ineffectiveness", true)]
+        [Obsolete("Verify Sender is no longer a supported option due to its ineffectiveness")]
         public bool spamCheckVerifySenderEnabled;
         /// <summary>
         /// Whether or not we allow the domain to override the RBL settings.

@@ -12,5 +12,12 @@ namespace EvbeDex.ZallaLio.Remoting
         UserSettings,
         UserDefaults,
         Both,
+        /// <summary>
+        /// The names the service's GlobalUpdater switches on, each equal to the member of the same
+        /// meaning above.
+        /// </summary>
+        Settings = UserSettings,
+        DefaultUserSettingsOnly = UserDefaults,
+        DefaultsAndUserSettings = Both,
     }
 }

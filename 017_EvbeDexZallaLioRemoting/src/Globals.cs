@@ -143,7 +143,8 @@ namespace EvbeDex.ZallaLio.Remoting
 		MoveToDeletedFolder = 0,
 		AutoPurge = 1,
 		MarkDeleted = 2,
-		MarkDeletedAndHide = 3
+		MarkDeletedAndHide = 3,
+		None = 4
 	}
 
 	public enum AutoResponseRestrictionType

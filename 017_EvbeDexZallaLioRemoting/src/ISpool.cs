@@ -49,7 +49,14 @@ namespace EvbeDex.ZallaLio.Remoting
 		SpamCheck=3,
 		LocalDelivery=4,
 		RemoteDelivery=5,
-		RemoteDeliveryProcessing=6
+		RemoteDeliveryProcessing=6,
+		Spooled=7,
+		Local=8,
+		Remote=9,
+		Gateway=10,
+		Failing=11,
+		Waiting=12,
+		Sending=13
 	}
 	
 	#endregion

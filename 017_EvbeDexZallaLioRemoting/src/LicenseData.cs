@@ -1,4 +1,5 @@
 using System;
+using EvbeDex.LicensingEx;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
@@ -60,5 +61,30 @@ namespace EvbeDex.ZallaLio.Remoting
         /// LicenseData.Functionality_Ent
         /// </remarks>
         public int functionalityType = Functionality_Free;
+
+        /// <summary>
+        /// Edition, limits and add-on state as Servers.GetLicenseInfo reads them from the settings
+        /// and the activation; an add-on never activated reads as disabled with DateTime.MinValue.
+        /// </summary>
+        public EditionType editionType;
+        public string oldLicenseKey = "";
+        public bool canBeLite;
+        public bool isBeta;
+        public DateTime betaExpiration;
+        public int MaxDomains;
+        public int MaxUsers;
+
+        public bool ActiveSyncTrialAvailable;
+        public bool activeSyncEnabled;
+        public DateTime activeSyncExpiration;
+        public int activeSyncMailboxes;
+
+        public bool CommtouchAntiSpamTrialAvailable;
+        public bool CommtouchAntiSpamEnabled;
+        public DateTime CommtouchAntiSpamExpiration;
+
+        public bool CommtouchAntiVirusTrialAvailable;
+        public bool CommtouchAntiVirusEnabled;
+        public DateTime CommtouchAntiVirusExpiration;
     }
 }

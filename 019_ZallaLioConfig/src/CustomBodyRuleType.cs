@@ -18,6 +18,18 @@ namespace ZallaLio.Config
 		/// <summary>
 		/// Match the body using a contains match
 		/// </summary>
-		Contains = 2
+		Contains = 2,
+
+		/// <summary>
+		/// Match a header using a contains match (legacy custom header rules)
+		/// </summary>
+		HeaderContains = 3,
+
+		/// <summary>
+		/// Other names the callers use for RegEx and Wildcard
+		/// </summary>
+		Regular = RegEx,
+		RegularExpression = RegEx,
+		WildCard = Wildcard
 	}
 }

@@ -18,6 +18,11 @@ namespace ZallaLio.Config
 		/// <summary>
 		/// Rule is evaluated the raw message 
 		/// </summary>
-		Raw = 2
+		Raw = 2,
+
+		/// <summary>
+		/// Rule is evaluated against headers and body (legacy custom header rules)
+		/// </summary>
+		Both = 3
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using EvbeDex.Common;
 using ZallaLio.Config.Security;
-using ZallaLio.Config.Services;
 
 namespace ZallaLio.Config
 {

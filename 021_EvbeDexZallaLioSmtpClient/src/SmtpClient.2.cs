@@ -10,6 +10,9 @@ namespace EvbeDex.ZallaLio.SmtpClient
 		public bool succeeded = false; // did the server accept the e-mail for delivery
 		public int errorCode = 0; // error code returned by the server
 		public string errorText = ""; // exact error returned by the server
+		public bool finished = false; // set once the recipient has a final result
+		public bool isSmarthostBlock = false; // not sent: an incoming gateway marked the message as spam
+		public bool isOutgoingBlock = false; // not sent: outgoing spam blocking stopped the message
 	}
 
 	public enum DnsLookupOption
@@ -23,10 +26,5 @@ namespace EvbeDex.ZallaLio.SmtpClient
 
 	// Called when the current message is delivered to a single Recipient.
 	public delegate void RecipientCompletionDelegate(string recipient, SmtpRecipientResult rcptResult);
-	public delegate void ClientCommandHandler(string command);  
-	public delegate void ServerReplyHandler(string message);
-	public delegate void ServerDisconnectionHandler(int connectionId);
-	public delegate void LogDelegate(string logLine);
-	public delegate void ErrorHandler(string error);
 	#endregion
 }

@@ -12,9 +12,7 @@ using EvbeDex.Common.Utilities;
 using EvbeDex.ZallaLio.MailStore.Security;
 using ZallaLio.Config.Logging;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.MimeStore;
 using EvbeDex.ZallaLio.MailStore.MailingLists;
-using EvbeDex.ZallaLio.MailStore.SearchEngine;
 using EvbeDex.ZallaLio.MailStore.Stats;
 using EvbeDex.ZallaLio.Utilities;
 using EvbeDex.Common;
@@ -48,9 +46,9 @@ namespace TcpServerLib
         private bool quit = false;
         private User user;
         private Domain domain;
-        public TcpSessionStat bandwidthStat = new TcpSessionStat(DomainStatType.ImapInBandwidth, UserStatType.ImapInBandwidth);
-        public TcpSessionStat badCommandStat = new TcpSessionStat(DomainStatType.ImapBadCommands, UserStatType.ImapBadCommands);
-        public TcpSessionStat terminationStat = new TcpSessionStat(DomainStatType.ImapTerminations, UserStatType.ImapTerminations);
+        public TcpSessionStat bandwidthStat = new TcpSessionStat(DomainStatType.Imap_Bandwidth, UserStatType.Imap_Bandwidth);
+        public TcpSessionStat badCommandStat = new TcpSessionStat(DomainStatType.Imap_BadCommands, UserStatType.Imap_BadCommands);
+        public TcpSessionStat terminationStat = new TcpSessionStat(DomainStatType.Imap_Terminations, UserStatType.Imap_Terminations);
 
         //SM-15253
         private string domainName = "";
@@ -149,7 +147,7 @@ namespace TcpServerLib
             get
             {
                 if (this.user == null)
-                    this.mailman.GetUser(this.userName, ref this.user);
+                    this.mailman.GetUser(this.userName, out this.user);
 
                 return this.user;
             }
@@ -217,7 +215,7 @@ namespace TcpServerLib
         {
             this.serverState = IMAP.ServerStateType.NonAuthenticated;
             if (this.log != null)
-                this.log.Add(string.Format("[{0}][{1}] connected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Verbose);
+                this.log.Add(string.Format("[{0}][{1}] connected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Detailed);
             if (this.clientConnectionOpenedEvent != null)
                 this.clientConnectionOpenedEvent(this.sessionID);
             this.lastCommandTime = Environment.TickCount;
@@ -246,7 +244,7 @@ namespace TcpServerLib
                 this.mailboxManager.ReleaseAccess(this.sessionID);
             }
             if (this.log != null)
-                this.log.Add(string.Format("[{0}][{1}] disconnected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Verbose);
+                this.log.Add(string.Format("[{0}][{1}] disconnected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Detailed);
             this.isIdling = false;
             this.selectedMailbox = null;
 
@@ -267,7 +265,7 @@ namespace TcpServerLib
 
                 this.serverState = IMAP.ServerStateType.NonAuthenticated;
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] connected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Verbose);
+                    this.log.Add(string.Format("[{0}][{1}] connected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Detailed);
 
                 this.lastCommandTime = Environment.TickCount;
                 while (this.clientSocket.Connected)
@@ -324,7 +322,7 @@ namespace TcpServerLib
                 if (this.errorEvent != null)
                     this.errorEvent(e);
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] Exception: {2}\r\n{3}", this.connectedIP, this.sessionID, e.Message, e.StackTrace), LogLevels.Fatal);
+                    this.log.Add(string.Format("[{0}][{1}] Exception: {2}\r\n{3}", this.connectedIP, this.sessionID, e.Message, e.StackTrace), LogLevels.Exception);
             }
             finally
             {
@@ -338,7 +336,7 @@ namespace TcpServerLib
                     this.mailboxManager.ReleaseAccess(this.sessionID);
                 }
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] disconnected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Verbose);
+                    this.log.Add(string.Format("[{0}][{1}] disconnected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Detailed);
                 this.isIdling = false;
                 this.selectedMailbox = null;
             }
@@ -382,11 +380,11 @@ namespace TcpServerLib
                         string[] args = txt.Split(' ');
                         args[args.Length - 1] = "XXXX";
                         string txtForLog = String.Join(" ", args);
-                        this.log.Add(string.Format("[{0}][{1}] command: {2}", this.connectedIP, this.sessionID, txtForLog), LogLevels.Never);
+                        this.log.Add(string.Format("[{0}][{1}] command: {2}", this.connectedIP, this.sessionID, txtForLog), LogLevels.Detailed);
                     }
                     else
                     {
-                        this.log.Add(string.Format("[{0}][{1}] command: {2}", this.connectedIP, this.sessionID, txt), LogLevels.Never);
+                        this.log.Add(string.Format("[{0}][{1}] command: {2}", this.connectedIP, this.sessionID, txt), LogLevels.Detailed);
                     }
                 }
                 lock (this.AsyncLockObj)
@@ -661,7 +659,7 @@ namespace TcpServerLib
             if (this.badCommandCount >= ((GlobalMailSettingsData)mailman.settings).IMAPSettings.imapMaxBadCommands)
             {
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] Closing transmission channel: too many bad commands", this.connectedIP, this.sessionID), LogLevels.Never);
+                    this.log.Add(string.Format("[{0}][{1}] Closing transmission channel: too many bad commands", this.connectedIP, this.sessionID), LogLevels.Detailed);
                 this.SendData("* BAD Too many bad commands, closing transmission channel\r\n");
                 this.ReportTermination();
                 this.quit = true;
@@ -684,7 +682,7 @@ namespace TcpServerLib
             {
                 if (command != "UID" && command != "NOOP")
                     //SM-15272 too much logging for NOOP and UID. Slows server past a stable point in some cases.
-                    this.log.Add(string.Format("[{0}][{1}] command: {2}", this.connectedIP, this.sessionID, command), LogLevels.Debug);
+                    this.log.Add(string.Format("[{0}][{1}] command: {2}", this.connectedIP, this.sessionID, command), LogLevels.Detailed);
             }
             if (isIdling)
             {
@@ -809,7 +807,7 @@ namespace TcpServerLib
             catch (Exception ex)
             {
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] Exception negotiating TLS session: {2}", this.connectedIP, this.sessionID, ex.ToString()), LogLevels.Fatal);
+                    this.log.Add(string.Format("[{0}][{1}] Exception negotiating TLS session: {2}", this.connectedIP, this.sessionID, ex.ToString()), LogLevels.Exception);
             }
         }
 
@@ -944,7 +942,7 @@ namespace TcpServerLib
                 this.SetStatsUser(this.userName);
                 this.SendData(tag + " OK LOGIN completed\r\n");
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] {2} logged in", this.connectedIP, this.sessionID, this.userName), LogLevels.Max);
+                    this.log.Add(string.Format("[{0}][{1}] {2} logged in", this.connectedIP, this.sessionID, this.userName), LogLevels.Normal);
                 if (this.clientConnectionLoginEvent != null)
                     this.clientConnectionLoginEvent(this.sessionID, this.userName, this.connectedIP);
             }
@@ -952,7 +950,7 @@ namespace TcpServerLib
             {
                 this.SendData(string.Format("{0} {1} LOGIN {2}\r\n", tag, loginReplyType.ToString(), rejectionString));
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] {2} login failed", this.connectedIP, this.sessionID, this.userName), LogLevels.Max);
+                    this.log.Add(string.Format("[{0}][{1}] {2} login failed", this.connectedIP, this.sessionID, this.userName), LogLevels.Normal);
             }
         }
 
@@ -969,8 +967,8 @@ namespace TcpServerLib
                 this.newDomainAndUserConnectionReported = true;
 
                 string domain = Parser.StripDomain(this.userName);
-                this.mailman.AddDomainStat(domain, DomainStatType.ImapConnections, 1);
-                this.mailman.AddUserStat(this.userName, UserStatType.ImapConnections, 1);
+                this.mailman.AddDomainStat(domain, DomainStatType.Imap_NewConnections, 1);
+                this.mailman.AddUserStat(this.userName, UserStatType.Imap_NewConnections, 1);
             }
             catch
             {
@@ -1511,7 +1509,7 @@ namespace TcpServerLib
             {
                 this.SendData(string.Format("{0} BAD APPEND invalid arguments\r\n", tag));
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] Exception: {2}\r\n{3}", this.connectedIP, this.sessionID, e.Message, e.StackTrace), LogLevels.Fatal);
+                    this.log.Add(string.Format("[{0}][{1}] Exception: {2}\r\n{3}", this.connectedIP, this.sessionID, e.Message, e.StackTrace), LogLevels.Exception);
             }
         }
 
@@ -2303,7 +2301,7 @@ namespace TcpServerLib
                         catch (Exception ex)
                         {
                             if (this.log != null)
-                                this.log.Add(string.Format("[{0}][{1}] Failed to fetch data item '{2}'.\r\n{3}", this.connectedIP, this.sessionID, item, ex.ToString()), LogLevels.Fatal);
+                                this.log.Add(string.Format("[{0}][{1}] Failed to fetch data item '{2}'.\r\n{3}", this.connectedIP, this.sessionID, item, ex.ToString()), LogLevels.Exception);
                         }
                     }
                     this.SendData(")\r\n");
@@ -2374,7 +2372,7 @@ namespace TcpServerLib
                 Domain d = null;
                 User u = null;
 
-                if (mailman.GetDomain(Parser.StripDomain(this.userName), out d) && mailman.GetUser(this.userName, ref u))
+                if (mailman.GetDomain(Parser.StripDomain(this.userName), out d) && mailman.GetUser(this.userName, out u))
                 {
                     ZallaLio.Config.AutoClean.AutoCleanSetting autoClean = null;
 
@@ -2952,7 +2950,7 @@ namespace TcpServerLib
             }
             else
             {
-                if (!this.mailman.Login(userName, password) || !mailman.GetDomain(Parser.StripDomain(userName), out domain) || !mailman.GetUser(userName, ref user))
+                if (!this.mailman.Login(userName, password) || !mailman.GetDomain(Parser.StripDomain(userName), out domain) || !mailman.GetUser(userName, out user))
                 {
                     rejectionInfo = "bad username or password";
                     return IMAP.CommandReplyType.NO;
@@ -2963,14 +2961,14 @@ namespace TcpServerLib
                     rejectionInfo = "bad username or password";
                     return IMAP.CommandReplyType.NO;
                 }
-                if (!user.HasAccessToService(UserServicePermissions.IMAPAccess))
+                if (!user.HasAccessToService(UserServicePermissions.Imap))
                 {
                     rejectionInfo = "bad username or password";
                     return IMAP.CommandReplyType.NO;
                 }
             }
 
-            if (this.mailman.RequestMailbox(userName, this.sessionID, false, out this.mailboxManager) != MailboxAccessReplyType.SuccessReadWrite)
+            if (this.mailman.RequestMailbox(userName, this.sessionID, false, out this.mailboxManager) != MailboxAccessReplyType.OK)
             {
                 rejectionInfo = "bad username or password";
                 return IMAP.CommandReplyType.NO;
@@ -3018,7 +3016,7 @@ namespace TcpServerLib
 
             foreach (ZallaLio.Config.Sharing.ShareConnector sharedItem in this.User.ShareConnectors)
             {
-                if (sharedItem.Type == ZallaLio.Config.Sharing.ShareType.IMAP
+                if (sharedItem.Type == ZallaLio.Config.Sharing.ShareType.Folder
                     && sharedItem.ItemFriendlyName.Trim().ToLowerInvariant() == requestedMailboxName)
                 {
                     string sharedByEmailAddress = string.Format("{0}@{1}", sharedItem.OwnerUsername, this.DomainName);
@@ -3050,7 +3048,7 @@ namespace TcpServerLib
             string requestedMailboxName = mailboxName.Trim().ToLowerInvariant();
             foreach (ZallaLio.Config.Sharing.ShareConnector sharedItem in this.User.ShareConnectors)
             {
-                if (sharedItem.Type == ZallaLio.Config.Sharing.ShareType.IMAP
+                if (sharedItem.Type == ZallaLio.Config.Sharing.ShareType.Folder
                     && sharedItem.ItemFriendlyName.Trim().ToLowerInvariant() == requestedMailboxName)
                 {
                     sharedItem.Subscribed = subscribe;
@@ -3072,7 +3070,7 @@ namespace TcpServerLib
             string originalMailboxName = existingMailboxName.Trim().ToLowerInvariant();
             foreach (ZallaLio.Config.Sharing.ShareConnector sharedItem in this.User.ShareConnectors)
             {
-                if (sharedItem.Type == ZallaLio.Config.Sharing.ShareType.IMAP
+                if (sharedItem.Type == ZallaLio.Config.Sharing.ShareType.Folder
                     && sharedItem.ItemFriendlyName.Trim().ToLowerInvariant() == originalMailboxName)
                 {
                     sharedItem.ItemFriendlyName = newMailboxName;
@@ -3094,7 +3092,7 @@ namespace TcpServerLib
             string requestedMailboxName = mailboxName.Trim().ToLowerInvariant();
             foreach (ZallaLio.Config.Sharing.ShareConnector sharedItem in this.User.ShareConnectors)
             {
-                if (sharedItem.Type == ZallaLio.Config.Sharing.ShareType.IMAP
+                if (sharedItem.Type == ZallaLio.Config.Sharing.ShareType.Folder
                     && sharedItem.ItemFriendlyName.Trim().ToLowerInvariant() == requestedMailboxName)
                 {
                     this.User.RemoveShareConnector(sharedItem.Key);
@@ -3116,7 +3114,7 @@ namespace TcpServerLib
             try
             {
                 ZallaLio.Config.Sharing.SharingPermission sharePermission = this.mailman.GetMailboxSharePermission(this.UserName, sharedItem, sharedMailbox);
-                if (sharePermission == ZallaLio.Config.Sharing.SharingPermission.Write)
+                if (sharePermission == ZallaLio.Config.Sharing.SharingPermission.Full)
                 {
                     return false;
                 }

@@ -13,7 +13,7 @@ namespace TcpServerLib
 			try
 			{
 				mailman = EvbeDex.ZallaLio.MailStore.Mailman.Get();
-				Log = new EvbeDex.ZallaLio.MailStore.Log( tcpSettings.LogFilePath , mailman.settings.popLogLevel );
+				Log = new EvbeDex.ZallaLio.MailStore.Log( tcpSettings.LogFilePath , mailman.settings.LogSettings.popLogLevel );
 			}
 			catch{}
 		}

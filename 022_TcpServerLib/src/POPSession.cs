@@ -95,9 +95,9 @@ namespace TcpServerLib
                 PerfCounterHelper.IncrementCounter("POP Terminated Connections");
         }
 
-        public TcpSessionStat bandwidthStat = new TcpSessionStat(DomainStatType.POPSessions, UserStatType.POPSessions);
-        public TcpSessionStat badCommandStat = new TcpSessionStat(DomainStatType.POPBadCommands, UserStatType.POPBadCommands);
-        public TcpSessionStat terminationStat = new TcpSessionStat(DomainStatType.POPTerminatedConnections, UserStatType.POPTerminatedConnections);
+        public TcpSessionStat bandwidthStat = new TcpSessionStat(DomainStatType.Pop_Bandwidth, UserStatType.Pop_Bandwidth);
+        public TcpSessionStat badCommandStat = new TcpSessionStat(DomainStatType.Pop_BadCommands, UserStatType.Pop_BadCommands);
+        public TcpSessionStat terminationStat = new TcpSessionStat(DomainStatType.Pop_Terminations, UserStatType.Pop_Terminations);
 
         public void SetStatsUser(string user)
         {
@@ -127,7 +127,7 @@ namespace TcpServerLib
 		public override void StartAsyncProcessing()
 		{
             if (this.log != null)
-				this.log.Add(string.Format("[{0}][{1}] connected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Stats);
+				this.log.Add(string.Format("[{0}][{1}] connected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Detailed);
 			this.lastCommandTime = Environment.TickCount;
 			this.asyncLastCommandTime = Environment.TickCount;
 		}
@@ -149,7 +149,7 @@ namespace TcpServerLib
 			if (this.mailbox != null)
 				this.mailbox.SaveState(true);
 			if (this.log != null)
-				this.log.Add(string.Format("[{0}][{1}] disconnected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Stats);
+				this.log.Add(string.Format("[{0}][{1}] disconnected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Detailed);
             this.terminationStat.DoFinalReport();
             this.badCommandStat.DoFinalReport();
             this.bandwidthStat.DoFinalReport();
@@ -162,7 +162,7 @@ namespace TcpServerLib
             try
             {
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] connected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Stats);
+                    this.log.Add(string.Format("[{0}][{1}] connected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Detailed);
 
                 this.lastCommandTime = Environment.TickCount;
 
@@ -187,7 +187,7 @@ namespace TcpServerLib
                             SendData(this.sessionTimeoutStr);
                             ReportTermination();
                             if (this.log != null)
-                                this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, this.sessionTimeoutStr), LogLevels.Debug);
+                                this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, this.sessionTimeoutStr), LogLevels.Detailed);
                             break;
                         }
                         Thread.Sleep(100);
@@ -212,7 +212,7 @@ namespace TcpServerLib
                         this.errorEvent(ex);
                         
                     if (this.log != null)
-                        this.log.Add(string.Format("[{0}][{1}] Exception: {2}\r\n{3}", this.connectedIP, this.sessionID, ex.Message, ex.StackTrace), LogLevels.Fatal);
+                        this.log.Add(string.Format("[{0}][{1}] Exception: {2}\r\n{3}", this.connectedIP, this.sessionID, ex.Message, ex.StackTrace), LogLevels.Exception);
                 }
             }
             finally
@@ -231,7 +231,7 @@ namespace TcpServerLib
 					this.mailbox.SaveState(true);
 					
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] disconnected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Stats);
+					this.log.Add(string.Format("[{0}][{1}] disconnected at {2}", this.connectedIP, this.sessionID, DateTime.Now), LogLevels.Detailed);
 			}
 		}
 
@@ -261,7 +261,7 @@ namespace TcpServerLib
                 SendData(this.sessionTimeoutStr);
                 ReportTermination();
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, this.sessionTimeoutStr), LogLevels.Debug);
+                    this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, this.sessionTimeoutStr), LogLevels.Detailed);
                 return true;
             }
             return this.quit;
@@ -275,7 +275,7 @@ namespace TcpServerLib
 			if (this.badCommandCount >= this.mailman.settings.POPSettings.popMaxBadCommands)
 			{
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] Closing transmission channel: too many bad commands", this.connectedIP, this.sessionID), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] Closing transmission channel: too many bad commands", this.connectedIP, this.sessionID), LogLevels.Detailed);
 				SendData("-ERR Too many bad commands, closing transmission channel\r\n");
 				this.quit = true;
                 ReportTermination();
@@ -299,9 +299,9 @@ namespace TcpServerLib
 				if (this.log != null)
 				{
 					if (popCommandText.ToLowerInvariant().IndexOf("pass ") != -1)
-						this.log.Add(string.Format("[{0}][{1}] PASS XXXX", this.connectedIP, this.sessionID), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] PASS XXXX", this.connectedIP, this.sessionID), LogLevels.Detailed);
 					else
-						this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, popCommandText.Trim()), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, popCommandText.Trim()), LogLevels.Detailed);
 				}
                 if (this.clientCommandEvent != null)
                     this.clientCommandEvent(this.SessionID, popCommandText.Replace("\r\n", "<CRLF>"));
@@ -369,7 +369,7 @@ namespace TcpServerLib
 					this.errorEvent(ex);
 					
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}]Exception: {2}\r\n{3}", this.connectedIP, this.sessionID, ex.Message, ex.StackTrace), LogLevels.Fatal);
+					this.log.Add(string.Format("[{0}][{1}]Exception: {2}\r\n{3}", this.connectedIP, this.sessionID, ex.Message, ex.StackTrace), LogLevels.Exception);
 			}
 			return this.quit;
 		}
@@ -388,9 +388,9 @@ namespace TcpServerLib
                 if (this.log != null)
                 {
                     if (popCommandText.ToLowerInvariant().IndexOf("pass ") != -1)
-                        this.log.Add(string.Format("[{0}][{1}] PASS XXXX", this.connectedIP, this.sessionID), LogLevels.Debug);
+                        this.log.Add(string.Format("[{0}][{1}] PASS XXXX", this.connectedIP, this.sessionID), LogLevels.Detailed);
                     else
-                        this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, popCommandText.Trim()), LogLevels.Debug);
+                        this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, popCommandText.Trim()), LogLevels.Detailed);
                 }
 
                 if (this.clientCommandEvent != null)
@@ -454,7 +454,7 @@ namespace TcpServerLib
 					this.errorEvent(ex);
 					
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}]Exception: {2}\r\n{3}", this.connectedIP, this.sessionID, ex.Message, ex.StackTrace), LogLevels.Fatal);
+					this.log.Add(string.Format("[{0}][{1}]Exception: {2}\r\n{3}", this.connectedIP, this.sessionID, ex.Message, ex.StackTrace), LogLevels.Exception);
 			}
 			return false;
 		}
@@ -482,7 +482,7 @@ namespace TcpServerLib
 			catch (Exception ex)
 			{
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] Exception negotiating TLS session: {2}", this.connectedIP, this.sessionID, ex.ToString()), LogLevels.Fatal);
+					this.log.Add(string.Format("[{0}][{1}] Exception negotiating TLS session: {2}", this.connectedIP, this.sessionID, ex.ToString()), LogLevels.Exception);
 			}
 		}
 
@@ -534,7 +534,7 @@ namespace TcpServerLib
 				{
 					BadCommand("-ERR UserName or Password is incorrect\r\n");
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] {2} login failed", this.connectedIP, this.sessionID, this.userName), LogLevels.Important);
+						this.log.Add(string.Format("[{0}][{1}] {2} login failed", this.connectedIP, this.sessionID, this.userName), LogLevels.Normal);
 					this.userName = "";  //Clear username
 				}
 				else
@@ -545,7 +545,7 @@ namespace TcpServerLib
 					SetStatsUser(this.userName);
 					SendData("+OK Password ok\r\n");
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] {2} logged in", this.connectedIP, this.sessionID, this.userName), LogLevels.Important);
+						this.log.Add(string.Format("[{0}][{1}] {2} logged in", this.connectedIP, this.sessionID, this.userName), LogLevels.Normal);
 				}
 			}
 		}
@@ -580,14 +580,14 @@ namespace TcpServerLib
 			{
 				statOutput = "-ERR You must authenticate first.\r\n";
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] stat failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] stat failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Detailed);
 			}
 			else
 			{
 				GetMessageListInfo(out messageCount, out messagesSize);
 				statOutput = string.Format("+OK {0} {1}\r\n", messageCount, messagesSize);
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, statOutput.Trim()), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, statOutput.Trim()), LogLevels.Detailed);
 			}
 			SendData(statOutput);
 			if (this.serverResponseEvent != null)
@@ -602,14 +602,14 @@ namespace TcpServerLib
             {
                 lastOutput = "-ERR You must authenticate first.\r\n";
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] last failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Debug);
+                    this.log.Add(string.Format("[{0}][{1}] last failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Detailed);
             }
             else
             {
                 lastMessage = GetMessageLast();
                 lastOutput = string.Format("+OK {0}\r\n", lastMessage);
                 if (this.log != null)
-                    this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, lastOutput.Trim()), LogLevels.Debug);
+                    this.log.Add(string.Format("[{0}][{1}] {2}", this.connectedIP, this.sessionID, lastOutput.Trim()), LogLevels.Detailed);
             }
             SendData(lastOutput);
             if (this.serverResponseEvent != null)
@@ -625,13 +625,13 @@ namespace TcpServerLib
 			{
 				BadCommand("-ERR You must authenticate first.\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] list failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] list failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Detailed);
 			}
 			else if (args.Length > 1)
 			{
 				BadCommand("-ERR Syntax error. Syntax:{LIST [messageNr]}\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] list failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] list failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Detailed);
 			}
 			else if (argsText.Length == 0)
 			{
@@ -647,7 +647,7 @@ namespace TcpServerLib
 				}
 				SendData(".\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] list response given with {2} messages. ", this.connectedIP, this.sessionID, messageCount), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] list response given with {2} messages. ", this.connectedIP, this.sessionID, messageCount), LogLevels.Detailed);
 			}
 			else
 			{
@@ -660,7 +660,7 @@ namespace TcpServerLib
 					{
 						BadCommand("-ERR message-number is invalid\r\n");
 						if (this.log != null)
-							this.log.Add(string.Format("[{0}][{1}] list for message {2} failed. Message number is invalid.", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+							this.log.Add(string.Format("[{0}][{1}] list for message {2} failed. Message number is invalid.", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 						return;
 					}
 					asyncTempMessage = (MailMessage)this.MessageList[messageNr - 1];
@@ -669,7 +669,7 @@ namespace TcpServerLib
 				{
 					BadCommand("-ERR message-number is invalid\r\n");
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] list for message failed. Bad message argument: '{2}'.", this.connectedIP, this.sessionID, args[0]), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] list for message failed. Bad message argument: '{2}'.", this.connectedIP, this.sessionID, args[0]), LogLevels.Detailed);
 					return;
 				}
 				
@@ -677,19 +677,19 @@ namespace TcpServerLib
 				{
 					BadCommand(string.Format("-ERR no such message, only {0} messages in maildrop\r\n", this.mailbox.MessageArr.Count));
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] list for message {2} failed. message does not exist.", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] list for message {2} failed. message does not exist.", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 				}
 				else if (asyncTempMessage.Flags.isDeleted)
 				{
 					BadCommand(string.Format("-ERR message {0} deleted\r\n", messageNr));
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] list for message {2} failed. message is deleted.", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] list for message {2} failed. message is deleted.", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 				}
 				else
 				{
 					SendData(string.Format("+OK {0} {1}\r\n", messageNr, asyncTempMessage.Size));
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] list completed for message {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] list completed for message {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 				}
 			}
 		}
@@ -703,13 +703,13 @@ namespace TcpServerLib
 			{
 				BadCommand("-ERR You must authenticate first.\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] retr failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] retr failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Detailed);
 			}
 			else if (argsText.Length == 0 || args.Length != 1)
 			{
 				BadCommand("-ERR Syntax error. Syntax:{RETR messageNr}\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] retr failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] retr failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Detailed);
 			}
 			else
 			{
@@ -722,7 +722,7 @@ namespace TcpServerLib
 					{
 						BadCommand("-ERR message-number is invalid\r\n");
 						if (this.log != null)
-							this.log.Add(string.Format("[{0}][{1}] retr failed. Invalid message number given: {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+							this.log.Add(string.Format("[{0}][{1}] retr failed. Invalid message number given: {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 						return;
 					}
 					asyncTempMessage = (MailMessage)this.MessageList[messageNr - 1];
@@ -731,7 +731,7 @@ namespace TcpServerLib
 				{
 					BadCommand("-ERR message-number is invalid\r\n");
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] retr failed. Syntax error. Bad message number argument: {2}", this.connectedIP, this.sessionID, args[0]), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] retr failed. Syntax error. Bad message number argument: {2}", this.connectedIP, this.sessionID, args[0]), LogLevels.Detailed);
 					return;
 				}
 				
@@ -739,7 +739,7 @@ namespace TcpServerLib
 				{
 					BadCommand(string.Format("-ERR message {0} deleted\r\n", messageNr));
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] retr failed.  message {2} is deleted.", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] retr failed.  message {2} is deleted.", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 					return;
 				}
 				
@@ -772,7 +772,7 @@ namespace TcpServerLib
 				asyncTempMessage.Flags.isSeen = true;
 				
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] retr completed for message {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] retr completed for message {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 			}
 		}
 
@@ -786,13 +786,13 @@ namespace TcpServerLib
 			{
 				BadCommand("-ERR You must authenticate first.\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] retr failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] retr failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Detailed);
 			}
 			else if (argsText.Length == 0 || args.Length != 1)
 			{
 				BadCommand("-ERR Syntax error. Syntax:{RETR messageNr}\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] retr failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] retr failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Detailed);
 			}
 			else
 			{
@@ -805,7 +805,7 @@ namespace TcpServerLib
 					{
 						BadCommand("-ERR message-number is invalid\r\n");
 						if (this.log != null)
-							this.log.Add(string.Format("[{0}][{1}] retr failed. Invalid message number given: {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+							this.log.Add(string.Format("[{0}][{1}] retr failed. Invalid message number given: {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 						return;
 					}
 					asyncTempMessage = (MailMessage)this.MessageList[messageNr - 1];
@@ -814,7 +814,7 @@ namespace TcpServerLib
 				{
 					BadCommand("-ERR message-number is invalid\r\n");
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] retr failed. Syntax error. Bad message number argument: {2}", this.connectedIP, this.sessionID, args[0]), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] retr failed. Syntax error. Bad message number argument: {2}", this.connectedIP, this.sessionID, args[0]), LogLevels.Detailed);
 					return;
 				}
 				
@@ -822,7 +822,7 @@ namespace TcpServerLib
 				{
 					BadCommand(string.Format("-ERR message {0} deleted\r\n", messageNr));
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] retr failed.  message {2} is deleted.", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] retr failed.  message {2} is deleted.", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 					return;
 				}
 				
@@ -857,7 +857,7 @@ namespace TcpServerLib
 					asyncTempMessage.Flags.isSeen = true;
 					
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] retr completed for message {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] retr completed for message {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 				}
 				else
 				{
@@ -899,7 +899,7 @@ namespace TcpServerLib
 				this.asyncTempMessage.Flags.isSeen = true;
 				
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] retr completed for message {2}", this.connectedIP, this.sessionID, this.asyncMessageNumber), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] retr completed for message {2}", this.connectedIP, this.sessionID, this.asyncMessageNumber), LogLevels.Detailed);
 			}
 			catch
 			{
@@ -944,13 +944,13 @@ namespace TcpServerLib
 			{
 				BadCommand("-ERR You must authenticate first.\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] dele failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] dele failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Detailed);
 			}
 			else if (argsText.Length == 0 || args.Length != 1)
 			{               
 				BadCommand("-ERR Syntax error. Syntax:{DELE messageNr}\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] dele failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] dele failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Detailed);
 			}
 			else
 			{
@@ -963,7 +963,7 @@ namespace TcpServerLib
 					{
 						BadCommand("-ERR message-number is invalid\r\n");
 						if (this.log != null)
-							this.log.Add(string.Format("[{0}][{1}] dele failed. Invalid message number given: {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+							this.log.Add(string.Format("[{0}][{1}] dele failed. Invalid message number given: {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 						return;
 					}
 					asyncTempMessage = (MailMessage)this.MessageList[messageNr - 1];
@@ -972,14 +972,14 @@ namespace TcpServerLib
 				{
 					BadCommand("-ERR message-number is invalid\r\n");
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] dele failed. Bad message number give: {2}", this.connectedIP, this.sessionID, args[0]), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] dele failed. Bad message number give: {2}", this.connectedIP, this.sessionID, args[0]), LogLevels.Detailed);
 					return;
 				}
 				asyncTempMessage.Flags.isDeleted = true;
 				SendData(string.Format("+OK message {0} deleted\r\n", messageNr));  //Format and give reply: Mesage deletion request
 				
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] message {2} marked for deletion.", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] message {2} marked for deletion.", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 			}
 		}
 		private void NOOP()
@@ -1023,14 +1023,14 @@ namespace TcpServerLib
 				BadCommand("-ERR You must authenticate first.\r\n");
 				//did not authenticate
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] top failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] top failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Detailed);
 			}
 			else if(argsText.Length == 0 || args.Length != 2)
 			{
 				BadCommand("-ERR Syntax error. Syntax:{TOP messageNr nrLines}\r\n");
 				//did not provide proper syntax
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] top failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] top failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Detailed);
 			}
 			else
 			{
@@ -1045,7 +1045,7 @@ namespace TcpServerLib
 					{
 						BadCommand("-ERR message-number is invalid\r\n");
 						if (this.log != null)
-							this.log.Add(string.Format("[{0}][{1}] top for message {2} failed. message number is invalid.", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+							this.log.Add(string.Format("[{0}][{1}] top for message {2} failed. message number is invalid.", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 						return;
 					}
 					asyncTempMessage = (MailMessage)this.MessageList[messageNr - 1];
@@ -1054,7 +1054,7 @@ namespace TcpServerLib
 				{
 					BadCommand("-ERR message-number or number of lines is invalid\r\n");
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] top syntax error. arguments: '{2}'.", this.connectedIP, this.sessionID, argsText), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] top syntax error. arguments: '{2}'.", this.connectedIP, this.sessionID, argsText), LogLevels.Detailed);
 					return;
 				}
 				
@@ -1062,7 +1062,7 @@ namespace TcpServerLib
 				{
 					BadCommand(string.Format("-ERR message {0} deleted\r\n", messageNr));
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] top for message {2} failed. message is deleted.", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] top for message {2} failed. message is deleted.", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 					return;
 				}
 				
@@ -1090,7 +1090,7 @@ namespace TcpServerLib
 				SendData(".\r\n");
 				
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] top completed for message {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] top completed for message {2}", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 			}
 		}
         private void ReportNewConnection()
@@ -1098,8 +1098,8 @@ namespace TcpServerLib
             if (this.newDomainAndUserConnectionReported) return;
             this.newDomainAndUserConnectionReported = true;
             string domain = Parser.StripDomain(this.userName);
-            this.mailman.AddDomainStat(domain, DomainStatType.POPNewConnections, 1);
-            this.mailman.AddUserStat(this.userName, UserStatType.POPNewConnections, 1);
+            this.mailman.AddDomainStat(domain, DomainStatType.Pop_NewConnections, 1);
+            this.mailman.AddUserStat(this.userName, UserStatType.Pop_NewConnections, 1);
         }
 
 		//END COMMAND IMPLEMENTATIONS
@@ -1109,7 +1109,7 @@ namespace TcpServerLib
 			get
 			{
 				if (this.user == null)
-					this.mailman.GetUser(userName.Replace("/", "@").Replace("%", "@"), ref this.user);
+					this.mailman.GetUser(userName.Replace("/", "@").Replace("%", "@"), out this.user);
 				return this.user;
 			}
 		}
@@ -1129,13 +1129,13 @@ namespace TcpServerLib
 				//did not authenticate
 				BadCommand("-ERR You must authenticate first.\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] uidl failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] uidl failed.  Not authenticated.", this.connectedIP, this.sessionID), LogLevels.Detailed);
 			}
 			else if (args.Length > 1)
 			{
 				BadCommand("-ERR Syntax error. Syntax:{UIDL [messageNr]}\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] uidl failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] uidl failed.  Syntax error.  Arguments: '{2}'", this.connectedIP, this.sessionID, argsText), LogLevels.Detailed);
 			}
 			else if (argsText.Length == 0) 
 			{
@@ -1152,7 +1152,7 @@ namespace TcpServerLib
 				}
 				SendData(".\r\n");
 				if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] uidl list given for {2} messages", this.connectedIP, this.sessionID, messageCount), LogLevels.Debug);
+					this.log.Add(string.Format("[{0}][{1}] uidl list given for {2} messages", this.connectedIP, this.sessionID, messageCount), LogLevels.Detailed);
 			}
 			else
 			{
@@ -1164,7 +1164,7 @@ namespace TcpServerLib
 					{
 						BadCommand("-ERR no such message\r\n");
 						if (this.log != null)
-							this.log.Add(string.Format("[{0}][{1}] uidl for message {2} failed.  Message does not exist.", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+							this.log.Add(string.Format("[{0}][{1}] uidl for message {2} failed.  Message does not exist.", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 						return;
 					}
 					MailMessage asyncTempMessage = (MailMessage)this.MessageList[messageNr - 1];
@@ -1172,20 +1172,20 @@ namespace TcpServerLib
 					{
 						BadCommand(string.Format("-ERR message {0} deleted\r\n", messageNr));
 						if (this.log != null)
-							this.log.Add(string.Format("[{0}][{1}] uidl for message {2} failed.  Message is deleted.", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+							this.log.Add(string.Format("[{0}][{1}] uidl for message {2} failed.  Message is deleted.", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 					}
 					else
 					{
 						SendData(string.Format("+OK {0} {1}\r\n", messageNr, GetUIDL(asyncTempMessage.Uid)));
 						if (this.log != null)
-							this.log.Add(string.Format("[{0}][{1}] uidl for message {2} given", this.connectedIP, this.sessionID, messageNr), LogLevels.Debug);
+							this.log.Add(string.Format("[{0}][{1}] uidl for message {2} given", this.connectedIP, this.sessionID, messageNr), LogLevels.Detailed);
 					}
 				}
 				catch
 				{
 					BadCommand("-ERR message-number is invalid\r\n");
 					if (this.log != null)
-						this.log.Add(string.Format("[{0}][{1}] uidl failed.  Bad message argument: '{2}'.", this.connectedIP, this.sessionID, args[0]), LogLevels.Debug);
+						this.log.Add(string.Format("[{0}][{1}] uidl failed.  Bad message argument: '{2}'.", this.connectedIP, this.sessionID, args[0]), LogLevels.Detailed);
 				}
 			}
 		}
@@ -1203,7 +1203,7 @@ namespace TcpServerLib
 			//Check for user, this can be done more efficiently in the future
 			string userName = args[0];
 			string md5HexHash = args[1];
-			if(!this.mailman.GetUser(userName, ref this.user))
+			if(!this.mailman.GetUser(userName, out this.user))
 			{
 				BadCommand("-ERR User does not exist\r\n");
 				return;
@@ -1219,17 +1219,17 @@ namespace TcpServerLib
 				BadCommand("-ERR UserName or Password is incorrect\r\n");
 				return;
 			}
-			if (!this.user.Settings.isEnabled || !this.user.HasAccessToService(UserServicePermissions.POP))
+			if (!this.user.Settings.isEnabled || !this.user.HasAccessToService(UserServicePermissions.Pop))
 			{
 				BadCommand("-ERR UserName or Password is incorrect\r\n");
 				return;
 			}
-			if (!this.mailman.GetMailboxManager(userName, ref this.mailboxManager))
+			if (!this.mailman.GetMailboxManager(userName, out this.mailboxManager))
 			{
 				BadCommand("-ERR UserName or Password is incorrect\r\n");
 				return;
 			}
-			if (this.mailman.RequestMailbox(userName, this.sessionID, true, ref this.mailboxManager) != MailboxAccessReplyType.Granted)
+			if (this.mailman.RequestMailbox(userName, this.sessionID, true, out this.mailboxManager) != MailboxAccessReplyType.OK)
 			{
 				BadCommand("-ERR Mailbox is locked\r\n");
 				return;
@@ -1244,7 +1244,7 @@ namespace TcpServerLib
 			ReportNewConnection();
 			SetStatsUser(this.userName);
 			if (this.log != null)
-					this.log.Add(string.Format("[{0}][{1}] {2} logged in", this.connectedIP, this.sessionID, this.userName), LogLevels.Important);
+					this.log.Add(string.Format("[{0}][{1}] {2} logged in", this.connectedIP, this.sessionID, this.userName), LogLevels.Normal);
 			SendData("+OK authentication was successful\r\n");
 		}
 
@@ -1298,11 +1298,11 @@ namespace TcpServerLib
 					return false;
 			}
 			//All users are here
-			if (this.mailman.GetUser(userName, ref this.user))
+			if (this.mailman.GetUser(userName, out this.user))
 			{
 				if (!this.user.Settings.isEnabled)
 					return false;
-				if (!this.user.HasAccessToService(UserServicePermissions.POP))
+				if (!this.user.HasAccessToService(UserServicePermissions.Pop))
 					return false;
 			}
 			else if (userName.IndexOf("+") > -1)
@@ -1319,7 +1319,7 @@ namespace TcpServerLib
 				{
 					userName = string.Join("+", parts, 0, i) + "@" + domain;
 					path = string.Join("+", parts, i, parts.Length - i).Replace("_", " ");
-					if (this.mailman.GetUser(userName, ref this.user))
+					if (this.mailman.GetUser(userName, out this.user))
 					{
 						if (!this.user.Settings.isEnabled)
 							return false;
@@ -1339,7 +1339,7 @@ namespace TcpServerLib
 			//Then check if login is possible
 			if (!this.mailman.Login(userName, password))
 				return false;
-			if (this.mailman.RequestMailbox(userName, this.sessionID, true, ref this.mailboxManager) != MailboxAccessReplyType.Granted)
+			if (this.mailman.RequestMailbox(userName, this.sessionID, true, out this.mailboxManager) != MailboxAccessReplyType.OK)
 				return false;
 			this.mailboxManager.sessionPingEvent += new SessionPingDelegate(this.MailboxPingHandler);
 

@@ -15,7 +15,7 @@ namespace TcpServerLib
 			try
 			{
 				mailman = EvbeDex.ZallaLio.MailStore.Mailman.Get();
-				Log = new EvbeDex.ZallaLio.MailStore.Log( tcpSettings.LogFilePath , mailman.settings.smtpLogLevel );
+				Log = new EvbeDex.ZallaLio.MailStore.Log( tcpSettings.LogFilePath , mailman.settings.LogSettings.smtpLogLevel );
 			}
 			catch{}
 		}
@@ -62,7 +62,7 @@ namespace TcpServerLib
 					ip = ip.Substring( 0, comma );
 				}
 
-				if( socket.LocalEndPoint.ToString() != mailman.settings.SubPortIP + ":" + mailman.settings.SubPort.ToString() || !mailman.settings.SubEnabled )
+				if( socket.LocalEndPoint.ToString() != mailman.settings.SMTPSettings.SubPortIP + ":" + mailman.settings.SMTPSettings.SubPort.ToString() || !mailman.settings.SMTPSettings.SubEnabled )
 				{
 					if( mailman.settings.AccessManagers_Smtp.IsBlackListed( ip ) )
 						return false;

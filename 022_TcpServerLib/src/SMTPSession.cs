@@ -14,6 +14,7 @@ using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore.Stats;
 using EvbeDex.ZallaLio.Utilities;
 using ZallaLio.Config;
+using Logging = ZallaLio.Config.Logging;
 using ZallaLio.Config.Security;
 using ZallaLio.Config.Smarthost;
 using EvbeDex.ZallaLio.MailStore.Spam1;
@@ -69,9 +70,9 @@ namespace TcpServerLib
 
     #endregion
 
-    public TcpSessionStat bandwidthStat = new TcpSessionStat(DomainStatType.SmtpInboundBytes, UserStatType.SmtpInboundBytes);
-    public TcpSessionStat badCommandStat = new TcpSessionStat(DomainStatType.SmtpBadCommands, UserStatType.SmtpBadCommands);
-    public TcpSessionStat terminationStat = new TcpSessionStat(DomainStatType.SmtpInboundTerminations, UserStatType.SmtpInboundTerminations);
+    public TcpSessionStat bandwidthStat = new TcpSessionStat(DomainStatType.SmtpIn_Bandwidth, UserStatType.SmtpIn_Bandwidth);
+    public TcpSessionStat badCommandStat = new TcpSessionStat(DomainStatType.SmtpIn_BadCommands, UserStatType.SmtpIn_BadCommands);
+    public TcpSessionStat terminationStat = new TcpSessionStat(DomainStatType.SmtpIn_Terminations, UserStatType.SmtpIn_Terminations);
     protected override void ReportBandwidth(int bandwidthUsage)
     {
       bandwidthStat.UpdateStat(bandwidthUsage);
@@ -187,7 +188,7 @@ namespace TcpServerLib
       badCommandStat.DoFinalReport();
 
       if (log != null)
-        log.Add(string.Format("[{0}][{1}] disconnected at {2}", connectedIP, sessionID, DateTime.Now), Logging.LogLevels.Sessions);
+        log.Add(string.Format("[{0}][{1}] disconnected at {2}", connectedIP, sessionID, DateTime.Now), Logging.LogLevels.Detailed);
     }
 
     public override void StartAsyncProcessing()
@@ -201,7 +202,7 @@ namespace TcpServerLib
           throw new Exception("zallalio not activated");
 
         if (log != null)
-          log.Add(string.Format("[{0}][{1}] connected at {2}", connectedIP, sessionID, DateTime.Now), Logging.LogLevels.Sessions);
+          log.Add(string.Format("[{0}][{1}] connected at {2}", connectedIP, sessionID, DateTime.Now), Logging.LogLevels.Detailed);
 
         TimeSpan offsetToUTC = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
         gmtOffsetStr = string.Format("{0:d2}{1:d2}", offsetToUTC.Hours, Math.Abs(offsetToUTC.Minutes));
@@ -328,7 +329,7 @@ namespace TcpServerLib
         #region log
 
         if (log != null)
-          log.Add(string.Format("[{0}][{1}] cmd: {2}", connectedIP, sessionID, smtpCommandText), Logging.NgLogLevels.SmtpSummary);
+          log.Add(string.Format("[{0}][{1}] cmd: {2}", connectedIP, sessionID, smtpCommandText), Logging.LogLevels.Detailed);
 
         #endregion
 
@@ -511,7 +512,7 @@ namespace TcpServerLib
         catch (Exception exc)
         {
           if (log != null)
-            log.Add(string.Format("[{0}][{1}] Exception negotiating TLS session: {2}", connectedIP, sessionID, exc.ToString()), Logging.LogLevels.Significant);
+            log.Add(string.Format("[{0}][{1}] Exception negotiating TLS session: {2}", connectedIP, sessionID, exc.ToString()), Logging.LogLevels.Exception);
         }
 
         ResetState();
@@ -757,7 +758,7 @@ namespace TcpServerLib
         try
         {
           if (log != null)
-            log.Add(string.Format("[{0}][{1}] Mail rejected due to SMTP Spam Blocking: {2}", connectedIP, sessionID, spamReason), Logging.NgLogLevels.SmtpDetailed);
+            log.Add(string.Format("[{0}][{1}] Mail rejected due to SMTP Spam Blocking: {2}", connectedIP, sessionID, spamReason), Logging.LogLevels.Detailed);
         }
         catch { }
 
@@ -884,7 +885,7 @@ namespace TcpServerLib
       string fullReceipientName = to;
 
       while (mailman.IsLocalAddress(deliveryPlusToRunThrough)
-        && !mailman.GetUser(deliveryPlusToRunThrough, ref user)
+        && !mailman.GetUser(deliveryPlusToRunThrough, out user)
         && deliveryPlusToRunThrough.IndexOf("+") > -1)
       {
         string[] toParms = deliveryPlusToRunThrough.Split('@');
@@ -897,7 +898,7 @@ namespace TcpServerLib
         {
           string newTag = string.Join("+", userPlusParms, 0, i);
           deliveryPlusToRunThrough = newTag + "@" + to_atRemoved;
-          if (mailman.GetUser(deliveryPlusToRunThrough, ref user) && user.Settings.plusAddressingEnabled)
+          if (mailman.GetUser(deliveryPlusToRunThrough, out user) && user.Settings.plusAddressingEnabled)
           {
             deliveryPlusWasUsed = true;
             break;
@@ -915,12 +916,12 @@ namespace TcpServerLib
         isDeliveryTarget = true;
         Domain domain;
         mailman.GetDomain(StripDomain(deliveryPlusToRunThrough), out domain);
-        mailman.GetUser(deliveryPlusToRunThrough, ref user);
-        mailman.GetMailboxManager(deliveryPlusToRunThrough, ref mailboxManager);
+        mailman.GetUser(deliveryPlusToRunThrough, out user);
+        mailman.GetMailboxManager(deliveryPlusToRunThrough, out mailboxManager);
 
         bool isCatchAll = false;
 
-        if (domain.settings.caRestrictionLevel == ZallaLio.Config.Delivery.CatchAllRestrictionLevel.RestrictToSpecificAddress
+        if (domain.settings.caRestrictionLevel == ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Enabled
             && domain != null)
         {
           isCatchAll = mailman.Exists(string.Format("{0}@{1}", domain.settings.catchAll, domain.name));
@@ -941,7 +942,7 @@ namespace TcpServerLib
           if (user != null)
           {
             // user with IMAP/POP2 access but no SMTP disallowed
-            if (!user.HasAccessToService(UserServicePermissions.SmtpIncoming))
+            if (!user.HasAccessToService(UserServicePermissions.IncomingSmtp))
             {
               SendData("550 <" + to + "> No such user here\r\n");
               return;
@@ -1003,7 +1004,7 @@ namespace TcpServerLib
 
         //Try to find it as an alias
         Alias alias = null;
-        if (mailman.GetAlias(deliveryPlusToRunThrough, ref alias))
+        if (mailman.GetAlias(deliveryPlusToRunThrough, out alias))
         {
           bypassGreylistForAlias = alias.BypassGreylist;
         }
@@ -1057,7 +1058,7 @@ namespace TcpServerLib
           return;
         }
       }
-      else if (mailman.settings.smartHostManager.AcceptMailFor(deliveryPlusToRunThrough, to_atRemoved, ref smartHost))
+      else if (mailman.settings.smartHostManager.AcceptMailFor(deliveryPlusToRunThrough, to_atRemoved, out smartHost))
       {
         if (!smartHost.BypassGreylist)
         {
@@ -1112,7 +1113,7 @@ namespace TcpServerLib
         try
         {
           //Check the recipients 'ByPassGreyList-IP' file to see if this entire IP is exempt.
-          ipIsExempt = mailman.GreylistBypassManager.CheckIfBypass(connectedIP);
+          ipIsExempt = mailman.GreylistBypassManager.CheckIfBypass(connectedIP, heloText);
 
           //Check the auto-bypass list for the entire IP, and the IP1-IP2 range
           foreach (IPAccess ip in mailman.settings.GreyList_IPAccessList)
@@ -1154,7 +1155,7 @@ namespace TcpServerLib
       {
         TimeSpan remainingBlockTimeSpan = default(TimeSpan);
         // See if it is temporarily blocked or not
-        if (mailman.greyListManager.IsBlocked(connectedIP, reversePath, recipientsEmail, ref remainingBlockTimeSpan))
+        if (mailman.greyListManager.IsBlocked(connectedIP, reversePath, recipientsEmail, out remainingBlockTimeSpan))
         {
           SendData("451 Greylisted, please try again in " + Math.Round(remainingBlockTimeSpan.TotalSeconds) + " seconds\r\n");
           ReportGreyListingResult(recipientsEmail, false);
@@ -1202,14 +1203,14 @@ namespace TcpServerLib
       Domain domain = null;
       if (mailman.GetDomain(domainNameContainingAddress, out domain))
       {
-        DomainStatType domainStatType = passed ? DomainStatType.GreyListingMessagesPassed : DomainStatType.GreyListingMessagesBlocked;
-        UserStatType userStatType = passed ? UserStatType.GreyListingMessagesPassed : UserStatType.GreyListingMessagesBlocked;
+        DomainStatType domainStatType = passed ? DomainStatType.GreyListing_Passed : DomainStatType.GreyListing_Blocked;
+        UserStatType userStatType = passed ? UserStatType.GreyListing_Passed : UserStatType.GreyListing_Blocked;
 
-        mailman.AddDomainStat(domain.name, domainStatType);
-        mailman.AddUserStat(recipientAddress, userStatType);
+        mailman.AddDomainStat(domain.name, domainStatType, 1);
+        mailman.AddUserStat(recipientAddress, userStatType, 1);
 
-        mailman.AddDomainStat(domain.name, DomainStatType.GreyListingMessagesTotal);
-        mailman.AddUserStat(recipientAddress, UserStatType.GreyListingMessagesTotal);
+        mailman.AddDomainStat(domain.name, DomainStatType.GreyListing_Total, 1);
+        mailman.AddUserStat(recipientAddress, UserStatType.GreyListing_Total, 1);
       }
     }
 
@@ -1392,7 +1393,7 @@ namespace TcpServerLib
             }
 
             if (log != null)
-              log.Add(string.Format("[{0}][{1}] Data transfer succeeded, writing mail to {2}", connectedIP, sessionID, asyncSpoolFileName + ".eml"), Logging.NgLogLevels.SmtpDetailed);
+              log.Add(string.Format("[{0}][{1}] Data transfer succeeded, writing mail to {2}", connectedIP, sessionID, asyncSpoolFileName + ".eml"), Logging.LogLevels.Detailed);
 
             ReportDataSent(asyncTotalBytesReceived);
           }
@@ -1426,7 +1427,7 @@ namespace TcpServerLib
             }
 
             if (log != null)
-              log.Add(string.Format("[{0}][{1}] data transfer failed. {2}", connectedIP, sessionID, errorText), Logging.NgLogLevels.SmtpDetailed);
+              log.Add(string.Format("[{0}][{1}] data transfer failed. {2}", connectedIP, sessionID, errorText), Logging.LogLevels.Detailed);
           }
           catch (Exception exc)
           {
@@ -1619,7 +1620,7 @@ namespace TcpServerLib
           sw.WriteLine("Written ");
 
           if (log != null)
-            log.Add(string.Format("[{0}][{1}] Data transfer succeeded, writing mail to {2}", connectedIP, sessionID, fileName + ".eml"), Logging.NgLogLevels.SmtpDetailed);
+            log.Add(string.Format("[{0}][{1}] Data transfer succeeded, writing mail to {2}", connectedIP, sessionID, fileName + ".eml"), Logging.LogLevels.Detailed);
         }
         catch (Exception exc)
         {
@@ -1651,7 +1652,7 @@ namespace TcpServerLib
           sw.WriteLine("Failed  ");
 
           if (log != null)
-            log.Add(string.Format("[{0}][{1}] data transfer failed. {2}", connectedIP, sessionID, errorText), Logging.NgLogLevels.SmtpDetailed);
+            log.Add(string.Format("[{0}][{1}] data transfer failed. {2}", connectedIP, sessionID, errorText), Logging.LogLevels.Detailed);
         }
         catch (Exception exc)
         {
@@ -1738,7 +1739,7 @@ namespace TcpServerLib
       Alias alias = null;
       MailingListManager mailingListManager = null;
 
-      if (mailman.GetAlias(maillistName, ref alias))
+      if (mailman.GetAlias(maillistName, out alias))
       {
         if (alias.AliasTargetList.Length > 0)
         {
@@ -1755,7 +1756,7 @@ namespace TcpServerLib
           BadCommand(string.Format("551 <{0}> not a valid list address\r\n", maillistName));
         }
       }
-      else if (mailman.GetMailingListManager(maillistName, ref mailingListManager))
+      else if (mailman.GetMailingListManager(maillistName, out mailingListManager))
       {
         var size = mailingListManager.GetSubscribers();
         if (size.Count > 0)
@@ -1871,10 +1872,10 @@ namespace TcpServerLib
 
           #region do login attempt
 
-          bool loginSucceeded = mailman.Login(usernameString, passwordString, ref user);
+          bool loginSucceeded = mailman.Login(usernameString, passwordString, out user);
           if (loginSucceeded || isAuthenticated)
           {
-            if (loginSucceeded && user != null && !user.HasAccessToService(UserServicePermissions.SmtpOutgoing))
+            if (loginSucceeded && user != null && !user.HasAccessToService(UserServicePermissions.OutgoingSmtp))
             {
               SendData("535 Authentication failed\r\n");
               return;
@@ -1894,7 +1895,7 @@ namespace TcpServerLib
             SetStatsUser(authenticatedUsername);
 
             if (log != null)
-              log.Add(string.Format("[{0}][{1}] Authenticated as {2}", connectedIP, sessionID, usernameString), Logging.NgLogLevels.SmtpDetailed);
+              log.Add(string.Format("[{0}][{1}] Authenticated as {2}", connectedIP, sessionID, usernameString), Logging.LogLevels.Detailed);
           }
           else
           {
@@ -1941,7 +1942,7 @@ namespace TcpServerLib
 
             #endregion
 
-            if (!mailman.GetUser(usernameString, ref user))
+            if (!mailman.GetUser(usernameString, out user))
             {
               BadCommand("535 Authentication failed\r\n");
               return;
@@ -1960,7 +1961,7 @@ namespace TcpServerLib
               return;
             }
 
-            if (!user.HasAccessToService(UserServicePermissions.SmtpOutgoing))
+            if (!user.HasAccessToService(UserServicePermissions.OutgoingSmtp))
             {
               SendData("535 Authentication failed\r\n");
               return;
@@ -1978,7 +1979,7 @@ namespace TcpServerLib
             SetStatsUser(authenticatedUsername);
 
             if (log != null)
-              log.Add(string.Format("[{0}][{1}] Authenticated as {2}", connectedIP, sessionID, usernameString), Logging.NgLogLevels.SmtpDetailed);
+              log.Add(string.Format("[{0}][{1}] Authenticated as {2}", connectedIP, sessionID, usernameString), Logging.LogLevels.Detailed);
 
             #endregion
           }
@@ -2006,8 +2007,8 @@ namespace TcpServerLib
         //Report stats on the DOMAIN
         newDomainAndUserConnectionReported = true;
         string domainName = EvbeDex.Common.Parser.StripDomain(userName);
-        mailman.AddDomainStat(domainName, DomainStatType.InboundConnections);
-        mailman.AddUserStat(userName, UserStatType.InboundConnections);
+        mailman.AddDomainStat(domainName, DomainStatType.SmtpIn_NewConnections, 1);
+        mailman.AddUserStat(userName, UserStatType.SmtpIn_NewConnections, 1);
       }
       catch { }
     }
@@ -2038,7 +2039,7 @@ namespace TcpServerLib
       if (badCommandCount >= mailman.settings.SMTPSettings.smtpMaxBadCommands)
       {
         if (log != null)
-          log.Add(string.Format("[{0}][{1}] Closing transmission channel: too many bad commands", connectedIP, sessionID), Logging.NgLogLevels.SmtpDetailed);
+          log.Add(string.Format("[{0}][{1}] Closing transmission channel: too many bad commands", connectedIP, sessionID), Logging.LogLevels.Detailed);
 
         SendData("421 Too many bad commands, closing transmission channel\r\n");
         ReportTermination();
@@ -2616,7 +2617,7 @@ namespace TcpServerLib
     {
       try
       {
-        string name = EvbeDex.DNS.PTRLookup.HostByAddress(ipStr);
+        string name = EvbeDex.DNS.PTRLookup.ReverseLookup(ipStr);
         if (name == ipStr)
           return "UnknownHost";
 
@@ -2668,7 +2669,7 @@ namespace TcpServerLib
       #region log
 
       if (log != null)
-        log.Add(string.Format("[{0}][{1}] rsp: {2}", connectedIP, sessionID, dataStr.Replace("\r\n", " ")), Logging.NgLogLevels.SmtpDetailed);
+        log.Add(string.Format("[{0}][{1}] rsp: {2}", connectedIP, sessionID, dataStr.Replace("\r\n", " ")), Logging.LogLevels.Detailed);
       #endregion
     }
 
@@ -2684,7 +2685,7 @@ namespace TcpServerLib
     private void LogException(Exception ex)
     {
       if (log != null)
-        log.Add(string.Format("[{0}][{1}] Exception: {2}\r\n{3}", connectedIP, sessionID, ex.Message, ex.StackTrace), Logging.LogLevels.Errors);
+        log.Add(string.Format("[{0}][{1}] Exception: {2}\r\n{3}", connectedIP, sessionID, ex.Message, ex.StackTrace), Logging.LogLevels.Exception);
     }
 
     private bool CountBadConsecutiveRecipient_HasExceededLimit()

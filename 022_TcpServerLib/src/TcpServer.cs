@@ -132,7 +132,7 @@ namespace TcpServerLib
 
 			try
 			{
-				if (log != null) log.Add(string.Format("{0} Started at {1}", name, DateTime.Now), LogLevels.Verbose);
+				if (log != null) log.Add(string.Format("{0} Started at {1}", name, DateTime.Now), LogLevels.Detailed);
 
 				foreach (SmarterTcpListener tcpListener in tcpListenerList)
 				{
@@ -142,7 +142,7 @@ namespace TcpServerLib
 					}
 					catch (Exception ex)
 					{
-						if (log != null) log.Add(ex.Message + "\r\n" + ex.StackTrace, LogLevels.Error);
+						if (log != null) log.Add(ex.Message + "\r\n" + ex.StackTrace, LogLevels.Exception);
 					}
 				}
 				isRunning = true;
@@ -193,19 +193,19 @@ namespace TcpServerLib
 						else
 						{
 							lastException = ex.Message;
-							if (log != null) log.Add(name + " exception: " + ex.Message + ".", LogLevels.Error);
+							if (log != null) log.Add(name + " exception: " + ex.Message + ".", LogLevels.Exception);
 						}
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				if (log != null) log.Add(name + " exception: " + ex.Message + ".", LogLevels.Error);
+				if (log != null) log.Add(name + " exception: " + ex.Message + ".", LogLevels.Exception);
 			}
 			finally
 			{
 				isRunning = false;
-				if (log != null) log.Add(string.Format("{0} Stopped at {1}", name, DateTime.Now), LogLevels.Verbose);
+				if (log != null) log.Add(string.Format("{0} Stopped at {1}", name, DateTime.Now), LogLevels.Detailed);
 			}
 		}
 
@@ -253,7 +253,7 @@ namespace TcpServerLib
 		{
 			if (clientSocket == null)
 			{
-				if (log != null) log.Add(name + " exception: Client socket is null.", LogLevels.Error);
+				if (log != null) log.Add(name + " exception: Client socket is null.", LogLevels.Exception);
 				return;
 			}
 
@@ -281,7 +281,7 @@ namespace TcpServerLib
 			newThread.Start();
 			sessionList.Add(newThread);
 
-			if (sessionList.Count > 199 && log != null) log.Add(string.Format("Thread Count: {0}", sessionList.Count), LogLevels.Exceptional);
+			if (sessionList.Count > 199 && log != null) log.Add(string.Format("Thread Count: {0}", sessionList.Count), LogLevels.Normal);
 		}
 
 		protected virtual TcpSession TcpSessionClassFactory(TcpSessionSettings sessionSettings)

@@ -25,8 +25,8 @@ namespace TcpServerLib
 		
 		private Mailman				mailman;			                      // To write stats to databases etc
 		
-		private DomainStatType			domainStatType = DomainStatType.BytesOut;	// Type of stat to report to Domain
-		private UserStatType			userStatType = UserStatType.BytesOut;	// Type of stat to report to User
+		private DomainStatType			domainStatType = DomainStatType.SmtpOut_Bandwidth;	// Type of stat to report to Domain
+		private UserStatType			userStatType = UserStatType.SmtpOut_Bandwidth;	// Type of stat to report to User
 		
 		/// <summary>
 		/// The first periodic report is due 30 seconds after construction. After that, UpdateStat

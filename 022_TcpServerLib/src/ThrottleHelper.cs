@@ -108,7 +108,7 @@ namespace TcpServerLib
 		{
 			// Interlocked keeps the count exact when many sessions report at the same time.
 			System.Threading.Interlocked.Increment(ref throttledConnections_BouncesReceived);
-			mailman.AddDomainStat(domain.name, DomainStatType.BounceMessagesThrottledReceived, 1);
+			mailman.AddDomainStat(domain.name, DomainStatType.ThrottledConnections_BouncesReceived, 1);
 		}
 
 		/// <summary>
@@ -122,19 +122,20 @@ namespace TcpServerLib
 				DateTime lastEventDate = throttleEventDict[domainName];
 				DateTime now = DateTime.Now;
 
-				if (now.AddHours(1) > lastEventDate)
+				if (now < lastEventDate.AddHours(1))
 					return;
 			}
 			// The totals and the event are updated only when the check above does not return
 			// early.
 			System.Threading.Interlocked.Increment(ref throttleViolations_BouncesReceived);
-			mailman.AddDomainStat(domain.name, DomainStatType.BounceMessagesThrottledReceivedViolation, 1);
+			mailman.AddDomainStat(domain.name, DomainStatType.ThrottleViolations_BouncesReceived, 1);
 
 			List<EventArgument> args = new List<EventArgument>();
 			args.Add(new EventArgumentString("domain", domain.name));
 			args.Add(new EventArgumentString("throttlelimittype", BounceThrottleTypeFriendlyName));
 
 			mailman.eventManager.FireEvent((int)EventCodeType.DomainThrottleViolation, args);
+			throttleEventDict[domainName] = DateTime.Now;
 		}
 
     }

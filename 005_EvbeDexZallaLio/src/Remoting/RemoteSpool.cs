@@ -29,7 +29,7 @@ namespace EvbeDex.ZallaLio.Remoting
             MessageData messageData = new MessageData();
 
             SpoolMessage sm = null;
-            if (!deliveryManager.GetSpoolMessage(fileName, spoolName, ref sm))
+            if (!deliveryManager.GetSpoolMessage(fileName, spoolName, out sm))
                 throw new Exception("Spool message no longer exists.");
 
             try
@@ -240,7 +240,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
             try
             {
-                if (!deliveryManager.GetSpoolMessage(fileName, spoolName, ref sm))
+                if (!deliveryManager.GetSpoolMessage(fileName, spoolName, out sm))
                     throw new Exception("Spool message no longer exists.");
             }
             catch

@@ -18,6 +18,7 @@ namespace EvbeDex.ZallaLio.Remoting
     using EvbeDex.LicensingEx;
     using EvbeDex.LicensingEx.Storage.ActivationDetails;
     using EvbeDex.ZallaLio.RelayServer;
+    using License = EvbeDex.LicensingEx.License;
 
     public class Servers : MarshalByRefObject, IServers
     {
@@ -158,8 +159,8 @@ namespace EvbeDex.ZallaLio.Remoting
             AddOnDetails virusDetails = licenseInstance.CommtouchAntiVirusAddon;
 
             LicenseData data = new LicenseData();
-            data.editionType = ((GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.functionality;
-            data.oldLicenseKey = ((GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.oldLicenseKey;
+            data.editionType = ((global::ZallaLio.Config.GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.functionality;
+            data.oldLicenseKey = ((global::ZallaLio.Config.GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.oldLicenseKey;
             data.isActivated = Mail.mailman.IsActivated;
             data.canBeLite = Mail.mailman.settings.LiteVersionAvailable;
             data.isBeta = Mail.mailman.settings.isBeta && Mail.mailman.settings.BetaVersion;
@@ -174,8 +175,8 @@ namespace EvbeDex.ZallaLio.Remoting
             data.CommtouchAntiSpamEnabled = spamDetails != null && spamDetails.IsActive;
             data.CommtouchAntiSpamExpiration = spamDetails == null ? DateTime.MinValue : (spamDetails.ExpiresUtc ?? DateTime.MaxValue);
 
-            data.MaxDomains = ((GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.maxDomains;
-            data.MaxUsers = ((GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.maxUsers;
+            data.MaxDomains = ((global::ZallaLio.Config.GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.maxDomains;
+            data.MaxUsers = ((global::ZallaLio.Config.GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.maxUsers;
             data.CommtouchAntiVirusEnabled = virusDetails != null && virusDetails.IsActive;
             data.CommtouchAntiVirusExpiration = virusDetails == null ? DateTime.MinValue : (virusDetails.ExpiresUtc ?? DateTime.MaxValue);
             data.CommtouchAntiVirusTrialAvailable = virusDetails != null && virusDetails.IsTrialAvailable;
@@ -190,16 +191,16 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public string GetLicenseKey()
         {
-            return ((GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.licenseKey;
+            return ((global::ZallaLio.Config.GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.licenseKey;
         }
 
         public void SetLicenseKey(string licenseKey)
         {
-            ((GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.licenseKey = licenseKey;
+            ((global::ZallaLio.Config.GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.licenseKey = licenseKey;
             if (licenseKey == "B443CF-1D8038-DB4408-9AB0DE-00A1A4-B3C63A" || licenseKey == "7F1AA3-60508A-8B4926-B57AC5-FC9434-FD2F63" || licenseKey == "")
             {
-                ((GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.maxDomains = 1;
-                ((GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.maxUsers = 10;
+                ((global::ZallaLio.Config.GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.maxDomains = 1;
+                ((global::ZallaLio.Config.GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.maxUsers = 10;
             }
             Mail.mailman.settings.Save();
         }
@@ -255,7 +256,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public void SetActivationKey(string activationKey)
         {
-            if (((GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.licenseKey.Length == 0)
+            if (((global::ZallaLio.Config.GlobalMailSettingsData)Mail.mailman.settings).ServerSettings.licenseKey.Length == 0)
             {
                 throw new Exception("License key has not been set.");
             }

@@ -1,5 +1,4 @@
 using System;
-using EvbeDex.ZallaLio.GroupFileAccess.Helpers;
 using EvbeDex.Compression;
 
 namespace EvbeDex.ZallaLio.GroupFileAccess

@@ -1,4 +1,5 @@
 using System.Text;
+using ZallaLio.Config.UserSettings;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

@@ -1,5 +1,5 @@
 using System;
-using EvbeDex.ZallaLio.MailStore.Sharing;
+using ZallaLio.Config.Sharing;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

@@ -5,7 +5,6 @@ using EvbeDex.ZallaLio.MailStore.DataSets;
 using System.Data;
 using System.Reflection;
 using EvbeDex.ZallaLio.MailStore.MessageRetrieval;
-using EvbeDex.ZallaLio.MailStore.ActiveSync;
 using ZallaLio.Config;
 
 namespace EvbeDex.ZallaLio.MailStore

@@ -8,6 +8,7 @@ using System.Web;
 using EvbeDex.Common.MIME;
 using EvbeDex.Common.Text;
 using EvbeDex.ZallaLio.GroupFileAccess;
+using MimePart = EvbeDex.ZallaLio.GroupFileAccess.MimePart;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

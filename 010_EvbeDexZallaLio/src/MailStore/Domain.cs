@@ -1455,8 +1455,8 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			settings.spamForwardOverrideActive = false;
 			settings.spamRelayOverrideActive = false;
-			settings.spamForwardOption = RelayForwardSpamType.Allow;
-			settings.spamRelayOption = RelayForwardSpamType.Deny;
+			settings.spamForwardOption = RelayForwardSpamType.None;
+			settings.spamRelayOption = RelayForwardSpamType.Low;
 
 			settings.spamCheckOverrideActive = false;
 			settings.spamLevelLowWeight = 10;
@@ -3531,7 +3531,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string GetUserDirectory(string userName)
 		{
 			// The result ends with a separator, despite the note above.
-			return System.IO.Path.Combine(directory, string.Format("Users\\{0}\\", userName));
+			return System.IO.Path.Combine(System.IO.Path.Combine(directory, "Users"), userName) + System.IO.Path.DirectorySeparatorChar;
 		}
 
 		/// <summary>

@@ -1,5 +1,4 @@
 using Abderaware.Net.Mime;
-using MailControl.Common;
 using ZallaLio.Config.Smarthost;
 using EvbeDex.Common.SimpleLogging;
 using System;

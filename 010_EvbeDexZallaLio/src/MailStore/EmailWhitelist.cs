@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MailControl.Common;
 using EvbeDex.Common.Text;
 using EvbeDex.Common.SimpleLogging;
 

@@ -1,5 +1,4 @@
 using System;
-using MailControl.Common;
 using EvbeDex.Common.EnumerableExtensions;
 using EvbeDex.Common.SimpleLogging;
 using Abderaware.Net.Mime;

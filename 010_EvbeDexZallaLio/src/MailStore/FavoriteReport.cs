@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 
-namespace EvbeDex.ZallaLio.MailStore
+namespace EvbeDex.ZallaLio.MailStore.Stats
 { 
     public class FavoriteReport
     {

@@ -2642,7 +2642,7 @@ namespace EvbeDex.ZallaLio.MailStore
                     catch
                     {
 						if (activationLog != null)
-							activationLog.Add("Unable to parse '" + reader.Value + "' value for '" + last + "'.", LogLevels.Error);
+							activationLog.Add("Unable to parse '" + reader.Value + "' value for '" + last + "'.", LogLevels.Exception);
                     }
                 }
             }
@@ -2886,7 +2886,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 catch (Exception ex)
                 {
 					if (activationLog != null)
-						activationLog.Add("Exception activating ZallaLio: " + ex.ToString(), LogLevels.Error);
+						activationLog.Add("Exception activating ZallaLio: " + ex.ToString(), LogLevels.Exception);
                     ServerSettings.isActivated = false;
                 }
             }

@@ -4,7 +4,6 @@ using System.Text;
 using System.Diagnostics.CodeAnalysis;
 using EvbeDex.Compression;
 using EvbeDex.ZallaLio.GroupFileAccess;
-using EvbeDex.ZallaLio.MailStore.Delegates;
 using EvbeDex.Spam;
 using EvbeDex.MailSigning;
 using EvbeDex.Standards;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Text;
 using System.Globalization;
 
-using EvbeDex.Web;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.Archiving;
 using EvbeDex.ZallaLio.MailStore;

@@ -112,7 +112,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <summary>
         /// Gets or sets the sorting method used on the message list in the web interface e.g. <see cref="UserSettings.MessageSortingOptions"/>
         /// </summary>
-        public UserSettings.MessageSortingOptions sortBy = UserSettings.MessageSortingOptions.Date;
+        public global::ZallaLio.Config.UserSettings.MessageSortingOptions sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.Date;
         /// <summary>
         /// Gets or sets a flag that indicates if sorting descending
         /// </summary>
@@ -184,7 +184,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <summary>
         /// Gets or sets the setting for what headers to be shown when a message is opening
         /// </summary>
-        public UserSettings.HeaderDisplayOptions headerDisplay = UserSettings.HeaderDisplayOptions.none;
+        public global::ZallaLio.Config.UserSettings.HeaderDisplayOptions headerDisplay = global::ZallaLio.Config.UserSettings.HeaderDisplayOptions.none;
         /// <summary>
         /// Gets or sets a flag that determines if replies are embedded or inline
         /// </summary>
@@ -313,7 +313,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <summary>
         /// Gets or sets the Auto response
         /// </summary>
-        public UserSettings.AutoResponder autoResponder = new UserSettings.AutoResponder();
+        public AutoResponder autoResponder = new AutoResponder();
         /// <summary>
         /// Gets or sets the flag that indicates if auto respond is enabled
         /// </summary>
@@ -321,7 +321,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <summary>
         /// Gets or sets the deleted message action to take
         /// </summary>
-        public UserSettings.MailDeleteOptions deleteOption = UserSettings.MailDeleteOptions.MoveMessageToUsersDeleteFolder;
+        public global::ZallaLio.Config.UserSettings.MailDeleteOptions deleteOption = global::ZallaLio.Config.UserSettings.MailDeleteOptions.MoveMessageToUsersDeleteFolder;
         #endregion        
         #region User Settings - Spam Options
 
@@ -406,7 +406,7 @@ namespace EvbeDex.ZallaLio.MailStore
             messageRefreshRateInSeconds = 0;
             messagesPerPage = 20;
             upcomingEventsDuration = 3;
-            sortBy = UserSettings.MessageSortingOptions.Date;
+            sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.Date;
             sortDescending = true;
             viewMessagesAs = "html";
             disableReminders = false;
@@ -427,7 +427,7 @@ namespace EvbeDex.ZallaLio.MailStore
             enableDomainKeySigning = true;
             replyMessageIndicator = ">";
             signature = string.Empty;
-            headerDisplay = UserSettings.HeaderDisplayOptions.none;
+            headerDisplay = global::ZallaLio.Config.UserSettings.HeaderDisplayOptions.none;
             embedReplies = true;
             replyToAddress = string.Empty;
             forwardAs = "normal";
@@ -463,7 +463,7 @@ namespace EvbeDex.ZallaLio.MailStore
             deleteMailOnForward = false;
             spamForwardOption = "none";
             useAutoResponse = false;
-            deleteOption = UserSettings.MailDeleteOptions.MoveMessageToUsersDeleteFolder;
+            deleteOption = global::ZallaLio.Config.UserSettings.MailDeleteOptions.MoveMessageToUsersDeleteFolder;
 
             spamCheckOverrideActive = false;
             // Each spam level gets a new action object, so an action someone holds from before
@@ -474,7 +474,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
             // A fresh auto responder replaces the old one, and useAutoResponse was already set to
             // false above.
-            autoResponder = new UserSettings.AutoResponder();
+            autoResponder = new AutoResponder();
 
             contentFilterGroups = new ContentFilterGroup[0];
             // The whitelist object is kept and only its list is emptied, so references to

@@ -1,6 +1,4 @@
 using EvbeDex.ZallaLio.IMAP.Extensions;
-using EvbeDex.ZallaLio.MailStore.Messages;
-using EvbeDex.ZallaLio.MailStore.ListStore;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

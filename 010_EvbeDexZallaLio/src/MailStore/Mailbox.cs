@@ -8,46 +8,11 @@ using System.Collections.Generic;
 
 using ZallaLio.Config;
 using ZallaLio.Config.ImapFolders;
+using Sharing = ZallaLio.Config.Sharing;
 using EvbeDex.ZallaLio.IMAP;
 using EvbeDex.ZallaLio.GroupFileAccess;
 
 namespace EvbeDex.ZallaLio.MailStore {
-    /// <summary>
-    /// Types of access a mailbox can have
-    /// </summary>
-    enum MailboxAccessType {
-        /// <summary>
-        /// No access is being used by any sessions
-        /// </summary>
-        None,
-        /// <summary>
-        /// Multiple shared accesses are currently in use
-        /// </summary>
-        Shared,
-        /// <summary>
-        /// An exclusive access is being granted
-        /// </summary>
-        Exclusive
-    }
-
-    /// <summary>
-    /// Represents the physical access state
-    /// </summary>
-    public enum MailboxAccessReplyType {
-        /// <summary>
-        /// Access is OK
-        /// </summary>
-        OK,
-        /// <summary>
-        /// Access is locked by another accessing module
-        /// </summary>
-        Locked,
-        /// <summary>
-        /// Access is already granted by this module
-        /// </summary>
-        Accessed
-    }
-
     /// <summary>
     /// Defines the mail message storage implementation
     /// </summary>

@@ -4,7 +4,6 @@ using System.Security.AccessControl;
 using EvbeDex.Common.Diagnosing;
 using EvbeDex.Common.Security;
 using EvbeDex.ZallaLio.GroupFileAccess;
-using EvbeDex.ZallaLio.MailStore.Messages;
 using EvbeDex.ZallaLio.MailStore.Mime;
 using EvbeDex.ZallaLio.Mime;
 using global::ZallaLio.Config.EnterpriseStore.Exceptions;

@@ -21,6 +21,7 @@ namespace EvbeDex.ZallaLio.MailStore
     using EvbeDex.ZallaLio.Utilities;
     using EvbeDex.ZallaLio.WebServices;
     using EvbeDex.Standards.Calendaring;
+    using Event = EvbeDex.Standards.Calendaring.Event;
     using EvbeDex.Compression.Zip32;
     using EvbeDex.Compression.Zip64;
     using System;
@@ -210,7 +211,7 @@ namespace EvbeDex.ZallaLio.MailStore
             catch (Exception exc)
             {
                 if (this.loadLog != null)
-                    this.loadLog.Add(string.Format("Failed to load events: {0}", exc.ToString()), LogLevels.Critical);
+                    this.loadLog.Add(string.Format("Failed to load events: {0}", exc.ToString()), LogLevels.Exception);
             }
 
             foreach (DomainListAliasItem aliasItem in this.domainListFile.DomainAliasList)
@@ -226,7 +227,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 catch (Exception exc)
                 {
                     if (this.loadLog != null)
-                        this.loadLog.Add(string.Format("Failed to load domain {0}: {1}", aliasItem.domainName, exc.ToString()), LogLevels.Critical);
+                        this.loadLog.Add(string.Format("Failed to load domain {0}: {1}", aliasItem.domainName, exc.ToString()), LogLevels.Exception);
                 }
             }
 
@@ -305,7 +306,7 @@ namespace EvbeDex.ZallaLio.MailStore
             catch (Exception exc)
             {
                 if (this.loadLog != null)
-                    this.loadLog.Add(string.Format("Failed to load greylisting: {0}", exc.ToString()), LogLevels.Critical);
+                    this.loadLog.Add(string.Format("Failed to load greylisting: {0}", exc.ToString()), LogLevels.Exception);
             }
 
             try
@@ -315,7 +316,7 @@ namespace EvbeDex.ZallaLio.MailStore
             catch (Exception exc)
             {
                 if (this.loadLog != null)
-                    this.loadLog.Add(string.Format("Failed to load last login times: {0}", exc.ToString()), LogLevels.Critical);
+                    this.loadLog.Add(string.Format("Failed to load last login times: {0}", exc.ToString()), LogLevels.Exception);
             }
 
             try
@@ -325,7 +326,7 @@ namespace EvbeDex.ZallaLio.MailStore
             catch (Exception exc)
             {
                 if (this.loadLog != null)
-                    this.loadLog.Add(string.Format("Failed to load reports: {0}", exc.ToString()), LogLevels.Critical);
+                    this.loadLog.Add(string.Format("Failed to load reports: {0}", exc.ToString()), LogLevels.Exception);
             }
 
             try
@@ -962,7 +963,7 @@ namespace EvbeDex.ZallaLio.MailStore
             bool updatedTasks = false;
             bool isFinishedWithUser = true;
             CalendarData calendarData = user.GetCalendarEventList(string.Empty);
-            global::ZallaLio.Config.Calendaring.TaskData taskData = user.GetTaskList(string.Empty);
+            TaskData taskData = user.GetTaskList(string.Empty);
 
             foreach (CalendarEventData eventData in calendarData.Events)
             {
@@ -1308,7 +1309,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 throw new Exception(String.Format("The domain {0} already exists.", name));
 
             if (rootPath == "Default" || rootPath.Trim().Length == 0)
-                rootPath = Path.Combine(settings.PathSettings.rootMailPath, String.Format("Domains\\{0}\\", name));
+                rootPath = Path.Combine(Path.Combine(settings.PathSettings.rootMailPath, "Domains"), name) + Path.DirectorySeparatorChar;
 
             try
             {
@@ -1471,7 +1472,7 @@ namespace EvbeDex.ZallaLio.MailStore
             catch (Exception exc)
             {
                 if (this.loadLog != null)
-                    this.loadLog.Add(string.Format("Failed to load domain {0}: {1}", domainName, exc.ToString()), LogLevels.Critical);
+                    this.loadLog.Add(string.Format("Failed to load domain {0}: {1}", domainName, exc.ToString()), LogLevels.Exception);
             }
         }
 
@@ -1500,7 +1501,7 @@ namespace EvbeDex.ZallaLio.MailStore
             catch (Exception exc)
             {
                 if (this.loadLog != null)
-                    this.loadLog.Add(string.Format("Failed to load domain {0}: {1}", domainItem.name, exc.ToString()), LogLevels.Critical);
+                    this.loadLog.Add(string.Format("Failed to load domain {0}: {1}", domainItem.name, exc.ToString()), LogLevels.Exception);
             }
         }
 
@@ -2037,9 +2038,9 @@ namespace EvbeDex.ZallaLio.MailStore
             SharingPermission permission = SharingPermission.Deny;
             string ownerAddress = string.Format("{0}@{1}", sharedItem.OwnerUsername, connectedDomain);
 
-            Global.mailman.GetUser(ownerAddress, out userOwner);
-            Global.mailman.GetUser(connectedEmailAddress, out userConnected);
-            Global.mailman.GetDomain(connectedDomain, out domain);
+            this.GetUser(ownerAddress, out userOwner);
+            this.GetUser(connectedEmailAddress, out userConnected);
+            this.GetDomain(connectedDomain, out domain);
 
             if (userOwner != null && userConnected != null && domain != null)
             {
@@ -2209,9 +2210,9 @@ namespace EvbeDex.ZallaLio.MailStore
         {
             switch (type)
             {
-                case global::ZallaLio.Config.AuthenticationType.Microsoft:
+                case global::ZallaLio.Config.AuthenticationType.MicrosoftActiveDirectory:
                     return UserDirectory.NetworkType.Microsoft;
-                case global::ZallaLio.Config.AuthenticationType.Novell:
+                case global::ZallaLio.Config.AuthenticationType.NovelleDirectory:
                     return UserDirectory.NetworkType.Novell;
                 default:
                     throw new System.ArgumentException("Invalid authentication type.");
@@ -2273,7 +2274,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 return false;
 
             // Local authentication
-            if (user.Security.AuthType == AuthenticationType.Local)
+            if (user.Security.AuthType == AuthenticationType.ZallaLio)
             {
                 if (user.Password == password)
                     return true;
@@ -2288,7 +2289,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
                 // Check login parameters
                 UserDirectory.Result res = dir.AuthenticateLogin(user.Security.AuthenticatingWindowsDomain, user.UserName, password);
-                if (res == UserDirectory.Result.Success)
+                if (res == UserDirectory.Result.Authenticated)
                 {
                     user.Password = password;
                     return true;

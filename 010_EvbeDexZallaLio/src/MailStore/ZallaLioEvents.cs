@@ -13,7 +13,6 @@ using EvbeDex.MailSigning;
 using EvbeDex.MailAgents;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Branding;
-using EvbeDex.ZallaLio.MailStore.Threading;
 using EvbeDex.ZallaLio.Orders;
 using EvbeDex.ZallaLio.SystemCore;
 using ZallaLio.Config;

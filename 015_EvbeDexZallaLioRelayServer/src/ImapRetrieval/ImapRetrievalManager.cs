@@ -213,7 +213,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
             catch (Exception ex)
             {
                 if (log != null)
-                    log.Add(String.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Debug);
+                    log.Add(String.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Detailed);
             }
             finally
             {
@@ -263,7 +263,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
             catch (Exception ex)
             {
                 if (log != null)
-                    log.Add(String.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Debug);
+                    log.Add(String.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.Detailed);
             }
             finally
             {
@@ -381,7 +381,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
         {
             if (this.log != null)
             {
-                log.Add(logText, LogLevels.Detail);
+                log.Add(logText, LogLevels.Detailed);
             }
         }
 

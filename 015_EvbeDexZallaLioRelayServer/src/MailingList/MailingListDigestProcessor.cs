@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ZallaLio.Config;
+using Logging = ZallaLio.Config.Logging;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.GroupFileAccess;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.MailingLists;
 using EvbeDex.ZallaLio.MailStore.Stats;
 using EvbeDex.ZallaLio.Mime;
+using RFC2822Header = EvbeDex.ZallaLio.GroupFileAccess.RFC2822Header;
 
 namespace EvbeDex.ZallaLio.RelayServer.MailingList
 {
@@ -50,7 +52,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
                 }
                 catch (Exception ex)
                 {
-                    if (log != null) log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), Logging.LogLevels.Critical);                    
+                    if (log != null) log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), Logging.LogLevels.Exception);                    
                 }
             } //foreach domain
 
@@ -81,7 +83,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
                 }
                 catch (Exception ex)
                 {
-                    if (log != null) log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), Logging.LogLevels.Critical);                    
+                    if (log != null) log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), Logging.LogLevels.Exception);                    
                 }
 
             } // foreach List manager
@@ -103,7 +105,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
                 {                  
                     // ProcessDigest runs only when access is granted. The finally block releases
                     // access whenever a manager was handed back, even if processing throws.
-                    MailboxAccessReplyType replyType = mailman.RequestMailbox(address, "automatic list digest processing", false, ref mm);
+                    MailboxAccessReplyType replyType = mailman.RequestMailbox(address, "automatic list digest processing", false, out mm);
                     // Access we need
                     if(replyType == MailboxAccessReplyType.success)
                     {
@@ -235,7 +237,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
                 }
                 catch{}
                 
-                if (log != null) log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), Logging.LogLevels.Critical);
+                if (log != null) log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), Logging.LogLevels.Exception);
                 return;
             }
 
@@ -270,7 +272,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
             }
             catch (Exception ex)
             {
-                if (log != null) log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), Logging.LogLevels.Critical);            
+                if (log != null) log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), Logging.LogLevels.Exception);            
             }
             finally
             {

@@ -8,7 +8,9 @@ using System.Text.RegularExpressions;
 using EvbeDex.Common;
 using EvbeDex.Common.MIME;
 using EvbeDex.Common.Text;
+using Encoder = EvbeDex.Common.Text.Encoder;
 using EvbeDex.ZallaLio.Mime;
+using MimePart = EvbeDex.ZallaLio.Mime.MimePart;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.MailingLists;
 using EvbeDex.ZallaLio.MailStore.MailingLists.Data;
@@ -239,7 +241,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 				if( messageGuid.Length > 3 )
 				{
 					log.Add( string.Format( "[{3}] ID: {0} Sender: {1} Recipients: {2}", messageGuid.Substring( 1, messageGuid.Length - 2 ), list.List.ModeratorAddress,
-					                        fromList, uniqueMessageFileName ), LogLevels.Verbose );
+					                        fromList, uniqueMessageFileName ), LogLevels.Detailed );
 					log.Flush();
 				}
 

@@ -11,6 +11,7 @@ using EvbeDex.ZallaLio.MailStore.MessageRetrieval;
 
 namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 {
+	using POP3Client = EvbeDex.ZallaLio.POP3Client.POP3Client;
 	/// <summary>
 	/// Main class for retrieving messages from POP3 servers
 	/// </summary>
@@ -237,7 +238,7 @@ namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 			catch(Exception ex)
 			{
 				if(log != null)
-					log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.High);
+					log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.Normal);
 			}
 			finally
 			{
@@ -280,7 +281,7 @@ namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 					{
 						// Matches by domain and user name taken from UserEmail, and stops at the
 						// first match.
-						if(popUser.domainName.EqualsInvariant(Common.Parser.StripDomain(UserEmail)) && popUser.userName.EqualsInvariant(Common.Parser.StripUserName(UserEmail)))
+						if(popUser.domainName.EqualsInvariant(EvbeDex.Common.Parser.StripDomain(UserEmail)) && popUser.userName.EqualsInvariant(EvbeDex.Common.Parser.StripUserName(UserEmail)))
 						{
 							ProcessPopUser(popUser, downloadPath, popAccountGUID);
 							break;
@@ -291,7 +292,7 @@ namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 			catch(Exception ex)
 			{
 				if(log != null)
-					log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.High);
+					log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.Normal);
 			}
 			finally
 			{
@@ -435,7 +436,7 @@ namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 		private void popRetrievalSession_logEvent(string logText)
 		{
 			if(log != null)
-				log.Add(logText, global::ZallaLio.Config.Logging.LogLevels.Low);
+				log.Add(logText, global::ZallaLio.Config.Logging.LogLevels.Detailed);
 		}
 
 		/// <summary>

@@ -15,6 +15,7 @@ using EvbeDex.ZallaLio.RelayServer.MessageRetrieval;
 
 namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 {
+	using POP3Client = EvbeDex.ZallaLio.POP3Client.POP3Client;
 	/// <summary>
 	/// <see cref="PopRetrievalSession" /> is designed to handle the download of message data over an input stream and store in the user's mailbox
 	/// </summary>
@@ -211,7 +212,7 @@ namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 
 					string errors = null;
 					foreach (string folderPath in folderPaths)
-						mm.DeleteMailbox(folderPath, ref errors);
+						mm.DeleteMailbox(folderPath, out errors);
 				}
 				#endregion
 

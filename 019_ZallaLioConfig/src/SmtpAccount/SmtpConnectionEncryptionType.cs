@@ -16,6 +16,13 @@ namespace ZallaLio.Config.SmtpAccount
 		/// <summary>
 		/// TLS,
 		/// </summary>
-		TLS = 2
+		TLS = 2,
+
+		/// <summary>
+		/// Names the delivery code uses for SSL and TLS.
+		/// </summary>
+		Encrypted = SSL,
+		SSLV23 = SSL,
+		Tls = TLS
 	}
 }

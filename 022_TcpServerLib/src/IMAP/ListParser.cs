@@ -74,10 +74,10 @@ namespace TcpServerLib.IMAP
 
 			/// 使用MailboxManager加入郵箱列表(MailboxList)的值
 			Mailbox theBox = null;
-			MailboxInfo info;
+			EvbeDex.ZallaLio.MailStore.MailboxInfo info;
 
             /// 人工加入信箱所有的Mailbox，並更新Unseen的數量
-            foreach (MailboxInfo mbInfo in mm.MailboxNames)
+            foreach (EvbeDex.ZallaLio.MailStore.MailboxInfo mbInfo in mm.MailboxNames)
             {
                 info = mbInfo;
                 theBox = mm.GetMailbox(info.name);
@@ -100,7 +100,7 @@ namespace TcpServerLib.IMAP
 				Mailbox targetMailbox = null;
 				foreach (ZallaLio.Config.Sharing.ShareConnector sc in this.User.ShareConnectors)
 				{
-					if (sc.Type == ZallaLio.Config.Sharing.ShareType.MailboxAccess)
+					if (sc.Type == ZallaLio.Config.Sharing.ShareType.Folder)
 					{
 						// 取得Shared Folder的寫入權限
 						string userAddr = String.Format("{0}@{1}" , sc.OwnerUsername , strUserName);

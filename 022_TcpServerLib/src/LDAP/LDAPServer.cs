@@ -39,7 +39,7 @@ namespace TcpServerLib.LDAP
 
 			MailSessionInfo sessionInfo = null;
 			ArrayList sessionInfoList = new ArrayList();
-			foreach (SMTPSession session in sessionList.Values)
+			foreach (TcpSession session in sessionList.Values)
 			{
 				sessionInfo = new MailSessionInfo();
 				try

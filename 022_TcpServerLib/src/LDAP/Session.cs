@@ -29,7 +29,7 @@ namespace TcpServerLib.LDAP
             catch( AbortException ae )
             {
                 Utilities.Debugging.ToOutputWindow( "Session; error: " + ae );
-                LogError( ae, global::ZallaLio.Config.Logging.LogLevels.Verbose );
+                LogError( ae, global::ZallaLio.Config.Logging.LogLevels.Detailed );
             }
             catch( Exception ex )
             {
@@ -153,13 +153,13 @@ namespace TcpServerLib.LDAP
         internal void LogDebug( string message )
         {
             if( log != null )
-                log.Add( "[" + clientSocket.GetHashCode() + "] " + message, global::ZallaLio.Config.Logging.LogLevels.Debug );
+                log.Add( "[" + clientSocket.GetHashCode() + "] " + message, global::ZallaLio.Config.Logging.LogLevels.Detailed );
         }
 
         internal void LogError( Exception ex )
         {
-            // Errors default to Alert; client aborts use Verbose.
-            LogError( ex, global::ZallaLio.Config.Logging.LogLevels.Alert );
+            // Errors default to Exception; client aborts use Detailed.
+            LogError( ex, global::ZallaLio.Config.Logging.LogLevels.Exception );
         }
     }
 }

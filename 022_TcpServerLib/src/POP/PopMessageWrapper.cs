@@ -1,4 +1,3 @@
-using Ionic;
 using System;
 
 using System.IO;

@@ -7,7 +7,6 @@ namespace TcpServerLib.Pooled
     using System.Net.Sockets;
     using System.Security.Cryptography.X509Certificates;
     using System.Text;
-    using EvbeDex.ZallaLio.Events;
     using ZallaLio.Config;
     using ZallaLio.Config.Logging;
     using EvbeDex.ZallaLio.Utilities;
@@ -221,13 +220,13 @@ namespace TcpServerLib.Pooled
 
             // The socket's hash code is the only connection identifier in these log lines. It
             // pairs the "connected" line with the "disconnected" line.
-            this.LogLine(string.Format("[{0}][{1}] connected at {2}", remoteEndpoint, clientSocket.GetHashCode().ToString(), DateTime.Now), LogLevels.FullLogging);
+            this.LogLine(string.Format("[{0}][{1}] connected at {2}", remoteEndpoint, clientSocket.GetHashCode().ToString(), DateTime.Now), LogLevels.Detailed);
 
             byte[] response = System.Text.Encoding.Default.GetBytes("421 Server is busy, try again later.");
             clientSocket.Send(response);
             clientSocket.Close();
 
-            this.LogLine(string.Format("[{0}][{1}] disconnected at {2}", remoteEndpoint, clientSocket.GetHashCode().ToString(), DateTime.Now), LogLevels.FullLogging);
+            this.LogLine(string.Format("[{0}][{1}] disconnected at {2}", remoteEndpoint, clientSocket.GetHashCode().ToString(), DateTime.Now), LogLevels.Detailed);
 
             return true;
         }

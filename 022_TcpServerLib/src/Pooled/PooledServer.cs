@@ -198,7 +198,7 @@ namespace TcpServerLib.Pooled
             }
             catch (Exception ex)
             {
-                LogLine(ex.ToString(), LogLevels.Level3);
+                LogLine(ex.ToString(), LogLevels.Exception);
                 return null;
             }
         }
@@ -226,7 +226,7 @@ namespace TcpServerLib.Pooled
             {
                 if (clientSocket == null)
                 {
-                    LogLine(String.Format("{0} exception: Client socket is null.", name), ZallaLio.Config.Logging.LogLevels.Level3);
+                    LogLine(String.Format("{0} exception: Client socket is null.", name), ZallaLio.Config.Logging.LogLevels.Exception);
                     return null;
                 }
 
@@ -311,7 +311,7 @@ namespace TcpServerLib.Pooled
 
                                     int index = connectedIP.IndexOf(":");
                                     if (index > -1) connectedIP = connectedIP.Substring(0, index);
-                                    log.Add(String.Format("[{0}][{1}] Exception negotiating SSL certificate: {2}", connectedIP, clientSocket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Level3);
+                                    log.Add(String.Format("[{0}][{1}] Exception negotiating SSL certificate: {2}", connectedIP, clientSocket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Exception);
                                 }
                                 clientSocket.Close();
                                 return;
@@ -352,7 +352,7 @@ namespace TcpServerLib.Pooled
         {
             try
             {
-                LogLine(String.Format("{0} Started at {1}", name, DateTime.Now), ZallaLio.Config.Logging.LogLevels.Level1);
+                LogLine(String.Format("{0} Started at {1}", name, DateTime.Now), ZallaLio.Config.Logging.LogLevels.Detailed);
 
                 lock (tcpListenerListLockObj)
                 {
@@ -366,7 +366,7 @@ namespace TcpServerLib.Pooled
                         }
                         catch (Exception ex)
                         {
-                            LogLine(ex.ToString(), LogLevels.Level3);
+                            LogLine(ex.ToString(), LogLevels.Exception);
                         }
                     }
                 }
@@ -420,12 +420,12 @@ namespace TcpServerLib.Pooled
             }
             catch (Exception ex)
             {
-                LogLine(ex.ToString(), LogLevels.Level3);
+                LogLine(ex.ToString(), LogLevels.Exception);
             }
             finally
             {
                 isRunning = false;
-                LogLine(String.Format("{0} Stopped at {1}", name, DateTime.Now), ZallaLio.Config.Logging.LogLevels.Level1);
+                LogLine(String.Format("{0} Stopped at {1}", name, DateTime.Now), ZallaLio.Config.Logging.LogLevels.Detailed);
             }
         }
 
@@ -668,7 +668,7 @@ namespace TcpServerLib.Pooled
                 {
                     if (log != null)
                     {
-                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Level3);
+                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Exception);
                     }
                 }
                 catch { }
@@ -679,7 +679,7 @@ namespace TcpServerLib.Pooled
                 {
                     if (log != null)
                     {
-                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Level3);
+                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Exception);
                     }
                 }
                 catch { }
@@ -734,7 +734,7 @@ namespace TcpServerLib.Pooled
                 {
                     if (log != null)
                     {
-                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Level3);
+                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Exception);
                     }
                 }
                 catch { }
@@ -745,7 +745,7 @@ namespace TcpServerLib.Pooled
                 {
                     if (log != null)
                     {
-                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Level3);
+                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Exception);
                     }
                 }
                 catch { }
@@ -777,7 +777,7 @@ namespace TcpServerLib.Pooled
                 {
                     if (log != null)
                     {
-                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Level3);
+                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Exception);
                     }
                 }
                 catch { }
@@ -800,7 +800,7 @@ namespace TcpServerLib.Pooled
                 {
                     if (log != null)
                     {
-                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Level3);
+                        log.Add(String.Format("[{0}][{1}] Exception: {2}", this.connectedIP, this.socket.GetHashCode().ToString(), ex.ToString()), ZallaLio.Config.Logging.LogLevels.Exception);
                     }
                 }
                 catch { }

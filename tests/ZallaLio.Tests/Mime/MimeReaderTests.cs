@@ -55,6 +55,39 @@ namespace ZallaLio.Tests.Mime
 		}
 
 		[Fact]
+		public void ContainsTextSearchesTextPartsWithOrWithoutWildcards()
+		{
+			string path = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllText(path, Message);
+				MimeReader reader = new MimeReader(path);
+
+				Assert.True(reader.ContainsText(new[] { "absent", "BODY TEXT" }, false));
+				Assert.True(reader.ContainsText(new[] { "plain*text" }, true));
+				Assert.False(reader.ContainsText(new[] { "body" }, true));
+				Assert.False(reader.ContainsText(new[] { "preamble" }, false));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void SendersIPSkipsTheServersOwnGateways()
+		{
+			RFC2822Header header = new RFC2822Header(
+				"Received: from gw.example.test ([10.0.0.5]) by local\r\n" +
+				"Received: from client.example.test ([192.0.2.7]) by gw\r\n" +
+				"Subject: hi\r\n\r\n");
+			EvbeDex.ZallaLio.MailStore.IPRange[] gateways = { new EvbeDex.ZallaLio.MailStore.IPRange("10.0.0.1", "10.0.0.9") };
+
+			Assert.Equal("10.0.0.5", header.SendersIP);
+			Assert.Equal("192.0.2.7", header.GetSendersIP(gateways));
+		}
+
+		[Fact]
 		public void PartWithoutContentTypeTakesDefault()
 		{
 			string text = "Content-Transfer-Encoding: 7bit\r\n\r\n";

@@ -10,6 +10,9 @@ using EvbeDex.ZallaLio.MailStore.Stats;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports
 {
+	using CustomReport = EvbeDex.ZallaLio.MailStore.Stats.CustomReport;
+	using CustomReportItem = EvbeDex.ZallaLio.MailStore.Stats.CustomReportItem;
+
 	/// <summary>
 	/// Builds customised reports item by item and hides those that a domain's viewing settings rule
 	/// out.
@@ -127,7 +130,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
 
 			Report rpt = ReportingEngine.GetReport(item.idReport, specs, "");
 			rpt.Title = item.name;
-			return ReportUpdater.UpdateReportConfig(rpt, item.rowsToShow.ToString(), item.sortBy, item.sortOrder.ToString(), item.chartType, item.chartValue1, item.chartValue2, item.groupBy);
+			return UpdateReportConfig(rpt, item.rowsToShow.ToString(), item.sortBy, item.sortOrder.ToString(), item.chartType, item.chartValue1, item.chartValue2, item.groupBy);
 		}
 
 		/// <summary>

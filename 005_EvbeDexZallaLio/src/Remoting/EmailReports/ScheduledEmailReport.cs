@@ -4,6 +4,8 @@ using System.Xml;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports
 {
+    using EmailReportFrequency = EvbeDex.ZallaLio.MailStore.Stats.EmailReportFrequency;
+
     /// <summary>
     /// Represents an email report on one or more stat reports for a specific time period
     /// </summary>

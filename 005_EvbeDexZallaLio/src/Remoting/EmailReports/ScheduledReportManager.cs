@@ -8,6 +8,8 @@ using System.IO;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports
 {
+    using EmailReportFrequency = EvbeDex.ZallaLio.MailStore.Stats.EmailReportFrequency;
+
     public class ScheduledReportManager
     {
         private bool isLoaded = false;

@@ -5,7 +5,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
 using System.Xml;
-using EvbeDex.ZallaLio.MailStore.Sharing;
+using ZallaLio.Config.Calendaring;
+using ZallaLio.Config.Sharing;
 
 namespace EvbeDex.ZallaLio.MailStore.Calendaring
 {

@@ -32,7 +32,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
 		/// <returns></returns>
 		public SystemMessage GetDoubleOptInMessage(string domainName, ListSubscriber subscriber, MailingList list)
 		{
-			var message = systemMessageRepository.GetSystemMessage(list.ID, SystemMessageType.DoubleOptInRequired);
+			var message = systemMessageRepository.GetSystemMessage(list.ID, SystemMessageType.DoubleOptIn);
 			message.Subject = String.Format(message.Subject, list.ListAddress);
 			// The URL is inserted before String.Format, so braces inside the URL would be read as
 			// format placeholders.

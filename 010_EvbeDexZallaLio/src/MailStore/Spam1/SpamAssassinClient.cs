@@ -11,7 +11,6 @@ using ZallaLio.Config.Spam;
 using EvbeDex.Events;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.MailStore.Spam.ClientInterfaces;
 using EvbeDex.ZallaLio.Utilities;
 using EvbeDex.Email;
 

@@ -5,8 +5,6 @@ using System.Web;
 using System.Linq;
 using System.IO;
 
-using EvbeDex.ZallaLio.MailStore.Spam1.QueueProcessing;
-using EvbeDex.ZallaLio.MailStore.Spam1.RemoteSpamAssassin;
 using EvbeDex.ZallaLio.MailStore.Bayesian_Filtering;
 using EvbeDex.ZallaLio.SPF;
 using EvbeDex.Spam.Commtouch;

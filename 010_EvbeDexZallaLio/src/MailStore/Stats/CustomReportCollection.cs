@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EvbeDex.Common;
-using EvbeDex.ZallaLio.MailStore.Events;
 
 namespace EvbeDex.ZallaLio.MailStore.Stats
 {

@@ -5,7 +5,6 @@ using EvbeDex.Common.Events;
 using EvbeDex.Config;
 using EvbeDex.Spam;
 
-using EvbeDex.ZallaLio.MailServer.ActiveSync.EasProvision;
 using EvbeDex.ZallaLio.MailStore.Spam1;
 
 namespace EvbeDex.ZallaLio.MailStore.Stats

@@ -1,9 +1,10 @@
-using ZallaLio.Config; // SmtpAccount
+using SmtpAccount = ZallaLio.Config.SmtpAccount;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Net; // DNS
+using System.Security.Cryptography;
 using System.Threading;
 using EvbeDex.ZallaLio.Common;
 
@@ -228,7 +229,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 
                 if (!isConnected)
                 {
-                    result.result = SmtpAccount.SmtpTestResults.NetworkError;
+                    result.result = SmtpAccount.SmtpTestResults.FailedToConnect;
                     return;
                 }
 
@@ -247,20 +248,20 @@ namespace EvbeDex.ZallaLio.SmtpClient
                 bool ok = HandleGreeting();
                 if (!ok)
                 {
-                    result.result = SmtpAccount.SmtpTestResults.ClientSendError;
+                    result.result = SmtpAccount.SmtpTestResults.ReceivedBadResponse;
                     return;
                 }
 
                 ok = GiveHello();
                 if (!ok)
                 {
-                    result.result = SmtpAccount.SmtpTestResults.ClientSendError;
+                    result.result = SmtpAccount.SmtpTestResults.ReceivedBadResponse;
                     return;
                 }
 
                 if (useTlsIfAvailable && !supportsTls)
                 {
-                    result.result = SmtpAccount.SmtpTestResults.TlsNegotiationNotSupported;
+                    result.result = SmtpAccount.SmtpTestResults.TlsNotSupported;
                     return;
                 }
 
@@ -276,7 +277,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
                     ok = GiveHello();
                     if (!ok)
                     {
-                        result.result = SmtpAccount.SmtpTestResults.ClientSendError;
+                        result.result = SmtpAccount.SmtpTestResults.ReceivedBadResponse;
                         return;
                     }
                 }
@@ -292,7 +293,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 
                 Quit();
 
-                result.result = SmtpAccount.SmtpTestResults.OK;
+                result.result = SmtpAccount.SmtpTestResults.Success;
             }
             catch (Exception ex)
             {

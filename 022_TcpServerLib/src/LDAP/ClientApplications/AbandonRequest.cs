@@ -11,7 +11,7 @@ namespace TcpServerLib.LDAP.ClientApplications
 
         public override ServerMessage Process( ClientMessage message )
         {
-            // Throwing ends the message loop; the session logs it at Verbose level and closes the
+            // Throwing ends the message loop; the session logs it at Detailed level and closes the
             // socket.
             throw new AbortException( "Client requested disconnection (abandon)." );
         }

@@ -117,7 +117,7 @@ namespace TcpServerLib.LDAP.ClientApplications
 				this.SearchContact(domain , userName , out contactInfo);
 				if (contactInfo != null)
 				{
-					Utf8String objectName = new Utf8String(String.Format("mail=\"{0}\", dc=\"{1}\"", userName + "@" + domain, domain));
+					Utf8String objectName = new Utf8String(string.Format("mail=\"{0}\", dc=\"{1}\"", userName + "@" + domain, domain));
 					ResultEntry resultEntry = new ResultEntry(contactInfo , list);
 					data = ResponseHelper.BuildResponse(message, responseAppID, Bytes.Join(objectName.AllBytes, resultEntry.DataBytes));
 					resultCode = ResultCode.Success;
@@ -145,7 +145,7 @@ namespace TcpServerLib.LDAP.ClientApplications
 				// buffer ahead of the closing response.
 				foreach (ResultEntry result in results)
 				{
-					Utf8String objectName = new Utf8String(String.Format("mail=\"{0}\", dc=\"{1}\"", result.Email , result.Domain));
+					Utf8String objectName = new Utf8String(string.Format("mail=\"{0}\", dc=\"{1}\"", result.Email , result.Domain));
 					oneTimeResults.AddRange(ResponseHelper.BuildResponse(message, responseAppID, Bytes.Join(objectName.AllBytes, result.DataBytes)));	// Send one by one
 				}
 				data = oneTimeResults.ToArray(typeof(byte)) as byte[];
@@ -544,7 +544,7 @@ namespace TcpServerLib.LDAP.ClientApplications
             ContactInfo[] contacts = TcpServerLib.LDAP.ZallaLio.DataProvider.GetAddressBook(emailAddress, addressBookName);
 			// The comparison trims and ignores case on both sides, and the first contact that
 			// matches wins.
-			string searchFor = String.Format("{0}@{1}" , userName.Trim() , domainName.Trim()).ToLowerInvariant();
+			string searchFor = string.Format("{0}@{1}" , userName.Trim() , domainName.Trim()).ToLowerInvariant();
 			contactInfo = null;
             foreach (ContactInfo contact in contacts)
 			{

@@ -130,7 +130,7 @@ namespace TcpServerLib.LDAP.Utilities
 		public static byte[] GetBytes(int value)
 		{
 			byte[] bytes = BitConverter.GetBytes(value);
-			Array.Reverse(bytes);
+			System.Array.Reverse(bytes);
 			return bytes;
 		}
 

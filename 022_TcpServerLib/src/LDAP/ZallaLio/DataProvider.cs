@@ -153,7 +153,7 @@ namespace TcpServerLib.LDAP.ZallaLio
             // address.
             string domainName = Parser.StripDomain( email );
             Mailman m = Mailman.Get();
-            if( !m.GetUser( email, ref user ) )
+            if( !m.GetUser( email, out user ) )
                 return new ContactInfo[0];
 
             // Global address book...
@@ -277,7 +277,7 @@ namespace TcpServerLib.LDAP.ZallaLio
             User user = null;
             User otherUser = null;
 
-            if( !m.GetUser( email, ref user ) )
+            if( !m.GetUser( email, out user ) )
                 return false;
 
             // Search for the address book...
@@ -291,7 +291,7 @@ namespace TcpServerLib.LDAP.ZallaLio
                     // Look up the sharing user...
                     string eml = string.Format( "{0}@{1}", sc.OwnerUsername, idomain );
                     // A missing owner ends the search with false instead of trying later shares.
-                    if( !m.GetUser( eml, ref otherUser ) )
+                    if( !m.GetUser( eml, out otherUser ) )
                         return false;
 
                     // Get contacts from the shared address book...

@@ -262,7 +262,7 @@ public class QueryUR : QueryBase
 		// The report range is given in the user's local time. Both ends are converted to UTC with
 		// the user's zone before the request, and the zone index is sent along as well.
 		int timeZoneIndex = DateRangeHelper.GetUsersTimeZoneIndex(e.UserAddress);
-		var tz = Common.TimeZone.TimeZoneImporter.GetValidTimeZone(timeZoneIndex, true);
+		var tz = EvbeDex.Common.TimeZone.TimeZoneImporter.GetValidTimeZone(timeZoneIndex, true);
 		UserStatRequest sRequest = new UserStatRequest
 			{
 				startDate = tz.ConvertToUtc(e.DTStart),

@@ -1,7 +1,6 @@
 namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 {
     using EvbeDex.MailStore.Data.SQLite;
-    using EvbeDex.ZallaLio.MailStore.SystemMessages.Data;
     using global::ZallaLio.Config.MailingLists;
     using System.Data;
     using System;
@@ -455,6 +454,13 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
                 "SELECT * FROM MailingList WHERE ID=?",
                 id);
             return DefaultReaderMethodFirstOrDefault(reader);
+        }
+        /// <summary>
+        /// Deletes the mailing list row with the list's ID.
+        /// </summary>
+        public override void Delete(MailingList toDelete)
+        {
+            SQLiteHelper.ExecuteNonQuery(ConnectionString, "DELETE FROM MailingList WHERE ID=?", toDelete.ID);
         }
     }
 }

@@ -111,5 +111,23 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 			var reader = SQLiteHelper.ExecuteReader(ConnectionString, "SELECT * FROM MessageLog WHERE SubscriberID = ?", subscriberId);
 			return DefaultReaderMethod(reader).ToList();
 		}
+		/// <summary>
+		/// Saves a log entry: an ID of 0 inserts, any other ID updates that row
+		/// </summary>
+		public override int Save(MessageLog toSave)
+		{
+			if (toSave.ID == 0)
+				return System.Convert.ToInt32(SQLiteHelper.ExecuteScalar(ConnectionString, "INSERT INTO MessageLog (MailingListID, SubscriberID, MessageUID, SentAt) VALUES (?,?,?,?); SELECT last_insert_rowid();", toSave.MailingListID, toSave.SubscriberID, toSave.MessageUID, toSave.SentAt.Ticks));
+			SQLiteHelper.ExecuteNonQuery(ConnectionString, "UPDATE MessageLog SET MailingListID=?, SubscriberID=?, MessageUID=?, SentAt=? WHERE ID=?", toSave.MailingListID, toSave.SubscriberID, toSave.MessageUID, toSave.SentAt.Ticks, toSave.ID);
+			return toSave.ID;
+		}
+
+		/// <summary>
+		/// Deletes the log entry with the entry's ID
+		/// </summary>
+		public override void Delete(MessageLog toDelete)
+		{
+			SQLiteHelper.ExecuteNonQuery(ConnectionString, "DELETE FROM MessageLog WHERE ID=?", toDelete.ID);
+		}
 	}
 }

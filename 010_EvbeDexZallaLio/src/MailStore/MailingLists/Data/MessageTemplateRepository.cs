@@ -156,5 +156,12 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 			IDataReader reader = SQLiteHelper.ExecuteReader( this.ConnectionString, "SELECT * FROM MessageTemplate" );
 			return this.DefaultReaderMethod( reader ).ToList();
 		}
+		/// <summary>
+		/// Deletes the template with the template's ID
+		/// </summary>
+		public override void Delete( MessageTemplate toDelete )
+		{
+			SQLiteHelper.ExecuteNonQuery( this.ConnectionString, "DELETE FROM MessageTemplate WHERE ID=?", toDelete.ID );
+		}
 	}
 }

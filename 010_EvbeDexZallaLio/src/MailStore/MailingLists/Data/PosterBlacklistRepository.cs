@@ -181,5 +181,12 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 				conn.Close();
 			}
 		}
+		/// <summary>
+		/// Deletes the entry from its list's poster blacklist
+		/// </summary>
+		public override void Delete( PosterBlacklistEntry toDelete )
+		{
+			SQLiteHelper.ExecuteNonQuery( this.ConnectionString, "DELETE FROM MailingListPosterBlacklist WHERE ID=? AND MailingListID=?", toDelete.ID, toDelete.MailingListID );
+		}
 	}
 }

@@ -206,5 +206,12 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
             }
         }
         #endregion
+        /// <summary>
+        /// Deletes the entry from its list's poster whitelist
+        /// </summary>
+        public override void Delete(PosterWhitelistEntry toDelete)
+        {
+            SQLiteHelper.ExecuteNonQuery(this.ConnectionString, "DELETE FROM MailingListPosterWhitelist WHERE ID=? AND MailingListID=?", toDelete.ID, toDelete.MailingListID);
+        }
     }
 }

@@ -130,11 +130,11 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 			using (SQLiteCommand command =
 				new SQLiteCommand("INSERT OR REPLACE INTO SubscriberField (FieldID, SubscriberID, Value, EditedOn) VALUES (?, ?, ?, ?)",
 				                  connection))
-			using (SQLiteParameter fieldIdParam = command.CreateParameter())
-			using (SQLiteParameter subscriberIdParam = command.CreateParameter())
-			using (SQLiteParameter valueParam = command.CreateParameter())
-			using (SQLiteParameter editedOnParam = command.CreateParameter())
 			{
+				SQLiteParameter fieldIdParam = command.CreateParameter();
+				SQLiteParameter subscriberIdParam = command.CreateParameter();
+				SQLiteParameter valueParam = command.CreateParameter();
+				SQLiteParameter editedOnParam = command.CreateParameter();
 				command.Parameters.Add(fieldIdParam);
 				command.Parameters.Add(subscriberIdParam);
 				command.Parameters.Add(valueParam);

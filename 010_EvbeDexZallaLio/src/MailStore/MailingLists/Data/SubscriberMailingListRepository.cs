@@ -146,5 +146,42 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
             // opt-in state.
             SQLiteHelper.ExecuteNonQuery(ConnectionString, "UPDATE MailingListSubscribers SET OptedIn = 1 WHERE MailingListID = ?", listId);
         }
+        /// <summary>
+        /// Saves the mapping, replacing the row of the same list and subscriber.
+        /// </summary>
+        public override int Save(SubscriberListMapping toSave)
+        {
+            return Convert.ToInt32(SQLiteHelper.ExecuteScalar(ConnectionString, "INSERT OR REPLACE INTO MailingListSubscribers (MailingListID, SubscriberID, SubscribedOn, SubscriberType, OptedIn) VALUES (?,?,?,?,?); SELECT last_insert_rowid();", toSave.ListID, toSave.SubscriberID, DateTime.Now.Ticks, (int)toSave.SubscriberType, toSave.OptedIn));
+        }
+
+        /// <summary>
+        /// Deletes the mapping of the subscriber to the list.
+        /// </summary>
+        public override void Delete(SubscriberListMapping toDelete)
+        {
+            SQLiteHelper.ExecuteNonQuery(ConnectionString, "DELETE FROM MailingListSubscribers WHERE MailingListID = ? AND SubscriberID = ?", toDelete.ListID, toDelete.SubscriberID);
+        }
+
+        protected override IEnumerable<SubscriberListMapping> DefaultReaderMethod(System.Data.IDataReader reader)
+        {
+            return ProcessReader(reader, ReadMapping);
+        }
+
+        protected override SubscriberListMapping DefaultReaderMethodFirstOrDefault(System.Data.IDataReader reader)
+        {
+            return ProcessReaderFirstOrDefault(reader, ReadMapping);
+        }
+
+        private static SubscriberListMapping ReadMapping(System.Data.IDataReader r)
+        {
+            return new SubscriberListMapping
+            {
+                ListID = r.ReadInt32("MailingListID"),
+                SubscriberID = r.ReadInt32("SubscriberID"),
+                SubscriberType = (ListSubscriberType)r.ReadInt32("SubscriberType"),
+                OptedIn = r.ReadBool("OptedIn"),
+                SubscribedOn = r.ReadDateTimeAsTicks("SubscribedOn")
+            };
+        }
     }
 }

@@ -347,14 +347,14 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 			string connectionString = ConnectionString;
 
 			// Any list type other than the two known names falls back to Subscribers.
-			var subscriberType = ListSubscriberType.Subscribers;
+			var subscriberType = ListSubscriberType.Subscriber;
 			switch (listType.ToLowerInvariant())
 			{
 				case "subscribers":
-					subscriberType = ListSubscriberType.Subscribers;
+					subscriberType = ListSubscriberType.Subscriber;
 					break;
 				case "digestsubscribers":
-					subscriberType = ListSubscriberType.DigestSubscribers;
+					subscriberType = ListSubscriberType.Digest;
 					break;
 			}
 
@@ -508,11 +508,11 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 				switch (listType.ToLowerInvariant())
 				{
 					case "subscribers":
-						queryBuilder.WhereClause.AppendFormat("mls.SubscriberType = {0}", (int)ListSubscriberType.Subscribers);
+						queryBuilder.WhereClause.AppendFormat("mls.SubscriberType = {0}", (int)ListSubscriberType.Subscriber);
 						addedList = true;
 						break;
 					case "digestsubscribers":
-						queryBuilder.WhereClause.AppendFormat("mls.SubscriberType = {0}", (int)ListSubscriberType.DigestSubscribers);
+						queryBuilder.WhereClause.AppendFormat("mls.SubscriberType = {0}", (int)ListSubscriberType.Digest);
 						addedList = true;
 						break;
 				}
@@ -628,7 +628,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 							query.WhereClause.Append("and ");
 						}
 
-						query.WhereClause.AppendFormat("mls.SubscriberType = {0} ", (int)ListSubscriberType.Subscribers);
+						query.WhereClause.AppendFormat("mls.SubscriberType = {0} ", (int)ListSubscriberType.Subscriber);
 						break;
 					case "digestsubscribers":
 						if (query.WhereClause.Length > 0)
@@ -636,7 +636,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 							query.WhereClause.Append("and ");
 						}
 
-						query.WhereClause.AppendFormat("mls.SubscriberType = {0} ", (int)ListSubscriberType.DigestSubscribers);
+						query.WhereClause.AppendFormat("mls.SubscriberType = {0} ", (int)ListSubscriberType.Digest);
 						break;
 				}
 			}
@@ -791,16 +791,16 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 		/// <returns>A list of listsubscribers</returns>
 		public List<ListSubscriber> GetSubscribersWithDetailsByListTypeAndList(string listType, int listId)
 		{
-			var subscriberType = ListSubscriberType.Subscribers;
+			var subscriberType = ListSubscriberType.Subscriber;
 
 			// Unknown list type names fall back to Subscribers.
 			switch (listType.ToLowerInvariant())
 			{
 				case "subscribers":
-					subscriberType = ListSubscriberType.Subscribers;
+					subscriberType = ListSubscriberType.Subscriber;
 					break;
 				case "digestsubscribers":
-					subscriberType = ListSubscriberType.DigestSubscribers;
+					subscriberType = ListSubscriberType.Digest;
 					break;
 			}
 
@@ -906,7 +906,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 		/// <returns>A list of subscribers</returns>
 		public List<ListSubscriber> GetSubscribersSubscribedToList(int listId)
 		{
-			return GetSubscribersSubscribedToList(listId, ListSubscriberType.Subscribers);
+			return GetSubscribersSubscribedToList(listId, ListSubscriberType.Subscriber);
 		}
 
 		/// <summary>Gets the subscribers subscribed to a list and subscription type</summary>
@@ -1082,7 +1082,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 				Save(subscriber);
 				// This update always uses the Subscribers type, while the mappings built above use
 				// the type passed in.
-				_subscriberMailingListRepository.UpdateMailingListsForUser(subscriber.ID, subscriber.SubscribedLists, ListSubscriberType.Subscribers, true);
+				_subscriberMailingListRepository.UpdateMailingListsForUser(subscriber.ID, subscriber.SubscribedLists, ListSubscriberType.Subscriber, true);
 				_subscriberMailingListRepository.BulkInsertMappings(mappings);
 
 				// Save the fields
@@ -1217,7 +1217,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 
 			// The subscribe success message for the list is returned whether or not any row was
 			// updated.
-			return _systemMessageRepository.GetSystemMessage(listId, SystemMessageType.SubscribeSuccess).Value;
+			return _systemMessageRepository.GetSystemMessage(listId, SystemMessageType.SubscribeMessage).Value;
 		}
 
 		/// <summary>Increases the bounce count for the subscriber by the specified bounce address and return it's id</summary>

@@ -444,41 +444,41 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
         {
             switch (type)
             {
-                case SystemMessageType.Unsubscribe:
+                case SystemMessageType.UnsubscribeEmail:
                     return LoadByListAndName(listId, "unsubscribeemail");
-                case SystemMessageType.ListDisabled:
+                case SystemMessageType.DisabledListEmail:
                     return LoadByListAndName(listId, "disabledlistemail");
-                case SystemMessageType.InvalidPassword:
+                case SystemMessageType.InvalidListPassword:
                     return LoadByListAndName(listId, "invalidlistpasswordemail");
-                case SystemMessageType.MaxMessageSize:
+                case SystemMessageType.MaxMessageSizeExceeded:
                     return LoadByListAndName(listId, "maxmessagesizeexceededemail");
-                case SystemMessageType.InsufficientPermissions:
+                case SystemMessageType.InsufficientPostingPrivleges:
                     return LoadByListAndName(listId, "insufficientpostingpermissionemail");
-                case SystemMessageType.Help:
+                case SystemMessageType.HelpMessage:
                     return LoadByListAndName(listId, "helpmessage");
-                case SystemMessageType.Subscribe:
+                case SystemMessageType.SubscribeMessage:
                     return LoadByListAndName(listId, "subscribe");
                 case SystemMessageType.PrivateList:
                     return LoadByListAndName(listId, "privatelist");
-                case SystemMessageType.ListResposne:
+                case SystemMessageType.ListCommand:
                     return LoadByListAndName(listId, "listcommandresponse");
-                case SystemMessageType.NoList:
+                case SystemMessageType.NoListCommand:
                     return LoadByListAndName(listId, "nolistcommand");
-                case SystemMessageType.ListOfLists:
+                case SystemMessageType.ListOfListsCommand:
                     return LoadByListAndName(listId, "listoflists");
-                case SystemMessageType.HelpAppend:
+                case SystemMessageType.HelpResponse:
                     return LoadByListAndName(listId, "help");
                 case SystemMessageType.FailedToSetDigestMode:
                     return LoadByListAndName(listId, "failedtosetdigestmode");
-                case SystemMessageType.SetDigestMode:
+                case SystemMessageType.DigestModeSet:
                     return LoadByListAndName(listId, "setdigestmode");
                 case SystemMessageType.FailedToSetStandardMode:
                     return LoadByListAndName(listId, "failedtosetstandardmode");
                 case SystemMessageType.SetStandardMode:
                     return LoadByListAndName(listId, "setstandardmode");
-                case SystemMessageType.ListFooter:
+                case SystemMessageType.Footer:
                     return LoadByListAndName(listId, "footer");
-                case SystemMessageType.ListHeader:
+                case SystemMessageType.Header:
                     return LoadByListAndName(listId, "header");
                 case SystemMessageType.DigestFooter:
                     return LoadByListAndName(listId, "digestfooter");

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using EvbeDex.MailStore.Data.SQLite;
 using System.Data;
-using EvbeDex.MailStore.Data.SQLite.Helpers;
 
 namespace EvbeDex.ZallaLio.MailStore.MailingLists.StoreMigrations
 {

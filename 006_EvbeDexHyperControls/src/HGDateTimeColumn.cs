@@ -1,0 +1,30 @@
+using System;
+using System.Web;
+using System.Web.UI;
+
+namespace EvbeDex.HyperControls
+{
+    /// <summary>
+    /// A date and time, formatted with DataFormatString (else the short date and time); a
+    /// missing value, or with DashOnZero DateTime.MinValue, shows the dash.
+    /// </summary>
+    public class HGDateTimeColumn : HGDataColumn
+    {
+        public bool DashOnZero;
+
+        public HGDateTimeColumn(string DataField, string HeaderText) : base(DataField, HeaderText)
+        {
+        }
+
+        public override string RenderedString(object dataItem, string gridname, int rowNum)
+        {
+            object value = DataBinder.GetPropertyValue(dataItem, DataField);
+            if (value == null || value == DBNull.Value || (DashOnZero && value is DateTime && (DateTime)value == DateTime.MinValue))
+                return DashString;
+            string text = value is DateTime && string.IsNullOrEmpty(DataFormatString)
+                ? ((DateTime)value).ToString("g")
+                : string.Format(string.IsNullOrEmpty(DataFormatString) ? "{0}" : DataFormatString, value);
+            return HtmlEncode ? HttpUtility.HtmlEncode(text) : text;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace EvbeDex.Web.WebControls
+{
+    public delegate void MenuClickedEventHandler(object sender, MenuClickedEventArgs args);
+}

@@ -1,0 +1,13 @@
+namespace EvbeDex.ZallaLio.RelayServer
+{
+    public enum BounceReason
+    {
+        RecipientDoesNotExist,
+        RecipientRefusedBySmtpServer,
+        RejectedByRecipient,
+        FailedAllAttempts,
+        SizeLimitExceeded,
+        DomainSizeLimitExceeded,
+        MailboxSizeLimitExceeded
+    }
+}

@@ -1,0 +1,9 @@
+namespace EvbeDex.ZallaLio.RelayServer
+{
+    public enum CompletionResult
+    {
+        Delivered,
+        Bounced,
+        Deleted
+    }
+}

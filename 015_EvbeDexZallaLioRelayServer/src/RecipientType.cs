@@ -1,0 +1,8 @@
+namespace EvbeDex.ZallaLio.RelayServer
+{
+    public enum RecipientType
+    {
+        Local,
+        Remote
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    /// <summary>
+    /// The admin rights of a user as they cross the remoting boundary (the mail store keeps them
+    /// in SecurityFlags).
+    /// </summary>
+    [Serializable]
+    public class SecurityFlagsData
+    {
+        public static SecurityFlagsData BasicUser = new SecurityFlagsData(false, false);
+        public static SecurityFlagsData BasicDomainAdmin = new SecurityFlagsData(false, true);
+
+        public SecurityFlagsData()
+        {
+        }
+
+        public SecurityFlagsData(bool isSystemAdmin, bool isDomainAdmin)
+        {
+            IsSystemAdmin = isSystemAdmin;
+            IsDomainAdmin = isDomainAdmin;
+        }
+
+        public bool IsSystemAdmin { get; set; }
+
+        public bool IsDomainAdmin { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    /// <summary>
+    /// Open connections to one server from one address, as Servers.GetConnectionInfoByIP counts
+    /// them. Sorted by connected address.
+    /// </summary>
+    [Serializable]
+    public class ServerConnection : IComparable
+    {
+        public string connectedName = "";
+        public int count;
+        public bool isSSL;
+        public int port;
+
+        public int CompareTo(object obj)
+        {
+            return string.Compare(connectedName, ((ServerConnection)obj).connectedName, StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}

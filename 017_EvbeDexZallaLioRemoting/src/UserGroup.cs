@@ -1,0 +1,29 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    /// <summary>
+    /// A domain's user group as it crosses the remoting boundary: its guid, name and the user
+    /// names in it.
+    /// </summary>
+    [Serializable]
+    public class UserGroup
+    {
+        public string guid = "";
+        public string name = "";
+        public string[] userNames = new string[0];
+        public bool isProtected;
+
+        public UserGroup()
+        {
+        }
+
+        public UserGroup(string guid, string name, string[] userNames, bool isProtected)
+        {
+            this.guid = guid;
+            this.name = name;
+            this.userNames = userNames;
+            this.isProtected = isProtected;
+        }
+    }
+}

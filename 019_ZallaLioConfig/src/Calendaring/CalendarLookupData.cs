@@ -1,0 +1,107 @@
+using System;
+using System.Globalization;
+using System.Xml;
+
+namespace ZallaLio.Config.Calendaring
+{
+    /// <summary>
+    /// Defines calendar lookup data for a single calendar
+    /// </summary>
+    [Serializable]
+    public class CalendarLookupData
+    {
+        /// <summary>
+        /// The guid of the lookup data
+        /// </summary>
+        public string guid = "";
+
+        /// <summary>
+        /// The userName of the authenticating user
+        /// </summary>
+        public string userName = "";
+
+        /// <summary>
+        /// The password of the authenticating user
+        /// </summary>
+        public string password = "";
+
+        /// <summary>
+        /// The name of the calendar
+        /// </summary>
+        public string calendarName = "";
+
+        /// <summary>
+        /// The owner of the calendar being shared
+        /// </summary>
+        public string shareOwner = "";
+
+        /// <summary>
+        /// The type of calendar: MailAccount, PublishedCalendar, SharedCalendar
+        /// </summary>
+        public string type = "";
+
+        /// <summary>
+        /// The last accessed time; DateTime.MinValue stands for never accessed.
+        /// </summary>
+        public DateTime lastAccessed = DateTime.MinValue;
+
+        /// <summary>
+        /// Reads from just after a Calendar start element through its end element. A date that
+        /// fails to parse leaves lastAccessed at DateTime.MinValue.
+        /// </summary>
+        public static CalendarLookupData LoadFromXml(XmlTextReader reader)
+        {
+            CalendarLookupData lookup = new CalendarLookupData();
+            string curElement = "";
+            while (reader.Read())
+            {
+                if (reader.NodeType == XmlNodeType.EndElement && reader.Name.ToLowerInvariant() == "calendar")
+                    break;
+
+                if (reader.NodeType == XmlNodeType.Element)
+                    curElement = reader.Name;
+                else if (reader.NodeType == XmlNodeType.Text)
+                {
+                    switch (curElement.ToLowerInvariant())
+                    {
+                        case "guid":
+                            lookup.guid = reader.Value;
+                            break;
+                        case "username":
+                            lookup.userName = reader.Value;
+                            break;
+                        case "password":
+                            lookup.password = reader.Value;
+                            break;
+                        case "calendarname":
+                            lookup.calendarName = reader.Value;
+                            break;
+                        case "shareowner":
+                            lookup.shareOwner = reader.Value;
+                            break;
+                        case "type":
+                            lookup.type = reader.Value;
+                            break;
+                        case "lastaccessed":
+                            DateTime.TryParse(reader.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out lookup.lastAccessed);
+                            break;
+                    }
+                }
+            }
+            return lookup;
+        }
+
+        public void SaveToXml(XmlTextWriter writer)
+        {
+            writer.WriteStartElement("Calendar");
+            writer.WriteElementString("Guid", guid);
+            writer.WriteElementString("UserName", userName);
+            writer.WriteElementString("Password", password);
+            writer.WriteElementString("CalendarName", calendarName);
+            writer.WriteElementString("ShareOwner", shareOwner);
+            writer.WriteElementString("Type", type);
+            writer.WriteElementString("LastAccessed", lastAccessed.ToString(CultureInfo.InvariantCulture));
+            writer.WriteEndElement();
+        }
+    }
+}

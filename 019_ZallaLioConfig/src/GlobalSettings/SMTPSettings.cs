@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using ZallaLio.Config.SMTP;
+
+namespace ZallaLio.Config.GlobalSettings
+{
+    /// <summary>
+    /// Settings of the SMTP listener: relaying, timeouts, limits, banner and the submission port.
+    /// Timeouts are in seconds except smtpSessionTimeout, which is in minutes.
+    /// </summary>
+    [Serializable]
+    public class SMTPSettings
+    {
+        public RelayOption relayOption = RelayOption.LocalUsers;
+        public string relayGateway = "";
+        public bool EnforceSMTPAuth = false;
+        public bool smtpAuthBypassRelay = true;
+        public List<SMTPAuthBypassItem> smtpAuthBypassList = new List<SMTPAuthBypassItem>();
+        public bool smtpNoAuthLogin = false;
+        public int maxSmtpThreads = 0;
+        public bool smtpSessionTimeoutEnabled = false;
+        public int smtpSessionTimeout = 15;
+        public int smtpCommandIdleTimeout = 0;
+        public int smtpMaxBadCommands = 0;
+        public int smtpMaxHopCount = 20;
+        public int MaxBadConsecutiveRecipients = 20;
+        public bool smtpEnableVrfy = false;
+        public bool smtpEnableExpn = false;
+        public string smtpBanner = "";
+        public int smtpResponseCode_mailboxSizeExceeded = 552;
+        public bool disableReceivedAppend = false;
+        public bool validateAllCerts = false;
+        public bool SubEnabled = false;
+        public string SubPortIP = "";
+        public int SubPort = 587;
+    }
+}

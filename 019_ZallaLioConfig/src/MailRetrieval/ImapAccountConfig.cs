@@ -1,0 +1,50 @@
+using System;
+using System.Xml;
+
+namespace ZallaLio.Config.MailRetrieval
+{
+    /// <summary>
+    /// An IMAP account whose mail is retrieved into a user's mailbox.
+    /// </summary>
+    [Serializable]
+    public class ImapAccountConfig : BaseMailAccountConfig<ImapAccountConfig>
+    {
+        public ImapAccountConfig() : base()
+        {
+            ServerPort = 143;
+        }
+
+        public static MailboxImportItem ImportCapabilities
+        {
+            get { return MailboxImportItem.Email; }
+        }
+
+        public override void SaveToXml(XmlTextWriter xmlWriter)
+        {
+            xmlWriter.WriteStartElement("ImapAccount");
+            SaveBaseInformation(xmlWriter);
+            xmlWriter.WriteEndElement();
+        }
+
+        /// <summary>
+        /// Reads from just after the ImapAccount start element through its end element.
+        /// </summary>
+        public static ImapAccountConfig LoadFromXml(XmlTextReader xmlReader)
+        {
+            ImapAccountConfig accountConfig = new ImapAccountConfig();
+
+            string currentTag = "";
+            while (xmlReader.Read())
+            {
+                if (xmlReader.NodeType == XmlNodeType.EndElement && xmlReader.Name.ToLowerInvariant() == "imapaccount")
+                    break;
+
+                if (xmlReader.NodeType == XmlNodeType.Element)
+                    currentTag = xmlReader.Name;
+                else if (xmlReader.NodeType == XmlNodeType.Text)
+                    LoadBaseValue(currentTag, xmlReader.Value.Trim(), ref accountConfig);
+            }
+            return accountConfig;
+        }
+    }
+}

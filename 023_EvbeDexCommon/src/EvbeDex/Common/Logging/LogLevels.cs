@@ -1,0 +1,14 @@
+namespace EvbeDex.Common.Logging
+{
+    /// <summary>
+    /// How important a log line is, least first. A <see cref="Log"/> writes the lines at or above
+    /// its own level.
+    /// </summary>
+    public enum LogLevels
+    {
+        Verbose = 0,
+        Information = 1,
+        Warning = 2,
+        Error = 3
+    }
+}

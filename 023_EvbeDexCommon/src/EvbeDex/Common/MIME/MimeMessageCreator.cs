@@ -1,0 +1,41 @@
+using System;
+using System.Text;
+using EvbeDex.Common.Text;
+
+namespace EvbeDex.Common.MIME
+{
+    /// <summary>
+    /// A whole message to write: a <see cref="MimePart"/> with the message headers in front.
+    /// A subject that is not ASCII is written as encoded-words.
+    /// </summary>
+    public class MimeMessageCreator : MimePart
+    {
+        public string To = string.Empty;
+        public string From = string.Empty;
+        public string Subject = string.Empty;
+        public string Date = string.Empty;
+
+        public MimeMessageCreator(string contentType, string contentSubtype)
+            : base(contentType, contentSubtype)
+        {
+        }
+
+        public MimeMessageCreator(string contentType, string contentSubtype, int codePage, MIMETransferEncoding transferEncoding)
+            : base(contentType, contentSubtype, codePage, transferEncoding)
+        {
+        }
+
+        public override string ToString()
+        {
+            var sb = new StringBuilder();
+            sb.Append("From: ").Append(From).Append("\r\n");
+            sb.Append("To: ").Append(To).Append("\r\n");
+            sb.Append("Subject: ").Append(EvbeDex.Common.Text.Encoder.EncodeHeaderString(Subject ?? string.Empty, Encoding.UTF8.CodePage, "Subject: ").text).Append("\r\n");
+            if (GetHeader("Date") == null)
+                sb.Append("Date: ").Append(Date.Length > 0 ? Date : Rfc822DateTime.ToString(DateTime.Now)).Append("\r\n");
+            sb.Append("MIME-Version: 1.0\r\n");
+            sb.Append(base.ToString());
+            return sb.ToString();
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace EvbeDex.DNS
+{
+    public delegate void DnsLogDelegate(string logText);
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+
+namespace EvbeDex.Events
+{
+    /// <summary>
+    /// An action a hook runs, named by the Id it was registered under. A constrained action runs
+    /// at most once per ConstraintFrequency for each value of the ConstraintKey argument.
+    /// </summary>
+    [Serializable]
+    public class EventAction
+    {
+        public string Id = "";
+        public string Name = "";
+        public List<ActionInput> Inputs = new List<ActionInput>();
+        public EventRequirements Requires = EventRequirements.None;
+        public bool Constrained;
+        public string ConstraintKey = "";
+        public TimeSpan ConstraintFrequency = TimeSpan.Zero;
+
+        public EventAction()
+        {
+        }
+
+        public EventAction(string id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
+
+        public ActionInput LastInput
+        {
+            get { return Inputs.Count == 0 ? null : Inputs[Inputs.Count - 1]; }
+        }
+
+        public EventAction Clone()
+        {
+            EventAction copy = (EventAction)MemberwiseClone();
+            copy.Inputs = new List<ActionInput>();
+            foreach (ActionInput input in Inputs)
+                copy.Inputs.Add(input.Clone());
+            return copy;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace EvbeDex.Events
+{
+    public delegate void EventLoggerDelegate(string operationLog, int logLevel);
+}

@@ -1,0 +1,4 @@
+namespace EvbeDex.Events
+{
+    public delegate EventManagerHooks LoadHooksDelegate();
+}

@@ -1,0 +1,120 @@
+using System;
+using EvbeDex.LicensingEx.Storage.ActivationDetails;
+
+namespace EvbeDex.LicensingEx
+{
+    /// <summary>
+    /// The licence read from the stored activation string. This build holds no vendor key, so it
+    /// can verify no activation string: every licence reads as not activated, with no key, no
+    /// sites and no add-ons, and Activate always refuses. An empty licence key still gives the
+    /// free edition, which the settings grant without a licence (GlobalSettings.Activation).
+    /// </summary>
+    public class License
+    {
+        public static event LicenseLogDelegate logDelegate;
+
+        private readonly string activation;
+        private readonly LicenseDetails details = new LicenseDetails();
+
+        public License(string activation)
+        {
+            this.activation = activation ?? "";
+        }
+
+        public LicenseDetails Details
+        {
+            get { return details; }
+        }
+
+        public string LicenseKey
+        {
+            get { return ""; }
+        }
+
+        public string FunctionalityKey
+        {
+            get { return ""; }
+        }
+
+        public string MachineName
+        {
+            get { return ""; }
+        }
+
+        public bool IsActivated
+        {
+            get { return false; }
+        }
+
+        public DateTime ExpirationDate
+        {
+            get { return DateTime.MinValue; }
+        }
+
+        public bool IsExpired
+        {
+            get { return ExpirationDate < DateTime.Now; }
+        }
+
+        public LicensePurchaseType LicensePurchaseType
+        {
+            get { return LicensePurchaseType.None; }
+        }
+
+        /// <summary>
+        /// Domains the licence allows; 0 without a licence.
+        /// </summary>
+        public int MaxSites
+        {
+            get { return 0; }
+        }
+
+        /// <summary>
+        /// The activation string this licence was read from.
+        /// </summary>
+        public string EncryptedActivationKey
+        {
+            get { return activation; }
+        }
+
+        public AddOnDetails ActiveSyncAddon
+        {
+            get { return null; }
+        }
+
+        public AddOnDetails CommtouchAntiSpamAddon
+        {
+            get { return null; }
+        }
+
+        public AddOnDetails CommtouchAntiVirusAddon
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// The activation server's address; the second one is the fallback.
+        /// </summary>
+        public static string GetActivationUrl(bool primary)
+        {
+            return primary ? "https://activation.vendor.example/Services/Activation.asmx" : "https://activation2.vendor.example/Services/Activation.asmx";
+        }
+
+        /// <summary>
+        /// Always refuses: no activation server is reachable from this build and no key is
+        /// accepted.
+        /// </summary>
+        public ActivationResult Activate(string url, ActivationInputs inputs)
+        {
+            Log("Activation of key '" + (inputs == null ? "" : inputs.LicenseKey) + "' refused: activation is not available.");
+            return new ActivationResult { Result = false, Message = "Activation is not available." };
+        }
+
+        private static void Log(string text)
+        {
+            LicenseLogDelegate handler = logDelegate;
+            if (handler != null)
+                handler(text);
+        }
+    }
+}

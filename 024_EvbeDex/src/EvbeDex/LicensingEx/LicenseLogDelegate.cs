@@ -1,0 +1,4 @@
+namespace EvbeDex.LicensingEx
+{
+    public delegate void LicenseLogDelegate(string operationLog);
+}

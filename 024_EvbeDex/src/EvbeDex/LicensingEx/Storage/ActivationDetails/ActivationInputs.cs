@@ -1,0 +1,17 @@
+using System;
+
+namespace EvbeDex.LicensingEx.Storage.ActivationDetails
+{
+    /// <summary>
+    /// What an activation request sends.
+    /// </summary>
+    public class ActivationInputs
+    {
+        public string AuthEmail = "";
+        public string AuthToken = "";
+        public string LicenseKey = "";
+        public string MasterProductName = "";
+        public Version ProductVersion;
+        public bool IsReactivation;
+    }
+}

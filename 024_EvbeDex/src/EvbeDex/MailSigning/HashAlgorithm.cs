@@ -1,0 +1,8 @@
+namespace EvbeDex.MailSigning
+{
+    public enum HashAlgorithm
+    {
+        Sha1 = 0,
+        Sha256 = 1
+    }
+}

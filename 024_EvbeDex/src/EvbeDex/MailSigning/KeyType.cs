@@ -1,0 +1,7 @@
+namespace EvbeDex.MailSigning
+{
+    public enum KeyType
+    {
+        TypeRsa = 0
+    }
+}

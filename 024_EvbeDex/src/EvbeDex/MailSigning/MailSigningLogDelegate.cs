@@ -1,0 +1,4 @@
+namespace EvbeDex.MailSigning
+{
+    public delegate void MailSigningLogDelegate(string logLine);
+}

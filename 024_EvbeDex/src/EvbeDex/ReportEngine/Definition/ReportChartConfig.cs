@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+
+namespace EvbeDex.ReportEngine.Definition
+{
+    /// <summary>
+    /// A chart of a report: its type, the label column, the plotted columns and their colours.
+    /// </summary>
+    [Serializable]
+    public class ReportChartConfig
+    {
+        public string ChartType = "";
+        public string LabelCol = "";
+        public string Sort = "";
+        public string SortOrder = "ASC";
+        public DataItemList YDataItem = new DataItemList();
+        public List<string> YValueColor = new List<string>();
+
+        public ReportChartConfig Clone()
+        {
+            ReportChartConfig copy = (ReportChartConfig)MemberwiseClone();
+            copy.YDataItem = YDataItem.Clone();
+            copy.YValueColor = new List<string>(YValueColor);
+            return copy;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace EvbeDex.ReportEngine
+{
+    public delegate void ReportQueryEventHandler(object sender, ReportQueryEventArgs args);
+}

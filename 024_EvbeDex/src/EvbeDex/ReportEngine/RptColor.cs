@@ -1,0 +1,10 @@
+using System;
+
+namespace EvbeDex.ReportEngine
+{
+    [Serializable]
+    public class RptColor
+    {
+        public string DatColorHex = "";
+    }
+}

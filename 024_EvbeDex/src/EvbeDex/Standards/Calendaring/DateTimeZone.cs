@@ -1,0 +1,41 @@
+using System;
+
+namespace EvbeDex.Standards.Calendaring
+{
+    /// <summary>
+    /// A date-time with the zone it is written in: "UTC", a TZID, or "LOCAL" (floating).
+    /// DateTime.MinValue means the value is not set.
+    /// </summary>
+    [Serializable]
+    public class DateTimeZone
+    {
+        public DateTime Value;
+        public string TimeZoneId;
+        public bool IsDateOnly;
+
+        public DateTimeZone(DateTime value, string timeZoneId)
+        {
+            Value = value;
+            TimeZoneId = timeZoneId ?? "LOCAL";
+        }
+
+        public bool IsSet
+        {
+            get { return Value != DateTime.MinValue; }
+        }
+
+        public bool IsUtc
+        {
+            get { return string.Equals(TimeZoneId, "UTC", StringComparison.OrdinalIgnoreCase); }
+        }
+
+        /// <summary>
+        /// The value in the user's local time: a UTC value moved by the user's bias, any other
+        /// value as written.
+        /// </summary>
+        public DateTime ToLocal(TimeSpan bias)
+        {
+            return IsUtc ? Value.Add(bias) : Value;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Nevron charting library (Nevron .NET Vision: NChart, NChartServer, GraphicsCore,
+// Utility), which cannot be had. Only the members EvbeDex.Web.ChartHelper calls; charts are drawn with
+// System.Drawing.
+
+namespace Nevron.NChart
+{
+    public enum AppearanceLineMode
+    {
+        NeverUserSeriesLineStyle
+    }
+}

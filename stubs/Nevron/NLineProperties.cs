@@ -1,0 +1,15 @@
+// Stand-in for the Nevron charting library (Nevron .NET Vision: NChart, NChartServer, GraphicsCore,
+// Utility), which cannot be had. Only the members EvbeDex.Web.ChartHelper calls; charts are drawn with
+// System.Drawing.
+
+using System.Drawing;
+
+namespace Nevron.GraphicsCore
+{
+    public class NLineProperties
+    {
+        public Color Color = Color.Black;
+        public LinePattern Pattern = LinePattern.Solid;
+        public int Width = 1;
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the Nevron charting library (Nevron .NET Vision: NChart, NChartServer, GraphicsCore,
+// Utility), which cannot be had. Only the members EvbeDex.Web.ChartHelper calls; charts are drawn with
+// System.Drawing.
+
+using System.Collections.Generic;
+
+namespace Nevron.NChartServer
+{
+    public class NServerConfiguration
+    {
+        public NGeneralSettings GeneralSettings = new NGeneralSettings();
+        public List<object> Responses = new List<object>();
+    }
+}

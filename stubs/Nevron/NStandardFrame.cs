@@ -1,0 +1,13 @@
+// Stand-in for the Nevron charting library (Nevron .NET Vision: NChart, NChartServer, GraphicsCore,
+// Utility), which cannot be had. Only the members EvbeDex.Web.ChartHelper calls; charts are drawn with
+// System.Drawing.
+
+using Nevron.GraphicsCore;
+
+namespace Nevron.NChartServer
+{
+    public class NStandardFrame
+    {
+        public NLineProperties Border = new NLineProperties();
+    }
+}

@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.MailStore.MailingLists;
+using EvbeDex.ZallaLio.MailStore.MailingLists.Data;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.MailStore
+{
+	// The store's own jobs through Mailman: domains and users on disk, logins, Inbox messages,
+	// the mailing list database. Mailman is one per process, so these tests share the servers'
+	// store (its mail root under the temp folder) and make their own domain in it.
+	[Collection("Servers")]
+	public class MailStoreTests
+	{
+		private const string DomainName = "store.test";
+		private readonly ServerStore store;
+
+		public MailStoreTests(ServerStore store)
+		{
+			this.store = store;
+			Domain domain;
+			if (!store.Mailman.GetDomain(DomainName, out domain))
+			{
+				Assert.True(store.Mailman.AddDomain(DomainName, Path.Combine(store.Root, "Domains", DomainName)));
+				Assert.True(store.Mailman.AddUser(DomainName, "dave", "dave-pw", "Dave Example", SecurityFlags.BasicUser, false, 0, ""));
+			}
+		}
+
+		[Fact]
+		public void DomainAndUserAreFoundAfterReloadFromDisk()
+		{
+			Assert.True(store.Mailman.AddUser(DomainName, "erin", "erin-pw", "Erin Example", SecurityFlags.BasicDomainAdmin, false, 25, "desk"));
+
+			store.Mailman.UnloadDomain(DomainName);
+			Domain gone;
+			Assert.False(store.Mailman.GetDomain(DomainName, out gone));
+			store.Mailman.LoadDomain(DomainName);
+
+			User user;
+			Assert.True(store.Mailman.GetUser("erin@" + DomainName, out user));
+			Assert.Equal("erin", user.UserName);
+			Assert.Equal("erin-pw", user.Password);
+			Assert.Equal(25, user.maxMailboxSize);
+			Assert.True(user.Security.isDomainAdmin);
+			Assert.Equal("erin@" + DomainName, user.ContactInformation.EmailAddress);
+			Assert.False(store.Mailman.GetUser("nobody@" + DomainName, out user));
+		}
+
+		[Fact]
+		public void LoginChecksThePassword()
+		{
+			User user;
+			Assert.True(store.Mailman.Login("dave@" + DomainName, "dave-pw", out user));
+			Assert.Equal("dave", user.UserName);
+
+			Assert.False(store.Mailman.Login("dave@" + DomainName, "wrong", out user));
+			Assert.Null(user);
+			Assert.False(store.Mailman.Login("dave@nowhere.test", "dave-pw", out user));
+		}
+
+		[Fact]
+		public void InboxMessageIsReadBackWithItsFlags()
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager("dave@" + DomainName, out mm));
+			string subject = "Hello " + Guid.NewGuid().ToString("N");
+			string text = "From: sender@remote.test\r\nTo: dave@" + DomainName + "\r\nSubject: " + subject + "\r\n\r\nBody line\r\n";
+			mm.AddMessage(ref text, "Inbox", false);
+
+			MailMessage found = mm.Inbox.MessageArr.Find(m => m.Header["subject"] == subject);
+			Assert.NotNull(found);
+			Assert.True(found.Flags.isRecent);
+			Assert.False(found.Flags.isSeen);
+			Assert.True(found.Contains("BODY LINE"));
+			Assert.False(found.Contains("not in the message"));
+		}
+
+		[Fact]
+		public void MailingListDatabaseIsCreatedWithItsSchemaVersion()
+		{
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(DomainName, out domain));
+			string path = Path.Combine(store.Root, "lists-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(path);
+
+			var upgrader = new MailingListDatabaseUpgrader(path, domain);
+			Assert.False(upgrader.DoesDBExistAndHaveTables());
+			long version = upgrader.CreateOrUpdateDatabaseIfNecessary();
+
+			Assert.Equal(upgrader.GetCurrentVersion(), version);
+			Assert.True(upgrader.DoesDBExistAndHaveTables());
+			Assert.Equal(version, new DBMetadataRepository(path).GetDatabaseVersion());
+			// Run again, the database is left as it is.
+			Assert.Equal(version, upgrader.CreateOrUpdateDatabaseIfNecessary());
+		}
+	}
+}

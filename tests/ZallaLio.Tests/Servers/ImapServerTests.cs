@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using EvbeDex.ZallaLio.MailStore;
+using TcpServerLib.Pooled;
+using Xunit;
+
+namespace ZallaLio.Tests.Servers
+{
+	// The IMAP listener as MailServer.StartIMAPServer builds it, on 127.0.0.1 and a free port.
+	[Collection("Servers")]
+	public class ImapServerTests : IDisposable
+	{
+		private readonly ServerStore store;
+		private readonly PooledIMAPServer server;
+		private readonly int port = ServerStore.FreePort();
+
+		public ImapServerTests(ServerStore store)
+		{
+			this.store = store;
+			GlobalSettings settings = store.Mailman.settings;
+			server = new PooledIMAPServer(new PooledTcpServerSettings()
+			{
+				name = "imap",
+				processingThreads = settings.IMAPSettings.imapConnections,
+				logFilePath = Path.Combine(settings.PathSettings.logPath, "imapLog.log")
+			});
+			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
+			server.Start();
+			ServerStore.WaitUntil(() => server.IsRunning);
+		}
+
+		// Sends a tagged command and returns its untagged lines and the tagged OK that ends them.
+		private static List<string> Ok(LineClient c, string tag, string command)
+		{
+			c.Send(tag + " " + command);
+			List<string> lines = c.ReadUntil(l => l.StartsWith(tag + " "));
+			Assert.StartsWith(tag + " OK", lines.Last());
+			return lines;
+		}
+
+		[Fact]
+		public void SessionReadsFlagsCopiesAndExpunges()
+		{
+			store.AddInboxMessage("carol", "first", "one");
+			store.AddInboxMessage("carol", "second", "two");
+
+			using (LineClient c = new LineClient(port))
+			{
+				Assert.StartsWith("* OK", c.ReadLine());
+				Ok(c, "a1", "LOGIN carol@" + ServerStore.Domain + " carol-pw");
+				Assert.Contains(Ok(c, "a2", "LIST \"\" \"*\""), l => l.StartsWith("* LIST") && l.ToUpperInvariant().Contains("INBOX"));
+				Assert.Contains("* 2 EXISTS", Ok(c, "a3", "SELECT INBOX"));
+				Assert.Contains(Ok(c, "a4", "FETCH 1 (BODY[HEADER.FIELDS (SUBJECT)])"), l => l.Contains("Subject: first"));
+				Assert.Contains(Ok(c, "a5", "STORE 1 +FLAGS (\\Seen)"), l => l.Contains("\\Seen"));
+				Ok(c, "a6", "CREATE Archive");
+				Ok(c, "a7", "COPY 2 Archive");
+				Ok(c, "a8", "STORE 2 +FLAGS (\\Deleted)");
+				Assert.Contains("* 2 EXPUNGE", Ok(c, "a9", "EXPUNGE"));
+				Assert.Contains("* SEARCH 1", Ok(c, "a10", "SEARCH SEEN"));
+				Assert.Contains(Ok(c, "a11", "LOGOUT"), l => l.StartsWith("* BYE"));
+			}
+
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager("carol@" + ServerStore.Domain, out mm));
+			Assert.Equal(1, mm.Inbox.MessageArr.Count());
+			Assert.Equal(1, mm.GetMailbox("Archive").MessageArr.Count());
+		}
+
+		[Fact]
+		public void WrongPasswordIsRefused()
+		{
+			using (LineClient c = new LineClient(port))
+			{
+				Assert.StartsWith("* OK", c.ReadLine());
+				Assert.StartsWith("b1 NO", c.Command("b1 LOGIN carol@" + ServerStore.Domain + " wrong"));
+			}
+		}
+
+		public void Dispose()
+		{
+			server.Stop();
+			server.KillSessions();
+		}
+	}
+}
