@@ -3986,7 +3986,7 @@ namespace EvbeDex.ZallaLio
                     if (mailman.activationLog != null)
                     {
                         // Do not localize this string
-                        mailman.activationLog.Add("License deactivated due to beta expiration on " + betaExpirationTime.ToString(), global::ZallaLio.Config.Logging.LogLevels.Error);
+                        mailman.activationLog.Add("License deactivated due to beta expiration on " + betaExpirationTime.ToString(), global::ZallaLio.Config.Logging.LogLevels.Exception);
                     }
                 }
             }
@@ -4386,11 +4386,11 @@ namespace EvbeDex.ZallaLio
             // falls back to the end of the day.
             switch (step)
             {
-                case StatisticData2Step.Hour:
+                case StatisticData2Step.Hourly:
                     return new DateTime(includedDate.Year, includedDate.Month, includedDate.Day, includedDate.Hour, 59, 59);
-                case StatisticData2Step.Day:
+                case StatisticData2Step.Daily:
                     return new DateTime(includedDate.Year, includedDate.Month, includedDate.Day, 23, 59, 59);
-                case StatisticData2Step.Week:
+                case StatisticData2Step.Weekly:
                     //go until this saturday
                     DateTime saturday = includedDate;
                     while (saturday.DayOfWeek != DayOfWeek.Saturday)
@@ -4399,12 +4399,12 @@ namespace EvbeDex.ZallaLio
                     }
                     //we need one second before midnight, but daylight saving time can mess this up, so we need to be at least on the saturday for the hours already
                     return new DateTime(saturday.Year, saturday.Month, saturday.Day, 23, 59, 5);
-                case StatisticData2Step.Month:
+                case StatisticData2Step.Monthly:
                     DateTime firstDayOfTheMonth = new DateTime(includedDate.Year, includedDate.Month, 1, 0, 0, 0);
                     firstDayOfTheMonth = firstDayOfTheMonth.AddMonths(1);
                     firstDayOfTheMonth = firstDayOfTheMonth.AddSeconds(-1); //put us back one second from the end the last day of the month;
                     return firstDayOfTheMonth;
-                case StatisticData2Step.Quarter:
+                case StatisticData2Step.Quarterly:
                     DateTime currentMonth = new DateTime(includedDate.Year, includedDate.Month, 1, 0, 0, 0);
                     while (currentMonth.Month % 3 != 0)
                     {

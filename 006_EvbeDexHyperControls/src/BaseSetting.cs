@@ -117,14 +117,19 @@ namespace EvbeDex.HyperControls
         protected override void OnPreRender(EventArgs e)
         {
             // The container sets the label options in its own pre-render, just before this one.
-            string label = LabelString;
-            if (label.HasValue() && !colLabel.HasControls())
-                colLabel.Text = label;
-            colLabel.Visible = ShowLabelColumn;
-            if (ShowLabelColumn)
+            // Settings that lay out their own row (no label cell) get a setting cell across both
+            // columns.
+            bool hasLabelCell = Controls.Contains(colLabel);
+            if (hasLabelCell)
+            {
+                string label = LabelString;
+                if (label.HasValue() && !colLabel.HasControls())
+                    colLabel.Text = label;
+                colLabel.Visible = ShowLabelColumn;
+            }
+            if (hasLabelCell && ShowLabelColumn)
             {
                 colSetting.CssClass = "Setting";
-                colSetting.ColumnSpan = 0;
             }
             else
             {

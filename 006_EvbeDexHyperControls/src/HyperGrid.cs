@@ -214,8 +214,20 @@ namespace EvbeDex.HyperControls
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            if (Page != null)
-                Page.ClientScript.GetPostBackEventReference(this, string.Empty);
+            if (Page == null)
+                return;
+            Page.ClientScript.GetPostBackEventReference(this, string.Empty);
+            // A click selects a row (posted back as SelectedRow and SelectedIndex) and shows its
+            // preview; the delete key calls DeleteKeyCallback.
+            ClientScriptProxy.Current.RegisterStartupScript(this, GetType(), ClientID + "_select",
+                "(function(){var g=document.getElementById('" + ClientID + "');if(!g)return;g.tabIndex=0;"
+                + "g.addEventListener('click',function(e){var r=e.target.closest('tr[data-id]');if(!r)return;"
+                + "g.querySelector('input[name$=\"$selected\"]').value=r.getAttribute('data-id');"
+                + "g.querySelector('input[name$=\"$selectedindex\"]').value=r.sectionRowIndex;"
+                + (string.IsNullOrEmpty(PreviewPaneCallback) ? "" : "if(window." + PreviewPaneCallback + ")" + PreviewPaneCallback + "(r.getAttribute('data-url'));")
+                + "});"
+                + (string.IsNullOrEmpty(DeleteKeyCallback) ? "" : "g.addEventListener('keydown',function(e){if(e.keyCode==46&&window." + DeleteKeyCallback + "){" + DeleteKeyCallback + "();e.preventDefault();}});")
+                + "})();\r\n", true);
         }
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)

@@ -35,7 +35,7 @@ namespace EvbeDex.HyperControls
 
         protected override void OnPreRender(EventArgs e)
         {
-            colSetting.ColumnSpan = 2;
+            base.OnPreRender(e);
             colSetting.CssClass = Mode == Modes.Subheader ? "SettingsSubheader" : "SettingsHeader";
             colSetting.Text = LabelResourceID.HasValue() ? GlobalString(LabelResourceID) : LabelText;
         }

@@ -10,6 +10,7 @@ using Nevron.Utility;
 using System.IO;
 using System.Drawing;
 using System.Globalization;
+using EvbeDex.Common;
 
 namespace EvbeDex.Web
 {

@@ -35,10 +35,10 @@ namespace EvbeDex.ZallaLio.RelayServer
         /// </summary>
         public static bool CheckGroup(ContentFilterGroup group, SpoolMessage spoolMessage, LocalRecipient recipient)
         {
-            // For ALL the default is true and the first failing filter ends with false. For ANY
+            // For And the default is true and the first failing filter ends with false. For Or
             // the default is false and the first passing filter ends with true. An empty group
-            // therefore matches under ALL and fails under ANY.
-            bool ret = (group.matchType == ContentFilterGroupMatchType.ALL);
+            // therefore matches under And and fails under Or.
+            bool ret = (group.matchType == ContentFilterGroupMatchType.And);
             foreach (ContentFilter2 filter in group.filters)
             {
                 if (CheckFilter(filter, spoolMessage, recipient))
@@ -79,7 +79,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
             switch (filter.field)
             {
-                case ContentFilterFieldType2.HAS_EXTENSION:
+                case ContentFilterFieldType2.AttExtension:
                     AttachmentAnalyzer attachAnalyzer = new AttachmentAnalyzer(spoolMessage);
                     attachAnalyzer.HasExtension(filter.searchArguments);
                     // DoWildCardSearch is only read inside Check, so setting it after HasExtension
@@ -90,7 +90,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !attachAnalyzer.Check();
 
-                case ContentFilterFieldType2.HAS_FILENAME:
+                case ContentFilterFieldType2.AttFilename:
                     attachAnalyzer = new AttachmentAnalyzer(spoolMessage);
                     attachAnalyzer.HasFilename(filter.searchArguments);
                     attachAnalyzer.DoWildCardSearch = filter.wildCard;
@@ -99,12 +99,12 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !attachAnalyzer.Check();
 
-                case ContentFilterFieldType2.HAS_ATTACHMENT:
+                case ContentFilterFieldType2.AttHas:
                     attachAnalyzer = new AttachmentAnalyzer(spoolMessage);
                     attachAnalyzer.HasAttachment();
                     return attachAnalyzer.Check();
 
-                case ContentFilterFieldType2.HAS_ATTACHMENT_SIZE:
+                case ContentFilterFieldType2.AttSize:
                     try
                     {
                         // The attachment size limit comes from the first argument. A missing
@@ -130,7 +130,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     return false;
 
-                case ContentFilterFieldType2.HAS_BLANK_SENT_DATE:
+                case ContentFilterFieldType2.DateRange:
                     // Matches when the current local time lies strictly between the two parsed
                     // dates; both ends are excluded, and the message itself is not consulted.
                     DateTime now = DateTime.Now;
@@ -155,7 +155,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                         return true;
                     return false;
 
-                case ContentFilterFieldType2.FROM_IS:
+                case ContentFilterFieldType2.FromAddress:
                     string fromAddress = StripAddress(header["from"]);
                     bool fromIsMatch = false;
                     if (filter.wildCard)
@@ -189,7 +189,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !fromIsMatch;
 
-                case ContentFilterFieldType2.FROM_USER_IS:
+                case ContentFilterFieldType2.FromDomain:
                     string fromUser = StripAddress(header["from"]);
                     fromUser = Parser.StripDomain(fromUser);
                     bool fromUserIsMatch = false;
@@ -221,7 +221,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !fromUserIsMatch;
 
-                case ContentFilterFieldType2.FROM_IS_WHITELISTED:
+                case ContentFilterFieldType2.FromTrustedSender:
                     // Checks the return path, From and Reply-To. Any one of them on the chosen
                     // whitelist is enough.
                     List<string> emails = new List<string>();
@@ -258,7 +258,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     return false;
 
-                case ContentFilterFieldType2.MESSAGE_SIZE_GREATER_THAN:
+                case ContentFilterFieldType2.MessageSizeOver:
                     if (filter.searchArguments.Length != 1)
                         return false;
 
@@ -279,7 +279,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return false;
 
-                case ContentFilterFieldType2.MESSAGE_SIZE_LESS_THAN:
+                case ContentFilterFieldType2.MessageSizeUnder:
                     if (filter.searchArguments.Length != 1)
                         return false;
 
@@ -297,7 +297,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return false;
 
-                case ContentFilterFieldType2.MY_ADDRESS_IS:
+                case ContentFilterFieldType2.MyNameInTo:
                     // GetRecipients with false, false reads the To header only.
                     string[] recipients = GetRecipients(header, false, false);
                     string[] ourAddresses = GetUserAddresses(recipient);
@@ -312,7 +312,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     }
                     return false;
 
-                case ContentFilterFieldType2.MY_ADDRESS_CC_IS:
+                case ContentFilterFieldType2.MyNameInToOrCC:
                     // cc true adds the Cc header to To, so this also matches when the recipient is
                     // only in To.
                     recipients = GetRecipients(header, true, false);
@@ -330,7 +330,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                 // True when none of the To addresses is one of the recipient's own addresses,
                 // including when To is empty.
-                case ContentFilterFieldType2.NOT_MY_ADDRESS_IS:
+                case ContentFilterFieldType2.MyNameNotInTo:
                     recipients = GetRecipients(header, false, false);
                     ourAddresses = GetUserAddresses(recipient);
 
@@ -344,16 +344,16 @@ namespace EvbeDex.ZallaLio.RelayServer
                     }
                     return true;
 
-                case ContentFilterFieldType2.PRIORITY_IS_HIGH:
+                case ContentFilterFieldType2.PriorityHigh:
                     return (GetPriority(header) == "high");
 
-                case ContentFilterFieldType2.PRIORITY_IS_LOW:
+                case ContentFilterFieldType2.PriorityLow:
                     return (GetPriority(header) == "low");
 
-                case ContentFilterFieldType2.PRIORITY_IS_NORMAL:
+                case ContentFilterFieldType2.PriorityNormal:
                     return (GetPriority(header) == "normal");
 
-                case ContentFilterFieldType2.SENDER_IP_IS:
+                case ContentFilterFieldType2.SendingServerIP:
                     foreach (string s in filter.searchArguments)
                     {
                         // An argument containing a hyphen is read as a range "first-last". A range
@@ -381,7 +381,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     return false;
 
-                case ContentFilterFieldType2.SPAM_SCORE_AT_LEAST:
+                case ContentFilterFieldType2.SpamWeight:
                     bool isTooSmall = false;
                     string filterSmallReason;
                     // The score is compared with the recipient domain's thresholds. The argument
@@ -409,7 +409,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     return false;
 
-                case ContentFilterFieldType2.TO_IS:
+                case ContentFilterFieldType2.ToAddress:
                     recipients = GetRecipients(header, false, false);
 
                     // Trims and lowercases the filter's own argument array in place, so the filter
@@ -433,14 +433,14 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !toIsMatched;
 
-                case ContentFilterFieldType2.TO_USER_IS:
+                case ContentFilterFieldType2.ToDomain:
                     recipients = GetRecipients(header, false, false);
                     string[] users = new string[recipients.Length];
 
                     for (int i = 0; i < users.Length; i++)
                         users[i] = Parser.StripDomain(recipients[i]);
 
-                    // Same in-place normalization of the filter's arguments as for TO_IS.
+                    // Same in-place normalization of the filter's arguments as for ToAddress.
                     for (int i = 0; i < filter.searchArguments.Length; i++)
                         filter.searchArguments[i] = filter.searchArguments[i].Trim().ToLowerInvariant();
 
@@ -460,7 +460,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !userMatched;
 
-                case ContentFilterFieldType2.TO_OR_CC_IS:
+                case ContentFilterFieldType2.ToMe:
                     // The bcc flag is passed but GetRecipients only reads To and Cc.
                     recipients = GetRecipients(header, true, true);
                     ourAddresses = GetUserAddresses(recipient);
@@ -475,7 +475,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     }
                     return false;
 
-                case ContentFilterFieldType2.MESSAGE_CONTAINS:
+                case ContentFilterFieldType2.WordsInBody:
                     bool containsResult = spoolMessage.Message.ContainsText(filter.searchArguments, filter.wildCard);
 
                     if (!filter.ApplyLogicalNot)
@@ -483,7 +483,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !containsResult;
 
-                case ContentFilterFieldType2.FROM_CONTAINS:
+                case ContentFilterFieldType2.WordsInFrom:
                     bool fromResult = CheckHeaderFieldText(filter.searchArguments, "from", header, filter.wildCard);
 
                     if (!filter.ApplyLogicalNot)
@@ -491,7 +491,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !fromResult;
 
-                case ContentFilterFieldType2.HEADER_CONTAINS:
+                case ContentFilterFieldType2.WordsInHeaders:
                     bool headerResult = CheckHeaderText(filter.searchArguments, header, spamHeader, filter.wildCard);
 
                     if (!filter.ApplyLogicalNot)
@@ -499,7 +499,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !headerResult;
 
-                case ContentFilterFieldType2.HEADER_OR_MESSAGE_CONTAINS:
+                case ContentFilterFieldType2.WordsInMessage:
                     // The header is searched first; the body is scanned only if no header line
                     // matched.
                     bool headerOrMsgResult = CheckHeaderText(filter.searchArguments, header, spamHeader, filter.wildCard) || spoolMessage.Message.ContainsText(filter.searchArguments, filter.wildCard);
@@ -509,7 +509,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !headerOrMsgResult;
 
-                case ContentFilterFieldType2.SUBJECT_CONTAINS:
+                case ContentFilterFieldType2.WordsInSubject:
                     bool subjectResult = CheckHeaderFieldText(filter.searchArguments, "subject", header, filter.wildCard);
 
                     if (!filter.ApplyLogicalNot)
@@ -517,7 +517,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !subjectResult;
 
-                case ContentFilterFieldType2.SUBJECT_OR_MESSAGE_CONTAINS:
+                case ContentFilterFieldType2.WordsInSubjectOrBody:
                     bool subjectOrMsgResult = CheckHeaderFieldText(filter.searchArguments, "subject", header, filter.wildCard) || spoolMessage.Message.ContainsText(filter.searchArguments, filter.wildCard);
 
                     if (!filter.ApplyLogicalNot)
@@ -525,7 +525,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     else
                         return !subjectOrMsgResult;
 
-                case ContentFilterFieldType2.TO_CONTAINS:
+                case ContentFilterFieldType2.WordsInTo:
                     bool toResult = CheckHeaderFieldText(filter.searchArguments, "to", header, filter.wildCard);
 
                     if (!filter.ApplyLogicalNot)

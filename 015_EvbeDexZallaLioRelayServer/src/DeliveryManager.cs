@@ -561,11 +561,11 @@ namespace EvbeDex.ZallaLio.RelayServer
             if (!mailman.GetMailingListManager(listAddress, out listManager))
                 throw new Exception(string.Format("The mailing list {0} could not be found.", listAddress));
 
-            // Any reply other than FolderUnlocked means another session holds the mailbox. The
+            // Any reply other than OK means another session holds the mailbox. The
             // code then falls back to an existing manager or builds one on the list directory.
             MailboxAccessReplyType replyType = mailman.RequestMailbox(listAddress, sessionID, false, out mailboxManager);
 
-            if (replyType != MailboxAccessReplyType.FolderUnlocked)
+            if (replyType != MailboxAccessReplyType.OK)
             {
                 // When no manager is registered, a fresh one is built and its "digest" folder
                 // created, so ProcessDigest has somewhere to work.
@@ -633,7 +633,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
             if (File.Exists(quarentinePath))
             {
-                if (mailman.settings.VirusSettings.virusAction == global::ZallaLio.Config.Virus.VirusActionOption.SendBounce)
+                if (mailman.settings.VirusSettings.virusAction == global::ZallaLio.Config.Virus.VirusActionOption.InformSender)
                 {
                     if (IsBounceAllowed(spoolMessage))
                         Bouncer.BounceVirus(this.spoolManager.NextPath, spoolMessage, quarentinePath);
@@ -1538,7 +1538,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                     deletedOrForwarded = deliveryAction.isCompleted = localRecipient.deleted = true;
                                     break;
                                 
-                                case ContentFilterActionType2.SubjectPrefix:
+                                case ContentFilterActionType2.PrefixSubject:
                                     if (localRecipient.customHeader == null)
                                         localRecipient.customHeader = new EvbeDex.ZallaLio.Mime.RFC2822Header(spoolMessage.Message.Header.ToString());
                                     
@@ -1551,7 +1551,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                     deliveryAction.isCompleted = true;
                                     break;
 
-                                case ContentFilterActionType2.AddCustomHeader:
+                                case ContentFilterActionType2.AddHeader:
                                     if (localRecipient.customHeader == null)
                                         localRecipient.customHeader = new EvbeDex.ZallaLio.Mime.RFC2822Header(spoolMessage.Message.Header.ToString());
 
@@ -1578,7 +1578,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                         {
                             switch (deliveryAction.action.type)
                             {
-                                case ContentFilterActionType2.ReturnToSender:
+                                case ContentFilterActionType2.Bounce:
                                     // Each recipient is bounced at most once, even if several
                                     // filter actions return it to the sender.
                                     if (localRecipient.bounced)
@@ -1606,7 +1606,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                                 // This action is never marked complete, so another pass over these
                                 // actions adds the copy again.
-                                case ContentFilterActionType2.CopyToAdministrator:
+                                case ContentFilterActionType2.CopyToAddress:
                                     spoolMessage.AddRecipient(spoolMessage.HeaderFile.ReturnPath, deliveryAction.action.argument, "");
                                     this.ReportDataSent(spoolMessage, 1);
                                     break;
@@ -1680,7 +1680,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                         deletedOrForwarded = deliveryAction.isCompleted = true;
                                         break;
                                     }
-                                case ContentFilterActionType2.FolderDelivery:
+                                case ContentFilterActionType2.MoveToFolder:
 
                                     // Deleted recipients skip folder delivery, but the action
                                     // stays incomplete.
@@ -1954,7 +1954,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 if (filterHeader.IndexOf(filterContent) >= 0)
                 {
                     ContentFilterAction2[] actions = new ContentFilterAction2[1];
-                    actions[0] = new ContentFilterAction2(true, ContentFilterActionType2.FolderDelivery, "Junk E-mail");
+                    actions[0] = new ContentFilterAction2(true, ContentFilterActionType2.MoveToFolder, "Junk E-mail");
                     localRecipient.LoadActions(actions);
                 }
             }
@@ -1977,7 +1977,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 {
                     switch (deliveryAction.action.type)
                     {
-                        case ContentFilterActionType2.SubjectPrefix:
+                        case ContentFilterActionType2.PrefixSubject:
                             if (localRecipient.customHeader == null)
                                 localRecipient.customHeader = new RFC2822Header(spoolMessage.Message.Header.ToString());
 
@@ -1987,7 +1987,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                             deliveryAction.isCompleted = true;
                             break;
 
-                        case ContentFilterActionType2.AddCustomHeader:
+                        case ContentFilterActionType2.AddHeader:
                             if (localRecipient.customHeader == null)
                                 localRecipient.customHeader = new RFC2822Header(spoolMessage.Message.Header.ToString());
 
@@ -2260,16 +2260,16 @@ namespace EvbeDex.ZallaLio.RelayServer
                 if (spoolMessage.Message.Header["X-ZallaLio-Autoresponse"].Trim().ToLowerInvariant() == "true")
                     return; // Our Requirement - an autoresponse must never generate another autoresponse
 
-                AutoResponseRestrictionOptions autoResponseRestriction = AutoResponseRestrictionOptions.SingleResponse;
+                AutoResponseRestrictionOptions autoResponseRestriction = AutoResponseRestrictionOptions.OncePerDayPerSender;
 
                 // Only domains allowing unlimited responders use the user's restriction. Everyone
                 // else gets the single-response rule.
                 if (recipient.Domain.settings.allowUnlimitedAutoResponders)
-                    autoResponseRestriction = recipient.User.Settings.autoResponder.Restriction;
+                    autoResponseRestriction = recipient.User.Settings.autoResponder.restriction;
                 
                 switch (autoResponseRestriction)
                 {
-                    case AutoResponseRestrictionOptions.SingleResponse:
+                    case AutoResponseRestrictionOptions.OncePerDayPerSender:
                         // The loop detector allows one response per sender and recipient pair.
                         if (this.autoResponseLoopDetector.AllowResponse(spoolMessage.HeaderFile.ReturnPath, recipient.RecipientAddress))
                             canAutoRespond = true;
@@ -2285,7 +2285,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                         break;
 
-                    case AutoResponseRestrictionOptions.NoRestriction:
+                    case AutoResponseRestrictionOptions.None:
                         canAutoRespond = true;
                         break;
                 }
@@ -2324,10 +2324,10 @@ namespace EvbeDex.ZallaLio.RelayServer
                             string htmlBody = "";
                             bool multipart;
 
-                            if (!recipient.User.Settings.autoResponder.IsHTML)
+                            if (!recipient.User.Settings.autoResponder.ishtml)
                             {
-                                txtBody = recipient.User.Settings.autoResponder.Body;
-                                htmlBody = recipient.User.Settings.autoResponder.Body;
+                                txtBody = recipient.User.Settings.autoResponder.body;
+                                htmlBody = recipient.User.Settings.autoResponder.body;
                                 multipart = false; // don't need multipart b/c text is equal to html
                             }
                             else
@@ -2351,7 +2351,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                 Regex dblNewlineRegex = new Regex(@"\r\n\s+\r\n", RegexOptions.IgnoreCase);
 
                                 // Grab HTML version
-                                htmlBody = recipient.User.Settings.autoResponder.Body;
+                                htmlBody = recipient.User.Settings.autoResponder.body;
                                 // Conversions and cleaning up of HTML version (we know we're HTML)
                                 string strippedHTML = brRegex.Replace(htmlBody, "\r\n");
                                 strippedHTML = pRegex.Replace(strippedHTML, "\r\n\r\n");
@@ -2406,7 +2406,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                 outMessage.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding", txtResults.transferEncoding == EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit");
                             }
 
-                            EncodedResult subjResult = EvbeDex.Common.Text.Encoder.EncodeHeaderString(recipient.User.Settings.autoResponder.Subject, recipient.User.Settings.textEncoding, "Subject: ");
+                            EncodedResult subjResult = EvbeDex.Common.Text.Encoder.EncodeHeaderString(recipient.User.Settings.autoResponder.subject, recipient.User.Settings.textEncoding, "Subject: ");
                             outMessage.Subject = subjResult.text;
                             outMessage.From = recipient.RecipientAddress;
                             outMessage.ReplyTo = recipient.RecipientAddress;
@@ -2453,7 +2453,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 // The message file path serves as the lock session ID, and the same value releases
                 // it.
                 MailboxAccessReplyType replyType = mailman.RequestMailbox(localRecipient.RecipientAddress, message.FilePath, false, out mailboxManager);
-                if (replyType != MailboxAccessReplyType.FolderUnlocked)
+                if (replyType != MailboxAccessReplyType.OK)
                     return false;
 
                 if (!mailboxManager.AddMessage(message.FilePath, folder, message.Size, true, ref headerText))
@@ -2489,7 +2489,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             try
             {
                 MailboxAccessReplyType replyType = mailman.RequestMailbox(localRecipient.RecipientAddress, message.FilePath, false, out mailboxManager);
-                if (replyType != MailboxAccessReplyType.FolderUnlocked)
+                if (replyType != MailboxAccessReplyType.OK)
                     return false;
 
                 if (!mailboxManager.AddMessage(message.FilePath, folder, message.Size, true))
@@ -2528,7 +2528,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             try
             {
                 MailboxAccessReplyType replyType = mailman.RequestMailbox(localRecipientAddress, sessionID, false, out mailboxManager);
-                if (replyType != MailboxAccessReplyType.FolderUnlocked)
+                if (replyType != MailboxAccessReplyType.OK)
                     return;
 
                 mailboxManager.AddMessage(ref messageText, folder, true);
@@ -2560,7 +2560,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                             foreach (ContentFilterAction2 action in actions)
                             {
-                                if (action.type == ContentFilterActionType2.FolderDelivery)
+                                if (action.type == ContentFilterActionType2.MoveToFolder)
                                 {
                                     localRecipient.MailboxManager.AddMessage(spoolMessage.Message.FilePath, action.argument, spoolMessage.Message.Size);
                                     break;
@@ -2581,8 +2581,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 
         private void ReportSenderIsWhiteListed(LocalRecipient localRecipient)
         {
-            mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.PassedWhitelist, 1);
-            mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.PassedWhitelist, 1);
+            mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.MessagesIn_FromTrustedSenders, 1);
+            mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.MessagesIn_FromTrustedSenders, 1);
         }
 
         /// <summary>
@@ -2597,8 +2597,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 
             if (ctResult != null && !ctResult.Error && appSetting.spamCheckCommtouch.AntiVirusEnabled)
             {
-                actions.Add(new ContentFilterAction2(ContentFilterActionType2.AddCustomHeader, "X-CTCH-RefId:" + ctResult.RefID));
-                actions.Add(new ContentFilterAction2(ContentFilterActionType2.AddCustomHeader, "X-CTCH-AVLevel:" + ctResult.AntiVirusLevel));
+                actions.Add(new ContentFilterAction2(ContentFilterActionType2.AddHeader, "X-CTCH-RefId:" + ctResult.RefID));
+                actions.Add(new ContentFilterAction2(ContentFilterActionType2.AddHeader, "X-CTCH-AVLevel:" + ctResult.AntiVirusLevel));
 
                 // Each level reads the setting one step up: High uses the Virus action, Medium
                 // uses High, Low uses Medium.
@@ -2632,12 +2632,12 @@ namespace EvbeDex.ZallaLio.RelayServer
         {
             switch (action)
             {
-                case CommtouchAntiVirusAction.Block:
+                case CommtouchAntiVirusAction.Delete:
                     return new ContentFilterAction2(ContentFilterActionType2.Delete, string.Empty);
-                case CommtouchAntiVirusAction.Junk:
-                    return new ContentFilterAction2(ContentFilterActionType2.FolderDelivery, "Junk E-mail");
-                case CommtouchAntiVirusAction.Report:
-                    return new ContentFilterAction2(ContentFilterActionType2.SubjectPrefix, data);
+                case CommtouchAntiVirusAction.MoveToJunk:
+                    return new ContentFilterAction2(ContentFilterActionType2.MoveToFolder, "Junk E-mail");
+                case CommtouchAntiVirusAction.PrependSubject:
+                    return new ContentFilterAction2(ContentFilterActionType2.PrefixSubject, data);
                 default:
                     return null;                    
             }            
@@ -2666,11 +2666,11 @@ namespace EvbeDex.ZallaLio.RelayServer
             switch (localRecipient.spamLevel)
             {
                 case "low":
-                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamLowMessages, 1);
-                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamLowMessages, 1);
+                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamIn_Low, 1);
+                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamIn_Low, 1);
 
-                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamMessages, 1);
-                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamMessages, 1);
+                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamIn_Total, 1);
+                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamIn_Total, 1);
 
                     this.spamLowMessageCount++;
                     if (mailman.IsEnterprise)
@@ -2682,11 +2682,11 @@ namespace EvbeDex.ZallaLio.RelayServer
                     break;
 
                 case "medium":
-                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamMedMessages, 1);
-                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamMedMessages, 1);
+                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamIn_Medium, 1);
+                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamIn_Medium, 1);
 
-                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamMessages, 1);
-                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamMessages, 1);
+                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamIn_Total, 1);
+                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamIn_Total, 1);
 
                     this.spamMedMessageCount++;
                     if (mailman.IsEnterprise)
@@ -2698,11 +2698,11 @@ namespace EvbeDex.ZallaLio.RelayServer
                     break;
 
                 case "high":
-                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamHighMessages, 1);
-                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamHighMessages, 1);
+                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamIn_High, 1);
+                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamIn_High, 1);
 
-                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamMessages, 1);
-                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamMessages, 1);
+                    mailman.AddDomainStat(localRecipient.DomainName, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamIn_Total, 1);
+                    mailman.AddUserStat(localRecipient.RecipientAddress, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamIn_Total, 1);
 
                     this.spamHighMessageCount++;
                     if (mailman.IsEnterprise)
@@ -2720,7 +2720,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                 // Any spam action that moves, deletes or bounces ends filtering. Header and prefix
                 // changes let content filters still run.
-                if (action.type != ContentFilterActionType2.AddCustomHeader && action.type != ContentFilterActionType2.SubjectPrefix)
+                if (action.type != ContentFilterActionType2.AddHeader && action.type != ContentFilterActionType2.PrefixSubject)
                     skipFiltering = true;
 
                 localRecipient.filterName = "Spam (Weight: " + spamWeight + ")";
@@ -2770,14 +2770,14 @@ namespace EvbeDex.ZallaLio.RelayServer
                     }
                 }
                 else if (mailman.IsList(localRecipient.RecipientAddress))
-                    actions = new ContentFilterAction2[1] { new ContentFilterAction2(false, ContentFilterActionType2.FolderDelivery, "Inbox") };
+                    actions = new ContentFilterAction2[1] { new ContentFilterAction2(false, ContentFilterActionType2.MoveToFolder, "Inbox") };
                 else
-                    actions = new ContentFilterAction2[1] { new ContentFilterAction2(true, ContentFilterActionType2.ReturnToSender, "") };
+                    actions = new ContentFilterAction2[1] { new ContentFilterAction2(true, ContentFilterActionType2.Bounce, "") };
             }
 
             // The default Inbox action is flagged so a folder from the header file can replace it.
             if (actions.Length == 0)
-                actions = new ContentFilterAction2[1] { new ContentFilterAction2(false, ContentFilterActionType2.FolderDelivery, "Inbox") { isDefaultAction = true } };
+                actions = new ContentFilterAction2[1] { new ContentFilterAction2(false, ContentFilterActionType2.MoveToFolder, "Inbox") { isDefaultAction = true } };
 
             return actions;
         }
@@ -2806,9 +2806,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                         }
                         catch { }
                     }
-                    else if (filter.field == ContentFilterFieldType2.MessageContents)
+                    else if (filter.field == ContentFilterFieldType2.WordsInMessage)
                     {
-                        if (filter.type == ContentFilterType2.DoesNotContain)
+                        if (filter.type == ContentFilterType2.DoesntContain)
                         {
                             if (filter.searchArguments.Length > 0 && !message.Contains(filter.searchArguments[0]))
                                 return filterGroup.actions;
@@ -2838,19 +2838,19 @@ namespace EvbeDex.ZallaLio.RelayServer
         {
             switch (field)
             {
-                case ContentFilterFieldType2.HeaderTo:
+                case ContentFilterFieldType2.WordsInTo:
                     return "";
                 case ContentFilterFieldType2.HeaderReplyTo:
                     return "";
-                case ContentFilterFieldType2.HeaderFrom:
+                case ContentFilterFieldType2.WordsInFrom:
                     return "";
                 case ContentFilterFieldType2.HeaderCc:
                     return "";
                 case ContentFilterFieldType2.HeaderBcc:
                     return "";
-                case ContentFilterFieldType2.HeaderSubject:
+                case ContentFilterFieldType2.WordsInSubject:
                     return "";
-                case ContentFilterFieldType2.MessageContents:
+                case ContentFilterFieldType2.WordsInMessage:
                     return "";
                 case ContentFilterFieldType2.SpamLevel:
                     return "";
@@ -2858,9 +2858,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                     return "";
                 case ContentFilterFieldType2.EnvelopeFromAddress:
                     return "";
-                case ContentFilterFieldType2.AttachmentName:
+                case ContentFilterFieldType2.AttFilename:
                     return "";
-                case ContentFilterFieldType2.AttachmentType:
+                case ContentFilterFieldType2.AttExtension:
                     return "";
                 case ContentFilterFieldType2.ImageCount:
                     return "";
@@ -2884,7 +2884,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     return "";
                 case ContentFilterFieldType2.SpamHeader:
                     return "";
-                case ContentFilterFieldType2.RelayIp:
+                case ContentFilterFieldType2.SendingServerIP:
                     return "";
                 case ContentFilterFieldType2.HeaderReceived:
                     return "";
@@ -2898,9 +2898,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                     return "";
                 case ContentFilterFieldType2.EnvelopeDomain:
                     return "";
-                case ContentFilterFieldType2.BodyText:
+                case ContentFilterFieldType2.WordsInBody:
                     return "";
-                case ContentFilterFieldType2.OtherHeaders:
+                case ContentFilterFieldType2.WordsInHeaders:
                     return "";
                 default:
                     return "";
@@ -2934,8 +2934,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 
             string senderDomain = StripDomain(sender);
 
-            mailman.AddDomainStat(senderDomain, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.OutgoingSpamBlocked, 1);
-            mailman.AddUserStat(sender, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.OutgoingSpamBlocked, 1);
+            mailman.AddDomainStat(senderDomain, EvbeDex.ZallaLio.MailStore.Stats.DomainStatType.SpamOut_Blocked, 1);
+            mailman.AddUserStat(sender, EvbeDex.ZallaLio.MailStore.Stats.UserStatType.SpamOut_Blocked, 1);
         }
 
         /// <summary>
@@ -3121,7 +3121,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     // Remote completions count against the sender's message-rate throttle.
                     // Throttle errors never stop completion.
-                    try { ThrottleHelper.ReportThrottleValue(spoolMessage, ThrottleType.MessageRate, 1); }
+                    try { ThrottleHelper.ReportThrottleValue(spoolMessage, ThrottleType.MessagesOut, 1); }
                     catch { }
 
 
@@ -3240,19 +3240,19 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                 switch (mailman.settings.DeliverySettings.arRestrictionLevel)
                 {
-                    case AutoResponseRestrictionLevel.Enable:
+                    case AutoResponseRestrictionLevel.Enabled:
                         // allow response - default action
                         break;
-                    case AutoResponseRestrictionLevel.Disable:
+                    case AutoResponseRestrictionLevel.Disabled:
                         // disallow response
                         return false;
-                    case AutoResponseRestrictionLevel.AllowWhenSpfPasses:
+                    case AutoResponseRestrictionLevel.RequireSpfPass:
                         // disallow response if the sender didn't pass spf
                         returnedSpfResult = spoolMessage.SpamHeaderValue.ToLowerInvariant();
                         if (returnedSpfResult.IndexOf("spf_pass") == -1)
                             return false;
                         break;
-                    case AutoResponseRestrictionLevel.DisableWhenSpfFails:
+                    case AutoResponseRestrictionLevel.RequireSpfNotFail:
                         // disallow response if the sender didn't pass spf
                         returnedSpfResult = spoolMessage.SpamHeaderValue.ToLowerInvariant();
                         if (returnedSpfResult.IndexOf("spf_fail") != -1 || returnedSpfResult.IndexOf("spf_softfail") != -1)
@@ -3283,22 +3283,22 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                 switch (mailman.settings.DeliverySettings.cfBounceRestrictionLevel)
                 {
-                    case ContentFilterBounceRestrictionLevel.Enable:
+                    case ContentFilterBounceRestrictionLevel.Enabled:
                         // allow response
                         return true;
                         
-                    case ContentFilterBounceRestrictionLevel.Disable:
+                    case ContentFilterBounceRestrictionLevel.Disabled:
                         // disallow response
                         return false;
                         
-                    case ContentFilterBounceRestrictionLevel.AllowWhenSpfPasses:
+                    case ContentFilterBounceRestrictionLevel.RequireSpfPass:
                         // disallow response if the sender didn't pass spf
                         returnedSpfResult = spoolMessage.SpamHeaderValue.ToLowerInvariant();
                         if (returnedSpfResult.IndexOf("spf_pass") != -1)
                             return true;
                         return false;
                         
-                    case ContentFilterBounceRestrictionLevel.DisableWhenSpfFails:
+                    case ContentFilterBounceRestrictionLevel.RequireSpfNotFail:
                         // disallow response if the sender didn't pass spf
                         returnedSpfResult = spoolMessage.SpamHeaderValue.ToLowerInvariant();
                         if (returnedSpfResult.IndexOf("spf_fail") != -1 || returnedSpfResult.IndexOf("spf_softfail") != -1)
@@ -3337,7 +3337,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     // the postmaster or is dropped, according to doubleBounceOption.
                     if (spoolMessage.HeaderFile.ReturnPath.Trim() == "")
                     {
-                        if (mailman.settings.DeliverySettings.doubleBounceOption == DoubleBounceOption.Postmaster)
+                        if (mailman.settings.DeliverySettings.doubleBounceOption == DoubleBounceOption.SendToPostmaster)
                             this.DeliverToPostmaster(spoolMessage);
                     }
                     else if (resultList.Count > 0)
@@ -3370,7 +3370,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             CompletionResult completionResult = CompletionResult.Bounced;
             if (spoolMessage.HeaderFile.ReturnPath.Trim() == "")
             {
-                if (mailman.settings.DeliverySettings.doubleBounceOption == DoubleBounceOption.Postmaster)
+                if (mailman.settings.DeliverySettings.doubleBounceOption == DoubleBounceOption.SendToPostmaster)
                     this.DeliverToPostmaster(spoolMessage);
             }
             else if (IsBounceAllowed(spoolMessage))
@@ -3456,7 +3456,7 @@ namespace EvbeDex.ZallaLio.RelayServer
         {
             Alias alias = null;
 
-            if (domain.settings.caRestrictionLevel == CatchAllRestrictionLevel.Enable &&
+            if (domain.settings.caRestrictionLevel == CatchAllRestrictionLevel.Enabled &&
                 domain.GetAlias(domain.settings.catchAll, out alias))
             {
                 return alias.AliasTargetList;

@@ -192,15 +192,15 @@ namespace EvbeDex.ZallaLio.RelayServer
 
         void messageSender_statReportEvent(SmtpClientStatType type, long total)
         {
-            DomainStatType domainStatType = DomainStatType.DeliveredMessage;
-            UserStatType userStatType = UserStatType.DeliveredMessage;
+            DomainStatType domainStatType = DomainStatType.SmtpOut_Bandwidth;
+            UserStatType userStatType = UserStatType.SmtpOut_Bandwidth;
 
             switch (type)
             {
                 case SmtpClientStatType.Bandwidth:
 
-                    domainStatType = DomainStatType.DeliveredMessage;
-                    userStatType = UserStatType.DeliveredMessage;
+                    domainStatType = DomainStatType.SmtpOut_Bandwidth;
+                    userStatType = UserStatType.SmtpOut_Bandwidth;
 
                     if (reportBandwidthEvent != null)
                         reportBandwidthEvent(new DeliverySessionStatArgs(total, spoolMessage.Priority));
@@ -212,8 +212,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                 case SmtpClientStatType.FailedConnection:
 
-                    domainStatType = DomainStatType.MessageDeliveryNewConnectionFailed;
-                    userStatType = UserStatType.MessageDeliveryNewConnectionFailed;
+                    domainStatType = DomainStatType.SmtpOut_FailedConnections;
+                    userStatType = UserStatType.SmtpOut_FailedConnections;
 
                     if (reportFailedConnectionsEvent != null)
                         reportFailedConnectionsEvent(new DeliverySessionStatArgs(total, spoolMessage.Priority));
@@ -225,8 +225,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                 case SmtpClientStatType.NewConnection:
 
-                    domainStatType = DomainStatType.MessageDeliveryNewConnection;
-                    userStatType = UserStatType.MessageDeliveryNewConnection;
+                    domainStatType = DomainStatType.SmtpOut_NewConnections;
+                    userStatType = UserStatType.SmtpOut_NewConnections;
 
                     if (reportNewConnectionsEvent != null)
                         reportNewConnectionsEvent(new DeliverySessionStatArgs(total, spoolMessage.Priority));
@@ -238,8 +238,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                 case SmtpClientStatType.Termination:
 
-                    domainStatType = DomainStatType.MessageDeliveryUnexpectedTermination;
-                    userStatType = UserStatType.MessageDeliveryUnexpectedTermination;
+                    domainStatType = DomainStatType.SmtpOut_Terminations;
+                    userStatType = UserStatType.SmtpOut_Terminations;
 
                     if (reportTerminatedConnectionEvent != null)
                         reportTerminatedConnectionEvent(new DeliverySessionStatArgs(total, spoolMessage.Priority));
@@ -259,7 +259,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 // Report sent mail for throttling after it is delivered successfully.  Other cases
                 // below took authenticated users into account by setting reportDomainAndUserStats above
                 if (type == SmtpClientStatType.Bandwidth)
-                    ThrottleHelper.ReportThrottleValue(spoolMessage, ThrottleType.MsgsSentRelative, (int)total);
+                    ThrottleHelper.ReportThrottleValue(spoolMessage, ThrottleType.Bandwidth, (int)total);
             }
         }
 
@@ -550,9 +550,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                 {
                     switch (smartHost.Type)
                     {
-                        // A Normal gateway routes the recipient straight to its address, which
+                        // A DomainForward gateway routes the recipient straight to its address, which
                         // forces a one-by-one send.
-                        case global::ZallaLio.Config.Smarthost.SmartHostType.Normal:
+                        case global::ZallaLio.Config.Smarthost.SmartHostType.DomainForward:
                             remoteRecipient.targetServer = smartHost.Address;
                             customSend = true;
                             break;
@@ -567,10 +567,10 @@ namespace EvbeDex.ZallaLio.RelayServer
                         string customSpamHeader = string.Empty;
                         switch (smartHost.GetSpamAction(remoteRecipient.spamLevel, ref customSpamHeader))
                         {
-                            case global::ZallaLio.Config.Smarthost.SmartHostSpamActionType.DoNotDeliver:
+                            case global::ZallaLio.Config.Smarthost.SmartHostSpamActionType.Delete:
                                 this.BlockSmartHostedMessage(remoteRecipient, blockList, spamWeight);
                                 return true;
-                            case global::ZallaLio.Config.Smarthost.SmartHostSpamActionType.InjectHeader:
+                            case global::ZallaLio.Config.Smarthost.SmartHostSpamActionType.Subject:
                                 if (remoteRecipient.customHeader == null)
                                     remoteRecipient.customHeader = new RFC2822Header(this.spoolMessage.Message.Header.ToString());
                                 remoteRecipient.customHeader["subject"] = string.Format("{0} {1}", customSpamHeader, remoteRecipient.customHeader["subject"]);
@@ -591,13 +591,13 @@ namespace EvbeDex.ZallaLio.RelayServer
                                 // message. The original recipient is blocked just above.
                                 this.spoolMessage.AddRecipient(this.spoolMessage.HeaderFile.ReturnPath, customSpamHeader, "");
                                 return true;
-                            case global::ZallaLio.Config.Smarthost.SmartHostSpamActionType.CustomProgram:
+                            case global::ZallaLio.Config.Smarthost.SmartHostSpamActionType.Header:
                                 if (remoteRecipient.customHeader == null)
                                     remoteRecipient.customHeader = new RFC2822Header(this.spoolMessage.Message.Header.ToString());
                                 remoteRecipient.customHeader["X-ZallaLio-CustomSpamHeader"] = customSpamHeader ?? string.Empty;
                                 customSend = true;
                                 break;
-                            case global::ZallaLio.Config.Smarthost.SmartHostSpamActionType.Score:
+                            case global::ZallaLio.Config.Smarthost.SmartHostSpamActionType.PassScore:
                                 if (remoteRecipient.customHeader == null)
                                     remoteRecipient.customHeader = new RFC2822Header(this.spoolMessage.Message.Header.ToString());
                                 string spamHeaderValue = this.spoolMessage.SpamHeaderValue;
@@ -998,7 +998,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             string dmn;
             switch (mailman.settings.DeliverySettings.outboundDeliveryBinding)
             {
-                case global::ZallaLio.Config.Delivery.OutboundDeliveryBindingOption.ReturnPath:
+                case global::ZallaLio.Config.Delivery.OutboundDeliveryBindingOption.DomainsIP:
 
                     try
                     {
@@ -1022,7 +1022,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     return "";
 
-                case global::ZallaLio.Config.Delivery.OutboundDeliveryBindingOption.DefaultBinding:
+                case global::ZallaLio.Config.Delivery.OutboundDeliveryBindingOption.SpecifiedIP:
                     return mailman.settings.DeliverySettings.DefaultOutboundDeliveryBinding.Trim();
 
                 default:

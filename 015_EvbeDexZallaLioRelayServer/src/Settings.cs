@@ -4,12 +4,10 @@ using EvbeDex.Common;
 
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Spam;
-using ZallaLio.Config.MailProcessing;
 
 using EvbeDex.ZallaLio.MailStore;
 using global::ZallaLio.Config;
 using global::ZallaLio.Config.Spam;
-using global::ZallaLio.Config.AccountData;
 using System.Diagnostics;
 using EvbeDex.Events;
 

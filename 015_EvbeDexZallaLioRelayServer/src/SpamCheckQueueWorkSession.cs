@@ -529,21 +529,21 @@ namespace EvbeDex.ZallaLio.RelayServer
 			if (authenticatedUser.Trim().Length > 0)
 			{
 				localDomainForStats = EvbeDex.Common.Parser.StripDomain(authenticatedUser);
-				mailman.AddDomainStat(localDomainForStats, DomainStatType.BlockedVirus, 1);
-				mailman.AddUserStat(authenticatedUser, UserStatType.BlockedVirus, 1);
+				mailman.AddDomainStat(localDomainForStats, DomainStatType.VirusCount, 1);
+				mailman.AddUserStat(authenticatedUser, UserStatType.VirusCount, 1);
 			}
 			else if (returnPath.Trim().Length > 0)
 			{
 				localDomainForStats = EvbeDex.Common.Parser.StripDomain(returnPath);
-				mailman.AddDomainStat(localDomainForStats, DomainStatType.BlockedVirus, 1);
-				mailman.AddUserStat(returnPath, UserStatType.BlockedVirus, 1);
+				mailman.AddDomainStat(localDomainForStats, DomainStatType.VirusCount, 1);
+				mailman.AddUserStat(returnPath, UserStatType.VirusCount, 1);
 			}
 
 			//always add stat for local recipients
 			foreach (LocalRecipient recipient in spoolMessage.LocalRecipients)
 			{
-				mailman.AddDomainStat(recipient.DomainName, DomainStatType.BlockedVirus, 1);
-				mailman.AddUserStat(recipient.RecipientAddress, UserStatType.BlockedVirus, 1);
+				mailman.AddDomainStat(recipient.DomainName, DomainStatType.VirusCount, 1);
+				mailman.AddUserStat(recipient.RecipientAddress, UserStatType.VirusCount, 1);
 			}
 		}
 

@@ -10,8 +10,6 @@ using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.ZallaLioIO;
 using EvbeDex.ZallaLio.MailStore.Spam1;
 using SmarterSpam = EvbeDex.ZallaLio.IO.SmarterSpam;
-using MailManException = EvbeDex.ZallaLio.Common.MailManException;
-using EvbeDex.ZallaLio.Mime.Standards;
 
 
 namespace EvbeDex.ZallaLio.RelayServer

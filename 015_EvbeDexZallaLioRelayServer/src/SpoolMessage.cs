@@ -971,8 +971,8 @@ namespace EvbeDex.ZallaLio.RelayServer
                         // List messages are left out of sender stats.
                         if (HeaderFile.ListAddress.Length == 0 && mailman.GetDomain(StripDomain(sender), out domain))
                         {
-							mailman.AddDomainStat(domain.name, DomainStatType.MessagesSent, 1);
-							mailman.AddUserStat(sender, UserStatType.MessagesSent, 1);
+							mailman.AddDomainStat(domain.name, DomainStatType.MessagesOut, 1);
+							mailman.AddUserStat(sender, UserStatType.MessagesOut, 1);
                         }
 
                         // report recieved stats
@@ -985,12 +985,12 @@ namespace EvbeDex.ZallaLio.RelayServer
                             // that list.
                             if (!isList)
                             {
-                                mailman.AddDomainStat(domain.name, DomainStatType.MessagesReceived, 1);
-                                mailman.AddUserStat(item.endPoint.to, UserStatType.MessagesReceived, 1);
+                                mailman.AddDomainStat(domain.name, DomainStatType.MessagesIn, 1);
+                                mailman.AddUserStat(item.endPoint.to, UserStatType.MessagesIn, 1);
 								// The size is cast to int, so a message over int.MaxValue bytes
 								// wraps when recorded.
-								mailman.AddDomainStat(domain.name, DomainStatType.MaxMessageSize, (int)Size);
-								mailman.AddUserStat(item.endPoint.to, UserStatType.MaxMessageSize, (int)Size);
+								mailman.AddDomainStat(domain.name, DomainStatType.MessageDataReceived, (int)Size);
+								mailman.AddUserStat(item.endPoint.to, UserStatType.MessageDataReceived, (int)Size);
 
 								mailman.AddMessageDataReceivedStat(Size);
                             }
@@ -1367,8 +1367,8 @@ namespace EvbeDex.ZallaLio.RelayServer
                 // add message data sent for alias being hit
                 int totalSize = (int)Size * recipients.Length;
                 mailman.AddMessageDataSentStat(totalSize);
-                mailman.AddDomainStat(aliasDomainName, DomainStatType.AliasDataSize, totalSize);
-                mailman.AddUserStat(aliasAddress, UserStatType.AliasDataSize, totalSize);
+                mailman.AddDomainStat(aliasDomainName, DomainStatType.MessageDataSent, totalSize);
+                mailman.AddUserStat(aliasAddress, UserStatType.MessageDataSent, totalSize);
 
                 // add sent stats for authenticated user sending to this alias
                 if (HeaderFile.ListAddress.Length > 0)
@@ -1402,10 +1402,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 					// Capped at int.MaxValue because the stat calls take an int.
 					int remoteDataFinalSize = remoteDataSize > int.MaxValue ? int.MaxValue : (int)remoteDataSize;
 
-					mailman.AddDomainStat(senderDomain, DomainStatType.MessagesSent, remoteMsgs);
-					mailman.AddDomainStat(senderDomain, DomainStatType.MessagesSentSize, remoteDataFinalSize);
-					mailman.AddUserStat(senderAddress, UserStatType.MessagesSent, remoteMsgs);
-					mailman.AddUserStat(senderAddress, UserStatType.MessagesSentSize, remoteDataFinalSize);
+					mailman.AddDomainStat(senderDomain, DomainStatType.MessagesOut, remoteMsgs);
+					mailman.AddDomainStat(senderDomain, DomainStatType.MessageDataSent, remoteDataFinalSize);
+					mailman.AddUserStat(senderAddress, UserStatType.MessagesOut, remoteMsgs);
+					mailman.AddUserStat(senderAddress, UserStatType.MessageDataSent, remoteDataFinalSize);
 
 					//add throttle stats too if it exists
 					if (!mailman.IsLocalAddress(senderAddress))

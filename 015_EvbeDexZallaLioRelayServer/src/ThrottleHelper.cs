@@ -97,7 +97,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             TryGetThrottleEntities(spoolMessage, out domain, out user, out list);
             switch (type)
             {
-                case ThrottleType.MessagesSent:
+                case ThrottleType.MessagesOut:
                     {
                         if (user != null)
                             user.throttleWatcher_MessagesOut.ReportValue(value);
@@ -107,7 +107,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                             domain.throttleWatcher_MessagesOut.ReportValue(value);
                     }
                     break;
-                case ThrottleType.SmtpOutBandwidth:
+                case ThrottleType.Bandwidth:
                     {
                         if (user != null)
                             user.throttleWatcher_BandwidthOut.ReportValue(value);
@@ -162,9 +162,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                             // List stats go under the user level, with the domain name appended to
                             // the list address.
                             string userNameForStats = string.Format("{0}@{1}", list.List.ListAddress, domain.name);
-                            ReportThrottleViolation(ThrottleType.MessagesSent, ThrottleLevel.User, userNameForStats);
+                            ReportThrottleViolation(ThrottleType.MessagesOut, ThrottleLevel.User, userNameForStats);
                             if (!spoolMessage.ThrottleStatsReported)// don't want to double count these...
-                                ReportMessageThrottled(ThrottleType.MessagesSent, ThrottleLevel.User, userNameForStats);
+                                ReportMessageThrottled(ThrottleType.MessagesOut, ThrottleLevel.User, userNameForStats);
                         }
                         return true;
                     }
@@ -180,9 +180,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                         if (domain != null)
                         {
                             string userNameForStats = string.Format("{0}@{1}", list.List.ListAddress, domain.name);
-                            ReportThrottleViolation(ThrottleType.SmtpOutBandwidth, ThrottleLevel.User, userNameForStats);
+                            ReportThrottleViolation(ThrottleType.Bandwidth, ThrottleLevel.User, userNameForStats);
                             if (!spoolMessage.ThrottleStatsReported)// don't want to double count these...
-                                ReportMessageThrottled(ThrottleType.SmtpOutBandwidth, ThrottleLevel.User, userNameForStats);
+                                ReportMessageThrottled(ThrottleType.Bandwidth, ThrottleLevel.User, userNameForStats);
                         }
                         return true;
                     }
@@ -199,9 +199,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                         if (domain != null)
                         {
                             string userNameForStats = string.Format("{0}@{1}", user.UserName, domain.name);
-                            ReportThrottleViolation(ThrottleType.MessagesSent, ThrottleLevel.User, userNameForStats);
+                            ReportThrottleViolation(ThrottleType.MessagesOut, ThrottleLevel.User, userNameForStats);
                             if (!spoolMessage.ThrottleStatsReported)// don't want to double count these...
-                                ReportMessageThrottled(ThrottleType.MessagesSent, ThrottleLevel.User, userNameForStats);
+                                ReportMessageThrottled(ThrottleType.MessagesOut, ThrottleLevel.User, userNameForStats);
                         }
                         return true;
                     }
@@ -215,9 +215,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                         if (domain != null)
                         {
                             string userNameForStats = string.Format("{0}@{1}", user.UserName, domain.name);
-                            ReportThrottleViolation(ThrottleType.SmtpOutBandwidth, ThrottleLevel.User, userNameForStats);
+                            ReportThrottleViolation(ThrottleType.Bandwidth, ThrottleLevel.User, userNameForStats);
                             if (!spoolMessage.ThrottleStatsReported)// don't want to double count these...
-                                ReportMessageThrottled(ThrottleType.SmtpOutBandwidth, ThrottleLevel.User, userNameForStats);
+                                ReportMessageThrottled(ThrottleType.Bandwidth, ThrottleLevel.User, userNameForStats);
                         }
                         return true;
                     }
@@ -234,9 +234,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                     if (currentValue >= domain.settings.maxMessagesPerHour)
                     {
                         dateNextRetry = GetThrottledRetryDate();
-                        ReportThrottleViolation(ThrottleType.MessagesSent, ThrottleLevel.Domain, domain.name);
+                        ReportThrottleViolation(ThrottleType.MessagesOut, ThrottleLevel.Domain, domain.name);
                         if (!spoolMessage.ThrottleStatsReported)// don't want to double count these...
-                            ReportMessageThrottled(ThrottleType.MessagesSent, ThrottleLevel.Domain, domain.name);
+                            ReportMessageThrottled(ThrottleType.MessagesOut, ThrottleLevel.Domain, domain.name);
                         return true;
                     }
                 }
@@ -246,9 +246,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                     if (currentBandwidth >= (domain.settings.maxSmtpOutBandwidthPerHour * 1024 * 1024))
                     {
                         dateNextRetry = GetThrottledRetryDate();
-                        ReportThrottleViolation(ThrottleType.SmtpOutBandwidth, ThrottleLevel.Domain, domain.name);
+                        ReportThrottleViolation(ThrottleType.Bandwidth, ThrottleLevel.Domain, domain.name);
                         if (!spoolMessage.ThrottleStatsReported)// don't want to double count these...
-                            ReportMessageThrottled(ThrottleType.SmtpOutBandwidth, ThrottleLevel.Domain, domain.name);
+                            ReportMessageThrottled(ThrottleType.Bandwidth, ThrottleLevel.Domain, domain.name);
                         return true;
                     }
                 }
@@ -267,10 +267,10 @@ namespace EvbeDex.ZallaLio.RelayServer
             // Message counters, one per type.
             switch (type)
             {
-                case ThrottleType.MessagesSent:
+                case ThrottleType.MessagesOut:
                     Interlocked.Increment(ref throttledMessages_MessagesSent);
                     break;
-                case ThrottleType.SmtpOutBandwidth:
+                case ThrottleType.Bandwidth:
                     Interlocked.Increment(ref throttledMessages_Bandwidth);
                     break;
                 default:
@@ -315,10 +315,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 
             switch (type)
             {
-                case ThrottleType.MessagesSent:
+                case ThrottleType.MessagesOut:
                     Interlocked.Increment(ref throttleViolations_MessagesSent);
                     break;
-                case ThrottleType.SmtpOutBandwidth:
+                case ThrottleType.Bandwidth:
                     Interlocked.Increment(ref throttleViolations_SmtpOutBandwidth);
                     break;
                 default:
@@ -428,39 +428,39 @@ namespace EvbeDex.ZallaLio.RelayServer
         {
             switch (throttleType)
             {
-                case ThrottleType.MessagesSent: return DomainStatType.MessagesSentThrottled;
-                case ThrottleType.SmtpOutBandwidth: return DomainStatType.SmtpOutBandwidthMessagesSentThrottled;
+                case ThrottleType.MessagesOut: return DomainStatType.ThrottledMessages_MessagesSent;
+                case ThrottleType.Bandwidth: return DomainStatType.ThrottledMessages_SmtpOutBandwidth;
             }
-            return DomainStatType.SmtpOutBandwidthMessagesSentThrottled;
+            return DomainStatType.ThrottledMessages_SmtpOutBandwidth;
         }
 
         private static UserStatType GetMessagesThrottledUserStatType(ThrottleType throttleType)
         {
             switch (throttleType)
             {
-                case ThrottleType.MessagesSent: return UserStatType.MessagesSentThrottled;
-                case ThrottleType.SmtpOutBandwidth: return UserStatType.SmtpOutBandwidthMessagesSentThrottled;
+                case ThrottleType.MessagesOut: return UserStatType.ThrottledMessages_MessagesSent;
+                case ThrottleType.Bandwidth: return UserStatType.ThrottledMessages_SmtpOutBandwidth;
             }
-            return UserStatType.SmtpOutBandwidthMessagesSentThrottled;
+            return UserStatType.ThrottledMessages_SmtpOutBandwidth;
         }
         private static DomainStatType GetDomainStatType(ThrottleType throttleType)
         {
             switch (throttleType)
             {
-                case ThrottleType.MessagesSent: return DomainStatType.MessagesSentExceededThreshold;
-                case ThrottleType.SmtpOutBandwidth: return DomainStatType.SmtpOutBandwidthMessagesSentExceededThreshold;
+                case ThrottleType.MessagesOut: return DomainStatType.ThrottleViolations_MessagesSent;
+                case ThrottleType.Bandwidth: return DomainStatType.ThrottleViolations_SmtpOutBandwidth;
             }
-            return DomainStatType.SmtpOutBandwidthMessagesSentExceededThreshold;
+            return DomainStatType.ThrottleViolations_SmtpOutBandwidth;
         }
 
         private static UserStatType GetUserStatType(ThrottleType throttleType)
         {
             switch (throttleType)
             {
-                case ThrottleType.MessagesSent: return UserStatType.MessagesSentExceededThreshold;
-                case ThrottleType.SmtpOutBandwidth: return UserStatType.SmtpOutBandwidthMessagesSentExceededThreshold;
+                case ThrottleType.MessagesOut: return UserStatType.ThrottleViolations_MessagesSent;
+                case ThrottleType.Bandwidth: return UserStatType.ThrottleViolations_SmtpOutBandwidth;
             }
-            return UserStatType.SmtpOutBandwidthMessagesSentExceededThreshold;
+            return UserStatType.ThrottleViolations_SmtpOutBandwidth;
         }
         /// <summary>
         /// Unknown types give an empty string.
@@ -469,8 +469,8 @@ namespace EvbeDex.ZallaLio.RelayServer
         {
             switch (type)
             {
-                case ThrottleType.MessagesSent: return ResourceManager.GetGlobalResourceString("@MessagesSent");
-                case ThrottleType.SmtpOutBandwidth: return ResourceManager.GetGlobalResourceString("@ThrottleEvent_SmtpOutBandwidth");
+                case ThrottleType.MessagesOut: return ResourceManager.GetGlobalResourceString("@MessagesSent");
+                case ThrottleType.Bandwidth: return ResourceManager.GetGlobalResourceString("@ThrottleEvent_SmtpOutBandwidth");
                 case ThrottleType.BouncesReceived: return ResourceManager.GetGlobalResourceString("@ThrottleEvent_BouncesReceieved");
             }
             return "";

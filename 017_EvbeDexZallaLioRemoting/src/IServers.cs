@@ -1,7 +1,6 @@
 using System.Net;
 
 using EvbeDex.ZallaLio.Remoting;
-using ZallaLio.Config.Licensing;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -1,6 +1,5 @@
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.Gateway;
-using ZallaLio.Config.Scripting;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -4,7 +4,7 @@ namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
 	/// Values are explicit and kept stable as identifiers for stored statistics; new types take the
-	/// next free number, currently 82.
+	/// next free number, currently 163.
 	/// </summary>
 	public enum StatisticData2Type
 	{
@@ -118,11 +118,94 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// Process counters were added after the others and must keep 80 and 81.
 		/// </summary>
 		NonpagedMemory	= 80,
-		Handles			= 81
+		Handles			= 81,
+
+		// Types of the report console's system trends
+		ConnectionsTotal = 82,
+		ConnectionsIMAP = 83,
+		ConnectionsIMAPSecure = 84,
+		ConnectionsPOPSecure = 85,
+		ConnectionsPOP = 86,
+		ConnectionsSMTP = 87,
+		ConnectionsHTTP = 88,
+		MessagesAccepted = 89,
+		MessagesSent = 90,
+		MessagesDelivered = 91,
+		MessagesBlocked = 92,
+		MessageSizeIn = 93,
+		MessageSizeOut = 94,
+		ThrottledMessagesSentSMTP = 95,
+		ThrottledConnectionsViolatedSMTP = 96,
+		ThrottledMessagesViolationSMTP = 97,
+		ThrottleViolationsDomain = 98,
+		ThrottleViolationsIP = 99,
+		ThrottleViolationsUser = 100,
+		Priority0BCONN = 101,
+		Priority1BCONN = 102,
+		Priority2BCONN = 103,
+		Priority3BCONN = 104,
+		Priority4BCONN = 105,
+		Priority5BCONN = 106,
+		Priority6BCONN = 107,
+		Priority7BCONN = 108,
+		Priority8BCONN = 109,
+		PriorityUserBCONN = 110,
+		Priority0CONN = 111,
+		Priority1CONN = 112,
+		Priority2CONN = 113,
+		Priority3CONN = 114,
+		Priority4CONN = 115,
+		Priority5CONN = 116,
+		Priority6CONN = 117,
+		Priority7CONN = 118,
+		Priority8CONN = 119,
+		PriorityUserCONN = 120,
+		IncomingConnections = 121,
+		IncomingSessions = 122,
+		IncomingSessionsActiveMax = 123,
+		IncomingSessionsMax = 124,
+		ConnectionsRejectedPerSecondInbound = 125,
+		NumberOfProcessingErrors = 126,
+		OutgoingSessions = 127,
+		OutgoingSessionsActiveMax = 128,
+		OutgoingSessionsMax = 129,
+		OutgoingSessionFailures = 130,
+		NumberOfEmailsDelayed = 131,
+		POPConnections = 132,
+		POPSessions = 133,
+		POPSessionsActiveMax = 134,
+		POPSessionsMax = 135,
+		POPConnectionsRejected = 136,
+		POPProcessingErrors = 137,
+		IMAPConnections = 138,
+		IMAPSessions = 139,
+		IMAPSessionsActiveMax = 140,
+		IMAPSessionsMax = 141,
+		IMAPConnectionsRejected = 142,
+		IMAPProcessingErrors = 143,
+		SpamAssassinTime = 144,
+		SpamAssassinHitRate = 145,
+		SpamAssassinTotalTime = 146,
+		OutgoingSessionAttempts = 147,
+		ClamAVTime = 148,
+		ClamAVHitRate = 149,
+		ClamAVTotalTime = 150,
+		SpamAssassinScoreLow = 151,
+		SpamAssassinScoreMedium = 152,
+		SpamAssassinScoreHigh = 153,
+		GreylistingDelayed = 154,
+		GreylistingPassed = 155,
+		GreylistingSaved = 156,
+		VirusCaughtClamAV = 157,
+		IDSHits = 158,
+		IDSMessagesBlocked = 159,
+		IDSRulesTriggered = 160,
+		MessagesBlacklisted = 161,
+		MessagesWhitelisted = 162
 	}
 	
 	/// <summary>
-	/// Sampling intervals with explicit values from 0 for TenMinutes to 7 for Quarterly.
+	/// Sampling intervals with explicit values from 0 for TenMinutes to 7 for Quarterly, then the quarter-hour, quarter-day and half-day steps.
 	/// </summary>
 	public enum StatisticData2Step
 	{
@@ -133,6 +216,9 @@ namespace EvbeDex.ZallaLio.Remoting
 		Daily			= 4,
 		Weekly			= 5,
 		Monthly			= 6,
-		Quarterly		= 7
+		Quarterly		= 7,
+		QuarterHour		= 8,
+		QuarterDay		= 9,
+		HalfDay			= 10
 	}
 }

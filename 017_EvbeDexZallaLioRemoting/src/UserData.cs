@@ -10,7 +10,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	[System.Serializable]
 	public class UserData: System.IComparable
 	{
-		public static UserData Empty = new UserData(new SecurityFlagsData(), "Empty", "Empty", "Empty", "Empty", UserServicePermissions.MailEnabled | UserServicePermissions.ActiveSyncEnabled | UserServicePermissions.WebMailEnabled | UserServicePermissions.SmtpRelayEnabled | UserServicePermissions.ImapEnabled);
+		public static UserData Empty = new UserData(new SecurityFlagsData(), "Empty", "Empty", "Empty", "Empty", UserServicePermissions.All | UserServicePermissions.ActiveSync);
 
 		#region IComparable Members
 
@@ -108,7 +108,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
 		public bool enablePopRetrieval = true;
 		public bool enableImapRetrieval = true;
-		public UserServicePermissions permissions = UserServicePermissions.MailEnabled | UserServicePermissions.ActiveSyncEnabled | UserServicePermissions.WebMailEnabled | UserServicePermissions.SmtpRelayEnabled | UserServicePermissions.ImapEnabled;
+		public UserServicePermissions permissions = UserServicePermissions.All | UserServicePermissions.ActiveSync;
 		
 		public int maxMailboxSize;
 

@@ -2,6 +2,7 @@ using System;
 using ZallaLio.Config;
 using ZallaLio.Config.AutoClean;
 using ZallaLio.Config.ContentFilters;
+using ZallaLio.Config.GridColumn;
 using ZallaLio.Config.Reporting;
 using ZallaLio.Config.Security;
 using ZallaLio.Config.Signatures;
@@ -113,9 +114,8 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <summary>
 		/// The same default service set that UserData.permissions starts with.
 		/// </summary>
-		public UserServicePermissions serviceLevelMap = UserServicePermissions.MailEnabled | UserServicePermissions.ActiveSyncEnabled |
-														UserServicePermissions.WebMailEnabled | UserServicePermissions.SmtpRelayEnabled |
-														UserServicePermissions.ImapEnabled;
+		public UserServicePermissions serviceLevelMap = UserServicePermissions.All |
+														UserServicePermissions.ActiveSync;
 		public int maxSize = 100;
 		public int maxMessagesSentPerHour = 1000;
 		public int maxSmtpOutBandwidthPerHour = 100;

@@ -544,23 +544,23 @@ namespace EvbeDex.ZallaLio.Remoting
                     switch (updateItem.strValue.ToLowerInvariant())
                     {
                         case "date":
-                            user.Settings.sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.ByDate;
+                            user.Settings.sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.Date;
                             break;
 
                         case "from":
-                            user.Settings.sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.ByFrom;
+                            user.Settings.sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.From;
                             break;
                             
 			            case "internaldate":
-                            user.Settings.sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.ByInternalDate;
+                            user.Settings.sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.InternalDate;
                             break;
 
                         case "size":
-                            user.Settings.sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.ByMessageSize;
+                            user.Settings.sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.Size;
                             break;
 
                         case "subject":
-                            user.Settings.sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.BySubject;
+                            user.Settings.sortBy = global::ZallaLio.Config.UserSettings.MessageSortingOptions.Subject;
                             break;
                     }
                     break;
@@ -572,22 +572,22 @@ namespace EvbeDex.ZallaLio.Remoting
                         // AND with its complement clears only that bit. For example, a map holding
                         // IMAP and Pop that has Pop cleared still holds IMAP. Every other
                         // permission is kept as it was.
-                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.WebAccess;
+                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.WebMail;
                     }
                     else
                     {
-                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.WebAccess;
+                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.WebMail;
                     }
                     break;
                     
 		case GlobalUserUpdateFieldType.serviceLevelMapIMAP:
                     if (updateItem.boolValue)
                     {
-                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.IMAP;
+                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.Imap;
                     }
                     else
                     {
-                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.IMAP;
+                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.Imap;
                     }
                     break;
 
@@ -619,11 +619,11 @@ namespace EvbeDex.ZallaLio.Remoting
                     // user to check, so it clears the bit unconditionally.
                     if (updateItem.boolValue || user.Security.isDomainAdmin)
                     {
-                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.SMTP;
+                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.OutgoingSmtp;
                     }
                     else
                     {
-                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.SMTP;
+                        user.Settings.serviceLevelMap = user.Settings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.OutgoingSmtp;
                     }
                     break;
 
@@ -843,21 +843,21 @@ namespace EvbeDex.ZallaLio.Remoting
 				case GlobalUserUpdateFieldType.serviceLevelMapWebAccess:
 					if (updateItem.boolValue)
 					{
-						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.WebAccess;
+						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.WebMail;
 					}
 					else
 					{
-						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.WebAccess;
+						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.WebMail;
 					}
 					break;
 				case GlobalUserUpdateFieldType.serviceLevelMapIMAP:
 					if (updateItem.boolValue)
 					{
-						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.IMAP;
+						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.Imap;
 					}
 					else
 					{
-						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.IMAP;
+						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.Imap;
 					}
 					break;
 				case GlobalUserUpdateFieldType.serviceLevelMapActiveSync:
@@ -885,11 +885,11 @@ namespace EvbeDex.ZallaLio.Remoting
 					// always clears SMTP from the new-user defaults.
 					if (updateItem.boolValue)
 					{
-						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.SMTP;
+						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap | global::ZallaLio.Config.Security.UserServicePermissions.OutgoingSmtp;
 					}
 					else
 					{
-						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.SMTP;
+						domain.settings.NewUserDefaultSettings.serviceLevelMap = domain.settings.NewUserDefaultSettings.serviceLevelMap & ~global::ZallaLio.Config.Security.UserServicePermissions.OutgoingSmtp;
 					}
 					break;
 			}
@@ -1073,7 +1073,7 @@ namespace EvbeDex.ZallaLio.Remoting
                                     switch (item.strValue.ToLowerInvariant())
                                     {
                                         case "none":
-                                            d.settings.spamForwardOption = global::ZallaLio.Config.Delivery.RelayForwardSpamType.NoneDetected;
+                                            d.settings.spamForwardOption = global::ZallaLio.Config.Delivery.RelayForwardSpamType.None;
                                             break;
 
                                         case "low":
@@ -1089,7 +1089,7 @@ namespace EvbeDex.ZallaLio.Remoting
                                             break;
 
                                         default:
-                                            d.settings.spamForwardOption = global::ZallaLio.Config.Delivery.RelayForwardSpamType.NoneDetected;
+                                            d.settings.spamForwardOption = global::ZallaLio.Config.Delivery.RelayForwardSpamType.None;
                                             break;
                                     }
                                     break;
@@ -1098,7 +1098,7 @@ namespace EvbeDex.ZallaLio.Remoting
                                     switch (item.strValue.ToLowerInvariant())
                                     {
                                         case "none":
-                                            d.settings.spamRelayOption = global::ZallaLio.Config.Delivery.RelayForwardSpamType.NoneDetected;
+                                            d.settings.spamRelayOption = global::ZallaLio.Config.Delivery.RelayForwardSpamType.None;
                                             break;
 
                                         case "low":
@@ -1114,7 +1114,7 @@ namespace EvbeDex.ZallaLio.Remoting
                                             break;
 
                                         default:
-                                            d.settings.spamRelayOption = global::ZallaLio.Config.Delivery.RelayForwardSpamType.NoneDetected;
+                                            d.settings.spamRelayOption = global::ZallaLio.Config.Delivery.RelayForwardSpamType.None;
                                             break;
                                     }
                                     break;
@@ -1269,8 +1269,8 @@ namespace EvbeDex.ZallaLio.Remoting
 
                                 case GlobalUpdateFieldType.catchAll:
                                     // The boolean is mapped onto the restriction level. True
-                                    // allows AllEmails and false limits catch-alls to LocalOnly.
-                                    d.settings.caRestrictionLevel = item.boolValue ? global::ZallaLio.Config.Delivery.CatchAllRestrictionLevel.AllEmails : global::ZallaLio.Config.Delivery.CatchAllRestrictionLevel.LocalOnly;
+                                    // enables catch-alls and false disables them.
+                                    d.settings.caRestrictionLevel = item.boolValue ? global::ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Enabled : global::ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Disabled;
                                     break;
                             }
 

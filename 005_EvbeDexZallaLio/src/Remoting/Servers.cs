@@ -11,7 +11,6 @@ namespace EvbeDex.ZallaLio.Remoting
     using EvbeDex.ZallaLio;
     using EvbeDex.ZallaLio.MailStore;
     using global::ZallaLio.Config;
-    using global::ZallaLio.Config.Licensing;
     using EvbeDex.ZallaLio.MailStore.Stats;
 
     using EvbeDex.Common.TimeZone;

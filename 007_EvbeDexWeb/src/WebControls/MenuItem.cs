@@ -107,8 +107,11 @@ namespace EvbeDex.Web.WebControls
         /// </summary>
         public string GetDeleteScriptName()
         {
+            deleteScriptUsed = true;
             return ClientID + "_delete";
         }
+
+        private bool deleteScriptUsed;
 
         public string GetDeleteScript()
         {
@@ -118,7 +121,7 @@ namespace EvbeDex.Web.WebControls
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            if (Page == null)
+            if (Page == null || !deleteScriptUsed)
                 return;
             string gridCheck = string.IsNullOrEmpty(HyperGridID) ? string.Empty
                 : "var g = document.getElementById('" + HyperGridID + "'); if (g && !g.querySelector('input[type=checkbox]:checked')) return; ";

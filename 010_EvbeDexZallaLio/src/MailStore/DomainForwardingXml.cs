@@ -77,8 +77,8 @@ namespace EvbeDex.ZallaLio.MailStore
             SmartHost sh = new SmartHost
             {
                 Guid = Guid.NewGuid().ToString("n"),
-                Type = SmartHostType.Relay,
-                DomainVerifyType = DomainVerficationType.Auto
+                Type = SmartHostType.DomainForward,
+                DomainVerifyType = DomainVerficationType.SpecifiedDomains
             };
 
             List<string> domains = new List<string>();

@@ -2,6 +2,7 @@ using ZallaLio.Config;
 using ZallaLio.Config.AutoClean;
 using ZallaLio.Config.ContentFilters;
 using ZallaLio.Config.Delivery;
+using DnsLookupOption = ZallaLio.Config.Delivery.DnsLookupOption;
 using ZallaLio.Config.Gateway;
 using ZallaLio.Config.Logging;
 using ZallaLio.Config.MessageArchive;
@@ -2411,10 +2412,10 @@ namespace EvbeDex.ZallaLio.MailStore
                                 break;
                             case "dnslookuptypeex":
                                 if (reader.Value.ToLowerInvariant() == "dart")
-                                    DeliverySettings.dnsLookupType = DnsLookupOption.DartAndSystem;
+                                    DeliverySettings.dnsLookupType = DnsLookupOption.Dart;
                                 if (reader.Value.ToLowerInvariant() == "evbedex")
                                 {
-                                    DeliverySettings.dnsLookupType = DnsLookupOption.EvbeDexDnsClient;
+                                    DeliverySettings.dnsLookupType = DnsLookupOption.EvbeDex;
                                     break;
                                 }
                                 if (reader.Value.ToLowerInvariant() == "onlydart")
@@ -2424,10 +2425,10 @@ namespace EvbeDex.ZallaLio.MailStore
                                 }
                                 if (reader.Value.ToLowerInvariant() == "microsoft")
                                 {
-                                    DeliverySettings.dnsLookupType = DnsLookupOption.MicrosoftDnsClass;
+                                    DeliverySettings.dnsLookupType = DnsLookupOption.Microsoft;
                                     break;
                                 }
-                                DeliverySettings.dnsLookupType = DnsLookupOption.EvbeDexDnsClient;
+                                DeliverySettings.dnsLookupType = DnsLookupOption.EvbeDex;
                                 break;
                             case "doublebounceoption":
                                 DeliverySettings.doubleBounceOption = (DoubleBounceOption)

@@ -90,6 +90,17 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		/// <summary>
+		/// The bare addresses of a To or Cc header value ("Name &lt;a@b&gt;, c@d"), lower-cased.
+		/// </summary>
+		public static string[] GetRecipients(string headerValue)
+		{
+			string[] addresses = EvbeDex.Common.Text.EmailParser.GetEmailAddresses(headerValue);
+			for (int i = 0; i < addresses.Length; i++)
+				addresses[i] = addresses[i].ToLowerInvariant();
+			return addresses;
+		}
+
+		/// <summary>
 		/// True if a text part of the message contains matchStr, ignoring case.
 		/// </summary>
 		public bool Contains(string matchStr)

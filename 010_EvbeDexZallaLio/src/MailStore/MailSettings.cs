@@ -1,6 +1,7 @@
 using ZallaLio.Config;
 using ZallaLio.Config.AutoClean;
 using ZallaLio.Config.ContentFilters;
+using ZallaLio.Config.GridColumn;
 using ZallaLio.Config.Reporting;
 using ZallaLio.Config.Security;
 using ZallaLio.Config.Signatures;

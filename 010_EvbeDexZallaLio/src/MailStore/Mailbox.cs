@@ -7,7 +7,6 @@ using System.Web;
 using System.Collections.Generic;
 
 using ZallaLio.Config;
-using ZallaLio.Config.ImapFolders;
 using Sharing = ZallaLio.Config.Sharing;
 using EvbeDex.ZallaLio.IMAP;
 using EvbeDex.ZallaLio.GroupFileAccess;

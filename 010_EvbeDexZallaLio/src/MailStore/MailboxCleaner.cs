@@ -73,9 +73,9 @@ namespace EvbeDex.ZallaLio.MailStore
                     return;
                 if ((mbox = mgr.GetMailbox(folder)) == null)
                     return;
-                if (cleanSetting.Type == AutoCleanType.SizeBased)
+                if (cleanSetting.Type == AutoCleanType.Size)
                     mbox.Trim(cleanSetting.ProcessGoalMB);
-                else if (cleanSetting.Type == AutoCleanType.TimeBased)
+                else if (cleanSetting.Type == AutoCleanType.Date)
                     mbox.TrimDate(cleanSetting.ThresholdDays);
             }
             finally
@@ -112,7 +112,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 if (!setting.Enabled || setting.FolderName.ToLowerInvariant() != folder)
                     continue;
 
-                if (setting.Type == AutoCleanType.SizeBased)
+                if (setting.Type == AutoCleanType.Size)
                 {
                     // Size-based settings fire only above the threshold; below it they fall
                     // through, but the time-based check below never matches a size-based setting.
@@ -127,7 +127,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 // leaves 0 when no entry exists, and 0 never equals a real day.
                 int lastDay = -1;
                 setting.LastDateCheck.TryGetValue(user.UserName + "@" + domain.name, out lastDay);
-                if (setting.Type == AutoCleanType.TimeBased && now.Day != lastDay)
+                if (setting.Type == AutoCleanType.Date && now.Day != lastDay)
                 {
                     autoCleanSetting = setting;
                     // Written before the clean runs, so a failed clean still counts as done for

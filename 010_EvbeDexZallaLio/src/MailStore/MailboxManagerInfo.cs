@@ -6,7 +6,6 @@ using EvbeDex.Common.Security;
 using EvbeDex.ZallaLio.GroupFileAccess;
 using EvbeDex.ZallaLio.MailStore.Mime;
 using EvbeDex.ZallaLio.Mime;
-using global::ZallaLio.Config.EnterpriseStore.Exceptions;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

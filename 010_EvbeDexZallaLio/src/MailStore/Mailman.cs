@@ -6,7 +6,6 @@ namespace EvbeDex.ZallaLio.MailStore
     using global::ZallaLio.Config.MailingLists;
     using global::ZallaLio.Config.SMTP;
     using global::ZallaLio.Config.Sharing;
-    using global::ZallaLio.Config.Utilities;
     using EvbeDex.Common;
     using EvbeDex.Common.TimeZone;
     using EvbeDex.DNS;

@@ -1,11 +1,7 @@
+using ZallaLio.Config;
+
 namespace EvbeDex.ZallaLio.MailStore
 {
-    public enum AuthenticationType
-    {
-        ZallaLio = 0,
-        MicrosoftActiveDirectory = 1,
-        NovelleDirectory = 2
-    }
     /// <summary>
     /// UserSettings data class
     /// </summary>

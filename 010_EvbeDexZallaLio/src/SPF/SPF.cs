@@ -110,22 +110,4 @@ namespace EvbeDex.ZallaLio.SPF
 			return records;
 		}
 	}
-
-	/// <summary>
-	/// Weights added to a message's score for each sender-check result; by default only Fail (30)
-	/// and SoftFail (10) count.
-	/// </summary>
-	public class SPF_Settings
-	{
-		public bool enabled = true;
-		public bool smtpEnabled = false;
-		public int wtPass = 0;
-		public int wtFail = 30;
-		public int wtSoftFail = 10;
-		public int wtNeutral = 0;
-		public int wtNone = 0;
-		public int wtNoRecord = 0;
-		public int wtTempError = 0;
-		public int wtPermError = 0;
-	}
 }

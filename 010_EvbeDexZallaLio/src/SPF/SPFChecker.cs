@@ -8,7 +8,6 @@ using EvbeDex.Common;
 using System.Net.NetworkInformation;
 using EvbeDex.Events;
 using EvbeDex.ZallaLio.Utilities;
-using EvbeDex.Email;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using Microsoft.Win32.SafeHandles;

@@ -107,7 +107,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
                     // access whenever a manager was handed back, even if processing throws.
                     MailboxAccessReplyType replyType = mailman.RequestMailbox(address, "automatic list digest processing", false, out mm);
                     // Access we need
-                    if(replyType == MailboxAccessReplyType.success)
+                    if(replyType == MailboxAccessReplyType.OK)
                     {
                         ProcessDigest(address, manager, mm);
                     }
@@ -308,11 +308,11 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
      
                 // Domain Stats
                 mailman.AddDomainStat(domainName, DomainStatType.MessageDataSent, messageDataToReportInt);
-                mailman.AddDomainStat(domainName, DomainStatType.OutgoingRecipients, numberOfProcessedRecipients);
+                mailman.AddDomainStat(domainName, DomainStatType.MessagesOut, numberOfProcessedRecipients);
 
                 // User Stats
                 mailman.AddUserStat(listAddress, UserStatType.MessageDataSent, messageDataToReportInt);
-                mailman.AddUserStat(listAddress, UserStatType.OutgoingRecipients, numberOfProcessedRecipients);
+                mailman.AddUserStat(listAddress, UserStatType.MessagesOut, numberOfProcessedRecipients);
             }
             catch
             {

@@ -14,9 +14,9 @@ using MimePart = EvbeDex.ZallaLio.Mime.MimePart;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.MailingLists;
 using EvbeDex.ZallaLio.MailStore.MailingLists.Data;
-using EvbeDex.ZallaLio.MailStore.SentineLog;
 using EvbeDex.ZallaLio.MailStore.Stats;
 using ZallaLio.Config.MailingLists;
+using ZallaLio.Config.Logging;
 #endregion
 
 namespace EvbeDex.ZallaLio.RelayServer.MailingList
@@ -87,12 +87,12 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 			// Handle unsubscribing via the subject line
 			if( list.List.AllowUnsubscribeViaSubject && message.Header[ "subject" ].Trim().ToLowerInvariant() == "unsubscribe" )
 			{
-				list.UnsubscribeSubscribers( new [] {fromAddress}, ListSubscriberType.Standard );
+				list.UnsubscribeSubscribers( new [] {fromAddress}, ListSubscriberType.Subscriber );
 				list.UnsubscribeSubscribers( new [] {fromAddress}, ListSubscriberType.Digest );
 				// Send them an email pending unsubscription
 				if( list.List.SendUnsubscribeEmail )
 				{
-					var email = _systemMessageRepository.GetSystemMessage( list.List.ID, SystemMessageType.PendingUnsubscribeEmail );
+					var email = _systemMessageRepository.GetSystemMessage( list.List.ID, SystemMessageType.UnsubscribeEmail );
 					SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, listAddress, new[] {fromAddress}, string.Format( email.Subject, listAddress ), new string[0], string.Format( email.Value, listAddress ) );
 				}
 				return;
@@ -117,7 +117,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 						// Handle unsolicited errors (those without a return path)
 						if( message.Header.ReturnPath.HasValue() )
 						{
-							var email = _systemMessageRepository.GetSystemMessage( list.List.ID, SystemMessageType.WrongPasswordEmail );
+							var email = _systemMessageRepository.GetSystemMessage( list.List.ID, SystemMessageType.InvalidListPassword );
 							SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, "", listAddress, new [] {fromAddress}, string.Format( email.Subject, listAddress ), new string[0], string.Format( email.Value, listAddress ) );
 						}
 					}
@@ -133,7 +133,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 				{
 					if( message.Header.ReturnPath.HasValue() )
 					{
-						var email = _systemMessageRepository.GetSystemMessage( list.List.ID, SystemMessageType.MessageTooLargeEmail );
+						var email = _systemMessageRepository.GetSystemMessage( list.List.ID, SystemMessageType.MaxMessageSizeExceeded );
 						SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, "", listAddress, new [] {fromAddress}, string.Format( email.Subject, listAddress ), new string[0], string.Format( email.Value, list.List.MaxMessageSize ) );
 					}
 				}
@@ -179,7 +179,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 				// Handle unsolicited errors (those without a return path)
 				if( message.Header.ReturnPath.HasValue() )
 				{
-					var email = _systemMessageRepository.GetSystemMessage( list.List.ID, SystemMessageType.UnauthorizedPosterEmail );
+					var email = _systemMessageRepository.GetSystemMessage( list.List.ID, SystemMessageType.InsufficientPostingPrivleges );
 					SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, "", listAddress, new [] {fromAddress}, string.Format( email.Subject, listAddress ), new string[0], string.Format( email.Value, listAddress ) );
 				}
 			}
@@ -372,7 +372,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 				{
 					if( list.List.UseHeader )
 					{
-						var fileHeader = list.GetFileText( SystemMessageType.FileHeader ).Value;
+						var fileHeader = list.GetFileText( SystemMessageType.Header ).Value;
 						if( htmlText )
 							part = fileHeader + "<br />" + part;
 						else
@@ -381,7 +381,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 
 					if( list.List.UseTrailer )
 					{
-						var fileTrailer = list.GetFileText( SystemMessageType.FileTrailer ).Value;
+						var fileTrailer = list.GetFileText( SystemMessageType.Footer ).Value;
 						if( htmlText )
 							part += "<br />" + fileTrailer;
 						else
@@ -457,7 +457,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 
             try
             {
-                if (mailman.RequestMailbox(listAddress, messageFileName, false, out mailbox) != MailboxAccessReplyType.Success)
+                if (mailman.RequestMailbox(listAddress, messageFileName, false, out mailbox) != MailboxAccessReplyType.OK)
                 {
                     if( !mailman.GetMailboxManager( listAddress, out mailbox ) )
                     {
@@ -502,7 +502,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 
             try
             {
-                if (mailman.RequestMailbox(listAddress, messageFileName, false, out mailbox) != MailboxAccessReplyType.Success)
+                if (mailman.RequestMailbox(listAddress, messageFileName, false, out mailbox) != MailboxAccessReplyType.OK)
                 {
 					if( !mailman.GetMailboxManager( listAddress, out mailbox ) )
 					{
@@ -551,10 +551,10 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 
                 mailman.AddMessageDataReceivedStat(spoolMessage.Size);
                 mailman.AddDomainStat(domainName, DomainStatType.MessageDataReceived, (int)spoolMessage.Size);
-                mailman.AddDomainStat(domainName, DomainStatType.MessagesReceived, 1);
+                mailman.AddDomainStat(domainName, DomainStatType.MessagesIn, 1);
 
                 mailman.AddUserStat(listAddress, UserStatType.MessageDataReceived, (int)spoolMessage.Size);
-                mailman.AddUserStat(listAddress, UserStatType.MessagesReceived, 1);
+                mailman.AddUserStat(listAddress, UserStatType.MessagesIn, 1);
             }
             catch { }
         }
@@ -574,10 +574,10 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 
                 mailman.AddMessageDataSentStat(messageSize);
                 mailman.AddDomainStat(domainName, DomainStatType.MessageDataSent, messageSizeInt);
-                mailman.AddDomainStat(domainName, DomainStatType.MessagesSent, processedRecipients);
+                mailman.AddDomainStat(domainName, DomainStatType.MessagesOut, processedRecipients);
 
                 mailman.AddUserStat(listAddress, UserStatType.MessageDataSent, messageSizeInt);
-                mailman.AddUserStat(listAddress, UserStatType.MessagesSent, processedRecipients);
+                mailman.AddUserStat(listAddress, UserStatType.MessagesOut, processedRecipients);
             }
             catch { }
         }
@@ -692,12 +692,12 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 
 						if( mml.List.DisableSubscriptions )
 						{
-							var subMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.FailedSubscribe );
+							var subMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.PrivateList );
 							SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, "", listName, new[] {fromAddress}, string.Format( subMessage.Subject, listName ), new string[0], string.Format( subMessage.Value, listName ) );
 						}
 						else if( mml.List.DoubleOptIn )
 						{
-							var subscribers = mml.AddSubscribers( new [] {fromAddress}, ListSubscriberType.Standard );
+							var subscribers = mml.AddSubscribers( new [] {fromAddress}, ListSubscriberType.Subscriber );
 							var fromSubscriber = subscribers.Count > 0 ? subscribers[ 0 ] : null;
 							var factory = new DoubleOptInMessageFactory( domain.directory );
 							var systemMessage = factory.GetDoubleOptInMessage( domain.name, fromSubscriber, mml.List );
@@ -705,11 +705,11 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 						}
 						else
 						{
-							mml.AddSubscribers( new [] {fromAddress}, ListSubscriberType.Standard );
+							mml.AddSubscribers( new [] {fromAddress}, ListSubscriberType.Subscriber );
 							if( mml.List.SendSubscribeEmail )
 							{
-								var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.SubscribeEmail );
-								SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, listName, new[] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], mml.GetFileText( SystemMessageType.SubscribeEmail ).Value );
+								var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.SubscribeMessage );
+								SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, listName, new[] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], mml.GetFileText( SystemMessageType.SubscribeMessage ).Value );
 							}
 						}
 					}
@@ -717,7 +717,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 					{
 						if( message.Header.ReturnPath.HasValue() )
 						{
-							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.InvalidCommand );
+							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.HelpMessage );
 							SpoolMessage.AddMessageToSpool(spoolManager.NextPath, "", commandAddress, new [] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], systemMessage.Value );
 						}
 					}
@@ -729,16 +729,16 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 
 						if( mml.List.ModeratorAddress == fromAddress.Trim().ToLowerInvariant() && tokens.Length > 2 )
 						{
-							mml.UnsubscribeSubscribers( new[] { tokens[2] }, ListSubscriberType.Standard );
+							mml.UnsubscribeSubscribers( new[] { tokens[2] }, ListSubscriberType.Subscriber );
 							mml.UnsubscribeSubscribers( new[] { tokens[2] }, ListSubscriberType.Digest );
 							return;
 						}
 
-						mml.UnsubscribeSubscribers( new [] {fromAddress}, ListSubscriberType.Standard );
+						mml.UnsubscribeSubscribers( new [] {fromAddress}, ListSubscriberType.Subscriber );
 						mml.UnsubscribeSubscribers( new [] {fromAddress}, ListSubscriberType.Digest );
 						if( mml.List.SendUnsubscribeEmail )
 						{
-							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.PendingUnsubscribeEmail );
+							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.UnsubscribeEmail );
 							SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, listName, new [] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], string.Format( systemMessage.Value, listName ) );
 						}
 					}
@@ -746,7 +746,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 					{
 						if( message.Header.ReturnPath.HasValue() )
 						{
-							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.InvalidCommand );
+							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.HelpMessage );
 							SpoolMessage.AddMessageToSpool(spoolManager.NextPath, "", commandAddress, new [] {fromAddress}, systemMessage.Subject, new string[0], systemMessage.Value );
 						}
 					}
@@ -759,7 +759,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 						if( !mml.List.DisableListCommand )
 						{
 							var subscriberList = mml.GetSubscribers();
-							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.ListListEmail );
+							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.ListCommand );
 							subscribers.AppendFormat( systemMessage.Value, listName );
 							subscribers.AppendFormat( "\r\n\r\n" );
 
@@ -770,13 +770,13 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 						}
 						else
 						{
-							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.CommandIsDisabledEmail );
+							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.NoListCommand );
 							SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, "", listName, new [] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], string.Format( systemMessage.Value, listName ) );
 						}
 					}
 					else
 					{
-						var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.AvailableListsEmail );
+						var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.ListOfListsCommand );
 
 						var lists = new StringBuilder();
 						lists.AppendFormat( systemMessage.Subject, domain.name );
@@ -790,14 +790,14 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 				case "help":
 					if( tokens.Length > 1 && domain.GetList( listName, out mml ) )
 					{
-						var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.CommandHelpEmail );
+						var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.HelpResponse );
 						listName = string.Format( "{0}@{1}", mml.List.ListAddress, domain.name );
 
 						SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, listName, new [] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], systemMessage.Value );
 					}
 					else
 					{
-						var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.InvalidCommand );
+						var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.HelpMessage );
 						SpoolMessage.AddMessageToSpool(spoolManager.NextPath, "", commandAddress, new [] {fromAddress}, systemMessage.Subject, new string[0], systemMessage.Value );
 					}
 					break;
@@ -815,19 +815,19 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 
 								if( !mml.List.EnableDigest )
 								{
-									var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.SetCommandDisabledEmail );
+									var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.FailedToSetDigestMode );
 									SpoolMessage.AddMessageToSpool(spoolManager.NextPath, "", commandAddress, new [] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], string.Format( systemMessage.Value, listName ) );
 								}
 								else if( !mml.IsSubscriber( fromAddress ) )
 								{
-									var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.SetNonSubscriberEmail );
+									var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.FailedToSetDigestMode );
 									SpoolMessage.AddMessageToSpool(spoolManager.NextPath, "", commandAddress, new [] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], string.Format( systemMessage.Value, listName ) );
 								}
 								else
 								{
-									var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.SetToDigestEmail );
+									var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.DigestModeSet );
 
-									mml.UnsubscribeSubscribers( new [] {fromAddress}, ListSubscriberType.Standard );
+									mml.UnsubscribeSubscribers( new [] {fromAddress}, ListSubscriberType.Subscriber );
 									mml.AddSubscribers( new [] {fromAddress}, ListSubscriberType.Digest );
 
 									SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, listName, new [] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], string.Format( systemMessage.Value, listName ) );
@@ -845,15 +845,15 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 
 								if( !mml.IsSubscriber( fromAddress ) )
 								{
-									var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.SetNonSubscriberEmail );
+									var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.FailedToSetStandardMode );
 									SpoolMessage.AddMessageToSpool(spoolManager.NextPath, "", commandAddress, new [] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], systemMessage.Value );
 								}
 								else
 								{
 									mml.UnsubscribeSubscribers( new [] {fromAddress}, ListSubscriberType.Digest );
-									mml.AddSubscribers( new [] {fromAddress}, ListSubscriberType.Standard );
+									mml.AddSubscribers( new [] {fromAddress}, ListSubscriberType.Subscriber );
 
-									var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.SetToStandardEmail );
+									var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.SetStandardMode );
 									SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, listName, new [] {fromAddress}, string.Format( systemMessage.Subject, listName ), new string[0], string.Format( systemMessage.Value, listName ) );
 								}
 							}
@@ -862,7 +862,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 						{
 							if( message.Header.ReturnPath.HasValue() )
 							{
-								var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.InvalidCommand );
+								var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.HelpMessage );
 								SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, "", commandAddress, new [] {fromAddress}, systemMessage.Subject, new string[0], systemMessage.Value );
 							}
 						}
@@ -871,7 +871,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 					{
 						if( message.Header.ReturnPath.HasValue() )
 						{
-							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.InvalidCommand );
+							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.HelpMessage );
 							SpoolMessage.AddMultipartMessageToSpool(spoolManager.NextPath, "", commandAddress, new [] {fromAddress}, systemMessage.Subject, new string[0], systemMessage.Value );
 						}
 					}
@@ -881,7 +881,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 					{
 						if( message.Header.ReturnPath.HasValue() )
 						{
-							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.InvalidCommand );
+							var systemMessage = systemMessageRepository.GetSystemMessage( mml.List.ID, SystemMessageType.HelpMessage );
 							SpoolMessage.AddMessageToSpool(spoolManager.NextPath, "", commandAddress, new [] {fromAddress}, systemMessage.Subject, new string[0], systemMessage.Value );
 						}
 					}

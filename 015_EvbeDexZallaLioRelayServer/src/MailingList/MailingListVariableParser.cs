@@ -6,7 +6,6 @@ using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer.MailPolicies;
 using ZallaLio.Config.MailingLists;
 using ZallaLio.Config;
-using ZallaLio.Config.Domains;
 
 namespace EvbeDex.ZallaLio.RelayServer.MailingList
 {

@@ -7,7 +7,6 @@ using System.IO;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.POP3Client;
 using EvbeDex.ActiveSync;
-using ZallaLio.Config.Domain;
 using ZallaLio.Config;
 using ZallaLio.Config.MailRetrieval;
 using ZallaLio.Config.PopRetrieval;

@@ -149,6 +149,30 @@ namespace ZallaLio.Config.ContentFilters
         /// <summary>
         /// Check the spam score
         /// </summary>
-        SpamWeight = 28
+        SpamWeight = 28,
+
+        HAS_BLANK_FROM_ADDRESS = 29,
+        HeaderReplyTo = 30,
+        HeaderCc = 31,
+        HeaderBcc = 32,
+        SpamLevel = 33,
+        EnvelopeToAddress = 34,
+        EnvelopeFromAddress = 35,
+        ImageCount = 36,
+        LinkCount = 37,
+        HtmlTagCount = 38,
+        IsHtml = 39,
+        IsText = 40,
+        FileSize = 41,
+        AuthenticatedUser = 42,
+        RBLList = 43,
+        BayesianScore = 44,
+        SpamHeader = 45,
+        HeaderReceived = 46,
+        HeaderXMailer = 47,
+        SORBSList = 48,
+        SRSList = 49,
+        HeaderMessageID = 50,
+        EnvelopeDomain = 51
     }
 }

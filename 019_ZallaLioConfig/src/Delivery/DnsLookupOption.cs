@@ -21,6 +21,11 @@ namespace ZallaLio.Config.Delivery
         /// <summary>
         /// Use the DNS library only, not the fallback to system Dns options
         /// </summary>
-		OnlyDart = 3
+		OnlyDart = 3,
+
+		UsePrimaryTryOthers = 4,
+		UsePublicTryOthers = 5,
+		UseSystemOnly = 6,
+		UseSystemTryOthers = 7
 	}
 }

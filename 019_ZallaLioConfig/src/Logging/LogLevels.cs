@@ -43,8 +43,13 @@ namespace ZallaLio.Config.Logging
         /// This level will log exceptions, errors, detailed and detailed debug information
         /// Detailed Debug info includes basic, detailed, and verbose detailed info
         /// </summary>
-		DetailedDebug = -1000
+		DetailedDebug = -1000,
 
 		#endregion Debugging levels
+
+		/// <summary>
+		/// Always logged, whatever the log's level (activation and licence events)
+		/// </summary>
+		Forced = 10000
 	}	
 }

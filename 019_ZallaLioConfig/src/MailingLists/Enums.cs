@@ -75,6 +75,8 @@ namespace ZallaLio.Config.MailingLists
         /// Send Plain-Text documents
         /// </summary>
         PlainText,
+        AsIndex,
+        AsZip,
     }
 
     /// <summary>

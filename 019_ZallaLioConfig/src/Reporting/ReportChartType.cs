@@ -9,6 +9,7 @@ namespace ZallaLio.Config.Reporting
         /// Chart style for statistics; the stored numbers must stay stable.
         /// </summary>
         Standard = 0,
-        Silverlight = 1
+        Silverlight = 1,
+        Column = 2
     }
 }

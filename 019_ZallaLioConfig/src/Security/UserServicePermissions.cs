@@ -31,6 +31,10 @@ namespace ZallaLio.Config.Security
 		/// <summary>
 		/// Shortcut for All options
 		/// </summary>
-		All = Pop | Imap | IncomingSmtp | OutgoingSmtp | WebMail
+		All = Pop | Imap | IncomingSmtp | OutgoingSmtp | WebMail,
+		/// <summary>
+		/// ActiveSync is allowed
+		/// </summary>
+		ActiveSync = 32
 	}
 }

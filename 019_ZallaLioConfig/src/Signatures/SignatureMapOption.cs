@@ -23,6 +23,11 @@ namespace ZallaLio.Config.Signatures
 		/// <summary>
 		/// Apply signature defined by domain default settings.
 		/// </summary>
-		UseDomainDefault = 3
+		UseDomainDefault = 3,
+
+		/// <summary>
+		/// Signatures are mapped to the addresses the user can send as.
+		/// </summary>
+		MapWhoCanSend = 4
 	}
 }

@@ -8,7 +8,6 @@ namespace EvbeDex.Compression.Zip32 { }
 namespace EvbeDex.Compression.Zip64 { }
 namespace EvbeDex.Config { }
 namespace EvbeDex.DNS.MX { }
-namespace EvbeDex.Email { }
 namespace EvbeDex.IO { }
 namespace EvbeDex.Libraries.DNS { }
 namespace EvbeDex.MailAgents { }

@@ -7,7 +7,6 @@ using EvbeDex.Common;
 using EvbeDex.LicensingEx;
 using EvbeDex.ReportEngine;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.MailStore.Queue;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports
 {
@@ -71,7 +70,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
                 return;
 
             if (log != null)
-                log.Add("Starting report deliveries.", LogLevels.Full);
+                log.Add("Starting report deliveries.", LogLevels.Detailed);
 
             // A finished thread is simply replaced. Only a live one blocks a new run, so runs
             // never overlap.
@@ -80,7 +79,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
                 if (runThread.IsAlive)
                 {
                     if (log != null)
-                        log.Add("Cannot start report deliveries.  Reports are still being processed from the previous run.", LogLevels.Full);
+                        log.Add("Cannot start report deliveries.  Reports are still being processed from the previous run.", LogLevels.Detailed);
                     return;
                 }
             }
@@ -132,7 +131,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
 
                 ScheduledEmailReport[] reportsToProcess = reportManager.GetReportsPendingDelivery();
                 if (log != null)
-                    log.Add(string.Format("Report deliveries started.  There are {0} email reports to process.", reportsToProcess.Length), LogLevels.Full);
+                    log.Add(string.Format("Report deliveries started.  There are {0} email reports to process.", reportsToProcess.Length), LogLevels.Detailed);
 
                 for (int i = 0; i < reportsToProcess.Length; i++)
                 {
@@ -142,7 +141,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
                     {
                         // An empty user address marks a system administrator report.
                         string logMessage = String.Format("Processing email report for {0}.  Email Report ID = {1}.  Frequency = {2}.", ((report.userAddress.Length == 0) ? "System Administrator" : report.userAddress), report.idEmailReport, report.frequency);
-                        log.Add(logMessage, LogLevels.Full);
+                        log.Add(logMessage, LogLevels.Detailed);
                     }
 
                     try
@@ -158,13 +157,13 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
                             reportManager.UpdateNextDeliveryPeriod(report.idEmailReport);
 
                             if (log != null)
-                                log.Add(String.Format("Failed to process report.  Reason: {0}", rejectionReason), LogLevels.Full);
+                                log.Add(String.Format("Failed to process report.  Reason: {0}", rejectionReason), LogLevels.Detailed);
                         }
                     }
                     catch (Exception ex)
                     {
                         if (log != null)
-                            log.Add(String.Format("Exception: {0}", ex.ToString()), LogLevels.None);
+                            log.Add(String.Format("Exception: {0}", ex.ToString()), LogLevels.Exception);
                     }
 
                     // Setting IsRunning to false from outside stops the loop after the current
@@ -178,7 +177,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
             catch (Exception ex)
             {
                 if (log != null)
-                    log.Add(String.Format("Exception: {0}", ex.ToString()), LogLevels.None);
+                    log.Add(String.Format("Exception: {0}", ex.ToString()), LogLevels.Exception);
             }
             finally
             {

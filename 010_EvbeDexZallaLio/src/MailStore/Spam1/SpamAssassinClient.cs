@@ -12,7 +12,6 @@ using EvbeDex.Events;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Utilities;
-using EvbeDex.Email;
 
 namespace EvbeDex.ZallaLio.MailStore.Spam1
 {

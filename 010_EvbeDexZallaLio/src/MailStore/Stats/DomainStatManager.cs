@@ -245,78 +245,78 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
             long bytes = 0;
             long kbytes = 0;
             if (statsFrame.greyListing_Allowed != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.GreyListing_Allowed, slot, statsFrame.greyListing_Allowed));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.GreyListing_Passed, slot, statsFrame.greyListing_Allowed));
             if (statsFrame.greyListing_Blocked != -1)
                 statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.GreyListing_Blocked, slot, statsFrame.greyListing_Blocked));
             if (statsFrame.greyListing_Total != -1)
                 statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.GreyListing_Total, slot, statsFrame.greyListing_Total));
             
             if (statsFrame.imap_BadCommands != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.IMAP_BadCommands, slot, statsFrame.imap_BadCommands));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.Imap_BadCommands, slot, statsFrame.imap_BadCommands));
             if (statsFrame.imap_Bandwidth != -1)
             {
                 // Bandwidth is stored in kilobytes, clamped to int.MaxValue; 5,000,000 bytes
                 // becomes 4882.
                 bytes = statsFrame.imap_Bandwidth / 1024;
                 int imap_Bandwidth = bytes > int.MaxValue ? int.MaxValue : (int)bytes;
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.IMAP_Bandwidth, slot, imap_Bandwidth));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.Imap_Bandwidth, slot, imap_Bandwidth));
             }
             if (statsFrame.imap_BlockedConnections != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.IMAP_BlockedConnections, slot, statsFrame.imap_BlockedConnections));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.Imap_BlockedConnections, slot, statsFrame.imap_BlockedConnections));
             if (statsFrame.imap_NewConnections != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.IMAP_NewConnections, slot, statsFrame.imap_NewConnections));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.Imap_NewConnections, slot, statsFrame.imap_NewConnections));
             if (statsFrame.imap_Terminations != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.IMAP_Terminations, slot, statsFrame.imap_Terminations));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.Imap_Terminations, slot, statsFrame.imap_Terminations));
 
             if (statsFrame.messagesFromTrustedSenders != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.MessagesFromTrustedSenders, slot, statsFrame.messagesFromTrustedSenders));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.MessagesIn_FromTrustedSenders, slot, statsFrame.messagesFromTrustedSenders));
             if (statsFrame.messagesIncoming != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.MessagesIncoming, slot, statsFrame.messagesIncoming));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.MessagesIn, slot, statsFrame.messagesIncoming));
             if (statsFrame.messagesOutgoing != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.MessagesOutgoing, slot, statsFrame.messagesOutgoing));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.MessagesOut, slot, statsFrame.messagesOutgoing));
 
             if (statsFrame.pop_BadCommands != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.POP_BadCommands, slot, statsFrame.pop_BadCommands));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.Pop_BadCommands, slot, statsFrame.pop_BadCommands));
             if (statsFrame.pop_Bandwidth != -1)
             {
                 bytes = statsFrame.pop_Bandwidth / 1024;
                 int pop_Bandwidth = bytes > int.MaxValue ? int.MaxValue : (int)bytes;
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.POP_Bandwidth, slot, pop_Bandwidth));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.Pop_Bandwidth, slot, pop_Bandwidth));
             }
             if (statsFrame.pop_BlockedConnections != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.POP_BlockedConnections, slot, statsFrame.pop_BlockedConnections));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.Pop_BlockedConnections, slot, statsFrame.pop_BlockedConnections));
             if (statsFrame.pop_NewConnections != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.POP_NewConnections, slot, statsFrame.pop_NewConnections));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.Pop_NewConnections, slot, statsFrame.pop_NewConnections));
             if (statsFrame.pop_Terminations != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.POP_Terminations, slot, statsFrame.pop_Terminations));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.Pop_Terminations, slot, statsFrame.pop_Terminations));
 
             if (statsFrame.smtpIn_BadCommands != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SMTPIn_BadCommands, slot, statsFrame.smtpIn_BadCommands));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SmtpIn_BadCommands, slot, statsFrame.smtpIn_BadCommands));
             if (statsFrame.smtpIn_Bandwidth != -1)
             {
                 bytes = statsFrame.smtpIn_Bandwidth / 1024;
                 int smtpIn_Bandwidth = bytes > int.MaxValue ? int.MaxValue : (int)bytes;
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SMTPIn_Bandwidth, slot, smtpIn_Bandwidth));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SmtpIn_Bandwidth, slot, smtpIn_Bandwidth));
             }
             if (statsFrame.smtpIn_BlockedConnections != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SMTPIn_BlockedConnections, slot, statsFrame.smtpIn_BlockedConnections));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SmtpIn_BlockedConnections, slot, statsFrame.smtpIn_BlockedConnections));
             if (statsFrame.smtpIn_NewConnections != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SMTPIn_NewConnections, slot, statsFrame.smtpIn_NewConnections));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SmtpIn_NewConnections, slot, statsFrame.smtpIn_NewConnections));
             if (statsFrame.smtpIn_Terminations != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SMTPIn_Terminations, slot, statsFrame.smtpIn_Terminations));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SmtpIn_Terminations, slot, statsFrame.smtpIn_Terminations));
 
             if (statsFrame.smtpOut_Bandwidth != -1)
             {
                 bytes = statsFrame.smtpOut_Bandwidth / 1024;
                 int smtpOut_Bandwidth = bytes > int.MaxValue ? int.MaxValue : (int)bytes;
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SMTPOut_Bandwidth, slot, smtpOut_Bandwidth));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SmtpOut_Bandwidth, slot, smtpOut_Bandwidth));
             }
             if (statsFrame.smtpOut_FailedConnections != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SMTPOut_FailedConnections, slot, statsFrame.smtpOut_FailedConnections));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SmtpOut_FailedConnections, slot, statsFrame.smtpOut_FailedConnections));
             if (statsFrame.smtpOut_NewConnections != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SMTPOut_NewConnections, slot, statsFrame.smtpOut_NewConnections));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SmtpOut_NewConnections, slot, statsFrame.smtpOut_NewConnections));
             if (statsFrame.smtpOut_Terminations != -1)
-                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SMTPOut_Terminations, slot, statsFrame.smtpOut_Terminations));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SmtpOut_Terminations, slot, statsFrame.smtpOut_Terminations));
 
             if (statsFrame.spamIn_High != -1)
                 statWriteItemList.Add(new StatisticFileWriteItem((int)DomainStatType.SpamIn_High, slot, statsFrame.spamIn_High));

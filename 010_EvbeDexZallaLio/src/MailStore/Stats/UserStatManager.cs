@@ -248,7 +248,7 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
             // greyListing_Allowed
             if (statsFrame.greyListing_Allowed != -1)
             {
-                statWriteItemList.Add(new StatisticFileWriteItem((int)UserStatType.GreyListing_Allowed, slot, statsFrame.greyListing_Allowed));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)UserStatType.GreyListing_Passed, slot, statsFrame.greyListing_Allowed));
             }
             // greyListing_Blocked
             if (statsFrame.greyListing_Blocked != -1)
@@ -290,17 +290,17 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
             // messagesFromTrustedSenders
             if (statsFrame.messagesFromTrustedSenders != -1)
             {
-                statWriteItemList.Add(new StatisticFileWriteItem((int)UserStatType.MessagesFromTrustedSenders, slot, statsFrame.messagesFromTrustedSenders));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)UserStatType.MessagesIn_FromTrustedSenders, slot, statsFrame.messagesFromTrustedSenders));
             }
             // messagesIncoming
             if (statsFrame.messagesIncoming != -1)
             {
-                statWriteItemList.Add(new StatisticFileWriteItem((int)UserStatType.MessagesIncoming, slot, statsFrame.messagesIncoming));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)UserStatType.MessagesIn, slot, statsFrame.messagesIncoming));
             }
             // messagesOutgoing
             if (statsFrame.messagesOutgoing != -1)
             {
-                statWriteItemList.Add(new StatisticFileWriteItem((int)UserStatType.MessagesOutgoing, slot, statsFrame.messagesOutgoing));
+                statWriteItemList.Add(new StatisticFileWriteItem((int)UserStatType.MessagesOut, slot, statsFrame.messagesOutgoing));
             }
             // pop_BadCommands
             if (statsFrame.pop_BadCommands != -1)

@@ -4,7 +4,7 @@ using System.Text;
 namespace EvbeDex.Common
 {
     /// <summary>
-    /// Text hashing and date text helpers.
+    /// Text hashing, date text and HTML text helpers.
     /// </summary>
     public static class TextHelper
     {
@@ -29,6 +29,57 @@ namespace EvbeDex.Common
         public static int HashStringSafe(string text)
         {
             return text == null ? 0 : HashString(text);
+        }
+
+        /// <summary>
+        /// Puts a &lt;wbr&gt; into every run of more than maxRun characters without white space,
+        /// so that the browser can break long words. Tags are copied as they are and an entity
+        /// (&amp;amp;) counts as one character.
+        /// </summary>
+        public static string InsertWBRsIntoHtml(string html, int maxRun)
+        {
+            if (string.IsNullOrEmpty(html))
+                return html;
+            var sb = new StringBuilder(html.Length + 16);
+            int run = 0;
+            int i = 0;
+            while (i < html.Length)
+            {
+                char c = html[i];
+                int length = 1;
+                if (c == '<')
+                {
+                    int end = html.IndexOf('>', i);
+                    length = (end < 0 ? html.Length : end + 1) - i;
+                    sb.Append(html, i, length);
+                    i += length;
+                    continue;
+                }
+                if (c == '&')
+                {
+                    int semi = i + 1;
+                    while (semi < html.Length && semi - i <= 10 && (char.IsLetterOrDigit(html[semi]) || html[semi] == '#'))
+                        semi++;
+                    if (semi < html.Length && html[semi] == ';')
+                        length = semi + 1 - i;
+                }
+                if (char.IsWhiteSpace(c))
+                {
+                    run = 0;
+                }
+                else
+                {
+                    if (run == maxRun)
+                    {
+                        sb.Append("<wbr>");
+                        run = 0;
+                    }
+                    run++;
+                }
+                sb.Append(html, i, length);
+                i += length;
+            }
+            return sb.ToString();
         }
 
         /// <summary>

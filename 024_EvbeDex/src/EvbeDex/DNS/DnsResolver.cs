@@ -75,10 +75,15 @@ namespace EvbeDex.DNS
         }
 
         /// <summary>
-        /// The answer to the query, or null when no server answered.
+        /// The answer to the query (from DnsManager's cache when it holds one), or null when no
+        /// server answered.
         /// </summary>
         public static DnsAnswer Query(string name, QueryType type, DnsLookupOption option)
         {
+            DnsAnswer cached = DnsManager.GetCached(name, type);
+            if (cached != null)
+                return cached;
+
             DnsLookup lookup = new DnsLookup();
             foreach (string server in GetServers(option))
             {
@@ -92,7 +97,9 @@ namespace EvbeDex.DNS
                     continue;
                 if (header.responseCode == DnsResponseCode.NameError)
                     return new DnsAnswer(new byte[12]);
-                return new DnsAnswer(data);
+                DnsAnswer answer = new DnsAnswer(data);
+                DnsManager.AddToCache(name, type, answer);
+                return answer;
             }
             return null;
         }

@@ -133,7 +133,7 @@ namespace EvbeDex.Events
         /// Runs the actions of the matching hooks. "#key#" in an action input is replaced by the
         /// value of the argument with that key. Returns how many actions ran.
         /// </summary>
-        public int FireEvent(int eventId, List<EventArgument> arguments)
+        public int FireEvent(long eventId, List<EventArgument> arguments)
         {
             if (arguments == null)
                 arguments = new List<EventArgument>();
@@ -164,7 +164,7 @@ namespace EvbeDex.Events
                             filled.Value = FillIn(filled.Value, arguments);
                             inputs.Add(filled);
                         }
-                        if (handler(eventId, inputs, arguments, hook))
+                        if (handler((int)eventId, inputs, arguments, hook))
                             ran++;
                     }
                 }

@@ -24,9 +24,9 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                 case "daily": step = StatisticData2Step.QuarterDay; break;
                 case "dayweek": step = StatisticData2Step.QuarterDay; break;
                 case "weekly": step = StatisticData2Step.HalfDay; break;
-                case "monthly": step = StatisticData2Step.Day; break;
-                case "monthyear": step = StatisticData2Step.Day; break;
-                case "quarterly": step = StatisticData2Step.Week; break;
+                case "monthly": step = StatisticData2Step.Daily; break;
+                case "monthyear": step = StatisticData2Step.Daily; break;
+                case "quarterly": step = StatisticData2Step.Weekly; break;
             }
             return step;
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using ZallaLio.Config.Server;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio;
 using EvbeDex.ReportEngine;

@@ -80,7 +80,7 @@ namespace ZallaLio.Config.Smarthost
             {
                 foreach (SmartHost _smartHost in _smartHosts)
                 {
-                    if (_smartHost.Type == SmartHostType.IP)
+                    if (_smartHost.Type == SmartHostType.BackupMX)
                     {
                         // An IP host matches when any address of any MX record for the domain hits
                         // its address or range. With no MX records it never matches.
@@ -93,7 +93,7 @@ namespace ZallaLio.Config.Smarthost
                             }
                         }
                     }
-                    else if (_smartHost.Type == SmartHostType.Domain)
+                    else if (_smartHost.Type == SmartHostType.DomainForward)
                     {
                         if (AcceptDomain(_smartHost, domainName) && AcceptUser(_smartHost, userName, domainName))
                         {
@@ -126,24 +126,24 @@ namespace ZallaLio.Config.Smarthost
 		}
 
 		/// <summary>
-		/// In the DomainsToNotForward mode, DomainsToForward is read as an exclusion list: every
+		/// In the AllButSpecifiedDomains mode, DomainsToForward is read as an exclusion list: every
 		/// domain passes except the ones listed there.
 		/// </summary>
 		public bool AcceptDomain(SmartHost smartHost, string domainName)
 		{
-			if (smartHost.Type != SmartHostType.Domain)
+			if (smartHost.Type != SmartHostType.DomainForward)
 				return false;
 
 			switch (smartHost.DomainVerifyType)
 			{
-				case DomainVerficationType.DomainsToForwardOnly:
+				case DomainVerficationType.SpecifiedDomains:
 					foreach (string domain in smartHost.DomainsToForward)
 					{
 						if (domain.EqualsInvariant(domainName))
 							return true;
 					}
 					return false;
-				case DomainVerficationType.DomainsToNotForward:
+				case DomainVerficationType.AllButSpecifiedDomains:
 					foreach (string domain in smartHost.DomainsToForward)
 					{
 						if (domain.EqualsInvariant(domainName))
@@ -192,7 +192,7 @@ namespace ZallaLio.Config.Smarthost
 
 					// An IP host with web service user checks has no domain list of its own, so it
 					// pulls the domain list from the web service too.
-					if (sh.Type == SmartHostType.IP && sh.VerifyType == SmartHostUserVerficiationType.WebService)
+					if (sh.Type == SmartHostType.BackupMX && sh.VerifyType == SmartHostUserVerficiationType.WebService)
 						domainVerificationType = DomainVerficationType.WebService;
 
 					if(domainVerificationType == DomainVerficationType.WebService)
@@ -202,11 +202,11 @@ namespace ZallaLio.Config.Smarthost
 					{
 						switch (domainVerificationType)
 						{
-							case DomainVerficationType.DomainsToForwardOnly:
+							case DomainVerficationType.SpecifiedDomains:
 								foreach (string domain in sh.DomainsToForward)
 									UpdateUserWebServiceCache(sh, domain);
 								break;
-							case DomainVerficationType.DomainsToNotForward:
+							case DomainVerficationType.AllButSpecifiedDomains:
 								// If the domain cache was refreshed less than 10 minutes ago, this
 								// returns an empty list, and no user caches are refreshed on that
 								// pass.
@@ -399,7 +399,7 @@ namespace ZallaLio.Config.Smarthost
 		/// </summary>
 		public bool AcceptIP(SmartHost smartHost, string[] ips)
 		{
-			if (smartHost.Type != SmartHostType.IP)
+			if (smartHost.Type != SmartHostType.BackupMX)
 				return false;
 
 			foreach (string ip in ips)

@@ -79,9 +79,19 @@ namespace EvbeDex.Common.ExtensionMethods
         }
 
         /// <summary>
+        /// Replaces every occurrence of each of <paramref name="oldChars"/> with <paramref name="newChar"/>.
+        /// </summary>
+        public static string Replace(this string s, char[] oldChars, char newChar)
+        {
+            foreach (char c in oldChars)
+                s = s.Replace(c, newChar);
+            return s;
+        }
+
+        /// <summary>
         /// Splits on the separators, trims each part and drops the empty ones.
         /// </summary>
-        public static string[] SplitAndTrim(this string s, char[] separators)
+        public static string[] SplitAndTrim(this string s, params char[] separators)
         {
             var parts = new System.Collections.Generic.List<string>();
             foreach (string part in s.Split(separators))

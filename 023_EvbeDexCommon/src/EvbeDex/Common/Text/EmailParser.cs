@@ -52,9 +52,48 @@ namespace EvbeDex.Common.Text
             return result.ToArray();
         }
 
-        public static string[] GetEmailAddressesFromString(string text)
+        /// <summary>
+        /// The addresses of a list with their display names; entries without an address are left out.
+        /// </summary>
+        public static EmailAddress[] GetEmailAddressesFromString(string text)
         {
-            return GetEmailAddresses(text);
+            var result = new List<EmailAddress>();
+            foreach (string entry in SplitList(text))
+            {
+                string address = GetEmailAddressNoEx(entry);
+                if (address.Length == 0)
+                    continue;
+                int lt = entry.IndexOf('<');
+                string name = lt > 0 ? entry.Substring(0, lt).Trim().Trim('"').Trim() : string.Empty;
+                result.Add(new EmailAddress(name, address));
+            }
+            return result.ToArray();
+        }
+
+        /// <summary>
+        /// True when the text is a list of one or more e-mail addresses (separated by ',' or ';')
+        /// and every entry holds an address.
+        /// </summary>
+        public static bool IsValidEmail(string text)
+        {
+            int count = 0;
+            foreach (string entry in SplitList(text))
+            {
+                if (entry.Trim().Length == 0)
+                    continue;
+                if (GetEmailAddressNoEx(entry).Length == 0)
+                    return false;
+                count++;
+            }
+            return count > 0;
+        }
+
+        /// <summary>
+        /// True when the text holds exactly one e-mail address.
+        /// </summary>
+        public static bool IsValidSingleEmail(string text)
+        {
+            return SplitList(text).Count == 1 && GetEmailAddressNoEx(text).Length > 0;
         }
 
         private static List<string> SplitList(string text)

@@ -85,9 +85,9 @@ namespace EvbeDex.Standards.Calendaring
             string value = date.Value.ToString("yyyyMMdd'T'HHmmss", CultureInfo.InvariantCulture);
             if (date.IsUtc)
                 return ":" + value + "Z";
-            if (string.Equals(date.TimeZoneId, "LOCAL", StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(date.TimeZone, "LOCAL", StringComparison.OrdinalIgnoreCase))
                 return ":" + value;
-            return ";TZID=" + date.TimeZoneId + ":" + value;
+            return ";TZID=" + date.TimeZone + ":" + value;
         }
 
         /// <summary>

@@ -10,13 +10,13 @@ namespace EvbeDex.Standards.Calendaring
     public class DateTimeZone
     {
         public DateTime Value;
-        public string TimeZoneId;
+        public string TimeZone;
         public bool IsDateOnly;
 
         public DateTimeZone(DateTime value, string timeZoneId)
         {
             Value = value;
-            TimeZoneId = timeZoneId ?? "LOCAL";
+            TimeZone = timeZoneId ?? "LOCAL";
         }
 
         public bool IsSet
@@ -26,7 +26,7 @@ namespace EvbeDex.Standards.Calendaring
 
         public bool IsUtc
         {
-            get { return string.Equals(TimeZoneId, "UTC", StringComparison.OrdinalIgnoreCase); }
+            get { return string.Equals(TimeZone, "UTC", StringComparison.OrdinalIgnoreCase); }
         }
 
         /// <summary>

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+
+namespace EvbeDex.ActiveSync
+{
+    /// <summary>
+    /// Notices for ActiveSync Ping: per address, the mailbox folders that received a message.
+    /// The Ping side that reads them is not among these sources.
+    /// </summary>
+    public static class PingRequest
+    {
+        private static readonly Dictionary<string, List<string>> savedFolders = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+
+        public static void EmailSaved(string emailAddress, string folderName)
+        {
+            lock (savedFolders)
+            {
+                List<string> folders;
+                if (!savedFolders.TryGetValue(emailAddress, out folders))
+                    savedFolders[emailAddress] = folders = new List<string>();
+                if (!folders.Contains(folderName))
+                    folders.Add(folderName);
+            }
+        }
+    }
+}
