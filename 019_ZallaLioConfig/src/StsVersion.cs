@@ -9,6 +9,7 @@ namespace ZallaLio.Config
         /// Numbers are persisted; add new versions with new values.
         /// </summary>
         v1 = 0,
-        v1_1 = 1
+        v1_1 = 1,
+        ver86 = 2
     }
 }

@@ -1889,10 +1889,10 @@ namespace EvbeDex.ZallaLio.MailStore
                             int type = 0;
                             string ip_type = reader.Value.Trim().ToLowerInvariant();
                             int.TryParse(ip_type, out type);
-                            // A type of 0, or a value that is not a number, gives IPv4; any other
-                            // number gives IPv6. Save writes the enum's numeric value so the two
+                            // A type of 0, or a value that is not a number, gives Single; any other
+                            // number gives Range. Save writes the enum's numeric value so the two
                             // match.
-                            tempAccess.Type = (type == 0) ? IPType.IPv4 : IPType.IPv6;
+                            tempAccess.Type = (type == 0) ? IPType.Single : IPType.Range;
                             break;
                         case "description":
                             tempAccess.Description = reader.Value;
@@ -3215,10 +3215,10 @@ namespace EvbeDex.ZallaLio.MailStore
         {
             // Defaults applied before each load. Values missing from the file keep these.
             ServerSettings.hostName = LocalEnvironment.DnsName;
-            SMTPSettings.relayOption = RelayOption.OpenRelay;
-            DeliverySettings.spamForwardOption = RelayForwardSpamType.reject;
-            DeliverySettings.spamRelayOption = RelayForwardSpamType.forwardOld;
-            DeliverySettings.doubleBounceOption = DoubleBounceOption.sendToPostmaster;
+            SMTPSettings.relayOption = RelayOption.Anyone;
+            DeliverySettings.spamForwardOption = RelayForwardSpamType.None;
+            DeliverySettings.spamRelayOption = RelayForwardSpamType.Low;
+            DeliverySettings.doubleBounceOption = DoubleBounceOption.SendToPostmaster;
             VirusSettings.virusAction = VirusActionOption.Delete;
             VirusSettings.virusScanner = VirusScannerType.None;
             smtpIPAccessList.Clear();
@@ -3236,15 +3236,15 @@ namespace EvbeDex.ZallaLio.MailStore
 
         private GreyListFilterOption GetGreyListFilterOption(string filterStr)
         {
-            // Unknown or malformed filter values fall back to AllIps.
-            GreyListFilterOption option = GreyListFilterOption.AllIps;
+            // Unknown or malformed filter values fall back to Everyone.
+            GreyListFilterOption option = GreyListFilterOption.Everyone;
             try
             {
                 option = (GreyListFilterOption)Enum.Parse(typeof(GreyListFilterOption), filterStr.Trim(), true);
             }
             catch
             {
-                option = GreyListFilterOption.AllIps;
+                option = GreyListFilterOption.Everyone;
             }
             return option;
         }
@@ -3268,7 +3268,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 case "NONE":
                     return VirusScannerType.None;
                 case "TRENDMICRO":
-                    return VirusScannerType.TrendMicroTmxaux;
+                    return VirusScannerType.TrendMicro;
             }
             return VirusScannerType.None;
         }
@@ -3283,8 +3283,8 @@ namespace EvbeDex.ZallaLio.MailStore
             {
             }
 
-            // An unparsable chart type falls back to silverlight.
-            return ReportChartType.silverlight;
+            // An unparsable chart type falls back to Silverlight.
+            return ReportChartType.Silverlight;
         }
 
         /// <summary>

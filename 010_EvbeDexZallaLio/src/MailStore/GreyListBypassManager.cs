@@ -18,9 +18,9 @@ namespace EvbeDex.ZallaLio.MailStore
         private GreylistBypassConfig bypassConfig;
 
         /// <summary>
-        /// IgnoreNoMatches is the state only until the constructor applies the config's own option.
+        /// EveryoneNotSpecified is the state only until the constructor applies the config's own option.
         /// </summary>
-        private GreyListFilterOption filterOption = GreyListFilterOption.IgnoreNoMatches;
+        private GreyListFilterOption filterOption = GreyListFilterOption.EveryoneNotSpecified;
 
         private Dictionary<string, int> ipAndCountryLookupDict = new Dictionary<string, int>();
 
@@ -37,7 +37,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <example>The following example shows you how to use the GreylistBypassConfig property.
         /// <code>
         /// GreylistBypassConfig bypassConfig = greyListBypassManagerInstance.GreylistBypassConfig;
-        /// bypassConfig.filterOption = GreyListFilterOption.IgnoreGreylist;
+        /// bypassConfig.filterOption = GreyListFilterOption.SpecifiedOnly;
         /// greyListBypassManagerInstance.GreylistBypassConfig = bypassConfig;
         /// </code></example>
         public GreylistBypassConfig GreylistBypassConfig
@@ -137,19 +137,19 @@ namespace EvbeDex.ZallaLio.MailStore
             // An option outside these three leaves matchFound true, so the method returns false.
             switch (this.filterOption)
             {
-                case GreyListFilterOption.IgnoreAll:
+                case GreyListFilterOption.Everyone:
                     matchFound = true;
                     break;
-                case GreyListFilterOption.IgnoreNoMatches:
+                case GreyListFilterOption.EveryoneNotSpecified:
                     matchFound = !this.CheckIfMatch(ipAddressStr, ehloHostName);
                     break;
-                case GreyListFilterOption.IgnoreGreylist:
+                case GreyListFilterOption.SpecifiedOnly:
                     matchFound = this.CheckIfMatch(ipAddressStr, ehloHostName);
                     break;
             }
 
-            // The result is inverted: with IgnoreAll this always returns false; with
-            // IgnoreNoMatches it is true only on a match; with IgnoreGreylist only when nothing
+            // The result is inverted: with Everyone this always returns false; with
+            // EveryoneNotSpecified it is true only on a match; with SpecifiedOnly only when nothing
             // matches.
             return !matchFound;
         }

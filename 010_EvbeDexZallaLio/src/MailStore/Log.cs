@@ -11,7 +11,7 @@ namespace EvbeDex.ZallaLio.MailStore
 	public class Log
 	{
 		private readonly string filePath;
-		private readonly int logLevel;
+		public int logLevel;
 		private readonly StringBuilder pending = new StringBuilder();
 		private readonly object logLockObj = new object();
 

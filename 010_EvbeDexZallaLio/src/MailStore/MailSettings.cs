@@ -185,7 +185,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <summary>
         /// Gets or sets the setting for what headers to be shown when a message is opening
         /// </summary>
-        public global::ZallaLio.Config.UserSettings.HeaderDisplayOptions headerDisplay = global::ZallaLio.Config.UserSettings.HeaderDisplayOptions.none;
+        public global::ZallaLio.Config.UserSettings.HeaderDisplayOptions headerDisplay = global::ZallaLio.Config.UserSettings.HeaderDisplayOptions.Basic;
         /// <summary>
         /// Gets or sets a flag that determines if replies are embedded or inline
         /// </summary>
@@ -223,7 +223,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <summary>
         /// Gets or sets the signature auto-appending method for the user
         /// </summary>
-        public SignatureMapOption signatureMapOption = SignatureMapOption.both;
+        public SignatureMapOption signatureMapOption = SignatureMapOption.MapWhoCanSend;
         /// <summary>
         /// Gets or sets a flag that indicates if page content should be kept locked while editing user settings
         /// </summary>
@@ -235,7 +235,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <summary>
         /// Gets or sets the type of chart to be displayed for the user on the Reporting page
         /// </summary>
-        public ReportChartType reportChartType = ReportChartType.USMColumn;
+        public ReportChartType reportChartType = ReportChartType.Column;
         /// <summary>
         /// Gets or sets a flag that indicates if the welcome screen has been seen
         /// </summary>
@@ -293,7 +293,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// Gets or sets the service level mapping A combination of the UI Mapping value and the Service mapping value.
         /// </summary>
         /// <remarks>This is a user based service interface mapping (about 4 bit values), along with a service based mapping (about 4 bit values)</remarks>
-        public UserServicePermissions serviceLevelMap = UserServicePermissions.Unmapped;
+        public UserServicePermissions serviceLevelMap = UserServicePermissions.All;
         /// <summary>
         /// Gets or sets the groups the user belongs to
         /// </summary>
@@ -322,7 +322,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <summary>
         /// Gets or sets the deleted message action to take
         /// </summary>
-        public global::ZallaLio.Config.UserSettings.MailDeleteOptions deleteOption = global::ZallaLio.Config.UserSettings.MailDeleteOptions.MoveMessageToUsersDeleteFolder;
+        public global::ZallaLio.Config.UserSettings.MailDeleteOptions deleteOption = global::ZallaLio.Config.UserSettings.MailDeleteOptions.MoveToDeletedFolder;
         #endregion        
         #region User Settings - Spam Options
 
@@ -428,15 +428,15 @@ namespace EvbeDex.ZallaLio.MailStore
             enableDomainKeySigning = true;
             replyMessageIndicator = ">";
             signature = string.Empty;
-            headerDisplay = global::ZallaLio.Config.UserSettings.HeaderDisplayOptions.none;
+            headerDisplay = global::ZallaLio.Config.UserSettings.HeaderDisplayOptions.Basic;
             embedReplies = true;
             replyToAddress = string.Empty;
             forwardAs = "normal";
             // This is the same 120000 as the field initializer for the draft autosave time.
             autoSaveDraftTime = 120000;
             signatureGuid = "";
-            signatureMapOption = SignatureMapOption.both;
-            reportChartType = ReportChartType.USMColumn;
+            signatureMapOption = SignatureMapOption.MapWhoCanSend;
+            reportChartType = ReportChartType.Column;
             enableSilverlightChartAnimation = true;
             plusAddressingEnabled = false;
             plusAddressingFolder = string.Empty;
@@ -455,7 +455,7 @@ namespace EvbeDex.ZallaLio.MailStore
             // The service map goes back to Unmapped, and the throttling limits and their enable
             // flags go back to their initial values: 1000 messages and 100 bandwidth per hour,
             // both turned off.
-            serviceLevelMap = UserServicePermissions.Unmapped;
+            serviceLevelMap = UserServicePermissions.All;
             maxMessagesSentPerHourEnabled = false;
             maxMessagesSentPerHour = 1000;
             maxSmtpOutBandwidthPerHourEnabled = false;
@@ -464,7 +464,7 @@ namespace EvbeDex.ZallaLio.MailStore
             deleteMailOnForward = false;
             spamForwardOption = "none";
             useAutoResponse = false;
-            deleteOption = global::ZallaLio.Config.UserSettings.MailDeleteOptions.MoveMessageToUsersDeleteFolder;
+            deleteOption = global::ZallaLio.Config.UserSettings.MailDeleteOptions.MoveToDeletedFolder;
 
             spamCheckOverrideActive = false;
             // Each spam level gets a new action object, so an action someone holds from before

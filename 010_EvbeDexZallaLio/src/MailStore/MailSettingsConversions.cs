@@ -28,9 +28,9 @@ namespace EvbeDex.ZallaLio.MailStore
 			if(sort.EqualsInvariant("date"))
 				return  global::ZallaLio.Config.UserSettings.MessageSortingOptions.Date;
 
-			// The setting string "from" maps to the Sender option.
+			// The setting string "from" maps to the From option.
 			if(sort.EqualsInvariant("from"))
-				return  global::ZallaLio.Config.UserSettings.MessageSortingOptions.Sender;
+				return  global::ZallaLio.Config.UserSettings.MessageSortingOptions.From;
 
 			if(sort.EqualsInvariant("internaldate"))
 				return  global::ZallaLio.Config.UserSettings.MessageSortingOptions.InternalDate;

@@ -829,13 +829,13 @@ namespace EvbeDex.ZallaLio.MailStore
 
             switch (settings.SMTPSettings.relayOption)
             {
-                case RelayOption.AnyDomain:
+                case RelayOption.Anyone:
                     return true;
 
-                case RelayOption.SpecificDomainOnly:
+                case RelayOption.LocalUsers:
                     return GetDomain(StripDomain(reversePath), out domain) && domain.settings.isEnabled;
 
-                case RelayOption.SpecificAccountOnly:
+                case RelayOption.LocalHosts:
                     if (!GetDomain(StripDomain(reversePath), out domain) || !domain.settings.isEnabled)
                         return false;
 
@@ -847,7 +847,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
                     return true;
 
-                case RelayOption.LocalOnly:
+                case RelayOption.Noone:
                     return false;
             }
 
@@ -1452,6 +1452,8 @@ namespace EvbeDex.ZallaLio.MailStore
 
             lock (domainsArrLockObj)
                 this.domainsArr.Remove(domain);
+
+            userCount -= domain.UserCount;
         }
 
         public void LoadDomain(string domainName)
@@ -2013,11 +2015,11 @@ namespace EvbeDex.ZallaLio.MailStore
 
             switch (perm)
             {
-                case SharingPermission.Deny:
+                case SharingPermission.None:
                     break;
 
-                case SharingPermission.FullReadAccess:
-                case SharingPermission.FullReadWriteAccess:
+                case SharingPermission.Read:
+                case SharingPermission.Full:
                     return true;
             }
 
@@ -2034,7 +2036,7 @@ namespace EvbeDex.ZallaLio.MailStore
             string connectedDomain = EvbeDex.Common.Parser.StripDomain(connectedEmailAddress);
             string connectedAddress = connectedEmailAddress.Trim().ToLowerInvariant();
 
-            SharingPermission permission = SharingPermission.Deny;
+            SharingPermission permission = SharingPermission.None;
             string ownerAddress = string.Format("{0}@{1}", sharedItem.OwnerUsername, connectedDomain);
 
             this.GetUser(ownerAddress, out userOwner);

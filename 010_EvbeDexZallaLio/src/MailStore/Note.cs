@@ -63,7 +63,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <summary>
         /// Gets or sets the type of the note (the type of message it was created from)
         /// </summary>
-        public NoteType type = NoteType.Memo;
+        public NoteType type = NoteType.Text;
         /// <summary>
         /// Gets or sets the categories of the note
         /// </summary>

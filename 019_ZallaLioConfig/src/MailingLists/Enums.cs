@@ -96,6 +96,10 @@ namespace ZallaLio.Config.MailingLists
         /// Only allow the moderator to post
         /// </summary>
         Moderator,
+        /// <summary>
+        /// Refuse everyone not let in otherwise (blacklisted posters are always refused)
+        /// </summary>
+        BlackList,
     }
 
     /// <summary>

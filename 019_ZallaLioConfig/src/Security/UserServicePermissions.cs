@@ -35,6 +35,10 @@ namespace ZallaLio.Config.Security
 		/// <summary>
 		/// ActiveSync is allowed
 		/// </summary>
-		ActiveSync = 32
+		ActiveSync = 32,
+		/// <summary>
+		/// Managing email aliases is allowed (domain admins always are)
+		/// </summary>
+		EmailAlias = 64
 	}
 }

@@ -10,9 +10,10 @@ namespace ZallaLio.Tests.MailStore
 {
 	// The store's own jobs through Mailman: domains and users on disk, logins, Inbox messages,
 	// the mailing list database. Mailman is one per process, so these tests share the servers'
-	// store (its mail root under the temp folder) and make their own domain in it.
+	// store (its mail root under the temp folder) and make their own domain in it, deleted after
+	// each test so the store stays within the free edition's one domain.
 	[Collection("Servers")]
-	public class MailStoreTests
+	public class MailStoreTests : IDisposable
 	{
 		private const string DomainName = "store.test";
 		private readonly ServerStore store;
@@ -26,6 +27,11 @@ namespace ZallaLio.Tests.MailStore
 				Assert.True(store.Mailman.AddDomain(DomainName, Path.Combine(store.Root, "Domains", DomainName)));
 				Assert.True(store.Mailman.AddUser(DomainName, "dave", "dave-pw", "Dave Example", SecurityFlags.BasicUser, false, 0, ""));
 			}
+		}
+
+		public void Dispose()
+		{
+			store.Mailman.DeleteDomain(DomainName, true);
 		}
 
 		[Fact]

@@ -81,7 +81,7 @@ namespace ZallaLio.Tests.Mime
 				"Received: from gw.example.test ([10.0.0.5]) by local\r\n" +
 				"Received: from client.example.test ([192.0.2.7]) by gw\r\n" +
 				"Subject: hi\r\n\r\n");
-			EvbeDex.ZallaLio.MailStore.IPRange[] gateways = { new EvbeDex.ZallaLio.MailStore.IPRange("10.0.0.1", "10.0.0.9") };
+			global::EvbeDex.ZallaLio.MailStore.IPRange[] gateways = { new global::EvbeDex.ZallaLio.MailStore.IPRange("10.0.0.1", "10.0.0.9") };
 
 			Assert.Equal("10.0.0.5", header.SendersIP);
 			Assert.Equal("192.0.2.7", header.GetSendersIP(gateways));

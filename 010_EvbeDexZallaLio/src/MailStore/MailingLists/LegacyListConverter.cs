@@ -84,7 +84,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
                                 ImportMessageTextFile("subscribe", file.FullName, importedList.ID, "You have subscribed to {0}");
                                 break;
                             case "subscribers.txt":
-                                ImportSubscribersFile(file.FullName, importedList.ID, ListSubscriberType.Regular);
+                                ImportSubscribersFile(file.FullName, importedList.ID, ListSubscriberType.Subscriber);
                                 break;
                             case "digestsubscribers.txt":
                                 ImportSubscribersFile(file.FullName, importedList.ID, ListSubscriberType.Digest);

@@ -352,11 +352,11 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
             // only trimmed and lowercased.
             if (Parser.StripAddress(fromAddress.Trim().ToLowerInvariant()) == List.ModeratorAddress.Trim().ToLowerInvariant())
                 return true;
-            // The blacklist is checked before AnyoneCanPost, so blacklisted addresses are refused
+            // The blacklist is checked before Anyone, so blacklisted addresses are refused
             // even on open lists.
             if (_posterBlacklistRepository.IsBlacklisted(List.ID, fromAddress))
                 return false;
-            if (List.PostingPermissions == MailingListPostingPermissions.AnyoneCanPost)
+            if (List.PostingPermissions == MailingListPostingPermissions.Anyone)
                 return true;
             // The whitelist is only consulted when EnablePosterList is set. It takes precedence
             // over the BlackList permission and the subscriber check.
@@ -496,9 +496,9 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
             var userId = newId.First();
             email.ID = userId;
 
-            // The subscriber is linked to this list only, as a Normal subscriber.
+            // The subscriber is linked to this list only, as a plain subscriber.
             _subscriberMailingListRepository.UpdateMailingListsForUser(userId, new List<MailingList> { List },
-                                                                       ListSubscriberType.Normal);
+                                                                       ListSubscriberType.Subscriber);
 
             return email;
         }
@@ -533,8 +533,8 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
         public bool CheckDigestTrigger(long currentSize)
         {
             if (List.EnableDigest)
-                return (currentSize > List.DigestSendTriggerSize && List.DigestSendTriggerType == MailingListDigestSendTriggerType.Size) || List.DigestNextSendDate < DateTime.Now &&
-                    List.DigestSendTriggerType != MailingListDigestSendTriggerType.OnlyDigestManually;
+                return (currentSize > List.DigestSendTriggerSize && List.DigestSendTriggerType == MailingListDigestSendTriggerType.SizeExceeds) || List.DigestNextSendDate < DateTime.Now &&
+                    List.DigestSendTriggerType != MailingListDigestSendTriggerType.Manual;
 
             return false;
         }

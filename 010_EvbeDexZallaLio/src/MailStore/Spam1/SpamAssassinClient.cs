@@ -302,13 +302,13 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
         {
             switch (mailman.settings.spamCheckSpamAssassin.HeaderLogOption)
             {
-                case InternalSpamAssassinHeaderLogOption.CHECK:
+                case InternalSpamAssassinHeaderLogOption.Score:
                     return "CHECK";
 
-                case InternalSpamAssassinHeaderLogOption.SYMBOLS:
+                case InternalSpamAssassinHeaderLogOption.ScoreAndTestName:
                     return "SYMBOLS";
 
-                case InternalSpamAssassinHeaderLogOption.REPORT:
+                case InternalSpamAssassinHeaderLogOption.ScoreAndTestNameAndDescription:
                     return "REPORT";
             }
             throw new ArgumentOutOfRangeException();

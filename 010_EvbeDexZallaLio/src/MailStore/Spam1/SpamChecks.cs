@@ -37,7 +37,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
             // of 500 allows files under 512000 bytes to be content-scanned.
             bool scanMessageContent = (mailman.settings.SpamCheckSettings.maxMessageSizeToContentScan == 0 || args.fileSize < mailman.settings.SpamCheckSettings.maxMessageSizeToContentScan * 1024);
             if (!scanMessageContent && args.logFile != null)
-                args.logFile.Add(String.Format("[{0}] Message exceeds maximum scanning size, skipping content based checks.", args.messageID), LogLevels.Error);
+                args.logFile.Add(String.Format("[{0}] Message exceeds maximum scanning size, skipping content based checks.", args.messageID), LogLevels.Exception);
 
             List<SpamCheckResult> resultList = new List<SpamCheckResult>();
             foreach (string checkItem in checkList)
@@ -131,7 +131,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
                         if (args != null)
                         {
                             if (args.logFile != null)
-                                args.logFile.Add(ex.ToString(), LogLevels.Error);
+                                args.logFile.Add(ex.ToString(), LogLevels.Exception);
                         }
                     }
                     catch { }
@@ -269,7 +269,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
             catch (Exception ex)
             {
                 if (args.logFile != null)
-                    args.logFile.Add(String.Format("[{0}] Error checking SPF Record: {1}", args.messageID, ex.Message), LogLevels.CriticalError);
+                    args.logFile.Add(String.Format("[{0}] Error checking SPF Record: {1}", args.messageID, ex.Message), LogLevels.Exception);
             }
         }
 
@@ -316,7 +316,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
                     if (sa.result.errored || !sa.result.checkSucceeded)
                     {
                         if (args.logFile != null)
-                            args.logFile.Add(String.Format("[{0}] Unable to run SpamAssassin spam checks on server {2}: {1}", args.messageID, sa.result.errorText, sa.result.server), LogLevels.Error);
+                            args.logFile.Add(String.Format("[{0}] Unable to run SpamAssassin spam checks on server {2}: {1}", args.messageID, sa.result.errorText, sa.result.server), LogLevels.Exception);
                         continue;
                     }
                     if (sa.result.checkSucceeded)
@@ -328,12 +328,12 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
                         int weight = (int)((sa.result.score / sa.result.threshold) * saSettings.RecommendedWeight_Low);
                         string value = string.Format("{0}:{1}", ((int)sa.result.score).ToString(), weight.ToString());
                         List<string> LineDetails = new List<string>();
-                        if (saSettings.HeaderLogOption == InternalSpamAssassinHeaderLogOption.FailedTests)
+                        if (saSettings.HeaderLogOption == InternalSpamAssassinHeaderLogOption.ScoreAndTestName)
                         {
                             string[] lines = sa.result.resultText.Split('\r', '\n');
                             LineDetails.AddRange(lines);
                         }
-                        if (saSettings.HeaderLogOption == InternalSpamAssassinHeaderLogOption.FailedTestsWithDescription)
+                        if (saSettings.HeaderLogOption == InternalSpamAssassinHeaderLogOption.ScoreAndTestNameAndDescription)
                         {
                             List<string> remainderLines = new List<string>();
                             StringReader reader = new StringReader(sa.result.resultText);
@@ -355,7 +355,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
             catch (Exception ex)
             {
                 if (args.logFile != null)
-                    args.logFile.Add(String.Format("[{0}] Unable to run SpamAssassin spam checks: {1}", args.messageID, ex.ToString()), LogLevels.Error);
+                    args.logFile.Add(String.Format("[{0}] Unable to run SpamAssassin spam checks: {1}", args.messageID, ex.ToString()), LogLevels.Exception);
             }
         }
 
@@ -376,10 +376,10 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
 
             switch (HeaderLogOption)
             {
-                case InternalSpamAssassinHeaderLogOption.FailedTests:
+                case InternalSpamAssassinHeaderLogOption.ScoreAndTestName:
                     LineDetails = ruleProcessor.GetFailedTestList(results, false);
                     break;
-                case InternalSpamAssassinHeaderLogOption.FailedTestsWithDescription:
+                case InternalSpamAssassinHeaderLogOption.ScoreAndTestNameAndDescription:
                     LineDetails = ruleProcessor.GetFailedTestList(results, true);
                     break;
             }
@@ -403,7 +403,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
             if (ctResult.Error && !ctResult.ErrorLogged)
             {
                 if (args.logFile != null)
-                    args.logFile.Add(String.Format("[{0}] Unable to run Commtouch check: {1}", args.messageID, ctResult.ErrorText), LogLevels.Error);
+                    args.logFile.Add(String.Format("[{0}] Unable to run Commtouch check: {1}", args.messageID, ctResult.ErrorText), LogLevels.Exception);
             }
             else
             {

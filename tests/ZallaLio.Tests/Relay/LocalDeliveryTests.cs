@@ -1,0 +1,41 @@
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.RelayServer;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Relay
+{
+	// A message put into the spool is picked up by the delivery thread and filed locally.
+	[Collection("Servers")]
+	public class LocalDeliveryTests
+	{
+		private readonly ServerStore store;
+
+		public LocalDeliveryTests(ServerStore store)
+		{
+			this.store = store;
+		}
+
+		[Fact]
+		public void SpooledMessageToALocalUserLandsInTheInbox()
+		{
+			string address = "carol@" + ServerStore.Domain;
+			string subject = "spooled for carol";
+			SpoolMessage.AddMessageToSpool(store.Mailman.settings.PathSettings.spoolPath, "sender@remote.test", new[] { address },
+				"From: sender@remote.test\r\nTo: " + address + "\r\nSubject: " + subject + "\r\n\r\nhello carol\r\n");
+
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager(address, out mm));
+			DeliveryManager delivery = DeliveryManager.Get();
+			delivery.Start();
+			try
+			{
+				ServerStore.WaitUntil(() => mm.Inbox.MessageArr.Exists(m => m.Header["subject"] == subject));
+			}
+			finally
+			{
+				delivery.Stop();
+			}
+		}
+	}
+}
