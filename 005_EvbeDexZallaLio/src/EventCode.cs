@@ -12,6 +12,7 @@ namespace EvbeDex.ZallaLio
         ServerUpTimeUpdated = 10003,
         ServerMemoryChanged = 10009,
         ServerThreadCountChanged = 10010,
-        ZallaLioUpdatesAvailable = 10018
+        ZallaLioUpdatesAvailable = 10018,
+        DomainThrottleViolation = 20009
     }
 }

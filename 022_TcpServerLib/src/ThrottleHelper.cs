@@ -134,7 +134,7 @@ namespace TcpServerLib
 			args.Add(new EventArgumentString("domain", domain.name));
 			args.Add(new EventArgumentString("throttlelimittype", BounceThrottleTypeFriendlyName));
 
-			mailman.eventManager.FireEvent((int)EventCodeType.DomainThrottleViolation, args);
+			mailman.eventManager.FireEvent((int)EvbeDex.ZallaLio.EventCode.DomainThrottleViolation, args);
 			throttleEventDict[domainName] = DateTime.Now;
 		}
 

@@ -44,17 +44,17 @@ namespace ZallaLio.Tests.Servers
 		[Fact]
 		public void SessionReadsFlagsCopiesAndExpunges()
 		{
-			store.AddInboxMessage("carol", "first", "one");
-			store.AddInboxMessage("carol", "second", "two");
+			store.AddInboxMessage("ivy", "first", "one");
+			store.AddInboxMessage("ivy", "second", "two");
 
 			using (LineClient c = new LineClient(port))
 			{
 				Assert.StartsWith("* OK", c.ReadLine());
-				Ok(c, "a1", "LOGIN carol@" + ServerStore.Domain + " carol-pw");
+				Ok(c, "a1", "LOGIN ivy@" + ServerStore.Domain + " ivy-pw");
 				Assert.Contains(Ok(c, "a2", "LIST \"\" \"*\""), l => l.StartsWith("* LIST") && l.ToUpperInvariant().Contains("INBOX"));
 				Assert.Contains("* 2 EXISTS", Ok(c, "a3", "SELECT INBOX"));
 				Assert.Contains(Ok(c, "a4", "FETCH 1 (BODY[HEADER.FIELDS (SUBJECT)])"), l => l.Contains("Subject: first"));
-				Assert.Contains(Ok(c, "a5", "STORE 1 +FLAGS (\\Seen)"), l => l.Contains("\\Seen"));
+				Assert.Contains(Ok(c, "a5", "STORE 1 +FLAGS (\\Seen)"), l => l.ToUpperInvariant().Contains("FLAGS (\\SEEN)"));
 				Ok(c, "a6", "CREATE Archive");
 				Ok(c, "a7", "COPY 2 Archive");
 				Ok(c, "a8", "STORE 2 +FLAGS (\\Deleted)");
@@ -64,7 +64,7 @@ namespace ZallaLio.Tests.Servers
 			}
 
 			MailboxManager mm;
-			Assert.True(store.Mailman.GetMailboxManager("carol@" + ServerStore.Domain, out mm));
+			Assert.True(store.Mailman.GetMailboxManager("ivy@" + ServerStore.Domain, out mm));
 			Assert.Equal(1, mm.Inbox.MessageArr.Count());
 			Assert.Equal(1, mm.GetMailbox("Archive").MessageArr.Count());
 		}
@@ -75,7 +75,7 @@ namespace ZallaLio.Tests.Servers
 			using (LineClient c = new LineClient(port))
 			{
 				Assert.StartsWith("* OK", c.ReadLine());
-				Assert.StartsWith("b1 NO", c.Command("b1 LOGIN carol@" + ServerStore.Domain + " wrong"));
+				Assert.StartsWith("b1 NO", c.Command("b1 LOGIN ivy@" + ServerStore.Domain + " wrong"));
 			}
 		}
 

@@ -34,14 +34,14 @@ namespace ZallaLio.Tests.Servers
 		[Fact]
 		public void UserListsReadsAndDeletesMessages()
 		{
-			store.AddInboxMessage("bob", "first", "one");
-			store.AddInboxMessage("bob", "second", "two");
+			store.AddInboxMessage("paul", "first", "one");
+			store.AddInboxMessage("paul", "second", "two");
 
 			using (LineClient c = new LineClient(port))
 			{
 				Assert.StartsWith("+OK", c.ReadLine());
-				Assert.StartsWith("+OK", c.Command("USER bob@" + ServerStore.Domain));
-				Assert.StartsWith("+OK", c.Command("PASS bob-pw"));
+				Assert.StartsWith("+OK", c.Command("USER paul@" + ServerStore.Domain));
+				Assert.StartsWith("+OK", c.Command("PASS paul-pw"));
 				Assert.StartsWith("+OK 2 ", c.Command("STAT"));
 
 				c.Send("LIST");
@@ -55,7 +55,7 @@ namespace ZallaLio.Tests.Servers
 			}
 
 			MailboxManager mm;
-			Assert.True(store.Mailman.GetMailboxManager("bob@" + ServerStore.Domain, out mm));
+			Assert.True(store.Mailman.GetMailboxManager("paul@" + ServerStore.Domain, out mm));
 			Assert.Equal(1, mm.Inbox.MessageArr.Count());
 		}
 
@@ -65,7 +65,7 @@ namespace ZallaLio.Tests.Servers
 			using (LineClient c = new LineClient(port))
 			{
 				Assert.StartsWith("+OK", c.ReadLine());
-				Assert.StartsWith("+OK", c.Command("USER bob@" + ServerStore.Domain));
+				Assert.StartsWith("+OK", c.Command("USER paul@" + ServerStore.Domain));
 				Assert.StartsWith("-ERR", c.Command("PASS wrong"));
 			}
 		}

@@ -9,7 +9,7 @@ using Xunit;
 namespace ZallaLio.Tests.Servers
 {
 	// The mail store the protocol servers run over: a fresh mail root under the temp folder, one
-	// domain with three users, made through the store's own calls. Mailman is one per process, so
+	// domain with five users, made through the store's own calls. Mailman is one per process, so
 	// every server test shares this store and runs in the one collection below.
 	public sealed class ServerStore : IDisposable
 	{
@@ -41,7 +41,7 @@ namespace ZallaLio.Tests.Servers
 			Mailman.settings.LDAPSettings.LDAP_SessionIdleTimeout = 60;
 
 			Assert.True(Mailman.AddDomain(Domain, Path.Combine(Root, "Domains", Domain)));
-			foreach (string user in new[] { "alice", "bob", "carol" })
+			foreach (string user in new[] { "alice", "bob", "carol", "paul", "ivy" })
 				Assert.True(Mailman.AddUser(Domain, user, user + "-pw", user + " Example", SecurityFlags.BasicUser, false, 0, ""));
 		}
 
