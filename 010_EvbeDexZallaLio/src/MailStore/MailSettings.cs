@@ -298,6 +298,10 @@ namespace EvbeDex.ZallaLio.MailStore
         /// Gets or sets the groups the user belongs to
         /// </summary>
         public UserGroup[] UserGroups = new UserGroup[0];
+        /// <summary>
+        /// Gets or sets a flag that indicates if the user's mobile devices sync through optimized mailbox sync records
+        /// </summary>
+        public bool UseMobileSyncOptimization = false;
 
         #endregion
         #region User Settings - Deleting email options
@@ -452,7 +456,7 @@ namespace EvbeDex.ZallaLio.MailStore
             // -1 selects the default time zone rather than a specific index.
             timeZoneIndex = -1;
 
-            // The service map goes back to Unmapped, and the throttling limits and their enable
+            // The service map goes back to All, and the throttling limits and their enable
             // flags go back to their initial values: 1000 messages and 100 bandwidth per hour,
             // both turned off.
             serviceLevelMap = UserServicePermissions.All;
@@ -460,6 +464,7 @@ namespace EvbeDex.ZallaLio.MailStore
             maxMessagesSentPerHour = 1000;
             maxSmtpOutBandwidthPerHourEnabled = false;
             maxSmtpOutBandwidthPerHour = 100;
+            UseMobileSyncOptimization = false;
 
             deleteMailOnForward = false;
             spamForwardOption = "none";

@@ -85,6 +85,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
         public LastLoginTime LastLoginTimes = new LastLoginTime();
         public MailboxImportStatusManager MailboxImportManager = new MailboxImportStatusManager();
+        public MobileSyncManager MobileSyncManager = new MobileSyncManager();
 
         public PerformanceCounter pcCurrentCPU = null;
         public bool TriedToSetPcCurrentCPU = false;

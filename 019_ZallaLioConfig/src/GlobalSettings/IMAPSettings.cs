@@ -11,7 +11,10 @@ namespace ZallaLio.Config.GlobalSettings
         public int imapConnections = 0;
         public bool imapIdle = false;
         public int imapIdleConnections = 0;
-        public int imapCommandIdleTimeoutInMinutes = 0;
+        /// <summary>
+        /// 30 minutes, the IMAP session's own default (RFC 3501's autologout minimum).
+        /// </summary>
+        public int imapCommandIdleTimeoutInMinutes = 30;
         public int imapMaxBadCommands = 0;
         public string imapBanner = "";
     }

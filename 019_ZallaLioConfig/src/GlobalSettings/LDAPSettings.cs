@@ -9,8 +9,11 @@ namespace ZallaLio.Config.GlobalSettings
     public class LDAPSettings
     {
         public int LDAP_Port = 389;
-        public int LDAP_SessionIdleTimeout = 0;
-        public int LDAP_CommandIdleTimeout = 0;
+        /// <summary>
+        /// 60 and 10 seconds, the LDAP server's own defaults.
+        /// </summary>
+        public int LDAP_SessionIdleTimeout = 60;
+        public int LDAP_CommandIdleTimeout = 10;
         public bool LDAP_DisallowOptOut = true;
         public bool showAliasAndListInLDAP = false;
     }

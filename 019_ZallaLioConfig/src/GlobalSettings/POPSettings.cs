@@ -9,7 +9,10 @@ namespace ZallaLio.Config.GlobalSettings
     public class POPSettings
     {
         public int maxPopThreads = 0;
-        public int popCommandIdleTimeoutInMinutes = 0;
+        /// <summary>
+        /// 10 minutes, RFC 1939's autologout minimum.
+        /// </summary>
+        public int popCommandIdleTimeoutInMinutes = 10;
         public int popMaxBadCommands = 0;
         public string popBanner = "";
     }

@@ -20,7 +20,10 @@ namespace ZallaLio.Config.GlobalSettings
         public int maxSmtpThreads = 0;
         public bool smtpSessionTimeoutEnabled = false;
         public int smtpSessionTimeout = 15;
-        public int smtpCommandIdleTimeout = 0;
+        /// <summary>
+        /// 80 seconds, the SMTP session's own default.
+        /// </summary>
+        public int smtpCommandIdleTimeout = 80;
         public int smtpMaxBadCommands = 0;
         public int smtpMaxHopCount = 20;
         public int MaxBadConsecutiveRecipients = 20;

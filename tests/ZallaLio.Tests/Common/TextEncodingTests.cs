@@ -31,10 +31,10 @@ namespace ZallaLio.Tests.Common
 		[Fact]
 		public void HeaderStringIsEncodedOnlyWhenNotAscii()
 		{
-			Assert.Equal("Hello", EvbeDex.Common.Text.Encoder.EncodeHeaderString("Hello", Encoding.UTF8.CodePage, "Subject: ").text);
+			Assert.Equal("Hello", global::EvbeDex.Common.Text.Encoder.EncodeHeaderString("Hello", Encoding.UTF8.CodePage, "Subject: ").text);
 
 			string subject = "Réunion " + new string('é', 60);
-			EncodedResult result = EvbeDex.Common.Text.Encoder.EncodeHeaderString(subject, Encoding.UTF8.CodePage, "Subject: ");
+			EncodedResult result = global::EvbeDex.Common.Text.Encoder.EncodeHeaderString(subject, Encoding.UTF8.CodePage, "Subject: ");
 			Assert.StartsWith("=?utf-8?B?", result.text);
 			Assert.Contains("\r\n ", result.text);
 			Assert.Equal(subject, CommonTextConverter.FindAndDecodeWords(result.text));
