@@ -105,7 +105,7 @@ namespace EvbeDex.ZallaLio.MailStore
             _subspoolpaths = new string[_subspools];
             for (int i = 0; i < _subspools; i++)
             {
-                _subspoolpaths[i] = System.IO.Path.Combine(_path, String.Format("SubSpool{0}\\", i));
+                _subspoolpaths[i] = System.IO.Path.Combine(_path, String.Format("SubSpool{0}", i) + System.IO.Path.DirectorySeparatorChar);
                 if (!System.IO.Directory.Exists(_subspoolpaths[i])) System.IO.Directory.CreateDirectory(_subspoolpaths[i]);
             }
         }
