@@ -746,8 +746,9 @@ namespace EvbeDex.ZallaLio.RelayServer
             finally
             {
                 // Also cleared when an unexpected exception ends the loop, so IsRunning reflects
-                // that the thread has gone.
-                this.isRunning = false;
+                // that the thread has gone. A loop that Start aborted leaves the flag to its new loop.
+                if (Thread.CurrentThread == this.deliveryThread)
+                    this.isRunning = false;
                 if (log != null)
                     log.Add(string.Format("Relay server stopped at {0}", DateTime.Now), LogLevels.Normal);
             }

@@ -5,8 +5,9 @@ namespace EvbeDex.ZallaLio.RelayServer
     /// </summary>
     public enum DeliveryStatus
     {
-        Unknown,
+        // A new SpoolMessage starts at the first value: Creation.
         Creation,
+        Unknown,
         Waiting,
         SpamCheck,
         SpamCheckProcessing,

@@ -2,8 +2,9 @@ namespace EvbeDex.ZallaLio.RelayServer
 {
     public enum MessageQueueProcessState
     {
-        Pending,
+        NotProcessing,
         Processing,
-        NotProcessing
+        // A new work item is pending: the queue starts the items not processing.
+        Pending = NotProcessing
     }
 }

@@ -7,7 +7,7 @@ using System.IO;
 using System.Text;
 using System.Reflection;
 using System.Net;
-using EvbeDex.Common.Licensing;
+using EvbeDex.LicensingEx;
 using ZallaLio.Config;
 using System.Diagnostics;
 using System.Security.Principal;

@@ -16,7 +16,7 @@ using EvbeDex.Common;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
 
-using EvbeDex.Licensing;
+using EvbeDex.LicensingEx;
 
 using System.Net.Mail;
 

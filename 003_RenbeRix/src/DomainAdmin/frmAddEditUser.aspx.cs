@@ -390,7 +390,7 @@ namespace RenbeRix.DomainAdmin
 					return;
 
 				this.txtUserName.Text = this.txtUserName.Text.Split('@')[0];
-				if(!EvbeDex.ZallaLio.Utilities.Parser.VerifyEmail(this.txtUserName.Text + "@domain.com"))
+				if(!EvbeDex.Common.Parser.VerifyEmail(this.txtUserName.Text + "@domain.com"))
 				{
 					this.ErrorText = "Invalid UserName";
 					return;

@@ -8,7 +8,7 @@ using ZallaLio.Config;
 using ZallaLio.Config.Aliases;
 using ZallaLio.Config.Exceptions;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;

@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.NetworkProvider;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Archive;
 using RenbeRix.HelperClasses.Logs;

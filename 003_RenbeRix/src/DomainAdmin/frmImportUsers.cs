@@ -4,7 +4,7 @@ using System.Web.UI;
 using ZallaLio.Common.Util;
 using ZallaLio.Config;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;

@@ -7,7 +7,7 @@ using System.Web.UI.HtmlControls;
 
 using EvbeDex.Web.Controls;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.Licensing;
+using EvbeDex.LicensingEx;
 using RenbeRix.HelperClasses;
 
 namespace RenbeRix.DomainAdmin

@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web.Controls;
-using EvbeDex.ExceptionManagement;
 
 namespace RenbeRix.DomainAdmin
 {

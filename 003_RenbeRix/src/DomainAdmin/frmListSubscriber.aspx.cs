@@ -8,7 +8,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using ZallaLio.Config.MailingLists;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.Controls;
 using EvbeDex.Common;

@@ -10,7 +10,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
 using EvbeDex.Web.WebControls;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using System.Linq.Dynamic;
 using RenbeRix.HelperClasses.Strings.DomainAdmin;
 

@@ -8,7 +8,7 @@ using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config.Calendaring;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.MIME;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 
 namespace RenbeRix.EWS

@@ -5,7 +5,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config.Syncing;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.ZallaLio.Mime;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Web;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using ZallaLio.Config.Calendaring;
 using System.Reflection;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -387,8 +387,8 @@ namespace RenbeRix.EWS
                                                                 EvbeDex.Common.MIME.MimeMessageCreator msgCreator = new EvbeDex.Common.MIME.MimeMessageCreator("text", "calendar; method=REQUEST", settings.TextEncoding, EvbeDex.Common.MIME.MIMETransferEncoding.Encoding8Bit);
                                                                 msgCreator.Data = calendarEvent.Data;
                                                                 msgCreator.From = fromAddress;
-                                                                msgCreator.Subject = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(newEvent.Summary, settings.TextEncoding, "Subject: ").text;
-                                                                msgCreator.Date = EvbeDex.Common.Utilities.Text.TextHelper.GetRFC822Date();
+                                                                msgCreator.Subject = EvbeDex.Common.Text.Encoder.EncodeHeaderString(newEvent.Summary, settings.TextEncoding, "Subject: ").text;
+                                                                msgCreator.Date = EvbeDex.Common.TextHelper.GetRFC822Date();
                                                                 msgCreator.To = ComposeHelper.GetEncodedEmailAddressList(addresses.ToArray().Join(","), settings.TextEncoding);
                                                                 msgCreator.SetHeader("Reply-To", replyAddr);
 

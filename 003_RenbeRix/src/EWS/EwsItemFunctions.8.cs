@@ -34,7 +34,6 @@ using EvbeDex.Web;
 using EvbeDex.Web.Graphics;
 using RenbeRix.Controls;
 using RenbeRix.Controls.ContactEdit;
-using EvbeDex.Imaging.Color;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Services;
 using DotNetOpenAuth.OAuth2;

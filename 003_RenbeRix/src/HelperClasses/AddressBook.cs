@@ -3,7 +3,6 @@ using System.Collections;
 
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.Utilities;
 
 using System.Web;
 using System.Web.UI;

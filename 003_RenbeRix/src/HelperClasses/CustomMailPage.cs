@@ -69,9 +69,9 @@ namespace RenbeRix.HelperClasses
             {
                 _applicationFriendlyName = "@ProductName_Free";
                 ZallaLio.Config.LicenseData ld = RemoteServers.GetLicenseInfo();
-                if (ld.editionType == EvbeDex.Common.Licensing.Models.EditionType.Professional)
+                if (ld.editionType == EvbeDex.LicensingEx.EditionType.Professional)
                     _applicationFriendlyName = "@ProductName_Professional";
-                else if (ld.editionType == EvbeDex.Common.Licensing.Models.EditionType.Enterprise)
+                else if (ld.editionType == EvbeDex.LicensingEx.EditionType.Enterprise)
                     _applicationFriendlyName = "@ProductName_Enterprise";
             }
             catch { }

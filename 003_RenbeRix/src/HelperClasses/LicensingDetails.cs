@@ -1,6 +1,6 @@
 using System;
 
-using EvbeDex.Common.Licensing.Models;
+using EvbeDex.LicensingEx;
 
 namespace RenbeRix.HelperClasses
 {

@@ -5,8 +5,8 @@ using EvbeDex.Common.Utilities;
 using ZallaLio.Config;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
-using EvbeDex.Common.Licensing.Models;
-using EvbeDex.Common.Licensing;
+using EvbeDex.LicensingEx;
+using EvbeDex.LicensingEx;
 
 namespace RenbeRix.HelperClasses
 {

@@ -21,7 +21,6 @@ using RenbeRix.HelperClasses.Bridge;
 using System.Runtime.Remoting.Messaging;
 
 using System.Net.Mail;
-using EvbeDex.MailSigning.Compatibility.System.Net.Mail;
 
 namespace RenbeRix.HelperClasses
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Events;
+using EvbeDex.Events;
 using EvbeDex.Common.IO.Logging;
 using EvbeDex.ZallaLio.Remoting;
 

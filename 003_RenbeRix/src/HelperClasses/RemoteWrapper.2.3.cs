@@ -10,11 +10,11 @@ namespace RenbeRix.HelperClasses
         /// </summary>
         private static void DecodeMessageData(ZallaLio.Config.Messages.MessageData msg)
         {
-            msg.to = EvbeDex.Common.Utilities.Text.CommonTextConverter.FindAndDecodeWords(msg.to);
-            msg.from = EvbeDex.Common.Utilities.Text.CommonTextConverter.FindAndDecodeWords(msg.from);
-            msg.subject = EvbeDex.Common.Utilities.Text.CommonTextConverter.FindAndDecodeWords(msg.subject);
-            msg.cc = EvbeDex.Common.Utilities.Text.CommonTextConverter.FindAndDecodeWords(msg.cc);
-            msg.bcc = EvbeDex.Common.Utilities.Text.CommonTextConverter.FindAndDecodeWords(msg.bcc);
+            msg.to = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.to);
+            msg.from = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.from);
+            msg.subject = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.subject);
+            msg.cc = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.cc);
+            msg.bcc = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.bcc);
         }
 
         /// <summary>
@@ -23,8 +23,8 @@ namespace RenbeRix.HelperClasses
         /// </summary>
         private static void DecodeMessageInfo(ZallaLio.RemoteInterface.DataClasses.MessageInfo msg)
         {
-            msg.From = EvbeDex.Common.Utilities.Text.CommonTextConverter.FindAndDecodeWords(msg.From);
-            msg.Subject = EvbeDex.Common.Utilities.Text.CommonTextConverter.FindAndDecodeWords(msg.Subject);
+            msg.From = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.From);
+            msg.Subject = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.Subject);
         }
 
         /// <summary>

@@ -1,8 +1,8 @@
 using System;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Utilities.TimeZone;
+using EvbeDex.Common.TimeZone;
 using EvbeDex.ZallaLio.Remoting;
-using TimeZoneInfo = EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo;
+using TimeZoneInfo = EvbeDex.Common.TimeZone.TimeZoneInfo;
 using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config.MailRetrieval;
 using ZallaLio.Config.SMTP;

@@ -6,7 +6,7 @@ using System.Linq;
 using ZallaLio.Config.MailingLists;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.IO.Logging;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.ZallaLio.Remoting;
 #endregion
 
@@ -21,8 +21,8 @@ namespace RenbeRix.HelperClasses
 		/// Gets a list of system popup alerts.
 		/// </summary>
 		/// <param name="usr">Instance of ZallaLio.RemoteInterface.DataClasses.UserData</param>
-		/// <returns>List of EvbeDex.Common.Events.PopupAlertItem</returns>
-		public static List<EvbeDex.Common.Events.PopupAlertItem> GetSystemPopupAlerts(ZallaLio.RemoteInterface.DataClasses.UserData usr)
+		/// <returns>List of EvbeDex.Events.PopupAlertItem</returns>
+		public static List<EvbeDex.Events.PopupAlertItem> GetSystemPopupAlerts(ZallaLio.RemoteInterface.DataClasses.UserData usr)
 		{
 			// SessionCallWithConnection checks the remoting connection and retries once with a
 			// refreshed session if the session has expired.
@@ -33,8 +33,8 @@ namespace RenbeRix.HelperClasses
 		/// Sets system popup alerts.
 		/// </summary>
 		/// <param name="usr">Instance of UserData</param>
-		/// <param name="popupAlerts">List of EvbeDex.Common.Events.PopupAlertItem</param>
-		public static void SetSystemPopupAlerts(ZallaLio.RemoteInterface.DataClasses.UserData usr, List<EvbeDex.Common.Events.PopupAlertItem> popupAlerts)
+		/// <param name="popupAlerts">List of EvbeDex.Events.PopupAlertItem</param>
+		public static void SetSystemPopupAlerts(ZallaLio.RemoteInterface.DataClasses.UserData usr, List<EvbeDex.Events.PopupAlertItem> popupAlerts)
 		{
 			SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetSystemPopupAlerts(sessionStr, popupAlerts));
 		}

@@ -10,7 +10,6 @@ using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using EvbeDex.Common.Text;
-using EvbeDex.Standards.RFCDefinitions;
 using EvbeDex.Web;
 using EvbeDex.Common;
 using ZallaLio.Config.Messages;

@@ -15,7 +15,7 @@ namespace RenbeRix.HelperClasses
 		{
 			// Looks up the global resource whose key is "@" followed by the enum member name, so
 			// each folder name needs a matching resource entry.
-			return EvbeDex.Web.ResourceManager.GetGlobalResourceString("@" + m_name);
+			return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@" + m_name);
 		}
 	}
 }

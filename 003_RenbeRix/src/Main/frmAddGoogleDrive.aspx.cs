@@ -1,6 +1,5 @@
 using ZallaLio.Common.Config.ConnectedServices;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Web;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.GoogleDrive;

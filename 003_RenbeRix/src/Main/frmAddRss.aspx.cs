@@ -6,7 +6,7 @@ using System.Threading;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using ZallaLio.Config.RSS;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Users;
@@ -180,7 +180,7 @@ namespace RenbeRix.Main
 
 			try
 			{
-				EvbeDex.Common.IO.Rss.RSS feed = UserCache.RSSFeed(newItem.UID, newItem.Data);
+				EvbeDex.Common.RSS.RSS feed = UserCache.RSSFeed(newItem.UID, newItem.Data);
 				feed.UpdateNoMatterWhat();
 				DateTime waituntil = DateTime.UtcNow.AddSeconds(10);
 				while (feed.IsUpdating && DateTime.UtcNow < waituntil)

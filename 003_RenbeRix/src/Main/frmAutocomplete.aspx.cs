@@ -11,7 +11,7 @@ using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.Services;
 using RenbeRix.UserControls;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 
 namespace RenbeRix.Main
 {

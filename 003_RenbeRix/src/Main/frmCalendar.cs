@@ -36,7 +36,7 @@ namespace RenbeRix.Main {
     using RenbeRix.HelperClasses.Weather;
     using RenbeRix.UserControls;
     using RenbeRix.UserControls.Calendar;
-    using EvbeDex.Common.Utilities.Text;
+    using EvbeDex.Common.Text;
     using EvbeDex.Common.Utilities;
 
     using _ = RenbeRix.HelperClasses.Strings;
@@ -619,7 +619,7 @@ namespace RenbeRix.Main {
                             var mmc = new MimeMessageCreator("text", "calendar; method=REQUEST", umsd.TextEncoding, MIMETransferEncoding.Base64);
                             mmc.Data = vcal.ToString();
                             mmc.From = primaryEmail;
-                            mmc.Subject = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(cEvent.Summary, umsd.TextEncoding, "Subject: ").text;
+                            mmc.Subject = EvbeDex.Common.Text.Encoder.EncodeHeaderString(cEvent.Summary, umsd.TextEncoding, "Subject: ").text;
                             mmc.Date = TextHelper.GetRFC822Date();
                             mmc.To = ComposeHelper.GetEncodedEmailAddressList(cEvent.AttendeeCsv, umsd.TextEncoding);
                             mmc.SetHeader("Reply-To", replyTo);

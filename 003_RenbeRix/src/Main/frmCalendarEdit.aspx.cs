@@ -4,7 +4,6 @@ using ZallaLio.Config.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Web;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;

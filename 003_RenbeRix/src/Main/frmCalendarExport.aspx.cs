@@ -1,6 +1,5 @@
 using ZallaLio.Common.Config;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Web;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Files;
 using RenbeRix.HelperClasses.Misc;

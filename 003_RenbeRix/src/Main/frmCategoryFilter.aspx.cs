@@ -1,5 +1,4 @@
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Web;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;

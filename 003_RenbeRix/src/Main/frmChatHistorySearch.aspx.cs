@@ -1,11 +1,11 @@
 using ZallaLio.Config.ChatHistory;
-using EvbeDex.Common.Utilities.TimeZone;
+using EvbeDex.Common.TimeZone;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Strings.Main;
 using RenbeRix.HelperClasses.Users;
 using System;
 using System.Web;
-using TimeZoneInfo = EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo;
+using TimeZoneInfo = EvbeDex.Common.TimeZone.TimeZoneInfo;
 
 namespace RenbeRix.Main
 {

@@ -17,7 +17,7 @@ using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config.Messages;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web.WebControls;
 using EvbeDex.Web;
 using ZallaLio.Common.Config.ConnectedServices;
@@ -764,7 +764,7 @@ namespace RenbeRix.Main
             this.txtCC.Text = msg.cc;
             this.txtBCC.Text = CommonTextConverter.FindAndDecodeWords(ComposeHelper.ExtractBccInMessageHeader(msg));
             this.txtSubject.Text = msg.subject;
-            this.ckeditor.Text = msg.GetHTML(EvbeDex.Common.Utilities.Text.Encoder.GetEncoder(UserSettings.TextEncoding).BodyName);
+            this.ckeditor.Text = msg.GetHTML(EvbeDex.Common.Text.Encoder.GetEncoder(UserSettings.TextEncoding).BodyName);
             this.menuFollowUp.Checked = menuFollowUp2.Checked = ComposeHelper.ExtractMessageFollowUpInMessageHeader(msg);
 
             int attachmentCount = 0;
@@ -1511,7 +1511,7 @@ namespace RenbeRix.Main
                 related.Parts.Add(textPart);
                 foreach (var attachment in relatedAttachments)
                 {
-                    EvbeDex.Common.Utilities.Text.EncodedResult encodedResult = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(Path.GetFileName(attachment.ActualFileName), textEncoding, "Attachment:");
+                    EvbeDex.Common.Text.EncodedResult encodedResult = EvbeDex.Common.Text.Encoder.EncodeHeaderString(Path.GetFileName(attachment.ActualFileName), textEncoding, "Attachment:");
                     related.Parts.Add(new EvbeDex.Common.MIME.MimePart(attachment.TempFileName, encodedResult.text, attachment.ContentID));
                 }
 
@@ -1526,7 +1526,7 @@ namespace RenbeRix.Main
                 {
                     // Only mixed attachment names pass through MakeValidFileName before encoding.
                     // Inline attachment names are used as stored.
-                    EvbeDex.Common.Utilities.Text.EncodedResult encodedResult = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(Path.GetFileName(TextHelper.MakeValidFileName(attachment.ActualFileName)), textEncoding, "Attachment:");
+                    EvbeDex.Common.Text.EncodedResult encodedResult = EvbeDex.Common.Text.Encoder.EncodeHeaderString(Path.GetFileName(TextHelper.MakeValidFileName(attachment.ActualFileName)), textEncoding, "Attachment:");
                     mixed.Parts.Add(new EvbeDex.Common.MIME.MimePart(attachment.TempFileName, encodedResult.text, attachment.ContentID));
                 }
 
@@ -1537,7 +1537,7 @@ namespace RenbeRix.Main
 
             msg = new EvbeDex.Common.MIME.MimeMessageCreator(textPart, Global.CurrentUser.Domain);
 
-            EvbeDex.Common.Utilities.Text.EncodedResult result = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(txtSubject.Text, textEncoding, "Subject: ");
+            EvbeDex.Common.Text.EncodedResult result = EvbeDex.Common.Text.Encoder.EncodeHeaderString(txtSubject.Text, textEncoding, "Subject: ");
             msg.Subject = result.text;
 
             msg.From = ComposeHelper.GetFromAddress(textEncoding, this.UserSettings.UserContactInfo.DisplayAs, SelectedFromID);
@@ -1558,7 +1558,7 @@ namespace RenbeRix.Main
                 msg.BCC = bccList;
             }
 
-            msg.Date = EvbeDex.Common.Network.MIME.Abderaware.Rfc822DateTime.ToString(DateTime.Now);
+            msg.Date = EvbeDex.Common.Text.Rfc822DateTime.ToString(DateTime.Now);
             // X-Originating-IP is omitted when either the global delivery setting or the user's
             // DisableXOrig setting turns it off.
             if (!GlobalSettings.DeliverySettings.DisableOriginatingIP && !RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).DisableXOrig)

@@ -9,15 +9,13 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.GoogleDrive;
 using ZallaLio.Common.Config.Sharing;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Validators;
 using ZallaLio.Config.Messages;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.Properties;
 using ZallaLio.RemoteInterface.Sharing;
 using SmarterNotify;
 using SmarterNotify.Message;
-using EvbeDex.Common.Network;
-using EvbeDex.Common.Network.TNEF;
+using EvbeDex.Common.TNEF;
 using EvbeDex.Web.HttpHandlers;
 using EvbeDex.Web.WebControls.Configuration;
 using EvbeDex.Web.Controls;
@@ -28,8 +26,8 @@ using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Templates;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.UserControls;
-using TnefAttachment = EvbeDex.Common.Network.TNEF.TnefAttachment;
-using TnefFile = EvbeDex.Common.Network.TNEF.TnefFile;
+using TnefAttachment = EvbeDex.Common.TNEF.TnefAttachment;
+using TnefFile = EvbeDex.Common.TNEF.TnefFile;
 
 namespace RenbeRix.Main
 {

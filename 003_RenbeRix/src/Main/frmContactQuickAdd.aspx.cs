@@ -3,7 +3,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Data;
 
-using EvbeDex.Utilities;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;

@@ -12,7 +12,7 @@ namespace RenbeRix.Main {
     using System.Web.UI.WebControls.WebParts;
     using ZallaLio.RemoteInterface.Sharing;
     using EvbeDex.Common.Utilities;
-    using EvbeDex.Common.Utilities.Text;
+    using EvbeDex.Common.Text;
     using EvbeDex.Web;
     using EvbeDex.Web.Controls;
     using EvbeDex.Web.WebControls;

@@ -8,7 +8,7 @@ using ZallaLio.Config.AutoClean;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using RenbeRix.Main;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 
 namespace RenbeRix.Main
 {

@@ -11,7 +11,7 @@ using RenbeRix.HelperClasses.Users;
 using ZallaLio.Common.Calendar;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using EvbeDex.HyperControls;
 using EvbeDex.HyperControls.Menus;

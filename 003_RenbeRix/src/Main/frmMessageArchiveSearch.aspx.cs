@@ -8,7 +8,7 @@ using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config;
 using ZallaLio.Config.MessageArchive;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Utilities.TimeZone;
+using EvbeDex.Common.TimeZone;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
 
@@ -157,7 +157,7 @@ namespace RenbeRix.Main
             return Global.CurrentUser.Domain;
         }
 
-        private EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo GetUsersTimezoneInfo()
+        private EvbeDex.Common.TimeZone.TimeZoneInfo GetUsersTimezoneInfo()
         {
             // System admins keep index -1, and GetValidTimeZone is then left to pick its fallback
             // zone. Other users' mail settings supply their own zone index.
@@ -188,7 +188,7 @@ namespace RenbeRix.Main
         /// </summary>
         private void SetValues()
         {
-            EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo userTimeZone = GetUsersTimezoneInfo();
+            EvbeDex.Common.TimeZone.TimeZoneInfo userTimeZone = GetUsersTimezoneInfo();
 
             // Stored dates are in UTC and are shown in the user's zone, so a round trip through
             // the form keeps the same instant.
@@ -244,7 +244,7 @@ namespace RenbeRix.Main
             DateTime includingEndDate = searchDate.EndDate.Value.Date
                                                         .AddDays(1)
                                                         .AddSeconds(-1);
-            EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo userTimeZone = GetUsersTimezoneInfo();
+            EvbeDex.Common.TimeZone.TimeZoneInfo userTimeZone = GetUsersTimezoneInfo();
 
             MessageArchiveSearchArgs args = new MessageArchiveSearchArgs
             {

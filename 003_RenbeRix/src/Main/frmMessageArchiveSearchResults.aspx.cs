@@ -4,13 +4,13 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using EvbeDex.HyperControls;
-using EvbeDex.Common.Utilities.Text;
-using EvbeDex.Common.Utilities.TimeZone;
+using EvbeDex.Common.Text;
+using EvbeDex.Common.TimeZone;
 using EvbeDex.Web;
 using ZallaLio.Config.MessageArchive;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
-using TimeZoneInfo = EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo;
+using TimeZoneInfo = EvbeDex.Common.TimeZone.TimeZoneInfo;
 
 namespace RenbeRix.Main
 {

@@ -10,11 +10,10 @@ using System.Drawing.Imaging;
 using System.Text;
 
 
-using EvbeDex.Common.Network;
-using EvbeDex.Common.Network.TNEF;
+using EvbeDex.Common.TNEF;
 using EvbeDex.Common.Security;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web.ClientHelper;
 using EvbeDex.Web.HttpHandlers;
 using EvbeDex.MasterPages.V5;
@@ -46,8 +45,6 @@ using RenbeRix.HelperClasses.Templates;
 using RenbeRix.HelperClasses.Users;
 
 using RenbeRix.UserControls;
-using EvbeDex.Common.Utilities.IO.Mime.MessageParts;
-using EvbeDex.Common.Utilities.IO.Mime.Messages;
 
 namespace RenbeRix.Main
 {

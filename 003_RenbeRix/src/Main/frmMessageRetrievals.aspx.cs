@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.UI;
 using ZallaLio.Config.MailRetrieval;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
 using EvbeDex.Web.WebControls;

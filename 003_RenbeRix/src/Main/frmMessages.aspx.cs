@@ -18,7 +18,7 @@ using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common;
 using EvbeDex.Common.ExtensionMethods;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.HyperControls;
 using EvbeDex.MasterPages.V5;
 using EvbeDex.Web;

@@ -31,8 +31,7 @@ using RenbeRix.HelperClasses.Users;
 
 using RenbeRix.UserControls;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
-using EvbeDex.Common.Utilities.Validators;
+using EvbeDex.Common.Text;
 
 namespace RenbeRix.Main
 {

@@ -12,7 +12,6 @@ using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses.Misc;
-using EvbeDex.Common.Caching;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses.Users;
 using EvbeDex.Common.Utilities;

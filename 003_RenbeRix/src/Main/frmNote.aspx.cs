@@ -12,7 +12,7 @@ using RenbeRix.GUI.Notes;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
 using ZallaLio.RemoteInterface.Connector;

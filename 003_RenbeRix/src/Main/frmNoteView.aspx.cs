@@ -5,7 +5,7 @@ using RenbeRix.HelperClasses.Users;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using System.Linq;

@@ -5,7 +5,7 @@ using ZallaLio.Config;
 using System.Drawing;
 using ZallaLio.Config.Sharing;
 using System.Drawing.Drawing2D;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Common.Utilities;
 using System.Drawing.Imaging;
 using EvbeDex.Web;
@@ -22,7 +22,7 @@ using RenbeRix.HelperClasses;
 using EvbeDex.Web.Controls;
 using Newtonsoft.Json;
 using CalendarConfig = global::ZallaLio.Config.CalendarConfig;
-using EmailUtil = global::EvbeDex.Common.Utilities.Text.EmailParser;
+using EmailUtil = global::EvbeDex.Common.Text.EmailParser;
 using System.Text.RegularExpressions;
 
 

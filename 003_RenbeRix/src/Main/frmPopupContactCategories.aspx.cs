@@ -10,7 +10,7 @@ using EvbeDex.Common.Utilities;
 using RenbeRix.HelperClasses.Misc;
 using EvbeDex.Common.Security;
 using ZallaLio.RemoteInterface;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 
 namespace RenbeRix.Main {
     public class frmPopupContactCategories : CustomPage {

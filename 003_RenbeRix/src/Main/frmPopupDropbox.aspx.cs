@@ -8,7 +8,7 @@ using EvbeDex.Web.Controls.Configuration;
 using System.Security.Cryptography;
 using System.Web.UI.WebControls;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Web;
+using EvbeDex.Common.XSS;
 using EvbeDex.HyperControls;
 using ZallaLio.Common.Utilities;
 using ZallaLio.Common;

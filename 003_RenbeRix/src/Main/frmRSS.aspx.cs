@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Web.UI;
 using ZallaLio.Config.RSS;
-using EvbeDex.Common.IO.Rss;
+using EvbeDex.Common.RSS;
 using EvbeDex.Common.Utilities;
 using EvbeDex.HyperControls;
 using EvbeDex.MasterPages.V5;
@@ -92,7 +92,7 @@ namespace RenbeRix.Main
       }
     }
 
-    private void SetTitle(EvbeDex.Common.IO.Rss.RSS rss, RSSFeedItem item)
+    private void SetTitle(EvbeDex.Common.RSS.RSS rss, RSSFeedItem item)
     {
       // Local time is used here and must match how LastUpdate is stamped.
       TimeSpan span = DateTime.Now.Subtract(rss.LastUpdate);
@@ -139,7 +139,7 @@ namespace RenbeRix.Main
         #endregion
         // Without a saved last-read title nothing matches it, so every item stays unread.
         string lastread = ((string)ViewState["__lastread"]) ?? "";
-        EvbeDex.Common.IO.Rss.RSS rss = UserCache.RSSFeed(item.UID, item.Data);
+        EvbeDex.Common.RSS.RSS rss = UserCache.RSSFeed(item.UID, item.Data);
 
         SetTitle(rss, item);
         //Convert Readonly Collection to IList
@@ -235,7 +235,7 @@ namespace RenbeRix.Main
       {
         try
         {
-            EvbeDex.Common.IO.Rss.RSS rss = UserCache.RSSFeed(uid, item.Data);
+            EvbeDex.Common.RSS.RSS rss = UserCache.RSSFeed(uid, item.Data);
             TimeSpan span = DateTime.Now.Subtract(rss.LastUpdate);
             // Refreshes within a minute of the last update are skipped to avoid hammering the
             // source.
@@ -262,7 +262,7 @@ namespace RenbeRix.Main
           {
             try
             {
-                EvbeDex.Common.IO.Rss.RSS rss = UserCache.RSSFeed(uid, tempItem.Data);
+                EvbeDex.Common.RSS.RSS rss = UserCache.RSSFeed(uid, tempItem.Data);
                 TimeSpan span = DateTime.Now.Subtract(rss.LastUpdate);
                 if (span.TotalMinutes > 1)
                 {

@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using System.Web.UI.WebControls;
 using ZallaLio.Config.RSS;
-using EvbeDex.Common.IO.Rss;
+using EvbeDex.Common.RSS;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.MasterPages.V5;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
@@ -56,7 +56,7 @@ namespace RenbeRix.Main
         if (!System.IO.Directory.Exists(rssPath))
           System.IO.Directory.CreateDirectory(rssPath);
 
-        EvbeDex.Common.IO.Rss.RSS rss = UserCache.RSSFeed(item.UID, item.Data);
+        EvbeDex.Common.RSS.RSS rss = UserCache.RSSFeed(item.UID, item.Data);
         // Thrown so the catch below ends the page quietly with empty fields.
         if (rss == null)
           throw new Exception("InvalidRSSFeed");

@@ -12,7 +12,6 @@ namespace RenbeRix.Main
     using ZallaLio.RemoteInterface.Remote;
     using RenbeRix.HelperClasses;
     using RenbeRix.HelperClasses.Logs;
-    using EvbeDex.AppStats;
     using EvbeDex.Common.Diagnostics;
     using EvbeDex.Common.Extensions;
     using EvbeDex.Common.Logging;

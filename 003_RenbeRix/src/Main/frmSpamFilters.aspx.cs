@@ -1,14 +1,12 @@
 using System;
 using System.Collections;
 using System.Text;
-using EvbeDex.Utilities;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
 using EvbeDex.Web.Controls;
-using EvbeDex.Utilities.Validation;
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 

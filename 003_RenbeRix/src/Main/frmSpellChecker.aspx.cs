@@ -25,13 +25,13 @@ namespace RenbeRix.Main
             // Labels below come from global resources so the checker's buttons follow the user's
             // language.
             rapidSpellWeb.LicenseKey = "YOUR_RAPIDSPELL_LICENSE_KEY";
-            ((HtmlInputControl)rapidSpellWeb.ChangeAllButton).Value = EvbeDex.Web.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_ChangeAll");
-            ((HtmlInputControl)rapidSpellWeb.ChangeButton).Value = EvbeDex.Web.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_Change");
-            ((Label)rapidSpellWeb.ChangeToLabel).Text = EvbeDex.Web.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_ChangeTo");
-            ((HtmlInputControl)rapidSpellWeb.FinishButton).Value = EvbeDex.Web.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_Finish");
-            ((HtmlInputControl)rapidSpellWeb.IgnoreButton).Value = EvbeDex.Web.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_Ignore");
-            ((HtmlInputControl)rapidSpellWeb.IgnoreAllButton).Value = EvbeDex.Web.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_IgnoreAll");
-            ((Label)rapidSpellWeb.SuggestionsLabel).Text = EvbeDex.Web.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_Suggestions");
+            ((HtmlInputControl)rapidSpellWeb.ChangeAllButton).Value = EvbeDex.Common.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_ChangeAll");
+            ((HtmlInputControl)rapidSpellWeb.ChangeButton).Value = EvbeDex.Common.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_Change");
+            ((Label)rapidSpellWeb.ChangeToLabel).Text = EvbeDex.Common.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_ChangeTo");
+            ((HtmlInputControl)rapidSpellWeb.FinishButton).Value = EvbeDex.Common.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_Finish");
+            ((HtmlInputControl)rapidSpellWeb.IgnoreButton).Value = EvbeDex.Common.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_Ignore");
+            ((HtmlInputControl)rapidSpellWeb.IgnoreAllButton).Value = EvbeDex.Common.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_IgnoreAll");
+            ((Label)rapidSpellWeb.SuggestionsLabel).Text = EvbeDex.Common.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_Suggestions");
             // Assigned last so the custom engine with the case-expanded suppression list replaces
             // the default engine for this page.
             rapidSpellWeb.CheckerEngine = new MyChecker();
@@ -39,7 +39,7 @@ namespace RenbeRix.Main
 
         public string Title
         {
-            get { return EvbeDex.Web.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_TITLE"); }
+            get { return EvbeDex.Common.ResourceManager.GetGlobalResourceString("Main.frmSpellChecker_TITLE"); }
         }
 
 		#region Web Form Designer generated code

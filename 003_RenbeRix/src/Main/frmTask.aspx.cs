@@ -7,7 +7,7 @@ namespace RenbeRix.Main
     using ZallaLio.RemoteInterface.DataClasses;
     using ZallaLio.RemoteInterface.Sharing;
     using EvbeDex.Common.Utilities;
-    using EvbeDex.Common.Utilities.Text;
+    using EvbeDex.Common.Text;
     using EvbeDex.HyperControls;
     using EvbeDex.Web;
     using RenbeRix.HelperClasses;

@@ -6,7 +6,7 @@ using ZallaLio.Config;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Server;
 using EvbeDex.Common.Logging;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.HyperControls;
 using EvbeDex.MasterPages.V5;
 using EvbeDex.Web;
@@ -15,7 +15,6 @@ using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using ZallaLio.Common.Utility;
-using EvbeDex.Common.Threading;
 
 namespace RenbeRix.Main
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ZallaLio.Config;
 using ZallaLio.Config.GlobalSettings;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Utilities.TimeZone;
+using EvbeDex.Common.TimeZone;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using EvbeDex.Web.WebControls;

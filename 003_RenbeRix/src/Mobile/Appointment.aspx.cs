@@ -11,9 +11,8 @@ using System.Web.UI.WebControls;
 using System.Web.Services;
 
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Auditing;
-using EvbeDex.Common.Utilities.Text;
-using EvbeDex.Common.Utilities.TimeZone;
+using EvbeDex.Common.Text;
+using EvbeDex.Common.TimeZone;
 using EvbeDex.Common.MIME;
 
 using ZallaLio;
@@ -760,9 +759,9 @@ namespace RenbeRix.Mobile
                                 }
                                 else
                                 {
-                                    EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo[] timeZonesDefaults = TimeZoneImporter.ImportDefaults();
-                                    EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo timeZoneFound = null;
-                                    foreach (EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo buf in timeZonesDefaults)
+                                    EvbeDex.Common.TimeZone.TimeZoneInfo[] timeZonesDefaults = TimeZoneImporter.ImportDefaults();
+                                    EvbeDex.Common.TimeZone.TimeZoneInfo timeZoneFound = null;
+                                    foreach (EvbeDex.Common.TimeZone.TimeZoneInfo buf in timeZonesDefaults)
                                     {
                                         if (buf.Index == UserCache.GetUsersMailSettings(Global.CurrentUser, info.ResourceOwner).TimeZoneIndex)
                                         {
@@ -941,7 +940,7 @@ namespace RenbeRix.Mobile
                         MimeMessageCreator message = new MimeMessageCreator("text", "calendar; method=REQUEST", settings.TextEncoding, MIMETransferEncoding.base64);
                         message.Data = parsedEvents.ToString();
                         message.From = email;
-                        message.Subject = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(calendarEvent.Summary, settings.TextEncoding, "Subject: ").text;
+                        message.Subject = EvbeDex.Common.Text.Encoder.EncodeHeaderString(calendarEvent.Summary, settings.TextEncoding, "Subject: ").text;
                         message.Date = TextHelper.GetRFC822Date();
                         message.To = ComposeHelper.GetEncodedEmailAddressList(attendees, settings.TextEncoding);
                         message.SetHeader("Reply-To", replyToEmail);

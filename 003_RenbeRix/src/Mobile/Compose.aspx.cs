@@ -5,8 +5,8 @@ using ZallaLio.Config.Signatures;
 using ZallaLio.Config.SMTP;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.MIME;
-using EvbeDex.Common.Network.MIME.Abderaware;
-using EvbeDex.Common.Utilities.Text;
+using Abderaware.Net.Mime;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Messages;
@@ -216,7 +216,7 @@ namespace RenbeRix.Mobile
                 creator = new EvbeDex.Common.MIME.MimeMessageCreator("text", "plain", textCharset, encoding);
                 creator.Data = textbody;
             }
-            creator.Subject = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(subject, textCharset, "Subject: ").text;
+            creator.Subject = EvbeDex.Common.Text.Encoder.EncodeHeaderString(subject, textCharset, "Subject: ").text;
             creator.From = ComposeHelper.GetFromAddress(textCharset, umsd.UserContactInfo.DisplayAs, selectedAccount);
             if (froms.Length == 1)
                 creator.SetHeader("Reply-To", froms[0]);

@@ -482,9 +482,9 @@ namespace RenbeRix.Mobile
                 string invitedUser = tnames[f];
                 try
                 {
-                    if (EvbeDex.Common.Utilities.Text.EmailParser.IsValidEmail(invitedUser))
+                    if (EvbeDex.Common.Text.EmailParser.IsValidEmail(invitedUser))
                     {
-                        string[] tokens = EvbeDex.Common.Utilities.Text.EmailParser.GetEmailAddress(invitedUser).Split('@');
+                        string[] tokens = EvbeDex.Common.Text.EmailParser.GetEmailAddress(invitedUser).Split('@');
                         var myDomain = RenbeRix.HelperClasses.RemoteWrapper.ListDomains(Global.CurrentUser, tokens[1], true).Where(g => g.Name == tokens[1]).FirstOrDefault() as DomainData;
 
                         if (myDomain != null)

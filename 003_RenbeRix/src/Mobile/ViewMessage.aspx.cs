@@ -10,8 +10,8 @@ using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common.MIME;
-using EvbeDex.Common.Network.TNEF;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.TNEF;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using EvbeDex.Web.Utility;
 using System;
@@ -543,7 +543,7 @@ namespace RenbeRix.Mobile
                                         Data = replyEvent.ToString(),
                                         Date = TextHelper.GetRFC822Date(),
                                         From = from,
-                                        Subject = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(GlobalStrings.Accepted + " " + responseEvent.Summary, userSettings.TextEncoding, "Subject: ").text,
+                                        Subject = EvbeDex.Common.Text.Encoder.EncodeHeaderString(GlobalStrings.Accepted + " " + responseEvent.Summary, userSettings.TextEncoding, "Subject: ").text,
                                         To = replyToEmail
                                     };
 
@@ -658,7 +658,7 @@ namespace RenbeRix.Mobile
                                         Data = replyEvent.ToString(),
                                         Date = TextHelper.GetRFC822Date(),
                                         From = from,
-                                        Subject = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(GlobalStrings.Declined + " " + responseEvent.Summary, userSettings.TextEncoding, "Subject: ").text,
+                                        Subject = EvbeDex.Common.Text.Encoder.EncodeHeaderString(GlobalStrings.Declined + " " + responseEvent.Summary, userSettings.TextEncoding, "Subject: ").text,
                                         To = replyToEmail
                                     };
                                     message.SetHeader("Reply-To", replyto);

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.Reports.DataQueries;
 using ZallaLio.Common.RemoteInterface.DataClasses;
-using EvbeDex.Common.Reporting;
+using EvbeDex.ReportEngine;
 using EvbeDex.Web;
 using System;
 using System.Data;

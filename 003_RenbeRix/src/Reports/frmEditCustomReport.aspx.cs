@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common;
-using EvbeDex.Common.Reporting;
+using EvbeDex.ReportEngine;
 using EvbeDex.HyperControls;
 using EvbeDex.Reports;
 using EvbeDex.Web;

@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common;
-using EvbeDex.Common.Reporting;
+using EvbeDex.ReportEngine;
 using EvbeDex.Reports;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
@@ -348,7 +348,7 @@ namespace RenbeRix.Reports
             // Items and visibility are cleared first, so options from the previously selected
             // report do not pile up or stay visible.
             ClearAll();
-            foreach (EvbeDex.Common.Reporting.Definition.UserOption options in currentReport.UsedDefinition.RptOptions)
+            foreach (EvbeDex.ReportEngine.Definition.UserOption options in currentReport.UsedDefinition.RptOptions)
             {
                 // Hidden options get no dropdown. That dropdown stays invisible, and
                 // SaveIcon_Click skips it.
@@ -462,7 +462,7 @@ namespace RenbeRix.Reports
             else
             {
                 // Special set default values
-                foreach (EvbeDex.Common.Reporting.Definition.ReportTableConfig tableConfig in currentReport.UsedDefinition.TableConfig)
+                foreach (EvbeDex.ReportEngine.Definition.ReportTableConfig tableConfig in currentReport.UsedDefinition.TableConfig)
                 {
                     if (drpRows.Visible)
                         drpRows.SelectedValue = tableConfig.DefaultRows;
@@ -482,7 +482,7 @@ namespace RenbeRix.Reports
                 }
                 // Chart settings are applied after table settings, so a chart's sort wins over a
                 // table's sort.
-                foreach (EvbeDex.Common.Reporting.Definition.ReportChartConfig chartConfig in currentReport.UsedDefinition.ChartConfig)
+                foreach (EvbeDex.ReportEngine.Definition.ReportChartConfig chartConfig in currentReport.UsedDefinition.ChartConfig)
                 {
                     if (drpSortBy.Visible)
                     {

@@ -5,7 +5,7 @@ using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using EvbeDex.Common;
-using EvbeDex.Common.Reporting;
+using EvbeDex.ReportEngine;
 using EvbeDex.Reports;
 using EvbeDex.Web;
 using EvbeDex.Web.HttpHandlers;

@@ -9,7 +9,6 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using EvbeDex.Common.Utilities;
 using EvbeDex.ZallaLio;
-using EvbeDex.ZallaLio.SmarterSync;
 
 namespace RenbeRix.Services
 {

@@ -197,7 +197,7 @@ namespace RenbeRix.Services {
 				bool isExpired = false;
 				bool isTrial = false;
 				foreach(SyncToolLicense lic in domainData.syncLicense) {
-					EvbeDex.Licensing.License L = new EvbeDex.Licensing.License(lic.ActivationKey);
+					EvbeDex.LicensingEx.License L = new EvbeDex.LicensingEx.License(lic.ActivationKey);
 					// Product IDs are compared without regard to case, using ToUpper.
 					if(L.MasterProductName.ToUpper() == productID.ToUpper()) {
 						// An expired licence does not stop the scan. Any later unexpired licence
@@ -1630,21 +1630,21 @@ namespace RenbeRix.Services {
 			Folder af;
 			// The user's own address book, calendar and tasks always come first, are writable, and
 			// are owned by the login name.
-			af.Name				= EvbeDex.Web.ResourceManager.GetGlobalResourceString("MENU_MyAddressBook");
+			af.Name				= EvbeDex.Common.ResourceManager.GetGlobalResourceString("MENU_MyAddressBook");
 			af.OwnerName		= AuthUserName;
 			af.ItemType			= FolderItemType.Contact;
 			af.ReadOnly			= false;
 			results.Add(af);
 
 			Folder cf;
-			cf.Name				= EvbeDex.Web.ResourceManager.GetGlobalResourceString("MENU_MyCalendar");
+			cf.Name				= EvbeDex.Common.ResourceManager.GetGlobalResourceString("MENU_MyCalendar");
 			cf.OwnerName		= AuthUserName;
 			cf.ItemType			= FolderItemType.Appointment;
 			cf.ReadOnly			= false;
 			results.Add(cf);
 
 			Folder tf;
-			tf.Name				= EvbeDex.Web.ResourceManager.GetGlobalResourceString("MENU_MyTasks");
+			tf.Name				= EvbeDex.Common.ResourceManager.GetGlobalResourceString("MENU_MyTasks");
 			tf.OwnerName		= AuthUserName;
 			tf.ItemType			= FolderItemType.Task;
 			tf.ReadOnly			= false;

@@ -6,8 +6,7 @@ using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.UserSettings;
 using EvbeDex.Common.Attributes;
-using EvbeDex.Common.Utilities.FileSystem;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 
 namespace RenbeRix.Services
 {

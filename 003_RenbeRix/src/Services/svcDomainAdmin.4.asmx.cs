@@ -7,7 +7,7 @@ using System.Web.Script.Serialization;
 using System.ComponentModel.DataAnnotations;
 
 using EvbeDex.Common.Attributes;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 
 using ZallaLio.Accounts;
 using ZallaLio.RemoteInterface.DataClasses;

@@ -200,7 +200,7 @@ namespace RenbeRix.Services
                     // Block IDs are never stored. Each one is recomputed as HashString of the
                     // smart host's Guid on every call, so an ID stays valid only while that Guid
                     // is unchanged.
-                    SmartHost[] relevantHost = RemoteWrapper.GetSmarterhostServers(user).Where(d => d.Type == SmartHostType.DomainForward && EvbeDex.Common.Utilities.Text.TextHelper.HashString(d.Guid) == blockID).ToArray();
+                    SmartHost[] relevantHost = RemoteWrapper.GetSmarterhostServers(user).Where(d => d.Type == SmartHostType.DomainForward && EvbeDex.Common.TextHelper.HashString(d.Guid) == blockID).ToArray();
                     result.domainForwardBlock.blockID = blockID;
                     // With no matching block, relevantHost is empty and this index throws, giving
                     // ResultCode -2. blockID was already set on the line above, so the failed
@@ -255,7 +255,7 @@ namespace RenbeRix.Services
                     // With no match, the index throws before any field is set, so the failed
                     // result carries a zero blockID and a null address and domains. If several
                     // blocks share the address, only the first is returned.
-                    result.domainForwardBlock.blockID = EvbeDex.Common.Utilities.Text.TextHelper.HashString(relevantHost[0].Guid);
+                    result.domainForwardBlock.blockID = EvbeDex.Common.TextHelper.HashString(relevantHost[0].Guid);
                     result.domainForwardBlock.targetAddress = relevantHost[0].Address;
                     result.domainForwardBlock.domains = relevantHost[0].DomainsToForward;
                 }
@@ -308,7 +308,7 @@ namespace RenbeRix.Services
                     // Every forwarding block whose Guid hashes to blockID is updated in place, and
                     // then the whole list is written back. If nothing matches, the unchanged list
                     // is saved and the call reports success.
-                    globalSmartHosts.Where(d => d.Type == SmartHostType.DomainForward && EvbeDex.Common.Utilities.Text.TextHelper.HashString(d.Guid) == blockID).Each(d =>
+                    globalSmartHosts.Where(d => d.Type == SmartHostType.DomainForward && EvbeDex.Common.TextHelper.HashString(d.Guid) == blockID).Each(d =>
                     {
                         d.Address = targetAddress;
                         d.DomainsToForward = domains;
@@ -472,7 +472,7 @@ namespace RenbeRix.Services
                     List<SmartHost> globalSmartHosts = RemoteWrapper.GetSmarterhostServers(user);
                     // The list is rebuilt without the hashed-ID match and saved whole. An unknown
                     // ID saves the list unchanged and still reports success.
-                    globalSmartHosts = globalSmartHosts.Where(d => EvbeDex.Common.Utilities.Text.TextHelper.HashString(d.Guid) != blockID).ToList();
+                    globalSmartHosts = globalSmartHosts.Where(d => EvbeDex.Common.TextHelper.HashString(d.Guid) != blockID).ToList();
                     RemoteWrapper.SetSmarthostServers(user, globalSmartHosts);
                 }
                 catch (Exception)

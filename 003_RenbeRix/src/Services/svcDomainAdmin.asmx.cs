@@ -15,7 +15,7 @@ using RenbeRix.HelperClasses.Users;
 using RenbeRix.HelperClasses;
 using EvbeDex.Common.Attributes;
 using EvbeDex.Common.Security;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web.NetEnvironment;
 
 namespace RenbeRix.Services

@@ -9,7 +9,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common;
 using EvbeDex.Common.Attributes;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using RenbeRix.HelperClasses;
 
 namespace RenbeRix.Services

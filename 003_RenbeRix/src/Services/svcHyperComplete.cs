@@ -7,7 +7,6 @@ using System.Web.Script.Serialization;
 using System.Web.Services;
 using System.Web.UI;
 using EvbeDex;
-using EvbeDex.Common.Helpers;
 using RenbeRix.HelperClasses.Users;
 using ah = ZallaLio.Common.AddressHelper;
 using System.Text;

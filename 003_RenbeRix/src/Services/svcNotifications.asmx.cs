@@ -7,7 +7,7 @@ using System.Web.Services.Protocols;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses;
 using SmarterNotify.Connector;
-using EvbeDex.Common.Events;
+using EvbeDex.Events;
 
 namespace RenbeRix.Services
 {
@@ -730,7 +730,7 @@ namespace RenbeRix.Services
                     {
                         verified = true;
                     }
-                    else if (authUser.EmailAddress == emailUsername || (authUser.SecurityFlags.IsDomainAdmin && authUser.Domain.ToLowerInvariant() == EvbeDex.Common.Utilities.Text.Parser.StripDomain(emailUsername).ToLowerInvariant()))
+                    else if (authUser.EmailAddress == emailUsername || (authUser.SecurityFlags.IsDomainAdmin && authUser.Domain.ToLowerInvariant() == EvbeDex.Common.Parser.StripDomain(emailUsername).ToLowerInvariant()))
                     {
                         // The data user is looked up with the admin's credentials. A null return
                         // leaves verified true, and callers report that case separately with code

@@ -263,7 +263,7 @@ namespace RenbeRix.Services
 					// still attempted without account credentials. The key comes from
 					// LicensingHelper.CurrentLicenseKey, not from a parameter, so SetLicenseKey
 					// must have been called first.
-					EvbeDex.Common.Licensing.ActivationInputs inputData = new EvbeDex.Common.Licensing.ActivationInputs
+					EvbeDex.LicensingEx.Storage.ActivationDetails.ActivationInputs inputData = new EvbeDex.LicensingEx.Storage.ActivationDetails.ActivationInputs
 					{
 						AuthEmail = AccountEmailAddress.HasValue() ? AccountEmailAddress : "xxxx@xxxx.com",
 						AuthPassword = AccountPassword.HasValue() ? AccountPassword : "xxxx",

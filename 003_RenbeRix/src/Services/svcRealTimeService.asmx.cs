@@ -10,9 +10,8 @@ using System.Web.Script.Services;
 
 using RenbeRix.HelperClasses;
 using EvbeDex.Web;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Common.Attributes;
-using EvbeDex.Common.Utilities.XML;
 using EvbeDex.Common.Utilities;
 using System.Data;
 using ZallaLio.Documents;

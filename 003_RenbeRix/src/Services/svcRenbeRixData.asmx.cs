@@ -15,7 +15,6 @@ using RenbeRix.HelperClasses.AntiVirus;
 using RenbeRix.HelperClasses.Licensing;
 using RenbeRix.HelperClasses.AutoDiscover;
 using Spam = ZallaLio.Config.Spam;
-using EvbeDex.Common.Helpers;
 
 namespace RenbeRix.Services
 {

@@ -14,7 +14,6 @@ using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.Attributes;
 using EvbeDex.Common.Extensions;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.MaxMind;
 
 namespace RenbeRix.Services
 {

@@ -9,7 +9,7 @@ using ZallaLio.Config.Bindings;
 using ZallaLio.Config.Security;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.Extensions;
-using EvbeDex.Common.Licensing.Models;
+using EvbeDex.LicensingEx;
 using EvbeDex.ZallaLio.Remoting;
 
 namespace RenbeRix.Services
@@ -412,7 +412,7 @@ namespace RenbeRix.Services
 
             try
             {
-                EvbeDex.Common.Licensing.LicenseInfo licenseInfo = RemoteServers.GetLicenseInfo();
+                EvbeDex.ZallaLio.Remoting.LicenseData licenseInfo = RemoteServers.GetLicenseInfo();
                 // Any edition other than Enterprise or Professional is reported as "FREE".
                 switch (licenseInfo.editionType)
                 {

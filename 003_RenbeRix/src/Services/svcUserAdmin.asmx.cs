@@ -445,7 +445,7 @@ namespace RenbeRix.Services
             result.ResultCode = 0;
             result.Result = true;
 
-            if (!EvbeDex.Common.Utilities.Text.Parser.VerifyEmail(NewUsername + "@" + DomainName))
+            if (!EvbeDex.Common.Parser.VerifyEmail(NewUsername + "@" + DomainName))
             {
                 result.ResultCode = -3;
                 result.Message = "Invalid username and/or domain name";
@@ -557,7 +557,7 @@ namespace RenbeRix.Services
 
             try
             {
-                if (!EvbeDex.Common.Utilities.Text.Parser.VerifyEmail(NewUsername + "@test.com"))
+                if (!EvbeDex.Common.Parser.VerifyEmail(NewUsername + "@test.com"))
                 {
                     result.ResultCode = -3;
                     result.Message = "Invalid username and/or domain name";
@@ -2937,7 +2937,7 @@ namespace RenbeRix.Services
             result.ResultCode = 0;
             result.Result = true;
 
-            string domainName = EvbeDex.Common.Utilities.Text.Parser.StripDomain(EmailAddress);
+            string domainName = EvbeDex.Common.Parser.StripDomain(EmailAddress);
 
             //check authentication
             ZallaLio.RemoteInterface.DataClasses.UserData USER = RemoteWrapper.Login(AuthUserName, AuthPassword, Context);
@@ -2967,7 +2967,7 @@ namespace RenbeRix.Services
                 }
             }
 
-            string uid = Convert.ToString(EvbeDex.Common.Utilities.Text.TextHelper.HashString(rssUrl));
+            string uid = Convert.ToString(EvbeDex.Common.TextHelper.HashString(rssUrl));
 
             ZallaLio.Config.RSS.RSSFeed mainFeedList = RemoteWrapper.GetMainRSSFeeds();
             ZallaLio.Config.RSS.RSSFeedItem syncItem = null;
@@ -3023,8 +3023,8 @@ namespace RenbeRix.Services
             result.ResultCode = 0;
             result.Result = true;
 
-            string domainName = EvbeDex.Common.Utilities.Text.Parser.StripDomain(EmailAddress);
-            string userName = EvbeDex.Common.Utilities.Text.Parser.StripUserName(EmailAddress);
+            string domainName = EvbeDex.Common.Parser.StripDomain(EmailAddress);
+            string userName = EvbeDex.Common.Parser.StripUserName(EmailAddress);
 
             //check authentication
             ZallaLio.RemoteInterface.DataClasses.UserData USER = RemoteWrapper.Login(AuthUserName, AuthPassword, Context);
@@ -3090,8 +3090,8 @@ namespace RenbeRix.Services
             result.ResultCode = 0;
             result.Result = true;
 
-            string domainName = EvbeDex.Common.Utilities.Text.Parser.StripDomain(EmailAddress);
-            string userName = EvbeDex.Common.Utilities.Text.Parser.StripUserName(EmailAddress);
+            string domainName = EvbeDex.Common.Parser.StripDomain(EmailAddress);
+            string userName = EvbeDex.Common.Parser.StripUserName(EmailAddress);
 
             //check authentication
             ZallaLio.RemoteInterface.DataClasses.UserData USER = RemoteWrapper.Login(AuthUserName, AuthPassword, Context);
@@ -3136,8 +3136,8 @@ namespace RenbeRix.Services
 
         private ZallaLio.Config.RSS.RSSFeedItem CreateFeed(ZallaLio.RemoteInterface.DataClasses.UserData user, string email, string name, string data, string uid, string rssFolder)
         {
-            string domainName = EvbeDex.Common.Utilities.Text.Parser.StripDomain(email);
-            string userName = EvbeDex.Common.Utilities.Text.Parser.StripUserName(email);
+            string domainName = EvbeDex.Common.Parser.StripDomain(email);
+            string userName = EvbeDex.Common.Parser.StripUserName(email);
             // Get the RSS information
             ZallaLio.Config.RSS.RSSFeed syncedFeeds = RemoteWrapper.GetRSSFeeds(user, domainName, userName);
 

@@ -18,7 +18,6 @@ using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses;
 using EvbeDex.Common.Attributes;
 using EvbeDex.Common.Logging;
-using EvbeDex.ZallaLio.AdminXml;
 
 namespace RenbeRix.Services
 {

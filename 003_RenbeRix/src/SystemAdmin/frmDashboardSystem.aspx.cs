@@ -10,7 +10,7 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using EvbeDex.Web.HttpHandlers;
 using EvbeDex.Web;
-using EvbeDex.Common.Reporting;
+using EvbeDex.ReportEngine;
 
 
 namespace RenbeRix.SystemAdmin

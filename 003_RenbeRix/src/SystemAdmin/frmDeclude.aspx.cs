@@ -2,7 +2,7 @@ namespace RenbeRix.SystemAdmin
 {
 	using System;
 	using EvbeDex.Common;
-	using EvbeDex.Licensing;
+	using EvbeDex.LicensingEx;
 	using EvbeDex.ZallaLio.Remoting;
 	using System.Web;
 	using EvbeDex.ZallaLio.Remoting.Dump;

@@ -8,7 +8,7 @@ using System.Web.UI.HtmlControls;
 using ZallaLio.Config.Delivery;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
-using EvbeDex.Common.Events;
+using EvbeDex.Events;
 using Keyoti.RapidSpell;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.Controls;

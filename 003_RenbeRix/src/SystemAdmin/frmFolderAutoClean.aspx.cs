@@ -117,7 +117,7 @@ namespace RenbeRix.SystemAdmin
             // Folders Tab
             var autoCleanRules = gms.AutoCleanSettings.AutoCleanGlobalSettings.Select(p => new GridData()
                 {
-                    Item = EvbeDex.Common.Utilities.Text.FolderNameTranslater.Translate(p.FolderName),
+                    Item = EvbeDex.Common.Text.FolderNameTranslater.Translate(p.FolderName),
                     isEnabled = p.Enabled,
                     uid = p.Guid,
                     editUrl = EvbeDex.Web.WebPath.VirtualAppPath + "SystemAdmin/frmFolderAutoCleanAdd.aspx?edit=" + p.Guid,

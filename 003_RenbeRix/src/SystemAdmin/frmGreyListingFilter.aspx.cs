@@ -7,7 +7,6 @@ using SmartAssembly.Attributes;
 using ZallaLio.Config.IPAccesses;
 using ZallaLio.Config.Greylisting;
 using EvbeDex.Common.Logging;
-using EvbeDex.Common.Utilities.MaxMind;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;

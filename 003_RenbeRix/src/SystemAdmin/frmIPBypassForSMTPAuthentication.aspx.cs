@@ -59,7 +59,7 @@ namespace RenbeRix.SystemAdmin {
             string[] rangeCheck = text.Split(Convert.ToChar("-"));
 
             if(rangeCheck.Length == 1) {
-                if(EvbeDex.ZallaLio.Utilities.Parser.VerifyIP(text)) {
+                if(EvbeDex.Common.Parser.VerifyIP(text)) {
                     if(!this.lbWhiteList.Items.Contains(new ListItem(text))) {
                         this.lbWhiteList.Items.Add(text);
                     }
@@ -72,8 +72,8 @@ namespace RenbeRix.SystemAdmin {
                 }
             }
             else if(rangeCheck.Length == 2) {
-                bool start = EvbeDex.ZallaLio.Utilities.Parser.VerifyIP(rangeCheck[0]);
-                bool end = EvbeDex.ZallaLio.Utilities.Parser.VerifyIP(rangeCheck[1]);
+                bool start = EvbeDex.Common.Parser.VerifyIP(rangeCheck[0]);
+                bool end = EvbeDex.Common.Parser.VerifyIP(rangeCheck[1]);
                 if(!start || !end) {
                     this.ErrorText = "You did not enter a valid IP or IP range.";
                 }

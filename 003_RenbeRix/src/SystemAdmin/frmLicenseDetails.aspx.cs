@@ -33,12 +33,12 @@ namespace RenbeRix.SystemAdmin
             get { return Global.Content_BuyNowUrl; }
         }
 
-        EvbeDex.Common.Licensing.License _license;
+        EvbeDex.LicensingEx.License _license;
 
         /// <summary>
         /// Gets the ZallaLio license information
         /// </summary>
-        EvbeDex.Common.Licensing.License ZallaLioLicense
+        EvbeDex.LicensingEx.License ZallaLioLicense
         {
             // Fetched once per page instance and cached, so one request's click handler and
             // loaders all read the same license object. A null result is fetched again on the next

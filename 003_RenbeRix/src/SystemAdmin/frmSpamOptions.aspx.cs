@@ -1,5 +1,4 @@
 using System;
-using EvbeDex.Utilities;
 using System.Data;
 using System.Web;
 using System.Web.UI;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.UI.WebControls;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Reporting;
+using EvbeDex.ReportEngine;
 using EvbeDex.MasterPages.V5;
 using EvbeDex.Web.HttpHandlers;
 using RenbeRix.HelperClasses;

@@ -4,7 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using HyperForms;
 using EvbeDex.Common.GeneralData;
-using EvbeDex.Common.Reporting;
+using EvbeDex.ReportEngine;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Web.HttpHandlers;
 using EvbeDex.Web.WebControls;
@@ -12,9 +12,9 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using EvbeDex.Web;
 using EvbeDex.HyperControls;
-using EvbeDex.Common.Reporting.TableData;
+using EvbeDex.ReportEngine.TableData;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Reporting.ChartData;
+using EvbeDex.ReportEngine.ChartData;
 
 using System.Linq.Dynamic;
 

@@ -8,7 +8,7 @@ using RenbeRix.HelperClasses.Misc;
 using EvbeDex.HyperControls;
 using ZallaLio.Common.Settings.Client;
 using ZallaLio.Config.GlobalSettings;
-using EvbeDex.Common.Licensing;
+using EvbeDex.LicensingEx;
 using EvbeDex.Common.Security;
 using EvbeDex.Remoting;
 using EvbeDex.Web.WebControls;

@@ -25,9 +25,9 @@ namespace RenbeRix.UserControls
     using RenbeRix.UserControls.SettingsPanels;
 
     using EvbeDex.Common.MIME;
-    using EvbeDex.Common.Utilities.Text;
+    using EvbeDex.Common.Text;
 
-    using Encoder = EvbeDex.Common.Utilities.Text.Encoder;
+    using Encoder = EvbeDex.Common.Text.Encoder;
 
     public class EventInvitation : System.Web.UI.UserControl
     {

@@ -13,12 +13,12 @@ using ZallaLio.Config;
 using ZallaLio.Config.Messages;
 using ZallaLio.RemoteInterface.DataClasses;
 
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using EvbeDex.Web.Utility;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Users;
-using Encoder = EvbeDex.Common.Utilities.Text.Encoder;
+using Encoder = EvbeDex.Common.Text.Encoder;
 
 namespace RenbeRix.UserControls
 {

@@ -10,8 +10,8 @@ using ZallaLio.Config.GlobalSettings;
 using ZallaLio.Config.Throttling;
 using ZallaLio.Config.Security;
 using EvbeDex.Common;
-using EvbeDex.Common.Utilities.Text;
-using EvbeDex.Common.Utilities.TimeZone;
+using EvbeDex.Common.Text;
+using EvbeDex.Common.TimeZone;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -969,8 +969,8 @@ namespace RenbeRix.UserControls
 
             // The time-zone list is loaded again on every call, and the first entry whose Index
             // matches is used. An index that is not in the list shows NA.
-            List<EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo> timeZoneInfos = TimeZoneImporter.ImportDefaults();
-            foreach (EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo tzInfo in timeZoneInfos)
+            List<EvbeDex.Common.TimeZone.TimeZoneInfo> timeZoneInfos = TimeZoneImporter.ImportDefaults();
+            foreach (EvbeDex.Common.TimeZone.TimeZoneInfo tzInfo in timeZoneInfos)
             {
                 if (timeZone == tzInfo.Index)
                 {

@@ -7,7 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.Common;
-using EvbeDex.Common.Network.MIME.Abderaware;
+using Abderaware.Net.Mime;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.GlobalSettings;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -113,7 +113,7 @@ namespace RenbeRix.UserControls
                         try
                         {
                             string name = rsplit[1];
-                            string email = EvbeDex.Common.Utilities.Text.EmailParser.GetEmailAddress(rsplit[1]);
+                            string email = EvbeDex.Common.Text.EmailParser.GetEmailAddress(rsplit[1]);
 
                             if (name.Contains("<") && name.Contains(">"))
                             {
@@ -132,7 +132,7 @@ namespace RenbeRix.UserControls
                             // request.
                             if (name == "") return GlobalStrings.TheSender;
 
-                            return EvbeDex.Common.Utilities.Text.Encoder.DecodeHeaderString(name);
+                            return EvbeDex.Common.Text.Encoder.DecodeHeaderString(name);
                         }
                         catch
                         {
@@ -162,7 +162,7 @@ namespace RenbeRix.UserControls
                     // The folding is not undone here, so a wrapped header yields only the address
                     // text on its first physical line.
                     string result = Message.header.Substring(pos).Split('\n')[0].Trim();
-                    var emails = EvbeDex.Common.Utilities.Text.EmailParser.GetEmailAddressesWithRegex(result);
+                    var emails = EvbeDex.Common.Text.EmailParser.GetEmailAddressesWithRegex(result);
 
                     if (emails.Count == 0) return "";
 
@@ -315,7 +315,7 @@ namespace RenbeRix.UserControls
                 string.Format(GlobalStrings.WasReadOn, localTime);
 
             // Encode the body
-            EvbeDex.Common.Utilities.Text.EncodedResult encodedBody = EvbeDex.Common.Utilities.Text.Encoder.EncodeBodyString(emailBody, UserSettings.TextEncoding);
+            EvbeDex.Common.Text.EncodedResult encodedBody = EvbeDex.Common.Text.Encoder.EncodeBodyString(emailBody, UserSettings.TextEncoding);
             // The same encoded text goes into both the plain and HTML parts, so the plain part
             // also carries the "<br />" tags.
             emailBody = encodedBody.text;
@@ -328,18 +328,18 @@ namespace RenbeRix.UserControls
             // Removing an existing charset before adding avoids a duplicate parameter.
             textPart.ContentSubtypeParameters.Remove("charset");
             textPart.ContentSubtypeParameters.Add("charset", encodedBody.encoding.HeaderName);
-            textPart.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", encodedBody.transferEncoding == EvbeDex.Common.Utilities.Text.EncodedResult.TransferEncodings.quotedPrintable ? "quoted-printable" : "7bit");
+            textPart.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", encodedBody.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.quotedPrintable ? "quoted-printable" : "7bit");
             msgMe.Parts.Add(textPart);
             // Create the html mime part
             Part htmlPart = new Part("text", "html");
             htmlPart.Body = emailBody;
             htmlPart.ContentSubtypeParameters.Remove("charset");
             htmlPart.ContentSubtypeParameters.Add("charset", encodedBody.encoding.HeaderName);
-            htmlPart.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", encodedBody.transferEncoding == EvbeDex.Common.Utilities.Text.EncodedResult.TransferEncodings.quotedPrintable ? "quoted-printable" : "7bit");
+            htmlPart.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", encodedBody.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.quotedPrintable ? "quoted-printable" : "7bit");
             msgMe.Parts.Add(htmlPart);
 
             // Set the email subject
-            EvbeDex.Common.Utilities.Text.EncodedResult encodedSubject = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(GlobalStrings.Read + ": " + this.Message.subject, UserSettings.TextEncoding, "Subject: ");
+            EvbeDex.Common.Text.EncodedResult encodedSubject = EvbeDex.Common.Text.Encoder.EncodeHeaderString(GlobalStrings.Read + ": " + this.Message.subject, UserSettings.TextEncoding, "Subject: ");
             msgMe.Subject = encodedSubject.text;
 
             msgMe.From = GetFromAddress(UserSettings.TextEncoding);
@@ -348,7 +348,7 @@ namespace RenbeRix.UserControls
             if (from.Length == 1)
                 msgMe.ReplyTo = from[0];
             msgMe.To = this.ReceiptEmailValue;
-            msgMe.Date = EvbeDex.Common.Network.MIME.Abderaware.Rfc822DateTime.ToString(System.DateTime.Now);
+            msgMe.Date = EvbeDex.Common.Text.Rfc822DateTime.ToString(System.DateTime.Now);
 
             // Create the unique id
             string uniqueID = System.Guid.NewGuid().ToString().Replace("-", "");
@@ -474,7 +474,7 @@ namespace RenbeRix.UserControls
             string display = UserSettings.UserContactInfo.DisplayAs.Trim();
             if (display.Length > 0)
             {
-                string strDisplay = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(display, encoding, "").text;
+                string strDisplay = EvbeDex.Common.Text.Encoder.EncodeHeaderString(display, encoding, "").text;
                 return string.Format("\"{0}\" <{1}>", strDisplay, Global.CurrentUser.EmailAddress);
             }
             return Global.CurrentUser.EmailAddress;
@@ -493,7 +493,7 @@ namespace RenbeRix.UserControls
             List<string> sendTo = new List<string>();
             foreach (string to in emails)
             {
-                if (to.IndexOf('@') > -1 && EvbeDex.Common.Utilities.Text.Parser.VerifyEmail(to))
+                if (to.IndexOf('@') > -1 && EvbeDex.Common.Parser.VerifyEmail(to))
                     sendTo.Add(to);
             }
             return sendTo.ToArray();

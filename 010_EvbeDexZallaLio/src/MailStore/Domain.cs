@@ -1419,6 +1419,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			settings.altSmtpPort = DomainSettings.defaultSettings.altSmtpPort;
 			settings.popPort = DomainSettings.defaultSettings.popPort;
 			settings.imapPort = DomainSettings.defaultSettings.imapPort;
+			settings.ldapPort = DomainSettings.defaultSettings.ldapPort;
 			settings.mainDomainAdmin = DomainSettings.defaultSettings.mainDomainAdmin;
 			settings.catchAll = DomainSettings.defaultSettings.catchAll;
 			settings.mailingListDbVersion = DomainSettings.defaultSettings.mailingListDbVersion;

@@ -12,7 +12,7 @@ namespace ZallaLio.Config.GlobalSettings
     [Serializable]
     public class DeliverySettings
     {
-        public int maxRelayThreads = 0;
+        public int maxRelayThreads = 30;
         public int relayInterval = 15000;
         public string relayRetryTimes = "";
         public int deliveryCommandTimeout = 60;

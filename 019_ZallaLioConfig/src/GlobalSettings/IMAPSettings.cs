@@ -15,7 +15,7 @@ namespace ZallaLio.Config.GlobalSettings
         /// 30 minutes, the IMAP session's own default (RFC 3501's autologout minimum).
         /// </summary>
         public int imapCommandIdleTimeoutInMinutes = 30;
-        public int imapMaxBadCommands = 0;
+        public int imapMaxBadCommands = 10;
         public string imapBanner = "";
     }
 }

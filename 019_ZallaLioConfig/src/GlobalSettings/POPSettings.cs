@@ -13,7 +13,7 @@ namespace ZallaLio.Config.GlobalSettings
         /// 10 minutes, RFC 1939's autologout minimum.
         /// </summary>
         public int popCommandIdleTimeoutInMinutes = 10;
-        public int popMaxBadCommands = 0;
+        public int popMaxBadCommands = 10;
         public string popBanner = "";
     }
 }

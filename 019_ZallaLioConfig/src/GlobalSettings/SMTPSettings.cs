@@ -24,7 +24,7 @@ namespace ZallaLio.Config.GlobalSettings
         /// 80 seconds, the SMTP session's own default.
         /// </summary>
         public int smtpCommandIdleTimeout = 80;
-        public int smtpMaxBadCommands = 0;
+        public int smtpMaxBadCommands = 10;
         public int smtpMaxHopCount = 20;
         public int MaxBadConsecutiveRecipients = 20;
         public bool smtpEnableVrfy = false;

@@ -32,5 +32,16 @@ namespace ZallaLio.Tests.Common
 			Assert.False(Parser.VerifyIP("mail.example.test"));
 			Assert.False(Parser.VerifyIP(""));
 		}
+
+		[Fact]
+		public void VerifyEmailAcceptsOnlyOneBareAddress()
+		{
+			Assert.True(Parser.VerifyEmail("jo.smith+list@mail.example-one.test"));
+			Assert.False(Parser.VerifyEmail("bob@-bad.test"));
+			Assert.False(Parser.VerifyEmail("jo..smith@example.test"));
+			Assert.False(Parser.VerifyEmail("jo smith@example.test"));
+			Assert.False(Parser.VerifyEmail("\"Jo\" <jo@example.test>"));
+			Assert.False(Parser.VerifyEmail("@example.test"));
+		}
 	}
 }

@@ -39,5 +39,15 @@ namespace ZallaLio.Tests.Common
 			Assert.Contains("\r\n ", result.text);
 			Assert.Equal(subject, CommonTextConverter.FindAndDecodeWords(result.text));
 		}
+
+		[Fact]
+		public void FormatWithBracketsEncodesOnlyNonAsciiNames()
+		{
+			Assert.Equal("<jo@example.test>", new EmailAddress("", "jo@example.test").FormatWithBrackets);
+			Assert.Equal("\"Jo\" <jo@example.test>", new EmailAddress("Jo", "jo@example.test").FormatWithBracketsEncoded(65001));
+			string encoded = new EmailAddress("J\u00f6", "jo@example.test").FormatWithBracketsEncoded(65001);
+			Assert.StartsWith("=?utf-8?B?", encoded);
+			Assert.Equal("J\u00f6 <jo@example.test>", global::EvbeDex.Common.Text.Encoder.DecodeHeaderString(encoded));
+		}
 	}
 }

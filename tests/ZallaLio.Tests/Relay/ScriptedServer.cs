@@ -15,7 +15,7 @@ namespace ZallaLio.Tests.Relay
     /// </summary>
     public sealed class ScriptedServer : IDisposable
     {
-        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly TcpListener listener;
         private readonly Thread thread;
         public readonly List<string> Received = new List<string>();
 
@@ -25,7 +25,13 @@ namespace ZallaLio.Tests.Relay
         }
 
         public ScriptedServer(string greeting, Func<string, string> handler)
+            : this(0, greeting, handler)
         {
+        }
+
+        public ScriptedServer(int port, string greeting, Func<string, string> handler)
+        {
+            listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             thread = new Thread(() =>
             {

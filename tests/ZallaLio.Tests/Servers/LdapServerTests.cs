@@ -16,11 +16,13 @@ namespace ZallaLio.Tests.Servers
 	[Collection("Servers")]
 	public class LdapServerTests : IDisposable
 	{
+		private readonly ServerStore store;
 		private readonly LDAPServer server;
 		private readonly int port = ServerStore.FreePort();
 
 		public LdapServerTests(ServerStore store)
 		{
+			this.store = store;
 			GlobalSettings settings = store.Mailman.settings;
 			string logPath = Path.Combine(settings.PathSettings.logPath, "ldapLog.log");
 			ServerSettings serverSettings = new ServerSettings();
@@ -149,6 +151,16 @@ namespace ZallaLio.Tests.Servers
 				stream.Write(bind, 0, bind.Length);
 				Assert.Equal(49, ResultCode(ReadUntil(stream, 0x61).Single()));
 			}
+		}
+
+		[Fact]
+		public void NewDomainListensOnTheServersLdapPort()
+		{
+			// MailServer.LoadEndPoints listens for LDAP on each domain's ldapPort; 0 would be a
+			// port the system picks.
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			Assert.Equal(store.Mailman.settings.LDAPSettings.LDAP_Port, domain.settings.ldapPort);
 		}
 
 		public void Dispose()

@@ -76,6 +76,28 @@ namespace ZallaLio.Tests.Servers
 			}
 		}
 
+		[Fact]
+		public void SessionOnDefaultLimitsOutlivesABadCommand()
+		{
+			// A mailConfig.xml that doesn't set smtpMaxBadCommands leaves the default in force.
+			GlobalSettings settings = store.Mailman.settings;
+			int configured = settings.SMTPSettings.smtpMaxBadCommands;
+			settings.SMTPSettings.smtpMaxBadCommands = new global::ZallaLio.Config.GlobalSettings.SMTPSettings().smtpMaxBadCommands;
+			try
+			{
+				using (LineClient c = new LineClient(port))
+				{
+					Assert.StartsWith("220", c.SmtpReply());
+					Assert.StartsWith("500", c.Smtp("FOO"));
+					Assert.StartsWith("250", c.Smtp("NOOP"));
+				}
+			}
+			finally
+			{
+				settings.SMTPSettings.smtpMaxBadCommands = configured;
+			}
+		}
+
 		public void Dispose()
 		{
 			server.Stop();

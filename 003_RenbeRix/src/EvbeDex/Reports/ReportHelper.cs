@@ -5,11 +5,11 @@ using System.Web;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common;
 using EvbeDex.Common.ExtensionMethods;
-using EvbeDex.Common.Reporting.Definition;
+using EvbeDex.ReportEngine.Definition;
 using EvbeDex.Web;
 using RenbeRix;
 using RenbeRix.HelperClasses;
-using EvbeDex.Common.Reporting;
+using EvbeDex.ReportEngine;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.Reports;
 

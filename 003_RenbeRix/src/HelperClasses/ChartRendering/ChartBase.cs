@@ -439,7 +439,7 @@ namespace RenbeRix.HelperClasses.ChartRendering
                     if (xColumn == "")
                         return rowCounter.ToString();
                     else
-                        return EvbeDex.Web.ResourceManager.GetGlobalResourceStringNoReplaceIfNotPresent("@ResultCode_" + row[xColumn].ToString());
+                        return EvbeDex.Common.ResourceManager.GetGlobalResourceStringNoReplaceIfNotPresent("@ResultCode_" + row[xColumn].ToString());
                 case LabelModes.Date:
                     // The x column must hold DateTime values; any other type throws an invalid
                     // cast.

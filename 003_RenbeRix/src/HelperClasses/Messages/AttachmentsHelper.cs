@@ -6,7 +6,7 @@ using System.Web;
 using System.Web.SessionState;
 using ZallaLio;
 using ZallaLio.Config.Messages;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web.Security;
 using RenbeRix.HelperClasses.Misc;

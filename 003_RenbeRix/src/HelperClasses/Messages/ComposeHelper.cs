@@ -12,11 +12,11 @@ using ZallaLio.Config.Calendaring;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.SMTP;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using EvbeDex.Web.Utility;
 using Attendee = ZallaLio.Config.Calendaring.Attendee;
-using Encoder = EvbeDex.Common.Utilities.Text.Encoder;
+using Encoder = EvbeDex.Common.Text.Encoder;
 
 namespace RenbeRix.HelperClasses.Messages
 {
@@ -39,7 +39,7 @@ namespace RenbeRix.HelperClasses.Messages
 			var emailAddresses = EmailParser.GetEmailAddressesFromString(emails.Trim(new[] { ' ', ';' }), false);
 			if (doVerify)
 			{
-				emailAddresses = emailAddresses.Where(p => p.Address != null && p.Address.IndexOf('@') != -1 && EvbeDex.Common.Utilities.Text.Parser.VerifyEmailNoExceptions(p.Address));
+				emailAddresses = emailAddresses.Where(p => p.Address != null && p.Address.IndexOf('@') != -1 && EvbeDex.Common.Parser.VerifyEmailNoExceptions(p.Address));
 			}
 
 			return emailAddresses;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using EvbeDex.Common.Network.MIME.Abderaware;
+using Abderaware.Net.Mime;
 using System.Web;
 using RenbeRix.HelperClasses.Users;
 
@@ -100,7 +100,7 @@ namespace RenbeRix.HelperClasses.Messages
                 // Picks the charset and transfer encoding for the plain text. The returned text is
                 // already transfer-encoded, and the same result fills the charset and
                 // Content-Transfer-Encoding headers.
-                EvbeDex.Common.Utilities.Text.EncodedResult eBody = EvbeDex.Common.Utilities.Text.Encoder.EncodeBodyString(plainText, ums.TextEncoding);
+                EvbeDex.Common.Text.EncodedResult eBody = EvbeDex.Common.Text.Encoder.EncodeBodyString(plainText, ums.TextEncoding);
                 plainText = eBody.text;
 
                 // Build html outgoing body
@@ -108,7 +108,7 @@ namespace RenbeRix.HelperClasses.Messages
                 {
                     // The HTML body is encoded separately, so its charset and transfer encoding
                     // may differ from those of the plain part.
-                    EvbeDex.Common.Utilities.Text.EncodedResult hEncoded = EvbeDex.Common.Utilities.Text.Encoder.EncodeBodyString(saveDraftParams.Body, ums.TextEncoding);
+                    EvbeDex.Common.Text.EncodedResult hEncoded = EvbeDex.Common.Text.Encoder.EncodeBodyString(saveDraftParams.Body, ums.TextEncoding);
                     saveDraftParams.Body = hEncoded.text;
 
                     // An HTML draft is saved as multipart/alternative with the plain part first
@@ -120,14 +120,14 @@ namespace RenbeRix.HelperClasses.Messages
                     // never carries two charset values.
                     plain.ContentSubtypeParameters.Remove("charset");
                     plain.ContentSubtypeParameters.Add("charset", eBody.encoding.HeaderName);
-                    plain.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", (eBody.transferEncoding == EvbeDex.Common.Utilities.Text.EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit"));
+                    plain.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", (eBody.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit"));
                     outgoingMessage.Parts.Add(plain);
 
                     Part html = new Part("text", "html");
                     html.Body = saveDraftParams.Body;
                     html.ContentSubtypeParameters.Remove("charset");
                     html.ContentSubtypeParameters.Add("charset", hEncoded.encoding.HeaderName);
-                    html.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", (hEncoded.transferEncoding == EvbeDex.Common.Utilities.Text.EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit"));
+                    html.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", (hEncoded.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit"));
                     outgoingMessage.Parts.Add(html);
                 }
                 // Plaintext outgoing body with attachments
@@ -144,7 +144,7 @@ namespace RenbeRix.HelperClasses.Messages
                         text.Body = plainText + "\r\n";
                         text.ContentSubtypeParameters.Remove("charset");
                         text.ContentSubtypeParameters.Add("charset", eBody.encoding.HeaderName);
-                        text.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", (eBody.transferEncoding == EvbeDex.Common.Utilities.Text.EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit"));
+                        text.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", (eBody.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit"));
                         outgoingMessage.Parts.Add(text);
 
                     }
@@ -157,12 +157,12 @@ namespace RenbeRix.HelperClasses.Messages
                         outgoingMessage.Body = plainText;
                         outgoingMessage.ContentSubtypeParameters.Remove("charset");
                         outgoingMessage.ContentSubtypeParameters.Add("charset", eBody.encoding.HeaderName);
-                        outgoingMessage.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", (eBody.transferEncoding == EvbeDex.Common.Utilities.Text.EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit"));
+                        outgoingMessage.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", (eBody.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit"));
                     }
                 }
 
                 // Variables
-                EvbeDex.Common.Utilities.Text.EncodedResult hSubject = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(saveDraftParams.TxtSubject, ums.TextEncoding, "Subject: ");
+                EvbeDex.Common.Text.EncodedResult hSubject = EvbeDex.Common.Text.Encoder.EncodeHeaderString(saveDraftParams.TxtSubject, ums.TextEncoding, "Subject: ");
                 // The "Subject: " prefix passed to the encoder lets it account for the header name
                 // when folding long subjects.
                 outgoingMessage.Subject = hSubject.text;
@@ -172,11 +172,11 @@ namespace RenbeRix.HelperClasses.Messages
                     outgoingMessage.ReplyTo = parsedReplyTo[0];
 
                 // The returned value is discarded, so this call does not change plainText.
-                EvbeDex.Common.Utilities.Text.Encoder.EncodeBodyString(plainText, ums.TextEncoding);
+                EvbeDex.Common.Text.Encoder.EncodeBodyString(plainText, ums.TextEncoding);
                 // Each recipient list is encoded as a header value with no name prefix.
-                outgoingMessage.To = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(ComposeHelper.GetUnencodedEmailAddressList(saveDraftParams.TxtTo), ums.TextEncoding, "").text;
-                outgoingMessage.CC = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(ComposeHelper.GetUnencodedEmailAddressList(saveDraftParams.TxtCc), ums.TextEncoding, "").text;
-                outgoingMessage.BCC = EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(ComposeHelper.GetUnencodedEmailAddressList(saveDraftParams.TxtBcc), ums.TextEncoding, "").text;
+                outgoingMessage.To = EvbeDex.Common.Text.Encoder.EncodeHeaderString(ComposeHelper.GetUnencodedEmailAddressList(saveDraftParams.TxtTo), ums.TextEncoding, "").text;
+                outgoingMessage.CC = EvbeDex.Common.Text.Encoder.EncodeHeaderString(ComposeHelper.GetUnencodedEmailAddressList(saveDraftParams.TxtCc), ums.TextEncoding, "").text;
+                outgoingMessage.BCC = EvbeDex.Common.Text.Encoder.EncodeHeaderString(ComposeHelper.GetUnencodedEmailAddressList(saveDraftParams.TxtBcc), ums.TextEncoding, "").text;
 
                 string msgId = Guid.NewGuid().ToString().Replace("-", "");
                 // This custom Message-ID header uses the user's domain. MessageID is also set just
@@ -227,7 +227,7 @@ namespace RenbeRix.HelperClasses.Messages
                 {
                     // The display file name is header-encoded so that non-ASCII names survive. The
                     // content ID lets the cid: links in the HTML body resolve to this attachment.
-                    outgoingMessage.AttachFile(info.TempFileName, EvbeDex.Common.Utilities.Text.Encoder.EncodeHeaderString(info.ActualFileName, ums.TextEncoding, "").text, info.ContentID);
+                    outgoingMessage.AttachFile(info.TempFileName, EvbeDex.Common.Text.Encoder.EncodeHeaderString(info.ActualFileName, ums.TextEncoding, "").text, info.ContentID);
                 }
 
                 outgoingMessage.MessageID = string.Format("<{0}@{1}>", (Guid.NewGuid().ToString().Replace("-", "")), Global.SystemDnsName);

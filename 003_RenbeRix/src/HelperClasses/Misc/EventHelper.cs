@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ZallaLio.Config.Calendaring;
 using ZallaLio.RemoteInterface;
-using EvbeDex.Common.Events;
-using EvbeDex.Common.Events.EventCondition;
+using EvbeDex.Events;
 using EvbeDex.Common;
 
 namespace RenbeRix.HelperClasses.Misc

@@ -10,8 +10,8 @@ namespace RenbeRix.HelperClasses.Misc
 
 	using EvbeDex.ZallaLio.Mime;
 	using EvbeDex.MasterPages.V5;
-	using EvbeDex.Common.Network.TNEF;
-	using EvbeDex.Common.Utilities.Text;
+	using EvbeDex.Common.TNEF;
+	using EvbeDex.Common.Text;
 	using EvbeDex.Web.WebControls;
 
 	using RenbeRix.HelperClasses.Contacts;

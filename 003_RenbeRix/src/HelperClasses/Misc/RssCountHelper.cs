@@ -1,5 +1,5 @@
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using System;
 using System.Collections.Generic;
 using System.Text;

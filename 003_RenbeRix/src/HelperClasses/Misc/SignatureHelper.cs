@@ -1,6 +1,6 @@
 using ZallaLio.Config.Signatures;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses.Users;
 using System;

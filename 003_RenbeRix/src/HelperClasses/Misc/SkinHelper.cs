@@ -284,7 +284,7 @@ namespace RenbeRix.HelperClasses.Misc
 
                         case "FAILOVER":
 
-                            if (gMailSettings.ServerSettings.functionality != EvbeDex.Common.Licensing.Models.EditionType.Basic)
+                            if (gMailSettings.ServerSettings.functionality != EvbeDex.LicensingEx.EditionType.Basic)
                                 return false;
 
                             break;

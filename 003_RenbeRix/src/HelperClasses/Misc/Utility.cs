@@ -10,7 +10,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Linq;
 using EvbeDex;
-using EvbeDex.Common.Compression.Zip;
+using EvbeDex.Compression.Zip;
 using EvbeDex.Common.ExtensionMethods;
 using EvbeDex.Common.ZallaLioLogAnalyzer;
 using EvbeDex.Web;

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using EvbeDex.Officer;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.ProductInfo;

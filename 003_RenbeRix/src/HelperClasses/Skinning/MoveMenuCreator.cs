@@ -1,5 +1,4 @@
 using System;
-using EvbeDex.Mail;
 using EvbeDex.Web.Controls;
 using EvbeDex.Web;
 using EvbeDex.HyperControls;

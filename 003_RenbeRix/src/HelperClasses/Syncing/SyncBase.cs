@@ -5,7 +5,7 @@ using System.Xml;
 using ZallaLio.RemoteInterface.DataClasses;
 using System.Globalization;
 using ZallaLio.Config.Calendaring;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 
 namespace RenbeRix.HelperClasses.Syncing
 {

@@ -6,7 +6,6 @@ using ZallaLio.Config.Calendaring;
 using ZallaLio.Config.Notes;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common;
-using EvbeDex.Common.Sql;
 using System.Xml;
 using System.IO;
 

@@ -7,7 +7,6 @@ using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.DataTier;
 using ZallaLio.EngineInterface;
 using EvbeDex.Common;
-using EvbeDex.Common.Sql;
 
 namespace RenbeRix.HelperClasses.Syncing
 {

@@ -8,7 +8,6 @@ using EvbeDex.Common;
 using ZallaLio.Config.Calendaring;
 using ZallaLio.Config.Tasks;
 using ZallaLio.Config;
-using EvbeDex.Common.Sql;
 using System.IO;
 
 namespace RenbeRix.HelperClasses.Syncing

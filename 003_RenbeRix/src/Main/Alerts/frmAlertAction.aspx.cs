@@ -5,9 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
-using EvbeDex.Common.Events;
-using EvbeDex.Common.Events.EventCondition;
-using EvbeDex.Common.Events.EventArgument;
+using EvbeDex.Events;
 
 
 namespace RenbeRix.Main.Alerts

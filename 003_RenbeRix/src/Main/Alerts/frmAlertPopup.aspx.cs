@@ -15,7 +15,7 @@ namespace RenbeRix.Main.Alerts
     using ZallaLio.Config;
     using ZallaLio.Config.Calendaring;
     using ZallaLio.RemoteInterface.DataClasses;
-    using EvbeDex.Common.Events;
+    using EvbeDex.Events;
     using EvbeDex.HyperControls;
     using EvbeDex.Web;
     using EvbeDex.Web.WebControls;

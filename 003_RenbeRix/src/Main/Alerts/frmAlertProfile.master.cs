@@ -1,7 +1,7 @@
 using System;
 using System.Web.UI;
 using EvbeDex.Web;
-using EvbeDex.Common.Events;
+using EvbeDex.Events;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.Controls;
 using EvbeDex.Common.Utilities;

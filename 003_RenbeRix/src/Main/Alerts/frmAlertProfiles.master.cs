@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 using System.Collections.Generic;
 using EvbeDex.Common.Logging;
 using EvbeDex.Web;
-using EvbeDex.Common.Events;
+using EvbeDex.Events;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
 using EvbeDex.Common.Utilities;

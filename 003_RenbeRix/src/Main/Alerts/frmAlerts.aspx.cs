@@ -8,7 +8,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Events;
+using EvbeDex.Events;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
@@ -383,7 +383,7 @@ namespace RenbeRix.Main.Alerts
         }
 
 
-        private string StringifyConditions(List<EvbeDex.Common.Events.EventCondition.EventCondition> conditions)
+        private string StringifyConditions(List<EvbeDex.Events.EventCondition> conditions)
         {
             var string_builder = new StringBuilder();
             var first = true;

@@ -7,7 +7,7 @@ using System.Xml;
 
 using ZallaLio.Config.Calendaring;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Events;
+using EvbeDex.Events;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Web;
 

@@ -4,12 +4,8 @@ using ZallaLio.Config.Calendaring;
 
 using EvbeDex.Common.XSS;
 using EvbeDex.Compression.Zip;
-using EvbeDex.Globalization;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Remoting.Sharing;
-using EvbeDex.Standards.Charsets;
-using EvbeDex.Standards.Mail;
-using EvbeDex.Standards.Mime;
 using EvbeDex.Web.Controls;
 
 using System;

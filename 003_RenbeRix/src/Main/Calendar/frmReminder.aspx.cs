@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.Common.RSS;
-using EvbeDex.Common.Html;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
 using System.Web.UI.WebControls.WebParts;

@@ -8,7 +8,7 @@ using ZallaLio.RemoteInterface;
 using ZallaLio.Globalization;
 using ZallaLio.Common.Enums;
 using RenbeRix.HelperClasses.Bindings.Sharing;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Common.Utilities;
 using EvbeDex.HyperControls;
 using RenbeRix.Main;

@@ -1,5 +1,5 @@
 using System;
-using EvbeDex.Common.Utilities.TimeZone;
+using EvbeDex.Common.TimeZone;
 using RenbeRix.HelperClasses;
 
 namespace RenbeRix.Mobile.HelperClasses
@@ -10,7 +10,7 @@ namespace RenbeRix.Mobile.HelperClasses
 	[Serializable]
 	public class MobileUserEntity
 	{
-		private EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo _timeZoneInfo;
+		private EvbeDex.Common.TimeZone.TimeZoneInfo _timeZoneInfo;
 		private int _timeZoneIndex = -1;
 
 		public MobileUserEntity()
@@ -35,7 +35,7 @@ namespace RenbeRix.Mobile.HelperClasses
 		/// <summary>
 		/// A TimeZoneInfo object that represents the current user's timezone setting
 		/// </summary>
-		public EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo TimeZoneConverter
+		public EvbeDex.Common.TimeZone.TimeZoneInfo TimeZoneConverter
 		{
 			get
 			{

@@ -343,11 +343,11 @@ namespace RenbeRix.Mobile.HelperClasses
                                 string v;
                                 if (Global.CurrentAdmin != null)
                                 {
-                                    v = HttpUtility.UrlEncode(EvbeDex.Common.Utilities.CryptographyHelper.EncodeToBase64(0, 5280, string.Format("{0}|{1}", username, password)));
+                                    v = HttpUtility.UrlEncode(EvbeDex.Common.CryptographyHelper.EncodeToBase64(0, 5280, string.Format("{0}|{1}", username, password)));
                                 }
                                 else
                                 {
-                                    v = HttpUtility.UrlEncode(EvbeDex.Common.Utilities.CryptographyHelper.EncodeToBase64(0, 5280, string.Format("{0}|{1}", ud.EmailAddress, password)));
+                                    v = HttpUtility.UrlEncode(EvbeDex.Common.CryptographyHelper.EncodeToBase64(0, 5280, string.Format("{0}|{1}", ud.EmailAddress, password)));
                                 }
                                 cookie.Value = v;
                                 cookie.Expires = DateTime.Now.AddYears(10);
@@ -364,12 +364,12 @@ namespace RenbeRix.Mobile.HelperClasses
                                 HttpCookie cookie = HttpContext.Current.Request.Cookies["mobilesettings"];
                                 if (cookie != null && cookie.Value != null)
                                 {
-                                    string enc = EvbeDex.Common.Utilities.CryptographyHelper.DecodeFromBase64(0, 5280, HttpUtility.UrlDecode(cookie.Value));
+                                    string enc = EvbeDex.Common.CryptographyHelper.DecodeFromBase64(0, 5280, HttpUtility.UrlDecode(cookie.Value));
                                     string user = enc.Split('|')[0];
 
                                     if (!user.EqualsInvariant(username))
                                     {
-                                        string v = HttpUtility.UrlEncode(EvbeDex.Common.Utilities.CryptographyHelper.EncodeToBase64(0, 5280, string.Format("{0}|{1}", ud.EmailAddress, password)));
+                                        string v = HttpUtility.UrlEncode(EvbeDex.Common.CryptographyHelper.EncodeToBase64(0, 5280, string.Format("{0}|{1}", ud.EmailAddress, password)));
                                         cookie.Value = v;
                                         cookie.Expires = DateTime.Now.AddYears(10);
                                         HttpContext.Current.Response.Cookies.Add(cookie);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.UI;
-using EvbeDex.Common.Reporting;
+using EvbeDex.ReportEngine;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
 using EvbeDex.Web.WebControls;

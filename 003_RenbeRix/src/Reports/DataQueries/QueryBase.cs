@@ -1,7 +1,7 @@
 using System;
 using System.Web;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Reporting;
+using EvbeDex.ReportEngine;
 using RenbeRix.HelperClasses;
 using EvbeDex.Reports;
 

@@ -191,7 +191,7 @@ namespace RenbeRix.Reports.DataQueries
                 {
                     // Unknown account types show "-"; other types are looked up as "@" plus the
                     // type name in the reporting translations.
-                    dr["AcctType"] = (ret[i].AccountType.ToString().EqualsInvariant("unknown") ? "-" : EvbeDex.Common.Reporting.ReportingEngine.Translate("@" + ret[i].AccountType.ToString()));
+                    dr["AcctType"] = (ret[i].AccountType.ToString().EqualsInvariant("unknown") ? "-" : EvbeDex.ReportEngine.ReportingEngine.Translate("@" + ret[i].AccountType.ToString()));
                 }
 
                 if (ret[i].Results.Length > 0)

@@ -8,8 +8,8 @@ namespace RenbeRix.Reports.DataQueries
 	using global::ZallaLio.Config.FileStorage;
 	using global::ZallaLio.RemoteInterface.DataClasses;
 
-	using global::EvbeDex.Common.Reporting;
-	using global::EvbeDex.Common.Utilities.Text;
+	using global::EvbeDex.ReportEngine;
+	using global::EvbeDex.Common.Text;
 
 	/// <summary>
 	/// Report queries for a single user account. Each public method fills and returns the caller's

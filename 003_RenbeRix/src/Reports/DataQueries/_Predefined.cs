@@ -5,7 +5,7 @@ using System.Data;
 using System.Timers;
 using ZallaLio.Common.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses;
-using EvbeDex.Common.Network.DNS;
+using EvbeDex.DNS;
 using System.Linq;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config.Security;
@@ -662,7 +662,7 @@ namespace RenbeRix.Reports.DataQueries
 
             // The GeoIP database is opened from App_Data on each call, and that one lookup service
             // is shared by every row added below.
-            var maxMindLookupService = new EvbeDex.Common.Utilities.MaxMind.LookupService(System.IO.Path.Combine(System.IO.Path.Combine(EvbeDex.Web.WebPath.PhysicalAppPath, "App_Data"), "GeoIP.dat"), EvbeDex.Common.Utilities.MaxMind.LookupService.GEOIP_STANDARD);
+            var maxMindLookupService = new EvbeDex.ZallaLio.MailStore.GeoIP.LookupService(System.IO.Path.Combine(System.IO.Path.Combine(EvbeDex.Web.WebPath.PhysicalAppPath, "App_Data"), "GeoIP.dat"), EvbeDex.ZallaLio.MailStore.GeoIP.LookupService.GEOIP_STANDARD);
 
             var onlineUsers = Global.GetOnlineUsers();
             foreach (var item in onlineUsers)
@@ -713,7 +713,7 @@ namespace RenbeRix.Reports.DataQueries
         /// <param name="dTable"></param>
         /// <param name="item"></param>
         /// <param name="lookupService"></param>
-        private static void AddUserRow(DataTable dTable, HelperClasses.Users.LoggedInUserInfo item, EvbeDex.Common.Utilities.MaxMind.LookupService lookupService)
+        private static void AddUserRow(DataTable dTable, HelperClasses.Users.LoggedInUserInfo item, EvbeDex.ZallaLio.MailStore.GeoIP.LookupService lookupService)
         {
             // Sessions carrying the empty user's address are left out of the table.
             if (item.emailAddress != UserData.Empty.EmailAddress)
@@ -736,9 +736,9 @@ namespace RenbeRix.Reports.DataQueries
                 EvbeDex.Common.Utilities.TimeSpanMinutesOnly timespan = new EvbeDex.Common.Utilities.TimeSpanMinutesOnly(item.Duration);
                 dr["DurationTicks"] = item.Duration.Ticks;
                 dr["Duration"] = timespan.ToString();
-                EvbeDex.Common.Utilities.MaxMind.Country country = lookupService.GetCountry(item.ipAddress);
+                EvbeDex.ZallaLio.MailStore.GeoIP.Country country = lookupService.getCountry(item.ipAddress);
                 // An IP with no country in the GeoIP data leaves IPLocation null.
-                dr["IPLocation"] = country == null ? null : country.Name;
+                dr["IPLocation"] = country == null ? null : country.getName();
                 dTable.Rows.Add(dr);
             }
         }
@@ -749,7 +749,7 @@ namespace RenbeRix.Reports.DataQueries
         /// <param name="dTable"></param>
         /// <param name="item"></param>
         /// <param name="lookupService"></param>
-        private static void AddIMAPRow(DataTable dTable, LoggedInUserInfo item, EvbeDex.Common.Utilities.MaxMind.LookupService lookupService)
+        private static void AddIMAPRow(DataTable dTable, LoggedInUserInfo item, EvbeDex.ZallaLio.MailStore.GeoIP.LookupService lookupService)
         {
             // IMAP logins with the empty user's address are skipped, as for web sessions.
             if (item.EmailAddress != UserData.Empty.EmailAddress)
@@ -768,8 +768,8 @@ namespace RenbeRix.Reports.DataQueries
                 EvbeDex.Common.Utilities.TimeSpanMinutesOnly timespan = new EvbeDex.Common.Utilities.TimeSpanMinutesOnly(item.Duration);
                 dr["Duration"] = timespan.ToString();
                 dr["DurationTicks"] = item.Duration.Ticks;
-                EvbeDex.Common.Utilities.MaxMind.Country country = lookupService.GetCountry(item.IPAddress);
-                dr["IPLocation"] = country == null ? null : country.Name;
+                EvbeDex.ZallaLio.MailStore.GeoIP.Country country = lookupService.getCountry(item.IPAddress);
+                dr["IPLocation"] = country == null ? null : country.getName();
                 dTable.Rows.Add(dr);
 
             }

@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Parser = EvbeDex.Common.Utilities.Text.Parser;
+using Parser = EvbeDex.Common.Parser;
 
 namespace RenbeRix.Services.StsSync
 {

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Xml;
 using System.Collections.Generic;
-using EvbeDex.Common.Xml;
 using ZallaLio.Config.Shell;
 using ZallaLio.Config.Extensibility;
 using ZallaLio.Config.Folders;

@@ -14,7 +14,7 @@ using ZallaLio.RemoteInterface.Sharing;
 
 using EvbeDex.Common.ExtensionMethods;
 using EvbeDex.Common.Extensions;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 
 namespace RenbeRix.Services.StsSync {
 	/// <summary>
@@ -278,7 +278,7 @@ namespace RenbeRix.Services.StsSync {
 			int minute = dt.Minute;
 
 			// Convert to the user's local time
-			EvbeDex.Common.Utilities.TimeZone.TimeZoneInfo tz = EvbeDex.Common.Utilities.TimeZone.TimeZoneImporter.GetValidTimeZone(OwnersTimeZoneIndex, true);
+			EvbeDex.Common.TimeZone.TimeZoneInfo tz = EvbeDex.Common.TimeZone.TimeZoneImporter.GetValidTimeZone(OwnersTimeZoneIndex, true);
 			DateTime userLocalTime = tz.ConvertFromUtc(newDateUtc, true);
 			userLocalTime = new DateTime(userLocalTime.Year, userLocalTime.Month, userLocalTime.Day, hour, minute, 0);
 			return tz.ConvertToUtc(userLocalTime, true);

@@ -101,7 +101,7 @@ namespace RenbeRix.Skins._controls
 
 		protected string PageString(string ID)
 		{
-			return EvbeDex.Web.ResourceManager.GetGlobalResourceString("Skins._controls.FolderList_" + ID);
+			return EvbeDex.Common.ResourceManager.GetGlobalResourceString("Skins._controls.FolderList_" + ID);
 		}
 
 		public string GetFolderImage(string foldername, bool isShared)
@@ -901,7 +901,7 @@ namespace RenbeRix.Skins._controls
 						string memStr = "";
 						if(stats.ProcessMemory != -1)
 							memStr = string.Format("<tr><td class=lbitem>{0}</td><td align=right class=lbitem>{1:N0} {2}</td></tr>",
-								PageString("ProcessMemory"), Math.Round(Convert.ToDecimal(stats.ProcessMemory)/1048576), EvbeDex.Web.ResourceManager.GetGlobalResourceString("@MB"));
+								PageString("ProcessMemory"), Math.Round(Convert.ToDecimal(stats.ProcessMemory)/1048576), EvbeDex.Common.ResourceManager.GetGlobalResourceString("@MB"));
 
 
 						string ldapStr = "";

@@ -44,7 +44,7 @@ namespace RenbeRix.Skins._controls
 				"	window.close();\r\n" +
 				"}\r\n" +
 				"</SCRIPT>");
-			Title = ResourceManager.GetGlobalResourceString("Skins._controls.PopupCalendar_TITLE");
+			Title = EvbeDex.Common.ResourceManager.GetGlobalResourceString("Skins._controls.PopupCalendar_TITLE");
 			CreateCalendar();
 		}
 

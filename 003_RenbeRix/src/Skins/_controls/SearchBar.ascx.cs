@@ -49,7 +49,7 @@ namespace RenbeRix.Skins._controls
 		/// <returns>The language string for the user's selected language</returns>
 		protected string PageString(string ID)
 		{
-			return EvbeDex.Web.ResourceManager.GetGlobalResourceString("Skins._controls.SearchBar_" + ID);
+			return EvbeDex.Common.ResourceManager.GetGlobalResourceString("Skins._controls.SearchBar_" + ID);
 		}
 
 		/// <summary>
@@ -59,7 +59,7 @@ namespace RenbeRix.Skins._controls
 		/// <returns>The language string for the user's selected language</returns>
 		protected string GlobalString(string ID)
 		{
-			return EvbeDex.Web.ResourceManager.GetGlobalResourceString(ID);
+			return EvbeDex.Common.ResourceManager.GetGlobalResourceString(ID);
 		}
 
 		/// <summary>

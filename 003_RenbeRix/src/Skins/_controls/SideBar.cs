@@ -30,7 +30,7 @@ namespace RenbeRix.Skins._controls
 
 		public static string GlobalString(string ID)
 		{
-			return EvbeDex.Web.ResourceManager.GetGlobalResourceString(ID);
+			return EvbeDex.Common.ResourceManager.GetGlobalResourceString(ID);
 		} 
 		
 		private SidebarCommon()

@@ -5,7 +5,7 @@ namespace RenbeRix.SystemAdmin.Reports
     using HelperClasses.Users;
     using ZallaLio.Config.Security;
     using ZallaLio.RemoteInterface.DataClasses;
-    using EvbeDex.Common.Utilities.MaxMind;
+    using EvbeDex.ZallaLio.MailStore.GeoIP;
     using EvbeDex.HyperControls;
     using EvbeDex.Web.WebControls;
     using System;
@@ -261,7 +261,7 @@ namespace RenbeRix.SystemAdmin.Reports
                                 if (lai != null && lai.Suspended(maxTries, new TimeSpan(0, minutesToBlock, 0)))
                                 {
                                     var ip = cacheKey.Substring(9);
-                                    var country = lookupService.GetCountry(ip);
+                                    var country = lookupService.getCountry(ip);
                                     data.Add(new GridData
                                     {
                                         ip = ip,
@@ -269,7 +269,7 @@ namespace RenbeRix.SystemAdmin.Reports
                                         BlockProtocol = ServiceType.Webmail,
                                         BlockType = IpBlockInfo.BlockTypes.PasswordBruteForceIP,
                                         RuleDescription = GlobalStrings.NA,
-                                        IPLocation = country == null ? null : country.Name,
+                                        IPLocation = country == null ? null : country.getName(),
                                     });
                                 }
                             }
@@ -282,14 +282,14 @@ namespace RenbeRix.SystemAdmin.Reports
                 else
                 {
                     IpBlockInfo[] ips = RemoteWrapper.GetCurrentlyBlockedIPs(Global.CurrentUser, serverType);
-                    data.AddRange(ips.Select(p => new { p, loc = lookupService.GetCountry(p.IP) }).Select(a => new GridData
+                    data.AddRange(ips.Select(p => new { p, loc = lookupService.getCountry(p.IP) }).Select(a => new GridData
                     {
                         ip = a.p.IP,
                         uid = a.p.IP + " " + serverType,
                         BlockProtocol = a.p.Protocol,
                         BlockType = a.p.BlockType,
                         RuleDescription = a.p.RuleDescription,
-                        IPLocation = a.loc == null ? null : a.loc.Name,
+                        IPLocation = a.loc == null ? null : a.loc.getName(),
                     }));
                 }
             }

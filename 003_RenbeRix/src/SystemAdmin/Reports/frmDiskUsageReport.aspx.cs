@@ -13,7 +13,6 @@ using System.Net.Sockets;
 using System.Data.OleDb;
 using EvbeDex.Common;
 using EvbeDex.Web.Controls;
-using EvbeDex.ZallaLio.Data.Sql;
 using ComponentArt.Web.UI;
 using Nevron.NChartServer;
 using Nevron.NChart;

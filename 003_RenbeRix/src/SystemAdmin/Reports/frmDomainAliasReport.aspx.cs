@@ -8,7 +8,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web.Controls;
-using EvbeDex.ZallaLio.Data.Sql;
 
 namespace RenbeRix.SystemAdmin.Reports
 {

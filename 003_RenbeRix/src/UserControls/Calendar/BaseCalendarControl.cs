@@ -9,7 +9,7 @@ using ZallaLio.Config.Calendaring;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common.Utilities;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Calendar;

@@ -10,7 +10,6 @@ using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.SearchManagement;
 using ZallaLio.Common;
 using EvbeDex.Common;
-using EvbeDex.Text;
 using RenbeRix.HelperClasses;
 using ZallaLio;
 using ZallaLio.UserInfo;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;

@@ -8,7 +8,7 @@ using System.Web.UI.HtmlControls;
 using ZallaLio.Config;
 using ZallaLio.Config.Aliases;
 using EvbeDex.Common.Logging;
-using EvbeDex.Common.Utilities.Text;
+using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
@@ -222,7 +222,7 @@ namespace RenbeRix.UserControls.Popups
 				var disposableAddress = System.Guid.NewGuid().ToString().Substring(0, 8);
 				// Only the final value of parentPath survives the loop: the full translated path
 				// joined with backslashes, e.g. "Inbox\\Sub".
-				string[] parentDir = EvbeDex.Common.Utilities.Text.FolderNameTranslater.Translate(drpFolderParent.SelectedValue.Trim('\\')).Split('\\');
+				string[] parentDir = EvbeDex.Common.Text.FolderNameTranslater.Translate(drpFolderParent.SelectedValue.Trim('\\')).Split('\\');
 				string parentPath = "";
 				for (int i = 0; i < parentDir.Length; i++)
 				{

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Text.RegularExpressions;
 
 namespace EvbeDex.Common
 {
@@ -78,6 +79,19 @@ namespace EvbeDex.Common
             if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6)
                 return true;
             return address.Trim().Split('.').Length == 4;
+        }
+
+        private static readonly Regex EmailPattern = new Regex(
+            @"^[A-Za-z0-9!#$%&'*+/=?^_`{|}~-]+(\.[A-Za-z0-9!#$%&'*+/=?^_`{|}~-]+)*@[A-Za-z0-9]([A-Za-z0-9-]{0,61}[A-Za-z0-9])?(\.[A-Za-z0-9]([A-Za-z0-9-]{0,61}[A-Za-z0-9])?)*$",
+            RegexOptions.CultureInvariant);
+
+        /// <summary>
+        /// True when the text is one bare address: a user name of the characters RFC 5322 allows
+        /// (dots only between them) and a domain of letter, digit and hyphen labels.
+        /// </summary>
+        public static bool VerifyEmail(string email)
+        {
+            return !string.IsNullOrEmpty(email) && email.Length <= 254 && email.IndexOf('@') <= 64 && EmailPattern.IsMatch(email);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 
 namespace EvbeDex.Common
@@ -29,6 +30,40 @@ namespace EvbeDex.Common
         public static int HashStringSafe(string text)
         {
             return text == null ? 0 : HashString(text);
+        }
+
+        /// <summary>
+        /// One hash of a list of texts, built like <see cref="HashString"/> from the texts' hashes
+        /// (a null text counts as 0); 0 for a null list.
+        /// </summary>
+        public static int HashStringArray(IEnumerable<string> texts)
+        {
+            int hash = 0;
+            if (texts == null)
+                return hash;
+            unchecked
+            {
+                foreach (string text in texts)
+                    hash = hash * 31 + HashStringSafe(text);
+            }
+            return hash;
+        }
+
+        /// <summary>
+        /// The name with every character that a Windows file name cannot hold (control
+        /// characters and " * / : &lt; &gt; ? \ |) replaced by '_'.
+        /// </summary>
+        public static string MakeValidFileName(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+                return string.Empty;
+            char[] chars = name.ToCharArray();
+            for (int i = 0; i < chars.Length; i++)
+            {
+                if (chars[i] < ' ' || "\"*/:<>?\\|".IndexOf(chars[i]) >= 0)
+                    chars[i] = '_';
+            }
+            return new string(chars);
         }
 
         /// <summary>
@@ -88,6 +123,17 @@ namespace EvbeDex.Common
         public static string GetRFC822Date()
         {
             return EvbeDex.Common.Text.Rfc822DateTime.ToString(DateTime.Now);
+        }
+
+        /// <summary>
+        /// The text made safe inside a quoted JavaScript string: backslashes, both quote marks and
+        /// line breaks are escaped.
+        /// </summary>
+        public static string EscapeString(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+                return string.Empty;
+            return text.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n");
         }
     }
 }

@@ -41,6 +41,15 @@ namespace EvbeDex.DNS
         }
 
         /// <summary>
+        /// True with the host name when the address has one; false with "" otherwise.
+        /// </summary>
+        public static bool TryGetHostName(string ip, out string hostName)
+        {
+            hostName = Lookup(ip);
+            return hostName.Length > 0;
+        }
+
+        /// <summary>
         /// The host name, or the address itself when it has none.
         /// </summary>
         public static string ReverseLookup(string ip)

@@ -37,6 +37,14 @@ namespace EvbeDex.Events
             get { return conditionsByKey; }
         }
 
+        /// <summary>
+        /// Copies of the actions, to edit without changing the hook.
+        /// </summary>
+        public List<EventAction> GetActionsClone()
+        {
+            return actions.ConvertAll(a => a.Clone());
+        }
+
         public void SetActions(List<EventAction> actions)
         {
             this.actions = new List<EventAction>(actions);

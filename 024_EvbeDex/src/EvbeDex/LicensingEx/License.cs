@@ -92,6 +92,53 @@ namespace EvbeDex.LicensingEx
             get { return null; }
         }
 
+        public AddOnDetails MessageSnifferAddon
+        {
+            get { return null; }
+        }
+
+        public AddOnDetails ExchangeWebServicesAddon
+        {
+            get { return null; }
+        }
+
+        public bool IsTrialLicense
+        {
+            get { return false; }
+        }
+
+        public bool IsLeasedLicense
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// How the activation key is encrypted and the signature over it; none without an
+        /// activation.
+        /// </summary>
+        public string EncryptedActivationKeyMethod
+        {
+            get { return ""; }
+        }
+
+        public string ActivationSignature
+        {
+            get { return ""; }
+        }
+
+        public string ActivationSignatureMethod
+        {
+            get { return ""; }
+        }
+
+        /// <summary>
+        /// No key format is known to this build, so no licence key is valid.
+        /// </summary>
+        public static bool VerifyLicenseKey(string licenseKey)
+        {
+            return false;
+        }
+
         /// <summary>
         /// The activation server's address; the second one is the fallback.
         /// </summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using EvbeDex.ReportEngine.Definition;
 
@@ -13,7 +14,7 @@ namespace EvbeDex.ReportEngine
         public string Title = "";
         public string Theme = "";
         public ReportDefinition UsedDefinition;
-        public object Vars;
+        public Dictionary<string, object> Vars;
         public DataTable DT;
     }
 }

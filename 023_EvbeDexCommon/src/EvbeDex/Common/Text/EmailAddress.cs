@@ -24,6 +24,33 @@ namespace EvbeDex.Common.Text
         }
 
         /// <summary>
+        /// The display name ("" when none).
+        /// </summary>
+        public string FriendlyName
+        {
+            get { return Name; }
+        }
+
+        /// <summary>
+        /// The address always in angle brackets: "Name" &lt;address&gt;, or &lt;address&gt;.
+        /// </summary>
+        public string FormatWithBrackets
+        {
+            get { return Name.Length > 0 ? Format : "<" + Address + ">"; }
+        }
+
+        /// <summary>
+        /// <see cref="FormatWithBrackets"/> with a non-ASCII display name written as encoded-words
+        /// in the code page.
+        /// </summary>
+        public string FormatWithBracketsEncoded(int codePage)
+        {
+            if (Name.Length == 0 || Encoder.IsAscii(Name))
+                return FormatWithBrackets;
+            return Encoder.EncodeHeaderString(Name, codePage, "").text + " <" + Address + ">";
+        }
+
+        /// <summary>
         /// The display name, or the address when there is none.
         /// </summary>
         public string FriendlyIfPossible

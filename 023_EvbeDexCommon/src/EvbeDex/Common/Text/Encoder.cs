@@ -77,6 +77,22 @@ namespace EvbeDex.Common.Text
             return result;
         }
 
+        /// <summary>
+        /// The encoding of a code page (the user's text encoding setting).
+        /// </summary>
+        public static Encoding GetEncoder(int codePage)
+        {
+            return Encoding.GetEncoding(codePage);
+        }
+
+        /// <summary>
+        /// A header value with its encoded-words ("=?charset?B|Q?...?=") decoded.
+        /// </summary>
+        public static string DecodeHeaderString(string text)
+        {
+            return string.IsNullOrEmpty(text) ? string.Empty : CommonTextConverter.FindAndDecodeWords(text);
+        }
+
         internal static bool IsAscii(string text)
         {
             foreach (char c in text)

@@ -16,7 +16,7 @@ namespace EvbeDex.Standards.Calendaring
         public class AlarmTrigger
         {
             public DateTime? Absolute;
-            public TimeSpan Offset;
+            public TimeSpan Relative;
             public bool RelatedToEnd;
 
             public AlarmTrigger(DateTime absoluteUtc)
@@ -26,7 +26,7 @@ namespace EvbeDex.Standards.Calendaring
 
             public AlarmTrigger(TimeSpan offset, bool relatedToEnd)
             {
-                Offset = offset;
+                Relative = offset;
                 RelatedToEnd = relatedToEnd;
             }
         }

@@ -59,10 +59,10 @@ namespace EvbeDex.Standards.Calendaring
                 if (!anchor.IsSet)
                     continue;
                 DateTime first = anchor.ToLocal(bias);
-                List<DateTime> occurrences = RRule == null ? new List<DateTime> { first } : RRule.GetOccurrences(first, end.Subtract(alarm.Trigger.Offset));
+                List<DateTime> occurrences = RRule == null ? new List<DateTime> { first } : RRule.GetOccurrences(first, end.Subtract(alarm.Trigger.Relative));
                 foreach (DateTime occurrence in occurrences)
                 {
-                    DateTime at = occurrence.Add(alarm.Trigger.Offset);
+                    DateTime at = occurrence.Add(alarm.Trigger.Relative);
                     if (at >= start && at <= end)
                         times.Add(at);
                 }
@@ -115,7 +115,7 @@ namespace EvbeDex.Standards.Calendaring
                     {
                         DateTimeZone at = line.ToDateTimeZone();
                         if (at.IsSet)
-                            alarm.Trigger = new Alarm.AlarmTrigger(at.Value);
+                            alarm.Trigger = new Alarm.AlarmTrigger(at.Date);
                         break;
                     }
                     Match m = DurationPattern.Match(line.Value.Trim());
@@ -161,7 +161,7 @@ namespace EvbeDex.Standards.Calendaring
                 if (alarm.Trigger != null && alarm.Trigger.Absolute.HasValue)
                     ContentLine.Write(sb, "TRIGGER;VALUE=DATE-TIME:" + alarm.Trigger.Absolute.Value.ToString("yyyyMMdd'T'HHmmss'Z'", CultureInfo.InvariantCulture));
                 else if (alarm.Trigger != null)
-                    ContentLine.Write(sb, "TRIGGER" + (alarm.Trigger.RelatedToEnd ? ";RELATED=END" : "") + ":" + FormatDuration(alarm.Trigger.Offset));
+                    ContentLine.Write(sb, "TRIGGER" + (alarm.Trigger.RelatedToEnd ? ";RELATED=END" : "") + ":" + FormatDuration(alarm.Trigger.Relative));
                 foreach (Attendee attendee in alarm.AttendeeList)
                     ContentLine.Write(sb, "ATTENDEE:" + attendee.Address);
                 ContentLine.Write(sb, "END:VALARM");

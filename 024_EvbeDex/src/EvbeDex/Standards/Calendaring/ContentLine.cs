@@ -81,8 +81,8 @@ namespace EvbeDex.Standards.Calendaring
         public static string FormatDate(DateTimeZone date)
         {
             if (date.IsDateOnly)
-                return ";VALUE=DATE:" + date.Value.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
-            string value = date.Value.ToString("yyyyMMdd'T'HHmmss", CultureInfo.InvariantCulture);
+                return ";VALUE=DATE:" + date.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+            string value = date.Date.ToString("yyyyMMdd'T'HHmmss", CultureInfo.InvariantCulture);
             if (date.IsUtc)
                 return ":" + value + "Z";
             if (string.Equals(date.TimeZone, "LOCAL", StringComparison.OrdinalIgnoreCase))

@@ -9,19 +9,19 @@ namespace EvbeDex.Standards.Calendaring
     [Serializable]
     public class DateTimeZone
     {
-        public DateTime Value;
+        public DateTime Date;
         public string TimeZone;
         public bool IsDateOnly;
 
         public DateTimeZone(DateTime value, string timeZoneId)
         {
-            Value = value;
+            Date = value;
             TimeZone = timeZoneId ?? "LOCAL";
         }
 
         public bool IsSet
         {
-            get { return Value != DateTime.MinValue; }
+            get { return Date != DateTime.MinValue; }
         }
 
         public bool IsUtc
@@ -35,7 +35,7 @@ namespace EvbeDex.Standards.Calendaring
         /// </summary>
         public DateTime ToLocal(TimeSpan bias)
         {
-            return IsUtc ? Value.Add(bias) : Value;
+            return IsUtc ? Date.Add(bias) : Date;
         }
     }
 }

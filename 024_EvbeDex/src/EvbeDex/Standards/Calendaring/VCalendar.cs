@@ -64,6 +64,15 @@ namespace EvbeDex.Standards.Calendaring
             return calendar;
         }
 
+        /// <summary>
+        /// A date of this calendar in the user's local time: a UTC value moved by the user's
+        /// bias, a local or zoned value as written.
+        /// </summary>
+        public DateTime Adjust(DateTimeZone date, TimeSpan bias)
+        {
+            return date.ToLocal(bias);
+        }
+
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder();

@@ -14,5 +14,8 @@ namespace EvbeDex.LicensingEx.Storage.ActivationDetails
         public string LicenseType = "";
         public string InternalLicenseKey = "";
         public int MaxUsers;
+        public bool IsHidden;
+        public string BuyNowUrl = "";
+        public string InformationUrl = "";
     }
 }

@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.RelayServer;
+using ZallaLio.Tests.EvbeDex;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Relay
+{
+	// The delivery thread's jobs beyond plain local filing, each through a spooled message.
+	[Collection("Servers")]
+	public class DeliveryJobTests
+	{
+		private readonly ServerStore store;
+
+		public DeliveryJobTests(ServerStore store)
+		{
+			this.store = store;
+		}
+
+		private User NewUser(string name)
+		{
+			User user;
+			if (!store.Mailman.GetUser(ServerStore.Domain, name, out user))
+			{
+				Assert.True(store.Mailman.AddUser(ServerStore.Domain, name, name + "-pw", name, SecurityFlags.BasicUser, false, 0, ""));
+				Assert.True(store.Mailman.GetUser(ServerStore.Domain, name, out user));
+			}
+			return user;
+		}
+
+		private MailboxManager Mailbox(string name)
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager(name + "@" + ServerStore.Domain, out mm));
+			return mm;
+		}
+
+		private static bool HasSubject(MailboxManager mm, string subject)
+		{
+			return mm.Inbox.MessageArr.Exists(m => m.Header["subject"].Contains(subject));
+		}
+
+		private void Deliver(string from, string to, string subject, Func<bool> done)
+		{
+			SpoolMessage.AddMessageToSpool(store.Mailman.settings.PathSettings.spoolPath, from, new[] { to },
+				"From: " + from + "\r\nTo: " + to + "\r\nSubject: " + subject + "\r\n\r\nhello\r\n");
+			store.Mailman.settings.DeliverySettings.relayInterval = 100;
+			DeliveryManager delivery = DeliveryManager.Get();
+			delivery.Log.logLevel = -1000;//DBG
+			delivery.Start();
+			try
+			{
+				for (int i = 0; i < 300 && !done(); i++)
+					Thread.Sleep(100);
+				{ var q = (MessageQueue)typeof(DeliveryManager).GetField("remoteDeliveryQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(delivery); delivery.Log.Add("DBGQ " + (q == null ? "null" : q.maxThreads + " " + q.currentThreads)); }
+				foreach (SpoolMessage sm in delivery.SpoolMessages) delivery.Log.Add("DBG " + sm.ID + " " + sm.DeliveryStatus + " " + sm.RemoteRecipients.Count + " " + sm.NextRelayAttempt + " thr=" + sm.IsThrottled + " prio=" + sm.Priority);
+				delivery.Log.Flush(); foreach (string f in System.IO.Directory.GetFiles(store.Root, "*.log", System.IO.SearchOption.AllDirectories)) System.IO.File.Copy(f, "/tmp/H-relay3/" + subject.Replace(" ", "_") + "-" + System.IO.Path.GetFileName(f), true);//DBG
+				Assert.True(done());
+			}
+			finally
+			{
+				delivery.Stop();
+			}
+		}
+
+		[Fact]
+		public void ForwardAndAutoResponderBothRun()
+		{
+			User owner = NewUser("rl-owner");
+			NewUser("rl-target");
+			NewUser("rl-sender");
+			owner.ForwardList = new[] { "rl-target@" + ServerStore.Domain };
+			owner.Settings.useAutoResponse = true;
+			owner.Settings.autoResponder.subject = "away";
+			owner.Settings.autoResponder.body = "back monday";
+
+			Deliver("rl-sender@" + ServerStore.Domain, "rl-owner@" + ServerStore.Domain, "for the owner",
+				() => HasSubject(Mailbox("rl-owner"), "for the owner") && HasSubject(Mailbox("rl-target"), "for the owner") && HasSubject(Mailbox("rl-sender"), "away"));
+		}
+	
+		// An SMTP server on 127.0.0.1:25, the port MX delivery uses, taking every recipient
+		// but those named reject@.
+		private static ScriptedServer MxServer()
+		{
+			bool inData = false;
+			return new ScriptedServer(25, "220 mx ready", line =>
+			{
+				string upper = line.ToUpperInvariant();
+				if (inData)
+				{
+					inData = line != ".";
+					return inData ? "" : "250 queued";
+				}
+				if (upper == "DATA")
+				{
+					inData = true;
+					return "354 go ahead";
+				}
+				if (upper.StartsWith("RCPT") && line.Contains("reject@"))
+					return "550 no such user";
+				return upper == "QUIT" ? "221 bye" : "250 ok";
+			});
+		}
+
+		private FakeDnsServer Dns()
+		{
+			FakeDnsServer dns = new FakeDnsServer();
+			dns.Mx["remote.test"] = new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(10, "mx.remote.test") };
+			dns.A["mx.remote.test"] = "127.0.0.1";
+			store.Mailman.settings.ResolvedDns1 = "127.0.0.1";
+			store.Mailman.settings.ResolvedDns2 = "127.0.0.1";
+			return dns;
+		}
+
+		[Fact]
+		public void RemoteMessageGoesToTheMxOfTheDomain()
+		{
+			NewUser("rl-sender");
+			using (Dns())
+			using (ScriptedServer mx = MxServer())
+				Deliver("rl-sender@" + ServerStore.Domain, "someone@remote.test", "to the mx",
+					() => { lock (mx.Received) return mx.Received.Contains("Subject: to the mx") && mx.Received.Contains("QUIT"); });
+		}
+
+		[Fact]
+		public void RemoteRejectionBouncesToTheSender()
+		{
+			NewUser("rl-bounced");
+			using (Dns())
+			using (MxServer())
+				Deliver("rl-bounced@" + ServerStore.Domain, "reject@remote.test", "will bounce",
+					() => Mailbox("rl-bounced").Inbox.MessageArr.Count > 0);
+		}
+	}
+}
