@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Runtime.Remoting;
 using ZallaLio.Config;
-using ZallaLio.Config.Licensing;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -92,10 +92,7 @@ namespace EvbeDex.ZallaLio.Mime
 
 			foreach (MimeHeaderField field in MimeHeaderField.ParseHeader(text))
 			{
-				if (field.Name.ToLower().StartsWith("content-"))
-				{
-					fields.Add(field);
-				}
+				fields.Add(field);
 			}
 
 			MimeHeaderField typeField = GetField("Content-Type");

@@ -456,12 +456,16 @@ namespace EvbeDex.ZallaLio.RelayServer
         {
             if (!this.isRunning)
             {
-                this.isRunning = true;
-
                 // Stop() only clears the flag. The old thread can still be inside a pass or its 3
-                // second sleep when Start is called again.
+                // second sleep when Start is called again. It is ended before the flag is set, as
+                // its exit clears the flag.
                 if (this.deliveryThread != null && this.deliveryThread.IsAlive)
+                {
                     this.deliveryThread.Abort();
+                    this.deliveryThread.Join();
+                }
+
+                this.isRunning = true;
 
                 this.deliveryThread = new Thread(new ThreadStart(ProcessSpoolMessages));
                 this.deliveryThread.IsBackground = true;
@@ -746,9 +750,8 @@ namespace EvbeDex.ZallaLio.RelayServer
             finally
             {
                 // Also cleared when an unexpected exception ends the loop, so IsRunning reflects
-                // that the thread has gone. A loop that Start aborted leaves the flag to its new loop.
-                if (Thread.CurrentThread == this.deliveryThread)
-                    this.isRunning = false;
+                // that the thread has gone.
+                this.isRunning = false;
                 if (log != null)
                     log.Add(string.Format("Relay server stopped at {0}", DateTime.Now), LogLevels.Normal);
             }

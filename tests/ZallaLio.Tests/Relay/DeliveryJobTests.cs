@@ -2,14 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.MailStore.MailingLists;
+using ZallaLio.Config.MailingLists;
+using ZallaLio.Config.PopRetrieval;
 using EvbeDex.ZallaLio.RelayServer;
+using EvbeDex.ZallaLio.RelayServer.PopRetrieval;
 using ZallaLio.Tests.EvbeDex;
 using ZallaLio.Tests.Servers;
 using Xunit;
 
 namespace ZallaLio.Tests.Relay
 {
-	// The delivery thread's jobs beyond plain local filing, each through a spooled message.
+	// The delivery thread's jobs beyond plain local filing, each through a spooled message, and
+	// POP retrieval. Three users of their own: the store's edition allows ten.
 	[Collection("Servers")]
 	public class DeliveryJobTests
 	{
@@ -47,17 +52,14 @@ namespace ZallaLio.Tests.Relay
 		{
 			SpoolMessage.AddMessageToSpool(store.Mailman.settings.PathSettings.spoolPath, from, new[] { to },
 				"From: " + from + "\r\nTo: " + to + "\r\nSubject: " + subject + "\r\n\r\nhello\r\n");
+			// relayInterval is the wait before a new message's spam stage: 15 s by default.
 			store.Mailman.settings.DeliverySettings.relayInterval = 100;
 			DeliveryManager delivery = DeliveryManager.Get();
-			delivery.Log.logLevel = -1000;//DBG
 			delivery.Start();
 			try
 			{
 				for (int i = 0; i < 300 && !done(); i++)
 					Thread.Sleep(100);
-				{ var q = (MessageQueue)typeof(DeliveryManager).GetField("remoteDeliveryQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(delivery); delivery.Log.Add("DBGQ " + (q == null ? "null" : q.maxThreads + " " + q.currentThreads)); }
-				foreach (SpoolMessage sm in delivery.SpoolMessages) delivery.Log.Add("DBG " + sm.ID + " " + sm.DeliveryStatus + " " + sm.RemoteRecipients.Count + " " + sm.NextRelayAttempt + " thr=" + sm.IsThrottled + " prio=" + sm.Priority);
-				delivery.Log.Flush(); foreach (string f in System.IO.Directory.GetFiles(store.Root, "*.log", System.IO.SearchOption.AllDirectories)) System.IO.File.Copy(f, "/tmp/H-relay3/" + subject.Replace(" ", "_") + "-" + System.IO.Path.GetFileName(f), true);//DBG
 				Assert.True(done());
 			}
 			finally
@@ -80,7 +82,7 @@ namespace ZallaLio.Tests.Relay
 			Deliver("rl-sender@" + ServerStore.Domain, "rl-owner@" + ServerStore.Domain, "for the owner",
 				() => HasSubject(Mailbox("rl-owner"), "for the owner") && HasSubject(Mailbox("rl-target"), "for the owner") && HasSubject(Mailbox("rl-sender"), "away"));
 		}
-	
+
 		// An SMTP server on 127.0.0.1:25, the port MX delivery uses, taking every recipient
 		// but those named reject@.
 		private static ScriptedServer MxServer()
@@ -128,11 +130,59 @@ namespace ZallaLio.Tests.Relay
 		[Fact]
 		public void RemoteRejectionBouncesToTheSender()
 		{
-			NewUser("rl-bounced");
+			NewUser("rl-sender");
 			using (Dns())
 			using (MxServer())
-				Deliver("rl-bounced@" + ServerStore.Domain, "reject@remote.test", "will bounce",
-					() => Mailbox("rl-bounced").Inbox.MessageArr.Count > 0);
+				Deliver("rl-sender@" + ServerStore.Domain, "reject@remote.test", "will bounce",
+					() => HasSubject(Mailbox("rl-sender"), "Delivery Failure"));
+		}
+
+		[Fact]
+		public void ListPostReachesTheSubscribers()
+		{
+			NewUser("rl-sender");
+			NewUser("rl-target");
+			MailingList list = new MailingList { ListAddress = "rl-list", ModeratorAddress = "rl-sender@" + ServerStore.Domain, PostingPermissions = MailingListPostingPermissions.Anyone };
+			Assert.True(store.Mailman.AddList(ServerStore.Domain, list));
+			MailingListManager manager;
+			Assert.True(store.Mailman.GetMailingListManager(ServerStore.Domain, "rl-list", out manager));
+			manager.AddSubscribers(new[] { "rl-sender@" + ServerStore.Domain, "rl-target@" + ServerStore.Domain }, ListSubscriberType.Subscriber);
+
+			Deliver("poster@remote.test", "rl-list@" + ServerStore.Domain, "list post",
+				() => HasSubject(Mailbox("rl-sender"), "list post") && HasSubject(Mailbox("rl-target"), "list post"));
+		}
+
+		[Fact]
+		public void PopRetrievalPullsAMessageIntoTheInbox()
+		{
+			User user = NewUser("rl-target");
+			store.Mailman.settings.PathSettings.popRetrievalDownloadPath = System.IO.Path.Combine(store.Root, "PopDownload");
+			using (ScriptedServer pop = new ScriptedServer("+OK ready", command =>
+			{
+				if (command == "UIDL")
+					return "+OK\r\n1 uid-1\r\n.";
+				if (command.StartsWith("RETR 1"))
+					return "+OK\r\nFrom: far@remote.test\r\nSubject: fetched by pop\r\n\r\nbody\r\n.";
+				return command == "QUIT" ? "+OK bye" : "+OK";
+			}))
+			{
+				PopAccountConfig account = new PopAccountConfig { Guid = Guid.NewGuid().ToString(), ServerAddress = "127.0.0.1", ServerPort = pop.Port, Username = "far", Password = "secret", DownloadToFolder = "Inbox" };
+				user.popAccountCollection.AddPopAccount(account);
+				store.Mailman.popRetrievalUserCache.UpdateCache("rl-target@" + ServerStore.Domain, 1);
+				PopRetrievalManager retrieval = new PopRetrievalManager();
+				retrieval.StartAll();
+				try
+				{
+					for (int i = 0; i < 100 && !HasSubject(Mailbox("rl-target"), "fetched by pop"); i++)
+						Thread.Sleep(100);
+					Assert.True(HasSubject(Mailbox("rl-target"), "fetched by pop"));
+					Assert.Contains("DELE 1", pop.Received);
+				}
+				finally
+				{
+					retrieval.StopAll();
+				}
+			}
 		}
 	}
 }

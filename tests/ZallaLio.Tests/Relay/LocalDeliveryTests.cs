@@ -26,6 +26,7 @@ namespace ZallaLio.Tests.Relay
 
 			MailboxManager mm;
 			Assert.True(store.Mailman.GetMailboxManager(address, out mm));
+			// relayInterval is the wait before a new message's spam stage: 15 s by default.
 			store.Mailman.settings.DeliverySettings.relayInterval = 100;
 			DeliveryManager delivery = DeliveryManager.Get();
 			delivery.Start();
