@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
+using RFC2822Header = EvbeDex.ZallaLio.Mime.RFC2822Header;
 
 namespace EvbeDex.ZallaLio.GroupFileAccess
 {

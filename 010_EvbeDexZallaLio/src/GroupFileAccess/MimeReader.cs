@@ -1,6 +1,7 @@
 #region
 
 using System;
+using RFC2822Header = EvbeDex.ZallaLio.Mime.RFC2822Header;
 
 #endregion
 

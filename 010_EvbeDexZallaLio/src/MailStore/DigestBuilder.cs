@@ -9,6 +9,7 @@ using EvbeDex.Common.MIME;
 using EvbeDex.Common.Text;
 using EvbeDex.ZallaLio.GroupFileAccess;
 using MimePart = EvbeDex.ZallaLio.GroupFileAccess.MimePart;
+using RFC2822Header = EvbeDex.ZallaLio.Mime.RFC2822Header;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

@@ -9,6 +9,9 @@ using EvbeDex.MailSigning;
 using EvbeDex.Standards;
 using EvbeDex.Common.Delegates;
 using EvbeDex.Licensing;
+using RFC2822Header = EvbeDex.ZallaLio.Mime.RFC2822Header;
+using RFC2822AddressLine = EvbeDex.ZallaLio.Mime.RFC2822AddressLine;
+using RFC2822HeaderField = EvbeDex.ZallaLio.Mime.RFC2822HeaderField;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

@@ -1,5 +1,6 @@
 using System;
 using EvbeDex.ZallaLio.GroupFileAccess;
+using RFC2822Header = EvbeDex.ZallaLio.Mime.RFC2822Header;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

@@ -9,7 +9,7 @@ using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.MailingLists;
 using EvbeDex.ZallaLio.MailStore.Stats;
 using EvbeDex.ZallaLio.Mime;
-using RFC2822Header = EvbeDex.ZallaLio.GroupFileAccess.RFC2822Header;
+using RFC2822Header = EvbeDex.ZallaLio.Mime.RFC2822Header;
 
 namespace EvbeDex.ZallaLio.RelayServer.MailingList
 {
