@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.Config.MailingLists;
 
 namespace EvbeDex.ZallaLio.Remoting

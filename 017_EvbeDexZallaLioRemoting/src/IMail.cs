@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.Config.MailingLists;
 
 namespace EvbeDex.ZallaLio.Remoting

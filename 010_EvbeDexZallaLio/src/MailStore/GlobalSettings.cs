@@ -29,7 +29,6 @@ using EvbeDex.Events;
 using EvbeDex.LicensingEx;
 using EvbeDex.LicensingEx.ControlPanelDetection;
 using EvbeDex.LicensingEx.Storage.ActivationDetails;
-using EvbeDex.ZallaLio.ActiveSync;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

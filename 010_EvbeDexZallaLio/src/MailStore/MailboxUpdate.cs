@@ -10,6 +10,7 @@ namespace EvbeDex.ZallaLio.MailStore
     /// <summary>
     /// Information of an an internal mailbox message
     /// </summary>
+    [Serializable]
     public class MailMessageInfo : IComparable
     {
         /// <summary>
@@ -49,6 +50,7 @@ namespace EvbeDex.ZallaLio.MailStore
     /// <summary>
     /// Information about a folder in a mailbox
     /// </summary>
+    [Serializable]
     public class FolderInfo
     {
         /// <summary>
@@ -71,6 +73,44 @@ namespace EvbeDex.ZallaLio.MailStore
         /// Array of messages in the folder
         /// </summary>
         public MailMessageInfo[] messages = new MailMessageInfo[0];
+
+        /// <summary>
+        /// Number of messages in the folder
+        /// </summary>
+        public int TotalMessages
+        {
+            get { return messages.Length; }
+        }
+
+        /// <summary>
+        /// Number of messages marked as deleted
+        /// </summary>
+        public int DeletedMessages
+        {
+            get
+            {
+                int count = 0;
+                foreach (MailMessageInfo message in messages)
+                    if (message.flags.isDeleted)
+                        count++;
+                return count;
+            }
+        }
+
+        /// <summary>
+        /// Number of messages not yet seen
+        /// </summary>
+        public int UnreadCount
+        {
+            get
+            {
+                int count = 0;
+                foreach (MailMessageInfo message in messages)
+                    if (!message.flags.isSeen)
+                        count++;
+                return count;
+            }
+        }
     }
 
 	/// <summary>

@@ -962,7 +962,7 @@ namespace EvbeDex.ZallaLio.MailStore
             bool updatedCalendar = false;
             bool updatedTasks = false;
             bool isFinishedWithUser = true;
-            CalendarData calendarData = user.GetCalendarEventList(string.Empty);
+            EvbeDex.ZallaLio.MailStore.Calendaring.CalendarData calendarData = user.GetCalendarEventList(string.Empty);
             TaskData taskData = user.GetTaskList(string.Empty);
 
             foreach (CalendarEventData eventData in calendarData.Events)

@@ -3,6 +3,7 @@ namespace EvbeDex.ZallaLio.MailStore
     /// <summary>
     /// The various flags of an email message store in an efficient bit structure.
     /// </summary>
+    [System.Serializable]
     public struct MessageFlags
     {
         /// <summary>

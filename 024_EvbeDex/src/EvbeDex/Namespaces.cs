@@ -14,7 +14,6 @@ namespace EvbeDex.MailAgents { }
 namespace EvbeDex.SmarterSpam { }
 namespace EvbeDex.Standards.Email { }
 namespace EvbeDex.Standards.Rfc { }
-namespace EvbeDex.ZallaLio.ActiveSync { }
 namespace EvbeDex.ZallaLio.Alerts { }
 namespace EvbeDex.ZallaLio.Archiving { }
 namespace EvbeDex.ZallaLio.AutoResponse { }

@@ -5,10 +5,18 @@ namespace EvbeDex.ActiveSync
 {
     /// <summary>
     /// Notices for ActiveSync Ping: per address, the mailbox folders that received a message.
-    /// The Ping side that reads them is not among these sources.
+    /// The Ping side that reads them is not among these sources. An instance is a device's Ping
+    /// that the web interface registers with the service: the folders of an address to watch
+    /// until the request expires.
     /// </summary>
-    public static class PingRequest
+    [Serializable]
+    public class PingRequest
     {
+        public string EmailAddress = "";
+        public int ExpirationSeconds;
+        public string RequestGuid = "";
+        public ActiveSyncFolder[] Folders = new ActiveSyncFolder[0];
+
         private static readonly Dictionary<string, List<string>> savedFolders = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
 
         public static void EmailSaved(string emailAddress, string folderName)

@@ -4,7 +4,7 @@ using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.ZallaLio.Remoting.Switches;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.Config.Calendaring
 {
     /// <summary>
     /// Container for a serialized calendar

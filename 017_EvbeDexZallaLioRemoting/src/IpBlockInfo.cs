@@ -1,0 +1,24 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// An IP address the server currently blocks, and why.
+	/// </summary>
+	[Serializable]
+	public class IpBlockInfo
+	{
+		public enum BlockTypes
+		{
+			PasswordBruteForceIP,
+			DenialOfService,
+			Harvesting,
+			BouncedSpammer,
+			InternalSpammer
+		}
+
+		public string IP = "";
+		public BlockTypes BlockType;
+		public string RuleDescription = "";
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// A page of a folder's message list and the number of messages the whole folder holds.
+	/// </summary>
+	[Serializable]
+	public class MessageListing
+	{
+		public MessageInfo[] MessageInfoList = new MessageInfo[0];
+		public int MailboxMessageCount;
+	}
+}

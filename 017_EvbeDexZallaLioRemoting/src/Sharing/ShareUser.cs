@@ -1,0 +1,15 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting.Sharing
+{
+	/// <summary>
+	/// Who an item is shared with, and the access given: a user name, or else a user group's id.
+	/// </summary>
+	[Serializable]
+	public class ShareUser
+	{
+		public string User;
+		public string Group;
+		public ShareAccess Access;
+	}
+}

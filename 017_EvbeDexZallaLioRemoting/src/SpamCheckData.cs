@@ -1,0 +1,32 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// A spam check by name and the weight a domain gives it.
+	/// </summary>
+	[Serializable]
+	public class SpamCheckData
+	{
+		public string Name = "";
+		public int Weight;
+
+		public SpamCheckData()
+		{
+		}
+
+		public SpamCheckData(string name, int weight)
+		{
+			Name = name;
+			Weight = weight;
+		}
+
+		/// <summary>
+		/// "Name [Weight = N]": the domain spam page reads the weight back from this text.
+		/// </summary>
+		public override string ToString()
+		{
+			return Name + " [Weight = " + Weight + "]";
+		}
+	}
+}

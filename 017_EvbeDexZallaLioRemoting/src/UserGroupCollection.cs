@@ -1,0 +1,13 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// The custom user groups of a domain, as the web interface lists them.
+	/// </summary>
+	[Serializable]
+	public class UserGroupCollection
+	{
+		public UserGroup[] customUserGroups = new UserGroup[0];
+	}
+}
