@@ -11,7 +11,7 @@ namespace EvbeDex.ZallaLio.Remoting
     /// members the report queries call are here so far; the other IMail members come with the
     /// Mail object's own issue.
     /// </summary>
-    public class Mail : MarshalByRefObject
+    public partial class Mail : MarshalByRefObject
     {
         /// <summary>
         /// The service's one mail store, shared with the Servers object.
