@@ -6,6 +6,8 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.MIME;
 using EvbeDex.Common.Text;
@@ -292,13 +294,13 @@ namespace RenbeRix.EWS
      switch (taskData.Status)
      {
       case EventStatus.Cancelled:
-      case EventStatus.Inprocess:
+      case EventStatus.InProgress:
        taskType.Status = TaskStatusType.Deferred;
        break;
-      case EventStatus.Notstarted:
+      case EventStatus.NotStarted:
        taskType.Status = TaskStatusType.NotStarted;
        break;
-      case EventStatus.Waitingonoth:
+      case EventStatus.Waiting:
        taskType.Status = TaskStatusType.WaitingOnOthers;
        break;
       case EventStatus.Completed:
@@ -517,7 +519,7 @@ namespace RenbeRix.EWS
         var toAddress = calendarEvent1.OrganizedBy.AddressStripped;
         var vcalendar = new VCalendar()
         {
-         Method = MethodTypes.Reply
+         Method = MethodTypes.REPLY
         };
         var calendarEvent2 = new CalendarEvent
         {
@@ -532,7 +534,7 @@ namespace RenbeRix.EWS
          Summary = calendarEvent1.Summary,
          Class = calendarEvent1.Class
         };
-        var attendee2 = new ZallaLio.Config.Calendaring.Attendee()
+        var attendee2 = new EvbeDex.Standards.Calendaring.Attendee()
         {
          Address = "MAILTO:" + user.EmailAddress,
          ParticipationStatus = "DECLINED"

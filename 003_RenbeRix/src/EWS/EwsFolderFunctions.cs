@@ -9,6 +9,7 @@ using ZallaLio.Config.Contacts;
 using ZallaLio.Config.Tasks;
 using ZallaLio.Config.ActiveDomains;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.Notes;
 using System.Globalization;
 using EvbeDex.Common.Utilities;
@@ -1202,7 +1203,7 @@ namespace RenbeRix.EWS
                             List<CalendarEvent> timeSlots = new List<CalendarEvent>();
                             message.FreeBusyView = new FreeBusyView();
                             message.FreeBusyView.FreeBusyViewType = FreeBusyViewType.FreeBusy;
-                            foreach (ZallaLio.Config.Calendaring.CalendarEvent time in GetTimes(actualUser.UserName, actualUser.Domain, startdate, enddate, user))
+                            foreach (EvbeDex.Standards.Calendaring.Event time in GetTimes(actualUser.UserName, actualUser.Domain, startdate, enddate, user))
                             {
                                 bool saveEvent = true;
                                 foreach (Attendee attend in time.AttendeeList)
@@ -2808,16 +2809,16 @@ namespace RenbeRix.EWS
             }
         }
 
-        private static List<ZallaLio.Config.Calendaring.CalendarEvent> GetTimes(string username, string domain, DateTime startdate, DateTime enddate, UserData user)
+        private static List<EvbeDex.Standards.Calendaring.Event> GetTimes(string username, string domain, DateTime startdate, DateTime enddate, UserData user)
         {
-            List<ZallaLio.Config.Calendaring.CalendarEvent> result = new List<ZallaLio.Config.Calendaring.CalendarEvent>();
+            List<EvbeDex.Standards.Calendaring.Event> result = new List<EvbeDex.Standards.Calendaring.Event>();
             CalendarData allEvents = HelperClasses.RemoteWrapper.GetCalendarEvents(user, domain, username, "");
             if (allEvents != null)
             {
                 allEvents.ParseAllEvents();
                 foreach (VCalendar calendar in allEvents.ParsedEvents)
                 {
-                    foreach (ZallaLio.Config.Calendaring.CalendarEvent evnt in calendar.EventList)
+                    foreach (EvbeDex.Standards.Calendaring.Event evnt in calendar.EventList)
                     {
                         //they might not be required but if not theyre "Free" and
                         //we skip them
@@ -2836,7 +2837,7 @@ namespace RenbeRix.EWS
 
                                             real_range[0].Add(evnt.GetBias(real_range[0], offset));
 
-                                            result.Add(new ZallaLio.Config.Calendaring.CalendarEvent {
+                                            result.Add(new EvbeDex.Standards.Calendaring.Event {
                                                 DateStart = new DateTimeZone(real_range[0], "LOCAL"),
                                                 DateEnd = new DateTimeZone(real_range[0].Add(evnt.Duration), "LOCAL"),
                                                 Summary = evnt.Summary

@@ -6,6 +6,7 @@ using Keyoti.RapidSpell.Web;
 using ZallaLio;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using ZallaLio.Properties;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;

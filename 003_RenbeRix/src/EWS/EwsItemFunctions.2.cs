@@ -1,5 +1,6 @@
 using Microsoft.Exchange.Services.Core.Types;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.Tasks;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config.Syncing;
@@ -253,10 +254,10 @@ namespace RenbeRix.EWS
             switch (taskItem.Status)
             {
                 case TaskStatusType.NotStarted:
-                    todo.Status = EventStatus.NeedsAction;
+                    todo.Status = EventStatus.NotStarted;
                     break;
                 case TaskStatusType.InProgress:
-                    todo.Status = EventStatus.InProcess;
+                    todo.Status = EventStatus.InProgress;
                     break;
                 case TaskStatusType.Completed:
                     todo.Status = EventStatus.Completed;
@@ -275,7 +276,7 @@ namespace RenbeRix.EWS
                 todo.Due = new DateTimeZone(taskItem.DueDate, "UTC");
 
             cal.TodoList.Add(todo);
-            cal.Method = MethodTypes.Request;
+            cal.Method = MethodTypes.REQUEST;
             ted.Data = cal.ToString();
             ted.NextEvent = DateTime.UtcNow;
             td.Events.Add(ted);

@@ -11,6 +11,7 @@ using System.Xml.Serialization;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.Tasks;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses.Misc;
 using System.Security.Cryptography.X509Certificates;

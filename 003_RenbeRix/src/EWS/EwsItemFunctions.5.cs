@@ -5,6 +5,8 @@ using System.Text;
 using System.Web;
 using EvbeDex.Common.Text;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using System.Reflection;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Web.Messages;

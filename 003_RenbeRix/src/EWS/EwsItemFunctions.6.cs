@@ -8,6 +8,8 @@ using System.Text.RegularExpressions;
 using System.Web;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.Notes;
 using ZallaLio.Config.Tasks;
@@ -76,7 +78,7 @@ namespace RenbeRix.EWS
                             CalendarEventData evt = evnt.ContainsKey(decoded[1]) ? evnt[decoded[1]] : null;
                             if (evt != null)
                             {
-                                var vcs = ZallaLio.Config.Calendaring.VCalendar.Parse(evt.Data);
+                                var vcs = EvbeDex.Standards.Calendaring.VCalendar.Parse(evt.Data);
                                 List<DateTimeZone> list = new List<DateTimeZone>(((Journal)vcs.GetMainEvent()).ExcludedDates);
                                 DateTime start = new DateTime();
 

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using EvbeDex.Common;
 using ZallaLio.Common;
 using RenbeRix.HelperClasses;
@@ -16,7 +17,7 @@ using ZallaLio.RemoteInterface.FileSharing;
 using ZallaLio.RemoteInterface.RemoteHelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
 
-using CalendarEvent = ZallaLio.Config.Calendaring.Event;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 
 namespace RenbeRix.EWS
 {
@@ -415,7 +416,7 @@ namespace RenbeRix.EWS
                                     taskType.Status = TaskStatusType.Deferred;
                                     break;
 
-                                case EventStatus.NeedsAction:
+                                case EventStatus.NotStarted:
                                     taskType.Status = TaskStatusType.NotStarted;
                                     break;
 

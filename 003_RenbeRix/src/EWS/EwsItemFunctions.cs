@@ -8,6 +8,8 @@ using RenbeRix.PopImapWrapper;
 using ZallaLio.Config;
 using ZallaLio.Config.ActiveSync;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.ExternalAccounts;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.Migration;
@@ -208,7 +210,7 @@ namespace RenbeRix.EWS {
 
                                 newEvent.AttendeeList.Add(newAttendee);
                                 var newC = new VCalendar {
-                                    Method = MethodTypes.Reply
+                                    Method = MethodTypes.REPLY
                                 };
 
                                 newC.EventList.Add(newEvent);

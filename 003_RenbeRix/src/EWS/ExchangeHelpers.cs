@@ -9,6 +9,8 @@ using System.Web;
 #region Usings
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Notes;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -809,16 +811,16 @@ namespace RenbeRix.EWS
 										switch (tTask.Status)
 										{
 											case TaskStatusType.NotStarted:
-												todo.Status = EventStatus.NeedsAction;
+												todo.Status = EventStatus.NotStarted;
 												break;
 											case TaskStatusType.InProgress:
-												todo.Status = EventStatus.InProcess;
+												todo.Status = EventStatus.InProgress;
 												break;
 											case TaskStatusType.Completed:
 												todo.Status = EventStatus.Completed;
 												break;
 											case TaskStatusType.WaitingOnOthers:
-												todo.Status = EventStatus.WaitingOnOthers;
+												todo.Status = EventStatus.Waiting;
 												break;
 											case TaskStatusType.Deferred:
 												// Deferred tasks are stored as Tentative. Any other
@@ -987,7 +989,7 @@ namespace RenbeRix.EWS
 									foreach (AttendeeType attendee in calItem.RequiredAttendees)
 										evt.AttendeeList.Add(new Attendee()
 										{
-											Address = attendee.Mailbox.EmailAddress, CommonName = attendee.Mailbox.Name, Role = RoleTypes.ReqParticipant, Rsvp = "TRUE", ParticipationStatus = attendee.ResponseType.ToString()
+											Address = attendee.Mailbox.EmailAddress, CommonName = attendee.Mailbox.Name, Role = RoleTypes.REQ_PARTICIPANT, Rsvp = "TRUE", ParticipationStatus = attendee.ResponseType.ToString()
 										});
 									break;
 								case UnindexedFieldURIType.itemCategories:

@@ -15,6 +15,8 @@ namespace RenbeRix.Main {
 
     using ZallaLio.Config;
     using ZallaLio.Config.Calendaring;
+    using EvbeDex.Standards.Calendaring;
+    using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
     using ZallaLio.Config.Sharing;
     using ZallaLio.Config.Tasks;
     using ZallaLio.RemoteInterface;
@@ -1007,7 +1009,7 @@ namespace RenbeRix.Main {
 
                 // A single event sends a cancellation only if it ends in the future, so deleting a
                 // past meeting does not notify anyone.
-                if (eventInvite.RRule.Frequency == RecurringRule.FrequencyTypes.NONE) {
+                if (eventInvite.RRule.Frequency == RecurringRule.FrequencyTypes.None) {
                     if (eventInvite.DateEnd.Date > DateTime.UtcNow) {
                         EventInvitation.CancelInvitation(vcal);
                     }

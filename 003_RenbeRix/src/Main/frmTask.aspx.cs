@@ -2,6 +2,7 @@ namespace RenbeRix.Main
 {
     using ZallaLio.Config;
     using ZallaLio.Config.Calendaring;
+    using EvbeDex.Standards.Calendaring;
     using ZallaLio.Config.Searching;
     using ZallaLio.Config.Tasks;
     using ZallaLio.RemoteInterface.DataClasses;
@@ -308,8 +309,8 @@ namespace RenbeRix.Main
                                 // These indexes follow the save switch (0 InProcess, 1 Completed,
                                 // 2 Cancelled, 3 NeedsAction), not the order in which SetLinks
                                 // adds the labels.
-                                case EventStatus.NeedsAction:   ComboStatus.SelectedIndex = 3; break;
-                                case EventStatus.InProcess:     ComboStatus.SelectedIndex = 0; break;
+                                case EventStatus.NotStarted:   ComboStatus.SelectedIndex = 3; break;
+                                case EventStatus.InProgress:     ComboStatus.SelectedIndex = 0; break;
                                 case EventStatus.Completed:     ComboStatus.SelectedIndex = 1; break;
                                 case EventStatus.Cancelled:     ComboStatus.SelectedIndex = 2; break;
                             }
@@ -816,10 +817,10 @@ namespace RenbeRix.Main
             switch (ComboStatus.SelectedIndex)
             {
                 // Any index outside 1–3, including 0 and -1 (no selection), is saved as InProcess.
-                default: task.Status = EventStatus.InProcess; break;
+                default: task.Status = EventStatus.InProgress; break;
                 case 1: task.Status = EventStatus.Completed; break;
                 case 2: task.Status = EventStatus.Cancelled; break;
-                case 3: task.Status = EventStatus.NeedsAction; break;
+                case 3: task.Status = EventStatus.NotStarted; break;
             }
 
             //date start/end
@@ -852,7 +853,7 @@ namespace RenbeRix.Main
 
             cal.TodoList.Add(task);
 
-            cal.Method = MethodTypes.None;
+            cal.Method = MethodTypes.NONE;
             tEvent.Data = cal.ToString();
             tEvent.UID = id;
             // NextEvent is set to the save time.

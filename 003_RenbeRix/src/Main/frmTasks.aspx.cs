@@ -403,12 +403,12 @@ namespace RenbeRix.Main
 
                 switch (todo.Status)
                 {
-                    case EvbeDex.Standards.Calendaring.EventStatus.NeedsAction:
+                    case EvbeDex.Standards.Calendaring.EventStatus.NotStarted:
                         {
                             status = GlobalStrings.NeedsAction;
                             break;
                         }
-                    case EvbeDex.Standards.Calendaring.EventStatus.InProcess:
+                    case EvbeDex.Standards.Calendaring.EventStatus.InProgress:
                         {
                             status = GlobalStrings.InProcess;
                             break;
@@ -418,7 +418,7 @@ namespace RenbeRix.Main
                             status = GlobalStrings.Completed;
                             break;
                         }
-                    case EvbeDex.Standards.Calendaring.EventStatus.Canceled:
+                    case EvbeDex.Standards.Calendaring.EventStatus.Cancelled:
                         {
                             status = GlobalStrings.Canceled;
                             break;

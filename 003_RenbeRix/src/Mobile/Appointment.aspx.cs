@@ -17,6 +17,8 @@ using EvbeDex.Common.MIME;
 
 using ZallaLio;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.Sharing;
 
@@ -264,7 +266,7 @@ namespace RenbeRix.Mobile
                     parsedEvents.Method = MethodTypes.PUBLISH;
 
                     // Update Class
-                    calendarEvent.Class = bool.Parse(isPrivate) ? ClassTypes.PRIVATE : ClassTypes.PUBLIC;
+                    calendarEvent.Class = bool.Parse(isPrivate) ? ClassTypes.Private : ClassTypes.Public;
                     calendarEvent.TimeStamp = new DateTimeZone(DateTime.UtcNow, "UTC");
                     calendarEvent.LastModified = new DateTimeZone(DateTime.UtcNow, "UTC");
                     calendarEvent.Summary = summary; //subject
@@ -279,14 +281,14 @@ namespace RenbeRix.Mobile
                     calendarEvent.Priority = 5;
 
                     // Status
-                    ZallaLio.Config.Calendaring.Transparencies buffAvailability = (Transparencies)Enum.Parse(typeof(Transparencies), availability);
+                    EvbeDex.Standards.Calendaring.Transparencies buffAvailability = (Transparencies)Enum.Parse(typeof(Transparencies), availability);
                     switch (buffAvailability)
                     {
-                        case Transparencies.OPAQUE:
-                            calendarEvent.Transparent = Transparencies.OPAQUE;
+                        case Transparencies.Opaque:
+                            calendarEvent.Transparent = Transparencies.Opaque;
                             break;
-                        case Transparencies.TRANSPARENT:
-                            calendarEvent.Transparent = Transparencies.TRANSPARENT;
+                        case Transparencies.Transparent:
+                            calendarEvent.Transparent = Transparencies.Transparent;
                             break;
                     }
 
@@ -442,7 +444,7 @@ namespace RenbeRix.Mobile
 
                                                 foreach (CalendarEvent eventWithConflictCheck in buf.EventList)
                                                 {
-                                                    if (eventWithConflictCheck.Transparent == Transparencies.TRANSPARENT)
+                                                    if (eventWithConflictCheck.Transparent == Transparencies.Transparent)
                                                         continue;
 
                                                     bool validattendee = true;
@@ -552,7 +554,7 @@ namespace RenbeRix.Mobile
                             }
 
                             attendeesList.Add(toAddress);
-                            Attendee newRecord = new Attendee(toName, RoleTypes.REQ_PARTICPANT, toAddress);
+                            Attendee newRecord = new Attendee(toName, RoleTypes.REQ_PARTICIPANT, toAddress);
                             newRecord.Rsvp = "TRUE";
                             calendarEvent.AttendeeList.Add(newRecord);
                         }
@@ -569,7 +571,7 @@ namespace RenbeRix.Mobile
                             switch (recurrInfo[0])
                             {
                                 case "daily":
-                                    calendarEvent.RRule.Frequency = RecurringRule.FrequencyTypes.DAILY;
+                                    calendarEvent.RRule.Frequency = RecurringRule.FrequencyTypes.Daily;
                                     if (recurrInfo[1].ToBool())
                                     {
                                         int frequency = 1;
@@ -597,7 +599,7 @@ namespace RenbeRix.Mobile
                                     }
                                     break;
                                 case "weekly":
-                                    calendarEvent.RRule.Frequency = RecurringRule.FrequencyTypes.WEEKLY;
+                                    calendarEvent.RRule.Frequency = RecurringRule.FrequencyTypes.Weekly;
                                     int weekNumber = 1;
 
                                     try
@@ -629,7 +631,7 @@ namespace RenbeRix.Mobile
                                     calendarEvent.RRule.WeekStart = DayOfWeek.Sunday;
                                     break;
                                 case "monthly":
-                                    calendarEvent.RRule.Frequency = RecurringRule.FrequencyTypes.MONTHLY;
+                                    calendarEvent.RRule.Frequency = RecurringRule.FrequencyTypes.Monthly;
                                     int frequencyNumber = 1;
                                     int monthNumber = 1;
 
@@ -667,7 +669,7 @@ namespace RenbeRix.Mobile
 
                                     break;
                                 case "yearly":
-                                    calendarEvent.RRule.Frequency = RecurringRule.FrequencyTypes.YEARLY;
+                                    calendarEvent.RRule.Frequency = RecurringRule.FrequencyTypes.Yearly;
                                     int yearlyFrequency = 1;
 
                                     if (recurrInfo[1].ToBool())
@@ -788,7 +790,7 @@ namespace RenbeRix.Mobile
                                             daylightProp.OffsetTo = buff.DaylightDelta.Add(systemTimeZone.BaseUtcOffset);
                                             daylightProp.Type = "DAYLIGHT";
                                             daylightProp.Name = systemTimeZone.DaylightName;
-                                            daylightProp.RRule = new RecurringRule(RecurringRule.FrequencyTypes.YEARLY, 1);
+                                            daylightProp.RRule = new RecurringRule(RecurringRule.FrequencyTypes.Yearly, 1);
                                             daylightProp.RRule.SetMonths(new int[] { buff.DaylightTransitionStart.Month });
                                             daylightProp.RRule.SetXthDays(new XthDay[] { new XthDay(buff.DaylightTransitionStart.DayOfWeek, buff.DaylightTransitionStart.Week == 5 ? -1 : buff.DaylightTransitionStart.Week) });
                                             timeZone.RuleList.Add(daylightProp);
@@ -799,7 +801,7 @@ namespace RenbeRix.Mobile
                                             globalProp.OffsetTo = systemTimeZone.BaseUtcOffset;
                                             globalProp.Type = "STANDARD";
                                             globalProp.Name = systemTimeZone.StandardName;
-                                            globalProp.RRule = new RecurringRule(RecurringRule.FrequencyTypes.YEARLY, 1);
+                                            globalProp.RRule = new RecurringRule(RecurringRule.FrequencyTypes.Yearly, 1);
                                             globalProp.RRule.SetMonths(new int[] { buff.DaylightTransitionEnd.Month });
                                             globalProp.RRule.SetXthDays(new XthDay[] { new XthDay(buff.DaylightTransitionEnd.DayOfWeek, buff.DaylightTransitionEnd.Week == 5 ? -1 : buff.DaylightTransitionEnd.Week) });
                                             timeZone.RuleList.Add(globalProp);
@@ -828,7 +830,7 @@ namespace RenbeRix.Mobile
                         else
                         {
                             // negate the rrule
-                            calendarEvent.RRule.Frequency = RecurringRule.FrequencyTypes.NONE;
+                            calendarEvent.RRule.Frequency = RecurringRule.FrequencyTypes.None;
                         }
                     }
 
@@ -869,9 +871,9 @@ namespace RenbeRix.Mobile
                         {
                             alarm.Action = "EMAIL";
                             if (notifyEmail.Length > 0)
-                                alarm.AttendeeList.Add(new Attendee("", RoleTypes.REQ_PARTICPANT, "MAILTO:" + notifyEmail));
+                                alarm.AttendeeList.Add(new Attendee("", RoleTypes.REQ_PARTICIPANT, "MAILTO:" + notifyEmail));
                             else
-                                alarm.AttendeeList.Add(new Attendee("", RoleTypes.REQ_PARTICPANT, "MAILTO:" + info.ResourceOwner));
+                                alarm.AttendeeList.Add(new Attendee("", RoleTypes.REQ_PARTICIPANT, "MAILTO:" + info.ResourceOwner));
 
                         }
                         else
@@ -1149,15 +1151,15 @@ namespace RenbeRix.Mobile
                             eventBuilder.AppendFormat("<div id=\"statusContent\" data-inline=\"false\" class=\"content-select-adjust\">");
                             eventBuilder.AppendFormat("<select id=\"eventStatusSelect\" data-inline=\"false\" data-theme=\"b\" data-native-menu=\"false\">");
 
-                            if (item.Transparent == Transparencies.OPAQUE)
+                            if (item.Transparent == Transparencies.Opaque)
                             {
-                                eventBuilder.AppendFormat("<option value=\"{0}\" selected=\"selected\">{1}</option>", Transparencies.OPAQUE, GlobalStrings.Busy);
-                                eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", Transparencies.TRANSPARENT, GlobalStrings.Free);
+                                eventBuilder.AppendFormat("<option value=\"{0}\" selected=\"selected\">{1}</option>", Transparencies.Opaque, GlobalStrings.Busy);
+                                eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", Transparencies.Transparent, GlobalStrings.Free);
                             }
                             else
                             {
-                                eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", Transparencies.OPAQUE, GlobalStrings.Busy);
-                                eventBuilder.AppendFormat("<option value=\"{0}\" selected=\"selected\">{1}</option>", Transparencies.TRANSPARENT, GlobalStrings.Free);
+                                eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", Transparencies.Opaque, GlobalStrings.Busy);
+                                eventBuilder.AppendFormat("<option value=\"{0}\" selected=\"selected\">{1}</option>", Transparencies.Transparent, GlobalStrings.Free);
                             }
                             eventBuilder.AppendFormat("</select>");
                             #endregion
@@ -1274,7 +1276,7 @@ namespace RenbeRix.Mobile
                             DateTime dateEnd = parsedEvents.Adjust(item.DateEnd, UserInformation.GetUserTimeZoneBias(item.DateEnd.Date));
 
                             bool allDay = item.IsAllDay();
-                            bool privateEvent = (item.Class != ClassTypes.PUBLIC);
+                            bool privateEvent = (item.Class != ClassTypes.Public);
 
 
                             #region StartDate
@@ -1436,7 +1438,7 @@ namespace RenbeRix.Mobile
                             #region Recurr Once - Daily - Weekly ...
                             eventBuilder.AppendFormat("<div id=\"recurrSelectContent\" data-inline=\"false\" class=\"content-select-adjust\">");
                             eventBuilder.AppendFormat("<select id=\"eventRecurrSelect\" data-inline=\"false\" data-theme=\"b\" data-native-menu=\"false\">");
-                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.NONE)
+                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.None)
                             {
                                 eventBuilder.AppendFormat("<option value=\"{0}\" selected=\"selected\">{1}</option>", "Once", GlobalStrings.Once);
                             }
@@ -1445,7 +1447,7 @@ namespace RenbeRix.Mobile
                                 eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", "Once", GlobalStrings.Once);
                             }
 
-                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.DAILY)
+                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.Daily)
                             {
                                 eventBuilder.AppendFormat("<option value=\"{0}\" selected=\"selected\">{1}</option>", "Daily", GlobalStrings.Daily);
                             }
@@ -1454,7 +1456,7 @@ namespace RenbeRix.Mobile
                                 eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", "Daily", GlobalStrings.Daily);
                             }
 
-                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.WEEKLY)
+                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.Weekly)
                             {
                                 eventBuilder.AppendFormat("<option value=\"{0}\" selected=\"selected\">{1}</option>", "Weekly", GlobalStrings.Weekly);
                             }
@@ -1463,7 +1465,7 @@ namespace RenbeRix.Mobile
                                 eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", "Weekly", GlobalStrings.Weekly);
                             }
 
-                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.MONTHLY)
+                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.Monthly)
                             {
                                 eventBuilder.AppendFormat("<option value=\"{0}\" selected=\"selected\">{1}</option>", "Monthly", GlobalStrings.Monthly);
                             }
@@ -1472,7 +1474,7 @@ namespace RenbeRix.Mobile
                                 eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", "Monthly", GlobalStrings.Monthly);
                             }
 
-                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.YEARLY)
+                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.Yearly)
                             {
                                 eventBuilder.AppendFormat("<option value=\"{0}\" selected=\"selected\">{1}</option>", "Yearly", GlobalStrings.Yearly);
                             }
@@ -1489,7 +1491,7 @@ namespace RenbeRix.Mobile
                             eventBuilder.AppendFormat("<div id=\"recurrConstraintContent\" data-inline=\"false\">");
 
                             //Daily
-                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.DAILY)
+                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.Daily)
                             {
                                 string description = recurrRule.Describe(DateTime.Today);
                                 DayOfWeek[] existingDays = recurrRule.Days;
@@ -1575,7 +1577,7 @@ namespace RenbeRix.Mobile
                             }
 
                             //Weekly
-                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.WEEKLY)
+                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.Weekly)
                             {
                                 eventBuilder.AppendFormat("<div id=\"recurrWeeklyTypeContent\" data-inline=\"false\">");
                                 eventBuilder.AppendFormat("<fieldset id=\"WeeklyOccurrContent\" class=\"ui-grid-b\">");
@@ -1646,7 +1648,7 @@ namespace RenbeRix.Mobile
                             }
 
                             // Monthly
-                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.MONTHLY)
+                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.Monthly)
                             {
                                 bool dayOfMonthChecked = false;
                                 if (recurrRule.MonthDays != null)
@@ -1844,7 +1846,7 @@ namespace RenbeRix.Mobile
                             }
 
                             // Yearly
-                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.YEARLY)
+                            if (recurrRule.Frequency == RecurringRule.FrequencyTypes.Yearly)
                             {
                                 bool dayOfYearChecked = false;
                                 if (recurrRule.MonthDays != null)
@@ -2075,7 +2077,7 @@ namespace RenbeRix.Mobile
                             eventBuilder.AppendFormat("</div>");
                             #endregion
                             #region End Recurring Date
-                            if (recurrRule.Frequency != RecurringRule.FrequencyTypes.NONE)
+                            if (recurrRule.Frequency != RecurringRule.FrequencyTypes.None)
                             {
                                 eventBuilder.AppendFormat("<div id=\"recurrEndContent\" data-inline=\"false\">");
                                 bool endAfterLimit = false;
@@ -2283,8 +2285,8 @@ namespace RenbeRix.Mobile
 
                     eventBuilder.AppendFormat("<div id=\"statusContent\" data-inline=\"false\" class=\"content-select-adjust\">");
                     eventBuilder.AppendFormat("<select id=\"eventStatusSelect\" data-inline=\"false\" data-theme=\"b\" data-native-menu=\"false\">");
-                    eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", Transparencies.OPAQUE, GlobalStrings.Busy);
-                    eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", Transparencies.TRANSPARENT, GlobalStrings.Free);
+                    eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", Transparencies.Opaque, GlobalStrings.Busy);
+                    eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", Transparencies.Transparent, GlobalStrings.Free);
                     eventBuilder.AppendFormat("</select>");
                     #endregion
 
@@ -2467,15 +2469,15 @@ namespace RenbeRix.Mobile
                     #region Recurr Once - Daily - Weekly ...
                     eventBuilder.AppendFormat("<div id=\"recurrSelectContent\" data-inline=\"false\" class=\"content-select-adjust\">");
                     eventBuilder.AppendFormat("<select id=\"eventRecurrSelect\" data-inline=\"false\" data-theme=\"b\" data-native-menu=\"false\">");
-                    //RecurringRule.FrequencyTypes.NONE
+                    //RecurringRule.FrequencyTypes.None
                     eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", "Once", GlobalStrings.Once);
-                    //RecurringRule.FrequencyTypes.DAILY
+                    //RecurringRule.FrequencyTypes.Daily
                     eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", "Daily", GlobalStrings.Daily);
-                    //RecurringRule.FrequencyTypes.WEEKLY
+                    //RecurringRule.FrequencyTypes.Weekly
                     eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", "Weekly", GlobalStrings.Weekly);
-                    //RecurringRule.FrequencyTypes.MONTHLY
+                    //RecurringRule.FrequencyTypes.Monthly
                     eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", "Monthly", GlobalStrings.Monthly);
-                    //RecurringRule.FrequencyTypes.YEARLY
+                    //RecurringRule.FrequencyTypes.Yearly
                     eventBuilder.AppendFormat("<option value=\"{0}\">{1}</option>", "Yearly", GlobalStrings.Yearly);
 
                     eventBuilder.AppendFormat("</select>");

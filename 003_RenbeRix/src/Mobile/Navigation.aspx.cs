@@ -11,6 +11,8 @@ using ZallaLio.Common;
 using ZallaLio.Common.Util;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Notes;
 using ZallaLio.Config.Sharing;
 using ZallaLio.Config.Tasks;
@@ -1761,7 +1763,7 @@ namespace RenbeRix.Mobile
             nav.AppendFormat("</li>");
         }
 
-        private void AddTaskNavItem(ZallaLio.Config.Calendaring.Todo todo, StringBuilder nav)
+        private void AddTaskNavItem(EvbeDex.Standards.Calendaring.Todo todo, StringBuilder nav)
         {
             String href = "";
             if (NavArgs.ownerUserName.HasValue())
@@ -1775,8 +1777,8 @@ namespace RenbeRix.Mobile
                 case EventStatus.Cancelled      : status = GlobalStrings.Canceled;     break;
                 case EventStatus.Completed      : status = GlobalStrings.Completed;    break;
                 case EventStatus.Confirmed      : status = GlobalStrings.Confirmed;    break;
-                case EventStatus.InProcess      : status = GlobalStrings.InProcess;    break;
-                case EventStatus.NeedsAction    : status = GlobalStrings.NeedsAction;  break;
+                case EventStatus.InProgress      : status = GlobalStrings.InProcess;    break;
+                case EventStatus.NotStarted    : status = GlobalStrings.NeedsAction;  break;
                 default                         : status = "-";                        break;
             }
 
@@ -1843,7 +1845,7 @@ namespace RenbeRix.Mobile
             {
                 foreach (CalendarEvent appointment in calendarItem.EventList)
                 {
-                    if (appointment.Class == ClassTypes.PUBLIC || fullAccess)
+                    if (appointment.Class == ClassTypes.Public || fullAccess)
                     {
                         int localTz = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).TimeZoneIndex;
                         appointment.PreloadDates(preloadStart, preloadEnd, calendarItem, localTz);

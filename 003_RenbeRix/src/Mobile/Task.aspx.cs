@@ -1,4 +1,5 @@
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.Tasks;
 using ZallaLio.RemoteInterface.Sharing;
 using RenbeRix.HelperClasses;
@@ -314,7 +315,7 @@ namespace RenbeRix.Mobile
                 }
 
                 tmpVCalendar.TodoList.Add(tmpTodo);
-                tmpVCalendar.Method = MethodTypes.Request;
+                tmpVCalendar.Method = MethodTypes.REQUEST;
                 eventData.Data = tmpVCalendar.ToString();
                 eventData.UID = uid;
                 eventData.NextEvent = DateTime.UtcNow;
@@ -433,7 +434,7 @@ namespace RenbeRix.Mobile
 
                     switch (todo.Status)
                     {
-                        case EventStatus.Canceled:
+                        case EventStatus.Cancelled:
                             var statusCanceled = GlobalStrings.Canceled;
                             break;
                         case EventStatus.Completed:
@@ -442,10 +443,10 @@ namespace RenbeRix.Mobile
                         case EventStatus.Confirmed:
                             var statusConfirmed = GlobalStrings.Confirmed;
                             break;
-                        case EventStatus.InProcess:
+                        case EventStatus.InProgress:
                             var statusInProcess = GlobalStrings.InProcess;
                             break;
-                        case EventStatus.NeedsAction:
+                        case EventStatus.NotStarted:
                             var statusNeedsAction = GlobalStrings.NeedsAction;
                             break;
                         default:
@@ -534,23 +535,23 @@ namespace RenbeRix.Mobile
                         "<select id=\"taskStatusSelect\" data-inline=\"false\" data-theme=\"b\" data-native-menu=\"false\">");
                     // Option values are EventStatus names, which SaveTask parses back with
                     // Enum.Parse. Only these four statuses can be picked.
-                    if (todo.Status == EventStatus.NeedsAction)
+                    if (todo.Status == EventStatus.NotStarted)
                     {
-                        sb.AppendFormat("<option selected=\"selected\" value=\"{0}\">{1}</option>", EventStatus.NeedsAction,
+                        sb.AppendFormat("<option selected=\"selected\" value=\"{0}\">{1}</option>", EventStatus.NotStarted,
                                         GlobalStrings.NotStarted);
                     }
                     else
                     {
-                        sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.NeedsAction, GlobalStrings.NotStarted);
+                        sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.NotStarted, GlobalStrings.NotStarted);
                     }
-                    if (todo.Status == EventStatus.InProcess)
+                    if (todo.Status == EventStatus.InProgress)
                     {
-                        sb.AppendFormat("<option selected=\"selected\" value=\"{0}\">{1}</option>", EventStatus.InProcess,
+                        sb.AppendFormat("<option selected=\"selected\" value=\"{0}\">{1}</option>", EventStatus.InProgress,
                                         GlobalStrings.InProcess);
                     }
                     else
                     {
-                        sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.InProcess, GlobalStrings.InProcess);
+                        sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.InProgress, GlobalStrings.InProcess);
                     }
                     if (todo.Status == EventStatus.Completed)
                     {
@@ -561,14 +562,14 @@ namespace RenbeRix.Mobile
                     {
                         sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.Completed, GlobalStrings.Completed);
                     }
-                    if (todo.Status == EventStatus.Canceled)
+                    if (todo.Status == EventStatus.Cancelled)
                     {
-                        sb.AppendFormat("<option selected=\"selected\" value=\"{0}\">{1}</option>", EventStatus.Canceled,
+                        sb.AppendFormat("<option selected=\"selected\" value=\"{0}\">{1}</option>", EventStatus.Cancelled,
                                         GlobalStrings.Canceled);
                     }
                     else
                     {
-                        sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.Canceled, GlobalStrings.Canceled);
+                        sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.Cancelled, GlobalStrings.Canceled);
                     }
                     sb.AppendFormat("</select>");
                     sb.AppendFormat("<div id=\"reminderContent\" data-inline=\"false\">");
@@ -805,10 +806,10 @@ namespace RenbeRix.Mobile
                     sb.AppendFormat("<div id=\"statusContent\" data-inline=\"false\">");
                     sb.AppendFormat(
                         "<select id=\"taskStatusSelect\" data-inline=\"false\" data-theme=\"b\" data-native-menu=\"false\">");
-                    sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.NeedsAction, GlobalStrings.NotStarted);
-                    sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.InProcess, GlobalStrings.InProcess);
+                    sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.NotStarted, GlobalStrings.NotStarted);
+                    sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.InProgress, GlobalStrings.InProcess);
                     sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.Completed, GlobalStrings.Completed);
-                    sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.Canceled, GlobalStrings.Canceled);
+                    sb.AppendFormat("<option value=\"{0}\">{1}</option>", EventStatus.Cancelled, GlobalStrings.Canceled);
                     sb.AppendFormat("</select>");
                     sb.AppendFormat("<div id=\"reminderContent\" data-inline=\"false\">");
                     sb.AppendFormat(

@@ -5,6 +5,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Sharing;
 using System.Collections.Generic;
 using System.System_ExtensionMethods7BCA73B06BAB478aA3AC6AC60979BA25;

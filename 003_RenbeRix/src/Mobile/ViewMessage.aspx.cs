@@ -5,6 +5,8 @@ using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config;
 using ZallaLio.Config.Aliases;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Messages;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -499,7 +501,7 @@ namespace RenbeRix.Mobile
                             if (att.Rsvp.ToUpperInvariant() == "TRUE")
                             {
                                 string replyToEmail = evt.OrganizedBy.AddressStripped;
-                                var replyEvent = new VCalendar { Method = MethodTypes.Reply };
+                                var replyEvent = new VCalendar { Method = MethodTypes.REPLY };
                                 var responseEvent = new CalendarEvent
                                 {
                                     UID = evt.UID,
@@ -614,7 +616,7 @@ namespace RenbeRix.Mobile
                             if (att.Rsvp.ToUpperInvariant() == "TRUE")
                             {
                                 string replyToEmail = evt.OrganizedBy.AddressStripped;
-                                var replyEvent = new VCalendar { Method = MethodTypes.Reply };
+                                var replyEvent = new VCalendar { Method = MethodTypes.REPLY };
                                 var responseEvent = new CalendarEvent
                                 {
                                     UID = evt.UID,
@@ -828,7 +830,7 @@ namespace RenbeRix.Mobile
                                 if (calInfo != null)
                                 {
                                     bool isCalResponse = false;
-                                    if (calData.Method == MethodTypes.Reply)
+                                    if (calData.Method == MethodTypes.REPLY)
                                     {
                                         isCalResponse = true;
 

@@ -8,6 +8,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Web;
 using SM = ZallaLio.Config;
@@ -204,7 +205,7 @@ namespace RenbeRix.Mobile
                                 case EventStatus.InProgress:
                                     statusStr = GlobalStrings.InProcess;
                                     break;
-                                case EventStatus.NeedsAction:
+                                case EventStatus.NotStarted:
                                     statusStr = GlobalStrings.NeedsAction;
                                     break;
                                 default:
@@ -220,7 +221,7 @@ namespace RenbeRix.Mobile
 
                             var reminderList = RemindersList();
                             var reminder = "";
-                            foreach (ZallaLio.Config.Calendaring.Alarm a in todo.AlarmList)
+                            foreach (EvbeDex.Standards.Calendaring.Alarm a in todo.AlarmList)
                             {
                                 var ts = a.Trigger.Relative.Negate();
                                 for (int i = 0; i < ReminderTSList.Length; i++)

@@ -10,6 +10,8 @@ namespace RenbeRix.Services
     using ZallaLio;
     using ZallaLio.Config;
     using ZallaLio.Config.Calendaring;
+    using EvbeDex.Standards.Calendaring;
+    using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
     using ZallaLio.RemoteInterface;
     using ZallaLio.RemoteInterface.DataClasses;
     using ZallaLio.RemoteInterface.Sharing;

@@ -1151,7 +1151,7 @@ namespace RenbeRix.Services {
 
 			foreach(string invite in ci.invities) {
 				// The prefix check is case-sensitive, so "mailto:x" gets a second "MAILTO:" added.
-				evt.AttendeeList.Add(new Attendee(String.Empty, RoleTypes.RequiredParticipant, invite.StartsWith("MAILTO:") ? invite : "MAILTO:" + invite));
+				evt.AttendeeList.Add(new Attendee(String.Empty, RoleTypes.REQ_PARTICIPANT, invite.StartsWith("MAILTO:") ? invite : "MAILTO:" + invite));
 			}
 
 			Alarm be = new Alarm();
@@ -1479,10 +1479,10 @@ namespace RenbeRix.Services {
 
 			// Any unrecognised status becomes NeedsAction, which also covers an empty status.
 			switch(ti.status) {
-				case "NeedsAction": z.Status = EventStatus.NeedsAction; break;
-				case "InProcess": z.Status = EventStatus.InProcess; break;
+				case "NeedsAction": z.Status = EventStatus.NotStarted; break;
+				case "InProcess": z.Status = EventStatus.InProgress; break;
 				case "Completed": z.Status = EventStatus.Completed; break;
-				default: z.Status = EventStatus.NeedsAction; break;
+				default: z.Status = EventStatus.NotStarted; break;
 			}
 
 			// Priority and percentComplete must be integer text. If either is empty, int.Parse

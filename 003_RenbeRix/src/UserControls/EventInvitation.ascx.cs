@@ -13,6 +13,8 @@ namespace RenbeRix.UserControls
     using System.Web.UI.WebControls;
 
     using ZallaLio.Config.Calendaring;
+    using EvbeDex.Standards.Calendaring;
+    using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
     using ZallaLio.Config.Messages;
     using ZallaLio.Config.Providers;
     using ZallaLio.RemoteInterface.DataClasses;

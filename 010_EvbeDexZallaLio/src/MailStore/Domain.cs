@@ -3552,7 +3552,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// <returns>The mailbox storage of the userName.  WITHOUT a trailing slash.</returns>
 		public string GetAliasDirectory(string aliasName)
 		{
-			return System.IO.Path.Combine(directory, string.Format("Alias\\{0}\\", aliasName));
+			return System.IO.Path.Combine(System.IO.Path.Combine(directory, "Alias"), aliasName) + System.IO.Path.DirectorySeparatorChar;
 		}
 
 		/// <summary>

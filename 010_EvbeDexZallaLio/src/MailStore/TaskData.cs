@@ -18,7 +18,7 @@ namespace EvbeDex.ZallaLio.MailStore
     [Serializable]
     public class TaskData
     {
-        object userLockObj = new object();
+        [NonSerialized] object userLockObj = new object();
 
         /// <summary>
         /// The path to the user's task calendar directory

@@ -48,6 +48,9 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool enablePopRetrieval;
 		public bool enableImapRetrieval;
 		public string[] ForwardList = new string[0];
+		public string[] contactCategories = new string[0];
+		public Signatures.SignatureCollection signatureCollection = new Signatures.SignatureCollection();
+		public global::ZallaLio.Config.Signatures.SignatureMap[] signatureMappings = new global::ZallaLio.Config.Signatures.SignatureMap[0];
 		public PopAccountCollection popAccountCollection = new PopAccountCollection();
 		public SmtpAccountCollection smtpAccountCollection = new SmtpAccountCollection();
 		public IMAPAccountCollection imapAccountCollection = new IMAPAccountCollection();
@@ -82,6 +85,12 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool IsLoaded
 		{
 			get { return isLoaded; }
+		}
+
+		public string Description
+		{
+			get { return description; }
+			set { description = value ?? ""; }
 		}
 
 		/// <summary>
@@ -235,9 +244,14 @@ namespace EvbeDex.ZallaLio.MailStore
 					writer.WriteElementString("enableImapRetrieval", enableImapRetrieval.ToString());
 					foreach (string address in ForwardList)
 						writer.WriteElementString("forward", address);
+					foreach (string category in contactCategories)
+						writer.WriteElementString("contactCategory", category);
 
 					contactInformation.Write(writer);
 					WriteSettings(writer);
+					signatureCollection.SaveToXml(writer);
+					foreach (global::ZallaLio.Config.Signatures.SignatureMap map in signatureMappings)
+						map.SaveToXml(writer);
 
 					writer.WriteStartElement("ShareConnectors");
 					foreach (ShareConnector connector in shareConnectors)
@@ -283,6 +297,8 @@ namespace EvbeDex.ZallaLio.MailStore
 						reader.XmlResolver = null;
 						reader.WhitespaceHandling = WhitespaceHandling.None;
 						List<string> forwards = new List<string>();
+						List<string> categories = new List<string>();
+						List<global::ZallaLio.Config.Signatures.SignatureMap> maps = new List<global::ZallaLio.Config.Signatures.SignatureMap>();
 						while (reader.Read())
 						{
 							if (reader.NodeType != XmlNodeType.Element)
@@ -303,8 +319,11 @@ namespace EvbeDex.ZallaLio.MailStore
 								case "enablepopretrieval": enablePopRetrieval = bool.Parse(ReadText(reader)); break;
 								case "enableimapretrieval": enableImapRetrieval = bool.Parse(ReadText(reader)); break;
 								case "forward": forwards.Add(ReadText(reader)); break;
+								case "contactcategory": categories.Add(ReadText(reader)); break;
 								case "contact": contactInformation = ContactInfo.Read(reader, userName); break;
 								case "settings": ReadSettings(reader); break;
+								case "signatures": signatureCollection = Signatures.SignatureCollection.LoadFromXml(reader); break;
+								case "signaturemap": maps.Add(global::ZallaLio.Config.Signatures.SignatureMap.LoadFromXml(reader)); break;
 								case "shareconnector": shareConnectors.Add(ReadShareConnector(reader)); break;
 								case "popretrieval": popAccountCollection = PopAccountCollection.LoadFromXml(reader); break;
 								case "smtpaccounts": smtpAccountCollection = SmtpAccountCollection.LoadFromXml(reader); break;
@@ -314,6 +333,8 @@ namespace EvbeDex.ZallaLio.MailStore
 							}
 						}
 						ForwardList = forwards.ToArray();
+						contactCategories = categories.ToArray();
+						signatureMappings = maps.ToArray();
 					}
 				}
 				isLoaded = true;

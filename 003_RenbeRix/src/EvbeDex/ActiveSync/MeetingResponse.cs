@@ -136,7 +136,7 @@ namespace EvbeDex.ActiveSync
                     a.Address = a.Address.Substring(7);
                 if (a.Address.EqualsInvariant(Handler.User.EmailAddress))
                 {
-                    a.RSVP = string.Empty;
+                    a.Rsvp = string.Empty;
                 }
             }
 

@@ -384,7 +384,7 @@ namespace EvbeDex.ActiveSync
 
             bool ev_is_recurring = appt.RRule.Frequency != RRule.FrequencyTypes.None;
 
-            if (appt.Status == EvbeDex.Standards.Calendaring.EventStatus.CANCELLED || vc.Method == MethodTypes.Cancel)
+            if (appt.Status == EvbeDex.Standards.Calendaring.EventStatus.Cancelled || vc.Method == MethodTypes.CANCEL)
                 MessageClass = "IPM.Schedule.Meeting.Canceled";
 
             else if (vc.Method == MethodTypes.Accept)
@@ -832,7 +832,7 @@ namespace EvbeDex.ActiveSync
                     {
                         case 0: appt.Busy = BusyStatus.Free; break;
                         case 1: appt.Busy = BusyStatus.Busy; break;
-                        case 2: appt.Busy = BusyStatus.OutOffOffice; break;
+                        case 2: appt.Busy = BusyStatus.OutOfOffice; break;
                         case 3: appt.Busy = BusyStatus.Tentative; break;
                         default: appt.Busy = BusyStatus.Busy; break;
                     }

@@ -265,7 +265,7 @@ namespace EvbeDex.ActiveSync
         VCalendar vCal = new VCalendar();
         Todo task = AppDataToTask(appData, guid);
         vCal.TodoList.Add(task);
-        vCal.Method = MethodTypes.None;
+        vCal.Method = MethodTypes.NONE;
 
         taskEventData.Data = vCal.ToString();
         taskEventData.UID = task.UID;
@@ -320,12 +320,12 @@ namespace EvbeDex.ActiveSync
       if (GetField("Complete", ref value, ref appData) && value == "1") // Complete
       {
         task.PercentComplete = 100;
-        task.Status = EvbeDex.Standards.Calendaring.EventStatus.StatusCompleted;
+        task.Status = EvbeDex.Standards.Calendaring.EventStatus.Completed;
       }
       else
       {
         task.PercentComplete = 0;
-        task.Status = EvbeDex.Standards.Calendaring.EventStatus.StatusOpen;
+        task.Status = EvbeDex.Standards.Calendaring.EventStatus.NotStarted;
       }
 
       try

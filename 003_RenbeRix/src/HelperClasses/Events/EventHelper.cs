@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using EvbeDex.Events;
 using RenbeRix.ProductInfo;
-using EvbeDex.Standards.Calendaring;
 
 namespace RenbeRix.HelperClasses.Events
 {

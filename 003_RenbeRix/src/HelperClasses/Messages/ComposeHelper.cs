@@ -9,13 +9,15 @@ using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.SMTP;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using EvbeDex.Web.Utility;
-using Attendee = ZallaLio.Config.Calendaring.Attendee;
+using Attendee = EvbeDex.Standards.Calendaring.Attendee;
 using Encoder = EvbeDex.Common.Text.Encoder;
 
 namespace RenbeRix.HelperClasses.Messages

@@ -5,6 +5,7 @@ using System.Xml;
 using ZallaLio.RemoteInterface.DataClasses;
 using System.Globalization;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using EvbeDex.Common.Text;
 
 namespace RenbeRix.HelperClasses.Syncing

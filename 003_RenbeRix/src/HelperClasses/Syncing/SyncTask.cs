@@ -6,6 +6,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 using System.Xml;
 using EvbeDex.Common;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.Tasks;
 using ZallaLio.Config;
 using System.IO;
@@ -317,7 +318,7 @@ namespace RenbeRix.HelperClasses.Syncing
             TaskData data = RemoteWrapper.GetTasks(UserSession.MemberInfo, UserSession.MemberInfo.Domain, UserSession.MemberInfo.UserName, "");
             foreach (TaskEventData evt in data.Events)
             {
-                VCalendar vCal = ZallaLio.Config.Calendaring.VCalendar.Parse(evt.Data);
+                VCalendar vCal = EvbeDex.Standards.Calendaring.VCalendar.Parse(evt.Data);
                 foreach (Todo task in vCal.TodoList)
                 {
                     list[task] = evt.LastModifiedUTC; // Hash the item, and the date it was modified
@@ -444,7 +445,7 @@ namespace RenbeRix.HelperClasses.Syncing
             todo.UID = guid;
             // The status starts as NEEDS_ACTION and is only changed by PercentComplete: 0 gives
             // needs-action, 100 completed, anything else in progress.
-            todo.Status = EventStatus.NEEDS_ACTION;
+            todo.Status = EventStatus.NotStarted;
             bool alarm = false;
             DateTime alarmTime = DateTime.MinValue;
             string curField = string.Empty;
@@ -475,11 +476,11 @@ namespace RenbeRix.HelperClasses.Syncing
                         case "percentcomplete":
                             todo.PercentComplete = Int32.Parse(reader.Value);
                             if (todo.PercentComplete == 0)
-                                todo.Status = EventStatus.NEEDS_ACTION;
+                                todo.Status = EventStatus.NotStarted;
                             else if (todo.PercentComplete == 100)
-                                todo.Status = EventStatus.COMPLETED;
+                                todo.Status = EventStatus.Completed;
                             else
-                                todo.Status = EventStatus.IN_PROCESS;
+                                todo.Status = EventStatus.InProgress;
                             break;
                         case "remindertime":
                             // Only the date part of the reminder is kept, so its time of day is

@@ -554,8 +554,8 @@ namespace RenbeRix.Main.Calendar
 
                 dr["Location"] = _event.Location;
                 // The MAILTO: prefix is stripped so that only the addresses are shown.
-                dr["AttendeeCSV"] = _event.AttendeeCSV.Replace("MAILTO:", "");
-                dr["AlarmCSV"] = _event.AlarmCSV.Replace("MAILTO:", "");
+                dr["AttendeeCSV"] = _event.AttendeeCsv.Replace("MAILTO:", "");
+                dr["AlarmCSV"] = _event.AlarmCsv.Replace("MAILTO:", "");
                 dr["RecurringFrequency"] = _event.RecurringFrequency;
                 // The reminder span is stored with its sign flipped for display.
                 dr["ReminderTimeSpan"] = _event.ReminderTimeSpan.Negate();

@@ -1,4 +1,6 @@
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.StsSync;
 using ZallaLio.RemoteInterface.Sharing;
 using RenbeRix.HelperClasses;

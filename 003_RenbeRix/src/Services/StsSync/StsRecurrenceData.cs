@@ -5,6 +5,8 @@ using System.Linq;
 using System.Xml;
 using ZallaLio;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses.Users;
 namespace RenbeRix.Services.StsSync

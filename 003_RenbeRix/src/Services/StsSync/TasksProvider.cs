@@ -8,6 +8,7 @@ using RenbeRix.HelperClasses.Logs;
 using RenbeRix.HelperClasses.Users;
 
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.StsSync;
 using ZallaLio.Config.Tasks;
 using ZallaLio.RemoteInterface.Sharing;
@@ -358,21 +359,21 @@ namespace RenbeRix.Services.StsSync {
 			// Unmatched text falls back to NeedsAction.
 			statusText = statusText.Trim().ToLowerInvariant();
 
-			if (statusText.EqualsInvariant(GlobalStrings.InProgress)) return EventStatus.InProcess;
+			if (statusText.EqualsInvariant(GlobalStrings.InProgress)) return EventStatus.InProgress;
 			if (statusText.EqualsInvariant(GlobalStrings.Completed)) return EventStatus.Completed;
-			if (statusText.EqualsInvariant(GlobalStrings.NotStarted)) return EventStatus.NeedsAction;
+			if (statusText.EqualsInvariant(GlobalStrings.NotStarted)) return EventStatus.NotStarted;
 			if (statusText.EqualsInvariant(GlobalStrings.Deferred)) return EventStatus.Cancelled;
 			if (statusText.EqualsInvariant(GlobalStrings.WaitingOnSomeoneElse)) return EventStatus.Tentative;
-			return EventStatus.NeedsAction;
+			return EventStatus.NotStarted;
 		}
 
 
 		private static string GetEventStatusText(EventStatus eventStatus) {
 			switch (eventStatus) {
 				case EventStatus.Tentative: return GlobalStrings.WaitingOnSomeoneElse.ToLowerInvariant();
-				case EventStatus.InProcess: return GlobalStrings.InProgress.ToLowerInvariant();
+				case EventStatus.InProgress: return GlobalStrings.InProgress.ToLowerInvariant();
 				case EventStatus.Completed: return GlobalStrings.Completed.ToLowerInvariant();
-				case EventStatus.NeedsAction: return GlobalStrings.NotStarted.ToLowerInvariant();
+				case EventStatus.NotStarted: return GlobalStrings.NotStarted.ToLowerInvariant();
 				case EventStatus.Cancelled: return GlobalStrings.Deferred.ToLowerInvariant();
 				// Unlike the other branches, this fallback text is not lower-cased.
 				default: return GlobalStrings.NotStarted;

@@ -6,6 +6,8 @@ using System.Web;
 using ZallaLio.Common.Config.Calendaring;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common.Utilities;
@@ -226,16 +228,16 @@ namespace RenbeRix.UserControls.Calendar
                 string status = string.Empty;
                 switch (todo.Status)
                 {
-                    case EventStatus.NeedsAction:
+                    case EventStatus.NotStarted:
                         status = GlobalStrings.NeedsAction;
                         break;
-                    case EventStatus.InProcess:
+                    case EventStatus.InProgress:
                         status = GlobalStrings.InProcess;
                         break;
                     case EventStatus.Completed:
                         status = GlobalStrings.Completed;
                         break;
-                    case EventStatus.Canceled:
+                    case EventStatus.Cancelled:
                         status = GlobalStrings.Canceled;
                         break;
                 }

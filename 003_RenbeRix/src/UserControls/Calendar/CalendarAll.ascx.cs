@@ -13,6 +13,8 @@ using System.Text;
 using System.Web.UI.WebControls.Expressions;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web;

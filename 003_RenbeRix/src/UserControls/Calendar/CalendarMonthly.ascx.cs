@@ -6,6 +6,8 @@ using ZallaLio.Common.Config.Calendaring;
 using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config;
 using System.Linq;
 using RenbeRix.Main;

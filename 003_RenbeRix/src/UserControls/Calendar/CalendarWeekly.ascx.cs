@@ -12,6 +12,8 @@ using SmartAssembly.Attributes;
 using ZallaLio.Common.Config.Calendaring;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
+using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;

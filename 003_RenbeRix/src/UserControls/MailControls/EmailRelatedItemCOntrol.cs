@@ -10,6 +10,7 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 
 namespace RenbeRix.UserControls.MailControls
 {
@@ -71,7 +72,7 @@ namespace RenbeRix.UserControls.MailControls
 
                     hasRelatedItems = true;
 
-                    writer.Write("<div class='relateditem {0}'>", (todo.Status == EventStatus.Canceled || todo.Status == EventStatus.Completed || todo.PercentComplete >= 100) ? " completed" : "");
+                    writer.Write("<div class='relateditem {0}'>", (todo.Status == EventStatus.Cancelled || todo.Status == EventStatus.Completed || todo.PercentComplete >= 100) ? " completed" : "");
 
                     var lnkDelete = new ButtonBarIcon
                         {
@@ -89,16 +90,16 @@ namespace RenbeRix.UserControls.MailControls
                     string status = string.Empty;
                     switch (todo.Status)
                     {
-                        case EventStatus.NeedsAction:
+                        case EventStatus.NotStarted:
                             status = GlobalStrings.NeedsAction;
                             break;
-                        case EventStatus.InProcess:
+                        case EventStatus.InProgress:
                             status = GlobalStrings.InProcess;
                             break;
                         case EventStatus.Completed:
                             status = GlobalStrings.Completed;
                             break;
-                        case EventStatus.Canceled:
+                        case EventStatus.Cancelled:
                             status = GlobalStrings.Canceled;
                             break;
                     }

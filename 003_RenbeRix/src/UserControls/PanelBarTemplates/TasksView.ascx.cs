@@ -1,5 +1,6 @@
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
+using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.Sharing;
 using ZallaLio.Config.Tasks;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -110,10 +111,10 @@ namespace RenbeRix.UserControls.PanelBarTemplates
 
 				switch (task.Status)
 			    {
-			        case EventStatus.NeedsAction:
+			        case EventStatus.NotStarted:
 			            item.status = GlobalStrings.NeedsAction;
 			            break;
-			        case EventStatus.InProcess:
+			        case EventStatus.InProgress:
 			            item.status = GlobalStrings.InProcess;
 			            break;
 			        case EventStatus.Completed:

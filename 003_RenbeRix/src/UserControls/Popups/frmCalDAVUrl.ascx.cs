@@ -137,7 +137,7 @@ namespace RenbeRix.UserControls.Popups
                 ResultFailure = RenbeRix.HelperClasses.Strings.UserControls.Popups.frmImportICS.ErrorImportingICS;
                 return;
             }
-            List<ZallaLio.Config.Calendaring.VCalendar> vcals = new List<ZallaLio.Config.Calendaring.VCalendar>();
+            List<EvbeDex.Standards.Calendaring.VCalendar> vcals = new List<EvbeDex.Standards.Calendaring.VCalendar>();
 
             // Determine type of file
             string extension = System.IO.Path.GetExtension(Uploader.Filename).ToLowerInvariant();
@@ -159,9 +159,9 @@ namespace RenbeRix.UserControls.Popups
             string sharedCalUid = CalendarListDropDown.SelectedValue.Split('|')[1];
             ZallaLio.Config.Calendaring.CalendarData calendar = HelperClasses.Users.UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, userName, sharedCalUid);
             
-            foreach (ZallaLio.Config.Calendaring.VCalendar @event in vcals)
+            foreach (EvbeDex.Standards.Calendaring.VCalendar @event in vcals)
             {
-                ZallaLio.Config.Calendaring.CalendarEvent mainEvent = @event.GetMainEvent();
+                EvbeDex.Standards.Calendaring.Event mainEvent = @event.GetMainEvent();
                 if (mainEvent == null)
                 {
                     ResultFailure = RenbeRix.HelperClasses.Strings.UserControls.Popups.frmImportICS.ErrorImportingICS;
@@ -190,12 +190,12 @@ namespace RenbeRix.UserControls.Popups
             this.ViewState["Uploaded"] = true.ToString();
         }
 
-        private bool ImportICS(List<ZallaLio.Config.Calendaring.VCalendar> vcals)
+        private bool ImportICS(List<EvbeDex.Standards.Calendaring.VCalendar> vcals)
         {
             // Attempt to read the ics file into a VCalendar
             try
             {
-                ZallaLio.Config.Calendaring.VCalendar vcal = ZallaLio.Config.Calendaring.VCalendar.Parse(System.Text.Encoding.GetEncoding(RenbeRix.HelperClasses.Users.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).TextEncoding).GetString(Uploader.Content));
+                EvbeDex.Standards.Calendaring.VCalendar vcal = EvbeDex.Standards.Calendaring.VCalendar.Parse(System.Text.Encoding.GetEncoding(RenbeRix.HelperClasses.Users.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).TextEncoding).GetString(Uploader.Content));
                 if (vcal.EventList.Count == 0)
                 {
                     ResultFailure = RenbeRix.HelperClasses.Strings.UserControls.Popups.frmImportICS.ErrorImportingICS;
@@ -203,7 +203,7 @@ namespace RenbeRix.UserControls.Popups
                 }
 
                 HashSet<string> uids = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
-                foreach (ZallaLio.Config.Calendaring.CalendarEvent calendarEvent in vcal.EventList)
+                foreach (EvbeDex.Standards.Calendaring.Event calendarEvent in vcal.EventList)
                 {
                     if (calendarEvent.UID.IsNullOrEmpty())
                     {
@@ -222,13 +222,13 @@ namespace RenbeRix.UserControls.Popups
 
                 foreach (string uid in uids)
                 {
-                    ZallaLio.Config.Calendaring.VCalendar newcal = new ZallaLio.Config.Calendaring.VCalendar
+                    EvbeDex.Standards.Calendaring.VCalendar newcal = new EvbeDex.Standards.Calendaring.VCalendar
                     {
                         Method = vcal.Method
                     };
                     newcal.CopyTimeZoneDataIfMissing(vcal);
 
-                    foreach (ZallaLio.Config.Calendaring.CalendarEvent @event in vcal.EventList)
+                    foreach (EvbeDex.Standards.Calendaring.Event @event in vcal.EventList)
                     {
                         if (@event.UID == uid)
                         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace EvbeDex.Common.Text
 {
@@ -8,6 +9,19 @@ namespace EvbeDex.Common.Text
     /// </summary>
     public static class EmailParser
     {
+        private static readonly Regex AddressPattern = new Regex(@"[A-Za-z0-9!#$%&'*+/=?^_`{|}~.-]+@[A-Za-z0-9-]+(?:\.[A-Za-z0-9-]+)+");
+
+        /// <summary>
+        /// Every e-mail address found anywhere in the text (such as a whole header line), in order.
+        /// </summary>
+        public static List<string> GetEmailAddressesWithRegex(string text)
+        {
+            var result = new List<string>();
+            foreach (Match match in AddressPattern.Matches(text ?? string.Empty))
+                result.Add(match.Value);
+            return result;
+        }
+
         /// <summary>
         /// The bare address of one header value; throws FormatException when it holds no
         /// address (no '@').

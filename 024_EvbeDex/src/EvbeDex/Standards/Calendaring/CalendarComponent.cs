@@ -25,7 +25,9 @@ namespace EvbeDex.Standards.Calendaring
         public DateTimeZone Created = new DateTimeZone(DateTime.MinValue, "LOCAL");
         public DateTimeZone LastModified = new DateTimeZone(DateTime.MinValue, "LOCAL");
         public DateTimeZone DateStart = new DateTimeZone(DateTime.MinValue, "LOCAL");
-        public RecurrenceRule RRule;
+        public RecurringRule RRule = new RecurringRule();
+        public DateTimeZone TimeStamp = new DateTimeZone(DateTime.MinValue, "UTC");
+        public Attendee OrganizedBy = new Attendee();
         public Alarms AlarmList = new Alarms();
 
         protected abstract string ComponentName { get; }
@@ -80,6 +82,34 @@ namespace EvbeDex.Standards.Calendaring
             return times.Length > 0 ? times[0] : DateTime.MinValue;
         }
 
+        /// <summary>
+        /// The first alarm time between start and end (times moved by bias as in
+        /// GetAllAlertsInRange), or DateTime.MinValue.
+        /// </summary>
+        public DateTime GetAlertsInRange(DateTime start, DateTime end, VCalendar calendar, TimeSpan bias)
+        {
+            DateTime[] times = GetAllAlertsInRange(start, end, calendar, bias, false);
+            return times.Length > 0 ? times[0] : DateTime.MinValue;
+        }
+
+        public DateTime GetAlertsInRange(DateTime start, DateTime end, VCalendar calendar)
+        {
+            return GetNextAlertInRange(start, end, calendar);
+        }
+
+        /// <summary>
+        /// Sets the start to a copy of value: a date-time when hasTime, else a date (all day).
+        /// </summary>
+        public void SetDateStart(DateTimeZone value, bool hasTime)
+        {
+            DateStart = Copy(value, hasTime);
+        }
+
+        protected static DateTimeZone Copy(DateTimeZone value, bool hasTime)
+        {
+            return new DateTimeZone(value.Date, value.TimeZone) { IsDateOnly = !hasTime };
+        }
+
         internal virtual void Read(ContentLine line)
         {
             switch (line.Name)
@@ -97,8 +127,42 @@ namespace EvbeDex.Standards.Calendaring
                 case "CREATED": Created = line.ToDateTimeZone(); break;
                 case "LAST-MODIFIED": LastModified = line.ToDateTimeZone(); break;
                 case "DTSTART": DateStart = line.ToDateTimeZone(); break;
-                case "RRULE": RRule = RecurrenceRule.Parse(line.Value); break;
+                case "RRULE": RRule = RecurringRule.Parse(line.Value); break;
+                case "DTSTAMP": TimeStamp = line.ToDateTimeZone(); break;
+                case "ORGANIZER": OrganizedBy = ReadAttendee(line); break;
             }
+        }
+
+        internal static Attendee ReadAttendee(ContentLine line)
+        {
+            Attendee attendee = new Attendee(line.Value.Trim());
+            string value;
+            if (line.Parameters.TryGetValue("CN", out value))
+                attendee.CommonName = value;
+            RoleTypes role;
+            if (line.Parameters.TryGetValue("ROLE", out value) && Enum.TryParse(value.Replace('-', '_'), true, out role))
+                attendee.Role = role;
+            if (line.Parameters.TryGetValue("PARTSTAT", out value))
+                attendee.ParticipationStatus = value;
+            if (line.Parameters.TryGetValue("RSVP", out value))
+                attendee.Rsvp = value;
+            return attendee;
+        }
+
+        protected static void WriteAttendee(StringBuilder sb, string name, Attendee attendee)
+        {
+            if (attendee == null || string.IsNullOrEmpty(attendee.Address))
+                return;
+            StringBuilder line = new StringBuilder(name);
+            if (!string.IsNullOrEmpty(attendee.CommonName))
+                line.Append(";CN=\"").Append(attendee.CommonName.Replace("\"", "")).Append('"');
+            if (name == "ATTENDEE")
+                line.Append(";ROLE=").Append(attendee.Role.ToString().Replace('_', '-'));
+            if (!string.IsNullOrEmpty(attendee.ParticipationStatus))
+                line.Append(";PARTSTAT=").Append(attendee.ParticipationStatus.ToUpperInvariant());
+            if (!string.IsNullOrEmpty(attendee.Rsvp))
+                line.Append(";RSVP=").Append(attendee.Rsvp.ToUpperInvariant());
+            ContentLine.Write(sb, line.Append(':').Append(attendee.Address).ToString());
         }
 
         internal static void ReadAlarm(Alarm alarm, ContentLine line)
@@ -149,6 +213,8 @@ namespace EvbeDex.Standards.Calendaring
             WriteDate(sb, "CREATED", Created);
             WriteDate(sb, "LAST-MODIFIED", LastModified);
             WriteDate(sb, "DTSTART", DateStart);
+            WriteDate(sb, "DTSTAMP", TimeStamp);
+            WriteAttendee(sb, "ORGANIZER", OrganizedBy);
             if (RRule != null && RRule.ToString().Length > 0)
                 ContentLine.Write(sb, "RRULE:" + RRule);
             WriteProperties(sb);

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Text;
+using EvbeDex.Common.TimeZone;
 
 namespace EvbeDex.Standards.Calendaring
 {
@@ -9,7 +13,117 @@ namespace EvbeDex.Standards.Calendaring
     [Serializable]
     public class Event : CalendarComponent
     {
+        private static readonly string[] BusyNames = { "FREE", "BUSY", "OOF", "TENTATIVE" };
+
         public DateTimeZone DateEnd = new DateTimeZone(DateTime.MinValue, "LOCAL");
+        public List<Attendee> AttendeeList = new List<Attendee>();
+        public Transparencies Transparent = Transparencies.Opaque;
+        public BusyStatus Busy = BusyStatus.Busy;
+        public bool XMicrosoftCdoAllDayEvent;
+        public int Sequence;
+        public int Priority;
+        public EventStatus Status = EventStatus.None;
+        public DateTimeZone[] ExcludedDates = new DateTimeZone[0];
+
+        /// <summary>
+        /// DTEND minus DTSTART, or zero without an end.
+        /// </summary>
+        public TimeSpan Duration
+        {
+            get { return DateEnd.IsSet && DateStart.IsSet ? DateEnd.Date - DateStart.Date : TimeSpan.Zero; }
+        }
+
+        /// <summary>
+        /// The attendees' addresses, comma separated.
+        /// </summary>
+        public string AttendeeCsv
+        {
+            get { return string.Join(",", AttendeeList.Select(a => a.Address)); }
+        }
+
+        /// <summary>
+        /// Each alarm's action followed by the addresses it notifies, comma separated.
+        /// </summary>
+        public string AlarmCsv
+        {
+            get { return string.Join(",", AlarmList.SelectMany(a => new[] { a.Action ?? "DISPLAY" }.Concat(a.AttendeeList.Select(t => t.Address)))); }
+        }
+
+        /// <summary>
+        /// FREQ of the rule as a word ("Daily"... or "None").
+        /// </summary>
+        public string RecurringFrequency
+        {
+            get { return RRule.Frequency.ToString(); }
+        }
+
+        /// <summary>
+        /// The offset of the first alarm that is set relative to the event (negative before it),
+        /// or zero.
+        /// </summary>
+        public TimeSpan ReminderTimeSpan
+        {
+            get
+            {
+                Alarm alarm = AlarmList.FirstOrDefault(a => a.Trigger != null && !a.Trigger.Absolute.HasValue);
+                return alarm == null ? TimeSpan.Zero : alarm.Trigger.Relative;
+            }
+        }
+
+        public void SetDateEnd(DateTimeZone value, bool hasTime)
+        {
+            DateEnd = Copy(value, hasTime);
+        }
+
+        public bool IsAllDay()
+        {
+            return XMicrosoftCdoAllDayEvent || DateStart.IsDateOnly;
+        }
+
+        /// <summary>
+        /// What to add to a UTC time of this event to have it in the zone of the index at that
+        /// time; nothing for a local or zoned event, which is used as written.
+        /// </summary>
+        public TimeSpan GetBias(DateTime date, int timeZoneIndex)
+        {
+            if (!DateStart.IsUtc)
+                return TimeSpan.Zero;
+            EvbeDex.Common.TimeZone.TimeZoneInfo zone = TimeZoneImporter.GetValidTimeZone(timeZoneIndex, true);
+            return zone.ConvertFromUtc(date) - date;
+        }
+
+        /// <summary>
+        /// The starts (in the zone of the index) of the occurrences that overlap start..end,
+        /// excluded dates (EXDATE) left out. A UTC event repeats in UTC, each occurrence moved
+        /// by the zone's offset at its time.
+        /// </summary>
+        public DateTime[] DatesInRange(DateTime start, DateTime end, VCalendar calendar, int timeZoneIndex)
+        {
+            return DatesInRange(start, end, d => d.Add(GetBias(d, timeZoneIndex)));
+        }
+
+        /// <summary>
+        /// As above, a UTC event moved by bias into the user's local time.
+        /// </summary>
+        public DateTime[] DatesInRange(DateTime start, DateTime end, VCalendar calendar, TimeSpan bias)
+        {
+            return DatesInRange(start, end, d => DateStart.IsUtc ? d.Add(bias) : d);
+        }
+
+        private DateTime[] DatesInRange(DateTime start, DateTime end, Func<DateTime, DateTime> toLocal)
+        {
+            if (!DateStart.IsSet)
+                return new DateTime[0];
+            TimeSpan duration = Duration;
+            HashSet<DateTime> excluded = new HashSet<DateTime>(ExcludedDates.Where(d => d.IsSet).Select(d => d.Date));
+            // An occurrence's local start differs from its written start by at most a day.
+            DateTime last = end < DateTime.MaxValue.AddDays(-1) ? end.AddDays(1) : end;
+            return RRule.GetOccurrences(DateStart.Date, last)
+                .Where(d => !excluded.Contains(d) && !excluded.Contains(d.Date))
+                .Select(toLocal)
+                .Where(d => d <= end && d.Add(duration) >= start)
+                .ToArray();
+        }
 
         protected override string ComponentName
         {
@@ -23,15 +137,55 @@ namespace EvbeDex.Standards.Calendaring
 
         internal override void Read(ContentLine line)
         {
-            if (line.Name == "DTEND")
-                DateEnd = line.ToDateTimeZone();
-            else
-                base.Read(line);
+            switch (line.Name)
+            {
+                case "DTEND": DateEnd = line.ToDateTimeZone(); break;
+                case "ATTENDEE": AttendeeList.Add(ReadAttendee(line)); break;
+                case "SEQUENCE": int.TryParse(line.Value.Trim(), out Sequence); break;
+                case "PRIORITY": int.TryParse(line.Value.Trim(), out Priority); break;
+                case "X-MICROSOFT-CDO-ALLDAYEVENT": XMicrosoftCdoAllDayEvent = line.Value.Trim().Equals("TRUE", StringComparison.OrdinalIgnoreCase); break;
+                case "EXDATE":
+                    List<DateTimeZone> dates = new List<DateTimeZone>(ExcludedDates);
+                    foreach (string value in line.Value.Split(','))
+                    {
+                        ContentLine one = new ContentLine { Name = line.Name, Parameters = line.Parameters, Value = value };
+                        if (one.ToDateTimeZone().IsSet)
+                            dates.Add(one.ToDateTimeZone());
+                    }
+                    ExcludedDates = dates.ToArray();
+                    break;
+                case "STATUS":
+                    Status = Todo.StatusNames.FirstOrDefault(p => p.Value.Equals(line.Value.Trim(), StringComparison.OrdinalIgnoreCase)).Key;
+                    break;
+                case "TRANSP":
+                    Transparent = line.Value.Trim().Equals("TRANSPARENT", StringComparison.OrdinalIgnoreCase) ? Transparencies.Transparent : Transparencies.Opaque;
+                    break;
+                case "X-MICROSOFT-CDO-BUSYSTATUS":
+                    int busy = Array.IndexOf(BusyNames, line.Value.Trim().ToUpperInvariant());
+                    if (busy >= 0)
+                        Busy = (BusyStatus)busy;
+                    break;
+                default: base.Read(line); break;
+            }
         }
 
         protected override void WriteProperties(StringBuilder sb)
         {
             WriteDate(sb, "DTEND", DateEnd);
+            ContentLine.Write(sb, "TRANSP:" + Transparent.ToString().ToUpperInvariant());
+            ContentLine.Write(sb, "X-MICROSOFT-CDO-BUSYSTATUS:" + BusyNames[(int)Busy]);
+            if (XMicrosoftCdoAllDayEvent)
+                ContentLine.Write(sb, "X-MICROSOFT-CDO-ALLDAYEVENT:TRUE");
+            ContentLine.Write(sb, "SEQUENCE:" + Sequence.ToString(CultureInfo.InvariantCulture));
+            if (Priority != 0)
+                ContentLine.Write(sb, "PRIORITY:" + Priority.ToString(CultureInfo.InvariantCulture));
+            string status;
+            if (Todo.StatusNames.TryGetValue(Status, out status))
+                ContentLine.Write(sb, "STATUS:" + status);
+            foreach (DateTimeZone excluded in ExcludedDates)
+                WriteDate(sb, "EXDATE", excluded);
+            foreach (Attendee attendee in AttendeeList)
+                WriteAttendee(sb, "ATTENDEE", attendee);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace EvbeDex.Standards.Calendaring
     [Serializable]
     public class Todo : CalendarComponent
     {
-        private static readonly Dictionary<EventStatus, string> StatusNames = new Dictionary<EventStatus, string>
+        internal static readonly Dictionary<EventStatus, string> StatusNames = new Dictionary<EventStatus, string>
         {
             { EventStatus.NotStarted, "NEEDS-ACTION" },
             { EventStatus.InProgress, "IN-PROCESS" },
@@ -27,6 +27,18 @@ namespace EvbeDex.Standards.Calendaring
         public int PercentComplete;
         public int Priority;
         public EventStatus Status = EventStatus.None;
+        public DateTimeZone Completed = new DateTimeZone(DateTime.MinValue, "UTC");
+        public string URL = "";
+
+        public bool ContainsDueDate
+        {
+            get { return Due.IsSet; }
+        }
+
+        public void SetDue(DateTimeZone value, bool hasTime)
+        {
+            Due = Copy(value, hasTime);
+        }
 
         protected override string ComponentName
         {
@@ -43,6 +55,8 @@ namespace EvbeDex.Standards.Calendaring
             switch (line.Name)
             {
                 case "DUE": Due = line.ToDateTimeZone(); break;
+                case "COMPLETED": Completed = line.ToDateTimeZone(); break;
+                case "URL": URL = line.Value.Trim(); break;
                 case "PERCENT-COMPLETE": int.TryParse(line.Value.Trim(), out PercentComplete); break;
                 case "PRIORITY": int.TryParse(line.Value.Trim(), out Priority); break;
                 case "STATUS":
@@ -60,6 +74,9 @@ namespace EvbeDex.Standards.Calendaring
         protected override void WriteProperties(StringBuilder sb)
         {
             WriteDate(sb, "DUE", Due);
+            WriteDate(sb, "COMPLETED", Completed);
+            if (URL.Length > 0)
+                ContentLine.Write(sb, "URL:" + URL);
             ContentLine.Write(sb, "PERCENT-COMPLETE:" + PercentComplete.ToString(CultureInfo.InvariantCulture));
             ContentLine.Write(sb, "PRIORITY:" + Priority.ToString(CultureInfo.InvariantCulture));
             string status;

@@ -6,7 +6,8 @@ namespace EvbeDex.Standards.Calendaring
 {
     /// <summary>
     /// An iCalendar object (RFC 5545): its method, events and tasks with their alarms.
-    /// Other components (time zones, journals) are passed over when reading.
+    /// Other components (time zones, journals) are passed over when reading; time zones in
+    /// TimeZoneList are written.
     /// </summary>
     [Serializable]
     public class VCalendar
@@ -14,6 +15,7 @@ namespace EvbeDex.Standards.Calendaring
         public MethodTypes Method = MethodTypes.NONE;
         public List<Event> EventList = new List<Event>();
         public List<Todo> TodoList = new List<Todo>();
+        public List<VTimeZone> TimeZoneList = new List<VTimeZone>();
 
         public static VCalendar Parse(string text)
         {
@@ -73,6 +75,14 @@ namespace EvbeDex.Standards.Calendaring
             return date.ToLocal(bias);
         }
 
+        /// <summary>
+        /// The calendar's first event, or null when it has none.
+        /// </summary>
+        public Event GetMainEvent()
+        {
+            return EventList.Count > 0 ? EventList[0] : null;
+        }
+
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder();
@@ -81,6 +91,8 @@ namespace EvbeDex.Standards.Calendaring
             ContentLine.Write(sb, "PRODID:-//EvbeDex//ZallaLio//EN");
             if (Method != MethodTypes.NONE)
                 ContentLine.Write(sb, "METHOD:" + Method);
+            foreach (VTimeZone timeZone in TimeZoneList)
+                timeZone.Write(sb);
             foreach (Event ev in EventList)
                 ev.Write(sb);
             foreach (Todo todo in TodoList)

@@ -1,0 +1,97 @@
+using System.IO;
+using System.Linq;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Remoting
+{
+    [Collection("Servers")]
+    public class MailUserSettingsTests
+    {
+        private readonly ServerStore store;
+        private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
+
+        public MailUserSettingsTests(ServerStore store)
+        {
+            this.store = store;
+        }
+
+        [Fact]
+        public void ForwardListIsKeptWithItsOptions()
+        {
+            string email = "carol@" + ServerStore.Domain;
+            Mail mail = new Mail();
+            try
+            {
+                mail.SetForwardList(session, email, new MailboxForwardList(new[] { "far@remote.test" }, true, "high"));
+
+                MailboxForwardList back = mail.GetForwardList(session, email);
+
+                Assert.Equal(new[] { "far@remote.test" }, back.ForwardList);
+                Assert.True(back.DeleteOnForward);
+                Assert.Equal("high", back.spamForwardOption);
+            }
+            finally
+            {
+                mail.SetForwardList(session, email, new MailboxForwardList(new string[0], false, "none"));
+            }
+        }
+
+        [Fact]
+        public void CategoriesAndSignaturesAreReadBackFromTheUsersFile()
+        {
+            string email = "ivy@" + ServerStore.Domain;
+            Mail mail = new Mail();
+            var signature = new global::ZallaLio.Config.Signatures.SignatureConfig { name = "work", text = "Ivy" };
+            try
+            {
+                mail.SetUsersCategories(session, email, new[] { "Work", "Home" });
+                mail.AddUserSignature(session, email, signature);
+
+                User stored;
+                Assert.True(store.Mailman.GetUser(email, out stored));
+                var reloaded = new User(stored.MailboxPath, "ivy", ServerStore.Domain);
+                reloaded.Load();
+
+                Assert.Equal(new[] { "Work", "Home" }, reloaded.contactCategories);
+                Assert.Equal("Ivy", reloaded.signatureCollection.GetSignature(signature.guid).text);
+            }
+            finally
+            {
+                mail.SetUsersCategories(session, email, new string[0]);
+                mail.RemoveUsersSignature(session, email, signature.guid);
+            }
+        }
+
+        [Fact]
+        public void SendMessageLeavesHeaderAndMessageInTheSpool()
+        {
+            string spool = store.Mailman.settings.PathSettings.spoolPath;
+            string to = "usersettings-spool@remote.test";
+            string text = "From: alice@" + ServerStore.Domain + "\r\nTo: " + to + "\r\nSubject: hi\r\n\r\nbody\r\n";
+
+            new Mail().SendMessage(session, "alice@" + ServerStore.Domain, new[] { to }, text);
+
+            string hdr = Directory.GetFiles(spool, "*.hdr", SearchOption.AllDirectories)
+                .FirstOrDefault(f => File.ReadAllText(f).Contains(to));
+            try
+            {
+                Assert.NotNull(hdr);
+                string[] lines = File.ReadAllLines(hdr);
+                Assert.Equal("alice@" + ServerStore.Domain, lines[1]);
+                Assert.Equal("auth: alice@" + ServerStore.Domain, lines[3]);
+                Assert.Equal(text, File.ReadAllText(Path.ChangeExtension(hdr, ".eml")));
+            }
+            finally
+            {
+                if (hdr != null)
+                {
+                    File.Delete(hdr);
+                    File.Delete(Path.ChangeExtension(hdr, ".eml"));
+                }
+            }
+        }
+    }
+}
