@@ -3774,6 +3774,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						writer.WriteStartElement("KillListItem");
 						writer.WriteElementString("description", item.Description);
 						writer.WriteElementString("compareStr", item.CompareStr);
+						writer.WriteElementString("comparisonType", item.ComparisonType.ToString());
 						writer.WriteEndElement();
 					}
 

@@ -44,6 +44,18 @@ namespace EvbeDex.ZallaLio.MailStore
 			return null;
 		}
 
+		public void Add(CustomUserGroup group)
+		{
+			lock (customUserGroups)
+				customUserGroups.Add(group);
+		}
+
+		public void Remove(string guid)
+		{
+			lock (customUserGroups)
+				customUserGroups.RemoveAll(g => string.Equals(guid, g.Guid, StringComparison.OrdinalIgnoreCase));
+		}
+
 		/// <summary>
 		/// Adds the custom groups of a userGroups.xml file.
 		/// </summary>

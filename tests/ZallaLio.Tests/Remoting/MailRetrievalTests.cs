@@ -1,0 +1,45 @@
+using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.Tests.Servers;
+using global::ZallaLio.Config.PopRetrieval;
+using Xunit;
+
+namespace ZallaLio.Tests.Remoting
+{
+    [Collection("Servers")]
+    public class MailRetrievalTests
+    {
+        private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
+
+        public MailRetrievalTests(ServerStore store)
+        {
+        }
+
+        [Fact]
+        public void AddedPopAccountIsStoredAndCountedForItsDomain()
+        {
+            Mail mail = new Mail();
+            string email = "paul@" + ServerStore.Domain;
+            PopAccountConfig account = new PopAccountConfig();
+            account.ServerAddress = "127.0.0.1";
+            account.ServerPort = 110;
+            account.Username = "paul";
+            account.Password = "secret";
+            account.Guid = "";
+            mail.AddUserPopAccount(session, email, account);
+            try
+            {
+                PopAccountConfig[] accounts = mail.GetUsersPopAccounts(session, email);
+                Assert.Single(accounts);
+                Assert.NotEqual("", accounts[0].Guid);
+                Assert.Equal("127.0.0.1", mail.GetUsersPopAccount(session, email, accounts[0].Guid).ServerAddress);
+                Assert.Equal(1, mail.GetPopRetrievalCountForDomain(session, ServerStore.Domain));
+            }
+            finally
+            {
+                mail.RemoveUsersPopAccount(session, email, mail.GetUsersPopAccounts(session, email)[0].Guid);
+            }
+            Assert.Empty(mail.GetUsersPopAccounts(session, email));
+            Assert.Equal(0, mail.GetPopRetrievalCountForDomain(session, ServerStore.Domain));
+        }
+    }
+}
