@@ -12,7 +12,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void AddUserAlertProfile(string sessionStr, string email, AlertProfile profile)
         {
             CheckSession(sessionStr);
-            User user = AlertsGetUser(email);
+            User user = GetUser(email);
             user.Settings.alertProfiles.Add(profile);
             user.Save();
         }
@@ -20,7 +20,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void UpdateUserAlertProfile(string sessionStr, string email, AlertProfile profile)
         {
             CheckSession(sessionStr);
-            User user = AlertsGetUser(email);
+            User user = GetUser(email);
             AlertsReplaceProfile(user.Settings.alertProfiles, profile);
             user.Save();
         }
@@ -28,7 +28,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void RemoveUserAlertProfile(string sessionStr, string email, string profileGuid)
         {
             CheckSession(sessionStr);
-            User user = AlertsGetUser(email);
+            User user = GetUser(email);
             user.Settings.alertProfiles.RemoveAll(p => AlertsSameGuid(p.Uid, profileGuid));
             user.Save();
         }
@@ -36,13 +36,13 @@ namespace EvbeDex.ZallaLio.Remoting
         public List<AlertProfile> GetUserAlertProfiles(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            return new List<AlertProfile>(AlertsGetUser(email).Settings.alertProfiles);
+            return new List<AlertProfile>(GetUser(email).Settings.alertProfiles);
         }
 
         public AlertProfile GetUserAlertProfile(string sessionStr, string email, string profileGuid)
         {
             CheckSession(sessionStr);
-            return AlertsGetUser(email).Settings.alertProfiles.Find(p => AlertsSameGuid(p.Uid, profileGuid));
+            return GetUser(email).Settings.alertProfiles.Find(p => AlertsSameGuid(p.Uid, profileGuid));
         }
 
         public void AddDomainAlertProfile(string sessionStr, string domain, AlertProfile profile)
@@ -211,13 +211,13 @@ namespace EvbeDex.ZallaLio.Remoting
         public List<string> GetUsersEventGroups(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            return new List<string>(AlertsGetUser(email).Settings.eventGroups);
+            return new List<string>(GetUser(email).Settings.eventGroups);
         }
 
         public void SetUsersEventGroups(string sessionStr, string email, List<string> eventGroups)
         {
             CheckSession(sessionStr);
-            User user = AlertsGetUser(email);
+            User user = GetUser(email);
             user.Settings.eventGroups = new List<string>(eventGroups);
             user.Save();
         }
@@ -256,13 +256,13 @@ namespace EvbeDex.ZallaLio.Remoting
         public List<PopupAlertItem> GetUsersPopupAlerts(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            return new List<PopupAlertItem>(AlertsGetUser(email).Settings.popupAlerts);
+            return new List<PopupAlertItem>(GetUser(email).Settings.popupAlerts);
         }
 
         public void SetUsersPopupAlerts(string sessionStr, string email, List<PopupAlertItem> popupAlerts)
         {
             CheckSession(sessionStr);
-            User user = AlertsGetUser(email);
+            User user = GetUser(email);
             user.Settings.popupAlerts = new List<PopupAlertItem>(popupAlerts);
             user.Save();
         }
@@ -326,13 +326,6 @@ namespace EvbeDex.ZallaLio.Remoting
 
         #endregion
 
-        private static User AlertsGetUser(string email)
-        {
-            User user;
-            if (!mailman.GetUser(email, out user))
-                throw new ArgumentException("User not found: " + email);
-            return user;
-        }
 
         private static bool AlertsSameGuid(string a, string b)
         {

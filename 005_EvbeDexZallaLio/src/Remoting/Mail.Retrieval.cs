@@ -27,19 +27,19 @@ namespace EvbeDex.ZallaLio.Remoting
         public PopAccountConfig[] GetUsersPopAccounts(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            return RetrievalGetUser(email).popAccountCollection.PopAccounts;
+            return GetUser(email).popAccountCollection.PopAccounts;
         }
 
         public PopAccountConfig GetUsersPopAccount(string sessionStr, string email, string guid)
         {
             CheckSession(sessionStr);
-            return RetrievalGetUser(email).popAccountCollection.GetPopAccount(guid);
+            return GetUser(email).popAccountCollection.GetPopAccount(guid);
         }
 
         public void AddUserPopAccount(string sessionStr, string email, PopAccountConfig popAccount)
         {
             CheckSession(sessionStr);
-            User user = RetrievalGetUser(email);
+            User user = GetUser(email);
             user.popAccountCollection.AddPopAccount(popAccount);
             RetrievalSavePop(email, user);
         }
@@ -47,7 +47,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void UpdateUserPopAccount(string sessionStr, string email, PopAccountConfig popAccount)
         {
             CheckSession(sessionStr);
-            User user = RetrievalGetUser(email);
+            User user = GetUser(email);
             user.popAccountCollection.UpdatePopAccount(popAccount);
             RetrievalSavePop(email, user);
         }
@@ -55,7 +55,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void RemoveUsersPopAccount(string sessionStr, string email, string popAccountGuid)
         {
             CheckSession(sessionStr);
-            User user = RetrievalGetUser(email);
+            User user = GetUser(email);
             user.popAccountCollection.RemovePopAccount(popAccountGuid);
             RetrievalSavePop(email, user);
         }
@@ -100,19 +100,19 @@ namespace EvbeDex.ZallaLio.Remoting
         public ImapAccountConfig[] GetUsersImapAccounts(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            return RetrievalGetUser(email).imapAccountCollection.IMAPAccounts;
+            return GetUser(email).imapAccountCollection.IMAPAccounts;
         }
 
         public ImapAccountConfig GetUsersImapAccount(string sessionStr, string email, string guid)
         {
             CheckSession(sessionStr);
-            return RetrievalGetUser(email).imapAccountCollection.GetImapAccount(guid);
+            return GetUser(email).imapAccountCollection.GetImapAccount(guid);
         }
 
         public void AddUserImapAccount(string sessionStr, string email, ImapAccountConfig imapAccount)
         {
             CheckSession(sessionStr);
-            User user = RetrievalGetUser(email);
+            User user = GetUser(email);
             user.imapAccountCollection.AddImapAccount(imapAccount);
             RetrievalSaveImap(email, user);
         }
@@ -120,7 +120,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void UpdateUserImapAccount(string sessionStr, string email, ImapAccountConfig imapAccount)
         {
             CheckSession(sessionStr);
-            User user = RetrievalGetUser(email);
+            User user = GetUser(email);
             user.imapAccountCollection.UpdateImapAccount(imapAccount);
             RetrievalSaveImap(email, user);
         }
@@ -128,7 +128,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void RemoveUsersImapAccount(string sessionStr, string email, string popAccountGuid)
         {
             CheckSession(sessionStr);
-            User user = RetrievalGetUser(email);
+            User user = GetUser(email);
             user.imapAccountCollection.RemoveImapAccount(popAccountGuid);
             RetrievalSaveImap(email, user);
         }
@@ -173,19 +173,19 @@ namespace EvbeDex.ZallaLio.Remoting
         public SmtpAccountConfig[] GetUsersSmtpAccounts(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            return RetrievalGetUser(email).smtpAccountCollection.SmtpAccounts;
+            return GetUser(email).smtpAccountCollection.SmtpAccounts;
         }
 
         public SmtpAccountConfig GetUsersSmtpAccount(string sessionStr, string email, string guid)
         {
             CheckSession(sessionStr);
-            return RetrievalGetUser(email).smtpAccountCollection.GetSmtpAccount(guid);
+            return GetUser(email).smtpAccountCollection.GetSmtpAccount(guid);
         }
 
         public void AddUserSmtpAccount(string sessionStr, string email, SmtpAccountConfig smtpAccount)
         {
             CheckSession(sessionStr);
-            User user = RetrievalGetUser(email);
+            User user = GetUser(email);
             user.smtpAccountCollection.AddSmtpAccount(smtpAccount);
             user.Save();
         }
@@ -193,7 +193,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void UpdateUserSmtpAccount(string sessionStr, string email, SmtpAccountConfig smtpAccount)
         {
             CheckSession(sessionStr);
-            User user = RetrievalGetUser(email);
+            User user = GetUser(email);
             user.smtpAccountCollection.UpdateSmtpAccount(smtpAccount);
             user.Save();
         }
@@ -201,7 +201,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void RemoveUsersSmtpAccount(string sessionStr, string email, string smtpAccountGuid)
         {
             CheckSession(sessionStr);
-            User user = RetrievalGetUser(email);
+            User user = GetUser(email);
             user.smtpAccountCollection.RemoveSmtpAccount(smtpAccountGuid);
             user.Save();
         }
@@ -359,7 +359,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public MessageInfo[] SearchMappedMailbox(string sessionStr, string requestingUser, string folderOwner, string folderName, string[] searchArguments)
         {
             CheckSession(sessionStr);
-            User user = RetrievalGetUser(requestingUser);
+            User user = GetUser(requestingUser);
             foreach (global::ZallaLio.Config.Sharing.ShareConnector share in user.ShareConnectors)
             {
                 if (share.Type == global::ZallaLio.Config.Sharing.ShareType.Folder
@@ -434,13 +434,6 @@ namespace EvbeDex.ZallaLio.Remoting
             DnsManager.ClearCache();
         }
 
-        private static User RetrievalGetUser(string email)
-        {
-            User user;
-            if (!mailman.GetUser(email, out user))
-                throw new ArgumentException("User not found: " + email);
-            return user;
-        }
 
         /// <summary>
         /// Saves the user and lists its POP account count for the retrieval server.

@@ -105,7 +105,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void UpdateUser(string sessionStr, string email, UserData userData)
         {
             CheckSession(sessionStr);
-            User user = SessionGetUser(email);
+            User user = GetUser(email);
             user.Password = userData.password;
             user.contactInformation.Name.DisplayAs = userData.fullName;
             user.Security.isSystemAdmin = userData.securityFlags.IsSystemAdmin;
@@ -132,7 +132,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void SetPassword(string sessionStr, string email, string oldPassword, string newPassword)
         {
             CheckSession(sessionStr);
-            User user = SessionGetUser(email);
+            User user = GetUser(email);
             if (user.Password != oldPassword)
                 throw new ArgumentException("The old password is wrong.");
             if (user.LockPassword)
@@ -144,7 +144,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void SetSecurityLevel(string sessionStr, string email, SecurityFlagsData securityFlagsData)
         {
             CheckSession(sessionStr);
-            User user = SessionGetUser(email);
+            User user = GetUser(email);
             user.Security.isSystemAdmin = securityFlagsData.IsSystemAdmin;
             user.Security.isDomainAdmin = securityFlagsData.IsDomainAdmin;
             user.Save();
@@ -210,13 +210,6 @@ namespace EvbeDex.ZallaLio.Remoting
             return list.ToArray();
         }
 
-        private static User SessionGetUser(string email)
-        {
-            User user;
-            if (!mailman.GetUser(email, out user))
-                throw new ArgumentException("User not found: " + email);
-            return user;
-        }
 
         private static UserData SessionToUserData(User user, string domainName)
         {

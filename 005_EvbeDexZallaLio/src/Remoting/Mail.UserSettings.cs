@@ -89,14 +89,14 @@ namespace EvbeDex.ZallaLio.Remoting
         public MailboxForwardList GetForwardList(string sessionStr, string emailAddress)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(emailAddress);
+            User user = GetUser(emailAddress);
             return new MailboxForwardList(user.ForwardList, user.Settings.deleteMailOnForward, user.Settings.spamForwardOption);
         }
 
         public void SetForwardList(string sessionStr, string emailAddress, MailboxForwardList forwardList)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(emailAddress);
+            User user = GetUser(emailAddress);
             user.ForwardList = forwardList.ForwardList ?? new string[0];
             user.Settings.deleteMailOnForward = forwardList.DeleteOnForward;
             user.Settings.spamForwardOption = forwardList.spamForwardOption;
@@ -109,13 +109,13 @@ namespace EvbeDex.ZallaLio.Remoting
         public string[] GetUsersCategories(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            return UserSettingsGetUser(email).contactCategories;
+            return GetUser(email).contactCategories;
         }
 
         public void SetUsersCategories(string sessionStr, string email, string[] categories)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(email);
+            User user = GetUser(email);
             user.contactCategories = categories ?? new string[0];
             user.Save();
         }
@@ -128,7 +128,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public UserMailSettingsData GetUsersMailSettings(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(email);
+            User user = GetUser(email);
             MailSettings settings = user.Settings;
             UserMailSettingsData data = new UserMailSettingsData();
             foreach (FieldInfo field in typeof(UserMailSettingsData).GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -154,7 +154,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void SetUsersMailSettings(string sessionStr, string email, UserMailSettingsData settings)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(email);
+            User user = GetUser(email);
             MailSettings stored = user.Settings;
             foreach (FieldInfo field in typeof(UserMailSettingsData).GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
@@ -221,13 +221,13 @@ namespace EvbeDex.ZallaLio.Remoting
         public ContentFilterGroup[] GetUserContentFilters(string sessionStr, string emailAddress)
         {
             CheckSession(sessionStr);
-            return UserSettingsGetUser(emailAddress).Settings.contentFilterGroups;
+            return GetUser(emailAddress).Settings.contentFilterGroups;
         }
 
         public void SetUserContentFilters(string sessionStr, string emailAddress, ContentFilterGroup[] filterGroups)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(emailAddress);
+            User user = GetUser(emailAddress);
             user.Settings.contentFilterGroups = filterGroups ?? new ContentFilterGroup[0];
             user.Save();
         }
@@ -238,7 +238,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public global::ZallaLio.Config.UserSettings.AutoResponder GetUsersAutoResponseSettings(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(email);
+            User user = GetUser(email);
             AutoResponder ar = user.Settings.autoResponder;
             return new global::ZallaLio.Config.UserSettings.AutoResponder(user.Settings.useAutoResponse, ar.subject, ar.body, ar.ishtml, ar.restriction);
         }
@@ -246,7 +246,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void SetUsersAutoResponseSettings(string sessionStr, string email, global::ZallaLio.Config.UserSettings.AutoResponder responseData)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(email);
+            User user = GetUser(email);
             AutoResponder ar = new AutoResponder();
             ar.name = user.Settings.autoResponder.name;
             ar.subject = responseData.Subject;
@@ -314,7 +314,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public SignatureConfig[] GetUsersSignatures(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            return UserSettingsGetUser(email).signatureCollection.Signatures;
+            return GetUser(email).signatureCollection.Signatures;
         }
 
         /// <summary>
@@ -323,13 +323,13 @@ namespace EvbeDex.ZallaLio.Remoting
         public SignatureConfig GetUsersSignature(string sessionStr, string email, string guid)
         {
             CheckSession(sessionStr);
-            return UserSettingsGetUser(email).signatureCollection.GetSignature(guid);
+            return GetUser(email).signatureCollection.GetSignature(guid);
         }
 
         public void AddUserSignature(string sessionStr, string email, SignatureConfig signature)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(email);
+            User user = GetUser(email);
             user.signatureCollection.AddSignature(signature);
             user.Save();
         }
@@ -337,7 +337,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void UpdateUserSignature(string sessionStr, string email, SignatureConfig signature)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(email);
+            User user = GetUser(email);
             user.signatureCollection.UpdateSignature(signature);
             user.Save();
         }
@@ -345,7 +345,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void RemoveUsersSignature(string sessionStr, string email, string signatureGuid)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(email);
+            User user = GetUser(email);
             user.signatureCollection.RemoveSignature(signatureGuid);
             user.Save();
         }
@@ -353,24 +353,17 @@ namespace EvbeDex.ZallaLio.Remoting
         public SignatureMap[] GetUserSignatureMappings(string sessionStr, string emailAddress)
         {
             CheckSession(sessionStr);
-            return UserSettingsGetUser(emailAddress).signatureMappings;
+            return GetUser(emailAddress).signatureMappings;
         }
 
         public void SetUserSignatureMappings(string sessionStr, string emailAddress, SignatureMap[] signatureMappings)
         {
             CheckSession(sessionStr);
-            User user = UserSettingsGetUser(emailAddress);
+            User user = GetUser(emailAddress);
             user.signatureMappings = signatureMappings ?? new SignatureMap[0];
             user.Save();
         }
 
-        private static User UserSettingsGetUser(string emailAddress)
-        {
-            User user;
-            if (!mailman.GetUser(emailAddress, out user))
-                throw new ArgumentException("User not found: " + emailAddress);
-            return user;
-        }
 
         /// <summary>
         /// Writes the message and then its header file into the spool, the way EventHelper does;

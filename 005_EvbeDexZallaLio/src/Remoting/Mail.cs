@@ -190,6 +190,14 @@ namespace EvbeDex.ZallaLio.Remoting
             return domain;
         }
 
+        private static User GetUser(string email)
+        {
+            User user;
+            if (!mailman.GetUser(email, out user))
+                throw new ArgumentException("User not found: " + email);
+            return user;
+        }
+
         private static void CheckSession(string sessionStr)
         {
             if (!RemoteSecurity.IsSessionValid(sessionStr))
