@@ -6,6 +6,9 @@ using System.IO;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.Caching;
+using MessageData = ZallaLio.Config.Messages.MessageData;
+using MessagePartData = ZallaLio.Config.Messages.MessagePartData;
+using CalendarData = ZallaLio.Config.Calendaring.CalendarData;
 
 namespace RenbeRix
 {
@@ -144,7 +147,7 @@ namespace RenbeRix
 				// The key must match GetUsersCalendar exactly, including the time-zone index, or
 				// the entry is not removed. An empty calendar name is not mapped to "Default"
 				// here.
-				string key = domainName+userName+calendarName+"--UserCalendar--" + GetUsersMailSettings(USER, userName+"@"+domainName).TimeZoneIndex;
+				string key = domainName+userName+calendarName+"--UserCalendar--" + GetUsersMailSettings(USER, userName+"@"+domainName).timeZoneIndex;
 				cache.Remove(key);
 			}
 			catch{}
@@ -159,7 +162,7 @@ namespace RenbeRix
 			if (calendarName == "")
 				calendarName = "Default";
 
-			string key = domainName+userName+calendarName+"--UserCalendar--" + GetUsersMailSettings(USER, userName+"@"+domainName).TimeZoneIndex;
+			string key = domainName+userName+calendarName+"--UserCalendar--" + GetUsersMailSettings(USER, userName+"@"+domainName).timeZoneIndex;
 			object o = cache[key];
 			if (o != null)
 				return (CalendarData)o;
@@ -169,7 +172,7 @@ namespace RenbeRix
 
 		public static CalendarData UpdateUsersCalendar(UserData USER, string domainName, string userName, string calendarName)
 		{
-			string key = domainName+userName+calendarName+"--UserCalendar--" + GetUsersMailSettings(USER, userName+"@"+domainName).TimeZoneIndex;
+			string key = domainName+userName+calendarName+"--UserCalendar--" + GetUsersMailSettings(USER, userName+"@"+domainName).timeZoneIndex;
 			CalendarData cd = RemoteWrapper.GetCalendarEventsNonCached(USER, domainName, userName, calendarName);
 			cache.Insert(key, cd, null, DateTime.MaxValue, TimeSpan.FromMinutes(15));
 			return cd;

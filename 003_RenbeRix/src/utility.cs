@@ -11,6 +11,7 @@ using EvbeDex.Common;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses;
 using EvbeDex.Web;
+using MessagePartData = ZallaLio.Config.Messages.MessagePartData;
 
 namespace RenbeRix
 {
@@ -311,7 +312,7 @@ namespace RenbeRix
 			}
 			else if(part.encoding.ToLower().IndexOf("quoted") > -1)
 			{
-				return EvbeDex.Utility.TextConverter.GetBytesFromQP(part.text, part.charSet);
+				return MessagePartData.GetBytesFromQP(part.text, part.charSet);
 			}
 
 			// Unknown or invalid charset names leave the system default encoding in place.
@@ -569,8 +570,8 @@ namespace RenbeRix
 			else if (s.IndexOf("digestseparator") > -1) return MailListFileType.DigestSeparator;
 			else if (s.IndexOf("header") > -1) return MailListFileType.Header;
 			else if (s.IndexOf("footer") > -1) return MailListFileType.Footer;
-			else if (s.IndexOf("help") > -1) return MailListFileType.Help;
-			else if (s.IndexOf("subscribe") > -1) return MailListFileType.Subscribe;
+			else if (s.IndexOf("help") > -1) return MailListFileType.HelpResponse;
+			else if (s.IndexOf("subscribe") > -1) return MailListFileType.SubscribeResponse;
 			else throw new Exception("Invalid MailListFileType: " + s);
 		}
 

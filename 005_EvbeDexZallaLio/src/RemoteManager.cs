@@ -28,6 +28,8 @@ namespace EvbeDex.ZallaLio
 
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(Servers), "Servers", WellKnownObjectMode.Singleton);
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(RemoteSpool), "Spool", WellKnownObjectMode.Singleton);
+            RemotingConfiguration.RegisterWellKnownServiceType(typeof(Mail), "Mail", WellKnownObjectMode.Singleton);
+            RemotingConfiguration.RegisterWellKnownServiceType(typeof(FileReceiver), "FileReceiver", WellKnownObjectMode.Singleton);
         }
 
         private static BinaryServerFormatterSinkProvider FullFormatter()

@@ -8,7 +8,7 @@ using ZallaLio.Config.MailingLists;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
-    public class RemoteMail
+    public partial class RemoteMail
     {
         /// <summary>
         /// Starts as the loopback address, and the static constructor replaces it with the host's

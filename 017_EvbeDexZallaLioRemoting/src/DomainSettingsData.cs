@@ -20,6 +20,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		public int imapPort;
 		public int LDAP_Port;
 		public int maxSize;
+		public int maxMailboxSize;
 		public int maxUsers;
 		public int maxAliases;
 		public int maxLists;

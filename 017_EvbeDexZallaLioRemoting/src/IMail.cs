@@ -11,7 +11,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	/// or ipc://ZallaLio/Mail. Login gives the session string (in UserData) that most calls
 	/// take first.
 	/// </summary>
-	public interface IMail
+	public partial interface IMail
 	{
 		void AddUser(string sessionStr, string domainName, UserData userData);
 		SystemAdminQuickStats GetSystemAdminQuickStats(string sessionStr);

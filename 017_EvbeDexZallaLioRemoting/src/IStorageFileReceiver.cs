@@ -6,8 +6,9 @@ namespace EvbeDex.ZallaLio.Remoting
     {
         /// <summary>
         /// Content is pulled from the sender in portions until totalSize bytes arrive; progress
-        /// reports along the way.
+        /// reports along the way. With append the content goes on the end of the file (an
+        /// upload's later chunks).
         /// </summary>
-        void ReceiveContent(string domainName, string userName, string fileStorePath, string fileName, bool overwriteExisting, IStorageFileSender sender, Int64 totalSize, IFileProgress progress);
+        void ReceiveContent(string domainName, string userName, string fileStorePath, string fileName, bool overwriteExisting, bool append, IStorageFileSender sender, Int64 totalSize, IFileProgress progress);
     }
 }

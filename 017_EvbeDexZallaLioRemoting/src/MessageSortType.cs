@@ -10,6 +10,8 @@ namespace EvbeDex.ZallaLio.Remoting
 		Subject,
 		From,
 		To,
-		InternalDate
+		InternalDate,
+		/// <summary>No sort chosen: callers replace it with Date.</summary>
+		None
 	}
 }

@@ -9,5 +9,10 @@ namespace EvbeDex.ZallaLio.Remoting
 	public class NoteData
 	{
 		public string guid = "";
+		public string color = "";
+		public string text = "";
+		public string[] Categories = new string[0];
+		public DateTime dateCreated = DateTime.Now;
+		public DateTime LastModifiedUTC = DateTime.UtcNow;
 	}
 }

@@ -48,5 +48,42 @@ namespace EvbeDex.ZallaLio.Remoting
         /// measures.
         /// </summary>
         public int timeOut = 2;
+
+        /// <summary>
+        /// The DNS blocklists of SpamCheckSettings in the older form. Setting it replaces the
+        /// list; a lookup of the same name keeps its other fields (required IP, bitmap, URIBL).
+        /// </summary>
+        public SpamIp4rLookupData[] ip4rLookups
+        {
+            get
+            {
+                SpamIp4rLookupData[] result = new SpamIp4rLookupData[SpamCheckSettings.spamIp4rLookups.Count];
+                for (int i = 0; i < result.Length; i++)
+                {
+                    Ip4rLookup lookup = SpamCheckSettings.spamIp4rLookups[i];
+                    result[i] = new SpamIp4rLookupData(lookup.name, lookup.description, lookup.lookupDomain);
+                    result[i].enabled = lookup.enabled;
+                    result[i].smtpEnabled = lookup.smtpEnabled;
+                    result[i].weight = lookup.weight;
+                }
+                return result;
+            }
+            set
+            {
+                System.Collections.Generic.List<Ip4rLookup> lookups = new System.Collections.Generic.List<Ip4rLookup>();
+                foreach (SpamIp4rLookupData data in value)
+                {
+                    Ip4rLookup lookup = SpamCheckSettings.spamIp4rLookups.Find(l => string.Equals(l.name, data.name, StringComparison.OrdinalIgnoreCase)) ?? new Ip4rLookup();
+                    lookup.name = data.name;
+                    lookup.description = data.description;
+                    lookup.lookupDomain = data.domainLookup;
+                    lookup.enabled = data.enabled;
+                    lookup.smtpEnabled = data.smtpEnabled;
+                    lookup.weight = data.weight;
+                    lookups.Add(lookup);
+                }
+                SpamCheckSettings.spamIp4rLookups = lookups;
+            }
+        }
     }
 }

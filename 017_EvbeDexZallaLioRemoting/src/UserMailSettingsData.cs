@@ -96,6 +96,13 @@ namespace EvbeDex.ZallaLio.Remoting
 		public string signatureGuid = "";
 		public SignatureMapOption signatureMapOption = SignatureMapOption.MapWhoCanSend;
 		public string plusAddressingFolder = "";
+		// Older settings the web services read and set; the store keeps them under the same names.
+		public bool allowForeignCharacterSets = false;
+		public bool autoPurgeOnDelete = false;
+		public int composeRows = 20;
+		public string folderSortBy = "name";
+		public bool folderSortDescending = false;
+		public bool hideDeletedItems = false;
 		#endregion
 
 		#region UserGUI

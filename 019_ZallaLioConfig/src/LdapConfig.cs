@@ -9,16 +9,18 @@ namespace ZallaLio.Config
 {
     /// <summary>
     /// LDAP address book configuration, kept as ldapConfig.xml in the mail root: the domains of
-    /// the default group and the named groups, each a set of domains.
+    /// the default group, the named groups, each a set of domains, and whether anonymous access
+    /// is allowed.
     /// </summary>
     public class LdapConfig
     {
         private readonly string configPath;
         private readonly object lockObj = new object();
         private string[] defaultGroupDomains = new string[0];
+        private bool anonymousAccess;
         private readonly List<LdapGroupEntry> groups = new List<LdapGroupEntry>();
 
-        private class LdapGroupEntry
+        public class LdapGroupEntry
         {
             public string UniqueID = "";
             public string Name = "";
@@ -58,6 +60,54 @@ namespace ZallaLio.Config
                     defaultGroupDomains = value == null ? new string[0] : (string[])value.Clone();
                 Save();
             }
+        }
+
+        /// <summary>
+        /// Whether clients may read the address book without logging in. Setting it saves the file.
+        /// </summary>
+        public bool AnonymousAccess
+        {
+            get { return anonymousAccess; }
+            set
+            {
+                anonymousAccess = value;
+                Save();
+            }
+        }
+
+        /// <summary>
+        /// Copies of the named groups.
+        /// </summary>
+        public LdapGroupEntry[] Groups
+        {
+            get
+            {
+                lock (lockObj)
+                    return groups.ConvertAll(g => new LdapGroupEntry { UniqueID = g.UniqueID, Name = g.Name, Password = g.Password, Comment = g.Comment, Domains = new List<string>(g.Domains) }).ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Adds the group, or replaces the group of the same unique id, and saves the file.
+        /// </summary>
+        public void SetGroup(LdapGroupEntry group)
+        {
+            lock (lockObj)
+            {
+                groups.RemoveAll(g => g.UniqueID == group.UniqueID);
+                groups.Add(group);
+            }
+            Save();
+        }
+
+        /// <summary>
+        /// Removes the group of that unique id and saves the file.
+        /// </summary>
+        public void RemoveGroup(string uniqueID)
+        {
+            lock (lockObj)
+                groups.RemoveAll(g => g.UniqueID == uniqueID);
+            Save();
         }
 
         /// <summary>
@@ -111,6 +161,8 @@ namespace ZallaLio.Config
                         {
                             if (current == "domain")
                                 defaults.Add(reader.Value);
+                            else if (current == "anonymousaccess")
+                                anonymousAccess = bool.Parse(reader.Value);
                             continue;
                         }
                         switch (current)
@@ -140,6 +192,7 @@ namespace ZallaLio.Config
                     writer.Formatting = Formatting.Indented;
                     writer.WriteStartDocument();
                     writer.WriteStartElement("LdapConfig");
+                    writer.WriteElementString("AnonymousAccess", anonymousAccess.ToString());
                     writer.WriteStartElement("DefaultGroupDomains");
                     foreach (string domain in defaultGroupDomains)
                         writer.WriteElementString("Domain", domain);

@@ -82,7 +82,7 @@ namespace RenbeRix.WebServices
                     }
 
 
-                    EvbeDex.ZallaLio.Remoting.AliasData alias = new EvbeDex.ZallaLio.Remoting.AliasData(AliasName, addList);
+                    EvbeDex.ZallaLio.Remoting.AliasData alias = new EvbeDex.ZallaLio.Remoting.AliasData(AliasName, (string[])addList.ToArray(typeof(string)), false);
                     EvbeDex.ZallaLio.Remoting.RemoteWrapper.AddAlias(userData, DomainName, alias);
 		        }
                 catch (EvbeDex.ZallaLio.Remoting.DomainLimitExceededException)
@@ -91,7 +91,7 @@ namespace RenbeRix.WebServices
                     result.Message = string.Format("Failed to add the alias {0}. The maximum number of aliases for the domain has been reached.", AliasName);
                     result.Result = false;
                 }
-                catch (EvbeDex.ZallaLio.Remoting.NameInUseException)
+                catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
                 {
                     result.ResultCode = -4;
                     result.Message = string.Format("Failed to add the alias {0}. That name is already being used.", AliasName);
@@ -198,7 +198,7 @@ namespace RenbeRix.WebServices
                             addList.Add(address);
                     }
 
-                    EvbeDex.ZallaLio.Remoting.AliasData alias = new EvbeDex.ZallaLio.Remoting.AliasData(AliasName, addList);
+                    EvbeDex.ZallaLio.Remoting.AliasData alias = new EvbeDex.ZallaLio.Remoting.AliasData(AliasName, (string[])addList.ToArray(typeof(string)), false);
                     EvbeDex.ZallaLio.Remoting.RemoteWrapper.UpdateAlias(userData, DomainName, alias);
                 }
                 catch
@@ -293,9 +293,8 @@ namespace RenbeRix.WebServices
                     EvbeDex.ZallaLio.Remoting.AliasData aliasData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetAlias(userData, DomainName, AliasName);
 
                     AliasInfo aliasInfo = new AliasInfo(); 
-                    // Copies the remote list into a string array; every element must be a string
-                    // or ToArray throws, which returns -2.
-                    aliasInfo.Addresses = (string[])aliasData.aliasList.ToArray("".GetType()); 
+                    // The alias's targets are returned as they are stored.
+                    aliasInfo.Addresses = aliasData.aliasTargetList; 
                     aliasInfo.Name = aliasData.name;
                     result.AliasInfo = aliasInfo;
                 }
@@ -353,7 +352,7 @@ namespace RenbeRix.WebServices
                             // A struct local with both fields assigned before use, so no new() is
                             // needed.
                             AliasInfo aliasInfo;
-                            aliasInfo.Addresses = (string[])aliasData.aliasList.ToArray("".GetType());
+                            aliasInfo.Addresses = aliasData.aliasTargetList;
                             aliasInfo.Name = aliasData.name;
                             aliasInfoList.Add(aliasInfo);
                         }

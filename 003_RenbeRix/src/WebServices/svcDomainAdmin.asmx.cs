@@ -5,6 +5,7 @@ using System.Text;
 using System.Web;
 using System.Web.Services;
 using EvbeDex.ZallaLio.Remoting;
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 
 namespace RenbeRix.WebServices
 {
@@ -545,15 +546,15 @@ namespace RenbeRix.WebServices
                 try
                 {
                     GlobalMailSettingsData globalSettings = RemoteWrapper.GetGlobalMailSettings(User);
-                    Settings.altSmtpPort = globalSettings.defaultAltSmtpPort;
-                    Settings.bypassForwardBlackList = globalSettings.defaultBypassForwardBlackList;
-                    Settings.LDAP_Port = globalSettings.LDAP_Port;
-                    Settings.LDAP_DisallowOptOut = globalSettings.LDAP_DisallowOptOut;
-                    Settings.sharedCalendars = globalSettings.defaultSharedCal;
-                    Settings.sharedContacts = globalSettings.defaultSharedContact;
-                    Settings.sharedFolders = globalSettings.defaultSharedFolder;
-                    Settings.sharedTasks = globalSettings.defaultSharedTasks;
-                    Settings.sharedGlobalAddressList = globalSettings.defaultSharedGAL;
+                    Settings.altSmtpPort = globalSettings.domainDefaultSettings.AltSmtpPort;
+                    Settings.bypassForwardBlackList = globalSettings.domainDefaultSettings.BypassForwardBlackList;
+                    Settings.LDAP_Port = globalSettings.LDAPSettings.LDAP_Port;
+                    Settings.LDAP_DisallowOptOut = globalSettings.LDAPSettings.LDAP_DisallowOptOut;
+                    Settings.sharedCalendars = globalSettings.domainDefaultSettings.SharedCal;
+                    Settings.sharedContacts = globalSettings.domainDefaultSettings.SharedContact;
+                    Settings.sharedFolders = globalSettings.domainDefaultSettings.SharedFolder;
+                    Settings.sharedTasks = globalSettings.domainDefaultSettings.SharedTasks;
+                    Settings.sharedGlobalAddressList = globalSettings.domainDefaultSettings.SharedGAL;
                 }
                 catch {}
 
@@ -1033,85 +1034,85 @@ namespace RenbeRix.WebServices
                             switch (settingName.Trim().ToLower())
                             {
                                 case "defaultaltsmtpport":
-                                    settingValues.Add(String.Format("defaultaltsmtpport={0}", GlobalSettings.defaultAltSmtpPort.ToString()));
+                                    settingValues.Add(String.Format("defaultaltsmtpport={0}", GlobalSettings.domainDefaultSettings.AltSmtpPort.ToString()));
                                     break;
                                 case "defaultimapport":
-                                    settingValues.Add(String.Format("defaultimapport={0}", GlobalSettings.defaultImapPort.ToString()));
+                                    settingValues.Add(String.Format("defaultimapport={0}", GlobalSettings.domainDefaultSettings.ImapPort.ToString()));
                                     break;
                                 case "defaultmaxaliases":
-                                    settingValues.Add(String.Format("defaultmaxaliases={0}", GlobalSettings.defaultMaxAliases.ToString()));
+                                    settingValues.Add(String.Format("defaultmaxaliases={0}", GlobalSettings.domainDefaultSettings.MaxAliases.ToString()));
                                     break;
                                 case "defaultmaxdomainaliases":
-                                    settingValues.Add(String.Format("defaultmaxdomainaliases={0}", GlobalSettings.defaultMaxDomainAliases.ToString()));
+                                    settingValues.Add(String.Format("defaultmaxdomainaliases={0}", GlobalSettings.domainDefaultSettings.MaxDomainAliases.ToString()));
                                     break;
                                 case "defaultmaxdomainsize":
                                     // Unlike GetDomainDefaults, this value is not divided by 1024.
                                     // For example, a stored 1048576 KB is reported as 1048576, not
                                     // 1024.
-                                    settingValues.Add(String.Format("defaultmaxdomainsize={0}", GlobalSettings.defaultMaxDomainSize)); // Stays in KB
+                                    settingValues.Add(String.Format("defaultmaxdomainsize={0}", GlobalSettings.domainDefaultSettings.MaxDomainSize)); // Stays in KB
                                     break;
                                 case "defaultmaxdomainusers":
-                                    settingValues.Add(String.Format("defaultmaxdomainusers={0}", GlobalSettings.defaultMaxDomainUsers.ToString()));
+                                    settingValues.Add(String.Format("defaultmaxdomainusers={0}", GlobalSettings.domainDefaultSettings.MaxUsers.ToString()));
                                     break;
                                 case "defaultmaxlists":
-                                    settingValues.Add(String.Format("defaultmaxlists={0}", GlobalSettings.defaultMaxLists.ToString()));
+                                    settingValues.Add(String.Format("defaultmaxlists={0}", GlobalSettings.domainDefaultSettings.MaxLists.ToString()));
                                     break;
                                 case "defaultmaxmailboxsize":
-                                    settingValues.Add(String.Format("defaultmaxmailboxsize={0}", GlobalSettings.defaultMaxMailboxSize.ToString()));
+                                    settingValues.Add(String.Format("defaultmaxmailboxsize={0}", GlobalSettings.domainDefaultSettings.MaxMailboxSize.ToString()));
                                     break;
                                 case "defaultmaxmessagesize":
-                                    settingValues.Add(String.Format("defaultmaxmessagesize={0}", GlobalSettings.defaultMaxMessageSize.ToString()));
+                                    settingValues.Add(String.Format("defaultmaxmessagesize={0}", GlobalSettings.domainDefaultSettings.MaxMessageSize.ToString()));
                                     break;
                                 case "defaultmaxrecipients":
-                                    settingValues.Add(String.Format("defaultmaxrecipients={0}", GlobalSettings.defaultMaxRecipients.ToString()));
+                                    settingValues.Add(String.Format("defaultmaxrecipients={0}", GlobalSettings.domainDefaultSettings.MaxRecipients.ToString()));
                                     break;
                                 case "defaultpopport":
-                                    settingValues.Add(String.Format("defaultpopport={0}", GlobalSettings.defaultPopPort.ToString()));
+                                    settingValues.Add(String.Format("defaultpopport={0}", GlobalSettings.domainDefaultSettings.PopPort.ToString()));
                                     break;
                                 case "defaultshowcontentfilteringmenu":
-                                    settingValues.Add(String.Format("defaultshowcontentfilteringmenu={0}", GlobalSettings.defaultShowContentFilteringMenu.ToString()));
+                                    settingValues.Add(String.Format("defaultshowcontentfilteringmenu={0}", GlobalSettings.domainDefaultSettings.ShowContentFilteringMenu.ToString()));
                                     break;
                                 case "defaultshowdomainaliasmenu":
-                                    settingValues.Add(String.Format("defaultshowdomainaliasmenu={0}", GlobalSettings.defaultShowDomainAliasMenu.ToString()));
+                                    settingValues.Add(String.Format("defaultshowdomainaliasmenu={0}", GlobalSettings.domainDefaultSettings.ShowDomainAliasMenu.ToString()));
                                     break;
                                 case "defaultshowlistmenu":
-                                    settingValues.Add(String.Format("defaultshowlistmenu={0}", GlobalSettings.defaultShowListMenu.ToString()));
+                                    settingValues.Add(String.Format("defaultshowlistmenu={0}", GlobalSettings.domainDefaultSettings.ShowListMenu.ToString()));
                                     break;
                                 case "defaultshowspammenu":
-                                    settingValues.Add(String.Format("defaultshowspammenu={0}", GlobalSettings.defaultShowSpamMenu.ToString()));
+                                    settingValues.Add(String.Format("defaultshowspammenu={0}", GlobalSettings.domainDefaultSettings.ShowSpamMenu.ToString()));
                                     break;
                                 case "defaultshowstatmenu":
-                                    settingValues.Add(String.Format("defaultshowstatmenu={0}", GlobalSettings.defaultShowStatsMenu.ToString()));
+                                    settingValues.Add(String.Format("defaultshowstatmenu={0}", GlobalSettings.domainDefaultSettings.ShowDomainReports.ToString()));
                                     break;
                                 case "defaultsmtpauthenticationrequired":
-                                    settingValues.Add(String.Format("defaultsmtpauthenticationrequired={0}", GlobalSettings.defaultSmtpAuthenticationRequired.ToString()));
+                                    settingValues.Add(String.Format("defaultsmtpauthenticationrequired={0}", GlobalSettings.domainDefaultSettings.SmtpAuthenticationRequired.ToString()));
                                     break;
                                 case "defaultsmtpport":
-                                    settingValues.Add(String.Format("defaultsmtpport={0}", GlobalSettings.defaultSmtpPort.ToString()));
+                                    settingValues.Add(String.Format("defaultsmtpport={0}", GlobalSettings.domainDefaultSettings.SmtpPort.ToString()));
                                     break;
                                 case "defaultbypassforwardblacklist":
-                                    settingValues.Add(String.Format("defaultbypassforwardblacklist={0}", GlobalSettings.defaultBypassForwardBlackList.ToString()));
+                                    settingValues.Add(String.Format("defaultbypassforwardblacklist={0}", GlobalSettings.domainDefaultSettings.BypassForwardBlackList.ToString()));
                                     break;
                                 case "defaultldapport":
-                                    settingValues.Add(String.Format("defaultldapport={0}", GlobalSettings.LDAP_Port.ToString()));
+                                    settingValues.Add(String.Format("defaultldapport={0}", GlobalSettings.LDAPSettings.LDAP_Port.ToString()));
                                     break;
                                 case "defaultldapdisallowoptout":
-                                    settingValues.Add(String.Format("defaultldapdisallowoptout={0}", GlobalSettings.LDAP_DisallowOptOut.ToString()));
+                                    settingValues.Add(String.Format("defaultldapdisallowoptout={0}", GlobalSettings.LDAPSettings.LDAP_DisallowOptOut.ToString()));
                                     break;
                                 case "defaultsharedcalendar":
-                                    settingValues.Add(String.Format("defaultsharedcalendar={0}", GlobalSettings.defaultSharedCal.ToString()));
+                                    settingValues.Add(String.Format("defaultsharedcalendar={0}", GlobalSettings.domainDefaultSettings.SharedCal.ToString()));
                                     break;
                                 case "defaultsharedcontact":
-                                    settingValues.Add(String.Format("defaultsharedcontact={0}", GlobalSettings.defaultSharedContact.ToString()));
+                                    settingValues.Add(String.Format("defaultsharedcontact={0}", GlobalSettings.domainDefaultSettings.SharedContact.ToString()));
                                     break;
                                 case "defaultsharedfolder":
-                                    settingValues.Add(String.Format("defaultsharedfolder={0}", GlobalSettings.defaultSharedFolder.ToString()));
+                                    settingValues.Add(String.Format("defaultsharedfolder={0}", GlobalSettings.domainDefaultSettings.SharedFolder.ToString()));
                                     break;
                                 case "defaultsharedtasks":
-                                    settingValues.Add(String.Format("defaultsharedtasks={0}", GlobalSettings.defaultSharedTasks.ToString()));
+                                    settingValues.Add(String.Format("defaultsharedtasks={0}", GlobalSettings.domainDefaultSettings.SharedTasks.ToString()));
                                     break;
                                 case "defaultsharedgal":
-                                    settingValues.Add(String.Format("defaultsharedgal={0}", GlobalSettings.defaultSharedGAL.ToString()));
+                                    settingValues.Add(String.Format("defaultsharedgal={0}", GlobalSettings.domainDefaultSettings.SharedGAL.ToString()));
                                     break;
                             }
                         }
@@ -1965,26 +1966,26 @@ namespace RenbeRix.WebServices
                     GlobalMailSettingsData Settings = RemoteWrapper.GetGlobalMailSettings(User);
 
                     // Apply the settings
-                    Result.Path = Settings.rootMailPath;
-                    Result.ImapPort = Settings.defaultImapPort;
-                    Result.PopPort = Settings.defaultPopPort;
-                    Result.SmtpPort = Settings.defaultSmtpPort;
-                    Result.MaxAliases = Settings.defaultMaxAliases;
+                    Result.Path = Settings.PathSettings.rootMailPath;
+                    Result.ImapPort = Settings.domainDefaultSettings.ImapPort;
+                    Result.PopPort = Settings.domainDefaultSettings.PopPort;
+                    Result.SmtpPort = Settings.domainDefaultSettings.SmtpPort;
+                    Result.MaxAliases = Settings.domainDefaultSettings.MaxAliases;
                     // Integer division truncates: 1536 KB gives 1 MB, and anything under 1024 KB
                     // gives 0.
-                    Result.MaxDomainSizeInMB = Settings.defaultMaxDomainSize / 1024; // Converts domain size from KB to MB
-                    Result.MaxDomainUsers = Settings.defaultMaxDomainUsers;
-                    Result.MaxMailboxSizeInMB = Settings.defaultMaxMailboxSize / 1024; // Converts mailbox size from KB to MB
-                    Result.MaxMessageSize = Settings.defaultMaxMessageSize;
-                    Result.MaxRecipients = Settings.defaultMaxRecipients;
-                    Result.ShowContentFilteringMenu = Settings.defaultShowContentFilteringMenu;
-                    Result.ShowSpamMenu = Settings.defaultShowSpamMenu;
-                    Result.ShowStatsMenu = Settings.defaultShowStatsMenu;
-                    Result.RequireSmtpAuthentication = Settings.defaultSmtpAuthenticationRequired;
-                    Result.ShowDomainAliasMenu = Settings.defaultShowDomainAliasMenu;
-                    Result.MaxDomainAliases = Settings.defaultMaxDomainAliases;
-                    Result.MaxLists = Settings.defaultMaxLists;
-                    Result.ShowListMenu = Settings.defaultShowListMenu;
+                    Result.MaxDomainSizeInMB = Settings.domainDefaultSettings.MaxDomainSize / 1024; // Converts domain size from KB to MB
+                    Result.MaxDomainUsers = Settings.domainDefaultSettings.MaxUsers;
+                    Result.MaxMailboxSizeInMB = Settings.domainDefaultSettings.MaxMailboxSize / 1024; // Converts mailbox size from KB to MB
+                    Result.MaxMessageSize = Settings.domainDefaultSettings.MaxMessageSize;
+                    Result.MaxRecipients = Settings.domainDefaultSettings.MaxRecipients;
+                    Result.ShowContentFilteringMenu = Settings.domainDefaultSettings.ShowContentFilteringMenu;
+                    Result.ShowSpamMenu = Settings.domainDefaultSettings.ShowSpamMenu;
+                    Result.ShowStatsMenu = Settings.domainDefaultSettings.ShowDomainReports;
+                    Result.RequireSmtpAuthentication = Settings.domainDefaultSettings.SmtpAuthenticationRequired;
+                    Result.ShowDomainAliasMenu = Settings.domainDefaultSettings.ShowDomainAliasMenu;
+                    Result.MaxDomainAliases = Settings.domainDefaultSettings.MaxDomainAliases;
+                    Result.MaxLists = Settings.domainDefaultSettings.MaxLists;
+                    Result.ShowListMenu = Settings.domainDefaultSettings.ShowListMenu;
                     // This value is fixed and is not read from the global settings.
                     Result.ListCommandAddress = "stList";
                 }

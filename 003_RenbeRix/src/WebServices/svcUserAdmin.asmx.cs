@@ -3,6 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using EvbeDex.ZallaLio.Remoting;
 using System.Web.Services;
+using ZallaLio.Config.Security;
 
 namespace RenbeRix.WebServices
 {
@@ -176,7 +177,7 @@ namespace RenbeRix.WebServices
 			try
 			{
 				SecurityFlagsData sf = new SecurityFlagsData(false,IsDomainAdmin);
-				UserData newUser = new UserData(sf,(FirstName + " " + LastName).Trim(), NewUsername, DomainName, NewPassword, 100);
+				UserData newUser = new UserData(sf,(FirstName + " " + LastName).Trim(), NewUsername, DomainName, NewPassword, 100, UserServicePermissions.All | UserServicePermissions.ActiveSync);
 				RemoteWrapper.AddUser(d, newUser.domain, newUser);
 			}
 			catch(EvbeDex.ZallaLio.Remoting.DomainLimitExceededException)
@@ -191,7 +192,7 @@ namespace RenbeRix.WebServices
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the server has been reached.", NewUsername, DomainName);
 				Result.Result = false;
 			}
-			catch(EvbeDex.ZallaLio.Remoting.NameInUseException)
+			catch(EvbeDex.ZallaLio.MailStore.NameInUseException)
 			{
 				Result.ResultCode = -6;
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. That name is already being used.", NewUsername, DomainName);
@@ -245,7 +246,7 @@ namespace RenbeRix.WebServices
 			try
 			{
 				SecurityFlagsData sf = new SecurityFlagsData(false,IsDomainAdmin);
-				UserData newUser = new UserData(sf,(FirstName + " " + LastName).Trim(), NewUsername, DomainName, NewPassword, maxMailboxSize);
+				UserData newUser = new UserData(sf,(FirstName + " " + LastName).Trim(), NewUsername, DomainName, NewPassword, maxMailboxSize, UserServicePermissions.All | UserServicePermissions.ActiveSync);
 				RemoteWrapper.AddUser(d, newUser.domain, newUser);
 			}
 			catch(EvbeDex.ZallaLio.Remoting.DomainLimitExceededException)
@@ -260,7 +261,7 @@ namespace RenbeRix.WebServices
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the server has been reached.", NewUsername, DomainName);
 				Result.Result = false;
 			}
-			catch(EvbeDex.ZallaLio.Remoting.NameInUseException)
+			catch(EvbeDex.ZallaLio.MailStore.NameInUseException)
 			{
 				Result.ResultCode = -6;
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. That name is already being used.", NewUsername, DomainName);
@@ -1232,7 +1233,7 @@ namespace RenbeRix.WebServices
 				UserGroup newGroup = new UserGroup("", UserGroupName, UserNames, false);
 				RemoteWrapper.AddUserGroup(d, DomainName, newGroup);
 			}
-			catch(EvbeDex.ZallaLio.Remoting.NameInUseException)
+			catch(EvbeDex.ZallaLio.MailStore.NameInUseException)
 			{
 				Result.ResultCode = -6;
 				Result.Message = string.Format("Failed to add the user group '{0}' to the domain '{1}'. That name is already being used.", UserGroupName, DomainName);

@@ -219,6 +219,7 @@ namespace EvbeDex.ZallaLio.Remoting
             d.imapPort = s.imapPort;
             d.LDAP_Port = s.ldapPort;
             d.maxSize = s.maxSize;
+            d.maxMailboxSize = s.maxMailboxSize;
             d.maxUsers = s.maxUsers;
             d.maxAliases = s.maxAliases;
             d.maxLists = s.maxLists;

@@ -7,11 +7,10 @@ using EvbeDex.ZallaLio.Remoting.UtilityClasses;
 namespace EvbeDex.ZallaLio.Remoting
 {
     /// <summary>
-    /// The service's remoting object for mail data. Only the shared mail store reference and the
-    /// members the report queries call are here so far; the other IMail members come with the
-    /// Mail object's own issue.
+    /// The service's remoting object for mail data (IMail), over the shared mail store; its member
+    /// groups are in the Mail.*.cs files.
     /// </summary>
-    public partial class Mail : MarshalByRefObject
+    public partial class Mail : MarshalByRefObject, IMail
     {
         /// <summary>
         /// The service's one mail store, shared with the Servers object.

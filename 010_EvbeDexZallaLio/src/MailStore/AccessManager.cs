@@ -24,6 +24,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		private readonly List<IPAccess> accessList;
 		private Dictionary<string, List<DateTime>> attempts = new Dictionary<string, List<DateTime>>();
 		private Dictionary<string, DateTime> blockedUntil = new Dictionary<string, DateTime>();
+		private Dictionary<string, TemporaryIPBlocking> blockedBy = new Dictionary<string, TemporaryIPBlocking>();
 		private readonly object lockObj = new object();
 
 		public AccessManager(TemporaryIPBlocking[] rules, List<IPAccess> accessList)
@@ -47,6 +48,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				{
 					target.attempts = new Dictionary<string, List<DateTime>>(source.attempts);
 					target.blockedUntil = new Dictionary<string, DateTime>(source.blockedUntil);
+					target.blockedBy = new Dictionary<string, TemporaryIPBlocking>(source.blockedBy);
 					target.BlockedConnections = source.BlockedConnections;
 				}
 			}
@@ -82,6 +84,39 @@ namespace EvbeDex.ZallaLio.MailStore
 			{
 				attempts.Clear();
 				blockedUntil.Clear();
+				blockedBy.Clear();
+			}
+		}
+
+		/// <summary>
+		/// The addresses temporarily blocked now, each with the rule that blocked it.
+		/// </summary>
+		public Dictionary<string, TemporaryIPBlocking> GetTemporaryBlocks()
+		{
+			Dictionary<string, TemporaryIPBlocking> blocks = new Dictionary<string, TemporaryIPBlocking>();
+			DateTime now = DateTime.UtcNow;
+			lock (lockObj)
+			{
+				foreach (KeyValuePair<string, DateTime> block in blockedUntil)
+				{
+					TemporaryIPBlocking rule;
+					if (block.Value > now && blockedBy.TryGetValue(block.Key, out rule))
+						blocks[block.Key] = rule;
+				}
+			}
+			return blocks;
+		}
+
+		/// <summary>
+		/// Lifts the temporary block of ip and forgets its connection history.
+		/// </summary>
+		public void Unblock(string ip)
+		{
+			lock (lockObj)
+			{
+				blockedUntil.Remove(ip);
+				blockedBy.Remove(ip);
+				attempts.Remove(ip);
 			}
 		}
 
@@ -112,6 +147,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					if (until > now)
 						return true;
 					blockedUntil.Remove(ip);
+					blockedBy.Remove(ip);
 				}
 
 				if (!count)
@@ -137,6 +173,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					if (recent > rule.tempBlockConnectionThreshold)
 					{
 						blockedUntil[ip] = now.AddMinutes(rule.tempBlockPeriod);
+						blockedBy[ip] = rule;
 						attempts.Remove(ip);
 						newBlock = rule;
 					}

@@ -3542,7 +3542,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// <returns>The file storage directory of the userName.  WITHOUT a trailing slash.</returns>
 		public string GetUserFileStorageDirectory(string userName)
 		{
-			return System.IO.Path.Combine(directory, string.Format("UserFiles\\{0}\\", userName));
+			return System.IO.Path.Combine(System.IO.Path.Combine(directory, "UserFiles"), userName) + System.IO.Path.DirectorySeparatorChar;
 		}
 
 		/// <summary>

@@ -302,6 +302,15 @@ namespace EvbeDex.ZallaLio.MailStore
         /// Gets or sets a flag that indicates if the user's mobile devices sync through optimized mailbox sync records
         /// </summary>
         public bool UseMobileSyncOptimization = false;
+        /// <summary>
+        /// Older web settings (compose rows, folder list sorting, character sets, deleted items), kept for the web services that read them
+        /// </summary>
+        public bool allowForeignCharacterSets = false;
+        public bool autoPurgeOnDelete = false;
+        public int composeRows = 20;
+        public string folderSortBy = "name";
+        public bool folderSortDescending = false;
+        public bool hideDeletedItems = false;
 
         #endregion
         #region User Settings - Deleting email options
@@ -465,6 +474,12 @@ namespace EvbeDex.ZallaLio.MailStore
             maxSmtpOutBandwidthPerHourEnabled = false;
             maxSmtpOutBandwidthPerHour = 100;
             UseMobileSyncOptimization = false;
+            allowForeignCharacterSets = false;
+            autoPurgeOnDelete = false;
+            composeRows = 20;
+            folderSortBy = "name";
+            folderSortDescending = false;
+            hideDeletedItems = false;
 
             deleteMailOnForward = false;
             spamForwardOption = "none";

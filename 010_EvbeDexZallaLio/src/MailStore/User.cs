@@ -36,6 +36,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		private readonly object userLockObj = new object();
 		private readonly List<ShareConnector> shareConnectors = new List<ShareConnector>();
 		private AddressBook addressBook;
+		private NoteCollection notes;
 
 		public string Guid = System.Guid.NewGuid().ToString();
 		public string Password = "";
@@ -111,9 +112,74 @@ namespace EvbeDex.ZallaLio.MailStore
 			get
 			{
 				if (addressBook == null)
-					addressBook = new AddressBook(userName + "@" + domainName);
+					addressBook = LoadAddressBook();
 				return addressBook;
 			}
+		}
+
+		/// <summary>
+		/// Reads addressBook.xml of the user's directory (the book AddressBook.Write writes); an
+		/// empty book when there is none.
+		/// </summary>
+		private AddressBook LoadAddressBook()
+		{
+			string filePath = Path.Combine(directory, "addressBook.xml");
+			if (File.Exists(filePath))
+			{
+				using (XmlTextReader reader = new XmlTextReader(filePath))
+				{
+					reader.XmlResolver = null;
+					while (reader.Read())
+					{
+						AddressBook book = AddressBook.Read(reader, true);
+						if (book != null)
+							return book;
+					}
+				}
+			}
+			return new AddressBook(userName + "@" + domainName);
+		}
+
+		/// <summary>
+		/// Writes the address book to addressBook.xml through a temporary file.
+		/// </summary>
+		public void SaveAddressBook()
+		{
+			string tempPath = Path.Combine(directory, "addressBook_temp.xml");
+			lock (userLockObj)
+			{
+				using (XmlTextWriter writer = new XmlTextWriter(tempPath, System.Text.Encoding.UTF8))
+				{
+					writer.Formatting = Formatting.Indented;
+					writer.WriteStartDocument();
+					AddressBook.Write(writer, true);
+					writer.WriteEndDocument();
+				}
+				DataManager.CommitTempFile(tempPath, Path.Combine(directory, "addressBook_bak.xml"), Path.Combine(directory, "addressBook.xml"));
+			}
+		}
+
+		/// <summary>
+		/// The user's notes, read once from notes.xml of the user's directory. A user has the one
+		/// notes folder, "default".
+		/// </summary>
+		public NoteCollection GetNotes(string name)
+		{
+			lock (userLockObj)
+			{
+				if (notes == null)
+				{
+					notes = new NoteCollection();
+					if (File.Exists(Path.Combine(directory, "notes.xml")))
+						notes.Load(Path.Combine(directory, "notes.xml"));
+				}
+				return notes;
+			}
+		}
+
+		public void SaveNotes()
+		{
+			GetNotes("default").Save(directory);
 		}
 
 		public ShareConnector[] ShareConnectors
@@ -122,6 +188,18 @@ namespace EvbeDex.ZallaLio.MailStore
 			{
 				lock (userLockObj)
 					return shareConnectors.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// Adds the connector, or replaces the one of the same key and type.
+		/// </summary>
+		public void AddShareConnector(ShareConnector connector)
+		{
+			lock (userLockObj)
+			{
+				shareConnectors.RemoveAll(c => c.Key == connector.Key && c.Type == connector.Type);
+				shareConnectors.Add(connector);
 			}
 		}
 

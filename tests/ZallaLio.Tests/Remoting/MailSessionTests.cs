@@ -26,7 +26,7 @@ namespace ZallaLio.Tests.Remoting
             return mail.Login(sessionStr, Encrypt(key, user), Encrypt(key, password), true, false);
         }
 
-        private static byte[] Encrypt(string key, string text)
+        internal static byte[] Encrypt(string key, string text)
         {
             Random rnd = new Random(key.GetHashCode());
             byte[] k = new byte[32], iv = new byte[16], data = new byte[text.Length];

@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using System.Text;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Engines;
@@ -8,10 +9,49 @@ using Org.BouncyCastle.Crypto.Parameters;
 namespace EvbeDex.Common
 {
     /// <summary>
-    /// Symmetric encryption of text with a text key, saved as base64.
+    /// Symmetric encryption of text with a text key, saved as base64; an instance encrypts bytes
+    /// with a key drawn from a seeded Random (the web's login to the service).
     /// </summary>
-    public static class CryptographyHelper
+    public class CryptographyHelper
     {
+        public enum Method
+        {
+            ModifiedBlock = 0
+        }
+
+        private byte[] key;
+        private byte[] iv;
+
+        public CryptographyHelper(Method method)
+        {
+        }
+
+        /// <summary>
+        /// Draws the Rijndael key (32 bytes) then the IV (16 bytes) from the generator, so both
+        /// sides seeded alike (new Random(key.GetHashCode())) hold the same key.
+        /// </summary>
+        public void SetKey(ref Random rnd)
+        {
+            key = new byte[32];
+            iv = new byte[16];
+            rnd.NextBytes(key);
+            rnd.NextBytes(iv);
+        }
+
+        public byte[] Encode(byte[] data)
+        {
+            using (RijndaelManaged rijndael = new RijndaelManaged())
+            using (ICryptoTransform encryptor = rijndael.CreateEncryptor(key, iv))
+                return encryptor.TransformFinalBlock(data, 0, data.Length);
+        }
+
+        public byte[] Decode(byte[] data)
+        {
+            using (RijndaelManaged rijndael = new RijndaelManaged())
+            using (ICryptoTransform decryptor = rijndael.CreateDecryptor(key, iv))
+                return decryptor.TransformFinalBlock(data, 0, data.Length);
+        }
+
         public enum EncryptionAlgorithm
         {
             Blowfish = 0

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace EvbeDex.ActiveSync
 {
     /// <summary>
-    /// Notices for ActiveSync Ping: per address, the mailbox folders that received a message.
-    /// The Ping side that reads them is not among these sources. An instance is a device's Ping
+    /// Notices for ActiveSync Ping: per address, the mailbox folders that received a message,
+    /// taken by the service's Mail object when it answers pings. An instance is a device's Ping
     /// that the web interface registers with the service: the folders of an address to watch
     /// until the request expires.
     /// </summary>
@@ -28,6 +28,19 @@ namespace EvbeDex.ActiveSync
                     savedFolders[emailAddress] = folders = new List<string>();
                 if (!folders.Contains(folderName))
                     folders.Add(folderName);
+            }
+        }
+
+        /// <summary>
+        /// Hands over the folders saved to since the last call, per address, and forgets them.
+        /// </summary>
+        public static Dictionary<string, List<string>> TakeSavedFolders()
+        {
+            lock (savedFolders)
+            {
+                Dictionary<string, List<string>> taken = new Dictionary<string, List<string>>(savedFolders, StringComparer.OrdinalIgnoreCase);
+                savedFolders.Clear();
+                return taken;
             }
         }
     }

@@ -3,12 +3,20 @@ using System.Net;
 using System.Web.SessionState;
 using System.Collections;
 using System.Globalization;
-using EvbeDex.Utility;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
 using RenbeRix;
 using RenbeRix.HelperClasses.Sharing;
+using MessageData = ZallaLio.Config.Messages.MessageData;
+using MessagePartData = ZallaLio.Config.Messages.MessagePartData;
+using CalendarData = ZallaLio.Config.Calendaring.CalendarData;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using FolderInfo = EvbeDex.ZallaLio.MailStore.FolderInfo;
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
+using ContentFilterGroup = ZallaLio.Config.ContentFilters.ContentFilterGroup;
+using MessageArchiveRule = ZallaLio.Config.MessageArchive.MessageArchiveRule;
+using CalendarLookup = ZallaLio.Config.Calendaring.CalendarLookup;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
@@ -379,16 +387,16 @@ namespace EvbeDex.ZallaLio.Remoting
 
         private static void DecodeMessageData(MessageData msg)
         {
-            msg.to = TextConverter.FindAndDecodeWords(msg.to);
-            msg.from = TextConverter.FindAndDecodeWords(msg.from);
-            msg.subject = TextConverter.FindAndDecodeWords(msg.subject);
-            msg.cc = TextConverter.FindAndDecodeWords(msg.cc);
+            msg.to = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.to);
+            msg.from = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.from);
+            msg.subject = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.subject);
+            msg.cc = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.cc);
         }
 
         private static void DecodeMessageInfo(MessageInfo msg)
         {
-            msg.From = TextConverter.FindAndDecodeWords(msg.From);
-            msg.Subject = TextConverter.FindAndDecodeWords(msg.Subject);
+            msg.From = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.From);
+            msg.Subject = EvbeDex.Common.Text.CommonTextConverter.FindAndDecodeWords(msg.Subject);
         }
 
         /// <summary>
@@ -597,8 +605,8 @@ namespace EvbeDex.ZallaLio.Remoting
         private static void MarkMessageAsDeleted(UserData usr, string email, string folder, uint uid)
         {
             MessageFlagsUpdateData flags = new MessageFlagsUpdateData();
-            flags.IsDeleted = MessageFlagUpdateType.Set;
-            flags.IsSeen = MessageFlagUpdateType.Set;
+            flags.IsDeleted = MessageFlagUpdateType.True;
+            flags.IsSeen = MessageFlagUpdateType.True;
             try
             {
                 RemoteMail.StoreMessageFlags(usr.sessionStr, email, folder, uid, flags);
@@ -714,14 +722,15 @@ namespace EvbeDex.ZallaLio.Remoting
         public static MessageInfo[] SearchMailbox(UserData usr, string email, string folder, MailboxSearchType searchType, string searchString, bool unreadOnly)
         {
             MessageInfo[] messages = null;
+            int totalCount = 0;
             try
             {
-                messages = RemoteMail.SearchMailbox(usr.sessionStr, email, folder, searchType, searchString, unreadOnly);
+                messages = RemoteMail.SearchMailbox(usr.sessionStr, email, folder, searchType, searchString, 0, unreadOnly ? "unread" : "", -1, -1, ref totalCount);
             }
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                messages = RemoteMail.SearchMailbox(usr.sessionStr, email, folder, searchType, searchString, unreadOnly);
+                messages = RemoteMail.SearchMailbox(usr.sessionStr, email, folder, searchType, searchString, 0, unreadOnly ? "unread" : "", -1, -1, ref totalCount);
             }
 
             foreach (MessageInfo msg in messages)
@@ -737,12 +746,12 @@ namespace EvbeDex.ZallaLio.Remoting
             MessageInfo[] messages = null;
             try
             {
-                messages = RemoteMail.SearchMappedMailbox(usr.sessionStr, requestingUser, folderOwner, folder, searchType, searchString, unreadOnly);
+                messages = RemoteMail.SearchMappedMailbox(usr.sessionStr, requestingUser, folderOwner, folder, searchType, searchString, unreadOnly ? "unread" : "");
             }
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                messages = RemoteMail.SearchMappedMailbox(usr.sessionStr, requestingUser, folderOwner, folder, searchType, searchString, unreadOnly);
+                messages = RemoteMail.SearchMappedMailbox(usr.sessionStr, requestingUser, folderOwner, folder, searchType, searchString, unreadOnly ? "unread" : "");
             }
 
             foreach (MessageInfo msg in messages)
@@ -887,14 +896,16 @@ namespace EvbeDex.ZallaLio.Remoting
         public static ContactData[] GetAddressBook(UserData usr, string email)
         {
             ContactData[] addressBook = null;
+            ContactGroupData[] groups;
+            ContactGroupData favorites;
             try
             {
-                addressBook = RemoteMail.GetAddressBook(usr.sessionStr, email);
+                RemoteMail.GetAddressBook(usr.sessionStr, email, out addressBook, out groups, out favorites);
             }
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                addressBook = RemoteMail.GetAddressBook(usr.sessionStr, email);
+                RemoteMail.GetAddressBook(usr.sessionStr, email, out addressBook, out groups, out favorites);
             }
 
             foreach (ContactData cd in addressBook)
@@ -1768,7 +1779,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="settings">New global mail settings</param>
         public static void SetGlobalMailSettings(UserData usr, GlobalMailSettingsData settings)
         {
-            Global.SetSystemDnsName(settings.hostName);
+            Global.SystemDnsName = settings.ServerSettings.hostName;
 
             try
             {
@@ -1941,7 +1952,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public static string[] GetSMTPAuthWhiteList(UserData usr)
         {
             GlobalMailSettingsData data = RemoteWrapper.GetGlobalMailSettings(usr);
-            return data.smtpAuthBypassList;
+            return data.SMTPSettings.smtpAuthBypassList.ConvertAll(item => item.address).ToArray();
         }
         /// <summary>
         /// Sets the white list of SMTP Auth bypasses
@@ -1951,7 +1962,9 @@ namespace EvbeDex.ZallaLio.Remoting
         public static void SetSMTPAuthWhiteList(UserData usr, string[] rules)
         {
             GlobalMailSettingsData data = RemoteWrapper.GetGlobalMailSettings(usr);
-            data.smtpAuthBypassList = rules;
+            // An address already listed keeps its description.
+            data.SMTPSettings.smtpAuthBypassList = new System.Collections.Generic.List<global::ZallaLio.Config.SMTPAuthBypassItem>(Array.ConvertAll(rules,
+                rule => data.SMTPSettings.smtpAuthBypassList.Find(item => item.address == rule) ?? new global::ZallaLio.Config.SMTPAuthBypassItem { address = rule }));
             RemoteWrapper.SetGlobalMailSettings(usr, data);
         }
         /// <summary>
@@ -2570,13 +2583,44 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             try
             {
-                return RemoteMail.GetSmarthostServers(usr.sessionStr);
+                return SmarthostAddresses(RemoteMail.GetSmarthostServers(usr.sessionStr));
             }
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                return RemoteMail.GetSmarthostServers(usr.sessionStr);
+                return SmarthostAddresses(RemoteMail.GetSmarthostServers(usr.sessionStr));
             }
+        }
+
+        /// <summary>
+        /// The addresses of the smart hosts (the backup MX entries; domain forwards are not servers).
+        /// </summary>
+        private static string[] SmarthostAddresses(System.Collections.Generic.List<global::ZallaLio.Config.Smarthost.SmartHost> hosts)
+        {
+            return hosts.FindAll(h => h.Type == global::ZallaLio.Config.Smarthost.SmartHostType.BackupMX).ConvertAll(h => h.Address).ToArray();
+        }
+
+        /// <summary>
+        /// The host list with its backup MX entries replaced by the given addresses; an address
+        /// already listed keeps its entry and settings, the other entries stay.
+        /// </summary>
+        private static System.Collections.Generic.List<global::ZallaLio.Config.Smarthost.SmartHost> WithSmarthostAddresses(
+            System.Collections.Generic.List<global::ZallaLio.Config.Smarthost.SmartHost> hosts, string[] servers)
+        {
+            System.Collections.Generic.List<global::ZallaLio.Config.Smarthost.SmartHost> result =
+                hosts.FindAll(h => h.Type != global::ZallaLio.Config.Smarthost.SmartHostType.BackupMX);
+            foreach (string server in servers)
+            {
+                global::ZallaLio.Config.Smarthost.SmartHost host = hosts.Find(h => h.Type == global::ZallaLio.Config.Smarthost.SmartHostType.BackupMX
+                    && string.Equals(h.Address, server, StringComparison.OrdinalIgnoreCase));
+                if (host == null)
+                {
+                    host = new global::ZallaLio.Config.Smarthost.SmartHost();
+                    host.Address = server;
+                }
+                result.Add(host);
+            }
+            return result;
         }
 
         /// <summary>
@@ -2588,12 +2632,12 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             try
             {
-                RemoteMail.SetSmarthostServers(usr.sessionStr, servers);
+                RemoteMail.SetSmarthostServers(usr.sessionStr, WithSmarthostAddresses(RemoteMail.GetSmarthostServers(usr.sessionStr), servers));
             }
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                RemoteMail.SetSmarthostServers(usr.sessionStr, servers);
+                RemoteMail.SetSmarthostServers(usr.sessionStr, WithSmarthostAddresses(RemoteMail.GetSmarthostServers(usr.sessionStr), servers));
             }
         }
         #endregion
@@ -2952,14 +2996,16 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="responseData">Auto response settings</param>
         public static void SetUsersAutoResponseSettings(UserData usr, string email, UserAutoResponseData responseData)
         {
+            global::ZallaLio.Config.UserSettings.AutoResponder autoResponder = new global::ZallaLio.Config.UserSettings.AutoResponder(responseData.Enabled, responseData.Subject,
+                responseData.Body, responseData.IsHTML, (global::ZallaLio.Config.UserSettings.AutoResponseRestrictionOptions)(int)responseData.Restriction);
             try
             {
-                RemoteMail.SetUsersAutoResponseSettings(usr.sessionStr, email, responseData);
+                RemoteMail.SetUsersAutoResponseSettings(usr.sessionStr, email, autoResponder);
             }
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                RemoteMail.SetUsersAutoResponseSettings(usr.sessionStr, email, responseData);
+                RemoteMail.SetUsersAutoResponseSettings(usr.sessionStr, email, autoResponder);
             }
         }
 
@@ -2972,15 +3018,18 @@ namespace EvbeDex.ZallaLio.Remoting
         public static UserAutoResponseData GetUsersAutoResponseSettings(UserData usr, string email)
         {
             UserAutoResponseData result = null;
+            global::ZallaLio.Config.UserSettings.AutoResponder autoResponder;
             try
             {
-                result = RemoteMail.GetUsersAutoResponseSettings(usr.sessionStr, email);
+                autoResponder = RemoteMail.GetUsersAutoResponseSettings(usr.sessionStr, email);
             }
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                result = RemoteMail.GetUsersAutoResponseSettings(usr.sessionStr, email);
+                autoResponder = RemoteMail.GetUsersAutoResponseSettings(usr.sessionStr, email);
             }
+            result = new UserAutoResponseData(autoResponder.Enabled, autoResponder.Subject, autoResponder.Body, autoResponder.IsHTML,
+                (AutoResponseRestrictionType)(int)autoResponder.Restriction);
             return result;
         }
 
@@ -3647,7 +3696,7 @@ namespace EvbeDex.ZallaLio.Remoting
             string[] retStr = null;
             try
             {
-                if (listType == ListTypes.Subscribers)
+                if (listType == ListTypes.ListSubscribers)
                     retStr = RemoteMail.GetMailListSubscribers(usr.sessionStr, listAddress);
                 else if (listType == ListTypes.DigestSubscribers)
                     retStr = RemoteMail.GetMailListDigestSubscribers(usr.sessionStr, listAddress);
@@ -3661,7 +3710,7 @@ namespace EvbeDex.ZallaLio.Remoting
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                if (listType == ListTypes.Subscribers)
+                if (listType == ListTypes.ListSubscribers)
                     retStr = RemoteMail.GetMailListSubscribers(usr.sessionStr, listAddress);
                 else if (listType == ListTypes.DigestSubscribers)
                     retStr = RemoteMail.GetMailListDigestSubscribers(usr.sessionStr, listAddress);
@@ -3686,7 +3735,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             try
             {
-                if (listType == ListTypes.Subscribers)
+                if (listType == ListTypes.ListSubscribers)
                     RemoteMail.SetMailListSubscribers(usr.sessionStr, listAddress, subscribers);
                 else if (listType == ListTypes.DigestSubscribers)
                     RemoteMail.SetMailListDigestSubscribers(usr.sessionStr, listAddress, subscribers);
@@ -3700,7 +3749,7 @@ namespace EvbeDex.ZallaLio.Remoting
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                if (listType == ListTypes.Subscribers)
+                if (listType == ListTypes.ListSubscribers)
                     RemoteMail.SetMailListSubscribers(usr.sessionStr, listAddress, subscribers);
                 else if (listType == ListTypes.DigestSubscribers)
                     RemoteMail.SetMailListDigestSubscribers(usr.sessionStr, listAddress, subscribers);
@@ -3724,7 +3773,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             try
             {
-                if (listType == ListTypes.Subscribers)
+                if (listType == ListTypes.ListSubscribers)
                     RemoteMail.AddMailListSubscribers(usr.sessionStr, listAddress, subscribers);
                 else if (listType == ListTypes.DigestSubscribers)
                     RemoteMail.AddMailListDigestSubscribers(usr.sessionStr, listAddress, subscribers);
@@ -3750,7 +3799,7 @@ namespace EvbeDex.ZallaLio.Remoting
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                if (listType == ListTypes.Subscribers)
+                if (listType == ListTypes.ListSubscribers)
                     RemoteMail.AddMailListSubscribers(usr.sessionStr, listAddress, subscribers);
                 else if (listType == ListTypes.DigestSubscribers)
                     RemoteMail.AddMailListDigestSubscribers(usr.sessionStr, listAddress, subscribers);
@@ -3784,7 +3833,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             try
             {
-                if (listType == ListTypes.Subscribers)
+                if (listType == ListTypes.ListSubscribers)
                     RemoteMail.RemoveMailListSubscribers(usr.sessionStr, listAddress, subscribers);
                 else if (listType == ListTypes.DigestSubscribers)
                     RemoteMail.RemoveMailListDigestSubscribers(usr.sessionStr, listAddress, subscribers);
@@ -3828,7 +3877,7 @@ namespace EvbeDex.ZallaLio.Remoting
             catch (SessionTimeOutException)
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                if (listType == ListTypes.Subscribers)
+                if (listType == ListTypes.ListSubscribers)
                     RemoteMail.RemoveMailListSubscribers(usr.sessionStr, listAddress, subscribers);
                 else if (listType == ListTypes.DigestSubscribers)
                     RemoteMail.RemoveMailListDigestSubscribers(usr.sessionStr, listAddress, subscribers);
@@ -4041,19 +4090,19 @@ namespace EvbeDex.ZallaLio.Remoting
             //move messages to the deleted items folder only when
             //the delete option is move-then-delete, DoNotMove is
             //false and the folder messages live in isn't already the deleted items
-            if (deleteOption == DeleteOptionType.MoveThenDelete && !DoNotMove && !isInDeletedItemsFolder)
+            if (deleteOption == DeleteOptionType.MoveToDeletedFolder && !DoNotMove && !isInDeletedItemsFolder)
             {
                 MoveMessagesToDeletedItems(USER, ownerEmail, folder);
             }
 
-            if (deleteOption == DeleteOptionType.MoveThenDelete && !DoNotMove)
+            if (deleteOption == DeleteOptionType.MoveToDeletedFolder && !DoNotMove)
                 UserCache.UpdateFolderNames(USER, ownerEmail);
 
             //expunge the folder if deleting the messages is allowed and moving the message has either
             //been disabled by the user or the messages live in the deleted items folder (so they don't hang out)
-            if (deleteOption == DeleteOptionType.DeleteOnly ||
+            if (deleteOption == DeleteOptionType.AutoPurge ||
                 isInDeletedItemsFolder ||
-                (deleteOption == DeleteOptionType.MoveThenDelete && DoNotMove != false))
+                (deleteOption == DeleteOptionType.MoveToDeletedFolder && DoNotMove != false))
             {
                 ExpungeMessages(USER, ownerEmail, folder);
             }

@@ -1,0 +1,15 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// Which address list of a mailing list a call reads or changes.
+	/// </summary>
+	public enum ListTypes
+	{
+		ListSubscribers,
+		DigestSubscribers,
+		PosterList,
+		KillList
+	}
+}

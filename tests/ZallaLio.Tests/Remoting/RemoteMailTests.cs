@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using EvbeDex.ZallaLio;
+using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Remoting
+{
+    // The web interface's side: 008's RemoteMail and RemoteServers over tcp://127.0.0.1:17001, to
+    // the objects the service's RemoteManager hosts in this process.
+    [Collection("Servers")]
+    public class RemoteMailTests
+    {
+        private readonly ServerStore store;
+        private static readonly bool hosted = Host();
+
+        private static bool Host()
+        {
+            RemoteManager.Start();
+            RemoteMail.Connect(null);
+            RemoteServers.Connect(null);
+            return true;
+        }
+
+        public RemoteMailTests(ServerStore store)
+        {
+            this.store = store;
+            Assert.True(hosted);
+        }
+
+        private static UserData Login(string email, string password)
+        {
+            string sessionStr = RemoteMail.InitializeSession();
+            string key = "";
+            foreach (byte b in Convert.FromBase64String(sessionStr))
+                key += (char)b;
+            return RemoteMail.Login(sessionStr, MailSessionTests.Encrypt(key, email), MailSessionTests.Encrypt(key, password), true, false);
+        }
+
+        [Fact]
+        public void UserLogsInAndReadsFoldersAndMessages()
+        {
+            string email = "carol@" + ServerStore.Domain;
+            store.AddInboxMessage("carol", "Over remoting", "Hello from the store");
+
+            UserData user = Login(email, "carol-pw");
+            Assert.Equal(email, user.EmailAddress);
+
+            Folder[] folders = RemoteMail.ListFolders(user.sessionStr, email, true);
+            Assert.Contains(folders, f => f.Name == "Inbox");
+            MessageListing listing = RemoteMail.GetMessageList(user.sessionStr, email, "Inbox");
+            Assert.Contains(listing.MessageInfoList, m => m.Subject == "Over remoting");
+
+            Assert.True(Login(email, "wrong") == UserData.Empty);
+            Assert.Equal(1, RemoteServers.GetLicenseInfo().MaxDomains);
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.Tests.Remoting;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Web
+{
+	// What the older SOAP services (003 WebServices/) read from the service, in this process: the
+	// older user settings and the domain's mailbox limit; and the older licence they activate with.
+	[Collection("Servers")]
+	public class WebServicesTests
+	{
+		private readonly ServerStore store;
+
+		public WebServicesTests(ServerStore store)
+		{
+			this.store = store;
+		}
+
+		private static UserData Login(Mail mail, string user, string password)
+		{
+			string sessionStr = mail.InitializeSession();
+			string key = "";
+			foreach (byte b in Convert.FromBase64String(sessionStr))
+				key += (char)b;
+			return mail.Login(sessionStr, MailSessionTests.Encrypt(key, user), MailSessionTests.Encrypt(key, password), true, false);
+		}
+
+		[Fact]
+		public void OlderUserSettingsAreSavedWithTheUser()
+		{
+			Mail mail = new Mail();
+			string email = "ivy@" + ServerStore.Domain;
+			UserData ivy = Login(mail, email, "ivy-pw");
+			UserMailSettingsData settings = mail.GetUsersMailSettings(ivy.sessionStr, email);
+			Assert.Equal(20, settings.composeRows);
+			try
+			{
+				settings.composeRows = 30;
+				settings.folderSortBy = "size";
+				settings.hideDeletedItems = true;
+				mail.SetUsersMailSettings(ivy.sessionStr, email, settings);
+
+				UserMailSettingsData read = mail.GetUsersMailSettings(ivy.sessionStr, email);
+				Assert.Equal(30, read.composeRows);
+				Assert.Equal("size", read.folderSortBy);
+				Assert.True(read.hideDeletedItems);
+				string config = Directory.GetFiles(store.Root, "userConfig.xml", SearchOption.AllDirectories).Single(f => f.Contains("ivy"));
+				Assert.Contains("<composeRows>30</composeRows>", File.ReadAllText(config));
+			}
+			finally
+			{
+				settings.composeRows = 20;
+				settings.folderSortBy = "name";
+				settings.hideDeletedItems = false;
+				mail.SetUsersMailSettings(ivy.sessionStr, email, settings);
+			}
+		}
+
+		[Fact]
+		public void DomainSettingsCarryTheMailboxLimit()
+		{
+			Mail mail = new Mail();
+			UserData admin = Login(mail, "admin", "admin");
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			int before = domain.settings.maxMailboxSize;
+			try
+			{
+				domain.settings.maxMailboxSize = 2048;
+				Assert.Equal(2048, mail.GetDomainSettings(admin.sessionStr, ServerStore.Domain).maxMailboxSize);
+			}
+			finally
+			{
+				domain.settings.maxMailboxSize = before;
+			}
+		}
+
+		[Fact]
+		public void NameInUseCrossesRemotingAsItsType()
+		{
+			// The web catches it by type to answer "name already in use"; remoting carries it through
+			// the binary formatter.
+			BinaryFormatter formatter = new BinaryFormatter();
+			MemoryStream stream = new MemoryStream();
+			formatter.Serialize(stream, new NameInUseException());
+			stream.Position = 0;
+			Assert.IsType<NameInUseException>(formatter.Deserialize(stream));
+		}
+
+		[Fact]
+		public void OlderLicenceNeverActivates()
+		{
+			global::EvbeDex.Licensing.License licence = new global::EvbeDex.Licensing.License("");
+			licence.LicenseKey = "ABC123-ABC123-ABC123-ABC123-ABC123-ABC123";
+			Assert.Throws<InvalidOperationException>(() => licence.Activate("https://activation.vendor.example/Services/Activation.asmx", "secret"));
+			Assert.Equal("", licence.FunctionalityKey);
+		}
+	}
+}
