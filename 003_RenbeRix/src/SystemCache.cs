@@ -3,6 +3,7 @@ using System.Collections;
 using System.Web;
 using System.Web.Caching;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix
 {

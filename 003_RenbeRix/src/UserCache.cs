@@ -9,6 +9,7 @@ using System.Web.Caching;
 using MessageData = ZallaLio.Config.Messages.MessageData;
 using MessagePartData = ZallaLio.Config.Messages.MessagePartData;
 using CalendarData = ZallaLio.Config.Calendaring.CalendarData;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix
 {

@@ -1,6 +1,7 @@
 using EvbeDex.ZallaLio.Remoting;
 using System;
 using RenbeRix.HelperClasses;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix{
 	public class configUser : UserData

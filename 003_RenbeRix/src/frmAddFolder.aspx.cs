@@ -8,6 +8,7 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses;
 using ASPnetMenu=CYBERAKT.WebControls.Navigation.ASPnetMenu;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix
 {

@@ -7,6 +7,7 @@ namespace RenbeRix {
     using EvbeDex;
     using EvbeDex.ZallaLio;
     using EvbeDex.ZallaLio.Remoting;
+    using global::ZallaLio.RemoteInterface.DataClasses;
 
     public class frmManageSpool : CustomPage {
         protected CYBERAKT.WebControls.Navigation.ASPnetMenu WinXpMenu;

@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix
 {

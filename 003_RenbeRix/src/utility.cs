@@ -12,6 +12,7 @@ using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses;
 using EvbeDex.Web;
 using MessagePartData = ZallaLio.Config.Messages.MessagePartData;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix
 {

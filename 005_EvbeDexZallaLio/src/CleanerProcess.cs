@@ -5,6 +5,7 @@ using System.Threading;
 
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio
 {

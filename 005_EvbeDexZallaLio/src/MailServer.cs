@@ -37,6 +37,7 @@ namespace EvbeDex.ZallaLio
     using TcpServerLib.Pooled;
     using IntrusionDetectionType = EvbeDex.ZallaLio.MailStore.IntrusionDetectionType;
     using LoggedInUserInfo = TcpServerLib.LoggedInUserInfo;
+    using global::ZallaLio.RemoteInterface.DataClasses;
 
     /// <summary>
     /// MailServer main class

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ZallaLio.Config.MailingLists;
 using ZallaLio.Config.Smarthost;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

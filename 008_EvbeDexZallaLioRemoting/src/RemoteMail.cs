@@ -5,6 +5,17 @@ using System.Linq;
 using System.Net;
 using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.Config.MailingLists;
+using ZallaLio.RemoteInterface.DataClasses;
+using DataClasses = ZallaLio.RemoteInterface.DataClasses;
+using Sharing = ZallaLio.RemoteInterface.Sharing;
+using LastLoginUser = ZallaLio.RemoteInterface.DataClasses.LastLoginUser;
+using PriorityOverride = ZallaLio.RemoteInterface.DataClasses.PriorityOverride;
+using RSSData = ZallaLio.RemoteInterface.DataClasses.RSSData;
+using ServerType = ZallaLio.RemoteInterface.DataClasses.ServerType;
+using SyncMLDevice = ZallaLio.RemoteInterface.DataClasses.SyncMLDevice;
+using UserGroup = ZallaLio.RemoteInterface.DataClasses.UserGroup;
+using UserGroupCollection = ZallaLio.RemoteInterface.DataClasses.UserGroupCollection;
+using UserSettings = ZallaLio.RemoteInterface.DataClasses.UserSettings;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
@@ -3786,55 +3797,55 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Sharing calls identify the caller with a UserData object rather than a session string.
         /// </summary>
-        public static bool IsItemShared(UserData owner, Remoting.Sharing.SharingItem item, string shareID)
+        public static bool IsItemShared(UserData owner, Sharing.SharingItem item, string shareID)
         {
             ThrowErrorIfNotConnected();
             return mail.IsItemShared(owner, item, shareID);
         }
-        public static Remoting.Sharing.ShareUser[] GetShareUsers(UserData owner, Remoting.Sharing.SharingItem sharingItem, string shareID)
+        public static Sharing.ShareUser[] GetShareUsers(UserData owner, Sharing.SharingItem sharingItem, string shareID)
         {
             ThrowErrorIfNotConnected();
             return mail.GetShareUsers(owner, sharingItem, shareID);
         }
-        public static void ShareItem(UserData itemOwner, Remoting.Sharing.SharingItem sharingItem, string shareID, Remoting.Sharing.ShareUser[] shareusers)
+        public static void ShareItem(UserData itemOwner, Sharing.SharingItem sharingItem, string shareID, Sharing.ShareUser[] shareusers)
         {
             ThrowErrorIfNotConnected();
             mail.ShareItem(itemOwner, sharingItem, shareID, shareusers);
         }
-        public static void RemoveShareuserFromShare(UserData owner, Remoting.Sharing.SharingItem item, string shareID, bool shareuserIsUserGroup, string shareuserID)
+        public static void RemoveShareuserFromShare(UserData owner, Sharing.SharingItem item, string shareID, bool shareuserIsUserGroup, string shareuserID)
         {
             ThrowErrorIfNotConnected();
             mail.RemoveShareuserFromShare(owner, item, shareID, shareuserIsUserGroup, shareuserID);
         }
-        public static Remoting.Sharing.ShareUser GetShareUser(UserData owner, Remoting.Sharing.SharingItem sharingItem, string shareID, string shareuserID, bool shareuserIsGroup)
+        public static Sharing.ShareUser GetShareUser(UserData owner, Sharing.SharingItem sharingItem, string shareID, string shareuserID, bool shareuserIsGroup)
         {
             ThrowErrorIfNotConnected();
             return mail.GetShareUser(owner, sharingItem, shareID, shareuserID, shareuserIsGroup);
         }
 
-        public static Remoting.Sharing.ShareConnectorData[] GetUsersShareConnectors(string sessionStr,string emailAddress)
+        public static Sharing.ShareConnectorData[] GetUsersShareConnectors(string sessionStr,string emailAddress)
         {
             ThrowErrorIfNotConnected();
             return mail.GetUsersShareConnectors(sessionStr, emailAddress);
         }
 
-        public static Remoting.Sharing.ShareConnectorData[] GetSharesAvailableToUser(UserData user)
+        public static Sharing.ShareConnectorData[] GetSharesAvailableToUser(UserData user)
         {
             ThrowErrorIfNotConnected();
             return mail.GetSharesAvailableToUser(user);
         }
 
-        public static Remoting.Sharing.ShareConnectorData GetAvailableShare(UserData user, string ownerUsername, Remoting.Sharing.SharingItem item, string itemID)
+        public static Sharing.ShareConnectorData GetAvailableShare(UserData user, string ownerUsername, Sharing.SharingItem item, string itemID)
         {
             ThrowErrorIfNotConnected();
             return mail.GetAvailableShare(user, ownerUsername, item, itemID);
         }
-        public static bool ConnectToShare(UserData user, Remoting.Sharing.ShareConnectorData connector)
+        public static bool ConnectToShare(UserData user, Sharing.ShareConnectorData connector)
         {
             ThrowErrorIfNotConnected();
             return mail.ConnectToShare(user, connector);
         }
-        public static void DisconnectFromShare(UserData user, string owner, Remoting.Sharing.SharingItem type, string itemID)
+        public static void DisconnectFromShare(UserData user, string owner, Sharing.SharingItem type, string itemID)
         {
             ThrowErrorIfNotConnected();
             mail.DisconnectFromShare(user, owner, type, itemID);

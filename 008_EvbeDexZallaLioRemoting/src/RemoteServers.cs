@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Runtime.Remoting;
 using ZallaLio.Config;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -4,6 +4,7 @@ using System.Runtime.Remoting;
 using ZallaLio.Config;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.Gateway;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

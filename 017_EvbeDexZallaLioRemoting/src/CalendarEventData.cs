@@ -1,7 +1,7 @@
 using System;
 using EvbeDex.Standards.Calendaring;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// Summary description for CalendarEventData.

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// Summary description for CalendarLookup.

@@ -8,7 +8,7 @@ using EvbeDex.Standards;
 using EvbeDex.Standards.Contacts;
 #endregion
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
   /// <summary>
   /// Class describing a single contact in ZallaLio.

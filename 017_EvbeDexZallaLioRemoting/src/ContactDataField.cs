@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// Class to handle a contacts extra data on a user

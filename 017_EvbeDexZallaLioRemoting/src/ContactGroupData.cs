@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// Summary description for ContactGroupData.

@@ -2,7 +2,7 @@ using System;
 using System.Web;
 using EvbeDex.ZallaLio.Remoting;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// This class specifies a filter for the contents of an email, and the action to take if it meets

@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// Holds one imported CSV column: the header as uploaded, a sample value, and the field it is

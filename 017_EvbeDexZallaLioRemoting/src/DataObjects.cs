@@ -6,7 +6,7 @@ using EvbeDex.Standards.Email;
 using EvbeDex.Common;
 using ZallaLio.Config.Messages;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// Class used to hold an ip4r lookup (DNSBL)

@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// Delivered message and virus counts of one delivery statistics sample or a sum of samples.

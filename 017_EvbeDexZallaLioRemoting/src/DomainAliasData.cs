@@ -1,7 +1,7 @@
 using System;
 using System.Web;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     ///     Contains the Name of an alias

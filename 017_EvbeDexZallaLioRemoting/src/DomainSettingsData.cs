@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// The settings of one domain that its administrator and the system administrator edit.

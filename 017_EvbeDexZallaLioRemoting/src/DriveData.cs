@@ -1,5 +1,5 @@
 using System;
-namespace EvbeDex.ZallaLio.Remoting {
+namespace ZallaLio.RemoteInterface.DataClasses {
 				//================================//
 				// Description of Class: DriveData //
 				//================================//

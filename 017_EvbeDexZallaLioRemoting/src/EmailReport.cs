@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// The frequency defaults to monthly and the format to html. idReport names the report that is

@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.FileStorage
 {
     /// <summary>
     ///     Event arguments for a file upload and/or download

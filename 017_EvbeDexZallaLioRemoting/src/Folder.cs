@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 using EvbeDex.Common;
 using EvbeDex.Common.Text;
-using EvbeDex.ZallaLio.Remoting.Switches;
+using ZallaLio.RemoteInterface;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// Basic Folder Information

@@ -1,5 +1,5 @@
 using System;
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
   /// <summary>
   /// All fields start as empty strings so a serialized instance never carries nulls unless a caller

@@ -1,4 +1,4 @@
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <remark>
     ///     Used by the UpdateObject page to determine what field to update

@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.FileStorage
 {
     /// <summary>
     ///     Provides an interface for reporting file progress

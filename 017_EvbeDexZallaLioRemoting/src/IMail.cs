@@ -3,6 +3,17 @@ using System.Collections;
 using System.Collections.Generic;
 using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.Config.MailingLists;
+using ZallaLio.RemoteInterface.DataClasses;
+using DataClasses = ZallaLio.RemoteInterface.DataClasses;
+using Sharing = ZallaLio.RemoteInterface.Sharing;
+using LastLoginUser = ZallaLio.RemoteInterface.DataClasses.LastLoginUser;
+using PriorityOverride = ZallaLio.RemoteInterface.DataClasses.PriorityOverride;
+using RSSData = ZallaLio.RemoteInterface.DataClasses.RSSData;
+using ServerType = ZallaLio.RemoteInterface.DataClasses.ServerType;
+using SyncMLDevice = ZallaLio.RemoteInterface.DataClasses.SyncMLDevice;
+using UserGroup = ZallaLio.RemoteInterface.DataClasses.UserGroup;
+using UserGroupCollection = ZallaLio.RemoteInterface.DataClasses.UserGroupCollection;
+using UserSettings = ZallaLio.RemoteInterface.DataClasses.UserSettings;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
@@ -493,16 +504,16 @@ namespace EvbeDex.ZallaLio.Remoting
 
 
 		#region Sharing
-		bool IsItemShared(UserData owner, Remoting.Sharing.SharingItem item, string shareID);
-		Remoting.Sharing.ShareUser[] GetShareUsers(UserData owner, Remoting.Sharing.SharingItem sharingItem, string shareID);
-		void ShareItem(UserData itemOwner, Remoting.Sharing.SharingItem sharingItem, string shareID, Remoting.Sharing.ShareUser[] shareusers);
-		void RemoveShareuserFromShare(UserData owner, Remoting.Sharing.SharingItem item, string shareID, bool shareuserIsUserGroup, string shareuserID);
-		Remoting.Sharing.ShareUser GetShareUser(UserData owner, Remoting.Sharing.SharingItem sharingItem, string shareID, string shareuserID, bool shareuserIsGroup);
-		Remoting.Sharing.ShareConnectorData[] GetUsersShareConnectors(string sessionStr, string emailAddress);
-		Remoting.Sharing.ShareConnectorData[] GetSharesAvailableToUser(UserData user);
-		Remoting.Sharing.ShareConnectorData GetAvailableShare(UserData user, string ownerUsername, Remoting.Sharing.SharingItem item, string itemID);
-		bool ConnectToShare(UserData user, Remoting.Sharing.ShareConnectorData connector);
-		void DisconnectFromShare(UserData user, string owner, Remoting.Sharing.SharingItem type, string itemID);
+		bool IsItemShared(UserData owner, Sharing.SharingItem item, string shareID);
+		Sharing.ShareUser[] GetShareUsers(UserData owner, Sharing.SharingItem sharingItem, string shareID);
+		void ShareItem(UserData itemOwner, Sharing.SharingItem sharingItem, string shareID, Sharing.ShareUser[] shareusers);
+		void RemoveShareuserFromShare(UserData owner, Sharing.SharingItem item, string shareID, bool shareuserIsUserGroup, string shareuserID);
+		Sharing.ShareUser GetShareUser(UserData owner, Sharing.SharingItem sharingItem, string shareID, string shareuserID, bool shareuserIsGroup);
+		Sharing.ShareConnectorData[] GetUsersShareConnectors(string sessionStr, string emailAddress);
+		Sharing.ShareConnectorData[] GetSharesAvailableToUser(UserData user);
+		Sharing.ShareConnectorData GetAvailableShare(UserData user, string ownerUsername, Sharing.SharingItem item, string itemID);
+		bool ConnectToShare(UserData user, Sharing.ShareConnectorData connector);
+		void DisconnectFromShare(UserData user, string owner, Sharing.SharingItem type, string itemID);
 		#endregion Sharing
 
 		bool TestDomainKeyDns(string sessionStr, string domainName, string selector, string publicPemKey);

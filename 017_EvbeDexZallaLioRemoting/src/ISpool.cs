@@ -1,5 +1,6 @@
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.Gateway;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

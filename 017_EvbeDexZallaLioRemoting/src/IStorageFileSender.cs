@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.FileStorage
 {
     /// <summary>
     /// The sender is disposable, so whoever finishes the transfer should dispose it to release the

@@ -1,7 +1,7 @@
 using System;
 using EvbeDex.LicensingEx;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// Data concerning the system license and activation status

@@ -1,7 +1,7 @@
 using System;
 using EvbeDex.Common;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// Container that holds information about a user that is currently logged into ZallaLio

@@ -1,5 +1,5 @@
 using System;
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
   /// <summary>
   /// Class acting as a container for all the individual mail list settings

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using EvbeDex.Common;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// Basic Message Information

@@ -1,4 +1,4 @@
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// Leave keeps the current flag, True sets it and False clears it.

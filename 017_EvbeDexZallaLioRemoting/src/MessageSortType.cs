@@ -1,4 +1,4 @@
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// Fields a message listing can be sorted by.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     ///     Contains data regarding all RSS feeds for a given user.

@@ -2,7 +2,7 @@ using System;
 
 using EvbeDex.ZallaLio.Remoting;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// Server Statistics returned over a request

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// Thrown by the service's remoting objects when a session string is no longer valid; the

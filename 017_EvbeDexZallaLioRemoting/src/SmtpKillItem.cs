@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// One entry of the SMTP kill list: a search string and how it is compared.

@@ -1,6 +1,7 @@
 using System;
+using EvbeDex.ZallaLio.Remoting;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     ///     Object used to contain a listing of a spool message

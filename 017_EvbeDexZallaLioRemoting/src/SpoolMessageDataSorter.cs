@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     ///     Allows for sorting of SpoolMessageData

@@ -1,5 +1,5 @@
 using System;
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
   /// <summary>
   /// The status given to the constructor replaces the Pending initializer, so Pending applies only

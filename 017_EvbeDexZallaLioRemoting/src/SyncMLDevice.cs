@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using EvbeDex.Common;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// This is a device being synchronized by SyncML.  It contains the xml mapping

@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// A snapshot for the system admin dashboard. CPU and ProcessMemory stay -1 when no reading was

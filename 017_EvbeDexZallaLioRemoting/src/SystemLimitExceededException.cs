@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// Thrown by the remoting interface for an addition beyond the limits of the licence (domains, users).

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Text;
 using ZallaLio.Config.Security;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// Contains information about a ZallaLio user.

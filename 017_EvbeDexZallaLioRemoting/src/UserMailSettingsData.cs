@@ -7,8 +7,9 @@ using ZallaLio.Config.Reporting;
 using ZallaLio.Config.Security;
 using ZallaLio.Config.Signatures;
 using EvbeDex.Events;
+using DeleteOptionType = ZallaLio.RemoteInterface.DataClasses.DeleteOptionType;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     [Serializable]
 	public class UserMailSettingsData

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using EvbeDex.Events;
 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
 	/// <summary>
 	/// Summary description for UserSettings.

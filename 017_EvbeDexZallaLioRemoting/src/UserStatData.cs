@@ -5,7 +5,7 @@ using EvbeDex.ZallaLio.Remoting;
 /// <summary>
 /// These are statistics specific to user information.  This is a part of ZallaLio
 /// </summary> 
-namespace EvbeDex.ZallaLio.Remoting
+namespace ZallaLio.RemoteInterface.DataClasses
 {
     /// <summary>
     /// User statistics request data.

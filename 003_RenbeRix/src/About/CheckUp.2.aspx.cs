@@ -322,7 +322,7 @@ namespace RenbeRix.About {
 			sbProduct.Append(GetTableStart("Product Checks"));
 			// LicData stays null when the service call throws. The activation check below relies
 			// on that to report Skipped instead of Failed.
-			EvbeDex.ZallaLio.Remoting.LicenseData LicData = null;
+			ZallaLio.RemoteInterface.DataClasses.LicenseData LicData = null;
 			try {
 				LicData = EvbeDex.ZallaLio.Remoting.RemoteServers.GetLicenseInfo();
 				sbProduct.Append(GetRow("OK", "Connection to ZallaLio Service", "", false));

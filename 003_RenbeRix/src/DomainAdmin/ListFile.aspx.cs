@@ -5,6 +5,7 @@ using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses;
 using RenbeRix.UserControls;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin
 {
@@ -183,7 +184,7 @@ namespace RenbeRix.DomainAdmin
         /// <summary>
         /// Gets or sets the list file type that this form is currently editing
         /// </summary>
-        protected EvbeDex.ZallaLio.Remoting.MailListFileType FileType
+        protected ZallaLio.RemoteInterface.DataClasses.MailListFileType FileType
 		{
 			set
 			{

@@ -9,6 +9,7 @@ using EvbeDex.ZallaLio.Remoting;
 using System.Collections;
 using EvbeDex.ZallaLio.Utilities;
 using System.Text;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin
 {

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
+using ZallaLio.RemoteInterface.DataClasses;
 
 #endregion
 

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses.Skinning;
 using RenbeRix.UserControls;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin
 {

@@ -190,7 +190,7 @@ namespace RenbeRix.DomainAdmin
 		/// </summary>
 		/// <param name="gridName">The name of the grid to generate</param>
 		/// <returns>total footer data</returns>
-		private EvbeDex.ZallaLio.Remoting.StatisticData GenerateDataGrid(string gridName)
+		private ZallaLio.RemoteInterface.DataClasses.StatisticData GenerateDataGrid(string gridName)
 		{
 			ArrayList stats = null;
 
@@ -211,7 +211,7 @@ namespace RenbeRix.DomainAdmin
 					break;
 			}
 
-			EvbeDex.ZallaLio.Remoting.StatisticData totalStats;
+			ZallaLio.RemoteInterface.DataClasses.StatisticData totalStats;
 			DataTable dt = GetDataTable(stats, out totalStats);
 			this.BindToDataTable(gridName, dt, totalStats, GetSortString(gridName));
             return totalStats;
@@ -220,7 +220,7 @@ namespace RenbeRix.DomainAdmin
 		/// <summary>
 		/// Binds the specified data source to the datagrid with the given total data
 		/// </summary>
-		private void BindToDataTable(string gridName, DataTable data, EvbeDex.ZallaLio.Remoting.StatisticData total, string sortString)
+		private void BindToDataTable(string gridName, DataTable data, ZallaLio.RemoteInterface.DataClasses.StatisticData total, string sortString)
 		{
 			// The charts and row ordering follow the drop-down choice. The per-grid sort string is
 			// passed in but is not used here.
@@ -416,7 +416,7 @@ namespace RenbeRix.DomainAdmin
 		/// </summary>
 		/// <param name="grid">grid to set the footer for</param>
 		/// <param name="total">total statistic data</param>
-		private void SetFooter(DataGrid grid, EvbeDex.ZallaLio.Remoting.StatisticData total)
+		private void SetFooter(DataGrid grid, ZallaLio.RemoteInterface.DataClasses.StatisticData total)
 		{
 			int i = 0;
 			// The first footer cell stays blank, the second holds the label, and the byte totals
@@ -497,11 +497,11 @@ namespace RenbeRix.DomainAdmin
 			ArrayList usrStats = new ArrayList();
 			// Each call binds its own grid and returns that group's total. The summary rows are
 			// built from these three totals, so the group grids are always generated first.
-			usrStats.Add(new EvbeDex.ZallaLio.Remoting.UserStatistics(PageString(PAGE_UserTotal), GenerateDataGrid("hovergriduser")));
-			usrStats.Add(new EvbeDex.ZallaLio.Remoting.UserStatistics(PageString(PAGE_AliasTotal), GenerateDataGrid("hovergridalias")));
-			usrStats.Add(new EvbeDex.ZallaLio.Remoting.UserStatistics(PageString(PAGE_MiscTotal), GenerateDataGrid("hovergridother")));
+			usrStats.Add(new ZallaLio.RemoteInterface.DataClasses.UserStatistics(PageString(PAGE_UserTotal), GenerateDataGrid("hovergriduser")));
+			usrStats.Add(new ZallaLio.RemoteInterface.DataClasses.UserStatistics(PageString(PAGE_AliasTotal), GenerateDataGrid("hovergridalias")));
+			usrStats.Add(new ZallaLio.RemoteInterface.DataClasses.UserStatistics(PageString(PAGE_MiscTotal), GenerateDataGrid("hovergridother")));
 
-			EvbeDex.ZallaLio.Remoting.StatisticData total;
+			ZallaLio.RemoteInterface.DataClasses.StatisticData total;
 			// The summary table always has three rows, one per group, even when every group is
 			// empty.
 			DataTable dt = GetDataTable(usrStats, out total);
@@ -515,7 +515,7 @@ namespace RenbeRix.DomainAdmin
 		/// </summary>
 		/// <param name="stats">user statistics to input</param>
 		/// <returns>newly created data table instance</returns>
-		private DataTable GetDataTable(ICollection stats, out EvbeDex.ZallaLio.Remoting.StatisticData totals)
+		private DataTable GetDataTable(ICollection stats, out ZallaLio.RemoteInterface.DataClasses.StatisticData totals)
 		{
 			DataTable dt = new DataTable("data");
 			dt.Columns.Add("Title", typeof(string));
@@ -526,10 +526,10 @@ namespace RenbeRix.DomainAdmin
 			dt.Columns.Add("MessagesReceived", typeof(long));
 			dt.Columns.Add("MessagesSent", typeof(long));
 
-			EvbeDex.ZallaLio.Remoting.StatisticData total = new EvbeDex.ZallaLio.Remoting.StatisticData();
+			ZallaLio.RemoteInterface.DataClasses.StatisticData total = new ZallaLio.RemoteInterface.DataClasses.StatisticData();
 			DataRow dr;
 
-			foreach (EvbeDex.ZallaLio.Remoting.UserStatistics data in stats)
+			foreach (ZallaLio.RemoteInterface.DataClasses.UserStatistics data in stats)
 			{
 				dr = dt.NewRow();
 				// Only the part before '@' is shown. Summary titles contain no '@' and stay whole.
@@ -550,7 +550,7 @@ namespace RenbeRix.DomainAdmin
 		/// <param name="row">row to insert information into</param>
 		/// <param name="title">title of the row</param>
 		/// <param name="data">data for the row</param>
-		private void SetDataRow(DataRow row, string title, EvbeDex.ZallaLio.Remoting.StatisticData data)
+		private void SetDataRow(DataRow row, string title, ZallaLio.RemoteInterface.DataClasses.StatisticData data)
 		{
 			// This marker title is shown with the page's localized text for other addresses.
 			if (title == "_other")

@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web.Controls;
+using ZallaLio.RemoteInterface.DataClasses;
 
 
 namespace RenbeRix.DomainAdmin

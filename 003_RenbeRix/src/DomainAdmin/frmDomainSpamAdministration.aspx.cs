@@ -2,6 +2,7 @@ using System;
 using EvbeDex.ZallaLio.Remoting;
 using System.Collections;
 using EvbeDex.WebControls;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin
 {

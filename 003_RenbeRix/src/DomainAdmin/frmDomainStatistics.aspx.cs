@@ -7,6 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Data;
 
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin
 {

@@ -15,6 +15,7 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Strings;
 using RenbeRix.HelperClasses.Strings.DomainAdmin;
 using CatchAllStrings = RenbeRix.HelperClasses.Strings.DomainAdmin.frmEmailAliasCatchAll;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin
 {

@@ -9,6 +9,7 @@ using EvbeDex.Web.Controls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.LicensingEx;
 using RenbeRix.HelperClasses;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin
 {

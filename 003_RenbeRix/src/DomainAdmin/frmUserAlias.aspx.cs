@@ -14,6 +14,7 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Strings;
 using RenbeRix.HelperClasses.Strings.DomainAdmin;
 using AliasStrings = RenbeRix.HelperClasses.Strings.DomainAdmin.frmUserAlias;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin
 {
@@ -44,7 +45,7 @@ namespace RenbeRix.DomainAdmin
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 		    ZallaLio.Config.GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
-		    EvbeDex.ZallaLio.Remoting.DomainSettingsData domainSettings = UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);
+		    ZallaLio.RemoteInterface.DataClasses.DomainSettingsData domainSettings = UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);
             chkEnableForXmpp.Visible = CustomMailPage.HasEnterpriseFunctionality;
 			
 		    // The bypass box is shown only when greylisting is on globally and the domain doesn't

@@ -7,6 +7,7 @@ using EvbeDex.ZallaLio.Remoting;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using ZallaLio.RemoteInterface.DataClasses;
 namespace RenbeRix.HelperClasses
 {
 	/// <summary>

@@ -3,6 +3,7 @@ using System.Text;
 using System.IO;
 using System.Web;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {

@@ -6,6 +6,7 @@ using System.Web;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Web.UI;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {

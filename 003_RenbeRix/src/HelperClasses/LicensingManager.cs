@@ -7,6 +7,7 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
 using EvbeDex.LicensingEx;
 using EvbeDex.LicensingEx;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {

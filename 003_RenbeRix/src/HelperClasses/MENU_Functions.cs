@@ -5,11 +5,12 @@ using System.Web;
 using ComponentArt.Web.UI;
 using EvbeDex.Web;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common;
 using RenbeRix.HelperClasses.Paging;
 using RenbeRix.HelperClasses.Licensing;
 using Unit = System.Web.UI.WebControls.Unit;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {

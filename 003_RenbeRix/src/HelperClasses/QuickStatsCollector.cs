@@ -14,13 +14,14 @@ using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Remoting.Collaboration;
 using EvbeDex.ZallaLio.Remoting.FileSize;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 
 using RenbeRix.HelperClasses.Sharing;
 using RenbeRix.HelperClasses.Bridge;
 using System.Runtime.Remoting.Messaging;
 
 using System.Net.Mail;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {

@@ -16,6 +16,7 @@ using EvbeDex.HyperControls;
 using RenbeRix.HelperClasses;
 using ZallaLio.Config;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {

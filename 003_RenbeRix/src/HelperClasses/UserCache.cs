@@ -10,7 +10,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Collections.Generic;
 using EvbeDex.Common.TimeZone;
-using EvbeDex.ZallaLio.Remoting.DataClasses;
+using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.RSS;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
@@ -22,7 +22,7 @@ using EvbeDex.Standards.Contacts;
 using RenbeRix.ProductInfo;
 using Contacts = RenbeRix.HelperClasses.Contacts;
 using RenbeRix.HelperClasses.Weather;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using System.Runtime.CompilerServices;
 
 namespace RenbeRix.HelperClasses
@@ -125,7 +125,7 @@ namespace RenbeRix.HelperClasses
                 // is fetched and stored.
                 if (ret == null)
                 {
-                    EvbeDex.ZallaLio.Remoting.UserMailSettingsData UserSettings = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
+                    ZallaLio.RemoteInterface.DataClasses.UserMailSettingsData UserSettings = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
                     ret = WeatherManager.GetHighTempForZip(UserSettings.CalendarSettings.ZipCode);
                     session["__Weather"] = ret;
                 }

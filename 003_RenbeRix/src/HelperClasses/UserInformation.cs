@@ -3,6 +3,7 @@ using System.Collections;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common.TimeZone;
 using TimeZoneInfo = EvbeDex.Common.TimeZone.TimeZoneInfo;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {

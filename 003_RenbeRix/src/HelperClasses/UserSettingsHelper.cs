@@ -5,6 +5,7 @@ using EvbeDex.ZallaLio.Remoting;
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {
@@ -69,7 +70,7 @@ namespace RenbeRix.HelperClasses
 		/// Builds a UserSettings from the global defaults fetched for USER; each call makes one
 		/// remote fetch.
 		/// </summary>
-		public static UserSettings GetSystemNewUserDefaults(EvbeDex.ZallaLio.Remoting.UserData USER)
+		public static UserSettings GetSystemNewUserDefaults(ZallaLio.RemoteInterface.DataClasses.UserData USER)
 		{
 			GlobalMailSettingsData gs = RemoteWrapper.GetGlobalMailSettings(USER);
 			return new UserSettings

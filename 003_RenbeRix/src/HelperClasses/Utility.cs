@@ -16,6 +16,7 @@ using ZallaLio.Config.Messages;
 using EvbeDex.ZallaLio.Remoting;
 using Telerik.Web.UI;
 using ZallaLio.Config;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {
@@ -161,22 +162,22 @@ namespace RenbeRix.HelperClasses
 		/// Maps a sort key from the page to the remoting enum, ignoring case. A null or
 		/// unrecognised key falls back to MessageDate.
 		/// </summary>
-		public static EvbeDex.ZallaLio.Remoting.MessageSortType GetMessageSortType( string sortString )
+		public static ZallaLio.RemoteInterface.DataClasses.MessageSortType GetMessageSortType( string sortString )
 		{
-			EvbeDex.ZallaLio.Remoting.MessageSortType msgSort = EvbeDex.ZallaLio.Remoting.MessageSortType.MessageDate;
+			ZallaLio.RemoteInterface.DataClasses.MessageSortType msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.MessageDate;
 			if( sortString == null )
 				return msgSort;
 			
 			if( sortString.ToLowerInvariant() == "from" )
-				msgSort = EvbeDex.ZallaLio.Remoting.MessageSortType.FromAddress;
+				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.FromAddress;
 			else if( sortString.ToLowerInvariant() == "size" )
-				msgSort = EvbeDex.ZallaLio.Remoting.MessageSortType.Size;
+				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.Size;
 			else if( sortString.ToLowerInvariant() == "subject" )
-				msgSort = EvbeDex.ZallaLio.Remoting.MessageSortType.Subject;
+				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.Subject;
 			else if( sortString.ToLowerInvariant() == "to" )
-				msgSort = EvbeDex.ZallaLio.Remoting.MessageSortType.ToAddress;
+				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.ToAddress;
 			else if ( sortString.ToLowerInvariant() == "attachmentstring" )
-				msgSort = EvbeDex.ZallaLio.Remoting.MessageSortType.AttachmentString;
+				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.AttachmentString;
 			return msgSort;
 		}
 		

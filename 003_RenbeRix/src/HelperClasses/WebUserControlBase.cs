@@ -7,6 +7,7 @@ using EvbeDex.Web;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common;
 using System.Web.Configuration;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {

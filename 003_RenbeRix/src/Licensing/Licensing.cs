@@ -2,6 +2,7 @@ using System;
 
 using EvbeDex.Licensing;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Licensing
 {

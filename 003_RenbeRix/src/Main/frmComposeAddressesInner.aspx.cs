@@ -92,7 +92,7 @@ namespace RenbeRix.Main
 		/// <returns>a table with the first name, last name and email of each contact</returns>
 		private DataTable GetInfo()
 		{
-			EvbeDex.ZallaLio.Remoting.ContactData[] contacts = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetAddressBook(Global.CurrentUser, Global.CurrentUser.EmailAddress);
+			ZallaLio.RemoteInterface.DataClasses.ContactData[] contacts = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetAddressBook(Global.CurrentUser, Global.CurrentUser.EmailAddress);
 			
 			/* create a new table to place the data in */
 			DataTable tbl = new DataTable("data");
@@ -100,7 +100,7 @@ namespace RenbeRix.Main
 			tbl.Columns.Add("lastname");
 			tbl.Columns.Add("email");
 			
-			foreach(EvbeDex.ZallaLio.Remoting.ContactData data in contacts)
+			foreach(ZallaLio.RemoteInterface.DataClasses.ContactData data in contacts)
 			{
 				DataRow r = tbl.NewRow();
 				r["firstname"] = data.firstName;

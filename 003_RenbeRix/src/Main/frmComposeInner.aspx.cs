@@ -24,8 +24,9 @@ using RenbeRix.UserControls;
 using MasterPages = EvbeDex.MasterPages.V5;
 using System.Text;
 using Encoder = EvbeDex.Common.Text.Encoder;
-using Permission = EvbeDex.ZallaLio.Remoting.Sharing.SharingItem;
-using Permissions = EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess;
+using Permission = ZallaLio.RemoteInterface.Sharing.SharingItem;
+using Permissions = ZallaLio.RemoteInterface.Sharing.ShareAccess;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
 {
@@ -968,8 +969,8 @@ namespace RenbeRix.Main
                 }
                 else
                 {
-                    currentEmail = ((EvbeDex.ZallaLio.Remoting.DataClasses.GALUser)res).email.Trim().ToLowerInvariant();
-                    currentName = ((EvbeDex.ZallaLio.Remoting.DataClasses.GALUser)res).DisplayAs.Trim();
+                    currentEmail = ((ZallaLio.RemoteInterface.DataClasses.GALUser)res).email.Trim().ToLowerInvariant();
+                    currentName = ((ZallaLio.RemoteInterface.DataClasses.GALUser)res).DisplayAs.Trim();
                 }
                 if (!currentEmail.IsNullOrEmpty())
                 {
@@ -2970,9 +2971,9 @@ namespace RenbeRix.Main
 
             if (shareGAL)
             {
-                EvbeDex.ZallaLio.Remoting.DataClasses.GALCache cache = RemoteWrapper.GetGAL(Global.CurrentUser, Global.CurrentUser.domain);
+                ZallaLio.RemoteInterface.DataClasses.GALCache cache = RemoteWrapper.GetGAL(Global.CurrentUser, Global.CurrentUser.domain);
 
-                foreach (EvbeDex.ZallaLio.Remoting.DataClasses.GALUser user in cache.RawUserList)
+                foreach (ZallaLio.RemoteInterface.DataClasses.GALUser user in cache.RawUserList)
                 {
                     if (!user.HideFromLdap)
                         results.Add(user);
@@ -2982,8 +2983,8 @@ namespace RenbeRix.Main
             if (shareContacts)
             {
                 ArrayList availableContacts = new ArrayList();
-                EvbeDex.ZallaLio.Remoting.Sharing.ShareConnectorData[] reports = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser);
-                foreach (EvbeDex.ZallaLio.Remoting.Sharing.ShareConnectorData x in reports)
+                ZallaLio.RemoteInterface.Sharing.ShareConnectorData[] reports = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser);
+                foreach (ZallaLio.RemoteInterface.Sharing.ShareConnectorData x in reports)
                 {
                     if (x.ShareType == Permission.Contacts)
                     {

@@ -16,10 +16,11 @@ using RenbeRix.HelperClasses.Contacts;
 using RenbeRix.HelperClasses.Sharing;
 using EvbeDex.Standards.Contacts;
 using EvbeDex.HyperControls;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using RenbeRix.HelperClasses.GridColumn;
 using RenbeRix.HelperClasses.Paging;
 using EvbeDex.Web;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
 {
@@ -72,7 +73,7 @@ namespace RenbeRix.Main
             GenerateGrid();
         }
 
-        private EvbeDex.ZallaLio.Remoting.UserMailSettingsData UserSettings { get { return UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress); } }
+        private ZallaLio.RemoteInterface.DataClasses.UserMailSettingsData UserSettings { get { return UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress); } }
 
         private void btnNewMessage_Click(object sender, EventArgs e) // Fires when the new message button is clicked, opens the compose screen in a popup
         {

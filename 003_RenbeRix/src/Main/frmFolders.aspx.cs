@@ -10,6 +10,7 @@ namespace RenbeRix.Main
     using EvbeDex.Standards.Email;
     using EvbeDex.ZallaLio.Remoting;
     using EvbeDex.Web.Controls;
+    using global::ZallaLio.RemoteInterface.DataClasses;
 
     public class frmFolders : CustomPage
     {
@@ -82,7 +83,7 @@ namespace RenbeRix.Main
 
             row["name"] = f.Name;
             Skins._controls.FolderList foldList = new RenbeRix.Skins._controls.FolderList();
-            bool shared = RemoteWrapper.IsItemShared(Global.CurrentUser, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Folder, f.Name);
+            bool shared = RemoteWrapper.IsItemShared(Global.CurrentUser, ZallaLio.RemoteInterface.Sharing.SharingItem.Folder, f.Name);
             row["image"] = "<img src='" + foldList.GetFolderImage(f.Name, shared) + "'>";
 
             row[PAGE_Folder] = string.Format("<a href='{2}?folder={0}'>{1}</a>",

@@ -8,7 +8,7 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Contacts;
 using RenbeRix.HelperClasses.Sharing;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.DataClasses;
+using ZallaLio.RemoteInterface.DataClasses;
 using System.Collections;
 using EvbeDex.Standards.Contacts;
 using EvbeDex.Web;

@@ -7,6 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
 {
@@ -73,7 +74,7 @@ namespace RenbeRix.Main
 				string emailAddress = Global.CurrentUser.EmailAddress;
 				object nid = Request.QueryString["next"];
 				object pid = Request.QueryString["previous"];
-        EvbeDex.ZallaLio.Remoting.MessageSortType sortType = Utility.Utility.GetMessageSortType(Request.QueryString["sortType"]);
+        ZallaLio.RemoteInterface.DataClasses.MessageSortType sortType = Utility.Utility.GetMessageSortType(Request.QueryString["sortType"]);
         bool sortAscending = System.Convert.ToBoolean(Request.QueryString["sortAscending"]);
         
         if (Request.QueryString["hideprevnext"] == "true")
@@ -254,7 +255,7 @@ namespace RenbeRix.Main
 		}
 
 
-    private void ShowButton(Label lbl, string address, string folder, uint messageid, string buttonText, EvbeDex.ZallaLio.Remoting.MessageSortType sortType, bool sortAscending)
+    private void ShowButton(Label lbl, string address, string folder, uint messageid, string buttonText, ZallaLio.RemoteInterface.DataClasses.MessageSortType sortType, bool sortAscending)
     {
 
       lbl.Text = "<a class=button target=\"_parent\"  href=\"frmReadMail.aspx?folder=" +

@@ -12,7 +12,8 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common;
 using System.Globalization;
 using ComponentArt.Web.UI;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
 {
@@ -67,7 +68,7 @@ namespace RenbeRix.Main
 
 
 
-		protected EvbeDex.ZallaLio.Remoting.MessageSortType SortType
+		protected ZallaLio.RemoteInterface.DataClasses.MessageSortType SortType
 		{
 			get
 			{
@@ -141,7 +142,7 @@ namespace RenbeRix.Main
 				string s = (string)Session["___SortString"];
 				if(s == null || s == "")
 				{
-					EvbeDex.ZallaLio.Remoting.UserMailSettingsData data = UserCache.GetUsersMailSettings(RenbeRix.Global.CurrentUser, RenbeRix.Global.CurrentUser.EmailAddress);
+					ZallaLio.RemoteInterface.DataClasses.UserMailSettingsData data = UserCache.GetUsersMailSettings(RenbeRix.Global.CurrentUser, RenbeRix.Global.CurrentUser.EmailAddress);
 					s = data.sortBy;
 					Session["___SortString"] = s;
 					SortAscending = !(data.sortDescending );
@@ -1252,8 +1253,8 @@ namespace RenbeRix.Main
 						break;
 					}
 
-					EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData flags2 = new EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData();
-					flags2.IsSeen = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.Set;
+					ZallaLio.RemoteInterface.DataClasses.MessageFlagsUpdateData flags2 = new ZallaLio.RemoteInterface.DataClasses.MessageFlagsUpdateData();
+					flags2.IsSeen = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.Set;
 					RemoteWrapper.StoreMessageFlags(RenbeRix.Global.CurrentUser, paramValueList[2] + "@" + RenbeRix.Global.CurrentUser.domain, paramValueList[1], Convert.ToUInt32(paramValueList[0]), flags2);
 					break;
 				case "delete":
@@ -1270,8 +1271,8 @@ namespace RenbeRix.Main
 						//Restore messages
 						foreach(uint u in msg.selected)
 						{
-							EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData flags = new EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData();
-							flags.IsDeleted = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.Unset;
+							ZallaLio.RemoteInterface.DataClasses.MessageFlagsUpdateData flags = new ZallaLio.RemoteInterface.DataClasses.MessageFlagsUpdateData();
+							flags.IsDeleted = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.Unset;
 							RemoteWrapper.StoreMessageFlags(RenbeRix.Global.CurrentUser, msg.owner, msg.folder, u, flags);
 						}
 					}
@@ -1282,8 +1283,8 @@ namespace RenbeRix.Main
 						if(GetFolderAccess(msg) < ShareAccess.EditItems) continue;
 						foreach(uint u in msg.selected)
 						{
-							EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData flags = new EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData();
-							flags.IsSeen = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.Set;
+							ZallaLio.RemoteInterface.DataClasses.MessageFlagsUpdateData flags = new ZallaLio.RemoteInterface.DataClasses.MessageFlagsUpdateData();
+							flags.IsSeen = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.Set;
 							RemoteWrapper.StoreMessageFlags(RenbeRix.Global.CurrentUser, msg.owner, msg.folder, u, flags);
 						}
 					}
@@ -1294,8 +1295,8 @@ namespace RenbeRix.Main
 						if(GetFolderAccess(msg) < ShareAccess.EditItems) continue;
 						foreach(uint u in msg.selected)
 						{
-							EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData flags = new EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData();
-							flags.IsSeen = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.Unset;
+							ZallaLio.RemoteInterface.DataClasses.MessageFlagsUpdateData flags = new ZallaLio.RemoteInterface.DataClasses.MessageFlagsUpdateData();
+							flags.IsSeen = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.Unset;
 							RemoteWrapper.StoreMessageFlags(RenbeRix.Global.CurrentUser, msg.owner, msg.folder, u, flags);
 						}
 					}
@@ -1358,7 +1359,7 @@ namespace RenbeRix.Main
 						{
 							RemoteWrapper.CopyMessage(RenbeRix.Global.CurrentUser, msg.owner, msg.folder, u, targetfolder, RenbeRix.Global.CurrentUser.EmailAddress);
 						}
-						if(msgAccess != EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.View)
+						if(msgAccess != ZallaLio.RemoteInterface.Sharing.ShareAccess.View)
 						{
 							RemoteWrapper.DeleteMessages(RenbeRix.Global.CurrentUser, msg.owner, msg.folder, msg.selected, true);
 						}
@@ -1391,7 +1392,7 @@ namespace RenbeRix.Main
 							{
 								RemoteWrapper.CopyMessage(RenbeRix.Global.CurrentUser, msg.owner, msg.folder, u, targetfolder, targetowner);
 							}
-							if(msgAccess != EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.View)
+							if(msgAccess != ZallaLio.RemoteInterface.Sharing.ShareAccess.View)
 							{
 								RemoteWrapper.DeleteMessages(RenbeRix.Global.CurrentUser, msg.owner, msg.folder, msg.selected, true);
 							}

@@ -16,6 +16,7 @@ using EvbeDex.ZallaLio;
 
 using RenbeRix;
 using RenbeRix.UserControls;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
 {

@@ -14,6 +14,7 @@ using EvbeDex.ZallaLio;
 
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses.Contacts;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
 {
@@ -121,11 +122,11 @@ namespace RenbeRix.Main
 			try
 			{
 				string searchFriendlyName = friendlyName.Trim().ToLower();
-				EvbeDex.ZallaLio.Remoting.Sharing.ShareConnectorData[] shareList = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser);
+				ZallaLio.RemoteInterface.Sharing.ShareConnectorData[] shareList = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser);
 
-				foreach (EvbeDex.ZallaLio.Remoting.Sharing.ShareConnectorData share in shareList)
+				foreach (ZallaLio.RemoteInterface.Sharing.ShareConnectorData share in shareList)
 				{
-					if (share.ShareType == EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Contacts &&
+					if (share.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Contacts &&
 						share.FriendlyName.Trim().ToLower() == searchFriendlyName)
 					{
 						string emailAddy = share.OwnerUsername + "@" + Global.CurrentUser.domain;
@@ -153,8 +154,8 @@ namespace RenbeRix.Main
 		{
 			AddressBook gal = new AddressBook(Global.CurrentUser.userName, true);
 
-			EvbeDex.ZallaLio.Remoting.DataClasses.GALCache localGAL = RemoteWrapper.GetGAL(Global.CurrentUser, Global.CurrentUser.domain);
-			foreach (EvbeDex.ZallaLio.Remoting.DataClasses.GALUser user in localGAL.RawUserList)
+			ZallaLio.RemoteInterface.DataClasses.GALCache localGAL = RemoteWrapper.GetGAL(Global.CurrentUser, Global.CurrentUser.domain);
+			foreach (ZallaLio.RemoteInterface.DataClasses.GALUser user in localGAL.RawUserList)
 			{
 				if (!user.HideFromLdap)
 				{

@@ -16,6 +16,7 @@ namespace RenbeRix.Main {
 	using EvbeDex.ZallaLio.Remoting;
 
     using RenbeRix.UserControls;
+    using global::ZallaLio.RemoteInterface.DataClasses;
 
 	/// <summary>
 	/// Summary description for frmPopupContactsListOld.

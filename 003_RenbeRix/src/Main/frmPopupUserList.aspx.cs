@@ -6,6 +6,7 @@ using RenbeRix.UserControls;
 using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
 using System.Text;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
 {

@@ -4,6 +4,7 @@ namespace RenbeRix.Main
 	using EvbeDex.ZallaLio.Remoting;
 	using Utility;
 	using CYBERAKT.WebControls.Navigation;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 
 	/// <summary>
 	/// Summary description for frmRenameFolder.

@@ -14,7 +14,7 @@ using EvbeDex.Standards.Calendaring;
 using EvbeDex.Web;
 using EvbeDex.Common;
 using EvbeDex.Common.XSS;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using HyperControls = EvbeDex.HyperControls;
 
 namespace RenbeRix.Main

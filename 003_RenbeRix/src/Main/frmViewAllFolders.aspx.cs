@@ -9,6 +9,7 @@ namespace RenbeRix.Main
 	using EvbeDex.WebControls;
 	using Utility;
 	using CYBERAKT.WebControls.Navigation;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 
 	/// <summary>
 	/// This page lists the folders within a users mailbox.

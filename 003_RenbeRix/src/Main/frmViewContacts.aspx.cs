@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 using RenbeRix.UserControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.Utilities;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
 {

@@ -54,7 +54,7 @@ namespace RenbeRix.Reports
         {
             if (ValidateSettings()) 
             {
-                EvbeDex.ZallaLio.Remoting.CustomReport customReport = new EvbeDex.ZallaLio.Remoting.CustomReport();
+                ZallaLio.RemoteInterface.DataClasses.CustomReport customReport = new ZallaLio.RemoteInterface.DataClasses.CustomReport();
                 // A GUID with hyphens removed and lowercased gives a 32-character hex id that goes
                 // into the query string unescaped.
                 customReport.id = System.Guid.NewGuid().ToString().Replace("-", "").ToLowerInvariant();

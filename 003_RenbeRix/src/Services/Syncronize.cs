@@ -12,10 +12,11 @@ using EvbeDex.Common;
 using System.Reflection;
 
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 
 using EvbeDex.Standards.Calendaring;
 using RenbeRix.HelperClasses;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Services {
 	/// <summary>

@@ -412,7 +412,7 @@ namespace RenbeRix.Services
 
             try
             {
-                EvbeDex.ZallaLio.Remoting.LicenseData licenseInfo = RemoteServers.GetLicenseInfo();
+                ZallaLio.RemoteInterface.DataClasses.LicenseData licenseInfo = RemoteServers.GetLicenseInfo();
                 // Any edition other than Enterprise or Professional is reported as "FREE".
                 switch (licenseInfo.editionType)
                 {

@@ -4,6 +4,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.WebControls;
+using ZallaLio.RemoteInterface.DataClasses;
 
 // This page will allow a user to either edit the existing settings of a domain,
 // or to add a new domain
@@ -692,7 +693,7 @@ namespace RenbeRix.SystemAdmin
 						this.ErrorText = "Failed to set some of the domain settings.";					
 					}
 				}
-				catch(EvbeDex.ZallaLio.Remoting.SystemLimitExceededException)
+				catch(ZallaLio.RemoteInterface.DataClasses.SystemLimitExceededException)
 				{
 					this.ErrorText = "You have reached the maximum number of domains that your license allows. Please contact EvbeDex to learn how to increase the number of domains you can run concurrently.";
 				}

@@ -9,6 +9,7 @@ namespace RenbeRix.SystemAdmin
 	using EvbeDex.ZallaLio.Remoting.Dump;
 	
 	using RenbeRix.HelperClasses;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 	
 	/// <summary>
 	/// This page explains what the 'cleaner' program does.
@@ -208,8 +209,8 @@ namespace RenbeRix.SystemAdmin
 
 		public class MyThreadClass
 		{
-			private EvbeDex.ZallaLio.Remoting.UserData globalUser = null;
-			public MyThreadClass(EvbeDex.ZallaLio.Remoting.UserData globalUser)
+			private ZallaLio.RemoteInterface.DataClasses.UserData globalUser = null;
+			public MyThreadClass(ZallaLio.RemoteInterface.DataClasses.UserData globalUser)
 			{
 				this.globalUser = globalUser;
 			}

@@ -8,6 +8,7 @@ using System.Web.Security;
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.SystemAdmin
 {

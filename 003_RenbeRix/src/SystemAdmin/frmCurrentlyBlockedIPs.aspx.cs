@@ -9,6 +9,7 @@ using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix;
 using RenbeRix.HelperClasses;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.SystemAdmin
 {

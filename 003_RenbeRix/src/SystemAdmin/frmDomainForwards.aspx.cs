@@ -58,10 +58,10 @@ namespace RenbeRix.SystemAdmin
 		}
 		public void AddBlock(string target, string[] domains)
 		{
-			EvbeDex.ZallaLio.Remoting.DomainForwardingData addresses = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwarding(Global.CurrentUser,true);
+			ZallaLio.RemoteInterface.DataClasses.DomainForwardingData addresses = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwarding(Global.CurrentUser,true);
 			ArrayList blocks = new ArrayList();
-			EvbeDex.ZallaLio.Remoting.DomainForwardingBlockData block = null;
-			foreach(EvbeDex.ZallaLio.Remoting.DomainForwardingBlockData data in addresses.blocks){
+			ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData block = null;
+			foreach(ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData data in addresses.blocks){
 				blocks.Add(data);
 				if (data.targetAddress == target){
 					block = data;
@@ -97,7 +97,7 @@ namespace RenbeRix.SystemAdmin
 		
 		public void EditBlock(int blockID, string target, string[] domains)
 		{
-			EvbeDex.ZallaLio.Remoting.DomainForwardingBlockData block = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwardingBlock(Global.CurrentUser,blockID);
+			ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData block = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwardingBlock(Global.CurrentUser,blockID);
 			block.targetAddress = target;
 			Hashtable domainsToKeep = CollectionsUtil.CreateCaseInsensitiveHashtable();
 			foreach(string domain in domains){
@@ -130,7 +130,7 @@ namespace RenbeRix.SystemAdmin
 			}
 			Globalizedlabel3.ResourceIDPage = "EditStoreAndForwardServer";
 			try{
-				EvbeDex.ZallaLio.Remoting.DomainForwardingBlockData block = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwardingBlock(Global.CurrentUser,int.Parse(edit));
+				ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData block = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwardingBlock(Global.CurrentUser,int.Parse(edit));
 				TargetBox.Text = block.targetAddress;
 				StringBuilder domains = new StringBuilder();
 				foreach(string domain in block.domains){
@@ -153,13 +153,13 @@ namespace RenbeRix.SystemAdmin
 		private void LoadList()
 		{
 			try{
-				EvbeDex.ZallaLio.Remoting.DomainForwardingData addresses = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwarding(Global.CurrentUser,false);
+				ZallaLio.RemoteInterface.DataClasses.DomainForwardingData addresses = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwarding(Global.CurrentUser,false);
 				System.Data.DataTable blockTable = new DataTable();
 				blockTable.Columns.Add("img");
 				blockTable.Columns.Add("Item");
 				blockTable.Columns.Add("deletelink");
 				blockTable.Columns.Add("editURL");
-				foreach (EvbeDex.ZallaLio.Remoting.DomainForwardingBlockData block in addresses.blocks){
+				foreach (ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData block in addresses.blocks){
 					DataRow NewRow = blockTable.NewRow();
 					NewRow["img"] = SkinImages + "Misc/IP.gif";
 					NewRow["Item"] = block.targetAddress;

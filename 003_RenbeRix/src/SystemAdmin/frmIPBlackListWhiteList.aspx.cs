@@ -8,6 +8,7 @@ using CYBERAKT.WebControls.Navigation;
 
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.SystemAdmin
 {

@@ -5,6 +5,7 @@ namespace RenbeRix.SystemAdmin {
 	using System.Web.UI.HtmlControls;
     using EvbeDex.ZallaLio.Utilities;
     using EvbeDex.ZallaLio.Remoting;
+    using global::ZallaLio.RemoteInterface.DataClasses;
 
     public class frmManageDomains : CustomPage {
         protected System.Web.UI.WebControls.LinkButton btnAddNewDomain;

@@ -4,6 +4,7 @@ using System.Web.UI.WebControls;
 using EvbeDex.WebControls;
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.SystemAdmin
 {

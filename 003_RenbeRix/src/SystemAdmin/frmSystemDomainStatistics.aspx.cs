@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Web.UI.WebControls;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.SystemAdmin
 {

@@ -10,6 +10,7 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
 
 using Utility;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.UserControls
 {

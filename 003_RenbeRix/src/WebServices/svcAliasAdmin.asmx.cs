@@ -57,10 +57,10 @@ namespace RenbeRix.WebServices
 
             GenericResult result; result.Message = ""; result.ResultCode = 0; result.Result = true;
 
-            EvbeDex.ZallaLio.Remoting.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            ZallaLio.RemoteInterface.DataClasses.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
             // Every method returns -1 for a failed login and -20 for insufficient permissions.
             // Result is true only when ResultCode is 0.
-            if (userData == EvbeDex.ZallaLio.Remoting.UserData.Empty)
+            if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
                 result.Message = "Failed to log in.";
@@ -82,10 +82,10 @@ namespace RenbeRix.WebServices
                     }
 
 
-                    EvbeDex.ZallaLio.Remoting.AliasData alias = new EvbeDex.ZallaLio.Remoting.AliasData(AliasName, (string[])addList.ToArray(typeof(string)), false);
+                    ZallaLio.RemoteInterface.DataClasses.AliasData alias = new ZallaLio.RemoteInterface.DataClasses.AliasData(AliasName, (string[])addList.ToArray(typeof(string)), false);
                     EvbeDex.ZallaLio.Remoting.RemoteWrapper.AddAlias(userData, DomainName, alias);
 		        }
-                catch (EvbeDex.ZallaLio.Remoting.DomainLimitExceededException)
+                catch (ZallaLio.RemoteInterface.DataClasses.DomainLimitExceededException)
                 {
                     result.ResultCode = -3;
                     result.Message = string.Format("Failed to add the alias {0}. The maximum number of aliases for the domain has been reached.", AliasName);
@@ -131,8 +131,8 @@ namespace RenbeRix.WebServices
 
             GenericResult result; result.Message = ""; result.ResultCode = 0; result.Result = true;
 
-            EvbeDex.ZallaLio.Remoting.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
-            if (userData == EvbeDex.ZallaLio.Remoting.UserData.Empty)
+            ZallaLio.RemoteInterface.DataClasses.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
                 result.Message = "Failed to log in.";
@@ -177,8 +177,8 @@ namespace RenbeRix.WebServices
 
             GenericResult result; result.Message = ""; result.ResultCode = 0; result.Result = true;
 
-            EvbeDex.ZallaLio.Remoting.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
-            if (userData == EvbeDex.ZallaLio.Remoting.UserData.Empty)
+            ZallaLio.RemoteInterface.DataClasses.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
                 result.Message = "Failed to log in.";
@@ -198,7 +198,7 @@ namespace RenbeRix.WebServices
                             addList.Add(address);
                     }
 
-                    EvbeDex.ZallaLio.Remoting.AliasData alias = new EvbeDex.ZallaLio.Remoting.AliasData(AliasName, (string[])addList.ToArray(typeof(string)), false);
+                    ZallaLio.RemoteInterface.DataClasses.AliasData alias = new ZallaLio.RemoteInterface.DataClasses.AliasData(AliasName, (string[])addList.ToArray(typeof(string)), false);
                     EvbeDex.ZallaLio.Remoting.RemoteWrapper.UpdateAlias(userData, DomainName, alias);
                 }
                 catch
@@ -233,8 +233,8 @@ namespace RenbeRix.WebServices
 
             GenericResult result; result.Message = ""; result.ResultCode = 0; result.Result = true;
 
-            EvbeDex.ZallaLio.Remoting.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
-            if (userData == EvbeDex.ZallaLio.Remoting.UserData.Empty)
+            ZallaLio.RemoteInterface.DataClasses.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
                 result.Message = "Failed to log in.";
@@ -279,8 +279,8 @@ namespace RenbeRix.WebServices
             // default() is needed so AliasInfo is assigned on failure paths; on failure it stays
             // empty, with null fields.
             AliasInfoResult result = default(AliasInfoResult); result.Message = ""; result.ResultCode = 0; result.Result = true;
-            EvbeDex.ZallaLio.Remoting.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
-            if (userData == EvbeDex.ZallaLio.Remoting.UserData.Empty)
+            ZallaLio.RemoteInterface.DataClasses.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
                 result.Message = "Failed to log in.";
@@ -290,7 +290,7 @@ namespace RenbeRix.WebServices
             {
                 try
                 {
-                    EvbeDex.ZallaLio.Remoting.AliasData aliasData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetAlias(userData, DomainName, AliasName);
+                    ZallaLio.RemoteInterface.DataClasses.AliasData aliasData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetAlias(userData, DomainName, AliasName);
 
                     AliasInfo aliasInfo = new AliasInfo(); 
                     // The alias's targets are returned as they are stored.
@@ -326,8 +326,8 @@ namespace RenbeRix.WebServices
         {
             AliasInfoListResult result = default(AliasInfoListResult); result.Message = ""; result.ResultCode = 0; result.Result = true;
 
-            EvbeDex.ZallaLio.Remoting.UserData userData =EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
-            if (userData == EvbeDex.ZallaLio.Remoting.UserData.Empty)
+            ZallaLio.RemoteInterface.DataClasses.UserData userData =EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
                 result.Message = "Failed to log in.";
@@ -347,7 +347,7 @@ namespace RenbeRix.WebServices
                         ArrayList aliasInfoList = new ArrayList();
                         foreach (string alias in aliases)
                         {
-                            EvbeDex.ZallaLio.Remoting.AliasData aliasData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetAlias(userData, DomainName, alias);
+                            ZallaLio.RemoteInterface.DataClasses.AliasData aliasData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetAlias(userData, DomainName, alias);
 
                             // A struct local with both fields assigned before use, so no new() is
                             // needed.

@@ -6,6 +6,7 @@ using System.Web;
 using System.Web.Services;
 using EvbeDex.ZallaLio.Remoting;
 using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.WebServices
 {
@@ -607,7 +608,7 @@ namespace RenbeRix.WebServices
                 RemoteWrapper.AddDomain(User, newDomain);
                 newDomainSucceeded = true;
             }
-            catch (EvbeDex.ZallaLio.Remoting.SystemLimitExceededException)
+            catch (ZallaLio.RemoteInterface.DataClasses.SystemLimitExceededException)
             {
                 Result.ResultCode = -6;
                 Result.Message = "Failed to create '" + DomainName + "'. The maximum number of domains allowed has been reached.";

@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.Services;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.WebServices
 {

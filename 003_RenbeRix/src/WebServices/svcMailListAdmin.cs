@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Security.Cryptography;
 
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.WebServices
 {

@@ -9,6 +9,7 @@ namespace RenbeRix.WebServices
 {
 	// Inside the namespace, so that it takes precedence over the namespace RenbeRix.Licensing.
 	using Licensing = RenbeRix.Licensing.Licensing;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 	/// <summary>
 	/// Every method logs in with the caller's credentials and requires the system admin flag.
 	/// Codes: 0 success, -1 bad login, -20 not an admin, -2 read failed, -3 set or activate failed.

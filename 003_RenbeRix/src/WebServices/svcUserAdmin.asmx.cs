@@ -4,6 +4,7 @@ using System.ComponentModel;
 using EvbeDex.ZallaLio.Remoting;
 using System.Web.Services;
 using ZallaLio.Config.Security;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.WebServices
 {
@@ -180,13 +181,13 @@ namespace RenbeRix.WebServices
 				UserData newUser = new UserData(sf,(FirstName + " " + LastName).Trim(), NewUsername, DomainName, NewPassword, 100, UserServicePermissions.All | UserServicePermissions.ActiveSync);
 				RemoteWrapper.AddUser(d, newUser.domain, newUser);
 			}
-			catch(EvbeDex.ZallaLio.Remoting.DomainLimitExceededException)
+			catch(ZallaLio.RemoteInterface.DataClasses.DomainLimitExceededException)
 			{
 				Result.ResultCode = -4;
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the domain has been reached.", NewUsername, DomainName);
 				Result.Result = false;
 			}
-			catch(EvbeDex.ZallaLio.Remoting.SystemLimitExceededException)
+			catch(ZallaLio.RemoteInterface.DataClasses.SystemLimitExceededException)
 			{
 				Result.ResultCode = -5;
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the server has been reached.", NewUsername, DomainName);
@@ -249,13 +250,13 @@ namespace RenbeRix.WebServices
 				UserData newUser = new UserData(sf,(FirstName + " " + LastName).Trim(), NewUsername, DomainName, NewPassword, maxMailboxSize, UserServicePermissions.All | UserServicePermissions.ActiveSync);
 				RemoteWrapper.AddUser(d, newUser.domain, newUser);
 			}
-			catch(EvbeDex.ZallaLio.Remoting.DomainLimitExceededException)
+			catch(ZallaLio.RemoteInterface.DataClasses.DomainLimitExceededException)
 			{
 				Result.ResultCode = -4;
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the domain has been reached.", NewUsername, DomainName);
 				Result.Result = false;
 			}
-			catch(EvbeDex.ZallaLio.Remoting.SystemLimitExceededException)
+			catch(ZallaLio.RemoteInterface.DataClasses.SystemLimitExceededException)
 			{
 				Result.ResultCode = -5;
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the server has been reached.", NewUsername, DomainName);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.FileStorage;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

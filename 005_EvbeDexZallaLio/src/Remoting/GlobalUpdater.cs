@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.DataClasses;
 
 
 namespace EvbeDex.ZallaLio.Remoting

@@ -4,6 +4,16 @@ using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.Stats;
 using global::ZallaLio.Config;
 using global::ZallaLio.Config.Gateway;
+using ZallaLio.RemoteInterface.DataClasses;
+using DomainStatType = ZallaLio.RemoteInterface.DataClasses.DomainStatType;
+using EmailReport = ZallaLio.RemoteInterface.DataClasses.EmailReport;
+using EmailReportFrequency = ZallaLio.RemoteInterface.DataClasses.EmailReportFrequency;
+using IntrusionDetectionType = ZallaLio.RemoteInterface.DataClasses.IntrusionDetectionType;
+using ServerType = ZallaLio.RemoteInterface.DataClasses.ServerType;
+using StatAccountType = ZallaLio.RemoteInterface.DataClasses.StatAccountType;
+using UserGroup = ZallaLio.RemoteInterface.DataClasses.UserGroup;
+using UserGroupCollection = ZallaLio.RemoteInterface.DataClasses.UserGroupCollection;
+using UserStatType = ZallaLio.RemoteInterface.DataClasses.UserStatType;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

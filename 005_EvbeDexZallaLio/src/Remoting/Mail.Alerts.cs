@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using EvbeDex.Events;
 using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.DataClasses;
+using ServerType = ZallaLio.RemoteInterface.DataClasses.ServerType;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -6,6 +6,8 @@ using EvbeDex.ActiveSync;
 using EvbeDex.ActiveSync.Storage;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.DataClasses;
+using SyncMLDevice = ZallaLio.RemoteInterface.DataClasses.SyncMLDevice;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -5,6 +5,8 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.DataClasses;
+using UserSettings = ZallaLio.RemoteInterface.DataClasses.UserSettings;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

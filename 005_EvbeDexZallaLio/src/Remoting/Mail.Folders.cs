@@ -8,6 +8,7 @@ using MessagePartData = global::ZallaLio.Config.Messages.MessagePartData;
 using MimePart = EvbeDex.ZallaLio.GroupFileAccess.MimePart;
 using MimeHeaderField = EvbeDex.ZallaLio.GroupFileAccess.MimeHeaderField;
 using StoreFlags = EvbeDex.ZallaLio.MailStore.MessageFlags;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -7,6 +7,10 @@ using EvbeDex.ZallaLio.MailStore.MailingLists.Data;
 using EvbeDex.ZallaLio.MailStore.Calendaring;
 using EvbeDex.ZallaLio.RelayServer;
 using ZallaLio.Config.MailingLists;
+using ZallaLio.RemoteInterface.DataClasses;
+using DataClasses = ZallaLio.RemoteInterface.DataClasses;
+using GALCache = EvbeDex.ZallaLio.MailStore.GALCache;
+using GALUser = EvbeDex.ZallaLio.MailStore.GALUser;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -5,6 +5,9 @@ using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.SmtpClient;
 using global::ZallaLio.Config.SmtpAccount;
+using ZallaLio.RemoteInterface.DataClasses;
+using RSSData = ZallaLio.RemoteInterface.DataClasses.RSSData;
+using RSSFeedData = ZallaLio.RemoteInterface.DataClasses.RSSFeedData;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -4,6 +4,10 @@ using System.IO;
 using System.Reflection;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.Stats;
+using ZallaLio.RemoteInterface.DataClasses;
+using CustomReport = ZallaLio.RemoteInterface.DataClasses.CustomReport;
+using CustomReportItem = ZallaLio.RemoteInterface.DataClasses.CustomReportItem;
+using FavoriteReport = ZallaLio.RemoteInterface.DataClasses.FavoriteReport;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

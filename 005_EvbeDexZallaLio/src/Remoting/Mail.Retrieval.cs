@@ -14,6 +14,7 @@ using ZallaLio.Config.MessageArchive;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.PopRetrieval;
 using ZallaLio.Config.SmtpAccount;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

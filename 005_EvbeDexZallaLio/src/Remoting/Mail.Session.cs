@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Security.Cryptography;
 using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.DataClasses;
+using LastLoginUser = ZallaLio.RemoteInterface.DataClasses.LastLoginUser;
+using UserSettings = ZallaLio.RemoteInterface.DataClasses.UserSettings;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

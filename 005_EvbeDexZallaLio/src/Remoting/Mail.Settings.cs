@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

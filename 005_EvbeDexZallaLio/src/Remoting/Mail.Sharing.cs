@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using global::ZallaLio.Config.Sharing;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -5,6 +5,8 @@ using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.Config.ContentFilters;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.Signatures;
+using ZallaLio.RemoteInterface.DataClasses;
+using PriorityOverride = ZallaLio.RemoteInterface.DataClasses.PriorityOverride;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.Stats;
 using EvbeDex.ZallaLio.Remoting.UtilityClasses;
+using ZallaLio.RemoteInterface.DataClasses;
+using DomainStatType = ZallaLio.RemoteInterface.DataClasses.DomainStatType;
+using UserStatType = ZallaLio.RemoteInterface.DataClasses.UserStatType;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
@@ -141,7 +144,7 @@ namespace EvbeDex.ZallaLio.Remoting
             {
                 UserStatResult r = new UserStatResult();
                 r.userName = statItem.Name;
-                r.accountType = (EvbeDex.ZallaLio.Remoting.StatAccountType)(int)statItem.Type;
+                r.accountType = (global::ZallaLio.RemoteInterface.DataClasses.StatAccountType)(int)statItem.Type;
                 List<UserStatResultItem> items = new List<UserStatResultItem>();
                 foreach (UserStatManagerFileReadItem item in ReadUserStats(statItem, statRequest))
                 {

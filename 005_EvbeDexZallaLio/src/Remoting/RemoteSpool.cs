@@ -5,6 +5,7 @@ using EvbeDex.ZallaLio.MailStore.Mime;
 using EvbeDex.ZallaLio.RelayServer;
 using ZallaLio.Config.Gateway;
 using ZallaLio.Config.Messages;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

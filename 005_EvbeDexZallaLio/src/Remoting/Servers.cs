@@ -18,6 +18,12 @@ namespace EvbeDex.ZallaLio.Remoting
     using EvbeDex.LicensingEx.Storage.ActivationDetails;
     using EvbeDex.ZallaLio.RelayServer;
     using License = EvbeDex.LicensingEx.License;
+    using global::ZallaLio.RemoteInterface.DataClasses;
+    using CustomReport = global::ZallaLio.RemoteInterface.DataClasses.CustomReport;
+    using CustomReportItem = global::ZallaLio.RemoteInterface.DataClasses.CustomReportItem;
+    using FavoriteReport = global::ZallaLio.RemoteInterface.DataClasses.FavoriteReport;
+    using LoggedInUserInfo = global::ZallaLio.RemoteInterface.DataClasses.LoggedInUserInfo;
+    using ServerType = global::ZallaLio.RemoteInterface.DataClasses.ServerType;
 
     public class Servers : MarshalByRefObject, IServers
     {

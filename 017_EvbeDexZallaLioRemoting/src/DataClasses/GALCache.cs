@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-namespace EvbeDex.ZallaLio.Remoting.DataClasses
+namespace ZallaLio.RemoteInterface.DataClasses
 {
   [Serializable]
   public class GALCache

@@ -1,5 +1,5 @@
 using System;
-namespace EvbeDex.ZallaLio.Remoting.DataClasses
+namespace ZallaLio.RemoteInterface.DataClasses
 {
   /// <summary>
   /// Describes a single contact as LDAP sees a contact within the GAL for ZallaLio.

@@ -1,8 +1,9 @@
 using System;
-using EvbeDex.ZallaLio.Remoting.Switches;
+using ZallaLio.RemoteInterface;
 using ZallaLio.Config.Sharing;
+using ZallaLio.RemoteInterface.DataClasses;
 
-namespace EvbeDex.ZallaLio.Remoting.Sharing
+namespace ZallaLio.RemoteInterface.Sharing
 {
 	/// <summary>
 	/// Sharing contract for an item; owner and creator are reported separately.

@@ -2,7 +2,7 @@ using System;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio;
 
-namespace EvbeDex.ZallaLio.Remoting.Sharing
+namespace ZallaLio.RemoteInterface.Sharing
 {
     [Serializable]
     public class ShareConnectorData: IComparable

@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting.Sharing
+namespace ZallaLio.RemoteInterface.Sharing
 {
 	/// <summary>
 	/// Who an item is shared with, and the access given: a user name, or else a user group's id.

@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting.Sharing
+namespace ZallaLio.RemoteInterface.Sharing
 {
     /// <summary>
     /// Contains information about whether and how an item is shared to other users

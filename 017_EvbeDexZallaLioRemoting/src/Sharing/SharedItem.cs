@@ -1,4 +1,4 @@
-namespace EvbeDex.ZallaLio.Remoting.Sharing
+namespace ZallaLio.RemoteInterface.Sharing
 {
     /// <summary>
     /// Empty type kept as a named type in the Sharing namespace.

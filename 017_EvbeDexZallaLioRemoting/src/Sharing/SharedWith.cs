@@ -1,8 +1,9 @@
-namespace EvbeDex.ZallaLio.Remoting.Sharing
+namespace ZallaLio.RemoteInterface.Sharing
 {
     using System;
 
     using global::ZallaLio.Config.Sharing;
+    using global::ZallaLio.RemoteInterface.DataClasses;
 
     /// <summary>
     /// Class containing info on who we shared a certain mailbox with

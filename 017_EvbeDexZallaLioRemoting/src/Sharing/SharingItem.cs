@@ -1,6 +1,7 @@
 using System;
+using ZallaLio.RemoteInterface.DataClasses;
 
-namespace EvbeDex.ZallaLio.Remoting.Sharing
+namespace ZallaLio.RemoteInterface.Sharing
 {
 	#region SharingItem Enum
 	/// <summary>

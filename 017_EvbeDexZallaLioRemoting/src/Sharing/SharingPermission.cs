@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting.Sharing
+namespace ZallaLio.RemoteInterface.Sharing
 {
 	[Serializable]
 	public enum SharingPermission

@@ -4,7 +4,7 @@ using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.IO;
 using EvbeDex.Standards.Rfc;
 
-namespace EvbeDex.ZallaLio.Remoting.Sharing
+namespace ZallaLio.RemoteInterface.Sharing
 {
     /// <summary>
     /// Marked serializable so it can cross the remoting boundary, although it carries no fields.

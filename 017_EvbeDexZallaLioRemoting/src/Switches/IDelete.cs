@@ -1,4 +1,4 @@
-namespace EvbeDex.ZallaLio.Remoting.Switches
+namespace ZallaLio.RemoteInterface
 {
 	/// <summary>
 	/// Able to be deleted.

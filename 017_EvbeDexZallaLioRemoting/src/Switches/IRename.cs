@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeDex.ZallaLio.Remoting.Switches
+namespace ZallaLio.RemoteInterface
 {
 	/// <summary>
 	/// Object is able be renamed.

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.Calendaring;
-using EvbeDex.ZallaLio.Remoting.Switches;
+using ZallaLio.RemoteInterface;
 
 namespace ZallaLio.Config.Calendaring
 {

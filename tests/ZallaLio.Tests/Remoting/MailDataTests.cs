@@ -4,6 +4,7 @@ using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Remoting;
 using MessageFlags = EvbeDex.ZallaLio.MailStore.MessageFlags;
 using Xunit;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Remoting
 {

@@ -8,8 +8,10 @@ using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Tests.Servers;
 using Xunit;
-using ServerType = EvbeDex.ZallaLio.Remoting.ServerType;
-using SyncMLDevice = EvbeDex.ZallaLio.Remoting.SyncMLDevice;
+using ServerType = ZallaLio.RemoteInterface.DataClasses.ServerType;
+using SyncMLDevice = ZallaLio.RemoteInterface.DataClasses.SyncMLDevice;
+using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.RemoteInterface.FileStorage;
 
 namespace ZallaLio.Tests.Remoting
 {

@@ -2,6 +2,7 @@ using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Tests.Servers;
 using Xunit;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Remoting
 {

@@ -3,6 +3,7 @@ using System.Security.Cryptography;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Tests.Servers;
 using Xunit;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Remoting
 {

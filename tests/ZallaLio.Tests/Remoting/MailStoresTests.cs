@@ -3,13 +3,14 @@ using System.Linq;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using global::ZallaLio.Config.SmtpAccount;
 using ZallaLio.Tests.Relay;
 using ZallaLio.Tests.Servers;
 using Xunit;
-using RSSData = EvbeDex.ZallaLio.Remoting.RSSData;
-using RSSFeedData = EvbeDex.ZallaLio.Remoting.RSSFeedData;
+using RSSData = ZallaLio.RemoteInterface.DataClasses.RSSData;
+using RSSFeedData = ZallaLio.RemoteInterface.DataClasses.RSSFeedData;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Remoting
 {

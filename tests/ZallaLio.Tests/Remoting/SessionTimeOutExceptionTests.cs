@@ -2,6 +2,7 @@ using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using EvbeDex.ZallaLio.Remoting;
 using Xunit;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Remoting
 {

@@ -9,6 +9,7 @@ using ZallaLio.Config.Smarthost;
 using ZallaLio.Tests.Remoting;
 using ZallaLio.Tests.Servers;
 using Xunit;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Web
 {

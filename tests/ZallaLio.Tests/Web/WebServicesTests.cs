@@ -7,6 +7,7 @@ using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Tests.Remoting;
 using ZallaLio.Tests.Servers;
 using Xunit;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Web
 {

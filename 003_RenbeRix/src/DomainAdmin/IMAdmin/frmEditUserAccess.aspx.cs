@@ -13,6 +13,7 @@ using RenbeRix.HelperClasses;
 
 using EvbeDex.ZalsaNix.Remoting;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin.IMAdmin
 {

@@ -9,6 +9,7 @@ namespace RenbeRix.DomainAdmin.ListAdmin {
 	using EvbeDex.ZallaLio;
 	using EvbeDex.ZallaLio.Remoting;
 	using RenbeRix.HelperClasses;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 
 	public class frmAddEditList : CustomPage {
 		protected CYBERAKT.WebControls.Navigation.ASPnetMenu WinXpMenu;

@@ -6,6 +6,7 @@ namespace RenbeRix.DomainAdmin.ListAdmin {
 	
 	using EvbeDex.ZallaLio;
 	using EvbeDex.ZallaLio.Remoting;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 
 	public class frmEditDigestOptions : CustomPage {
 		protected CYBERAKT.WebControls.Navigation.ASPnetMenu WinXpMenu;

@@ -7,6 +7,7 @@ namespace RenbeRix.DomainAdmin.ListAdmin {
 	using EvbeDex;
 	using EvbeDex.ZallaLio;
 	using EvbeDex.ZallaLio.Remoting;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 
 	public class frmEditFile : CustomPage {
 		/// <summary>

@@ -9,6 +9,7 @@ using Utility;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
 using EvbeDex.WebControls;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin.ListAdmin
 {

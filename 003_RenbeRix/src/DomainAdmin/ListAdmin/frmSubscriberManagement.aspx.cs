@@ -10,6 +10,7 @@ using Utility;
 using EvbeDex.WebControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.DomainAdmin.ListAdmin
 {

@@ -4,6 +4,7 @@ using System.Text;
 using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
 using System.Web;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ActiveSync
 {

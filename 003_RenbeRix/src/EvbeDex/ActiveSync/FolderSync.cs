@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ActiveSync
 {

@@ -6,6 +6,7 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ActiveSync;
 using System.Xml;
 using RenbeRix.HelperClasses;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ActiveSync
 {

@@ -8,6 +8,7 @@ using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Config;
 using EvbeDex.ActiveSync.Storage;
 using RenbeRix.HelperClasses;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ActiveSync
 {

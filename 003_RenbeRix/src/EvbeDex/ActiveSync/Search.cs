@@ -10,6 +10,7 @@ using System.Text;
 using ZallaLio.Config.Searching;
 using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ActiveSync
 {

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using MimePart = EvbeDex.Common.MIME.MimePart;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ActiveSync
 {

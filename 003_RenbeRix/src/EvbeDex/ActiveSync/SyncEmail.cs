@@ -465,20 +465,20 @@ namespace EvbeDex.ActiveSync
                 return SyncStatus.ObjectNotFound;
 
             SyncMetaItem metaItem = MappedItems[command.ServerId];
-            EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData flagData = new EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData();
+            global::ZallaLio.RemoteInterface.DataClasses.MessageFlagsUpdateData flagData = new global::ZallaLio.RemoteInterface.DataClasses.MessageFlagsUpdateData();
             bool read = false;
 
             if (command.ApplicationData.Flag != null)
             {
                 if (command.ApplicationData.Flag.FlagStatus != Status.NoFlagSet)
                 {
-                    flagData.IsFlagged = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.AddFlag;
+                    flagData.IsFlagged = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.AddFlag;
                     // Flagging sets read, and a later "Read"="0" key in the same command still
                     // clears IsSeen but leaves read true.
                     read = true; //phone client doesn't send a separate read command when flagging a message as complete
                 }
                 else
-                    flagData.IsFlagged = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.RemoveFlag;
+                    flagData.IsFlagged = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.RemoveFlag;
             }
 
             foreach (string key in command.ApplicationData.keyVals.Keys)
@@ -490,11 +490,11 @@ namespace EvbeDex.ActiveSync
                     case "Read":
                         if (val == "1")
                         {
-                            flagData.IsSeen = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.AddFlag;
+                            flagData.IsSeen = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.AddFlag;
                             read = true;
                         }
                         else
-                            flagData.IsSeen = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.RemoveFlag;
+                            flagData.IsSeen = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.RemoveFlag;
                         break;
                 }
             }

@@ -1,7 +1,8 @@
 using System;
 using ZallaLio.Config.Sharing;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses.Sharing
 {
@@ -46,7 +47,7 @@ namespace RenbeRix.HelperClasses.Sharing
         /// <summary>
         /// Reports success when sharing is on but records nothing, so nobody is listed afterwards.
         /// </summary>
-        public bool Share(EvbeDex.ZallaLio.Remoting.UserGroup group, SharingPermission type)
+        public bool Share(ZallaLio.RemoteInterface.DataClasses.UserGroup group, SharingPermission type)
         {
             if(!SharingEnabled)
                 return false;

@@ -1,8 +1,9 @@
 using System;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.Config.Calendaring;
 using ZallaLio.Config.Sharing;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses.Sharing
 {

@@ -3,8 +3,9 @@ using System.Collections;
 using System.Globalization;
 
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.Config.Sharing;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses.Sharing
 {

@@ -2,7 +2,7 @@ using System;
 using EvbeDex.Web.Controls;
 using EvbeDex.Web;
 using EvbeDex.HyperControls;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses.Sharing;
 
@@ -38,7 +38,7 @@ namespace RenbeRix.HelperClasses.Skinning
     }
 
 
-    private static void BuildMoveToFolderMenuItem(HyperMenuItem menu, EvbeDex.ZallaLio.Remoting.Folder folder, string namePrefix)
+    private static void BuildMoveToFolderMenuItem(HyperMenuItem menu, ZallaLio.RemoteInterface.DataClasses.Folder folder, string namePrefix)
     {
       HyperMenuItem item = new HyperMenuItem();
 
@@ -61,7 +61,7 @@ namespace RenbeRix.HelperClasses.Skinning
 
       menu.Items.Add(item);
 
-      foreach (EvbeDex.ZallaLio.Remoting.Folder folderItem in folder.SubFolders)
+      foreach (ZallaLio.RemoteInterface.DataClasses.Folder folderItem in folder.SubFolders)
         BuildMoveToFolderMenuItem(item, folderItem, "");
     }
 
@@ -77,7 +77,7 @@ namespace RenbeRix.HelperClasses.Skinning
 
       if (!currentFolder.EqualsInvariant("drafts"))
       {
-        foreach (EvbeDex.ZallaLio.Remoting.Folder f in RemoteWrapper.ListFoldersRecursively(Global.CurrentUser, Global.CurrentUser.EmailAddress))
+        foreach (ZallaLio.RemoteInterface.DataClasses.Folder f in RemoteWrapper.ListFoldersRecursively(Global.CurrentUser, Global.CurrentUser.EmailAddress))
         {
           // Don't move to this folder if it is the drafts folder in any case
           if (f.Name.EqualsInvariant("drafts"))

@@ -13,6 +13,7 @@ using Telerik.Web.UI;
 using EvbeDex.Web;
 using EvbeDex.Web.HttpHandlers;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses.Skinning {
   public class PrometheusHelper : RadHelper {
@@ -449,7 +450,7 @@ namespace RenbeRix.HelperClasses.Skinning {
       menu.Items.Insert(insertPlace, nameItem);
     }
 
-    private static void BuildMoveToFolderMenuItem(RadMenuItem menu, EvbeDex.ZallaLio.Remoting.Folder folder, string namePrefix, bool ajax) {
+    private static void BuildMoveToFolderMenuItem(RadMenuItem menu, ZallaLio.RemoteInterface.DataClasses.Folder folder, string namePrefix, bool ajax) {
       RadMenuItem nameItem = new RadMenuItem();
 
       nameItem.Text = namePrefix + folder.TranslatedName;
@@ -459,13 +460,13 @@ namespace RenbeRix.HelperClasses.Skinning {
         nameItem.NavigateUrl = "javascript:MoveMenu('" + EvbeDex.Common.XSS.XSSHelper.SanitizeForScript(folder.Path) + "');";
 
       menu.Items.Add(nameItem);
-      foreach (EvbeDex.ZallaLio.Remoting.Folder cfolder in folder.SubFolders) {
+      foreach (ZallaLio.RemoteInterface.DataClasses.Folder cfolder in folder.SubFolders) {
         BuildMoveToFolderMenuItem(nameItem, cfolder, "", ajax);
       }
     }
 
-    public static void BuildMoveMenu(RadMenuItem rmi, CustomPage thePage, string folder, bool shared, EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess acces, bool Ajax) {
-      EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess sa = RenbeRix.HelperClasses.Sharing.WebHelper.Current.GetAccessToShare(Global.CurrentUser, RenbeRix.HelperClasses.Sharing.WebHelper.Current.ResourceOwnerUsername, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Folder, folder);
+    public static void BuildMoveMenu(RadMenuItem rmi, CustomPage thePage, string folder, bool shared, ZallaLio.RemoteInterface.Sharing.ShareAccess acces, bool Ajax) {
+      ZallaLio.RemoteInterface.Sharing.ShareAccess sa = RenbeRix.HelperClasses.Sharing.WebHelper.Current.GetAccessToShare(Global.CurrentUser, RenbeRix.HelperClasses.Sharing.WebHelper.Current.ResourceOwnerUsername, ZallaLio.RemoteInterface.Sharing.SharingItem.Folder, folder);
       folder.Trim().ToLower(System.Globalization.CultureInfo.InvariantCulture);
       rmi.PostBack = false;
       // The menu stays hidden if the method leaves early, as it does for drafts; it is shown only
@@ -473,7 +474,7 @@ namespace RenbeRix.HelperClasses.Skinning {
       rmi.Visible = false;
       // With less than Owner access the items cannot be removed from their source, so the action
       // is labeled Copy.
-      if (sa < EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Owner)
+      if (sa < ZallaLio.RemoteInterface.Sharing.ShareAccess.Owner)
         rmi.Text = EvbeDex.Common.ResourceManager.GetGlobalResourceString("@Copy");
       else
         rmi.Text = EvbeDex.Common.ResourceManager.GetGlobalResourceString("@Move");
@@ -484,7 +485,7 @@ namespace RenbeRix.HelperClasses.Skinning {
           return;
       }
 
-      foreach (EvbeDex.ZallaLio.Remoting.Folder f in RemoteWrapper.ListFoldersRecursively(Global.CurrentUser, Global.CurrentUser.EmailAddress)) {
+      foreach (ZallaLio.RemoteInterface.DataClasses.Folder f in RemoteWrapper.ListFoldersRecursively(Global.CurrentUser, Global.CurrentUser.EmailAddress)) {
         // A top-level Drafts folder is never offered as a target, though folders below other
         // folders are not filtered.
         switch (f.Name.ToLowerInvariant()) {
@@ -497,8 +498,8 @@ namespace RenbeRix.HelperClasses.Skinning {
       }
 
       if (CustomMailPage.HasEnterpriseFunctionality) {
-        foreach (EvbeDex.ZallaLio.Remoting.Sharing.ShareConnectorData share in RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser)) {
-          if (share.ShareType == EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Folder && share.Access == EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Owner) {
+        foreach (ZallaLio.RemoteInterface.Sharing.ShareConnectorData share in RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser)) {
+          if (share.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Folder && share.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Owner) {
             // A share is skipped only when the folder being viewed is that same share; otherwise
             // it is offered as a target.
             if (!shared

@@ -190,7 +190,7 @@ namespace RenbeRix.HelperClasses.Skinning
 
 				// An empty dictionary language falls back to the UI culture name, e.g. "de-DE"
 				// looks for App_Data\Dictionaries\de-DE.tdf.
-				EvbeDex.ZallaLio.Remoting.UserMailSettingsData muser = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
+				ZallaLio.RemoteInterface.DataClasses.UserMailSettingsData muser = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
 
 				if (muser.dictionaryLanguage == "")
 					muser.dictionaryLanguage = System.Globalization.CultureInfo.CurrentUICulture.Name;

@@ -2,7 +2,7 @@ namespace RenbeRix.HelperClasses.Skinning
 {
     using System;
     using System.Linq;
-    using EvbeDex.ZallaLio.Remoting.Sharing;
+    using ZallaLio.RemoteInterface.Sharing;
     using System.Web.Script.Serialization;
     using System.Collections.Generic;
     using EvbeDex.HyperControls;

@@ -8,6 +8,7 @@ using EvbeDex.ZallaLio.Remoting;
 
 using RenbeRix.HelperClasses;
 using RenbeRix.Utilities;
+using ZallaLio.RemoteInterface.DataClasses;
 
 
 namespace RenbeRix.Main.AddressBook

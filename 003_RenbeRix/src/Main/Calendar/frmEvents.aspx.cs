@@ -245,12 +245,12 @@ namespace RenbeRix.Main.Calendar
         /// </summary>
         public bool SetupSharing()
         {
-            EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess access;
+            ZallaLio.RemoteInterface.Sharing.ShareAccess access;
             bool sharing;
 
             try
             {
-                HelperClasses.Sharing.WebHelper.Current.VerifyAccess(EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Calendar, "", out sharing, out access);
+                HelperClasses.Sharing.WebHelper.Current.VerifyAccess(ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar, "", out sharing, out access);
             }
             catch (Exception e)
             {
@@ -258,7 +258,7 @@ namespace RenbeRix.Main.Calendar
                 return false;
             }
 
-            EvbeDex.ZallaLio.Remoting.UserData owner = Global.CurrentUser;
+            ZallaLio.RemoteInterface.DataClasses.UserData owner = Global.CurrentUser;
             string email = Request.QueryString["user"];
 
             // If they're viewing events for someone else, change the owner
@@ -266,14 +266,14 @@ namespace RenbeRix.Main.Calendar
             {
                 // Access starts at None before the lookup. If GetUser or GetAccessToShare throws,
                 // no earlier access value from VerifyAccess carries over.
-                access = EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.None;
+                access = ZallaLio.RemoteInterface.Sharing.ShareAccess.None;
                 try
                 {
                     owner = HelperClasses.RemoteWrapper.GetUser(Global.CurrentUser, email + "@" + Global.CurrentUser.domain);
-                    access = HelperClasses.Sharing.WebHelper.Current.GetAccessToShare(Global.CurrentUser, owner.userName, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Calendar, "");
+                    access = HelperClasses.Sharing.WebHelper.Current.GetAccessToShare(Global.CurrentUser, owner.userName, ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar, "");
 
                     // If you have no access to the calendar, stop here.
-                    if (access == EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.None)
+                    if (access == ZallaLio.RemoteInterface.Sharing.ShareAccess.None)
                     {
                         ResultFailure = HelperClasses.GlobalStrings.NoAccess;
                         return false;
@@ -287,7 +287,7 @@ namespace RenbeRix.Main.Calendar
             }
 
             // Hide the editing items unless they can manage the calendar
-            if (access != EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Manage)
+            if (access != ZallaLio.RemoteInterface.Sharing.ShareAccess.Manage)
             {
                 btnAddEvent.Visible = false;
                 btnDelete.Visible = false;

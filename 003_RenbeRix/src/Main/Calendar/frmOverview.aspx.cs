@@ -5,7 +5,7 @@ using ZallaLio.Config.Calendaring;
 using EvbeDex.Common.XSS;
 using EvbeDex.Compression.Zip;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Web.Controls;
 
 using System;
@@ -28,6 +28,7 @@ using Telerik.Web.UI;
 using EvbeDex.Common;
 using EvbeDex.Standards.Calendaring;
 using RestrictionTypes = ZallaLio.Config.Calendaring.CalendarEventData.RestrictionTypes;
+using ZallaLio.RemoteInterface.DataClasses;
 
 #endregion Using Directives
 

@@ -55,7 +55,7 @@ namespace RenbeRix.Main.MailReadFiles
         if(Request.QueryString["list"]=="true")
         {
           string mailListName = Request.QueryString["listname"];
-          EvbeDex.ZallaLio.Remoting.ListTypes listType = Utility.Utility.GetListType(Request.QueryString["filetype"]);
+          ZallaLio.RemoteInterface.DataClasses.ListTypes listType = Utility.Utility.GetListType(Request.QueryString["filetype"]);
 
           string[] addresses= RemoteWrapper.GetMailListSubscribers(Global.CurrentUser,mailListName.Split('@')[0] + "@" + Global.CurrentUser.domain,listType);
 

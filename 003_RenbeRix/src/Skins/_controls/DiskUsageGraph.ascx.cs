@@ -4,6 +4,7 @@ namespace RenbeRix.Skins._controls
 
 	using EvbeDex.Web;
 	using EvbeDex.ZallaLio.Remoting;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 
 	/// <summary>
 	/// Sets GraphLabel to an HTML quota bar each time the control loads.

@@ -9,7 +9,7 @@ namespace RenbeRix.Skins._controls
 	using System.Drawing;
 	using System.Text;
 	using EvbeDex.ZallaLio.Remoting;
-    using EvbeDex.ZallaLio.Remoting.Sharing;
+    using ZallaLio.RemoteInterface.Sharing;
 	using Nevron.GraphicsCore;
 	using Nevron.NChart;
 	using Nevron.NChartServer;
@@ -19,6 +19,7 @@ namespace RenbeRix.Skins._controls
 	using RenbeRix.HelperClasses;
 	using RenbeRix.Services;
 	using EvbeDex.Common.RSS;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 
 	public class FolderList : RenbeRix.HelperClasses.WebUserControlBase
 	{

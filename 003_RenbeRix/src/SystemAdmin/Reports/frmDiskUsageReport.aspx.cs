@@ -74,13 +74,13 @@ namespace RenbeRix.SystemAdmin.Reports
 			
 			System.Collections.ArrayList domainStats = SystemCache.SystemStatSearchByDomain( Global.CurrentUser, startDate, endDate);
 			
-			EvbeDex.ZallaLio.Remoting.DomainStatistics dayStats;
+			ZallaLio.RemoteInterface.DataClasses.DomainStatistics dayStats;
 			
 			int rank = 0;
 			System.Data.DataRow newDataRow;
 			for(int i = 0; i < domainStats.Count; i++)
 			{
-				dayStats = (EvbeDex.ZallaLio.Remoting.DomainStatistics) domainStats[i];
+				dayStats = (ZallaLio.RemoteInterface.DataClasses.DomainStatistics) domainStats[i];
 				
 				// Insert the values into the table
 				newDataRow = dt.NewRow();

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web.Controls;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.SystemAdmin.Reports
 {

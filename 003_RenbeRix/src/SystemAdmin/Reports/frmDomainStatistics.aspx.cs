@@ -123,7 +123,7 @@ namespace RenbeRix.SystemAdmin.Reports
 				s = s + "\r\n" + e.StackTrace;
 			}
 
-			foreach(EvbeDex.ZallaLio.Remoting.DomainStatistics d in users)
+			foreach(ZallaLio.RemoteInterface.DataClasses.DomainStatistics d in users)
 			{
 				DataRow row = dataTable.NewRow();
 

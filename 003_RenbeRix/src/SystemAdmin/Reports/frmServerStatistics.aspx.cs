@@ -6,6 +6,7 @@ namespace RenbeRix.SystemAdmin.Reports
 	using RenbeRix.HelperClasses;
 	using RenbeRix.HelperClasses.Licensing;
 	using EvbeDex.ZallaLio.Remoting;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 	
 	//--------------------------------------------------------------
 	//--------------------------------------------------------------

@@ -9,7 +9,8 @@ using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using EvbeDex.HyperControls;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.UserControls.PanelBarTemplates
 {

@@ -12,10 +12,11 @@ using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
 using EvbeDex.HyperControls;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses;
 using EvbeDex.Common.XSS;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.UserControls.PanelBarTemplates
 {

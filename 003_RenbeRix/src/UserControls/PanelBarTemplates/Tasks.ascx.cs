@@ -13,7 +13,8 @@ using EvbeDex.Web;
 using RenbeRix.PageControllers;
 using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sharing;
+using ZallaLio.RemoteInterface.Sharing;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.UserControls.PanelBarTemplates
 {

@@ -3,6 +3,7 @@ using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses;
 using EvbeDex.ReportEngine;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.UserControls.Popups
 {

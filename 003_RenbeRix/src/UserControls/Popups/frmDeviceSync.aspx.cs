@@ -15,6 +15,7 @@ using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
 using SmarterTrack.HelperClasses.Translation;
 using HyperControls = EvbeDex.HyperControls;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.UserControls.Popups
 {

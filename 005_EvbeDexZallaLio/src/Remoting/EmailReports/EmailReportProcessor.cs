@@ -12,6 +12,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
     using CustomReport = EvbeDex.ZallaLio.MailStore.Stats.CustomReport;
     using EmailReport = EvbeDex.ZallaLio.MailStore.Stats.EmailReport;
     using EmailReportFrequency = EvbeDex.ZallaLio.MailStore.Stats.EmailReportFrequency;
+    using global::ZallaLio.RemoteInterface.DataClasses;
 
     /// <summary>
     /// Mails one scheduled email report: the tables of its custom report for the period that

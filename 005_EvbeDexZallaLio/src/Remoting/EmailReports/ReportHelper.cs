@@ -12,6 +12,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
 {
 	using CustomReport = EvbeDex.ZallaLio.MailStore.Stats.CustomReport;
 	using CustomReportItem = EvbeDex.ZallaLio.MailStore.Stats.CustomReportItem;
+	using global::ZallaLio.RemoteInterface.DataClasses;
 
 	/// <summary>
 	/// Builds customised reports item by item and hides those that a domain's viewing settings rule

@@ -5,6 +5,7 @@ using System.Xml;
 namespace EvbeDex.ZallaLio.Remoting.EmailReports
 {
     using EmailReportFrequency = EvbeDex.ZallaLio.MailStore.Stats.EmailReportFrequency;
+    using global::ZallaLio.RemoteInterface.DataClasses;
 
     /// <summary>
     /// Represents an email report on one or more stat reports for a specific time period

@@ -9,6 +9,7 @@ using System.IO;
 namespace EvbeDex.ZallaLio.Remoting.EmailReports
 {
     using EmailReportFrequency = EvbeDex.ZallaLio.MailStore.Stats.EmailReportFrequency;
+    using global::ZallaLio.RemoteInterface.DataClasses;
 
     public class ScheduledReportManager
     {

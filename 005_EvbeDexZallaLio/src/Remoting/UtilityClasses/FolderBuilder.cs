@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting.UtilityClasses {
     #region FolderBuilder

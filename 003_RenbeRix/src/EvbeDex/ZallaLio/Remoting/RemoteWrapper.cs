@@ -17,6 +17,7 @@ using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using ContentFilterGroup = ZallaLio.Config.ContentFilters.ContentFilterGroup;
 using MessageArchiveRule = ZallaLio.Config.MessageArchive.MessageArchiveRule;
 using CalendarLookup = ZallaLio.Config.Calendaring.CalendarLookup;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
@@ -4269,7 +4270,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Checks to see if an item is shared by reference with the username and share id passed
         /// </summary>
-        public static bool IsItemShared(UserData owner, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem item, string shareID)
+        public static bool IsItemShared(UserData owner, global::ZallaLio.RemoteInterface.Sharing.SharingItem item, string shareID)
         {
             try
             {
@@ -4285,7 +4286,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Gets a list of common username or group names that the item passed has been shared with
         /// </summary>
-        public static EvbeDex.ZallaLio.Remoting.Sharing.ShareUser[] GetShareUsers(UserData owner, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem sharingItem, string shareID)
+        public static global::ZallaLio.RemoteInterface.Sharing.ShareUser[] GetShareUsers(UserData owner, global::ZallaLio.RemoteInterface.Sharing.SharingItem sharingItem, string shareID)
         {
             try
             {
@@ -4301,8 +4302,8 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Shares the item with the array of username/groups.
         /// </summary>
-        public static void ShareItem(UserData itemOwner, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem sharingItem, string shareID,
-                                     EvbeDex.ZallaLio.Remoting.Sharing.ShareUser[] shareusers)
+        public static void ShareItem(UserData itemOwner, global::ZallaLio.RemoteInterface.Sharing.SharingItem sharingItem, string shareID,
+                                     global::ZallaLio.RemoteInterface.Sharing.ShareUser[] shareusers)
         {
             try
             {
@@ -4318,7 +4319,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Removes whether the user id passed is a group or user.
         /// </summary>
-        public static void RemoveShareuserFromShare(UserData owner, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem item, string shareID, bool shareuserIsUserGroup,
+        public static void RemoveShareuserFromShare(UserData owner, global::ZallaLio.RemoteInterface.Sharing.SharingItem item, string shareID, bool shareuserIsUserGroup,
                                                     string shareuserID)
         {
             try
@@ -4335,7 +4336,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Gets an individual share used.
         /// </summary>
-        public static EvbeDex.ZallaLio.Remoting.Sharing.ShareUser GetShareUser(UserData owner, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem sharingItem, string shareID, string shareuserID,
+        public static global::ZallaLio.RemoteInterface.Sharing.ShareUser GetShareUser(UserData owner, global::ZallaLio.RemoteInterface.Sharing.SharingItem sharingItem, string shareID, string shareuserID,
                                                    bool shareuserIsGroup)
         {
             try
@@ -4352,7 +4353,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Gets all of the connectors to other users shares.
         /// </summary>
-        public static EvbeDex.ZallaLio.Remoting.Sharing.ShareConnectorData[] GetUsersShareConnectors(UserData user)
+        public static global::ZallaLio.RemoteInterface.Sharing.ShareConnectorData[] GetUsersShareConnectors(UserData user)
         {
             try
             {
@@ -4364,7 +4365,7 @@ namespace EvbeDex.ZallaLio.Remoting
                 return RemoteMail.GetUsersShareConnectors(user.sessionStr, user.EmailAddress);
             }
         }
-        public static EvbeDex.ZallaLio.Remoting.Sharing.ShareConnectorData[] GetSharesAvailableToUser(UserData user)
+        public static global::ZallaLio.RemoteInterface.Sharing.ShareConnectorData[] GetSharesAvailableToUser(UserData user)
         {
             try
             {
@@ -4377,7 +4378,7 @@ namespace EvbeDex.ZallaLio.Remoting
             }
         }
 
-        public static EvbeDex.ZallaLio.Remoting.Sharing.ShareConnectorData GetAvailableShare(UserData user, string ownerUsername, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem item, string itemID)
+        public static global::ZallaLio.RemoteInterface.Sharing.ShareConnectorData GetAvailableShare(UserData user, string ownerUsername, global::ZallaLio.RemoteInterface.Sharing.SharingItem item, string itemID)
         {
             try
             {
@@ -4393,7 +4394,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Connects to a share (including the acceptance of any passwords the share has on it)
         /// </summary>
-        public static bool ConnectToShare(UserData user, EvbeDex.ZallaLio.Remoting.Sharing.ShareConnectorData connector)
+        public static bool ConnectToShare(UserData user, global::ZallaLio.RemoteInterface.Sharing.ShareConnectorData connector)
         {
             try
             {
@@ -4409,7 +4410,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Removes the connection to a share by discarding the file connection.
         /// </summary>
-        public static void DisconnectFromShare(UserData user, string owner, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem type, string itemID)
+        public static void DisconnectFromShare(UserData user, string owner, global::ZallaLio.RemoteInterface.Sharing.SharingItem type, string itemID)
         {
             try
             {

@@ -1,5 +1,6 @@
 using System;
 using EvbeDex.ZallaLio.MailStore.Stats;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 {

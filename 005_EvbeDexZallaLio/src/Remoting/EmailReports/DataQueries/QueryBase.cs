@@ -1,4 +1,5 @@
 using System;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 {

@@ -5,6 +5,7 @@ using EvbeDex.ZallaLio;
 using EvbeDex.ReportEngine;
 using EvbeDex.Common.TimeZone;
 using EvbeDex.ZallaLio.Alerts;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 {

@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using EvbeDex.Common;
 using EvbeDex.Common.TimeZone;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 {

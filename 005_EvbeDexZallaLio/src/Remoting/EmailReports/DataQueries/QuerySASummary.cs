@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using EvbeDex.Common.TimeZone;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 {

@@ -5,6 +5,7 @@ using System;
 using EvbeDex.ZallaLio.MailServer_2._0;
 using System.Collections.Generic;
 using System.Data;
+using ZallaLio.RemoteInterface.DataClasses;
 
 
 #endregion

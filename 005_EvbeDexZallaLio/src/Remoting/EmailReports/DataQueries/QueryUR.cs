@@ -9,6 +9,7 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common.Diagnostics;
 using System.Linq;
 using EvbeDex.ZallaLio.BusinessLogicLayer.EmailReports;
+using global::ZallaLio.RemoteInterface.DataClasses;
 
 /// <summary>
 /// Class for holding the Email reports data query methods

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.FileStorage;
 
 namespace RenbeRix.HelperClasses.FileStorage
 {
