@@ -21,18 +21,15 @@ using System.Web.Hosting;
 using System.Xml;
 using RenbeRix.EWS;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.ActiveSync;
+using EvbeDex.ActiveSync;
 using RenbeRix.HelperClasses.Caching;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
-using RenbeRix.HelperClasses.Users.Exceptions;
-using RenbeRix.HelperClasses.Weather.WeatherNavigation;
 using RenbeRix.HelperClasses.WebDAV;
 using RenbeRix.HelperClasses.WebDAV.HelperClasses;
 using RenbeRix.Reports;
 using ZallaLio.Config;
 using ZallaLio.Config.Exceptions;
-using ZallaLio.Memberships.RemoteInterface.Exceptions;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common;
 using EvbeDex.Common.ExtensionMethods;
@@ -49,7 +46,8 @@ using EvbeDex.Web.HttpHandlers;
 using EvbeDex.Web.HttpModules.HttpCompress;
 using EvbeDex.Web.PageCollection;
 using EvbeDex.Web.Providers;
-using ControlBase = RenbeRix.HelperClasses.ControlBase;
+using LoggedInUserInfo = RenbeRix.HelperClasses.Users.LoggedInUserInfo;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 using ResourceManager = EvbeDex.Common.ResourceManager;
 using Utility = RenbeRix.HelperClasses.Misc.Utility;
 using Timer = System.Timers.Timer;
@@ -483,28 +481,28 @@ namespace RenbeRix
 
             try
             {
-                if (File.Exists(WebPath.PhysicalAppPath + "App_Data\\EnableLockLogging.txt"))
+                if (File.Exists(Path.Combine(WebPath.PhysicalAppPath, "App_Data", "EnableLockLogging.txt")))
                     LockTracker.Enabled = true;
             }
             catch (Exception)
             {
             }
 
-            LockTrackerSummary.Start(WebPath.PhysicalAppPath + "App_Data\\Logs");
+            LockTrackerSummary.Start(Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Logs"));
 
             // Setup remoting tracking (only while running, don't persist)
             RemotingTracker.Enabled = false;
 
             try
             {
-                if (File.Exists(WebPath.PhysicalAppPath + "App_Data\\EnableRemotingLogging.txt"))
+                if (File.Exists(Path.Combine(WebPath.PhysicalAppPath, "App_Data", "EnableRemotingLogging.txt")))
                     RemotingTracker.Enabled = true;
             }
             catch (Exception)
             {
             }
 
-            RemotingTrackerSummary.Start(WebPath.PhysicalAppPath + "App_Data\\Logs");
+            RemotingTrackerSummary.Start(Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Logs"));
         }
 
         /// <summary>
@@ -765,7 +763,7 @@ namespace RenbeRix
 			XmlTextReader reader = null;
 			try
 			{
-                string path = string.Format(@"{0}\App_Data\WebSettings.xml", WebPath.PhysicalAppPath);
+                string path = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "WebSettings.xml");
                 if (!File.Exists(path))
                     CreateWebSettings(path);
 
@@ -870,10 +868,10 @@ namespace RenbeRix
 		{
 			SkinVersions.Clear();
 
-			string[] skinDirs = Directory.GetDirectories(WebPath.PhysicalAppPath + "App_Themes\\");
+			string[] skinDirs = Directory.GetDirectories(Path.Combine(WebPath.PhysicalAppPath, "App_Themes"));
 			foreach (string skinDir in skinDirs)
 			{
-				string skinName = skinDir.Substring(skinDir.LastIndexOf('\\') + 1);
+				string skinName = Path.GetFileName(skinDir);
 				string skinDefFile = Path.Combine(skinDir, "SkinV5.txt");
 
 				if (File.Exists(skinDefFile))
@@ -891,13 +889,13 @@ namespace RenbeRix
 		#region ReportEngine
 		private static void LoadReportEngine()
 		{
-			ReportingEngine.TemporaryDirectory = WebPath.PhysicalAppPath + "App_Data\\Temp\\";
-			ReportingEngine.ConfigDirectory = WebPath.PhysicalAppPath + "App_Data\\Definitions\\";
+			ReportingEngine.TemporaryDirectory = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Temp") + Path.DirectorySeparatorChar;
+			ReportingEngine.ConfigDirectory = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Definitions") + Path.DirectorySeparatorChar;
 			ReportingEngine.OnQueryData += ReportQuery.ReportEngine_OnQueryData;
 
-			ReportingEngine.AddColorWheel(ReportingEngine.ConfigDirectory + "Config\\Colors.xml");
-			ReportingEngine.AddDataItems(ReportingEngine.ConfigDirectory + "Config\\DataItems.xml");
-			ReportingEngine.AddGlobalDefaults(ReportingEngine.ConfigDirectory + "Config\\DataDefaults.xml");
+			ReportingEngine.AddColorWheel(Path.Combine(ReportingEngine.ConfigDirectory, "Config", "Colors.xml"));
+			ReportingEngine.AddDataItems(Path.Combine(ReportingEngine.ConfigDirectory, "Config", "DataItems.xml"));
+			ReportingEngine.AddGlobalDefaults(Path.Combine(ReportingEngine.ConfigDirectory, "Config", "DataDefaults.xml"));
 			ReportingEngine.AddReportFromConfig(ReportingEngine.ConfigDirectory + "XmlFilesToLoad.txt");
 
 			ReportingEngine.ProductName = ProductNameAndVersion.ProductNameResourceID;
@@ -914,7 +912,7 @@ namespace RenbeRix
 			NavigationSection.Navigation.Clear();
 
 			// First load the regular user navigation
-			using (XmlTextReader xReader = new XmlTextReader(WebPath.PhysicalAppPath + "App_Data\\Navigation\\Navigation.xml"))
+			using (XmlTextReader xReader = new XmlTextReader(Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Navigation", "Navigation.xml")))
 			{
 				while (xReader.Read())
 				{
@@ -926,7 +924,7 @@ namespace RenbeRix
 			}
 
 			// Then load the system admin navigation
-			using (XmlTextReader xReader = new XmlTextReader(WebPath.PhysicalAppPath + "App_Data\\Navigation\\AdminNavigation.xml"))
+			using (XmlTextReader xReader = new XmlTextReader(Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Navigation", "AdminNavigation.xml")))
 			{
 				while (xReader.Read())
 				{

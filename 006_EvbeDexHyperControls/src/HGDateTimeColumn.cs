@@ -6,11 +6,13 @@ namespace EvbeDex.HyperControls
 {
     /// <summary>
     /// A date and time, formatted with DataFormatString (else the short date and time); a
-    /// missing value, or with DashOnZero DateTime.MinValue, shows the dash.
+    /// missing value, or with DashOnZero DateTime.MinValue, shows the dash. A UTC time is shown
+    /// in the viewer's zone by MinutesToAdjustTimeFromUTC.
     /// </summary>
     public class HGDateTimeColumn : HGDataColumn
     {
         public bool DashOnZero;
+        public int MinutesToAdjustTimeFromUTC;
 
         public HGDateTimeColumn(string DataField, string HeaderText) : base(DataField, HeaderText)
         {
@@ -21,6 +23,8 @@ namespace EvbeDex.HyperControls
             object value = DataBinder.GetPropertyValue(dataItem, DataField);
             if (value == null || value == DBNull.Value || (DashOnZero && value is DateTime && (DateTime)value == DateTime.MinValue))
                 return DashString;
+            if (value is DateTime && MinutesToAdjustTimeFromUTC != 0 && (DateTime)value != DateTime.MinValue)
+                value = ((DateTime)value).AddMinutes(MinutesToAdjustTimeFromUTC);
             string text = value is DateTime && string.IsNullOrEmpty(DataFormatString)
                 ? ((DateTime)value).ToString("g")
                 : string.Format(string.IsNullOrEmpty(DataFormatString) ? "{0}" : DataFormatString, value);

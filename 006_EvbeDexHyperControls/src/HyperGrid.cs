@@ -148,7 +148,7 @@ namespace EvbeDex.HyperControls
             get { return Columns.LastOrDefault(); }
         }
 
-        public HGDataColumn AddColumn(HGDataColumn column)
+        public T AddColumn<T>(T column) where T : HGDataColumn
         {
             Columns.Add(column);
             return column;

@@ -51,12 +51,12 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Remote mail server COM central
         /// </summary>
-        private static IMail mail = null;
+        internal static IMail mail = null;
 
         /// <summary>
         /// Returns true when a reference to the remote interface exists, connecting to the local server first if needed
         /// </summary>
-        private static bool IsConnected
+        internal static bool IsConnected
         {
             get
             {
@@ -3564,7 +3564,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// Same guard as ConnectionTest and the inline checks, used by the LDAP, sharing and later
         /// methods. It may create the default local proxy as a side effect.
         /// </summary>
-        private static void ThrowErrorIfNotConnected()
+        internal static void ThrowErrorIfNotConnected()
         {
             if (!IsConnected)
                 throw new System.Exception("Not connected to remote server.");

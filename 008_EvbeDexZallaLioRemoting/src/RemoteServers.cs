@@ -10,7 +10,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	/// Static client for the service's server-control object: ticketed jobs, licensing, starting
 	/// and stopping each protocol service, statistics and saved reports.
 	/// </summary>
-	public class RemoteServers
+	public partial class RemoteServers
 	{
 		/// <summary>
 		/// One proxy shared by the whole process; it stays null until Connect runs, either called

@@ -11,7 +11,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	/// <summary>
 	/// Remote access to <see cref="Spool"/> instance.
 	/// </summary>
-	public class RemoteSpool
+	public partial class RemoteSpool
 	{
 		/// <summary>
 		/// Host address resolved once per process by the static constructor and not read anywhere

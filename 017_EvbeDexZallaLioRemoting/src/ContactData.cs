@@ -93,17 +93,76 @@ namespace ZallaLio.RemoteInterface.DataClasses
     public List<CsvField> CsvFields;
 
     /// <summary>
-    /// A read-only view of guid for callers that must not change it.
+    /// The contact's id (guid); a synchronising device's contact takes the id it is mapped to.
     /// </summary>
     public string Guid
     {
       get { return guid; }
+      set { guid = value; }
     }
 
     /// <summary>
     /// Set at creation time; nothing in this class updates it when a property changes.
     /// </summary>
     public DateTime LastModifiedUTC = DateTime.UtcNow;
+
+    public DateTime LastModifiedUtc { get { return LastModifiedUTC; } set { LastModifiedUTC = value; } }
+
+    public string BirthDate { get { return birthDate; } set { birthDate = value; } }
+    public string BusCity { get { return busCity; } set { busCity = value; } }
+    public string BusCountry { get { return busCountry; } set { busCountry = value; } }
+    public string BusState { get { return busState; } set { busState = value; } }
+    public string BusStreet { get { return busStreet; } set { busStreet = value; } }
+    public string BusZip { get { return busZip; } set { busZip = value; } }
+    public string Company { get { return company; } set { company = value; } }
+    public string FullName { get { return fullName; } }
+    public string HomeCity { get { return homeCity; } set { homeCity = value; } }
+    public string HomeCountry { get { return homeCountry; } set { homeCountry = value; } }
+    public string HomeState { get { return homeState; } set { homeState = value; } }
+    public string HomeStreet { get { return homeStreet; } set { homeStreet = value; } }
+    public string HomeZip { get { return homeZip; } set { homeZip = value; } }
+    public string IM { get { return im; } set { im = value; } }
+    public string JobTitle { get { return jobTitle; } set { jobTitle = value; } }
+    public string WebPage { get { return webPage; } set { webPage = value; } }
+
+    /// <summary>
+    /// The contact's second and third addresses; carried for the newer pages (the mail store's
+    /// contact keeps one address).
+    /// </summary>
+    public string email2 = string.Empty;
+    public string email3 = string.Empty;
+
+    /// <summary>
+    /// The contact's addresses that are set, first one first.
+    /// </summary>
+    public List<string> EmailAddressList
+    {
+      get
+      {
+        List<string> list = OneValueList(email);
+        list.AddRange(OneValueList(email2));
+        list.AddRange(OneValueList(email3));
+        return list;
+      }
+    }
+
+    // The contact keeps one value of each number; the newer pages read them as lists.
+    public List<string> HomePhones { get { return OneValueList(homePhone); } }
+    public List<string> BusinessPhones { get { return OneValueList(busPhone); } }
+    public List<string> MobilePhones { get { return OneValueList(mobilePhone); } }
+    public List<string> BusinessPagers { get { return OneValueList(BusinessPager); } }
+    public List<string> PersonalFaxNumbers { get { return OneValueList(PersonalFax); } }
+    public List<string> CompanyFaxNumbers { get { return OneValueList(CompanyFax); } }
+    public List<string> BusinessIpPhones { get { return OneValueList(BusinessIpPhone); } }
+
+    private static List<string> OneValueList(string value)
+    {
+      List<string> list = new List<string>();
+      if (!string.IsNullOrEmpty(value))
+        list.Add(value);
+      return list;
+    }
+
 
     /// <summary>
     /// Create an instance of the ContactData class

@@ -29,5 +29,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
             // A numeric string parses too, even if no member has that value.
             return (ContentFilterActionType)Enum.Parse(typeof(ContentFilterActionType), typeStr, true);
         }
+
+    	public ContentFilterActionType ActionType { get { return type; } set { type = value; } }
+    	public string Argument { get { return argument; } set { argument = value; } }
     }
 }

@@ -55,5 +55,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
             // In both constructors, actions and filters start as empty arrays rather than null.
             this.matchType = matchType;
         }
+
+    	public int ID { get { return id; } set { id = value; } }
+    	public ContentFilter2[] Filters { get { return filters; } set { filters = value; } }
+    	public ContentFilterAction2[] Actions { get { return actions; } set { actions = value; } }
     }
 }

@@ -52,5 +52,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// The DKIM Header fields
         /// </summary>
         public string[] dkimHeaderFields = new string[0];
+
+        public string PrivateKey { get { return privateKey; } set { privateKey = value; } }
+        public string PublicKey { get { return publicKey; } set { publicKey = value; } }
+        public string Selector { get { return selector; } set { selector = value; } }
     }
 }

@@ -178,9 +178,4 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		}
 	}
 
-	public enum AuthenticationType
-	{
-		ZallaLio = 0,
-		MicrosoftActiveDirectory = 1,
-	}
 }; //end of namespace

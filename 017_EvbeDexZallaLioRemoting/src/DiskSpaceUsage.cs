@@ -56,5 +56,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
 			// operator.
 			return new DiskSpaceUsage("sum", a.diskSpace + b.diskSpace);
 		}
+
+		public string Name { get { return name; } set { name = value; } }
+		public long DiskSpace { get { return diskSpace; } set { diskSpace = value; } }
+		public long MaxDiskSpace { get { return maxDiskSpace; } set { maxDiskSpace = value; } }
 	}
 }

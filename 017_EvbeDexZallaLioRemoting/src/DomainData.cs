@@ -52,6 +52,27 @@ namespace ZallaLio.RemoteInterface.DataClasses
 			set { isEnabled = value; }
 		}
 
+		public int userCount;
+		public int aliasCount;
+		public int listCount;
+		/// <summary>Bytes the domain's folder takes.</summary>
+		public long size;
+		/// <summary>The mail store keeps no file storage, change time or status text of a domain yet.</summary>
+		public long fileStorageSizeMb;
+		public DateTime lastChanged = DateTime.MinValue;
+		public string status = "";
+
+		public string Name { get { return name; } set { name = value; } }
+		public string Path { get { return path; } set { path = value; } }
+		public int UserCount { get { return userCount; } set { userCount = value; } }
+		public int AliasCount { get { return aliasCount; } set { aliasCount = value; } }
+		public int ListCount { get { return listCount; } set { listCount = value; } }
+		public long Size { get { return size; } set { size = value; } }
+		public long SizeMb { get { return size / (1024 * 1024); } }
+		public long FileStorageSizeMb { get { return fileStorageSizeMb; } set { fileStorageSizeMb = value; } }
+		public DateTime LastChanged { get { return lastChanged; } set { lastChanged = value; } }
+		public string Status { get { return status; } set { status = value; } }
+
 		public DomainData()
 		{
 		}

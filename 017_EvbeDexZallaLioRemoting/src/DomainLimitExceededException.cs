@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace ZallaLio.RemoteInterface.DataClasses
+namespace ZallaLio.Config.Exceptions
 {
 	/// <summary>
 	/// Thrown by the remoting interface for an addition beyond the limits set for the domain (users, aliases, lists).

@@ -60,5 +60,165 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public SpamCheckData[] spamChecks = new SpamCheckData[0];
 		public SpamIp4rLookupData[] ip4rLookups = new SpamIp4rLookupData[0];
 		public SyncToolLicense[] syncLicense = new SyncToolLicense[0];
+
+		// Kept by the mail store's DomainSettings (mapped by the service's Get/SetDomainSettings).
+		public string defaultSkin = "";
+		public string primarySignatureGuid = "";
+		public string domainUrl = "";
+		public bool allowUnlimitedAutoResponders;
+		public bool allowUsersToOverridePrimarySignature = true;
+		public global::ZallaLio.Config.Delivery.CatchAllRestrictionLevel caRestrictionLevel = global::ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Enabled;
+		public DK_DomainInfo domainKeysSettings = new DK_DomainInfo();
+		public bool enableDkimSigningDomainAdmin;
+		public bool enableDomainUserServiceControl;
+		public bool enableEmailReports;
+		public int maxPopRetrievalAccounts;
+		public int maxImapRetrievalAccounts;
+		public bool showContacts;
+		public bool showNotes;
+		public bool showTasks;
+		public global::ZallaLio.Config.Delivery.RelayForwardSpamType spamForwardOption = global::ZallaLio.Config.Delivery.RelayForwardSpamType.None;
+		public global::ZallaLio.Config.Delivery.RelayForwardSpamType spamRelayOption = global::ZallaLio.Config.Delivery.RelayForwardSpamType.Low;
+		public System.Collections.Generic.List<int> restrictedEvents = new System.Collections.Generic.List<int>();
+		public global::ZallaLio.Config.Throttling.ThrottleSettings throttleSettings = new global::ZallaLio.Config.Throttling.ThrottleSettings();
+		public int messagePriority;
+		public bool messagePriorityEnabled;
+		public int messagePriorityAutoResponderPriority;
+		public bool messagePriorityAutoResponderPriorityEnabled;
+		public int messagePriorityBouncePriority;
+		public bool messagePriorityBouncePriorityEnabled;
+		public int messagePriorityCustomRetry1Number;
+		public int messagePriorityCustomRetry1Priority;
+		public bool messagePriorityCustomRetry1PriorityEnabled;
+		public int messagePriorityCustomRetry2Number;
+		public int messagePriorityCustomRetry2Priority;
+		public bool messagePriorityCustomRetry2PriorityEnabled;
+		public int messagePriorityEmailReportPriority;
+		public bool messagePriorityEmailReportPriorityEnabled;
+		public int messagePriorityEventEmailPriority;
+		public bool messagePriorityEventEmailPriorityEnabled;
+		public int messagePriorityMailingListPriority;
+		public bool messagePriorityMailingListPriorityEnabled;
+		public int messagePrioritySizeThreshold;
+		public bool messagePrioritySizeThresholdEnabled;
+		public int messagePrioritySizeThresholdPriority;
+
+		// Carried for the web's settings pages; the mail store has no place for them yet.
+		public bool allowDomainToOverrideMaximumMessageSize;
+		public int calendarAutoCleanMonths;
+		public bool customLoginDisplay;
+		public bool deliverLocallyForExternalDomain;
+		public bool deliverPostmasterToDomainAdmin;
+		public global::ZallaLio.Common.Config.Delivery.DomainLocationType domainLocation = global::ZallaLio.Common.Config.Delivery.DomainLocationType.Local;
+		public string domainLocationAddress = "";
+		public bool enableActiveSyncAccountManagement;
+		public bool enableEWS;
+		public bool enableGoogleDriveIntegration;
+		public bool enableRemoteWipe;
+		public bool enableSmtpAccounts = true;
+		public bool enableXmpp;
+		public bool excludeIPFromReceivedLine;
+		public int mailingListMaxMessageSize;
+		public int maxActiveSyncAccounts;
+		public string outgoingIPv6 = "";
+
+		public string Name { get { return name; } set { name = value; } }
+		public string Path { get { return path; } set { path = value; } }
+		public string OutgoingIP { get { return serverIP; } set { serverIP = value; } }
+		public string ListCommandAddress { get { return listCommandAddress; } set { listCommandAddress = value; } }
+		public string CatchAll { get { return catchAll; } set { catchAll = value; } }
+		/// <summary>Kilobytes.</summary>
+		public long MaxSize { get { return maxSize; } set { maxSize = (int)value; } }
+		public int MaxMailboxSize { get { return maxMailboxSize; } set { maxMailboxSize = value; } }
+		public int MaxUsers { get { return maxUsers; } set { maxUsers = value; } }
+		public int MaxAliases { get { return maxAliases; } set { maxAliases = value; } }
+		public int MaxLists { get { return maxLists; } set { maxLists = value; } }
+		public int MaxDomainAliases { get { return maxDomainAliases; } set { maxDomainAliases = value; } }
+		public int MaxMessageSize { get { return maxMessageSize; } set { maxMessageSize = value; } }
+		public int MaxRecipients { get { return maxRecipients; } set { maxRecipients = value; } }
+		public int MaxMessages { get { return maxMessages; } set { maxMessages = value; } }
+		public bool IsEnabled { get { return isEnabled; } set { isEnabled = value; } }
+		public bool RequireSmtpAuthentication { get { return requireSmtpAuthentication; } set { requireSmtpAuthentication = value; } }
+		public bool LDAPDisallowOptOut { get { return LDAP_DisallowOptOut; } set { LDAP_DisallowOptOut = value; } }
+		public bool ShowSpamMenu { get { return showSpamMenu; } set { showSpamMenu = value; } }
+		public bool ShowContentFilteringMenu { get { return showContentFilteringMenu; } set { showContentFilteringMenu = value; } }
+		public bool ShowDomainAliasMenu { get { return showDomainAliasMenu; } set { showDomainAliasMenu = value; } }
+		public bool ShowListMenu { get { return showListMenu; } set { showListMenu = value; } }
+		public bool SharedCalendars { get { return sharedCalendars; } set { sharedCalendars = value; } }
+		public bool SharedContacts { get { return sharedContacts; } set { sharedContacts = value; } }
+		public bool SharedFolders { get { return sharedFolders; } set { sharedFolders = value; } }
+		public bool SharedTasks { get { return sharedTasks; } set { sharedTasks = value; } }
+		public bool SharedGlobalAddressList { get { return sharedGlobalAddressList; } set { sharedGlobalAddressList = value; } }
+		public bool SharedNotes { get { return sharedNotes; } set { sharedNotes = value; } }
+		public bool EnableMailSigning { get { return enableMailSigning; } set { enableMailSigning = value; } }
+		public bool EnablePopRetrieval { get { return enablePopRetrieval; } set { enablePopRetrieval = value; } }
+		public bool EnableImapRetrieval { get { return enableImapRetrieval; } set { enableImapRetrieval = value; } }
+		public bool SyncML { get { return syncML; } set { syncML = value; } }
+		public bool ShowUserReports { get { return showUserReports; } set { showUserReports = value; } }
+		public bool ShowDomainReports { get { return showDomainReports; } set { showDomainReports = value; } }
+		public bool ShowCalendar { get { return showCalendar; } set { showCalendar = value; } }
+		public bool ShowContacts { get { return showContacts; } set { showContacts = value; } }
+		public bool ShowNotes { get { return showNotes; } set { showNotes = value; } }
+		public bool ShowTasks { get { return showTasks; } set { showTasks = value; } }
+		public bool AllowSkinSettingForUsers { get { return allowSkinSettingForUsers; } set { allowSkinSettingForUsers = value; } }
+		public bool BypassGreyListing { get { return bypassGreyListing; } set { bypassGreyListing = value; } }
+		public bool EnableDomainHistory { get { return enableDomainHistory; } set { enableDomainHistory = value; } }
+		public string PrimarySignatureGuid { get { return primarySignatureGuid; } set { primarySignatureGuid = value; } }
+		public string DefaultSkin { get { return defaultSkin; } set { defaultSkin = value; } }
+		public string DomainUrl { get { return domainUrl; } set { domainUrl = value; } }
+		public bool AllowUnlimitedAutoResponders { get { return allowUnlimitedAutoResponders; } set { allowUnlimitedAutoResponders = value; } }
+		public bool AllowUsersToOverridePrimarySignature { get { return allowUsersToOverridePrimarySignature; } set { allowUsersToOverridePrimarySignature = value; } }
+		public global::ZallaLio.Config.Delivery.CatchAllRestrictionLevel CaRestrictionLevel { get { return caRestrictionLevel; } set { caRestrictionLevel = value; } }
+		public DK_DomainInfo DomainKeysSettings { get { return domainKeysSettings; } set { domainKeysSettings = value; } }
+		public bool EnableDkimSigningDomainAdmin { get { return enableDkimSigningDomainAdmin; } set { enableDkimSigningDomainAdmin = value; } }
+		public bool EnableDomainUserServiceControl { get { return enableDomainUserServiceControl; } set { enableDomainUserServiceControl = value; } }
+		public bool EnableEmailReports { get { return enableEmailReports; } set { enableEmailReports = value; } }
+		public int MaxPopRetrievalAccounts { get { return maxPopRetrievalAccounts; } set { maxPopRetrievalAccounts = value; } }
+		public int MaxImapRetrievalAccounts { get { return maxImapRetrievalAccounts; } set { maxImapRetrievalAccounts = value; } }
+		public global::ZallaLio.Config.Delivery.RelayForwardSpamType SpamForwardOption { get { return spamForwardOption; } set { spamForwardOption = value; } }
+		public global::ZallaLio.Config.Delivery.RelayForwardSpamType SpamRelayOption { get { return spamRelayOption; } set { spamRelayOption = value; } }
+		public System.Collections.Generic.List<int> RestrictedEvents { get { return restrictedEvents; } set { restrictedEvents = value; } }
+		public global::ZallaLio.Config.Throttling.ThrottleSettings ThrottleSettings { get { return throttleSettings; } set { throttleSettings = value; } }
+		public int MessagePriority { get { return messagePriority; } set { messagePriority = value; } }
+		public bool MessagePriorityEnabled { get { return messagePriorityEnabled; } set { messagePriorityEnabled = value; } }
+		public int MessagePriorityAutoResponderPriority { get { return messagePriorityAutoResponderPriority; } set { messagePriorityAutoResponderPriority = value; } }
+		public bool MessagePriorityAutoResponderPriorityEnabled { get { return messagePriorityAutoResponderPriorityEnabled; } set { messagePriorityAutoResponderPriorityEnabled = value; } }
+		public int MessagePriorityBouncePriority { get { return messagePriorityBouncePriority; } set { messagePriorityBouncePriority = value; } }
+		public bool MessagePriorityBouncePriorityEnabled { get { return messagePriorityBouncePriorityEnabled; } set { messagePriorityBouncePriorityEnabled = value; } }
+		public int MessagePriorityCustomRetry1Number { get { return messagePriorityCustomRetry1Number; } set { messagePriorityCustomRetry1Number = value; } }
+		public int MessagePriorityCustomRetry1Priority { get { return messagePriorityCustomRetry1Priority; } set { messagePriorityCustomRetry1Priority = value; } }
+		public bool MessagePriorityCustomRetry1PriorityEnabled { get { return messagePriorityCustomRetry1PriorityEnabled; } set { messagePriorityCustomRetry1PriorityEnabled = value; } }
+		public int MessagePriorityCustomRetry2Number { get { return messagePriorityCustomRetry2Number; } set { messagePriorityCustomRetry2Number = value; } }
+		public int MessagePriorityCustomRetry2Priority { get { return messagePriorityCustomRetry2Priority; } set { messagePriorityCustomRetry2Priority = value; } }
+		public bool MessagePriorityCustomRetry2PriorityEnabled { get { return messagePriorityCustomRetry2PriorityEnabled; } set { messagePriorityCustomRetry2PriorityEnabled = value; } }
+		public int MessagePriorityEmailReportPriority { get { return messagePriorityEmailReportPriority; } set { messagePriorityEmailReportPriority = value; } }
+		public bool MessagePriorityEmailReportPriorityEnabled { get { return messagePriorityEmailReportPriorityEnabled; } set { messagePriorityEmailReportPriorityEnabled = value; } }
+		public int MessagePriorityEventEmailPriority { get { return messagePriorityEventEmailPriority; } set { messagePriorityEventEmailPriority = value; } }
+		public bool MessagePriorityEventEmailPriorityEnabled { get { return messagePriorityEventEmailPriorityEnabled; } set { messagePriorityEventEmailPriorityEnabled = value; } }
+		public int MessagePriorityMailingListPriority { get { return messagePriorityMailingListPriority; } set { messagePriorityMailingListPriority = value; } }
+		public bool MessagePriorityMailingListPriorityEnabled { get { return messagePriorityMailingListPriorityEnabled; } set { messagePriorityMailingListPriorityEnabled = value; } }
+		public int MessagePrioritySizeThreshold { get { return messagePrioritySizeThreshold; } set { messagePrioritySizeThreshold = value; } }
+		public bool MessagePrioritySizeThresholdEnabled { get { return messagePrioritySizeThresholdEnabled; } set { messagePrioritySizeThresholdEnabled = value; } }
+		public int MessagePrioritySizeThresholdPriority { get { return messagePrioritySizeThresholdPriority; } set { messagePrioritySizeThresholdPriority = value; } }
+		public bool AllowDomainToOverrideMaximumMessageSize { get { return allowDomainToOverrideMaximumMessageSize; } set { allowDomainToOverrideMaximumMessageSize = value; } }
+		public int CalendarAutoCleanMonths { get { return calendarAutoCleanMonths; } set { calendarAutoCleanMonths = value; } }
+		public bool CustomLoginDisplay { get { return customLoginDisplay; } set { customLoginDisplay = value; } }
+		public bool DeliverLocallyForExternalDomain { get { return deliverLocallyForExternalDomain; } set { deliverLocallyForExternalDomain = value; } }
+		public bool DeliverPostmasterToDomainAdmin { get { return deliverPostmasterToDomainAdmin; } set { deliverPostmasterToDomainAdmin = value; } }
+		public global::ZallaLio.Common.Config.Delivery.DomainLocationType DomainLocation { get { return domainLocation; } set { domainLocation = value; } }
+		public string DomainLocationAddress { get { return domainLocationAddress; } set { domainLocationAddress = value; } }
+		public bool EnableActiveSyncAccountManagement { get { return enableActiveSyncAccountManagement; } set { enableActiveSyncAccountManagement = value; } }
+		public bool EnableEWS { get { return enableEWS; } set { enableEWS = value; } }
+		public bool EnableGoogleDriveIntegration { get { return enableGoogleDriveIntegration; } set { enableGoogleDriveIntegration = value; } }
+		public bool EnableRemoteWipe { get { return enableRemoteWipe; } set { enableRemoteWipe = value; } }
+		public bool EnableSmtpAccounts { get { return enableSmtpAccounts; } set { enableSmtpAccounts = value; } }
+		public bool EnableXmpp { get { return enableXmpp; } set { enableXmpp = value; } }
+		public bool ExcludeIPFromReceivedLine { get { return excludeIPFromReceivedLine; } set { excludeIPFromReceivedLine = value; } }
+		public int MailingListMaxMessageSize { get { return mailingListMaxMessageSize; } set { mailingListMaxMessageSize = value; } }
+		public int MaxActiveSyncAccounts { get { return maxActiveSyncAccounts; } set { maxActiveSyncAccounts = value; } }
+		public string OutgoingIPv6 { get { return outgoingIPv6; } set { outgoingIPv6 = value; } }
+		/// <summary>The skin overrides; the mail store does not keep them yet.</summary>
+		public ThemeSettings theme = new ThemeSettings();
+		public ThemeSettings Theme { get { return theme; } set { theme = value; } }
 	}
 }

@@ -10,5 +10,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
     {
         public DomainStatType type;
         public int[] values = new int[0];
+
+    	public int[] Values { get { return values; } set { values = value; } }
+
+    	public DomainStatType StatType { get { return type; } set { type = value; } }
     }
 }

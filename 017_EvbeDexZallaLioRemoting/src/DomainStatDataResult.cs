@@ -10,5 +10,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
     {
         public DateTime[] resultDates = new DateTime[0];
         public DomainStatData[] results = new DomainStatData[0];
+
+    	public DateTime[] ResultDates { get { return resultDates; } set { resultDates = value; } }
+    	public DomainStatData[] Results { get { return results; } set { results = value; } }
     }
 }

@@ -17,5 +17,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// The results returned to a request for domain statistics.
         /// </summary>
         public DomainStatResultItem[] results = new DomainStatResultItem[0];
+
+    	public string DomainName { get { return domainName; } set { domainName = value; } }
+    	public DomainStatResultItem[] ResultItems { get { return results; } set { results = value; } }
     }
 }

@@ -17,5 +17,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// The type of a DomainStatResultItem
         /// </summary>
         public DomainStatType type = DomainStatType.MessagesIn_FromTrustedSenders;
+
+        public long Total { get { return total; } set { total = value; } }
     }
 }

@@ -97,5 +97,20 @@ namespace ZallaLio.RemoteInterface.DataClasses
         GreyListingSuppressed,
         GreyListingWhiteListed,
         VirusesFound,
+        // Types of the web interface's system-admin summaries
+        MessagesSmtpInAccepted,
+        MessagesSmtpInReceived,
+        MessagesSmtpInSizeBytes,
+        MessagesSmtpInTransactions,
+        MessagesSmtpOutQueuedMessages,
+        MessagesSmtpOutSizeBytes,
+        MessagesSmtpOutConnectionFailures,
+        MessagesSmtpOutReceiverFailures,
+        MessagesPopSizeBytes,
+        MessagesPopTransactions,
+        MessagesImapSizeBytes,
+        MessagesImapTransactions,
+        AntiSpamCompleted_OutboundBlocked,
+        VirusesRemoved,
     }
 }

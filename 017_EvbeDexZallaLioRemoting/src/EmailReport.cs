@@ -20,5 +20,11 @@ namespace ZallaLio.RemoteInterface.DataClasses
         public EmailReportFrequency frequency = EmailReportFrequency.Monthly;
         public string subject = "";
         public string message = "";
+
+    	public string ID { get { return id; } set { id = value; } }
+    	public string ReportID { get { return idReport; } set { idReport = value; } }
+    	public string Subject { get { return subject; } set { subject = value; } }
+    	public string Name { get { return name; } set { name = value; } }
+    	public EmailReportFrequency Frequency { get { return frequency; } set { frequency = value; } }
     }
 }

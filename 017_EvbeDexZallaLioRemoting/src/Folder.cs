@@ -103,6 +103,33 @@ namespace ZallaLio.RemoteInterface.DataClasses
             }
         }
 
+        /// <summary>
+        /// The resource id of an automatic folder's display name ("@Inbox", "@DeletedItems",
+        /// "@Drafts", "@JunkEmail", "@SentItems"), matched by name ignoring case as FolderBuilder
+        /// matches them (Trash is Deleted Items); "" for other folders.
+        /// </summary>
+        public string FolderResourceID
+        {
+            get
+            {
+                switch ((name ?? "").ToLowerInvariant())
+                {
+                    case "inbox": return "@Inbox";
+                    case "deleted items":
+                    case "trash": return "@DeletedItems";
+                    case "drafts": return "@Drafts";
+                    case "junk e-mail": return "@JunkEmail";
+                    case "sent items": return "@SentItems";
+                    default: return "";
+                }
+            }
+        }
+
+        public bool IsTranslatableAutomaticFolder
+        {
+            get { return FolderResourceID.Length > 0; }
+        }
+
         public string TranslatedName
         {
             get

@@ -1,4 +1,5 @@
 using System;
+using ZallaLio.Config.Delivery;
 
 namespace ZallaLio.RemoteInterface.DataClasses
 {

@@ -14,23 +14,6 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		List = 2,
 		None = 3
 	}
-	public enum CatchAllRestrictionLevel
-	{
-		Enabled = 1,
-		Disabled = 2
-	}
-
-	/// <summary>
-	/// Enabled and Disabled start at 1, so 0 is not a named value of this enum.
-	/// </summary>
-	public enum AutoResponseRestrictionLevel
-	{
-		Enabled = 1,
-		Disabled = 2,
-		RequireSpfPass = 3,
-		RequireSpfNotFail = 4
-	}
-
 	public enum RelayOptionType
 	{
 		Noone = 0,
@@ -134,18 +117,6 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		}
 	}
 	
-	/// <summary>
-	/// These numbers may be stored in settings, so existing values must keep their numbers and new
-	/// ones must go at the end.
-	/// </summary>
-	public enum DeleteOptionType
-	{
-		MoveToDeletedFolder = 0,
-		AutoPurge = 1,
-		MarkDeleted = 2,
-		MarkDeletedAndHide = 3,
-		None = 4
-	}
 
 	public enum AutoResponseRestrictionType
 	{
@@ -153,14 +124,6 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		OncePerDayPerSender = 1
 	}
 
-	public enum ContentFilterBounceRestrictionLevel
-	{
-		Enabled = 1,
-		Disabled = 2,
-		RequireSpfPass = 3,
-		RequireSpfNotFail = 4
-	}
-	
 	/// <summary>
 	/// ContentFilterGroupMatchType indicates whether a ContentFilterRuleset
 	/// by means of the ContentFilterRules it contains, return a successful

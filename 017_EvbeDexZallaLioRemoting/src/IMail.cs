@@ -226,7 +226,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		void GetAddressBook(string session, string email, out ContactData[] contacts, out ContactGroupData[] groups, out ContactGroupData favorites);
 		ContactData GetContactFromAddressBook(string sessionStr, string email, string id);
 		void DeleteContactFromAddressBook(string sessionStr, string email, string id);
-		void AddContactToAddressBook(string sessionStr, string email, ContactData cd);
+		string AddContactToAddressBook(string sessionStr, string email, ContactData cd);
 		void SetAddressBook(string sessionStr, string email, ContactData[] addressBook, ContactGroupData[] groups, ContactGroupData favorites);
 		UserData GetUserFromSyncLookupGuid(string lookupGuid);
 		global::ZallaLio.Config.StsMapConfig GetStsLinks(string session, string email, string listGuid);

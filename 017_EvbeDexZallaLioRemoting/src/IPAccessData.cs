@@ -93,5 +93,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
       return (type == IPAccessDataType.BlackList ? address + " (deny)" : address + " (allow)");
     }
 
+
+  	public string Address { get { return address; } set { address = value; } }
+  	public IPAccessDataType DataType { get { return type; } set { type = value; } }
+  	public string Description { get { return description; } set { description = value; } }
   }
 }

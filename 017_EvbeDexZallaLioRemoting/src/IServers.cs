@@ -9,7 +9,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	/// Any member added or changed here must be matched by every implementing class and by every
 	/// remote caller built against this contract.
 	/// </summary>
-	public interface IServers
+	public partial interface IServers
 	{
 		/// <summary>
 		/// The returned string is the ticket that GetTicketResults and AbortTickettedProcess take

@@ -5,7 +5,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 namespace EvbeDex.ZallaLio.Remoting
 {
 	#region ISpool Interface
-	public interface ISpool
+	public partial interface ISpool
 	{
 		/// <summary>
 		/// Every call takes the session string first; the overloads narrow the listing by count,

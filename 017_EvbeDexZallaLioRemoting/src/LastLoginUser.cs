@@ -38,5 +38,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
             // same time compare as equal.
             return time.CompareTo(b.time);
         }
+
+    	public DateTime Time { get { return time; } set { time = value; } }
+    	public string User { get { return user; } set { user = value; } }
     }
 }

@@ -86,5 +86,13 @@ namespace ZallaLio.RemoteInterface.DataClasses
         public bool CommtouchAntiVirusTrialAvailable;
         public bool CommtouchAntiVirusEnabled;
         public DateTime CommtouchAntiVirusExpiration;
+
+        public bool MessageSnifferAntiSpamTrialAvailable;
+        public bool MessageSnifferAntiSpamEnabled;
+        public DateTime MessageSnifferAntiSpamExpiration;
+
+        public bool exchangeWebServicesTrialAvailable;
+        public bool exchangeWebServicesEnabled;
+        public DateTime exchangeWebServicesExpiration;
     }
 }

@@ -55,5 +55,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
 			get { return DateTime.Now - loginDate; }
 		}
 		#endregion
+
+		public string EmailAddress { get { return emailAddress; } set { emailAddress = value; } }
+		public string IPAddress { get { return ipAddress; } set { ipAddress = value; } }
+		public DateTime LoginDate { get { return loginDate; } set { loginDate = value; } }
 	}
 }

@@ -37,5 +37,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
             // A disabled list is still listed; the flag only marks it, it does not filter it out.
             this.disabled = disabled;
         }
+
+    	public string Name { get { return name; } set { name = value; } }
     }
 }

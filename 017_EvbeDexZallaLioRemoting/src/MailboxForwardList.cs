@@ -48,5 +48,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
         }
 
         #endregion
+
+    	public string SpamForwardOption { get { return spamForwardOption; } set { spamForwardOption = value; } }
     }
 }

@@ -41,6 +41,12 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// </summary>
         public static MessageInfo Empty = new MessageInfo(UInt32.MaxValue, UInt32.MaxValue);
 
+        /// <summary>
+        /// The ActiveSync collection (folder id) a search result came from; set by the web's
+        /// ActiveSync search, not by the service.
+        /// </summary>
+        public string ActiveSyncCollectionId { get; set; }
+
         public string To
         {
             get
@@ -312,6 +318,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
     {
         public MessageInfo[] contents;
         public Int32 totalCount;
+
+        public MessageInfo[] Contents { get { return contents; } set { contents = value; } }
+        public Int32 TotalCount { get { return totalCount; } set { totalCount = value; } }
 
     }
 

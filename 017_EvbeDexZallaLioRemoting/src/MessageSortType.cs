@@ -12,6 +12,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		To,
 		InternalDate,
 		/// <summary>No sort chosen: callers replace it with Date.</summary>
-		None
+		None,
+		/// <summary>Whether the message has attachments; the service sorts it as Date.</summary>
+		AttachmentString
 	}
 }

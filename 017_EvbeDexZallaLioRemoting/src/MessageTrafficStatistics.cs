@@ -273,5 +273,50 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		/// </summary>
 		public DateTime lastServiceStart = DateTime.Now;
 		#endregion
+
+		public uint VirusCountLast5Minutes { get { return virusCount_Last5Minutes; } }
+		public uint VirusCountLastHour { get { return virusCount_LastHour; } }
+		public uint VirusCountLast24Hours { get { return virusCount_Last24Hours; } }
+		public UInt64 VirusCountSinceLastStart { get { return virusCount_SinceLastStart; } }
+		public uint SpamLowCountLast5Minutes { get { return spamLowCount_Last5Minutes; } }
+		public uint SpamLowCountLastHour { get { return spamLowCount_LastHour; } }
+		public uint SpamLowCountLast24Hours { get { return spamLowCount_Last24Hours; } }
+		public UInt64 SpamLowCountSinceLastStart { get { return spamLowCount_SinceLastStart; } }
+		public uint SpamMedCountLast5Minutes { get { return spamMedCount_Last5Minutes; } }
+		public uint SpamMedCountLastHour { get { return spamMedCount_LastHour; } }
+		public uint SpamMedCountLast24Hours { get { return spamMedCount_Last24Hours; } }
+		public UInt64 SpamMedCountSinceLastStart { get { return spamMedCount_SinceLastStart; } }
+		public uint SpamHighCountLast5Minutes { get { return spamHighCount_Last5Minutes; } }
+		public uint SpamHighCountLastHour { get { return spamHighCount_LastHour; } }
+		public uint SpamHighCountLast24Hours { get { return spamHighCount_Last24Hours; } }
+		public UInt64 SpamHighCountSinceLastStart { get { return spamHighCount_SinceLastStart; } }
+		public uint OutgoingLast5Minutes { get { return outgoing_Last5Minutes; } }
+		public uint OutgoingLastHour { get { return outgoing_LastHour; } }
+		public uint OutgoingLast24Hours { get { return outgoing_Last24Hours; } }
+		public UInt64 OutgoingSinceLastStart { get { return outgoing_SinceLastStart; } }
+		public uint IncomingLast5Minutes { get { return incoming_Last5Minutes; } }
+		public uint IncomingLastHour { get { return incoming_LastHour; } }
+		public uint IncomingLast24Hours { get { return incoming_Last24Hours; } }
+		public UInt64 IncomingSinceLastStart { get { return incoming_SinceLastStart; } }
+		public uint GreylistingBlockedLast5Minutes { get { return greylistingBlocked_Last5Minutes; } }
+		public uint GreylistingBlockedLastHour { get { return greylistingBlocked_LastHour; } }
+		public uint GreylistingBlockedLast24Hours { get { return greylistingBlocked_Last24Hours; } }
+		public UInt64 GreylistingBlockedSinceLastStart { get { return greylistingBlocked_SinceLastStart; } }
+		public uint GreylistingAllowedLast5Minutes { get { return greylistingAllowed_Last5Minutes; } }
+		public uint GreylistingAllowedLastHour { get { return greylistingAllowed_LastHour; } }
+		public uint GreylistingAllowedLast24Hours { get { return greylistingAllowed_Last24Hours; } }
+		public UInt64 GreylistingAllowedSinceLastStart { get { return greylistingAllowed_SinceLastStart; } }
+		public uint DeliveryCountLast5Minutes { get { return deliveryCount_Last5Minutes; } }
+		public uint DeliveryCountLastHour { get { return deliveryCount_LastHour; } }
+		public uint DeliveryCountLast24Hours { get { return deliveryCount_Last24Hours; } }
+		public UInt64 DeliveryCountSinceLastStart { get { return deliveryCount_SinceLastStart; } }
+		public uint RemoteDeliveryCountLast5Minutes { get { return remoteDeliveryCount_Last5Minutes; } }
+		public uint RemoteDeliveryCountLastHour { get { return remoteDeliveryCount_LastHour; } }
+		public uint RemoteDeliveryCountLast24Hours { get { return remoteDeliveryCount_Last24Hours; } }
+		public UInt64 RemoteDeliveryCountSinceLastStart { get { return remoteDeliveryCount_SinceLastStart; } }
+		public uint LocalDeliveryCountLast5Minutes { get { return localDeliveryCount_Last5Minutes; } }
+		public uint LocalDeliveryCountLastHour { get { return localDeliveryCount_LastHour; } }
+		public uint LocalDeliveryCountLast24Hours { get { return localDeliveryCount_Last24Hours; } }
+		public UInt64 LocalDeliveryCountSinceLastStart { get { return localDeliveryCount_SinceLastStart; } }
 	}
 }

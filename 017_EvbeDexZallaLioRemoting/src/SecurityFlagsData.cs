@@ -25,5 +25,19 @@ namespace ZallaLio.RemoteInterface.DataClasses
         public bool IsSystemAdmin { get; set; }
 
         public bool IsDomainAdmin { get; set; }
+
+        /// <summary>
+        /// The one system admin of the mail store's settings (not one of the added admin logins).
+        /// </summary>
+        public bool IsPrimarySystemAdmin { get; set; }
+
+        public bool IsDisabled { get; set; }
+
+        public global::ZallaLio.Config.AuthenticationType AuthType { get; set; }
+
+        /// <summary>
+        /// Empty unless authentication goes through a Windows domain.
+        /// </summary>
+        public string AuthenticatingWindowsDomain { get; set; } = string.Empty;
     }
 }

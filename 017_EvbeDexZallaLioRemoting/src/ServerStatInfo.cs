@@ -21,5 +21,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
         public int SpamMediumCount;
         public int SpamHighCount;
         public int SpamCount;
+
+    	public int LDAPThreadCount { get { return LDAP_ThreadCount; } set { LDAP_ThreadCount = value; } }
     }
 }

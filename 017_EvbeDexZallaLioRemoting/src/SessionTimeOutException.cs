@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace ZallaLio.RemoteInterface.DataClasses
+namespace ZallaLio.Config.Exceptions
 {
     /// <summary>
     /// Thrown by the service's remoting objects when a session string is no longer valid; the

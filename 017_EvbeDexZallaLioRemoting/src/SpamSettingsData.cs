@@ -50,6 +50,25 @@ namespace ZallaLio.RemoteInterface.DataClasses
         public int timeOut = 2;
 
         /// <summary>
+        /// The MessageSniffer add-on's verdict weights (the same shape as the Commtouch engine's);
+        /// the mail store keeps no MessageSniffer engine, so this is carried only.
+        /// </summary>
+        public CommtouchSettings spamCheckMessageSnifferSettings = new CommtouchSettings();
+
+        public bool enableDmarcPolicy;
+
+        public DK_Settings DkimSettings { get { return dkimSettings; } set { dkimSettings = value; } }
+        public DK_Settings DkSettings { get { return dkSettings; } set { dkSettings = value; } }
+        public SPF_Settings SPFSettings { get { return spfSettings; } set { spfSettings = value; } }
+        public SpamAssassinSettings SpamCheckSpamAssassin { get { return spamCheckSpamAssassin; } set { spamCheckSpamAssassin = value; } }
+        public InternalSpamAssassinSettings SpamCheckInternalSpamAssassin { get { return spamCheckInternalSpamAssassin; } set { spamCheckInternalSpamAssassin = value; } }
+        public CommtouchSettings SpamCheckCommtouchSettings { get { return spamCheckCommtouchSettings; } set { spamCheckCommtouchSettings = value; } }
+        public CommtouchSettings SpamCheckMessageSnifferSettings { get { return spamCheckMessageSnifferSettings; } set { spamCheckMessageSnifferSettings = value; } }
+        public ReverseDnsSettings SpamCheckReverseDns { get { return spamCheckReverseDns; } set { spamCheckReverseDns = value; } }
+        public DecludeSettings SpamCheckDeclude { get { return spamCheckDeclude; } set { spamCheckDeclude = value; } }
+        public bool EnableDmarcPolicy { get { return enableDmarcPolicy; } set { enableDmarcPolicy = value; } }
+
+        /// <summary>
         /// The DNS blocklists of SpamCheckSettings in the older form. Setting it replaces the
         /// list; a lookup of the same name keeps its other fields (required IP, bitmap, URIBL).
         /// </summary>

@@ -17,5 +17,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// Gets or sets the values of the StatisticData2 item.
         /// </summary>
         public int[] values = new int[0];
+
+    	public int[] Values { get { return values; } set { values = value; } }
+
+    	public StatisticData2Type DataType { get { return type; } set { type = value; } }
     }
 }

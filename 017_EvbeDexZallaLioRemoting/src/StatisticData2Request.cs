@@ -28,5 +28,10 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// Gets or sets the end date of the requested items.
         /// </summary>
         public DateTime endDate = DateTime.Now;
+
+    	public DateTime StartDate { get { return startDate; } set { startDate = value; } }
+    	public DateTime EndDate { get { return endDate; } set { endDate = value; } }
+    	public StatisticData2Step Step { get { return step; } set { step = value; } }
+    	public StatisticData2Type[] Types { get { return types; } set { types = value; } }
     }
 }

@@ -17,5 +17,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// The results returned to a request for statistical data.
         /// </summary>
         public StatisticData2[] results = new StatisticData2[0];
+
+    	public DateTime[] ResultDates { get { return resultDates; } set { resultDates = value; } }
+    	public StatisticData2[] Results { get { return results; } set { results = value; } }
     }
 }

@@ -367,5 +367,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
             return list;
         }
         #endregion
+
+    	public DateTime LastContactSyncTimeUtc { get { return LastContactSyncTimeUTC; } set { LastContactSyncTimeUTC = value; } }
+    	public DateTime LastNoteSyncTimeUtc { get { return LastNoteSyncTimeUTC; } set { LastNoteSyncTimeUTC = value; } }
+    	public DateTime LastTaskSyncTimeUtc { get { return LastTaskSyncTimeUTC; } set { LastTaskSyncTimeUTC = value; } }
     }
 }

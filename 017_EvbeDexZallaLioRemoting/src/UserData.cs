@@ -62,6 +62,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public int MaxMailboxSize
 		{
 			get { return maxMailboxSize; }
+			set { maxMailboxSize = value; }
 		}
 
 		/// <summary>
@@ -118,6 +119,32 @@ namespace ZallaLio.RemoteInterface.DataClasses
 
 		public string userName;
 		public string UserName { get { return userName; } set { userName = value; } }
+
+		public bool enableSmtpAccounts = true;
+		public string firstName = string.Empty;
+		public string lastName = string.Empty;
+		public string adUsername = string.Empty;
+		public string adminId = string.Empty;
+
+		public SecurityFlagsData SecurityFlags { get { return securityFlags; } set { securityFlags = value; } }
+		public string FullName { get { return fullName; } set { fullName = value; } }
+		public string FirstName { get { return firstName; } set { firstName = value; } }
+		public string LastName { get { return lastName; } set { lastName = value; } }
+		public string Domain { get { return domain; } set { domain = value; } }
+		public string Password { get { return password; } set { password = value; } }
+		public bool IsListModerator { get { return isListModerator; } set { isListModerator = value; } }
+		public bool PasswordLocked { get { return passwordLocked; } set { passwordLocked = value; } }
+		public string SessionStr { get { return sessionStr; } set { sessionStr = value; } }
+		public bool EnablePopRetrieval { get { return enablePopRetrieval; } set { enablePopRetrieval = value; } }
+		public bool EnableImapRetrieval { get { return enableImapRetrieval; } set { enableImapRetrieval = value; } }
+		public bool EnableSmtpAccounts { get { return enableSmtpAccounts; } set { enableSmtpAccounts = value; } }
+		public UserServicePermissions Permissions { get { return permissions; } set { permissions = value; } }
+		public string AdUsername { get { return adUsername; } set { adUsername = value; } }
+
+		/// <summary>
+		/// The id of the system admin login this session belongs to (empty for mailbox users).
+		/// </summary>
+		public string AdminId { get { return adminId; } set { adminId = value; } }
 
 		/// <summary>
 		/// Constructs a <see cref="UserData"/>.

@@ -25,5 +25,10 @@ namespace ZallaLio.RemoteInterface.DataClasses
             this.userNames = userNames;
             this.isProtected = isProtected;
         }
+
+    	public string Name { get { return name; } set { name = value; } }
+    	public string[] UserNames { get { return userNames; } set { userNames = value; } }
+
+    	public string Uid { get { return guid; } set { guid = value; } }
     }
 }

@@ -9,5 +9,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 	public class UserGroupCollection
 	{
 		public UserGroup[] customUserGroups = new UserGroup[0];
+
+		public UserGroup[] CustomUserGroups { get { return customUserGroups; } set { customUserGroups = value; } }
 	}
 }

@@ -7,7 +7,7 @@ using ZallaLio.Config.Reporting;
 using ZallaLio.Config.Security;
 using ZallaLio.Config.Signatures;
 using EvbeDex.Events;
-using DeleteOptionType = ZallaLio.RemoteInterface.DataClasses.DeleteOptionType;
+using DeleteOptionType = ZallaLio.Config.DeleteOptionType;
 
 namespace ZallaLio.RemoteInterface.DataClasses
 {
@@ -141,6 +141,91 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public string[] whitelistAddresses = new string[0];
 		public string[] whitelistDomains = new string[0];
 		public UserGroup[] UserGroups = new UserGroup[0];
+
+		// Carried for the newer web pages; the mail store's MailSettings has no place for them yet.
+		public string backupEmailAddress = string.Empty;
+		public bool canReceiveMail = true;
+		public bool disableXOrig;
+		public bool enableToasts = true;
+		public bool markPOP3DownloadsAsRead;
+		public bool showLinksWhenPrinting;
+		public bool showSUSC;
+		public DateTime lastViewedSUSC = DateTime.MinValue;
+		public string lastCalDAVAccess = string.Empty;
+		public string lastCardDAVAccess = string.Empty;
+		public bool spellcheckOnSend;
+		public bool warnIfComposeMistakes;
+		public string xmppStatus = string.Empty;
+		/// <summary>
+		/// The hourly limits as one object; the service fills it from, and writes it back to,
+		/// the maxMessagesSentPerHour / maxSmtpOutBandwidthPerHour fields.
+		/// </summary>
+		public global::ZallaLio.Config.Throttling.ThrottleSettings throttleSettings = new global::ZallaLio.Config.Throttling.ThrottleSettings();
+
+		public bool AutoCleanOverrideActive { get { return autoCleanOverrideActive; } set { autoCleanOverrideActive = value; } }
+		public bool BlockImages { get { return blockImages; } set { blockImages = value; } }
+		public bool DisableReminders { get { return disableReminders; } set { disableReminders = value; } }
+		public bool AutoRespondOnDirectMailOnly { get { return autoRespondOnDirectMailOnly; } set { autoRespondOnDirectMailOnly = value; } }
+		public bool RequestReceipts { get { return requestReceipts; } set { requestReceipts = value; } }
+		public bool AutoTrustRecipients { get { return autoTrustRecipients; } set { autoTrustRecipients = value; } }
+		public bool PlusAddressingEnabled { get { return plusAddressingEnabled; } set { plusAddressingEnabled = value; } }
+		public string PlusAddressingFolder { get { return plusAddressingFolder; } set { plusAddressingFolder = value; } }
+		public bool DisableGreylisting { get { return disableGreylisting; } set { disableGreylisting = value; } }
+		public bool LockPassword { get { return lockPassword; } set { lockPassword = value; } }
+		public bool SeenWelcome { get { return seenWelcome; } set { seenWelcome = value; } }
+		public int WelcomeWizardProgress { get { return welcomeWizardProgress; } set { welcomeWizardProgress = value; } }
+		public DeleteOptionType DeleteOption { get { return deleteOption; } set { deleteOption = value; } }
+		public bool SpamCheckOverrideActive { get { return spamCheckOverrideActive; } set { spamCheckOverrideActive = value; } }
+		public bool SyncPanels { get { return syncPanels; } set { syncPanels = value; } }
+		public bool PreviewAutoPreview { get { return previewAutoPreview; } set { previewAutoPreview = value; } }
+		public bool PreviewAutoMarkAsRead { get { return previewAutoMarkAsRead; } set { previewAutoMarkAsRead = value; } }
+		public bool PreviewOnRight { get { return previewOnRight; } set { previewOnRight = value; } }
+		public bool PreviewUsePreview { get { return previewUsePreview; } set { previewUsePreview = value; } }
+		public string SortBy { get { return sortBy; } set { sortBy = value; } }
+		public bool SortDescending { get { return sortDescending; } set { sortDescending = value; } }
+		public string ViewMessagesAs { get { return viewMessagesAs; } set { viewMessagesAs = value; } }
+		public bool AutoPopupReminders { get { return autoPopupReminders; } set { autoPopupReminders = value; } }
+		public bool EnableSounds { get { return enableSounds; } set { enableSounds = value; } }
+		public System.Collections.Generic.List<string> EventGroups { get { return eventGroups; } set { eventGroups = value; } }
+		public System.Collections.Generic.List<AlertProfile> AlertProfiles { get { return alertProfiles; } set { alertProfiles = value; } }
+		public int AutoSaveDraftTime { get { return autoSaveDraftTime; } set { autoSaveDraftTime = value; } }
+		public string ComposeFont { get { return composeFont; } set { composeFont = value; } }
+		public string ComposeFontSize { get { return composeFontSize; } set { composeFontSize = value; } }
+		public string ComposeMethod { get { return composeMethod; } set { composeMethod = value; } }
+		public bool EmbedReplies { get { return embedReplies; } set { embedReplies = value; } }
+		public string ForwardAs { get { return forwardAs; } set { forwardAs = value; } }
+		public string HeaderDisplay { get { return headerDisplay; } set { headerDisplay = value; } }
+		public bool EnableDomainKeySigning { get { return enableDomainKeySigning; } set { enableDomainKeySigning = value; } }
+		public string ReplyMessageIndicator { get { return replyMessageIndicator; } set { replyMessageIndicator = value; } }
+		public string ReplyToAddress { get { return replyToAddress; } set { replyToAddress = value; } }
+		public bool SaveCopyAsSent { get { return saveCopyAsSent; } set { saveCopyAsSent = value; } }
+		public string Signature { get { return signature; } set { signature = value; } }
+		public int TextEncoding { get { return textEncoding; } set { textEncoding = value; } }
+		public string DefaultSkin { get { return defaultSkin; } set { defaultSkin = value; } }
+		public string DictionaryLanguage { get { return dictionaryLanguage; } set { dictionaryLanguage = value; } }
+		public bool IsEnabled { get { return isEnabled; } set { isEnabled = value; } }
+		public string StartupPage { get { return startupPage; } set { startupPage = value; } }
+		public int TimeZoneIndex { get { return timeZoneIndex; } set { timeZoneIndex = value; } }
+		public UserServicePermissions ServiceLevelMap { get { return serviceLevelMap; } set { serviceLevelMap = value; } }
+		/// <summary>Megabytes.</summary>
+		public int MaxSize { get { return maxSize; } set { maxSize = value; } }
+		public global::ZallaLio.Config.Throttling.ThrottleSettings ThrottleSettings { get { return throttleSettings; } set { throttleSettings = value; } }
+		public string BackupEmailAddress { get { return backupEmailAddress; } set { backupEmailAddress = value; } }
+		public bool CanReceiveMail { get { return canReceiveMail; } set { canReceiveMail = value; } }
+		public bool DisableXOrig { get { return disableXOrig; } set { disableXOrig = value; } }
+		public bool EnableToasts { get { return enableToasts; } set { enableToasts = value; } }
+		public bool MarkPOP3DownloadsAsRead { get { return markPOP3DownloadsAsRead; } set { markPOP3DownloadsAsRead = value; } }
+		public bool ShowLinksWhenPrinting { get { return showLinksWhenPrinting; } set { showLinksWhenPrinting = value; } }
+		public bool ShowSusc { get { return showSUSC; } set { showSUSC = value; } }
+		public bool SpellcheckOnSend { get { return spellcheckOnSend; } set { spellcheckOnSend = value; } }
+		public bool WarnIfComposeMistakes { get { return warnIfComposeMistakes; } set { warnIfComposeMistakes = value; } }
+		public string XMPPStatus { get { return xmppStatus; } set { xmppStatus = value; } }
+		/// <summary>The skin overrides; the mail store does not keep them yet.</summary>
+		public ThemeSettings theme = new ThemeSettings();
+		public ThemeSettings Theme { get { return theme; } set { theme = value; } }
+		/// <summary>The calendar options; the mail store does not keep them yet.</summary>
+		public global::ZallaLio.Config.Calendaring.CalendarSettings calendarSettings = new global::ZallaLio.Config.Calendaring.CalendarSettings();
+		public global::ZallaLio.Config.Calendaring.CalendarSettings CalendarSettings { get { return calendarSettings; } set { calendarSettings = value; } }
 		#endregion
 
 		/// <summary>
@@ -236,5 +321,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		}
 
 		#endregion
+
+		public string SignatureGuid { get { return signatureGuid; } set { signatureGuid = value; } }
+		public SignatureMapOption SignatureMapOption { get { return signatureMapOption; } set { signatureMapOption = value; } }
 	}
 }

@@ -159,7 +159,69 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// </summary>
         public UserGroup[] UserGroups = new UserGroup[0];
 
+        // Carried for the newer web pages; the domain's DefaultUserSettings has no place for them
+        // yet, except the throttle limits (filled from the maxMessagesSentPerHour /
+        // maxSmtpOutBandwidthPerHour fields by the service).
+        public bool disableXOrig;
+        public bool enableToasts = true;
+        public bool markPOP3DownloadsAsRead;
+        public bool showSUSC;
+        public bool spellcheckOnSend;
+        public bool warnIfCommonMistakes;
+        public string xmppStatus = string.Empty;
+        public bool enableSmtpAccounts = true;
+        public int defaultCalendarAutoClean;
+        public global::ZallaLio.Config.Throttling.ThrottleSettings throttleSettings = new global::ZallaLio.Config.Throttling.ThrottleSettings();
+
         #endregion
         #endregion
+
+        public bool AutoPopupReminders { get { return autoPopupReminders; } set { autoPopupReminders = value; } }
+        public bool AutoRespondOnDirectMailOnly { get { return autoRespondOnDirectMailOnly; } set { autoRespondOnDirectMailOnly = value; } }
+        public int AutoSaveDraftTime { get { return autoSaveDraftTime; } set { autoSaveDraftTime = value; } }
+        public bool AutoTrustRecipients { get { return autoTrustRecipients; } set { autoTrustRecipients = value; } }
+        public bool BlockImages { get { return blockImages; } set { blockImages = value; } }
+        public string ComposeFont { get { return composeFont; } set { composeFont = value; } }
+        public string ComposeFontSize { get { return composeFontSize; } set { composeFontSize = value; } }
+        public string ComposeMethod { get { return composeMethod; } set { composeMethod = value; } }
+        public string DictionaryLanguage { get { return dictionaryLanguage; } set { dictionaryLanguage = value; } }
+        public bool DisableGreylisting { get { return disableGreylisting; } set { disableGreylisting = value; } }
+        public bool DisableReminders { get { return disableReminders; } set { disableReminders = value; } }
+        public bool EmbedReplies { get { return embedReplies; } set { embedReplies = value; } }
+        public bool EnableDomainKeySigning { get { return enableDomainKeySigning; } set { enableDomainKeySigning = value; } }
+        public bool EnableImapRetrieval { get { return enableImapRetrieval; } set { enableImapRetrieval = value; } }
+        public bool EnablePopRetrieval { get { return enablePopRetrieval; } set { enablePopRetrieval = value; } }
+        public bool EnableSounds { get { return enableSounds; } set { enableSounds = value; } }
+        public List<string> EventGroups { get { return eventGroups; } set { eventGroups = value; } }
+        public List<AlertProfile> AlertProfiles { get { return alertProfiles; } set { alertProfiles = value; } }
+        public string ForwardAs { get { return forwardAs; } set { forwardAs = value; } }
+        public string HeaderDisplay { get { return headerDisplay; } set { headerDisplay = value; } }
+        public bool LockPassword { get { return lockPassword; } set { lockPassword = value; } }
+        public bool PlusAddressingEnabled { get { return plusAddressingEnabled; } set { plusAddressingEnabled = value; } }
+        public string PlusAddressingFolder { get { return plusAddressingFolder; } set { plusAddressingFolder = value; } }
+        public bool PreviewAutoMarkAsRead { get { return previewAutoMarkAsRead; } set { previewAutoMarkAsRead = value; } }
+        public bool PreviewAutoPreview { get { return previewAutoPreview; } set { previewAutoPreview = value; } }
+        public bool PreviewOnRight { get { return previewOnRight; } set { previewOnRight = value; } }
+        public bool PreviewUsePreview { get { return previewUsePreview; } set { previewUsePreview = value; } }
+        public string ReplyMessageIndicator { get { return replyMessageIndicator; } set { replyMessageIndicator = value; } }
+        public bool RequestReceipts { get { return requestReceipts; } set { requestReceipts = value; } }
+        public bool SaveCopyAsSent { get { return saveCopyAsSent; } set { saveCopyAsSent = value; } }
+        public global::ZallaLio.Config.Security.UserServicePermissions ServiceAccessMap { get { return serviceAccessMap; } set { serviceAccessMap = value; } }
+        public string SortBy { get { return sortBy; } set { sortBy = value; } }
+        public bool SortDescending { get { return sortDescending; } set { sortDescending = value; } }
+        public string StartupPage { get { return startupPage; } set { startupPage = value; } }
+        public bool SyncPanels { get { return syncPanels; } set { syncPanels = value; } }
+        public int TextEncoding { get { return textEncoding; } set { textEncoding = value; } }
+        public int TimeZoneIndex { get { return timeZoneIndex; } set { timeZoneIndex = value; } }
+        public string ViewMessagesAs { get { return viewMessagesAs; } set { viewMessagesAs = value; } }
+        public bool DisableXOrig { get { return disableXOrig; } set { disableXOrig = value; } }
+        public bool EnableToasts { get { return enableToasts; } set { enableToasts = value; } }
+        public bool MarkPOP3DownloadsAsRead { get { return markPOP3DownloadsAsRead; } set { markPOP3DownloadsAsRead = value; } }
+        public bool ShowSusc { get { return showSUSC; } set { showSUSC = value; } }
+        public bool SpellcheckOnSend { get { return spellcheckOnSend; } set { spellcheckOnSend = value; } }
+        public bool WarnIfCommonMistakes { get { return warnIfCommonMistakes; } set { warnIfCommonMistakes = value; } }
+        public string XMPPStatus { get { return xmppStatus; } set { xmppStatus = value; } }
+        public bool EnableSmtpAccounts { get { return enableSmtpAccounts; } set { enableSmtpAccounts = value; } }
+        public global::ZallaLio.Config.Throttling.ThrottleSettings ThrottleSettings { get { return throttleSettings; } set { throttleSettings = value; } }
     }
 }

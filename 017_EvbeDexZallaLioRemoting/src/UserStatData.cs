@@ -26,6 +26,12 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// </summary>
         public int timeZoneIndex = 0;  // index into the timez ones that are supported
         public UserStatType[] types = new UserStatType[0];
+
+    	public DateTime StartDate { get { return startDate; } set { startDate = value; } }
+    	public DateTime EndDate { get { return endDate; } set { endDate = value; } }
+    	public StatisticData2Step Step { get { return step; } set { step = value; } }
+    	public int TimeZoneIndex { get { return timeZoneIndex; } set { timeZoneIndex = value; } }
+    	public UserStatType[] Types { get { return types; } set { types = value; } }
     }
 
     /// <summary>
@@ -39,6 +45,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// </summary>
         public DateTime[] resultDates = new DateTime[0];
         public UserStatData[] results = new UserStatData[0];
+
+    	public DateTime[] ResultDates { get { return resultDates; } set { resultDates = value; } }
+    	public UserStatData[] Results { get { return results; } set { results = value; } }
     }
 
     [Serializable]
@@ -46,5 +55,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
     {
         public UserStatType type;
         public int[] values = new int[0];
+
+    	public int[] Values { get { return values; } set { values = value; } }
     }
 }

@@ -22,5 +22,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// The results returned to a request for user statistics.
         /// </summary>
         public UserStatResultItem[] results = new UserStatResultItem[0];
+
+    	public StatAccountType AccountType { get { return accountType; } set { accountType = value; } }
+    	public string UserName { get { return userName; } set { userName = value; } }
+    	public UserStatResultItem[] Results { get { return results; } set { results = value; } }
     }
 }

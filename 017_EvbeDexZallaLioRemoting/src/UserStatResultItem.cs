@@ -17,5 +17,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// The type of a UserStatResultItem
         /// </summary>
         public UserStatType type = UserStatType.MessagesIn_FromTrustedSenders;
+
+    	public long Total { get { return total; } set { total = value; } }
     }
 }

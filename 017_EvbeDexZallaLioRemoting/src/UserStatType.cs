@@ -142,7 +142,32 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		ProbationalMessagesSentSenderOriginal,
 		ProbationalMessageSentSenderRetry,
 		ProbationalMessagesRejected,
-		VirusesDiscovered
+		VirusesDiscovered,
+		// Types of the web interface's user and domain-admin reports
+		SMTPInDataSize,
+		SMTPInLoginCount,
+		SMTPOutDataSize,
+		SMTPOutLoginCount,
+		SMTPOutLoginFailures,
+		SMTPOutFailures,
+		POP3DataSize,
+		POP3LoginCount,
+		IMAPDataSize,
+		IMAPLoginCount,
+		VirusBlocked,
+		MessagesDelivered,
+		SMTPInBytes,
+		SMTPInSessions,
+		SMTPOutBytes,
+		SMTPOutSessions,
+		SMTPOutDeliveryErrors,
+		SMTPOutDeliveryErrorRate,
+		POPBytesSent,
+		POPSessions,
+		IMAPBytesSent,
+		IMAPSessions,
+		SpamMessagesWhitelist,
+		OutboundMessagesSpam
 	}
 	#endregion
 }

@@ -24,6 +24,11 @@ namespace ZallaLio.Config
         /// Messages that are user-deleted are marked for deletion and removed from the server based on clean up inteval and auto delete after N days
         /// Messages will also be hidden from client based on these same rules
         /// </summary>
-        MarkDeletedAndHide = 3
+        MarkDeletedAndHide = 3,
+
+		/// <summary>
+		/// No option chosen: saving settings with it keeps the stored option
+		/// </summary>
+		None = 4
 	}
 }

@@ -127,5 +127,68 @@ namespace ZallaLio.Config
         public CatchAllRestrictionLevel defaultCaRestrictionLevel = CatchAllRestrictionLevel.Disabled;
         public RelayForwardSpamType defaultSpamForwardOption = RelayForwardSpamType.Medium;
         public RelayForwardSpamType defaultSpamRelayOption = RelayForwardSpamType.Low;
+
+		// Carried for the newer web pages; the mail store does not apply them to new domains yet.
+		public bool AllowDomainToOverrideMaximumMessageSize = false;
+		public bool CustomLoginDisplay = false;
+		public bool DeliverLocallyForExternalDomain = false;
+		public bool DeliverPostmasterToDomainAdmin = false;
+		public global::ZallaLio.Common.Config.Delivery.DomainLocationType DomainLocation = global::ZallaLio.Common.Config.Delivery.DomainLocationType.Local;
+		public bool EnableActiveSyncAccountManagement = false;
+		public bool EnableDomainHistory = false;
+		public bool EnableEWS = false;
+		public bool EnableFileStorage = false;
+		public bool EnableGoogleDriveIntegration = false;
+		public bool EnableRemoteWipe = false;
+		public bool EnableSmtpAccounts = true;
+		public bool EnableXmpp = false;
+		public bool ExcludeIPFromReceivedLine = false;
+		public int MailingListMaxMessageSize = 0;
+		public int MaxActiveSyncAccounts = 0;
+		public int defaultCalendarAutoCleanMonths = 0;
+
+		/// <summary>
+		/// The hourly limits as one object, made from the MaxMessagesPerHour, MaxSmtpOutBandwidthPerHour
+		/// and MaxBouncesReceivedPerHour fields when first read; the service writes a changed one
+		/// back to those fields (ApplyThrottleSettings) before saving.
+		/// </summary>
+		public global::ZallaLio.Config.Throttling.ThrottleSettings ThrottleSettings
+		{
+			get
+			{
+				if (throttleSettings == null)
+				{
+					throttleSettings = new global::ZallaLio.Config.Throttling.ThrottleSettings();
+					throttleSettings.messagesPerHour = MaxMessagesPerHour;
+					throttleSettings.messagesAction = MaxMessagesPerHourEnabled ? global::ZallaLio.Config.Throttling.ThrottlingActions.Delay : global::ZallaLio.Config.Throttling.ThrottlingActions.Disabled;
+					throttleSettings.bandwidthPerHour = MaxSmtpOutBandwidthPerHour;
+					throttleSettings.bandwidthAction = MaxSmtpOutBandwidthPerHourEnabled ? global::ZallaLio.Config.Throttling.ThrottlingActions.Delay : global::ZallaLio.Config.Throttling.ThrottlingActions.Disabled;
+					throttleSettings.bouncesPerHour = MaxBouncesReceivedPerHour;
+					throttleSettings.bouncesAction = MaxBouncesReceivedPerHourEnabled ? global::ZallaLio.Config.Throttling.ThrottlingActions.Delay : global::ZallaLio.Config.Throttling.ThrottlingActions.Disabled;
+				}
+				return throttleSettings;
+			}
+			set { throttleSettings = value; }
+		}
+
+		private global::ZallaLio.Config.Throttling.ThrottleSettings throttleSettings;
+
+		/// <summary>
+		/// Writes a ThrottleSettings that was read (and maybe changed) back to the flat fields the
+		/// settings file keeps.
+		/// </summary>
+		internal void ApplyThrottleSettings()
+		{
+			if (throttleSettings == null)
+				return;
+			MaxMessagesPerHour = throttleSettings.messagesPerHour;
+			MaxMessagesPerHourEnabled = global::ZallaLio.Config.Throttling.ThrottleSettings.IsOn(throttleSettings.messagesAction);
+			MaxSmtpOutBandwidthPerHour = throttleSettings.bandwidthPerHour;
+			MaxSmtpOutBandwidthPerHourEnabled = global::ZallaLio.Config.Throttling.ThrottleSettings.IsOn(throttleSettings.bandwidthAction);
+			MaxBouncesReceivedPerHour = throttleSettings.bouncesPerHour;
+			MaxBouncesReceivedPerHourEnabled = global::ZallaLio.Config.Throttling.ThrottleSettings.IsOn(throttleSettings.bouncesAction);
+			throttleSettings = null;
+		}
+
 	}
 }

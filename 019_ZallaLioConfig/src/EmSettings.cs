@@ -52,6 +52,10 @@ namespace ZallaLio.Config
 
         public bool globalFilter_EnableSubjectFilter = false;
         public string globalFilter_SubjectSearchText = string.Empty;
+
+    	// Carried for the newer web pages; the mail store does not read it yet.
+    	public bool deliverPostmasterToDomainOnly = false;
+    	public bool welcomeWizardDisabled = false;
     }
 
     /// <summary>

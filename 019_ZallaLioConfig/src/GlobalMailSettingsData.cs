@@ -50,5 +50,31 @@ namespace ZallaLio.Config
         public DK_Settings dkSettings = new DK_Settings();
         public DK_Settings dkimSettings = new DK_Settings();
         public GreylistSettings greyList = new GreylistSettings();
+
+        /// <summary>
+        /// Manager for grey list's black/white list functionality
+        /// </summary>
+        public global::EvbeDex.ZallaLio.MailStore.EmailWhitelist emailWhitelist = new global::EvbeDex.ZallaLio.MailStore.EmailWhitelist();
+        public global::EvbeDex.ZallaLio.MailStore.EmailWhitelist EmailWhitelist { get { return emailWhitelist; } set { emailWhitelist = value; } }
+
+        public DomainDefaultSettings DomainDefaultSettings { get { return domainDefaultSettings; } set { domainDefaultSettings = value; } }
+        public DK_Settings DkSettings { get { return dkSettings; } set { dkSettings = value; } }
+        public GreylistSettings GreyList { get { return greyList; } set { greyList = value; } }
+        public ClamDSettings SpamCheckClamD { get { return spamCheckClamD; } set { spamCheckClamD = value; } }
+        public UserDefaultSettings UserDefaultSettings { get { return userDefaultSettings; } set { userDefaultSettings = value; } }
+
+        // Carried for the newer web pages; the mail store does not read them yet.
+        public global::ZallaLio.Config.GlobalSettings.AutodiscoverSettings AutodiscoverSettings = new global::ZallaLio.Config.GlobalSettings.AutodiscoverSettings();
+        public global::ZallaLio.Config.GlobalSettings.FooterSettings FooterSettings = new global::ZallaLio.Config.GlobalSettings.FooterSettings();
+        public global::ZallaLio.Config.GlobalSettings.IndexSettings IndexSettings = new global::ZallaLio.Config.GlobalSettings.IndexSettings();
+
+        /// <summary>
+        /// The machine names a failover licence is bound to; a single server is its own machine.
+        /// </summary>
+        public string FailoverCombinedMachineNames { get { return Environment.MachineName; } }
+
+    	public SPF_Settings SPFSettings { get { return spfSettings; } set { spfSettings = value; } }
+
+    	public CommtouchSettings SpamCheckCommtouch { get { return spamCheckCommtouch; } set { spamCheckCommtouch = value; } }
     }
 }

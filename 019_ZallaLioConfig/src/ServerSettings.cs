@@ -32,7 +32,44 @@ namespace ZallaLio.Config
 		/// </summary>
 		public int        listenerQueueLength    = 50;
 		public List<string> ipHostnameMaps       = new List<string>();
+
+		/// <summary>
+		/// ipHostnameMaps ("ip=hostname" entries) as IP -> host name, made when first read; the
+		/// service writes a read one back (ApplyHostNameMap) before it saves the settings.
+		/// </summary>
+		public Dictionary<string, string> hostNameMap
+		{
+			get
+			{
+				if (hostNameMapView == null)
+				{
+					hostNameMapView = new Dictionary<string, string>();
+					foreach (string map in ipHostnameMaps)
+					{
+						string[] parts = map.Split('=');
+						if (parts.Length == 2 && !hostNameMapView.ContainsKey(parts[0]))
+							hostNameMapView[parts[0]] = parts[1];
+					}
+				}
+				return hostNameMapView;
+			}
+		}
+
+		private Dictionary<string, string> hostNameMapView;
+
+		internal void ApplyHostNameMap()
+		{
+			if (hostNameMapView == null)
+				return;
+			ipHostnameMaps = new List<string>();
+			foreach (KeyValuePair<string, string> map in hostNameMapView)
+				ipHostnameMaps.Add(map.Key + "=" + map.Value);
+			hostNameMapView = null;
+		}
 		public List<ZallaLio.Config.Gateway.GatewayIP> gatewayIPs = new List<Gateway.GatewayIP>();
 		public SSLSettings sslSettings           = new SSLSettings();
+
+		// Carried for the newer web pages; the mail store does not read it yet.
+		public System.Collections.Generic.List<string> reservedDomainNames = new System.Collections.Generic.List<string>();
 	}
 }

@@ -103,5 +103,25 @@ namespace ZallaLio.Config
         /// Starts with every service permission granted; callers narrow it from here.
         /// </summary>
         public UserServicePermissions ServiceAccessMap = UserServicePermissions.All;
+
+    	// Carried for the newer web pages; new users do not take them from here yet.
+    	public bool MarkPOP3DownloadsAsRead = false;
+    	public bool UserEnableSmtpAccounts = true;
+    	
+    	/// <summary>
+    	/// The hourly limits new users start with, as one object made from the flat fields.
+    	/// </summary>
+    	public global::ZallaLio.Config.Throttling.ThrottleSettings ThrottleSettings
+    	{
+    		get
+    		{
+    			global::ZallaLio.Config.Throttling.ThrottleSettings t = new global::ZallaLio.Config.Throttling.ThrottleSettings();
+    			t.messagesPerHour = MaxMessagesPerHour;
+    			t.messagesAction = MaxMessagesPerHourEnabled ? global::ZallaLio.Config.Throttling.ThrottlingActions.Delay : global::ZallaLio.Config.Throttling.ThrottlingActions.Disabled;
+    			t.bandwidthPerHour = MaxSmtpOutBandwidthPerHour;
+    			t.bandwidthAction = MaxSmtpOutBandwidthPerHourEnabled ? global::ZallaLio.Config.Throttling.ThrottlingActions.Delay : global::ZallaLio.Config.Throttling.ThrottlingActions.Disabled;
+    			return t;
+    		}
+    	}
     }
 }

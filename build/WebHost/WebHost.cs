@@ -67,6 +67,22 @@ namespace WebHost
             body = buffer.ToArray();
         }
 
+        // "/dir/page.asmx/Method": the file is up to the first ".as?x" segment, the rest is path info.
+        private string FilePath
+        {
+            get
+            {
+                string path = context.Request.Url.AbsolutePath;
+                int i = path.IndexOf('.');
+                int slash = i < 0 ? -1 : path.IndexOf('/', i);
+                return slash < 0 ? path : path.Substring(0, slash);
+            }
+        }
+
+        public override string GetUriPath() { return context.Request.Url.AbsolutePath; }
+        public override string GetFilePath() { return FilePath; }
+        public override string GetPathInfo() { return context.Request.Url.AbsolutePath.Substring(FilePath.Length); }
+        public override string GetFilePathTranslated() { return Path.Combine(HttpRuntime.AppDomainAppPath, FilePath.TrimStart('/')); }
         public override string GetHttpVerbName() { return context.Request.HttpMethod; }
         public override string GetRawUrl() { return context.Request.RawUrl; }
         public override string GetRemoteAddress() { return context.Request.RemoteEndPoint.Address.ToString(); }

@@ -7,6 +7,7 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.WebControls;
 using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Config.Exceptions;
 
 namespace RenbeRix.DomainAdmin
 {

@@ -10,6 +10,7 @@ using System.Collections;
 using EvbeDex.ZallaLio.Utilities;
 using System.Text;
 using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Config.Exceptions;
 
 namespace RenbeRix.DomainAdmin
 {

@@ -10,6 +10,7 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
 using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Config.Exceptions;
 
 #endregion
 

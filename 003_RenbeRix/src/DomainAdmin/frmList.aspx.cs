@@ -10,6 +10,7 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.LicensingEx;
 using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Config.Exceptions;
 
 namespace RenbeRix.DomainAdmin
 {

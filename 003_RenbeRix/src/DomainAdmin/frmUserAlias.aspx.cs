@@ -15,6 +15,7 @@ using RenbeRix.HelperClasses.Strings;
 using RenbeRix.HelperClasses.Strings.DomainAdmin;
 using AliasStrings = RenbeRix.HelperClasses.Strings.DomainAdmin.frmUserAlias;
 using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Config.Exceptions;
 
 namespace RenbeRix.DomainAdmin
 {

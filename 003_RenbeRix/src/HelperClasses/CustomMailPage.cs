@@ -68,7 +68,7 @@ namespace RenbeRix.HelperClasses
             try
             {
                 _applicationFriendlyName = "@ProductName_Free";
-                ZallaLio.Config.LicenseData ld = RemoteServers.GetLicenseInfo();
+                ZallaLio.RemoteInterface.DataClasses.LicenseData ld = RemoteServers.GetLicenseInfo();
                 if (ld.editionType == EvbeDex.LicensingEx.EditionType.Professional)
                     _applicationFriendlyName = "@ProductName_Professional";
                 else if (ld.editionType == EvbeDex.LicensingEx.EditionType.Enterprise)

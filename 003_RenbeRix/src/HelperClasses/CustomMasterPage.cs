@@ -8,12 +8,9 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using ZallaLio.Common;
 using ZallaLio.RemoteInterface;
-using ZallaLio.SmarterPages;
 
 using EvbeDex.Common;
-using EvbeDex.Processes;
 using EvbeDex.Web;
-using SmarterNotify.Connector;
 
 namespace RenbeRix.HelperClasses
 {	

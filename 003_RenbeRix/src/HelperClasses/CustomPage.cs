@@ -104,7 +104,7 @@ namespace RenbeRix.HelperClasses
             string MasterPage = MasterPageMappings.GetMasterPage(HttpContext.Current);
 
             if (!string.IsNullOrEmpty(Page.MasterPageFile))
-                Page.MasterPageFile = WebPath.VirtualAppPath + "/MasterPages/" + Page.Theme + "/" + MasterPage;
+                Page.MasterPageFile = WebPath.VirtualAppPath + "MasterPages/" + Page.Theme + "/" + MasterPage;
 
             if (Page.Request.QueryString["forcefreememory"] != null && Global.CurrentAdmin != null && Global.CurrentAdmin.SecurityFlags.IsSystemAdmin)
                 RenbeRix.HelperClasses.RemoteWrapper.ForceFreeMemory(Global.CurrentAdmin);

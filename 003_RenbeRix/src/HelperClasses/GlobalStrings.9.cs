@@ -6,8 +6,7 @@ namespace RenbeRix.HelperClasses {
     /// <summary>
     /// String resources embedded from resource files
     /// </summary>
-    [GeneratedCodeAttribute("STLanguage", "1.0.7009.23297")]
-    public static class GlobalStrings {
+    public static partial class GlobalStrings {
         
         
         /// <summary>

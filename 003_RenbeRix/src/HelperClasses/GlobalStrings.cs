@@ -1722,5 +1722,143 @@ namespace RenbeRix.HelperClasses
 				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@CompanyLogo");
 			}
 		}
+	
+
+		public static string ActiveSyncDisabled
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@ActiveSyncDisabled");
+			}
+		}
+
+		public static string AddToOutlookDisabled
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@AddToOutlookDisabled");
+			}
+		}
+
+		public static string AddToOutlookEnabled
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@AddToOutlookEnabled");
+			}
+		}
+
+		public static string AutomaticallyTranslated
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@AutomaticallyTranslated");
+			}
+		}
+
+		public static string SyncMLDisabled
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@SyncMLDisabled");
+			}
+		}
+
+		public static string SyncMLEnabled
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@SyncMLEnabled");
+			}
+		}
+
+		public static string Synchronizes
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@Synchronizes");
+			}
+		}
+	
+
+		public static string ActiveSyncNotActivated
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@ActiveSyncNotActivated");
+			}
+		}
+
+		public static string AllAttachmentsFmt
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@AllAttachmentsFmt");
+			}
+		}
+
+		public static string AllFields
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@AllFields");
+			}
+		}
+
+		public static string AllStatuses
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@AllStatuses");
+			}
+		}
+
+		public static string AttachmentsView
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@AttachmentsView");
+			}
+		}
+
+		public static string CouldNotConnect
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@CouldNotConnect");
+			}
+		}
+
+		public static string Copyright1
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@Copyright1");
+			}
+		}
+
+		public static string HasAttachments
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@HasAttachments");
+			}
+		}
+
+		public static string SharingRead
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@SharingRead");
+			}
+		}
+
+		public static string UnsubscribeLinkVariable
+		{
+			get
+			{
+				return EvbeDex.Common.ResourceManager.GetGlobalResourceString("@UnsubscribeLinkVariable");
+			}
+		}
 	}
 }

@@ -24,6 +24,14 @@ namespace RenbeRix.HelperClasses
 		public bool ActiveSyncTrialAvailable;
 		public int MaxUsers, MaxDomains;
 
+		/// <summary>
+		/// The free edition, which keeps the default skin and leaves out the paid features.
+		/// </summary>
+		public bool IsLite
+		{
+			get { return Edition == EditionType.Lite; }
+		}
+
 		public bool IsCommtouchAntiSpamEnabled;
 		public DateTime CommtouchAntiSpamExpiration;
 		public bool CommtouchAntiSpamTrialAvailable;

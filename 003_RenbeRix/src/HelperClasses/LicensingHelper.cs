@@ -5,7 +5,7 @@ using ZallaLio.Config;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common.Utilities;
 using EvbeDex.LicensingEx;
-using EvbeDex.LicensingEx;
+using EvbeDex.LicensingEx.Storage.ActivationDetails;
 using EvbeDex.Web.Controls;
 using System.Reflection;
 using RenbeRix.HelperClasses.Misc;

@@ -6,7 +6,7 @@ using ZallaLio.Config;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
 using EvbeDex.LicensingEx;
-using EvbeDex.LicensingEx;
+using EvbeDex.LicensingEx.Storage.ActivationDetails;
 using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
@@ -107,7 +107,7 @@ namespace RenbeRix.HelperClasses
                 ActivationResult response = new ActivationResult(ActivationResult.ResultCodes.OK);
                 License lic = new License("", null, "", null);
                 response.LicenseData = lic;
-                ActivationApiOutputs raws = lic.Activate(ai);
+                EvbeDex.LicensingEx.ActivationResult raws = lic.Activate(ai);
                 if (raws == null)
                     return new ActivationResult(ActivationResult.ResultCodes.CommunicationProblem);
 
@@ -130,7 +130,7 @@ namespace RenbeRix.HelperClasses
             }
         }
 
-        private static ActivationResult ParseActivationResult(ActivationApiOutputs result)
+        private static ActivationResult ParseActivationResult(EvbeDex.LicensingEx.ActivationResult result)
         {
             switch (result.Message.ToLowerInvariant())
             {

@@ -425,7 +425,7 @@ namespace RenbeRix.HelperClasses
             SessionCallWithConnection(usr,
                 (sessionStr) =>
                     EvbeDex.ZallaLio.Remoting.RemoteMail.mail.SendMessage(sessionStr, sendArgs,
-                        messageText));
+                        messageText.ToString()));
         }
 
         /// <summary>

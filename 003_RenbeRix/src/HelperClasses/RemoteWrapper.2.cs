@@ -4,7 +4,6 @@ using System.Net;
 using ZallaLio.Config;
 using ZallaLio.Config.Exceptions;
 using ZallaLio.Config.GlobalSettings;
-using ZallaLio.Config.Greylisting;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.Security;
 using ZallaLio.Config.Searching;
@@ -13,6 +12,8 @@ using ZallaLio.RemoteInterface.FileStorage;
 using ZallaLio.Common.Config.Security;
 using EvbeDex.Common.IO.Logging;
 using EvbeDex.ZallaLio.Remoting;
+using RenbeRix.HelperClasses.FileStorage;
+using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
 
 namespace RenbeRix.HelperClasses
 {

@@ -5,6 +5,8 @@ using EvbeDex.ZallaLio.Remoting;
 using TimeZoneInfo = EvbeDex.Common.TimeZone.TimeZoneInfo;
 using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config.MailRetrieval;
+using ZallaLio.Config.PopRetrieval;
+using ZallaLio.Config.SmtpAccount;
 using ZallaLio.Config.SMTP;
 
 namespace RenbeRix.HelperClasses
@@ -229,7 +231,7 @@ namespace RenbeRix.HelperClasses
         private static StatisticData2Request GetTimeZoneFriendlyStatRequest(UserData usr, StatisticData2Request srcRequest)
         {
             // usr is not read here; the zone depends only on the server's system setting.
-            TimeZoneInfo tz = TimeZoneImporter.GetSystemTimeZone();
+            TimeZoneInfo tz = TimeZoneImporter.GetCurrentTimeZone();
             return new StatisticData2Request
                        {
                            Step = srcRequest.Step,

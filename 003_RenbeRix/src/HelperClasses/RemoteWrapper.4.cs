@@ -4,13 +4,13 @@ using System.Globalization;
 using System.Linq;
 using ZallaLio.Common.Config.Spam;
 using ZallaLio.Common.RemoteInterface.DataClasses;
-using ZallaLio.Config.Aliases;
+using Alias = ZallaLio.RemoteInterface.DataClasses.AliasData;
 using ZallaLio.Config.Calendaring;
-using ZallaLio.Config.RSS;
+using RSSFeed = ZallaLio.RemoteInterface.DataClasses.RSSData;
 using ZallaLio.Config.Searching;
-using ZallaLio.Config.SMTP;
+using ZallaLio.Config.SmtpAccount;
 using ZallaLio.Config.Spam;
-using ZallaLio.Config.StsSync;
+using ZallaLio.Config;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.IO.Logging;
 using EvbeDex.ZallaLio.Remoting;
@@ -637,7 +637,7 @@ namespace RenbeRix.HelperClasses
         /// <returns>The RSSFeed of the user</returns>
         public static RSSFeed GetRSSFeeds(UserData usr, string domainName, string userName)
         {
-            return SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.GetRssFeeds(sessionStr, domainName, userName));
+            return SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.GetRSSFeeds(sessionStr, domainName, userName));
         }
 
         /// <summary>
@@ -649,7 +649,7 @@ namespace RenbeRix.HelperClasses
         /// <param name="data">the new RSS feed</param>
         public static void UpdateRSSFeeds(UserData usr, string domainName, string userName, RSSFeed data)
         {
-            SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.UpdateRssFeeds(sessionStr, domainName, userName, data));
+            SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.UpdateRSSFeeds(sessionStr, domainName, userName, data));
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace RenbeRix.HelperClasses
                 RemoteMail.ThrowErrorIfNotConnected();
                 using (new RemotingTracker())
                 {
-                    ret = RemoteMail.mail.GetMainRssFeeds();
+                    ret = RemoteMail.mail.GetMainRSSFeeds();
                 }
             }
             catch { }
@@ -686,7 +686,7 @@ namespace RenbeRix.HelperClasses
             {
                 RemoteMail.ThrowErrorIfNotConnected();
                 using (var rt = new RemotingTracker())
-                    RemoteMail.mail.UpdateMainRssFeeds(data);
+                    RemoteMail.mail.UpdateMainRSSFeeds(data);
             }
             catch { }
         }

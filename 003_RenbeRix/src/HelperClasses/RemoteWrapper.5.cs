@@ -5,8 +5,8 @@ using EvbeDex.Common.IO.Logging;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Config;
 using ZallaLio.Config.Exceptions;
-using ZallaLio.Config.Notes;
-using ZallaLio.Config.Tasks;
+using Note = ZallaLio.RemoteInterface.DataClasses.NoteData;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
 using System;
 
 namespace RenbeRix.HelperClasses
@@ -278,7 +278,7 @@ namespace RenbeRix.HelperClasses
             SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.UpdateTasks(sessionStr, domainName, userName, taskName, data));
             // The cached tasks for this user are cleared only after the remote call returns. If
             // UpdateTasks throws, this line is skipped and the cache keeps its old entries.
-            Users.UserCache.InvalidateUsersTasks(domainName, userName);
+            Users.UserCache.InvalidateUsersTasks(usr, domainName, userName, taskName);
         }
 
         /// <summary>

@@ -426,7 +426,7 @@ namespace RenbeRix.HelperClasses
 			// addresses. Subscribers are sent with the ListSubscriber type. Digest subscribers use
 			// the older call, which takes no subscriber type.
 			if (listType == ListTypes.ListSubscribers)
-				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetMailListSubscribers(sessionStr, listAddress, subscribers, ListSubscriberType.ListSubscriber));
+				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetMailListSubscribers(sessionStr, listAddress, subscribers, ListSubscriberType.Subscriber));
 			else if (listType == ListTypes.DigestSubscribers)
 				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetMailListDigestSubscribers(sessionStr, listAddress, subscribers));
 			else if (listType == ListTypes.KillList)
@@ -451,9 +451,9 @@ namespace RenbeRix.HelperClasses
 			// call the "2" remote methods and pass an explicit ListSubscriberType. The kill and
 			// poster branches call the same remote methods as the older version.
 			if (listType == ListTypes.ListSubscribers)
-				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetMailListSubscribers2(sessionStr, listAddress, subscribers, ListSubscriberType.ListSubscriber));
+				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetMailListSubscribers2(sessionStr, listAddress, subscribers, ListSubscriberType.Subscriber));
 			else if (listType == ListTypes.DigestSubscribers)
-				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetMailListDigestSubscribers2(sessionStr, listAddress, subscribers, ListSubscriberType.DigestSubscriber));
+				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetMailListDigestSubscribers2(sessionStr, listAddress, subscribers, ListSubscriberType.Digest));
 			else if (listType == ListTypes.KillList)
 				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetMailListKillListPosters(sessionStr, listAddress, subscribers));
 			else if (listType == ListTypes.PosterList)
@@ -475,7 +475,7 @@ namespace RenbeRix.HelperClasses
 			// Only subscribers and digest subscribers can be added here. KillList or PosterList
 			// throws, so poster lists must be changed through the Set or Import methods.
 			if (listType == ListTypes.ListSubscribers)
-				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.AddMailListSubscribers(sessionStr, listAddress, subscribers, ListSubscriberType.ListSubscriber));
+				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.AddMailListSubscribers(sessionStr, listAddress, subscribers, ListSubscriberType.Subscriber));
 			else if (listType == ListTypes.DigestSubscribers)
 				SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.AddMailListDigestSubscribers(sessionStr, listAddress, subscribers));
 			else

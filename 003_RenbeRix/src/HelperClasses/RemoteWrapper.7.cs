@@ -80,5 +80,43 @@ namespace RenbeRix.HelperClasses
             var domain = usr.Domain;
             SessionCallWithConnection(usr, (sessionStr) => EvbeDex.ZallaLio.Remoting.RemoteMail.mail.OptInAllSubscribersToList(sessionStr, domain, listId));
         }
+
+        /// <summary>
+        /// True when the mail service answers over remoting.
+        /// </summary>
+        public static bool TestRemoting()
+        {
+            using (new EvbeDex.Common.IO.Logging.RemotingTracker())
+                return EvbeDex.ZallaLio.Remoting.RemoteMail.TestRemoting();
+        }
+
+        /// <summary>
+        /// Activation runs on the system administrator's licence pages, so the line goes to the
+        /// service's activation log under that administrator's session.
+        /// </summary>
+        public static void AddToActivationLog(string activationOperation)
+        {
+            SessionCallWithConnection(Global.CurrentAdmin, (sessionStr) => EvbeDex.ZallaLio.Remoting.RemoteMail.mail.AddToActivationLog(sessionStr, activationOperation));
+        }
+
+        /// <summary>
+        /// A line of the service's WebDAV log; the service takes it without a login.
+        /// </summary>
+        public static void AddWebDAVLog(ZallaLio.RemoteInterface.DataClasses.UserData usr, string emailAddress, string sessionId, string text, int logLevel)
+        {
+            EvbeDex.ZallaLio.Remoting.RemoteMail.ThrowErrorIfNotConnected();
+            using (new EvbeDex.Common.IO.Logging.RemotingTracker())
+                EvbeDex.ZallaLio.Remoting.RemoteMail.mail.AddWebDAVLog(usr.SessionStr, emailAddress, sessionId, text, logLevel);
+        }
+
+        public static void GetSystemTheme(ZallaLio.RemoteInterface.DataClasses.UserData usr, out ZallaLio.RemoteInterface.DataClasses.ThemeSettings theme)
+        {
+            theme = SessionCallWithConnection(usr, (sessionStr) => EvbeDex.ZallaLio.Remoting.RemoteMail.mail.GetSystemTheme(sessionStr));
+        }
+
+        public static void SetSystemTheme(ZallaLio.RemoteInterface.DataClasses.UserData usr, ZallaLio.RemoteInterface.DataClasses.ThemeSettings theme)
+        {
+            SessionCallWithConnection(usr, (sessionStr) => EvbeDex.ZallaLio.Remoting.RemoteMail.mail.SetSystemTheme(sessionStr, theme));
+        }
     }
 }

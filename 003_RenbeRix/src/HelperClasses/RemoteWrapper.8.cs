@@ -5,18 +5,16 @@ using System.Web.Mail;
 
 using ZallaLio;
 using ZallaLio.Config;
-using ZallaLio.Config.Extensions;
 using ZallaLio.Config.Exceptions;
 using ZallaLio.Config.Messages;
-using ZallaLio.Config.Processing;
 using ZallaLio.Config.Searching;
-using ZallaLio.Reporting;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
 using EvbeDex.Common.IO.Logging;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common.IO;
+using FolderInfo = EvbeDex.ZallaLio.MailStore.FolderInfo;
 using RenbeRix.HelperClasses.Users;
 using System.Linq;
 
@@ -39,9 +37,9 @@ namespace RenbeRix.HelperClasses
 		public static List<uint> GetMessageUIDs(UserData userData, string ownerEmail, string folder, uint startUID, uint endUID, bool all, MessageSortType sortType, bool SortAscending)
 		{
 			// A request with no sort order falls back to sorting by date received, so the remote
-			// call never gets Unknown.
-			if (sortType == MessageSortType.Unknown)
-				sortType = MessageSortType.DateReceived;
+			// call never gets None.
+			if (sortType == MessageSortType.None)
+				sortType = MessageSortType.InternalDate;
 
 			List<uint> msgUids = null;
 			// Only a session timeout is retried, and only once. A second timeout, or any other
@@ -270,8 +268,8 @@ namespace RenbeRix.HelperClasses
 			// Deleted messages are also flagged as seen, so they do not show as unread wherever
 			// they end up.
 			MessageFlagsUpdateData flags = new MessageFlagsUpdateData();
-			flags.IsDeleted = MessageFlagUpdateType.Set;
-			flags.IsSeen = MessageFlagUpdateType.Set;
+			flags.IsDeleted = MessageFlagUpdateType.True;
+			flags.IsSeen = MessageFlagUpdateType.True;
 			// The flags cover every UID in the array in one remote call.
 			SessionCallWithConnection(usr, (sessionStr) => RemoteMail.mail.StoreMessageFlags(sessionStr, email, folder, uids, flags));
 		}
@@ -359,7 +357,7 @@ namespace RenbeRix.HelperClasses
 			//		option to not move to deleted items) then do not move the message since it
 			//		will be removed later but we should still mark it as deleted if that is the
 			//		selected action.
-			if (deleteOption == DeleteOptionType.Move && !inDeletedItemsArea && !inJunkEmailArea)
+			if (deleteOption == DeleteOptionType.MoveToDeletedFolder && !inDeletedItemsArea && !inJunkEmailArea)
 				MoveMessagesToDeletedItems(USER, ownerEmail, folder);
 
 			// Mark the message for deletion
@@ -372,14 +370,14 @@ namespace RenbeRix.HelperClasses
 			catch { }
 
 			// If we actually want to delete the message, then we need to move it to the deleted items folder now.
-			if (deleteOption == DeleteOptionType.Move
+			if (deleteOption == DeleteOptionType.MoveToDeletedFolder
 				&& !DoNotMove
 				&& !inDeletedItemsArea
 				&& !inJunkEmailArea)
 				MoveMessagesToDeletedItems(USER, ownerEmail, folder);
 
 			// Update folders if the message is selected to be moved, but do not update folders if the message is not moved -- it is already deleted
-			if (deleteOption == DeleteOptionType.Move && !DoNotMove)
+			if (deleteOption == DeleteOptionType.MoveToDeletedFolder && !DoNotMove)
 				UserCache.UpdateFolderNames(USER, ownerEmail);
 			
 			// If the action was to remove the message completely, when actually remove the message; otherwise just mark the message read
@@ -388,7 +386,7 @@ namespace RenbeRix.HelperClasses
 			//		the message will be lost forever since it will not be in the deleted items folder.  This was/is happening
 			//		with drag and drop.
 			// Also, do not ever leave a message in drafts so always remove
-			if (deleteOption == DeleteOptionType.Delete || inDeletedItemsArea || inJunkEmailArea || (deleteOption == DeleteOptionType.Move && DoNotMove) || folder == "drafts")
+			if (deleteOption == DeleteOptionType.AutoPurge || inDeletedItemsArea || inJunkEmailArea || (deleteOption == DeleteOptionType.MoveToDeletedFolder && DoNotMove) || folder == "drafts")
 				ExpungeMessages(USER, ownerEmail, folder);
 		}
 		#endregion

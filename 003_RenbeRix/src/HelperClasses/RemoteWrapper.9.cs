@@ -5,8 +5,6 @@ using ZallaLio.Config.Exceptions;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common.IO.Logging;
-using EvbeDex.Exceptions;
-using EvbeDex.ZallaLio.Configuration;
 using EvbeDex.ZallaLio.Remoting;
 using System;
 using System.Linq;

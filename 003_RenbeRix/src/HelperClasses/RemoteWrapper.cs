@@ -9,12 +9,11 @@ using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.FileStorage;
 using EvbeDex.Common.IO.Logging;
 using EvbeDex.ZallaLio.Remoting;
+using RenbeRix.HelperClasses.FileStorage;
 using System;
 using System.Collections.Generic;
 using ZallaLio.Config.Signatures;
 using ZallaLio.Config.Sharing;
-using ZallaLio.Config.Calendar;
-using ZallaLio.Config.TaskSchedule;
 using ZallaLio.Config.Messages;
 using ZallaLio.Common.Config.MailRetrieval;
 
@@ -634,12 +633,10 @@ namespace RenbeRix.HelperClasses
         /// <param name="usr">The <see cref="UserData"/> of the user logged into the web UI.</param>
         /// <param name="domainName">The domain name</param>
         /// <param name="signatureMappings">The mappings to save</param>
-        /// <returns>The value returned by the remoting service</returns>
-        public static string SetDomainSignatureMappings(UserData usr, string domainName, SignatureMap[] signatureMappings)
+        public static void SetDomainSignatureMappings(UserData usr, string domainName, SignatureMap[] signatureMappings)
         {
-            // The string returned by the remote service is passed back unchanged. Its meaning is
-            // defined remotely.
-            return SessionCallWithConnection<string>(usr, (s) => RemoteMail.mail.SetDomainSignatureMappings(s, domainName, signatureMappings));
+            // The service returns nothing; the whole mapping array replaces the domain's.
+            SessionCallWithConnection(usr, (s) => RemoteMail.mail.SetDomainSignatureMappings(s, domainName, signatureMappings));
         }
         #endregion
 
@@ -838,6 +835,78 @@ namespace RenbeRix.HelperClasses
 				RefreshSession(ref usr);
 				f(usr.SessionStr);
 			}
+		}
+
+		/// <summary>
+		/// Logs the address (or the system admin's name) in and records the login; UserData.Empty
+		/// when the service refuses it.
+		/// </summary>
+		public static UserData Login(string userName, string password)
+		{
+			return Login(userName, password, true);
+		}
+
+		/// <summary>
+		/// The login of a web service call. The service keeps no count of failed attempts, so the
+		/// result is never null (the callers' "too many attempts" answer).
+		/// </summary>
+		public static UserData Login(string userName, string password, System.Web.HttpContext context)
+		{
+			return Login(userName, password, true);
+		}
+
+		/// <summary>
+		/// Takes a key from the service, encrypts the login with it (the key's characters seed the
+		/// service's cipher) and logs in; recordLogin false leaves the last-login times as they are
+		/// (sync protocols, session renewal).
+		/// </summary>
+		public static UserData Login(string userName, string password, bool recordLogin)
+		{
+			return Login(userName, password, recordLogin, false);
+		}
+
+		/// <summary>
+		/// isImpersonationLogin: an administrator logs in as the user (the service lets it through
+		/// as such).
+		/// </summary>
+		public static UserData Login(string userName, string password, bool recordLogin, bool isImpersonationLogin)
+		{
+			RemoteMail.ThrowErrorIfNotConnected();
+			using (new RemotingTracker())
+			{
+				string initializationStr = RemoteMail.mail.InitializeSession();
+				string key = RenbeRix.Login.BytesToString(Convert.FromBase64String(initializationStr));
+				return RemoteMail.mail.Login(initializationStr, LoginEncrypt(key, userName), LoginEncrypt(key, password), recordLogin, isImpersonationLogin);
+			}
+		}
+
+		private static byte[] LoginEncrypt(string key, string text)
+		{
+			EvbeDex.Common.CryptographyHelper cryptHelper = new EvbeDex.Common.CryptographyHelper(EvbeDex.Common.CryptographyHelper.Method.ModifiedBlock);
+			Random rnd = new Random(key.GetHashCode());
+			cryptHelper.SetKey(ref rnd);
+			return cryptHelper.Encode(RenbeRix.Login.StringToBytes(text));
+		}
+
+		/// <summary>
+		/// Logs the user in again after its session timed out (the system admin, who has no domain,
+		/// by name; others by address) and replaces usr with the new login.
+		/// </summary>
+		private static void RefreshSession(ref UserData usr)
+		{
+			RefreshSession(string.IsNullOrEmpty(usr.Domain) ? usr.UserName : usr.UserName + "@" + usr.Domain, usr.Password, ref usr);
+		}
+
+		/// <summary>
+		/// Logs in again with the given login and password; a refused login keeps the session
+		/// timed out.
+		/// </summary>
+		private static void RefreshSession(string login, string password, ref UserData usr)
+		{
+			UserData renewed = Login(login, password, false);
+			if (renewed == null || renewed == UserData.Empty)
+				throw new SessionTimeOutException();
+			usr = renewed;
 		}
 
 		/// <summary>

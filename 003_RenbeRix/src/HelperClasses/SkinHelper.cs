@@ -17,6 +17,7 @@ using RenbeRix.HelperClasses;
 using ZallaLio.Config;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses.Users;
 
 namespace RenbeRix.HelperClasses
 {

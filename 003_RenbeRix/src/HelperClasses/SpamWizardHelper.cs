@@ -270,8 +270,8 @@ namespace RenbeRix.HelperClasses
 		/// <returns>The spam settings synced</returns>
 		public static SpamSettingsData RegisterSpamSettings(SpamSettingsData spamSettings, SpamWizardLevel level)
 		{
-			// Unknown is returned unchanged, with no preset applied.
-			if (level == SpamWizardLevel.Unknown)
+			// DoNotChange is returned unchanged, with no preset applied.
+			if (level == SpamWizardLevel.DoNotChange)
 				return spamSettings;
 
 			ReverseDNS(spamSettings, level);

@@ -5,17 +5,17 @@ namespace RenbeRix.HelperClasses
 	/// <summary>
 	/// Contains all of the strings for all of the resource files
 	/// </summary>
-	public static class Strings
+	public static partial class Strings
 	{
 		/// <summary>
 		/// Contains all of the strings for the Main.resx resource file
 		/// </summary>
-		public static class Main
+		public static partial class Main
 		{
 			/// <summary>
 			/// Contains all of the strings for the frmPopupAddToOutlook file
 			/// </summary>
-			public static class frmPopupAddToOutlook
+			public static partial class frmPopupAddToOutlook
 			{
 			    /// <summary>
                 /// 2007 or later
@@ -911,7 +911,7 @@ namespace RenbeRix.HelperClasses
 		/// <summary>
 		/// Contains all of the strings for the Reports.resx resource file
 		/// </summary>
-		public static class Reports
+		public static partial class Reports
 		{
 			/// <summary>
 			/// Contains all of the strings for the frmEditCustomReport file

@@ -252,7 +252,7 @@ namespace RenbeRix.HelperClasses
             /// <summary>
             /// The single caption in this class is a general error text for this upload control.
             /// </summary>
-            public static class FlashFileUpload
+            public static partial class FlashFileUpload
             {
                 public static string GenericError { get { return ResourceManager.GetGlobalResourceString("UserControls.FlashFileUpload_GenericError"); } }
             }

@@ -135,7 +135,7 @@ namespace RenbeRix.HelperClasses
 				public static string PageTitle => EvbeDex.Common.ResourceManager.GetGlobalResourceString("Main.frmContactConflict_PageTitle");
 			}
 
-			public static class frmContacts
+			public static partial class frmContacts
 			{
 				public static string Favorite => EvbeDex.Common.ResourceManager.GetGlobalResourceString("Main.frmContacts_Favorite");
 			}

@@ -17,7 +17,7 @@ using EvbeDex.Web;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
 using ZallaLio.Config.Messages;
-using ZallaLio.Config.Tasks;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
 using EvbeDex.Standards.Contacts;
 using RenbeRix.ProductInfo;
 using Contacts = RenbeRix.HelperClasses.Contacts;
@@ -25,7 +25,7 @@ using RenbeRix.HelperClasses.Weather;
 using ZallaLio.RemoteInterface.Sharing;
 using System.Runtime.CompilerServices;
 
-namespace RenbeRix.HelperClasses
+namespace RenbeRix.HelperClasses.Users
 {
 	/// <summary>
 	/// Static helper that keeps per-user and per-domain data in the ASP.NET application cache, so
@@ -407,6 +407,15 @@ namespace RenbeRix.HelperClasses
         }
 
         /// <summary>
+        /// Forgets every cached feed, so that each is opened anew from its file on the next read.
+        /// </summary>
+        public static void ClearRSSCache()
+        {
+            lock (RSSLock)
+                rssCache.Clear();
+        }
+
+        /// <summary>
         /// Updates the users RSS feed corresponding to the rssID and URL specified
         /// </summary>
         /// <param name="rssID">RSS id corresponding to the RSS file for the feed</param>
@@ -422,7 +431,7 @@ namespace RenbeRix.HelperClasses
             {
                 // Feeds are stored under App_Data\RSS, one file per rssID with an .rss extension;
                 // the folder is created on first use.
-                string dataDir = Path.Combine(WebPath.PhysicalAppPath, "App_Data\\RSS");
+                string dataDir = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "RSS");
                 if (!Directory.Exists(dataDir))
                     Directory.CreateDirectory(dataDir);
 
@@ -728,7 +737,7 @@ namespace RenbeRix.HelperClasses
             DomainSettingsData domainSettings = GetDomainSettings(USER, USER.domain);
 
             //add local contacts
-            Contacts.AddressBook ab = Contacts.AddressBook.LoadUserAB(USER.EmailAddress);
+            Contacts.AddressBook ab = Contacts.AddressBook.LoadUserAddressBook(USER.EmailAddress);
             foreach (ContactData cd in ab.GetContacts())
             {
                 list.Add(new BasicUserEmailData() { EmailAddress = cd.email, DisplayAs = cd.DisplayAs, ID = cd.guid });
@@ -755,12 +764,12 @@ namespace RenbeRix.HelperClasses
                 ShareConnectorData[] connectors = RemoteWrapper.GetUsersShareConnectors(USER);
                 foreach (ShareConnectorData shareConnector in connectors)
                 {
-                    if (shareConnector.ShareType == SharingItem.Contacts)
+                    if (shareConnector.ShareType == SharingItem.AddressBook)
                     {
                         // Shared address books are assumed to belong to the current user's domain,
                         // and only their primary email is added.
                         string contactsUser = shareConnector.OwnerUsername + "@" + USER.domain;
-                        Contacts.AddressBook abShared = Contacts.AddressBook.LoadUserAB(contactsUser);
+                        Contacts.AddressBook abShared = Contacts.AddressBook.LoadUserAddressBook(contactsUser);
                         foreach (ContactData cd in abShared.GetContacts())
                         {
                             list.Add(new BasicUserEmailData() { EmailAddress = cd.email, DisplayAs = cd.DisplayAs, ID = cd.guid });

@@ -4,6 +4,7 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common.TimeZone;
 using TimeZoneInfo = EvbeDex.Common.TimeZone.TimeZoneInfo;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses.Users;
 
 namespace RenbeRix.HelperClasses
 {

@@ -1,4 +1,3 @@
-using RenbeRix.Config;
 using RenbeRix.HelperClasses;
 using ZallaLio.Config;
 using EvbeDex.ZallaLio.Remoting;
@@ -19,7 +18,7 @@ namespace RenbeRix.HelperClasses
 		/// Both targets are changed in place; only the fields listed here are copied, so fields not
 		/// named keep their current values.
 		/// </summary>
-		public static void CopyDefaultUserSettings(ref UserMailSettingsData settings, ref MailboxForwardList mfl, UserSettings DefaultSettings)
+		public static void CopyDefaultUserSettings(UserMailSettingsData settings, MailboxForwardList mfl, UserSettings DefaultSettings)
 		{
 			// Semicolons and commas both split addresses: "a@x;b@x" gives two entries. An empty
 			// forwarding address gives one empty entry, not an empty array.

@@ -14,7 +14,6 @@ using EvbeDex.Web;
 using EvbeDex.Common;
 using ZallaLio.Config.Messages;
 using EvbeDex.ZallaLio.Remoting;
-using Telerik.Web.UI;
 using ZallaLio.Config;
 using ZallaLio.RemoteInterface.DataClasses;
 
@@ -160,22 +159,22 @@ namespace RenbeRix.HelperClasses
 		
 		/// <summary>
 		/// Maps a sort key from the page to the remoting enum, ignoring case. A null or
-		/// unrecognised key falls back to MessageDate.
+		/// unrecognised key falls back to Date.
 		/// </summary>
 		public static ZallaLio.RemoteInterface.DataClasses.MessageSortType GetMessageSortType( string sortString )
 		{
-			ZallaLio.RemoteInterface.DataClasses.MessageSortType msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.MessageDate;
+			ZallaLio.RemoteInterface.DataClasses.MessageSortType msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.Date;
 			if( sortString == null )
 				return msgSort;
 			
 			if( sortString.ToLowerInvariant() == "from" )
-				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.FromAddress;
+				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.From;
 			else if( sortString.ToLowerInvariant() == "size" )
 				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.Size;
 			else if( sortString.ToLowerInvariant() == "subject" )
 				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.Subject;
 			else if( sortString.ToLowerInvariant() == "to" )
-				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.ToAddress;
+				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.To;
 			else if ( sortString.ToLowerInvariant() == "attachmentstring" )
 				msgSort = ZallaLio.RemoteInterface.DataClasses.MessageSortType.AttachmentString;
 			return msgSort;
@@ -905,7 +904,7 @@ namespace RenbeRix.HelperClasses
 			}
 			else if( part.encoding.ToLowerInvariant().IndexOf( "quoted" ) > -1 )
 			{
-				return TextEncodingConverter.GetBytesFromQP( part.text, part.charSet );
+				return MessagePartData.GetBytesFromQP( part.text, part.charSet );
 			}
 			else
 			{

@@ -8,6 +8,7 @@ using EvbeDex.Common.MIME;
 using Abderaware.Net.Mime;
 using EvbeDex.Common.Text;
 using EvbeDex.Web;
+using HtmlConverter = EvbeDex.ZallaLio.MailStore.HtmlConverter;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Messages;
 using RenbeRix.HelperClasses.Misc;
@@ -151,12 +152,12 @@ namespace RenbeRix.Mobile
                     if (infoObj.Action.EqualsInvariant("forward"))
                     {
                         RemoteWrapper.StoreMessageFlags(Global.CurrentUser, sendingEmailAddress, infoObj.FolderName, infoObj.MessageID,
-                            new MessageFlagsUpdateData { IsForwarded = MessageFlagUpdateType.ExplicitValue });
+                            new MessageFlagsUpdateData { IsForwarded = MessageFlagUpdateType.True });
                     }
                     else if (infoObj.Action.EqualsInvariant("reply") || infoObj.Action.EqualsInvariant("replyall"))
                     {
                         RemoteWrapper.StoreMessageFlags(Global.CurrentUser, sendingEmailAddress, infoObj.FolderName, infoObj.MessageID,
-                            new MessageFlagsUpdateData { IsReplied = MessageFlagUpdateType.ExplicitValue });
+                            new MessageFlagsUpdateData { IsReplied = MessageFlagUpdateType.True });
                     }
                 }
 
@@ -395,7 +396,7 @@ namespace RenbeRix.Mobile
                 }
                 oldSignatureText = HttpUtility.HtmlDecode(oldSignatureText);
                 oldSignatureText = TextHelper.Trim(oldSignatureText, "<br>", "<br />", "<br/>");
-                oldSignatureText = HtmlConverter.HtmlToPlainText(oldSignatureText, false).Replace("\r\n", "\n");
+                oldSignatureText = HtmlConverter.HtmlToPlainText(oldSignatureText).Replace("\r\n", "\n");
                 ret.OldSignatureText = oldSignatureText;
 
 
@@ -425,7 +426,7 @@ namespace RenbeRix.Mobile
                 }
                 signatureText = HttpUtility.HtmlDecode(signatureText);
                 signatureText = TextHelper.Trim(signatureText, "<br>", "<br />", "<br/>");
-                signatureText = HtmlConverter.HtmlToPlainText(signatureText, false).Replace("\r\n", "\n");
+                signatureText = HtmlConverter.HtmlToPlainText(signatureText).Replace("\r\n", "\n");
                 ret.SignatureText = signatureText;
 
 
@@ -732,7 +733,7 @@ namespace RenbeRix.Mobile
                     {
 
                         var currSig = ComposeHelper.GetActiveSignature("primary");
-                        currSig = HtmlConverter.HtmlToPlainText(HttpUtility.HtmlDecode(currSig).Trim(), false).Replace("\r\n\r\n", "\r\n");
+                        currSig = HtmlConverter.HtmlToPlainText(HttpUtility.HtmlDecode(currSig).Trim()).Replace("\r\n\r\n", "\r\n");
                         strBuilder.AppendLine(string.Format("{0}", currSig));
                     }
                     strBuilder.AppendLine(string.Format("\r\n--------------{0}--------------\r\n", GlobalStrings.OriginalMessage));
@@ -776,7 +777,7 @@ namespace RenbeRix.Mobile
                         if (sigs.Length != 0)
                         {
                             var currSig = ComposeHelper.GetActiveSignature("primary");
-                            currSig = HtmlConverter.HtmlToPlainText(HttpUtility.HtmlDecode(currSig).Trim(), false).Replace("\r\n\r\n", "\r\n");
+                            currSig = HtmlConverter.HtmlToPlainText(HttpUtility.HtmlDecode(currSig).Trim()).Replace("\r\n\r\n", "\r\n");
                             strBuilder.AppendLine(string.Format("{0}", currSig));
                         }
 

@@ -1,4 +1,3 @@
-using ZallaLio.Config.Notes;
 using ZallaLio.RemoteInterface.Sharing;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
@@ -117,7 +116,7 @@ namespace RenbeRix.Mobile
 				}
 
 				var noteAddAccess = WebHelper.GetAccessToShareWS(Global.CurrentUser, noteInfo.ResourceOwner.Split('@')[0], SharingItem.Notes, String.Empty);
-				if (noteAddAccess == ShareAccess.None || noteAddAccess == ShareAccess.View)
+				if (noteAddAccess == ShareAccess.None || noteAddAccess == ShareAccess.Read)
 				{
 					result.Result = false;
 					result.Message = GlobalStrings.Sharing_NoAccessToResource;
@@ -146,7 +145,7 @@ namespace RenbeRix.Mobile
 				}
 				else // Add note
 				{
-					var newNote = new ZallaLio.Config.Notes.Note();
+					var newNote = new global::ZallaLio.RemoteInterface.DataClasses.NoteData();
 					newNote.color = color;
 
 					var currentCategories = categories.Split(',');

@@ -12,6 +12,7 @@ using EvbeDex.Web.HttpHandlers;
 using RenbeRix.HelperClasses;
 using SmartAssembly.Attributes;
 using RenbeRix.HelperClasses.Misc;
+using SkinHelper = RenbeRix.HelperClasses.SkinHelper;
 
 namespace RenbeRix.Reports
 {

@@ -7,7 +7,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Reflection;
 using EvbeDex.Web.Utility;
-using RenbeRix.UserWorkspace;
 using EvbeDex.Web;
 
 namespace RenbeRix.Services

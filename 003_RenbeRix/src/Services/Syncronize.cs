@@ -7,7 +7,7 @@ using System.Web.Services;
 using System.Text;
 using System.Globalization;
 
-using EvbeDex.Utility;
+using EvbeDex.Common.Text;
 using EvbeDex.Common;
 using System.Reflection;
 
@@ -17,6 +17,11 @@ using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Standards.Calendaring;
 using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
+using CalendarData = ZallaLio.Config.Calendaring.CalendarData;
+using CalendarEventData = ZallaLio.Config.Calendaring.CalendarEventData;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 
 namespace RenbeRix.Services {
 	/// <summary>
@@ -523,7 +528,7 @@ namespace RenbeRix.Services {
 				// Null values become empty strings, and every value is trimmed before base64
 				// encoding. Leading and trailing spaces never reach the client.
 				string meg = (string)vals[i] ?? string.Empty;
-				vals[i] = TextConverter.base64Encode(meg.Trim());
+				vals[i] = CommonTextConverter.base64Encode(meg.Trim());
 			}
 
 			ExContactItem ret = new ExContactItem();
@@ -539,7 +544,7 @@ namespace RenbeRix.Services {
 				if(item.val.Length <= i) break;
 
 				string key = item.key[i];
-				string val = TextConverter.base64Decode(item.val[i]);
+				string val = CommonTextConverter.base64Decode(item.val[i]);
 
 				// Empty values are skipped, so the field keeps its default: an empty string, or
 				// 0/false for calendar numbers and flags. Unknown keys fall through the switch and
@@ -1238,7 +1243,7 @@ namespace RenbeRix.Services {
 
 			for(int i = 0; i < vals.Count; i++) {
 				string meg = (string)vals[i] ?? string.Empty;
-				vals[i] = TextConverter.base64Encode(meg.Trim());
+				vals[i] = CommonTextConverter.base64Encode(meg.Trim());
 			}
 
 			ExCalendarItem ret = new ExCalendarItem();
@@ -1255,7 +1260,7 @@ namespace RenbeRix.Services {
 				if(item.val.Length <= i) break;
 
 				string key = item.key[i];
-				string val = TextConverter.base64Decode(item.val[i]);
+				string val = CommonTextConverter.base64Decode(item.val[i]);
 
 				if(val == String.Empty) continue;
 
@@ -1580,7 +1585,7 @@ namespace RenbeRix.Services {
 
 			for(int i = 0; i < vals.Count; i++) {
 				string meg = (string)vals[i] ?? string.Empty;
-				vals[i] = TextConverter.base64Encode(meg.Trim());
+				vals[i] = CommonTextConverter.base64Encode(meg.Trim());
 			}
 
 			ExTaskItem ret = new ExTaskItem();
@@ -1595,7 +1600,7 @@ namespace RenbeRix.Services {
 				if(item.val.Length <= i) break;
 
 				string key = item.key[i];
-				string val = TextConverter.base64Decode(item.val[i]);
+				string val = CommonTextConverter.base64Decode(item.val[i]);
 
 				if(val == String.Empty) continue;
 
@@ -1657,19 +1662,19 @@ namespace RenbeRix.Services {
 				Folder fo = new Folder();
 				// Share types with no case here leave addit false and are skipped.
 				switch(conn.ShareType) {
-					case SharingItem.Contact:
+					case SharingItem.AddressBook:
 						fo.ItemType = FolderItemType.Contact;
 						addit = true;
 						break;
-					case SharingItem.Appointment:
+					case SharingItem.Calendar:
 						fo.ItemType = FolderItemType.Appointment;
 						addit = true;
 						break;
-					case SharingItem.Email:
+					case SharingItem.Folder:
 						// Dont sync email stuff
 						addit = false;
 						break;
-					case SharingItem.Task:
+					case SharingItem.Tasks:
 						fo.ItemType = FolderItemType.Task;
 						addit = true;
 						break;
@@ -1683,15 +1688,15 @@ namespace RenbeRix.Services {
 					switch(conn.Access) {
 						// Denied and Customized shares are left out. Only read-only and read-write
 						// shares are listed.
-						case ShareAccess.Denied:
+						case ShareAccess.None:
 						case ShareAccess.Customized:
 							passes = false;
 							break;
-						case ShareAccess.Read_Only:
+						case ShareAccess.Read:
 							fo.ReadOnly = true;
 							passes = true;
 							break;
-						case ShareAccess.Read_Write:
+						case ShareAccess.Full:
 							fo.ReadOnly = false;
 							passes = true;
 							break;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Security.Cryptography;
 using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.RemoteInterface.UserSettings;
 using EvbeDex.Common.Attributes;
 using EvbeDex.Common.Text;
 

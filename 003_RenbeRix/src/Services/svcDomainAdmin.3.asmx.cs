@@ -13,9 +13,9 @@ using ZallaLio.Common.Config.Delivery;
 using ZallaLio.Config.Delivery;
 using ZallaLio.Config.GlobalSettings;
 using ZallaLio.Config.Throttling;
-using ZallaLio.DBSchema;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 
 using EvbeDex.Common.Attributes;
 using RenbeRix.HelperClasses;
@@ -536,9 +536,9 @@ namespace RenbeRix.Services
 									gmsd.DomainDefaultSettings.ShowDomainReports = Boolean.Parse(keyValue[1]);
 									break;
 								case "defaultenablecatchalls":
-									// true maps to Availible and false to Restricted. Any other
+									// true maps to Enabled and false to Disabled. Any other
 									// text throws and the entry is skipped.
-									gmsd.DomainDefaultSettings.defaultCaRestrictionLevel = Boolean.Parse(keyValue[1]) ? CatchAllRestrictionLevel.Availible : CatchAllRestrictionLevel.Restricted;
+									gmsd.DomainDefaultSettings.defaultCaRestrictionLevel = Boolean.Parse(keyValue[1]) ? ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Enabled : ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Disabled;
 									break;
 								case "defaultdeliverpostmastertodomainadmin":
 									gmsd.DomainDefaultSettings.DeliverPostmasterToDomainAdmin = Boolean.Parse(keyValue[1]);

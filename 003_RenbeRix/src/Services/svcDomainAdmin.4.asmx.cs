@@ -9,28 +9,17 @@ using System.ComponentModel.DataAnnotations;
 using EvbeDex.Common.Attributes;
 using EvbeDex.Common.Text;
 
-using ZallaLio.Accounts;
 using ZallaLio.RemoteInterface.DataClasses;
 
 using RenbeRix.HelperClasses;
-using ZallaLio.Config.SmartHosts;
+using ZallaLio.Config.Smarthost;
 using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config.Delivery;
-using ZallaLio.Config.Settings;
-using ZallaLio.Library;
 using System.IO;
-using RenbeRix.HelperClasses.Domains;
-using ZallaLio.Database;
-using RenbeRix.HelperClasses.Settings;
-using ZallaLio.Security;
 using ZallaLio.Config.Security;
-using ZallaLio.SMSServices.BusinessLogic.WebMethodData;
 
 namespace RenbeRix.Services
 {
-    [WebService(Namespace = "http://tempuri.org/", Description="This web service handles all functions dealing with domains.")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.ComponentModel.ToolboxItem(false)]
     public partial class svcDomainAdmin : System.Web.Services.WebService
     {
         /// <summary>
@@ -152,8 +141,8 @@ namespace RenbeRix.Services
 
                     // Reported as a catch-all when the domain location is anything other than
                     // Location.All, or when a catch-all address is set and its restriction level
-                    // is not NoRestriction. Either condition alone is enough.
-                    r.CatchAll = (domainSettings.DomainLocation != Location.All || (domainSettings.CatchAll.HasValue() && domainSettings.CaRestrictionLevel != CatchAllRestrictionLevel.NoRestriction));
+                    // is not Enabled. Either condition alone is enough.
+                    r.CatchAll = (domainSettings.DomainLocation != Location.All || (domainSettings.CatchAll.HasValue() && domainSettings.CaRestrictionLevel != CatchAllRestrictionLevel.Enabled));
 
                     List<PropertyResultData> users = new List<PropertyResultData>();
 
@@ -260,8 +249,8 @@ namespace RenbeRix.Services
                     r.DomainAliases = domainAliases.Select(da => da.Name).ToArray();
 
                     // A catch-all counts only when an address is set and its restriction level is
-                    // not NoRestriction. Domain location plays no part here.
-                    r.CatchAll = (domainSettings.CatchAll.HasValue() && domainSettings.CaRestrictionLevel != CatchAllRestrictionLevel.NoRestriction);
+                    // not Enabled. Domain location plays no part here.
+                    r.CatchAll = (domainSettings.CatchAll.HasValue() && domainSettings.CaRestrictionLevel != CatchAllRestrictionLevel.Enabled);
 
                     List<string> users = new List<string>();
 
@@ -440,7 +429,7 @@ namespace RenbeRix.Services
                 {
                     // Defaults come from the global mail settings, not from any single domain, so
                     // no domain name is taken.
-                    ZallaLio.Config.GlobalSettings.GlobalMailSettingsData data = RemoteWrapper.GetGlobalMailSettings(user);
+                    ZallaLio.Config.GlobalMailSettingsData data = RemoteWrapper.GetGlobalMailSettings(user);
 
                     r.Path = data.PathSettings.rootMailPath;
                     r.MaxAliases = data.DomainDefaultSettings.MaxAliases;
@@ -748,10 +737,10 @@ namespace RenbeRix.Services
                 {
                     var smartHosts = RemoteWrapper.GetSmarterhostServers(user);
 
-                    // Only DomainToSmarterhost entries are returned. Any other smart host type is
+                    // Only DomainForward entries are returned. Any other smart host type is
                     // filtered out.
                     r.blocks = smartHosts
-                        .Where(d => d.Type == SmartHostType.DomainToSmarterhost)
+                        .Where(d => d.Type == SmartHostType.DomainForward)
                         .Select(d => new DomainForwardBlockInfo
                             {
                                 blockID = TextHelper.HashString(d.Guid),

@@ -5,7 +5,7 @@ using System.Web;
 using System.Web.Services;
 using System.Web.Services.Description;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.Config.SmartHosts;
+using ZallaLio.Config.Smarthost;
 using ZallaLio.Config.MessageArchive;
 using EvbeDex.Common.Attributes;
 using RenbeRix.HelperClasses;
@@ -423,7 +423,7 @@ namespace RenbeRix.Services
                     // later derived from this string by HashString. No check is made for an
                     // existing block with the same target address. A second one is still added,
                     // and the by-address methods act only on the first.
-                    globalSmartHosts.Add(new SmartHost { Guid = Guid.NewGuid().ToString("n"), Type = SmartHostType.DomainForward, Address = targetAddress, DomainsToForward = domains, DomainVerifyType = DomainVerficationType.No });
+                    globalSmartHosts.Add(new SmartHost { Guid = Guid.NewGuid().ToString("n"), Type = SmartHostType.DomainForward, Address = targetAddress, DomainsToForward = domains, DomainVerifyType = DomainVerficationType.SpecifiedDomains });
                     RemoteWrapper.SetSmarthostServers(user, globalSmartHosts);
                 }
                 catch (Exception)

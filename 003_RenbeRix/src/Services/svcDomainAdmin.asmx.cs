@@ -11,10 +11,10 @@ using ZallaLio.Config.GlobalSettings;
 using ZallaLio.Config;
 using ZallaLio.Config.Exceptions;
 using RenbeRix.HelperClasses.Misc;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.HelperClasses;
 using EvbeDex.Common.Attributes;
-using EvbeDex.Common.Security;
 using EvbeDex.Common.Text;
 using EvbeDex.Web.NetEnvironment;
 
@@ -314,7 +314,7 @@ namespace RenbeRix.Services
 					userData.EnablePopRetrieval = defaultSettings.EnablePopRetrieval;
 					userData.EnableImapRetrieval = defaultSettings.EnableImapRetrieval;
 					userData.EnableSmtpAccounts = defaultSettings.EnableSmtpAccounts;
-					userData.SecurityFlags.AuthType = AuthenticationType.SystemBased;
+					userData.SecurityFlags.AuthType = AuthenticationType.ZallaLio;
 
 					// The user must exist before its forward list and mail settings can be read by
 					// the nameOnly@DomainName address. Any failure from here to
@@ -634,7 +634,7 @@ namespace RenbeRix.Services
 					userData.EnablePopRetrieval = defaultSettings.EnablePopRetrieval;
 					userData.EnableImapRetrieval = defaultSettings.EnableImapRetrieval;
 					userData.EnableSmtpAccounts = defaultSettings.EnableSmtpAccounts;
-					userData.SecurityFlags.AuthType = AuthenticationType.SystemBased;
+					userData.SecurityFlags.AuthType = AuthenticationType.ZallaLio;
 
 					RemoteWrapper.AddUser(user, DomainName, userData);
 

@@ -248,8 +248,8 @@ namespace RenbeRix.Services
 								// use catch-alls. false limits them to system administrators.
 								case "enablecatchalls":
                                     domainSettings.CaRestrictionLevel = Boolean.Parse(nameValPair[1])
-                                        ? ZallaLio.Config.Delivery.CatchAllRestrictionLevel.SystemAdminAndDomainAdmin 
-                                        : ZallaLio.Config.Delivery.CatchAllRestrictionLevel.SystemAdmin;
+                                        ? ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Enabled 
+                                        : ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Disabled;
 									break;
 								// "enabledomainkeys" and "enablemailsigning" both set
 								// EnableMailSigning, so if both are sent the later entry decides.

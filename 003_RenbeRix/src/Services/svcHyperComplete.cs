@@ -18,7 +18,6 @@ using EvbeDex.Common.Attributes;
 using Config = System.Configuration.ConfigurationManager;
 using System.Web.Script.Services;
 using EvbeDex.HyperControls;
-using RenbeRix.HelperClasses.PermanentSettings;
 
 namespace RenbeRix.Services
 {

@@ -877,7 +877,7 @@ namespace RenbeRix.Services
                                         switch (keyValuePair[1].ToLowerInvariant())
                                         {
                                             case "subscribersonly":
-                                                settings.PostingPermissions = MailingListPostingPermissions.SubscribersOnly;
+                                                settings.PostingPermissions = MailingListPostingPermissions.Subscribers;
                                                 break;
 
                                             case "anyone":
@@ -890,7 +890,7 @@ namespace RenbeRix.Services
                                             // permission as it was.
                                             default:
                                             case "moderatoronly":
-                                                settings.PostingPermissions = MailingListPostingPermissions.ModeratorsOnly;
+                                                settings.PostingPermissions = MailingListPostingPermissions.Moderator;
                                                 break;
                                         }
 
@@ -1743,7 +1743,7 @@ namespace RenbeRix.Services
                     // from an untouched default.
                     returnResult.Message = "Success";
                 }
-                catch (NameInUseException)
+                catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
                 {
                     returnResult.ResultCode = -3;
                     returnResult.Message = "Subscriber already exists";
@@ -1800,7 +1800,7 @@ namespace RenbeRix.Services
                     RemoteWrapper.SetMailListSubscribers(USER, fullListName, Subscriber, listType);
                     returnResult.Message = "Success";
                 }
-                catch (NameInUseException)
+                catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
                 {
                     returnResult.ResultCode = -3;
                     returnResult.Message = "Subscriber already exists";

@@ -9,15 +9,15 @@ using System.Web.Script.Serialization;
 using System.Web.Script.Services;
 
 using RenbeRix.HelperClasses;
+using Users = RenbeRix.HelperClasses.Users;
+using Misc = RenbeRix.HelperClasses.Misc;
 using EvbeDex.Web;
 using EvbeDex.Common.Text;
 using EvbeDex.Common.Attributes;
-using EvbeDex.Common.Utilities;
+using EvbeDex.Common.XSS;
 using System.Data;
-using ZallaLio.Documents;
 using ZallaLio.Common;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.UI;
 using ZallaLio.RemoteInterface;
 
 namespace RenbeRix.Services

@@ -1,18 +1,9 @@
 using System;
 using System.Web.Services;
-using RenbeRix.HelperClasses.Interface;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Domains;
 using RenbeRix.HelperClasses.Users;
 using EvbeDex;
-using RenbeRix.HelperClasses.MessageObject;
 using EvbeDex.Common.Attributes;
-using RenbeRix.HelperClasses.Themes;
-using RenbeRix.HelperClasses.IMAP;
-using RenbeRix.HelperClasses.AntiSpam;
-using RenbeRix.HelperClasses.GroupWare;
-using RenbeRix.HelperClasses.AntiVirus;
-using RenbeRix.HelperClasses.Licensing;
 using RenbeRix.HelperClasses.AutoDiscover;
 using Spam = ZallaLio.Config.Spam;
 
@@ -142,18 +133,18 @@ namespace RenbeRix.Services
         /// Virus Result Action Setting
         /// </summary>
         [WSD("Virus Result Action")]
-        public Commtouch.CommtouchAntiVirusAction VirusResultAction;
+        public Spam.CommtouchAntiVirusAction VirusResultAction;
 
         /// <summary>
         /// High Result Action Setting
         /// </summary>
         [WSD("High Result Action")]
-        public Commtouch.CommtouchAntiVirusAction HighResultAction;
+        public Spam.CommtouchAntiVirusAction HighResultAction;
 
         /// <summary>
         /// Medium Result Action Setting
         /// </summary>
         [WSD("Medium Result Action")]
-        public Commtouch.CommtouchAntiVirusAction MediumResultAction;
+        public Spam.CommtouchAntiVirusAction MediumResultAction;
     }
 }

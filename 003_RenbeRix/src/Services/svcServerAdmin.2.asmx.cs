@@ -3,6 +3,8 @@ using EvbeDex.Common.Attributes;
 using EvbeDex.Common.Logging;
 using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
+using GreyListFilterOption = ZallaLio.Config.GreyListFilterOption;
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using System;
 using System.Collections.Generic;
 using System.Web.Services;
@@ -241,7 +243,7 @@ namespace RenbeRix.Services
                         case "adminusername":
                             // String values are joined with '+', so a null value gives "name="
                             // with an empty value rather than an exception.
-                            results.Add(@"adminusername=" + RemoteWrapper.GetSysAdminName());
+                            results.Add(@"adminusername=" + RemoteWrapper.GetPrimarySystemAdminLogin(user).Username);
                             break;
 
                         case "allowrelay":

@@ -7,12 +7,11 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using ZallaLio.Config;
 using ZallaLio.Config.GlobalSettings;
-using ZallaLio.Config.Greylisting;
-using ZallaLio.Config.IPAccesses;
 using ZallaLio.Config.Security;
 using ZallaLio.RemoteInterface.DataClasses;
+using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
 using EvbeDex.Common.Attributes;
-using EvbeDex.Common.Extensions;
+using EvbeDex.Common.ExtensionMethods;
 using EvbeDex.Common.Utilities;
 
 namespace RenbeRix.Services
@@ -165,7 +164,7 @@ namespace RenbeRix.Services
             if (filterType.EqualsInvariant("country"))
             {
                 //Validate country code
-                if (!CountryCode.CountryCodes.Any(cc => cc.EqualsInvariant(countryCode)))
+                if (!ZallaLio.Config.Geo.CountryCode.countryCodes.Any(cc => cc.EqualsInvariant(countryCode)))
                 {
                     result.ResultCode = -3;
                     result.Message = String.Format("Unknown countryCode: {0}", countryCode);
@@ -447,9 +446,9 @@ namespace RenbeRix.Services
             {
                 // Where is deferred, so the Allow filter runs only when the loops below enumerate
                 // these sequences. Any exception it raises then is still caught by this try block.
-                IEnumerable<IPAccessData> smtpWhitelist = RemoteWrapper.GetIpAccess(loginUserData, ServiceType.SMTP).Where(ipa => ipa.DataType == IPAccessDataType.Allow);
-                IEnumerable<IPAccessData> popWhitelist = RemoteWrapper.GetIpAccess(loginUserData, ServiceType.POP3).Where(ipa => ipa.DataType == IPAccessDataType.Allow);
-                IEnumerable<IPAccessData> imapWhitelist = RemoteWrapper.GetIpAccess(loginUserData, ServiceType.IMAP).Where(ipa => ipa.DataType == IPAccessDataType.Allow);
+                IEnumerable<IPAccessData> smtpWhitelist = RemoteWrapper.GetIpAccess(loginUserData, ServiceType.Smtp).Where(ipa => ipa.DataType == IPAccessDataType.WhiteList);
+                IEnumerable<IPAccessData> popWhitelist = RemoteWrapper.GetIpAccess(loginUserData, ServiceType.Pop).Where(ipa => ipa.DataType == IPAccessDataType.WhiteList);
+                IEnumerable<IPAccessData> imapWhitelist = RemoteWrapper.GetIpAccess(loginUserData, ServiceType.Imap).Where(ipa => ipa.DataType == IPAccessDataType.WhiteList);
                 // Keyed by the raw address string, so an entry allowed on several protocols comes
                 // back as one result with several flags set. Its description comes from the first
                 // list that holds it, checked in the order SMTP, POP, IMAP.

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Web.Services;
 using ZallaLio.Config.Security;
 using ZallaLio.RemoteInterface.DataClasses;
+using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
 using EvbeDex.Common.Attributes;
 using RenbeRix.HelperClasses;
 
@@ -63,13 +64,13 @@ namespace RenbeRix.Services
                 // The service lists can also hold non-whitelist data types, so each one is
                 // filtered to whitelist entries. These Where queries are lazy and run only in the
                 // loops below, still inside the try block.
-                var smtpWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.SMTP).Where(ipa => ipa.DataType == IPAccessDataType.Whitelist);
-                var popWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.POP3).Where(ipa => ipa.DataType == IPAccessDataType.Whitelist);
-                var imapWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.IMAP).Where(ipa => ipa.DataType == IPAccessDataType.Whitelist);
-                var xmppWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.XMPP).Where(ipa => ipa.DataType == IPAccessDataType.Whitelist);
+                var smtpWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.Smtp).Where(ipa => ipa.DataType == IPAccessDataType.WhiteList);
+                var popWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.Pop).Where(ipa => ipa.DataType == IPAccessDataType.WhiteList);
+                var imapWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.Imap).Where(ipa => ipa.DataType == IPAccessDataType.WhiteList);
+                var xmppWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.XMPP).Where(ipa => ipa.DataType == IPAccessDataType.WhiteList);
                 // The Global service list holds the greylisting exemptions. Here, whitelisted
                 // means greylisting is disabled for that address.
-                var greylistDisabled = RemoteWrapper.GetIpAccess(user, ServiceType.Global).Where(ipa => ipa.DataType == IPAccessDataType.Whitelist);
+                var greylistDisabled = RemoteWrapper.GetIpAccess(user, ServiceType.GreyList).Where(ipa => ipa.DataType == IPAccessDataType.WhiteList);
 
                 var results = new Dictionary<string, WhitelistResult2>();
                 foreach (var entry in smtpWhitelist)
@@ -288,22 +289,22 @@ namespace RenbeRix.Services
                                        {
                                            Address = address,
                                            Description = description,
-                                           DataType = IPAccessDataType.Whitelist
+                                           DataType = IPAccessDataType.WhiteList
                                        };
 
                 // Full lists are read, not just whitelist entries, because each service's list is
                 // written back whole. Filtering here would remove its other entries on save.
-                var smtpWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.SMTP).ToList();
-                var imapWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.IMAP).ToList();
-                var popWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.POP3).ToList();
+                var smtpWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.Smtp).ToList();
+                var imapWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.Imap).ToList();
+                var popWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.Pop).ToList();
                 var changedSmtp = false;
                 var changedImap = false;
                 var changedPop = false;
 
                 //Find any by the same IP
-                var foundSmtp = smtpWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Whitelist && ipad.Address.EqualsInvariant(address));
-                var foundPop = popWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Whitelist && ipad.Address.EqualsInvariant(address));
-                var foundImap = imapWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Whitelist && ipad.Address.EqualsInvariant(address));
+                var foundSmtp = smtpWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.WhiteList && ipad.Address.EqualsInvariant(address));
+                var foundPop = popWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.WhiteList && ipad.Address.EqualsInvariant(address));
+                var foundImap = imapWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.WhiteList && ipad.Address.EqualsInvariant(address));
 
                 // An entry that already exists is left as it is, so a new description does not
                 // replace the stored one. Only adding or removing changes a list.
@@ -349,13 +350,13 @@ namespace RenbeRix.Services
                 // no rollback, so an exception partway leaves the earlier services saved and the
                 // later ones unchanged, while the caller gets -5.
                 if (changedImap)
-                    RemoteWrapper.SetIpAccess(user, imapWhitelist.ToArray(), ServiceType.IMAP);
+                    RemoteWrapper.SetIpAccess(user, imapWhitelist.ToArray(), ServiceType.Imap);
 
                 if (changedPop)
-                    RemoteWrapper.SetIpAccess(user, popWhitelist.ToArray(), ServiceType.POP3);
+                    RemoteWrapper.SetIpAccess(user, popWhitelist.ToArray(), ServiceType.Pop);
 
                 if (changedSmtp)
-                    RemoteWrapper.SetIpAccess(user, smtpWhitelist.ToArray(), ServiceType.SMTP);
+                    RemoteWrapper.SetIpAccess(user, smtpWhitelist.ToArray(), ServiceType.Smtp);
             }
             catch (Exception ex)
             {
@@ -437,16 +438,16 @@ namespace RenbeRix.Services
                 {
                     Address = address,
                     Description = description,
-                    DataType = IPAccessDataType.Whitelist
+                    DataType = IPAccessDataType.WhiteList
                 };
 
-                var smtpWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.SMTP).ToList();
-                var imapWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.IMAP).ToList();
-                var popWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.POP3).ToList();
+                var smtpWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.Smtp).ToList();
+                var imapWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.Imap).ToList();
+                var popWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.Pop).ToList();
                 var xmppWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.XMPP).ToList();
                 // Greylisting exemptions live in the Global service list and follow the same add
                 // and remove rules as the protocol lists.
-                var greylistWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.Global).ToList();
+                var greylistWhitelist = RemoteWrapper.GetIpAccess(user, ServiceType.GreyList).ToList();
                 var changedSmtp = false;
                 var changedImap = false;
                 var changedPop = false;
@@ -454,11 +455,11 @@ namespace RenbeRix.Services
                 var changedGreylist = false;
 
                 //Find any by the same IP
-                var foundSmtp = smtpWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Whitelist && ipad.Address.EqualsInvariant(address));
-                var foundPop = popWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Whitelist && ipad.Address.EqualsInvariant(address));
-                var foundImap = imapWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Whitelist && ipad.Address.EqualsInvariant(address));
-                var foundXmpp = xmppWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Whitelist && ipad.Address.EqualsInvariant(address));
-                var foundGreylist = greylistWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Whitelist && ipad.Address.EqualsInvariant(address));
+                var foundSmtp = smtpWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.WhiteList && ipad.Address.EqualsInvariant(address));
+                var foundPop = popWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.WhiteList && ipad.Address.EqualsInvariant(address));
+                var foundImap = imapWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.WhiteList && ipad.Address.EqualsInvariant(address));
+                var foundXmpp = xmppWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.WhiteList && ipad.Address.EqualsInvariant(address));
+                var foundGreylist = greylistWhitelist.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.WhiteList && ipad.Address.EqualsInvariant(address));
 
                 if (whitelistSMTP && foundSmtp == null)
                 {
@@ -521,19 +522,19 @@ namespace RenbeRix.Services
                 // Each changed list is saved separately, so a failure partway leaves the earlier
                 // services saved and the rest unchanged.
                 if (changedImap)
-                    RemoteWrapper.SetIpAccess(user, imapWhitelist.ToArray(), ServiceType.IMAP);
+                    RemoteWrapper.SetIpAccess(user, imapWhitelist.ToArray(), ServiceType.Imap);
 
                 if (changedPop)
-                    RemoteWrapper.SetIpAccess(user, popWhitelist.ToArray(), ServiceType.POP3);
+                    RemoteWrapper.SetIpAccess(user, popWhitelist.ToArray(), ServiceType.Pop);
 
                 if (changedSmtp)
-                    RemoteWrapper.SetIpAccess(user, smtpWhitelist.ToArray(), ServiceType.SMTP);
+                    RemoteWrapper.SetIpAccess(user, smtpWhitelist.ToArray(), ServiceType.Smtp);
 
                 if (changedXmpp)
                     RemoteWrapper.SetIpAccess(user, xmppWhitelist.ToArray(), ServiceType.XMPP);
 
                 if (changedGreylist)
-                    RemoteWrapper.SetIpAccess(user, greylistWhitelist.ToArray(), ServiceType.Global);
+                    RemoteWrapper.SetIpAccess(user, greylistWhitelist.ToArray(), ServiceType.GreyList);
             }
             catch (Exception ex)
             {

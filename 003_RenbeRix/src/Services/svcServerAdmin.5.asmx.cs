@@ -9,6 +9,7 @@ using ZallaLio.Config;
 using ZallaLio.Config.Security;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
+using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
 using RenbeRix.HelperClasses;
 using EvbeDex.Common.Attributes;
 
@@ -68,13 +69,13 @@ namespace RenbeRix.Services
                 // Only Deny entries are collected. Other entries in the same per-service list are
                 // not reported here.
                 IEnumerable<IPAccessData> smtpBlacklistIps =
-                    RemoteWrapper.GetIpAccess(user, ServiceType.Smtp).Where(ipa => ipa.DataType == IPAccessDataType.Deny);
+                    RemoteWrapper.GetIpAccess(user, ServiceType.Smtp).Where(ipa => ipa.DataType == IPAccessDataType.BlackList);
                 IEnumerable<IPAccessData> popBlacklistIps =
-                    RemoteWrapper.GetIpAccess(user, ServiceType.Pop).Where(ipa => ipa.DataType == IPAccessDataType.Deny);
+                    RemoteWrapper.GetIpAccess(user, ServiceType.Pop).Where(ipa => ipa.DataType == IPAccessDataType.BlackList);
                 IEnumerable<IPAccessData> imapBlacklistIps =
-                    RemoteWrapper.GetIpAccess(user, ServiceType.Imap).Where(ipa => ipa.DataType == IPAccessDataType.Deny);
+                    RemoteWrapper.GetIpAccess(user, ServiceType.Imap).Where(ipa => ipa.DataType == IPAccessDataType.BlackList);
                 IEnumerable<IPAccessData> xmppBlacklistIps =
-                    RemoteWrapper.GetIpAccess(user, ServiceType.Xmpp).Where(ipa => ipa.DataType == IPAccessDataType.Deny);
+                    RemoteWrapper.GetIpAccess(user, ServiceType.Xmpp).Where(ipa => ipa.DataType == IPAccessDataType.BlackList);
 
                 // Rows are keyed by the raw address string, so one address denied on several
                 // services becomes a single row with several flags set. A single IP and a range
@@ -262,7 +263,7 @@ namespace RenbeRix.Services
 
                 // The same instance is added to every service that needs it, so all new rows share
                 // one address and description.
-                IPAccessData entry = new IPAccessData { Address = address, Description = description, DataType = IPAccessDataType.Deny };
+                IPAccessData entry = new IPAccessData { Address = address, Description = description, DataType = IPAccessDataType.BlackList };
 
                 // Whole lists are fetched, including non-Deny entries, because SetIpAccess below
                 // writes back the entire list for a service.
@@ -282,10 +283,10 @@ namespace RenbeRix.Services
 
                 // Only an existing Deny entry with the same address counts as present. A non-Deny
                 // entry with that address does not block the add.
-                IPAccessData smtpExisting = smtpBlacklistIps.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Deny && ipad.Address.EqualsInvariant(address));
-                IPAccessData popExisting = popBlacklistIps.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Deny && ipad.Address.EqualsInvariant(address));
-                IPAccessData imapExisting = imapBlacklistIps.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Deny && ipad.Address.EqualsInvariant(address));
-                IPAccessData xmppExisting = xmppBlacklistIps.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.Deny && ipad.Address.EqualsInvariant(address));
+                IPAccessData smtpExisting = smtpBlacklistIps.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.BlackList && ipad.Address.EqualsInvariant(address));
+                IPAccessData popExisting = popBlacklistIps.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.BlackList && ipad.Address.EqualsInvariant(address));
+                IPAccessData imapExisting = imapBlacklistIps.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.BlackList && ipad.Address.EqualsInvariant(address));
+                IPAccessData xmppExisting = xmppBlacklistIps.FirstOrDefault(ipad => ipad.DataType == IPAccessDataType.BlackList && ipad.Address.EqualsInvariant(address));
 
                 // Each service follows one rule: add when requested and absent, remove when not
                 // requested and present, otherwise leave the list alone. An existing entry is
@@ -608,7 +609,7 @@ namespace RenbeRix.Services
 
             try
             {
-                GlobalMailSettings gms = RemoteWrapper.GetGlobalMailSettings(user);
+                GlobalMailSettingsData gms = RemoteWrapper.GetGlobalMailSettings(user);
 
                 // Bypass rules use the same "start-end" form as blacklist entries.
                 string address = ipAddress.HasValue() ? ipAddress : string.Format("{0}-{1}", ipRangeStart, ipRangeEnd);
@@ -690,7 +691,7 @@ namespace RenbeRix.Services
 
             try
             {
-                GlobalMailSettings gms = RemoteWrapper.GetGlobalMailSettings(user);
+                GlobalMailSettingsData gms = RemoteWrapper.GetGlobalMailSettings(user);
 
                 // The lookup is by the composed address string, so a range must be given with the
                 // same start and end text that was stored.

@@ -8,9 +8,10 @@ using RenbeRix.HelperClasses;
 using ZallaLio.Config.Bindings;
 using ZallaLio.Config.Security;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Extensions;
+using EvbeDex.Common.ExtensionMethods;
 using EvbeDex.LicensingEx;
 using EvbeDex.ZallaLio.Remoting;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 
 namespace RenbeRix.Services
 {

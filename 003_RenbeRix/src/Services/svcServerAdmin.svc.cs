@@ -409,21 +409,21 @@ namespace RenbeRix.Services
                 // so the two are written together by the single save below.
                 existing.EnableIpAccessRestriction = true;
 
-                ZallaLio.Config.IPAccesses.IpAccess ipa = new ZallaLio.Config.IPAccesses.IpAccess()
+                ZallaLio.Config.IpAccess ipa = new ZallaLio.Config.IpAccess()
                 {
                     Description = restrictionDescription
                 };
 
                 if (ipAddressOrRange.IndexOf('-') > -1)
                 {
-                    ipa.Type = ZallaLio.Config.IPAccesses.IPType.Range;
+                    ipa.Type = ZallaLio.Config.IPType.Range;
                     var parts = ipAddressOrRange.Split('-');
                     ipa.StartIP = parts[0];
                     ipa.EndIP = parts[1];
                 }
                 else
                 {
-                    ipa.Type = ZallaLio.Config.IPAccesses.IPType.Single;
+                    ipa.Type = ZallaLio.Config.IPType.Single;
                     ipa.StartIP = ipAddressOrRange;
                 }
 
@@ -489,7 +489,7 @@ namespace RenbeRix.Services
                 // The match is a string comparison of IPStr against the input, so the input must
                 // be written the same way the entry's IPStr is. Code -3 means the admin exists but
                 // has no such entry.
-                ZallaLio.Config.IPAccesses.IpAccess ipa = existing.IpAccessRestrictions.FirstOrDefault(ip => ip.IPStr.EqualsInvariant(ipAddressOrRange));
+                ZallaLio.Config.IpAccess ipa = existing.IpAccessRestrictions.FirstOrDefault(ip => ip.IPStr.EqualsInvariant(ipAddressOrRange));
                 if (ipa == null)
                 {
                     result.ResultCode = -3;

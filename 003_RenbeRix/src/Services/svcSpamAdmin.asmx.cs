@@ -13,6 +13,7 @@ using EvbeDex.Common.Attributes;
 using ZallaLio.Config.GlobalSettings;
 using smr = ZallaLio.RemoteInterface.DataClasses;
 using gs = ZallaLio.Config.Spam;
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 
 
 namespace RenbeRix.Services
@@ -969,8 +970,8 @@ namespace RenbeRix.Services
                 switch (settings.SpamCheckInternalSpamAssassin.HeaderLogOption)
                 {
                     case ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.Score: result.settings.LogLevel = SAHeaderLogLevel.ScoreOnly; break;
-                    case ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestNames: result.settings.LogLevel = SAHeaderLogLevel.ScoreAndTestNames; break;
-                    case ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreTestNamesAndDescription: result.settings.LogLevel = SAHeaderLogLevel.ScoreTestNamesAndDescription; break;
+                    case ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestName: result.settings.LogLevel = SAHeaderLogLevel.ScoreAndTestNames; break;
+                    case ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestNameAndDescription: result.settings.LogLevel = SAHeaderLogLevel.ScoreTestNamesAndDescription; break;
                 }
 
                 return result;
@@ -1011,8 +1012,8 @@ namespace RenbeRix.Services
                 switch (sabpmSettings.LogLevel)
                 {
                     case SAHeaderLogLevel.ScoreOnly: settings.SpamCheckInternalSpamAssassin.HeaderLogOption = ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.Score; break;
-                    case SAHeaderLogLevel.ScoreAndTestNames: settings.SpamCheckInternalSpamAssassin.HeaderLogOption = ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestNames; break;
-                    case SAHeaderLogLevel.ScoreTestNamesAndDescription: settings.SpamCheckInternalSpamAssassin.HeaderLogOption = ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreTestNamesAndDescription; break;
+                    case SAHeaderLogLevel.ScoreAndTestNames: settings.SpamCheckInternalSpamAssassin.HeaderLogOption = ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestName; break;
+                    case SAHeaderLogLevel.ScoreTestNamesAndDescription: settings.SpamCheckInternalSpamAssassin.HeaderLogOption = ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestNameAndDescription; break;
                 }
 
                 RemoteWrapper.SetGlobalSpamSettings(USER, settings);
@@ -1124,8 +1125,8 @@ namespace RenbeRix.Services
                 switch (settings.SpamCheckSpamAssassin.HeaderLogOption)
                 {
                     case ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.Score: result.settings.LogLevel = SAHeaderLogLevel.ScoreOnly; break;
-                    case ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestNames: result.settings.LogLevel = SAHeaderLogLevel.ScoreAndTestNames; break;
-                    case ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreTestNamesAndDescription: result.settings.LogLevel = SAHeaderLogLevel.ScoreTestNamesAndDescription; break;
+                    case ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestName: result.settings.LogLevel = SAHeaderLogLevel.ScoreAndTestNames; break;
+                    case ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestNameAndDescription: result.settings.LogLevel = SAHeaderLogLevel.ScoreTestNamesAndDescription; break;
                 }
 
                 return result;
@@ -1172,8 +1173,8 @@ namespace RenbeRix.Services
                 switch (remoteSASettings.LogLevel)
                 {
                     case SAHeaderLogLevel.ScoreOnly: settings.SpamCheckSpamAssassin.HeaderLogOption = ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.Score; break;
-                    case SAHeaderLogLevel.ScoreAndTestNames: settings.SpamCheckSpamAssassin.HeaderLogOption = ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestNames; break;
-                    case SAHeaderLogLevel.ScoreTestNamesAndDescription: settings.SpamCheckSpamAssassin.HeaderLogOption = ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreTestNamesAndDescription; break;
+                    case SAHeaderLogLevel.ScoreAndTestNames: settings.SpamCheckSpamAssassin.HeaderLogOption = ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestName; break;
+                    case SAHeaderLogLevel.ScoreTestNamesAndDescription: settings.SpamCheckSpamAssassin.HeaderLogOption = ZallaLio.Config.Spam.InternalSpamAssassinHeaderLogOption.ScoreAndTestNameAndDescription; break;
                 }
 
                 RemoteWrapper.SetGlobalSpamSettings(USER, settings);

@@ -214,7 +214,7 @@ namespace RenbeRix.Services
                         //populate pop mailbox import config and queue migration request
                         if (args["ACCOUNTTYPE"] == "pop")
                         {
-                            ZallaLio.Config.MailRetrieval.PopAccountConfig migration = new ZallaLio.Config.MailRetrieval.PopAccountConfig();
+                            ZallaLio.Config.PopRetrieval.PopAccountConfig migration = new ZallaLio.Config.PopRetrieval.PopAccountConfig();
                             migration.ServerAddress = args["SERVERADDRESS"];
                             migration.ServerPort = Convert.ToInt32(args["PORT"]);
                             migration.Password = args["PASSWORD"];
@@ -490,9 +490,7 @@ namespace RenbeRix.Services
             try
             {
                 ZallaLio.RemoteInterface.DataClasses.UserData newUser = new ZallaLio.RemoteInterface.DataClasses.UserData(new ZallaLio.RemoteInterface.DataClasses.SecurityFlagsData(false, IsDomainAdmin), (FirstName + " " + LastName).Trim(),
-                    NewUsername, "", DomainName, NewPassword, 100, ZallaLio.Config.Security.UserServicePermissions.Enabled | ZallaLio.Config.Security.UserServicePermissions.PopAccess | ZallaLio.Config.Security.UserServicePermissions.ImapAccess
-                    | ZallaLio.Config.Security.UserServicePermissions.SmtpAccess | ZallaLio.Config.Security.UserServicePermissions.WebmailAccess | ZallaLio.Config.Security.UserServicePermissions.SmtpPopAccess,
-                    null, null);
+                    NewUsername, DomainName, NewPassword, 100, ZallaLio.Config.Security.UserServicePermissions.All);
 
                 RemoteWrapper.AddUser(USER, newUser.Domain, newUser);
 
@@ -521,13 +519,13 @@ namespace RenbeRix.Services
                 result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the server has been reached.", NewUsername, DomainName);
                 result.Result = false;
             }
-            catch (ZallaLio.Config.Exceptions.NameInUseException)
+            catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
             {
                 result.ResultCode = -6;
                 result.Message = string.Format("Failed to add the user '{0}@{1}'. That name is already being used.", NewUsername, DomainName);
                 result.Result = false;
             }
-            catch (ZallaLio.Config.Exceptions.NameReservedException)
+            catch (EvbeDex.ZallaLio.MailStore.NameReservedException)
             {
                 result.ResultCode = -6;
                 result.Message = string.Format("Failed to add the user '{0}@{1}'. That name is reserved for ZallaLio use.", NewUsername, DomainName);
@@ -602,9 +600,7 @@ namespace RenbeRix.Services
                     try
                     {
                         ZallaLio.RemoteInterface.DataClasses.UserData newUser = new ZallaLio.RemoteInterface.DataClasses.UserData(new ZallaLio.RemoteInterface.DataClasses.SecurityFlagsData(false, IsDomainAdmin), (FirstName + " " + LastName).Trim(),
-                            NewUsername, "", DomainName, NewPassword, maxMailboxSize, ZallaLio.Config.Security.UserServicePermissions.Enabled | ZallaLio.Config.Security.UserServicePermissions.PopAccess | ZallaLio.Config.Security.UserServicePermissions.ImapAccess
-                            | ZallaLio.Config.Security.UserServicePermissions.SmtpAccess | ZallaLio.Config.Security.UserServicePermissions.WebmailAccess | ZallaLio.Config.Security.UserServicePermissions.SmtpPopAccess,
-                            null, null);
+                            NewUsername, DomainName, NewPassword, maxMailboxSize, ZallaLio.Config.Security.UserServicePermissions.All);
 
                         //get default settings
                         ZallaLio.RemoteInterface.DataClasses.UserSettings defaultUserSettings = RemoteWrapper.GetNewUserDefaultSettings(USER, newUser.Domain);
@@ -634,13 +630,13 @@ namespace RenbeRix.Services
                         result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the server has been reached.", NewUsername, DomainName);
                         result.Result = false;
                     }
-                    catch (ZallaLio.Config.Exceptions.NameInUseException)
+                    catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
                     {
                         result.ResultCode = -6;
                         result.Message = string.Format("Failed to add the user '{0}@{1}'. That name is already being used.", NewUsername, DomainName);
                         result.Result = false;
                     }
-                    catch (ZallaLio.Config.Exceptions.NameReservedException)
+                    catch (EvbeDex.ZallaLio.MailStore.NameReservedException)
                     {
                         result.ResultCode = -6;
                         result.Message = string.Format("Failed to add the user '{0}@{1}'. That name is reserved for ZallaLio use.", NewUsername, DomainName);
@@ -2017,7 +2013,7 @@ namespace RenbeRix.Services
                                 case "servicelevelmap":
                                     UMSD.ServiceLevelMap = (ZallaLio.Config.Security.UserServicePermissions)Convert.ToInt32(settingValue[1].Trim());
                                     if (well.SecurityFlags.IsDomainAdmin)
-                                        UMSD.ServiceLevelMap |= ZallaLio.Config.Security.UserServicePermissions.WebmailAccess;
+                                        UMSD.ServiceLevelMap |= ZallaLio.Config.Security.UserServicePermissions.WebMail;
                                     break;
                                 case "syncpanels":
                                     UMSD.SyncPanels = Convert.ToBoolean(settingValue[1].Trim());
@@ -2191,7 +2187,7 @@ namespace RenbeRix.Services
                 return result;
             }
 
-            ZallaLio.RemoteInterface.DataClasses.LastLoginUser[] users = RemoteWrapper.GetInactiveUsers(USER, date);
+            ZallaLio.RemoteInterface.DataClasses.LastLoginUser[] users = RemoteWrapper.GetLastLoginTimes(USER, date);
 
             result.EmailAddress = new string[users.Length];
             result.LastLogin = new DateTime[users.Length];
@@ -2772,7 +2768,7 @@ namespace RenbeRix.Services
             }
             try
             {
-                res.Enabled = RemoteWrapper.ActiveSyncIsUserEnabled(USER, EmailAddress);
+                res.Enabled = RemoteWrapper.IsUserEnabledForActiveSync(USER, EmailAddress);
             }
             catch
             {
@@ -2907,10 +2903,10 @@ namespace RenbeRix.Services
                 foreach (var username in activeSyncUsernames)
                 {
                     var devicesResult = new List<ActiveSyncDeviceInfoResult>();
-                    var devices = RenbeRix.HelperClasses.RemoteWrapper.ActiveSyncGetDevices(USER, DomainName, username);
+                    var devices = RenbeRix.HelperClasses.RemoteWrapper.GetActiveSyncDevices(USER, DomainName, username);
                     foreach (var device in devices)
                     {
-                        devicesResult.Add(new ActiveSyncDeviceInfoResult { DeviceId = device.DeviceId, Name = device.Name, LastSyncUtc = device.LastSyncTimeUtc, UserAgent = device.UserAgent });
+                        devicesResult.Add(new ActiveSyncDeviceInfoResult { DeviceId = device.DeviceId, Name = device.Name, LastSyncUtc = device.LastSyncTimeUTC, UserAgent = device.UserAgent });
                     }
                     usersResult.Add(new ActiveSyncUserInfoResult { Username = username, Devices = devicesResult.ToArray() });
                 }
@@ -3287,13 +3283,13 @@ namespace RenbeRix.Services
                 RemoteWrapper.AddUserGroup(USER, DomainName, newUserGroup);
 
             }
-            catch (ZallaLio.Config.Exceptions.NameInUseException)
+            catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
             {
                 result.ResultCode = -6;
                 result.Message = string.Format("Failed to add the user group '{0}' to the domain '{1}'. That name is already being used.", UserGroupName, DomainName);
                 result.Result = false;
             }
-            catch (ZallaLio.Config.Exceptions.NameReservedException)
+            catch (EvbeDex.ZallaLio.MailStore.NameReservedException)
             {
                 result.ResultCode = -6;
                 result.Message = string.Format("Failed to add the user group '{0}'. That name is reserved for ZallaLio use.", UserGroupName);

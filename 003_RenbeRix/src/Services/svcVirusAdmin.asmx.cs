@@ -11,10 +11,10 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using ZallaLio.Config.AdminUser;
 using ZallaLio.Config.GlobalSettings;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using RenbeRix.HelperClasses;
 using EvbeDex.Common.Attributes;
 using EvbeDex.Common.Logging;
@@ -544,16 +544,5 @@ namespace RenbeRix.Services
 	{
 		[WSD ( "Item details, as defined in the RealtimeAvSettings class" )]
 		public RealtimeAvSettings settings;
-	}
-
-	public class GetCommandLineAvSettingsResult : GenericResult
-	{
-		[WSD ( "Item details, as defined in the CommandLineAvSettings class" )]
-		public CommandLineAvSettings settings;
-	}
-
-	public class GetCommtouchZeroHourSettingsResult : GenericResult
-	{
-		public CommtouchZeroHourSettings Settings;
 	}
 }

@@ -693,7 +693,7 @@ namespace RenbeRix.SystemAdmin
 						this.ErrorText = "Failed to set some of the domain settings.";					
 					}
 				}
-				catch(ZallaLio.RemoteInterface.DataClasses.SystemLimitExceededException)
+				catch(ZallaLio.Config.Exceptions.SystemLimitExceededException)
 				{
 					this.ErrorText = "You have reached the maximum number of domains that your license allows. Please contact EvbeDex to learn how to increase the number of domains you can run concurrently.";
 				}

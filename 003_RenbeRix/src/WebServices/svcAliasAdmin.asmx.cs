@@ -85,7 +85,7 @@ namespace RenbeRix.WebServices
                     ZallaLio.RemoteInterface.DataClasses.AliasData alias = new ZallaLio.RemoteInterface.DataClasses.AliasData(AliasName, (string[])addList.ToArray(typeof(string)), false);
                     EvbeDex.ZallaLio.Remoting.RemoteWrapper.AddAlias(userData, DomainName, alias);
 		        }
-                catch (ZallaLio.RemoteInterface.DataClasses.DomainLimitExceededException)
+                catch (ZallaLio.Config.Exceptions.DomainLimitExceededException)
                 {
                     result.ResultCode = -3;
                     result.Message = string.Format("Failed to add the alias {0}. The maximum number of aliases for the domain has been reached.", AliasName);

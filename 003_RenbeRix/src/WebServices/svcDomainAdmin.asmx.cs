@@ -608,7 +608,7 @@ namespace RenbeRix.WebServices
                 RemoteWrapper.AddDomain(User, newDomain);
                 newDomainSucceeded = true;
             }
-            catch (ZallaLio.RemoteInterface.DataClasses.SystemLimitExceededException)
+            catch (ZallaLio.Config.Exceptions.SystemLimitExceededException)
             {
                 Result.ResultCode = -6;
                 Result.Message = "Failed to create '" + DomainName + "'. The maximum number of domains allowed has been reached.";

@@ -5,6 +5,7 @@ using System.Web.Services;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common;
 using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Config.Exceptions;
 
 namespace RenbeRix.WebServices
 {

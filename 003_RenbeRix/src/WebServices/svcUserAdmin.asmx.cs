@@ -5,6 +5,7 @@ using EvbeDex.ZallaLio.Remoting;
 using System.Web.Services;
 using ZallaLio.Config.Security;
 using ZallaLio.RemoteInterface.DataClasses;
+using DeleteOptionType = ZallaLio.Config.DeleteOptionType;
 
 namespace RenbeRix.WebServices
 {
@@ -181,13 +182,13 @@ namespace RenbeRix.WebServices
 				UserData newUser = new UserData(sf,(FirstName + " " + LastName).Trim(), NewUsername, DomainName, NewPassword, 100, UserServicePermissions.All | UserServicePermissions.ActiveSync);
 				RemoteWrapper.AddUser(d, newUser.domain, newUser);
 			}
-			catch(ZallaLio.RemoteInterface.DataClasses.DomainLimitExceededException)
+			catch(ZallaLio.Config.Exceptions.DomainLimitExceededException)
 			{
 				Result.ResultCode = -4;
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the domain has been reached.", NewUsername, DomainName);
 				Result.Result = false;
 			}
-			catch(ZallaLio.RemoteInterface.DataClasses.SystemLimitExceededException)
+			catch(ZallaLio.Config.Exceptions.SystemLimitExceededException)
 			{
 				Result.ResultCode = -5;
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the server has been reached.", NewUsername, DomainName);
@@ -250,13 +251,13 @@ namespace RenbeRix.WebServices
 				UserData newUser = new UserData(sf,(FirstName + " " + LastName).Trim(), NewUsername, DomainName, NewPassword, maxMailboxSize, UserServicePermissions.All | UserServicePermissions.ActiveSync);
 				RemoteWrapper.AddUser(d, newUser.domain, newUser);
 			}
-			catch(ZallaLio.RemoteInterface.DataClasses.DomainLimitExceededException)
+			catch(ZallaLio.Config.Exceptions.DomainLimitExceededException)
 			{
 				Result.ResultCode = -4;
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the domain has been reached.", NewUsername, DomainName);
 				Result.Result = false;
 			}
-			catch(ZallaLio.RemoteInterface.DataClasses.SystemLimitExceededException)
+			catch(ZallaLio.Config.Exceptions.SystemLimitExceededException)
 			{
 				Result.ResultCode = -5;
 				Result.Message = string.Format("Failed to add the user '{0}@{1}'. The maximum number of users for the server has been reached.", NewUsername, DomainName);

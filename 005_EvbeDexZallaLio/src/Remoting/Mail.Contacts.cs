@@ -83,17 +83,19 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// Adds the contact, or replaces the one of the same guid.
+        /// Adds the contact, or replaces the one of the same guid; returns its id.
         /// </summary>
-        public void AddContactToAddressBook(string sessionStr, string email, ContactData cd)
+        public string AddContactToAddressBook(string sessionStr, string email, ContactData cd)
         {
             CheckSession(sessionStr);
             User user = GetUser(email);
+            ContactInfo info = ContactsConvert(cd);
             lock (user.AddressBook)
             {
-                user.AddressBook.Add(ContactsConvert(cd));
+                user.AddressBook.Add(info);
                 user.SaveAddressBook();
             }
+            return info.ID;
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Xml.Serialization;
 using EvbeDex.ActiveSync;
 using EvbeDex.ActiveSync.Storage;
 using EvbeDex.Common;
@@ -17,8 +16,6 @@ namespace EvbeDex.ZallaLio.Remoting
     /// </summary>
     public partial class Mail
     {
-        private const string DevicesActiveSyncSuffix = "_activeSync.xml";
-
         /// <summary>
         /// Pings the web registered, by request guid, with the time each expires.
         /// </summary>
@@ -39,7 +36,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             CheckSession(sessionStr);
             string userPath = DevicesUserPath(domainName, userName);
-            ActiveSyncDevice device = DevicesReadActiveSync(Path.Combine(userPath, DevicesHash(deviceName) + DevicesActiveSyncSuffix));
+            ActiveSyncDevice device = ActiveSyncDevice.Load(ActiveSyncDevice.GetFileName(userPath, deviceName));
             if (device == null)
             {
                 device = new ActiveSyncDevice();
@@ -53,19 +50,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             CheckSession(sessionStr);
             string userPath = DevicesUserPath(domainName, userName);
-            List<ActiveSyncDevice> devices = new List<ActiveSyncDevice>();
-            if (Directory.Exists(userPath))
-            {
-                foreach (string file in Directory.GetFiles(userPath, "*" + DevicesActiveSyncSuffix))
-                {
-                    ActiveSyncDevice device = DevicesReadActiveSync(file);
-                    if (device == null)
-                        continue;
-                    device.DevicePath = userPath;
-                    devices.Add(device);
-                }
-            }
-            return devices.ToArray();
+            return ActiveSyncDevice.GetAllDevices(userPath);
         }
 
         public void SetActiveSyncDevice(string sessionStr, string domainName, string userName, string deviceName, ActiveSyncDevice device)
@@ -73,17 +58,17 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             string userPath = DevicesUserPath(domainName, userName);
             Directory.CreateDirectory(userPath);
-            string file = Path.Combine(userPath, DevicesHash(deviceName) + DevicesActiveSyncSuffix);
+            string file = ActiveSyncDevice.GetFileName(userPath, deviceName);
             string tempFile = file + ".tmp";
             using (FileStream stream = new FileStream(tempFile, FileMode.Create, FileAccess.Write))
-                new XmlSerializer(typeof(ActiveSyncDevice)).Serialize(stream, device);
+                device.Save(stream);
             DataManager.CommitTempFile(tempFile, file + ".bak", file);
         }
 
         public void DeleteActiveSyncDevice(string sessionStr, string domainName, string userName, string deviceName)
         {
             CheckSession(sessionStr);
-            string file = Path.Combine(DevicesUserPath(domainName, userName), DevicesHash(deviceName) + DevicesActiveSyncSuffix);
+            string file = ActiveSyncDevice.GetFileName(DevicesUserPath(domainName, userName), deviceName);
             File.Delete(file);
             File.Delete(file + ".bak");
         }
@@ -295,25 +280,9 @@ namespace EvbeDex.ZallaLio.Remoting
             return GetDomain(domainName).GetUserDirectory(userName);
         }
 
-        /// <summary>
-        /// Device ids name files by their hash, as the store's SyncML devices do.
-        /// </summary>
-        private static string DevicesHash(string deviceId)
-        {
-            return TextHelper.HashString(deviceId).ToString("X");
-        }
-
-        private static ActiveSyncDevice DevicesReadActiveSync(string file)
-        {
-            if (!File.Exists(file))
-                return null;
-            using (FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
-                return (ActiveSyncDevice)new XmlSerializer(typeof(ActiveSyncDevice)).Deserialize(stream);
-        }
-
         private static PingResponse DevicesPingResponse(string guid, PingRequest request, ActiveSyncFolder folder)
         {
-            PingResponse response = new PingResponse();
+            PingResponse response = request is LongtermPingRequest ? new LongtermPingResponse() : new PingResponse();
             response.PingGuid = guid;
             response.EmailAddress = request.EmailAddress;
             response.Folder = folder;

@@ -142,6 +142,10 @@ namespace EvbeDex.ZallaLio.Remoting
             d.sharedFolders = s.sharedFolders;
             d.sharedTasks = s.sharedTasks;
             d.sharedGlobalAddressList = s.sharedGlobalAddressList;
+            d.userCount = domain.UserCount;
+            d.aliasCount = domain.AliasCount;
+            d.listCount = domain.MailingListCount;
+            d.size = domain.Size;
             return d;
         }
 
@@ -253,6 +257,7 @@ namespace EvbeDex.ZallaLio.Remoting
             d.allowSkinSettingForUsers = s.allowSkinSettingForUsers;
             d.ActiveDirectoryIntegration = s.activeDirectoryIntegration;
             d.bypassGreyListing = s.bypassGreyListing;
+            DomainSettingsToData(s, d);
             return d;
         }
 
@@ -305,6 +310,7 @@ namespace EvbeDex.ZallaLio.Remoting
             s.allowSkinSettingForUsers = settings.allowSkinSettingForUsers;
             s.activeDirectoryIntegration = settings.ActiveDirectoryIntegration;
             s.bypassGreyListing = settings.bypassGreyListing;
+            DataToDomainSettings(settings, s);
             domain.SaveSettings();
             if (oldListCommandAddress != s.listCommandAddress)
                 mailman.UpdateListCommandAddressHash(domain.name, s.listCommandAddress, oldListCommandAddress);

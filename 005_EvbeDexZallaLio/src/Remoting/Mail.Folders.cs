@@ -201,6 +201,10 @@ namespace EvbeDex.ZallaLio.Remoting
             data.isDraft = message.Flags.isDraft;
             data.isFlagged = message.Flags.isFlagged;
             data.isAnswered = message.Flags.isAnswered;
+            data.isReplied = message.Flags.isReplied;
+            data.isForwarded = message.Flags.isForwarded;
+            data.isReceiptChecked = message.Flags.isReceiptChecked;
+            data.bcc = message.Header["bcc"];
             FoldersCopyPart(message, message.MainPart, data.mainPart, true);
 
             mailbox.LockMessageList();
@@ -307,6 +311,15 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         public void StoreMessageFlags(string sessionStr, string email, string folderName, uint[] uid, MessageFlagsUpdateData messageFlags)
         {
+            StoreMessageFlags(sessionStr, email, folderName, uid, messageFlags, false);
+        }
+
+        /// <summary>
+        /// With ignoreEvent the mailbox's status event isn't raised for the change (the client
+        /// that made it knows already).
+        /// </summary>
+        public void StoreMessageFlags(string sessionStr, string email, string folderName, uint[] uid, MessageFlagsUpdateData messageFlags, bool ignoreEvent)
+        {
             CheckSession(sessionStr);
             Mailbox mailbox = FoldersGetMailbox(email, folderName);
             List<MessageID> changed = new List<MessageID>();
@@ -331,7 +344,7 @@ namespace EvbeDex.ZallaLio.Remoting
             {
                 mailbox.UnlockMessageList();
             }
-            if (mailbox.statusEvent != null)
+            if (mailbox.statusEvent != null && !ignoreEvent)
                 mailbox.statusEvent(changed.ToArray());
             mailbox.SaveState(false);
         }

@@ -8,6 +8,7 @@ using global::ZallaLio.Config.SmtpAccount;
 using ZallaLio.RemoteInterface.DataClasses;
 using RSSData = ZallaLio.RemoteInterface.DataClasses.RSSData;
 using RSSFeedData = ZallaLio.RemoteInterface.DataClasses.RSSFeedData;
+using ZallaLio.Config.Exceptions;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -6,6 +6,7 @@ using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.RemoteInterface.DataClasses;
 using LastLoginUser = ZallaLio.RemoteInterface.DataClasses.LastLoginUser;
 using UserSettings = ZallaLio.RemoteInterface.DataClasses.UserSettings;
+using ZallaLio.Config.Exceptions;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
@@ -44,6 +45,8 @@ namespace EvbeDex.ZallaLio.Remoting
                 if (!string.Equals(emailStr, admin.sysAdminUserName, StringComparison.OrdinalIgnoreCase) || passwordStr != admin.sysAdminPassword)
                     return UserData.Empty;
                 userData = new UserData(new SecurityFlagsData(true, false), "", admin.sysAdminUserName, "", passwordStr, global::ZallaLio.Config.Security.UserServicePermissions.All);
+                userData.securityFlags.IsPrimarySystemAdmin = true;
+                userData.adminId = PrimaryAdminId;
             }
             else
             {
@@ -198,6 +201,10 @@ namespace EvbeDex.ZallaLio.Remoting
             global::ZallaLio.Config.DeleteOptionType deleteOption;
             if (Enum.TryParse(defaults.DeletedMessageAction, true, out deleteOption))
                 result.DeleteOption = deleteOption;
+            result.throttleSettings.messagesPerHour = result.maxMessagesSentPerHour;
+            result.throttleSettings.messagesAction = result.maxMessagesSentPerHourEnabled ? global::ZallaLio.Config.Throttling.ThrottlingActions.Delay : global::ZallaLio.Config.Throttling.ThrottlingActions.Disabled;
+            result.throttleSettings.bandwidthPerHour = result.maxSmtpOutBandwidthPerHour;
+            result.throttleSettings.bandwidthAction = result.maxSmtpOutBandwidthPerHourEnabled ? global::ZallaLio.Config.Throttling.ThrottlingActions.Delay : global::ZallaLio.Config.Throttling.ThrottlingActions.Disabled;
             return result;
         }
 
@@ -223,6 +230,10 @@ namespace EvbeDex.ZallaLio.Remoting
             userData.enableImapRetrieval = user.enableImapRetrieval;
             userData.enableAnimations = user.Settings.enableAnimations;
             userData.Description = user.Description;
+            userData.securityFlags.AuthType = user.Security.AuthType;
+            userData.securityFlags.AuthenticatingWindowsDomain = user.Security.AuthenticatingWindowsDomain;
+            userData.firstName = user.contactInformation.Name.FirstName;
+            userData.lastName = user.contactInformation.Name.LastName;
             return userData;
         }
 

@@ -20,6 +20,8 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             foreach (FieldInfo field in typeof(global::ZallaLio.Config.GlobalMailSettingsData).GetFields(BindingFlags.Public | BindingFlags.Instance))
                 field.SetValue(mailman.settings, field.GetValue(globalSettings));
+            mailman.settings.domainDefaultSettings.ApplyThrottleSettings();
+            mailman.settings.ServerSettings.ApplyHostNameMap();
             mailman.settings.Save();
             mailman.settings.Load();
         }

@@ -139,13 +139,14 @@ namespace EvbeDex.ZallaLio.Remoting
                 if (storeField != null && storeField.FieldType == field.FieldType)
                     field.SetValue(data, storeField.GetValue(settings));
             }
-            data.deleteOption = (DeleteOptionType)(int)settings.deleteOption;
+            data.deleteOption = (global::ZallaLio.Config.DeleteOptionType)(int)settings.deleteOption;
             data.sortBy = settings.sortBy.ToString().ToUpperInvariant();
             data.headerDisplay = settings.headerDisplay.ToString().ToUpperInvariant();
             data.maxSize = user.maxMailboxSize;
             data.lockPassword = user.LockPassword;
             data.whitelistAddresses = settings.emailWhitelist.EmailAddresses;
             data.whitelistDomains = settings.emailWhitelist.Domains;
+            UserThrottleToData(settings, data);
             return data;
         }
 
@@ -158,13 +159,14 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             User user = GetUser(email);
             MailSettings stored = user.Settings;
+            global::ZallaLio.Config.Throttling.ThrottleSettings changedThrottle = ChangedUserThrottle(settings, stored);
             foreach (FieldInfo field in typeof(UserMailSettingsData).GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 FieldInfo storeField = typeof(MailSettings).GetField(field.Name, BindingFlags.Public | BindingFlags.Instance);
                 if (storeField != null && storeField.FieldType == field.FieldType)
                     storeField.SetValue(stored, field.GetValue(settings));
             }
-            if (settings.deleteOption != DeleteOptionType.None)
+            if (settings.deleteOption != global::ZallaLio.Config.DeleteOptionType.None)
                 stored.deleteOption = (global::ZallaLio.Config.UserSettings.MailDeleteOptions)(int)settings.deleteOption;
             global::ZallaLio.Config.UserSettings.MessageSortingOptions sortBy;
             if (Enum.TryParse(settings.sortBy, true, out sortBy))
@@ -174,6 +176,7 @@ namespace EvbeDex.ZallaLio.Remoting
                 stored.headerDisplay = headerDisplay;
             user.maxMailboxSize = settings.maxSize;
             user.LockPassword = settings.lockPassword;
+            ApplyUserThrottle(changedThrottle, stored);
             List<string> whitelist = new List<string>(settings.whitelistAddresses);
             whitelist.AddRange(settings.whitelistDomains);
             stored.emailWhitelist.SetList(whitelist.ToArray());

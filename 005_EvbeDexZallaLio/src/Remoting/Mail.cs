@@ -6,6 +6,7 @@ using EvbeDex.ZallaLio.Remoting.UtilityClasses;
 using ZallaLio.RemoteInterface.DataClasses;
 using DomainStatType = ZallaLio.RemoteInterface.DataClasses.DomainStatType;
 using UserStatType = ZallaLio.RemoteInterface.DataClasses.UserStatType;
+using ZallaLio.Config.Exceptions;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

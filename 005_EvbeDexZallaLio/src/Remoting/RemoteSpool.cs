@@ -9,7 +9,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
-    public class RemoteSpool : MarshalByRefObject, ISpool
+    public partial class RemoteSpool : MarshalByRefObject, ISpool
     {
         private DeliveryManager deliveryManager = null;
 

@@ -24,8 +24,9 @@ namespace EvbeDex.ZallaLio.Remoting
     using FavoriteReport = global::ZallaLio.RemoteInterface.DataClasses.FavoriteReport;
     using LoggedInUserInfo = global::ZallaLio.RemoteInterface.DataClasses.LoggedInUserInfo;
     using ServerType = global::ZallaLio.RemoteInterface.DataClasses.ServerType;
+    using global::ZallaLio.Config.Exceptions;
 
-    public class Servers : MarshalByRefObject, IServers
+    public partial class Servers : MarshalByRefObject, IServers
     {
         public string StartTickettedProcess(string processname, string options)
         {
@@ -185,6 +186,15 @@ namespace EvbeDex.ZallaLio.Remoting
             data.CommtouchAntiVirusEnabled = virusDetails != null && virusDetails.IsActive;
             data.CommtouchAntiVirusExpiration = virusDetails == null ? DateTime.MinValue : (virusDetails.ExpiresUtc ?? DateTime.MaxValue);
             data.CommtouchAntiVirusTrialAvailable = virusDetails != null && virusDetails.IsTrialAvailable;
+
+            AddOnDetails snifferDetails = licenseInstance.MessageSnifferAddon;
+            data.MessageSnifferAntiSpamTrialAvailable = snifferDetails != null && snifferDetails.IsTrialAvailable;
+            data.MessageSnifferAntiSpamEnabled = snifferDetails != null && snifferDetails.IsActive;
+            data.MessageSnifferAntiSpamExpiration = snifferDetails == null ? DateTime.MinValue : (snifferDetails.ExpiresUtc ?? DateTime.MaxValue);
+            AddOnDetails ewsDetails = licenseInstance.ExchangeWebServicesAddon;
+            data.exchangeWebServicesTrialAvailable = ewsDetails != null && ewsDetails.IsTrialAvailable;
+            data.exchangeWebServicesEnabled = ewsDetails != null && ewsDetails.IsActive;
+            data.exchangeWebServicesExpiration = ewsDetails == null ? DateTime.MinValue : (ewsDetails.ExpiresUtc ?? DateTime.MaxValue);
 
             return data;
         }

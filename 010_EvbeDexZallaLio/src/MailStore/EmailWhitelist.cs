@@ -10,6 +10,7 @@ namespace EvbeDex.ZallaLio.MailStore
     /// Defines an email whitelist and provides access to common methods.
     /// all operations are thread safe
     /// </summary>
+    [Serializable]
     public class EmailWhitelist
     {
         //Definition

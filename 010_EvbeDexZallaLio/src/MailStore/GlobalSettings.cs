@@ -71,10 +71,6 @@ namespace EvbeDex.ZallaLio.MailStore
         /// </summary>
         public SmtpAuthBypassManager smtpAuthBypassManager = new SmtpAuthBypassManager();
 
-        /// <summary>
-        /// Manager for grey list's black/white list functionality
-        /// </summary>
-        public EmailWhitelist emailWhitelist = new EmailWhitelist();
 
         /// <summary>
         /// List of IPs that are assiged to the SMTP server

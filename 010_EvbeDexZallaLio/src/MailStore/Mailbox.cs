@@ -807,8 +807,15 @@ namespace EvbeDex.ZallaLio.MailStore {
         /// <param name="returnT">Selects the overload that returns the UID</param>
         /// <returns>UID of the new message</returns>
         public uint AddMessage(ref string messageText, MessageFlags flags, bool returnT) {
+            return AddMessage(ref messageText, flags, DateTime.Now);
+        }
+
+        /// <summary>
+        /// Adds a new message with the given internal date (a message saved into a folder as it was
+        /// dated elsewhere) and returns its UID.
+        /// </summary>
+        public uint AddMessage(ref string messageText, MessageFlags flags, DateTime creation) {
             uint uid = GetUid();
-            DateTime creation = DateTime.Now;
             lock (messageArr) {
                 GroupFile groupFile = GetGroupFile(creation);
 

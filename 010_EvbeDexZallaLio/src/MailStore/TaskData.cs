@@ -59,6 +59,29 @@ namespace EvbeDex.ZallaLio.MailStore
         /// The reminders we've already shown
         /// </summary>
         public Hashtable ActiveReminders = new Hashtable();
+
+        [NonSerialized]
+        private ArrayList parsedEvents = new ArrayList();
+
+        /// <summary>
+        /// The events as parsed by the last ParseAllEvents (empty before it, and after the list
+        /// crossed remoting).
+        /// </summary>
+        public ArrayList ParsedEvents
+        {
+            get { return parsedEvents ?? (parsedEvents = new ArrayList()); }
+        }
+
+        /// <summary>
+        /// Parses every event's iCalendar text, in the order of Events.
+        /// </summary>
+        public void ParseAllEvents()
+        {
+            ArrayList list = new ArrayList();
+            foreach (TaskEventData item in Events)
+                list.Add(EvbeDex.Standards.Calendaring.VCalendar.Parse(item.Data));
+            parsedEvents = list;
+        }
         
         /// <summary>
         /// The sharing data for this calendar

@@ -40,5 +40,7 @@ namespace ZallaLio.RemoteInterface.Sharing
         Availability = 2,
 		Read = 4,
 		Full = 8,
+		/// <summary>The item's owner (above Full); the store's sharing grants up to Full.</summary>
+		Owner = 16,
     }
 }

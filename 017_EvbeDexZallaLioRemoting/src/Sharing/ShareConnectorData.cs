@@ -14,6 +14,8 @@ namespace ZallaLio.RemoteInterface.Sharing
         public string OwnerUsername;
         public string FriendlyName;
         public bool Mapped;
+        /// <summary>A domain resource's (room's) share; the store keeps no domain resources.</summary>
+        public bool IsDomainResource;
         #endregion
         #region Object Methods
 

@@ -89,5 +89,7 @@ namespace ZallaLio.Config.Calendaring
         {
             parsed = true;
         }
+
+    	public Hashtable ParsedHt { get { return parsedHT; } set { parsedHT = value; } }
     }//end class CalendarData
 }

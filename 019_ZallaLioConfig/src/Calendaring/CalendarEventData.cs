@@ -44,5 +44,11 @@ namespace ZallaLio.Config.Calendaring
 		private string _data = String.Empty;
 		public DateTime LastModifiedUTC = DateTime.UtcNow;
 		public DateTime NextEvent = DateTime.UtcNow;
+
+		/// <summary>
+		/// The sensitivity and meeting status a device sent; carried, not kept in the event's iCalendar text.
+		/// </summary>
+		public SensitivityTypes? SensitivityType { get; set; }
+		public MeetingStatus? MeetingStatus { get; set; }
 	}
 }

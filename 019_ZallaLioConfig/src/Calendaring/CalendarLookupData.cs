@@ -46,6 +46,19 @@ namespace ZallaLio.Config.Calendaring
         public DateTime lastAccessed = DateTime.MinValue;
 
         /// <summary>
+        /// The last number handed to an event of the published calendar feed.
+        /// </summary>
+        public int lastCounter;
+
+        public string Guid { get { return guid; } set { guid = value; } }
+        public string UserName { get { return userName; } set { userName = value; } }
+        public string Password { get { return password; } set { password = value; } }
+        public string CalendarName { get { return calendarName; } set { calendarName = value; } }
+        public string ShareOwner { get { return shareOwner; } set { shareOwner = value; } }
+        public int LastCounter { get { return lastCounter; } set { lastCounter = value; } }
+        public DateTime LastSyncTimeUtc { get { return lastAccessed; } set { lastAccessed = value; } }
+
+        /// <summary>
         /// Reads from just after a Calendar start element through its end element. A date that
         /// fails to parse leaves lastAccessed at DateTime.MinValue.
         /// </summary>
@@ -82,6 +95,9 @@ namespace ZallaLio.Config.Calendaring
                         case "type":
                             lookup.type = reader.Value;
                             break;
+                        case "lastcounter":
+                            int.TryParse(reader.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out lookup.lastCounter);
+                            break;
                         case "lastaccessed":
                             DateTime.TryParse(reader.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out lookup.lastAccessed);
                             break;
@@ -101,6 +117,7 @@ namespace ZallaLio.Config.Calendaring
             writer.WriteElementString("ShareOwner", shareOwner);
             writer.WriteElementString("Type", type);
             writer.WriteElementString("LastAccessed", lastAccessed.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("LastCounter", lastCounter.ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
         }
     }

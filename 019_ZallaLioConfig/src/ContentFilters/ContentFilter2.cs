@@ -52,5 +52,8 @@ namespace ZallaLio.Config.ContentFilters
             return (ContentFilterType2)Enum.Parse(typeof(ContentFilterType2), type, true);
 		}
 
+
+		public ContentFilterType2 FilterType { get { return type; } set { type = value; } }
+		public string[] SearchArguments { get { return searchArguments; } set { searchArguments = value; } }
 	}
 }

@@ -102,5 +102,8 @@ namespace ZallaLio.Config.ContentFilters
                 writer.WriteElementString("argument", argument);
             writer.WriteEndElement();
         }
+
+		public ContentFilterActionType2 ActionType { get { return type; } set { type = value; } }
+		public string Argument { get { return argument; } set { argument = value; } }
 	}
 }

@@ -285,5 +285,9 @@ namespace ZallaLio.Config.ContentFilters
 			
 			writer.WriteEndElement();
 		}
+
+		public int ID { get { return id; } set { id = value; } }
+		public ContentFilter2[] Filters { get { return filters; } set { filters = value; } }
+		public ContentFilterAction2[] Actions { get { return actions; } set { actions = value; } }
 	}
 }

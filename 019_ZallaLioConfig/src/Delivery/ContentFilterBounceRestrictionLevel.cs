@@ -23,6 +23,13 @@ namespace ZallaLio.Config.Delivery
         /// <summary>
         /// Allow bounces only if spf does not fail.
         /// </summary>
-        RequireSpfNotFail = 4
+        RequireSpfNotFail = 4,
+
+        // The newer web's spam options name bounces by the message's spam verdict; the delivery
+        // has no verdict rule for them and bounces as for Enabled.
+        BounceHamOnly = 5,
+        BounceNeitherHamNorSpam = 6,
+        BounceSuspectedSpam = 7,
+        BounceAny = 8
     }
 }

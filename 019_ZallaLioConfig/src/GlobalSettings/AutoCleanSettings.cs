@@ -12,5 +12,9 @@ namespace ZallaLio.Config.GlobalSettings
         public bool autoCleanAllowDomainOverride = true;
         public bool autoCleanAllowInbox = false;
         public AutoCleanSetting[] autoCleanGlobalSettings = new AutoCleanSetting[0];
+
+    	public bool AutoCleanAllowDomainOverride { get { return autoCleanAllowDomainOverride; } set { autoCleanAllowDomainOverride = value; } }
+    	public bool AutoCleanAllowInbox { get { return autoCleanAllowInbox; } set { autoCleanAllowInbox = value; } }
+    	public AutoCleanSetting[] AutoCleanGlobalSettings { get { return autoCleanGlobalSettings; } set { autoCleanGlobalSettings = value; } }
     }
 }

@@ -40,5 +40,25 @@ namespace ZallaLio.Config.GlobalSettings
         public OutboundDeliveryBindingOption outboundDeliveryBinding = OutboundDeliveryBindingOption.PrimaryIP;
         public string DefaultOutboundDeliveryBinding = "";
         public List<string> OutboundDeliveryBindings = new List<string>();
+
+    	public int BounceDnsErrorsAfterXAttempts { get { return bounceDNSErrorsAfterXAttempts; } set { bounceDNSErrorsAfterXAttempts = value; } }
+    	public bool DisableOriginatingIP { get { return disableOriginatingIP; } set { disableOriginatingIP = value; } }
+    	public int MaxMessageSizeInMb { get { return maxMessageSizeInMB; } set { maxMessageSizeInMB = value; } }
+    	public int MaxRelayThreads { get { return maxRelayThreads; } set { maxRelayThreads = value; } }
+    	public OutboundDeliveryBindingOption OutboundDeliveryBinding { get { return outboundDeliveryBinding; } set { outboundDeliveryBinding = value; } }
+    	public int RelayInterval { get { return relayInterval; } set { relayInterval = value; } }
+    	public string RelayRetryTimes { get { return relayRetryTimes; } set { relayRetryTimes = value; } }
+    	public int SpoolSubSpools { get { return spoolSubSpools; } set { spoolSubSpools = value; } }
+
+    	// Carried for the newer web pages; the mail store does not read it yet.
+    	public string DefaultOutboundDeliveryBindingIPv6 = "";
+    	public OutboundDeliveryBindingOption OutboundDeliveryBindingIPv6 = OutboundDeliveryBindingOption.PrimaryIP;
+    	public int NotifyOfDelayAfterXAttempts = 0;
+
+    	public bool AllowSystemResponsesToCatchallMessages { get { return allowSystemResponsesToCatchallMessages; } set { allowSystemResponsesToCatchallMessages = value; } }
+    	public bool BounceOutgoingBlocks { get { return bounceOutgoingBlocks; } set { bounceOutgoingBlocks = value; } }
+
+    	public AutoResponseRestrictionLevel AutoResponseRestrictionLevel { get { return arRestrictionLevel; } set { arRestrictionLevel = value; } }
+    	public ContentFilterBounceRestrictionLevel ContentFilterBounceRestrictionLevel { get { return cfBounceRestrictionLevel; } set { cfBounceRestrictionLevel = value; } }
     }
 }

@@ -32,9 +32,22 @@ namespace ZallaLio.Config.GlobalSettings
         public string smtpBanner = "";
         public int smtpResponseCode_mailboxSizeExceeded = 552;
         public bool disableReceivedAppend = false;
+        /// <summary>
+        /// disableReceivedAppend as the newer pages name it. The service always stamps messages of
+        /// senders that are not authenticated local users, so None is kept as NonAuthenticatedMessages.
+        /// </summary>
+        public AppendReceivedOption recievedAppendOption
+        {
+            get { return disableReceivedAppend ? AppendReceivedOption.NonAuthenticatedMessages : AppendReceivedOption.All; }
+            set { disableReceivedAppend = value != AppendReceivedOption.All; }
+        }
         public bool validateAllCerts = false;
         public bool SubEnabled = false;
         public string SubPortIP = "";
         public int SubPort = 587;
+
+    	// Carried for the newer web pages; the mail store does not read it yet.
+    	public bool AuthHeaderOnOut = false;
+    	public int MaxMessagesPerSession = 0;
     }
 }

@@ -19,5 +19,12 @@ namespace ZallaLio.Config.GlobalSettings
         public string spoolExecutableCmdLine = "";
         public int spoolExecutableTimeOut = 5;
         public bool spoolExecutableVisible = false;
+
+    	// Carried for the newer web pages; the mail store does not read it yet.
+    	public bool virusQuarantineEnabled = false;
+
+    	public string virusQuarantineDirectory { get { return virusQuarentineDirectory; } set { virusQuarentineDirectory = value; } }
+    	// Carried for the newer web pages; the mail store does not read it yet.
+    	public int virusQuarantineDays = 0;
     }
 }

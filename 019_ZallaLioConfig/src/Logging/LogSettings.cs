@@ -23,5 +23,12 @@ namespace ZallaLio.Config.Logging
         public int activeSyncLogLevel = 1000;
         public int messageIDLogLevel = 1000;
         public int mailboxImportLogLevel = 1000;
+
+    	// Carried for the newer web pages; the mail store does not read it yet.
+    	public int ewsLogLevel = 1000;
+    	public int indexingLogLevel = 1000;
+    	public int maintenanceLogLevel = 1000;
+    	public int webDAVLogLevel = 1000;
+    	public int webMailLogLevel = 1000;
     }
 }

@@ -36,6 +36,28 @@ namespace ZallaLio.Config.Messages
 		/// Delivery priority of a spooled message, as RemoteSpool.GetSpoolMessage sets it.
 		/// </summary>
 		public int priority;
+		public string bcc = "";
+		public bool isReplied = false;
+		public bool isForwarded = false;
+		public bool isReceiptChecked = false;
+
+		/// <summary>
+		/// The first part under (and including) part whose type is text/calendar, or null.
+		/// </summary>
+		public MessagePartData FindCalendarSubPart(MessagePartData part)
+		{
+			if (part == null)
+				return null;
+			if (string.Equals(part.type, "text", StringComparison.OrdinalIgnoreCase) && string.Equals(part.subType, "calendar", StringComparison.OrdinalIgnoreCase))
+				return part;
+			foreach (MessagePartData child in part.MessageParts)
+			{
+				MessagePartData found = FindCalendarSubPart(child);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
 
 		//! Empty message data...
 		public static MessageData Empty = new MessageData("Empty", "Empty", "Empty", "Empty", "Empty");
@@ -205,6 +227,19 @@ namespace ZallaLio.Config.Messages
 				return sbHTMLBody.ToString();
 			else
 				return sbTextBody.ToString().Replace("\r\n", "<br>");
+		}
+
+		/// <summary>
+		/// The HTML body with isHtmlPart true when an HTML part exists, else the plain text as it
+		/// is with isHtmlPart false.
+		/// </summary>
+		public string GetHTML(out bool isHtmlPart, string defaultEncoding)
+		{
+			StringBuilder sbTextBody = new StringBuilder();
+			StringBuilder sbHTMLBody = new StringBuilder();
+			ProcessPartsRecursive(this.mainPart, sbTextBody, sbHTMLBody, defaultEncoding);
+			isHtmlPart = sbHTMLBody.Length > 0;
+			return isHtmlPart ? sbHTMLBody.ToString() : sbTextBody.ToString();
 		}
 
 		/// <summary>

@@ -31,5 +31,10 @@ namespace ZallaLio.Config.Security
 
 		// Determines whether passwords are required to not match the username
 		public bool passNotUsername = true;
+
+		// Carried for the newer web pages; the mail store does not read it yet.
+		public bool EnablePasswordRetrieval = false;
+		public bool PreventCommonPasswords = false;
+		public bool preventPreviousPasswords = false;
 	}	
 }

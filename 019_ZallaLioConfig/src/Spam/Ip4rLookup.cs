@@ -87,5 +87,7 @@ namespace ZallaLio.Config.Spam
 		}
 
 
+
+		public string RequiredIP { get { return requiredIP; } set { requiredIP = value; } }
 	}
 }

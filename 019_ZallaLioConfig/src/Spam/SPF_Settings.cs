@@ -20,5 +20,8 @@ namespace ZallaLio.Config.Spam
         public int wtPermError = 0;
         public bool smtpEnabled = false;
         public bool smtpOutEnabled = false;
+
+    	// Carried for the newer web pages; the mail store does not rewrite senders (SRS) yet.
+    	public bool enableSRS = false;
     }
 }

@@ -57,5 +57,8 @@ namespace ZallaLio.Config.Spam
         /// </summary>
         public int spamOutgoingBlockThreshold = 30;
         public int spamSmtpBlockThreshold = 30;
+
+    	// Carried for the newer web pages; the mail store does not read it yet.
+    	public bool spamOutgoingQuarantineEnabled = false;
     }
 }

@@ -12,6 +12,7 @@ using ServerType = ZallaLio.RemoteInterface.DataClasses.ServerType;
 using SyncMLDevice = ZallaLio.RemoteInterface.DataClasses.SyncMLDevice;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.FileStorage;
+using ZallaLio.Config.Exceptions;
 
 namespace ZallaLio.Tests.Remoting
 {
@@ -81,16 +82,16 @@ namespace ZallaLio.Tests.Remoting
         public void PingIsAnsweredOnceWhenItsFolderReceivesMail()
         {
             Mail mail = new Mail();
-            string email = "ivy@" + ServerStore.Domain;
+            string email = "carol@" + ServerStore.Domain;
             mail.GetActiveSyncPingResponses(session);
             mail.RegisterActiveSyncPingRequest(session, new PingRequest { EmailAddress = email, ExpirationSeconds = 60, RequestGuid = "ping-1", Folders = new[] { new ActiveSyncFolder { Path = "\\Inbox" } } });
             Assert.DoesNotContain(mail.GetActiveSyncPingResponses(session), r => r.PingGuid == "ping-1");
 
-            store.AddInboxMessage("ivy", "Ping me", "body");
+            store.AddInboxMessage("carol", "Ping me", "body");
             PingResponse response = Assert.Single(mail.GetActiveSyncPingResponses(session), r => r.PingGuid == "ping-1");
             Assert.Equal(email, response.EmailAddress);
 
-            store.AddInboxMessage("ivy", "Again", "body");
+            store.AddInboxMessage("carol", "Again", "body");
             Assert.DoesNotContain(mail.GetActiveSyncPingResponses(session), r => r.PingGuid == "ping-1");
         }
 
@@ -98,14 +99,14 @@ namespace ZallaLio.Tests.Remoting
         public void ActiveSyncListsTheFolderWithinTheFilter()
         {
             Mail mail = new Mail();
-            store.AddInboxMessage("ivy", "Listed for sync", "body");
+            store.AddInboxMessage("carol", "Listed for sync", "body");
             uint lastFilteredUid;
 
-            List<EmailMessageInfo> all = mail.GetEmailMessagesForActiveSync(session, "ivy@" + ServerStore.Domain, new ActiveSyncFolder { Path = "Inbox" }, FilterType.All, out lastFilteredUid);
+            List<EmailMessageInfo> all = mail.GetEmailMessagesForActiveSync(session, "carol@" + ServerStore.Domain, new ActiveSyncFolder { Path = "Inbox" }, FilterType.All, out lastFilteredUid);
             EmailMessageInfo message = Assert.Single(all, m => m.subject == "Listed for sync");
             Assert.Equal(0u, lastFilteredUid);
 
-            List<EmailMessageInfo> recent = mail.GetEmailMessagesForActiveSync(session, "ivy@" + ServerStore.Domain, new ActiveSyncFolder { Path = "Inbox" }, FilterType.LastDay, out lastFilteredUid);
+            List<EmailMessageInfo> recent = mail.GetEmailMessagesForActiveSync(session, "carol@" + ServerStore.Domain, new ActiveSyncFolder { Path = "Inbox" }, FilterType.LastDay, out lastFilteredUid);
             Assert.Contains(recent, m => m.uid == message.uid);
             Assert.True(lastFilteredUid <= message.uid);
         }

@@ -4,6 +4,7 @@ using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Tests.Servers;
 using Xunit;
 using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Config.Exceptions;
 
 namespace ZallaLio.Tests.Remoting
 {

@@ -3,6 +3,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using EvbeDex.ZallaLio.Remoting;
 using Xunit;
 using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Config.Exceptions;
 
 namespace ZallaLio.Tests.Remoting
 {

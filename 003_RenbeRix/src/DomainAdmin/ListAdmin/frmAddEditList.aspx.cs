@@ -10,6 +10,7 @@ namespace RenbeRix.DomainAdmin.ListAdmin {
 	using EvbeDex.ZallaLio.Remoting;
 	using RenbeRix.HelperClasses;
 	using global::ZallaLio.RemoteInterface.DataClasses;
+	using global::ZallaLio.Config.Exceptions;
 
 	public class frmAddEditList : CustomPage {
 		protected CYBERAKT.WebControls.Navigation.ASPnetMenu WinXpMenu;

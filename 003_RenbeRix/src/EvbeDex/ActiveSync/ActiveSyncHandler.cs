@@ -5,6 +5,7 @@ using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
 using System.Web;
 using ZallaLio.RemoteInterface.DataClasses;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 
 namespace EvbeDex.ActiveSync
 {
@@ -160,6 +161,15 @@ namespace EvbeDex.ActiveSync
         #endregion
 
         #region AsyncRequest
+
+        /// <summary>
+        /// When the application stops: finishes every waiting request and empties the folder
+        /// cache, whatever their age.
+        /// </summary>
+        public static void Shutdown()
+        {
+            Cleanup(true);
+        }
 
         /// <summary>
         /// Cleanup old requests and obsolete cache, in case of iis shutdown

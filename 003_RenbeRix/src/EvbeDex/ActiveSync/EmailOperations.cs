@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.IO;
 using EvbeDex.Common.MIME;
 using EvbeDex.Common.Text;
+using MimePart = EvbeDex.ZallaLio.Mime.MimePart;
+using Encoder = EvbeDex.Common.Text.Encoder;
 
 namespace EvbeDex.ActiveSync
 {

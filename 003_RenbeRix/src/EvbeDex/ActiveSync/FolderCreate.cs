@@ -47,6 +47,12 @@ namespace EvbeDex.ActiveSync
         {
             return text.IndexOfAny(invalidCharacters) != -1;
         }
+        /// <summary>
+        /// This command never waits, so a push has nothing to answer.
+        /// </summary>
+        public override void ExecuteAsyncResponse(PingResponse pr)
+        {
+        }
 
         public override void Execute()
         {

@@ -35,6 +35,12 @@ namespace EvbeDex.ActiveSync
         {
             return true;
         }
+        /// <summary>
+        /// This command never waits, so a push has nothing to answer.
+        /// </summary>
+        public override void ExecuteAsyncResponse(PingResponse pr)
+        {
+        }
 
         public override void Execute()
         {

@@ -5,6 +5,7 @@ using System.Xml;
 using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 
 namespace EvbeDex.ActiveSync
 {
@@ -29,6 +30,12 @@ namespace EvbeDex.ActiveSync
         public override bool SaveLastRequest()
         {
             return true;
+        }
+        /// <summary>
+        /// This command never waits, so a push has nothing to answer.
+        /// </summary>
+        public override void ExecuteAsyncResponse(PingResponse pr)
+        {
         }
 
         public override void Execute()

@@ -24,6 +24,12 @@ namespace EvbeDex.ActiveSync
 
 
         #region Methods
+        /// <summary>
+        /// This command never waits, so a push has nothing to answer.
+        /// </summary>
+        public override void ExecuteAsyncResponse(PingResponse pr)
+        {
+        }
 
         public override void Execute()
         {

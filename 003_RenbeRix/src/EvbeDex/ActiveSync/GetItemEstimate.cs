@@ -23,6 +23,14 @@ namespace EvbeDex.ActiveSync
         /// <summary>
         /// Execute our command
         /// </summary>
+        /// <summary>
+        /// This command never waits, so a push has nothing to answer.
+        /// </summary>
+        public override void ExecuteAsyncResponse(PingResponse pr)
+        {
+        }
+
+
         public override void Execute()
         {
             // Every requested collection gets a Response entry, including invalid ones, so the

@@ -5,7 +5,6 @@ using System.Text;
 using System.Xml;
 
 using ZallaLio.Config;
-using EvbeDex.Standards.ActiveSync;
 using RenbeRix.HelperClasses;
 
 // MIME SupportContains an unsigned integer that specifies which messages are returned by the server in the response, based on the type of body content included in a response.
@@ -18,7 +17,7 @@ namespace EvbeDex.ActiveSync
     /// <summary>
     /// ItemOperations class.
     /// </summary>
-    public class ItemOperations : Sync.CommandBase
+    public class ItemOperations : CommandBase
     {
         public List<EmptyFolderContents> EmptyFolderContents = new List<EmptyFolderContents>();
         // Fetch
@@ -67,7 +66,7 @@ namespace EvbeDex.ActiveSync
                 {
                     foreach (ActiveSyncFolder f in Handler.Device.Folders)
                     {
-                        if (f.Type != FolderType.Calendar && f.Type != FolderType.Notes && f.Type != FolderType.Contact && f.Type != FolderType.Task)
+                        if (f.Type != FolderType.UserCreatedMailCalendar && f.Type != FolderType.Notes && f.Type != FolderType.UserCreatedMailContacts && f.Type != FolderType.UserCreatedMailTasks)
                         {
                             if (f.Path.StartsWithInvariant(folder.Path))
                                 RemoteWrapper.ClearFolder(Handler.User, Handler.User.EmailAddress, f.Path.Trim('\\'));
@@ -206,7 +205,7 @@ namespace EvbeDex.ActiveSync
                 uint msgUid = uint.Parse(partParts[1]);
                 int partNum = int.Parse(partParts[2]);
 
-                ZallaLio.Config.Messages.MessagePartData part = RemoteWrapper.GetMessagePart(Handler.User, Handler.User.EmailAddress, uid, msgUid, partNum);
+                global::ZallaLio.Config.Messages.MessagePartData part = RemoteWrapper.GetMessagePart(Handler.User, Handler.User.EmailAddress, uid, msgUid, partNum);
                 return part.GetBytes(false);
             }
 

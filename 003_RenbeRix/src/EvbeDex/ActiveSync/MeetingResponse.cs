@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 
 using EvbeDex.Standards.Calendaring;
-using EvbeDex.Standards.ActiveSync;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.Calendaring;
 using RenbeRix.HelperClasses;
@@ -13,7 +12,7 @@ namespace EvbeDex.ActiveSync
     /// <summary>
     /// Handles the MeetingResponse command.
     /// </summary>
-    public class MeetingResponse : Sync.CommandBase
+    public class MeetingResponse : CommandBase
     {
         public MeetingResponseRequest Request;
         public MeetingResponseResult Result;
@@ -43,7 +42,7 @@ namespace EvbeDex.ActiveSync
                         string calId = System.Guid.NewGuid().ToString("n");
                         Handler.Device.MappedSyncItems[Request.CollectionId].Add(new SyncMetaItem
                         {
-                            collectionId = CommonOperations.GetFolder(FolderType.Calendar, Handler.Device.Folders).ServerId,
+                            collectionId = CommonOperations.GetFolder(FolderType.UserCreatedMailCalendar, Handler.Device.Folders).ServerId,
                             itemGuid = eventData.UID,
                             lastUpdateUtc = eventData.LastModifiedUTC.AddSeconds(-5).Ticks,
                             serverId = calId,
@@ -130,7 +129,7 @@ namespace EvbeDex.ActiveSync
             CalendarEventData calendarEventData = new CalendarEventData();
             calendarEventData.UID = icap.EventList[0].UID;
 
-            foreach (Attendee a in icap.EventList[0].AttendeeList)
+            foreach (EvbeDex.Standards.Calendaring.Attendee a in icap.EventList[0].AttendeeList)
             {
                 if (a.Address.StartsWithInvariant("mailto:"))
                     a.Address = a.Address.Substring(7);

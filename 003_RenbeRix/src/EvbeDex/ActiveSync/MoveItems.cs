@@ -7,6 +7,7 @@ using EvbeDex.ActiveSync;
 using System.Xml;
 using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 
 namespace EvbeDex.ActiveSync
 {

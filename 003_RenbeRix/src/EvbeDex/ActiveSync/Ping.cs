@@ -9,6 +9,7 @@ using ZallaLio.Config;
 using EvbeDex.ActiveSync.Storage;
 using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 
 namespace EvbeDex.ActiveSync
 {

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 
 using RenbeRix.HelperClasses;
+using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses.Users;
 
 namespace EvbeDex.ActiveSync
 {
@@ -35,7 +37,7 @@ namespace EvbeDex.ActiveSync
         isUpdating = true;
 
         // Fetches the pending notices for all users at once.
-        List<PingResponse> responses = RemoteWrapper.GetActiveSyncPingResponses(ZallaLio.Remoting.UserData.Empty);
+        List<PingResponse> responses = RemoteWrapper.GetActiveSyncPingResponses(UserData.Empty);
 
         ProcessResponses(responses);
 
@@ -114,7 +116,7 @@ namespace EvbeDex.ActiveSync
       }
     }
 
-    public static void RegisterLongtermPing(string guid, ZallaLio.Remoting.UserData user, string email)
+    public static void RegisterLongtermPing(string guid, UserData user, string email)
     {
       // Path "*" watches every folder of the user.
       ActiveSyncFolder[] folders = new ActiveSyncFolder[1]
@@ -136,7 +138,7 @@ namespace EvbeDex.ActiveSync
       RemoteWrapper.RegisterActiveSyncPingRequest(user, longtermPing);
     }
 
-    public static void DeRegisterLongtermPing(string guid, ZallaLio.Remoting.UserData user, string p)
+    public static void DeRegisterLongtermPing(string guid, UserData user, string p)
     {
       RemoteWrapper.DeRegisterActiveSyncPingRequest(user, p);
     }
@@ -145,7 +147,7 @@ namespace EvbeDex.ActiveSync
     /// Stored locally before registering with the server, so a quick response can still find the
     /// request.
     /// </summary>
-    public static void RegisterPing(ZallaLio.Remoting.UserData user, AsyncRequest request)
+    public static void RegisterPing(UserData user, AsyncRequest request)
     {
       lock (lockObj)
       {

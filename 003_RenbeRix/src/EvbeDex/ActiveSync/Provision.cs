@@ -1,4 +1,3 @@
-using EvbeDex.Standards.XmlConverter;
 using System;
 using System.Linq;
 using System.Xml;

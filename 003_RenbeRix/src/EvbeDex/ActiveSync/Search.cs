@@ -11,6 +11,7 @@ using ZallaLio.Config.Searching;
 using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio;
 using ZallaLio.RemoteInterface.DataClasses;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 
 namespace EvbeDex.ActiveSync
 {

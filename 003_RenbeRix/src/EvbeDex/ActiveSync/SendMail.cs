@@ -1,11 +1,12 @@
 using ZallaLio.Config;
 using ZallaLio.Globalization;
 using RenbeRix.HelperClasses;
-using EvbeDex.ZallaLio.Delivery;
 using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.Remoting;
 using System;
 using System.Xml;
+using RenbeRix.HelperClasses.Users;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 
 namespace EvbeDex.ActiveSync
 {

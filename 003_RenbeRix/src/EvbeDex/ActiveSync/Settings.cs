@@ -2,11 +2,11 @@ using ZallaLio.Config;
 using ZallaLio.Globalization;
 using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.StorageBasic;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 
 namespace EvbeDex.ActiveSync
 {
@@ -65,7 +65,7 @@ namespace EvbeDex.ActiveSync
                             if (hasTextRequest)
                             {
                                 if (oof.IsHTML)
-                                    prop.GetKeyVals["OofMessage/ReplyMessage"] = EvbeDex.Web.HtmlConverter.HtmlToPlainText(oof.Body, false);
+                                    prop.GetKeyVals["OofMessage/ReplyMessage"] = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(oof.Body);
                                 else
                                     prop.GetKeyVals["OofMessage/ReplyMessage"] = oof.Body;
                             }

@@ -3,10 +3,8 @@ using ZallaLio.Config.Messages;
 using ZallaLio.Config.UserSettings;
 using ZallaLio.Globalization;
 using RenbeRix.HelperClasses;
-using EvbeDex.Common.Extensions;
 using EvbeDex.Common.MIME;
 using EvbeDex.Common.Text;
-using EvbeDex.ZallaLio.Delivery;
 using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.Remoting;
 using System;
@@ -15,6 +13,8 @@ using System.IO;
 using System.Text;
 using MimePart = EvbeDex.Common.MIME.MimePart;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses.Users;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 
 namespace EvbeDex.ActiveSync
 {
@@ -111,8 +111,8 @@ namespace EvbeDex.ActiveSync
             }
 
             var mfud = new MessageFlagsUpdateData();
-            mfud.IsReplied = MessageFlagUpdateType.Clear;
-            mfud.IsForwarded = MessageFlagUpdateType.Set;
+            mfud.IsReplied = MessageFlagUpdateType.False;
+            mfud.IsForwarded = MessageFlagUpdateType.True;
 
             RemoteWrapper.StoreMessageFlags(Handler.User, Handler.User.EmailAddress, folder.Path.Trim('\\'), md.uid, mfud);
 
@@ -152,18 +152,18 @@ namespace EvbeDex.ActiveSync
             forwardMsgInfo = md.GetPlainText(out isHtml, encoding);
             if (!isHtml)
             {
-                forwardMsgInfo = EvbeDex.Web.HtmlConverter.HtmlToPlainText(forwardMsgInfo, false);
+                forwardMsgInfo = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(forwardMsgInfo);
             }
 
             switch ((textPart == null ? 0 : 1) + (htmlPart == null ? 0 : 2))
             {
                 case 1:
                     bodyText = mr.GetTextPartExact(textPart);
-                    bodyHtml = EvbeDex.Web.HtmlConverter.PlainTextToHtml(bodyText);
+                    bodyHtml = EvbeDex.ZallaLio.MailStore.HtmlConverter.PlainTextToHtml(bodyText);
                     break;
                 case 2:
                     bodyHtml = mr.GetTextPartExact(htmlPart);
-                    bodyText = EvbeDex.Web.HtmlConverter.HtmlToPlainText(bodyHtml, false);
+                    bodyText = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(bodyHtml);
                     break;
                 case 3:
                     bodyText = mr.GetTextPartExact(textPart);
@@ -177,7 +177,7 @@ namespace EvbeDex.ActiveSync
                 {
                     case "normal":
                         bodyText += forwardMsgInfo;
-                        bodyHtml += EvbeDex.Web.HtmlConverter.HtmlToEmbeddableHtml(md.GetHTML(encoding));
+                        bodyHtml += EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToEmbeddableHtml(md.GetHTML(encoding));
                         break;
 
                     case "plain":
@@ -194,7 +194,7 @@ namespace EvbeDex.ActiveSync
                 if (!ReplaceMime)
                 {
                     bodyText += forwardMsgInfo;
-                    bodyHtml += EvbeDex.Web.HtmlConverter.HtmlToEmbeddableHtml(md.GetHTML(encoding));
+                    bodyHtml += EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToEmbeddableHtml(md.GetHTML(encoding));
                 }
 
             }

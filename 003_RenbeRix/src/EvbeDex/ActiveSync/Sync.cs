@@ -8,7 +8,6 @@ using EvbeDex;
 using System.Web.Services;
 using System.Xml.Serialization;
 using ZallaLio;
-using ZallaLio.Database.Classes;
 using System.Data.Common;
 
 namespace EvbeDex.ActiveSync
@@ -46,7 +45,7 @@ namespace EvbeDex.ActiveSync
                 // keep going so the other collections still sync.
                 SyncBase syncBase = SyncBase.SyncFactory(collection, Handler);
                 if (syncBase == null) {
-                    collection.Status = SyncStatus.SyncStateNotPrimed;
+                    collection.Status = SyncStatus.FolderSyncRequired;
                     continue;
                 }
                 bool keepKey;
@@ -87,7 +86,7 @@ namespace EvbeDex.ActiveSync
             {
                 SyncBase syncBase = SyncBase.SyncFactory(collection, Handler);
                 if (syncBase == null) {
-                    collection.Status = SyncStatus.SyncStateNotPrimed;
+                    collection.Status = SyncStatus.FolderSyncRequired;
                     continue;
                 }
                 bool keepKey;

@@ -109,7 +109,7 @@ namespace EvbeDex.ActiveSync
                 if (Collection.GetChanges.HasValue)
                     return Collection.GetChanges.Value;
                 
-                if (Handler.GetVersion() == ProtocolVersion.v121)
+                if (Handler.GetVersion() == ProtocolVersion.Version12_1)
                     return true;
 
                 return Collection.SyncKey != "0";
@@ -142,7 +142,7 @@ namespace EvbeDex.ActiveSync
                 SyncApplicationData newApplicationData = null;
                 if (MappedItems.ContainsKey(command.ServerId) == false)
                 {
-                    status = SyncStatus.ItemNotFound;
+                    status = SyncStatus.ObjectNotFound;
                     return null;
                 }
 
@@ -155,7 +155,7 @@ namespace EvbeDex.ActiveSync
             }
             catch
             {
-                status = SyncStatus.ItemNotFound;
+                status = SyncStatus.ObjectNotFound;
                 return null;
             }
         }
@@ -173,7 +173,7 @@ namespace EvbeDex.ActiveSync
                 case TruncationSize.UnTruncated:
                     size = Int32.MaxValue;
                     break;
-                case TruncationSize.NotTruncated:
+                case TruncationSize.ALL:
                     size = 0; // Headers only truncation not supported
                     break;
                 case TruncationSize.TwentyKB:
@@ -316,7 +316,7 @@ namespace EvbeDex.ActiveSync
             if (Folder.SyncKey == null || Folder.SyncKey.EqualsInvariant(Collection.SyncKey) == false)
             {
                 Folder.SyncKey = Collection.SyncKey = "0";
-                Collection.Status = SyncStatus.KeyMismatch;
+                Collection.Status = SyncStatus.InvalidSyncKey;
                 Collection.Commands.Clear();
                 Collection.Responses.Clear();
                 return 0;
@@ -412,7 +412,7 @@ namespace EvbeDex.ActiveSync
             if (Folder.SyncKey == null || Folder.SyncKey.EqualsInvariant(Collection.SyncKey) == false)
             {
                 Folder.SyncKey = Collection.SyncKey = "0";
-                Collection.Status = SyncStatus.KeyMismatch;
+                Collection.Status = SyncStatus.InvalidSyncKey;
                 Collection.Commands.Clear();
                 Collection.Responses.Clear();
                 requiresImmediateResponse = true;
@@ -829,24 +829,23 @@ namespace EvbeDex.ActiveSync
                 {
                     switch (folder.Type)
                     {
-                        case FolderType.Calendar:
+                        case FolderType.UserCreatedMailCalendar:
                         case FolderType.UserCalendar:
                             retVal = new SyncCalendar(folder);
                             break;
-                        case FolderType.Contact:
+                        case FolderType.UserCreatedMailContacts:
                         case FolderType.UserContact:
                             retVal = new SyncContact(folder);
                             break;
-                        case FolderType.Tasks:
+                        case FolderType.UserCreatedMailTasks:
                         case FolderType.UserTasks:
                             retVal = new SyncTasks(folder);
                             break;
-                        case FolderType.Drafts:
-                        case FolderType.Inbox:
-                        case FolderType.Sent:
-                        case FolderType.Trash:
-                        case FolderType.UserMail:
-                        case FolderType.WastebasketFolder:
+                        case FolderType.UserMailDrafts:
+                        case FolderType.UserMailInbox:
+                        case FolderType.UserMailSent:
+                        case FolderType.UserMailDelete:
+                        case FolderType.UserCreatedMail:
                             retVal = new SyncEmail(folder);
                             break;
                         // These should not happen

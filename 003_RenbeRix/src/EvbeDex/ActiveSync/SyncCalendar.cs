@@ -948,7 +948,7 @@ namespace EvbeDex.ActiveSync
             {
                 // Compressed RTF bodies are stored as plain text, so formatting from the device is
                 // not kept.
-                if (appData.Body.Type == BodyType.CompressedRTF)
+                if (appData.Body.Type == BodyType.RTF)
                     appt.Description = RenbeRix.HelperClasses.Utility.ConvertRTFtoPlainText(CompressedRTFConverter.DecompressRTFB64(appData.Body.Data));
                 else
                     appt.Description = appData.Body.Data;
@@ -962,7 +962,7 @@ namespace EvbeDex.ActiveSync
             CalendarEventData ced = new CalendarEventData();
             GetCalendarData(command.ApplicationData, null, ref ced);
             if (ced == null)
-                return SyncStatus.ConversionFailure;
+                return SyncStatus.ConversionError;
 
             CalendarData.Events.Add(ced);
 
@@ -987,7 +987,7 @@ namespace EvbeDex.ActiveSync
             // of the cache.
             GetCalendarData(command.ApplicationData, calendar.UID, ref calendar);
             if (calendar == null)
-                return SyncStatus.ConversionFailure;
+                return SyncStatus.ConversionError;
 
             // The device-side timestamp is set to match, so the next sync does not send the change
             // back to the device.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 
 namespace EvbeDex.ActiveSync
 {
@@ -259,7 +260,7 @@ namespace EvbeDex.ActiveSync
                     if (ad.Body.Type == BodyType.RTF)
                         cd.AdditionalInfo = RenbeRix.HelperClasses.Utility.ConvertRTFtoPlainText(Converters.CompressedRTFConverter.DecompressRTFB64(ad.Body.Data));
                     else if (ad.Body.Type == BodyType.HTML)
-                        cd.AdditionalInfo = EvbeDex.Web.HtmlConverter.HtmlToPlainText(ad.Body.Data, false);
+                        cd.AdditionalInfo = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(ad.Body.Data);
                     else
                         cd.AdditionalInfo = ad.Body.Data;
                 }

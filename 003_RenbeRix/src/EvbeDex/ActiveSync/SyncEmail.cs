@@ -7,6 +7,7 @@ using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.Messages;
 using EvbeDex.Common.Text;
 using RenbeRix.HelperClasses;
+using HtmlConverter = EvbeDex.ZallaLio.MailStore.HtmlConverter;
 
 namespace EvbeDex.ActiveSync
 {
@@ -192,7 +193,7 @@ namespace EvbeDex.ActiveSync
 
                 // Protocol 2.5 uses the older MIMEData and Truncation options instead of body
                 // preferences.
-                if (Handler.GetVersion() == ProtocolVersion.Protocol_v25)
+                if (Handler.GetVersion() == ProtocolVersion.Version2_5)
                     GetMessageBodyv25(itemGuid, isFetch, Handler, Folder, Options, ref ad, msg);
                 else
                     GetMessageBody(itemGuid, isFetch, Handler, Folder, Options, ref ad, msg);
@@ -274,9 +275,9 @@ namespace EvbeDex.ActiveSync
                 bool isPlainText;
                 ad.Body.Data = msg.GetPlainText(out isPlainText, msg.mainPart.encoding);
                 if (!isPlainText)
-                    ad.Body.Data = HtmlConverter.HtmlToPlainText(ad.Body.Data, false);
+                    ad.Body.Data = HtmlConverter.HtmlToPlainText(ad.Body.Data);
                 ad.Body.EstimatedDataSize = (uint)ad.Body.Data.Length;
-                ad.Body.Type = BodyType.PLAIN_TEXT;
+                ad.Body.Type = BodyType.PlainText;
                 ad.Body.Truncated = false;
                 ad.Body.NativeBodyType = BodyType.MIME;
 
@@ -299,7 +300,7 @@ namespace EvbeDex.ActiveSync
 
             bool includeMIME = Options.BodyPreferences.ContainsKey(BodyType.MIME);
             bool includeHtml = Options.BodyPreferences.ContainsKey(BodyType.HTML);
-            bool includePlainText = Options.BodyPreferences.ContainsKey(BodyType.PLAIN_TEXT);
+            bool includePlainText = Options.BodyPreferences.ContainsKey(BodyType.PlainText);
 
             try
             {
@@ -366,14 +367,14 @@ namespace EvbeDex.ActiveSync
                     }
                     else if (includePlainText)
                     {
-                        pref = Options.BodyPreferences[BodyType.PLAIN_TEXT];
+                        pref = Options.BodyPreferences[BodyType.PlainText];
 
                         bool isPlainText;
                         ad.Body.Data = msg.GetPlainText(out isPlainText, msg.mainPart.encoding);
                         if (!isPlainText)
-                            ad.Body.Data = HtmlConverter.HtmlToPlainText(ad.Body.Data, false);
+                            ad.Body.Data = HtmlConverter.HtmlToPlainText(ad.Body.Data);
                         ad.Body.EstimatedDataSize = (uint)ad.Body.Data.Length;
-                        ad.Body.Type = BodyType.PLAIN_TEXT;
+                        ad.Body.Type = BodyType.PlainText;
                     }
                     else
                         return; //we don't know how to handle the body preference the client sent
@@ -389,14 +390,14 @@ namespace EvbeDex.ActiveSync
                     }
                     else if (includePlainText)
                     {
-                        pref = Options.BodyPreferences[BodyType.PLAIN_TEXT];
+                        pref = Options.BodyPreferences[BodyType.PlainText];
 
                         bool isPlainText;
                         ad.Body.Data = msg.GetPlainText(out isPlainText, msg.mainPart.encoding);
                         if (!isPlainText)
-                            ad.Body.Data = HtmlConverter.HtmlToPlainText(ad.Body.Data, false);
+                            ad.Body.Data = HtmlConverter.HtmlToPlainText(ad.Body.Data);
                         ad.Body.EstimatedDataSize = (uint)ad.Body.Data.Length;
-                        ad.Body.Type = BodyType.PLAIN_TEXT;
+                        ad.Body.Type = BodyType.PlainText;
                     }
                     else
                         return; //we don't know how to handle the body preference the client sent
@@ -472,13 +473,13 @@ namespace EvbeDex.ActiveSync
             {
                 if (command.ApplicationData.Flag.FlagStatus != Status.NoFlagSet)
                 {
-                    flagData.IsFlagged = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.AddFlag;
+                    flagData.IsFlagged = global::ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.True;
                     // Flagging sets read, and a later "Read"="0" key in the same command still
                     // clears IsSeen but leaves read true.
                     read = true; //phone client doesn't send a separate read command when flagging a message as complete
                 }
                 else
-                    flagData.IsFlagged = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.RemoveFlag;
+                    flagData.IsFlagged = global::ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.False;
             }
 
             foreach (string key in command.ApplicationData.keyVals.Keys)
@@ -490,11 +491,11 @@ namespace EvbeDex.ActiveSync
                     case "Read":
                         if (val == "1")
                         {
-                            flagData.IsSeen = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.AddFlag;
+                            flagData.IsSeen = global::ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.True;
                             read = true;
                         }
                         else
-                            flagData.IsSeen = ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.RemoveFlag;
+                            flagData.IsSeen = global::ZallaLio.RemoteInterface.DataClasses.MessageFlagUpdateType.False;
                         break;
                 }
             }

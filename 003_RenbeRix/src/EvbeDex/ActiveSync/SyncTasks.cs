@@ -11,7 +11,8 @@ using System.IO;
 using EvbeDex;
 using EvbeDex.Standards;
 using EvbeDex.Standards.Calendaring;
-using ZallaLio.Config.Tasks;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 using RenbeRix.HelperClasses;
 
 namespace EvbeDex.ActiveSync

@@ -3,9 +3,6 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using ZallaLio.Config.Bindings;
-using ZallaLio.Server;
-using ZallaLio.Services.ActiveSync;
-using ZallaLio.Services.ActiveSync.Settings;
 
 namespace EvbeDex.ActiveSync
 {

@@ -128,7 +128,7 @@ namespace EvbeDex.AutoDiscover
 
                     acceptedResponse = acceptedResponseNode.Value.Trim();
 
-                    var webSession = new ZallaLio.Remoting.UserData { sessionStr = RemoteWrapper.bypassStr };
+                    var webSession = new global::ZallaLio.RemoteInterface.DataClasses.UserData { sessionStr = RemoteWrapper.bypassStr };
 
                     var globalSettings = RemoteWrapper.GetGlobalMailSettings(webSession);
 

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZallaLio.Config;
-using ZallaLio.Config.Switches;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.ExtensionMethods;

@@ -10,7 +10,6 @@ using EvbeDex.Common.Text;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web.Security;
 using RenbeRix.HelperClasses.Misc;
-using RenbeRix.Input;
 using SmartAssembly.Attributes;
 
 
@@ -119,7 +118,7 @@ namespace RenbeRix.HelperClasses.Messages
 
 				try
 				{
-					byte[] req = RemoteWrapper.GetMessagePart(Global.CurrentUser, Global.CurrentUser.EmailAddress, currentFolder, msgUid, part.partID).GetBytes(false);
+					byte[] req = RemoteWrapper.GetMessagePart(Global.CurrentUser, Global.CurrentUser.EmailAddress, currentFolder, msgUid, part.partID).GetBytes();
 					FileStream fs = new FileStream(attachInfo.TempFileName, FileMode.Create);
 					fs.Write(req, 0, req.Length);
 					fs.Close();
@@ -169,7 +168,7 @@ namespace RenbeRix.HelperClasses.Messages
 
 			using(StreamWriter sw = new StreamWriter(attInfo.TempFileName, false))
 			{
-				string cardText = card.ToVCard("2.1").ToString();
+				string cardText = card.ToVCard().ToString();
 				sw.Write(cardText);
 				// Size is the character count of the text, not the byte count of the encoded file,
 				// so it differs once the text has non-ASCII characters.
@@ -371,7 +370,7 @@ namespace RenbeRix.HelperClasses.Messages
 				IsDone = true,
 			};
 
-			byte[] fileContents = content.GetBytes(false);
+			byte[] fileContents = content.GetBytes();
 
 			FileStream fs = null;
 			bool success = false;

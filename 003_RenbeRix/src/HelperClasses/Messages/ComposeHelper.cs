@@ -13,12 +13,14 @@ using EvbeDex.Standards.Calendaring;
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.SMTP;
+using ZallaLio.Config.SmtpAccount;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using EvbeDex.Web.Utility;
 using Attendee = EvbeDex.Standards.Calendaring.Attendee;
 using Encoder = EvbeDex.Common.Text.Encoder;
+using HtmlConverter = EvbeDex.ZallaLio.MailStore.HtmlConverter;
 
 namespace RenbeRix.HelperClasses.Messages
 {
@@ -38,10 +40,10 @@ namespace RenbeRix.HelperClasses.Messages
 
 		private static IEnumerable<EmailAddress> ParseEmailAddressesInternal(string emails, bool doVerify)
 		{
-			var emailAddresses = EmailParser.GetEmailAddressesFromString(emails.Trim(new[] { ' ', ';' }), false);
+			IEnumerable<EmailAddress> emailAddresses = EmailParser.GetEmailAddressesFromString(emails.Trim(new[] { ' ', ';' }));
 			if (doVerify)
 			{
-				emailAddresses = emailAddresses.Where(p => p.Address != null && p.Address.IndexOf('@') != -1 && EvbeDex.Common.Parser.VerifyEmailNoExceptions(p.Address));
+				emailAddresses = emailAddresses.Where(p => p.Address != null && p.Address.IndexOf('@') != -1 && EvbeDex.Common.Parser.VerifyEmail(p.Address));
 			}
 
 			return emailAddresses;
@@ -284,7 +286,7 @@ namespace RenbeRix.HelperClasses.Messages
 		{
 			try
 			{
-				RemoteWrapper.StoreMessageFlags(Global.CurrentUser, Misc.WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain, folder, uid, new MessageFlagsUpdateData { IsReplied = MessageFlagUpdateType.Set });
+				RemoteWrapper.StoreMessageFlags(Global.CurrentUser, Misc.WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain, folder, uid, new MessageFlagsUpdateData { IsReplied = MessageFlagUpdateType.True });
 			}
 			catch
 			{
@@ -301,7 +303,7 @@ namespace RenbeRix.HelperClasses.Messages
 		{
 			try
 			{
-				RemoteWrapper.StoreMessageFlags(Global.CurrentUser, Misc.WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain, folder, uid, new MessageFlagsUpdateData { IsForwarded = MessageFlagUpdateType.Set });
+				RemoteWrapper.StoreMessageFlags(Global.CurrentUser, Misc.WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain, folder, uid, new MessageFlagsUpdateData { IsForwarded = MessageFlagUpdateType.True });
 			}
 			catch
 			{
@@ -394,14 +396,14 @@ namespace RenbeRix.HelperClasses.Messages
 			// replying to a meeting request
 			if (msg.mainPart.subType.EqualsInvariant("calendar"))
 			{
-				VCalendar cdr = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString(false));
+				VCalendar cdr = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString());
 				CalendarEvent evt = cdr.GetMainEvent();
 				if (evt != null)
 				{
 					//Read it in as a datetime and assume that it's in the timezone of the reader, just like in DisplayMessage.aspx
 					//  Adjust it to the targetted timezone of the calendar item instead
-					DateTime eventStart = cdr.Adjust(evt.DateStart, UserInformation.GetUserTimeZoneBias(evt.DateStart.Date), false);
-					DateTime eventEnd = cdr.Adjust(evt.DateEnd, UserInformation.GetUserTimeZoneBias(evt.DateEnd.Date), false);
+					DateTime eventStart = cdr.Adjust(evt.DateStart, UserInformation.GetUserTimeZoneBias(evt.DateStart.Date));
+					DateTime eventEnd = cdr.Adjust(evt.DateEnd, UserInformation.GetUserTimeZoneBias(evt.DateEnd.Date));
 
 					//All Day Event?
 					bool allDayEvent = evt.XMicrosoftCdoAllDayEvent || (eventStart.Date != eventEnd.Date && eventStart.TimeOfDay == TimeSpan.Zero && eventEnd.TimeOfDay == TimeSpan.Zero);
@@ -494,7 +496,7 @@ namespace RenbeRix.HelperClasses.Messages
 				if (!isMsgPlainText)
 				{
 					// this flag is no longer valid since we're only returning text
-					msgRaw = HtmlConverter.HtmlToPlainText(msgRaw, false);
+					msgRaw = HtmlConverter.HtmlToPlainText(msgRaw);
 				}
 
 				msgRaw = replyMessageIndicator + "<br />" + replyMessageIndicator +
@@ -560,10 +562,10 @@ namespace RenbeRix.HelperClasses.Messages
 				string d6 = "";
 				if (hasCcField)
 					d6 = String.Join(", ",
-										  EmailParser.GetEmailAddressesFromString(msg.cc, false).Select(p => p.Format).ToArray());
+										  EmailParser.GetEmailAddressesFromString(msg.cc).Select(p => p.Format).ToArray());
 
-				string d1 = String.Join(", ", EmailParser.GetEmailAddressesFromString(msg.to, false).Select(p => p.Format).ToArray());
-				string d4 = String.Join(", ", EmailParser.GetEmailAddressesFromString(msg.from, false).Select(p => p.Format).ToArray());
+				string d1 = String.Join(", ", EmailParser.GetEmailAddressesFromString(msg.to).Select(p => p.Format).ToArray());
+				string d4 = String.Join(", ", EmailParser.GetEmailAddressesFromString(msg.from).Select(p => p.Format).ToArray());
 				DateTime date = msg.internalDate.ToUniversalTime();
 				var adjustedDate = date.Add(UserInformation.GetUserTimeZoneBias(date));
 				sb.AppendFormat(POST_HEADER_FULL, replyMessageIndicator,

@@ -4,6 +4,7 @@ using System.Text;
 using Abderaware.Net.Mime;
 using System.Web;
 using RenbeRix.HelperClasses.Users;
+using HtmlConverter = EvbeDex.ZallaLio.MailStore.HtmlConverter;
 
 namespace RenbeRix.HelperClasses.Messages
 {
@@ -78,7 +79,7 @@ namespace RenbeRix.HelperClasses.Messages
                 Message outgoingMessage;
                 // The plain-text alternative is produced from the raw HTML before the attachment
                 // links below are rewritten.
-                string plainText = saveDraftParams.IsHtml ? EvbeDex.Web.HtmlConverter.HtmlToPlainText(saveDraftParams.Body, false) : saveDraftParams.Body;
+                string plainText = saveDraftParams.IsHtml ? HtmlConverter.HtmlToPlainText(saveDraftParams.Body) : saveDraftParams.Body;
 
                 foreach (AttachmentsHelper.AttachmentFileInfo info in saveDraftParams.Attachments)
                 {

@@ -1,5 +1,6 @@
 using EvbeDex.Common.Utilities;
 using EvbeDex.Common.Text;
+using EvbeDex.Common.XSS;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -104,7 +105,7 @@ namespace RenbeRix.HelperClasses.Misc
             var feeds = RemoteWrapper.GetRSSFeeds(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName);
             int rssTotalForDomain = 0;
             // Get set of current feeds.
-            foreach (var rfd in feeds.Feeds)
+            foreach (ZallaLio.RemoteInterface.DataClasses.RSSFeedData rfd in feeds.Feeds)
             {
                 var oldCount = GetCount(session, rfd.Name);
                 var newCount = GetRssCount(rfd);
@@ -123,7 +124,7 @@ namespace RenbeRix.HelperClasses.Misc
         /// </summary>
         /// <param name="rfd">Gets the RSS feed</param>
         /// <returns>The number of new RSS feed items</returns>
-        private static int GetRssCount(ZallaLio.Config.RSS.RSSFeedItem rfd)
+        private static int GetRssCount(ZallaLio.RemoteInterface.DataClasses.RSSFeedData rfd)
         {
             var returnValue = 0;
             var rss = HelperClasses.Users.UserCache.RSSFeed(rfd.UID, rfd.Data);

@@ -78,7 +78,7 @@ namespace RenbeRix.HelperClasses.Misc
 
 			// The domain's primary signature is used when users may not override it or the user
 			// chose MapToGlobal; if the domain has no primary signature guid, the result is "".
-			if (!domainSettings.AllowUsersToOverridePrimarySignature || userSettings.SignatureMapOption == SignatureMapOption.MapToGlobal)
+			if (!domainSettings.AllowUsersToOverridePrimarySignature || userSettings.SignatureMapOption == SignatureMapOption.UseDomainDefault)
 			{
 				if (domainSettings.PrimarySignatureGuid.HasValue())
 				{
@@ -97,9 +97,9 @@ namespace RenbeRix.HelperClasses.Misc
 				// anything; any other option ends in "".
 				switch (userSettings.SignatureMapOption)
 				{
-					case SignatureMapOption.NoSignature:
+					case SignatureMapOption.None:
 						return "";
-					case SignatureMapOption.SpecificSignature:
+					case SignatureMapOption.SignatureSpecified:
 						if (userSettings.SignatureGuid.HasValue())
 						{
 							var signatures = RemoteWrapper.GetUsersSignatures(Global.CurrentUser, Global.CurrentUser.EmailAddress).Where(s => s.guid.EqualsInvariant(userSettings.SignatureGuid)).ToArray();
@@ -143,17 +143,17 @@ namespace RenbeRix.HelperClasses.Misc
 					{
 						// Falls through to the domain mapping below, which gives "" when the
 						// domain has none.
-						case SignatureMapOption.MapToGlobal:
+						case SignatureMapOption.UseDomainDefault:
 							//just use global
 							break;
-						case SignatureMapOption.NoSignature:
+						case SignatureMapOption.None:
 							return "";
-						case SignatureMapOption.MapToPrimary:
+						case SignatureMapOption.UsePrimary:
 							// Mapping to primary re-reads settings and applies the primary rules,
 							// so the sending address inside becomes the user's primary address,
 							// not the alias.
 							return GetPrimarySignature();
-						case SignatureMapOption.SpecificSignature:
+						case SignatureMapOption.SignatureSpecified:
 							if (userSig.signatureGuid.HasValue())
 							{
 								var signature = RemoteWrapper.GetUsersSignature(Global.CurrentUser, Global.CurrentUser.EmailAddress, userSig.signatureGuid);
@@ -175,11 +175,11 @@ namespace RenbeRix.HelperClasses.Misc
 
 			switch (globalSig.mapOption)
 			{
-				case SignatureMapOption.NoSignature:
+				case SignatureMapOption.None:
 					return "";
-				case SignatureMapOption.MapToPrimary:
+				case SignatureMapOption.UsePrimary:
 					return GetPrimarySignature();
-				case SignatureMapOption.SpecificSignature:
+				case SignatureMapOption.SignatureSpecified:
 					if (globalSig.signatureGuid.HasValue())
 					{
 						var signature = RemoteWrapper.GetDomainSignature(Global.CurrentUser, Global.CurrentUser.Domain, globalSig.signatureGuid);
@@ -346,7 +346,7 @@ namespace RenbeRix.HelperClasses.Misc
 		/// signature is looked up among the user's own signatures, and a missing guid or no match
 		/// gives "".
 		/// </summary>
-		private static string GetSmtpAccountSignature(string smtpAccountGuid, ZallaLio.Config.SMTP.SmtpAccountConfig[] smtpAccounts, UserMailSettingsData userSettings)
+		private static string GetSmtpAccountSignature(string smtpAccountGuid, ZallaLio.Config.SmtpAccount.SmtpAccountConfig[] smtpAccounts, UserMailSettingsData userSettings)
 		{
 			var accounts = smtpAccounts.Where(s => s.guid.EqualsInvariant(smtpAccountGuid)).ToArray();
 			if (accounts.Length == 0)
@@ -355,11 +355,11 @@ namespace RenbeRix.HelperClasses.Misc
 			var smtpAccount = accounts[0];
 			switch (smtpAccount.signatureOption)
 			{
-				case SignatureMapOption.NoSignature:
+				case SignatureMapOption.None:
 					return "";
-				case SignatureMapOption.MapToPrimary:
+				case SignatureMapOption.UsePrimary:
 					return GetPrimarySignature();
-				case SignatureMapOption.SpecificSignature:
+				case SignatureMapOption.SignatureSpecified:
 					if (smtpAccount.signatureGuid.HasValue())
 					{
 						var signatures = RemoteWrapper.GetUsersSignatures(Global.CurrentUser, Global.CurrentUser.EmailAddress).Where(s => s.guid.EqualsInvariant(smtpAccount.signatureGuid)).ToArray();

@@ -35,7 +35,7 @@ namespace RenbeRix.HelperClasses.Misc
                 return cookie.Value;
             }
 
-            ZallaLio.Config.GlobalSettings.GlobalMailSettingsData gmSettings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
+            ZallaLio.Config.GlobalMailSettingsData gmSettings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
             // Users without a domain, such as system administrators, only ever see the server
             // default skin.
             if (string.IsNullOrEmpty(Global.CurrentUser.Domain))
@@ -128,7 +128,7 @@ namespace RenbeRix.HelperClasses.Misc
             // Starts from freshly constructed domain settings so that domain keys have a value to
             // read when the user has no domain or the lookup fails.
             ZallaLio.RemoteInterface.DataClasses.DomainSettingsData domain = new ZallaLio.RemoteInterface.DataClasses.DomainSettingsData();            
-            ZallaLio.Config.GlobalSettings.GlobalMailSettingsData gMailSettings = UserCache.GetGlobalMailSettings(Global.CurrentUser);
+            ZallaLio.Config.GlobalMailSettingsData gMailSettings = UserCache.GetGlobalMailSettings(Global.CurrentUser);
             // Global settings and the drive list are loaded before the empty requirement check, so
             // even nodes without requirements pay for these lookups.
             List<string> serverDrives = GetServerDrives(user);
@@ -196,7 +196,7 @@ namespace RenbeRix.HelperClasses.Misc
 
                         case "DECLUDE":
                             {
-                                ZallaLio.Config.GlobalSpamSettings spam = RemoteWrapper.GetGlobalSpamSettings(Global.CurrentUser);
+                                ZallaLio.RemoteInterface.DataClasses.SpamSettingsData spam = RemoteWrapper.GetGlobalSpamSettings(Global.CurrentUser);
                                 // Returns immediately, so any keys after this one in the list are
                                 // not evaluated.
                                 return spam.SpamCheckDeclude.Enabled;

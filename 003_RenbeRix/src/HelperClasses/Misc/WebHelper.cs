@@ -131,7 +131,7 @@ namespace RenbeRix.HelperClasses.Misc
             }
             catch
             {
-                result = ZallaLio.RemoteInterface.Sharing.SharingItem.Nothing;
+                result = ZallaLio.RemoteInterface.Sharing.SharingItem.Undefined;
                 return false;
             }
         }
@@ -245,9 +245,9 @@ namespace RenbeRix.HelperClasses.Misc
                         continue;
 
                     // && binds tighter than ||, so calendars always qualify and other types
-                    // qualify only without Write access. The break takes the first qualifying
+                    // qualify only without Full (write) access. The break takes the first qualifying
                     // share, not the highest.
-                    if (share.Access != ShareAccess.Write && shareType != SharingItem.Calendar || (shareType == SharingItem.Calendar))
+                    if (share.Access != ShareAccess.Full && shareType != SharingItem.Calendar || (shareType == SharingItem.Calendar))
                         if (shareAccess == null || shareAccess.Access < share.Access)
                         {
                             shareAccess = share;
@@ -265,7 +265,7 @@ namespace RenbeRix.HelperClasses.Misc
                 // if no share was found give him no access
                 if (shareAccess == null)
                 {
-                    return ShareAccess.NoAccess;
+                    return ShareAccess.None;
                 }
 
                 // Return the share's access
@@ -274,7 +274,7 @@ namespace RenbeRix.HelperClasses.Misc
             catch
             {
                 isDomainResource = false;
-                return ShareAccess.NoAccess;
+                return ShareAccess.None;
             }
         }
 
@@ -309,7 +309,7 @@ namespace RenbeRix.HelperClasses.Misc
             try
             {
                 isDomainResource = false;
-                access = ShareAccess.NoAccess;
+                access = ShareAccess.None;
 
                 UserData sharedUser = null;
                 try
@@ -321,7 +321,7 @@ namespace RenbeRix.HelperClasses.Misc
                 catch (Exception)
                 {
                     sharedUser = null;
-                    access = ShareAccess.NoAccess;
+                    access = ShareAccess.None;
                 }
 
                 if (sharedUser != null)
@@ -336,9 +336,9 @@ namespace RenbeRix.HelperClasses.Misc
                     // Mailing list moderators and domain admins get full control of the list's resource
                     if (sharingList != null)
                         if (sharingList.ModeratorAddress == Global.CurrentUser.UserName || Global.CurrentUser.SecurityFlags.IsDomainAdmin)
-                            access = ShareAccess.FullControl;
+                            access = ShareAccess.Full;
                         else
-                            access = ShareAccess.NoAccess;
+                            access = ShareAccess.None;
 
                     // See if we have access to the resource
                     foreach (ShareConnectorData sc in RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser))
@@ -359,7 +359,7 @@ namespace RenbeRix.HelperClasses.Misc
                     }
                 }
 
-                if (access == ShareAccess.NoAccess)
+                if (access == ShareAccess.None)
                 {
                     shared = false;
                     // This throw is caught below and rethrown as Sharing_ResourceUnavailable, so

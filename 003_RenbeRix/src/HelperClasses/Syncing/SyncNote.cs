@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using ZallaLio.Config.Calendaring;
-using ZallaLio.Config.Notes;
+using Note = ZallaLio.RemoteInterface.DataClasses.NoteData;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common;
 using System.Xml;

@@ -7,7 +7,8 @@ using System.Xml;
 using EvbeDex.Common;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
-using ZallaLio.Config.Tasks;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 using ZallaLio.Config;
 using System.IO;
 

@@ -1,8 +1,6 @@
 using System;
-using EvbeDex.Common.Globalization;
 using ZallaLio.RemoteInterface.DataClasses;
 using System.Web;
-using SMServices;
 
 namespace RenbeRix.HelperClasses.Users
 {

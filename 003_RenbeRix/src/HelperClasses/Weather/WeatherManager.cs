@@ -9,6 +9,8 @@ using RenbeRix.HelperClasses.Weather.weather.gov;
 
 namespace RenbeRix.HelperClasses.Weather
 {
+	using UserCache = RenbeRix.HelperClasses.Users.UserCache;
+
 	/// <summary>
 	/// Weather manager responsible for handling weather updates
 	/// </summary>

@@ -131,10 +131,10 @@ namespace RenbeRix.Mobile.HelperClasses
                     infoBase = (MobilePage.InfoBase)javaScriptSerializer.Deserialize(parameters, typeof(MobilePage.InfoBase));                    
                 }
 
-                var access = ShareAccess.NoAccess;
+                var access = ShareAccess.None;
                 string calID = (infoBase is EventInfo ? ((EventInfo)infoBase).CalID : "") ?? "";
                 access = WebHelper.GetAccessToShareWS(Global.CurrentUser, infoBase.ResourceOwner.Split('@')[0], itemType, calID);
-                if (access == ShareAccess.NoAccess || access == ShareAccess.Deny)
+                if (access == ShareAccess.None || access == ShareAccess.None)
                 {
                     result.Result = false;
                     return result;

@@ -5,6 +5,7 @@ using EvbeDex.Common.Utilities;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
 using ZallaLio.RemoteInterface.DataClasses;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.HelperClasses.Weather;

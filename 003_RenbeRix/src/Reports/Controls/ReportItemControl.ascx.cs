@@ -441,7 +441,7 @@ namespace RenbeRix.Reports.Controls
         {
             try
             {
-                TheReport.Target = ReportTarget.Web;
+                TheReport.Target = ReportTarget.WebDisplay;
                 List<ReportHelper.SerializableReportVars> allVars = ReportHelper.GetLastUsedReportVars(ParentReportID);
                 // Any earlier vars for this report item are dropped so the new entry added below
                 // replaces them.

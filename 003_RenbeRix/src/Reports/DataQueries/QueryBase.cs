@@ -24,9 +24,9 @@ namespace RenbeRix.Reports.DataQueries
                 case "daily": sData = StatisticData2Step.QuarterDay; break;
                 case "dayweek": sData = StatisticData2Step.QuarterDay; break;
                 case "weekly": sData = StatisticData2Step.HalfDay; break;
-                case "monthly": sData = StatisticData2Step.Day; break;
-                case "monthyear": sData = StatisticData2Step.Day; break;
-                case "quarterly": sData = StatisticData2Step.Week; break;
+                case "monthly": sData = StatisticData2Step.Daily; break;
+                case "monthyear": sData = StatisticData2Step.Daily; break;
+                case "quarterly": sData = StatisticData2Step.Weekly; break;
             }
             return sData;
         }

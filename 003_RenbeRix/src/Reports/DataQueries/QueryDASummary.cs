@@ -134,8 +134,90 @@ namespace RenbeRix.Reports.DataQueries
         /// </summary>
         public static System.Data.DataTable GetVirusesCount(ReportConsoleEventArgs e)
         {
-            var selections = new[] { ZallaLio.RemoteInterface.DataClasses.UserStatType.VirusesDetected };
+            var selections = new[] { ZallaLio.RemoteInterface.DataClasses.UserStatType.VirusesDiscovered };
             return GetDataTableByUser(e, selections);
+        }
+
+        /// <summary>
+        /// Gets the message traffic.
+        /// </summary>
+        /// <param name="e">The <see cref="EvbeDex.ReportEngine.ReportConsoleEventArgs"/> instance containing the event data.</param>
+        /// <returns></returns>
+        public static System.Data.DataTable GetMessageTraffic(ReportConsoleEventArgs e)
+        {
+            ZallaLio.RemoteInterface.DataClasses.UserStatType[] types = new ZallaLio.RemoteInterface.DataClasses.UserStatType[] { ZallaLio.RemoteInterface.DataClasses.UserStatType.SuspectedSpamsVirusesInSent, ZallaLio.RemoteInterface.DataClasses.UserStatType.QuarantinedIfSenderIsFriendSent,
+                                                        ZallaLio.RemoteInterface.DataClasses.UserStatType.InboundCanceled, ZallaLio.RemoteInterface.DataClasses.UserStatType.SuspectedSpamsVirusesOutSent };
+            return GetDataTableByUser(e, types);
+        }
+        /// <summary>
+        /// Gets the throttled msg con.
+        /// </summary>
+        /// <param name="e">The <see cref="EvbeDex.ReportEngine.ReportConsoleEventArgs"/> instance containing the event data.</param>
+        /// <returns></returns>
+        public static System.Data.DataTable GetThrottledMsgCon(ReportConsoleEventArgs e)
+        {
+            ZallaLio.RemoteInterface.DataClasses.UserStatType[] types = new ZallaLio.RemoteInterface.DataClasses.UserStatType[] { ZallaLio.RemoteInterface.DataClasses.UserStatType.MessageTransferDelayed, ZallaLio.RemoteInterface.DataClasses.UserStatType.MessageRecipientLimited, ZallaLio.RemoteInterface.DataClasses.UserStatType.MessageTransferRejected };
+            return GetDataTableByUser(e, types);
+        }
+        /// <summary>
+        /// Gets the throttle violations.
+        /// </summary>
+        /// <param name="e">The <see cref="EvbeDex.ReportEngine.ReportConsoleEventArgs"/> instance containing the event data.</param>
+        /// <returns></returns>
+        public static System.Data.DataTable GetThrottleViolations(ReportConsoleEventArgs e)
+        {
+            ZallaLio.RemoteInterface.DataClasses.UserStatType[] types = new ZallaLio.RemoteInterface.DataClasses.UserStatType[] { ZallaLio.RemoteInterface.DataClasses.UserStatType.SmtpMessagesInSizeExceeded, ZallaLio.RemoteInterface.DataClasses.UserStatType.SmtpMessagesOutRecipientMaximumProhibitedByUser, ZallaLio.RemoteInterface.DataClasses.UserStatType.SmtpMessagesOutRecipientMaximumProhibitedByPolicy };
+            return GetDataTableByUser(e, types);
+        }
+        /// <summary>
+        /// Gets the SMTP in errors.
+        /// </summary>
+        /// <param name="e">The <see cref="EvbeDex.ReportEngine.ReportConsoleEventArgs"/> instance containing the event data.</param>
+        /// <returns></returns>
+        public static System.Data.DataTable GetSMTPInErrors(ReportConsoleEventArgs e)
+        {
+            ZallaLio.RemoteInterface.DataClasses.UserStatType[] types = new ZallaLio.RemoteInterface.DataClasses.UserStatType[] { ZallaLio.RemoteInterface.DataClasses.UserStatType.SmtpMessagesInSenderNotAcallowed, ZallaLio.RemoteInterface.DataClasses.UserStatType.SmtpMessagesInRecipientNotVerified, ZallaLio.RemoteInterface.DataClasses.UserStatType.SmtpMessagesInSizeExceeded };
+            return GetDataTableByUser(e, types);
+        }
+        /// <summary>
+        /// Gets the POP errors.
+        /// </summary>
+        /// <param name="e">The <see cref="EvbeDex.ReportEngine.ReportConsoleEventArgs"/> instance containing the event data.</param>
+        /// <returns></returns>
+        public static System.Data.DataTable GetPOPErrors(ReportConsoleEventArgs e)
+        {
+            ZallaLio.RemoteInterface.DataClasses.UserStatType[] types = new ZallaLio.RemoteInterface.DataClasses.UserStatType[] { ZallaLio.RemoteInterface.DataClasses.UserStatType.PopConnectionsInvalidLoginCount, ZallaLio.RemoteInterface.DataClasses.UserStatType.PopConnectionsUserLocked, ZallaLio.RemoteInterface.DataClasses.UserStatType.PopConnectionsInvalidIp };
+            return GetDataTableByUser(e, types);
+        }
+        /// <summary>
+        /// Gets the IMAP errors.
+        /// </summary>
+        /// <param name="e">The <see cref="EvbeDex.ReportEngine.ReportConsoleEventArgs"/> instance containing the event data.</param>
+        /// <returns></returns>
+        public static System.Data.DataTable GetIMAPErrors(ReportConsoleEventArgs e)
+        {
+            ZallaLio.RemoteInterface.DataClasses.UserStatType[] types = new ZallaLio.RemoteInterface.DataClasses.UserStatType[] { ZallaLio.RemoteInterface.DataClasses.UserStatType.ImapConnectionsInvalidLoginCount, ZallaLio.RemoteInterface.DataClasses.UserStatType.ImapConnectionsUserLocked, ZallaLio.RemoteInterface.DataClasses.UserStatType.ImapConnectionsInvalidIp };
+            return GetDataTableByUser(e, types);
+        }
+        /// <summary>
+        /// Gets the inc spam.
+        /// </summary>
+        /// <param name="e">The <see cref="EvbeDex.ReportEngine.ReportConsoleEventArgs"/> instance containing the event data.</param>
+        /// <returns></returns>
+        public static System.Data.DataTable GetIncSpam(ReportConsoleEventArgs e)
+        {
+            ZallaLio.RemoteInterface.DataClasses.UserStatType[] types = new ZallaLio.RemoteInterface.DataClasses.UserStatType[] { ZallaLio.RemoteInterface.DataClasses.UserStatType.TotalSpamAttacks, ZallaLio.RemoteInterface.DataClasses.UserStatType.TotalVirusAttacks, ZallaLio.RemoteInterface.DataClasses.UserStatType.CustomFilterMessagesBlocked, ZallaLio.RemoteInterface.DataClasses.UserStatType.InboundCanceled };
+            return GetDataTableByUser(e, types);
+        }
+        /// <summary>
+        /// Gets the grey list.
+        /// </summary>
+        /// <param name="e">The <see cref="EvbeDex.ReportEngine.ReportConsoleEventArgs"/> instance containing the event data.</param>
+        /// <returns></returns>
+        public static System.Data.DataTable GetGreyList(ReportConsoleEventArgs e)
+        {
+            ZallaLio.RemoteInterface.DataClasses.UserStatType[] types = new ZallaLio.RemoteInterface.DataClasses.UserStatType[] { ZallaLio.RemoteInterface.DataClasses.UserStatType.ProbationalMessagesSentSenderOriginal, ZallaLio.RemoteInterface.DataClasses.UserStatType.ProbationalMessageSentSenderRetry, ZallaLio.RemoteInterface.DataClasses.UserStatType.ProbationalMessagesRejected  };
+            return GetDataTableByUser(e, types);
         }
 
         /// <summary>

@@ -12,44 +12,44 @@ namespace RenbeRix.Reports.DataQueries {
             return GetDataTableForDomain(e, tmp); ;
         }
         public static DataTable GetSMTPInUsage(ReportConsoleEventArgs e) {
-            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.IncommingSMTPCount, DomainStatType.IncommingSMTPVolume };
+            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.SmtpIn_NewConnections, DomainStatType.SmtpIn_Bandwidth };
             return GetDataTableForDomain(e, tmp);
         }
         public static DataTable GetSMTPOutUsage(ReportConsoleEventArgs e) {
-            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.OutgoingSMTPConnectionCount, DomainStatType.OutgoingSMTPConnectionVolume };
+            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.SmtpOut_NewConnections, DomainStatType.SmtpOut_Bandwidth };
             return GetDataTableForDomain(e, tmp);
         }
         public static DataTable GetPOPUsage(ReportConsoleEventArgs e) {
-            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.POPAccessCount, DomainStatType.POPAccessVolume };
+            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.Pop_NewConnections, DomainStatType.Pop_Bandwidth };
             return GetDataTableForDomain(e, tmp);
         }
         public static DataTable GetIMAPUsage(ReportConsoleEventArgs e) {
-            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.IMAPConnectionCount, DomainStatType.IMAPConnectionVolume };
+            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.Imap_NewConnections, DomainStatType.Imap_Bandwidth };
             return GetDataTableForDomain(e, tmp);
         }
         public static DataTable GetSMTPOutCon(ReportConsoleEventArgs e) {
-            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.OutgoingSMTPConnectionVolume, DomainStatType.SMTPErrors };
+            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.SmtpOut_Bandwidth, DomainStatType.SmtpOut_FailedConnections };
             return GetDataTableForDomain(e, tmp);
         }
         public static DataTable GetOutSpamCounts(ReportConsoleEventArgs e) {
-            DomainStatType[] tmp = new DomainStatType[1] { DomainStatType.SpamOutgoingBlockedCount };
+            DomainStatType[] tmp = new DomainStatType[1] { DomainStatType.SpamOut_Blocked };
             return GetDataTableForDomain(e, tmp);
         }
         public static DataTable GetOutSpamPerc(ReportConsoleEventArgs e) {
-            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.MessagesProcessed, DomainStatType.SpamOutgoingBlockedCount };
+            DomainStatType[] tmp = new DomainStatType[2] { DomainStatType.MessagesOut, DomainStatType.SpamOut_Blocked };
             DomainStatDataResult stats = GetStatisticResultForDomain(e, tmp);
             List<double> vals = new List<double>();
             int messagesProcTmp = 0;
             for (int i = 0; i < stats.Results.Length; i++) {
                 for (int j = 0; j < stats.Results[i].Values.Length; j++) {
-                    // Results are read in order, so the MessagesProcessed series must come before
-                    // SpamOutgoingBlockedCount for the divisor to be set when percentages are
+                    // Results are read in order, so the MessagesOut series must come before
+                    // SpamOut_Blocked for the divisor to be set when percentages are
                     // computed.
-                    if (stats.Results[i].StatType == DomainStatType.MessagesProcessed) {
+                    if (stats.Results[i].StatType == DomainStatType.MessagesOut) {
                         messagesProcTmp = stats.Results[i].Values[j];
                     }
                     //now use it for our calculation
-                    if (stats.Results[i].StatType == DomainStatType.SpamOutgoingBlockedCount) {
+                    if (stats.Results[i].StatType == DomainStatType.SpamOut_Blocked) {
                         // Percentage blocked is blocked / processed * 100. For example, 5 blocked
                         // of 200 processed gives 2.5. A zero divisor yields 0 instead of dividing
                         // by zero.
@@ -62,9 +62,64 @@ namespace RenbeRix.Reports.DataQueries {
             return GetDataTableForDomain(e, stats, vals2);
         }
         public static DataTable GetVirusesCount(ReportConsoleEventArgs e) {
-            DomainStatType[] tmp = new DomainStatType[1] { DomainStatType.VirusesBlockedCount };
+            DomainStatType[] tmp = new DomainStatType[1] { DomainStatType.VirusCount };
             return GetDataTableForDomain(e, tmp);
         }
+        public static DataTable GetMessageTraffic(ReportConsoleEventArgs e)
+        {
+            return GetDataTableForDomain(e, new[] { DomainStatType.MessagesIn, DomainStatType.MessagesOut });
+        }
+        public static DataTable GetThrottledMsgCon(ReportConsoleEventArgs e)
+        {
+            return GetDataTableForDomain(e, new[] { DomainStatType.ThrottledMessages_MessagesSent, DomainStatType.ThrottledMessages_SmtpOutBandwidth, DomainStatType.ThrottledConnections_BouncesReceived });
+        }
+        public static DataTable GetThrottleViolations(ReportConsoleEventArgs e)
+        {
+            return GetDataTableForDomain(e, new[] { DomainStatType.ThrottleViolations_MessagesSent, DomainStatType.ThrottleViolations_SmtpOutBandwidth, DomainStatType.ThrottleViolations_BouncesReceived });
+        }
+        public static DataTable GetIncSpamCounts(ReportConsoleEventArgs e)
+        {
+            return GetDataTableForDomain(e, new[] { DomainStatType.SpamIn_Low, DomainStatType.SpamIn_Medium, DomainStatType.SpamIn_High, DomainStatType.MessagesIn });
+        }
+        /// <summary>
+        /// Each spam level as a percentage of the messages in for the same period, and their sum,
+        /// in the LowSpamPerc, MedSpamPerc, HighSpamPerc and TotalSpamPerc columns.
+        /// </summary>
+        public static DataTable GetIncSpamPerc(ReportConsoleEventArgs e) {
+            DomainStatType[] tmp = new DomainStatType[4] { DomainStatType.MessagesIn, DomainStatType.SpamIn_Low, DomainStatType.SpamIn_Medium, DomainStatType.SpamIn_High };
+            DomainStatDataResult stats = GetStatisticResultForDomain(e, tmp);
+            Dictionary<DomainStatType, List<double>> perc = new Dictionary<DomainStatType, List<double>>();
+            int messagesInTmp = 0;
+            for (int i = 0; i < stats.Results.Length; i++) {
+                for (int j = 0; j < stats.Results[i].Values.Length; j++) {
+                    // As in GetOutSpamPerc, the MessagesIn series must come first to set the divisor.
+                    if (stats.Results[i].StatType == DomainStatType.MessagesIn) {
+                        messagesInTmp = stats.Results[i].Values[j];
+                        continue;
+                    }
+                    if (!perc.ContainsKey(stats.Results[i].StatType))
+                        perc[stats.Results[i].StatType] = new List<double>();
+                    perc[stats.Results[i].StatType].Add(messagesInTmp != 0 ? (((double)(stats.Results[i].Values[j]) / messagesInTmp) * 100) : 0);
+                }
+            }
+            List<double> low = perc.ContainsKey(DomainStatType.SpamIn_Low) ? perc[DomainStatType.SpamIn_Low] : new List<double>();
+            List<double> med = perc.ContainsKey(DomainStatType.SpamIn_Medium) ? perc[DomainStatType.SpamIn_Medium] : new List<double>();
+            List<double> high = perc.ContainsKey(DomainStatType.SpamIn_High) ? perc[DomainStatType.SpamIn_High] : new List<double>();
+            List<double> total = new List<double>();
+            for (int i = 0; i < low.Count && i < med.Count && i < high.Count; i++)
+                total.Add(low[i] + med[i] + high[i]);
+            Dictionary<string, List<double>> vals2 = new Dictionary<string, List<double>>();
+            vals2.Add("LowSpamPerc", low);
+            vals2.Add("MedSpamPerc", med);
+            vals2.Add("HighSpamPerc", high);
+            vals2.Add("TotalSpamPerc", total);
+            return GetDataTableForDomain(e, stats, vals2);
+        }
+        public static DataTable GetGreyListing(ReportConsoleEventArgs e)
+        {
+            return GetDataTableForDomain(e, new[] { DomainStatType.GreyListing_Blocked, DomainStatType.GreyListing_Passed, DomainStatType.GreyListing_Total });
+        }
+
 
         #region Private Methods
         private static DomainStatData[] GetStatisticsForDomain(ReportConsoleEventArgs e, DomainStatType[] types) {

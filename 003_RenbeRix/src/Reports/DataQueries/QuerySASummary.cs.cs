@@ -92,6 +92,55 @@ namespace RenbeRix.Reports.DataQueries
 
             return GetDataTableByDomain(e, types);
         }
+        public static DataTable GetMessageTraffic(ReportConsoleEventArgs e)
+        {
+            DomainStatType[] dTypes = { DomainStatType.MessagesReceived, DomainStatType.MessagesSent, DomainStatType.MessagesFiltered, DomainStatType.OutgoingBlocked };
+            DataTable tempTable = GetDataTableByDomain(e, dTypes);
+            return tempTable;
+        }
+        public static DataTable GetThrottledMsgCon(ReportConsoleEventArgs e)
+        {
+            DomainStatType[] dTypes = { DomainStatType.SpamThrottleAttempts, DomainStatType.SpamThrottleViolations, DomainStatType.SpamThrottleConnections };
+            DataTable tempTable = GetDataTableByDomain(e, dTypes);
+            return tempTable;
+        }
+        public static DataTable GetThrottleViolations(ReportConsoleEventArgs e)
+        {
+            DomainStatType[] dTypes = { DomainStatType.EmailThrottleMsgViolations, DomainStatType.EmailThrottleRcptViolations, DomainStatType.EmailThrottleBytesViolations };
+            DataTable tempTable = GetDataTableByDomain(e, dTypes);
+            return tempTable;
+        }
+        public static DataTable GetSMTPInErrors(ReportConsoleEventArgs e)
+        {
+            DomainStatType[] dTypes = { DomainStatType.SMTPInInvalidLogins, DomainStatType.SMTPInProtocolErrors, DomainStatType.SMTPInRejects };
+            DataTable tempTable = GetDataTableByDomain(e, dTypes);
+            return tempTable;
+        }
+        public static DataTable GetPOPErrors(ReportConsoleEventArgs e)
+        {
+            DomainStatType[] dTypes = { DomainStatType.POPInvalidLogins, DomainStatType.POPProtocolErrors, DomainStatType.POPSocketErrors };
+            DataTable tempTable = GetDataTableByDomain(e, dTypes);
+            return tempTable;
+        }
+        public static DataTable GetIMAPErrors(ReportConsoleEventArgs e)
+        {
+            DomainStatType[] dTypes = { DomainStatType.IMAPInvalidLogins, DomainStatType.IMAPProtocolErrors, DomainStatType.IMAPSocketErrors };
+            DataTable tempTable = GetDataTableByDomain(e, dTypes);
+            return tempTable;
+        }
+        public static DataTable GetIncSpam(ReportConsoleEventArgs e)
+        {
+            DomainStatType[] dTypes = { DomainStatType.IncomingMessages, DomainStatType.IncomingBlocked, DomainStatType.IncomingRejected, DomainStatType.MessagesFiltered };
+            DataTable tempTable = GetDataTableByDomain(e, dTypes);
+            return tempTable;
+        }
+        public static DataTable GetGreyListing(ReportConsoleEventArgs e)
+        {
+            DomainStatType[] dTypes = { DomainStatType.GreyListingBlocked, DomainStatType.GreyListingSuppressed, DomainStatType.GreyListingWhiteListed };
+            DataTable tempTable = GetDataTableByDomain(e, dTypes);
+            return tempTable;
+        }
+
 
         protected static DomainStatResult[] GetStatisticsByDomain(ReportConsoleEventArgs e, DomainStatType[] types)
         {

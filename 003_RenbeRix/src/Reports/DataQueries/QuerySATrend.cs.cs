@@ -1,5 +1,5 @@
 using ZallaLio.Common.Helpers;
-using ZallaLio.Config.Statistics;
+using ServerStatisticsDataType = ZallaLio.RemoteInterface.DataClasses.StatisticData2Type;
 using ZallaLio.RemoteInterface.DataClasses;
 using System;
 using System.Collections.Generic;
@@ -16,6 +16,253 @@ namespace RenbeRix.Reports.DataQueries
     /// </summary>
     public class QuerySATrend : QueryBase
     {
+        /// <summary>
+        /// Seven types are requested, so a table that already has rows needs eight columns: the
+        /// label plus one per type.
+        /// </summary>
+        public static DataTable GetServerStatus(ReportConsoleEventArgs e)
+        {
+            var types = new[]
+                            {
+                                ServerStatisticsDataType.ConnectionsTotal,
+                                ServerStatisticsDataType.ConnectionsIMAP,
+                                ServerStatisticsDataType.ConnectionsIMAPSecure,
+                                ServerStatisticsDataType.ConnectionsPOPSecure,
+                                ServerStatisticsDataType.ConnectionsPOP,
+                                ServerStatisticsDataType.ConnectionsSMTP,
+                                ServerStatisticsDataType.ConnectionsHTTP
+                            };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetMessageTraffic(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                    new[]
+                        {
+                            ServerStatisticsDataType.MessagesAccepted, ServerStatisticsDataType.MessagesSent,
+                            ServerStatisticsDataType.MessagesDelivered, ServerStatisticsDataType.MessagesBlocked
+                        };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetThrottledMsgCon(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                 new[]
+                        {
+                            ServerStatisticsDataType.ThrottledMessagesSentSMTP,
+                            ServerStatisticsDataType.ThrottledConnectionsViolatedSMTP,
+                            ServerStatisticsDataType.ThrottledMessagesViolationSMTP
+                        };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetThrottleViolations(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                new[]
+                        {
+                            ServerStatisticsDataType.ThrottleViolationsDomain, ServerStatisticsDataType.ThrottleViolationsIP,
+                            ServerStatisticsDataType.ThrottleViolationsUser
+                        };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetPriorityTraffic(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                new[]
+                    {
+                        ServerStatisticsDataType.Priority0CONN, ServerStatisticsDataType.Priority1CONN,
+                        ServerStatisticsDataType.Priority2CONN, ServerStatisticsDataType.Priority3CONN,
+                        ServerStatisticsDataType.Priority4CONN, ServerStatisticsDataType.Priority5CONN,
+                        ServerStatisticsDataType.Priority6CONN, ServerStatisticsDataType.Priority7CONN,
+                        ServerStatisticsDataType.Priority8CONN, ServerStatisticsDataType.PriorityUserCONN
+                    };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetPriorityBandwidth(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                new[]
+                    {
+                        ServerStatisticsDataType.Priority0BCONN, ServerStatisticsDataType.Priority1BCONN,
+                        ServerStatisticsDataType.Priority2BCONN, ServerStatisticsDataType.Priority3BCONN,
+                        ServerStatisticsDataType.Priority4BCONN, ServerStatisticsDataType.Priority5BCONN,
+                        ServerStatisticsDataType.Priority6BCONN, ServerStatisticsDataType.Priority7BCONN,
+                        ServerStatisticsDataType.Priority8BCONN, ServerStatisticsDataType.PriorityUserBCONN
+                    };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetSMTPInUsage(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                new[]
+                        {
+                            ServerStatisticsDataType.IncomingConnections, ServerStatisticsDataType.IncomingSessions,
+                            ServerStatisticsDataType.IncomingSessionsActiveMax, ServerStatisticsDataType.IncomingSessionsMax
+                        };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetSMTPInErrors(ReportConsoleEventArgs e)
+        {
+            var types =
+                new[]
+                    {
+                        ServerStatisticsDataType.IncomingSessionsMax, ServerStatisticsDataType.ConnectionsRejectedPerSecondInbound,
+                        ServerStatisticsDataType.NumberOfProcessingErrors
+                    };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetSMTPOutUsage(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                new[]
+                    {
+                        ServerStatisticsDataType.OutgoingSessions, ServerStatisticsDataType.OutgoingSessionsActiveMax,
+                        ServerStatisticsDataType.OutgoingSessionsMax
+                    };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetPOPUsage(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                new[]
+                    {
+                        ServerStatisticsDataType.POPConnections, ServerStatisticsDataType.POPSessions,
+                        ServerStatisticsDataType.POPSessionsActiveMax, ServerStatisticsDataType.POPSessionsMax
+                    };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetPOPErrors(ReportConsoleEventArgs e)
+        {
+            var types = new[] { ServerStatisticsDataType.POPSessionsMax, ServerStatisticsDataType.POPConnectionsRejected, ServerStatisticsDataType.POPProcessingErrors };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetIMAPUsage(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                new[]
+                    {
+                        ServerStatisticsDataType.IMAPConnections, ServerStatisticsDataType.IMAPSessions,
+                        ServerStatisticsDataType.IMAPSessionsActiveMax, ServerStatisticsDataType.IMAPSessionsMax
+                    };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetIMAPErrors(ReportConsoleEventArgs e)
+        {
+            var types = new[] { ServerStatisticsDataType.IMAPSessionsMax, ServerStatisticsDataType.IMAPConnectionsRejected, ServerStatisticsDataType.IMAPProcessingErrors };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetSpamAssassin(ReportConsoleEventArgs e)
+        {
+            var types =
+                      new[]
+                        {
+                            ServerStatisticsDataType.SpamAssassinTime, ServerStatisticsDataType.SpamAssassinHitRate,
+                            ServerStatisticsDataType.SpamAssassinTotalTime
+                        };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetSMTPOutCon(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                      new[]
+                        {
+                            ServerStatisticsDataType.OutgoingSessionsActiveMax, ServerStatisticsDataType.OutgoingSessionsMax,
+                            ServerStatisticsDataType.OutgoingSessionAttempts
+                        };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetClamAV(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                      new[]
+                        {
+                            ServerStatisticsDataType.ClamAVTime, ServerStatisticsDataType.ClamAVHitRate,
+                            ServerStatisticsDataType.ClamAVTotalTime
+                        };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetIncSpamCounts(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                      new[]
+                        {
+                            ServerStatisticsDataType.SpamAssassinScoreLow,
+                            ServerStatisticsDataType.SpamAssassinScoreMedium,
+                            ServerStatisticsDataType.SpamAssassinScoreHigh,
+                            ServerStatisticsDataType.MessagesDelivered
+                        };
+            return GetDataTableForSystem(e, types);
+        }
+        /// <summary>
+        /// Fills low, medium, high and total spam ratio columns. Values are fractions, not
+        /// multiplied by 100: 5 spam out of 200 gives 0.025.
+        /// </summary>
+        public static DataTable GetIncSpamPerc(ReportConsoleEventArgs e)
+        {
+            var types =
+                      new[]
+                        {
+                            ServerStatisticsDataType.MessagesAccepted, ServerStatisticsDataType.SpamAssassinScoreLow,
+                            ServerStatisticsDataType.SpamAssassinScoreMedium, ServerStatisticsDataType.SpamAssassinScoreHigh
+                        };
+            StatisticDataResult stats = GetStatisticResultForSystem(e, types);
+            var lowSpamTot = new List<double>();
+            var medSpamTot = new List<double>();
+            var hiSpamTot = new List<double>();
+            var totSpamTot = new List<double>();
+            int msgAccTot = 0;
+            for (int i = 0; i < stats.Results.Length; i++)
+            {
+                for (int counter = 0; counter < stats.Results[i].Values.Length; counter++)
+                {
+                    // msgAccTot changes only while the MessagesAccepted series is walked. Each
+                    // spam value is divided by whatever it holds at that moment, so the order of
+                    // the returned series affects the divisor.
+                    if (stats.Results[i].DataType == ServerStatisticsDataType.MessagesAccepted)
+                        msgAccTot = stats.Results[i].Values[counter];
+                    if (stats.Results[i].DataType == ServerStatisticsDataType.SpamAssassinScoreLow)
+                        lowSpamTot.Add(msgAccTot != 0 ? (double)stats.Results[i].Values[counter] / msgAccTot : 0);
+                    if (stats.Results[i].DataType == ServerStatisticsDataType.SpamAssassinScoreMedium)
+                        medSpamTot.Add(msgAccTot != 0 ? (double)stats.Results[i].Values[counter] / msgAccTot : 0);
+                    if (stats.Results[i].DataType == ServerStatisticsDataType.SpamAssassinScoreHigh)
+                        hiSpamTot.Add(msgAccTot != 0 ? (double)stats.Results[i].Values[counter] / msgAccTot : 0);
+                }
+            }
+            // The medium and high lists are indexed by the low list's positions, so all three must
+            // have the same length or this throws.
+            for (int i = 0; i < lowSpamTot.Count; i++)
+                totSpamTot.Add(lowSpamTot[i] + medSpamTot[i] + hiSpamTot[i]);
+
+            // These keys are used directly as column names when writing, so they must match
+            // columns in e.DataTbl.
+            var percentageResultsToUse = new Dictionary<string, List<double>>();
+            percentageResultsToUse.Add("LowSpamPerc", lowSpamTot);
+            percentageResultsToUse.Add("MedSpamPerc", medSpamTot);
+            percentageResultsToUse.Add("HighSpamPerc", hiSpamTot);
+            percentageResultsToUse.Add("TotalSpamPerc", totSpamTot);
+            return GetDataTableForSystem(e, stats, percentageResultsToUse);
+        }
+        public static DataTable GetGreyListing(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                      new[]
+                        {
+                            ServerStatisticsDataType.GreylistingDelayed, ServerStatisticsDataType.GreylistingPassed,
+                            ServerStatisticsDataType.GreylistingSaved
+                        };
+            return GetDataTableForSystem(e, types);
+        }
+        public static DataTable GetIDS(ReportConsoleEventArgs e)
+        {
+            ServerStatisticsDataType[] types =
+                      new[]
+                        {
+                            ServerStatisticsDataType.IDSHits, ServerStatisticsDataType.IDSMessagesBlocked,
+                            ServerStatisticsDataType.IDSRulesTriggered
+                        };
+            return GetDataTableForSystem(e, types);
+        }
+
         /// <summary>
         /// Maps a drive letter to its two disk-usage types, primary first and message directory
         /// second; column order in the report follows this array order.
@@ -57,6 +304,26 @@ namespace RenbeRix.Reports.DataQueries
             var defs = DiskStatDefinitions.GetValueOrDefault(char.ToUpperInvariant(driveLetter));
 
             return GetDataTableForSystem(e, defs);
+        }
+
+        public static DataTable GetCommtouchAntispamStats(ReportConsoleEventArgs e)
+        {
+            var types = new[]
+                             {
+                                 ServerStatisticsDataType.CommtouchAntispamScanAttempts,
+                                 ServerStatisticsDataType.CommtouchAntispamScanFailure
+                             };
+            return GetDataTableForSystem(e, types);
+        }
+
+        public static DataTable GetCommtouchAntivirusStats(ReportConsoleEventArgs e)
+        {
+            var types = new[]
+                             {
+                                 ServerStatisticsDataType.CommtouchAntivirusScanAttempts,
+                                 ServerStatisticsDataType.CommtouchAntivirusScanFailure
+                             };
+            return GetDataTableForSystem(e, types);
         }
 
         public static DataTable GetMessageSnifferAntispamStats(ReportConsoleEventArgs e)
@@ -162,8 +429,8 @@ namespace RenbeRix.Reports.DataQueries
         {
             var types = new[]
                             {
-                                ServerStatisticsDataType.MessagesSmtpInWhitelisted,
-                                ServerStatisticsDataType.MessagesSmtpInBlacklisted,
+                                ServerStatisticsDataType.MessagesWhitelisted,
+                                ServerStatisticsDataType.MessagesBlacklisted,
                             };
 
             return GetDataTableForSystem(e, types);

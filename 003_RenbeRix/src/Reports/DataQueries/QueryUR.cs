@@ -29,7 +29,7 @@ namespace RenbeRix.Reports.DataQueries
 			// Rows are cleared first because the same table instance is reused between requests;
 			// without this the folder rows would be appended to the old ones.
 			e.DataTbl.Rows.Clear();
-			foreach(ZallaLio.Config.Folder folder in HelperClasses.RemoteWrapper.ListFolders(Global.CurrentUser, e.ImpUserEmail))
+			foreach(Folder folder in HelperClasses.RemoteWrapper.ListFolders(Global.CurrentUser, e.ImpUserEmail))
             {
                 DataRow currentRow = e.DataTbl.NewRow();
 				currentRow["Folder"] = folder.IsTranslatableAutomaticFolder ? ReportingEngine.Translate(folder.FolderResourceID) : FolderNameTranslater.UnTranslate(folder.Name);
@@ -85,6 +85,87 @@ namespace RenbeRix.Reports.DataQueries
 			return e.DataTbl;
 		}
 
+	/// <summary>
+	/// Get Message Traffic
+	/// </summary>
+	/// <param name="e"></param>
+	/// <returns></returns>
+	public static DataTable GetMessageTraffic(ReportConsoleEventArgs e)
+	{
+		UserStatType[] statResults = { UserStatType.Aggregated, UserStatType.DomainMailIn, UserStatType.EmailForwarded, UserStatType.OutgoingSpam };
+		return GetDataTableForUser(e, statResults);
+	}
+	/// <summary>
+	/// Get Throttled Message connections
+	/// </summary>
+	/// <param name="e"></param>
+	/// <returns></returns>
+	public static DataTable GetThrottledMsgCon(ReportConsoleEventArgs e)
+	{
+		UserStatType[] statResults = new UserStatType[] { UserStatType.ThrottledTooManyNewConnectionsFrom, UserStatType.ThrottledTooManyNewMsgsPerUser, UserStatType.ThrottledTooManyNewTotalMsgsPerUser };
+		return GetDataTableForUser(e, statResults);
+	}
+	/// <summary>
+	/// Get Throttled limit violations
+	/// </summary>
+	/// <param name="e"></param>
+	/// <returns></returns>
+	public static DataTable GetThrottleViolations(ReportConsoleEventArgs e)
+	{
+		UserStatType[] statResults = new UserStatType[] { UserStatType.ThrottledMaxMsgSizeExceeded, UserStatType.ThrottledOverMaxNewConnectionsFrom, UserStatType.ThrottledOverMaxNewMsgsPerUser };
+		return GetDataTableForUser(e, statResults);
+	}
+	/// <summary>
+	/// Get SMTP In Errors
+	/// </summary>
+	/// <param name="e"></param>
+	/// <returns></returns>
+	public static DataTable GetSMTPInErrors(ReportConsoleEventArgs e)
+	{
+		UserStatType[] statResults = new UserStatType[] { UserStatType.SmtpIncomingBadMessage, UserStatType.SmtpIncomingException, UserStatType.SmtpIncomingException2 };
+		return GetDataTableForUser(e, statResults);
+	}
+	/// <summary>
+	/// Get POP Errors
+	/// </summary>
+	/// <param name="e"></param>
+	/// <returns></returns>
+	public static DataTable GetPOPErrors(ReportConsoleEventArgs e)
+	{
+		UserStatType[] statResults = new UserStatType[] { UserStatType.PopBadUsernamePassword, UserStatType.PopException, UserStatType.PopException2 };
+		return GetDataTableForUser(e, statResults);
+	}
+	/// <summary>
+	/// Get IMAP Errors
+	/// </summary>
+	/// <param name="e"></param>
+	/// <returns></returns>
+	public static DataTable GetIMAPErrors(ReportConsoleEventArgs e)
+	{
+		UserStatType[] statResults = new UserStatType[] { UserStatType.ImapBadCommand, UserStatType.ImapBadUsernamePassword, UserStatType.ImapException };
+		return GetDataTableForUser(e, statResults);
+	}
+	/// <summary>
+	/// Get Containing Spam Header messages
+	/// </summary>
+	/// <param name="e"></param>
+	/// <returns></returns>
+	public static DataTable GetIncSpam(ReportConsoleEventArgs e)
+	{
+		UserStatType[] statResults = new UserStatType[] { UserStatType.SpamDeleted, UserStatType.SpamJunk, UserStatType.SpamSubject, UserStatType.EmailForwarded };
+		return GetDataTableForUser(e, statResults);
+	}
+	/// <summary>
+	/// Get GraayListing
+	/// </summary>
+	/// <param name="e"></param>
+	/// <returns></returns>
+	public static DataTable GetGreyListing(ReportConsoleEventArgs e)
+	{
+		UserStatType[] statResults = new UserStatType[] { UserStatType.Grey, UserStatType.GreyRecorded, UserStatType.GreyExpired };
+		return GetDataTableForUser(e, statResults);
+	}
+
 		/// <summary>
 		/// Builds the data table for file storage disk usage. Goes through all subfolders recursively.
 		/// </summary>
@@ -135,7 +216,7 @@ namespace RenbeRix.Reports.DataQueries
 		/// <returns>Datatable of the result</returns>
 		public static DataTable GetMessageData(ReportConsoleEventArgs e)
 		{
-			UserStatType[] types = { UserStatType.EmailReceived, UserStatType.EmailSent };
+			UserStatType[] types = { UserStatType.MessagesReceived, UserStatType.MessagesSent };
 
 			return GetDataTableForUser(e, types);
 		}
@@ -207,7 +288,7 @@ namespace RenbeRix.Reports.DataQueries
 		/// <returns>Datatable of the result</returns>
 		public static DataTable GetTrustedSenders(ReportConsoleEventArgs e)
 		{
-			UserStatType[] types = { UserStatType.TrustedSenders };
+			UserStatType[] types = { UserStatType.TrustedSendersCount };
 
 			return GetDataTableForUser(e, types);
 		}
@@ -219,7 +300,7 @@ namespace RenbeRix.Reports.DataQueries
 		/// <returns>Datatable of the result</returns>
 		public static DataTable GetOutSpam(ReportConsoleEventArgs e)
 		{
-			UserStatType[] types = { UserStatType.OutSpam };
+			UserStatType[] types = { UserStatType.OutgoingSpam };
 
 			return GetDataTableForUser(e, types);
 		}

@@ -9,6 +9,7 @@ using EvbeDex.DNS;
 using System.Linq;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config.Security;
+using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
 
 namespace RenbeRix.Reports.DataQueries
 {
@@ -158,11 +159,11 @@ namespace RenbeRix.Reports.DataQueries
 
                             try
                             {
-                                // Only the SmtpIn access list is checked, and the address must
+                                // Only the SMTP access list is checked, and the address must
                                 // match exactly. If retrieval fails, the row is shown without the
                                 // Blacklist marker.
                                 var ip =
-                                    HelperClasses.RemoteWrapper.GetIpAccess(Global.CurrentAdmin, ServiceType.SmtpIn)
+                                    HelperClasses.RemoteWrapper.GetIpAccess(Global.CurrentAdmin, ServiceType.Smtp)
                                         .ToList()
                                         .FirstOrDefault(s => s.Address == data);
 

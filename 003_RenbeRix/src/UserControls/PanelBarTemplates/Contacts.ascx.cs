@@ -11,6 +11,7 @@ using EvbeDex.HyperControls;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses.Users;
 
 namespace RenbeRix.UserControls.PanelBarTemplates
 {
@@ -148,7 +149,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                     return;
 
                 // Connectors of other share types, such as calendars, are skipped here.
-                foreach (ShareConnectorData share in shareConnectors.Where(sh => sh.ShareType == SharingItem.Contacts))
+                foreach (ShareConnectorData share in shareConnectors.Where(sh => sh.ShareType == SharingItem.AddressBook))
                 {
                     HyperTreeViewNode shareNode = CreateNode(share.FriendlyName, "contacts-mapped.gif", "");
                     treeCon.Nodes.Add(shareNode);

@@ -62,7 +62,7 @@ namespace RenbeRix.UserControls.Popups
         /// </summary>
         private string BuildDeviceText(string deviceId)
         {
-            ProductInfo.SyncDevice sd = HelperClasses.UserCache.GetSyncableDeviceList().FirstOrDefault(d => d.DeviceID.ToString() == deviceId);
+            ProductInfo.SyncDevice sd = HelperClasses.Users.UserCache.GetSyncableDeviceList().FirstOrDefault(d => d.DeviceID.ToString() == deviceId);
 
             if (sd == null)
                 return "Device not found!";
@@ -133,8 +133,8 @@ namespace RenbeRix.UserControls.Popups
         /// </summary>
         private string GetStatus(string p)
         {
-            var mailSettings = HelperClasses.UserCache.GetGlobalMailSettings(Global.CurrentUser);
-            var domainSettings = HelperClasses.UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);
+            var mailSettings = HelperClasses.Users.UserCache.GetGlobalMailSettings(Global.CurrentUser);
+            var domainSettings = HelperClasses.Users.UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);
             var enterprise = HelperClasses.LicensingHelper.Details.HasEnterpriseFunctionality;
             bool activeSync = (enterprise &&
                 HelperClasses.LicensingHelper.Details.IsActiveSyncEnabled &&
@@ -182,7 +182,7 @@ namespace RenbeRix.UserControls.Popups
         /// </summary>
         void btnDelete_Click(object sender, EventArgs e)
         {
-            var userSettings = HelperClasses.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
+            var userSettings = HelperClasses.Users.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
             foreach (var key in grdActiveDevices.CheckedRows)
             {
                 if (key.StartsWith("ACTIVESYNC|"))
@@ -268,9 +268,9 @@ namespace RenbeRix.UserControls.Popups
             // back.
             if (!IsPostBack)
             {
-                chkShowAtLogin.Checked = HelperClasses.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).showSUSC;
+                chkShowAtLogin.Checked = HelperClasses.Users.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).showSUSC;
 
-                ProductInfo.SyncDevice sd = HelperClasses.UserCache.GetSyncableDeviceList().FirstOrDefault(d => d.DeviceType == ZallaLioDeviceType.Device);
+                ProductInfo.SyncDevice sd = HelperClasses.Users.UserCache.GetSyncableDeviceList().FirstOrDefault(d => d.DeviceType == ZallaLioDeviceType.Device);
 
                 if (sd != null)
                 {
@@ -279,7 +279,7 @@ namespace RenbeRix.UserControls.Popups
                     ClientScript.RegisterStartupScript(GetType(), "setMobileDevice", "SelectDevice(" + sd.DeviceID.ToString() + ");", true);
                 }
 
-                sd = HelperClasses.UserCache.GetSyncableDeviceList().FirstOrDefault(d => d.DeviceType == ZallaLioDeviceType.Desktop);
+                sd = HelperClasses.Users.UserCache.GetSyncableDeviceList().FirstOrDefault(d => d.DeviceType == ZallaLioDeviceType.Desktop);
 
                 if (sd != null)
                 {
@@ -307,7 +307,7 @@ namespace RenbeRix.UserControls.Popups
 
         private void BuildDesktopDeviceList()
         {
-            var devices = HelperClasses.UserCache.GetSyncableDeviceList();
+            var devices = HelperClasses.Users.UserCache.GetSyncableDeviceList();
 
             foreach (var device in devices.Where(d => d.DeviceType == ZallaLioDeviceType.Desktop))
             {
@@ -323,7 +323,7 @@ namespace RenbeRix.UserControls.Popups
 
         private void BuildMobileDeviceList()
         {
-            var devices = HelperClasses.UserCache.GetSyncableDeviceList();
+            var devices = HelperClasses.Users.UserCache.GetSyncableDeviceList();
 
             foreach (var device in devices.Where(d => d.DeviceType == ZallaLioDeviceType.Device))
             {
@@ -344,7 +344,7 @@ namespace RenbeRix.UserControls.Popups
         /// </summary>
         private void GenerateGrid()
         {
-            UserMailSettingsData userMailSettingsData = HelperClasses.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
+            UserMailSettingsData userMailSettingsData = HelperClasses.Users.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
             List<SyncMLDevice> syncmlDevices = new List<SyncMLDevice>(HelperClasses.RemoteWrapper.GetSyncMLDevices(Global.CurrentUser, Global.CurrentUser.domain, Global.CurrentUser.userName));
             List<EvbeDex.ActiveSync.Storage.ActiveSyncDevice> activeSyncDevices = new List<EvbeDex.ActiveSync.Storage.ActiveSyncDevice>(HelperClasses.RemoteWrapper.GetActiveSyncDevices(Global.CurrentUser, Global.CurrentUser.domain, Global.CurrentUser.userName));
             CalendarLookupData[] calendarLookups = new List<CalendarLookupData>(HelperClasses.RemoteWrapper.GetCalendarLookupDataByUser(Global.CurrentUser, Global.CurrentUser.EmailAddress)).ToArray();

@@ -74,6 +74,23 @@ namespace EvbeDex.Common
             return Encoding.UTF8.GetString(Run(false, key, Convert.FromBase64String(base64)));
         }
 
+        /// <summary>
+        /// The form the web interface's login cookie uses: the algorithm by number and a numeric
+        /// key (its decimal digits are the key).
+        /// </summary>
+        public static string EncodeToBase64(long algorithm, long key, string text)
+        {
+            return EncodeToBase64((EncryptionAlgorithm)algorithm, key.ToString(System.Globalization.CultureInfo.InvariantCulture), text);
+        }
+
+        /// <summary>
+        /// Reverses <see cref="EncodeToBase64(long, long, string)"/>.
+        /// </summary>
+        public static string DecodeFromBase64(long algorithm, long key, string base64)
+        {
+            return DecodeFromBase64((EncryptionAlgorithm)algorithm, key.ToString(System.Globalization.CultureInfo.InvariantCulture), base64);
+        }
+
         private static byte[] Run(bool encrypt, string key, byte[] input)
         {
             IBufferedCipher cipher = new PaddedBufferedBlockCipher(new BlowfishEngine(), new Pkcs7Padding());

@@ -10,6 +10,35 @@ namespace EvbeDex.Common
     public static class TextHelper
     {
         /// <summary>
+        /// The text without any of the values at its start or end, however often they repeat
+        /// there (compared without case), e.g. Trim("<br>x<br /><br>", "<br>", "<br />") is "x".
+        /// </summary>
+        public static string Trim(string text, params string[] values)
+        {
+            bool trimmed = true;
+            while (trimmed && text.Length > 0)
+            {
+                trimmed = false;
+                foreach (string value in values)
+                {
+                    if (value.Length == 0)
+                        continue;
+                    if (text.StartsWith(value, StringComparison.OrdinalIgnoreCase))
+                    {
+                        text = text.Substring(value.Length);
+                        trimmed = true;
+                    }
+                    if (text.EndsWith(value, StringComparison.OrdinalIgnoreCase))
+                    {
+                        text = text.Substring(0, text.Length - value.Length);
+                        trimmed = true;
+                    }
+                }
+            }
+            return text;
+        }
+
+        /// <summary>
         /// A hash of the text that is the same on every run and platform (the hashes are saved to
         /// disk): h = h * 31 + c over the characters, starting from 0.
         /// </summary>

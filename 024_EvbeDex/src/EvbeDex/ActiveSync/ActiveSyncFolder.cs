@@ -13,5 +13,7 @@ namespace EvbeDex.ActiveSync
         public string ServerId = "";
         public string SyncKey = "0";
         public string DisplayName = "";
+        public string ParentId = "0";
+        public FolderType Type;
     }
 }

@@ -19,5 +19,19 @@ namespace EvbeDex.ActiveSync
         public string to = "";
         public string cc = "";
         public string replyTo = "";
+
+        public uint UID
+        {
+            get { return uid; }
+        }
+
+        /// <summary>
+        /// The flags as one number (seen 1, flagged 2, replied 4, forwarded 8): a change of it is
+        /// a change of the message for the device.
+        /// </summary>
+        public long Flags
+        {
+            get { return (isSeen ? 1 : 0) | (isFlagged ? 2 : 0) | (isReplied ? 4 : 0) | (isForwarded ? 8 : 0); }
+        }
     }
 }

@@ -21,6 +21,14 @@ namespace EvbeDex.LicensingEx
             this.activation = activation ?? "";
         }
 
+        /// <summary>
+        /// The licence of an activation string and its signature, each with its method.
+        /// </summary>
+        public License(string activation, string activationMethod, string signature, string signatureMethod)
+            : this(activation)
+        {
+        }
+
         public LicenseDetails Details
         {
             get { return details; }
@@ -112,6 +120,11 @@ namespace EvbeDex.LicensingEx
             get { return false; }
         }
 
+        public bool IsOwnedLicense
+        {
+            get { return false; }
+        }
+
         /// <summary>
         /// How the activation key is encrypted and the signature over it; none without an
         /// activation.
@@ -155,6 +168,14 @@ namespace EvbeDex.LicensingEx
         {
             Log("Activation of key '" + (inputs == null ? "" : inputs.LicenseKey) + "' refused: activation is not available.");
             return new ActivationResult { Result = false, Message = "Activation is not available." };
+        }
+
+        /// <summary>
+        /// Activates at the primary activation server's address; always refuses.
+        /// </summary>
+        public ActivationResult Activate(ActivationInputs inputs)
+        {
+            return Activate(GetActivationUrl(true), inputs);
         }
 
         private static void Log(string text)

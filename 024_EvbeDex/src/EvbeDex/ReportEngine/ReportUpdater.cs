@@ -88,6 +88,26 @@ namespace EvbeDex.ReportEngine
             return ascending ? "ASC" : "DESC";
         }
 
+        /// <summary>
+        /// The chart's name among its type flags: the first that is not a modifier (smooth,
+        /// clustered, stacked), or "" when there is none.
+        /// </summary>
+        public static string DetermineChartName(IEnumerable<string> chartTypeFlags)
+        {
+            foreach (string flag in chartTypeFlags)
+            {
+                switch (flag.ToLowerInvariant())
+                {
+                    case "smooth":
+                    case "clustered":
+                    case "stacked":
+                        continue;
+                }
+                return flag;
+            }
+            return "";
+        }
+
         private static void SelectValues(ReportChartConfig chart)
         {
             var wanted = new List<string>();

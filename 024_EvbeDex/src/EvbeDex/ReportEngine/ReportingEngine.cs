@@ -14,7 +14,8 @@ namespace EvbeDex.ReportEngine
     /// Align FormatString ColType/&gt; elements, the defaults of columns of that name. Defaults:
     /// &lt;Variable Name Value/&gt; elements every report gets unless it sets its own. A report list
     /// file names one report file a line (relative to ConfigDirectory); a report file holds
-    /// &lt;Report ID FriendlyName Title&gt; with &lt;Variable Name Value/&gt;, &lt;Option Name Visible/&gt;,
+    /// &lt;Report ID FriendlyName Title&gt; with &lt;Variable Name Value/&gt;, &lt;Option Name Visible&gt; holding
+    /// &lt;Value&gt; elements,
     /// &lt;Table DefaultRows Sort SortOrder&gt; and &lt;Chart ChartType LabelCol Sort SortOrder&gt; holding
     /// &lt;Column Name [Title Align FormatString ColType Color]/&gt;.
     /// </summary>
@@ -63,7 +64,7 @@ namespace EvbeDex.ReportEngine
         /// </summary>
         public static void AddReportFromConfig(string listPath)
         {
-            foreach (string line in File.ReadAllLines(listPath))
+            foreach (string line in File.ReadAllLines(listPath.Replace('\\', Path.DirectorySeparatorChar)))
             {
                 string name = line.Trim();
                 if (name.Length == 0 || name.StartsWith("#"))
@@ -72,6 +73,11 @@ namespace EvbeDex.ReportEngine
                 ReportDefinition definition = ReadDefinition(Load(path).DocumentElement);
                 definitions[definition.ReportID] = definition;
             }
+        }
+
+        public static Report GetReport(string reportId)
+        {
+            return GetReport(reportId, null, "");
         }
 
         public static Report GetReport(string reportId, Dictionary<string, object> vars)
@@ -90,6 +96,11 @@ namespace EvbeDex.ReportEngine
 
             Report report = new Report { UsedDefinition = definition.Clone(), Vars = vars ?? new Dictionary<string, object>(), Theme = theme ?? "" };
             report.Title = Translate(report.UsedDefinition.Title);
+            object date;
+            if (report.Vars.TryGetValue("StartDate", out date) && date is DateTime)
+                report.StartDate = (DateTime)date;
+            if (report.Vars.TryGetValue("EndDate", out date) && date is DateTime)
+                report.EndDate = (DateTime)date;
             ReportQueryEventHandler handler = OnQueryData;
             if (handler != null)
                 handler(null, new ReportQueryEventArgs(report));
@@ -123,6 +134,15 @@ namespace EvbeDex.ReportEngine
         {
             ReportDefinition definition;
             return definitions.TryGetValue(reportId, out definition) ? definition.CustomVariables : new Dictionary<string, string>();
+        }
+
+        /// <summary>
+        /// The translated title of the report with the given id, or the id when there is none.
+        /// </summary>
+        public static string GetReportTitle(string reportId)
+        {
+            ReportDefinition definition;
+            return definitions.TryGetValue(reportId, out definition) ? definition.ReportTitle : reportId;
         }
 
         /// <summary>
@@ -200,7 +220,10 @@ namespace EvbeDex.ReportEngine
                         definition.CustomVariables[node.GetAttribute("Name")] = node.GetAttribute("Value");
                         break;
                     case "Option":
-                        definition.RptOptions.Add(new RptOption { Name = node.GetAttribute("Name"), Visible = node.GetAttribute("Visible") != "false" });
+                        UserOption option = new UserOption { Name = node.GetAttribute("Name"), Visible = node.GetAttribute("Visible") != "false" };
+                        foreach (XmlElement value in node.GetElementsByTagName("Value"))
+                            option.Values.Add(value.InnerText);
+                        definition.RptOptions.Add(option);
                         break;
                     case "Table":
                         ReportTableConfig table = new ReportTableConfig { DefaultRows = node.GetAttribute("DefaultRows"), Sort = node.GetAttribute("Sort"), SortOrder = Or(node.GetAttribute("SortOrder"), "ASC") };

@@ -50,7 +50,7 @@ namespace EvbeDex.MasterPages.V5
             CustomPageTitle1.SecondaryTitle = text;
         }
 
-        ZallaLio.RemoteInterface.DataClasses.UserMailSettingsData UserSettings
+        global::ZallaLio.RemoteInterface.DataClasses.UserMailSettingsData UserSettings
         {
             get
             {

@@ -18,6 +18,8 @@ using ContentFilterGroup = ZallaLio.Config.ContentFilters.ContentFilterGroup;
 using MessageArchiveRule = ZallaLio.Config.MessageArchive.MessageArchiveRule;
 using CalendarLookup = ZallaLio.Config.Calendaring.CalendarLookup;
 using ZallaLio.RemoteInterface.DataClasses;
+using DeleteOptionType = ZallaLio.Config.DeleteOptionType;
+using ZallaLio.Config.Exceptions;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

@@ -1,5 +1,6 @@
 using System;
 using EvbeDex.ZallaLio.Utilities;
+using ZallaLio.Config.Exceptions;
 
 namespace EvbeDex.ZalsaNix.Remoting
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ZallaLio.WebDAV.HelperClasses;
 
 namespace RenbeRix.HelperClasses.WebDAV.HelperClasses
 {

@@ -1,6 +1,6 @@
 using RenbeRix.HelperClasses.WebDAV.Property;
 using RenbeRix.HelperClasses.WebDAV.Resources;
-using RenbeRix.HelperClasses.WebDAV.Types;
+using ZallaLio.WebDAV.Types;
 
 namespace RenbeRix.HelperClasses.WebDAV.HelperClasses
 {

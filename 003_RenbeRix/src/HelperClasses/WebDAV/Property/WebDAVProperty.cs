@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using RenbeRix.HelperClasses.WebDAV.Types;
+using ZallaLio.WebDAV.Types;
 
 namespace RenbeRix.HelperClasses.WebDAV.Property
 {

@@ -4,7 +4,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses.WebDAV.HelperClasses;
 using ZallaLio.Config.Logging;
 using RenbeRix.HelperClasses.WebDAV.Property;
-using RenbeRix.HelperClasses.WebDAV.Types;
+using ZallaLio.WebDAV.Types;
 using System.Security.Cryptography.X509Certificates;
 
 namespace RenbeRix.HelperClasses.WebDAV.Resources

@@ -10,13 +10,14 @@ namespace EvbeDex.Common.ExtensionMethods
         /// <summary>
         /// Takes the object's monitor until the returned object is disposed:
         /// <c>using (obj.FullLock("name")) { ... }</c>. The wait is counted under the name in
-        /// LockTrackerSummary.
+        /// LockTrackerSummary while LockTracker.Enabled.
         /// </summary>
-        public static IDisposable FullLock(this object lockObject, string name)
+        public static IDisposable FullLock(this object lockObject, [System.Runtime.CompilerServices.CallerMemberName] string name = "")
         {
             var waited = System.Diagnostics.Stopwatch.StartNew();
             var releaser = new Releaser(lockObject);
-            EvbeDex.Common.IO.Logging.LockTrackerSummary.Add(name, waited.Elapsed);
+            if (EvbeDex.Common.IO.Logging.LockTracker.Enabled)
+                EvbeDex.Common.IO.Logging.LockTrackerSummary.Add(name, waited.Elapsed);
             return releaser;
         }
 

@@ -33,5 +33,29 @@ namespace EvbeDex.Common.ExtensionMethods
         {
             return (long)(value.ToUniversalTime() - UnixEpoch).TotalSeconds;
         }
+
+        private static readonly string[] XmlDateTimeFormats = { "yyyy-MM-dd'T'HH:mm:ss.fff'Z'", "yyyy-MM-dd'T'HH:mm:ss'Z'", "yyyyMMdd'T'HHmmss'Z'" };
+
+        /// <summary>
+        /// The UTC time as ActiveSync and XML write it, e.g. 2009-11-18T07:15:00.000Z.
+        /// </summary>
+        public static string ToXmlDateTime(this DateTime value)
+        {
+            return value.ToString(XmlDateTimeFormats[0], System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The UTC time written in text (as ToXmlDateTime writes it, with or without milliseconds,
+        /// or in the compact basic form 20091118T071500Z); the value itself when the text is none
+        /// of these.
+        /// </summary>
+        public static DateTime SetTimeFromXmlDateTime(this DateTime value, string text)
+        {
+            DateTime parsed;
+            if (DateTime.TryParseExact(text, XmlDateTimeFormats, System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out parsed))
+                return parsed;
+            return value;
+        }
     }
 }

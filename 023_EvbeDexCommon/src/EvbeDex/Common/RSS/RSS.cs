@@ -49,6 +49,29 @@ namespace EvbeDex.Common.RSS
             }
         }
 
+        /// <summary>
+        /// Whether the feed can be shown in the folder list: its file is there and reads as XML.
+        /// </summary>
+        public bool SafeForLeftBar
+        {
+            get
+            {
+                if (!File.Exists(fileName))
+                    return false;
+                try
+                {
+                    var doc = new XmlDocument();
+                    doc.XmlResolver = null;
+                    doc.Load(fileName);
+                    return true;
+                }
+                catch (XmlException)
+                {
+                    return false;
+                }
+            }
+        }
+
         private static string Text(XmlNode item, string name)
         {
             XmlNode node = item.SelectSingleNode(name);

@@ -52,6 +52,16 @@ namespace EvbeDex.Common.Text
             return true;
         }
 
+        /// <summary>
+        /// The text with the five XML special characters written as entities, to stand as XML text.
+        /// </summary>
+        public static string XmlEncode(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+                return text ?? "";
+            return text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;").Replace("'", "&apos;");
+        }
+
         public static string base64Encode(string text)
         {
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));

@@ -11,6 +11,13 @@ namespace EvbeDex.Common.TimeZone
     {
         private readonly System.TimeZoneInfo zone;
 
+        /// <summary>
+        /// The empty time zone of an unknown index (Index -1): UTC, no daylight saving time.
+        /// </summary>
+        public TimeZoneInfo() : this(-1, System.TimeZoneInfo.Utc)
+        {
+        }
+
         public TimeZoneInfo(int index, System.TimeZoneInfo zone)
         {
             Index = index;
@@ -47,6 +54,51 @@ namespace EvbeDex.Common.TimeZone
             }
         }
 
+        public string StandardName
+        {
+            get { return zone.StandardName; }
+        }
+
+        public string DaylightName
+        {
+            get { return zone.DaylightName; }
+        }
+
+        /// <summary>
+        /// When daylight time begins, by the rule in force now; all zero without daylight time.
+        /// </summary>
+        public TimeZonePattern DaylightPattern
+        {
+            get
+            {
+                System.TimeZoneInfo.AdjustmentRule rule = CurrentRule();
+                return rule == null ? new TimeZonePattern() : new TimeZonePattern(rule.DaylightTransitionStart);
+            }
+        }
+
+        /// <summary>
+        /// When standard time begins again, by the rule in force now; all zero without daylight time.
+        /// </summary>
+        public TimeZonePattern StandardPattern
+        {
+            get
+            {
+                System.TimeZoneInfo.AdjustmentRule rule = CurrentRule();
+                return rule == null ? new TimeZonePattern() : new TimeZonePattern(rule.DaylightTransitionEnd);
+            }
+        }
+
+        private System.TimeZoneInfo.AdjustmentRule CurrentRule()
+        {
+            DateTime now = DateTime.UtcNow;
+            foreach (System.TimeZoneInfo.AdjustmentRule rule in zone.GetAdjustmentRules())
+            {
+                if (rule.DateStart <= now && now <= rule.DateEnd && rule.DaylightDelta != TimeSpan.Zero)
+                    return rule;
+            }
+            return null;
+        }
+
         public bool IsDaylightUtc(DateTime utc)
         {
             return zone.IsDaylightSavingTime(DateTime.SpecifyKind(utc, DateTimeKind.Utc));
@@ -60,6 +112,24 @@ namespace EvbeDex.Common.TimeZone
         public DateTime ConvertToUtc(DateTime local)
         {
             return System.TimeZoneInfo.ConvertTimeToUtc(DateTime.SpecifyKind(local, DateTimeKind.Unspecified), zone);
+        }
+
+        /// <summary>
+        /// With adjustForDaylight the zone's daylight time counts (as ConvertFromUtc(utc)); without
+        /// it only the zone's standard offset is applied.
+        /// </summary>
+        public DateTime ConvertFromUtc(DateTime utc, bool adjustForDaylight)
+        {
+            if (adjustForDaylight)
+                return ConvertFromUtc(utc);
+            return DateTime.SpecifyKind(utc + zone.BaseUtcOffset, DateTimeKind.Unspecified);
+        }
+
+        public DateTime ConvertToUtc(DateTime local, bool adjustForDaylight)
+        {
+            if (adjustForDaylight)
+                return ConvertToUtc(local);
+            return DateTime.SpecifyKind(local - zone.BaseUtcOffset, DateTimeKind.Utc);
         }
     }
 }

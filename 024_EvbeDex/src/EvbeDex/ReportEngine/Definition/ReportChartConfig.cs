@@ -16,6 +16,22 @@ namespace EvbeDex.ReportEngine.Definition
         public DataItemList YDataItem = new DataItemList();
         public List<string> YValueColor = new List<string>();
 
+        /// <summary>
+        /// The parts of ChartType: its modifiers (smooth, clustered, stacked) and the chart's name,
+        /// e.g. "smooth,clustered,line" gives smooth, clustered, line.
+        /// </summary>
+        public List<string> ChartTypeFlags
+        {
+            get
+            {
+                List<string> flags = new List<string>();
+                foreach (string flag in ChartType.Split(','))
+                    if (flag.Trim().Length > 0)
+                        flags.Add(flag.Trim());
+                return flags;
+            }
+        }
+
         public ReportChartConfig Clone()
         {
             ReportChartConfig copy = (ReportChartConfig)MemberwiseClone();

@@ -19,6 +19,14 @@ namespace EvbeDex.Standards.Calendaring
             public TimeSpan Relative;
             public bool RelatedToEnd;
 
+            /// <summary>
+            /// Whether the trigger is a fixed time rather than an offset from the event.
+            /// </summary>
+            public bool UseAbsolute
+            {
+                get { return Absolute.HasValue; }
+            }
+
             public AlarmTrigger(DateTime absoluteUtc)
             {
                 Absolute = absoluteUtc;

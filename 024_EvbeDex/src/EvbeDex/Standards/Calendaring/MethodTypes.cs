@@ -13,6 +13,7 @@ namespace EvbeDex.Standards.Calendaring
         CANCEL,
         REFRESH,
         COUNTER,
-        DECLINECOUNTER
+        DECLINECOUNTER,
+        Accept
     }
 }

@@ -9,6 +9,8 @@ namespace EvbeDex.LicensingEx.Storage.ActivationDetails
     {
         public string AuthEmail = "";
         public string AuthToken = "";
+        public string AuthPassword = "";
+        public string MachineName = "";
         public string LicenseKey = "";
         public string MasterProductName = "";
         public Version ProductVersion;

@@ -1,0 +1,11 @@
+// Stand-in for the product information service's MasterProductInfoEx, the result type the web
+// reference's GetZallaLioSyncProductsEx event arguments name (003 ProductInfo/Reference.cs).
+using System;
+
+namespace RenbeRix.ProductInfo
+{
+    [Serializable]
+    public class MasterProductInfoEx
+    {
+    }
+}

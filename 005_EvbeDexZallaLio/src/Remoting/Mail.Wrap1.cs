@@ -1,0 +1,326 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using EvbeDex.LicensingEx;
+using EvbeDex.LicensingEx.Storage.ActivationDetails;
+using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.RemoteInterface.DataClasses;
+using FileSenderBasedOnStream = RenbeRix.HelperClasses.FileStorage.FileSenderBasedOnStream;
+using StoreFlags = EvbeDex.ZallaLio.MailStore.MessageFlags;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+    public partial class Mail
+    {
+        private const string Wrap1SentItems = "Sent Items";
+
+        public void StoreMessageFlags(string sessionStr, string email, string folderName, uint uid, MessageFlagsUpdateData messageFlags, bool ignoreEvent)
+        {
+            StoreMessageFlags(sessionStr, email, folderName, new uint[] { uid }, messageFlags, ignoreEvent);
+        }
+
+        /// <summary>
+        /// Copies the messages for the user email (the session decides the access, as for the other
+        /// copies) and returns the copies' uids.
+        /// </summary>
+        public uint[] CopyMessage(string sessionStr, string email, string sourceOwnerEmail, string sourceFolder, string destOwnerEmail, string destFolder, uint[] messageIDs)
+        {
+            return FoldersCopy(sessionStr, sourceOwnerEmail, sourceFolder, destOwnerEmail, destFolder, messageIDs);
+        }
+
+        /// <summary>
+        /// Copies the messages, then marks the originals deleted; with doNotMove they are expunged
+        /// at once, otherwise they stay marked until the folder is expunged. No folder is made or
+        /// removed here, so updateUserFolder is left false.
+        /// </summary>
+        public uint[] CopyMessageAndDeleteOriginal(string sessionStr, string email, string sourceOwnerEmail, string sourceFolder, string destOwnerEmail, string destFolder, uint[] messageIDs, bool doNotMove, ref bool updateUserFolder)
+        {
+            uint[] newUids = FoldersCopy(sessionStr, sourceOwnerEmail, sourceFolder, destOwnerEmail, destFolder, messageIDs);
+            MessageFlagsUpdateData deleted = new MessageFlagsUpdateData();
+            deleted.IsDeleted = MessageFlagUpdateType.True;
+            StoreMessageFlags(sessionStr, sourceOwnerEmail, sourceFolder, messageIDs, deleted);
+            if (doNotMove)
+                ExpungeMessages(sessionStr, sourceOwnerEmail, sourceFolder);
+            updateUserFolder = false;
+            return newUids;
+        }
+
+        public void SendMessage(string sessionStr, string email, string[] recipientsArr, string messageText, bool saveInSentItems)
+        {
+            SendMessage(sessionStr, email, recipientsArr, messageText);
+            if (saveInSentItems)
+                Wrap1SaveSent(email, messageText);
+        }
+
+        /// <summary>
+        /// Sends the message and keeps a copy in the sender's Sent Items; the id is that copy's
+        /// "folder|uid" (the form SaveNewMessage answers).
+        /// </summary>
+        public string SendMessageGetID(string sessionStr, string email, string[] recipientsArr, string messageText)
+        {
+            SendMessage(sessionStr, email, recipientsArr, messageText);
+            return Wrap1SentItems + "|" + Wrap1SaveSent(email, messageText);
+        }
+
+        /// <summary>
+        /// Stores the message in the user's folder with the flags set to True in flags and the given
+        /// date; answers "folder|uid".
+        /// </summary>
+        public string SaveNewMessage(string sessionStr, string email, string folderPath, string content, MessageFlagsUpdateData flags, DateTime date)
+        {
+            CheckSession(sessionStr);
+            StoreFlags storeFlags = StoreFlags.Empty;
+            storeFlags.isSeen = FoldersFlag(flags.IsSeen, false);
+            storeFlags.isDeleted = FoldersFlag(flags.IsDeleted, false);
+            storeFlags.isFlagged = FoldersFlag(flags.IsFlagged, false);
+            storeFlags.isReplied = FoldersFlag(flags.IsReplied, false);
+            storeFlags.isForwarded = FoldersFlag(flags.IsForwarded, false);
+            storeFlags.isReceiptChecked = FoldersFlag(flags.IsReceiptChecked, false);
+            uint uid = FoldersGetMailbox(email, folderPath).AddMessage(ref content, storeFlags, date);
+            return folderPath + "|" + uid;
+        }
+
+        /// <summary>
+        /// The folder's messages after uid; HighestUID is the folder's highest uid (0 when it is
+        /// empty), so a poll that starts with uint.MaxValue finds nothing and the next one finds
+        /// what came since.
+        /// </summary>
+        public global::ZallaLio.Config.Messages.MessagesSince GetMessagesSince(string sessionStr, string ownerEmail, string folder, uint uid)
+        {
+            global::ZallaLio.Config.Messages.MessagesSince since = GetMessagesAfterUID(sessionStr, ownerEmail, folder, uid);
+            since.HighestUID = 0;
+            foreach (MessageInfo info in FoldersListMessages(FoldersGetMailbox(ownerEmail, folder), null, true))
+                since.HighestUID = Math.Max(since.HighestUID, info.Uid);
+            return since;
+        }
+
+        /// <summary>
+        /// The folder's messages after uid in uid order; HighestUID is the last of them (uid when
+        /// there are none), for paging on from there.
+        /// </summary>
+        public global::ZallaLio.Config.Messages.MessagesSince GetMessagesAfterUID(string sessionStr, string ownerEmail, string folder, uint uid)
+        {
+            CheckSession(sessionStr);
+            global::ZallaLio.Config.Messages.MessagesSince since = new global::ZallaLio.Config.Messages.MessagesSince();
+            since.HighestUID = uid;
+            List<MessageInfo> list = FoldersListMessages(FoldersGetMailbox(ownerEmail, folder), null, true);
+            list.Sort((a, b) => a.Uid.CompareTo(b.Uid));
+            foreach (MessageInfo info in list)
+            {
+                if (info.Uid <= uid)
+                    continue;
+                since.Messages.Add(new global::ZallaLio.Config.Messages.MessageSinceInfo { UID = info.Uid, Subject = info.Subject, From = info.From });
+                since.HighestUID = info.Uid;
+            }
+            return since;
+        }
+
+        private static uint Wrap1SaveSent(string email, string messageText)
+        {
+            MailboxManager mm = FoldersGetManager(email);
+            Mailbox sent = mm.GetMailbox(Wrap1SentItems);
+            if (sent == null)
+            {
+                mm.CreateMailbox(Wrap1SentItems);
+                sent = mm.GetMailbox(Wrap1SentItems);
+            }
+            StoreFlags flags = StoreFlags.Empty;
+            flags.isSeen = true;
+            return sent.AddMessage(ref messageText, flags, true);
+        }
+
+        /// <summary>
+        /// SearchLogFile of each day from start to end, in order.
+        /// </summary>
+        public string SearchLogFiles(string sessionStr, DateTime start, DateTime end, string type, string searchstring, bool related)
+        {
+            StringBuilder result = new StringBuilder();
+            for (DateTime day = start.Date; day <= end.Date; day = day.AddDays(1))
+                result.Append(SearchLogFile(sessionStr, day, type, searchstring, related));
+            return result.ToString();
+        }
+
+        /// <summary>
+        /// The day's log files of the type (as GetLogFile picks them), zipped; null when there are none.
+        /// </summary>
+        public FileSenderBasedOnStream GetLogFileSender(string sessionStr, DateTime day, string type)
+        {
+            CheckSession(sessionStr);
+            return Wrap1ZipLogs(DomainsLogFiles(day, type), type);
+        }
+
+        /// <summary>
+        /// The log files whose name holds the type and that were last written from start to end,
+        /// zipped; null when there are none.
+        /// </summary>
+        public FileSenderBasedOnStream GetLogFilesSender(string sessionStr, DateTime start, DateTime end, string type)
+        {
+            CheckSession(sessionStr);
+            List<string> files = new List<string>();
+            string logPath = mailman.settings.PathSettings.logPath;
+            if (Directory.Exists(logPath))
+            {
+                foreach (string file in Directory.GetFiles(logPath))
+                {
+                    DateTime written = File.GetLastWriteTime(file);
+                    if (written >= start && written <= end && Path.GetFileName(file).ToLowerInvariant().Contains(type.ToLowerInvariant()))
+                        files.Add(file);
+                }
+            }
+            return Wrap1ZipLogs(files, type);
+        }
+
+        /// <summary>
+        /// Zips the files into MailProcessing/{type}-logs.zip beside the service (the zip is deleted
+        /// when the sender is disposed).
+        /// </summary>
+        private static FileSenderBasedOnStream Wrap1ZipLogs(List<string> files, string type)
+        {
+            if (files.Count == 0)
+                return null;
+            string fileName = string.Format("{0}-logs.zip", type);
+            string directory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MailProcessing");
+            Directory.CreateDirectory(directory);
+            string zipPath = Path.Combine(directory, fileName);
+            if (File.Exists(zipPath))
+                File.Delete(zipPath);
+            EvbeDex.ZallaLio.MailStore.Zip.ZipHelper.ZipFiles(files, zipPath);
+            if (!File.Exists(zipPath))
+                return null;
+            FileStream stream = File.OpenRead(zipPath);
+            return new FileSenderBasedOnStream(stream, stream.Length, zipPath, fileName, true);
+        }
+
+        /// <summary>
+        /// Whether the licence's add-on is active (as GetLicenseInfo reports it).
+        /// </summary>
+        public bool HasCommtouchAntivirus(string sessionStr)
+        {
+            CheckSession(sessionStr);
+            return Wrap1AddOnActive(new License(mailman.settings.Activation).CommtouchAntiVirusAddon);
+        }
+
+        public bool HasCommtouchAntispam(string sessionStr)
+        {
+            CheckSession(sessionStr);
+            return Wrap1AddOnActive(new License(mailman.settings.Activation).CommtouchAntiSpamAddon);
+        }
+
+        public bool HasMessageSnifferAntispam(string sessionStr)
+        {
+            CheckSession(sessionStr);
+            return Wrap1AddOnActive(new License(mailman.settings.Activation).MessageSnifferAddon);
+        }
+
+        private static bool Wrap1AddOnActive(AddOnDetails details)
+        {
+            return details != null && details.IsActive;
+        }
+
+        /// <summary>
+        /// The root paths of the machine's fixed drives, and of its network, removable and CD drives
+        /// when asked for.
+        /// </summary>
+        public List<string> GetServerDrives(string sessionStr, bool includeNetworkDrives, bool includeRemovableDrives, bool includeCDRom)
+        {
+            CheckSession(sessionStr);
+            List<string> drives = new List<string>();
+            foreach (DriveInfo drive in DriveInfo.GetDrives())
+            {
+                if (drive.DriveType == DriveType.Fixed
+                    || (includeNetworkDrives && drive.DriveType == DriveType.Network)
+                    || (includeRemovableDrives && drive.DriveType == DriveType.Removable)
+                    || (includeCDRom && drive.DriveType == DriveType.CDRom))
+                    drives.Add(drive.Name);
+            }
+            return drives;
+        }
+
+        /// <summary>
+        /// Makes the folder when it is missing; true when it is there afterwards.
+        /// </summary>
+        public bool UseOrCreateFolder(string path)
+        {
+            Directory.CreateDirectory(path);
+            return Directory.Exists(path);
+        }
+
+        #region Chat, indexing and migration
+
+        // Chat runs in the separate instant-messaging server (RemoteIM), which keeps no history and
+        // no offline roster, and this service runs no search indexer and no mailbox migration
+        // (MailServer starts neither): their queues are empty and their actions are refused.
+
+        public string GetOfflineChatRoster(string sessionStr, string ownerEmail, string ownerDomain)
+        {
+            CheckSession(sessionStr);
+            throw new InvalidOperationException("This mail service keeps no chat roster.");
+        }
+
+        public global::ZallaLio.Config.ChatHistory.ChatHistoryPackage GetChatHistoryByUser(string sessionStr, string domainName, string requestingUserName, string ownerEmail, string contactEmail)
+        {
+            CheckSession(sessionStr);
+            throw new InvalidOperationException("This mail service keeps no chat history.");
+        }
+
+        public string BeginChatHistorySearch(string sessionStr, string domainName, string requestingUserName, global::ZallaLio.Config.ChatHistory.ChatHistorySearchArgs args)
+        {
+            CheckSession(sessionStr);
+            throw new InvalidOperationException("This mail service keeps no chat history.");
+        }
+
+        public global::ZallaLio.Config.ChatHistory.ChatHistorySearchResults GetChatHistorySearchResults(string sessionStr, string searchGuid, int startIndex, int readCount)
+        {
+            CheckSession(sessionStr);
+            throw new InvalidOperationException("This mail service keeps no chat history.");
+        }
+
+        public string GetChatHistoryTranscript(string sessionStr, string domainName, string requestingUserName, global::ZallaLio.Config.ChatHistory.ChatHistorySearchArgs args)
+        {
+            CheckSession(sessionStr);
+            throw new InvalidOperationException("This mail service keeps no chat history.");
+        }
+
+        public List<global::ZallaLio.Config.Indexing.UserIndexItem> GetIndexProcessingUsers(string sessionStr)
+        {
+            CheckSession(sessionStr);
+            return new List<global::ZallaLio.Config.Indexing.UserIndexItem>();
+        }
+
+        public List<global::ZallaLio.Config.Indexing.UserIndexItem> GetIndexQueuedUsers(string sessionStr)
+        {
+            CheckSession(sessionStr);
+            return new List<global::ZallaLio.Config.Indexing.UserIndexItem>();
+        }
+
+        public void ReindexUser(string sessionStr, string userName, string domain)
+        {
+            CheckSession(sessionStr);
+            throw new InvalidOperationException("This mail service has no indexing server.");
+        }
+
+        public void RemoveFromMigrationQueue(Guid g)
+        {
+            throw new InvalidOperationException("This mail service has no migration queue.");
+        }
+
+        public List<global::ZallaLio.Common.Config.MailRetrieval.MigrationGridItem> GetCurrentMigrations(string sessionStr)
+        {
+            CheckSession(sessionStr);
+            return new List<global::ZallaLio.Common.Config.MailRetrieval.MigrationGridItem>();
+        }
+
+        public string[] GetMigrationQueueStatus()
+        {
+            return new string[0];
+        }
+
+        public void QueueMigrationRequest(Dictionary<string, string> configParameters)
+        {
+            throw new InvalidOperationException("This mail service has no migration queue.");
+        }
+
+        #endregion
+    }
+}

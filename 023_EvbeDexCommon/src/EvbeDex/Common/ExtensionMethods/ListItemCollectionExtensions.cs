@@ -1,0 +1,15 @@
+using System.Web.UI.WebControls;
+
+namespace EvbeDex.Common.ExtensionMethods
+{
+    public static class ListItemCollectionExtensions
+    {
+        /// <summary>
+        /// Adds an item of the given text and value: <c>drp.Items.Add(GlobalStrings.Today, "Today")</c>.
+        /// </summary>
+        public static void Add(this ListItemCollection items, string text, string value)
+        {
+            items.Add(new ListItem(text, value));
+        }
+    }
+}

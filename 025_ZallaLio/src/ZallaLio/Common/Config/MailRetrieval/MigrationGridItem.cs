@@ -1,0 +1,14 @@
+using System;
+
+namespace ZallaLio.Common.Config.MailRetrieval
+{
+	/// <summary>
+	/// A row of the current migrations grid: a queued or running mailbox migration.
+	/// </summary>
+	[Serializable]
+	public class MigrationGridItem
+	{
+		public Guid ID { get; set; }
+		public string EmailAddress { get; set; } = string.Empty;
+	}
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.Config.Bindings;
+using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Tests.Remoting;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Web
+{
+	// The ports svcServerAdmin's ListServerPorts / AddServerPort reach through Mail.GetBindingInfo
+	// and SetBindingInfo: the ports the service binds, read from the domains and the SSL settings.
+	[Collection("Servers")]
+	public class WSvcTests
+	{
+		private readonly ServerStore store;
+
+		public WSvcTests(ServerStore store)
+		{
+			this.store = store;
+		}
+
+		private static UserData LoginAdmin(Mail mail)
+		{
+			string sessionStr = mail.InitializeSession();
+			string key = "";
+			foreach (byte b in Convert.FromBase64String(sessionStr))
+				key += (char)b;
+			return mail.Login(sessionStr, MailSessionTests.Encrypt(key, "admin"), MailSessionTests.Encrypt(key, "admin"), true, false);
+		}
+
+		[Fact]
+		public void BindingInfoListsTheDomainAndSslPortsOnce()
+		{
+			Mail mail = new Mail();
+			UserData admin = LoginAdmin(mail);
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			var sslSettings = store.Mailman.settings.ServerSettings.sslSettings.settings;
+			var ssl = new global::ZallaLio.Config.SSLSetting("g1", "127.0.0.1", 0, 995, 0, "", "pop.pfx");
+			sslSettings.Add(ssl);
+			try
+			{
+				IPBindingManager bindings = mail.GetBindingInfo(admin.sessionStr);
+
+				IPBindingPort smtp = bindings.BindingPorts.Single(p => p.Type == IPBindingType.SMTP && p.Port == domain.settings.smtpPort);
+				Assert.False(smtp.IsSSL);
+				Assert.Same(smtp, bindings.GetPort(smtp.UID));
+				Assert.Contains(bindings.BindingPorts, p => p.Type == IPBindingType.IMAP && p.Port == domain.settings.imapPort);
+				IPBindingPort pops = bindings.BindingPorts.Single(p => p.Type == IPBindingType.POP && p.Port == 995);
+				Assert.True(pops.IsSSL);
+				Assert.Equal("pop.pfx", pops.CertificatePath);
+				Assert.Equal(bindings.BindingPorts.Count, bindings.BindingPorts.Select(p => p.UID).Distinct().Count());
+			}
+			finally
+			{
+				sslSettings.Remove(ssl);
+			}
+		}
+
+		[Fact]
+		public void BindingInfoCannotBeReplaced()
+		{
+			Mail mail = new Mail();
+			UserData admin = LoginAdmin(mail);
+			IPBindingManager bindings = mail.GetBindingInfo(admin.sessionStr);
+			bindings.BindingPorts.Add(new IPBindingPort { UID = "x", Port = 2525, Type = IPBindingType.SMTP });
+
+			Assert.Throws<InvalidOperationException>(() => mail.SetBindingInfo(admin.sessionStr, bindings));
+			Assert.DoesNotContain(mail.GetBindingInfo(admin.sessionStr).BindingPorts, p => p.Port == 2525);
+		}
+	}
+}
