@@ -3,6 +3,7 @@ using System.Web;
 using ZallaLio.WebDAV.Commands;
 using ZallaLio.WebDAV.Exceptions;
 using ZallaLio.WebDAV.HelperClasses;
+using RenbeRix.HelperClasses.WebDAV.HelperClasses;
 
 namespace ZallaLio.WebDAV
 {

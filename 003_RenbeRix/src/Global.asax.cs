@@ -22,6 +22,7 @@ using System.Xml;
 using RenbeRix.EWS;
 using RenbeRix.HelperClasses;
 using EvbeDex.ActiveSync;
+using ZallaLio.WebDAV;
 using RenbeRix.HelperClasses.Caching;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;

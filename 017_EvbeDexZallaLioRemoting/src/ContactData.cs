@@ -732,6 +732,16 @@ namespace ZallaLio.RemoteInterface.DataClasses
     /// Converts the ContactData object to a sharptools vcard
     /// </summary>
     /// <returns>vCard</returns>
+    /// <summary>
+    /// The card in the given vCard version's syntax ("2.1", "3.0").
+    /// </summary>
+    public VCard ToVCard(string version)
+    {
+      VCard vc = ToVCard();
+      vc.Version = version;
+      return vc;
+    }
+
     public VCard ToVCard()
     {
       VCard vc = new VCard();

@@ -6,6 +6,6 @@ namespace EvbeDex.ZallaLio.Remoting
 	public partial interface IMail
 	{
 		global::ZallaLio.Config.Bindings.IPBindingManager GetBindingInfo(string sessionStr);
-		void SetBindingInfo(string sessionStr, global::ZallaLio.Config.Bindings.IPBindingManager bindings);
+		long GetLastFolderChangeDateUtc(string sessionStr, string domainName, string userName, string folder);
 	}
 }

@@ -71,6 +71,14 @@ namespace EvbeDex.ZallaLio.Remoting
 		global::ZallaLio.Common.Config.Security.ForgotPasswordFlags UserPasswordRetrieval(string sessionStr, string emailAddress, string pageLink);
 		string FindPasswordResetToken(string sessionStr, string token);
 
+		global::ZallaLio.Config.Security.SmtpBlockRule[] GetSmtpBlockRules(string sessionStr);
+		void SetSmtpBlockRules(string sessionStr, global::ZallaLio.Config.Security.SmtpBlockRule[] items);
+		List<global::ZallaLio.Config.GlobalSettings.SystemMessage> GetSystemMessages(string sessionStr);
+		void SetSystemMessage(string sessionStr, string key, string subject, string senderName, string senderEmail, string message);
+		string[] GetMailboxWatchAddresses(string sessionStr);
+		void SetMailboxWatchAddresses(string sessionStr, bool mailboxWatchLogEnabled, string[] newMailboxWatchAddresses);
+		global::ZallaLio.Config.Searching.AdvancedSearchResult DoAdvancedSearch(string sessionStr, string domain, string username, global::ZallaLio.Config.Searching.AdvancedSearch advancedSearch);
+
 		string GetOfflineChatRoster(string sessionStr, string ownerEmail, string ownerDomain);
 		global::ZallaLio.Config.ChatHistory.ChatHistoryPackage GetChatHistoryByUser(string sessionStr, string domainName, string requestingUserName, string ownerEmail, string contactEmail);
 		string BeginChatHistorySearch(string sessionStr, string domainName, string requestingUserName, global::ZallaLio.Config.ChatHistory.ChatHistorySearchArgs args);

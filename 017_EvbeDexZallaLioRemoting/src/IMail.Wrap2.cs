@@ -35,6 +35,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		string GetCalPropertyCacheItem(string sessionStr, string userKey, string propertyName);
 
 		MessageInfo[] SearchMailbox(string sessionStr, string email, string folder, global::ZallaLio.Config.Searching.EmailSearchQuery query, int startIndex, int endIndex, out int totalCount);
+		global::ZallaLio.Config.Messages.AttachmentData[] GetAttachmentInfo(string sessionStr, string email, string folder, uint uid);
 		DateTime GetLastModifiedUtc(string sessionStr, string email, string folderPath);
 		string RestoreFolder(string sessionStr, string email, string folder, bool recursive);
 
@@ -43,25 +44,6 @@ namespace EvbeDex.ZallaLio.Remoting
 
 		bool SpamSettingsUpload(string sessionStr, byte[] data);
 		byte[] SpamSettingsDownload(string sessionStr);
-
-		List<ToastNotification> GetToastNotifications(string sessionStr);
-		AliasData GetDisposableAlias(UserData usr, string sessionStr, string domainName);
-
-		bool CheckExchangeWebServicesSync(string sessionStr, string email, out DateTime ewsLastSync);
-		void DeleteEWSSync(string sessionStr, string email);
-		void OnDeletedNoteEWS(string sessionStr, string email, string guid);
-		void OnDeletedTaskEWS(string sessionStr, string email, string guid);
-		void OnDeletedAppointmentsEWS(string sessionStr, string email, List<string> guids);
-		void OnDeletedContactsEWS(string sessionStr, string email, List<string> guids);
-		List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSContactTaskDeletion> GetEWSNoteDeletions(string sessionStr, string email, DateTime syncState);
-		List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSContactTaskDeletion> GetEWSAppointmentDeletions(string sessionStr, string email, DateTime syncState);
-		List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSContactTaskDeletion> GetEWSContactDeletions(string sessionStr, string email, DateTime syncState);
-		List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSContactTaskDeletion> GetEWSTaskDeletions(string sessionStr, string email, DateTime syncState);
-		List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSFolderModification> GetEWSFolderEvents(string sessionStr, string email, DateTime syncState);
-		List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSModification> GetModificationEWSMessages(string sessionStr, string email, DateTime timeSince);
-		string[] GetEWSSubscriptionFolders(string sessionStr, string email, string subscriptionID);
-		string SubscribeEWSEvents(string sessionStr, string email, string[] folderIDs, int eventFlags, int timeout);
-		bool UnsubscribeEWSEvents(string sessionStr, string email, string subscriptionID);
 
 		Dictionary<string, string> GetFolderPathsForAllIds(string sessionStr, string email);
 		string GetFolderPathFromID(string sessionStr, string email, string id);
@@ -72,18 +54,6 @@ namespace EvbeDex.ZallaLio.Remoting
 		void UpdateFolderIDPath(string sessionStr, string email, string folderPath, string newPath);
 		string AddFolderIDEntry(string sessionStr, string email, string folderPath);
 		string GetFolderID(string sessionStr, string email, string folderPath);
-
-		global::ZallaLio.Config.DomainResourceData[] GetDomainResources(UserData usr, string domain);
-		global::ZallaLio.Config.DomainResourceData GetDomainResource(UserData usr, string domain, string id);
-		global::ZallaLio.RemoteInterface.Sharing.ShareUser[] GetDomainResourceShares(UserData usr, string domain, string shareID);
-		global::ZallaLio.RemoteInterface.Sharing.ShareUser GetDomainResourceShareUser(UserData usr, string domain, string shareID, string shareUserID, bool shareUserIsGroup);
-		global::ZallaLio.Config.Calendaring.CalendarData GetDomainResourceCalendarData(UserData usr, string id);
-		global::ZallaLio.RemoteInterface.Sharing.ShareConnectorData[] GetRoomsAvailableToUser(UserData usr, string domain);
-		void CreateDomainResource(UserData usr, global::ZallaLio.RemoteInterface.Sharing.SharingItem item, string name, bool isCalendarRoom, out string itemID);
-		void ShareDomainResource(UserData usr, global::ZallaLio.RemoteInterface.Sharing.SharingItem sharingItem, string shareID, global::ZallaLio.RemoteInterface.Sharing.ShareUser[] shareusers);
-		void RemoveDomainResourceShareUser(UserData usr, string domain, string shareID, bool shareuserIsUserGroup, string shareuserID);
-		void DeleteDomainResource(UserData usr, string domain, string id);
-		void RenameDomainResource(UserData usr, string id, string name);
 
 		void AddWebDAVLog(string sessionStr, string emailAddress, string sessionId, string text, int logLevel);
 		ThemeSettings GetSystemTheme(string sessionStr);

@@ -1,5 +1,5 @@
-// Stand-in for SmarterTrack.HelperClasses.Translation.GoogleTranslation (the sister product's
-// library): the language code Google's translator takes for a culture. Called members only.
+// Stand-in for an outside translation helper library (the namespace the web interface names): the
+// language code a web translator takes for a culture. Called members only.
 using System;
 
 namespace SmarterTrack.HelperClasses.Translation

@@ -12,9 +12,13 @@ using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.MIME;
 using EvbeDex.Common.Text;
 using EvbeDex.Web;
+using EWS;
 
 namespace RenbeRix.EWS
 {
+    // RenbeRix.HelperClasses and .Misc both hold a Utility; the EWS log is .Misc's (as EwsFolderFunctions names it).
+    using Utility = RenbeRix.HelperClasses.Misc.Utility;
+
  public partial class EwsItemFunctions
  {
   private void SetItemProperties(ItemResponseShapeType shape, ZallaLio.Config.Messages.MessageData message, ref MessageType messageType, string folderPath, UserData owner = null)
@@ -89,7 +93,7 @@ namespace RenbeRix.EWS
    }
   }
 
-  private void SetNoteProperties(ItemResponseShapeType shape, ZallaLio.Config.Notes.Note note, ref MessageType messageType, string folderPath)
+  private void SetNoteProperties(ItemResponseShapeType shape, ZallaLio.RemoteInterface.DataClasses.NoteData note, ref MessageType messageType, string folderPath)
   {
    switch (shape.BaseShape)
    {
@@ -99,7 +103,7 @@ namespace RenbeRix.EWS
      messageType.Body = new BodyType
      {
       BodyType1 = BodyTypeType.HTML,
-      Value = note.IsPlainText ? HtmlConverter.PlainTextToHtml(note.text) : note.text
+      Value = note.IsPlainText ? EvbeDex.ZallaLio.MailStore.HtmlConverter.PlainTextToHtml(note.text) : note.text
      };
 
      messageType.DateTimeCreated = note.LastModifiedUTC.Date;
@@ -384,13 +388,13 @@ namespace RenbeRix.EWS
      calType.Start = calendarEvent.DateStart.Date;
      if (calendarEvent.IsAllDay() || !calendarEvent.DateStart.TimeZone.EqualsInvariant("UTC"))
      {
-      calType.Start -= UserInformation.GetUserTimeZoneBias(calendarEvent.DateStart.Date, _currentUser);
+      calType.Start -= UserInformation.GetUserTimeZoneBias(_currentUser, calendarEvent.DateStart.Date);
      }
      calType.EndSpecified = true;
      calType.End = calendarEvent.DateEnd.Date;
      if (calendarEvent.IsAllDay() || !calendarEvent.DateEnd.TimeZone.EqualsInvariant("UTC"))
      {
-      calType.End -= UserInformation.GetUserTimeZoneBias(calendarEvent.DateEnd.Date, _currentUser);
+      calType.End -= UserInformation.GetUserTimeZoneBias(_currentUser, calendarEvent.DateEnd.Date);
      }
      calType.HasAttachments = false;
      calType.HasAttachmentsSpecified = true;
@@ -457,7 +461,7 @@ namespace RenbeRix.EWS
     calType.Body = new BodyType()
     {
      BodyType1 = BodyTypeType.Text,
-     Value = HtmlConverter.HtmlToPlainText(calendarEvent.Description, false)
+     Value = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(calendarEvent.Description)
     };
    }
 
@@ -475,10 +479,10 @@ namespace RenbeRix.EWS
    var cmp1Att = evt1.AttendeeCsv.ReplaceInvariant("mailto:", "");
    var cmp2Att = evt2.AttendeeCsv.ReplaceInvariant("mailto:", "");
 
-   var cmp1End = evt1.DateEnd.TimeZone.EqualsInvariant("local") ? evt1.DateEnd.Date - UserInformation.GetUserTimeZoneBias(evt1.DateEnd.Date, _currentUser) : evt1.DateEnd.Date;
-   var cmp1Start = evt1.DateStart.TimeZone.EqualsInvariant("local") ? evt1.DateStart.Date - UserInformation.GetUserTimeZoneBias(evt1.DateStart.Date, _currentUser) : evt1.DateStart.Date;
-   var cmp2End = evt2.DateEnd.TimeZone.EqualsInvariant("local") ? evt2.DateEnd.Date - UserInformation.GetUserTimeZoneBias(evt2.DateEnd.Date, _currentUser) : evt2.DateEnd.Date;
-   var cmp2Start = evt2.DateStart.TimeZone.EqualsInvariant("local") ? evt2.DateStart.Date - UserInformation.GetUserTimeZoneBias(evt2.DateStart.Date, _currentUser) : evt2.DateStart.Date;
+   var cmp1End = evt1.DateEnd.TimeZone.EqualsInvariant("local") ? evt1.DateEnd.Date - UserInformation.GetUserTimeZoneBias(_currentUser, evt1.DateEnd.Date) : evt1.DateEnd.Date;
+   var cmp1Start = evt1.DateStart.TimeZone.EqualsInvariant("local") ? evt1.DateStart.Date - UserInformation.GetUserTimeZoneBias(_currentUser, evt1.DateStart.Date) : evt1.DateStart.Date;
+   var cmp2End = evt2.DateEnd.TimeZone.EqualsInvariant("local") ? evt2.DateEnd.Date - UserInformation.GetUserTimeZoneBias(_currentUser, evt2.DateEnd.Date) : evt2.DateEnd.Date;
+   var cmp2Start = evt2.DateStart.TimeZone.EqualsInvariant("local") ? evt2.DateStart.Date - UserInformation.GetUserTimeZoneBias(_currentUser, evt2.DateStart.Date) : evt2.DateStart.Date;
    if (evt2.RRule == null || evt2.RRule.Frequency == RecurringRule.FrequencyTypes.None)
    {
     if (cmp2End < DateTime.UtcNow || cmp1End < DateTime.UtcNow)
@@ -498,7 +502,7 @@ namespace RenbeRix.EWS
   {
    try
    {
-    VCalendar vcal1 = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString(false));
+    VCalendar vcal1 = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString());
     ZallaLio.Config.Calendaring.CalendarData calendarEvents = RemoteWrapper.GetCalendarEvents(user, user.Domain, user.UserName, "");
     var calendarEvent = new ZallaLio.Config.Calendaring.CalendarEventData()
     {

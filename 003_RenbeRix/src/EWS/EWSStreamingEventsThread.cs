@@ -10,6 +10,9 @@ using RenbeRix.HelperClasses;
 
 namespace RenbeRix.EWS
 {
+    // RenbeRix.HelperClasses and .Misc both hold a Utility; the EWS log is .Misc's (as EwsFolderFunctions names it).
+    using Utility = RenbeRix.HelperClasses.Misc.Utility;
+
     public static class EwsStreamingEventsThread
     {
         private static Dictionary<string, List<EwsHandlerState>> requestsDict = new Dictionary<string, List<EwsHandlerState>>();

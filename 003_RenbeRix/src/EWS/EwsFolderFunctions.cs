@@ -6,11 +6,11 @@ using System.Web;
 using System.IO;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config.Contacts;
-using ZallaLio.Config.Tasks;
-using ZallaLio.Config.ActiveDomains;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
-using ZallaLio.Config.Notes;
+using Note = ZallaLio.RemoteInterface.DataClasses.NoteData;
 using System.Globalization;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Common.Text;
@@ -19,6 +19,7 @@ using ZallaLio.Config;
 using System.Threading;
 using System.Net;
 using HelperClasses = RenbeRix.HelperClasses;
+using EWS;
 
 namespace RenbeRix.EWS
 {
@@ -53,7 +54,7 @@ namespace RenbeRix.EWS
                 response.ResponseMessages = new ArrayOfResponseMessagesType();
                 List<ResponseMessageType> messageCollection = new List<ResponseMessageType>();
                 List<ItemsChoiceType4> itemsElementCollection = new List<ItemsChoiceType4>();
-                ZallaLio.Config.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
+                ZallaLio.RemoteInterface.DataClasses.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
                 foreach (BaseFolderIdType entry in request.FolderIds)
                 {
                     FolderInfoResponseMessageType singleMessage = new FolderInfoResponseMessageType();
@@ -61,7 +62,7 @@ namespace RenbeRix.EWS
                     if (entry.GetType() == typeof(DistinguishedFolderIdType))
                     {
                         //Get Distinguished Folder
-                        ZallaLio.Config.Folder targetFolder = GetFolderFromDistinguishedID(entry as DistinguishedFolderIdType, userFolders, user);
+                        ZallaLio.RemoteInterface.DataClasses.Folder targetFolder = GetFolderFromDistinguishedID(entry as DistinguishedFolderIdType, userFolders, user);
                         if (targetFolder != null)
                         {
                             FolderType folder = new FolderType();
@@ -109,7 +110,7 @@ namespace RenbeRix.EWS
                         else if ((entry as DistinguishedFolderIdType).Id == DistinguishedFolderIdNameType.notes)
                         {
                             FolderType notesFolder = new FolderType();
-                            ZallaLio.Config.Folder notesProxy = ExchangeHelpers.GenerateProxyFolder(HelperClasses.GlobalStrings.Notes, null, "notes*");
+                            ZallaLio.RemoteInterface.DataClasses.Folder notesProxy = ExchangeHelpers.GenerateProxyFolder(HelperClasses.GlobalStrings.Notes, null, "notes*");
                             notesProxy.TotalMessages = HelperClasses.RemoteWrapper.GetNotes(user, user.EmailAddress).Length;
                             SetFolderProperties(request.FolderShape, notesProxy, ref notesFolder, "", user);
                             singleMessage.Folders = new BaseFolderType[] { notesFolder };
@@ -127,7 +128,7 @@ namespace RenbeRix.EWS
                         }
 
                         FolderIdType specficiedFolder = entry as FolderIdType;
-                        ZallaLio.Config.Folder folder = HelperClasses.RemoteWrapper.GetFolderFromID(user, specficiedFolder.Id);
+                        ZallaLio.RemoteInterface.DataClasses.Folder folder = HelperClasses.RemoteWrapper.GetFolderFromID(user, specficiedFolder.Id);
 
                         if (folder != null)
                         {
@@ -185,7 +186,7 @@ namespace RenbeRix.EWS
                             else if (folderPath == "root*")
                             {
                                 FolderType singleFolder = new FolderType();
-                                ZallaLio.Config.Folder folderTemplate = ExchangeHelpers.GenerateProxyFolder("root*", HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress), null);
+                                ZallaLio.RemoteInterface.DataClasses.Folder folderTemplate = ExchangeHelpers.GenerateProxyFolder("root*", HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress), null);
                                 SetFolderProperties(request.FolderShape, folderTemplate, ref singleFolder, "", user);
 
                                 singleMessage.Folders = new BaseFolderType[] { singleFolder };
@@ -346,11 +347,11 @@ namespace RenbeRix.EWS
             }
             else
             {
-                ZallaLio.Config.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
+                ZallaLio.RemoteInterface.DataClasses.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
                 foreach (BaseFolderIdType entry in request.ParentFolderIds)
                 {
                     List<BaseFolderType> folderList = new List<BaseFolderType>();
-                    ZallaLio.Config.Folder targetFolder = ZallaLio.Config.Folder.Empty;
+                    ZallaLio.RemoteInterface.DataClasses.Folder targetFolder = ZallaLio.RemoteInterface.DataClasses.Folder.Empty;
 
                     if (entry.GetType() == typeof(DistinguishedFolderIdType))
                     {
@@ -361,7 +362,7 @@ namespace RenbeRix.EWS
                     else if (entry.GetType() == typeof(FolderIdType))
                     {
                         targetFolder = HelperClasses.RemoteWrapper.GetFolderFromID(user, (entry as FolderIdType).Id);
-                        if (targetFolder == null || targetFolder == ZallaLio.Config.Folder.Empty)
+                        if (targetFolder == null || targetFolder == ZallaLio.RemoteInterface.DataClasses.Folder.Empty)
                         {
                             string folderIDresult = HelperClasses.RemoteWrapper.GetFolderPathFromID(user, (entry as FolderIdType).Id);
                             if (folderIDresult.StartsWith("publicfoldersroot*"))
@@ -419,7 +420,7 @@ namespace RenbeRix.EWS
                     if (targetFolder != null)
                     {
                         bool isDeepCrawl = request.Traversal == FolderQueryTraversalType.Deep;
-                        foreach (ZallaLio.Config.Folder subFolder in targetFolder.SubFolders)
+                        foreach (ZallaLio.RemoteInterface.DataClasses.Folder subFolder in targetFolder.SubFolders)
                         {
                             CrawlFolder(request.FolderShape, subFolder, isDeepCrawl, ref folderList, user);
                         }
@@ -461,7 +462,7 @@ namespace RenbeRix.EWS
                                 connectors.Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.File && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorRead)
                                     .Each(s =>
                                     {
-                                        ZallaLio.Config.Folder folderTemplate = ExchangeHelpers.GenerateSharedFolderWrapper(s);
+                                        ZallaLio.RemoteInterface.DataClasses.Folder folderTemplate = ExchangeHelpers.GenerateSharedFolderWrapper(s);
                                         FolderType singleFolder = new FolderType();
                                         SetFolderProperties(request.FolderShape, folderTemplate, ref singleFolder, "publicfoldersroot*", user);
                                         folderList.Add(singleFolder);
@@ -565,13 +566,13 @@ namespace RenbeRix.EWS
             if (String.IsNullOrEmpty(request.SyncState))
             {
                 foldersToSync = new List<BaseFolderType>();
-                foreach (ZallaLio.Config.Folder folder in HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress))
+                foreach (ZallaLio.RemoteInterface.DataClasses.Folder folder in HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress))
                 {
                     SyncAllFoldersRecursively(request.FolderShape, folder, "msgfolderroot*", ref foldersToSync, user);
                 }
                 UserMailSettingsData settings = HelperClasses.Users.UserCache.GetUsersMailSettings(user, user.EmailAddress);
                 FolderType notesFolder = new FolderType();
-                ZallaLio.Config.Folder notesProxy = ExchangeHelpers.GenerateProxyFolder(HelperClasses.GlobalStrings.Notes, null, "notes*");
+                ZallaLio.RemoteInterface.DataClasses.Folder notesProxy = ExchangeHelpers.GenerateProxyFolder(HelperClasses.GlobalStrings.Notes, null, "notes*");
                 notesProxy.TotalMessages = HelperClasses.RemoteWrapper.GetNotes(user, user.EmailAddress).Length;
                 SetFolderProperties(request.FolderShape, notesProxy, ref notesFolder, "", user);
                 notesFolder.DistinguishedFolderId = DistinguishedFolderIdNameType.notes;
@@ -632,7 +633,7 @@ namespace RenbeRix.EWS
                             if (!updatedFolderIDs.ContainsKey(modification.FolderID))
                             {
                                 FolderType singleFolder = new FolderType();
-                                ZallaLio.Config.Folder folder = HelperClasses.RemoteWrapper.GetFolderFromID(user, modification.FolderID);
+                                ZallaLio.RemoteInterface.DataClasses.Folder folder = HelperClasses.RemoteWrapper.GetFolderFromID(user, modification.FolderID);
                                 if (folder != null)
                                 {
                                     SetFolderProperties(request.FolderShape, folder, ref singleFolder, "", user);
@@ -646,7 +647,7 @@ namespace RenbeRix.EWS
                             if (!addedFolderIDs.ContainsKey(modification.FolderID))
                             {
                                 FolderType singleFolder = new FolderType();
-                                ZallaLio.Config.Folder folder = HelperClasses.RemoteWrapper.GetFolderFromID(user, modification.FolderID);
+                                ZallaLio.RemoteInterface.DataClasses.Folder folder = HelperClasses.RemoteWrapper.GetFolderFromID(user, modification.FolderID);
                                 if (folder != null)
                                 {
                                     SetFolderProperties(request.FolderShape, folder, ref singleFolder, "", user);
@@ -697,8 +698,8 @@ namespace RenbeRix.EWS
             response.ResponseMessages = new ArrayOfResponseMessagesType();
             List<ResponseMessageType> messageCollection = new List<ResponseMessageType>();
             List<ItemsChoiceType4> itemsElementCollection = new List<ItemsChoiceType4>();
-            ZallaLio.Config.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
-            ZallaLio.Config.Folder parentFolder = ZallaLio.Config.Folder.Empty;
+            ZallaLio.RemoteInterface.DataClasses.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
+            ZallaLio.RemoteInterface.DataClasses.Folder parentFolder = ZallaLio.RemoteInterface.DataClasses.Folder.Empty;
             if (request.ParentFolderId.Item.GetType() == typeof(DistinguishedFolderIdType))
             {
                 parentFolder = GetFolderFromDistinguishedID((DistinguishedFolderIdType)request.ParentFolderId.Item, userFolders, user);
@@ -707,7 +708,7 @@ namespace RenbeRix.EWS
             {
                 parentFolder = HelperClasses.RemoteWrapper.GetFolderFromID(user, (request.ParentFolderId.Item as FolderIdType).Id);
             }
-            if (parentFolder != null && parentFolder != ZallaLio.Config.Folder.Empty)
+            if (parentFolder != null && parentFolder != ZallaLio.RemoteInterface.DataClasses.Folder.Empty)
             {
                 foreach (BaseFolderType folder in request.Folders)
                 {
@@ -845,10 +846,10 @@ namespace RenbeRix.EWS
             response.ResponseMessages = new ArrayOfResponseMessagesType();
             List<ResponseMessageType> messageCollection = new List<ResponseMessageType>();
             List<ItemsChoiceType4> itemsElementCollection = new List<ItemsChoiceType4>();
-            ZallaLio.Config.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
+            ZallaLio.RemoteInterface.DataClasses.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
             foreach (FolderChangeType change in request.FolderChanges)
             {
-                ZallaLio.Config.Folder targetFolder = ZallaLio.Config.Folder.Empty;
+                ZallaLio.RemoteInterface.DataClasses.Folder targetFolder = ZallaLio.RemoteInterface.DataClasses.Folder.Empty;
                 try
                 {
                     if (change.Item.GetType() == typeof(DistinguishedFolderIdType))
@@ -859,7 +860,7 @@ namespace RenbeRix.EWS
                     {
                         targetFolder = HelperClasses.RemoteWrapper.GetFolderFromID(user, (change.Item as FolderIdType).Id);
                     }
-                    if (targetFolder != null && targetFolder != ZallaLio.Config.Folder.Empty)
+                    if (targetFolder != null && targetFolder != ZallaLio.RemoteInterface.DataClasses.Folder.Empty)
                     {
                         string specifiedFolderID = HelperClasses.RemoteWrapper.GetFolderID(user, targetFolder.Path);
                         UpdateFolderProperties(change.Updates, targetFolder.Path, user);
@@ -978,7 +979,7 @@ namespace RenbeRix.EWS
                     }
                     else
                     {
-                        ZallaLio.Config.Folder folderToDelete = HelperClasses.RemoteWrapper.GetFolderFromID(user, (deleteID as FolderIdType).Id);
+                        ZallaLio.RemoteInterface.DataClasses.Folder folderToDelete = HelperClasses.RemoteWrapper.GetFolderFromID(user, (deleteID as FolderIdType).Id);
                         try
                         {
                             HelperClasses.RemoteWrapper.DeleteFolder(user, user.EmailAddress, folderToDelete.Path, true);
@@ -1032,14 +1033,14 @@ namespace RenbeRix.EWS
             response.ResponseMessages = new ArrayOfResponseMessagesType();
             List<ResponseMessageType> messageCollection = new List<ResponseMessageType>();
             List<ItemsChoiceType4> itemsElementCollection = new List<ItemsChoiceType4>();
-            ZallaLio.Config.Folder targetFolder = null;
+            ZallaLio.RemoteInterface.DataClasses.Folder targetFolder = null;
             if (request.ToFolderId.Item.GetType() == typeof(FolderIdType))
             {
                 targetFolder = HelperClasses.RemoteWrapper.GetFolderFromID(user, (request.ToFolderId.Item as FolderIdType).Id);
             }
             else if (request.ToFolderId.Item.GetType() == typeof(DistinguishedFolderIdType))
             {
-                ZallaLio.Config.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
+                ZallaLio.RemoteInterface.DataClasses.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
                 targetFolder = GetFolderFromDistinguishedID((DistinguishedFolderIdType)request.ToFolderId.Item, userFolders, user);
             }
             if (targetFolder == null)
@@ -1058,7 +1059,7 @@ namespace RenbeRix.EWS
                 {
                     if (moveFolder.GetType() == typeof(FolderIdType))
                     {
-                        ZallaLio.Config.Folder actualFolderToMove = HelperClasses.RemoteWrapper.GetFolderFromID(user, (moveFolder as FolderIdType).Id);
+                        ZallaLio.RemoteInterface.DataClasses.Folder actualFolderToMove = HelperClasses.RemoteWrapper.GetFolderFromID(user, (moveFolder as FolderIdType).Id);
                         if (actualFolderToMove == null)
                         {
                             FolderInfoResponseMessageType singleMessage = new FolderInfoResponseMessageType();
@@ -1143,8 +1144,8 @@ namespace RenbeRix.EWS
             response.OofSettings.ExternalAudience = ExternalAudience.All;
             response.OofSettings.Duration.StartTime = settings.StartDateUtc;
             response.OofSettings.Duration.EndTime = settings.EndDateUtc;
-            response.OofSettings.ExternalReply = new ReplyBody { Message = HtmlConverter.HtmlToPlainText(settings.Body ?? "", false) };
-            response.OofSettings.InternalReply = new ReplyBody { Message = HtmlConverter.HtmlToPlainText(settings.Body ?? "", false) };
+            response.OofSettings.ExternalReply = new ReplyBody { Message = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(settings.Body ?? "") };
+            response.OofSettings.InternalReply = new ReplyBody { Message = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(settings.Body ?? "") };
             response.AllowExternalOof = settings.Enabled ? ExternalAudience.All : ExternalAudience.None;
             response.AllowExternalOofSpecified = true;
             response.ResponseMessage = new ResponseMessageType { ResponseCode = ResponseCodeType.NoError, ResponseClass = ResponseClassType.Success, ResponseCodeSpecified = true };
@@ -1355,7 +1356,7 @@ namespace RenbeRix.EWS
             //Craft subscription
             if (request.Item.GetType() == typeof(PullSubscriptionRequestType))
             {
-                ZallaLio.Config.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
+                ZallaLio.RemoteInterface.DataClasses.Folder[] userFolders = HelperClasses.RemoteWrapper.ListFoldersRecursively(user, user.EmailAddress);
                 PullSubscriptionRequestType pullRequest = request.Item as PullSubscriptionRequestType;
                 //Calculate event types
                 NotificationEventTypeType combinedEventType = NotificationEventTypeType.CopiedEvent;
@@ -1749,7 +1750,7 @@ namespace RenbeRix.EWS
                     {
                         incomingFileName = part.fileName;
                     }
-                    AttachmentInfoResponseMessageType singleAttachment = new AttachmentInfoResponseMessageType { Attachments = new AttachmentType[] { new FileAttachmentType { AttachmentId = new AttachmentIdType { Id = attachmentID.Id }, Name = CommonTextConverter.FindAndDecodeWords(incomingFileName), ContentType = part.type + "/" + part.subType, Content = part.GetBytes(false) } }, ResponseClass = ResponseClassType.Success, ResponseCodeSpecified = true, ResponseCode = ResponseCodeType.NoError };
+                    AttachmentInfoResponseMessageType singleAttachment = new AttachmentInfoResponseMessageType { Attachments = new AttachmentType[] { new FileAttachmentType { AttachmentId = new AttachmentIdType { Id = attachmentID.Id }, Name = CommonTextConverter.FindAndDecodeWords(incomingFileName), ContentType = part.type + "/" + part.subType, Content = part.GetBytes() } }, ResponseClass = ResponseClassType.Success, ResponseCodeSpecified = true, ResponseCode = ResponseCodeType.NoError };
                     string oldContentID = part.contentId.Trim(new char[] { ' ', '\t', '<', '>' });
                     bool isInline = (part.disposition?.ToLowerInvariant() == "inline");
                     if (oldContentID.HasValue())
@@ -1901,14 +1902,14 @@ namespace RenbeRix.EWS
             return true;
         }
 
-        private static void CrawlFolder(FolderResponseShapeType shape, ZallaLio.Config.Folder parentFolder, bool deepCrawl, ref List<BaseFolderType> folderList, UserData user)
+        private static void CrawlFolder(FolderResponseShapeType shape, ZallaLio.RemoteInterface.DataClasses.Folder parentFolder, bool deepCrawl, ref List<BaseFolderType> folderList, UserData user)
         {
             FolderType parentDisplay = new FolderType();
             SetFolderProperties(shape, parentFolder, ref parentDisplay, "", user);
             folderList.Add(parentDisplay);
             if (deepCrawl)
             {
-                foreach (ZallaLio.Config.Folder subFolder in parentFolder.SubFolders)
+                foreach (ZallaLio.RemoteInterface.DataClasses.Folder subFolder in parentFolder.SubFolders)
                 {
                     FolderType subDisplay = new FolderType();
                     SetFolderProperties(shape, subFolder, ref subDisplay, "", user);
@@ -1918,20 +1919,20 @@ namespace RenbeRix.EWS
             }
         }
 
-        private static void DeepCrawlFolder(ref List<BaseFolderType> folderList, FolderResponseShapeType shape, ZallaLio.Config.Folder currentFolder, string parentFolderPath, UserData user)
+        private static void DeepCrawlFolder(ref List<BaseFolderType> folderList, FolderResponseShapeType shape, ZallaLio.RemoteInterface.DataClasses.Folder currentFolder, string parentFolderPath, UserData user)
         {
             FolderType currentDisplay = new FolderType();
             SetFolderProperties(shape, currentFolder, ref currentDisplay, parentFolderPath, user);
             folderList.Add(currentDisplay);
-            foreach (ZallaLio.Config.Folder subFolder in currentFolder.SubFolders)
+            foreach (ZallaLio.RemoteInterface.DataClasses.Folder subFolder in currentFolder.SubFolders)
             {
                 DeepCrawlFolder(ref folderList, shape, subFolder, currentFolder.Path, user);
             }
         }
 
-        private static ZallaLio.Config.Folder GenerateSharedFoldersRoot(UserData user)
+        private static ZallaLio.RemoteInterface.DataClasses.Folder GenerateSharedFoldersRoot(UserData user)
         {
-            ZallaLio.Config.Folder publicFoldersTemplate = new ZallaLio.Config.Folder("Shared Folders", 0U, 0L, "publicfoldersroot*");
+            ZallaLio.RemoteInterface.DataClasses.Folder publicFoldersTemplate = new ZallaLio.RemoteInterface.DataClasses.Folder("Shared Folders", 0U, 0L, "publicfoldersroot*");
             HelperClasses.RemoteWrapper.GetUsersShareConnectors(user)
                 .Where(scd => scd.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.File && scd.Mapped)
                 .Each(scd =>
@@ -1940,9 +1941,9 @@ namespace RenbeRix.EWS
             return publicFoldersTemplate;
         }
 
-        private static ZallaLio.Config.Folder GetFolderFromDistinguishedID(DistinguishedFolderIdType idType, ZallaLio.Config.Folder[] userFolders, UserData user)
+        private static ZallaLio.RemoteInterface.DataClasses.Folder GetFolderFromDistinguishedID(DistinguishedFolderIdType idType, ZallaLio.RemoteInterface.DataClasses.Folder[] userFolders, UserData user)
         {
-            ZallaLio.Config.Folder returnData;
+            ZallaLio.RemoteInterface.DataClasses.Folder returnData;
             string folderName = idType.Id.ToString();
             returnData = null;
             switch (idType.Id)
@@ -1977,7 +1978,7 @@ namespace RenbeRix.EWS
             return returnData;
         }
 
-        private static void HandleAdditionalFolderProperties(BasePathToElementType[] additionalProperties, ZallaLio.Config.Folder folder, ref FolderType folderType, string parentFolderPath, UserData user)
+        private static void HandleAdditionalFolderProperties(BasePathToElementType[] additionalProperties, ZallaLio.RemoteInterface.DataClasses.Folder folder, ref FolderType folderType, string parentFolderPath, UserData user)
         {
             List<ExtendedPropertyType> extendedProperties = new List<ExtendedPropertyType>();
             foreach (BasePathToElementType currentProperty in additionalProperties)
@@ -2594,18 +2595,18 @@ namespace RenbeRix.EWS
             contactsFolder.ExtendedProperty = extendedProperties.ToArray();
         }
 
-        private static void SyncAllFoldersRecursively(FolderResponseShapeType shape, ZallaLio.Config.Folder currentFolder, string parentFolderPath, ref List<BaseFolderType> syncFolders, UserData user)
+        private static void SyncAllFoldersRecursively(FolderResponseShapeType shape, ZallaLio.RemoteInterface.DataClasses.Folder currentFolder, string parentFolderPath, ref List<BaseFolderType> syncFolders, UserData user)
         {
             FolderType currentDisplay = new FolderType();
             SetFolderProperties(shape, currentFolder, ref currentDisplay, parentFolderPath, user);
             syncFolders.Add(currentDisplay);
-            foreach (ZallaLio.Config.Folder subFolder in currentFolder.SubFolders)
+            foreach (ZallaLio.RemoteInterface.DataClasses.Folder subFolder in currentFolder.SubFolders)
             {
                 SyncAllFoldersRecursively(shape, subFolder, currentFolder.Path, ref syncFolders, user);
             }
         }
 
-        private static void SetFolderProperties(FolderResponseShapeType shape, ZallaLio.Config.Folder folder, ref FolderType folderType, string parentFolderPath, UserData user)
+        private static void SetFolderProperties(FolderResponseShapeType shape, ZallaLio.RemoteInterface.DataClasses.Folder folder, ref FolderType folderType, string parentFolderPath, UserData user)
         {
             switch (shape.BaseShape)
             {

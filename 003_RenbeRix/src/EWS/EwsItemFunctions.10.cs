@@ -7,19 +7,15 @@ using ZallaLio;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
-using ZallaLio.Properties;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.RemoteInterface.Search;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common;
 using EvbeDex.Web.HelperClasses;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Email;
-using RenbeRix.HelperClasses.Email.Editors;
 using RenbeRix.HelperClasses.Users;
-using RenbeRix.WebMail.Actions;
 using File = System.IO.File;
+using EWS;
 
 namespace RenbeRix.EWS
 {
@@ -312,7 +308,7 @@ namespace RenbeRix.EWS
                                     // time zone bias so the client sees midnight in the user's
                                     // zone. For example, with a bias of +2 hours, 2024-03-10 00:00
                                     // becomes 2024-03-09 22:00.
-                                    calType.Start = vItem.DateStart.Date - UserInformation.GetUserTimeZoneBias(vItem.DateStart.Date, _currentUser);
+                                    calType.Start = vItem.DateStart.Date - UserInformation.GetUserTimeZoneBias(_currentUser, vItem.DateStart.Date);
                                 }
                                 else if (vItem.DateStart.TimeZone.EqualsInvariant("LOCAL") &&
                                          vItem.DateEnd.TimeZone.EqualsInvariant("UTC"))
@@ -320,14 +316,14 @@ namespace RenbeRix.EWS
                                     // With a LOCAL start and a UTC end the bias is added instead
                                     // of subtracted, the opposite direction to the UTC/LOCAL case
                                     // above.
-                                    calType.Start = vItem.DateStart.Date + UserInformation.GetUserTimeZoneBias(vItem.DateStart.Date, _currentUser);
+                                    calType.Start = vItem.DateStart.Date + UserInformation.GetUserTimeZoneBias(_currentUser, vItem.DateStart.Date);
                                 }
                                 else if (vItem.DateStart.TimeZone.EqualsInvariant("LOCAL") && vItem.DateEnd.TimeZone.EqualsInvariant("LOCAL") && vItem.DateStart.Date.TimeOfDay == TimeSpan.Zero && vItem.DateEnd.Date.TimeOfDay == TimeSpan.Zero)
                                 {
                                     // An all-day event whose start and end are both LOCAL and both
                                     // at midnight is treated like the UTC/LOCAL case: the user's
                                     // bias is subtracted from the start.
-                                    calType.Start = vItem.DateStart.Date - UserInformation.GetUserTimeZoneBias(vItem.DateStart.Date, _currentUser);
+                                    calType.Start = vItem.DateStart.Date - UserInformation.GetUserTimeZoneBias(_currentUser, vItem.DateStart.Date);
                                 }
                                 else if (vItem.DateStart.TimeZone.EqualsInvariant("UTC") &&
                                     vItem.DateEnd.TimeZone.EqualsInvariant("UTC") && vItem.DateStart.Date.TimeOfDay == TimeSpan.Zero && vItem.DateEnd.Date.TimeOfDay == TimeSpan.Zero)
@@ -335,7 +331,7 @@ namespace RenbeRix.EWS
                                     // Both ends in UTC at midnight also get the bias subtracted,
                                     // so a floating midnight date is reported relative to the
                                     // current user's zone.
-                                    calType.Start = vItem.DateStart.Date - UserInformation.GetUserTimeZoneBias(vItem.DateStart.Date, _currentUser);
+                                    calType.Start = vItem.DateStart.Date - UserInformation.GetUserTimeZoneBias(_currentUser, vItem.DateStart.Date);
                                 }
                                 else
                                 {
@@ -355,7 +351,7 @@ namespace RenbeRix.EWS
                                 if (!(vItem.DateStart.TimeZone.EqualsInvariant("UTC") && vItem.DateEnd.TimeZone.EqualsInvariant("UTC")))
                                 {
                                     if(!vItem.DateStart.TimeZone.EqualsInvariant("LOCAL") && !vItem.DateEnd.TimeZone.EqualsInvariant("LOCAL"))
-                                        calType.Start -= UserInformation.GetUserTimeZoneBias(vItem.DateStart.Date, _currentUser);
+                                        calType.Start -= UserInformation.GetUserTimeZoneBias(_currentUser, vItem.DateStart.Date);
                                 }
 
                                 // The value is then only relabelled as UTC. SpecifyKind does not
@@ -376,23 +372,23 @@ namespace RenbeRix.EWS
                                     // are shifted in the same way. The bias is looked up for the
                                     // end date, so an event that spans a daylight-saving change
                                     // can get a different offset at each end.
-                                    calType.End = vItem.DateEnd.Date - UserInformation.GetUserTimeZoneBias(vItem.DateEnd.Date, _currentUser);
+                                    calType.End = vItem.DateEnd.Date - UserInformation.GetUserTimeZoneBias(_currentUser, vItem.DateEnd.Date);
                                 }
                                 else if (vItem.DateStart.TimeZone.EqualsInvariant("LOCAL") &&
                                          vItem.DateEnd.TimeZone.EqualsInvariant("UTC"))
                                 {
                                     // With a LOCAL start and a UTC end the bias is added, matching
                                     // the start branch for the same pair of zones.
-                                    calType.End = vItem.DateEnd.Date + UserInformation.GetUserTimeZoneBias(vItem.DateEnd.Date, _currentUser);
+                                    calType.End = vItem.DateEnd.Date + UserInformation.GetUserTimeZoneBias(_currentUser, vItem.DateEnd.Date);
                                 }
                                 else if (vItem.DateStart.TimeZone.EqualsInvariant("LOCAL") && vItem.DateEnd.TimeZone.EqualsInvariant("LOCAL") && vItem.DateStart.Date.TimeOfDay == TimeSpan.Zero && vItem.DateEnd.Date.TimeOfDay == TimeSpan.Zero)
                                 {
-                                    calType.End = vItem.DateEnd.Date - UserInformation.GetUserTimeZoneBias(vItem.DateEnd.Date, _currentUser);
+                                    calType.End = vItem.DateEnd.Date - UserInformation.GetUserTimeZoneBias(_currentUser, vItem.DateEnd.Date);
                                 }
                                 else if (vItem.DateStart.TimeZone.EqualsInvariant("UTC") &&
                                     vItem.DateEnd.TimeZone.EqualsInvariant("UTC") && vItem.DateStart.Date.TimeOfDay == TimeSpan.Zero && vItem.DateEnd.Date.TimeOfDay == TimeSpan.Zero)
                                 {
-                                    calType.End = vItem.DateEnd.Date - UserInformation.GetUserTimeZoneBias(vItem.DateEnd.Date, _currentUser);
+                                    calType.End = vItem.DateEnd.Date - UserInformation.GetUserTimeZoneBias(_currentUser, vItem.DateEnd.Date);
                                 }
                                 else
                                 {
@@ -408,7 +404,7 @@ namespace RenbeRix.EWS
                                 if (!(vItem.DateStart.TimeZone.EqualsInvariant("UTC") && vItem.DateEnd.TimeZone.EqualsInvariant("UTC")))
                                 {
                                     if (!vItem.DateStart.TimeZone.EqualsInvariant("LOCAL") && !vItem.DateEnd.TimeZone.EqualsInvariant("LOCAL"))
-                                        calType.End -= UserInformation.GetUserTimeZoneBias(vItem.DateEnd.Date, _currentUser);
+                                        calType.End -= UserInformation.GetUserTimeZoneBias(_currentUser, vItem.DateEnd.Date);
                                 }
 
                                 if (calType.End.Kind != DateTimeKind.Utc)
@@ -731,7 +727,7 @@ namespace RenbeRix.EWS
                                         var tmp = vItem.DateStart.Date;
                                         if(vItem.DateStart.TimeZone.EqualsInvariant("UTC"))
                                         {
-                                            tmp = tmp.Add(UserInformation.GetUserTimeZoneBias(tmp, _currentUser));
+                                            tmp = tmp.Add(UserInformation.GetUserTimeZoneBias(_currentUser, tmp));
                                         }
 
                                         calType.Recurrence.Item1 = new NoEndRecurrenceRangeType
@@ -795,7 +791,7 @@ namespace RenbeRix.EWS
                                         var tmp = vItem.DateStart.Date;
                                         if(vItem.DateStart.TimeZone.EqualsInvariant("UTC"))
                                         {
-                                            tmp = tmp.Add(UserInformation.GetUserTimeZoneBias(tmp, _currentUser));
+                                            tmp = tmp.Add(UserInformation.GetUserTimeZoneBias(_currentUser, tmp));
                                         }
 
                                         calType.Recurrence.Item1 = new NoEndRecurrenceRangeType
@@ -850,7 +846,7 @@ namespace RenbeRix.EWS
                                         var tmp = vItem.DateStart.Date;
                                         if(vItem.DateStart.TimeZone.EqualsInvariant("UTC"))
                                         {
-                                            tmp = tmp.Add(UserInformation.GetUserTimeZoneBias(tmp, _currentUser));
+                                            tmp = tmp.Add(UserInformation.GetUserTimeZoneBias(_currentUser, tmp));
                                         }
 
                                         calType.Recurrence.Item1 = new NoEndRecurrenceRangeType
@@ -914,7 +910,7 @@ namespace RenbeRix.EWS
                                         var tmp = vItem.DateStart.Date;
                                         if(vItem.DateStart.TimeZone.EqualsInvariant("UTC"))
                                         {
-                                            tmp = tmp.Add(UserInformation.GetUserTimeZoneBias(tmp, _currentUser));
+                                            tmp = tmp.Add(UserInformation.GetUserTimeZoneBias(_currentUser, tmp));
                                         }
 
                                         calType.Recurrence.Item1 = new NoEndRecurrenceRangeType
@@ -946,8 +942,8 @@ namespace RenbeRix.EWS
                                 if (!dt.TimeZone.EqualsInvariant("UTC"))
                                 {
                                     nowdt = vCal.Adjust(dt,
-                                                 UserInformation.GetUserTimeZoneBias(vItem.DateStart.Date,
-                                                                                  _currentUser), false);
+                                                 UserInformation.GetUserTimeZoneBias(_currentUser,
+                                                                                  vItem.DateStart.Date));
                                 }
                                 calType.DeletedOccurrences[i] = new DeletedOccurrenceInfoType
                                                                     {

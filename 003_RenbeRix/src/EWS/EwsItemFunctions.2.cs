@@ -1,9 +1,8 @@
-using Microsoft.Exchange.Services.Core.Types;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
-using ZallaLio.Config.Tasks;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.Config.Syncing;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using EvbeDex.Common.Text;
@@ -19,9 +18,13 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml.Serialization;
 using ZallaLio.RemoteInterface.Sharing;
+using EWS;
 
 namespace RenbeRix.EWS
 {
+    // RenbeRix.HelperClasses and .Misc both hold a Utility; the EWS log is .Misc's (as EwsFolderFunctions names it).
+    using Utility = RenbeRix.HelperClasses.Misc.Utility;
+
     // Desc  : Item function related methods (Copy, Create, Update, Get, Delete)
     public partial class EwsItemFunctions
     {
@@ -134,7 +137,7 @@ namespace RenbeRix.EWS
                     }
                     MessageFlagsUpdateData flags = new MessageFlagsUpdateData
                     {
-                        IsSeen = (isRead) ? MessageFlagUpdateType.Set : MessageFlagUpdateType.UnSet
+                        IsSeen = (isRead) ? MessageFlagUpdateType.True : MessageFlagUpdateType.False
                     };
                     // Get folder path
                     string folderPath = RemoteWrapper.GetFolderFromID(user, (request.SavedItemFolderId.Item as FolderIdType).Id).Path;

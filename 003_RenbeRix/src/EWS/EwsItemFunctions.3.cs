@@ -9,16 +9,21 @@ using RenbeRix.HelperClasses;
 using System.Xml;
 using System.Xml.Serialization;
 using ZallaLio.Config.Messages;
-using ZallaLio.Config.Tasks;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses.Misc;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
+using EWS;
 
 namespace RenbeRix.EWS
 {
+    // RenbeRix.HelperClasses and .Misc both hold a Utility; the EWS log is .Misc's (as EwsFolderFunctions names it).
+    using Utility = RenbeRix.HelperClasses.Misc.Utility;
+
     public partial class EwsItemFunctions
     {
         #region FindItem

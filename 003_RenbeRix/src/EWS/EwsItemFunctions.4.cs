@@ -1,18 +1,19 @@
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
-using ZallaLio.Config.Webmail;
-using ZallaLio.DB;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.Web.Handlers;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
+using EWS;
 
 namespace RenbeRix.EWS
 {
+    // RenbeRix.HelperClasses and .Misc both hold a Utility; the EWS log is .Misc's (as EwsFolderFunctions names it).
+    using Utility = RenbeRix.HelperClasses.Misc.Utility;
+
     public partial class EwsItemFunctions
     {
 

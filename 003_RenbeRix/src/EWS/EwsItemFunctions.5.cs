@@ -9,16 +9,18 @@ using EvbeDex.Standards.Calendaring;
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using System.Reflection;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.Web.Messages;
 using ZallaLio.RemoteInterface.Sharing;
 using System.Xml.Serialization;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
-using RenbeRix.HelperClasses.SmarterLink;
 using RenbeRix.HelperClasses.Messages;
+using EWS;
 
 namespace RenbeRix.EWS
 {
+    // RenbeRix.HelperClasses and .Misc both hold a Utility; the EWS log is .Misc's (as EwsFolderFunctions names it).
+    using Utility = RenbeRix.HelperClasses.Misc.Utility;
+
     public partial class EwsItemFunctions
     {
         /// <summary>
@@ -161,11 +163,11 @@ namespace RenbeRix.EWS
                                     bool continueProcessing = true;
 
                                     UserData tasksUser = user;
-                                    ZallaLio.Config.Tasks.TaskData taskData = RemoteWrapper.GetTasks(user, user.Domain, user.UserName, "");
+                                    EvbeDex.ZallaLio.MailStore.TaskData taskData = RemoteWrapper.GetTasks(user, user.Domain, user.UserName, "");
                                     // The search starts with the caller's own task list. When
                                     // taskData or its Events is null, the null-conditional
                                     // operators leave eventData null instead of throwing.
-                                    ZallaLio.Config.Tasks.TaskEventData eventData = taskData?.Events?.FirstOrDefault(x => x.UID == tokens[1]);
+                                    EvbeDex.ZallaLio.MailStore.TaskEventData eventData = taskData?.Events?.FirstOrDefault(x => x.UID == tokens[1]);
 
                                     if (eventData == null && user.EmailAddress != ownerEmail)
                                     {
@@ -198,10 +200,10 @@ namespace RenbeRix.EWS
                                         // This lookup runs again against the list that may have
                                         // been reloaded. If the UID is still missing, the Data
                                         // access throws into the per-item catch.
-                                        ZallaLio.Config.Tasks.TaskEventData taskEventData = taskData.Events.FirstOrDefault(a => a.UID == tokens[1]);
+                                        EvbeDex.ZallaLio.MailStore.TaskEventData taskEventData = taskData.Events.FirstOrDefault(a => a.UID == tokens[1]);
 
                                         Todo todo = VCalendar.Parse(taskEventData.Data).TodoList[0];
-                                        ZallaLio.Config.Tasks.TaskEventData newData = new ZallaLio.Config.Tasks.TaskEventData();
+                                        EvbeDex.ZallaLio.MailStore.TaskEventData newData = new EvbeDex.ZallaLio.MailStore.TaskEventData();
                                         VCalendar newCal = new VCalendar();
 
                                         Todo newTodo = new Todo()
@@ -386,7 +388,7 @@ namespace RenbeRix.EWS
 
                                                                 // The update is sent as a raw text/calendar REQUEST,
                                                                 // with the whole stored iCalendar text as its body.
-                                                                EvbeDex.Common.MIME.MimeMessageCreator msgCreator = new EvbeDex.Common.MIME.MimeMessageCreator("text", "calendar; method=REQUEST", settings.TextEncoding, EvbeDex.Common.MIME.MIMETransferEncoding.Encoding8Bit);
+                                                                EvbeDex.Common.MIME.MimeMessageCreator msgCreator = new EvbeDex.Common.MIME.MimeMessageCreator("text", "calendar; method=REQUEST", settings.TextEncoding, EvbeDex.Common.MIME.MIMETransferEncoding._8Bit);
                                                                 msgCreator.Data = calendarEvent.Data;
                                                                 msgCreator.From = fromAddress;
                                                                 msgCreator.Subject = EvbeDex.Common.Text.Encoder.EncodeHeaderString(newEvent.Summary, settings.TextEncoding, "Subject: ").text;
@@ -414,7 +416,7 @@ namespace RenbeRix.EWS
                                 {
                                     // Notes are always read from and saved to the caller's own
                                     // store. ownerEmail and shares are not consulted for notes.
-                                    ZallaLio.Config.Notes.Note noteData = RemoteWrapper.GetNote(user, user.EmailAddress, tokens[1]);
+                                    ZallaLio.RemoteInterface.DataClasses.NoteData noteData = RemoteWrapper.GetNote(user, user.EmailAddress, tokens[1]);
                                     ExchangeHelpers.UpdateNotes(itemChangeType.Updates, ref noteData);
 
                                     RemoteWrapper.UpdateNote(user, user.EmailAddress, noteData);

@@ -11,8 +11,9 @@ using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Messages;
-using ZallaLio.Config.Notes;
-using ZallaLio.Config.Tasks;
+using Note = ZallaLio.RemoteInterface.DataClasses.NoteData;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.ZallaLio.Mime;
@@ -20,9 +21,13 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.UserControls;
+using EWS;
 
 namespace RenbeRix.EWS
 {
+    // RenbeRix.HelperClasses and .Misc both hold a Utility; the EWS log is .Misc's (as EwsFolderFunctions names it).
+    using Utility = RenbeRix.HelperClasses.Misc.Utility;
+
     /// <summary>
     /// Delete, Move, GetAttachment, CreateAttachment, DeleteAttachment, UpdateItem
     /// </summary>

@@ -1,49 +1,25 @@
 using System.Web.Services.Description;
-using Keyoti.RapidSpell;
-using Keyoti.RapidSpell.Web;
 using Microsoft.JScript;
 using Microsoft.JScript.Vsa;
 using Newtonsoft.Json;
-using notifications.api;
-using Notifications.API.Constants;
-using Notifications.API.Model;
 using ZallaLio;
 using ZallaLio.Common;
-using ZallaLio.RemoteInterface.Common;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.RemoteInterface.Folders;
-using ZallaLio.RemoteInterface.Jobs;
 using ZallaLio.RemoteInterface.Sharing;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.EML;
-using RenbeRix.HelperClasses.HtmlToText;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Security;
-using RenbeRix.Modules.AntiSpam;
-using ZallaLio.RemoteInterface.Contacts;
-using ZallaLio.RemoteInterface.ContentFilter;
-using ZallaLio.RemoteInterface.Mail;
-using ZallaLio.RemoteInterface.Rules;
-using ZallaLio.RemoteInterface.SystemOptions;
-using ZallaLio.RemoteInterface.Users;
 using SmarterNotify.Connector;
 using EvbeDex.Common.IO;
 using EvbeDex.Common.Logging;
 using EvbeDex.Common.Security;
 using EvbeDex.Web;
 using EvbeDex.Web.Graphics;
-using RenbeRix.Controls;
-using RenbeRix.Controls.ContactEdit;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Services;
-using DotNetOpenAuth.OAuth2;
 using Google.Apis.Oauth2.v2;
 using Google.Apis.Util.Store;
 using Google.Apis.Oauth2.v2.Data;
-using Google.Apis.Calendar.v3;
-using Google.Apis.Calendar.v3.Data;
-using ZallaLio.RemoteInterface.Calendar;
-using ZallaLio.RemoteInterface.Notes;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -60,17 +36,13 @@ using System.Xml.Serialization;
 using System.Web.Script.Serialization;
 using ZallaLio.RemoteInterface;
 using EvbeDex.Web.Controls;
-using RenbeRix.Modules.MemberVerification.Controls.MVMailboxForm;
-using ZallaLio.SmigrationService;
-using Keyoti.RapidSpell.ASPNET.TinyMCE;
-using ZallaLio.API.v1;
-using ZallaLio.RemoteInterface.SystemData;
-using ZallaLio.RemoteInterface.Vault;
-using RenbeRix.HelperClasses.SmarterForm.Admin;
-using RenbeRix.HelperClasses.Office365;
+using EWS;
 
 namespace RenbeRix.EWS
 {
+    // RenbeRix.HelperClasses and .Misc both hold a Utility; the EWS log is .Misc's (as EwsFolderFunctions names it).
+    using Utility = RenbeRix.HelperClasses.Misc.Utility;
+
     public partial class EwsItemFunctions
     {
         //handle additionalProperties for Contacts GetItem()
@@ -406,7 +378,7 @@ namespace RenbeRix.EWS
                                 contactItem.Body = new BodyType
                                 {
                                     BodyType1 = BodyTypeType.HTML,
-                                    Value = HtmlConverter.PlainTextToHtml(contactData.AdditionalInfo)
+                                    Value = EvbeDex.ZallaLio.MailStore.HtmlConverter.PlainTextToHtml(contactData.AdditionalInfo)
                                 };
                             else
                                 contactItem.Body = new BodyType

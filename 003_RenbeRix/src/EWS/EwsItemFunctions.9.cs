@@ -13,11 +13,10 @@ using EvbeDex.Standards.Calendaring;
 using EvbeDex.Common;
 using ZallaLio.Common;
 using RenbeRix.HelperClasses;
-using ZallaLio.RemoteInterface.FileSharing;
-using ZallaLio.RemoteInterface.RemoteHelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
 
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
+using EWS;
 
 namespace RenbeRix.EWS
 {
@@ -80,7 +79,7 @@ namespace RenbeRix.EWS
                                                 PropertyIdSpecified = true,
                                                 PropertyType = MapiPropertyTypeType.SystemTime,
                                             },
-                                            Item = taskData.AlarmList[0].Trigger.UseAbsolute ? taskData.AlarmList[0].Trigger.Absolute.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'") : ((taskData.Due.Date - taskData.AlarmList[0].Trigger.Relative).ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'"))
+                                            Item = taskData.AlarmList[0].Trigger.UseAbsolute ? taskData.AlarmList[0].Trigger.Absolute.Value.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'") : ((taskData.Due.Date - taskData.AlarmList[0].Trigger.Relative).ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'"))
                                         });
                                 }
                                 break;
@@ -115,7 +114,7 @@ namespace RenbeRix.EWS
                                                 PropertyIdSpecified = true,
                                                 PropertyType = MapiPropertyTypeType.SystemTime,
                                             },
-                                            Item = taskData.AlarmList[0].Trigger.UseAbsolute ? taskData.AlarmList[0].Trigger.Absolute.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'") : ((taskData.Due.Date - taskData.AlarmList[0].Trigger.Relative).ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'"))
+                                            Item = taskData.AlarmList[0].Trigger.UseAbsolute ? taskData.AlarmList[0].Trigger.Absolute.Value.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'") : ((taskData.Due.Date - taskData.AlarmList[0].Trigger.Relative).ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'"))
                                         });
                                 }
                                 break;

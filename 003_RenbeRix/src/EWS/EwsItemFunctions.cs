@@ -4,27 +4,25 @@ using System.Reflection;
 using Microsoft.CSharp;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
-using RenbeRix.PopImapWrapper;
 using ZallaLio.Config;
-using ZallaLio.Config.ActiveSync;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
-using ZallaLio.Config.ExternalAccounts;
 using ZallaLio.Config.Messages;
-using ZallaLio.Config.Migration;
-using ZallaLio.Config.Sockets;
 using ZallaLio.RemoteInterface.DataClasses;
-using MivoVio.Connector;
 using EvbeDex.Common.MIME;
 using EvbeDex.Common.Text;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.UserControls;
 using Newtonsoft.Json.Linq;
+using EWS;
 
 #pragma warning disable 1591
 
 namespace RenbeRix.EWS {
+    // RenbeRix.HelperClasses and .Misc both hold a Utility; the EWS log is .Misc's (as EwsFolderFunctions names it).
+    using Utility = RenbeRix.HelperClasses.Misc.Utility;
+
     public partial class EwsItemFunctions   // Item Operations
     {
         private static bool IsDebugMode = false;
@@ -164,7 +162,7 @@ namespace RenbeRix.EWS {
 
         private string AcceptInvite(MessageData msg, UserData user, BodyType body) {
             try {
-                var calData = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString(false));
+                var calData = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString());
                 // Loads the user's whole event collection from the remote store so the accepted
                 // event can be added to it and written back in one update.
                 var apptInvite = RemoteWrapper.GetCalendarEvents(user, user.Domain, user.UserName, "");

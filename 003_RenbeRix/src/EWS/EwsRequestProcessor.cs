@@ -18,8 +18,8 @@ using System.Net.Sockets;
 using EvbeDex;
 using ZallaLio;
 using ZallaLio.RemoteInterface;
-using ZallaLio.RemoteInterface.ObjectAccess;
 using ZallaLio.RemoteInterface.DataClasses;
+using EWS;
 
 namespace RenbeRix.EWS
 {

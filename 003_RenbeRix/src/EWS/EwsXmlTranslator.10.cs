@@ -4,9 +4,9 @@ using System.Linq;
 using System.Web;
 using System.Xml;
 using EvbeDex;
-using ZallaLio.ImapDav;
 using SmarterNotify;
 using ZallaLio;
+using EWS;
 
 namespace RenbeRix.EWS
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EWS;
 
 namespace RenbeRix.EWS
 {
@@ -28,7 +29,7 @@ namespace RenbeRix.EWS
 			{
 				// Comparing by name alone means a descendant element also called "item" would end
 				// this loop early. Only the named parsers below consume their own subtrees.
-				if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && this.EqualsNodeName(xmlReader.Name, "item"))
+				if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "item"))
 					break;
                 
 
@@ -394,7 +395,7 @@ namespace RenbeRix.EWS
             {
                 // The loop ends at the first end tag with this name. If none arrives, Read runs to
                 // the end of the document and the method still returns true.
-                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && this.EqualsNodeName(xmlReader.Name, "tentativelyacceptitem"))
+                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "tentativelyacceptitem"))
                     break;
 
                 if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
@@ -423,7 +424,7 @@ namespace RenbeRix.EWS
             acceptItem = new AcceptItemType();
             while (xmlReader.Read())
             {
-                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && this.EqualsNodeName(xmlReader.Name, "acceptitem"))
+                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "acceptitem"))
                     break;
 
                 if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
@@ -450,7 +451,7 @@ namespace RenbeRix.EWS
             declineItem = new DeclineItemType();
             while (xmlReader.Read())
             {
-                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && this.EqualsNodeName(xmlReader.Name, "declineitem"))
+                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "declineitem"))
                     break;
 
                 if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
@@ -477,7 +478,7 @@ namespace RenbeRix.EWS
             cancelCalendarItem = new CancelCalendarItemType();
             while (xmlReader.Read())
             {
-                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && this.EqualsNodeName(xmlReader.Name, "cancelcalendaritem"))
+                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "cancelcalendaritem"))
                     break;
 
                 if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
@@ -511,7 +512,7 @@ namespace RenbeRix.EWS
             string localName = "";
             while (xmlReader.Read())
             {
-                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && this.EqualsNodeName(xmlReader.Name, "message"))
+                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "message"))
                     break;
 
                 if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
@@ -935,7 +936,7 @@ namespace RenbeRix.EWS
 
             while (xmlReader.Read())
             {
-                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && this.EqualsNodeName(xmlReader.Name, "effectiverights"))
+                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "effectiverights"))
                     break;
 
                 if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
@@ -1012,7 +1013,7 @@ namespace RenbeRix.EWS
 
             while (xmlReader.Read())
             {
-                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && this.EqualsNodeName(xmlReader.Name, "flag"))
+                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "flag"))
                     break;
 
                 if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
@@ -1069,7 +1070,7 @@ namespace RenbeRix.EWS
 
             while (xmlReader.Read())
             {
-                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && this.EqualsNodeName(xmlReader.Name, rootElementName))
+                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, rootElementName))
                     break;
 
                 if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
@@ -1118,7 +1119,7 @@ namespace RenbeRix.EWS
 
             while (xmlReader.Read())
             {
-                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && this.EqualsNodeName(xmlReader.Name, "mimecontent"))
+                if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "mimecontent"))
                     break;
 
                 if (xmlReader.NodeType == System.Xml.XmlNodeType.Text)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using EWS;
 
 namespace RenbeRix.EWS
 {

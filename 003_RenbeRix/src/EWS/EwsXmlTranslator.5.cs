@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
+using EWS;
 
 namespace RenbeRix.EWS
 {
 
     public partial class EwsXmlTranslator
     {
-        protected System.Xml.XmlTextReader xmlReader;
 
         #region Recurrence Parsers
         /// <summary>

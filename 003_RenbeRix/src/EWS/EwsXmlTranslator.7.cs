@@ -4,6 +4,7 @@ using System.Linq;
 using System.Web;
 using System.Xml;
 using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
+using EWS;
 
 namespace RenbeRix.EWS
 {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using static ZallaLio.Common.Utilities.EWS.EwsLog;
+using EWS;
 
 namespace RenbeRix.EWS
 {

@@ -11,7 +11,7 @@ using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
-using ZallaLio.Config.Notes;
+using Note = ZallaLio.RemoteInterface.DataClasses.NoteData;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
@@ -21,10 +21,14 @@ using EvbeDex.Web;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
+using EWS;
 #endregion
 
 namespace RenbeRix.EWS
 {
+    // RenbeRix.HelperClasses and .Misc both hold a Utility; the EWS log is .Misc's (as EwsFolderFunctions names it).
+    using Utility = RenbeRix.HelperClasses.Misc.Utility;
+
 	public static class ExchangeHelpers
 	{
 		#region Folders
@@ -161,7 +165,7 @@ namespace RenbeRix.EWS
 						break;
 
 					case UnindexedFieldURIType.itemBody:
-						contact.AdditionalInfo = HtmlConverter.HtmlToPlainText(setItemField.Item1.Body.Value, false);
+						contact.AdditionalInfo = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(setItemField.Item1.Body.Value);
 						break;
 
 					case UnindexedFieldURIType.contactsBirthday:
@@ -898,9 +902,9 @@ namespace RenbeRix.EWS
 								case UnindexedFieldURIType.itemBody:
 									// An empty or whitespace-only plain-text body is stored as a
 									// single space rather than an empty string.
-									evt.Description = string.IsNullOrEmpty(HtmlConverter.HtmlToPlainText(calItem.Body.Value, false).Trim())
+									evt.Description = string.IsNullOrEmpty(EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(calItem.Body.Value).Trim())
 										? " "
-										: HtmlConverter.HtmlToPlainText(calItem.Body.Value, false).Trim();
+										: EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(calItem.Body.Value).Trim();
 									break;
 								case UnindexedFieldURIType.calendarStart:
 									evt.DateStart = new DateTimeZone(calItem.Start.ToUniversalTime(), "UTC");
@@ -1093,7 +1097,7 @@ namespace RenbeRix.EWS
 
 		internal static string GenerateNoteMime(Note note)
 		{
-			var creator = new MimeMessageCreator("text", "plain", "com");
+			var creator = new MimeMessageCreator("text", "plain");
 			// With no subject, the first 50 characters of the text are used as the subject.
 			// Math.Min keeps shorter notes in range.
 			creator.SetHeader("Subject", string.IsNullOrEmpty(note.subject) ? note.text.Substring(0, Math.Min(50, note.text.Length)) : note.subject);

@@ -538,11 +538,11 @@ namespace RenbeRix.HelperClasses
         /// startIndex and count page through the folder on the server. userData.EmailAddress is
         /// sent as the requester and ownerEmail as the mailbox owner.
         /// </summary>
-        public static ZallaLio.RemoteInterface.DataClasses.MessageListing GetMessageList(ZallaLio.RemoteInterface.DataClasses.UserData userData, string ownerEmail, string folder, int startIndex, int count, ZallaLio.RemoteInterface.MessageSortType sortType, bool SortAscending)
+        public static ZallaLio.RemoteInterface.DataClasses.MessageListing GetMessageList(ZallaLio.RemoteInterface.DataClasses.UserData userData, string ownerEmail, string folder, int startIndex, int count, ZallaLio.RemoteInterface.DataClasses.MessageSortType sortType, bool SortAscending)
         {
-            // None is replaced with SentDate, so the server always gets a real sort key.
-            if (sortType == ZallaLio.RemoteInterface.MessageSortType.None)
-                sortType = ZallaLio.RemoteInterface.MessageSortType.SentDate;
+            // None is replaced with Date (the sent date), so the server always gets a real sort key.
+            if (sortType == ZallaLio.RemoteInterface.DataClasses.MessageSortType.None)
+                sortType = ZallaLio.RemoteInterface.DataClasses.MessageSortType.Date;
 
             ZallaLio.RemoteInterface.DataClasses.MessageListing ret = null;
             try

@@ -14,6 +14,7 @@ using EvbeDex.Common.IO.Logging;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses.FileStorage;
 using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
+using TemporaryIPBlocking = ZallaLio.RemoteInterface.DataClasses.TemporaryIPBlockingData;
 
 namespace RenbeRix.HelperClasses
 {

@@ -127,6 +127,14 @@ namespace RenbeRix.HelperClasses
 			return SessionCallWithConnection(usr, s => RemoteMail.mail.GetLastLoginTimes(s, start));
 		}
 
+		/// <summary>
+		/// When a message last arrived in or left the folder, in UTC ticks.
+		/// </summary>
+		public static long GetLastFolderChangeDateUtc(UserData usr, string domainName, string userName, string folder)
+		{
+			return SessionCallWithConnection(usr, s => RemoteMail.mail.GetLastFolderChangeDateUtc(s, domainName, userName, folder));
+		}
+
 		#endregion Users
 
 		#region ActiveSync
@@ -296,11 +304,6 @@ namespace RenbeRix.HelperClasses
 		public static global::ZallaLio.Config.Bindings.IPBindingManager GetBindingInfo(UserData usr)
 		{
 			return SessionCallWithConnection(usr, s => RemoteMail.mail.GetBindingInfo(s));
-		}
-
-		public static void SetBindingInfo(UserData usr, global::ZallaLio.Config.Bindings.IPBindingManager bindings)
-		{
-			SessionCallWithConnection(usr, s => RemoteMail.mail.SetBindingInfo(s, bindings));
 		}
 
 		#endregion Server

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Web;
-using ZallaLio.Common.Xml;
 using ZallaLio.Config.Calendaring;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;

@@ -420,9 +420,9 @@ namespace RenbeRix.Services
 									gmsd.DomainDefaultSettings.MaxDomainAliases = Int32.Parse(keyValue[1]);
 									break;
 								case "defaultmaxdomainsize":
-									// Domain size is parsed as a 64-bit value. The other limits
-									// here are 32-bit and throw on overflow.
-									gmsd.DomainDefaultSettings.MaxDomainSize = Int64.Parse( keyValue[1] );
+									// Domain size is parsed as a 32-bit value like the other
+									// limits here, and throws on overflow.
+									gmsd.DomainDefaultSettings.MaxDomainSize = Int32.Parse( keyValue[1] );
 									break;
 								case "defaultmaxdomainusers":
 									gmsd.DomainDefaultSettings.MaxUsers = Int32.Parse(keyValue[1]);

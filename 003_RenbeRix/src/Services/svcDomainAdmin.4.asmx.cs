@@ -140,9 +140,9 @@ namespace RenbeRix.Services
                     }).ToArray();
 
                     // Reported as a catch-all when the domain location is anything other than
-                    // Location.All, or when a catch-all address is set and its restriction level
+                    // DomainLocationType.Local, or when a catch-all address is set and its restriction level
                     // is not Enabled. Either condition alone is enough.
-                    r.CatchAll = (domainSettings.DomainLocation != Location.All || (domainSettings.CatchAll.HasValue() && domainSettings.CaRestrictionLevel != CatchAllRestrictionLevel.Enabled));
+                    r.CatchAll = (domainSettings.DomainLocation != ZallaLio.Common.Config.Delivery.DomainLocationType.Local || (domainSettings.CatchAll.HasValue() && domainSettings.CaRestrictionLevel != CatchAllRestrictionLevel.Enabled));
 
                     List<PropertyResultData> users = new List<PropertyResultData>();
 

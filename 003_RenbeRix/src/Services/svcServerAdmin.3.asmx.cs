@@ -10,6 +10,7 @@ using ZallaLio.Config.GlobalSettings;
 using ZallaLio.Config.Security;
 using ZallaLio.RemoteInterface.DataClasses;
 using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
+using EmailWhitelist = EvbeDex.ZallaLio.MailStore.EmailWhitelist;
 using EvbeDex.Common.Attributes;
 using EvbeDex.Common.ExtensionMethods;
 using EvbeDex.Common.Utilities;

@@ -846,7 +846,7 @@ namespace RenbeRix.Services
 			{
 				// Only sender rules that apply to inbound mail are returned. Other rule types and
 				// outbound rules are filtered out here.
-				IEnumerable<SmtpBlockRule> blocks = RemoteWrapper.GetSmtpBlockRules(loginUser).Where(r => r.Type == SmtpBlockRuleType.Sender && r.Direction == SmtpBlockRuleDirection.In);
+				IEnumerable<SmtpBlockRule> blocks = RemoteWrapper.GetSmtpBlockRules(loginUser).Where(r => r.Type == SmtpBlockRuleType.EmailAddress && r.Direction == SmtpBlockRuleDirection.Incoming);
 				
 				returnResults.SMTPBlockedSenders.AddRange(blocks.Select(block =>
 				                                                         new SMTPBlockedSenderResult

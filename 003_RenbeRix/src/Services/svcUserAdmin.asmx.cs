@@ -2965,9 +2965,9 @@ namespace RenbeRix.Services
 
             string uid = Convert.ToString(EvbeDex.Common.TextHelper.HashString(rssUrl));
 
-            ZallaLio.Config.RSS.RSSFeed mainFeedList = RemoteWrapper.GetMainRSSFeeds();
-            ZallaLio.Config.RSS.RSSFeedItem syncItem = null;
-            foreach (ZallaLio.Config.RSS.RSSFeedItem item in mainFeedList.Feeds)
+            ZallaLio.RemoteInterface.DataClasses.RSSData mainFeedList = RemoteWrapper.GetMainRSSFeeds();
+            ZallaLio.RemoteInterface.DataClasses.RSSFeedData syncItem = null;
+            foreach (ZallaLio.RemoteInterface.DataClasses.RSSFeedData item in mainFeedList.Feeds)
             {
                 if (string.Compare(rssUrl, item.Data, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
                 {
@@ -3053,10 +3053,10 @@ namespace RenbeRix.Services
             try
             {
                 // Get the RSS information
-                ZallaLio.Config.RSS.RSSFeed syncedFeeds = RemoteWrapper.GetRSSFeeds(USER, domainName, userName);
+                ZallaLio.RemoteInterface.DataClasses.RSSData syncedFeeds = RemoteWrapper.GetRSSFeeds(USER, domainName, userName);
 
                 List<RSSFeed> feeds = new List<RSSFeed>();
-                foreach (ZallaLio.Config.RSS.RSSFeedItem feed in syncedFeeds.Feeds)
+                foreach (ZallaLio.RemoteInterface.DataClasses.RSSFeedData feed in syncedFeeds.Feeds)
                 {
                     RSSFeed rssfeed = new RSSFeed();
                     rssfeed.folder = feed.Folder;
@@ -3130,12 +3130,12 @@ namespace RenbeRix.Services
             return result;
         }
 
-        private ZallaLio.Config.RSS.RSSFeedItem CreateFeed(ZallaLio.RemoteInterface.DataClasses.UserData user, string email, string name, string data, string uid, string rssFolder)
+        private ZallaLio.RemoteInterface.DataClasses.RSSFeedData CreateFeed(ZallaLio.RemoteInterface.DataClasses.UserData user, string email, string name, string data, string uid, string rssFolder)
         {
             string domainName = EvbeDex.Common.Parser.StripDomain(email);
             string userName = EvbeDex.Common.Parser.StripUserName(email);
             // Get the RSS information
-            ZallaLio.Config.RSS.RSSFeed syncedFeeds = RemoteWrapper.GetRSSFeeds(user, domainName, userName);
+            ZallaLio.RemoteInterface.DataClasses.RSSData syncedFeeds = RemoteWrapper.GetRSSFeeds(user, domainName, userName);
 
             bool folderExists = false;
             foreach (string folder in syncedFeeds.Folders)
@@ -3150,7 +3150,7 @@ namespace RenbeRix.Services
                 syncedFeeds.Folders.Add(rssFolder);
             }
 
-            ZallaLio.Config.RSS.RSSFeedItem syncedItem = new ZallaLio.Config.RSS.RSSFeedItem();
+            ZallaLio.RemoteInterface.DataClasses.RSSFeedData syncedItem = new ZallaLio.RemoteInterface.DataClasses.RSSFeedData();
             syncedItem.Name = name;
             syncedItem.Data = data;
             syncedItem.UID = uid;
@@ -3165,8 +3165,8 @@ namespace RenbeRix.Services
         {
             // Remove the feed from the user's settings
             bool found = false;
-            ZallaLio.Config.RSS.RSSFeed syncedFeeds = RemoteWrapper.GetRSSFeeds(USER, domain, userName);
-            foreach (ZallaLio.Config.RSS.RSSFeedItem feed in syncedFeeds.Feeds)
+            ZallaLio.RemoteInterface.DataClasses.RSSData syncedFeeds = RemoteWrapper.GetRSSFeeds(USER, domain, userName);
+            foreach (ZallaLio.RemoteInterface.DataClasses.RSSFeedData feed in syncedFeeds.Feeds)
             {
                 if (feed.UID == UID)
                 {
@@ -3183,7 +3183,7 @@ namespace RenbeRix.Services
 
             // Remove or decrease the refresh count from the feed
             syncedFeeds = RemoteWrapper.GetMainRSSFeeds();
-            foreach (ZallaLio.Config.RSS.RSSFeedItem feed in syncedFeeds.Feeds)
+            foreach (ZallaLio.RemoteInterface.DataClasses.RSSFeedData feed in syncedFeeds.Feeds)
             {
                 if (feed.UID == UID)
                 {
@@ -3214,10 +3214,10 @@ namespace RenbeRix.Services
         private void UpdateMainFeeds(string UID, int value)
         {
             // Get the RSS information
-            ZallaLio.Config.RSS.RSSFeed syncedFeeds = RemoteWrapper.GetMainRSSFeeds();
+            ZallaLio.RemoteInterface.DataClasses.RSSData syncedFeeds = RemoteWrapper.GetMainRSSFeeds();
 
             // Adjust the subscriber count of the feed and drop it when nobody uses it
-            foreach (ZallaLio.Config.RSS.RSSFeedItem feed in syncedFeeds.Feeds)
+            foreach (ZallaLio.RemoteInterface.DataClasses.RSSFeedData feed in syncedFeeds.Feeds)
             {
                 if (feed.UID == UID)
                 {

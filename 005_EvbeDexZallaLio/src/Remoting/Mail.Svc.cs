@@ -5,7 +5,8 @@ using ZallaLio.Config.Bindings;
 namespace EvbeDex.ZallaLio.Remoting
 {
     /// <summary>
-    /// The IMail members the SOAP services call: the ports the service listens on.
+    /// The IMail members the SOAP services call: the ports the service listens on, and when a
+    /// folder last changed.
     /// </summary>
     public partial class Mail
     {
@@ -42,13 +43,13 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// This service binds the ports of the domains' settings and the SSL settings; a port list
-        /// of its own is not kept, so it can't be replaced here.
+        /// When a message last arrived in or was expunged from the folder: its Mailbox.lastChanged
+        /// (UTC ticks). The web's real-time updates compare it with the value they saw before.
         /// </summary>
-        public void SetBindingInfo(string sessionStr, IPBindingManager bindings)
+        public long GetLastFolderChangeDateUtc(string sessionStr, string domainName, string userName, string folder)
         {
             CheckSession(sessionStr);
-            throw new InvalidOperationException("The ports of this mail service are set in the domains' settings and the SSL settings.");
+            return FoldersGetMailbox(userName + "@" + domainName, folder).lastChanged;
         }
 
         private static void BindingsAdd(IPBindingManager bindings, IPBindingType type, int port, bool ssl, string certificate)

@@ -5,8 +5,9 @@ using ZallaLio.RemoteInterface.DataClasses;
 namespace EvbeDex.ZallaLio.Remoting
 {
     /// <summary>
-    /// The domain settings the newer web pages read and write beyond the older set: carried
-    /// between the mail store's DomainSettings and DomainSettingsData.
+    /// The settings the newer web pages read and write beyond the older set: the domain's, carried
+    /// between the mail store's DomainSettings and DomainSettingsData, and a user's hourly limits
+    /// as one ThrottleSettings over MailSettings' flat fields.
     /// </summary>
     public partial class Mail
     {

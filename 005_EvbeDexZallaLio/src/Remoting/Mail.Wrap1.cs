@@ -246,6 +246,58 @@ namespace EvbeDex.ZallaLio.Remoting
             return Directory.Exists(path);
         }
 
+        #region Sender block rules, server messages, mailbox watch, advanced search
+
+        // The SMTP service refuses no sender by rule, the server sends no editable messages of its
+        // own, keeps no watch log of mailboxes and has no search over a domain's mail: the lists are
+        // empty (an empty list may be set) and the rest is refused.
+
+        public global::ZallaLio.Config.Security.SmtpBlockRule[] GetSmtpBlockRules(string sessionStr)
+        {
+            CheckSession(sessionStr);
+            return new global::ZallaLio.Config.Security.SmtpBlockRule[0];
+        }
+
+        public void SetSmtpBlockRules(string sessionStr, global::ZallaLio.Config.Security.SmtpBlockRule[] items)
+        {
+            CheckSession(sessionStr);
+            if (items != null && items.Length > 0)
+                throw new InvalidOperationException("This mail service keeps no SMTP sender block rules.");
+        }
+
+        public List<global::ZallaLio.Config.GlobalSettings.SystemMessage> GetSystemMessages(string sessionStr)
+        {
+            CheckSession(sessionStr);
+            return new List<global::ZallaLio.Config.GlobalSettings.SystemMessage>();
+        }
+
+        public void SetSystemMessage(string sessionStr, string key, string subject, string senderName, string senderEmail, string message)
+        {
+            CheckSession(sessionStr);
+            throw new InvalidOperationException("This mail service sends no editable system message: " + key);
+        }
+
+        public string[] GetMailboxWatchAddresses(string sessionStr)
+        {
+            CheckSession(sessionStr);
+            return new string[0];
+        }
+
+        public void SetMailboxWatchAddresses(string sessionStr, bool mailboxWatchLogEnabled, string[] newMailboxWatchAddresses)
+        {
+            CheckSession(sessionStr);
+            if (mailboxWatchLogEnabled || (newMailboxWatchAddresses != null && newMailboxWatchAddresses.Length > 0))
+                throw new InvalidOperationException("This mail service keeps no mailbox watch log.");
+        }
+
+        public global::ZallaLio.Config.Searching.AdvancedSearchResult DoAdvancedSearch(string sessionStr, string domain, string username, global::ZallaLio.Config.Searching.AdvancedSearch advancedSearch)
+        {
+            CheckSession(sessionStr);
+            throw new InvalidOperationException("This mail service has no advanced search.");
+        }
+
+        #endregion
+
         #region Chat, indexing and migration
 
         // Chat runs in the separate instant-messaging server (RemoteIM), which keeps no history and

@@ -13,7 +13,9 @@ namespace EvbeDex.ZallaLio.Remoting
 {
     /// <summary>
     /// The IMail members the newer web wrapper calls (RemoteWrapper .4 to .9): forms of existing
-    /// members with other arguments, and reads over the address book and the calendar files.
+    /// members with other arguments; reads over the address book, calendars, folders and list
+    /// database; the web's WebDAV log, system theme, calendar property cache and the EWS folder
+    /// IDs.
     /// </summary>
     public partial class Mail
     {
@@ -258,6 +260,25 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
+        /// One entry for each attachment of the message: each part with a file name or an
+        /// "attachment" disposition.
+        /// </summary>
+        public global::ZallaLio.Config.Messages.AttachmentData[] GetAttachmentInfo(string sessionStr, string email, string folder, uint uid)
+        {
+            List<global::ZallaLio.Config.Messages.AttachmentData> attachments = new List<global::ZallaLio.Config.Messages.AttachmentData>();
+            Wrap2AddAttachments(GetMessage(sessionStr, email, folder, uid, false).mainPart, attachments);
+            return attachments.ToArray();
+        }
+
+        private static void Wrap2AddAttachments(global::ZallaLio.Config.Messages.MessagePartData part, List<global::ZallaLio.Config.Messages.AttachmentData> attachments)
+        {
+            if (part.fileName.Length > 0 || string.Equals(part.disposition, "attachment", StringComparison.OrdinalIgnoreCase))
+                attachments.Add(new global::ZallaLio.Config.Messages.AttachmentData());
+            foreach (global::ZallaLio.Config.Messages.MessagePartData child in part.MessageParts)
+                Wrap2AddAttachments(child, attachments);
+        }
+
+        /// <summary>
         /// When the folder last changed (UTC): the latest write to its directory or to a file in
         /// it (messages, their flags and the folder's index are files there).
         /// </summary>
@@ -394,234 +415,144 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// The store's events raise popup alerts (kept with the user's settings), not toast
-        /// notifications, so there are none to hand out.
+        /// The folder IDs Exchange Web Services name a user's folders by, kept in folderIDs.txt in
+        /// the user's directory ("id TAB path" lines). An ID stays with its folder when the folder
+        /// is renamed or moved.
         /// </summary>
-        public List<ToastNotification> GetToastNotifications(string sessionStr)
-        {
-            CheckSession(sessionStr);
-            return new List<ToastNotification>();
-        }
-
-        /// <summary>
-        /// The store has no disposable aliases, so a user never has a current one: null.
-        /// </summary>
-        public AliasData GetDisposableAlias(UserData usr, string sessionStr, string domainName)
-        {
-            CheckSession(sessionStr);
-            return null;
-        }
-
-        /// <summary>
-        /// This service runs no Exchange Web Services: a user has never synced through it.
-        /// </summary>
-        public bool CheckExchangeWebServicesSync(string sessionStr, string email, out DateTime ewsLastSync)
-        {
-            CheckSession(sessionStr);
-            ewsLastSync = DateTime.MinValue;
-            return false;
-        }
-
-        public void DeleteEWSSync(string sessionStr, string email)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public void OnDeletedNoteEWS(string sessionStr, string email, string guid)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public void OnDeletedTaskEWS(string sessionStr, string email, string guid)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public void OnDeletedAppointmentsEWS(string sessionStr, string email, List<string> guids)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public void OnDeletedContactsEWS(string sessionStr, string email, List<string> guids)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSContactTaskDeletion> GetEWSNoteDeletions(string sessionStr, string email, DateTime syncState)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSContactTaskDeletion> GetEWSAppointmentDeletions(string sessionStr, string email, DateTime syncState)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSContactTaskDeletion> GetEWSContactDeletions(string sessionStr, string email, DateTime syncState)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSContactTaskDeletion> GetEWSTaskDeletions(string sessionStr, string email, DateTime syncState)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSFolderModification> GetEWSFolderEvents(string sessionStr, string email, DateTime syncState)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public List<global::ZallaLio.Common.RemoteInterface.DataClasses.EWS.EWSModification> GetModificationEWSMessages(string sessionStr, string email, DateTime timeSince)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public string[] GetEWSSubscriptionFolders(string sessionStr, string email, string subscriptionID)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public string SubscribeEWSEvents(string sessionStr, string email, string[] folderIDs, int eventFlags, int timeout)
-        {
-            throw Wrap2NoEws();
-        }
-
-        public bool UnsubscribeEWSEvents(string sessionStr, string email, string subscriptionID)
-        {
-            throw Wrap2NoEws();
-        }
-
-        /// <summary>
-        /// Exchange Web Services (a licence add-on) keep their sync state, subscriptions and
-        /// folder IDs in the service; this store has none of them.
-        /// </summary>
-        private static InvalidOperationException Wrap2NoEws()
-        {
-            return new InvalidOperationException("This mail service keeps no Exchange Web Services sync state.");
-        }
-
         public Dictionary<string, string> GetFolderPathsForAllIds(string sessionStr, string email)
         {
-            throw Wrap2NoFolderIds();
+            CheckSession(sessionStr);
+            Dictionary<string, string> paths = new Dictionary<string, string>();
+            foreach (KeyValuePair<string, string> entry in Wrap2ReadFolderIds(email))
+                paths[entry.Key] = entry.Value;
+            return paths;
         }
 
+        /// <summary>
+        /// The folder's path, or null for an unknown ID.
+        /// </summary>
         public string GetFolderPathFromID(string sessionStr, string email, string id)
         {
-            throw Wrap2NoFolderIds();
+            CheckSession(sessionStr);
+            foreach (KeyValuePair<string, string> entry in Wrap2ReadFolderIds(email))
+            {
+                if (entry.Key == id)
+                    return entry.Value;
+            }
+            return null;
         }
 
         public Folder GetFolderFromID(string sessionStr, string email, string id)
         {
-            throw Wrap2NoFolderIds();
+            string path = GetFolderPathFromID(sessionStr, email, id);
+            return path == null ? null : GetFolder(sessionStr, email, path);
         }
 
         public string[] GetAllFolderIds(string sessionStr, string email)
         {
-            throw Wrap2NoFolderIds();
+            CheckSession(sessionStr);
+            return Wrap2ReadFolderIds(email).Select(entry => entry.Key).ToArray();
         }
 
+        /// <summary>
+        /// Forgets the IDs of the folder and of its subfolders.
+        /// </summary>
         public void RemoveFolderIDEntry(string sessionStr, string email, string folderPath)
         {
-            throw Wrap2NoFolderIds();
+            CheckSession(sessionStr);
+            lock (folderIdsLock)
+            {
+                List<KeyValuePair<string, string>> entries = Wrap2ReadFolderIds(email);
+                entries.RemoveAll(entry => Wrap2IsFolderOrBelow(entry.Value, folderPath));
+                Wrap2WriteFolderIds(email, entries);
+            }
         }
 
+        /// <summary>
+        /// The folder was renamed in place: its ID (and its subfolders') now names the new path.
+        /// </summary>
         public void UpdateFolderIDEntry(string sessionStr, string email, string folderPath, string newFolderName)
         {
-            throw Wrap2NoFolderIds();
+            int separator = folderPath.LastIndexOfAny(new[] { '\\', '/' });
+            UpdateFolderIDPath(sessionStr, email, folderPath, separator < 0 ? newFolderName : folderPath.Substring(0, separator + 1) + newFolderName);
         }
 
+        /// <summary>
+        /// The folder was moved: its ID (and its subfolders') now names the new path.
+        /// </summary>
         public void UpdateFolderIDPath(string sessionStr, string email, string folderPath, string newPath)
         {
-            throw Wrap2NoFolderIds();
+            CheckSession(sessionStr);
+            lock (folderIdsLock)
+            {
+                List<KeyValuePair<string, string>> entries = Wrap2ReadFolderIds(email);
+                for (int i = 0; i < entries.Count; i++)
+                {
+                    if (Wrap2IsFolderOrBelow(entries[i].Value, folderPath))
+                        entries[i] = new KeyValuePair<string, string>(entries[i].Key, newPath + entries[i].Value.Substring(folderPath.Length));
+                }
+                Wrap2WriteFolderIds(email, entries);
+            }
         }
 
         public string AddFolderIDEntry(string sessionStr, string email, string folderPath)
         {
-            throw Wrap2NoFolderIds();
+            return GetFolderID(sessionStr, email, folderPath);
         }
 
+        /// <summary>
+        /// The folder's ID; a folder without one gets a new one.
+        /// </summary>
         public string GetFolderID(string sessionStr, string email, string folderPath)
         {
-            throw Wrap2NoFolderIds();
+            CheckSession(sessionStr);
+            lock (folderIdsLock)
+            {
+                List<KeyValuePair<string, string>> entries = Wrap2ReadFolderIds(email);
+                foreach (KeyValuePair<string, string> entry in entries)
+                {
+                    if (string.Equals(entry.Value, folderPath, StringComparison.OrdinalIgnoreCase))
+                        return entry.Key;
+                }
+                string id = Guid.NewGuid().ToString("N");
+                entries.Add(new KeyValuePair<string, string>(id, folderPath));
+                Wrap2WriteFolderIds(email, entries);
+                return id;
+            }
         }
 
-        /// <summary>
-        /// Mail folders are known by their path only; the store gives them no IDs.
-        /// </summary>
-        private static InvalidOperationException Wrap2NoFolderIds()
+        private static readonly object folderIdsLock = new object();
+
+        private static string Wrap2FolderIdsFile(string email)
         {
-            return new InvalidOperationException("This mail service keeps no folder IDs.");
+            return Path.Combine(GetUser(email).MailboxPath, "folderIDs.txt");
         }
 
-        /// <summary>
-        /// The store shares users' calendars and task lists only; a domain owns no resources
-        /// (rooms, equipment), so it has none to list and none to find by id.
-        /// </summary>
-        public global::ZallaLio.Config.DomainResourceData[] GetDomainResources(UserData usr, string domain)
+        private static List<KeyValuePair<string, string>> Wrap2ReadFolderIds(string email)
         {
-            CheckSession(usr.sessionStr);
-            GetDomain(domain);
-            return new global::ZallaLio.Config.DomainResourceData[0];
+            List<KeyValuePair<string, string>> entries = new List<KeyValuePair<string, string>>();
+            string file = Wrap2FolderIdsFile(email);
+            if (!File.Exists(file))
+                return entries;
+            foreach (string line in File.ReadAllLines(file))
+            {
+                int tab = line.IndexOf('\t');
+                if (tab > 0)
+                    entries.Add(new KeyValuePair<string, string>(line.Substring(0, tab), line.Substring(tab + 1)));
+            }
+            return entries;
         }
 
-        public global::ZallaLio.RemoteInterface.Sharing.ShareConnectorData[] GetRoomsAvailableToUser(UserData usr, string domain)
+        private static void Wrap2WriteFolderIds(string email, List<KeyValuePair<string, string>> entries)
         {
-            CheckSession(usr.sessionStr);
-            GetDomain(domain);
-            return new global::ZallaLio.RemoteInterface.Sharing.ShareConnectorData[0];
+            File.WriteAllLines(Wrap2FolderIdsFile(email), entries.Select(entry => entry.Key + "\t" + entry.Value).ToArray());
         }
 
-        public global::ZallaLio.Config.DomainResourceData GetDomainResource(UserData usr, string domain, string id)
+        private static bool Wrap2IsFolderOrBelow(string path, string folderPath)
         {
-            throw Wrap2NoResource(usr, id);
-        }
-
-        public global::ZallaLio.RemoteInterface.Sharing.ShareUser[] GetDomainResourceShares(UserData usr, string domain, string shareID)
-        {
-            throw Wrap2NoResource(usr, shareID);
-        }
-
-        public global::ZallaLio.RemoteInterface.Sharing.ShareUser GetDomainResourceShareUser(UserData usr, string domain, string shareID, string shareUserID, bool shareUserIsGroup)
-        {
-            throw Wrap2NoResource(usr, shareID);
-        }
-
-        public global::ZallaLio.Config.Calendaring.CalendarData GetDomainResourceCalendarData(UserData usr, string id)
-        {
-            throw Wrap2NoResource(usr, id);
-        }
-
-        public void ShareDomainResource(UserData usr, global::ZallaLio.RemoteInterface.Sharing.SharingItem sharingItem, string shareID, global::ZallaLio.RemoteInterface.Sharing.ShareUser[] shareusers)
-        {
-            throw Wrap2NoResource(usr, shareID);
-        }
-
-        public void RemoveDomainResourceShareUser(UserData usr, string domain, string shareID, bool shareuserIsUserGroup, string shareuserID)
-        {
-            throw Wrap2NoResource(usr, shareID);
-        }
-
-        public void DeleteDomainResource(UserData usr, string domain, string id)
-        {
-            throw Wrap2NoResource(usr, id);
-        }
-
-        public void RenameDomainResource(UserData usr, string id, string name)
-        {
-            throw Wrap2NoResource(usr, id);
-        }
-
-        public void CreateDomainResource(UserData usr, global::ZallaLio.RemoteInterface.Sharing.SharingItem item, string name, bool isCalendarRoom, out string itemID)
-        {
-            CheckSession(usr.sessionStr);
-            throw new InvalidOperationException("This mail service keeps no domain resources.");
-        }
-
-        private static Exception Wrap2NoResource(UserData usr, string id)
-        {
-            CheckSession(usr.sessionStr);
-            return new ArgumentException("Domain resource not found: " + id);
+            if (string.Equals(path, folderPath, StringComparison.OrdinalIgnoreCase))
+                return true;
+            return path.Length > folderPath.Length && path.StartsWith(folderPath, StringComparison.OrdinalIgnoreCase) && (path[folderPath.Length] == '\\' || path[folderPath.Length] == '/');
         }
 
         private static Log webDavLog;

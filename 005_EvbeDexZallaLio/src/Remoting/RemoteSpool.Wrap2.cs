@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.MailStore.Mime;
 using EvbeDex.ZallaLio.RelayServer;
@@ -10,9 +11,9 @@ using ZallaLio.Config.Messages;
 namespace EvbeDex.ZallaLio.Remoting
 {
     /// <summary>
-    /// Batches of spool messages by sender, recipient or domain, and the virus quarantine: the scanner moves an infected spool message file into the quarantine
-    /// directory under the spool message file's name, "name.eml" (DeliveryManager.HandleVirus
-    /// reads it from there).
+    /// Batches of spool messages by sender, recipient or domain, and the virus quarantine: the
+    /// scanner moves an infected spool message file into the quarantine directory under the spool
+    /// message file's name, "name.eml" (DeliveryManager.HandleVirus reads it from there).
     /// </summary>
     public partial class RemoteSpool
     {
@@ -59,7 +60,7 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// Removes from the spool every message that the statistic type and search name.
+        /// Removes from the spool every message of the statistics row (type and search value).
         /// </summary>
         public void DeleteSpoolMessages(string sessionStr, string search, SpoolStatType type)
         {
@@ -83,65 +84,18 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// The spool messages the search names under the type. A spool header holds the return
-        /// path, the recipients and whether the sender authenticated (outbound) or not (inbound);
-        /// it holds no client address, so the IP and reverse DNS types match nothing it keeps.
+        /// The spool messages that the spool statistics count under the search value for the type
+        /// (Servers.SpoolStatKeys: the same row of the statistics).
         /// </summary>
         private List<SpoolMessage> MatchingMessages(string search, SpoolStatType type)
         {
             List<SpoolMessage> found = new List<SpoolMessage>();
             foreach (SpoolMessage sm in deliveryManager.SpoolMessages)
             {
-                if (sm.Kill)
-                    continue;
-                SpoolHeader header = sm.HeaderFile;
-                bool match;
-                switch (type)
-                {
-                    case SpoolStatType.SenderEmailAddress:
-                        match = SameName(header.ReturnPath, search);
-                        break;
-                    case SpoolStatType.InboundSender:
-                        match = !header.IsAuthenticated && SameName(header.ReturnPath, search);
-                        break;
-                    case SpoolStatType.OutboundSender:
-                    case SpoolStatType.OutboundSenderEmailAddress:
-                        match = header.IsAuthenticated && SameName(header.ReturnPath, search);
-                        break;
-                    case SpoolStatType.SenderDomain:
-                        match = SameName(header.ReturnPathDomain, search);
-                        break;
-                    case SpoolStatType.InboundDomain:
-                        match = !header.IsAuthenticated && SameName(header.ReturnPathDomain, search);
-                        break;
-                    case SpoolStatType.RecipientEmailAddress:
-                        match = HasRecipient(header, search);
-                        break;
-                    case SpoolStatType.InboundRecipient:
-                        match = !header.IsAuthenticated && HasRecipient(header, search);
-                        break;
-                    default:
-                        throw new ArgumentException("The spool does not record the " + type + " of its messages.");
-                }
-                if (match)
+                if (!sm.Kill && Servers.SpoolStatKeys(sm, type).Contains(search, StringComparer.OrdinalIgnoreCase))
                     found.Add(sm);
             }
             return found;
-        }
-
-        private static bool SameName(string value, string search)
-        {
-            return string.Equals(value, search, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private static bool HasRecipient(SpoolHeader header, string search)
-        {
-            foreach (string recipient in header.Recipients)
-            {
-                if (SameName(recipient, search))
-                    return true;
-            }
-            return false;
         }
 
         private static string QuarantinePath(string fileName)

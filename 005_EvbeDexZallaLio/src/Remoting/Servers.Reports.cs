@@ -47,7 +47,7 @@ namespace EvbeDex.ZallaLio.Remoting
                 .ToDictionary(c => c.Key, c => c.Value.Select(n => new SpoolStatInfo { Amount = n }).ToList(), StringComparer.OrdinalIgnoreCase);
         }
 
-        private static IEnumerable<string> SpoolStatKeys(SpoolMessage message, SpoolStatType type)
+        internal static IEnumerable<string> SpoolStatKeys(SpoolMessage message, SpoolStatType type)
         {
             bool inbound = message.LocalRecipients.Count > 0;
             bool outbound = message.RemoteRecipients.Count > 0;

@@ -59,6 +59,12 @@ namespace ZallaLio.Config.Calendaring
 
         public Hashtable parsedHT = new Hashtable();
 
+        /// <summary>
+        /// When this copy was made (by the service, as it read the calendar); a web cache holding
+        /// it compares it with the calendar's last change.
+        /// </summary>
+        public DateTime CacheTimeUtc = DateTime.UtcNow;
+
         private bool m_RenamingEnabled = true;
         private bool m_SharingEnabled = true;
         private bool m_DeletingEnabled = true;

@@ -114,6 +114,24 @@ namespace ZallaLio.Tests.Web
         }
 
         [Fact]
+        public void XmlLogWriterLeavesOutOfTheLogWhatIsWrittenWithLogOff()
+        {
+            System.IO.StringWriter answer = new System.IO.StringWriter();
+            global::ZallaLio.Config.Logging.XmlLogWriter writer = new global::ZallaLio.Config.Logging.XmlLogWriter(answer);
+            writer.WriteStartElement("multistatus", "DAV:");
+            writer.WriteElementString("href", "DAV:", "/a");
+            writer.Log = false;
+            writer.WriteElementString("status", "DAV:", "HTTP/1.1 404 Not Found");
+            writer.Log = true;
+            writer.WriteEndElement();
+            writer.Flush();
+
+            Assert.Contains("404", answer.ToString());
+            Assert.Contains("/a", writer.LogText);
+            Assert.DoesNotContain("404", writer.LogText);
+        }
+
+        [Fact]
         public void CalendarPartIsFoundBelowTheMainPart()
         {
             MessageData message = new MessageData();

@@ -10,8 +10,8 @@ using Xunit;
 
 namespace ZallaLio.Tests.Web
 {
-	// The ports svcServerAdmin's ListServerPorts / AddServerPort reach through Mail.GetBindingInfo
-	// and SetBindingInfo: the ports the service binds, read from the domains and the SSL settings.
+	// What the SOAP services reach through the Mail members W-svc added: the ports the service
+	// binds (svcServerAdmin's ports), and a folder's last change (svcRealTimeService).
 	[Collection("Servers")]
 	public class WSvcTests
 	{
@@ -61,15 +61,23 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
-		public void BindingInfoCannotBeReplaced()
+		public void FolderChangeDateMovesWhenAMessageArrives()
 		{
 			Mail mail = new Mail();
 			UserData admin = LoginAdmin(mail);
-			IPBindingManager bindings = mail.GetBindingInfo(admin.sessionStr);
-			bindings.BindingPorts.Add(new IPBindingPort { UID = "x", Port = 2525, Type = IPBindingType.SMTP });
+			// A folder of its own, so the other tests' Inbox counts stay as they are.
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager("carol@" + ServerStore.Domain, out mm));
+			string text = "From: a@remote.test\r\nSubject: one\r\n\r\nbody\r\n";
+			mm.AddMessage(ref text, "Realtime", true);
+			long before = mail.GetLastFolderChangeDateUtc(admin.sessionStr, ServerStore.Domain, "carol", "Realtime");
+			System.Threading.Thread.Sleep(20);
+			text = "From: a@remote.test\r\nSubject: two\r\n\r\nbody\r\n";
+			mm.AddMessage(ref text, "Realtime", false);
 
-			Assert.Throws<InvalidOperationException>(() => mail.SetBindingInfo(admin.sessionStr, bindings));
-			Assert.DoesNotContain(mail.GetBindingInfo(admin.sessionStr).BindingPorts, p => p.Port == 2525);
+			long after = mail.GetLastFolderChangeDateUtc(admin.sessionStr, ServerStore.Domain, "carol", "Realtime");
+			Assert.True(after > before);
+			Assert.Throws<ArgumentException>(() => mail.GetLastFolderChangeDateUtc(admin.sessionStr, ServerStore.Domain, "carol", "no such folder"));
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
 using System.IO;
 using System.Xml;
+using EWS;
 
 namespace RenbeRix.EWS.EwsXmlHandling
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
+using EWS;
 
 
 namespace RenbeRix.EWS.EwsXmlHandling

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
+using EWS;
 
 
 namespace RenbeRix.EWS.EwsXmlHandling

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Xml;
+using EWS;
 
 namespace RenbeRix.EWS.EwsXmlHandling
 {
@@ -255,7 +256,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
                 else if (item is TaskType)
                     WriteResponse(xmlWriter, (TaskType)item, findItemRequest.ItemShape);
                 else if (item is MessageType)
-                    WriteResponse(xmlWriter, (MessageType)item, findItemRequest.ItemShape, EwsMessageTypeSubType.NotSpecified);
+                    WriteResponse(xmlWriter, (MessageType)item, findItemRequest.ItemShape, EwsMessageTypeSubType.Unknown);
                 else if (item != null)
                     WriteResponse(xmlWriter, item, findItemRequest.ItemShape);
             }

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Web;
 using System.Xml;
+using EWS;
 
 namespace RenbeRix.EWS.EwsXmlHandling
 {

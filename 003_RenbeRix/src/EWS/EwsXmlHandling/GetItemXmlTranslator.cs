@@ -2,6 +2,7 @@ using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
 using System;
 using System.IO;
 using System.Xml;
+using EWS;
 
 namespace RenbeRix.EWS.EwsXmlHandling
 {
@@ -61,14 +62,14 @@ namespace RenbeRix.EWS.EwsXmlHandling
 				switch (text)
 				{
 				case "itemshape":
-					if (!TryParse<ItemResponseShapeType>(out ret))
+					if (!TryParse(out ret))
 					{
 						return false;
 					}
 					getItemRequest.ItemShape = ret;
 					break;
 				case "itemids":
-					if (!TryParse<ItemIdType>(out ret2))
+					if (!TryParse(out ret2))
 					{
 						return false;
 					}
@@ -213,7 +214,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
 			}
 			if (item is MessageType)
 			{
-				WriteResponse(xmlWriter, (MessageType)item, getItemRequest.ItemShape, EwsMessageTypeSubType.None);
+				WriteResponse(xmlWriter, (MessageType)item, getItemRequest.ItemShape, EwsMessageTypeSubType.Unknown);
 				return;
 			}
 			if (item is CalendarItemType)

@@ -2,6 +2,7 @@ using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
 using System;
 using System.IO;
 using System.Xml;
+using EWS;
 
 namespace RenbeRix.EWS.EwsXmlHandling
 {
@@ -28,6 +29,15 @@ namespace RenbeRix.EWS.EwsXmlHandling
 				}
 				return getStreamingEventsRequest.SubscriptionIds;
 			}
+		}
+
+		/// <summary>
+		/// The minutes the client asked the connection to stay open (ConnectionTimeout); 0 before
+		/// parsing.
+		/// </summary>
+		public int ConnectionTimeout
+		{
+			get { return getStreamingEventsRequest == null ? 0 : getStreamingEventsRequest.ConnectionTimeout; }
 		}
 
 		/// <summary>

@@ -2,6 +2,7 @@ using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
 using System;
 using System.IO;
 using System.Xml;
+using EWS;
 
 namespace RenbeRix.EWS.EwsXmlHandling
 {
@@ -55,7 +56,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
 				switch (text)
 				{
 				case "freebusyviewoptions":
-					if (!TryParse<FreeBusyViewOptionsType>(out ret))
+					if (!TryParse(out ret))
 					{
 						return false;
 					}
@@ -63,21 +64,21 @@ namespace RenbeRix.EWS.EwsXmlHandling
 					break;
 				case "mailboxdataarray":
 					// Both list parsers get the container name so they know where the list ends.
-					if (!TryParse<MailboxData>(out ret2, "mailboxdataarray"))
+					if (!TryParse(out ret2, "mailboxdataarray"))
 					{
 						return false;
 					}
 					getUserAvailabilityRequest.MailboxDataArray = ret2;
 					break;
 				case "suggestionsviewoptions":
-					if (!TryParse<SuggestionsViewOptionsType>(out ret3))
+					if (!TryParse(out ret3))
 					{
 						return false;
 					}
 					getUserAvailabilityRequest.SuggestionsViewOptions = ret3;
 					break;
 				case "timezone":
-					if (!TryParse<SerializableTimeZone>(out ret4, "timezone"))
+					if (!TryParse(out ret4, "timezone"))
 					{
 						return false;
 					}

@@ -2,6 +2,7 @@ using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
 using System;
 using System.IO;
 using System.Xml;
+using EWS;
 
 namespace RenbeRix.EWS.EwsXmlHandling
 {
@@ -49,7 +50,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
 				EmailAddress ret;
 				// A mailbox that fails to parse is ignored rather than failing the request, so
 				// parsing always succeeds and Mailbox may stay null.
-				if (text == "mailbox" && TryParse<EmailAddress>(out ret, "mailbox"))
+				if (text == "mailbox" && TryParse(out ret, "mailbox"))
 				{
 					userOofSettingsRequest.Mailbox = ret;
 				}

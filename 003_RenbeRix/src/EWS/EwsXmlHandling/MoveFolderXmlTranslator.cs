@@ -1,3 +1,4 @@
+using EWS;
 namespace RenbeRix.EWS.EwsXmlHandling
 {
     using System;

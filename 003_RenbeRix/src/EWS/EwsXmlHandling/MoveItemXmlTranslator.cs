@@ -1,3 +1,4 @@
+using EWS;
 namespace RenbeRix.EWS.EwsXmlHandling
 {
     using System;
@@ -157,19 +158,19 @@ namespace RenbeRix.EWS.EwsXmlHandling
             // subtype.
             if (item is MeetingRequestMessageType)
             {
-                WriteResponse(xmlWriter, item as MessageType, shape, EwsMessageTypeSubType.MeetingRequestMessage);
+                WriteResponse(xmlWriter, item as MessageType, shape, EwsMessageTypeSubType.MeetingRequest);
             } 
             else if (item is MeetingCancellationMessageType)
             {
-                WriteResponse(xmlWriter, item as MessageType, shape, EwsMessageTypeSubType.MeetingCancelationMessage);   
+                WriteResponse(xmlWriter, item as MessageType, shape, EwsMessageTypeSubType.MeetingCancellation);   
             }
             else if (item is MeetingResponseMessageType)
             {
-                WriteResponse(xmlWriter, item as MessageType, shape, EwsMessageTypeSubType.AcceptDeclineMeetingMessage);  
+                WriteResponse(xmlWriter, item as MessageType, shape, EwsMessageTypeSubType.MeetingResponse);  
             }
             else if (item is MeetingMessageType)
             {
-                WriteResponse(xmlWriter, item as MessageType, shape, EwsMessageTypeSubType.MeetingReplyMessage);    
+                WriteResponse(xmlWriter, item as MessageType, shape, EwsMessageTypeSubType.MeetingMessage);    
             }
             else if (item is MessageType)
             {

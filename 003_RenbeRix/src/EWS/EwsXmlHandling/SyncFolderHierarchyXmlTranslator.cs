@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using EWS;
 
 namespace RenbeRix.EWS.EwsXmlHandling
 {

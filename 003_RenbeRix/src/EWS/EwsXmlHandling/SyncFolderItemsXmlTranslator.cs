@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
+using EWS;
 
 namespace RenbeRix.EWS.EwsXmlHandling
 {
@@ -266,7 +267,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
 				else if (item is MeetingResponseMessageType)
 					WriteResponse(xmlWriter, (MessageType)item, _syncFolderItemsRequest.ItemShape, EwsMessageTypeSubType.MeetingResponse);
 				else if (item is MeetingMessageType)
-					WriteResponse(xmlWriter, (MessageType)item, _syncFolderItemsRequest.ItemShape, EwsMessageTypeSubType.Meeting);
+					WriteResponse(xmlWriter, (MessageType)item, _syncFolderItemsRequest.ItemShape, EwsMessageTypeSubType.MeetingMessage);
 				else if (item is MessageType)
 					WriteResponse(xmlWriter, (MessageType)item, _syncFolderItemsRequest.ItemShape);
 				else if (item is CalendarItemType)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml;
 using System.Collections.Generic;
 using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
+using EWS;
 
 namespace RenbeRix.EWS.EwsXmlHandling
 {

@@ -11,12 +11,13 @@ namespace RenbeRix.HelperClasses.Security
 	{
 		/// <summary>
 		/// False when the logged in user's password no longer meets the requirements (the pages then
-		/// send the user to the change password wizard). True when nobody is logged in.
+		/// send the user to the change password wizard). True when nobody is logged in, and for the
+		/// system administrator, whom the requirements (like the service's compliance list) leave out.
 		/// </summary>
 		public static bool IsPasswordSecure()
 		{
 			UserData user = Global.CurrentUser;
-			if (user == null || user == UserData.Empty)
+			if (user == null || user == UserData.Empty || user.SecurityFlags.IsSystemAdmin)
 				return true;
 			return RemoteWrapper.CheckForPasswordRequirements(user, user.UserName, user.Domain, user.Password, true) == 0;
 		}

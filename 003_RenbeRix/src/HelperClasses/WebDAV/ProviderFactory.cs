@@ -1,13 +1,8 @@
 using System;
 using System.Web;
-using ZallaLio.WebDAV.Entities.Calendars;
 using ZallaLio.WebDAV.Exceptions;
-using ZallaLio.WebDAV.HelperClasses;
-using ZallaLio.WebDAV.ResourceProvider;
-using EvbeDex.Http.WebDavMethods;
-using RenbeRix.HelperClasses.WebDAV.Method;
+using RenbeRix.HelperClasses.WebDAV.HelperClasses;
 using RenbeRix.HelperClasses.WebDAV.Providers;
-using EvbeDex.WebDAV.Entities.Calendars;
 
 namespace RenbeRix.HelperClasses.WebDAV
 {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.WebDAV;
 
 namespace RenbeRix.HelperClasses.WebDAV.HelperClasses {
     /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using RenbeRix.HelperClasses.WebDAV.Commands;
+using ZallaLio.WebDAV.Commands;
 using RenbeRix.HelperClasses.WebDAV.HelperClasses;
 using RenbeRix.HelperClasses.WebDAV.Property;
 using RenbeRix.HelperClasses.WebDAV.Resources;

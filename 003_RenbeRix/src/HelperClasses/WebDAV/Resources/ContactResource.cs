@@ -5,6 +5,7 @@ using RenbeRix.HelperClasses.WebDAV.HelperClasses;
 using ZallaLio.Config.Logging;
 using RenbeRix.HelperClasses.WebDAV.Property;
 using ZallaLio.WebDAV.Types;
+using ZallaLio.WebDAV.HelperClasses;
 using System.Security.Cryptography.X509Certificates;
 
 namespace RenbeRix.HelperClasses.WebDAV.Resources

@@ -1,4 +1,3 @@
-using ZallaLio.RemoteInterface.DataClasses.WebDav;
 
 namespace RenbeRix.HelperClasses.WebDAV.Resources
 {

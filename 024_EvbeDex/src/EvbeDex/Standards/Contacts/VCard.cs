@@ -7,7 +7,7 @@ namespace EvbeDex.Standards.Contacts
     /// HomePhone, WorkPhone, CellPhone, HomeAddress and WorkAddress pick the first entry of that type.
     /// </summary>
     [Serializable]
-    public class VCard
+    public partial class VCard
     {
         public string Version = "3.0";
         public FullName Name;

@@ -8,6 +8,8 @@ namespace ZallaLio.Common.RemoteInterface.DataClasses.EWS
 		Added,
 		Created,
 		Modified,
-		Deleted
+		Deleted,
+		Moved,
+		NewMail
 	}
 }

@@ -1,0 +1,10 @@
+namespace ZallaLio.Config.Security
+{
+	public enum SmtpBlockRuleDirection
+	{
+		Unspecified,
+		Incoming,
+		Outgoing,
+		Both
+	}
+}

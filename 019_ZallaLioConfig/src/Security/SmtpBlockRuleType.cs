@@ -1,0 +1,8 @@
+namespace ZallaLio.Config.Security
+{
+	public enum SmtpBlockRuleType
+	{
+		EmailAddress,
+		EhloDomain
+	}
+}

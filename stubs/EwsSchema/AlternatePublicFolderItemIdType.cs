@@ -1,0 +1,10 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class AlternatePublicFolderItemIdType : AlternateIdBaseType
+    {
+        public string FolderId { get; set; }
+        public IdFormatType Format { get; set; }
+        public string ItemId { get; set; }
+    }
+}

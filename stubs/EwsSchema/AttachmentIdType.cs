@@ -1,0 +1,10 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class AttachmentIdType
+    {
+        public string Id { get; set; }
+        public string RootItemChangeKey { get; set; }
+        public string RootItemId { get; set; }
+    }
+}

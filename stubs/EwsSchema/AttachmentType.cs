@@ -1,0 +1,10 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class AttachmentType
+    {
+        public string ContentId { get; set; }
+        public bool IsInline { get; set; }
+        public bool IsInlineSpecified { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+using System;
+namespace EWS
+{
+    public class DeletedOccurrenceInfoType
+    {
+        public DateTime Start { get; set; }
+    }
+}

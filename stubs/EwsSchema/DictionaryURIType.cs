@@ -1,0 +1,17 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public enum DictionaryURIType
+    {
+        itemInternetMessageHeader,
+        contactsPhysicalAddressStreet,
+        distributionlistMembersMember,
+        contactsPhysicalAddressCity,
+        contactsPhysicalAddressState,
+        contactsPhysicalAddressCountryOrRegion,
+        contactsPhysicalAddressPostalCode,
+        contactsImAddress,
+        contactsPhoneNumber,
+        contactsEmailAddress
+    }
+}

@@ -1,0 +1,19 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public enum DistinguishedFolderIdNameType
+    {
+        contacts,
+        tasks,
+        calendar,
+        notes,
+        msgfolderroot,
+        root,
+        publicfoldersroot,
+        deleteditems,
+        sentitems,
+        junkemail,
+        drafts,
+        inbox
+    }
+}

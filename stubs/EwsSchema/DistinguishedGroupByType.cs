@@ -1,0 +1,9 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class DistinguishedGroupByType
+    {
+        public SortDirectionType Order { get; set; }
+        public StandardGroupByType StandardGroupBy { get; set; }
+    }
+}

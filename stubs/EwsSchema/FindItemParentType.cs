@@ -1,0 +1,18 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class FindItemParentType
+    {
+        public int AbsoluteDenominator { get; set; }
+        public bool AbsoluteDenominatorSpecified { get; set; }
+        public bool IncludesLastItemInRange { get; set; }
+        public bool IncludesLastItemInRangeSpecified { get; set; }
+        public int IndexedPagingOffset { get; set; }
+        public bool IndexedPagingOffsetSpecified { get; set; }
+        public object Item { get; set; }
+        public int NumeratorOffset { get; set; }
+        public bool NumeratorOffsetSpecified { get; set; }
+        public int TotalItemsInView { get; set; }
+        public bool TotalItemsInViewSpecified { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class GroupByType
+    {
+        public AggregateOnType AggregateOn { get; set; }
+        public BasePathToElementType Item { get; set; }
+        public SortDirectionType Order { get; set; }
+    }
+}

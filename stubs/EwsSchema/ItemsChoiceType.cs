@@ -1,0 +1,15 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public enum ItemsChoiceType
+    {
+        ModifiedEvent,
+        StatusEvent,
+        CopiedEvent,
+        CreatedEvent,
+        DeletedEvent,
+        FreeBusyChangedEvent,
+        MovedEvent,
+        NewMailEvent
+    }
+}

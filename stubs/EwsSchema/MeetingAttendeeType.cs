@@ -1,0 +1,13 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    // The values are the element text the translators parse with Enum.TryParse (and write back with ToString).
+    public enum MeetingAttendeeType
+    {
+        Organizer,
+        Required,
+        Optional,
+        Room,
+        Resource,
+    }
+}

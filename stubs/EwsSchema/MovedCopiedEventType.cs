@@ -1,0 +1,9 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class MovedCopiedEventType : BaseObjectChangedEventType
+    {
+        public object Item1 { get; set; }
+        public FolderIdType OldParentFolderId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class PeriodType
+    {
+        public string Bias { get; set; }
+        public string Id { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public enum PhoneNumberKeyType
+    {
+        AssistantPhone,
+        BusinessFax,
+        BusinessPhone,
+        BusinessPhone2,
+        Callback,
+        CarPhone,
+        CompanyMainPhone,
+        HomeFax,
+        HomePhone,
+        HomePhone2,
+        Isdn,
+        MobilePhone,
+        OtherFax,
+        OtherTelephone,
+        Pager,
+        PrimaryPhone,
+        RadioPhone,
+        Telex,
+        TtyTddPhone,
+    }
+}

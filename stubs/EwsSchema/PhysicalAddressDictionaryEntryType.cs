@@ -1,0 +1,13 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class PhysicalAddressDictionaryEntryType
+    {
+        public string City { get; set; }
+        public string CountryOrRegion { get; set; }
+        public PhysicalAddressKeyType Key { get; set; }
+        public string PostalCode { get; set; }
+        public string State { get; set; }
+        public string Street { get; set; }
+    }
+}

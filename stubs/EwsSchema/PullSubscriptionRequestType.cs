@@ -1,0 +1,10 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class PullSubscriptionRequestType : BaseSubscriptionRequestType
+    {
+        public NotificationEventTypeType[] EventTypes { get; set; }
+        public int Timeout { get; set; }
+        public string Watermark { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class PushSubscriptionRequestType : BaseSubscriptionRequestType
+    {
+        public string CallerData { get; set; }
+        public NotificationEventTypeType[] EventTypes { get; set; }
+        public int StatusFrequency { get; set; }
+        public bool SubscribeToAllFoldersSpecified { get; set; }
+        public string URL { get; set; }
+        public string Watermark { get; set; }
+    }
+}

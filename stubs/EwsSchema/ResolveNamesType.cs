@@ -1,0 +1,13 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class ResolveNamesType
+    {
+        public DefaultShapeNamesType ContactDataShape { get; set; }
+        public bool ContactDataShapeSpecified { get; set; }
+        public BaseFolderIdType[] ParentFolderIds { get; set; }
+        public bool ReturnFullContactData { get; set; }
+        public ResolveNamesSearchScopeType SearchScope { get; set; }
+        public string UnresolvedEntry { get; set; }
+    }
+}

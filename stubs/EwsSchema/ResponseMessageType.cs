@@ -1,0 +1,13 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class ResponseMessageType
+    {
+        public ResponseClassType ResponseClass { get; set; }
+        public ResponseCodeType ResponseCode { get; set; }
+        public bool ResponseCodeSpecified { get; set; }
+        public string MessageText { get; set; }
+        public int DescriptiveLinkKey { get; set; }
+        public bool DescriptiveLinkKeySpecified { get; set; }
+    }
+}

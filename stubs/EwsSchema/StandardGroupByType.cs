@@ -1,0 +1,9 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    // The values are the element text the translators parse with Enum.TryParse (and write back with ToString).
+    public enum StandardGroupByType
+    {
+        ConversationTopic,
+    }
+}

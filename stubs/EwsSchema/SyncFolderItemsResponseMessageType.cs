@@ -1,0 +1,11 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class SyncFolderItemsResponseMessageType : ResponseMessageType
+    {
+        public SyncFolderItemsChangesType Changes { get; set; }
+        public bool IncludesLastItemInRange { get; set; }
+        public bool IncludesLastItemInRangeSpecified { get; set; }
+        public string SyncState { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class SyncFolderItemsResponseType
+    {
+        public ArrayOfResponseMessagesType ResponseMessages { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+namespace EWS
+{
+    public class TimeZoneDefinitionType
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public PeriodType[] Periods { get; set; }
+        public ArrayOfTransitionsType Transitions { get; set; }
+        public ArrayOfTransitionsType[] TransitionsGroups { get; set; }
+    }
+}
