@@ -19,7 +19,7 @@ namespace ZallaLio.Tests.Remoting
 
         // What the web does: the key is the characters of InitializeSession's base64, and the
         // login's bytes are encrypted with a cipher drawn from new Random(key.GetHashCode()).
-        private static UserData Login(Mail mail, string user, string password)
+        internal static UserData Login(Mail mail, string user, string password)
         {
             string sessionStr = mail.InitializeSession();
             string key = "";

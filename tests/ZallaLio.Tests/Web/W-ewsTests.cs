@@ -23,14 +23,6 @@ namespace ZallaLio.Tests.Web
 			this.store = store;
 		}
 
-		private static UserData LoginAdmin(Mail mail)
-		{
-			string sessionStr = mail.InitializeSession();
-			string key = "";
-			foreach (byte b in Convert.FromBase64String(sessionStr))
-				key += (char)b;
-			return mail.Login(sessionStr, MailSessionTests.Encrypt(key, "admin"), MailSessionTests.Encrypt(key, "admin"), true, false);
-		}
 
 		private static EwsStreamingEventsRequest Request(string subscriptionId, string watermark)
 		{
@@ -54,7 +46,7 @@ namespace ZallaLio.Tests.Web
 		public void ASubscriptionReportsNothingFromBeforeItsFirstPollUntilUnregistered()
 		{
 			Mail mail = new Mail();
-			UserData admin = LoginAdmin(mail);
+			UserData admin = MailSessionTests.Login(mail, "admin", "admin");
 			string id = Guid.NewGuid().ToString("N");
 			AddMessage("before");
 
@@ -80,7 +72,7 @@ namespace ZallaLio.Tests.Web
 		public void AMessageArrivingAfterAPollIsReportedOnceAsNewMail()
 		{
 			Mail mail = new Mail();
-			UserData admin = LoginAdmin(mail);
+			UserData admin = MailSessionTests.Login(mail, "admin", "admin");
 			string id = Guid.NewGuid().ToString("N");
 			EwsStreamingEventsResponse first = mail.EwsGetStreamingEventsResponses(admin.sessionStr, new[] { Request(id, "") })[0];
 			System.Threading.Thread.Sleep(20);

@@ -22,20 +22,11 @@ namespace ZallaLio.Tests.Web
 			this.store = store;
 		}
 
-		private static UserData LoginAdmin(Mail mail)
-		{
-			string sessionStr = mail.InitializeSession();
-			string key = "";
-			foreach (byte b in Convert.FromBase64String(sessionStr))
-				key += (char)b;
-			return mail.Login(sessionStr, MailSessionTests.Encrypt(key, "admin"), MailSessionTests.Encrypt(key, "admin"), true, false);
-		}
-
 		[Fact]
 		public void BindingInfoListsTheDomainAndSslPortsOnce()
 		{
 			Mail mail = new Mail();
-			UserData admin = LoginAdmin(mail);
+			UserData admin = MailSessionTests.Login(mail, "admin", "admin");
 			Domain domain;
 			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
 			var sslSettings = store.Mailman.settings.ServerSettings.sslSettings.settings;
@@ -64,7 +55,7 @@ namespace ZallaLio.Tests.Web
 		public void FolderChangeDateMovesWhenAMessageArrives()
 		{
 			Mail mail = new Mail();
-			UserData admin = LoginAdmin(mail);
+			UserData admin = MailSessionTests.Login(mail, "admin", "admin");
 			// A folder of its own, so the other tests' Inbox counts stay as they are.
 			MailboxManager mm;
 			Assert.True(store.Mailman.GetMailboxManager("carol@" + ServerStore.Domain, out mm));

@@ -23,21 +23,12 @@ namespace ZallaLio.Tests.Web
 			this.store = store;
 		}
 
-		private static UserData Login(Mail mail, string user, string password)
-		{
-			string sessionStr = mail.InitializeSession();
-			string key = "";
-			foreach (byte b in Convert.FromBase64String(sessionStr))
-				key += (char)b;
-			return mail.Login(sessionStr, MailSessionTests.Encrypt(key, user), MailSessionTests.Encrypt(key, password), true, false);
-		}
-
 		[Fact]
 		public void OlderUserSettingsAreSavedWithTheUser()
 		{
 			Mail mail = new Mail();
 			string email = "ivy@" + ServerStore.Domain;
-			UserData ivy = Login(mail, email, "ivy-pw");
+			UserData ivy = MailSessionTests.Login(mail, email, "ivy-pw");
 			UserMailSettingsData settings = mail.GetUsersMailSettings(ivy.sessionStr, email);
 			Assert.Equal(20, settings.composeRows);
 			try
@@ -67,7 +58,7 @@ namespace ZallaLio.Tests.Web
 		public void DomainSettingsCarryTheMailboxLimit()
 		{
 			Mail mail = new Mail();
-			UserData admin = Login(mail, "admin", "admin");
+			UserData admin = MailSessionTests.Login(mail, "admin", "admin");
 			Domain domain;
 			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
 			int before = domain.settings.maxMailboxSize;

@@ -24,20 +24,11 @@ namespace ZallaLio.Tests.Web
 			this.store = store;
 		}
 
-		private static UserData Login(Mail mail, string user, string password)
-		{
-			string sessionStr = mail.InitializeSession();
-			string key = "";
-			foreach (byte b in Convert.FromBase64String(sessionStr))
-				key += (char)b;
-			return mail.Login(sessionStr, MailSessionTests.Encrypt(key, user), MailSessionTests.Encrypt(key, password), true, false);
-		}
-
 		[Fact]
 		public void SystemAdminSessionNamesThePrimaryAdminLogin()
 		{
 			Mail mail = new Mail();
-			UserData admin = Login(mail, "admin", "admin");
+			UserData admin = MailSessionTests.Login(mail, "admin", "admin");
 			ZallaLio.Config.SystemAdminLogin login = mail.GetSystemAdminLoginByID(admin.sessionStr, admin.AdminId);
 			Assert.Equal("admin", login.Username);
 			Assert.True(login.IsPrimaryAdmin);
@@ -49,7 +40,7 @@ namespace ZallaLio.Tests.Web
 		{
 			Mail mail = new Mail();
 			string email = "bob@" + ServerStore.Domain;
-			string session = Login(mail, email, "bob-pw").sessionStr;
+			string session = MailSessionTests.Login(mail, email, "bob-pw").sessionStr;
 			ZallaLio.Config.Messages.MessagesSince first = mail.GetMessagesSince(session, email, "Inbox", uint.MaxValue);
 			Assert.Empty(first.Messages);
 
@@ -64,7 +55,7 @@ namespace ZallaLio.Tests.Web
 		{
 			Mail mail = new Mail();
 			string email = "carol@" + ServerStore.Domain;
-			string session = Login(mail, email, "carol-pw").sessionStr;
+			string session = MailSessionTests.Login(mail, email, "carol-pw").sessionStr;
 			mail.AddFolder(session, email, "Wrap1Moved");
 			store.AddInboxMessage("carol", "wrap1 move", "body");
 			uint uid = mail.GetMessagesAfterUID(session, email, "Inbox", 0).Messages.Single(m => m.Subject == "wrap1 move").UID;
@@ -81,7 +72,7 @@ namespace ZallaLio.Tests.Web
 		public void PublishedFileNeedsItsPasswordAndUnpublishedIsNotFound()
 		{
 			Mail mail = new Mail();
-			string session = Login(mail, "paul@" + ServerStore.Domain, "paul-pw").sessionStr;
+			string session = MailSessionTests.Login(mail, "paul@" + ServerStore.Domain, "paul-pw").sessionStr;
 			mail.AddStorageFolder(session, ServerStore.Domain, "paul", "\\", "Docs");
 			Assert.Throws<DirectoryAlreadyExistsException>(() => mail.AddStorageFolder(session, ServerStore.Domain, "paul", "\\", "Docs"));
 			Domain domain;
@@ -105,7 +96,7 @@ namespace ZallaLio.Tests.Web
 		public void PasswordRulesOfTheSettingsAreReported()
 		{
 			Mail mail = new Mail();
-			string session = Login(mail, "admin", "admin").sessionStr;
+			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
 			PasswordSettings rules = store.Mailman.settings.PasswordSettings;
 			bool number = rules.passNumber;
 			try

@@ -22,20 +22,11 @@ namespace ZallaLio.Tests.Web
 			this.store = store;
 		}
 
-		private static UserData Login(Mail mail, string user, string password)
-		{
-			string sessionStr = mail.InitializeSession();
-			string key = "";
-			foreach (byte b in Convert.FromBase64String(sessionStr))
-				key += (char)b;
-			return mail.Login(sessionStr, MailSessionTests.Encrypt(key, user), MailSessionTests.Encrypt(key, password), true, false);
-		}
-
 		[Fact]
 		public void EditDomainAliasRenamesAndKeepsTheOldNameWhenTheNewIsTaken()
 		{
 			Mail mail = new Mail();
-			string session = Login(mail, "admin", "admin").sessionStr;
+			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
 			mail.AddDomainAlias(session, "wrap2-old.test", ServerStore.Domain, false);
 			try
 			{
@@ -59,7 +50,7 @@ namespace ZallaLio.Tests.Web
 		{
 			Mail mail = new Mail();
 			string email = "paul@" + ServerStore.Domain;
-			string session = Login(mail, email, "paul-pw").sessionStr;
+			string session = MailSessionTests.Login(mail, email, "paul-pw").sessionStr;
 			DateTime before = DateTime.UtcNow.AddSeconds(-1);
 			ContactData contact = new ContactData();
 			contact.guid = Guid.NewGuid().ToString();
@@ -77,7 +68,7 @@ namespace ZallaLio.Tests.Web
 		public void TheLastCalendarIsKeptAndAnotherIsRemoved()
 		{
 			Mail mail = new Mail();
-			string session = Login(mail, "admin", "admin").sessionStr;
+			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
 			Assert.False(mail.RemoveUsersCalendar(session, ServerStore.Domain, "carol", ""));
 
 			DateTime before = DateTime.UtcNow.AddSeconds(-2);
@@ -113,7 +104,7 @@ namespace ZallaLio.Tests.Web
 		public void DownloadedSpamSettingsUploadBackAndOtherDataIsRefused()
 		{
 			Mail mail = new Mail();
-			string session = Login(mail, "admin", "admin").sessionStr;
+			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
 			int before = mail.GetGlobalSpamSettings(session).timeOut;
 			byte[] data = mail.SpamSettingsDownload(session);
 			try
@@ -139,7 +130,7 @@ namespace ZallaLio.Tests.Web
 		{
 			Mail mail = new Mail();
 			string email = "bob@" + ServerStore.Domain;
-			string session = Login(mail, email, "bob-pw").sessionStr;
+			string session = MailSessionTests.Login(mail, email, "bob-pw").sessionStr;
 			store.AddInboxMessage("bob", "wrap2 search", "the word quokkaberry is in here");
 			store.AddInboxMessage("bob", "wrap2 other", "nothing to see");
 
@@ -159,7 +150,7 @@ namespace ZallaLio.Tests.Web
 		{
 			Mail mail = new Mail();
 			string email = "ivy@" + ServerStore.Domain;
-			string session = Login(mail, email, "ivy-pw").sessionStr;
+			string session = MailSessionTests.Login(mail, email, "ivy-pw").sessionStr;
 			string id = mail.GetFolderID(session, email, "Wrap2Old");
 			string subId = mail.GetFolderID(session, email, "Wrap2Old\\Sub");
 			Assert.Equal(id, mail.GetFolderID(session, email, "wrap2old"));
