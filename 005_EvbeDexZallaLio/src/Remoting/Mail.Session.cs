@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Security.Cryptography;
+using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.RemoteInterface.DataClasses;
 using LastLoginUser = ZallaLio.RemoteInterface.DataClasses.LastLoginUser;
@@ -35,8 +35,9 @@ namespace EvbeDex.ZallaLio.Remoting
             if (!RemoteSecurity.IsValid(initializationStr))
                 throw new SessionTimeOutException();
             SecurityKey key = RemoteSecurity.GetKey(initializationStr);
-            string emailStr = SessionBytesToString(SessionDecrypt(key.Key, email)).Trim();
-            string passwordStr = SessionBytesToString(SessionDecrypt(key.Key, password));
+            CryptographyHelper helper = MiscCredentialHelper(key.Key);
+            string emailStr = SessionBytesToString(helper.Decode(email)).Trim();
+            string passwordStr = SessionBytesToString(helper.Decode(password));
 
             UserData userData;
             if (emailStr.IndexOf('@') < 0)
@@ -235,24 +236,6 @@ namespace EvbeDex.ZallaLio.Remoting
             userData.firstName = user.contactInformation.Name.FirstName;
             userData.lastName = user.contactInformation.Name.LastName;
             return userData;
-        }
-
-        /// <summary>
-        /// Reverses the web's login encryption: Rijndael whose key and IV are drawn from
-        /// new Random(key.GetHashCode()), the key being the characters of InitializeSession's string.
-        /// </summary>
-        private static byte[] SessionDecrypt(string key, byte[] data)
-        {
-            Random rnd = new Random(key.GetHashCode());
-            using (RijndaelManaged rijndael = new RijndaelManaged())
-            {
-                byte[] k = new byte[32];
-                byte[] iv = new byte[16];
-                rnd.NextBytes(k);
-                rnd.NextBytes(iv);
-                using (ICryptoTransform decryptor = rijndael.CreateDecryptor(k, iv))
-                    return decryptor.TransformFinalBlock(data, 0, data.Length);
-            }
         }
 
         private static string SessionBytesToString(byte[] bytes)
