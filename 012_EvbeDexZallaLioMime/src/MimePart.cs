@@ -132,6 +132,32 @@ namespace EvbeDex.ZallaLio.Mime
 		{
 		}
 
+		/// <summary>
+		/// A text/plain body of the message, not an attachment: no "attachment" disposition and no file name.
+		/// </summary>
+		public bool IsPrimaryPlainTextPart
+		{
+			get { return IsPrimaryTextPart("plain"); }
+		}
+
+		/// <summary>
+		/// A text/html body of the message, not an attachment: no "attachment" disposition and no file name.
+		/// </summary>
+		public bool IsPrimaryHtmlPart
+		{
+			get { return IsPrimaryTextPart("html"); }
+		}
+
+		private bool IsPrimaryTextPart(string subtype)
+		{
+			if (Header.ContentType.ToLower() != "text" || Header.ContentSubtype.ToLower() != subtype)
+			{
+				return false;
+			}
+			MimeHeaderField disposition = Header["Content-Disposition"];
+			return disposition == null || (disposition.PrimaryValue.ToLower() != "attachment" && disposition["filename"].Length == 0);
+		}
+
 		public void AddPart(MimePart subPart)
 		{
 			parts.Add(subPart);

@@ -370,6 +370,38 @@ namespace EvbeDex.ZallaLio.Mime
 			}
 		}
 		
+		/// <summary>
+		/// The text of a text part undone from its Content-Transfer-Encoding (quoted-printable,
+		/// base64) in its charset (ISO-8859-1 when it names none or an unknown one).
+		/// </summary>
+		public string GetTextPartExact(MimePart messagePart)
+		{
+			string text = ExtractPart(messagePart);
+			MimeHeaderField transferField = messagePart.Header["Content-Transfer-Encoding"];
+			string transferEncoding = transferField == null ? "7bit" : transferField.PrimaryValue.ToLower();
+			Encoding encoding = Encoding.GetEncoding("iso-8859-1");
+			MimeHeaderField typeField = messagePart.Header["Content-Type"];
+			try
+			{
+				if (typeField != null && typeField["charset"].Length > 0)
+				{
+					encoding = Encoding.GetEncoding(typeField["charset"]);
+				}
+			}
+			catch
+			{
+			}
+			if (transferEncoding == "quoted-printable")
+			{
+				return EvbeDex.Common.Text.TextEncodingConverter.DecodeQuotedPrintable(text, encoding);
+			}
+			if (transferEncoding == "base64")
+			{
+				return EvbeDex.Common.Text.TextEncodingConverter.DecodeMimePartBase64(text, encoding);
+			}
+			return text;
+		}
+
 		//probably do not use this with a file that may have lots of data
 		public string ExtractPart(MimePart messagePart)
 		{

@@ -93,6 +93,12 @@ namespace ZallaLio.RemoteInterface.DataClasses
     public List<CsvField> CsvFields;
 
     /// <summary>
+    /// The contact's picture (image bytes) as a synchronising device sends it; null when there is
+    /// none. The address book store (ContactInfo) keeps no picture, so a stored contact has none.
+    /// </summary>
+    public List<byte> Picture;
+
+    /// <summary>
     /// The contact's id (guid); a synchronising device's contact takes the id it is mapped to.
     /// </summary>
     public string Guid
@@ -154,6 +160,70 @@ namespace ZallaLio.RemoteInterface.DataClasses
     public List<string> PersonalFaxNumbers { get { return OneValueList(PersonalFax); } }
     public List<string> CompanyFaxNumbers { get { return OneValueList(CompanyFax); } }
     public List<string> BusinessIpPhones { get { return OneValueList(BusinessIpPhone); } }
+
+    /// <summary>
+    /// The contact's address at position 0 to 2 (email, email2, email3); empty past them.
+    /// </summary>
+    public string GetEmailAddress(int index)
+    {
+      switch (index)
+      {
+        case 0: return email;
+        case 1: return email2;
+        case 2: return email3;
+      }
+      return string.Empty;
+    }
+
+    public void SetEmailAddress(string value, int index)
+    {
+      switch (index)
+      {
+        case 0: email = value; break;
+        case 1: email2 = value; break;
+        case 2: email3 = value; break;
+      }
+    }
+
+    /// <summary>
+    /// The contact keeps one number of each kind, except a second business number (kept in
+    /// BusinessIpPhone, as the CSV import's "business phone 2"); other positions read empty and
+    /// are not kept.
+    /// </summary>
+    public string GetPhoneNumber(PhoneNumberType type, int index)
+    {
+      if (index == 1 && type == PhoneNumberType.Business)
+        return BusinessIpPhone;
+      if (index != 0)
+        return string.Empty;
+      switch (type)
+      {
+        case PhoneNumberType.Home: return homePhone;
+        case PhoneNumberType.Business: return busPhone;
+        case PhoneNumberType.Mobile: return mobilePhone;
+        case PhoneNumberType.Pager: return BusinessPager;
+        case PhoneNumberType.HomeFax: return PersonalFax;
+        case PhoneNumberType.BusinessFax: return CompanyFax;
+      }
+      return string.Empty;
+    }
+
+    public void SetPhoneNumber(PhoneNumberType type, string value, int index = 0)
+    {
+      if (index == 1 && type == PhoneNumberType.Business)
+        BusinessIpPhone = value;
+      if (index != 0)
+        return;
+      switch (type)
+      {
+        case PhoneNumberType.Home: homePhone = value; break;
+        case PhoneNumberType.Business: busPhone = value; break;
+        case PhoneNumberType.Mobile: mobilePhone = value; break;
+        case PhoneNumberType.Pager: BusinessPager = value; break;
+        case PhoneNumberType.HomeFax: PersonalFax = value; break;
+        case PhoneNumberType.BusinessFax: CompanyFax = value; break;
+      }
+    }
 
     private static List<string> OneValueList(string value)
     {

@@ -14,7 +14,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		Delivery,
 		LDAP,
         EmailHarvesting,
-        GreyList
+        GreyList,
+        /// <summary>The instant-messaging (XMPP) server's IP access.</summary>
+        XMPP
 	}
 	#endregion
 }

@@ -21,5 +21,6 @@ namespace EWS
         ErrorSubscriptionNotFound,
         ErrorToFolderNotFound,
         NoError,
+        ErrorInvalidItemForOperationDeclineItem,
     }
 }

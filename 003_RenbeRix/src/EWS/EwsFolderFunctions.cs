@@ -5,7 +5,6 @@ using System.Text;
 using System.Web;
 using System.IO;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.Config.Contacts;
 using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
 using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 using ZallaLio.Config.Calendaring;
@@ -229,7 +228,7 @@ namespace RenbeRix.EWS
                                     {
                                         switch (connector.ShareType)
                                         {
-                                            case ZallaLio.RemoteInterface.Sharing.SharingItem.File:
+                                            case ZallaLio.RemoteInterface.Sharing.SharingItem.Folder:
                                                 FolderType singleFolder = new FolderType();
                                                 foundFolder = true;
                                                 SetFolderProperties(request.FolderShape, ExchangeHelpers.GenerateSharedFolderWrapper(connector), ref singleFolder, "", user);
@@ -239,7 +238,7 @@ namespace RenbeRix.EWS
                                                 singleMessage.ResponseCodeSpecified = true;
                                                 singleMessage.ResponseClass = ResponseClassType.Success;
                                                 break;
-                                            case ZallaLio.RemoteInterface.Sharing.SharingItem.Contacts:
+                                            case ZallaLio.RemoteInterface.Sharing.SharingItem.AddressBook:
                                                 ContactsFolderType contactsFolder = new ContactsFolderType();
                                                 foundFolder = true;
                                                 SetContactsFolderProperties(request.FolderShape, ref contactsFolder, "publicfoldersroot*\\" + connector.OwnerUsername + "|contacts*", connector.OwnerUsername, user, connector.FriendlyName);
@@ -259,7 +258,7 @@ namespace RenbeRix.EWS
                                                 singleMessage.ResponseCodeSpecified = true;
                                                 singleMessage.ResponseClass = ResponseClassType.Success;
                                                 break;
-                                            case ZallaLio.RemoteInterface.Sharing.SharingItem.Task:
+                                            case ZallaLio.RemoteInterface.Sharing.SharingItem.Tasks:
                                                 TasksFolderType tasksFolder = new TasksFolderType();
                                                 foundFolder = true;
                                                 SetTasksFolderProperties(request.FolderShape, ref tasksFolder, connector.OwnerUsername, user, ref folderOrder, connector.FriendlyName);
@@ -373,16 +372,16 @@ namespace RenbeRix.EWS
                                 switch (tokens[1])
                                 {
                                     case "contacts*":
-                                        connector = connectors.Where(x => x.OwnerUsername == tokens[0] && x.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Contacts).FirstOrDefault();
+                                        connector = connectors.Where(x => x.OwnerUsername == tokens[0] && x.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.AddressBook).FirstOrDefault();
                                         break;
                                     case "tasks*":
-                                        connector = connectors.Where(x => x.OwnerUsername == tokens[0] && x.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Task).FirstOrDefault();
+                                        connector = connectors.Where(x => x.OwnerUsername == tokens[0] && x.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Tasks).FirstOrDefault();
                                         break;
                                     case "calendars*":
                                         connector = connectors.Where(x => x.OwnerUsername == tokens[0] && x.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar).FirstOrDefault();
                                         break;
                                     case "notes*":
-                                        connector = connectors.Where(x => x.OwnerUsername == tokens[0] && x.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Note).FirstOrDefault();
+                                        connector = connectors.Where(x => x.OwnerUsername == tokens[0] && x.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Notes).FirstOrDefault();
                                         break;
                                 }
 
@@ -459,7 +458,7 @@ namespace RenbeRix.EWS
                             //Start Shared Folders
                             if (domainSettings.SharedFolders)
                             {
-                                connectors.Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.File && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorRead)
+                                connectors.Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Folder && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.Read)
                                     .Each(s =>
                                     {
                                         ZallaLio.RemoteInterface.DataClasses.Folder folderTemplate = ExchangeHelpers.GenerateSharedFolderWrapper(s);
@@ -472,7 +471,7 @@ namespace RenbeRix.EWS
                             //Start Shared Calendars
                             if (domainSettings.SharedCalendars)
                             {
-                                connectors.Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorRead && !s.IsDomainResource)
+                                connectors.Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.Read && !s.IsDomainResource)
                                     .Each(s =>
                                     {
                                         CalendarFolderType calFolder = new CalendarFolderType();
@@ -484,7 +483,7 @@ namespace RenbeRix.EWS
                             //Start Shared Contacts
                             if (domainSettings.SharedContacts)
                             {
-                                connectors.Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Contacts && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorRead)
+                                connectors.Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.AddressBook && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.Read)
                                     .Each(s =>
                                     {
                                         ContactsFolderType contactsFolder = new ContactsFolderType();
@@ -497,7 +496,7 @@ namespace RenbeRix.EWS
                             //Start Shared Tasks
                             if (domainSettings.SharedTasks)
                             {
-                                connectors.Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Task && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorRead)
+                                connectors.Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Tasks && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.Read)
                                     .Each(s =>
                                     {
                                         TasksFolderType folderType = new TasksFolderType();
@@ -751,8 +750,8 @@ namespace RenbeRix.EWS
                     {
                         string calID = Guid.NewGuid().ToString("n");
                         CalendarData calData = HelperClasses.RemoteWrapper.GetCalendarEvents(user, user.Domain, user.UserName, calID);
-                        calData.UniqueID = calID;
-                        calData.Save(null);
+                        calData.Name = calID;
+                        HelperClasses.RemoteWrapper.UpdateCalendarEvents(user, user.Domain, user.UserName, calID, calData, "Sync-EWS-CreateFolder", false);
                         UserMailSettingsData settings = HelperClasses.Users.UserCache.GetUsersMailSettings(user, user.EmailAddress);
                         CalendarTaskViewSettings calView = new CalendarTaskViewSettings { Type = ZallaLio.Config.Sharing.ShareType.PersonalCalendar, UID = calID, FriendlyName = folder.DisplayName, CalendarViewColor = ColorFunctions.NextColor, ShowInCalendar = true, IsDefault = false, IsDefault2 = false };
                         settings.CalendarSettings.ViewSettings.Add(calView);
@@ -800,8 +799,8 @@ namespace RenbeRix.EWS
                     {
                         string calID = Guid.NewGuid().ToString("n");
                         CalendarData calData = HelperClasses.RemoteWrapper.GetCalendarEvents(user, user.Domain, user.UserName, calID);
-                        calData.UniqueID = calID;
-                        calData.Save(null);
+                        calData.Name = calID;
+                        HelperClasses.RemoteWrapper.UpdateCalendarEvents(user, user.Domain, user.UserName, calID, calData, "Sync-EWS-CreateFolder", false);
                         UserMailSettingsData settings = HelperClasses.Users.UserCache.GetUsersMailSettings(user, user.EmailAddress);
                         CalendarTaskViewSettings calView = new CalendarTaskViewSettings { Type = ZallaLio.Config.Sharing.ShareType.PersonalCalendar, UID = calID, FriendlyName = folder.DisplayName, CalendarViewColor = ColorFunctions.NextColor, ShowInCalendar = true, IsDefault = false, IsDefault2 = false };
                         settings.CalendarSettings.ViewSettings.Add(calView);
@@ -959,7 +958,7 @@ namespace RenbeRix.EWS
                         FolderInfoResponseMessageType singleMessage = new FolderInfoResponseMessageType();
                         if (personalCalView != null)
                         {
-                            HelperClasses.Users.UserCache.RemoveUsersCalendar(user, user.Domain, user.UserName, uid);
+                            HelperClasses.RemoteWrapper.RemoveUsersCalendar(user, user.Domain, user.UserName, uid);
                             settings.CalendarSettings.ViewSettings.Remove(personalCalView);
                             HelperClasses.RemoteWrapper.SetUsersMailSettings(user, user.EmailAddress, settings);
                             HelperClasses.RemoteWrapper.RemoveFolderIDEntry(user, folderPath);
@@ -1195,12 +1194,12 @@ namespace RenbeRix.EWS
 
                     try
                     {
-                        UserData actualUser = HelperClasses.RemoteWrapper.GetUserNoEx(user, mailbox.Email.Address);
+                        UserData actualUser = HelperClasses.RemoteWrapper.GetUser(user, mailbox.Email.Address);
                         if (actualUser != null && actualUser != ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
                         {
                             bool canSeeDetails = actualUser.EmailAddress.EqualsInvariant(user.EmailAddress)
                                 || (actualUser.Domain.EqualsInvariant(user.Domain)
-                                    && HelperClasses.RemoteWrapper.GetSharesAvailableToUser(user).Any(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar && s.OwnerUsername.EqualsInvariant(actualUser.UserName) && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorRead));
+                                    && HelperClasses.RemoteWrapper.GetSharesAvailableToUser(user).Any(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar && s.OwnerUsername.EqualsInvariant(actualUser.UserName) && s.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.Read));
                             List<CalendarEvent> timeSlots = new List<CalendarEvent>();
                             message.FreeBusyView = new FreeBusyView();
                             message.FreeBusyView.FreeBusyViewType = FreeBusyViewType.FreeBusy;
@@ -1620,7 +1619,7 @@ namespace RenbeRix.EWS
                             CalendarData calendar = HelperClasses.RemoteWrapper.GetCalendarEvents(user, user.Domain, userEmail.Split('@')[0], uid);
                             if (calendar != null)
                             {
-                                if (new List<ZallaLio.Config.Calendaring.CalendarEventData>(calendar.Events.Values).Any(evnt => evnt.LastModifiedUtc > watermark))
+                                if (calendar.Events.Cast<ZallaLio.Config.Calendaring.CalendarEventData>().Any(evnt => evnt.LastModifiedUTC > watermark))
                                 {
                                     ModifiedEventType modEvent = new ModifiedEventType { Item = new ItemIdType { Id = ExchangeHelpers.EncodeTo64(Guid.Empty.ToString()) }, ParentFolderId = new FolderIdType { Id = HelperClasses.RemoteWrapper.GetFolderID(user, folderID) }, TimeStamp = DateTime.UtcNow, Watermark = newWaterMark };
                                     eventCollection.Add(modEvent);
@@ -1866,7 +1865,7 @@ namespace RenbeRix.EWS
             //Authenticate
             if (credentials[0].ContainsInvariant("@"))
             {
-                user = HelperClasses.RemoteWrapper.EWSLogin(credentials[0], credentials[1]);
+                user = HelperClasses.RemoteWrapper.Login(credentials[0], credentials[1], false);
             }
             else
             {
@@ -1934,7 +1933,7 @@ namespace RenbeRix.EWS
         {
             ZallaLio.RemoteInterface.DataClasses.Folder publicFoldersTemplate = new ZallaLio.RemoteInterface.DataClasses.Folder("Shared Folders", 0U, 0L, "publicfoldersroot*");
             HelperClasses.RemoteWrapper.GetUsersShareConnectors(user)
-                .Where(scd => scd.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.File && scd.Mapped)
+                .Where(scd => scd.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Folder && scd.Mapped)
                 .Each(scd =>
                 {
                 });
@@ -2106,7 +2105,7 @@ namespace RenbeRix.EWS
                                     folderType.EffectiveRights.CreateContents = false;
                                     folderType.EffectiveRights.CreateHierarchy = false;
                                     folderType.EffectiveRights.Delete = false;
-                                    folderType.EffectiveRights.Modify = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull;
+                                    folderType.EffectiveRights.Modify = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full;
                                     folderType.EffectiveRights.Read = true;
                                 }
                             }
@@ -2138,20 +2137,20 @@ namespace RenbeRix.EWS
                                                 DisplayName = user.EmailAddress,
                                                 PrimarySmtpAddress = user.EmailAddress
                                             },
-                                            CanCreateItems = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull,
+                                            CanCreateItems = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full,
                                             CanCreateItemsSpecified = true,
                                             CanCreateSubFolders = false,
                                             CanCreateSubFoldersSpecified = true,
-                                            DeleteItems = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull ? PermissionActionType.All : PermissionActionType.None,
+                                            DeleteItems = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full ? PermissionActionType.All : PermissionActionType.None,
                                             DeleteItemsSpecified = true,
-                                            EditItems = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull ? PermissionActionType.All : PermissionActionType.None,
+                                            EditItems = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full ? PermissionActionType.All : PermissionActionType.None,
                                             EditItemsSpecified = true,
                                             IsFolderOwner = false,
                                             IsFolderOwnerSpecified = true,
                                             IsFolderVisible = true,
                                             IsFolderVisibleSpecified = true,
                                             PermissionLevel = PermissionLevelType.Custom,
-                                            ReadItems = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull || connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorRead ? PermissionReadAccessType.FullDetails : PermissionReadAccessType.None,
+                                            ReadItems = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full || connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Read ? PermissionReadAccessType.FullDetails : PermissionReadAccessType.None,
                                             ReadItemsSpecified = true
                                         }
                                     }
@@ -2310,15 +2309,15 @@ namespace RenbeRix.EWS
                             }
                             else
                             {
-                                ZallaLio.RemoteInterface.Sharing.ShareConnectorData connector = HelperClasses.RemoteWrapper.GetSharesAvailableToUser(user).Where(s => s.OwnerUsername.EqualsInvariant(ownerEmail) && s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Task).FirstOrDefault();
+                                ZallaLio.RemoteInterface.Sharing.ShareConnectorData connector = HelperClasses.RemoteWrapper.GetSharesAvailableToUser(user).Where(s => s.OwnerUsername.EqualsInvariant(ownerEmail) && s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Tasks).FirstOrDefault();
                                 if (connector != null)
                                 {
                                     tasksFolder.EffectiveRights.CreateHierarchy = false;
-                                    tasksFolder.EffectiveRights.CreateContents = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull;
-                                    tasksFolder.EffectiveRights.CreateAssociated = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull;
-                                    tasksFolder.EffectiveRights.Modify = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull;
-                                    tasksFolder.EffectiveRights.Read = connector.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorRead;
-                                    tasksFolder.EffectiveRights.Delete = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull;
+                                    tasksFolder.EffectiveRights.CreateContents = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full;
+                                    tasksFolder.EffectiveRights.CreateAssociated = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full;
+                                    tasksFolder.EffectiveRights.Modify = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full;
+                                    tasksFolder.EffectiveRights.Read = connector.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.Read;
+                                    tasksFolder.EffectiveRights.Delete = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full;
                                 }
                                 else
                                 {
@@ -2436,7 +2435,7 @@ namespace RenbeRix.EWS
                             CalendarData cal = HelperClasses.RemoteWrapper.GetCalendarEvents(user, user.Domain, string.IsNullOrEmpty(ownerEmail) ? user.EmailAddress : ownerEmail, uid ?? "");
                             if (cal != null)
                             {
-                                calendarFolder.TotalCount = cal.Events.Keys.Count;
+                                calendarFolder.TotalCount = cal.Events.Count;
                             }
                             else
                             {
@@ -2457,7 +2456,7 @@ namespace RenbeRix.EWS
                                 ZallaLio.RemoteInterface.Sharing.ShareConnectorData connector = HelperClasses.RemoteWrapper.GetSharesAvailableToUser(user).Where(p => p.OwnerUsername.EqualsInvariant(ownerEmail) && p.ItemID.EqualsInvariant("Calendar_")).FirstOrDefault();
                                 if (connector != null)
                                 {
-                                    calendarFolder.EffectiveRights = new EffectiveRightsType { CreateHierarchy = false, CreateContents = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull, CreateAssociated = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull, Modify = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull, Read = connector.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorRead, Delete = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull };
+                                    calendarFolder.EffectiveRights = new EffectiveRightsType { CreateHierarchy = false, CreateContents = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full, CreateAssociated = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full, Modify = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full, Read = connector.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.Read, Delete = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full };
                                 }
                             }
                             break;
@@ -2565,15 +2564,15 @@ namespace RenbeRix.EWS
                             }
                             else if (folderPath.StartsWith("publicfoldersroot*\\"))
                             {
-                                ZallaLio.RemoteInterface.Sharing.ShareConnectorData connector = HelperClasses.RemoteWrapper.GetSharesAvailableToUser(user).Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Contacts && s.OwnerUsername.EqualsInvariant(ownerUserName)).FirstOrDefault();
+                                ZallaLio.RemoteInterface.Sharing.ShareConnectorData connector = HelperClasses.RemoteWrapper.GetSharesAvailableToUser(user).Where(s => s.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.AddressBook && s.OwnerUsername.EqualsInvariant(ownerUserName)).FirstOrDefault();
                                 if (connector != null)
                                 {
                                     contactsFolder.EffectiveRights.CreateAssociated = false;
-                                    contactsFolder.EffectiveRights.CreateContents = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull;
+                                    contactsFolder.EffectiveRights.CreateContents = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full;
                                     contactsFolder.EffectiveRights.CreateHierarchy = false;
-                                    contactsFolder.EffectiveRights.Delete = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull;
-                                    contactsFolder.EffectiveRights.Modify = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorFull;
-                                    contactsFolder.EffectiveRights.Read = connector.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.EditorRead;
+                                    contactsFolder.EffectiveRights.Delete = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full;
+                                    contactsFolder.EffectiveRights.Modify = connector.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full;
+                                    contactsFolder.EffectiveRights.Read = connector.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.Read;
                                 }
                                 else
                                 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Keyoti.RapidSpell.Web;
 using ZallaLio;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
@@ -203,15 +202,15 @@ namespace RenbeRix.EWS
                             var emailShare = RemoteWrapper.GetSharesAvailableToUser(_currentUser).Where(s => s.ItemID.EqualsInvariant("calendar_") && s.OwnerUsername.EqualsInvariant(owner.UserName)).FirstOrDefault();
                             if (emailShare != null)
                             {
-                                // Modify and delete require Admin access. Read requires at least
+                                // Modify and delete require Full access. Read requires at least
                                 // Read, which relies on the ShareAccess values being ordered.
                                 calType.EffectiveRights = new EffectiveRightsType
                                 {
                                     CreateAssociated = false,
                                     CreateContents = false,
                                     CreateHierarchy = false,
-                                    Delete = emailShare.Access == ShareAccess.Admin,
-                                    Modify = emailShare.Access == ShareAccess.Admin,
+                                    Delete = emailShare.Access == ShareAccess.Full,
+                                    Modify = emailShare.Access == ShareAccess.Full,
                                     Read = emailShare.Access >= ShareAccess.Read
                                 };
                                 continue;
@@ -293,7 +292,7 @@ namespace RenbeRix.EWS
                             calType.SensitivitySpecified = true;
                             continue;
                         case UnindexedFieldURIType.itemLastModifiedTime:
-                            calType.LastModifiedTime = calData.LastModifiedUtc;
+                            calType.LastModifiedTime = calData.LastModifiedUTC;
                             calType.LastModifiedTimeSpecified = true;
                             continue;
 

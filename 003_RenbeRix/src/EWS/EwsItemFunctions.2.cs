@@ -287,7 +287,7 @@ namespace RenbeRix.EWS
             ItemInfoResponseMessageType iirmt = null;
             if (user.EmailAddress == acUser.EmailAddress)
                 RemoteWrapper.UpdateTasks(user, user.Domain, user.UserName, "", td); // Our tasks
-            else if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.Tasks && x.Access == ShareAccess.Edit && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
+            else if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.Tasks && x.Access == ShareAccess.Full && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
                 RemoteWrapper.UpdateTasks(user, acUser.Domain, acUser.UserName, "", td);
             else
                 iirmt = new ItemInfoResponseMessageType { ResponseClass = ResponseClassType.Error, ResponseCode = ResponseCodeType.ErrorAccessDenied, ResponseCodeSpecified = true, MessageText = "Access denied", DescriptiveLinkKey = 0, DescriptiveLinkKeySpecified = true };

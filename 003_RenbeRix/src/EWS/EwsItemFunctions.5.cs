@@ -104,10 +104,10 @@ namespace RenbeRix.EWS
                                     if (contact == null && user.EmailAddress != ownerEmail)
                                     {
                                         ShareConnectorData[] shares = RemoteWrapper.GetSharesAvailableToUser(user);
-                                        // Access to another user's contacts requires a Contacts
-                                        // share with Write access whose owner, combined with the
+                                        // Access to another user's contacts requires an AddressBook
+                                        // share with Full access whose owner, combined with the
                                         // caller's domain, equals ownerEmail.
-                                        if (shares.Where(x => x.ShareType == SharingItem.Contacts && x.Access == ShareAccess.Write && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
+                                        if (shares.Where(x => x.ShareType == SharingItem.AddressBook && x.Access == ShareAccess.Full && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
                                         {
                                             contact = RemoteWrapper.GetContactFromAddressBook(user, ownerEmail, tokens[1]);
                                             if (contact == null)
@@ -175,7 +175,7 @@ namespace RenbeRix.EWS
                                         // branch. After a successful share check, both the reload
                                         // and the save below use the owner's domain and username.
                                         tasksUser = RemoteWrapper.GetUser(user, ownerEmail);
-                                        if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.Tasks && x.Access == ShareAccess.Write && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
+                                        if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.Tasks && x.Access == ShareAccess.Full && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
                                         {
                                             taskData = RemoteWrapper.GetTasks(user, tasksUser.Domain, tasksUser.UserName, "");
                                         }
@@ -266,17 +266,15 @@ namespace RenbeRix.EWS
                                     string calendarFolderID = folderPath.IndexOf('|') > -1 ? folderPath.Split('|')[1] : "Calendar_";
                                     CalendarData calendar = RemoteWrapper.GetCalendarEvents(user, user.Domain, user.UserName, calendarFolderID);
 
-                                    // If nothing matches, FirstOrDefault returns a default pair
-                                    // whose Key is null. If calendar or Events is null, the
-                                    // nullable has no value, .Value throws, and the exception is
-                                    // caught per item.
-                                    KeyValuePair<string, CalendarEventData>? eventData = calendar?.Events?.FirstOrDefault(x => x.Value.UID == tokens[1]);
+                                    // If nothing matches, eventData is null. If calendar is null,
+                                    // the lookup throws, and the exception is caught per item.
+                                    CalendarEventData eventData = FindCalendarEvent(calendar, tokens[1]);
 
-                                    if (eventData.Value.Key == null && user.EmailAddress != ownerEmail)
+                                    if (eventData == null && user.EmailAddress != ownerEmail)
                                     {
-                                        if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.Calendars && x.Access == ShareAccess.Write && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
+                                        if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.Calendar && x.Access == ShareAccess.Full && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
                                         {
-                                            // Once a Calendars share with Write access is
+                                            // Once a Calendar share with Full access is
                                             // confirmed, the owner's events are loaded from the
                                             // same folder id.
                                             calendar = RemoteWrapper.GetCalendarEvents(user, user.Domain, calendarUser.UserName, calendarFolderID);
@@ -299,14 +297,13 @@ namespace RenbeRix.EWS
 
                                     if (continueProcessing)
                                     {
-                                        // Changes are made to a copy of the dictionary, and
+                                        // Changes are made to a copy of the list, and
                                         // calendar.Events is only replaced after the update has
                                         // been applied.
-                                        Dictionary<string, CalendarEventData> newEvents = new Dictionary<string, CalendarEventData>(calendar.Events);
-                                        // This lookup goes by dictionary key, whereas the earlier
-                                        // search matched on the event UID. If no key matches,
-                                        // nothing is saved and nothing is reported for the item.
-                                        CalendarEventData calendarEvent = newEvents.ContainsKey(tokens[1]) ? newEvents[tokens[1]] : null;
+                                        System.Collections.ArrayList newEvents = new System.Collections.ArrayList(calendar.Events);
+                                        // If no event has the UID, nothing is saved and nothing is
+                                        // reported for the item.
+                                        CalendarEventData calendarEvent = FindCalendarEvent(calendar, tokens[1]);
 
                                         if (calendarEvent != null)
                                         {
@@ -317,14 +314,14 @@ namespace RenbeRix.EWS
                                             string oldCalendarData = calendarEvent.Data;
 
                                             ExchangeHelpers.UpdateCalendarItem(itemChangeType.Updates, ref calendarEvent);
-                                            calendarEvent.LastModifiedUtc = DateTime.UtcNow;
+                                            calendarEvent.LastModifiedUTC = DateTime.UtcNow;
 
                                             calendar.Events = newEvents;
-                                            // The entry is re-keyed by the event's UID after the
-                                            // update, so any UID change made by the update moves
-                                            // it to a new key.
-                                            calendar.Events.Remove(tokens[1]);
-                                            calendar.Events[calendarEvent.UID] = calendarEvent;
+                                            // The entry is put back under the event's UID after the
+                                            // update, so any UID change made by the update replaces
+                                            // the old entry.
+                                            RemoveCalendarEvent(calendar.Events, tokens[1]);
+                                            SetCalendarEvent(calendar, calendarEvent);
 
                                             // The event is saved under the calendar owner's
                                             // username, and the "Sync-EWS-UpdateItem" tag is

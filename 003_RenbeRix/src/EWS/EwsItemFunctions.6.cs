@@ -79,24 +79,24 @@ namespace RenbeRix.EWS
 
                             CalendarData data = RemoteWrapper.GetCalendarEvents(user, user.Domain, ownerUser.UserName, calname);
 
-                            Dictionary<string, CalendarEventData> evnt = new Dictionary<string, CalendarEventData>(data.Events);
-                            CalendarEventData evt = evnt.ContainsKey(decoded[1]) ? evnt[decoded[1]] : null;
+                            System.Collections.ArrayList evnt = new System.Collections.ArrayList(data.Events);
+                            CalendarEventData evt = FindCalendarEvent(data, decoded[1]);
                             if (evt != null)
                             {
                                 var vcs = EvbeDex.Standards.Calendaring.VCalendar.Parse(evt.Data);
-                                List<DateTimeZone> list = new List<DateTimeZone>(((Journal)vcs.GetMainEvent()).ExcludedDates);
+                                List<DateTimeZone> list = new List<DateTimeZone>(vcs.GetMainEvent().ExcludedDates);
                                 DateTime start = new DateTime();
 
                                 if (vcs.GetMainEvent().GetOccurenceStart(idType.InstanceIndex, vcs, ref start))
                                 {
                                     list.Add(new DateTimeZone(start, "UTC"));
-                                    ((Journal)vcs.GetMainEvent()).ExcludedDates = list.ToArray();
+                                    vcs.GetMainEvent().ExcludedDates = list.ToArray();
                                     evt.Data = vcs.ToString();
                                 }
-                                evt.LastModifiedUtc = DateTime.UtcNow;
+                                evt.LastModifiedUTC = DateTime.UtcNow;
                                 data.Events = evnt;
-                                data.Events.Remove(decoded[1]);
-                                data.Events[evt.UID] = evt;
+                                RemoveCalendarEvent(data.Events, decoded[1]);
+                                SetCalendarEvent(data, evt);
                                 RemoteWrapper.UpdateCalendarEvents(user, user.Domain, ownerUser.UserName, calname, data, "Sync-EWS-DeleteItem", false);
                             }
                         }
@@ -123,11 +123,11 @@ namespace RenbeRix.EWS
                             else if (folderPath == "contacts*")
                             {
                                 // Are they allowed to delete?
-                                ZallaLio.Config.Contacts.Contact cont = RemoteWrapper.GetContact(user, user.EmailAddress, tokens[1]);
+                                ContactData cont = RemoteWrapper.GetContact(user, user.EmailAddress, tokens[1]);
                                 if (cont == null)
                                 {
                                     //Determine if this contact was shared with the our user and we have delete rights
-                                    if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.AddressBook && x.Access == ShareAccess.DeleteItem && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
+                                    if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.AddressBook && x.Access == ShareAccess.Full && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
                                     {
                                         List<string> contactDBIDS = new List<string>();
                                         contactDBIDS.Add(tokens[1]);
@@ -173,7 +173,7 @@ namespace RenbeRix.EWS
                                     if (user.EmailAddress != ownerEmail)
                                     {
                                         ownerUser = RemoteWrapper.GetUser(user, ownerEmail);
-                                        if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.Task && x.Access == ShareAccess.DeleteItem && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
+                                        if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.Tasks && x.Access == ShareAccess.Full && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
                                         {
                                             data = RemoteWrapper.GetTasks(user, ownerUser.Domain, ownerUser.UserName, "");
                                         }
@@ -215,12 +215,12 @@ namespace RenbeRix.EWS
                                 string calname = folderPath.IndexOf('|') > -1 ? folderPath.Split('|')[1] : "Calendar_";
 
                                 var defaultCal = RemoteWrapper.GetCalendarEvents(user, user.Domain, user.UserName, calname);
-                                var existing = defaultCal?.Events?.FirstOrDefault(x => x.Value.UID == tokens[1]);                                
-                                if (existing.Value.Key == null)
+                                var existing = FindCalendarEvent(defaultCal, tokens[1]);
+                                if (existing == null)
                                 { 
                                     if(user.EmailAddress != ownerEmail)
                                     {
-                                        if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.Calendar && x.Access == ShareAccess.DeleteItem && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
+                                        if (RemoteWrapper.GetSharesAvailableToUser(user).Where(x => x.ShareType == SharingItem.Calendar && x.Access == ShareAccess.Full && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
                                         {
                                             //share is allowed to Delete so let them update this item in the shared folder
                                             defaultCal = RemoteWrapper.GetCalendarEvents(user, user.Domain, ownerUser.UserName, calname);
@@ -242,7 +242,7 @@ namespace RenbeRix.EWS
                                 if (success)
                                 {
                                     CalendarData data = RemoteWrapper.GetCalendarEvents(user, ownerUser.Domain, ownerUser.UserName, calname);
-                                    CalendarEventData evt = data.Events.ContainsKey(tokens[1]) ? data.Events[tokens[1]] : null;
+                                    CalendarEventData evt = FindCalendarEvent(data, tokens[1]);
                                     if (evt != null)
                                     {
                                         if ( request.SendMeetingCancellationsSpecified && request.SendMeetingCancellations != CalendarItemCreateOrDeleteOperationType.SendToNone)
@@ -277,7 +277,7 @@ namespace RenbeRix.EWS
                                             }
                                         }
 
-                                        data.Events.Remove(evt.UID);
+                                        data.Events.Remove(evt);
                                         RemoteWrapper.UpdateCalendarEvents(user, ownerUser.Domain, ownerUser.UserName, calname, data, "Sync-EWS-DeleteItem2", false);
                                         RemoteWrapper.OnDeletedAppointments(user, ownerUser.EmailAddress, new List<string> { tokens[1] });
                                     }

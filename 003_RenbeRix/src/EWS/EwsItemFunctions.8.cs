@@ -1,6 +1,4 @@
 using System.Web.Services.Description;
-using Microsoft.JScript;
-using Microsoft.JScript.Vsa;
 using Newtonsoft.Json;
 using ZallaLio;
 using ZallaLio.Common;
@@ -12,14 +10,8 @@ using RenbeRix.HelperClasses.Security;
 using SmarterNotify.Connector;
 using EvbeDex.Common.IO;
 using EvbeDex.Common.Logging;
-using EvbeDex.Common.Security;
 using EvbeDex.Web;
 using EvbeDex.Web.Graphics;
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Services;
-using Google.Apis.Oauth2.v2;
-using Google.Apis.Util.Store;
-using Google.Apis.Oauth2.v2.Data;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -296,14 +288,14 @@ namespace RenbeRix.EWS
                                     phoneNumbers.Add(new PhoneNumberDictionaryEntryType
                                     {
                                         Key = PhoneNumberKeyType.BusinessPhone,
-                                        Value = contactData.GetPhoneNumber(PhoneNumberType.BusinessPhone, 0)
+                                        Value = contactData.GetPhoneNumber(PhoneNumberType.Business, 0)
                                     });
                                     break;
                                 case PhoneNumberKeyType.BusinessPhone2:
                                     phoneNumbers.Add(new PhoneNumberDictionaryEntryType
                                     {
                                         Key = PhoneNumberKeyType.BusinessPhone2,
-                                        Value = contactData.GetPhoneNumber(PhoneNumberType.BusinessPhone, 1)
+                                        Value = contactData.GetPhoneNumber(PhoneNumberType.Business, 1)
                                     });
                                     break;
                                 case PhoneNumberKeyType.HomeFax:
@@ -317,21 +309,21 @@ namespace RenbeRix.EWS
                                     phoneNumbers.Add(new PhoneNumberDictionaryEntryType
                                     {
                                         Key = PhoneNumberKeyType.HomePhone,
-                                        Value = contactData.GetPhoneNumber(PhoneNumberType.HomePhone, 0)
+                                        Value = contactData.GetPhoneNumber(PhoneNumberType.Home, 0)
                                     });
                                     break;
                                 case PhoneNumberKeyType.HomePhone2:
                                     phoneNumbers.Add(new PhoneNumberDictionaryEntryType
                                     {
                                         Key = PhoneNumberKeyType.HomePhone2,
-                                        Value = contactData.GetPhoneNumber(PhoneNumberType.HomePhone, 1)
+                                        Value = contactData.GetPhoneNumber(PhoneNumberType.Home, 1)
                                     });
                                     break;
                                 case PhoneNumberKeyType.MobilePhone:
                                     phoneNumbers.Add(new PhoneNumberDictionaryEntryType
                                     {
                                         Key = PhoneNumberKeyType.MobilePhone,
-                                        Value = contactData.GetPhoneNumber(PhoneNumberType.MobilePhone, 0)
+                                        Value = contactData.GetPhoneNumber(PhoneNumberType.Mobile, 0)
                                     });
                                     break;
                                 case PhoneNumberKeyType.Pager:
@@ -553,27 +545,27 @@ namespace RenbeRix.EWS
                                                     new PhoneNumberDictionaryEntryType
                                                     {
                                                         Key = PhoneNumberKeyType.HomePhone,
-                                                        Value = contactData.GetPhoneNumber(PhoneNumberType.HomePhone, 0)
+                                                        Value = contactData.GetPhoneNumber(PhoneNumberType.Home, 0)
                                                     },
                                                     new PhoneNumberDictionaryEntryType
                                                     {
                                                         Key = PhoneNumberKeyType.HomePhone2,
-                                                        Value = contactData.GetPhoneNumber(PhoneNumberType.HomePhone, 1)
+                                                        Value = contactData.GetPhoneNumber(PhoneNumberType.Home, 1)
                                                     },
                                                     new PhoneNumberDictionaryEntryType
                                                     {
                                                         Key = PhoneNumberKeyType.BusinessPhone,
-                                                        Value = contactData.GetPhoneNumber(PhoneNumberType.BusinessPhone, 0)
+                                                        Value = contactData.GetPhoneNumber(PhoneNumberType.Business, 0)
                                                     },
                                                     new PhoneNumberDictionaryEntryType
                                                     {
                                                         Key = PhoneNumberKeyType.BusinessPhone2,
-                                                        Value = contactData.GetPhoneNumber(PhoneNumberType.BusinessPhone, 1)
+                                                        Value = contactData.GetPhoneNumber(PhoneNumberType.Business, 1)
                                                     },
                                                     new PhoneNumberDictionaryEntryType
                                                     {
                                                         Key = PhoneNumberKeyType.MobilePhone,
-                                                        Value = contactData.GetPhoneNumber(PhoneNumberType.MobilePhone, 0)
+                                                        Value = contactData.GetPhoneNumber(PhoneNumberType.Mobile, 0)
                                                     },
                                                     new PhoneNumberDictionaryEntryType
                                                     {
@@ -645,14 +637,14 @@ namespace RenbeRix.EWS
                                 // the rights, and its order depends on GetSharesAvailableToUser.
                                 var share =
                                 RenbeRix.HelperClasses.RemoteWrapper.GetSharesAvailableToUser(_currentUser).Where(
-                                        s => s.OwnerUsername.EqualsInvariant(owner.UserName) && s.ShareType == SharingItem.Contacts).FirstOrDefault();
+                                        s => s.OwnerUsername.EqualsInvariant(owner.UserName) && s.ShareType == SharingItem.AddressBook).FirstOrDefault();
                                 if (share != null)
                                 {
-                                    contactItem.EffectiveRights.Delete = (share.Access == ShareAccess.Edit);
-                                    contactItem.EffectiveRights.Modify = (share.Access == ShareAccess.Edit);
+                                    contactItem.EffectiveRights.Delete = (share.Access == ShareAccess.Full);
+                                    contactItem.EffectiveRights.Modify = (share.Access == ShareAccess.Full);
                                     // Read depends on the numeric order of ShareAccess values,
                                     // needing at least Full. Delete and Modify depend only on an
-                                    // exact Edit match. Renumbering the enum changes who may read.
+                                    // exact Full match. Renumbering the enum changes who may read.
                                     contactItem.EffectiveRights.Read = ((int)share.Access >= (int)ShareAccess.Full);
                                 }
                                 else

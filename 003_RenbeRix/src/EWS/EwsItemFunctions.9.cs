@@ -252,8 +252,8 @@ namespace RenbeRix.EWS
                                 // same owner has shared more than once.
                                 if (shares != null)
                                 {
-                                    // Modify and Delete are granted only for
-                                    // EditOwnItemsAndDeleteAll. Read depends on how the
+                                    // Modify and Delete are granted only for Full
+                                    // access. Read depends on how the
                                     // ShareAccess values are ordered, so reordering that enum
                                     // changes the rights reported here.
                                     taskType.EffectiveRights = new EffectiveRightsType
@@ -261,9 +261,9 @@ namespace RenbeRix.EWS
                                         CreateAssociated = false,
                                         CreateContents = false,
                                         CreateHierarchy = false,
-                                        Delete = shares.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditOwnItemsAndDeleteAll,
-                                        Modify = shares.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.EditOwnItemsAndDeleteAll,
-                                        Read = shares.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.ReadingItems
+                                        Delete = shares.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full,
+                                        Modify = shares.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full,
+                                        Read = shares.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.Read
                                     };
                                 }
                                 else
@@ -419,7 +419,7 @@ namespace RenbeRix.EWS
                                     taskType.Status = TaskStatusType.NotStarted;
                                     break;
 
-                                case EventStatus.Pending:
+                                case EventStatus.Waiting:
                                     taskType.Status = TaskStatusType.WaitingOnOthers;
                                     break;
 

@@ -273,9 +273,9 @@ namespace RenbeRix.EWS {
                 // RSVP request.
                 em.Data = calData.ToString();
 
-                // Indexing by UID overwrites any stored event with the same UID, so accepting the
+                // The event replaces any stored event with the same UID, so accepting the
                 // same invitation twice leaves one entry, not two.
-                apptInvite.Events[em.UID] = em;
+                SetCalendarEvent(apptInvite, em);
 
                 RemoteWrapper.UpdateCalendarEvents(user, user.Domain, user.UserName, "Calendar_", apptInvite, "Sync-EWS-AcceptInvite", false);
 
@@ -316,7 +316,7 @@ namespace RenbeRix.EWS {
                 var cals = RemoteWrapper.GetCalendarEvents(user, calOwner.Domain, calOwner.UserName, calendarFolder);
 
                 // check the event end time (don't allow canceling of events that have expired)
-                var ceCancel = cals.Events.ContainsKey(realSeparatedInformation[1]) ? cals.Events[realSeparatedInformation[1]] : null;
+                var ceCancel = FindCalendarEvent(cals, realSeparatedInformation[1]);
                 // An unknown UID is not an error: nothing is cancelled and the client still gets a
                 // success response.
                 if (ceCancel != null) {

@@ -161,7 +161,7 @@ namespace RenbeRix.EWS
 						// existing ones are never removed.
 						foreach (string s in setItemField.Item1.Categories)
 							if (!contact.categories.Contains(s))
-								contact.categories.Add(s);
+								contact.categories = contact.categories.Concat(new[] { s }).ToArray();
 						break;
 
 					case UnindexedFieldURIType.itemBody:
@@ -265,7 +265,7 @@ namespace RenbeRix.EWS
 								switch (entry.Key)
 								{
 									case PhoneNumberKeyType.BusinessFax:
-										contact.SetPhoneNumber(ZallaLio.RemoteInterface.DataClasses.PhoneNumberType.Fax, entry.Value);
+										contact.SetPhoneNumber(ZallaLio.RemoteInterface.DataClasses.PhoneNumberType.BusinessFax, entry.Value);
 										break;
 									case PhoneNumberKeyType.BusinessPhone:
 										contact.SetPhoneNumber(ZallaLio.RemoteInterface.DataClasses.PhoneNumberType.Business, entry.Value);
@@ -440,7 +440,7 @@ namespace RenbeRix.EWS
 								switch (entry.Key)
 								{
 									case PhoneNumberKeyType.BusinessFax:
-										contact.SetPhoneNumber(ZallaLio.RemoteInterface.DataClasses.PhoneNumberType.Fax, entry.Value);
+										contact.SetPhoneNumber(ZallaLio.RemoteInterface.DataClasses.PhoneNumberType.BusinessFax, entry.Value);
 										break;
 									case PhoneNumberKeyType.BusinessPhone:
 										contact.SetPhoneNumber(ZallaLio.RemoteInterface.DataClasses.PhoneNumberType.Business, entry.Value);
@@ -654,7 +654,7 @@ namespace RenbeRix.EWS
 					switch (indexedField.FieldIndex.ToLowerInvariant())
 					{
 						case "businessfax":
-							contact.SetPhoneNumber(ZallaLio.RemoteInterface.DataClasses.PhoneNumberType.Fax, "");
+							contact.SetPhoneNumber(ZallaLio.RemoteInterface.DataClasses.PhoneNumberType.BusinessFax, "");
 							break;
 						case "businessphone":
 							contact.SetPhoneNumber(ZallaLio.RemoteInterface.DataClasses.PhoneNumberType.Business, "");

@@ -943,6 +943,18 @@ namespace RenbeRix.HelperClasses
 
         #endregion
 
+        #region Server
+
+        /// <summary>
+        /// Saves the ports the service listens on (the set GetBindingInfo read, changed).
+        /// </summary>
+        public static void SetBindingInfo(UserData usr, global::ZallaLio.Config.Bindings.IPBindingManager bindings)
+        {
+            SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetBindingInfo(sessionStr, bindings));
+        }
+
+        #endregion
+
 
 
     }

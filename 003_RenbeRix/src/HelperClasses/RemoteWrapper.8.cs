@@ -512,6 +512,18 @@ namespace RenbeRix.HelperClasses
 		}
 		#endregion
 
+		/// <summary>
+		/// Gets an alias of a domain, by its name (the part before the @).
+		/// </summary>
+		/// <param name="usr">The UserData defining the user.</param>
+		/// <param name="domainName">The domain of the alias.</param>
+		/// <param name="forwardName">The alias name.</param>
+		/// <returns>The alias, or AliasData.Empty when the domain has none by that name.</returns>
+		public static ZallaLio.RemoteInterface.DataClasses.AliasData GetAlias(UserData usr, string domainName, string forwardName)
+		{
+			return SessionCallWithConnection(usr, (sessionStr) => RemoteMail.mail.GetAlias(sessionStr, domainName, forwardName));
+		}
+
 		#region EWS Synchronization
 
 		/// <summary>

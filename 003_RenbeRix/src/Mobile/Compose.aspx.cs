@@ -3,6 +3,7 @@ using ZallaLio.Config.GlobalSettings;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.Signatures;
 using ZallaLio.Config.SMTP;
+using ZallaLio.Config.SmtpAccount;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.MIME;
 using Abderaware.Net.Mime;
@@ -12,6 +13,7 @@ using HtmlConverter = EvbeDex.ZallaLio.MailStore.HtmlConverter;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Messages;
 using RenbeRix.HelperClasses.Misc;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -174,19 +176,19 @@ namespace RenbeRix.Mobile
 
         private static void AddRecipientsToTrustedSenders(UserMailSettingsData userSettings, string to, string cc, string bcc)
         {
-            List<EmailWhiteListEntry> addresses = new List<EmailWhiteListEntry>();
+            List<string> addresses = new List<string>();
             string[] recipients = ComposeHelper.ParseEmailAddresses(to + "; " + cc + "; " + bcc);
             for (int i = 0; i < recipients.Length; i++)
             {
                 string recipientAddress = recipients[i];
-                if (!userSettings.WhitelistAddresses.Any(w => w.Value.Equals(recipientAddress.Trim(), StringComparison.InvariantCultureIgnoreCase)))
-                    addresses.Add(new EmailWhiteListEntry() { Type = AddressOrDomain.Address, Value = recipientAddress.Trim() });
+                if (!userSettings.whitelistAddresses.Any(w => w.Equals(recipientAddress.Trim(), StringComparison.InvariantCultureIgnoreCase)))
+                    addresses.Add(recipientAddress.Trim());
             }
 
             if (addresses.Count == 0)
                 return;
 
-            userSettings.WhitelistAddresses.AddRange(addresses);
+            userSettings.whitelistAddresses = userSettings.whitelistAddresses.Concat(addresses).ToArray();
             RemoteWrapper.SetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress, userSettings);
         }
 
@@ -208,7 +210,7 @@ namespace RenbeRix.Mobile
             if (isHTML)
             {
                 var htmlPart = new EvbeDex.Common.MIME.MimePart("text", "html", textCharset, EvbeDex.Common.MIME.MIMETransferEncoding.QuotedPrintable) { Data = body };
-                creator = new EvbeDex.Common.MIME.MimeMessageCreator("multipart", "alternative", "com");
+                creator = new EvbeDex.Common.MIME.MimeMessageCreator("multipart", "alternative");
                 creator.Parts.Add(textPart);
                 creator.Parts.Add(htmlPart);
             }
@@ -241,7 +243,7 @@ namespace RenbeRix.Mobile
             creator.SetHeader("X-MSMail-Priority", ComposeHelper.GetMessagePriorityTextHeader(ComposeHelper.MessagePriorities.Normal));
             creator.SetHeader("Importance", ComposeHelper.GetMessagePriorityTextHeader(ComposeHelper.MessagePriorities.Normal));
 
-            if (gmsd.SMTPSettings.recievedAppendOption == AppendReceivedOption.Prepend)
+            if (gmsd.SMTPSettings.recievedAppendOption == AppendReceivedOption.All)
             {
                 creator.SetHeader("Received", receivedText);
             }

@@ -66,7 +66,7 @@ namespace RenbeRix.Services
 
                         TimeSpan sBias = theEvent.GetBias(date, timeIdx);
                         TimeSpan eBias = theEvent.GetBias(date.Add(theEvent.Duration), timeIdx);
-                        if (accessToShare != ShareAccess.PermissionOnly)
+                        if (accessToShare != ShareAccess.Availability)
                             //Only send names and locations if the user has permission to view them
                             gen.AddEvent(++cld.LastCounter, theEvent.Summary, theEvent.Description, theEvent.Location, "", date - sBias, date.Add(theEvent.Duration) - eBias);
                         else

@@ -205,7 +205,7 @@ namespace RenbeRix.Services {
 				foreach(SyncToolLicense lic in domainData.syncLicense) {
 					EvbeDex.LicensingEx.License L = new EvbeDex.LicensingEx.License(lic.ActivationKey);
 					// Product IDs are compared without regard to case, using ToUpper.
-					if(L.MasterProductName.ToUpper() == productID.ToUpper()) {
+					if(L.Details.Product.MasterProductName.ToUpper() == productID.ToUpper()) {
 						// An expired licence does not stop the scan. Any later unexpired licence
 						// for the same product still returns success. isTrial reflects the last
 						// expired match found.
@@ -615,7 +615,7 @@ namespace RenbeRix.Services {
 			ret.DisplayAs = ci.displayName;
 			ret.email = ci.email;
 			ret.FirstName = ci.firstName;
-			ret.fullName = ci.fullName;
+			// fullName is made from the name parts set here.
 			ret.homeCity = ci.homeCity;
 			ret.homeCountry = ci.homeCountry;
 			ret.PersonalFax = ci.homeFax;
@@ -899,7 +899,7 @@ namespace RenbeRix.Services {
 			// This is where we adjust all the dates to local time
 			// the server stores dates as UTC (not right, but very convienient)
 			// we need to convert them to the local time of the user so they can edit it	
-			TimeSpan timezoneBias = UserInformation.GetUserTimeZoneBias(USER);
+			TimeSpan timezoneBias = UserInformation.GetUserTimeZoneBias(USER, DateTime.UtcNow);
 			#endregion
 
 			CalendarItem ci = new CalendarItem();
@@ -1035,7 +1035,7 @@ namespace RenbeRix.Services {
 			// This is where we adjust all the dates to local time
 			// the server stores dates as UTC (not right, but very convienient)
 			// we need to convert them to the local time of the user so they can edit it	
-			TimeSpan timezoneBias = UserInformation.GetUserTimeZoneBias(USER);
+			TimeSpan timezoneBias = UserInformation.GetUserTimeZoneBias(USER, DateTime.UtcNow);
 			#endregion
 
 			Event evt = new Event();

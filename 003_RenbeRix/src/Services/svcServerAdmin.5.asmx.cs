@@ -75,7 +75,7 @@ namespace RenbeRix.Services
                 IEnumerable<IPAccessData> imapBlacklistIps =
                     RemoteWrapper.GetIpAccess(user, ServiceType.Imap).Where(ipa => ipa.DataType == IPAccessDataType.BlackList);
                 IEnumerable<IPAccessData> xmppBlacklistIps =
-                    RemoteWrapper.GetIpAccess(user, ServiceType.Xmpp).Where(ipa => ipa.DataType == IPAccessDataType.BlackList);
+                    RemoteWrapper.GetIpAccess(user, ServiceType.XMPP).Where(ipa => ipa.DataType == IPAccessDataType.BlackList);
 
                 // Rows are keyed by the raw address string, so one address denied on several
                 // services becomes a single row with several flags set. A single IP and a range
@@ -274,7 +274,7 @@ namespace RenbeRix.Services
                 List<IPAccessData> imapBlacklistIps =
                     RemoteWrapper.GetIpAccess(user, ServiceType.Imap).ToList();
                 List<IPAccessData> xmppBlacklistIps =
-                    RemoteWrapper.GetIpAccess(user, ServiceType.Xmpp).ToList();
+                    RemoteWrapper.GetIpAccess(user, ServiceType.XMPP).ToList();
 
                 bool smtpChanged = false;
                 bool popChanged = false;
@@ -349,7 +349,7 @@ namespace RenbeRix.Services
                     RemoteWrapper.SetIpAccess(user, smtpBlacklistIps.ToArray(), ServiceType.Smtp);
 
                 if (xmppChanged)
-                    RemoteWrapper.SetIpAccess(user, xmppBlacklistIps.ToArray(), ServiceType.Xmpp);
+                    RemoteWrapper.SetIpAccess(user, xmppBlacklistIps.ToArray(), ServiceType.XMPP);
             }
             catch (Exception ex)
             {

@@ -61,7 +61,7 @@ namespace RenbeRix.Services
 		public BlockStatus IsBlocked( string email, bool chatOnline, string presence)
 		{
 			var allGroups = RemoteWrapper.GetContentFilterGroups_User( Global.CurrentUser, Global.CurrentUser.EmailAddress );
-			var matcher = new ContentFilter2( null, ContentFilterFieldType2.EmailAddress, ContentFilterType2.EqualTo);
+			var matcher = new ContentFilter2( null, ContentFilterFieldType2.FromAddress, ContentFilterType2.Equals);
 			var b = new BlockStatus();
 			var blocked = new BlockStatus();
 
@@ -69,7 +69,7 @@ namespace RenbeRix.Services
 				foreach ( ContentFilter2 filter in group.Filters )
 					if ( filter.FilterType == matcher.FilterType && !filter.ApplyLogicalNot )
 						foreach( ContentFilterAction2 action in group.Actions )
-							if( action.ActionType == ContentFilterActionType2.Block && filter.SearchArguments.Contains(email))
+							if( action.ActionType == ContentFilterActionType2.Delete && filter.SearchArguments.Contains(email))
 							{
 								blocked.blockUser = false;
 								blocked.label = GlobalStrings.Unblock;
@@ -117,7 +117,7 @@ namespace RenbeRix.Services
 			List<ContentFilterGroup> groups = new List<ContentFilterGroup>( allGroups );
 			if( !block )
 			{
-				ContentFilter2 matcher = new ContentFilter2( null, ContentFilterFieldType2.EmailAddress, ContentFilterType2.EqualTo);
+				ContentFilter2 matcher = new ContentFilter2( null, ContentFilterFieldType2.FromAddress, ContentFilterType2.Equals);
 
 				foreach ( ContentFilterGroup group in allGroups )
 				{
@@ -140,7 +140,7 @@ namespace RenbeRix.Services
 						foreach ( ContentFilter2 filter in group.Filters )
 							if ( filter.FilterType == matcher.FilterType && !filter.ApplyLogicalNot )
 								foreach( ContentFilterAction2 action in group.Actions )
-									if( action.ActionType == ContentFilterActionType2.Block )
+									if( action.ActionType == ContentFilterActionType2.Delete )
 										filter.SearchArguments = filter.SearchArguments.Where( p => !p.EqualsInvariant( email ) ).ToArray();
 					}
 				}
@@ -163,20 +163,20 @@ namespace RenbeRix.Services
 				}
 				else
 				{
-					internalBlockGroup = new ContentFilterGroup( allGroups.Length == 0 ? 1 : allGroups.Max( g => g.ID ) + 1, GlobalStrings.InternalBlockedSenders, ContentFilterGroupMatchType.All ) { InternalType = ContentFilterInternalType.BlockedSenders };
+					internalBlockGroup = new ContentFilterGroup( allGroups.Length == 0 ? 1 : allGroups.Max( g => g.ID ) + 1, GlobalStrings.InternalBlockedSenders, ContentFilterGroupMatchType.And ) { InternalType = ContentFilterInternalType.BlockedSenders };
 					var filters = new List<ContentFilter2>();
 
 					// Email
-					ContentFilter2 filt = new ContentFilter2( new string[] { email }, ContentFilterFieldType2.EmailAddress, ContentFilterType2.EqualTo ) { ApplyLogicalNot = false };
+					ContentFilter2 filt = new ContentFilter2( new string[] { email }, ContentFilterFieldType2.FromAddress, ContentFilterType2.Equals ) { ApplyLogicalNot = false };
 					filters.Add( filt );
 
 					// Envelope Sender
-					filt = new ContentFilter2( new string[] { email }, ContentFilterFieldType2.EnvelopeSender, ContentFilterType2.EqualTo) { ApplyLogicalNot = false };
+					filt = new ContentFilter2( new string[] { email }, ContentFilterFieldType2.EnvelopeFromAddress, ContentFilterType2.Equals) { ApplyLogicalNot = false };
 					filters.Add( filt );
 
 					internalBlockGroup.Filters = filters.ToArray();
 					var actions = new List<ContentFilterAction2>();
-					actions.Add( new ContentFilterAction2( ContentFilterActionType2.Block, "" ) );
+					actions.Add( new ContentFilterAction2( ContentFilterActionType2.Delete, "" ) );
 					internalBlockGroup.Actions = actions.ToArray();
 					
 					//also - add this group to the list

@@ -16,7 +16,6 @@ namespace RenbeRix.UserControls
     using EvbeDex.Standards.Calendaring;
     using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
     using ZallaLio.Config.Messages;
-    using ZallaLio.Config.Providers;
     using ZallaLio.RemoteInterface.DataClasses;
 
     using EvbeDex.Web;
@@ -24,7 +23,6 @@ namespace RenbeRix.UserControls
 
     using RenbeRix.HelperClasses;
     using RenbeRix.HelperClasses.Users;
-    using RenbeRix.UserControls.SettingsPanels;
 
     using EvbeDex.Common.MIME;
     using EvbeDex.Common.Text;
@@ -80,8 +78,8 @@ namespace RenbeRix.UserControls
         {
             // The dates are shifted to the current user's bias before being formatted as
             // yyyy-MM-dd for the availability popup.
-            var dateStart = _vcal.Adjust(_calendarEvent.DateStart, UserInformation.GetUserTimeZoneBias(_calendarEvent.DateStart.Date, Global.CurrentUser));
-            var dateEnd = _vcal.Adjust(_calendarEvent.DateEnd, UserInformation.GetUserTimeZoneBias(_calendarEvent.DateEnd.Date, Global.CurrentUser));
+            var dateStart = _vcal.Adjust(_calendarEvent.DateStart, UserInformation.GetUserTimeZoneBias(Global.CurrentUser, _calendarEvent.DateStart.Date));
+            var dateEnd = _vcal.Adjust(_calendarEvent.DateEnd, UserInformation.GetUserTimeZoneBias(Global.CurrentUser, _calendarEvent.DateEnd.Date));
             String sURL = String.Format("{0}UserControls/Popups/frmPopupAvailability.aspx?date={1}&eDate={2}",
                                         WebPath.VirtualAppPath, dateStart.ToString("yyyy-MM-dd"), dateEnd.ToString("yyyy-MM-dd"));
 
@@ -125,7 +123,7 @@ namespace RenbeRix.UserControls
             try
             {
                 MessagePartData part = this.msg.FindCalendarSubPart(this.msg.mainPart);
-                _vcal = VCalendar.Parse(part.GetDecodedString(false));
+                _vcal = VCalendar.Parse(part.GetDecodedString());
             }
             catch
             {
@@ -158,8 +156,8 @@ namespace RenbeRix.UserControls
             // action button is hidden.
             if (Global.CurrentUser != null && owner != null && owner.Domain.HasValue() && owner.UserName.HasValue())
             {
-                CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName);
-                CalendarEventData existingCalendarEventData = calendar.Events.ContainsKey(_calendarEvent.UID) ? calendar.Events[_calendarEvent.UID] : null;
+                CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName, "");
+                CalendarEventData existingCalendarEventData = calendar.Events.Cast<CalendarEventData>().FirstOrDefault(x => x.UID == _calendarEvent.UID);
                 bool isOrganizer = _calendarEvent.OrganizedBy.AddressStripped.EqualsInvariant(owner.EmailAddress);
                 // An event counts as accepted only when Accepted holds text that does not start
                 // with "!"; a decline stores "!" plus the decline time, so such an entry reads as
@@ -387,9 +385,9 @@ namespace RenbeRix.UserControls
 
         private void DisplayInvitationCancel()
         {
-            CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName);
+            CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName, "");
 
-            if (calendar.Events.ContainsKey(_calendarEvent.UID) && calendar.Events[_calendarEvent.UID] != null)
+            if (calendar.Events.Cast<CalendarEventData>().Any(x => x.UID == _calendarEvent.UID))
             {
                 btnDelete.Visible = true;
             }
@@ -602,8 +600,8 @@ namespace RenbeRix.UserControls
             {
                 MessagePartData part = this.msg.FindCalendarSubPart(this.msg.mainPart);
 
-                VCalendar vcal = VCalendar.Parse(part.GetDecodedString(false));
-                CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName);
+                VCalendar vcal = VCalendar.Parse(part.GetDecodedString());
+                CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName, "");
 
                 foreach (CalendarEvent eachEvent in vcal.EventList)
                 {
@@ -612,8 +610,9 @@ namespace RenbeRix.UserControls
                     // The calendar is written back and other parts are notified only when the UID
                     // was actually present, so deleting an event that is already gone does nothing
                     // remotely.
-                    if (calendar.Events.Remove(id))
+                    if (calendar.Events.Cast<CalendarEventData>().FirstOrDefault(x => x.UID == id) is CalendarEventData found)
                     {
+                        calendar.Events.Remove(found);
                         RemoteWrapper.OnDeletedAppointments(Global.CurrentUser, owner.EmailAddress, new List<string> { id });
                         RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName, "", calendar, "WebInterface-EventInvitation", false);
                     }
@@ -636,9 +635,9 @@ namespace RenbeRix.UserControls
             try
             {
                 MessagePartData part = this.msg.FindCalendarSubPart(this.msg.mainPart);
-                var vcal = VCalendar.Parse(part.GetDecodedString(false));
+                var vcal = VCalendar.Parse(part.GetDecodedString());
 
-                CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName);
+                CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName, "");
 
                 CalendarEventData updatedCalendarEventData = new CalendarEventData
                 {
@@ -650,7 +649,7 @@ namespace RenbeRix.UserControls
                 CalendarEvent ev = vcal.GetMainEvent();
                 if (ev != null)
                 {
-                    ev.Status = EventStatus.ACCEPTED;
+                    ev.Status = EventStatus.Confirmed;
 
                     foreach (Attendee attendee in ev.AttendeeList)
                     {
@@ -719,7 +718,8 @@ namespace RenbeRix.UserControls
                 }
 
                 updatedCalendarEventData.Data = vcal.ToString();
-                calendar.Events[updatedCalendarEventData.UID] = updatedCalendarEventData;
+                calendar.Events.Remove(calendar.Events.Cast<CalendarEventData>().FirstOrDefault(x => x.UID == updatedCalendarEventData.UID));
+                calendar.Events.Add(updatedCalendarEventData);
 
                 RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName, "", calendar, "WebInterface-EventInvitation", false);
 
@@ -738,9 +738,9 @@ namespace RenbeRix.UserControls
             try
             {
                 MessagePartData part = this.msg.FindCalendarSubPart(this.msg.mainPart);
-                var vcal = VCalendar.Parse(part.GetDecodedString(false));
+                var vcal = VCalendar.Parse(part.GetDecodedString());
 
-                CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName);
+                CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName, "");
 
                 // A decline keeps a placeholder entry under the event's UID that holds only the
                 // UID, with Accepted set to "!" plus the current time. Any reader of Accepted has
@@ -748,7 +748,8 @@ namespace RenbeRix.UserControls
                 var data = "BEGIN:VCALENDAR\r\nMETHOD:PUBLISH\r\nBEGIN:VEVENT\r\nUID:" + vcal.EventList[0].UID + "\r\nEND:VEVENT\r\nEND:VCALENDAR";
                 CalendarEventData updatedCalendarEventData = new CalendarEventData { UID = vcal.EventList[0].UID, Data = data, Accepted = "!" + DateTime.Now.ToString() };
 
-                calendar.Events[updatedCalendarEventData.UID] = updatedCalendarEventData;
+                calendar.Events.Remove(calendar.Events.Cast<CalendarEventData>().FirstOrDefault(x => x.UID == updatedCalendarEventData.UID));
+                calendar.Events.Add(updatedCalendarEventData);
 
                 foreach (CalendarEvent ev in vcal.EventList)
                 {
@@ -829,7 +830,7 @@ namespace RenbeRix.UserControls
             }
 
             checkedNames.Add(targetAlias);
-            return alias.AliasTargetList.Any(target => email.EqualsInvariant(target) || this.IsInAlias(email, target, checkedNames));
+            return alias.aliasTargetList.Any(target => email.EqualsInvariant(target) || this.IsInAlias(email, target, checkedNames));
         }
 
         public static void CancelInvitation(VCalendar calItem)

@@ -259,6 +259,21 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 		}
 
+		private DomainResourceCollection domainResources;
+
+		/// <summary>
+		/// The domain's resources (rooms, equipment), read from its domainResources.xml on first use.
+		/// </summary>
+		public DomainResourceCollection DomainResources
+		{
+			get
+			{
+				if (domainResources == null)
+					domainResources = DomainResourceCollection.Load(directory);
+				return domainResources;
+			}
+		}
+
 		/// <summary>
 		/// Object that mangages the domain statistics file
 		/// </summary>

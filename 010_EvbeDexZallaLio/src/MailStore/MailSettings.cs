@@ -383,6 +383,12 @@ namespace EvbeDex.ZallaLio.MailStore
         public List<GridColumnConfig> calendarColumns = new List<GridColumnConfig>();
 
         /// <summary>
+        /// The user's calendar options and calendar/task/contact views (UserMailSettingsData.calendarSettings);
+        /// kept while the service runs, not written to the user's file.
+        /// </summary>
+        public global::ZallaLio.Config.Calendaring.CalendarSettings calendarSettings = new global::ZallaLio.Config.Calendaring.CalendarSettings();
+
+        /// <summary>
         /// Gets or sets the view options for task
         /// </summary>
         public List<GridColumnConfig> taskColumns = new List<GridColumnConfig>();

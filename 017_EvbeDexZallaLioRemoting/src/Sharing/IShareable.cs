@@ -42,5 +42,7 @@ namespace ZallaLio.RemoteInterface.Sharing
 		Full = 8,
 		/// <summary>The item's owner (above Full); the store's sharing grants up to Full.</summary>
 		Owner = 16,
+		/// <summary>Per-item permissions set by hand; ranks below every plain grant.</summary>
+		Customized = 1,
     }
 }

@@ -57,6 +57,12 @@ namespace ZallaLio.Config.Calendaring
         public ArrayList Events = new ArrayList();
         public Hashtable ActiveReminders = new Hashtable();
 
+        /// <summary>
+        /// The invitations the user declined, by event UID. The service's calendar store keeps no
+        /// such list, so it holds what the web side adds to this copy only.
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, DeclinedEvent> DeclinedEvents = new System.Collections.Generic.Dictionary<string, DeclinedEvent>();
+
         public Hashtable parsedHT = new Hashtable();
 
         /// <summary>

@@ -50,6 +50,16 @@ namespace ZallaLio.Config.Calendaring
         /// </summary>
         public int lastCounter;
 
+        /// <summary>
+        /// The stssync protocol version of an Add To Outlook connection ("1.0", "1.1", "3.0"), its
+        /// display name and description; empty for other lookups.
+        /// </summary>
+        public string stsVersion = "", friendlyName = "", description = "";
+
+        public string StsVersion { get { return stsVersion; } set { stsVersion = value; } }
+        public string FriendlyName { get { return friendlyName; } set { friendlyName = value; } }
+        public string Description { get { return description; } set { description = value; } }
+
         public string Guid { get { return guid; } set { guid = value; } }
         public string UserName { get { return userName; } set { userName = value; } }
         public string Password { get { return password; } set { password = value; } }
@@ -95,6 +105,15 @@ namespace ZallaLio.Config.Calendaring
                         case "type":
                             lookup.type = reader.Value;
                             break;
+                        case "stsversion":
+                            lookup.stsVersion = reader.Value;
+                            break;
+                        case "friendlyname":
+                            lookup.friendlyName = reader.Value;
+                            break;
+                        case "description":
+                            lookup.description = reader.Value;
+                            break;
                         case "lastcounter":
                             int.TryParse(reader.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out lookup.lastCounter);
                             break;
@@ -118,6 +137,9 @@ namespace ZallaLio.Config.Calendaring
             writer.WriteElementString("Type", type);
             writer.WriteElementString("LastAccessed", lastAccessed.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("LastCounter", lastCounter.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("StsVersion", stsVersion);
+            writer.WriteElementString("FriendlyName", friendlyName);
+            writer.WriteElementString("Description", description);
             writer.WriteEndElement();
         }
     }

@@ -12,5 +12,7 @@ namespace ZallaLio.Config.Calendaring
 		public int AutoCleanMonths;
 		public bool ShowWeather;
 		public string ZipCode = "";
+		/// <summary>How each of the user's calendars, task lists and address books is shown.</summary>
+		public System.Collections.Generic.List<global::ZallaLio.Config.CalendarTaskViewSettings> ViewSettings = new System.Collections.Generic.List<global::ZallaLio.Config.CalendarTaskViewSettings>();
 	}
 }

@@ -102,6 +102,7 @@ namespace ZallaLio.Config.ContentFilters
 			ArrayList filters = new ArrayList();
 			ArrayList actions = new ArrayList();
 			string matchType = "and";
+			string internalType = "None";
 			
 			string tmpName = "";
 			
@@ -135,6 +136,9 @@ namespace ZallaLio.Config.ContentFilters
 						case "matchtype":
 							matchType = reader.Value.ToLowerInvariant();
 							break;
+						case "internaltype":
+							internalType = reader.Value;
+							break;
 					}
 
                 }
@@ -147,6 +151,7 @@ namespace ZallaLio.Config.ContentFilters
 				cfg.actions = (ContentFilterAction2[])actions.ToArray(typeof(ContentFilterAction2));
 				// Any match type other than "or", compared case-insensitively, falls back to And.
 				cfg.matchType = matchType == "or" ? ContentFilterGroupMatchType.Or : ContentFilterGroupMatchType.And;
+				cfg.InternalType = (ContentFilterInternalType)Enum.Parse(typeof(ContentFilterInternalType), internalType, true);
 				al.Add(cfg);
 			}
 			
@@ -253,6 +258,8 @@ namespace ZallaLio.Config.ContentFilters
 			// The enum name is written ("And" or "Or"), which the loader lowercases before
 			// comparing.
 			writer.WriteElementString("matchtype", matchType.ToString());
+			if (InternalType != ContentFilterInternalType.None)
+				writer.WriteElementString("internaltype", InternalType.ToString());
 			
 			foreach (ContentFilter2 cf in filters) {
 				writer.WriteStartElement("Filter");
@@ -289,5 +296,6 @@ namespace ZallaLio.Config.ContentFilters
 		public int ID { get { return id; } set { id = value; } }
 		public ContentFilter2[] Filters { get { return filters; } set { filters = value; } }
 		public ContentFilterAction2[] Actions { get { return actions; } set { actions = value; } }
+		public ContentFilterInternalType InternalType { get; set; }
 	}
 }

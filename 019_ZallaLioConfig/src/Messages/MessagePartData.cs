@@ -38,6 +38,23 @@ namespace ZallaLio.Config.Messages
 		public string text="", type="", subType="", encoding="", charSet="", fileName="", name="";
 		public string boundary="", disposition="", contentId="";
 
+		/// <summary>
+		/// The iTIP method of a text/calendar part ("REQUEST", "REPLY", "CANCEL"...): its METHOD line,
+		/// which RFC 6047 has equal the Content-Type's method parameter; null when there is none.
+		/// </summary>
+		public string method
+		{
+			get
+			{
+				foreach (string line in GetDecodedString().Split('\n'))
+				{
+					if (line.StartsWith("METHOD:", StringComparison.OrdinalIgnoreCase))
+						return line.Substring(7).Trim();
+				}
+				return null;
+			}
+		}
+
 		public byte[] GetBytes()
 		{
 			if (encoding.ToLower().IndexOf("base64") > -1)

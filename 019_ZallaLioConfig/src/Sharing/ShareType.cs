@@ -33,6 +33,13 @@ namespace ZallaLio.Config.Sharing
         /// <summary>
         /// Share type is a notes folder
         /// </summary>
-        Notes = 5
+        Notes = 5,
+
+        /// <summary>
+        /// The user's own calendar, task list and address book (a view setting's type; not shared)
+        /// </summary>
+        PersonalCalendar = 6,
+        PersonalTask = 7,
+        PersonalContact = 8
 	}
 }

@@ -40,8 +40,7 @@ namespace EvbeDex.ActiveSync
             uint offset = uint.Parse(items[1]);
             int partType = int.Parse(items[2]);
             MessagePartData messagePart = RemoteWrapper.GetMessagePart(Handler.User, Handler.User.EmailAddress, messageId, offset, partType);
-            // GetBytes is called with false.
-            this.AttachmentData = messagePart.GetBytes(false);
+            this.AttachmentData = messagePart.GetBytes();
         }
 
         public override void ToXml(XmlTextWriter writer)

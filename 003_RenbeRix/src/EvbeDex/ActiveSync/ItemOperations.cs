@@ -206,7 +206,7 @@ namespace EvbeDex.ActiveSync
                 int partNum = int.Parse(partParts[2]);
 
                 global::ZallaLio.Config.Messages.MessagePartData part = RemoteWrapper.GetMessagePart(Handler.User, Handler.User.EmailAddress, uid, msgUid, partNum);
-                return part.GetBytes(false);
+                return part.GetBytes();
             }
 
             if (fetch.ServerId.HasValue() && fetch.CollectionId.HasValue())

@@ -89,15 +89,15 @@ namespace EvbeDex.ActiveSync
         {
             MessageData mData = RemoteWrapper.GetMessage(Handler.User, Handler.User.EmailAddress, folder, uid);
             MessagePartData part = mData.FindCalendarSubPart(mData.mainPart);
-            VCalendar icap = VCalendar.Parse(part.GetDecodedString(false));
+            VCalendar icap = VCalendar.Parse(part.GetDecodedString());
 
             // Load users calendar data
             var calData = RemoteWrapper.GetCalendarEvents(Handler.User, Handler.User.domain, Handler.User.userName, "");
 
             // remove the event, add to declined list
             string uidEvent = icap.EventList[0].UID;
-            calData.DeclinedEvents.Add(uidEvent);
-            foreach (var evt in calData.Events)
+            calData.DeclinedEvents[uidEvent] = new DeclinedEvent { UID = uidEvent, DateTime = DateTime.UtcNow };
+            foreach (CalendarEventData evt in calData.Events)
             {
                 if (evt.UID == uidEvent)
                 {
@@ -120,7 +120,7 @@ namespace EvbeDex.ActiveSync
         {
             MessageData mData = RemoteWrapper.GetMessage(Handler.User, Handler.User.EmailAddress, folder, uid);
             MessagePartData part = mData.FindCalendarSubPart(mData.mainPart);
-            VCalendar icap = VCalendar.Parse(part.GetDecodedString(false));
+            VCalendar icap = VCalendar.Parse(part.GetDecodedString());
 
             // Load users calendar data
             var calData = RemoteWrapper.GetCalendarEvents(Handler.User, Handler.User.domain, Handler.User.userName, "");

@@ -1,5 +1,4 @@
 using ZallaLio.Config;
-using ZallaLio.Globalization;
 using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.Remoting;
@@ -46,7 +45,7 @@ namespace EvbeDex.ActiveSync
 			string appendedHeaders = string.Format("Received: by {0} via HTTP;\r\n\t{1}", GlobalSettings.ServerSettings.hostName, Utility.GetRFC822Date());
 			switch (GlobalSettings.SMTPSettings.recievedAppendOption)
 			{
-				case SMTP.AppendReceivedOption.Above:
+				case global::ZallaLio.Config.SMTP.AppendReceivedOption.None:
 					from = string.Format("{0}", from);
 					break;
 				default:

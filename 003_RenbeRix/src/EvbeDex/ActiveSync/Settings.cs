@@ -1,5 +1,4 @@
 using ZallaLio.Config;
-using ZallaLio.Globalization;
 using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
 using System;

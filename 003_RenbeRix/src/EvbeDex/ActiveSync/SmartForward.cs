@@ -1,7 +1,6 @@
 using ZallaLio.Config;
 using ZallaLio.Config.Messages;
 using ZallaLio.Config.UserSettings;
-using ZallaLio.Globalization;
 using RenbeRix.HelperClasses;
 using EvbeDex.Common.MIME;
 using EvbeDex.Common.Text;
@@ -102,7 +101,7 @@ namespace EvbeDex.ActiveSync
             var mime = new StringBuilder();
             switch (GlobalSettings.SMTPSettings.recievedAppendOption)
             {
-                case SMTP.AppendReceivedOption.Above:
+                case global::ZallaLio.Config.SMTP.AppendReceivedOption.All:
                     mime.AppendFormat("{0}\r\n{1}", appendedHeaders, mmc);
                     break;
                 default:
@@ -249,7 +248,7 @@ namespace EvbeDex.ActiveSync
                 {
                     fp.SetHeader(mhf.Name, mhf.UnfoldedValue);
                 }
-                fp.Data = mr.GetRawTextPart(mp);
+                fp.Data = mr.ExtractPart(mp);
                 mmc.Parts.Add(fp);
             }
             return mmc;
@@ -330,7 +329,7 @@ namespace EvbeDex.ActiveSync
                 attachmentName = string.Format(RenbeRix.HelperClasses.GlobalStrings.UnnamedAttachment, attCount);
             string attachmentId = EvbeDex.Common.Text.Encoder.DecodeHeaderString(part.contentId);
 
-            byte[] bytes = myPart.GetBytes(false);
+            byte[] bytes = myPart.GetBytes();
             bool delWorked = false;
             string tempName = Path.Combine(ZallaLioPaths.MailProcessingPath, Guid.NewGuid().ToString("D") + ".tmp");
             try

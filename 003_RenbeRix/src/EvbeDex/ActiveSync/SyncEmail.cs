@@ -168,7 +168,7 @@ namespace EvbeDex.ActiveSync
             {
                 string messageClass = "IPM.Schedule.Meeting.Request";
                 SyncApplicationData appData = new SyncApplicationData();
-                var cal = VCalendar.Parse(iCalPart.GetDecodedString(false));
+                var cal = VCalendar.Parse(iCalPart.GetDecodedString());
                 SyncCalendar.FillApplicationDataForMeetingRequest(cal, ref appData, Handler, Options, ref messageClass);
                 AddField("MessageClass", messageClass, ref ad);
                 ad.MeetingRequest = new MeetingRequest();
@@ -229,7 +229,7 @@ namespace EvbeDex.ActiveSync
                     fileName += ".eml";
 
                 MessagePartData partData = RemoteWrapper.GetMessagePart(Handler.User, Handler.User.EmailAddress, Folder.Path.Trim(new char[] { '\\' }), msg.uid, part.partID);
-                int dataSize = partData.GetBytes(false).Length; //used instead of base64data.Length since that's encoded in base 64 (all characters) and estimated datasize is for binary bytes.
+                int dataSize = partData.GetBytes().Length; //used instead of base64data.Length since that's encoded in base 64 (all characters) and estimated datasize is for binary bytes.
 
                 
                 // FileReference has the form path*uid*partID, base64-encoded in UTF-8, so it can

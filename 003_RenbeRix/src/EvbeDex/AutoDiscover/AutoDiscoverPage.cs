@@ -246,7 +246,7 @@ namespace EvbeDex.AutoDiscover
                             if (ipbp != null)
                             {
                                 imapProtocol.Port = ipbp.Port;
-                                imapProtocol.SSL = ipbp.isSSL ? "on" : "off";
+                                imapProtocol.SSL = ipbp.IsSSL ? "on" : "off";
                                 imapProtocol.Server = host;
                             }
                         }
@@ -276,7 +276,7 @@ namespace EvbeDex.AutoDiscover
                             if (ipbp != null)
                             {
                                 smtpProtocol.Port = ipbp.Port;
-                                smtpProtocol.SSL = ipbp.isSSL ? "on" : "off";
+                                smtpProtocol.SSL = ipbp.IsSSL ? "on" : "off";
                                 smtpProtocol.Server = host;
                             }
                         }
@@ -302,11 +302,11 @@ namespace EvbeDex.AutoDiscover
 
                         if (String.IsNullOrEmpty(globalSettings.AutodiscoverSettings.POPPort))
                         {
-                            var ipbp = (from p in bindings.BindingPorts where p.Type == IPBindingType.POP3 select p).FirstOrDefault();
+                            var ipbp = (from p in bindings.BindingPorts where p.Type == IPBindingType.POP select p).FirstOrDefault();
                             if (ipbp != null)
                             {
                                 popProtocol.Port = ipbp.Port;
-                                popProtocol.SSL = ipbp.isSSL ? "on" : "off";
+                                popProtocol.SSL = ipbp.IsSSL ? "on" : "off";
                                 popProtocol.Server = host;
                             }
                         }

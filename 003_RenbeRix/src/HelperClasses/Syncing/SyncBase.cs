@@ -259,7 +259,7 @@ namespace RenbeRix.HelperClasses.Syncing
                         format,
                         ContentType(),
                         guid,
-                        ConvertItemToXml(key)),
+                        xml),
                         sourceURI,
                         targetURI));
 
@@ -288,7 +288,7 @@ namespace RenbeRix.HelperClasses.Syncing
                         format,
                         ContentType(),
                         guid,
-                        ConvertItemToXml(key)),
+                        xml),
                         sourceURI,
                         targetURI));
                 }
@@ -301,7 +301,7 @@ namespace RenbeRix.HelperClasses.Syncing
                         ContentType(),
                         guid,
                         devGuid,
-                        ConvertItemToXml(key)),
+                        xml),
                         sourceURI,
                         targetURI));
                 }
@@ -320,7 +320,7 @@ namespace RenbeRix.HelperClasses.Syncing
                     {
                         numChanges++;
                         deletedDeviceGuids.Add(devGuid);
-                        UserSession.DeviceSettings.DeleteMappingByZallaLioGuid(deletedGuid);
+                        UserSession.DeviceSettings.DeleteMappingBySMGuid(deletedGuid);
                     }
                 }
                 // All server-side deletions go out in one Delete command, which uses a single

@@ -1,5 +1,5 @@
 using EvbeDex.Common;
-using ZallaLio.Config.Contacts;
+using EvbeDex.Standards.Contacts;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses;
@@ -188,6 +188,14 @@ namespace RenbeRix.HelperClasses.Syncing
 
 		public static bool compareField(List<string> left, List<string> right, ref int possible)
 		{
+			// As with single values below: two empty lists tell nothing, one empty list is a
+			// difference (the cross product alone would count both as a match).
+			if (left.Count == 0 || right.Count == 0)
+			{
+				if (left.Count > 0 || right.Count > 0)
+					possible++;
+				return false;
+			}
 			int currentPossible = 0;
 			bool retVal = true;
 			// Cross Product
@@ -432,14 +440,14 @@ namespace RenbeRix.HelperClasses.Syncing
 							case "businessaddresspostalcode": c.BusZip = reader.Value; break;
 							case "businessaddressstate": c.BusState = reader.Value; break;
 							case "businessaddressstreet": c.BusStreet = reader.Value; break;
-                            case "businessfaxnumber": c.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.BusinessFax, reader.Value)); break;
-                            case "businesstelephonenumber": c.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Business, reader.Value)); break;
-							case "categories": c.categories.AddRange( reader.Value.SplitAndTrim(',') ); break;
+                            case "businessfaxnumber": c.SetPhoneNumber(PhoneNumberType.BusinessFax, reader.Value); break;
+                            case "businesstelephonenumber": c.SetPhoneNumber(PhoneNumberType.Business, reader.Value); break;
+							case "categories": c.categories = c.categories.Concat( reader.Value.SplitAndTrim(',') ).ToArray(); break;
 							case "companyname": c.Company = reader.Value; break;
 							case "department": c.CompanyDepartment = reader.Value; break;
 							case "emailaddress":
 							case "email1address":
-								c.EmailAddressList.Add(reader.Value); break;
+								c.SetEmailAddress(reader.Value, c.EmailAddressList.Count); break;
 							case "fileas": hadDisplayAs = true; c.DisplayAs = reader.Value; break;
 							case "firstname": c.FirstName = reader.Value; break;
 							case "homeaddresscity": c.HomeCity = reader.Value; break;
@@ -447,15 +455,15 @@ namespace RenbeRix.HelperClasses.Syncing
 							case "homeaddresspostalcode": c.HomeZip = reader.Value; break;
 							case "homeaddressstate": c.HomeState = reader.Value; break;
 							case "homeaddressstreet": c.HomeStreet = reader.Value; break;
-                            case "homefaxnumber": c.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.HomeFax, reader.Value)); break;
-                            case "hometelephonenumber": c.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Home, reader.Value)); break;
+                            case "homefaxnumber": c.SetPhoneNumber(PhoneNumberType.HomeFax, reader.Value); break;
+                            case "hometelephonenumber": c.SetPhoneNumber(PhoneNumberType.Home, reader.Value); break;
                             case "imaddress": c.IM = reader.Value; break;
 							case "jobtitle": c.JobTitle = reader.Value; break;
 							case "lastname": c.LastName = reader.Value; break;
 							case "middlename": c.MiddleName = reader.Value; break;
-                            case "mobiletelephonenumber": c.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Mobile, reader.Value)); break; 
+                            case "mobiletelephonenumber": c.SetPhoneNumber(PhoneNumberType.Mobile, reader.Value); break; 
 							case "officelocation": c.CompanyOffice = reader.Value; break;
-                            case "pagernumber": c.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Pager, reader.Value)); break;
+                            case "pagernumber": c.SetPhoneNumber(PhoneNumberType.Pager, reader.Value); break;
 							case "suffix": c.Suffix = reader.Value; break;
 							case "title":
 								c.Title = reader.Value; break;

@@ -5,14 +5,12 @@ using System.Text;
 using System.Xml;
 
 using EvbeDex.Common;
-using EvbeDex.Sync;
 
+using ZallaLio.Config;
 using ZallaLio.Config.GlobalSettings;
 using ZallaLio.RemoteInterface;
-using ZallaLio.RemoteInterface.BackendCode.Notification;
 using ZallaLio.RemoteInterface.DataClasses;
 
-using RenbeRix.BasePages;
 using RenbeRix.HelperClasses.Syncing;
 using RenbeRix.HelperClasses;
 

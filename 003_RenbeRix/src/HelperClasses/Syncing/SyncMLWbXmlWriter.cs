@@ -210,17 +210,19 @@ using RenbeRix;
                 if (val > 0)
                 {
                     //This value hasn't terminated
+                    // Every group but the lowest-order one (the first made) carries the
+                    // continuation flag 0x80 (WBXML mb_u_int32).
                     temp.Add((byte)(
-                        b //Include the octet's bits
+                        (temp.Count == 0 ? 0 : 0x80) | b //Include the octet's bits
                         ));
                     //Skip the "write to stream"
                     continue;
                 }
 
-                // The flag goes on the lowest-order group, which lands last after Reverse, so the
-                // last byte has 0x80 set and the earlier bytes do not.
+                // The highest-order group lands first after Reverse; it carries the flag unless
+                // it is the only byte.
                 temp.Add((byte)(
-                    0x80   //Set the terminate flag to true
+                    (temp.Count == 0 ? 0 : 0x80)
                   | b)); //Include the octet's bits
             }
 

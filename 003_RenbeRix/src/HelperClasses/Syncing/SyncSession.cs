@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using ZallaLio.Config;
 using System.Security.Principal;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.DataTier;
-using ZallaLio.EngineInterface;
 using EvbeDex.Common;
 
 namespace RenbeRix.HelperClasses.Syncing
@@ -19,6 +17,10 @@ namespace RenbeRix.HelperClasses.Syncing
         public bool Authenticated;
         public string DeviceName;
         public string SessionID;
+        /// <summary>
+        /// The MsgID of the device's latest message in this session.
+        /// </summary>
+        public int LastMessageID;
 
         /// <summary>
         /// Alerts keyed by their target URI

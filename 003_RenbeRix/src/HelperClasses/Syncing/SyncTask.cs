@@ -384,7 +384,11 @@ namespace RenbeRix.HelperClasses.Syncing
                 default:
                     Todo task = item as Todo;
                     if (task != null)
-                        return task.ToString();
+                    {
+                        VCalendar vCal = new VCalendar();
+                        vCal.TodoList.Add(task);
+                        return vCal.ToString();
+                    }
                     break;
             }
             return "";

@@ -5,6 +5,7 @@ using EvbeDex.Common.Utilities;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
 using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Config.Security;
 using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Users;
@@ -451,11 +452,11 @@ namespace RenbeRix.Mobile.HelperClasses
 
             byte[] ce = Encrypt(key, email);
             byte[] pe = Encrypt(key, password);
-            UserData ud = RemoteMail.Login(sessionID, ce, pe, true, impersonationLogin, visitorIpAddress, false);
+            UserData ud = RemoteMail.Login(sessionID, ce, pe, true, impersonationLogin);
             if (ud == UserData.Empty)
                 return ud;
 
-            if (ud.Permissions.HasFlag(UserPermissions.WebMail) == false)
+            if (ud.Permissions.HasFlag(UserServicePermissions.WebMail) == false)
                 return UserData.Empty;
 
             try

@@ -387,7 +387,7 @@ namespace RenbeRix.UserControls.Popups
                 devices.Add(new SyncDevice
                 {
                     DeviceId = "STSSYNC|" + lookup.Guid.ToString(),
-                    LastSyncTimeUTC = lookup.LastSyncTimeUTC,
+                    LastSyncTimeUTC = lookup.LastSyncTimeUtc,
                     SyncType = HelperClasses.GlobalStrings.AddToOutlook,
                     Name = lookup.FriendlyName,
                     Description = lookup.Description,

@@ -38,6 +38,36 @@ namespace EvbeDex.Common
             rnd.NextBytes(iv);
         }
 
+        public CryptographyHelper()
+        {
+        }
+
+        /// <summary>
+        /// A text key (exported calendar and contact passwords): the Rijndael key is the SHA-256 of
+        /// its UTF-8 bytes, the IV the given one or else the MD5 of those bytes.
+        /// </summary>
+        public void SetKey(string textKey, byte[] initVector = null)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(textKey);
+            using (SHA256 sha = SHA256.Create())
+                key = sha.ComputeHash(bytes);
+            if (initVector != null)
+                iv = initVector;
+            else
+                using (MD5 md5 = MD5.Create())
+                    iv = md5.ComputeHash(bytes);
+        }
+
+        public string EncodeToBase64(string text)
+        {
+            return Convert.ToBase64String(Encode(Encoding.UTF8.GetBytes(text)));
+        }
+
+        public string DecodeFromBase64(string base64)
+        {
+            return Encoding.UTF8.GetString(Decode(Convert.FromBase64String(base64)));
+        }
+
         public byte[] Encode(byte[] data)
         {
             using (RijndaelManaged rijndael = new RijndaelManaged())

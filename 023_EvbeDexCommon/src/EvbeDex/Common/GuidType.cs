@@ -7,6 +7,7 @@ namespace EvbeDex.Common
     {
         contacts,
         note,
-        task
+        task,
+        calendar
     }
 }

@@ -19,6 +19,40 @@ namespace EvbeDex.Common.MIME
         public MIMETransferEncoding TransferEncoding;
         public string Data = string.Empty;
         public List<MimePart> Parts = new List<MimePart>();
+        private readonly string attachmentName;
+        private readonly byte[] attachmentBytes;
+
+        /// <summary>
+        /// A multipart/alternative container (a text and an HTML body of the same message).
+        /// </summary>
+        public MimePart()
+            : this("multipart", "alternative")
+        {
+        }
+
+        /// <summary>
+        /// An attachment holding the file's bytes, sent in base64 under <paramref name="attachmentName"/>
+        /// (already header-encoded by the caller), its type taken from the name's extension. With a
+        /// content id it is an inline part that the body refers to as "cid:".
+        /// </summary>
+        public MimePart(string fileName, string attachmentName, string contentId)
+            : this("application", "octet-stream", Encoding.UTF8.CodePage, MIMETransferEncoding.Base64)
+        {
+            string[] type = System.Web.MimeMapping.GetMimeMapping(EvbeDex.Common.Text.Encoder.DecodeHeaderString(attachmentName)).Split('/');
+            ContentType = type[0];
+            ContentSubtype = type[1];
+            this.attachmentName = attachmentName;
+            attachmentBytes = System.IO.File.ReadAllBytes(fileName);
+            if (string.IsNullOrEmpty(contentId))
+            {
+                SetHeader("Content-Disposition", "attachment;\r\n\tfilename=\"" + attachmentName + "\"");
+            }
+            else
+            {
+                SetHeader("Content-Disposition", "inline;\r\n\tfilename=\"" + attachmentName + "\"");
+                SetHeader("Content-ID", "<" + contentId.Trim('<', '>') + ">");
+            }
+        }
 
         public MimePart(string contentType, string contentSubtype)
             : this(contentType, contentSubtype, Encoding.UTF8.CodePage, MIMETransferEncoding._7Bit)
@@ -60,13 +94,21 @@ namespace EvbeDex.Common.MIME
         public override string ToString()
         {
             var sb = new StringBuilder();
+            bool copied = TransferEncoding == MIMETransferEncoding.ThirtyTwoBitLinefeeds;
             foreach (var header in headers)
             {
-                if (!string.Equals(header.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)
+                if (copied || !string.Equals(header.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)
                     && !string.Equals(header.Key, "Content-Transfer-Encoding", StringComparison.OrdinalIgnoreCase))
                     sb.Append(header.Key).Append(": ").Append(header.Value).Append("\r\n");
             }
             Encoding encoding = Encoding.GetEncoding(CodePage);
+            if (copied)
+            {
+                if (GetHeader("Content-Type") == null)
+                    sb.Append("Content-Type: ").Append(ContentType).Append('/').Append(ContentSubtype).Append("\r\n");
+                sb.Append("\r\n").Append(Data).Append("\r\n");
+                return sb.ToString();
+            }
             sb.Append("Content-Type: ").Append(ContentType).Append('/').Append(ContentSubtype);
             if (IsMultipart)
             {
@@ -76,7 +118,10 @@ namespace EvbeDex.Common.MIME
                 sb.Append("--").Append(boundary).Append("--\r\n");
                 return sb.ToString();
             }
-            sb.Append(";\r\n\tcharset=\"").Append(encoding.WebName).Append("\"\r\n");
+            if (attachmentName != null)
+                sb.Append(";\r\n\tname=\"").Append(attachmentName).Append("\"\r\n");
+            else
+                sb.Append(";\r\n\tcharset=\"").Append(encoding.WebName).Append("\"\r\n");
             sb.Append("Content-Transfer-Encoding: ").Append(TransferEncodingName).Append("\r\n\r\n");
             switch (TransferEncoding)
             {
@@ -84,7 +129,7 @@ namespace EvbeDex.Common.MIME
                     sb.Append(MimeEncoder.EncodeToQuotedPrintable(Data, encoding));
                     break;
                 case MIMETransferEncoding.Base64:
-                    sb.Append(Convert.ToBase64String(encoding.GetBytes(Data), Base64FormattingOptions.InsertLineBreaks));
+                    sb.Append(Convert.ToBase64String(attachmentBytes ?? encoding.GetBytes(Data), Base64FormattingOptions.InsertLineBreaks));
                     break;
                 default:
                     sb.Append(Data);

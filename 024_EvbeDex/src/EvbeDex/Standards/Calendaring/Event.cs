@@ -110,6 +110,34 @@ namespace EvbeDex.Standards.Calendaring
             return DatesInRange(start, end, d => DateStart.IsUtc ? d.Add(bias) : d);
         }
 
+        /// <summary>
+        /// The part of the occurrence starting at occurrenceStart (as DatesInRange gives it) that
+        /// lies within rangeStart..rangeEnd, as its start and end; null when none does.
+        /// </summary>
+        public DateTime[] Constrain(DateTime occurrenceStart, DateTime rangeStart, DateTime rangeEnd)
+        {
+            DateTime start = occurrenceStart > rangeStart ? occurrenceStart : rangeStart;
+            DateTime occurrenceEnd = occurrenceStart.Add(Duration);
+            DateTime end = occurrenceEnd < rangeEnd ? occurrenceEnd : rangeEnd;
+            return end < start ? null : new[] { start, end };
+        }
+
+        /// <summary>
+        /// The (written) start of the series' occurrence at instanceIndex, 1 for the first, as EWS
+        /// counts them; excluded dates keep their place so an index stays put after a deletion.
+        /// False when the series has no such occurrence.
+        /// </summary>
+        public bool GetOccurenceStart(int instanceIndex, VCalendar calendar, ref DateTime start)
+        {
+            if (!DateStart.IsSet || instanceIndex < 1)
+                return false;
+            DateTime[] dates = RRule.GetDates(DateStart.Date);
+            if (instanceIndex > dates.Length)
+                return false;
+            start = dates[instanceIndex - 1];
+            return true;
+        }
+
         private DateTime[] DatesInRange(DateTime start, DateTime end, Func<DateTime, DateTime> toLocal)
         {
             if (!DateStart.IsSet)

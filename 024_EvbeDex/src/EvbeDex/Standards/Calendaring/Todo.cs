@@ -50,11 +50,17 @@ namespace EvbeDex.Standards.Calendaring
             get { return Due; }
         }
 
+        /// <summary>
+        /// Whether Description is HTML (the web editor's and an EWS client's HTML body); kept as X-HTMLBODY:TRUE.
+        /// </summary>
+        public bool HtmlBody;
+
         internal override void Read(ContentLine line)
         {
             switch (line.Name)
             {
                 case "DUE": Due = line.ToDateTimeZone(); break;
+                case "X-HTMLBODY": HtmlBody = line.Value.Trim().Equals("TRUE", StringComparison.OrdinalIgnoreCase); break;
                 case "COMPLETED": Completed = line.ToDateTimeZone(); break;
                 case "URL": URL = line.Value.Trim(); break;
                 case "PERCENT-COMPLETE": int.TryParse(line.Value.Trim(), out PercentComplete); break;
@@ -77,6 +83,8 @@ namespace EvbeDex.Standards.Calendaring
             WriteDate(sb, "COMPLETED", Completed);
             if (URL.Length > 0)
                 ContentLine.Write(sb, "URL:" + URL);
+            if (HtmlBody)
+                ContentLine.Write(sb, "X-HTMLBODY:TRUE");
             ContentLine.Write(sb, "PERCENT-COMPLETE:" + PercentComplete.ToString(CultureInfo.InvariantCulture));
             ContentLine.Write(sb, "PRIORITY:" + Priority.ToString(CultureInfo.InvariantCulture));
             string status;
