@@ -170,15 +170,17 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// Makes a user of the domain its primary admin; the user must already be a domain admin.
+        /// Makes a user of the domain its primary admin (and so a domain admin).
         /// </summary>
         public void SetPrimaryDomainAdmin(string sessionStr, string domainName, string adminUserName)
         {
             CheckSession(sessionStr);
             Domain domain = GetDomain(domainName);
             User user;
-            if (!domain.GetUser(adminUserName, out user) || !user.Security.isDomainAdmin)
-                throw new ArgumentException("Not a domain admin: " + adminUserName + "@" + domain.name);
+            if (!domain.GetUser(adminUserName, out user))
+                throw new ArgumentException("No such user: " + adminUserName + "@" + domain.name);
+            user.Security.isDomainAdmin = true;
+            user.Save();
             domain.settings.mainDomainAdmin = user.UserName;
             domain.SaveSettings();
         }

@@ -70,5 +70,32 @@ namespace ZallaLio.Tests.Web
 			Assert.True(after > before);
 			Assert.Throws<ArgumentException>(() => mail.GetLastFolderChangeDateUtc(admin.sessionStr, ServerStore.Domain, "carol", "no such folder"));
 		}
+
+		// svcDomainAdmin.AddDomain adds its primary admin as a plain user, then names it the
+		// domain's primary admin: that makes the user a domain admin.
+		[Fact]
+		public void PrimaryDomainAdminBecomesADomainAdmin()
+		{
+			Mail mail = new Mail();
+			UserData admin = MailSessionTests.Login(mail, "admin", "admin");
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			string before = domain.settings.mainDomainAdmin;
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "primo", "Primo-Pass-8", "Primo", new SecurityFlags(false, false), false, 0, ""));
+			try
+			{
+				mail.SetPrimaryDomainAdmin(admin.sessionStr, ServerStore.Domain, "primo");
+
+				Assert.Equal("primo", domain.settings.mainDomainAdmin);
+				Assert.True(mail.GetUser(admin.sessionStr, "primo@" + ServerStore.Domain).securityFlags.IsDomainAdmin);
+				Assert.Throws<ArgumentException>(() => mail.SetPrimaryDomainAdmin(admin.sessionStr, ServerStore.Domain, "nobody"));
+			}
+			finally
+			{
+				domain.settings.mainDomainAdmin = before;
+				domain.SaveSettings();
+				store.Mailman.DeleteUser(ServerStore.Domain, "primo");
+			}
+		}
 	}
 }
