@@ -37,11 +37,11 @@ namespace RenbeRix.HelperClasses
 		/// </summary>
 		private static int _loglevel = -1;
         /// <summary>
-        /// Ends in a backslash because file names are appended to it directly, as in appDataLogPath
-        /// + "DebugLog ...".
+        /// Ends in a directory separator because file names are appended to it directly, as in
+        /// appDataLogPath + "DebugLog ...".
         /// </summary>
-        public static string appDataLogPath = WebPath.PhysicalAppPath + @"App_Data\Logs\";
-        public static string appDataPath = WebPath.PhysicalAppPath + @"App_Data\";
+        public static string appDataLogPath = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Logs") + Path.DirectorySeparatorChar;
+        public static string appDataPath = Path.Combine(WebPath.PhysicalAppPath, "App_Data") + Path.DirectorySeparatorChar;
 		private static object debugLogLockObj = new object();
 		private static object ewsLogLockObj = new object();
 		/// <summary>

@@ -39,6 +39,17 @@ namespace ZallaLio.Tests.Remoting
             return RemoteMail.Login(sessionStr, MailSessionTests.Encrypt(key, email), MailSessionTests.Encrypt(key, password), true, false);
         }
 
+        // The login page's path: LoginHelper.DoLogin over the newer RemoteWrapper, to the hosted service.
+        [Fact]
+        public void WebLoginGivesTheUserAndRefusesAWrongPassword()
+        {
+            string email = "carol@" + ServerStore.Domain;
+            UserData user = RenbeRix.HelperClasses.LoginHelper.DoLogin(email, "carol-pw", false, "");
+
+            Assert.Equal(email, user.EmailAddress);
+            Assert.Null(RenbeRix.HelperClasses.LoginHelper.DoLogin(email, "not-the-password", false, ""));
+        }
+
         [Fact]
         public void UserLogsInAndReadsFoldersAndMessages()
         {
