@@ -11,7 +11,7 @@ namespace RenbeRix
 	{
         public static string  Encode(int key, string val)
         {    
-            Cryptography encyption = new Cryptography(0);
+            CryptographyHelper encyption = new CryptographyHelper(0);
             System.Random randomize = new Random(key);
             encyption.SetKey(ref randomize);
             string strEncoded = encyption.EncodeToBase64(val);
@@ -20,7 +20,7 @@ namespace RenbeRix
 
         public static string Decode(int key, string val)
         {
-            Cryptography encyption = new Cryptography(0);
+            CryptographyHelper encyption = new CryptographyHelper(0);
             System.Random randomize = new Random(key);
             encyption.SetKey(ref randomize);
             string decodeforbase64 = HttpUtility.UrlDecode(val);

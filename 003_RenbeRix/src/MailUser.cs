@@ -1,4 +1,3 @@
-using RemoteClient;
 
 namespace RenbeRix
 {

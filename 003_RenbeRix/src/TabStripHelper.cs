@@ -28,7 +28,7 @@ namespace RenbeRix
 			//
 			// Set options that apply to the main portion of the TabStrip
 			//
-			TabStripControl.ImagesBaseUrl = Global.SelectedSkinVPath + "Images/TabStrip";
+			TabStripControl.ImagesBaseUrl = EvbeDex.Web.WebPath.ImagesPath(HelperClasses.SkinHelper.GetTheme()) + "TabStrip";
 			TabStripControl.CssClass = "TabTopGroup";
 			
 			// These look ids must match the LookId values of the ItemLooks added below, or the

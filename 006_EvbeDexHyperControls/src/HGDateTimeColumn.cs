@@ -13,6 +13,8 @@ namespace EvbeDex.HyperControls
     {
         public bool DashOnZero;
         public int MinutesToAdjustTimeFromUTC;
+        /// <summary>As the message list shows dates: a time of today without its date.</summary>
+        public bool UseMessageDateTimeFormatting;
 
         public HGDateTimeColumn(string DataField, string HeaderText) : base(DataField, HeaderText)
         {
@@ -25,7 +27,9 @@ namespace EvbeDex.HyperControls
                 return DashString;
             if (value is DateTime && MinutesToAdjustTimeFromUTC != 0 && (DateTime)value != DateTime.MinValue)
                 value = ((DateTime)value).AddMinutes(MinutesToAdjustTimeFromUTC);
-            string text = value is DateTime && string.IsNullOrEmpty(DataFormatString)
+            string text = value is DateTime && string.IsNullOrEmpty(DataFormatString) && UseMessageDateTimeFormatting && ((DateTime)value).Date == DateTime.Today
+                ? ((DateTime)value).ToString("t")
+                : value is DateTime && string.IsNullOrEmpty(DataFormatString)
                 ? ((DateTime)value).ToString("g")
                 : string.Format(string.IsNullOrEmpty(DataFormatString) ? "{0}" : DataFormatString, value);
             return HtmlEncode ? HttpUtility.HtmlEncode(text) : text;

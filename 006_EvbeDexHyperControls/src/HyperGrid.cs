@@ -23,6 +23,7 @@ namespace EvbeDex.HyperControls
         public delegate void SortChangedEventHandler(object sender, SortChangedEventArgs args);
         public delegate void RegenerateGridEventHandler(object sender, EventArgs args);
         public delegate void DragDropEventHandler(object sender, DragDropEventArgs args);
+        public delegate void MoveItemEventHandler(object ID);
 
         public class SortChangedEventArgs : EventArgs
         {
@@ -52,6 +53,9 @@ namespace EvbeDex.HyperControls
         public event SortChangedEventHandler SortChanged;
         public event RegenerateGridEventHandler RegenerateGrid;
         public event DragDropEventHandler DragDropped;
+        /// <summary>An HGSortColumn's up or down arrow was clicked; the argument is the row's id.</summary>
+        public event MoveItemEventHandler OnMoveItemUp;
+        public event MoveItemEventHandler OnMoveItemDown;
 
         public List<HGDataColumn> Columns = new List<HGDataColumn>();
 
@@ -84,8 +88,12 @@ namespace EvbeDex.HyperControls
         public string DeleteKeyCallback { get; set; }
 
         public bool UseAutoSelect { get; set; }
+        /// <summary>The grid takes the keyboard focus when the page loads.</summary>
+        public bool UseAutoFocus { get; set; }
         public bool ShowHeader { get; set; }
         public bool DragDropEnabled { get; set; }
+        /// <summary>Rows are shown only: no double-click action.</summary>
+        public bool IsStaticGrid { get; set; }
         public int DragDropColumn { get; set; }
         public string TreeViewWrapper { get; set; }
 
@@ -211,6 +219,22 @@ namespace EvbeDex.HyperControls
             rowIds = idColumn == null ? new List<string>() : rows.Select(r => idColumn.RowId(r)).ToList();
         }
 
+        /// <summary>
+        /// The arrows of an HGSortColumn post back "&lt;grid&gt;_moveup,&lt;id&gt;" (or _movedown) to their
+        /// target control, so the grid reads the posted argument itself and raises the move.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (Page == null || !Page.IsPostBack)
+                return;
+            string argument = Page.Request.Form["__EVENTARGUMENT"] ?? string.Empty;
+            if (argument.StartsWith(ClientID + "_moveup,") && OnMoveItemUp != null)
+                OnMoveItemUp(argument.Substring(ClientID.Length + "_moveup,".Length));
+            else if (argument.StartsWith(ClientID + "_movedown,") && OnMoveItemDown != null)
+                OnMoveItemDown(argument.Substring(ClientID.Length + "_movedown,".Length));
+        }
+
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
@@ -227,6 +251,7 @@ namespace EvbeDex.HyperControls
                 + (string.IsNullOrEmpty(PreviewPaneCallback) ? "" : "if(window." + PreviewPaneCallback + ")" + PreviewPaneCallback + "(r.getAttribute('data-url'));")
                 + "});"
                 + (string.IsNullOrEmpty(DeleteKeyCallback) ? "" : "g.addEventListener('keydown',function(e){if(e.keyCode==46&&window." + DeleteKeyCallback + "){" + DeleteKeyCallback + "();e.preventDefault();}});")
+                + (UseAutoFocus ? "g.focus();" : "")
                 + "})();\r\n", true);
         }
 
@@ -295,7 +320,7 @@ namespace EvbeDex.HyperControls
                 writer.Write("<tr class=\"{0}\"", rowClass.Trim());
                 string rowId = idColumn != null ? idColumn.RowId(item) : rowNum.ToString(CultureInfo.InvariantCulture);
                 writer.Write(" data-id=\"{0}\"", HttpUtility.HtmlAttributeEncode(rowId));
-                if (urlColumn != null)
+                if (urlColumn != null && !IsStaticGrid)
                 {
                     string url = urlColumn.GetUrl(item);
                     writer.Write(" data-url=\"{0}\"", HttpUtility.HtmlAttributeEncode(url));

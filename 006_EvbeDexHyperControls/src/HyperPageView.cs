@@ -16,6 +16,25 @@ namespace EvbeDex.HyperControls
 
         internal bool Shown = true;
 
+        /// <summary>
+        /// Whether this is the selected view of its <see cref="HyperMultiPage"/>; setting it true
+        /// makes it so (a tab strip bound to the multipage still decides what shows).
+        /// </summary>
+        public bool Selected
+        {
+            get
+            {
+                HyperMultiPage multiPage = Parent as HyperMultiPage;
+                return multiPage != null && multiPage.SelectedIndex == multiPage.PageViews.IndexOf(this);
+            }
+            set
+            {
+                HyperMultiPage multiPage = Parent as HyperMultiPage;
+                if (value && multiPage != null)
+                    multiPage.SelectedIndex = multiPage.PageViews.IndexOf(this);
+            }
+        }
+
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             if (string.IsNullOrEmpty(CssClass))

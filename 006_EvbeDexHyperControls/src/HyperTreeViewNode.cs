@@ -27,6 +27,8 @@ namespace EvbeDex.HyperControls
         public string ClientSideCommand { get; set; }
         public string CssClass { get; set; }
         public bool Expanded { get; set; }
+        public string Value { get; set; }
+        public bool Selected { get; set; }
 
         internal void RenderNode(HtmlTextWriter writer, string imagePath)
         {
@@ -35,8 +37,10 @@ namespace EvbeDex.HyperControls
             writer.Write("<li");
             if (ID != null && ClientIDMode == ClientIDMode.Static)
                 writer.Write(" id=\"{0}\"", HttpUtility.HtmlAttributeEncode(ID));
-            string css = "htvNode" + (Nodes.Count > 0 ? (Expanded ? " htvExpanded" : " htvCollapsed") : "");
+            string css = "htvNode" + (Nodes.Count > 0 ? (Expanded ? " htvExpanded" : " htvCollapsed") : "") + (Selected ? " htvSelected" : "");
             writer.Write(" class=\"{0}\"", HttpUtility.HtmlAttributeEncode(string.IsNullOrEmpty(CssClass) ? css : CssClass + " " + css));
+            if (Value != null)
+                writer.Write(" data-value=\"{0}\"", HttpUtility.HtmlAttributeEncode(Value));
             foreach (KeyValuePair<string, string> attribute in Attributes)
                 writer.Write(" {0}=\"{1}\"", attribute.Key, HttpUtility.HtmlAttributeEncode(attribute.Value));
             writer.Write("><a href=\"{0}\"", HttpUtility.HtmlAttributeEncode(string.IsNullOrEmpty(NavigateUrl) ? "#" : NavigateUrl));

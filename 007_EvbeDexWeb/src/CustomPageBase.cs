@@ -104,5 +104,26 @@ namespace EvbeDex.Web
             }
             return true;
         }
+
+        /// <summary>
+        /// ValidateSettings for all settings; when one fails, the popup holding the page is asked
+        /// (document.ResizeEvent) to resize to fit the failure message now shown.
+        /// </summary>
+        public bool ValidateSettingsAndResize()
+        {
+            if (ValidateSettings())
+                return true;
+            ScriptManager.RegisterStartupScript(this, GetType(), "ResizeWindow", "if (document.ResizeEvent) document.ResizeEvent();", true);
+            return false;
+        }
+
+        /// <summary>
+        /// Shows the failure of a field the page checks itself, in the words a setting uses for it
+        /// ("@Validation_NotBlank" for a required field), with the field's name.
+        /// </summary>
+        public void SetFieldValidationFailure(string fieldName, ValidationFailureType type = ValidationFailureType.Required)
+        {
+            ResultFailure = string.Format(EvbeDex.Common.ResourceManager.GetGlobalResourceString("@Validation_NotBlank"), fieldName);
+        }
     }
 }

@@ -30,6 +30,50 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// </summary>
         public String[] aliasTargetList;
 
+        public String Name { get { return name; } set { name = value; } }
+
+        public bool enableForXmpp;
+        public bool hideFromGAL;
+        public bool internalOnly;
+        public bool includeAllDomainUsers;
+        /// <summary>A disposable address: it ends at disposeExpireTime and delivers to disposeFolder.</summary>
+        public bool isDisposable;
+        public DateTime disposeExpireTime = DateTime.MinValue;
+        public string disposeFolder = "";
+
+        public bool BypassGreylist { get { return bypassGreylist; } set { bypassGreylist = value; } }
+        public String[] AliasTargetList { get { return aliasTargetList; } set { aliasTargetList = value; } }
+        public bool EnableForXmpp { get { return enableForXmpp; } set { enableForXmpp = value; } }
+        public bool HideFromGAL { get { return hideFromGAL; } set { hideFromGAL = value; } }
+        public bool InternalOnly { get { return internalOnly; } set { internalOnly = value; } }
+        public bool IncludeAllDomainUsers { get { return includeAllDomainUsers; } set { includeAllDomainUsers = value; } }
+        public bool IsDisposable { get { return isDisposable; } set { isDisposable = value; } }
+        public DateTime DisposeExpireTime { get { return disposeExpireTime; } set { disposeExpireTime = value; } }
+        public string DisposeFolder { get { return disposeFolder; } set { disposeFolder = value; } }
+
+        /// <summary>
+        /// An alias that may also be offered to chat clients.
+        /// </summary>
+        public AliasData(String name, String[] aliasTargetList, bool bypassGreylist, bool enableForXmpp)
+            : this(name, aliasTargetList, bypassGreylist)
+        {
+            this.enableForXmpp = enableForXmpp;
+        }
+
+        /// <summary>
+        /// An alias with all its flags; the last three describe a disposable address.
+        /// </summary>
+        public AliasData(String name, String[] aliasTargetList, bool bypassGreylist, bool enableForXmpp, bool hideFromGAL, bool internalOnly, bool includeAllDomainUsers, bool isDisposable, DateTime disposeExpireTime, string disposeFolder)
+            : this(name, aliasTargetList, bypassGreylist, enableForXmpp)
+        {
+            this.hideFromGAL = hideFromGAL;
+            this.internalOnly = internalOnly;
+            this.includeAllDomainUsers = includeAllDomainUsers;
+            this.isDisposable = isDisposable;
+            this.disposeExpireTime = disposeExpireTime;
+            this.disposeFolder = disposeFolder ?? "";
+        }
+
         /// <summary>
         /// Initializes a new AliasData object with specified values
         /// </summary>

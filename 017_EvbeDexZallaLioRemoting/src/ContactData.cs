@@ -1161,7 +1161,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
     /// inside quotes a backslash escapes the next character. For example, a,"b,c",d gives a / "b,c"
     /// / d.
     /// </summary>
-    private static string[] CSVSplit(string lines, char seperator)
+    internal static string[] CSVSplit(string lines, char seperator)
     {
       ArrayList returnValues = new ArrayList();
       bool bJustSawQuote = false;

@@ -57,6 +57,11 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// </summary>
         public ContactDataField MatchingField;
 
+        public string UploadedField { get { return uploadedField; } set { uploadedField = value; } }
+        public string Value { get { return value; } set { this.value = value; } }
+        public string MappedField { get { return mappedField; } set { mappedField = value; } }
+        public string Guid { get { return guid; } set { guid = value; } }
+
         #endregion
     }
 }

@@ -41,5 +41,12 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// Keyed by a string per disk. Starts empty, never null.
         /// </summary>
         public Dictionary<string, int> DiskActivity = new Dictionary<string, int>();
+
+        public int Cpu { get { return cpu; } set { cpu = value; } }
+        public int Memory { get { return memory; } set { memory = value; } }
+        public long TotalSystemMemory { get { return totalSystemMemory; } set { totalSystemMemory = value; } }
+        public long DnsCacheHits { get { return dnsCacheHits; } set { dnsCacheHits = value; } }
+        public long DnsCacheMisses { get { return dnsCacheMisses; } set { dnsCacheMisses = value; } }
+        public long DnsCacheTotalItems { get { return dnsCacheTotalItems; } set { dnsCacheTotalItems = value; } }
 	}
 }

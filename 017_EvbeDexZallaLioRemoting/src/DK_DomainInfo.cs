@@ -56,5 +56,10 @@ namespace ZallaLio.RemoteInterface.DataClasses
         public string PrivateKey { get { return privateKey; } set { privateKey = value; } }
         public string PublicKey { get { return publicKey; } set { publicKey = value; } }
         public string Selector { get { return selector; } set { selector = value; } }
+        public string DkimCanonicalizationAlgorithmBody { get { return dkimCanonicalizationAlgorithm_Body; } set { dkimCanonicalizationAlgorithm_Body = value; } }
+        public string DkimCanonicalizationAlgorithmHeader { get { return dkimCanonicalizationAlgorithm_Header; } set { dkimCanonicalizationAlgorithm_Header = value; } }
+        public string DkimHashAlgorithm { get { return dkimHashAlgorithm; } set { dkimHashAlgorithm = value; } }
+        public string DkimHeaderFieldOption { get { return dkimHeaderFieldOption; } set { dkimHeaderFieldOption = value; } }
+        public string[] DkimHeaderFields { get { return dkimHeaderFields; } set { dkimHeaderFields = value; } }
     }
 }

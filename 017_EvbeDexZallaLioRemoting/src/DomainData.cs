@@ -67,9 +67,13 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public int UserCount { get { return userCount; } set { userCount = value; } }
 		public int AliasCount { get { return aliasCount; } set { aliasCount = value; } }
 		public int ListCount { get { return listCount; } set { listCount = value; } }
+		public int domainAliasCount;
+		public int DomainAliasCount { get { return domainAliasCount; } set { domainAliasCount = value; } }
 		public long Size { get { return size; } set { size = value; } }
 		public long SizeMb { get { return size / (1024 * 1024); } }
 		public long FileStorageSizeMb { get { return fileStorageSizeMb; } set { fileStorageSizeMb = value; } }
+		/// <summary>Bytes of the domain's file storage.</summary>
+		public long FileStorageSize { get { return fileStorageSizeMb * 1024 * 1024; } }
 		public DateTime LastChanged { get { return lastChanged; } set { lastChanged = value; } }
 		public string Status { get { return status; } set { status = value; } }
 

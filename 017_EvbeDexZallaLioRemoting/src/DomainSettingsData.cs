@@ -55,6 +55,16 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public bool allowSkinSettingForUsers;
 		public bool ActiveDirectoryIntegration;
 		public bool bypassGreyListing;
+		public string[] whitelistAddresses = new string[0];
+		public string[] whitelistDomains = new string[0];
+		private System.Collections.Generic.List<global::ZallaLio.Config.EmailWhiteListEntry> whitelistAddressEntries;
+		private System.Collections.Generic.List<global::ZallaLio.Config.EmailWhiteListEntry> whitelistDomainEntries;
+		/// <summary>
+		/// The trusted senders as entries the pages edit in place (made from whitelistAddresses and
+		/// whitelistDomains at first use); the service stores what they hold.
+		/// </summary>
+		public System.Collections.Generic.List<global::ZallaLio.Config.EmailWhiteListEntry> WhitelistAddresses { get { return whitelistAddressEntries ?? (whitelistAddressEntries = global::ZallaLio.Config.EmailWhiteListEntry.FromValues(whitelistAddresses, global::ZallaLio.Config.AddressOrDomain.Address)); } }
+		public System.Collections.Generic.List<global::ZallaLio.Config.EmailWhiteListEntry> WhitelistDomains { get { return whitelistDomainEntries ?? (whitelistDomainEntries = global::ZallaLio.Config.EmailWhiteListEntry.FromValues(whitelistDomains, global::ZallaLio.Config.AddressOrDomain.Domain)); } }
 		public bool enableDomainHistory;
 		public bool EnableFileStorage;
 		public SpamCheckData[] spamChecks = new SpamCheckData[0];
@@ -202,9 +212,20 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public int MessagePrioritySizeThresholdPriority { get { return messagePrioritySizeThresholdPriority; } set { messagePrioritySizeThresholdPriority = value; } }
 		public bool AllowDomainToOverrideMaximumMessageSize { get { return allowDomainToOverrideMaximumMessageSize; } set { allowDomainToOverrideMaximumMessageSize = value; } }
 		public int CalendarAutoCleanMonths { get { return calendarAutoCleanMonths; } set { calendarAutoCleanMonths = value; } }
+		// The domain's folder auto-clean rules (the store keeps them as domain.settings.autoCleanDomainSettings).
+		public global::ZallaLio.Config.AutoClean.AutoCleanSetting[] autoCleanDomainSettings = new global::ZallaLio.Config.AutoClean.AutoCleanSetting[0];
+		public global::ZallaLio.Config.AutoClean.AutoCleanSetting[] AutoCleanDomainSettings { get { return autoCleanDomainSettings; } set { autoCleanDomainSettings = value; } }
+		public bool autoCleanAllowUserOverride = true;
+		public bool autoCleanOverrideActive;
+		public bool AutoCleanAllowUserOverride { get { return autoCleanAllowUserOverride; } set { autoCleanAllowUserOverride = value; } }
+		public bool AutoCleanOverrideActive { get { return autoCleanOverrideActive; } set { autoCleanOverrideActive = value; } }
 		public bool CustomLoginDisplay { get { return customLoginDisplay; } set { customLoginDisplay = value; } }
 		public bool DeliverLocallyForExternalDomain { get { return deliverLocallyForExternalDomain; } set { deliverLocallyForExternalDomain = value; } }
 		public bool DeliverPostmasterToDomainAdmin { get { return deliverPostmasterToDomainAdmin; } set { deliverPostmasterToDomainAdmin = value; } }
+		/// <summary>The domain's primary administrator (read only here: SetPrimaryDomainAdmin changes it).</summary>
+		public string MainDomainAdmin { get; set; }
+		/// <summary>The store keeps no per-domain TLS choice: a domain always uses the server default.</summary>
+		public string TLSOption { get { return "ServerDefault"; } }
 		public global::ZallaLio.Common.Config.Delivery.DomainLocationType DomainLocation { get { return domainLocation; } set { domainLocation = value; } }
 		public string DomainLocationAddress { get { return domainLocationAddress; } set { domainLocationAddress = value; } }
 		public bool EnableActiveSyncAccountManagement { get { return enableActiveSyncAccountManagement; } set { enableActiveSyncAccountManagement = value; } }
@@ -217,6 +238,33 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public int MailingListMaxMessageSize { get { return mailingListMaxMessageSize; } set { mailingListMaxMessageSize = value; } }
 		public int MaxActiveSyncAccounts { get { return maxActiveSyncAccounts; } set { maxActiveSyncAccounts = value; } }
 		public string OutgoingIPv6 { get { return outgoingIPv6; } set { outgoingIPv6 = value; } }
+		public bool publicAvailability;
+		public bool overrideRedirect;
+		public bool redirectOnLogout;
+		public bool disableMailingListDeliveryEnabled = true;
+		public int disableMailingListDeliveryAfterXBounces = 5;
+		public bool mailingListBaseUrlEnabled;
+		public string mailingListHostHeader = "";
+		public bool PublicAvailability { get { return publicAvailability; } set { publicAvailability = value; } }
+		public bool OverrideRedirect { get { return overrideRedirect; } set { overrideRedirect = value; } }
+		public bool RedirectOnLogout { get { return redirectOnLogout; } set { redirectOnLogout = value; } }
+		public bool DisableMailingListDeliveryEnabled { get { return disableMailingListDeliveryEnabled; } set { disableMailingListDeliveryEnabled = value; } }
+		public int DisableMailingListDeliveryAfterXBounces { get { return disableMailingListDeliveryAfterXBounces; } set { disableMailingListDeliveryAfterXBounces = value; } }
+		public bool MailingListBaseUrlEnabled { get { return mailingListBaseUrlEnabled; } set { mailingListBaseUrlEnabled = value; } }
+		/// <summary>The host of the mailing lists' links (the store's MailingListBaseUrl).</summary>
+		public string MailingListHostHeader { get { return mailingListHostHeader; } set { mailingListHostHeader = value; } }
+		// Carried for the web's settings pages; the mail store has no place for them yet.
+		public bool enableAliasesInGAL;
+		public bool enableMailingListsInGAL;
+		public global::ZallaLio.Config.GlobalSettings.FooterSettings footerSettings = new global::ZallaLio.Config.GlobalSettings.FooterSettings();
+		public string ldapDomain = "";
+		public bool EnableAliasesInGAL { get { return enableAliasesInGAL; } set { enableAliasesInGAL = value; } }
+		public bool EnableMailingListsInGAL { get { return enableMailingListsInGAL; } set { enableMailingListsInGAL = value; } }
+		public global::ZallaLio.Config.GlobalSettings.FooterSettings FooterSettings { get { return footerSettings; } set { footerSettings = value; } }
+		public string LDAPDomain { get { return ldapDomain; } set { ldapDomain = value; } }
+		/// <summary>The domain's business hours (of its calendar settings, ToDictionary by day).</summary>
+		public global::ZallaLio.Config.Calendaring.CalendarSettings businessHours = new global::ZallaLio.Config.Calendaring.CalendarSettings();
+		public global::ZallaLio.Config.Calendaring.CalendarSettings BusinessHours { get { return businessHours; } set { businessHours = value; } }
 		/// <summary>The skin overrides; the mail store does not keep them yet.</summary>
 		public ThemeSettings theme = new ThemeSettings();
 		public ThemeSettings Theme { get { return theme; } set { theme = value; } }

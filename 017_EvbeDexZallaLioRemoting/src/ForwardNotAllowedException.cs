@@ -18,6 +18,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		}
 
 		public string[] failedAddresses = new string[0];
+		public string[] FailedAddresses { get { return failedAddresses; } }
 
 		#region Constructors
 

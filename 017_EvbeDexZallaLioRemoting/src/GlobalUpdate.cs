@@ -14,5 +14,13 @@ namespace ZallaLio.RemoteInterface.DataClasses
         public bool boolValue;
         public int intValue;
         public string strValue = "";
+
+        public GlobalUpdate() { }
+        public GlobalUpdate(GlobalUpdateFieldType field, bool value) { this.field = field; boolValue = value; }
+        public GlobalUpdate(GlobalUpdateFieldType field, int value) { this.field = field; intValue = value; }
+        public GlobalUpdate(GlobalUpdateFieldType field, string value) { this.field = field; strValue = value; }
+        public GlobalUpdate(GlobalUserUpdateFieldType userField, bool value) { this.userField = userField; boolValue = value; }
+        public GlobalUpdate(GlobalUserUpdateFieldType userField, int value) { this.userField = userField; intValue = value; }
+        public GlobalUpdate(GlobalUserUpdateFieldType userField, string value) { this.userField = userField; strValue = value; }
     }
 }

@@ -20,5 +20,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public string IP = "";
 		public BlockTypes BlockType;
 		public string RuleDescription = "";
+		/// <summary>The service whose list holds the block.</summary>
+		public ServerType Protocol;
 	}
 }

@@ -59,5 +59,6 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public string EmailAddress { get { return emailAddress; } set { emailAddress = value; } }
 		public string IPAddress { get { return ipAddress; } set { ipAddress = value; } }
 		public DateTime LoginDate { get { return loginDate; } set { loginDate = value; } }
+		public string SessionId { get { return sessionId; } set { sessionId = value; } }
 	}
 }

@@ -9,5 +9,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 	public class MailboxInformation
 	{
 		public long SizeInBytes;
+		/// <summary>What the mailbox may still take before its size limit; long.MaxValue without a limit.</summary>
+		public long SizeLeftInBytes = long.MaxValue;
 	}
 }

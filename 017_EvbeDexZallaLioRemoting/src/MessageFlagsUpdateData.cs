@@ -14,5 +14,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public MessageFlagUpdateType IsReplied = MessageFlagUpdateType.Leave;
 		public MessageFlagUpdateType IsForwarded = MessageFlagUpdateType.Leave;
 		public MessageFlagUpdateType IsReceiptChecked = MessageFlagUpdateType.Leave;
+		public MessageFlagUpdateType IsAnswered = MessageFlagUpdateType.Leave;
+		public MessageFlagUpdateType IsDraft = MessageFlagUpdateType.Leave;
 	}
 }

@@ -28,5 +28,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public int priority = 5;
 		public string description = "";
 		#endregion
+
+		public string Address { get { return address; } set { address = value; } }
+		public int Priority { get { return priority; } set { priority = value; } }
+		public string Description { get { return description; } set { description = value; } }
 	}
 }

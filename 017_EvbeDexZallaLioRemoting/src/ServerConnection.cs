@@ -14,6 +14,11 @@ namespace ZallaLio.RemoteInterface.DataClasses
         public bool isSSL;
         public int port;
 
+        public string ConnectedName { get { return connectedName; } set { connectedName = value; } }
+        public int Count { get { return count; } set { count = value; } }
+        public bool IsSSL { get { return isSSL; } set { isSSL = value; } }
+        public int Port { get { return port; } set { port = value; } }
+
         public int CompareTo(object obj)
         {
             return string.Compare(connectedName, ((ServerConnection)obj).connectedName, StringComparison.OrdinalIgnoreCase);

@@ -16,7 +16,11 @@ namespace ZallaLio.RemoteInterface.DataClasses
         EmailHarvesting,
         GreyList,
         /// <summary>The instant-messaging (XMPP) server's IP access.</summary>
-        XMPP
+        XMPP,
+        /// <summary>Webmail logins (the web interface's own brute-force blocks; the service has none).</summary>
+        Webmail,
+        /// <summary>Exchange ActiveSync (the web interface's own pending pings; the service has none).</summary>
+        EAS
 	}
 	#endregion
 }

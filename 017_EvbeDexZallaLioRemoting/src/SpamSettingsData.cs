@@ -63,6 +63,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
         public SpamAssassinSettings SpamCheckSpamAssassin { get { return spamCheckSpamAssassin; } set { spamCheckSpamAssassin = value; } }
         public InternalSpamAssassinSettings SpamCheckInternalSpamAssassin { get { return spamCheckInternalSpamAssassin; } set { spamCheckInternalSpamAssassin = value; } }
         public CommtouchSettings SpamCheckCommtouchSettings { get { return spamCheckCommtouchSettings; } set { spamCheckCommtouchSettings = value; } }
+        public ClamDSettings SpamCheckClamD { get { return spamCheckClamD; } set { spamCheckClamD = value; } }
         public CommtouchSettings SpamCheckMessageSnifferSettings { get { return spamCheckMessageSnifferSettings; } set { spamCheckMessageSnifferSettings = value; } }
         public ReverseDnsSettings SpamCheckReverseDns { get { return spamCheckReverseDns; } set { spamCheckReverseDns = value; } }
         public DecludeSettings SpamCheckDeclude { get { return spamCheckDeclude; } set { spamCheckDeclude = value; } }

@@ -93,6 +93,10 @@ namespace ZallaLio.RemoteInterface.DataClasses
             get { return name; }
             set { name = value; }
         }
+        /// <summary>
+        /// The name the user gave the device; empty shows Name.
+        /// </summary>
+        public string FriendlyName = string.Empty;
         private string type = string.Empty;
         /// <summary>
         /// Gets or sets the type of device - example iPhone or CellPhone

@@ -134,12 +134,85 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public string Password { get { return password; } set { password = value; } }
 		public bool IsListModerator { get { return isListModerator; } set { isListModerator = value; } }
 		public bool PasswordLocked { get { return passwordLocked; } set { passwordLocked = value; } }
+		// Set when the password is past the expiration of the password settings (the change password wizard then explains why).
+		public bool isPasswordExpired;
+		public bool IsPasswordExpired { get { return isPasswordExpired; } set { isPasswordExpired = value; } }
 		public string SessionStr { get { return sessionStr; } set { sessionStr = value; } }
 		public bool EnablePopRetrieval { get { return enablePopRetrieval; } set { enablePopRetrieval = value; } }
 		public bool EnableImapRetrieval { get { return enableImapRetrieval; } set { enableImapRetrieval = value; } }
 		public bool EnableSmtpAccounts { get { return enableSmtpAccounts; } set { enableSmtpAccounts = value; } }
 		public UserServicePermissions Permissions { get { return permissions; } set { permissions = value; } }
 		public string AdUsername { get { return adUsername; } set { adUsername = value; } }
+
+		/// <summary>
+		/// The columns of the uploaded CSV row this user was read from (see FromCSV); null for a
+		/// user that was not uploaded.
+		/// </summary>
+		public System.Collections.Generic.List<CsvField> CsvFields;
+
+		/// <summary>
+		/// When this copy of the user was made (by the service, from the mail store); the users
+		/// grid compares it to see that its rows changed.
+		/// </summary>
+		public System.DateTime loaded = System.DateTime.Now;
+		public System.DateTime Loaded { get { return loaded; } set { loaded = value; } }
+
+		/// <summary>
+		/// One user a data row of a CSV text whose first line names the columns; the values stay
+		/// in CsvFields (each column with one GUID shared by all rows and the field it most likely
+		/// maps to: the header in lower case without blanks) until the admin maps them. Columns
+		/// empty in every row are left out; a short row gives empty values. With
+		/// ignoreInvalidEntries, rows with no value at all are skipped.
+		/// </summary>
+		public static UserData[] FromCSV(string csv, bool ignoreInvalidEntries)
+		{
+			csv = csv.Replace("\r\n", "\n");
+			string[] lines = ContactData.CSVSplit(csv.Trim(' ', '\n'), '\n');
+			if (lines.Length < 2)
+				return new UserData[0];
+
+			System.Collections.Generic.List<string> header = new System.Collections.Generic.List<string>();
+			foreach (string field in ContactData.CSVSplit(lines[0], ','))
+				header.Add(field.Trim().Trim('"'));
+			bool[] used = new bool[header.Count];
+			string[] guids = new string[header.Count];
+			for (int j = 0; j < header.Count; j++)
+				guids[j] = System.Guid.NewGuid().ToString("n");
+			for (int i = 1; i < lines.Length; i++)
+			{
+				string[] row = ContactData.CSVSplit(lines[i], ',');
+				for (int j = 0; j < row.Length && j < header.Count; j++)
+					if (row[j].Trim('"').Length > 0)
+						used[j] = true;
+			}
+
+			System.Collections.Generic.List<UserData> users = new System.Collections.Generic.List<UserData>();
+			for (int i = 1; i < lines.Length; i++)
+			{
+				string[] row = ContactData.CSVSplit(lines[i], ',');
+				UserData user = new UserData();
+				user.CsvFields = new System.Collections.Generic.List<CsvField>();
+				bool hasValue = false;
+				for (int j = 0; j < header.Count; j++)
+				{
+					if (!used[j])
+						continue;
+					string value = j < row.Length ? row[j].Trim('"') : string.Empty;
+					if (value.Length > 0)
+						hasValue = true;
+					CsvField field = new CsvField();
+					field.uploadedField = header[j];
+					field.value = value.Replace("\n", "\r\n");
+					field.mappedField = header[j].Replace(" ", string.Empty).ToLowerInvariant();
+					field.guid = guids[j];
+					user.CsvFields.Add(field);
+				}
+				if (ignoreInvalidEntries && !hasValue)
+					continue;
+				users.Add(user);
+			}
+			return users.ToArray();
+		}
 
 		/// <summary>
 		/// The id of the system admin login this session belongs to (empty for mailbox users).
@@ -162,6 +235,16 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public UserData(SecurityFlagsData securityFlags, string fullName, string userName, string domain, string password, UserServicePermissions permissions)
 			: this(securityFlags, fullName, userName, domain, password, 0, permissions)
 		{
+		}
+
+		/// <summary>
+		/// Constructs a <see cref="UserData"/> with login information and the Active Directory
+		/// user name it signs in with.
+		/// </summary>
+		public UserData(SecurityFlagsData securityFlags, string fullName, string userName, string adUsername, string domain, string password, UserServicePermissions permissions)
+			: this(securityFlags, fullName, userName, domain, password, 0, permissions)
+		{
+			this.adUsername = adUsername;
 		}
 
 		/// <summary>

@@ -30,5 +30,11 @@ namespace ZallaLio.RemoteInterface.DataClasses
     	public string[] UserNames { get { return userNames; } set { userNames = value; } }
 
     	public string Uid { get { return guid; } set { guid = value; } }
+    	public bool IsProtected { get { return isProtected; } set { isProtected = value; } }
+        /// <summary>
+        /// Everyone and Administrator stand for the domain's users and its administrators; a
+        /// Custom group holds userNames.
+        /// </summary>
+        public UserGroupType Type = UserGroupType.Custom;
     }
 }

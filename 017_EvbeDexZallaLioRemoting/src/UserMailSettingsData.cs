@@ -48,6 +48,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public System.Collections.Generic.List<GridColumnConfig> contactColumns = new System.Collections.Generic.List<GridColumnConfig>();
 		public System.Collections.Generic.List<GridColumnConfig> calendarColumns = new System.Collections.Generic.List<GridColumnConfig>();
 		public System.Collections.Generic.List<GridColumnConfig> taskColumns = new System.Collections.Generic.List<GridColumnConfig>();
+		public System.Collections.Generic.List<GridColumnConfig> noteColumns = new System.Collections.Generic.List<GridColumnConfig>();
+		public System.Collections.Generic.List<GridColumnConfig> domainColumns = new System.Collections.Generic.List<GridColumnConfig>();
 		#endregion
 
 		#region GUI options
@@ -97,6 +99,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public string signatureGuid = "";
 		public SignatureMapOption signatureMapOption = SignatureMapOption.MapWhoCanSend;
 		public string plusAddressingFolder = "";
+		// Last CalDAV / CardDAV access as "ip|binary date" (the DAV sync page); copied from the store's MailSettings by name.
+		public string LastCalDAVAccess = string.Empty;
+		public string LastCardDAVAccess = string.Empty;
 		// Older settings the web services read and set; the store keeps them under the same names.
 		public bool allowForeignCharacterSets = false;
 		public bool autoPurgeOnDelete = false;
@@ -140,6 +145,14 @@ namespace ZallaLio.RemoteInterface.DataClasses
 
 		public string[] whitelistAddresses = new string[0];
 		public string[] whitelistDomains = new string[0];
+		private System.Collections.Generic.List<global::ZallaLio.Config.EmailWhiteListEntry> whitelistAddressEntries;
+		private System.Collections.Generic.List<global::ZallaLio.Config.EmailWhiteListEntry> whitelistDomainEntries;
+		/// <summary>
+		/// The trusted senders as entries the pages edit in place (made from whitelistAddresses and
+		/// whitelistDomains at first use); the service stores what they hold.
+		/// </summary>
+		public System.Collections.Generic.List<global::ZallaLio.Config.EmailWhiteListEntry> WhitelistAddresses { get { return whitelistAddressEntries ?? (whitelistAddressEntries = global::ZallaLio.Config.EmailWhiteListEntry.FromValues(whitelistAddresses, global::ZallaLio.Config.AddressOrDomain.Address)); } }
+		public System.Collections.Generic.List<global::ZallaLio.Config.EmailWhiteListEntry> WhitelistDomains { get { return whitelistDomainEntries ?? (whitelistDomainEntries = global::ZallaLio.Config.EmailWhiteListEntry.FromValues(whitelistDomains, global::ZallaLio.Config.AddressOrDomain.Domain)); } }
 		public UserGroup[] UserGroups = new UserGroup[0];
 
 		// Carried for the newer web pages; the mail store's MailSettings has no place for them yet.
@@ -163,6 +176,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public global::ZallaLio.Config.Throttling.ThrottleSettings throttleSettings = new global::ZallaLio.Config.Throttling.ThrottleSettings();
 
 		public bool AutoCleanOverrideActive { get { return autoCleanOverrideActive; } set { autoCleanOverrideActive = value; } }
+		public AutoCleanSetting[] AutoCleanUserSettings { get { return autoCleanUserSettings; } set { autoCleanUserSettings = value; } }
 		public bool BlockImages { get { return blockImages; } set { blockImages = value; } }
 		public bool DisableReminders { get { return disableReminders; } set { disableReminders = value; } }
 		public bool AutoRespondOnDirectMailOnly { get { return autoRespondOnDirectMailOnly; } set { autoRespondOnDirectMailOnly = value; } }

@@ -9,7 +9,9 @@ namespace ZallaLio.Config
 	[Serializable]
 	public class AcquaintanceInfo
 	{
-		public List<BasicUserEmailData> Acquaintances { get; set; } = new List<BasicUserEmailData>();
+		public List<BasicUserEmailDataWithSource> ResultList { get; set; } = new List<BasicUserEmailDataWithSource>();
+		/// <summary>When the list last changed (UTC), so a grid sees when its rows changed.</summary>
+		public DateTime LastUpdate { get; set; }
 		public int TotalCount { get; set; }
 	}
 }

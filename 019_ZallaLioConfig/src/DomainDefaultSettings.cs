@@ -129,6 +129,10 @@ namespace ZallaLio.Config
         public RelayForwardSpamType defaultSpamRelayOption = RelayForwardSpamType.Low;
 
 		// Carried for the newer web pages; the mail store does not apply them to new domains yet.
+		public global::ZallaLio.Config.Delivery.SettingsOptionType defaultTlsOption = global::ZallaLio.Config.Delivery.SettingsOptionType.ServerDefault;
+		public global::ZallaLio.Config.Delivery.SettingsOptionType defaultSrsOption = global::ZallaLio.Config.Delivery.SettingsOptionType.ServerDefault;
+		public bool AllowSkinSettingForUsers = true;
+		public bool EnableDisposableAddresses = false;
 		public bool AllowDomainToOverrideMaximumMessageSize = false;
 		public bool CustomLoginDisplay = false;
 		public bool DeliverLocallyForExternalDomain = false;

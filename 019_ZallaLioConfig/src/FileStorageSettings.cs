@@ -8,6 +8,7 @@ namespace ZallaLio.Config
     public class FileStorageSettings
     {
         public FileRestriction FileRestriction = new FileRestriction();
+        public FileStorageUrl StorageUrl = new FileStorageUrl();
     }
     [Serializable]
     public class FileRestriction

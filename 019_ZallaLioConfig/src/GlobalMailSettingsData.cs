@@ -67,11 +67,23 @@ namespace ZallaLio.Config
         public global::ZallaLio.Config.GlobalSettings.AutodiscoverSettings AutodiscoverSettings = new global::ZallaLio.Config.GlobalSettings.AutodiscoverSettings();
         public global::ZallaLio.Config.GlobalSettings.FooterSettings FooterSettings = new global::ZallaLio.Config.GlobalSettings.FooterSettings();
         public global::ZallaLio.Config.GlobalSettings.IndexSettings IndexSettings = new global::ZallaLio.Config.GlobalSettings.IndexSettings();
+        // A single server forms no failover cluster (FailoverEnabled is false): no nodes, no shared
+        // failover address ("NONE"), and the machine that serves is this one.
+        public global::ZallaLio.Config.GlobalSettings.FailoverClusterSettings FailoverClusterSettings = new global::ZallaLio.Config.GlobalSettings.FailoverClusterSettings();
+        public string FailoverIPAddress = "NONE";
+        public string MachineName { get { return Environment.MachineName; } }
+        public System.Collections.Generic.List<global::ZallaLio.Config.GlobalSettings.SystemMessage> SystemMessages = new System.Collections.Generic.List<global::ZallaLio.Config.GlobalSettings.SystemMessage>();
+        public global::ZallaLio.Config.GettingStarted.GettingStartedSettings GettingStartedSettings = new global::ZallaLio.Config.GettingStarted.GettingStartedSettings();
 
         /// <summary>
         /// The machine names a failover licence is bound to; a single server is its own machine.
         /// </summary>
         public string FailoverCombinedMachineNames { get { return Environment.MachineName; } }
+
+        /// <summary>
+        /// Whether failover runs. The mail store holds no failover cluster (a single server), so never.
+        /// </summary>
+        public bool FailoverEnabled { get { return false; } }
 
     	public SPF_Settings SPFSettings { get { return spfSettings; } set { spfSettings = value; } }
 

@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Net;
 using EvbeDex.LicensingEx;
 using ZallaLio.Config;
+using ZallaLio.RemoteInterface.DataClasses;
 using System.Diagnostics;
 using System.Security.Principal;
 using System.Globalization;

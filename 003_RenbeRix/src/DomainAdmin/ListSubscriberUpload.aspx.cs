@@ -129,7 +129,7 @@ namespace RenbeRix.DomainAdmin
 			Title = GlobalStrings.UploadList;
 			// 5242880 bytes is 5 MB (5 * 1024 * 1024).
 			FileUploader.MaxFileSizeInBytes = 5242880;
-			FileUploader.MaxFileSizeLabelUnit = FileSizeLabel.FileSizeUnit.MB;
+			FileUploader.MaxFileSizeLabelUnit = EvbeDex.Common.SmartBytesDisplay.ByteUnit.MBytes;
 		}
 	}
 }

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.UI;
 using ZallaLio.Config;
-using ZallaLio.Config.Aliases;
 using ZallaLio.Config.Exceptions;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Common.Text;
@@ -14,8 +13,12 @@ using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using RenbeRix.HelperClasses.Misc;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
 using RenbeRix.HelperClasses.Users;
 using Strings = RenbeRix.HelperClasses.Strings.DomainAdmin.frmAlias;
+using ZallaLio.RemoteInterface.DataClasses;
+using EvbeDex.Common.XSS;
+using Alias = ZallaLio.RemoteInterface.DataClasses.AliasData;
 
 namespace RenbeRix.DomainAdmin
 {
@@ -185,12 +188,12 @@ namespace RenbeRix.DomainAdmin
                     ResultFailure += "<br>" + address;
                 return;
             }
-            catch (NameInUseException)
+            catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
             {
                 ResultFailure = Strings.ErrorAlreadyTaken;
                 return;
             }
-            catch (NameReservedException)
+            catch (EvbeDex.ZallaLio.MailStore.NameReservedException)
             {
                 ResultFailure = GlobalStrings.UsernameReserved;
                 return;

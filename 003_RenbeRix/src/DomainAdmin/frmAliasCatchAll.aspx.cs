@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Archive;
 using RenbeRix.HelperClasses.Logs;
 
 namespace RenbeRix.DomainAdmin

@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using ZallaLio;
-using ZallaLio.Globalization;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
@@ -16,7 +15,7 @@ using EvbeDex.HyperControls;
 using RenbeRix.HelperClasses;
 using EvbeDex.Common.Logging;
 using RenbeRix.HelperClasses.Logs;
-using ZallaLio.Config.Aliases;
+using Alias = ZallaLio.RemoteInterface.DataClasses.AliasData;
 
 namespace RenbeRix.DomainAdmin
 {
@@ -77,7 +76,7 @@ namespace RenbeRix.DomainAdmin
 			{
 				// If the domain settings cannot be read, the catch-all button keeps whatever
 				// visibility the markup gave it rather than failing the page.
-				btnCatchAll.Visible = ((Users.UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain).CaRestrictionLevel != ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Disabled) ? true : false);
+				btnCatchAll.Visible = ((HelperClasses.Users.UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain).CaRestrictionLevel != ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Disabled) ? true : false);
 			}
 			catch { }
 
@@ -246,12 +245,12 @@ namespace RenbeRix.DomainAdmin
 
 					AdministrativeLog.Instance.Log(
 						String.Format("Alias '{0}' deleted on domain '{1}' by '{2}'", s, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress),
-						LogLevels.Medium);
+						LogLevels.Information);
 				}
 
 				// The autocomplete cache is invalidated once after all deletions so deleted
 				// aliases stop being suggested.
-				Users.UserCache.InvalidateAutoComplete(Global.CurrentUser);
+				HelperClasses.Users.UserCache.InvalidateAutoComplete(Global.CurrentUser);
 
 				GenerateGrid();
 			}

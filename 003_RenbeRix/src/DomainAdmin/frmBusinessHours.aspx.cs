@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using ZallaLio.Config;
 using RenbeRix.HelperClasses;
+using RenbeRix.HelperClasses.Users;
 using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses.Skinning;
 using RenbeRix.UserControls;

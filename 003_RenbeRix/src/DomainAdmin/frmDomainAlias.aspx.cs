@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using ZallaLio;
-using ZallaLio.Globalization;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
@@ -104,7 +103,7 @@ namespace RenbeRix.DomainAdmin
                     RemoteWrapper.AddDomainAlias(Global.CurrentUser, EditAliasName.Text, Global.CurrentUser.Domain, EditCheckMx.Checked);
                     AdministrativeLog.Instance.Log(
                         String.Format("Domain alias '{0}' added on domain '{1}' by '{2}'", EditAliasName.Text, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress),
-                        LogLevels.Medium);
+                        LogLevels.Information);
                 }
                 else
                 {

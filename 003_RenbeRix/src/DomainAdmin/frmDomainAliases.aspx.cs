@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using ZallaLio;
-using ZallaLio.Globalization;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
@@ -120,7 +119,7 @@ namespace RenbeRix.DomainAdmin
 
                 AdministrativeLog.Instance.Log(
                     String.Format("Domain alias '{0}' deleted on domain '{1}' by '{2}'", s, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress),
-                    LogLevels.Medium);
+                    LogLevels.Information);
             }
 
             // The grid is reloaded so the deleted aliases and the new count show.

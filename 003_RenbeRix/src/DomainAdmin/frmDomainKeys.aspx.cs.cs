@@ -8,7 +8,6 @@ using EvbeDex.Common;
 using EvbeDex.Web;
 using EvbeDex.MailSigning;
 using EvbeDex.Web.WebControls;
-using ZallaLio.Common.Url;
 
 ///<summary>
 ///RenbeRix Page
@@ -186,7 +185,7 @@ namespace RenbeRix.DomainAdmin
                 var dsd = HelperClasses.RemoteWrapper.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain);
 
                 if (!dsd.EnableMailSigning)
-                    Response.Redirect($"{WebPath.VirtualAppPath}Main/{HelperClasses.Users.UserInformation.UsersMailPage}");
+                    Response.Redirect($"{WebPath.VirtualAppPath}Main/{HelperClasses.UserInformation.UsersMailPage}");
 
                 InitializeKeySizes();
                 InitializeCanonicalization();

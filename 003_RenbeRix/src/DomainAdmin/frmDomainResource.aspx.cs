@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using ZallaLio;
-using ZallaLio.Globalization;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;

@@ -77,7 +77,7 @@ namespace RenbeRix.DomainAdmin
                         // A share names either one user or a group; only group shares need
                         // expanding to find whose share cache is stale.
                         if (shareUser.User != null)
-                            Users.UserCache.InvalidateGetUsersShareConntectors(shareUser.User);
+                            HelperClasses.Users.UserCache.InvalidateGetUsersShareConntectors(shareUser.User);
                         else
                         {
                             List<ZallaLio.RemoteInterface.DataClasses.UserData> users = new List<ZallaLio.RemoteInterface.DataClasses.UserData>();
@@ -99,7 +99,7 @@ namespace RenbeRix.DomainAdmin
                             }
 
                             foreach (ZallaLio.RemoteInterface.DataClasses.UserData user in users)
-                                Users.UserCache.InvalidateGetUsersShareConntectors(user);
+                                HelperClasses.Users.UserCache.InvalidateGetUsersShareConntectors(user);
                         }
                     }
 

@@ -127,7 +127,7 @@ namespace RenbeRix.DomainAdmin
             // changes take effect.
             RemoteWrapper.InvalidateDomainGAL(Global.CurrentUser, Global.CurrentUser.Domain);
             AdministrativeLog.Instance.Log(string.Format(@"Domain general settings changed on domain '{0}' by '{1}'",
-                                                         Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), LogLevels.Medium);
+                                                         Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), LogLevels.Information);
 
             ResultSuccess = GlobalStrings.SettingsSaved;
         }

@@ -6,14 +6,13 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using ZallaLio.Config;
-using ZallaLio.Config.Alias;
 
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Strings;
-using RenbeRix.HelperClasses.Strings.DomainAdmin;
+using static RenbeRix.HelperClasses.Strings;
+using static RenbeRix.HelperClasses.Strings.DomainAdmin;
 using CatchAllStrings = RenbeRix.HelperClasses.Strings.DomainAdmin.frmEmailAliasCatchAll;
 using ZallaLio.RemoteInterface.DataClasses;
 
@@ -71,16 +70,16 @@ namespace RenbeRix.DomainAdmin
 
             //Get Aliases for the domain.
             string[] allAliases = RemoteWrapper.ListAliases(Global.CurrentUser, Global.CurrentUser.domain);
-            Alias[] aliasArray = new Alias[allAliases.Length];
+            AliasData[] aliasArray = new AliasData[allAliases.Length];
             for (int i = 0; i < aliasArray.Length; i++)
             {
-                aliasArray[i] = new Alias(allAliases[i], new string[] { }, false);
+                aliasArray[i] = new AliasData(allAliases[i], new string[] { }, false);
             }
-            Array.Sort<Alias>(aliasArray);
+            Array.Sort<AliasData>(aliasArray);
 
             DomainSettingsData settingsData = RemoteWrapper.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);            
 
-            foreach (Alias aliasEntry in aliasArray)
+            foreach (AliasData aliasEntry in aliasArray)
             {
                 // Values are lower-cased so the stored catch-all can be matched case-insensitively
                 // below.

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Web.UI;
-using ZallaLio.Common.Util;
 using ZallaLio.Config;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common.Text;
@@ -14,7 +13,7 @@ using RenbeRix.HelperClasses;
 namespace RenbeRix.DomainAdmin
 {
     using RenbeRix.HelperClasses.Misc;
-    using RenbeRix.HelperClasses.Strings;
+    using static RenbeRix.HelperClasses.Strings;
     using RenbeRix.HelperClasses.Users;
     using System.Collections.Generic;
 
@@ -202,7 +201,7 @@ namespace RenbeRix.DomainAdmin
                             domain = ldapString;
                         }
                         authFlags.AuthenticatingWindowsDomain = domain;
-                        authFlags.AuthType = ZallaLio.Config.AuthenticationType.ActiveDirectory;
+                        authFlags.AuthType = ZallaLio.Config.AuthenticationType.MicrosoftActiveDirectory;
 
                         var newUser = new UserData(authFlags, user.DisplayAs, user.Username, Global.CurrentUser.AdUsername, Global.CurrentUser.Domain, string.Empty, defaultUserSettings.ServiceAccessMap);
                         var usms = new UserMailSettingsData { UserContactInfo = user };

@@ -382,7 +382,7 @@ namespace RenbeRix.DomainAdmin
 					}
 
 				}
-				catch (NameInUseException)
+				catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
 				{
 					ResultFailure = PageString(PAGE_ErrorAlreadyTaken);
 					return;

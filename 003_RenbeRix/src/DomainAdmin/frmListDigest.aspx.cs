@@ -194,10 +194,10 @@ namespace RenbeRix.DomainAdmin
 			lstTriggerTypes.Items.Add(new ListItem(PageString(PAGE_Trigger_Monthly), ((int)MailListDigestSendTriggerType.Monthly).ToString()));
 			lstTriggerTypes.Items.Add(new ListItem(PageString(PAGE_Trigger_Biweekly), ((int)MailListDigestSendTriggerType.Biweekly).ToString()));
 			lstTriggerTypes.Items.Add(new ListItem(PageString(PAGE_Trigger_Weekly), ((int)MailListDigestSendTriggerType.Weekly).ToString()));
-			lstTriggerTypes.Items.Add(new ListItem(PageString(PAGE_Trigger_Days), ((int)MailListDigestSendTriggerType.EveryXDays).ToString()));
+			lstTriggerTypes.Items.Add(new ListItem(PageString(PAGE_Trigger_Days), ((int)MailListDigestSendTriggerType.UserDefined).ToString()));
 			lstTriggerTypes.Items.Add(new ListItem(PageString(PAGE_Trigger_Daily), ((int)MailListDigestSendTriggerType.Daily).ToString()));
 			lstTriggerTypes.Items.Add(new ListItem(PageString(PAGE_Trigger_Manual), ((int)MailListDigestSendTriggerType.Manual).ToString()));
-			lstTriggerTypes.Items.Add(new ListItem(PageString(PAGE_Trigger_Size), ((int)MailListDigestSendTriggerType.SizeBased).ToString()));
+			lstTriggerTypes.Items.Add(new ListItem(PageString(PAGE_Trigger_Size), ((int)MailListDigestSendTriggerType.SizeExceeds).ToString()));
 			lstTriggerTypes.SelectedIndex = 0;
 		}
 
@@ -237,7 +237,7 @@ namespace RenbeRix.DomainAdmin
 				txtNextSendDate.Visible = false;
 				rowTriggerSize.Visible = false;
 			}
-			else if (lstTriggerTypes.SelectedItem.Value == ((int)MailListDigestSendTriggerType.EveryXDays).ToString())
+			else if (lstTriggerTypes.SelectedItem.Value == ((int)MailListDigestSendTriggerType.UserDefined).ToString())
 			{
 				// Days
 				txtNextSendDate.Visible = true;
@@ -245,7 +245,7 @@ namespace RenbeRix.DomainAdmin
 				lblTriggerUnits.Text = GlobalString(GLOBAL_Days);
 				rowTriggerSize.Visible = true;
 			}
-			else if (lstTriggerTypes.SelectedItem.Value == ((int)MailListDigestSendTriggerType.SizeBased).ToString())
+			else if (lstTriggerTypes.SelectedItem.Value == ((int)MailListDigestSendTriggerType.SizeExceeds).ToString())
 			{
 				// KB
 				txtTriggerSize.Visible = true;

@@ -150,7 +150,7 @@ namespace RenbeRix.DomainAdmin
             lstListReplyToAddress.Items.Add(HelperClasses.Strings.DomainAdmin.frmListSettings.DoNotSet, "DONOTSET");
             lstListReplyToAddress.Items.Add(HelperClasses.Strings.DomainAdmin.frmListSettings.ListAddress, "LISTADDRESS");
             lstListReplyToAddress.Items.Add(HelperClasses.Strings.DomainAdmin.frmListSettings.PosterAddress, "POSTERADDRESS");
-            lstListReplyToAddress.Items.AddRange(datas.Select(u => new ListItem(u.EmailAddress, u.EmailAddress)));
+            lstListReplyToAddress.Items.AddRange(datas.Select(u => new ListItem(u.EmailAddress, u.EmailAddress)).ToArray());
         }
 
         private void FillListFromAddressDropdown(IEnumerable<UserData> datas)
@@ -159,7 +159,7 @@ namespace RenbeRix.DomainAdmin
 
             lstListFromAddress.Items.Add(HelperClasses.Strings.DomainAdmin.frmListSettings.ListAddress, "LISTADDRESS");
             lstListFromAddress.Items.Add(HelperClasses.Strings.DomainAdmin.frmListSettings.PosterAddress, "POSTERADDRESS");
-            lstListFromAddress.Items.AddRange(datas.Select(u => new ListItem(u.EmailAddress, u.EmailAddress)));
+            lstListFromAddress.Items.AddRange(datas.Select(u => new ListItem(u.EmailAddress, u.EmailAddress)).ToArray());
         }
 
         private void FillListToAddressDropdown(IEnumerable<UserData> datas)
@@ -208,12 +208,12 @@ namespace RenbeRix.DomainAdmin
 
             // Item values are the enum's numbers stored as strings, so the comparison is made
             // against the number's text.
-            if (lstDigestTriggerTypes.SelectedItem.Value == ((int)MailingListDigestSendTriggerType.Days).ToString())
+            if (lstDigestTriggerTypes.SelectedItem.Value == ((int)MailingListDigestSendTriggerType.UserDefined).ToString())
             {
                 txtDigestTriggerSize.Visible = true;
                 txtDigestTriggerSize.RightLabelResourceID = "@Days";
             }
-            else if (lstDigestTriggerTypes.SelectedItem.Value == ((int)MailingListDigestSendTriggerType.Size).ToString())
+            else if (lstDigestTriggerTypes.SelectedItem.Value == ((int)MailingListDigestSendTriggerType.SizeExceeds).ToString())
             {
                 txtDigestTriggerSize.Visible = true;
                 txtDigestTriggerSize.RightLabelResourceID = "@KB";
@@ -252,7 +252,7 @@ namespace RenbeRix.DomainAdmin
 
         private string TrimIfNeccesary(string oldString)
         {
-            var text = HtmlConverter.HtmlToPlainText(oldString, false);
+            var text = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(oldString);
 
             // The preview keeps at most 100 characters of plain text. For example, a 250-character
             // message shows its first 100 characters plus "...", which makes 103.
@@ -409,9 +409,9 @@ namespace RenbeRix.DomainAdmin
 				{
                     HelperClasses.RemoteWrapper.SetMailListMainSettings(Global.CurrentUser, listAddress, currentSettings);
                     HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("Mailing list '{0}' changed on domain '{1}' by '{2}'",
-                        listAddress, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), EvbeDex.Common.Logging.LogLevels.Medium);
+                        listAddress, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), EvbeDex.Common.Logging.LogLevels.Information);
 				}
-				catch (NameInUseException)
+				catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
 				{
 					ResultFailure = HelperClasses.Strings.DomainAdmin.frmListSettings.ErrorAlreadyTakenEdit;
 					return;
@@ -434,14 +434,14 @@ namespace RenbeRix.DomainAdmin
                     // A new list address exists now, so the cached autocomplete entries are stale.
                     HelperClasses.Users.UserCache.InvalidateAutoComplete(Global.CurrentUser);
 					HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("Mailing list '{0}' added on domain '{1}' by '{2}'",
-						newMailingList.ListAddress, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), EvbeDex.Common.Logging.LogLevels.High);
+						newMailingList.ListAddress, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), EvbeDex.Common.Logging.LogLevels.Warning);
 				}
-				catch (NameInUseException)
+				catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
 				{
 					ResultFailure = HelperClasses.Strings.DomainAdmin.frmListSettings.ErrorAlreadyTaken;
 					return;
 				}
-				catch (NameReservedException)
+				catch (EvbeDex.ZallaLio.MailStore.NameReservedException)
 				{
 					ResultFailure = HelperClasses.GlobalStrings.UsernameReserved;
 					return;
@@ -467,7 +467,7 @@ namespace RenbeRix.DomainAdmin
 			}
 		}
 
-        private void menuListSettings_Clicked(object sender, MenuClickedEventArgs args)
+        private void menuListSettings_Clicked(object sender, EvbeDex.Web.WebControls.MenuClickedEventArgs args)
 		{
 			// An empty name means there is no saved list yet, so the subscriber and poster pages
 			// have no list to open.
@@ -501,8 +501,8 @@ namespace RenbeRix.DomainAdmin
             DigestSettingsTab.Enabled = chkEnableDigestMode.Checked;
             // Visibility follows the stored trigger type and not the current dropdown choice;
             // changes to the dropdown are handled by its own event.
-            txtDigestTriggerSize.Visible = _theList.DigestSendTriggerType == MailingListDigestSendTriggerType.Size
-										 || _theList.DigestSendTriggerType == MailingListDigestSendTriggerType.Days;
+            txtDigestTriggerSize.Visible = _theList.DigestSendTriggerType == MailingListDigestSendTriggerType.SizeExceeds
+										 || _theList.DigestSendTriggerType == MailingListDigestSendTriggerType.UserDefined;
         }
 
 		private void SetVisibility()

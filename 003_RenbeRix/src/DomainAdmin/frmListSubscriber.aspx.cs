@@ -339,7 +339,7 @@ namespace RenbeRix.DomainAdmin
 							switch (_listtype)
 							{
 								case "subscribers":
-									RemoteWrapper.SaveMailListSubscriberWithDetails(Global.CurrentUser, _theSubscriber, ListSubscriberType.Normal);
+									RemoteWrapper.SaveMailListSubscriberWithDetails(Global.CurrentUser, _theSubscriber, ListSubscriberType.Subscriber);
 									break;
 								case "digestsubscribers":
 									RemoteWrapper.SaveMailListSubscriberWithDetails(Global.CurrentUser, _theSubscriber, ListSubscriberType.Digest);
@@ -349,7 +349,7 @@ namespace RenbeRix.DomainAdmin
 						else
 							RemoteWrapper.SaveMailListSubscriberWithDetails(Global.CurrentUser, _theSubscriber);
 					}
-					catch (ZallaLio.Config.Exceptions.NameInUseException)
+					catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
 					{
 						// A failure sets the message but the loop goes on, so a later failure
 						// replaces an earlier one and the popup still closes.
@@ -376,7 +376,7 @@ namespace RenbeRix.DomainAdmin
 						switch(_listtype)
 						{
 							case "subscribers":
-								RemoteWrapper.SaveMailListSubscriberWithDetails(Global.CurrentUser, _theSubscriber, ListSubscriberType.Normal);
+								RemoteWrapper.SaveMailListSubscriberWithDetails(Global.CurrentUser, _theSubscriber, ListSubscriberType.Subscriber);
 								break;
 							case "digestsubscribers":
 								RemoteWrapper.SaveMailListSubscriberWithDetails(Global.CurrentUser, _theSubscriber, ListSubscriberType.Digest);
@@ -386,7 +386,7 @@ namespace RenbeRix.DomainAdmin
 					else
 						RemoteWrapper.SaveMailListSubscriberWithDetails(Global.CurrentUser, _theSubscriber);
 				}
-				catch (ZallaLio.Config.Exceptions.NameInUseException)
+				catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
 				{
 					ResultFailure = GlobalStrings.EmailAddressInUse;
 				}

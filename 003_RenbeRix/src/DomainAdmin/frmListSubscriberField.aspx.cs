@@ -6,7 +6,7 @@ using ZallaLio.Config.MailingLists;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Strings.DomainAdmin;
+using static RenbeRix.HelperClasses.Strings.DomainAdmin;
 
 namespace RenbeRix.DomainAdmin
 {
@@ -61,7 +61,7 @@ namespace RenbeRix.DomainAdmin
                 _theFieldDefinition.DefaultValue = DefaultValueSetting.Text;
                 RemoteWrapper.SaveMailListSubscriberFieldDefinition(Global.CurrentUser, _theFieldDefinition);
             }
-            catch (NameInUseException)
+            catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
             {
                 // A name clash gets its own message; any other failure falls back to the generic
                 // save error below.

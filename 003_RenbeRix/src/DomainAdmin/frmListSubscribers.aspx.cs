@@ -9,7 +9,7 @@ using EvbeDex.Common.IO.Csv;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Strings.DomainAdmin;
+using static RenbeRix.HelperClasses.Strings.DomainAdmin;
 using RenbeRix.Services;
 using RenbeRix.UserControls;
 using ZallaLio.Config.MailingLists;

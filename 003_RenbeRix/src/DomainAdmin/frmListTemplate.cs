@@ -17,7 +17,7 @@ namespace RenbeRix.DomainAdmin
         protected SettingsContainer MessagesSettings;
         protected TextSetting NameSetting;
         protected TextSetting SubjectSetting;
-        protected RadEditorEx MessageEditor;
+        protected RenbeRix.UserControls.RadEditorEx MessageEditor;
 
         private int templateId;
         private ZallaLio.Config.MailingLists.MessageTemplate theTemplate;

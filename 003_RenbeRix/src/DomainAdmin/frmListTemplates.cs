@@ -76,7 +76,7 @@ namespace RenbeRix.DomainAdmin
 
         private string TrimIfNeccesary(string oldString)
         {
-            var plainText = HtmlConverter.HtmlToPlainText(oldString);
+            var plainText = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(oldString);
             if (plainText.Length > 100)
                 return plainText.Substring(0, 100) + "...";
             return plainText;

@@ -6,8 +6,6 @@ using System.Web.UI;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.UserControls;
 using ZallaLio.Config.MailingLists;
-using ZallaLio.Web;
-using ZallaLio.Web.Controls;
 using EvbeDex.Common;
 using EvbeDex.Common.IO;
 using EvbeDex.Common.IO.Csv;
@@ -46,7 +44,7 @@ namespace RenbeRix.DomainAdmin
         {
             Title = HelperClasses.GlobalStrings.UploadList;
             FileUploader.MaxFileSizeInBytes = (int)(5 * 1024 * 1024);
-            FileUploader.MaxFileSizeLabelUnit = 2;
+            FileUploader.MaxFileSizeLabelUnit = EvbeDex.Common.SmartBytesDisplay.ByteUnit.MBytes;
         }
 
         private void UploadButtonOnClick(object sender, EventArgs args)

@@ -4,8 +4,6 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.UserControls;
 using ZallaLio.Config.MailingLists;
-using ZallaLio.Web;
-using ZallaLio.Web.Controls;
 using EvbeDex.Common;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;

@@ -11,8 +11,8 @@ using EvbeDex.HyperControls;
 using EvbeDex.Web;
 using EvbeDex.Web.WebControls;
 using EvbeDex.Common.Text;
-using System.Linq.Dynamic;
-using RenbeRix.HelperClasses.Strings.DomainAdmin;
+using System.Linq.Dynamic.Core;
+using static RenbeRix.HelperClasses.Strings.DomainAdmin;
 
 namespace RenbeRix.DomainAdmin
 {
@@ -199,7 +199,7 @@ namespace RenbeRix.DomainAdmin
                 // administrative log.
                 var ml = RemoteWrapper.GetMailListById(Global.CurrentUser, id);
                 RemoteWrapper.DeleteMailList(Global.CurrentUser, id);
-                AdministrativeLog.Instance.Log("Mailing list '" + ml.ListAddress + "' deleted on domain '" + Global.CurrentUser.Domain + "' by '" + Global.CurrentUser.EmailAddress + "'", EvbeDex.Common.Logging.LogLevels.Administrative);
+                AdministrativeLog.Instance.Log("Mailing list '" + ml.ListAddress + "' deleted on domain '" + Global.CurrentUser.Domain + "' by '" + Global.CurrentUser.EmailAddress + "'", EvbeDex.Common.Logging.LogLevels.Information);
                 // Auto-complete suggestions are cleared so the deleted list's address is no longer
                 // offered.
                 UserCache.InvalidateAutoComplete(Global.CurrentUser);

@@ -2,6 +2,7 @@ using System;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using RenbeRix.HelperClasses.Misc;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
 using RenbeRix.UserControls;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.HyperControls;

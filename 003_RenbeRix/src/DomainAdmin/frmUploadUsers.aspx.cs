@@ -42,7 +42,7 @@ namespace RenbeRix.DomainAdmin
             Title = GlobalStrings.ImportItems;
             // 5242880 bytes is 5 MB (5 × 1024 × 1024).
             Uploader.MaxFileSizeInBytes = 5242880;
-            Uploader.MaxFileSizeLabelUnit = 2;
+            Uploader.MaxFileSizeLabelUnit = EvbeDex.Common.SmartBytesDisplay.ByteUnit.MBytes;
         }
 
         #endregion
@@ -68,12 +68,12 @@ namespace RenbeRix.DomainAdmin
                 case ".zip":
                     try
                     {
-                        Unzipper uz = new Unzipper();
+                        HelperClasses.Files.Unzipper uz = new HelperClasses.Files.Unzipper();
                         // The upload stream is closed once the archive has been read into memory.
                         uz.Unzip(Uploader.Stream, true);
                         Uploader.CloseStream();
                         var files = new List<string>();
-                        foreach (UnzippedFile f in uz.Files)
+                        foreach (HelperClasses.Files.UnzippedFile f in uz.Files)
                         {
                             // Entries without a .csv extension are skipped; an archive with no CSV
                             // entries is treated as an upload failure.

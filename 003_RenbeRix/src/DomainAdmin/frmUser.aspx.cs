@@ -2,6 +2,7 @@ using System;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using RenbeRix.HelperClasses.Misc;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
 using RenbeRix.UserControls;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.HyperControls;
@@ -114,7 +115,7 @@ namespace RenbeRix.DomainAdmin
 					UserData uData = DATA.GetUser(Global.CurrentUser, string.Format("{0}@{1}", username, domain));
 					// Only system administrators looking at locally authenticated users can
 					// qualify; the global setting below must also allow it.
-					bool initAsVisible = Global.CurrentAdmin != null && uData.SecurityFlags.AuthType == AuthenticationType.Localhost;
+					bool initAsVisible = Global.CurrentAdmin != null && uData.SecurityFlags.AuthType == AuthenticationType.ZallaLio;
 					// The password button is only shown to system administrators, for locally authenticated users,
 					// when viewing of passwords is allowed.
 					if(initAsVisible && DATA.GetGlobalMailSettings(Global.CurrentUser).SysAdminSettings.allowViewingOfPasswords)
@@ -172,7 +173,7 @@ namespace RenbeRix.DomainAdmin
 			var domainSettings = DATA.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain);
 
 			// still need to verify stuff for windows users or users with smtp ad accounts
-			if(UserData.SecurityFlags.AuthType != AuthenticationType.Localhost)
+			if(UserData.SecurityFlags.AuthType != AuthenticationType.ZallaLio)
 			{
 				if(!domainSettings.ActiveDirectoryIntegration)
 					return; // nothing else to do, our current users only use AD integration for auth
@@ -261,15 +262,15 @@ namespace RenbeRix.DomainAdmin
 
 					UpdateUserGroups(user, settings);
 
-					AdministrativeLog.Instance.Log(string.Format("New user '{0}' added on domain '{1}' by '{2}'", user.EmailAddress, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), LogLevels.Medium);
+					AdministrativeLog.Instance.Log(string.Format("New user '{0}' added on domain '{1}' by '{2}'", user.EmailAddress, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), LogLevels.Information);
 				}
-				catch(NameInUseException ex)
+				catch (EvbeDex.ZallaLio.MailStore.NameInUseException ex)
 				{
 					Utility.LogError(ex, "Could not create user.");
 					ResultFailure = Strings.DomainAdmin.frmUser.ErrorUserNotCreated + ": " + Strings.DomainAdmin.frmUser.UsernameExists;
 					return false;
 				}
-				catch(NameReservedException ex)
+				catch (EvbeDex.ZallaLio.MailStore.NameReservedException ex)
 				{
 					Utility.LogError(ex, "Could not create user.");
 					ResultFailure = Strings.DomainAdmin.frmUser.ErrorUserNotCreated + ": " + GlobalStrings.UsernameReserved;
@@ -303,7 +304,7 @@ namespace RenbeRix.DomainAdmin
 					// Password is non-null only when a new one was entered, so the change is
 					// logged before saving.
 					if(user.Password != null)
-						AdministrativeLog.Instance.Log(string.Format("Password was changed for user'{0}' by '{1}'", user.EmailAddress, Global.CurrentUser.EmailAddress), LogLevels.Medium);
+						AdministrativeLog.Instance.Log(string.Format("Password was changed for user'{0}' by '{1}'", user.EmailAddress, Global.CurrentUser.EmailAddress), LogLevels.Information);
 
 					DATA.UpdateUser(Global.CurrentUser, user.EmailAddress, user);
 					DATA.SetMailboxForwardList(Global.CurrentUser, user.EmailAddress, fwdList);
@@ -313,7 +314,7 @@ namespace RenbeRix.DomainAdmin
 
 					UpdateUserGroups(user, settings);
 
-					AdministrativeLog.Instance.Log(string.Format("User '{0}' settings changed on domain '{1}' by '{2}'", user.EmailAddress, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), LogLevels.Medium);
+					AdministrativeLog.Instance.Log(string.Format("User '{0}' settings changed on domain '{1}' by '{2}'", user.EmailAddress, Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), LogLevels.Information);
 				}
 				catch(ForwardNotAllowedException ex)
 				{

@@ -11,8 +11,9 @@ using EvbeDex.Common;
 using EvbeDex.Web.Controls;
 
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Strings;
-using RenbeRix.HelperClasses.Strings.DomainAdmin;
+using RenbeRix.HelperClasses.Users;
+using static RenbeRix.HelperClasses.Strings;
+using static RenbeRix.HelperClasses.Strings.DomainAdmin;
 using AliasStrings = RenbeRix.HelperClasses.Strings.DomainAdmin.frmUserAlias;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config.Exceptions;
@@ -202,12 +203,12 @@ namespace RenbeRix.DomainAdmin
 				ResultFailure = AliasStrings.ErrorForwardNotAllowed;
 				return;
 			}
-			catch (NameInUseException)
+			catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
 			{
 				ResultFailure = AliasStrings.ErrorAlreadyTaken;
 				return;
 			}
-			catch (NameReservedException)
+			catch (EvbeDex.ZallaLio.MailStore.NameReservedException)
 			{
 				ResultFailure = GlobalStrings.UsernameReserved;
 				return;

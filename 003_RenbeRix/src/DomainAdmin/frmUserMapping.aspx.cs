@@ -3,7 +3,6 @@ using System.Linq;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using ZallaLio.Config.Contacts;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.HyperControls;
 using EvbeDex.MasterPages.V5;
@@ -266,22 +265,22 @@ namespace RenbeRix.DomainAdmin
                         settings.UserContactInfo.BirthDate = f.Value;
                         break;
                     case "homephone":
-                        settings.UserContactInfo.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Home, f.Value));
+                        settings.UserContactInfo.SetPhoneNumber(PhoneNumberType.Home, f.Value);
                         break;
                     case "workphone":
-                        settings.UserContactInfo.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Work, f.Value));
+                        settings.UserContactInfo.SetPhoneNumber(PhoneNumberType.Business, f.Value);
                         break;
                     case "mobilephone":
-                        settings.UserContactInfo.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Mobile, f.Value));
+                        settings.UserContactInfo.SetPhoneNumber(PhoneNumberType.Mobile, f.Value);
                         break;
                     case "pager":
-                        settings.UserContactInfo.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Pager, f.Value));
+                        settings.UserContactInfo.SetPhoneNumber(PhoneNumberType.Pager, f.Value);
                         break;
                     case "homefax":
-                        settings.UserContactInfo.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.HomeFax, f.Value));
+                        settings.UserContactInfo.SetPhoneNumber(PhoneNumberType.HomeFax, f.Value);
                         break;
                     case "workfax":
-                        settings.UserContactInfo.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.WorkFax, f.Value));
+                        settings.UserContactInfo.SetPhoneNumber(PhoneNumberType.BusinessFax, f.Value);
                         break;
                     case "homeaddress":
                         settings.UserContactInfo.HomeStreet = f.Value;

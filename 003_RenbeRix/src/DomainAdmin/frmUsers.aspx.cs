@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -20,6 +20,7 @@ using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.Services;
 using RenbeRix.UserControls;
+using MenuItem = EvbeDex.Web.WebControls.MenuItem;
 
 namespace RenbeRix.DomainAdmin
 {
@@ -129,7 +130,7 @@ namespace RenbeRix.DomainAdmin
 			{
 				get
 				{
-					if(UserObj.SecurityFlags.AuthType == AuthenticationType.ADS)
+					if(UserObj.SecurityFlags.AuthType == AuthenticationType.MicrosoftActiveDirectory)
 						return GlobalStrings.ActiveDirectory;
 
 					return GlobalStrings.ProductName_Short;

@@ -24,6 +24,14 @@ namespace RenbeRix.HelperClasses
         /// Whether to allow the password check and user check on page load, validating the password does not expire and the user exists
         /// </summary>
         public bool AllowEveryone;
+
+        /// <summary>
+        /// The page's path and query string, as requested (the return path pages hand on).
+        /// </summary>
+        public string PagePathAndQuery
+        {
+            get { return Request.Url.AbsolutePath + Request.Url.Query; }
+        }
         protected override void OnPreInit(EventArgs e)
         {
             if (Global.CurrentUser != null && Global.CurrentUser.SecurityFlags.IsSystemAdmin == false)
@@ -173,6 +181,26 @@ namespace RenbeRix.HelperClasses
             set
             {
                 ViewState["_hTSB"] = value;
+            }
+        }
+
+        /// <summary>
+        /// Whether the page shows its search row (a grid page with a search in force); kept in the
+        /// view state like ShowGridFooter.
+        /// </summary>
+        public bool ShowSearchRow
+        {
+            get
+            {
+                object obj = ViewState["_sSR"];
+                if (obj == null)
+                    return false;
+
+                return (bool)obj;
+            }
+            set
+            {
+                ViewState["_sSR"] = value;
             }
         }
 

@@ -12,12 +12,9 @@ using EvbeDex.Standards;
 
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Collaboration;
-using EvbeDex.ZallaLio.Remoting.FileSize;
 using ZallaLio.RemoteInterface.Sharing;
 
 using RenbeRix.HelperClasses.Sharing;
-using RenbeRix.HelperClasses.Bridge;
 using System.Runtime.Remoting.Messaging;
 
 using System.Net.Mail;

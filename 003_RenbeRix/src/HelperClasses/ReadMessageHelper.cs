@@ -14,6 +14,7 @@ using EvbeDex.Web;
 using System.IO;
 using System.Web.Script.Serialization;
 using EvbeDex.ZallaLio;
+using RenbeRix.HelperClasses.Users;
 using WebHelper = RenbeRix.HelperClasses.Sharing.WebHelper;
 
 namespace RenbeRix.HelperClasses
@@ -69,7 +70,7 @@ namespace RenbeRix.HelperClasses
                 if (part.fileName.EqualsInvariant("winmail.dat"))
                 {
                     MessagePartData winMailPart = RemoteWrapper.GetMessagePart(Global.CurrentUser, WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.domain, currentFolder, msg.uid, part.partID);
-                    byte[] tnefData = winMailPart.GetBytes(false);
+                    byte[] tnefData = winMailPart.GetBytes();
                     EvbeDex.Common.TNEF.TnefFile tnef = EvbeDex.Common.TNEF.TnefFile.ParseFromWinmailData(tnefData);
 
                     foreach (EvbeDex.Common.TNEF.TnefAttachment attachment in tnef.Attachments)
@@ -195,7 +196,7 @@ namespace RenbeRix.HelperClasses
                 if (part.fileName.EqualsInvariant("winmail.dat"))
                 {
                     MessagePartData winMailPart = GetAttachedMessagePart(part.partID, attachedMessageFilename);
-                    byte[] tnefData = winMailPart.GetBytes(false);
+                    byte[] tnefData = winMailPart.GetBytes();
                     EvbeDex.Common.TNEF.TnefFile tnef = EvbeDex.Common.TNEF.TnefFile.ParseFromWinmailData(tnefData);
                     foreach (EvbeDex.Common.TNEF.TnefAttachment attachment in tnef.Attachments)
                     {
@@ -263,7 +264,7 @@ namespace RenbeRix.HelperClasses
                 if (part.fileName.EqualsInvariant("winmail.dat"))
                 {
                     MessagePartData winMailPart = RemoteWrapper.GetMessageArchiveMessagePart(Global.CurrentUser, searchGuid, messageIndex, part.partID);
-                    byte[] tnefData = winMailPart.GetBytes(false);
+                    byte[] tnefData = winMailPart.GetBytes();
                     EvbeDex.Common.TNEF.TnefFile tnef = EvbeDex.Common.TNEF.TnefFile.ParseFromWinmailData(tnefData);
 
                     foreach (EvbeDex.Common.TNEF.TnefAttachment attachment in tnef.Attachments)
@@ -332,7 +333,7 @@ namespace RenbeRix.HelperClasses
                     try
                     {
                         MessagePartData winMailPart = RemoteWrapper.GetMessagePart(Global.CurrentUser, WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.domain, currentFolder, msg.uid, part.partID);
-                        byte[] tnefData = winMailPart.GetBytes(false);
+                        byte[] tnefData = winMailPart.GetBytes();
                         EvbeDex.Common.TNEF.TnefFile tnef = EvbeDex.Common.TNEF.TnefFile.ParseFromWinmailData(tnefData);
 
                         foreach (EvbeDex.Common.TNEF.TnefAttachment attachment in tnef.Attachments)
@@ -449,7 +450,7 @@ namespace RenbeRix.HelperClasses
             if (string.IsNullOrEmpty(email))
                 return "";
 
-            RenbeRix.HelperClasses.Contacts.AddressBook ab = RenbeRix.HelperClasses.Contacts.AddressBook.LoadUserAB(Global.CurrentUser.EmailAddress);
+            RenbeRix.HelperClasses.Contacts.AddressBook ab = RenbeRix.HelperClasses.Contacts.AddressBook.LoadUserAddressBook(Global.CurrentUser.EmailAddress);
             string uid = ab.GetUIDFromEmail(email);
             string url;
             string addButtonTxt;

@@ -555,7 +555,7 @@ namespace RenbeRix.HelperClasses
 
 		#endregion
 		#region Advanced Search
-		public static AdvancedSearchResult DoAdvancedSearch(UserData usr, string domain, string username, AdvancedSearch advancedSearch)
+		public static AdvancedSearchResult DoAdvancedSearch(UserData usr, string domain, string username, global::ZallaLio.Config.Searching.AdvancedSearch advancedSearch)
 		{
 			return SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.DoAdvancedSearch(sessionStr, domain, username, advancedSearch));
 		}

@@ -362,6 +362,18 @@ namespace RenbeRix.HelperClasses.Users
         }
 
         /// <summary>
+        /// Deletes the user's named calendar on the server and drops the user's cached calendar
+        /// items, so the next read fetches them anew.
+        /// </summary>
+        public static bool RemoveUsersCalendar(UserData USER, string domainName, string userName, string calendarName)
+        {
+            bool removed = RemoteWrapper.RemoveUsersCalendar(USER, domainName, userName, calendarName);
+            string key = domainName + userName + "--UserCalendar--" + GetUsersMailSettings(USER, userName + "@" + domainName).timeZoneIndex;
+            RemoveCachedItem(key.ToLowerInvariant());
+            return removed;
+        }
+
+        /// <summary>
         /// Updates the Users Calendar items cache
         /// </summary>
         /// <param name="USER">User data for the logged in user</param>

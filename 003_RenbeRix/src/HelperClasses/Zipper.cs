@@ -6,6 +6,7 @@ using EvbeDex.Compression.Zip;
 using System;
 using EvbeDex.Common;
 using System.Collections;
+using RenbeRix.HelperClasses.Users;
 
 namespace RenbeRix.HelperClasses
 {

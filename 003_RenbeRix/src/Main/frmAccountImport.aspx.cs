@@ -20,6 +20,7 @@ using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Strings;
 using RenbeRix.HelperClasses.Strings.Main;
 using RenbeRix.HelperClasses.Users;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
 
 #endregion
 

@@ -100,7 +100,7 @@ namespace RenbeRix.Main
                 {
                     // Falls back to the device name when no friendly name has been set.
                     txtName.Text = string.IsNullOrEmpty(Device.FriendlyName) ? Device.Name : Device.FriendlyName;
-                    txtLastSyncDate.Text = Users.UserInformation.ConvertUtcToLocal(Device.LastSyncTimeUtc).ToString();
+                    txtLastSyncDate.Text = UserInformation.ConvertUtcToLocal(Device.LastSyncTimeUtc).ToString();
                     txtDeviceID.Text = Device.DeviceId;
                     txtUserAgent.Text = Device.UserAgent;
                 }

@@ -5,7 +5,8 @@ using System.Text;
 using System.Threading;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ZallaLio.Config.RSS;
+using RSSFeed = ZallaLio.RemoteInterface.DataClasses.RSSData;
+using RSSFeedItem = ZallaLio.RemoteInterface.DataClasses.RSSFeedData;
 using EvbeDex.Common.Text;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses;
@@ -165,7 +166,7 @@ namespace RenbeRix.Main
 			RSSFeedItem newItem;
 			RSSFeed mainaddr = RemoteWrapper.GetMainRSSFeeds();
 			//Does it already exist?-START
-			if (mainaddr.Feeds.Any(itr => (itr.Data ?? "").EqualsInvariant(NewFeedURL.Text)))
+			if (mainaddr.Feeds.Cast<RSSFeedItem>().Any(itr => (itr.Data ?? "").EqualsInvariant(NewFeedURL.Text)))
 			{
 				UpdateMainFeeds(UID, 1);
 				newItem =CreateFeed(NewFeedName.Text, NewFeedURL.Text, UID);

@@ -284,7 +284,7 @@ namespace RenbeRix.Main
                     string id = Guid.NewGuid().ToString("n");
                     CalendarData calendarData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, id);
                     calendarData.UniqueID = id;
-                    calendarData.Save(null);
+                    RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, id, calendarData);
 
                     UserMailSettingsData userMailSettings = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
                     CalendarTaskViewSettings view = new CalendarTaskViewSettings()

@@ -6,6 +6,8 @@ using RenbeRix.HelperClasses.Misc;
 using System;
 using System.Text;
 using System.Web;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
+using BrowserDownload = RenbeRix.HelperClasses.Files.BrowserDownload;
 
 namespace RenbeRix.Main
 {

@@ -11,6 +11,7 @@ using EvbeDex.HyperControls;
 using EvbeDex.Web;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
+using ZallaLio.Config.Calendaring;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.HelperClasses.Weather;
 using ZallaLio.RemoteInterface;
@@ -73,14 +74,14 @@ namespace RenbeRix.Main
 				// The list is cached per request in _resources. Setting updateSharedCalendars
 				// forces one fresh fetch after a disconnect, so the grid rebuilt later in the same
 				// postback no longer shows the removed share.
-				if (!_resources.ContainsKey(SharingItem.WindowsCalendar) || updateSharedCalendars)
+				if (!_resources.ContainsKey(SharingItem.Calendar) || updateSharedCalendars)
 				{
-					_resources[SharingItem.WindowsCalendar] =
-						RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.WindowsCalendar).ToArray();
+					_resources[SharingItem.Calendar] =
+						RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.Calendar).ToArray();
 					updateSharedCalendars = false;
 				}
 
-				return _resources[SharingItem.WindowsCalendar];
+				return _resources[SharingItem.Calendar];
 			}
 		}
 
@@ -88,14 +89,14 @@ namespace RenbeRix.Main
 		{
 			get
 			{
-				if (!_resources.ContainsKey(SharingItem.WindowsTaskList) || updateSharedTasks)
+				if (!_resources.ContainsKey(SharingItem.Tasks) || updateSharedTasks)
 				{
-					_resources[SharingItem.WindowsTaskList] =
-						RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.WindowsTaskList).ToArray();
+					_resources[SharingItem.Tasks] =
+						RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.Tasks).ToArray();
 					updateSharedTasks = false;
 				}
 
-				return _resources[SharingItem.WindowsTaskList];
+				return _resources[SharingItem.Tasks];
 			}
 		}
 
@@ -103,18 +104,18 @@ namespace RenbeRix.Main
 		{
 			get
 			{
-				if (!_resources.ContainsKey(SharingItem.WindowsMeetingRoom) || updateSharedRooms)
+				if (!_resources.ContainsKey(SharingItem.Room) || updateSharedRooms)
 				{
 					// The flag is cleared before the fetch here, unlike the calendar and task
 					// getters. If the fetch throws, the flag is already false, but nothing has
 					// been cached either, so the next read still fetches.
 					updateSharedRooms = false;
-					_resources[SharingItem.WindowsMeetingRoom] = RemoteWrapper.GetRoomsAvailableToUser(Global.CurrentUser, Global.CurrentUser.Domain).ToArray();
+					_resources[SharingItem.Room] = RemoteWrapper.GetRoomsAvailableToUser(Global.CurrentUser, Global.CurrentUser.Domain).ToArray();
 
 					UserMailSettingsData settings = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
 					// Rooms get their colour from the user's own view settings, matched by UID.
 					// Rooms with no matching entry keep whatever colour came back with the room.
-					foreach (ShareConnectorData share in _resources[SharingItem.WindowsMeetingRoom])
+					foreach (ShareConnectorData share in _resources[SharingItem.Room])
 					{
 						CalendarTaskViewSettings setting = settings.CalendarSettings.ViewSettings.FirstOrDefault(p => p.UID == share.ItemID);
 						if (setting != null)
@@ -122,7 +123,7 @@ namespace RenbeRix.Main
 					}
 				}
 
-				return _resources[SharingItem.WindowsMeetingRoom];
+				return _resources[SharingItem.Room];
 			}
 		}
 
@@ -204,7 +205,7 @@ namespace RenbeRix.Main
 				{
 					if (type == CalendarViewTypes.Calendar)
 					{
-						ShareConnectorData setting = shareConnectors.FirstOrDefault(p => p.IsDomainResource && p.ShareType == SharingItem.WindowsCalendar && p.ItemID == id);
+						ShareConnectorData setting = shareConnectors.FirstOrDefault(p => p.IsDomainResource && p.ShareType == SharingItem.Calendar && p.ItemID == id);
 						if (setting != null)
 						{
 							// The default moves back to the primary here as well. Only this path
@@ -233,9 +234,9 @@ namespace RenbeRix.Main
 					if (share != null)
 					{
 						RemoteWrapper.DisconnectFromShare(Global.CurrentUser, share.OwnerUsername, share.ShareType, share.ItemID);
-						if (share.ShareType == SharingItem.WindowsCalendar)
+						if (share.ShareType == SharingItem.Calendar)
 							updateSharedCalendars = true;
-						if (share.ShareType == SharingItem.WindowsTaskList)
+						if (share.ShareType == SharingItem.Tasks)
 							updateSharedTasks = true;
 					}
 				}
@@ -348,7 +349,7 @@ namespace RenbeRix.Main
 					RemoteWrapper.ConnectToShare(Global.CurrentUser, matchDefault);
 			}
 
-			foreach (CalendarTaskViewSettings setting in settings.CalendarSettings.ViewSettings.Where(p => p.Type == ShareType.Task))
+			foreach (CalendarTaskViewSettings setting in settings.CalendarSettings.ViewSettings.Where(p => p.Type == ShareType.Tasks))
 				lstData.Add(new CalendarInfo(CalendarViewTypes.Task, setting.FriendlyName, setting.CalendarViewColor, ShareAccess.Owner, setting.UID, Global.CurrentUser.UserName));
 
 			if (LicensingHelper.Details.HasEnterpriseFunctionality)
@@ -519,7 +520,7 @@ namespace RenbeRix.Main
 					{
 						case ShareAccess.None:
 							return GlobalStrings.Sharing_None;
-						case ShareAccess.FreeBusyRead:
+						case ShareAccess.Availability:
 							return GlobalStrings.Sharing_Availability;
 						case ShareAccess.Read:
 							return GlobalStrings.Sharing_Read;

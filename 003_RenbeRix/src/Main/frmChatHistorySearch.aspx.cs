@@ -1,7 +1,7 @@
 using ZallaLio.Config.ChatHistory;
 using EvbeDex.Common.TimeZone;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Strings.Main;
+using static RenbeRix.HelperClasses.Strings.Main;
 using RenbeRix.HelperClasses.Users;
 using System;
 using System.Web;

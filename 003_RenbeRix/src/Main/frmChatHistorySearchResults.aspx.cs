@@ -198,7 +198,7 @@ namespace RenbeRix.Main
 		{
 			SearchMetaData meta = GetSearchMetaData(sessionKey);
 
-			hyperGrid1.Columns = new List<HGDataColumn>(new[] 
+			hyperGrid1.Columns = new List<HGDataColumn>(new HGDataColumn[] 
 			{
                 new HGUrlColumn("ToActual,FromActual,ReceivedDate", WebPath.VirtualAppPath + "Main/frmChatHistory.aspx?user={0}&user2={1}&date={2}&popup=true"),
                 new HGCheckBoxColumn("Index"),

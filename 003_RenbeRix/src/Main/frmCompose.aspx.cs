@@ -23,6 +23,7 @@ using EvbeDex.Web;
 using ZallaLio.Common.Config.ConnectedServices;
 using System.Runtime.InteropServices;
 using EvbeDex.Common.ExtensionMethods;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
 
 namespace RenbeRix.Main
 {

@@ -89,7 +89,7 @@ namespace RenbeRix.Main
         protected global::EvbeDex.Web.Controls.GlobalizedLabel Globalizedlabel4;
         protected global::System.Web.UI.UpdatePanel SubjectPanel;
         protected global::System.Web.UI.WebControls.TextBox txtSubject;
-        protected global::EvbeDex.Web.Controls.RadEditorEx RadText;
+        protected global::RenbeRix.UserControls.RadEditorEx RadText;
         protected global::System.Web.UI.WebControls.TextBox PlainTextBox1;
         protected global::System.Web.UI.WebControls.ListBox lstRealAttachments;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl keepaliveIFrame;
@@ -2126,7 +2126,7 @@ namespace RenbeRix.Main
             // combo box focuses its inner _Input element.
             if (ToFocus.GetType() == typeof(RadComboBox))
                 ScriptManager.RegisterClientScriptBlock(Page, GetType(), "Focus", "function InitialFocus() { $get('" + ToFocus.ClientID + "_Input').focus(); }", true);
-            else if (ToFocus.GetType() == typeof(RadEditor) || ToFocus.GetType() == typeof(EvbeDex.Web.Controls.RadEditorEx))
+            else if (ToFocus.GetType() == typeof(RadEditor) || ToFocus.GetType() == typeof(RenbeRix.UserControls.RadEditorEx))
                 ScriptManager.RegisterClientScriptBlock(Page, GetType(), "Focus", "function InitialFocus() { $find('" + ToFocus.ClientID + "').setFocus(); }", true);
             else
                 ToFocus.Focus();

@@ -17,6 +17,7 @@ using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Strings;
 using RenbeRix.HelperClasses.Users;
 using ZallaLio.RemoteInterface.Sharing;
+using BrowserDownload = RenbeRix.HelperClasses.Files.BrowserDownload;
 
 namespace RenbeRix.Main
 {

@@ -9,6 +9,9 @@ using RenbeRix.HelperClasses.Contacts;
 using RenbeRix.HelperClasses.Files;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.UserControls.PanelBarTemplates.ContactsView;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
+using BrowserDownload = RenbeRix.HelperClasses.Files.BrowserDownload;
+using ZallaLioPaths = RenbeRix.HelperClasses.Misc.ZallaLioPaths;
 
 namespace RenbeRix.Main
 {

@@ -25,7 +25,7 @@ namespace RenbeRix.Main
 
 			string email = Request.QueryString["email"];
 
-			string guid = AddressBook.LoadUserAddressBook(Global.CurrentUser.EmailAddress).GetUIDFromEmail(email);
+			string guid = HelperClasses.Contacts.AddressBook.LoadUserAddressBook(Global.CurrentUser.EmailAddress).GetUIDFromEmail(email);
 			
 			if (string.IsNullOrEmpty(guid))
 				return string.Format("{1}Main/frmContact.aspx?email={0}&displ={2}&nc=true&inpopup=true", email, EvbeDex.Web.WebPath.VirtualAppPath, displ);

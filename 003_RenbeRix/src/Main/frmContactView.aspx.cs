@@ -22,6 +22,7 @@ namespace RenbeRix.Main {
     using RenbeRix.HelperClasses.Misc;
     using ZallaLio.RemoteInterface.DataClasses;
     using EvbeDex.HyperControls;
+    using BrowserDownload = RenbeRix.HelperClasses.Files.BrowserDownload;
 
     /// <summary>
     /// Shows one contact read-only, either a global address list user (query "galuser") or a

@@ -13,6 +13,7 @@ using RenbeRix.HelperClasses;
 using EvbeDex.Common.XSS;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses.Contacts;
+using RenbeRix.HelperClasses.Users;
 using RenbeRix.HelperClasses.Sharing;
 using EvbeDex.Standards.Contacts;
 using EvbeDex.HyperControls;
@@ -367,11 +368,11 @@ namespace RenbeRix.Main
 
         private bool CheckSharing()
         {
-            try { WebHelper.Current.VerifyAccess(SharingItem.Contacts, string.Empty, out m_shared, out m_access); }
+            try { WebHelper.Current.VerifyAccess(SharingItem.AddressBook, string.Empty, out m_shared, out m_access); }
             catch (Exception exc) { ResultFailure = exc.Message; return false; }
 
             // With view-only access, the editing and import controls are hidden.
-            if (m_access == ShareAccess.View)
+            if (m_access == ShareAccess.Read)
             {
                 btnDelete.Visible = false;
                 btnEdit.Visible = false;
@@ -386,7 +387,7 @@ namespace RenbeRix.Main
 
             // Adding contacts is hidden only for shared books with less than AddEdit access. This
             // relies on the ShareAccess values being ordered by level of rights.
-            if (m_shared && ((int)m_access < (int)ShareAccess.AddEdit))
+            if (m_shared && ((int)m_access < (int)ShareAccess.Full))
             {
                 AddContactLabel.Visible = false;
             }
@@ -514,7 +515,7 @@ namespace RenbeRix.Main
             string folderName = "";
             string folder = Request.QueryString["user"];
 
-            ShareConnectorData connector = WebHelper.Current.GetUsersShareConnector(Global.CurrentUser, SharingItem.Contacts, "AddressBook_");
+            ShareConnectorData connector = WebHelper.Current.GetUsersShareConnector(Global.CurrentUser, SharingItem.AddressBook, "AddressBook_");
 
             // For a shared book with no connector there is nothing to link to, so the button is
             // hidden.

@@ -2,7 +2,6 @@ using System;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using EvbeDex.MasterPages.V5;
-using RenbeRix.Actions;
 using RenbeRix.HelperClasses;
 using System.Linq;
 using EvbeDex.Common.Utilities;

@@ -206,8 +206,8 @@ namespace RenbeRix.Main
                 {
                     ID = setting.Guid,
                     Item = FolderNameTranslater.UnTranslate(setting.FolderName),
-					Type = setting.Type == AutoCleanType.DateThreshold ? GlobalStrings.Date : GlobalStrings.Size,
-					More = setting.Type == AutoCleanType.DateThreshold ? String.Format(GlobalStrings.AutoCleanDateSettingsTemplate, setting.ThresholdDays) : String.Format(GlobalStrings.AutoCleanSizeSettingsTemplate, setting.ProcessThresholdMb, setting.ProcessGoalMb)
+					Type = setting.Type == AutoCleanType.Date ? GlobalStrings.Date : GlobalStrings.Size,
+					More = setting.Type == AutoCleanType.Date ? String.Format(GlobalStrings.AutoCleanDateSettingsTemplate, setting.ThresholdDays) : String.Format(GlobalStrings.AutoCleanSizeSettingsTemplate, setting.ProcessThresholdMB, setting.ProcessGoalMB)
                 }).ToList();
 
             HyperGrid1.DataSource = autoCleanItems;

@@ -178,7 +178,7 @@ namespace RenbeRix.Main
                 domainSettings.AutoCleanDomainSettings = settings;
                 RemoteWrapper.SetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain, domainSettings);
 
-                AdministrativeLog.Instance.Log(string.Format("Domain level folder auto clean settings added on domain '{0}' by '{1}'", Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), LogLevels.Info);
+                AdministrativeLog.Instance.Log(string.Format("Domain level folder auto clean settings added on domain '{0}' by '{1}'", Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), LogLevels.Information);
             }
             else
             {
@@ -228,8 +228,8 @@ namespace RenbeRix.Main
 				drpType.SelectedValue = "size";
 				// Only the fields for the rule's own type come from the rule. The hidden fields
 				// get the same defaults as a new rule, so they still parse on save.
-				txtBefore.Text = "" + setting.ProcessThresholdMb;
-				txtAfter.Text = "" + setting.ProcessGoalMb;
+				txtBefore.Text = "" + setting.ProcessThresholdMB;
+				txtAfter.Text = "" + setting.ProcessGoalMB;
 				txtDays.Text = "30";
 			}
 			else

@@ -13,6 +13,7 @@ using System.Collections;
 using EvbeDex.Standards.Contacts;
 using EvbeDex.Web;
 using EvbeDex.Common.XSS;
+using RenbeRix.HelperClasses.Users;
 
 namespace RenbeRix.Main
 {    
@@ -130,7 +131,7 @@ namespace RenbeRix.Main
             // The page index is restored from the session so a regenerated grid stays on the page
             // the user was viewing.
             HyperPager1.CurrentPageIndex = SavedPageNum;
-            int MaxItems = Paging.Constants.User_MaxItemsOnPage;
+            int MaxItems = HelperClasses.Paging.Constants.User_MaxItemsOnPage;
 
             // Every call rebuilds the full list from the cached domain list, then filters, sorts,
             // counts and pages it in that order; the count label therefore shows the filtered

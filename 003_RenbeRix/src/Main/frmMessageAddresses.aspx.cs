@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Text;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Main;
 using RenbeRix.HelperClasses.Misc;
-using RenbeRix.HelperClasses.Tools;
 using RenbeRix.HelperClasses.Users;
-using ZallaLio.Common.Calendar;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Common;
 using EvbeDex.Common.Text;
@@ -294,7 +291,7 @@ namespace RenbeRix.Main
         /// ------------------------------------------------------------------------------------------
         private static EmailAddress[] GetAddresses(string addressList)
         {
-            return EmailParser.GetEmailAddressesFromString(addressList, false);
+            return EmailParser.GetEmailAddressesFromString(addressList);
         }
 
         /// ------------------------------------------------------------------------------------------

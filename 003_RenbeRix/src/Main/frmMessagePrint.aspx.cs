@@ -11,40 +11,28 @@ using System.Text;
 
 
 using EvbeDex.Common.TNEF;
-using EvbeDex.Common.Security;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Common.Text;
 using EvbeDex.Web.ClientHelper;
 using EvbeDex.Web.HttpHandlers;
 using EvbeDex.MasterPages.V5;
 
-using ZallaLio.BusinessLogic;
-using ZallaLio.Common.Extensions;
-using ZallaLio.Common.Messages;
-using ZallaLio.Common.Security;
 
 using ZallaLio.Config;
 using ZallaLio.Config.Messages;
 using ZallaLio.RemoteInterface;
-using ZallaLio.RemoteInterface.Attachments;
-using ZallaLio.RemoteInterface.Contacts;
-using ZallaLio.RemoteInterface.Folders;
-using ZallaLio.RemoteInterface.Messages;
-using ZallaLio.RemoteInterface.Properties;
 using ZallaLio.RemoteInterface.Sharing;
-using ZallaLio.Exceptions;
 
 using EvbeDex.Web.WebControls;
 using EvbeDex.Web.WebControls.Configuration;
 using EvbeDex.Web;
 
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Archive;
 using RenbeRix.HelperClasses.Misc;
-using RenbeRix.HelperClasses.Templates;
 using RenbeRix.HelperClasses.Users;
 
 using RenbeRix.UserControls;
+using EvbeDex.HyperControls;
 
 namespace RenbeRix.Main
 {
@@ -278,7 +266,7 @@ namespace RenbeRix.Main
 				if (part.fileName.EqualsInvariant("winmail.dat"))
 				{
 					// decode as tnef to get real attachments
-                    TnefFile tnef = TnefFile.ParseFromWinmailData(RemoteWrapper.GetMessagePart(Global.CurrentUser, Global.CurrentUser.EmailAddress, currentFolder, msg.uid, part.partID).GetBytes(false));
+                    TnefFile tnef = TnefFile.ParseFromWinmailData(RemoteWrapper.GetMessagePart(Global.CurrentUser, Global.CurrentUser.EmailAddress, currentFolder, msg.uid, part.partID).GetBytes());
 					
 					foreach (TnefAttachment a in tnef.Attachments)
 					{

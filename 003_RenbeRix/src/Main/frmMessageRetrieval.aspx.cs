@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using ZallaLio.Config.PopRetrieval;
 
 using ZallaLio.Config;               // settings
 using ZallaLio.Config.Exceptions;    // exceptions

@@ -30,6 +30,11 @@ using RenbeRix.HelperClasses.Users;
 using RenbeRix.Services;
 using RenbeRix.UserControls;
 using MenuItem = EvbeDex.Web.WebControls.MenuItem;
+using MenuClickedEventArgs = EvbeDex.Web.WebControls.MenuClickedEventArgs;
+using ContentFilterType2 = ZallaLio.Config.ContentFilters.ContentFilterType2;
+using ContentFilterFieldType2 = ZallaLio.Config.ContentFilters.ContentFilterFieldType2;
+using ContentFilterGroupMatchType = ZallaLio.Config.ContentFilters.ContentFilterGroupMatchType;
+using FolderInfo = EvbeDex.ZallaLio.MailStore.FolderInfo;
 
 namespace RenbeRix.Main
 {
@@ -711,7 +716,7 @@ namespace RenbeRix.Main
                 MessageData message = RemoteWrapper.GetMessage(MMD.CurrentUser, ml.owner, ml.folder, ml.selected[0]);
                 MessageFlagsUpdateData flags = new MessageFlagsUpdateData
                 {
-                    IsFlagged = (message.isFlagged) ? MessageFlagUpdateType.Unset : MessageFlagUpdateType.Set
+                    IsFlagged = (message.isFlagged) ? MessageFlagUpdateType.False : MessageFlagUpdateType.True
                 };
                 RemoteWrapper.StoreMessageFlags(MMD.CurrentUser, ml.owner, ml.folder, ml.selected.ToArray(), flags);
                 // The cache is updated alongside the server so the cached search grid shows the
@@ -909,7 +914,7 @@ namespace RenbeRix.Main
 
             foreach (MessageList ml in GetSelectedMessages(HyperGrid1.CheckedRows))
             {
-                MessageFlagsUpdateData flags = new MessageFlagsUpdateData { IsSeen = (val) ? MessageFlagUpdateType.Set : MessageFlagUpdateType.Unset };
+                MessageFlagsUpdateData flags = new MessageFlagsUpdateData { IsSeen = (val) ? MessageFlagUpdateType.True : MessageFlagUpdateType.False };
                 RemoteWrapper.StoreMessageFlags(MMD.CurrentUser, ml.owner, ml.folder, ml.selected.ToArray(), flags);
                 ApplyOperationToCacheItems(sessionKey, ml.selected, m => m.baseMessage.MessageFlags.IsSeen = val);
             }
@@ -924,7 +929,7 @@ namespace RenbeRix.Main
             {
                 MessageFlagsUpdateData flags = new MessageFlagsUpdateData
                 {
-                    IsFlagged = (val) ? MessageFlagUpdateType.Set : MessageFlagUpdateType.Unset
+                    IsFlagged = (val) ? MessageFlagUpdateType.True : MessageFlagUpdateType.False
                 };
                 RemoteWrapper.StoreMessageFlags(MMD.CurrentUser, ml.owner, ml.folder, ml.selected.ToArray(), flags);
                 ApplyOperationToCacheItems(sessionKey, ml.selected, m => m.baseMessage.MessageFlags.IsFlagged = val);
@@ -943,7 +948,7 @@ namespace RenbeRix.Main
 
             foreach (MessageList ml in GetSelectedMessages(HyperGrid1.CheckedRows))
             {
-                MessageFlagsUpdateData flags = new MessageFlagsUpdateData { IsDeleted = MessageFlagUpdateType.Unset };
+                MessageFlagsUpdateData flags = new MessageFlagsUpdateData { IsDeleted = MessageFlagUpdateType.False };
                 RemoteWrapper.StoreMessageFlags(MMD.CurrentUser, ml.owner, ml.folder, ml.selected.ToArray(), flags);
             }
 
@@ -1072,7 +1077,7 @@ namespace RenbeRix.Main
             var newFilters = new List<ContentFilterGroup>();
 
             var newSearchArgs = senders.ToArray();
-            var searchOn = ContentFilterFieldType2.From.ToString();
+            var searchOn = ContentFilterFieldType2.FromAddress.ToString();
             var searchType = ContentFilterType2.Equals.ToString();
 
             var newFilter = new ContentFilter2(newSearchArgs, searchOn, searchType);
@@ -1090,7 +1095,7 @@ namespace RenbeRix.Main
                         {
                             foreach (var action in filterGroup.Actions)
                             {
-                                if (action.ActionType == ContentFilterActionType2.Discard)
+                                if (action.ActionType == ContentFilterActionType2.Delete)
                                 {
                                     foreach (var email in senders)
                                     {
@@ -1121,7 +1126,7 @@ namespace RenbeRix.Main
                 }
 
                 // see if we have a filter
-                var filter = groups.Where(g => g.Title.EqualsInvariant(GlobalStrings.InternalBlockedSenders)).FirstOrDefault();
+                var filter = groups.Where(g => g.title.EqualsInvariant(GlobalStrings.InternalBlockedSenders)).FirstOrDefault();
                 if (filter != null)
                 {
                     // we already have a filter let's just add this to it.
@@ -1147,16 +1152,16 @@ namespace RenbeRix.Main
 
                     //create a new filter
                     var filterList = new List<ContentFilter2>();
-                    filterList.Add(new ContentFilter2(senders.ToArray(), ContentFilterFieldType2.From.ToString(), ContentFilterType2.Equals.ToString())
+                    filterList.Add(new ContentFilter2(senders.ToArray(), ContentFilterFieldType2.FromAddress.ToString(), ContentFilterType2.Equals.ToString())
                     {
                         ApplyLogicalNot = false
                     });
                     var actions = new List<ContentFilterAction2>()
                     {
-                        new ContentFilterAction2(ContentFilterActionType2.Discard.ToString(), "")
+                        new ContentFilterAction2(ContentFilterActionType2.Delete.ToString(), "")
                     };
 
-                    filter = new ContentFilterGroup(id, GlobalStrings.InternalBlockedSenders, ContentFilterGroupMatchType.AllMessages)
+                    filter = new ContentFilterGroup(id, GlobalStrings.InternalBlockedSenders, ContentFilterGroupMatchType.And)
                     {
                         Filters = filterList.ToArray(),
                         Actions = actions.ToArray()

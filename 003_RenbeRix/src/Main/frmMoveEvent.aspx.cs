@@ -8,14 +8,9 @@ using System.Web.UI;
 using System.Linq;
 
 
-using ZallaLio.BusinessLogic;
-using ZallaLio.Common.Extensions;
-using ZallaLio.Common.Folders;
-using ZallaLio.Common.Security;
 
 using ZallaLio.Config;
 using ZallaLio.RemoteInterface;
-using ZallaLio.RemoteInterface.Properties;
 using ZallaLio.RemoteInterface.Sharing;
 
 using EvbeDex.Web.WebControls;

@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using ZallaLio.Common.Messages;
-using ZallaLio.RemoteInterface.Folders;
-using ZallaLio.RemoteInterface.Messages;
 
 using System.Collections.Generic;
 
@@ -10,14 +7,9 @@ using System.Web;
 using System.Web.UI;
 
 
-using ZallaLio.BusinessLogic;
-using ZallaLio.Common.Extensions;
-using ZallaLio.Common.Folders;
-using ZallaLio.Common.Security;
 
 using ZallaLio.Config;
 using ZallaLio.RemoteInterface;
-using ZallaLio.RemoteInterface.Properties;
 using ZallaLio.RemoteInterface.Sharing;
 
 using EvbeDex.Web.WebControls;
@@ -32,6 +24,7 @@ using RenbeRix.HelperClasses.Users;
 using RenbeRix.UserControls;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Common.Text;
+using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
 {

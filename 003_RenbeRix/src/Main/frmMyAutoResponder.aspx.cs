@@ -47,7 +47,7 @@ namespace RenbeRix.Main
         {
             Title = HelperClasses.GlobalStrings.AutoResponder;
             // Set on each load, since the toolbar config is not kept from earlier requests.
-            ckeditor.ConfigString = "{toolbar:'" + Context.GetDefaultFullToolbar() + "'}";
+            ckeditor.ConfigString = "{toolbar:'" + GetDefaultFullToolbar(Context) + "'}";
             SetLinks();
             if (!IsPostBack)
             {
@@ -115,7 +115,7 @@ namespace RenbeRix.Main
             // The bias is taken at the start date and applied to both ends, so a range crossing a
             // daylight-saving change shifts its end by the start's offset. Example: bias +2h,
             // start entered 09:00 local gives 07:00 UTC.
-            TimeSpan ts = HelperClasses.Users.UserInformation.GetUserTimeZoneBias(dtRange.StartDateTime.Value);
+            TimeSpan ts = HelperClasses.UserInformation.GetUserTimeZoneBias(dtRange.StartDateTime.Value);
             // The picker holds local time; subtracting the bias stores UTC. The range is saved
             // even when the range checkbox is off, so the stored dates are the ones last shown.
             settings.StartDateUtc = dtRange.StartDateTime.Value - ts;
@@ -137,7 +137,7 @@ namespace RenbeRix.Main
             {
                 // For an HTML reply the plain box gets a converted copy, so switching the dropdown
                 // to plain shows readable text rather than raw markup.
-                txtBody.Text = EvbeDex.Web.HtmlConverter.HtmlToPlainText(arSettings.Body, false);
+                txtBody.Text = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(arSettings.Body, false);
                 ckeditor.Text = arSettings.Body;
             }
             else
@@ -156,14 +156,14 @@ namespace RenbeRix.Main
             {
                 // Inverse of SaveSettings: the bias is taken at the stored UTC start and added to
                 // both ends.
-                TimeSpan ts = HelperClasses.Users.UserInformation.GetUserTimeZoneBias(arSettings.StartDateUtc);
+                TimeSpan ts = HelperClasses.UserInformation.GetUserTimeZoneBias(arSettings.StartDateUtc);
                 dtRange.StartDateTime = arSettings.StartDateUtc + ts;
                 dtRange.EndDateTime = arSettings.EndDateUtc + ts;
             }
             else
             {
-                dtRange.StartDateTime = HelperClasses.Users.UserInformation.GetUsersLocalTime();
-                dtRange.EndDateTime = HelperClasses.Users.UserInformation.GetUsersLocalTime().AddDays(1);
+                dtRange.StartDateTime = HelperClasses.UserInformation.GetUsersLocalTime();
+                dtRange.EndDateTime = HelperClasses.UserInformation.GetUsersLocalTime().AddDays(1);
             }
             chkEnableRange.Checked = arSettings.UseActiveDateRange;
             RestrictionType = arSettings.Restriction;
@@ -203,11 +203,11 @@ namespace RenbeRix.Main
         {
             get
             {
-                return this.chkLimit.Checked ? ZallaLio.Config.UserSettings.AutoResponseRestrictionOptions.Limit : ZallaLio.Config.UserSettings.AutoResponseRestrictionOptions.Unlimited;
+                return this.chkLimit.Checked ? ZallaLio.Config.UserSettings.AutoResponseRestrictionOptions.OncePerDayPerSender : ZallaLio.Config.UserSettings.AutoResponseRestrictionOptions.None;
             }
             set
             {
-                if (value == ZallaLio.Config.UserSettings.AutoResponseRestrictionOptions.Limit) this.chkLimit.Checked = true;
+                if (value == ZallaLio.Config.UserSettings.AutoResponseRestrictionOptions.OncePerDayPerSender) this.chkLimit.Checked = true;
                 else this.chkLimit.Checked = false;
             }
         }

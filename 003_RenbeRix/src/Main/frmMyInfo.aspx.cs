@@ -57,7 +57,7 @@ namespace RenbeRix.Main
                 // message fit to show.
                 editInfo = wucContactInfo.ContactData;
             }
-            catch (HelperClasses.Users.UserInputException ex)
+            catch (HelperClasses.UserInputException ex)
             {
                 ResultFailure = ex.Message;
                 return;
@@ -93,18 +93,18 @@ namespace RenbeRix.Main
             // one appended.
             foreach (ZallaLio.RemoteInterface.DataClasses.GALUser info in cache.RawUserList)
             {
-                if (info.Email == modify.EmailAddress)
+                if (info.email == modify.EmailAddress)
                 {
                     info.FullName = editInfo.FullName;
                     info.DisplayAs = editInfo.DisplayAs;
                     info.HideFromLdap = editInfo.HideFromLdap;
-                    info.Guid = editInfo.Guid;
+                    info.guid = editInfo.Guid;
                     doAdd = false;
                 }
             }
 
             if (doAdd)
-                cache.RawUserList.Add(new ZallaLio.RemoteInterface.DataClasses.GALUser(editInfo.DisplayAs, modify.EmailAddress) { Guid = editInfo.Guid, FullName = editInfo.FullName, HideFromLdap = editInfo.HideFromLdap });
+                cache.RawUserList.Add(new ZallaLio.RemoteInterface.DataClasses.GALUser(editInfo.DisplayAs, modify.EmailAddress) { guid = editInfo.Guid, FullName = editInfo.FullName, HideFromLdap = editInfo.HideFromLdap });
 
             HelperClasses.RemoteWrapper.SetGAL(modify, modify.Domain, cache);
 

@@ -60,7 +60,7 @@ namespace RenbeRix.Main
             {
                 wucUserSettings.GetUserSettings(ref user, ref mail, ref forward);
             }
-            catch (HelperClasses.Users.UserInputException ex)
+            catch (HelperClasses.UserInputException ex)
             {
                 ResultFailure = ex.Message;
                 return;

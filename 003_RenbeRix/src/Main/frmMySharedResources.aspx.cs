@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.UI.WebControls;
-using ZallaLio.DataTableClasses;
 using RenbeRix.HelperClasses;
-using ZallaLio.RemoteInterface.Connector;
-using ZallaLio.RemoteInterface.SharingUsers;
 using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config;
@@ -180,9 +177,9 @@ namespace RenbeRix.Main
             foreach (ShareUser user in RemoteWrapper.GetShareUsers(Global.CurrentUser, type, shareObj))
             {
                 if (user.User == null)
-                    RemoteWrapper.RemoveShareuserFromShare(Global.CurrentUser, type, shareObj, true, user.Group.Uid);
+                    RemoteWrapper.RemoveShareuserFromShare(Global.CurrentUser, type, shareObj, true, user.Group);
                 else
-                    RemoteWrapper.RemoveShareuserFromShare(Global.CurrentUser, type, shareObj, false, user.User.UserName);
+                    RemoteWrapper.RemoveShareuserFromShare(Global.CurrentUser, type, shareObj, false, user.User);
             }
         }
 

@@ -5,20 +5,17 @@ using System.Text;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ZallaLio.Config.Notes;
+using Note = ZallaLio.RemoteInterface.DataClasses.NoteData;
 using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.Sharing;
-using RenbeRix.GUI.Notes;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Common.Text;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
-using ZallaLio.RemoteInterface.Connector;
 using EvbeDex.Web.Controls;
-using RenbeRix.HelperClasses.Admin;
-using RenbeRix.HelperClasses.Learning;
+using EvbeDex.Common.XSS;
 
 namespace RenbeRix.Main
 {
@@ -104,7 +101,7 @@ namespace RenbeRix.Main
         private void btnDelete_Click(object sender, EventArgs e)
         {
             WebHelper.Current.VerifyAccess(SharingItem.Notes, "", out isMapped, out shareAccess);
-            if (isMapped && shareAccess != ShareAccess.CRUD)
+            if (isMapped && shareAccess != ShareAccess.Full)
                 return;
             
             if (EditNote != null)
@@ -133,7 +130,7 @@ namespace RenbeRix.Main
             Title = Request.QueryString["friendlyName"] != null ? XSSHelper.SanitizeForHtml(Request.QueryString["friendlyName"]) : GlobalStrings.MyNotes;
             ckeditor.ConfigString = "{toolbar:'" + GetDefaultFullToolbar(Context) + "', startupFocus:true}";
             
-            if (shareAccess == ShareAccess.ReadOnly || shareAccess == ShareAccess.CR)
+            if (shareAccess == ShareAccess.Read || shareAccess == ShareAccess.Read)
             {
                 btnDelete.Visible = false;
                 btnSave.Visible = false;
@@ -237,7 +234,7 @@ namespace RenbeRix.Main
             note.color = lstColors.SelectedValue;
             note.text = ckeditor.Text;
             note.LastModifiedUTC = DateTime.UtcNow;
-            note.subject = HtmlConverter.HtmlToPlainText(note.text, false).SplitAndTrim('\n')[0];
+            note.subject = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(note.text, false).SplitAndTrim('\n')[0];
 
             // always save as html now
             note.IsPlainText = false;
@@ -311,9 +308,9 @@ namespace RenbeRix.Main
             if (!UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain).SharedNotes)
                 return;
 
-            ShareAccess minAccess = ShareAccess.CRUD;
+            ShareAccess minAccess = ShareAccess.Full;
             if (EditNote != null)
-                minAccess = ShareAccess.CR;
+                minAccess = ShareAccess.Read;
 
             foreach (ShareConnectorData data in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Notes && p.Access >= minAccess))
             {
@@ -340,7 +337,7 @@ namespace RenbeRix.Main
                 }
             }
 
-            readOnly = isMapped && shareAccess != ShareAccess.CRUD;
+            readOnly = isMapped && shareAccess != ShareAccess.Full;
 
             if (readOnly)
                 btnDelete.Visible = false;

@@ -46,7 +46,7 @@ namespace RenbeRix.Main
             ShareAccess accessLevel;
             WebHelper.Current.VerifyAccess(SharingItem.Notes, "", out isSharedFolder, out accessLevel);
 
-            if (isSharedFolder && accessLevel != ShareAccess.Manager)
+            if (isSharedFolder && accessLevel != ShareAccess.Full)
             {
                 return;
             }
@@ -69,7 +69,7 @@ namespace RenbeRix.Main
         {
             Title = GlobalStrings.Note;
 
-            if (CheckSharing() != ShareAccess.Manager)
+            if (CheckSharing() != ShareAccess.Full)
             { 
                 btnDelete.Visible = false;
                 btnEdit.Visible = false;
@@ -90,7 +90,7 @@ namespace RenbeRix.Main
 
             if (!isSharedFolder)
             { 
-                return ShareAccess.Manager;
+                return ShareAccess.Full;
             }
 
             return accessLevel;
@@ -124,7 +124,7 @@ namespace RenbeRix.Main
 
             try
             {
-                modifiedDate = modifiedDate.ConvertUtcToLocal();
+                modifiedDate = UserInformation.ConvertUtcToLocal(modifiedDate);
             }
             catch
             {
@@ -136,7 +136,7 @@ namespace RenbeRix.Main
             string pageTitle = note.subject;
             if (string.IsNullOrWhiteSpace(pageTitle))
             {
-                pageTitle = EvbeDex.Web.HtmlConverter.HtmlToPlainText(note.text, false).SplitAndTrim('\n')[0];
+                pageTitle = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(note.text, false).SplitAndTrim('\n')[0];
             }
 
             Title = pageTitle.SizeDownStringElipses(90).SanitizeForHtml();

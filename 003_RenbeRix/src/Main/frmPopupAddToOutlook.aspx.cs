@@ -112,7 +112,7 @@ namespace RenbeRix.Main
             else if (ListType.EqualsInvariant("contacts"))
             {
                 lstContacts.Items.Add(new ListItem(GlobalStrings.MyContacts, string.Format("{0}|{1}", Global.CurrentUser.UserName, Global.CurrentUser.UserName)));
-                foreach (var item in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Contact))
+                foreach (var item in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.AddressBook))
                     lstContacts.Items.Add(new ListItem(item.FriendlyName, string.Format("{0}|{1}", item.OwnerUsername, item.ItemID)));
 
                 if (UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain).SharedGlobalAddressList)
@@ -125,7 +125,7 @@ namespace RenbeRix.Main
                 var name = mytasks != null ? mytasks.FriendlyName : GlobalStrings.MyTasks;
                 lstTasks.Items.Add(new ListItem(name, string.Format("{0}|{1}", Global.CurrentUser.UserName, "")));
 
-                foreach (var item in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Task))
+                foreach (var item in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Tasks))
                     lstTasks.Items.Add(new ListItem(item.FriendlyName, string.Format("{0}|{1}", item.OwnerUsername, item.ItemID)));
             }
         }

@@ -22,7 +22,6 @@ using ZallaLio.RemoteInterface;
 using RenbeRix.HelperClasses;
 using EvbeDex.Web.Controls;
 using Newtonsoft.Json;
-using CalendarConfig = global::ZallaLio.Config.CalendarConfig;
 using EmailUtil = global::EvbeDex.Common.Text.EmailParser;
 using System.Text.RegularExpressions;
 
@@ -279,7 +278,7 @@ namespace RenbeRix.Main {
                                 foreach (DateTime eventDate in calendarEvent.DatesInRange(startdate, enddate, calendar, timezone)) {
                                     if (eventDate == DateTime.MinValue)
                                         continue;
-                                    DateTime[] startAndEnd = calendarEvent.Constrain(eventDate, startdate.Date);
+                                    DateTime[] startAndEnd = calendarEvent.Constrain(eventDate, startdate.Date, enddate);
                                     if (startAndEnd == null)
                                         continue;
                                     // Spans that cover whole days, starting and ending at midnight
@@ -359,7 +358,7 @@ namespace RenbeRix.Main {
                                 foreach (DateTime eventDate in e.DatesInRange(startdate, enddate, calendar, timezone)) {
                                     if (eventDate == DateTime.MinValue)
                                         continue;
-                                    DateTime[] startAndEnd = e.Constrain(eventDate, startdate);
+                                    DateTime[] startAndEnd = e.Constrain(eventDate, startdate, enddate);
                                     if (startAndEnd == null)
                                         continue;
                                     // Same rule as for resources: spans that cover whole days from
@@ -484,7 +483,7 @@ namespace RenbeRix.Main {
             List<string> usernames = new List<string>();
             // Addresses without an "@" or that fail verification are dropped quietly, and so is
             // any entry that throws.
-            foreach (EmailAddress address in EmailParser.GetEmailAddressesFromString((Request.QueryString["users"] ?? "").Trim(' ', ';'), false)) {
+            foreach (EmailAddress address in EmailParser.GetEmailAddressesFromString((Request.QueryString["users"] ?? "").Trim(' ', ';'))) {
                 try {
                     string user = address.Address.Trim();
                     if (user.IndexOf('@') > -1 && Parser.VerifyEmail(user))

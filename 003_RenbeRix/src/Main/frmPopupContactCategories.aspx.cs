@@ -8,7 +8,6 @@ using EvbeDex.Web.Controls;
 using EvbeDex.HyperControls;
 using EvbeDex.Common.Utilities;
 using RenbeRix.HelperClasses.Misc;
-using EvbeDex.Common.Security;
 using ZallaLio.RemoteInterface;
 using EvbeDex.Common.Text;
 

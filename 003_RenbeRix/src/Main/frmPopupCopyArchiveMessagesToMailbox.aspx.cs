@@ -7,6 +7,7 @@ using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
 using System.Collections.Generic;
 using System.Text;
+using EvbeDex.Common.XSS;
 
 namespace RenbeRix.Main
 {

@@ -10,7 +10,6 @@ using System.Web.UI.WebControls;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Common.XSS;
 using EvbeDex.HyperControls;
-using ZallaLio.Common.Utilities;
 using ZallaLio.Common;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Common.Config;

@@ -9,6 +9,7 @@ using ZallaLio.Common.Config.ConnectedServices;
 using RenbeRix.HelperClasses.GoogleDrive;
 using EvbeDex.HyperControls;
 using EvbeDex.Common.Utilities;
+using EvbeDex.Common.XSS;
 
 namespace RenbeRix.Main
 {

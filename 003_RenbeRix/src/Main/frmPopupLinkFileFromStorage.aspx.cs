@@ -11,6 +11,7 @@ using EvbeDex.Web.Controls;
 using ZallaLio.Config.FileStorage;
 using ZallaLio.Config.GlobalSettings;
 using RenbeRix.HelperClasses;
+using EvbeDex.Common.XSS;
 
 namespace RenbeRix.Main
 {

@@ -11,6 +11,7 @@ using ZallaLio.Common;
 using EvbeDex.Common.Utilities;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.OnedriveAccess;
+using EvbeDex.Common.XSS;
 
 namespace RenbeRix.Main
 {

@@ -10,6 +10,7 @@ using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
+using EvbeDex.Common.XSS;
 using Strings = RenbeRix.HelperClasses.Strings.Main.frmRSS;
 
 namespace RenbeRix.Main

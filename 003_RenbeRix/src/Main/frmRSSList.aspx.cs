@@ -9,9 +9,9 @@ using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using ZallaLio.Config.RSS;
-using ZallaLio.RSSAgent;
 using RenbeRix.HelperClasses.Users;
 using SmartAssembly.Attributes;
+using EvbeDex.Common.XSS;
 
 namespace RenbeRix.Main
 {

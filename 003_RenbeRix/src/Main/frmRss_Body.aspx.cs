@@ -9,6 +9,7 @@ using EvbeDex.MasterPages.V5;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Users;
+using EvbeDex.Common.XSS;
 
 namespace RenbeRix.Main
 {

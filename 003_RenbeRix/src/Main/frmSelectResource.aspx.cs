@@ -57,7 +57,7 @@ namespace RenbeRix.Main
 
       //populate the folders listbox with folders that can be shared with others
       ddFolders.Items.Clear();
-      foreach(ZallaLio.Config.Folder folder in RemoteWrapper.ListFolders(Global.CurrentUser, Global.CurrentUser.EmailAddress))
+      foreach(ZallaLio.RemoteInterface.DataClasses.Folder folder in RemoteWrapper.ListFolders(Global.CurrentUser, Global.CurrentUser.EmailAddress))
       {
         System.Web.UI.WebControls.ListItem item = new System.Web.UI.WebControls.ListItem(folder.TranslatedName, folder.Name);
         ddFolders.Items.Add(item);
@@ -68,12 +68,12 @@ namespace RenbeRix.Main
     {
       // With nothing checked the selection stays None and the user gets an error instead of being
       // redirected.
-      SharingItem share = SharingItem.None;
+      SharingItem share = SharingItem.Undefined;
       string location = "";
 
       if (radContacts.Checked)
       {
-        share = SharingItem.Contacts;
+        share = SharingItem.AddressBook;
       }
       else if (radCals.Checked)
       {
@@ -89,12 +89,12 @@ namespace RenbeRix.Main
       }
       else if (radFolders.Checked)
       {
-        share = SharingItem.MailFolder;
+        share = SharingItem.Folder;
         // Only mail folders carry a location; every other type sends an empty data value.
         location = ddFolders.SelectedValue;
       }
 
-      if(share == SharingItem.None)
+      if(share == SharingItem.Undefined)
       {
         ResultFailure = Strings.SelectResource;
         return;

@@ -102,9 +102,9 @@ namespace RenbeRix.Main
 					// DeleteIcon_Click splits on this to pick the removal call.
 					data.Add(new GridItem
 					{
-						GUID = "true|" + shareUser.User.UserName,
-						Name = shareUser.User.EmailAddress,
-						EditURL = BuildEditShareEntryPath(true, shareUser.User.UserName) + "&from=DS",
+						GUID = "true|" + shareUser.User,
+						Name = shareUser.User + "@" + Global.CurrentUser.Domain,
+						EditURL = BuildEditShareEntryPath(true, shareUser.User) + "&from=DS",
 						Permission = GlobalString("@Sharing_" + shareUser.Access)
 					});
 					continue;
@@ -112,19 +112,21 @@ namespace RenbeRix.Main
 
 				if (shareUser.Group != null)
 				{
-					var name = shareUser.Group.Name;
+					// The share names the group by its uid.
+					var group = RemoteWrapper.GetUserGroup(Global.CurrentUser, Global.CurrentUser.Domain, shareUser.Group) ?? new UserGroup { Uid = shareUser.Group, Name = shareUser.Group };
+					var name = group.Name;
 
 					// Built-in groups show a localized name instead of their stored name.
-					if (shareUser.Group.Type == UserGroupType.AdministratorGroup)
+					if (group.Type == UserGroupType.Administrator)
 						name = GlobalStrings.AdministratorGroup;
-					else if (shareUser.Group.Type == UserGroupType.All)
+					else if (group.Type == UserGroupType.Everyone)
 						name = GlobalStrings.EveryoneGroup;
 
 					data.Add(new GridItem
 					{
-						GUID = "false|" + shareUser.Group.Uid,
+						GUID = "false|" + group.Uid,
 						Name = name,
-						EditURL = BuildEditShareEntryPath(false, shareUser.Group.Uid) + "&from=DS",
+						EditURL = BuildEditShareEntryPath(false, group.Uid) + "&from=DS",
 						Permission = GlobalString("@Sharing_" + shareUser.Access)
 					});
 				}
@@ -223,11 +225,11 @@ namespace RenbeRix.Main
 							switch (group.Type)
 							{
 								// if administrator group, it's all domain admins
-								case UserGroupType.AdministratorGroup:
+								case UserGroupType.Administrator:
 									users.AddRange(RemoteWrapper.ListUsers(Global.CurrentUser, Global.CurrentUser.Domain).Where(p => p.SecurityFlags.IsDomainAdmin).Select(p => p.UserName));
 									break;
 								// if everyone, it's all domain users 
-								case UserGroupType.All:
+								case UserGroupType.Everyone:
 									users.AddRange(RemoteWrapper.ListUsers(Global.CurrentUser, Global.CurrentUser.Domain).Select(p => p.UserName));
 									break;
 								// if custom group, it's the list of users 
@@ -247,7 +249,7 @@ namespace RenbeRix.Main
 							var emailAddress = string.Format("{0}@{1}", user, Global.CurrentUser.Domain);
 
 							// disconnect the user from the share
-							RemoteWrapper.DisconnectFromShare(Global.CurrentUser, emailAddress, Global.CurrentUser.Domain, SharingItem.CalendarTasks, _data);
+							RemoteWrapper.DisconnectFromShare(Global.CurrentUser, emailAddress, Global.CurrentUser.Domain, SharingItem.Calendar, _data);
 
 							// update the user's settings
 							var settings = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, emailAddress);

@@ -5,21 +5,17 @@ namespace RenbeRix.Main
     using System.Linq;
     using System.Web;
     using ZallaLio.Config;
-    using ZallaLio.Config.Filtering;
     using ZallaLio.Config.Signatures;
     using ZallaLio.Config.SMTP;
     using ZallaLio.RemoteInterface.DataClasses;
-    using ZallaLio.RemoteInterface.Remote;
     using RenbeRix.HelperClasses;
     using RenbeRix.HelperClasses.Logs;
-    using EvbeDex.Common.Diagnostics;
-    using EvbeDex.Common.Extensions;
     using EvbeDex.Common.Logging;
-    using EvbeDex.Common.Security;
     using EvbeDex.Common.Text;
     using EvbeDex.HyperControls;
     using EvbeDex.Web.Utilities;
     using EvbeDex.Web.WebControls;
+    using ZallaLio.Config.SmtpAccount;
 
     /// <summary>
     /// Page for Signatures
@@ -540,10 +536,10 @@ namespace RenbeRix.Main
                     case SignatureMapOption.None:
                         SetListValue(lstUserPrimarySignature.DropDownList, "none", null);
                         break;
-                    case SignatureMapOption.Domain:
+                    case SignatureMapOption.UseDomainDefault:
                         SetListValue(lstUserPrimarySignature.DropDownList, "domain", null);
                         break;
-                    case SignatureMapOption.Assigned:
+                    case SignatureMapOption.SignatureSpecified:
                         SetListValue(lstUserPrimarySignature.DropDownList, UserMailSettings.SignatureGuid, null);
                         break;
                 }
@@ -603,13 +599,13 @@ namespace RenbeRix.Main
                 var val = "none";
                 switch (found.signatureOption)
                 {
-                    case SignatureMapOption.Primary:
+                    case SignatureMapOption.UsePrimary:
                         val = "primary";
                         break;
                     case SignatureMapOption.None:
                         val = "none";
                         break;
-                    case SignatureMapOption.Assigned:
+                    case SignatureMapOption.SignatureSpecified:
                         val = found.signatureGuid;
                         break;
                 }
@@ -633,16 +629,16 @@ namespace RenbeRix.Main
                 var value = "domain";
                 switch (map.mapOption)
                 {
-                    case SignatureMapOption.Primary:
+                    case SignatureMapOption.UsePrimary:
                         value = "primary";
                         break;
-                    case SignatureMapOption.Domain:
+                    case SignatureMapOption.UseDomainDefault:
                         value = "domain";
                         break;
                     case SignatureMapOption.None:
                         value = "none";
                         break;
-                    case SignatureMapOption.Assigned:
+                    case SignatureMapOption.SignatureSpecified:
                         value = map.signatureGuid;
                         break;
                 }
@@ -705,13 +701,13 @@ namespace RenbeRix.Main
                     var value = "primary";
                     switch (map.mapOption)
                     {
-                        case SignatureMapOption.Primary:
+                        case SignatureMapOption.UsePrimary:
                             value = "primary";
                             break;
                         case SignatureMapOption.None:
                             value = "none";
                             break;
-                        case SignatureMapOption.Assigned:
+                        case SignatureMapOption.SignatureSpecified:
                             value = map.signatureGuid;
                             break;
                     }
@@ -888,12 +884,12 @@ namespace RenbeRix.Main
                             UserMailSettings.SignatureMapOption = SignatureMapOption.None;
                             break;
                         case "domain":
-                            UserMailSettings.SignatureMapOption = SignatureMapOption.Domain;
+                            UserMailSettings.SignatureMapOption = SignatureMapOption.UseDomainDefault;
                             break;
                         default:
                             // Any value other than "none" or "domain" is taken to be a signature
                             // guid.
-                            UserMailSettings.SignatureMapOption = SignatureMapOption.Assigned;
+                            UserMailSettings.SignatureMapOption = SignatureMapOption.SignatureSpecified;
                             UserMailSettings.SignatureGuid = lstUserPrimarySignature.SelectedValue;
                             break;
                     }
@@ -970,7 +966,7 @@ namespace RenbeRix.Main
                         mapOption = GetSelectedSignatureMapOption(rowItem.SelectedValue),
                         signatureGuid = ""
                     };
-                    if (map.mapOption == SignatureMapOption.Assigned)
+                    if (map.mapOption == SignatureMapOption.SignatureSpecified)
                     {
                         map.signatureGuid = rowItem.SelectedValue;
                     }
@@ -987,7 +983,7 @@ namespace RenbeRix.Main
                         var found = foundArr[0];
                         found.signatureOption = GetSelectedSignatureMapOption(rowItem.SelectedValue);
 
-                        if (found.signatureOption == SignatureMapOption.Assigned)
+                        if (found.signatureOption == SignatureMapOption.SignatureSpecified)
                         {
                             found.signatureGuid = rowItem.SelectedValue;
                         }
@@ -1033,7 +1029,7 @@ namespace RenbeRix.Main
                     mapOption = GetSelectedSignatureMapOption(rowItem.SelectedValue),
                     signatureGuid = ""
                 };
-                if (map.mapOption == SignatureMapOption.Assigned)
+                if (map.mapOption == SignatureMapOption.SignatureSpecified)
                 {
                     map.signatureGuid = rowItem.SelectedValue;
                 }
@@ -1051,13 +1047,13 @@ namespace RenbeRix.Main
             switch (selectedValue.Trim().ToLowerInvariant())
             {
                 case "primary":
-                    return SignatureMapOption.Primary;
+                    return SignatureMapOption.UsePrimary;
                 case "domain":
-                    return SignatureMapOption.Domain;
+                    return SignatureMapOption.UseDomainDefault;
                 case "none":
                     return SignatureMapOption.None;
                 default:
-                    return SignatureMapOption.Assigned;
+                    return SignatureMapOption.SignatureSpecified;
             }
         }
 

@@ -7,7 +7,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Caching;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings;
+using static RenbeRix.HelperClasses.Strings;
 using EvbeDex.Common.Logging;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
@@ -150,7 +150,7 @@ namespace RenbeRix.Main
                 settings.useDefault = false;//system level settings aren't default, they are default+
                 RemoteWrapper.SetSystemTheme(Global.CurrentUser, settings);
                 RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, GlobalSettings);
-                AdministrativeLog.Instance.Log( $"System level personalization changes made by '{Global.CurrentAdmin}'", LogLevels.Normal);
+                AdministrativeLog.Instance.Log( $"System level personalization changes made by '{Global.CurrentAdmin}'", LogLevels.Information);
             }
             else if (_isDomainLevel)
             {
@@ -164,7 +164,7 @@ namespace RenbeRix.Main
                 DomainSettings.AllowSkinSettingForUsers = chkEnableOverride.Checked;
                 DomainSettings.Theme = GetSkinSettings();
                 RemoteWrapper.SetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain, DomainSettings);
-                AdministrativeLog.Instance.Log( $"Domain level personalization changes made by '{Global.CurrentUser.EmailAddress}'", LogLevels.Normal);
+                AdministrativeLog.Instance.Log( $"Domain level personalization changes made by '{Global.CurrentUser.EmailAddress}'", LogLevels.Information);
             }
             else
             {

@@ -12,7 +12,8 @@ using ZallaLio.RemoteInterface.FileStorage;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.FileStorage;
 using EvbeDex.Common.Utilities;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
+using EvbeDex.Common.XSS;
 using g = RenbeRix.HelperClasses.GlobalStrings;
 
 namespace RenbeRix.Main
@@ -172,7 +173,7 @@ namespace RenbeRix.Main
                 Size = file.Size,
                 SizeString = $"{(file.Size / 1024)} {g.KB}",
                 Published = (file.PublishedUntil > DateTime.Now && file.Published) || (file.PublishedUntil == null && file.Published),
-                DateAdded = HelperClasses.Users.UserInformation.ConvertUtcToLocal(file.DateAdded)
+                DateAdded = HelperClasses.UserInformation.ConvertUtcToLocal(file.DateAdded)
             }).AsQueryable();
 
             if (string.IsNullOrWhiteSpace(FilesGrid.SortString))

@@ -105,7 +105,7 @@ namespace RenbeRix.Main
                 lblDeviceID.Text = Device.DeviceID;
                 try
                 {
-                    lblLastSync.Text = RenbeRix.HelperClasses.Users.UserInformation.ConvertUtcToLocal(Device.LastSyncTimeUtc).ToString();
+                    lblLastSync.Text = RenbeRix.HelperClasses.UserInformation.ConvertUtcToLocal(Device.LastSyncTimeUTC).ToString();
                 }
                 catch
                 {

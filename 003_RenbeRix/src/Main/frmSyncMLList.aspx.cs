@@ -109,7 +109,7 @@ namespace RenbeRix.Main
 		private void btnDeleteActiveSync_Click(object sender, EventArgs e)
 		{
 			foreach (string device in grdActiveSync.CheckedRows)
-				RemoteWrapper.ActiveSyncDeleteDevice(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, device);
+				RemoteWrapper.DeleteActiveSyncDevice(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, device);
 			GenerateGrids();
 		}
 
@@ -173,12 +173,12 @@ namespace RenbeRix.Main
 
 		private void GenerateGridActiveSync()
 		{
-			var devices = new List<ZallaLio.Common.RemoteInterface.DataClasses.ActiveSync.EasDeviceInformation>(RemoteWrapper.ActiveSyncGetDevices(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName));
+			var devices = new List<EvbeDex.ActiveSync.Storage.ActiveSyncDevice>(RemoteWrapper.GetActiveSyncDevices(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName));
 			grdActiveSync.Columns = new List<HGDataColumn>
 			{
 				new HGCheckBoxColumn("DeviceId"),
 				new HGDataColumn("Name", GlobalStrings.Name),
-				new HGDateTimeColumn("LastSyncTimeUtc", GlobalStrings.LastSync) { MinutesToAdjustTimeFromUTC = (int)UserInformation.GetUserTimeZoneBias(DateTime.UtcNow).TotalMinutes }
+				new HGDateTimeColumn("LastSyncTimeUTC", GlobalStrings.LastSync) { MinutesToAdjustTimeFromUTC = (int)UserInformation.GetUserTimeZoneBias(DateTime.UtcNow).TotalMinutes }
 			};
 			grdActiveSync.DoubleClickUrlColumn = (HGUrlColumn)grdActiveSync.AddColumn(new HGUrlColumn("DeviceId", "frmActiveSync.aspx?device={0}"));
 

@@ -4,7 +4,8 @@ namespace RenbeRix.Main
     using ZallaLio.Config.Calendaring;
     using EvbeDex.Standards.Calendaring;
     using ZallaLio.Config.Searching;
-    using ZallaLio.Config.Tasks;
+    using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+    using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
     using ZallaLio.RemoteInterface.DataClasses;
     using ZallaLio.RemoteInterface.Sharing;
     using EvbeDex.Common.Utilities;
@@ -25,6 +26,7 @@ namespace RenbeRix.Main
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
     using System.Threading.Tasks;
+    using EvbeDex.Common.XSS;
 
     public class frmTask : RenbeRix.HelperClasses.CustomPage
     {
@@ -171,7 +173,7 @@ namespace RenbeRix.Main
             {
                 // VerifyAccess fills _shared and _access. On failure the message is shown and the
                 // rest of loading is skipped, so the form stays empty.
-                WebHelper.Current.VerifyAccess(SharingItem.Task, string.Empty, out _shared, out _access);
+                WebHelper.Current.VerifyAccess(SharingItem.Tasks, string.Empty, out _shared, out _access);
             }
             catch (Exception ex)
             {
@@ -188,7 +190,7 @@ namespace RenbeRix.Main
             }
 
             // With view-only access the save and delete buttons are hidden on every request.
-            if (_access == ShareAccess.View)
+            if (_access == ShareAccess.Read)
             {
                 btnDelete.Visible = false;
                 btnSaveText.Visible = false;
@@ -289,8 +291,8 @@ namespace RenbeRix.Main
                         SubjectBox.Text = td.Summary;
 
                         //times
-                        DateTime start = cal.Adjust(td.DateStart, UserInformation.GetUserTimeZoneBias(td.DateStart.Date), false);
-                        DateTime end = cal.Adjust(td.Due, UserInformation.GetUserTimeZoneBias(td.Due.Date), false);
+                        DateTime start = cal.Adjust(td.DateStart, UserInformation.GetUserTimeZoneBias(td.DateStart.Date));
+                        DateTime end = cal.Adjust(td.Due, UserInformation.GetUserTimeZoneBias(td.Due.Date));
                         SetTimes(start, end);
 
                         ckeditor.Text = td.Description;
@@ -324,7 +326,7 @@ namespace RenbeRix.Main
                         {
                             try
                             {
-                                String[] thisTaskCategories = td.Categories.SplitAndTrim(StringSplitOptions.RemoveEmptyEntries, ',');
+                                String[] thisTaskCategories = td.Categories.SplitAndTrim(',');
                                 String[] usersCategories = RemoteWrapper.GetUsersCategories(Global.CurrentUser, Global.CurrentUser.EmailAddress);
                                 SetCategories(thisTaskCategories, usersCategories);
                             }
@@ -365,7 +367,7 @@ namespace RenbeRix.Main
                 String[] thisTaskCategories = new String[] { };
                 if (td != null)
                 {
-                    thisTaskCategories = td.Categories.SplitAndTrim(StringSplitOptions.RemoveEmptyEntries, ',');
+                    thisTaskCategories = td.Categories.SplitAndTrim(',');
                 }
 
                 String[] usersCategories = RemoteWrapper.GetUsersCategories(Global.CurrentUser, Global.CurrentUser.EmailAddress);
@@ -373,7 +375,7 @@ namespace RenbeRix.Main
             }
 
             // if viewing a shared non-writable task, disable core saving/editing controls
-            if (_shared && _access == ShareAccess.View)
+            if (_shared && _access == ShareAccess.Read)
             {
                 // In a view-only share every input is made read-only, beyond the hidden buttons.
                 WebHelper.Current.SetReadOnly(this);
@@ -397,7 +399,7 @@ namespace RenbeRix.Main
 
             // recheck security, in case share got deleted
             // rethrow error if anything occurs, this is in case the session is invalid
-            WebHelper.Current.VerifyAccess(SharingItem.Task, string.Empty, out _shared, out _access);
+            WebHelper.Current.VerifyAccess(SharingItem.Tasks, string.Empty, out _shared, out _access);
             if (_shared && _access != ShareAccess.Full)
             {
                 return;
@@ -448,7 +450,7 @@ namespace RenbeRix.Main
                 return false;
             }
 
-            return UserCache.GetUsersShareConnectors(Global.CurrentUser).Any(p => p.ShareType == SharingItem.Task && p.Access >= ShareAccess.Full && String.Equals(p.OwnerUsername, user, StringComparison.OrdinalIgnoreCase));
+            return UserCache.GetUsersShareConnectors(Global.CurrentUser).Any(p => p.ShareType == SharingItem.Tasks && p.Access >= ShareAccess.Full && String.Equals(p.OwnerUsername, user, StringComparison.OrdinalIgnoreCase));
         }
 
         private void DeleteTask(String uid, String user)
@@ -543,10 +545,10 @@ namespace RenbeRix.Main
                 // opened from a view-only share, so the bar is lowered when editing.
                 if (!Request.QueryString["edit"].IsNullOrEmpty())
                 {
-                    minAccess = ShareAccess.View;
+                    minAccess = ShareAccess.Read;
                 }
 
-                foreach (var share in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Task && p.Access >= minAccess))
+                foreach (var share in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Tasks && p.Access >= minAccess))
                 {
                     lstAccounts.Items.Add(new ListItem(share.FriendlyName, share.OwnerUsername));
                 }

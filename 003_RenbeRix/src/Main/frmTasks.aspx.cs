@@ -9,7 +9,8 @@ using System.Globalization;
 
 using ZallaLio.Config;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Sharing;
+using RenbeRix.HelperClasses.Misc;
+using RenbeRix.HelperClasses.Users;
 using EvbeDex.Standards.Calendaring;
 using EvbeDex.Web;
 using EvbeDex.Common;
@@ -326,7 +327,7 @@ namespace RenbeRix.Main
             HyperGrid1.DoubleClickCallback = "DoubleClick";
 
             // Get the Task Events
-            ZallaLio.Config.Tasks.TaskData tdata = RemoteWrapper.GetTasks(Global.CurrentUser, Global.CurrentUser.domain, WebHelper.Current.ResourceOwnerUsername, "");
+            EvbeDex.ZallaLio.MailStore.TaskData tdata = RemoteWrapper.GetTasks(Global.CurrentUser, Global.CurrentUser.domain, WebHelper.Current.ResourceOwnerUsername, "");
             
             // Define our table columns
             DataTable table = newTable();
@@ -345,7 +346,7 @@ namespace RenbeRix.Main
 
             for (int i = 0; i < tdata.Events.Count; i++)
             {
-                ZallaLio.Config.Tasks.TaskEventData data = tdata.Events[i];
+                EvbeDex.ZallaLio.MailStore.TaskEventData data = tdata.Events[i];
                 VCalendar cal = VCalendar.Parse(data.Data);
 
                 Todo todo = cal.TodoList[0];
@@ -598,7 +599,7 @@ namespace RenbeRix.Main
                 return false;
             }
 
-            if (m_access == ShareAccess.ReadOnly)
+            if (m_access == ShareAccess.Read)
             {
                 DeleteIcon.Visible = false;
                 EditIcon.ResourceIDGlobal = "ButtonBar_View";
@@ -625,7 +626,7 @@ namespace RenbeRix.Main
 
             // On a shared list, "New task" is hidden for any access level below Add. This relies
             // on ShareAccess values being ordered by how much they allow.
-            if (m_shared && m_access < ShareAccess.Add)
+            if (m_shared && m_access < ShareAccess.Full)
                 NewTaskImageButton.Visible = false;
 
             return true;
@@ -853,11 +854,11 @@ namespace RenbeRix.Main
             Todo todo = null;
 
             // Get the Task Events
-            ZallaLio.Config.Tasks.TaskData tdata = RemoteWrapper.GetTasks(Global.CurrentUser, Global.CurrentUser.domain, WebHelper.Current.ResourceOwnerUsername, "");
+            EvbeDex.ZallaLio.MailStore.TaskData tdata = RemoteWrapper.GetTasks(Global.CurrentUser, Global.CurrentUser.domain, WebHelper.Current.ResourceOwnerUsername, "");
 
             // Only the first event with a matching UID is removed, and the loop then exits. That
             // exit also avoids going on after changing the collection being enumerated.
-            foreach (ZallaLio.Config.Tasks.TaskEventData taskData in tdata.Events)
+            foreach (EvbeDex.ZallaLio.MailStore.TaskEventData taskData in tdata.Events)
             {
                 if (taskData.UID == UID)
                 {

@@ -27,7 +27,7 @@ namespace RenbeRix.Main
         {
             // The returned list is discarded, so the page only triggers the call and shows nothing
             // in lblResults.
-            HelperClasses.RemoteWrapper.GetMessageList(Global.CurrentUser, "someone@mail.example", "inbox");
+            HelperClasses.RemoteWrapper.GetMessageList(Global.CurrentUser, "someone@mail.example", "inbox", 0, int.MaxValue, ZallaLio.RemoteInterface.DataClasses.MessageSortType.Date, true);
             
         }
     }

@@ -3,12 +3,8 @@ using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web;
 using EvbeDex.Web.WebControls;
 using RenbeRix;
-using RenbeRix.Controls;
-using RenbeRix.Extensions;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Logon;
 using RenbeRix.HelperClasses.Misc;
-using RenbeRix.HelperClasses.Time;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.UserControls;
 

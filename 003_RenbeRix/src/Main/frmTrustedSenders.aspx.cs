@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using ZallaLio.Config;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.Server;
 using EvbeDex.Common.Logging;
 using EvbeDex.Common.Text;
 using EvbeDex.HyperControls;
@@ -14,7 +13,7 @@ using EvbeDex.Web.Controls;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
-using ZallaLio.Common.Utility;
+using WildCard = EvbeDex.ZallaLio.MailStore.WildCard;
 
 namespace RenbeRix.Main
 {

@@ -4,22 +4,19 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Web.UI;
-using ZallaLio.Config.Contacts;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Web;
 using EvbeDex.Web.WebControls;
 using RenbeRix;
-using RenbeRix.Extensions;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Contacts;
 using RenbeRix.HelperClasses.Files;
-using RenbeRix.HelperClasses.Logon;
 using RenbeRix.HelperClasses.Misc;
-using RenbeRix.HelperClasses.Strings.Main;
+using static RenbeRix.HelperClasses.Strings.Main;
 using RenbeRix.HelperClasses.Users;
-using RenbeRix.HelperClasses.Variables;
 using RenbeRix.UserControls;
+using EvbeDex.Standards.Contacts;
 using UploadStrings = RenbeRix.HelperClasses.Strings.Main.frmUploadContacts;
 
 namespace RenbeRix.Main
@@ -68,7 +65,7 @@ namespace RenbeRix.Main
 
             // 5 * 1024 * 1024 = 5,242,880 bytes, shown to the user as 5 MB.
             Uploader.MaxFileSizeInBytes = 5 * 1024 * 1024;
-            Uploader.MaxFileSizeLabelUnit = NumericalLabelSubtext.MBytes1024;
+            Uploader.MaxFileSizeLabelUnit = EvbeDex.Common.SmartBytesDisplay.ByteUnit.MBytes;
 
             // The list is filled only on the first request so a postback keeps the user's
             // selection.
@@ -91,7 +88,7 @@ namespace RenbeRix.Main
 
             // Only contact shares whose access equals ViewItems are listed, with the owner's user
             // name as the value.
-            foreach (var connector in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Contacts && p.Access == ShareAccess.ViewItems))
+            foreach (var connector in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.AddressBook && p.Access == ShareAccess.Read))
             {
                 ContactListDropDown.Items.Add(connector.FriendlyName, connector.OwnerUsername);
             }
@@ -104,7 +101,7 @@ namespace RenbeRix.Main
             try
             {
                 // Any access failure aborts the import and shows the exception text.
-                WebHelper.Current.VerifyAccess(SharingItem.Contacts, String.Empty, out _shared, out _access);
+                WebHelper.Current.VerifyAccess(SharingItem.AddressBook, String.Empty, out _shared, out _access);
             }
             catch (Exception ex)
             {
@@ -201,7 +198,7 @@ namespace RenbeRix.Main
         {
             try
             {
-                Unzipper unzipper = new Unzipper();
+                HelperClasses.Files.Unzipper unzipper = new HelperClasses.Files.Unzipper();
                 // The upload stream is closed right after unzipping because the entries are read
                 // from the unzipper from then on.
                 unzipper.Unzip(Uploader.Stream, true);
@@ -212,7 +209,7 @@ namespace RenbeRix.Main
                 Encoding textEncoding = Encoding.GetEncoding(UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).TextEncoding);
                 // Entries other than .vcf or .csv are skipped, and an entry that fails to decode
                 // or parse is dropped without failing the archive.
-                foreach (UnzippedFile file in unzipper.Files)
+                foreach (HelperClasses.Files.UnzippedFile file in unzipper.Files)
                 {
                     try
                     {

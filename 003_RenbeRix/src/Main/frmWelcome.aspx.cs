@@ -8,13 +8,11 @@ using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using EvbeDex.Web.WebControls;
 using RenbeRix;
-using RenbeRix.Extensions;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Calendar;
-using RenbeRix.HelperClasses.Logon;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Security;
-using RenbeRix.HelperClasses.Strings.Main;
+using static RenbeRix.HelperClasses.Strings.Main;
 using RenbeRix.HelperClasses.Users;
 using WelcomeStrings = RenbeRix.HelperClasses.Strings.Main.frmWelcome;
 
@@ -185,7 +183,7 @@ namespace RenbeRix.Main
         {
             // A stored index of -1 means no zone was chosen, so the server's own zone is
             // preselected.
-            int index = UserSettings.TimeZoneIndex != -1 ? UserSettings.TimeZoneIndex : TimeZoneImporter.GetSystemTimeZone().Index;
+            int index = UserSettings.TimeZoneIndex != -1 ? UserSettings.TimeZoneIndex : TimeZoneImporter.GetCurrentTimeZone().Index;
             SetListValue(ddTimeZone.DropDownList, index.ToString(), null);
             SetListValue(ddCountry, UserSettings.UserContactInfo.HomeCountry.ToLowerInvariant(), null);
             // The calendar zip code wins over the contact home zip; the home zip is used only when

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -13,6 +13,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.HyperControls;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Web.Controls;
+using EvbeDex.Common.XSS;
 
 namespace RenbeRix.Main
 {
@@ -130,7 +131,7 @@ namespace RenbeRix.Main
                     List<ShareConnectorData> sharedContactLists = new List<ShareConnectorData>();
                     foreach (ShareConnectorData shareConnector in RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser))
                     {
-                        if (shareConnector.ShareType == SharingItem.Contacts)
+                        if (shareConnector.ShareType == SharingItem.AddressBook)
                             sharedContactLists.Add(shareConnector);
                     }
                     // Sorted so shared lists appear in the drop-down in the order defined by
@@ -191,7 +192,7 @@ namespace RenbeRix.Main
             foreach (ContactData contact in userContacts.GetContacts())
             {
                 // Contacts without categories are skipped before the comparison.
-                if (contact.categories.Count > 0 && ContactMatchesCategory(contact, searchString))
+                if (contact.categories.Length > 0 && ContactMatchesCategory(contact, searchString))
                 {
                     filteredList.AddContact(contact);
                 }
@@ -214,7 +215,7 @@ namespace RenbeRix.Main
                 string friendlyNameLower = friendlyName.Trim().ToLowerInvariant();
                 foreach (ShareConnectorData sharedResource in RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser))
                 {
-                    if (sharedResource.ShareType == SharingItem.Contacts && sharedResource.FriendlyName.Trim().EqualsInvariant(friendlyNameLower))
+                    if (sharedResource.ShareType == SharingItem.AddressBook && sharedResource.FriendlyName.Trim().EqualsInvariant(friendlyNameLower))
                     {
                         // The shared book is loaded as the owner's address in the current user's
                         // domain.
@@ -240,7 +241,7 @@ namespace RenbeRix.Main
                 {
                     ContactData contact = new ContactData();
                     contact.DisplayAs = galUser.DisplayAs;
-                    contact.EmailAddressList.Add(galUser.Email);
+                    contact.EmailAddressList.Add(galUser.email);
                     list.AddContact(contact);
                 }
             }

@@ -232,7 +232,7 @@ namespace RenbeRix.Mobile
                     string eventUID = info.Guid;
                     calendarData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, info.ResourceOwner.Split(new char[] { '@' })[0], calId);
 
-                    CalendarEventData calEvent = (calendarData.Events.ContainsKey(eventUID)) ? calendarData.Events[eventUID] : null;
+                    CalendarEventData calEvent = calendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == eventUID);
                     if (calEvent != null)
                     {
                         existingEvent = calEvent;
@@ -407,7 +407,7 @@ namespace RenbeRix.Mobile
                         calendarEvent.OrganizedBy.CommonName = Global.CurrentUser.FullName;
 
                         var actualAttendees =
-                            EmailParser.GetEmailAddressesFromString(attendees.Trim(new char[] { ' ', ';', ',' }), false)
+                            EmailParser.GetEmailAddressesFromString(attendees.Trim(new char[] { ' ', ';', ',' }))
                                     .Select(address => new { address.Address })
                                     .ToArray();
                         var scheduledUsers = new List<string>();
@@ -900,11 +900,11 @@ namespace RenbeRix.Mobile
                         existingEvent.UID = calendarEvent.UID;
                         existingEvent.Data = parsedEvents.ToString();
                         existingEvent.NextEvent = DateTime.UtcNow;
-                        calendarData.Events[existingEvent.UID] = existingEvent;
+                        calendarData.Events.Remove(calendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == existingEvent.UID)); calendarData.Events.Add(existingEvent);
                     }
 
                     // set the sensitivity value now
-                    existingEvent.SensitivityType = bool.Parse(isPrivate) ? SensitivityTypes.PRIVATE : SensitivityTypes.PUBLIC;
+                    existingEvent.SensitivityType = bool.Parse(isPrivate) ? SensitivityTypes.Private : SensitivityTypes.Normal;
 
                     // Grab Calendar data and modify with new event data
                     try
@@ -939,7 +939,7 @@ namespace RenbeRix.Mobile
                         string email = Global.CurrentUser.EmailAddress;
                         if (displayAs.Length > 0)
                             email = "\"" + displayAs + "\" <" + email + ">";
-                        MimeMessageCreator message = new MimeMessageCreator("text", "calendar; method=REQUEST", settings.TextEncoding, MIMETransferEncoding.base64);
+                        MimeMessageCreator message = new MimeMessageCreator("text", "calendar; method=REQUEST", settings.TextEncoding, MIMETransferEncoding.Base64);
                         message.Data = parsedEvents.ToString();
                         message.From = email;
                         message.Subject = EvbeDex.Common.Text.Encoder.EncodeHeaderString(calendarEvent.Summary, settings.TextEncoding, "Subject: ").text;
@@ -989,7 +989,7 @@ namespace RenbeRix.Mobile
                 {
                     if (OwnerId.IsNullOrEmpty())
                     {
-                        var calendars = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).CalendarSettings.ViewSettings.Where(p => p.Type == ZallaLio.Config.Sharing.ShareType.None);
+                        var calendars = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).CalendarSettings.ViewSettings.Where(p => p.Type == ZallaLio.Config.Sharing.ShareType.PersonalCalendar);
 
                         ZallaLio.Config.CalendarTaskViewSettings selectedCalendar = null;
                         if (CalID.IsNullOrEmpty() || CalID.EqualsInvariant("default"))
@@ -1048,7 +1048,7 @@ namespace RenbeRix.Mobile
 
                     // Variable pre-population based on event guid
                     calendarData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, owner.Split(new char[] { '@' })[0], CalID);
-                    calendarEventData = (calendarData.Events.ContainsKey(Guid)) ? calendarData.Events[Guid] : null;
+                    calendarEventData = calendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == Guid);
 
                     if (calendarEventData != null)
                     {

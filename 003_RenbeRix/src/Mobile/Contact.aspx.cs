@@ -116,7 +116,7 @@ namespace RenbeRix.Mobile
         [WebMethod]
         public static GenericResult ValidatePermissions(string contactParameters, string action)
         {
-            return MobilePage.ValidatePermissions(contactParameters, action, SharingItem.Contacts);
+            return MobilePage.ValidatePermissions(contactParameters, action, SharingItem.AddressBook);
         }
 
         [WebMethod]
@@ -204,12 +204,12 @@ namespace RenbeRix.Mobile
                 };
 
                 contact.EmailAddressList.Add(emailAddress);
-                contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.HomePhone, homePhone));
-                contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.BusinessPhone, workPhone));
-                contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.MobilePhone, mobilePhone));
-                contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.BusinessPager, pager));
-                contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.PersonalFax, homeFax));
-                contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.CompanyFax, workFax));
+                contact.SetPhoneNumber(PhoneNumberType.Home, homePhone);
+                contact.SetPhoneNumber(PhoneNumberType.Business, workPhone);
+                contact.SetPhoneNumber(PhoneNumberType.Mobile, mobilePhone);
+                contact.SetPhoneNumber(PhoneNumberType.Pager, pager);
+                contact.SetPhoneNumber(PhoneNumberType.HomeFax, homeFax);
+                contact.SetPhoneNumber(PhoneNumberType.BusinessFax, workFax);
 
                 // addtional info
                 string additionalInfo = "";
@@ -221,7 +221,7 @@ namespace RenbeRix.Mobile
 
                 if (categories.HasValue() && !contactParams.IsShared)
                 {
-                    contact.categories.AddRange(categories.SplitAndTrim(','));
+                    contact.categories = contact.categories.Concat(categories.SplitAndTrim(',')).ToArray();
                 }
 
                 if (contactParams.Guid.HasValue())
@@ -271,7 +271,7 @@ namespace RenbeRix.Mobile
                     }
                     else
                     {
-                        var ownerContacts = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Contacts).FirstOrDefault(p => p.OwnerUsername == OwnerID);
+                        var ownerContacts = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.AddressBook).FirstOrDefault(p => p.OwnerUsername == OwnerID);
                         if (null != ownerContacts)
                         {
                             headerTitle.Append(" - " + ownerContacts.FriendlyName);

@@ -8,14 +8,11 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using ZallaLio.Common;
-using ZallaLio.Common.Util;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
-using ZallaLio.Config.Notes;
 using ZallaLio.Config.Sharing;
-using ZallaLio.Config.Tasks;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
@@ -260,7 +257,7 @@ namespace RenbeRix.Mobile
                 if (!OwnerUserName.IsNullOrEmpty())
                 {
                     var connector = UserCache.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.OwnerUsername.EqualsInvariant(OwnerUserName));
-                    if (connector == null || (int)connector.Access < (int)ShareAccess.FullControlNoSubShares)
+                    if (connector == null || (int)connector.Access < (int)ShareAccess.Full)
                         return false;
                 }
                 return true;
@@ -330,10 +327,10 @@ namespace RenbeRix.Mobile
                     switch (sharesAvailable[i].ShareType)
                     {
                         case SharingItem.Calendar: nCalendars++;         break;
-                        case SharingItem.Contact : nContacts++;          break;
-                        case SharingItem.Task    : nTasks++;             break;
+                        case SharingItem.AddressBook : nContacts++;          break;
+                        case SharingItem.Tasks    : nTasks++;             break;
                         case SharingItem.Notes   : nNotes++;             break;
-                        case SharingItem.Mail    : nDomainContactsShares++; break;
+                        case SharingItem.Folder    : nDomainContactsShares++; break;
                     }
                 }
 
@@ -449,7 +446,7 @@ namespace RenbeRix.Mobile
                 var sharesAvailable = RemoteWrapper.GetSharesAvailableToUser(Global.CurrentUser);
                 foreach (var share in sharesAvailable)
                 {
-                    if (share.Mapped && share.ShareType == SharingItem.Mail && share.Access != ShareAccess.None)
+                    if (share.Mapped && share.ShareType == SharingItem.Folder && share.Access != ShareAccess.None)
                     {
                         var sharedFolder = RemoteWrapper.GetFolder(Global.CurrentUser, share.OwnerUsername + "@" + Global.CurrentUser.Domain, share.ItemID);
                         AddFolderNavItem(share.FriendlyName, sharedFolder.UnRead, String.Format("Navigation.aspx?level=Messages&folderId={0}&ownerId={1}&name={2}", HttpUtility.UrlEncode(sharedFolder.Name), HttpUtility.UrlEncode(share.OwnerUsername), HttpUtility.UrlEncode(share.FriendlyName)), nav);
@@ -507,9 +504,9 @@ namespace RenbeRix.Mobile
 
                 MessageListing messageList;
                 if (NavArgs.ownerUserName.HasValue())
-                    messageList = RemoteWrapper.GetMessageList(Global.CurrentUser, NavArgs.ownerUserName + "@" + Global.CurrentUser.Domain, Uri.UnescapeDataString(NavArgs.folderId), NavArgs.startIndex, resultLimitCount, MessageSortType.SortArrivalDateTimeDesc, false);
+                    messageList = RemoteWrapper.GetMessageList(Global.CurrentUser, NavArgs.ownerUserName + "@" + Global.CurrentUser.Domain, Uri.UnescapeDataString(NavArgs.folderId), NavArgs.startIndex, resultLimitCount, MessageSortType.InternalDate, false);
                 else
-                    messageList = RemoteWrapper.GetMessageList(Global.CurrentUser, Global.CurrentUser.EmailAddress, Uri.UnescapeDataString(NavArgs.folderId), NavArgs.startIndex, resultLimitCount, MessageSortType.SortArrivalDateTimeDesc, false);
+                    messageList = RemoteWrapper.GetMessageList(Global.CurrentUser, Global.CurrentUser.EmailAddress, Uri.UnescapeDataString(NavArgs.folderId), NavArgs.startIndex, resultLimitCount, MessageSortType.InternalDate, false);
 
                 if (messageList.MailboxMessageCount == 0)
                 {
@@ -555,7 +552,7 @@ namespace RenbeRix.Mobile
                 var sharesAvailable = RemoteWrapper.GetSharesAvailableToUser(Global.CurrentUser);
                 foreach (var share in sharesAvailable)
                 {
-                    if (share.Mapped && share.ShareType == SharingItem.Task && share.Access != ShareAccess.None)
+                    if (share.Mapped && share.ShareType == SharingItem.Tasks && share.Access != ShareAccess.None)
                         AddTaskNavItem(HttpUtility.HtmlEncode(share.FriendlyName), String.Format("Navigation.aspx?level=SharedTasks&ownerId={0}", HttpUtility.UrlEncode(share.OwnerUsername)), nav);
                 }
                 nav.AppendFormat("</ul>");
@@ -578,7 +575,7 @@ namespace RenbeRix.Mobile
                 nav.AppendFormat("<ul data-role=\"listview\" data-inset=\"true\" data-theme=\"d\" data-divider-theme=\"b\">");
 
                 var sharesAvailable = RemoteWrapper.GetSharesAvailableToUser(Global.CurrentUser);
-                int nTasks = sharesAvailable.Where(p => p.Mapped && p.ShareType == SharingItem.Task).Count();
+                int nTasks = sharesAvailable.Where(p => p.Mapped && p.ShareType == SharingItem.Tasks).Count();
                 if (nTasks > 0)
                     NavHistory.Value = "AllTasks";
 
@@ -587,7 +584,7 @@ namespace RenbeRix.Mobile
                 var completed = new List<Todo>();
                 var incomplete = new List<Todo>();
 
-                foreach (VCalendar todoItem in tasks.ParsedEvents.Skip(NavArgs.startIndex).Take(resultLimitCount))
+                foreach (VCalendar todoItem in tasks.ParsedEvents.Cast<VCalendar>().Skip(NavArgs.startIndex).Take(resultLimitCount))
                 {
                     foreach (Todo todo in todoItem.TodoList)
                     {
@@ -645,7 +642,7 @@ namespace RenbeRix.Mobile
             {
                 try
                 {
-                    var owner = UserCache.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.ShareType == SharingItem.Task && p.OwnerUsername == OwnerUserName);
+                    var owner = UserCache.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.ShareType == SharingItem.Tasks && p.OwnerUsername == OwnerUserName);
                     if (owner != null)
                         SetPageTitle(owner.FriendlyName);
                     else
@@ -664,7 +661,7 @@ namespace RenbeRix.Mobile
                     var completed = new List<Todo>();
                     var incomplete = new List<Todo>();
 
-                    foreach (VCalendar todoItem in tasks.ParsedEvents.Skip(NavArgs.startIndex).Take(resultLimitCount))
+                    foreach (VCalendar todoItem in tasks.ParsedEvents.Cast<VCalendar>().Skip(NavArgs.startIndex).Take(resultLimitCount))
                     {
                         foreach (Todo todo in todoItem.TodoList)
                         {
@@ -770,7 +767,7 @@ namespace RenbeRix.Mobile
                     nav.AppendFormat("<span>{0}</span>", GlobalStrings.NoItemsInThisView);
                     nav.AppendFormat("</li>");
                 }
-                foreach (Note note in notes.OrderByDescending(p => p.text).Skip(NavArgs.startIndex).Take(resultLimitCount))
+                foreach (NoteData note in notes.OrderByDescending(p => p.text).Skip(NavArgs.startIndex).Take(resultLimitCount))
                     AddNoteNavItem(note, nav);
 
                 nav.AppendFormat("</ul>");
@@ -821,7 +818,7 @@ namespace RenbeRix.Mobile
                         nav.AppendFormat("<span>{0}</span>", GlobalStrings.NoItemsInThisView);
                         nav.AppendFormat("</li>");
                     }
-                    foreach (Note note in notes.OrderByDescending(p => p.LastModifiedUTC).Skip(NavArgs.startIndex).Take(resultLimitCount))
+                    foreach (NoteData note in notes.OrderByDescending(p => p.LastModifiedUTC).Skip(NavArgs.startIndex).Take(resultLimitCount))
                         AddNoteNavItem(note, nav);
 
                     nav.AppendFormat("</ul>");
@@ -877,7 +874,7 @@ namespace RenbeRix.Mobile
                     var sharesAvailable = RemoteWrapper.GetSharesAvailableToUser(Global.CurrentUser);
                     foreach (var share in sharesAvailable)
                     {
-                        if (share.Mapped && share.ShareType == SharingItem.Contact && share.Access != ShareAccess.None)
+                        if (share.Mapped && share.ShareType == SharingItem.AddressBook && share.Access != ShareAccess.None)
                             AddContactNavItem(HttpUtility.HtmlEncode(share.FriendlyName), String.Format("Navigation.aspx?level=SharedContacts&ownerId={0}", HttpUtility.UrlEncode(share.OwnerUsername)), nav);
                     }
                 }
@@ -1032,7 +1029,7 @@ namespace RenbeRix.Mobile
             {
                 try
                 {
-                    var owner = UserCache.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.ShareType == SharingItem.Contact && p.OwnerUsername == OwnerUserName);
+                    var owner = UserCache.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.ShareType == SharingItem.AddressBook && p.OwnerUsername == OwnerUserName);
                     if (owner != null)
                         SetPageTitle(owner.FriendlyName);
                     else
@@ -1210,7 +1207,7 @@ namespace RenbeRix.Mobile
                             else
                                 nav.AppendFormat("<li class=\"ui-li-inline-header-medium\" data-role=\"list-divider\">{0}</li>", appointment.Start.ToString("ddd MMMM dd, yyyy"));
                         }
-                        AddEventNavItem(appointment, "user", ShareAccess.FullControlNoSubShares, nav);
+                        AddEventNavItem(appointment, "user", ShareAccess.Full, nav);
                         lastDateTimeHeader = dateStart.Date;
                     }
                 }
@@ -1272,7 +1269,7 @@ namespace RenbeRix.Mobile
                     nav.AppendFormat("<div>");
                         nav.AppendFormat("<ul data-role=\"listview\" data-inset=\"true\" data-theme=\"d\" data-divider-theme=\"b\">");
                             ShareAccess access = WebHelper.GetAccessToShareWS(Global.CurrentUser, NavArgs.ownerUserName, SharingItem.Calendar, String.Empty);
-                            var appointments = GetEventOccurrences(NavArgs.ownerUserName + "@" + Global.CurrentUser.Domain, state, "", access == ShareAccess.FullControlNoSubShares).OrderBy(p => p.Start);
+                            var appointments = GetEventOccurrences(NavArgs.ownerUserName + "@" + Global.CurrentUser.Domain, state, "", access == ShareAccess.Full).OrderBy(p => p.Start);
                             if (appointments.Count() > 0)
                             {
                                 DateTime lastOccurrence = new DateTime();
@@ -1608,7 +1605,7 @@ namespace RenbeRix.Mobile
                 nav.AppendFormat("<p class=\"clear ui-li-subject\">{0}</p>", (company.EqualsInvariant(GlobalStrings.Company)) ? String.Format("<i>{0}</i>",company): HttpUtility.HtmlEncode(company));
                 
                 // Work Phones
-                if(contact.BusinessPhones.Length > 0)
+                if(contact.BusinessPhones.Count > 0)
                 {
                     foreach(var workPhone in contact.BusinessPhones)
                     {
@@ -1620,7 +1617,7 @@ namespace RenbeRix.Mobile
                     nav.AppendFormat("<p class=\"clear ui-li-subject\">{0}</p>", String.Format("<i>{0}</i>", GlobalStrings.WorkPhone));
 
                 // Mobile Phones
-                if(contact.MobilePhones.Length > 0)
+                if(contact.MobilePhones.Count > 0)
                 {
                     foreach(var mobilePhine in contact.MobilePhones)
                     {
@@ -1646,13 +1643,13 @@ namespace RenbeRix.Mobile
                 case "shared":
                     if (NavArgs.ownerUserName.HasValue())
                     {
-                        if (access == ShareAccess.FullControl || access == ShareAccess.FullControlNoSubShares)
+                        if (access == ShareAccess.Full || access == ShareAccess.Full)
                             href = String.Format("{0}Mobile/ViewEvent.aspx?guid={1}&ownerId={2}", WebPath.VirtualAppPath, HttpUtility.UrlEncode(appointment.Uid.ToLowerInvariant()), HttpUtility.UrlEncode(NavArgs.ownerUserName));
                     }
                     break;
             }
             nav.AppendFormat("<li data-role=\"fieldcontain\" data-line=\"true\" data-icon=\"false\">");
-            if(access == ShareAccess.FullControl || access == ShareAccess.FullControlNoSubShares)
+            if(access == ShareAccess.Full || access == ShareAccess.Full)
                 nav.AppendFormat("<a style=\"padding-bottom:1px;\" href=\"{0}\">", href);
             
             String startTime = "", endTime = "", duration = "";
@@ -1679,7 +1676,7 @@ namespace RenbeRix.Mobile
             String location = appointment.Location;
             String availability = appointment.Availability;
 
-            if (access == ShareAccess.FullControl || access == ShareAccess.FullControlNoSubShares)
+            if (access == ShareAccess.Full || access == ShareAccess.Full)
             {
                 nav.AppendFormat("<p class=\"clear ui-li-subject\">{0}</p>", summary);
                 nav.AppendFormat("<p class=\"clear ui-li-subject\">{0}</p>", location);
@@ -1688,7 +1685,7 @@ namespace RenbeRix.Mobile
             else
                 nav.AppendFormat("<p class=\"clear ui-li-subject\">{0}</p>", GlobalStrings.BusyTime);
 
-            if (access == ShareAccess.FullControl || access == ShareAccess.FullControlNoSubShares)
+            if (access == ShareAccess.Full || access == ShareAccess.Full)
                 nav.AppendFormat("</a>");
             nav.AppendFormat("</li>");
         }
@@ -1736,7 +1733,7 @@ namespace RenbeRix.Mobile
             nav.AppendFormat("</li>");
         }
 
-        private void AddNoteNavItem(Note note, StringBuilder nav)
+        private void AddNoteNavItem(NoteData note, StringBuilder nav)
         {
             String href = "";
             if (NavArgs.ownerUserName.HasValue())

@@ -1,6 +1,6 @@
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
-using ZallaLio.Config.Tasks;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 using ZallaLio.RemoteInterface.Sharing;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;

@@ -1,7 +1,8 @@
 namespace RenbeRix.Mobile
 {
     using RenbeRix.Mobile.HelperClasses;
-    using System;
+    using HtmlConverter = EvbeDex.ZallaLio.MailStore.HtmlConverter;
+using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Web.Script.Serialization;
@@ -79,7 +80,7 @@ namespace RenbeRix.Mobile
         [WebMethod]
         public static GenericResult ValidatePermissions(string contactParameters, string action)
         {
-            return ValidatePermissions(contactParameters, action, SharingItem.Contacts);
+            return ValidatePermissions(contactParameters, action, SharingItem.AddressBook);
         }
 
         /// <summary>
@@ -101,7 +102,7 @@ namespace RenbeRix.Mobile
                 string formattedUrl = "";
                 if (ContactInfo.GalUserID.HasValue())
                 {
-                    var email = Global.CurrentUser.GetUsersMailSettings(ContactInfo.GalUserID).UserContactInfo.EmailAddressList.FirstOrDefault();
+                    var email = UserCache.GetUsersMailSettings(Global.CurrentUser, ContactInfo.GalUserID).UserContactInfo.EmailAddressList.FirstOrDefault();
                     if (string.IsNullOrEmpty(email))
                     {
                         success = false;
@@ -110,7 +111,7 @@ namespace RenbeRix.Mobile
                 }
                 else if (ContactInfo.IsShared)
                 {
-                    var email = Global.CurrentUser.GetContact(ContactInfo.ResourceOwner, ContactInfo.Guid).EmailAddressList.FirstOrDefault();
+                    var email = RemoteWrapper.GetContact(Global.CurrentUser, ContactInfo.ResourceOwner, ContactInfo.Guid).EmailAddressList.FirstOrDefault();
                     if (string.IsNullOrEmpty(email))
                     {
                         success = false;
@@ -119,7 +120,7 @@ namespace RenbeRix.Mobile
                 }
                 else
                 {
-                    var email = Global.CurrentUser.GetContact(ContactInfo.ResourceOwner, ContactInfo.Guid).EmailAddressList.FirstOrDefault();
+                    var email = RemoteWrapper.GetContact(Global.CurrentUser, ContactInfo.ResourceOwner, ContactInfo.Guid).EmailAddressList.FirstOrDefault();
                     if (string.IsNullOrEmpty(email))
                     {
                         success = false;
@@ -196,7 +197,7 @@ namespace RenbeRix.Mobile
                 {
                     if (OwnerID.HasValue())
                     {
-                        var shareConnector = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Contacts).FirstOrDefault(p => p.OwnerUsername == OwnerID);
+                        var shareConnector = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.AddressBook).FirstOrDefault(p => p.OwnerUsername == OwnerID);
                         if (shareConnector != null)
                         {
                             headerTitle.Append(" - " + shareConnector.FriendlyName);
@@ -240,26 +241,26 @@ namespace RenbeRix.Mobile
                     NavHistory.Value = "SharedContacts," + OwnerID;
                     isShared = true;
                     ownerID = OwnerID + "@" + Global.CurrentUser.Domain;
-                    contact = Global.CurrentUser.GetContact(ownerID, userGuid);
+                    contact = RemoteWrapper.GetContact(Global.CurrentUser, ownerID, userGuid);
                     if (contact == null)
                     {
-                        contact = Global.CurrentUser.GetContact(ownerID, userGuid.ToUpperInvariant());
+                        contact = RemoteWrapper.GetContact(Global.CurrentUser, ownerID, userGuid.ToUpperInvariant());
                     }
                 }
                 else if (GalUserID.HasValue())
                 {
                     NavHistory.Value = "GalContacts";
                     ownerID = "gal";
-                    contact = Global.CurrentUser.GetUsersMailSettings(galUserID).UserContactInfo;
+                    contact = UserCache.GetUsersMailSettings(Global.CurrentUser, galUserID).UserContactInfo;
                 }
                 else
                 {
                     NavHistory.Value = "MyContacts";
                     ownerID = Global.CurrentUser.EmailAddress;
-                    contact = Global.CurrentUser.GetContact(ownerID, userGuid);
+                    contact = RemoteWrapper.GetContact(Global.CurrentUser, ownerID, userGuid);
                     if (contact == null)
                     {
-                        contact = Global.CurrentUser.GetContact(ownerID, userGuid.ToUpperInvariant());
+                        contact = RemoteWrapper.GetContact(Global.CurrentUser, ownerID, userGuid.ToUpperInvariant());
                     }
                 }
 
@@ -293,7 +294,7 @@ namespace RenbeRix.Mobile
                 string company = string.Format("<p class=\"clear ui-li-left-align\">{0}</p>", String.IsNullOrEmpty(contact.Company) ? string.Format("<i>{0}</i>", GlobalStrings.Company) : contact.Company);
 
                 string workPhone = "";
-                if (contact.BusinessPhones.Length > 0)
+                if (contact.BusinessPhones.Count > 0)
                 {
                     var workPhoneBuilder = new StringBuilder();
                     foreach (var phone in contact.BusinessPhones)
@@ -311,7 +312,7 @@ namespace RenbeRix.Mobile
                 }
                 
                 string mobilePhone = "";
-                if (contact.MobilePhones.Length > 0)
+                if (contact.MobilePhones.Count > 0)
                 {
                     var mobileBuilder = new StringBuilder();
                     foreach (var phone in contact.MobilePhones)
@@ -354,9 +355,9 @@ namespace RenbeRix.Mobile
                 sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.ContactInfo);
                 sb.AppendFormat("<ul data-role=\"listview\" data-inset=\"false\" data-shadow=\"false\" data-theme=\"d\">");
 
-                if (contact.HomePhones.Length > 0)
+                if (contact.HomePhones.Count > 0)
                 {
-                    for (int i = 0; i < contact.HomePhones.Length; i++)
+                    for (int i = 0; i < contact.HomePhones.Count; i++)
                     {
                         if (contact.HomePhones[i].HasValue())
                         {
@@ -368,9 +369,9 @@ namespace RenbeRix.Mobile
                 {
                     sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.HomePhone, " -");
                 }
-                if (contact.BusinessPhones.Length > 0)
+                if (contact.BusinessPhones.Count > 0)
                 {
-                    for (int i = 0; i < contact.BusinessPhones.Length; i++)
+                    for (int i = 0; i < contact.BusinessPhones.Count; i++)
                     {
                         if (contact.BusinessPhones[i].HasValue())
                         {
@@ -382,9 +383,9 @@ namespace RenbeRix.Mobile
                 {
                     sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.WorkPhone, " -");
                 }
-                if (contact.MobilePhones.Length > 0)
+                if (contact.MobilePhones.Count > 0)
                 {
-                    for (int i = 0; i < contact.MobilePhones.Length; i++)
+                    for (int i = 0; i < contact.MobilePhones.Count; i++)
                     {
                         if (contact.MobilePhones[i].HasValue())
                         {
@@ -396,9 +397,9 @@ namespace RenbeRix.Mobile
                 {
                     sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.MobilePhone, " -");
                 }
-                if (contact.BusinessPagers.Length > 0)
+                if (contact.BusinessPagers.Count > 0)
                 {
-                    for (int i = 0; i < contact.BusinessPagers.Length; i++)
+                    for (int i = 0; i < contact.BusinessPagers.Count; i++)
                     {
                         if (contact.BusinessPagers[i].HasValue())
                         {
@@ -410,9 +411,9 @@ namespace RenbeRix.Mobile
                 {
                     sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.Pager, " -");
                 }
-                if (contact.PersonalFaxNumbers.Length > 0)
+                if (contact.PersonalFaxNumbers.Count > 0)
                 {
-                    for (int i = 0; i < contact.PersonalFaxNumbers.Length; i++)
+                    for (int i = 0; i < contact.PersonalFaxNumbers.Count; i++)
                     {
                         if (contact.PersonalFaxNumbers[i].HasValue())
                         {
@@ -424,9 +425,9 @@ namespace RenbeRix.Mobile
                 {
                     sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.HomeFax, " -");
                 }
-                if (contact.CompanyFaxNumbers.Length > 0)
+                if (contact.CompanyFaxNumbers.Count > 0)
                 {
-                    for (int i = 0; i < contact.CompanyFaxNumbers.Length; i++)
+                    for (int i = 0; i < contact.CompanyFaxNumbers.Count; i++)
                     {
                         if (contact.CompanyFaxNumbers[i].HasValue())
                         {
@@ -474,7 +475,7 @@ namespace RenbeRix.Mobile
                 sb.AppendFormat("</div>");
                 sb.AppendFormat("<div id=\"categoriesInfo\" data-collapsed=\"true\" data-theme=\"b\" data-iconpos=\"right\" data-content-theme=\"d\"data-role=\"collapsible\" data-mini=\"true\" class=\"ui-collapsible-next-width-full\">");
                 sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.Categories);
-                if (contact.categories.Count == 0)
+                if (contact.categories.Length == 0)
                 {
                     sb.AppendFormat("<p><b>{0}</b></p>", GlobalStrings.NA);
                 }

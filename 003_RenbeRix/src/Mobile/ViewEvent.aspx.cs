@@ -9,7 +9,7 @@ using EvbeDex.Standards.Calendaring;
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Sharing;
 using System.Collections.Generic;
-using System.System_ExtensionMethods7BCA73B06BAB478aA3AC6AC60979BA25;
+using HtmlConverter = EvbeDex.ZallaLio.MailStore.HtmlConverter;
 using System.Globalization;
 using EvbeDex.Web;
 using System.Web;
@@ -103,7 +103,7 @@ namespace RenbeRix.Mobile
         [WebMethod]
         public static GenericResult ValidatePermissions(string eventParameters, string action)
         {
-            return ValidatePermissions(eventParameters, action, SharingItem.Sharing_Calendar);
+            return ValidatePermissions(eventParameters, action, SharingItem.Calendar);
         }
 
 
@@ -119,12 +119,12 @@ namespace RenbeRix.Mobile
                 var data = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, eventInfo.ResourceOwner.Split('@')[0], eventInfo.CalID);
                 VCalendar vcal = null;
 
-                var posApp = data.Events.ContainsKey(eventInfo.Guid) ? data.Events[eventInfo.Guid] : null;
+                var posApp = data.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == eventInfo.Guid);
                 if (posApp != null)
                 {
                     RemoteWrapper.OnDeletedAppointments(Global.CurrentUser, eventInfo.ResourceOwner, new List<string> { eventInfo.Guid });
                     vcal = VCalendar.Parse(posApp.Data);
-                    data.Events.Remove(posApp.UID);
+                    data.Events.Remove(posApp);
                     RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, eventInfo.ResourceOwner.Split('@')[0], eventInfo.CalID, data, "WebInterface-ViewEvent");
                 }
 
@@ -157,7 +157,7 @@ namespace RenbeRix.Mobile
                     if (OwnerID.IsNullOrEmpty())
                     {
                         var mailSettings = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
-                        var calSettings = mailSettings.CalendarSettings.ViewSettings.Where(p => p.Type == ShareType.Local);
+                        var calSettings = mailSettings.CalendarSettings.ViewSettings.Where(p => p.Type == ShareType.PersonalCalendar);
 
                         CalendarTaskViewSettings calSetting = null;
 
@@ -172,7 +172,7 @@ namespace RenbeRix.Mobile
                     }
                     else
                     {
-                        var contactGroupSetting = UserCache.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.ShareType == SharingItem.Sharing_Calendar && p.OwnerUsername == OwnerID);
+                        var contactGroupSetting = UserCache.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.ShareType == SharingItem.Calendar && p.OwnerUsername == OwnerID);
                         if (contactGroupSetting != null)
                             headerTitle.Append(" - " + contactGroupSetting.FriendlyName);
                     }
@@ -209,7 +209,7 @@ namespace RenbeRix.Mobile
                     data = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, eventInfo.ResourceOwner.Split('@')[0], CalID);
                 }
 
-                var posApp = data.Events.ContainsKey(evtGuid) ? data.Events[evtGuid] : null;
+                var posApp = data.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == evtGuid);
                 if (posApp != null)
                 {
                     eventInfo.Guid = evtGuid;

@@ -3,7 +3,7 @@ using RenbeRix.HelperClasses.Messages;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config;
-using ZallaLio.Config.Aliases;
+using Alias = ZallaLio.RemoteInterface.DataClasses.AliasData;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
@@ -150,7 +150,7 @@ namespace RenbeRix.Mobile
                 {
                     access = WebHelper.GetAccessToShareWS(Global.CurrentUser, info.ResourceOwnerEmail.Split('@')[0], SharingItem.Folder, info.FolderName);
                 }                
-                if (access == ShareAccess.None || access == ShareAccess.EditButNoRead)
+                if (access == ShareAccess.None || access == ShareAccess.Availability)
                 {
                    retVal.Result = false;
                    return retVal;
@@ -179,7 +179,7 @@ namespace RenbeRix.Mobile
                 if (!string.IsNullOrEmpty(info.SharedOwnerEmail))
                 {
                     ownerId = info.SharedOwnerEmail;
-                    if (RemoteWrapper.GetShareUser(RemoteWrapper.GetUser(Global.CurrentUser, ownerId), SharingItem.Folder, info.FolderName, Global.CurrentUser.UserName, false).Access < ShareAccess.FullAccess)
+                    if (RemoteWrapper.GetShareUser(RemoteWrapper.GetUser(Global.CurrentUser, ownerId), SharingItem.Folder, info.FolderName, Global.CurrentUser.UserName, false).Access < ShareAccess.Full)
                     {
                         bypassValidatePermission = false;
                         retVal.Message = string.Format("{0},{1}", GlobalStrings.Error, GlobalStrings.FailedToCompleteOperation);
@@ -355,19 +355,19 @@ namespace RenbeRix.Mobile
                 {
                     case "read":
                         retVal.Message = "messageflags";
-                        flagInfo.isSeen = MessageFlagUpdateType.On;
+                        flagInfo.isSeen = MessageFlagUpdateType.True;
                         break;
                     case "unread":
                         retVal.Message = "messageflags";
-                        flagInfo.isSeen = MessageFlagUpdateType.Off;
+                        flagInfo.isSeen = MessageFlagUpdateType.False;
                         break;
                     case "followup":
                         retVal.Message = "markflags";
-                        flagInfo.isFlagged = MessageFlagUpdateType.On;
+                        flagInfo.isFlagged = MessageFlagUpdateType.True;
                         break;
                     case "nofollowup":
                         retVal.Message = "markflags";
-                        flagInfo.isFlagged = MessageFlagUpdateType.Off;
+                        flagInfo.isFlagged = MessageFlagUpdateType.False;
                         break;
                     case "spam":
                         break;
@@ -482,7 +482,7 @@ namespace RenbeRix.Mobile
 
                 MessageData msg = RemoteWrapper.GetMessage(Global.CurrentUser, email, info.FolderName, info.MessageID, false);
 
-                VCalendar response = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString(false));
+                VCalendar response = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString());
                 CalendarData calendarData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, email.Split('@')[0], "");
                 CalendarEventData eventData = new CalendarEventData
                 {
@@ -561,7 +561,7 @@ namespace RenbeRix.Mobile
                         }
                     }
                 }
-                calendarData.Events[eventData.UID] = eventData;
+                calendarData.Events.Remove(calendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == eventData.UID)); calendarData.Events.Add(eventData);
 
                 string owner = calendarData.MailboxCalendarPath.EndsWith("AE1279A3") ? "" : calendarData.UniqueID;
                 RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, email.Split('@')[0], owner, calendarData, "WebInterface-ViewMessages", false);
@@ -595,7 +595,7 @@ namespace RenbeRix.Mobile
 
                 MessageData msg = RemoteWrapper.GetMessage(Global.CurrentUser, email, info.FolderName, info.MessageID, false);
 
-                VCalendar response = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString(false));
+                VCalendar response = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString());
                 CalendarData calendarData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, email.Split('@')[0], "");
                 CalendarEventData eventData = new CalendarEventData
                 {
@@ -604,7 +604,7 @@ namespace RenbeRix.Mobile
                     Accepted = "!" + DateTime.Now.ToString()
                 };
 
-                calendarData.Events[eventData.UID] = eventData;
+                calendarData.Events.Remove(calendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == eventData.UID)); calendarData.Events.Add(eventData);
 
                 foreach (CalendarEvent evt in response.EventList)
                 {
@@ -825,7 +825,7 @@ namespace RenbeRix.Mobile
                             MessagePartData calPart = message.FindCalendarSubPart(message.mainPart);
                             if (calPart != null)
                             {
-                                VCalendar calData = VCalendar.Parse(calPart.GetDecodedString(false));
+                                VCalendar calData = VCalendar.Parse(calPart.GetDecodedString());
                                 CalendarEvent calInfo = calData.EventList[0];
                                 if (calInfo != null)
                                 {
@@ -873,8 +873,8 @@ namespace RenbeRix.Mobile
                                             msgInfo.AppendFormat("<p class=\"ui-li-left-align\"><b>{0}:</b> {1}</p>", GlobalStrings.Attendees, HttpUtility.HtmlEncode(attendees).Replace("\r\n", "<br>"));
                                         }
 
-                                        DateTime startTimeAdj = calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false);
-                                        DateTime endTimeAdj = calData.Adjust(calInfo.DateEnd, UserInformation.GetUserTimeZoneBias(calInfo.DateEnd.Date), false);
+                                        DateTime startTimeAdj = calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date));
+                                        DateTime endTimeAdj = calData.Adjust(calInfo.DateEnd, UserInformation.GetUserTimeZoneBias(calInfo.DateEnd.Date));
                                         bool isAllDayEvent = IsAllDayEvent(startTimeAdj, endTimeAdj) || IsAllDayEvent(calInfo.DateStart.Date, calInfo.DateEnd.Date);
                                         foreach (CalendarEvent eventInfo in calData.EventList)
                                         {
@@ -887,30 +887,30 @@ namespace RenbeRix.Mobile
                                         string datetime = "";
                                         if (!isAllDayEvent)
                                         {
-                                            datetime = calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false).ToLongDateString();
+                                            datetime = calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date)).ToLongDateString();
                                             if (CultureInfo.CurrentUICulture.Name == "en-US")
                                             {
-                                                datetime += "<br />" + calInfo.RRule.Describe(calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false));
+                                                datetime += "<br />" + calInfo.RRule.Describe(calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date)));
                                             }
                                             else
                                             {
-                                                datetime += "<br />" + calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false).ToLongTimeString();
+                                                datetime += "<br />" + calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date)).ToLongTimeString();
                                             }
                                         }
                                         else
                                         {
                                             datetime = string.Format("{0}", calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(
-                                                calInfo.DateStart.Date), false).ToString("dddd, MMMM dd, yyyy"));
+                                                calInfo.DateStart.Date)).ToString("dddd, MMMM dd, yyyy"));
                                             if (CultureInfo.CurrentUICulture.Name == "en-US")
                                             {
                                                 if (!isAllDayEvent)
                                                 {
-                                                    datetime += "<br />" + calInfo.RRule.Describe(calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false));
+                                                    datetime += "<br />" + calInfo.RRule.Describe(calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date)));
                                                 }
                                             }
                                             else
                                             {
-                                                datetime += "<br />" + calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false).ToString("dddd, MMMM dd, yyyy");
+                                                datetime += "<br />" + calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date)).ToString("dddd, MMMM dd, yyyy");
                                             }
                                             
                                             datetime += string.Format(" {0}", GlobalStrings.AllDay);
@@ -944,7 +944,7 @@ namespace RenbeRix.Mobile
                                     if (!isCalResponse)
                                     {
                                         CalendarData inBoxCalendarData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, ownerEmail.Split('@')[0], "");
-                                        CalendarEventData eventData = inBoxCalendarData.Events.ContainsKey(calInfo.UID) ? inBoxCalendarData.Events[calInfo.UID] : null;
+                                        CalendarEventData eventData = inBoxCalendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == calInfo.UID);
 
                                         if (eventData != null)
                                         {
@@ -1044,8 +1044,8 @@ namespace RenbeRix.Mobile
                                                 msgInfo.AppendFormat("<p class=\"ui-li-left-align\"><b>{0}:</b> {1}</p>", GlobalStrings.Attendees, HttpUtility.HtmlEncode(attendees).Replace("\r\n", "<br>"));
                                             }
 
-                                            DateTime startTimeAdj = calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false);
-                                            DateTime endTimeAdj = calData.Adjust(calInfo.DateEnd, UserInformation.GetUserTimeZoneBias(calInfo.DateEnd.Date), false);
+                                            DateTime startTimeAdj = calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date));
+                                            DateTime endTimeAdj = calData.Adjust(calInfo.DateEnd, UserInformation.GetUserTimeZoneBias(calInfo.DateEnd.Date));
                                             bool isAllDayEvent = IsAllDayEvent(startTimeAdj, endTimeAdj) || IsAllDayEvent(calInfo.DateStart.Date, calInfo.DateEnd.Date);
                                             foreach (CalendarEvent eventInfo in calData.EventList)
                                             {
@@ -1058,30 +1058,30 @@ namespace RenbeRix.Mobile
                                             string datetime = "";
                                             if (!isAllDayEvent)
                                             {
-                                                datetime = calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false).ToLongDateString();
+                                                datetime = calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date)).ToLongDateString();
                                                 if (CultureInfo.CurrentUICulture.Name == "en-US")
                                                 {
-                                                    datetime += "<br />" + calInfo.RRule.Describe(calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false));
+                                                    datetime += "<br />" + calInfo.RRule.Describe(calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date)));
                                                 }
                                                 else
                                                 {
-                                                    datetime += "<br />" + calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false).ToLongTimeString();
+                                                    datetime += "<br />" + calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date)).ToLongTimeString();
                                                 }
                                             }
                                             else
                                             {
                                                 datetime = string.Format("{0}", calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(
-                                                    calInfo.DateStart.Date), false).ToString("dddd, MMMM dd, yyyy"));
+                                                    calInfo.DateStart.Date)).ToString("dddd, MMMM dd, yyyy"));
                                                 if (CultureInfo.CurrentUICulture.Name == "en-US")
                                                 {
                                                     if (!isAllDayEvent)
                                                     {
-                                                        datetime += "<br />" + calInfo.RRule.Describe(calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false));
+                                                        datetime += "<br />" + calInfo.RRule.Describe(calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date)));
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    datetime += "<br />" + calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date), false).ToString("dddd, MMMM dd, yyyy");
+                                                    datetime += "<br />" + calData.Adjust(calInfo.DateStart, UserInformation.GetUserTimeZoneBias(calInfo.DateStart.Date)).ToString("dddd, MMMM dd, yyyy");
                                                 }
                                                 datetime += string.Format(" {0}", GlobalStrings.AllDay);
                                             }
@@ -1168,7 +1168,7 @@ namespace RenbeRix.Mobile
                     }
                     if (part.fileName.EqualsInvariant("winmail.dat"))
                     {
-                        var data = RemoteWrapper.GetMessagePart(Global.CurrentUser, Global.CurrentUser.EmailAddress, currentFolder, msg.uid, part.partID).GetBytes(false);
+                        var data = RemoteWrapper.GetMessagePart(Global.CurrentUser, Global.CurrentUser.EmailAddress, currentFolder, msg.uid, part.partID).GetBytes();
                         TnefFile dat = TnefFile.ParseFromWinmailData(data);
                         foreach (TnefAttachment attachment in dat.Attachments)
                         {

@@ -10,7 +10,8 @@ using RenbeRix.HelperClasses.Users;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Web;
 using SM = ZallaLio.Config;
-using SM1 = ZallaLio.Config.Tasks.TaskData;
+using SM1 = EvbeDex.ZallaLio.MailStore.TaskData;
+using HtmlConverter = EvbeDex.ZallaLio.MailStore.HtmlConverter;
 using System.Web.UI.WebControls;
 
 namespace RenbeRix.Mobile
@@ -142,7 +143,7 @@ namespace RenbeRix.Mobile
                     noteIdStr = NoteID;
                 }
 
-                SM.Notes.Note note = null;
+                ZallaLio.RemoteInterface.DataClasses.NoteData note = null;
                 var noteInfo = new NoteInfo();
                 noteInfo.NoteID = noteIdStr;
 

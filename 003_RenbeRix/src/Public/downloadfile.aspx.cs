@@ -9,6 +9,8 @@ using EvbeDex.Common.Utilities;
 using EvbeDex.Web.HttpHandlers;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Files;
+using RenbeRix.HelperClasses.FileStorage;
+using BrowserDownload = RenbeRix.HelperClasses.Files.BrowserDownload;
 using Strings = RenbeRix.HelperClasses.Strings.Public.downloadfile;
 
 namespace RenbeRix.Public

@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using ZallaLio;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
 using RenbeRix.HelperClasses.Users;
 
 namespace RenbeRix.SystemAdmin
@@ -101,7 +100,7 @@ namespace RenbeRix.SystemAdmin
         {
             ShowGridFooter = true;
             // An empty or null search string is passed as "", which is taken to mean no filter.
-            DataTable ds = Reports.DataQueries._Predefined.GetOnlineUsers(string.IsNullOrEmpty(SearchString) ? "" : SearchString);
+            DataTable ds = RenbeRix.Reports.DataQueries._Predefined.GetOnlineUsers(string.IsNullOrEmpty(SearchString) ? "" : SearchString);
             ds.DefaultView.Sort = SortString;
             // ToTable copies the rows in the sorted view order, so the row numbers written next
             // follow the displayed sort: the first row shown gets 0, the second 1, and so on.

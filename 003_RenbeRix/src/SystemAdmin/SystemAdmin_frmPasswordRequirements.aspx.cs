@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZallaLio.Config.GlobalSettings;
+using ZallaLio.Config;
 using EvbeDex.Common.Logging;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
@@ -124,7 +125,7 @@ namespace RenbeRix.SystemAdmin
             int timing;
             // Only positive whole numbers are kept, and repeats are dropped: "7, x, 3, 7, 0" gives
             // 7 and 3.
-            foreach (string timingString in txtUserNotificationTimings.Text.SplitAndTrim(","))
+            foreach (string timingString in txtUserNotificationTimings.Text.SplitAndTrim(','))
             {
                 if (int.TryParse(timingString, out timing) && timing > 0 && !autoBlockNotificationTimings.Contains(timing))
                     autoBlockNotificationTimings.Add(timing);
@@ -138,7 +139,7 @@ namespace RenbeRix.SystemAdmin
             // The whole global settings object is written back, including the parts this page does
             // not change.
             GlobalSettings = mailSettings;
-            AdministrativeLog.Instance.Log($"Password Requirements edited by '{Global.CurrentAdmin}'", LogLevels.AllAdmins);
+            AdministrativeLog.Instance.Log($"Password Requirements edited by '{Global.CurrentAdmin}'", LogLevels.Information);
             ResultSuccess = HelperClasses.GlobalStrings.SettingsSaved;
         }
     }

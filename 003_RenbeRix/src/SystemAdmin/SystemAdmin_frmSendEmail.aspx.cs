@@ -2,13 +2,13 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using ZallaLio.Config.GlobalSettings;
+using ZallaLio.Config;
 using EvbeDex.Common.Logging;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -97,12 +97,12 @@ namespace RenbeRix.SystemAdmin
             // ignored.
             if (ddTo.SelectedValue == "email" && string.IsNullOrEmpty(txtTo.Text))
             {
-                SetFieldValidationFailure(HelperClasses.GlobalStrings.EmailAddress, ValidationFailureType.MustEnterValue);
+                SetFieldValidationFailure(HelperClasses.GlobalStrings.EmailAddress, ValidationFailureType.Required);
                 return;
             }
             else if (ddTo.SelectedValue == "domain" && string.IsNullOrEmpty(txtTo.Text))
             {
-                SetFieldValidationFailure(HelperClasses.GlobalStrings.DomainName, ValidationFailureType.MustEnterValue);
+                SetFieldValidationFailure(HelperClasses.GlobalStrings.DomainName, ValidationFailureType.Required);
                 return;
             }
             else if (ddTo.SelectedValue == "domain")
@@ -122,7 +122,7 @@ namespace RenbeRix.SystemAdmin
 
             if (string.IsNullOrEmpty(txtSubject.Text))
             {
-                SetFieldValidationFailure(HelperClasses.GlobalStrings.Subject, ValidationFailureType.MustEnterValue);
+                SetFieldValidationFailure(HelperClasses.GlobalStrings.Subject, ValidationFailureType.Required);
                 return;
             }
 
@@ -137,14 +137,14 @@ namespace RenbeRix.SystemAdmin
 
             if (string.IsNullOrEmpty(body))
             {
-                SetFieldValidationFailure(HelperClasses.GlobalStrings.Message, ValidationFailureType.MustEnterValue);
+                SetFieldValidationFailure(HelperClasses.GlobalStrings.Message, ValidationFailureType.Required);
                 return;
             }
 
             HelperClasses.RemoteWrapper.SendEmailToUsers(Global.CurrentAdmin, ddTo.SelectedValue, txtFrom.Text, txtTo.Text, txtToHeader.Text, txtSubject.Text, body, isHtml);
 
             // The log records the recipient type only, not the address or domain.
-            AdministrativeLog.Instance.Log($"Mass messaging email sent to '{ddTo.SelectedValue}' by '{Global.CurrentAdmin}'", LogLevels.LargeOperations);
+            AdministrativeLog.Instance.Log($"Mass messaging email sent to '{ddTo.SelectedValue}' by '{Global.CurrentAdmin}'", LogLevels.Information);
 
             ResultSuccess = HelperClasses.Strings.SystemAdmin.frmSendEmail.SentEmails;
         }

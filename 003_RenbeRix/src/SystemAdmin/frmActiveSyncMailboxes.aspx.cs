@@ -62,7 +62,7 @@ namespace RenbeRix.SystemAdmin
             // Deleting removes sync access for each checked address; the mailbox itself is left in
             // place.
             foreach (string mailbox in HyperGrid1.CheckedRows)
-                RemoteWrapper.EnableUserForActiveSync(Global.CurrentUser, mailbox, false);
+                RemoteWrapper.ActiveSyncEnableUser(Global.CurrentUser, mailbox, false);
 
             GenerateGrid();
         }
@@ -98,7 +98,7 @@ namespace RenbeRix.SystemAdmin
                 searchString = SearchBar.TextBox.Text;
 
             // An empty search string matches every mailbox.
-            List<string> users = RemoteWrapper.GetActiveSyncMailboxes(Global.CurrentUser).Where(mailbox => mailbox.ContainsInvariant(searchString)).ToList();
+            List<string> users = RemoteWrapper.ActiveSyncGetMailboxes(Global.CurrentUser).Where(mailbox => mailbox.ContainsInvariant(searchString)).ToList();
             users.Sort();
             var usersObj = users.Select(mb => new {Email = mb});
 

@@ -58,22 +58,25 @@ namespace RenbeRix.SystemAdmin
 
         private void SetupForm()
         {
-            int? key = Request.QueryInt("accesskey");
+            // QueryInt gives 0 for a missing key; a missing key must stay null here (add mode).
+            int? key = Request.QueryString["accesskey"] != null ? Request.QueryInt("accesskey", -1) : (int?)null;
+            if (key < 0)
+                return;
 
             // Without an access key the form stays empty and a save adds a new entry.
             if (key == null)
                 return;
 
-            IPAccesses.IpAccess access = GetIPAccess(_adminLogin, key.Value);
+            IpAccess access = GetIPAccess(_adminLogin, key.Value);
             if (access == null)
                 return;
 
             switch (access.Type)
             {
-                case IPAccesses.IPType.IP:
+                case IPType.Single:
                     txtIPAddress.Text = access.IPStr;
                     break;
-                case IPAccesses.IPType.Range:
+                case IPType.Range:
                     txtIPRange.Text = access.StartIP;
                     txtIPRange.Text2 = access.EndIP;
                     break;
@@ -98,7 +101,7 @@ namespace RenbeRix.SystemAdmin
             }
 
             bool editIP = false;
-            ZallaLio.Config.IPAccesses.IpAccess ipaccess = new IPAccesses.IpAccess();
+            ZallaLio.Config.IpAccess ipaccess = new IpAccess();
             int key;
             if (Int32.TryParse(Request.QueryString["accesskey"], out key))
             {
@@ -115,14 +118,14 @@ namespace RenbeRix.SystemAdmin
             // is ignored.
             if (hasIPAddress)
             {
-                ipaccess.Type = IPAccesses.IPType.IP;
+                ipaccess.Type = IPType.Single;
                 ipaccess.StartIP = txtIPAddress.Text;
                 // A single-address entry keeps no end address.
                 ipaccess.EndIP = String.Empty;
             }
             else
             {
-                ipaccess.Type = IPAccesses.IPType.Range;
+                ipaccess.Type = IPType.Range;
                 ipaccess.StartIP = txtIPRange.Text;
                 ipaccess.EndIP = txtIPRange.Text2;
             }
@@ -138,7 +141,7 @@ namespace RenbeRix.SystemAdmin
             ScriptManager.RegisterStartupScript(this, GetType(), "closepopup", "ClosePopup();", true);
         }
 
-        private ZallaLio.Config.IPAccesses.IpAccess GetIPAccess(SystemAdminLogin login, int index)
+        private ZallaLio.Config.IpAccess GetIPAccess(SystemAdminLogin login, int index)
         {
             // Only the upper bound is checked; the index is assumed to be zero or more.
             if (login.IpAccessRestrictions.Count <= index)

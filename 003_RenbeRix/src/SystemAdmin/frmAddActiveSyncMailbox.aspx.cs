@@ -32,7 +32,7 @@ namespace RenbeRix.SystemAdmin
                 // Called only to confirm the user exists; an unknown address throws the message
                 // tested below.
                 RemoteWrapper.GetUser(Global.CurrentUser, txtEmail.Text);
-                bool isSuccess = RemoteWrapper.EnableUserForActiveSync(Global.CurrentUser, txtEmail.Text, true);
+                bool isSuccess = RemoteWrapper.ActiveSyncEnableUser(Global.CurrentUser, txtEmail.Text, true);
                 if (!isSuccess)
                 {
                     // A false result is taken as the sync mailbox limit being reached.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.UI;
 using ZallaLio.Config.GlobalSettings;
+using ZallaLio.Config;
 using ZallaLio.Config.Gateway;
 using RenbeRix.HelperClasses;
 
@@ -84,7 +85,7 @@ namespace RenbeRix.SystemAdmin
                     });
 
             RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, serverSettings);
-            Logs.AdministrativeLog.Instance.Log(string.Format("New Gateway IP '{0}' added by '{1}'", ip, Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Warning);
+            HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("New Gateway IP '{0}' added by '{1}'", ip, Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Warning);
         }
 
         /// <summary>
@@ -106,7 +107,7 @@ namespace RenbeRix.SystemAdmin
                 g.UID = Guid.NewGuid().ToString("n");
                 g.IP = ip;
                 RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, serverSettings);
-                Logs.AdministrativeLog.Instance.Log(string.Format("Gateway IP edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Notice);
+                HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("Gateway IP edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
             }
         }
 

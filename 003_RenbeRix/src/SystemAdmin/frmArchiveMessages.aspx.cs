@@ -6,7 +6,6 @@ namespace RenbeRix.SystemAdmin
 	using EvbeDex.ZallaLio.Remoting;
 	using EvbeDex.Common;
 	using EvbeDex.Web.Controls;
-	using EvbeDex.ZallaLio.Remoting.Dump;
 
 	using RenbeRix.HelperClasses;
 	

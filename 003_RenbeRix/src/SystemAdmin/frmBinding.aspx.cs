@@ -2,6 +2,7 @@ namespace RenbeRix.SystemAdmin
 {
     using ZallaLio.Config.Bindings;
     using EvbeDex.Common.Utilities;
+    using EvbeDex.Common.XSS;
     using EvbeDex.Web.Controls;
     using EvbeDex.HyperControls;
     using RenbeRix.HelperClasses;

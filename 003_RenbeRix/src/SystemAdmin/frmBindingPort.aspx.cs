@@ -282,7 +282,7 @@ namespace RenbeRix.SystemAdmin
                     bindingPort.Type = IPBindingType.XMPP;
                     break;
                 case "SubmissionPort":
-                    bindingPort.Type = IPBindingType.Submission;
+                    bindingPort.Type = IPBindingType.SubmissionPort;
                     break;
             }
 
@@ -290,7 +290,7 @@ namespace RenbeRix.SystemAdmin
             RemoteWrapper.SetBindingInfo(Global.CurrentAdmin, BindManager);
             if (isNew)
                 AdministrativeLog.Instance.Log(string.Format("IP Binding port added by '{0}'", Global.CurrentAdmin),
-                    LogLevels.Info);
+                    LogLevels.Information);
             else
                 AdministrativeLog.Instance.Log(string.Format("IP Binding port edited by '{0}'", Global.CurrentAdmin),
                     LogLevels.Verbose);
@@ -381,7 +381,7 @@ namespace RenbeRix.SystemAdmin
                 case IPBindingType.XMPP:
                     ddProtocol.SelectedValue = "XMPP";
                     break;
-                case IPBindingType.Submission:
+                case IPBindingType.SubmissionPort:
                     ddProtocol.SelectedValue = "SubmissionPort";
                     break;
             }

@@ -1,5 +1,6 @@
 using ZallaLio.Config.Security;
 using ZallaLio.RemoteInterface.DataClasses;
+using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
 using EvbeDex.Common.Logging;
 using EvbeDex.HyperControls;
 using EvbeDex.MasterPages.V5;
@@ -11,7 +12,7 @@ using RenbeRix.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Web;
 
 namespace RenbeRix.SystemAdmin
@@ -251,9 +252,9 @@ namespace RenbeRix.SystemAdmin
         {
             // Each service type has its own access list, so the checked IPs are removed from all
             // four lists so that no service still blocks them.
-            RemoveBlacklist(HyperGrid1.CheckedRows, ServiceType.None);
-            RemoveBlacklist(HyperGrid1.CheckedRows, ServiceType.SMTPOut);
-            RemoveBlacklist(HyperGrid1.CheckedRows, ServiceType.POPIMAP);
+            RemoveBlacklist(HyperGrid1.CheckedRows, ServiceType.Smtp);
+            RemoveBlacklist(HyperGrid1.CheckedRows, ServiceType.Pop);
+            RemoveBlacklist(HyperGrid1.CheckedRows, ServiceType.Imap);
             RemoveBlacklist(HyperGrid1.CheckedRows, ServiceType.XMPP);
             // Checked rows are cleared only after every list has been updated, because each call
             // above reads them again.

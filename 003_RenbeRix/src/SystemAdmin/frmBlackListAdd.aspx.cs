@@ -5,17 +5,14 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using ZallaLio.Config.Security;
-using ZallaLio.Globalization;
-using ZallaLio.RemoteInterface.ConfigTypes;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Extensions;
+using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
 using EvbeDex.Common.Logging;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.Controls;
 using EvbeDex.Web.Forms;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -251,44 +248,44 @@ namespace RenbeRix.SystemAdmin
             if (IsBlackListEntry)
             {
                 AddGreyListBox.Visible = false;
-                AddSMTPBox.Checked = InList(ItemIpVal, ServiceType.Smtp, IPAccessDataType.Blacklist);
-                AddPOPBox.Checked = InList(ItemIpVal, ServiceType.Pop, IPAccessDataType.Blacklist);
-                AddIMAPBox.Checked = InList(ItemIpVal, ServiceType.Imap, IPAccessDataType.Blacklist);
-                AddXMPPBox.Checked = InList(ItemIpVal, ServiceType.Xmpp, IPAccessDataType.Blacklist);
-                AddGreyListBox.Checked = InList(ItemIpVal, ServiceType.GreyList, IPAccessDataType.Blacklist);
+                AddSMTPBox.Checked = InList(ItemIpVal, ServiceType.Smtp, IPAccessDataType.BlackList);
+                AddPOPBox.Checked = InList(ItemIpVal, ServiceType.Pop, IPAccessDataType.BlackList);
+                AddIMAPBox.Checked = InList(ItemIpVal, ServiceType.Imap, IPAccessDataType.BlackList);
+                AddXMPPBox.Checked = InList(ItemIpVal, ServiceType.XMPP, IPAccessDataType.BlackList);
+                AddGreyListBox.Checked = InList(ItemIpVal, ServiceType.GreyList, IPAccessDataType.BlackList);
 
                 // Each service stores its own description, so the first checked service in the
                 // order SMTP, POP, IMAP, XMPP, greylist supplies the text shown.
                 if (AddSMTPBox.Checked)
-                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Smtp, IPAccessDataType.Blacklist);
+                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Smtp, IPAccessDataType.BlackList);
                 else if (AddPOPBox.Checked)
-                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Pop, IPAccessDataType.Blacklist);
+                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Pop, IPAccessDataType.BlackList);
                 else if (AddIMAPBox.Checked)
-                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Imap, IPAccessDataType.Blacklist);
+                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Imap, IPAccessDataType.BlackList);
                 else if (AddXMPPBox.Checked)
-                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Xmpp, IPAccessDataType.Blacklist);
+                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.XMPP, IPAccessDataType.BlackList);
                 else if (AddGreyListBox.Checked)
-                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.GreyList, IPAccessDataType.Blacklist);
+                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.GreyList, IPAccessDataType.BlackList);
                 else
                     txtDescription.Text = "";
             }
             else
             {
-                AddSMTPBox.Checked = InList(ItemIpVal, ServiceType.Smtp, IPAccessDataType.Whitelist);
-                AddPOPBox.Checked = InList(ItemIpVal, ServiceType.Pop, IPAccessDataType.Whitelist);
-                AddIMAPBox.Checked = InList(ItemIpVal, ServiceType.Imap, IPAccessDataType.Whitelist);
-                AddXMPPBox.Checked = InList(ItemIpVal, ServiceType.Xmpp, IPAccessDataType.Whitelist);
-                AddGreyListBox.Checked = InList(ItemIpVal, ServiceType.GreyList, IPAccessDataType.Whitelist);
+                AddSMTPBox.Checked = InList(ItemIpVal, ServiceType.Smtp, IPAccessDataType.WhiteList);
+                AddPOPBox.Checked = InList(ItemIpVal, ServiceType.Pop, IPAccessDataType.WhiteList);
+                AddIMAPBox.Checked = InList(ItemIpVal, ServiceType.Imap, IPAccessDataType.WhiteList);
+                AddXMPPBox.Checked = InList(ItemIpVal, ServiceType.XMPP, IPAccessDataType.WhiteList);
+                AddGreyListBox.Checked = InList(ItemIpVal, ServiceType.GreyList, IPAccessDataType.WhiteList);
                 if (AddSMTPBox.Checked)
-                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Smtp, IPAccessDataType.Whitelist);
+                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Smtp, IPAccessDataType.WhiteList);
                 else if (AddPOPBox.Checked)
-                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Pop, IPAccessDataType.Whitelist);
+                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Pop, IPAccessDataType.WhiteList);
                 else if (AddIMAPBox.Checked)
-                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Imap, IPAccessDataType.Whitelist);
+                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Imap, IPAccessDataType.WhiteList);
                 else if (AddXMPPBox.Checked)
-                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.Xmpp, IPAccessDataType.Whitelist);
+                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.XMPP, IPAccessDataType.WhiteList);
                 else if (AddGreyListBox.Checked)
-                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.GreyList, IPAccessDataType.Whitelist);
+                    txtDescription.Text = GetDescription(ItemIpVal, ServiceType.GreyList, IPAccessDataType.WhiteList);
                 else
                     txtDescription.Text = "";
             }
@@ -338,12 +335,12 @@ namespace RenbeRix.SystemAdmin
 
         private void RemoveBlacklist(string itemval, ServiceType st)
         {
-            RemoveBlackWhitelistItem(itemval, st, IPAccessDataType.Blacklist);
+            RemoveBlackWhitelistItem(itemval, st, IPAccessDataType.BlackList);
         }
 
         private void RemoveWhitelist(string itemval, ServiceType st)
         {
-            RemoveBlackWhitelistItem(itemval, st, IPAccessDataType.Whitelist);
+            RemoveBlackWhitelistItem(itemval, st, IPAccessDataType.WhiteList);
         }
 
         /// <summary>
@@ -387,19 +384,19 @@ namespace RenbeRix.SystemAdmin
                 RemoteWrapper.SetIpAccess(RenbeRix.Global.CurrentUser, security, st);
                 // Live chat sessions from a newly blocked address are dropped right after the
                 // block is saved. Other services are not disconnected here.
-                if (st == ServiceType.Xmpp  && dt == IPAccessDataType.Blacklist )
+                if (st == ServiceType.XMPP  && dt == IPAccessDataType.BlackList )
                     RemoteWrapper.DisconnectFromXmpp(RenbeRix.Global.CurrentUser, itemval);
             }
         }
 
         void AddBlacklist(string itemval, string itemDesc, ServiceType st)
         {
-            AddBlackWhitelistItem(itemval, itemDesc, st, IPAccessDataType.Blacklist);
+            AddBlackWhitelistItem(itemval, itemDesc, st, IPAccessDataType.BlackList);
         }
 
         void AddWhitelist(string itemval, string itemDesc, ServiceType st)
         {
-            AddBlackWhitelistItem(itemval, itemDesc, st, IPAccessDataType.Whitelist);
+            AddBlackWhitelistItem(itemval, itemDesc, st, IPAccessDataType.WhiteList);
         }
 
         protected void SaveTextImageButton_Click(object sender, EventArgs e)
@@ -451,13 +448,13 @@ namespace RenbeRix.SystemAdmin
             // Errors level and edits use the Info level.
             if (IsBlackListEntry)
             {
-                if (IsAddMode) AdministrativeLog.Instance.Log(string.Format("Blacklist item added by '{0}'", RenbeRix.Global.CurrentAdmin), LogLevels.Errors);
-                else AdministrativeLog.Instance.Log(string.Format("Blacklist item edited by '{0}'", RenbeRix.Global.CurrentAdmin), LogLevels.Info);
+                if (IsAddMode) AdministrativeLog.Instance.Log(string.Format("Blacklist item added by '{0}'", RenbeRix.Global.CurrentAdmin), LogLevels.Error);
+                else AdministrativeLog.Instance.Log(string.Format("Blacklist item edited by '{0}'", RenbeRix.Global.CurrentAdmin), LogLevels.Information);
             }
             if (IsWhiteListEntry)
             {
-                if (IsAddMode) AdministrativeLog.Instance.Log(string.Format("Whitelist item added by '{0}'", RenbeRix.Global.CurrentAdmin), LogLevels.Errors);
-                else AdministrativeLog.Instance.Log(string.Format("Whitelist item edited by '{0}'", RenbeRix.Global.CurrentAdmin), LogLevels.Info);
+                if (IsAddMode) AdministrativeLog.Instance.Log(string.Format("Whitelist item added by '{0}'", RenbeRix.Global.CurrentAdmin), LogLevels.Error);
+                else AdministrativeLog.Instance.Log(string.Format("Whitelist item edited by '{0}'", RenbeRix.Global.CurrentAdmin), LogLevels.Information);
             }
             // The popup closes only after all changes have been applied and logged. Every early
             // return above leaves it open so the message can be shown.
@@ -500,11 +497,11 @@ namespace RenbeRix.SystemAdmin
                 }
                 if (AddXMPPBox.Checked)
                 {
-                    AddBlacklist(entry, description, ServiceType.Xmpp);
+                    AddBlacklist(entry, description, ServiceType.XMPP);
                 }
                 else
                 {
-                    RemoveBlacklist(entry, ServiceType.Xmpp);
+                    RemoveBlacklist(entry, ServiceType.XMPP);
                 }
             }
             else if (IsWhiteListEntry)
@@ -535,11 +532,11 @@ namespace RenbeRix.SystemAdmin
                 }
                 if (AddXMPPBox.Checked)
                 {
-                    AddWhitelist(entry, description, ServiceType.Xmpp);
+                    AddWhitelist(entry, description, ServiceType.XMPP);
                 }
                 else
                 {
-                    RemoveWhitelist(entry, ServiceType.Xmpp);
+                    RemoveWhitelist(entry, ServiceType.XMPP);
                 }
                 if (AddGreyListBox.Checked)
                 {
@@ -563,14 +560,14 @@ namespace RenbeRix.SystemAdmin
                 RemoveBlacklist(entry, ServiceType.Smtp);
                 RemoveBlacklist(entry, ServiceType.Pop);
                 RemoveBlacklist(entry, ServiceType.Imap);
-                RemoveBlacklist(entry, ServiceType.Xmpp);
+                RemoveBlacklist(entry, ServiceType.XMPP);
             }
             else if (IsWhiteListEntry)
             {
                 RemoveWhitelist(entry, ServiceType.Smtp);
                 RemoveWhitelist(entry, ServiceType.Pop);
                 RemoveWhitelist(entry, ServiceType.Imap);
-                RemoveWhitelist(entry, ServiceType.Xmpp);
+                RemoveWhitelist(entry, ServiceType.XMPP);
                 RemoveWhitelist(entry, ServiceType.GreyList);
             }
         }

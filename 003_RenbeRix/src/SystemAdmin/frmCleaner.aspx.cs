@@ -6,7 +6,6 @@ namespace RenbeRix.SystemAdmin
 	using System.Text;
 	
 	using EvbeDex.ZallaLio.Remoting;
-	using EvbeDex.ZallaLio.Remoting.Dump;
 	
 	using RenbeRix.HelperClasses;
 	using global::ZallaLio.RemoteInterface.DataClasses;
@@ -63,10 +62,10 @@ namespace RenbeRix.SystemAdmin
         //--------------------------------------------------------------
 		private void SetupTranslatableElements()
 		{
-			RefreshButton.Text = GlobalString(GLOBAL_Refresh);
+			RefreshButton.Text = GlobalString("@Refresh");
 			CheckNowButton.Text = PageString(frmCleaner.PAGE_CheckOnly);
 			CheckandCleanButton.Text = PageString(frmCleaner.PAGE_CheckAndClean);
-			CancelButton.Text = GlobalString(GLOBAL_Cancel);
+			CancelButton.Text = GlobalString("@Cancel");
 		}
         //--------------------------------------------------------------
 		override protected void OnInit(EventArgs e)
@@ -226,8 +225,8 @@ namespace RenbeRix.SystemAdmin
 		{
 			// Read-modify-write of the whole settings object. A change made elsewhere between the
 			// get and the set is overwritten.
-			GlobalMailSettingsData data = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
-			data.spoolExecutableVisible = !data.spoolExecutableVisible;
+			global::ZallaLio.Config.GlobalMailSettingsData data = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
+			data.VirusSettings.spoolExecutableVisible = !data.VirusSettings.spoolExecutableVisible;
 			RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, data);
 		}
 	}

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using ZallaLio.Common.Config.MailRetrieval;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
@@ -103,7 +103,7 @@ namespace RenbeRix.SystemAdmin
             // loop is skipped and the grid is only refreshed.
             foreach (string id in HyperGrid1.CheckedRows)
             {
-                RemoteWrapper.KillMigration(Global.CurrentUser, id);
+                RemoteWrapper.RemoveFromMigrationQueue(new Guid(id));
             }
             // Rebuilt after all the calls so that ended migrations drop out of the list and the
             // count is updated.

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ZallaLio.ClientInterface;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.Common.Extensions;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
@@ -32,7 +30,7 @@ namespace RenbeRix.SystemAdmin
                 // The cache entry is shared by every request under this key and expires 5000 ms
                 // after it is stored, so the reports are rebuilt at most about once every five
                 // seconds.
-                var retVal = Users.UserCache.GetCachedItem(OTHER_REPORT_CACHE_KEY) as string;
+                var retVal = HelperClasses.Users.UserCache.GetCachedItem(OTHER_REPORT_CACHE_KEY) as string;
                 if (retVal != null)
                     return retVal;
 
@@ -54,7 +52,7 @@ namespace RenbeRix.SystemAdmin
                 // The four reports are joined in a fixed order: activity, domain count, storage,
                 // then database.
                 retVal = activityReport.Generate(true) + domainCountReport.Generate(true) + storageReport.Generate(true) + dbReport.Generate(true);
-                Users.UserCache.CacheItemAbsolute(OTHER_REPORT_CACHE_KEY, retVal, TimeSpan.FromMilliseconds(5000));
+                HelperClasses.Users.UserCache.CacheItemAbsolute(OTHER_REPORT_CACHE_KEY, retVal, TimeSpan.FromMilliseconds(5000));
                 return retVal;
             }
         }

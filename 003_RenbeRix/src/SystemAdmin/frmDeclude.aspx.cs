@@ -5,7 +5,6 @@ namespace RenbeRix.SystemAdmin
 	using EvbeDex.LicensingEx;
 	using EvbeDex.ZallaLio.Remoting;
 	using System.Web;
-	using EvbeDex.ZallaLio.Remoting.Dump;
 	using RenbeRix.HelperClasses;
 	using RenbeRix.HelperClasses.Licensing;
 

@@ -9,7 +9,6 @@ using ZallaLio.Config.Delivery;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
 using EvbeDex.Events;
-using Keyoti.RapidSpell;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.Controls;
 
@@ -145,15 +144,15 @@ namespace RenbeRix.SystemAdmin
 
         private void InitializeThrottlingActionList(DropDownSetting lstThrottlingAction)
         {
-            lstThrottlingAction.Items.Add(GlobalStrings.ThrottlingActionNone, ZallaLio.Config.Throttling.ThrottlingActions.none.ToString());
-            lstThrottlingAction.Items.Add(GlobalStrings.ThrottlingActionDelay, ZallaLio.Config.Throttling.ThrottlingActions.delay.ToString());
-            lstThrottlingAction.Items.Add(GlobalStrings.ThrottlingActionReject, ZallaLio.Config.Throttling.ThrottlingActions.reject.ToString());
+            lstThrottlingAction.Items.Add(GlobalStrings.ThrottlingActionNone, ZallaLio.Config.Throttling.ThrottlingActions.Disabled.ToString());
+            lstThrottlingAction.Items.Add(GlobalStrings.ThrottlingActionDelay, ZallaLio.Config.Throttling.ThrottlingActions.Delay.ToString());
+            lstThrottlingAction.Items.Add(GlobalStrings.ThrottlingActionReject, ZallaLio.Config.Throttling.ThrottlingActions.Reject.ToString());
         }
 
         /// <summary>
         /// Each SelectedValue comes from int.ToString(), so it must match the numeric item values.
         /// </summary>
-        private void SetPriorityFields(ZallaLio.Config.GlobalSettings.GlobalMailSettingsData settings)
+        private void SetPriorityFields(ZallaLio.Config.GlobalMailSettingsData settings)
         {
             lstMessagePriority.SelectedValue = settings.DomainDefaultSettings.MessagePriority.ToString();
             lstMessagePriority.Checked = settings.DomainDefaultSettings.MessagePriorityEnabled;
@@ -184,7 +183,7 @@ namespace RenbeRix.SystemAdmin
         /// </summary>
         private void LoadSettings()
         {
-            ZallaLio.Config.GlobalSettings.GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
+            ZallaLio.Config.GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
 
             txtDomainPath.Text = settings.PathSettings.rootMailPath;
             // The selection only works if the stored enum's ToString() matches an item value added
@@ -222,7 +221,7 @@ namespace RenbeRix.SystemAdmin
             chkShowTasks.Checked = settings.DomainDefaultSettings.ShowTasks;
             // Only the Smart level shows as checked. Saving maps unchecked to None, so any other
             // stored level becomes None after a save.
-            chkCatchAllRestriction.Checked = (settings.DomainDefaultSettings.defaultCaRestrictionLevel == CatchAllRestrictionLevel.Smart);
+            chkCatchAllRestriction.Checked = (settings.DomainDefaultSettings.defaultCaRestrictionLevel == CatchAllRestrictionLevel.Enabled);
             chkShowNotes.Checked = settings.DomainDefaultSettings.ShowNotes;
             chkSyncML.Checked = settings.DomainDefaultSettings.SyncML;
             chkShowContacts.Checked = settings.DomainDefaultSettings.ShowContacts;
@@ -316,7 +315,7 @@ namespace RenbeRix.SystemAdmin
                 // Settings are fetched fresh and only the fields on this page are overwritten.
                 // Every other global setting is passed back to SetGlobalMailSettings as it was
                 // fetched.
-                ZallaLio.Config.GlobalSettings.GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
+                ZallaLio.Config.GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
 
                 settings.PathSettings.rootMailPath = txtDomainPath.Text;
                 string lowerParam;
@@ -328,11 +327,11 @@ namespace RenbeRix.SystemAdmin
                 switch (lowerParam)
                 {
                     case "externalmx":
-                        settings.DomainDefaultSettings.DomainLocation = ZallaLio.Common.Config.Delivery.DomainLocationType.externalMX;
+                        settings.DomainDefaultSettings.DomainLocation = ZallaLio.Common.Config.Delivery.DomainLocationType.ExternalMXRecord;
                         break;
                     case "local":
                     default:
-                        settings.DomainDefaultSettings.DomainLocation = ZallaLio.Common.Config.Delivery.DomainLocationType.local;
+                        settings.DomainDefaultSettings.DomainLocation = ZallaLio.Common.Config.Delivery.DomainLocationType.Local;
                         break;
                 }
                 settings.DomainDefaultSettings.DeliverLocallyForExternalDomain = chkDeliverLocally.Checked;
@@ -350,16 +349,16 @@ namespace RenbeRix.SystemAdmin
                 switch(lowerParam)
                 {
                     case "none":
-                        settings.DomainDefaultSettings.defaultSpamForwardOption = RelayForwardSpamType.none;
+                        settings.DomainDefaultSettings.defaultSpamForwardOption = RelayForwardSpamType.None;
                         break;
                     case "low":
-                        settings.DomainDefaultSettings.defaultSpamForwardOption = RelayForwardSpamType.low;
+                        settings.DomainDefaultSettings.defaultSpamForwardOption = RelayForwardSpamType.Low;
                         break;
                     case "medium":
-                        settings.DomainDefaultSettings.defaultSpamForwardOption = RelayForwardSpamType.medium;
+                        settings.DomainDefaultSettings.defaultSpamForwardOption = RelayForwardSpamType.Medium;
                         break;
                     case "high":
-                        settings.DomainDefaultSettings.defaultSpamForwardOption = RelayForwardSpamType.high;
+                        settings.DomainDefaultSettings.defaultSpamForwardOption = RelayForwardSpamType.High;
                         break;
                 }
 
@@ -368,16 +367,16 @@ namespace RenbeRix.SystemAdmin
                 switch(lowerParam)
                 {
                     case "none":
-                        settings.DomainDefaultSettings.defaultSpamRelayOption = RelayForwardSpamType.none;
+                        settings.DomainDefaultSettings.defaultSpamRelayOption = RelayForwardSpamType.None;
                         break;
                     case "low":
-                        settings.DomainDefaultSettings.defaultSpamRelayOption = RelayForwardSpamType.low;
+                        settings.DomainDefaultSettings.defaultSpamRelayOption = RelayForwardSpamType.Low;
                         break;
                     case "medium":
-                        settings.DomainDefaultSettings.defaultSpamRelayOption = RelayForwardSpamType.medium;
+                        settings.DomainDefaultSettings.defaultSpamRelayOption = RelayForwardSpamType.Medium;
                         break;
                     case "high":
-                        settings.DomainDefaultSettings.defaultSpamRelayOption = RelayForwardSpamType.high;
+                        settings.DomainDefaultSettings.defaultSpamRelayOption = RelayForwardSpamType.High;
                         break;
                 }
 
@@ -388,13 +387,13 @@ namespace RenbeRix.SystemAdmin
                 switch(lowerParam)
                 {
                     case "enabled":
-                        settings.DomainDefaultSettings.defaultTlsOption = SettingsOptionType.enabled;
+                        settings.DomainDefaultSettings.defaultTlsOption = SettingsOptionType.Enabled;
                         break;
                     case "disabled":
-                        settings.DomainDefaultSettings.defaultTlsOption = SettingsOptionType.disabled;
+                        settings.DomainDefaultSettings.defaultTlsOption = SettingsOptionType.Disabled;
                         break;
                     case "serverdefault":
-                        settings.DomainDefaultSettings.defaultTlsOption = SettingsOptionType.useServerDefault;
+                        settings.DomainDefaultSettings.defaultTlsOption = SettingsOptionType.ServerDefault;
                         break;
                 }
 
@@ -403,13 +402,13 @@ namespace RenbeRix.SystemAdmin
                 switch(lowerParam)
                 {
                     case "enabled":
-                        settings.DomainDefaultSettings.defaultSrsOption = SettingsOptionType.enabled;
+                        settings.DomainDefaultSettings.defaultSrsOption = SettingsOptionType.Enabled;
                         break;
                     case "disabled":
-                        settings.DomainDefaultSettings.defaultSrsOption = SettingsOptionType.disabled;
+                        settings.DomainDefaultSettings.defaultSrsOption = SettingsOptionType.Disabled;
                         break;
                     case "serverdefault":
-                        settings.DomainDefaultSettings.defaultSrsOption = SettingsOptionType.useServerDefault;
+                        settings.DomainDefaultSettings.defaultSrsOption = SettingsOptionType.ServerDefault;
                         break;
                 }
 
@@ -477,17 +476,17 @@ namespace RenbeRix.SystemAdmin
                 //if the resitriction level is Smart...
                 if (chkCatchAllRestriction.Checked == true)
                 {
-                    settings.DomainDefaultSettings.defaultCaRestrictionLevel = CatchAllRestrictionLevel.Smart;
+                    settings.DomainDefaultSettings.defaultCaRestrictionLevel = CatchAllRestrictionLevel.Enabled;
                 }
                 else
                 {
-                    settings.DomainDefaultSettings.defaultCaRestrictionLevel = CatchAllRestrictionLevel.None;
+                    settings.DomainDefaultSettings.defaultCaRestrictionLevel = CatchAllRestrictionLevel.Disabled;
                 }
 
                 // The text box shows the size divided by 1024, so it is scaled back here. For
                 // example, 500 typed becomes 512000 stored, and LoadSettings turns 512000 back
                 // into 500. Integer division on load drops any remainder.
-                settings.DomainDefaultSettings.MaxDomainSize = Convert.ToInt64(txtMaxDomainSize.Text) * 1024;
+                settings.DomainDefaultSettings.MaxDomainSize = Convert.ToInt32(txtMaxDomainSize.Text) * 1024;
                 // Convert.ToInt32 throws on empty or non-numeric text or on overflow. The catch
                 // below then reports a failure and nothing is saved.
                 settings.DomainDefaultSettings.MaxDomainAliases = Convert.ToInt32(txtMaxDomainAliases.Text);
@@ -538,7 +537,7 @@ namespace RenbeRix.SystemAdmin
 
                 // The log entry and success message are produced only if this call does not throw.
                 RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, settings);
-                Logs.AdministrativeLog.Instance.Log(string.Format("Domain Defaults edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Config);
+                HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("Domain Defaults edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
                 ResultSuccess = GlobalStrings.SettingsSaved;
             }
             catch
@@ -566,7 +565,7 @@ namespace RenbeRix.SystemAdmin
         /// </summary>
         private void BuildEventsTable()
         {
-            ZallaLio.Config.GlobalSettings.GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
+            ZallaLio.Config.GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
 
             // Event checkboxes are created in code, so their posted form keys carry the
             // naming-container prefix of the page. Cutting ddCategories.UniqueID before its own ID

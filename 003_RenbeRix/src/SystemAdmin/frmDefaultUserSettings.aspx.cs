@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI;
 using ZallaLio.Config.GlobalSettings;
+using ZallaLio.Config;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 
@@ -64,7 +65,7 @@ namespace RenbeRix.SystemAdmin
             try
             {
                 RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, settings);
-                AdministrativeLog.Instance.Log(string.Format("System user defaults edited by {0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Notice);
+                AdministrativeLog.Instance.Log(string.Format("System user defaults edited by {0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
                 ResultSuccess = GlobalStrings.SettingsSaved;
             }
             catch (Exception ex)

@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq; 
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using RenbeRix.HelperClasses.Misc;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
 using RenbeRix.HelperClasses.Security;
 using RenbeRix.Services;
 using SmartAssembly.Attributes;
@@ -17,7 +18,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using EvbeDex.Web.Controls;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -318,7 +318,7 @@ namespace RenbeRix.SystemAdmin
 			{
 				var users = RemoteWrapper.ListUsers(Global.CurrentUser, delDomain);
 				RemoteWrapper.DeleteDomain(Global.CurrentUser, delDomain, true);
-				AdministrativeLog.Instance.Log(string.Format("Domain '{0}' deleted by '{1}'", delDomain, Global.CurrentAdmin), LogLevels.Administrative);
+				AdministrativeLog.Instance.Log(string.Format("Domain '{0}' deleted by '{1}'", delDomain, Global.CurrentAdmin), LogLevels.Information);
 
 				var spellDir = WebPath.PhysicalSpellPath;
 				if (System.IO.Directory.Exists(spellDir))

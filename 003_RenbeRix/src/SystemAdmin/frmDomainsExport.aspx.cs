@@ -5,6 +5,8 @@ using EvbeDex.Common;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Files;
 using RenbeRix.HelperClasses.Misc;
+using BrowserDownload = RenbeRix.HelperClasses.Files.BrowserDownload;
+using Utility = RenbeRix.HelperClasses.Misc.Utility;
 
 namespace RenbeRix.SystemAdmin
 {

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Web.Script.Serialization;
+using System.Web.UI;
 using ZallaLio.Config.GlobalSettings;
+using ZallaLio.Config;
 using RenbeRix.HelperClasses;
 using EvbeDex.HyperControls;
 

@@ -161,7 +161,7 @@ namespace RenbeRix.SystemAdmin
 					System.Threading.Thread.Sleep(1000);
 					break;
 			}
-			Logs.AdministrativeLog.Instance.Log(string.Format("'{0}' service stopped by '{1}'", service, Global.CurrentAdmin), LogLevels.Normal);
+			HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("'{0}' service stopped by '{1}'", service, Global.CurrentAdmin), LogLevels.Information);
 		}
 
 		private void Start(string service)
@@ -227,7 +227,7 @@ namespace RenbeRix.SystemAdmin
 					System.Threading.Thread.Sleep(1000);
 					break;
 			}
-			Logs.AdministrativeLog.Instance.Log(string.Format("'{0}' service started by '{1}'", service, Global.CurrentAdmin), LogLevels.Normal);
+			HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("'{0}' service started by '{1}'", service, Global.CurrentAdmin), LogLevels.Information);
 		}
 
 		private void frmEnableDisableServices_Load(object sender, System.EventArgs e)

@@ -5,7 +5,6 @@ using System.Web.UI;
 using ZallaLio.Config.GlobalSettings;
 using ZallaLio.Config;
 using EvbeDex.Web;
-using ZallaLio.Common.Strings;
 using RenbeRix.HelperClasses.Logs;
 using EvbeDex.Web.WebControls;
 using System.Web.UI.WebControls;
@@ -184,7 +183,7 @@ namespace RenbeRix.SystemAdmin
             settings.FileStorageSettings.StorageUrl.urlOverrideEnabled = OverrideUrl.Checked;
 
             RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, settings);
-            Logs.AdministrativeLog.Instance.Log(string.Format("File storage options edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Notice);
+            HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("File storage options edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
         }
 
         /// <summary>
@@ -235,7 +234,7 @@ namespace RenbeRix.SystemAdmin
             if (removedCount > 0)
             {
                 RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, settings);
-                Logs.AdministrativeLog.Instance.Log(string.Format("File storage blacklist option deleted by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Warning);
+                HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("File storage blacklist option deleted by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Warning);
             }
             RegenerateGrid(sender, args);
             BindGrids(settings);

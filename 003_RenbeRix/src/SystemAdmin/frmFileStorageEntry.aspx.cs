@@ -77,7 +77,7 @@ namespace RenbeRix.SystemAdmin
 
             RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, curSettings);
             // The same "added" log message is written for edits as well as for new entries.
-            Logs.AdministrativeLog.Instance.Log(string.Format("File storage blacklist option added by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Warning);
+            HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("File storage blacklist option added by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Warning);
 
             RedirectToParent();
         }

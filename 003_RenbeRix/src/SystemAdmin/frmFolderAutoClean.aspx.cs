@@ -77,7 +77,7 @@ namespace RenbeRix.SystemAdmin
                 // leaves the list unchanged.
                 gms.AutoCleanSettings.AutoCleanGlobalSettings = gms.AutoCleanSettings.AutoCleanGlobalSettings.Where(acs => !acs.Guid.EqualsInvariant(delGuid)).ToArray();
                 RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, gms);
-                Logs.AdministrativeLog.Instance.Log(String.Format("System folder auto-clean rule deleted by '{0}'", Global.CurrentAdmin), LogLevels.Normal);
+                HelperClasses.Logs.AdministrativeLog.Instance.Log(String.Format("System folder auto-clean rule deleted by '{0}'", Global.CurrentAdmin), LogLevels.Information);
             }
 
             LoadData();
@@ -121,10 +121,10 @@ namespace RenbeRix.SystemAdmin
                     isEnabled = p.Enabled,
                     uid = p.Guid,
                     editUrl = EvbeDex.Web.WebPath.VirtualAppPath + "SystemAdmin/frmFolderAutoCleanAdd.aspx?edit=" + p.Guid,
-                    Type = (p.Type == ZallaLio.Config.AutoClean.AutoCleanType.AutoCleanByDate ? GlobalStrings.Date : GlobalStrings.Size),
-                    More = (p.Type == ZallaLio.Config.AutoClean.AutoCleanType.AutoCleanByDate ?
+                    Type = (p.Type == ZallaLio.Config.AutoClean.AutoCleanType.Date ? GlobalStrings.Date : GlobalStrings.Size),
+                    More = (p.Type == ZallaLio.Config.AutoClean.AutoCleanType.Date ?
                        String.Format(GlobalStrings.AutoCleanDateSettingsTemplate, p.ThresholdDays) :
-                       String.Format(GlobalStrings.AutoCleanSizeSettingsTemplate, p.ProcessThresholdMb, p.ProcessGoalMb))
+                       String.Format(GlobalStrings.AutoCleanSizeSettingsTemplate, p.ProcessThresholdMB, p.ProcessGoalMB))
                 }).ToList();
 
             // Columns
@@ -166,7 +166,7 @@ namespace RenbeRix.SystemAdmin
                 gms.AutoCleanSettings.AutoCleanAllowInbox = chkAllowInbox.Checked;
 
                 RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, gms);
-                Logs.AdministrativeLog.Instance.Log(String.Format("System folder auto-clean settings edited by '{0}'", Global.CurrentAdmin), LogLevels.Debug);
+                HelperClasses.Logs.AdministrativeLog.Instance.Log(String.Format("System folder auto-clean settings edited by '{0}'", Global.CurrentAdmin), LogLevels.Verbose);
                 ResultSuccess = GlobalStrings.SettingsSaved;
             }
             catch { ResultFailure = GlobalStrings.FailedToSaveSettings; }

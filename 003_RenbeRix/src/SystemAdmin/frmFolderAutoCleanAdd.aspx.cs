@@ -1,7 +1,6 @@
 using ZallaLio.Config;
 using ZallaLio.Config.AutoClean;
 using ZallaLio.Config.GlobalSettings;
-using ZallaLio.Logging;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using EvbeDex.Common.Logging;
@@ -139,8 +138,8 @@ namespace RenbeRix.SystemAdmin
             drpType.SelectedValue = (setting.Type == AutoCleanType.Size) ? "size" : "date";
             // The fields for the unused type get the same defaults as a new rule, so switching
             // type while editing starts from 10/5 MB or 30 days.
-            txtBefore.Text = (setting.Type == AutoCleanType.Size) ? setting.ProcessThresholdMb.ToString() : "10";
-            txtAfter.Text = (setting.Type == AutoCleanType.Size) ? setting.ProcessGoalMb.ToString() : "5";
+            txtBefore.Text = (setting.Type == AutoCleanType.Size) ? setting.ProcessThresholdMB.ToString() : "10";
+            txtAfter.Text = (setting.Type == AutoCleanType.Size) ? setting.ProcessGoalMB.ToString() : "5";
             txtDays.Text = (setting.Type == AutoCleanType.Size) ? "30" : setting.ThresholdDays.ToString();
         }
         
@@ -168,7 +167,7 @@ namespace RenbeRix.SystemAdmin
                 // is unchanged and nothing is added, yet the edit is still logged.
                 settingsData.AutoCleanSettings.AutoCleanGlobalSettings = settingsData.AutoCleanSettings.AutoCleanGlobalSettings.Select(p => p.Guid == EditGuid ? autoCleanSetting : p).ToArray();
                 RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, settingsData);
-                AdministrativeLog.Instance.Log(string.Format("System folder auto-clean rule edited by '{0}'", Global.CurrentAdmin), LogLevels.Update);
+                AdministrativeLog.Instance.Log(string.Format("System folder auto-clean rule edited by '{0}'", Global.CurrentAdmin), LogLevels.Information);
             }
             catch (Exception) { }
         }
@@ -200,7 +199,7 @@ namespace RenbeRix.SystemAdmin
                 autoCleanGlobalSettings.Add(autoCleanSetting);
                 settingsData.AutoCleanSettings.AutoCleanGlobalSettings = autoCleanGlobalSettings.ToArray();
                 RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, settingsData);
-                AdministrativeLog.Instance.Log(string.Format("Sytem folder auto-clean rule added by '{0}'", Global.CurrentAdmin), LogLevels.New);
+                AdministrativeLog.Instance.Log(string.Format("Sytem folder auto-clean rule added by '{0}'", Global.CurrentAdmin), LogLevels.Information);
             }
             catch (Exception) { }
         }

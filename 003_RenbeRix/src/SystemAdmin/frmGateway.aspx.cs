@@ -1,5 +1,6 @@
 using ZallaLio.Config;
 using ZallaLio.Config.Gateway;
+using ZallaLio.Config.SmtpAccount;
 using ZallaLio.Config.SMTP;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
@@ -107,7 +108,7 @@ namespace RenbeRix.SystemAdmin
 			gateway.AuthUsername = txtAuthUsername.Text;
 			gateway.AuthPassword = txtAuthPassword.Text;
 			// A port that does not parse leaves gateway.Port at 0, overwriting any stored value.
-			Int32.TryParse(txtPort.Text.Trim(), out gateway.Port);
+			Int32.TryParse(txtPort.Text.Trim(), out gateway.port);
 			try
 			{
 				// An unknown encryption value leaves the current type unchanged, or the default
@@ -142,14 +143,14 @@ namespace RenbeRix.SystemAdmin
 			        gateway.SmPassword = password;
 
 				RemoteWrapper.UpdateGateway(Global.CurrentUser, gateway);
-				AdministrativeLog.Instance.Log(string.Format("Outgoing Gateway edited by '{0}'", Global.CurrentAdmin), LogLevels.Update);
+				AdministrativeLog.Instance.Log(string.Format("Outgoing Gateway edited by '{0}'", Global.CurrentAdmin), LogLevels.Information);
 			}
 			else
 			{
 			    gateway.SmPassword = password;
 
 				RemoteWrapper.AddGateway(Global.CurrentUser, gateway);
-				AdministrativeLog.Instance.Log(string.Format("Outgoing Gateway added by '{0}'", Global.CurrentAdmin), LogLevels.New);
+				AdministrativeLog.Instance.Log(string.Format("Outgoing Gateway added by '{0}'", Global.CurrentAdmin), LogLevels.Information);
 			}
 			Response.Redirect("frmGatewayList.aspx");
 		}

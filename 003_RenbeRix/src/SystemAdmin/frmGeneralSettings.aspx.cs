@@ -87,7 +87,7 @@ namespace RenbeRix.SystemAdmin
         #endregion
 
 		#region Instantian'
-        ZallaLio.Config.GlobalSettings.GlobalMailSettingsData _globalSettings = null;
+        ZallaLio.Config.GlobalMailSettingsData _globalSettings = null;
         ZallaLio.Config.CompanyInfo ci;
         private string OriginalLogPath
         {
@@ -102,7 +102,7 @@ namespace RenbeRix.SystemAdmin
                 ViewState["_OriginalLogPath"] = value;
             }
         }
-        private ZallaLio.Config.GlobalSettings.GlobalMailSettingsData GlobalSettings
+        private ZallaLio.Config.GlobalMailSettingsData GlobalSettings
         {
             get
             {

@@ -2,15 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.UI.WebControls;
-using HyperForms;
 using SmartAssembly.Attributes;
-using ZallaLio.Config.IPAccesses;
-using ZallaLio.Config.Greylisting;
 using EvbeDex.Common.Logging;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
+using ZallaLio.Config;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -193,9 +191,9 @@ namespace RenbeRix.SystemAdmin
             var extraCountryCodes = new[] {"--", "A1", "A2", "O1"};
 
             List<KeyValuePair<string, string>> ccDescriptions = new List<KeyValuePair<string, string>>();
-            for (int i = 0; i < CountryCode.CountryCodes.Length; i++)
+            for (int i = 0; i < ZallaLio.Config.Geo.CountryCode.countryCodes.Length; i++)
             {
-                string countryCode = CountryCode.CountryCodes[i];
+                string countryCode = ZallaLio.Config.Geo.CountryCode.countryCodes[i];
                 if (!extraCountryCodes.Contains(countryCode))
                     ccDescriptions.Add(new KeyValuePair<string, string>(countryCode, GlobalString("@CountryCode_" + countryCode)));
             }
@@ -226,9 +224,9 @@ namespace RenbeRix.SystemAdmin
             // Edits log at Detailed level and additions at Normal, so edits may not show at lower
             // log settings.
             if (IsEditMode)
-                AdministrativeLog.Instance.Log(string.Format("Gray listing filter edited by '{0}'", Global.CurrentAdmin), LogLevels.Detailed);
+                AdministrativeLog.Instance.Log(string.Format("Gray listing filter edited by '{0}'", Global.CurrentAdmin), LogLevels.Verbose);
             else
-                AdministrativeLog.Instance.Log(string.Format("Gray listing filter added by '{0}'", Global.CurrentAdmin), LogLevels.Normal);
+                AdministrativeLog.Instance.Log(string.Format("Gray listing filter added by '{0}'", Global.CurrentAdmin), LogLevels.Information);
 
         }
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Web.UI;
-using HyperForms;
-using HyperForms.WebControls;
 using SmartAssembly.Attributes;
 using ZallaLio.Config.GlobalSettings;
 using EvbeDex.Common.Logging;
@@ -122,7 +120,7 @@ namespace RenbeRix.SystemAdmin
 
             RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, globalMailSettings);
 
-            AdministrativeLog.Instance.Log(string.Format("Hostname deleted by '{0}'", Global.CurrentAdmin), LogLevels.Normal);
+            AdministrativeLog.Instance.Log(string.Format("Hostname deleted by '{0}'", Global.CurrentAdmin), LogLevels.Information);
             // Reload so the grid and the item count show the saved state.
             LoadIPHostnames();
         }

@@ -7,7 +7,7 @@ using EvbeDex.HyperControls;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
+using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 using SmartAssembly.Attributes;
 using MenuItem = EvbeDex.Web.WebControls.MenuItem;
 
@@ -68,7 +68,7 @@ namespace RenbeRix.SystemAdmin
                 if (toDelete != null)
                 {
                     temporaryIpBlockings.Remove(toDelete);
-                    AdministrativeLog.Instance.Log(string.Format("Intrusion detection rule deleted by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Logging);
+                    AdministrativeLog.Instance.Log(string.Format("Intrusion detection rule deleted by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
                 }
 
                 // The whole list replaces what the server holds. Any rule missing from this array

@@ -209,7 +209,7 @@ namespace RenbeRix.SystemAdmin
             }
             else
             {
-                HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("Intrusion detection rule added by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Notice);
+                HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("Intrusion detection rule added by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
             }
         }
 

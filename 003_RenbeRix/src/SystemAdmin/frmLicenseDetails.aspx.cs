@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Web.UI;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLioEnterprise.DataClasses.Licensing;
 using EvbeDex.Common;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Strings;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
+using static RenbeRix.HelperClasses.Strings;
+using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 namespace RenbeRix.SystemAdmin
 {
     public class frmLicenseDetails : CustomPage
@@ -204,7 +203,7 @@ namespace RenbeRix.SystemAdmin
             // Limits are shown as users in use against allowed mailboxes. A MaxUsers of -1 means
             // no cap, so 120 users with -1 reads as 120 of Unlimited, while 120 with 250 shows the
             // number 250.
-            lblLimits.Text = String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Limits, quickStats.TotalUsers, String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString()));
+            lblLimits.Text = String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Limits, quickStats.totalUsers, String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString()));
             lblTrial.Text = GlobalStrings.No;
             // The base license always shows the upgrade label and hides More Info. The Buy Now URL
             // is left as set in markup.
@@ -291,7 +290,7 @@ namespace RenbeRix.SystemAdmin
             lblStatus.Text = LicensingHelper.Details.IsCommtouchAntiSpamEnabled ? GlobalStrings.ActivatedSubscription : GlobalStrings.Disabled;
             // The mailbox cap shown for this add-on is the server's overall MaxUsers, set against
             // the server's total user count, with the same -1 meaning Unlimited.
-            lblLimits.Text = LicensingHelper.Details.IsCommtouchAntiSpamEnabled ? String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Limits, quickStats.TotalUsers, String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA;
+            lblLimits.Text = LicensingHelper.Details.IsCommtouchAntiSpamEnabled ? String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Limits, quickStats.totalUsers, String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA;
             lblTrial.Text = !LicensingHelper.Details.IsCommtouchAntiSpamEnabled && LicensingHelper.Details.CommtouchAntiSpamTrialAvailable ? GlobalStrings.Yes : GlobalStrings.No;
             btnTrial.Visible = !LicensingHelper.Details.IsCommtouchAntiSpamEnabled && LicensingHelper.Details.CommtouchAntiSpamTrialAvailable;
             if (LicensingHelper.Details.IsCommtouchAntiSpamEnabled)
@@ -316,7 +315,7 @@ namespace RenbeRix.SystemAdmin
             lblStatus.Text = LicensingHelper.Details.IsCommtouchAntiVirusEnabled ? GlobalStrings.ActivatedSubscription : GlobalStrings.Disabled;
             // Uses the same server-wide users-against-MaxUsers figures as the anti-spam page
             // whenever the anti-virus add-on is enabled.
-            lblLimits.Text = LicensingHelper.Details.IsCommtouchAntiVirusEnabled ? String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Limits, quickStats.TotalUsers, String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA;
+            lblLimits.Text = LicensingHelper.Details.IsCommtouchAntiVirusEnabled ? String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Limits, quickStats.totalUsers, String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA;
             lblTrial.Text = !LicensingHelper.Details.IsCommtouchAntiVirusEnabled && LicensingHelper.Details.CommtouchAntiVirusTrialAvailable ? GlobalStrings.Yes : GlobalStrings.No;
             btnTrial.Visible = !LicensingHelper.Details.IsCommtouchAntiVirusEnabled && LicensingHelper.Details.CommtouchAntiVirusTrialAvailable;
             if (LicensingHelper.Details.IsCommtouchAntiVirusEnabled)
@@ -341,7 +340,7 @@ namespace RenbeRix.SystemAdmin
             lblStatus.Text = LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled ? GlobalStrings.ActivatedSubscription : GlobalStrings.Disabled;
             // Uses the server-wide user totals and MaxUsers, with -1 shown as Unlimited. This line
             // applies only when the add-on is enabled.
-            lblLimits.Text = LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled ? String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Limits, quickStats.TotalUsers, String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA;
+            lblLimits.Text = LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled ? String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Limits, quickStats.totalUsers, String.Format(RenbeRix.HelperClasses.Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA;
             lblTrial.Text = !LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled && LicensingHelper.Details.MessageSnifferAntiSpamTrialAvailable ? GlobalStrings.Yes : GlobalStrings.No;
             btnTrial.Visible = !LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled && LicensingHelper.Details.MessageSnifferAntiSpamTrialAvailable;
             if (LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled)

@@ -226,7 +226,7 @@ namespace RenbeRix.SystemAdmin
         private void btnReactivate_Click(object sender, EventArgs e)
         {
             var activationResult = LicensingHelper.RefreshActivation();
-            if (activationResult.ResultCode == ActivationResultCode.Successful)
+            if (activationResult.ResultCode == HelperClasses.ActivationResult.ResultCodes.OK)
             {
                 LicensingHelper.CurrentLicenseKey = activationResult.LicenseData.LicenseKey;
                 LicensingHelper.SetCurrentActivationKey(activationResult.LicenseData.EncryptedActivationKey, activationResult.LicenseData.EncryptedActivationKeyMethod, activationResult.LicenseData.ActivationSignature, activationResult.LicenseData.ActivationSignatureMethod);
@@ -263,7 +263,7 @@ namespace RenbeRix.SystemAdmin
                 Status = ZallaLioLicense.IsActivated ? status : GlobalStrings.Disabled,
                 Expiration = ZallaLioLicense.ExpirationDate.Year > 3000 ? GlobalStrings.Never : ZallaLioLicense.ExpirationDate.ToShortDateString(),
                 Trial = false,
-                Limits = string.Format(Strings.SystemAdmin.frmLicenseManager.Limits, vd.TotalUsers, string.Format(Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString()))
+                Limits = string.Format(Strings.SystemAdmin.frmLicenseManager.Limits, vd.totalUsers, string.Format(Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString()))
             };
         }
 
@@ -340,7 +340,7 @@ namespace RenbeRix.SystemAdmin
                 Feature = GlobalStrings.CommtouchAntispam,
                 Expiration = LicensingHelper.Details.IsCommtouchAntiSpamEnabled ? LicensingHelper.Details.CommtouchAntiSpamExpiration.ToShortDateString() : GlobalStrings.NA,
                 Status = LicensingHelper.Details.IsCommtouchAntiSpamEnabled ? status : GlobalStrings.Disabled,
-                Limits = LicensingHelper.Details.IsCommtouchAntiSpamEnabled ? string.Format(Strings.SystemAdmin.frmLicenseManager.Limits, vd.TotalUsers, string.Format(Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA,
+                Limits = LicensingHelper.Details.IsCommtouchAntiSpamEnabled ? string.Format(Strings.SystemAdmin.frmLicenseManager.Limits, vd.totalUsers, string.Format(Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA,
                 Trial = !LicensingHelper.Details.IsCommtouchAntiSpamEnabled && LicensingHelper.Details.CommtouchAntiSpamTrialAvailable
             };
         }
@@ -363,7 +363,7 @@ namespace RenbeRix.SystemAdmin
                 Feature = GlobalStrings.CommtouchAntiVirus,
                 Expiration = LicensingHelper.Details.IsCommtouchAntiVirusEnabled ? LicensingHelper.Details.CommtouchAntiVirusExpiration.ToShortDateString() : GlobalStrings.NA,
                 Status = LicensingHelper.Details.IsCommtouchAntiVirusEnabled ? status : GlobalStrings.Disabled,
-                Limits = LicensingHelper.Details.IsCommtouchAntiVirusEnabled ? string.Format(Strings.SystemAdmin.frmLicenseManager.Limits, vd.TotalUsers, string.Format(Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA,
+                Limits = LicensingHelper.Details.IsCommtouchAntiVirusEnabled ? string.Format(Strings.SystemAdmin.frmLicenseManager.Limits, vd.totalUsers, string.Format(Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA,
                 Trial = !LicensingHelper.Details.IsCommtouchAntiVirusEnabled && LicensingHelper.Details.CommtouchAntiVirusTrialAvailable
             };
         }
@@ -386,7 +386,7 @@ namespace RenbeRix.SystemAdmin
                 Feature = GlobalStrings.MessageSnifferAntispam,
                 Expiration = LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled ? LicensingHelper.Details.MessageSnifferAntiSpamExpiration.ToShortDateString() : GlobalStrings.NA,
                 Status = LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled ? status : GlobalStrings.Disabled,
-                Limits = LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled ? string.Format(Strings.SystemAdmin.frmLicenseManager.Limits, vd.TotalUsers, string.Format(Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA,
+                Limits = LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled ? string.Format(Strings.SystemAdmin.frmLicenseManager.Limits, vd.totalUsers, string.Format(Strings.SystemAdmin.frmLicenseManager.Mailboxes, LicensingHelper.Details.MaxUsers == -1 ? GlobalStrings.Unlimited : LicensingHelper.Details.MaxUsers.ToString())) : GlobalStrings.NA,
                 Trial = !LicensingHelper.Details.IsMessageSnifferAntiSpamEnabled && LicensingHelper.Details.MessageSnifferAntiSpamTrialAvailable
             };
         }

@@ -1,3 +1,4 @@
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using System;
 using System.Globalization;
 using System.Linq;
@@ -6,7 +7,7 @@ using ZallaLio.Config.GlobalSettings;
 using EvbeDex.HyperControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
+using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -271,26 +272,26 @@ namespace RenbeRix.SystemAdmin
             // Each default is a LogLevels value cast to int. It is used only when the stored level
             // matches none of the list's item values.
             SetLogLevel(lstLogLevelDelivery, globalMailSettingsData.LogSettings.deliveryLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Verbose);
-            SetLogLevel(lstLogLevelEvents, globalMailSettingsData.LogSettings.eventsLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Logging);
-            SetLogLevel(lstIndexingLogLevel, globalMailSettingsData.LogSettings.indexingLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Logging);
+            SetLogLevel(lstLogLevelEvents, globalMailSettingsData.LogSettings.eventsLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstIndexingLogLevel, globalMailSettingsData.LogSettings.indexingLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
             SetLogLevel(lstLogLevelSMTP, globalMailSettingsData.LogSettings.smtpLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Verbose);
-            SetLogLevel(lstLogLevelPOP, globalMailSettingsData.LogSettings.popLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Logging);
-            SetLogLevel(lstLogLevelIMAP, globalMailSettingsData.LogSettings.imapLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Logging);
-            SetLogLevel(lstLogLevelPopRetrieval, globalMailSettingsData.LogSettings.popRetrievalLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Logging);
-            SetLogLevel(lstLogLevelRetrievalIMAP, globalMailSettingsData.LogSettings.imapRetrievalLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Logging);
-            SetLogLevel(lstLogLevelLDAP, globalMailSettingsData.LogSettings.LDAP_LogLevel, (int)EvbeDex.Common.Logging.LogLevels.Logging);
-            SetLogLevel(lstLogMessageID, globalMailSettingsData.LogSettings.messageIDLogLevel, (int)EvbeDex.Common.Logging.LogLevels.All);
-            SetLogLevel(lstLogLevelSyncML, globalMailSettingsData.LogSettings.syncMLLogLevel, (int)EvbeDex.Common.Logging.LogLevels.All);
-            SetLogLevel(lstLogLevelActiveSync, globalMailSettingsData.LogSettings.activeSyncLogLevel, (int)EvbeDex.Common.Logging.LogLevels.All);
-            SetLogLevel(lstLogLevelWebDAV, globalMailSettingsData.LogSettings.webDAVLogLevel, (int)EvbeDex.Common.Logging.LogLevels.All);
+            SetLogLevel(lstLogLevelPOP, globalMailSettingsData.LogSettings.popLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelIMAP, globalMailSettingsData.LogSettings.imapLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelPopRetrieval, globalMailSettingsData.LogSettings.popRetrievalLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelRetrievalIMAP, globalMailSettingsData.LogSettings.imapRetrievalLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelLDAP, globalMailSettingsData.LogSettings.LDAP_LogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogMessageID, globalMailSettingsData.LogSettings.messageIDLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelSyncML, globalMailSettingsData.LogSettings.syncMLLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelActiveSync, globalMailSettingsData.LogSettings.activeSyncLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelWebDAV, globalMailSettingsData.LogSettings.webDAVLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
             SetLogLevel(lstLogLevelWebMail, globalMailSettingsData.LogSettings.webMailLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Verbose);
-            SetLogLevel(lstLogLevelEWS, globalMailSettingsData.LogSettings.ewsLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Logging);
-            SetLogLevel(lstLogLevelMailboxImport, globalMailSettingsData.LogSettings.mailboxImportLogLevel, (int)EvbeDex.Common.Logging.LogLevels.All);
+            SetLogLevel(lstLogLevelEWS, globalMailSettingsData.LogSettings.ewsLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelMailboxImport, globalMailSettingsData.LogSettings.mailboxImportLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
             SetLogLevel(lstLogLevelMaintenance, globalMailSettingsData.LogSettings.maintenanceLogLevel, (int)EvbeDex.Common.Logging.LogLevels.Verbose);
-            SetLogLevel(lstLogLevelAutoCleanFolders, globalMailSettingsData.LogSettings.autoCleanFoldersLogLevel, (int)EvbeDex.Common.Logging.LogLevels.All);
-            SetLogLevel(lstLogLevelCalendars, globalMailSettingsData.LogSettings.calendarsLogLevel, (int)EvbeDex.Common.Logging.LogLevels.All);
-            SetLogLevel(lstLogLevelMailingLists, globalMailSettingsData.LogSettings.mailingListDebugLogLevel, (int)EvbeDex.Common.Logging.LogLevels.All);
-            SetLogLevel(lstLogLevelSharePoint, globalMailSettingsData.LogSettings.sharePointLogLevel, (int)EvbeDex.Common.Logging.LogLevels.All);
+            SetLogLevel(lstLogLevelAutoCleanFolders, globalMailSettingsData.LogSettings.autoCleanFoldersLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelCalendars, globalMailSettingsData.LogSettings.calendarsLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelMailingLists, globalMailSettingsData.LogSettings.mailingListDebugLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
+            SetLogLevel(lstLogLevelSharePoint, globalMailSettingsData.LogSettings.sharePointLogLevel, (int)ZallaLio.Config.Logging.LogLevels.Normal);
 
             if (mailboxWatchTabEnabled)
             {

@@ -1,3 +1,4 @@
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -273,7 +274,7 @@ namespace RenbeRix.SystemAdmin
             RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, globalMailSettings);
 
             AdministrativeLog.Instance.Log(
-                $"Message archiving rules edited by '{Global.CurrentAdmin}'", LogLevels.Normal);
+                $"Message archiving rules edited by '{Global.CurrentAdmin}'", EvbeDex.Common.Logging.LogLevels.Information);
 
             return true;
         }
@@ -340,7 +341,7 @@ namespace RenbeRix.SystemAdmin
 
                 RemoteWrapper.SetDomainArchiveRules(Global.CurrentUser, DomainArchiveRules);
 
-                AdministrativeLog.Instance.Log($"Domain Archive rule edited on domain '{domainName}' by '{Global.CurrentUser.EmailAddress}'", LogLevels.Normal);
+                AdministrativeLog.Instance.Log($"Domain Archive rule edited on domain '{domainName}' by '{Global.CurrentUser.EmailAddress}'", EvbeDex.Common.Logging.LogLevels.Information);
             }
             else
             {
@@ -352,7 +353,7 @@ namespace RenbeRix.SystemAdmin
                 temp.Add(archiveRule);
                 RemoteWrapper.SetDomainArchiveRules(Global.CurrentUser, temp.ToArray());
 
-                AdministrativeLog.Instance.Log($"Domain Archive rule added on domain '{domainName}' by '{Global.CurrentUser.EmailAddress}'", LogLevels.Detailed);
+                AdministrativeLog.Instance.Log($"Domain Archive rule added on domain '{domainName}' by '{Global.CurrentUser.EmailAddress}'", EvbeDex.Common.Logging.LogLevels.Verbose);
             }
 
             return true;

@@ -1,3 +1,4 @@
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,9 +25,9 @@ namespace RenbeRix.SystemAdmin
         #region Controls
 
         protected MenuBar menuMessageArchiving;
-        protected MenuItem btnAdd;
-        protected MenuItem btnEdit;
-        protected MenuItem btnDelete;
+        protected EvbeDex.Web.WebControls.MenuItem btnAdd;
+        protected EvbeDex.Web.WebControls.MenuItem btnEdit;
+        protected EvbeDex.Web.WebControls.MenuItem btnDelete;
         protected MenuContext contextMenuMessageArchiving;
         protected UpdatePanel UpdatePanel1;
         protected EvbeDex.HyperControls.HyperGrid HyperGrid1;
@@ -176,7 +177,7 @@ namespace RenbeRix.SystemAdmin
             GenerateGrid();
 
             AdministrativeLog.Instance.Log(
-               $"Message archiving rules deleted by '{Global.CurrentAdmin}'", LogLevels.Detailed);
+               $"Message archiving rules deleted by '{Global.CurrentAdmin}'", EvbeDex.Common.Logging.LogLevels.Verbose);
         }
 
         #endregion

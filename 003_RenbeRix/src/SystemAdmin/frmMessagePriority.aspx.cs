@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using SmartAssembly.Attributes;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses;
@@ -108,11 +108,11 @@ namespace RenbeRix.SystemAdmin
 
             // An empty search keeps every entry. SortString is parsed by System.Linq.Dynamic, for
             // example "Priority DESC", so it must name a property of PriorityGridItem.
-            var items = messagePriorities.Where(poItem => SearchString.Length == 0 || poItem.Address.ContainsInvariant(SearchString)).Select(poItem => new PriorityGridItem
+            var items = messagePriorities.Where(poItem => SearchString.Length == 0 || poItem.address.ContainsInvariant(SearchString)).Select(poItem => new PriorityGridItem
             {
-                Address = poItem.Address,
-                Priority = poItem.Priority,
-                Description = poItem.Description
+                Address = poItem.address,
+                Priority = poItem.priority,
+                Description = poItem.description
             }).AsQueryable().OrderBy(SortString).ToList();
 
             // The grid gets the same sort string so it can mark the active sort column.

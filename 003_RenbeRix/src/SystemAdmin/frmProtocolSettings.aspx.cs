@@ -575,7 +575,7 @@ namespace RenbeRix.SystemAdmin
                 // point leaves the stored settings untouched.
                 RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, settings);
 
-                AdministrativeLog.Instance.Log(string.Format("Protocol settings edited by '{0}'", Global.CurrentAdmin), LogLevels.Verbose);
+                AdministrativeLog.Instance.Log(string.Format("Protocol settings edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Verbose);
 
                 ResultSuccess = GlobalStrings.SettingsSaved;
 

@@ -22,7 +22,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
 using System.Web.UI.HtmlControls;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
+using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
 

@@ -52,7 +52,7 @@ namespace RenbeRix.SystemAdmin
             }
             catch (Exception ex)
             {
-                Utility.LogError(ex, string.Format("Failed to rename the domain '{0}' to '{1}'", DomainName, txtNewDomainName.Text));
+                HelperClasses.Misc.Utility.LogError(ex, string.Format("Failed to rename the domain '{0}' to '{1}'", DomainName, txtNewDomainName.Text));
                 ResultFailure = Strings.UserControls.Popups.frmRenameDomain.ErrorRenameFailed;
                 return;
             }

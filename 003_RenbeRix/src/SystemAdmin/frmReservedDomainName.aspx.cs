@@ -1,6 +1,8 @@
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web.UI;
 using ZallaLio.Config.GlobalSettings;
 using RenbeRix.HelperClasses;
 

@@ -1,3 +1,4 @@
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 namespace RenbeRix.SystemAdmin
 {
     using ZallaLio.Config.GlobalSettings;
@@ -44,9 +45,9 @@ namespace RenbeRix.SystemAdmin
         #endregion
  
         protected MenuBar menuReservedDomainNames;
-        protected MenuItem btnAdd;
-        protected MenuItem btnEdit;
-        protected MenuItem btnDelete;
+        protected EvbeDex.Web.WebControls.MenuItem btnAdd;
+        protected EvbeDex.Web.WebControls.MenuItem btnEdit;
+        protected EvbeDex.Web.WebControls.MenuItem btnDelete;
         protected MenuContext contextRerservedDomains;
         protected UpdatePanel upReservedDomainsGrid;
         protected HyperGrid grdReservedDomains;

@@ -15,7 +15,7 @@ namespace RenbeRix.SystemAdmin
     public class frmRestoreUser : CustomPage
     {   
         protected MenuBar menuRestore;
-        protected MenuItem btnRestore;
+        protected EvbeDex.Web.WebControls.MenuItem btnRestore;
         protected UpdatePanel UpdatePanel1;
         protected SettingsContainer SettingsContainer1;
         protected DropDownSetting ddType;
@@ -94,14 +94,14 @@ namespace RenbeRix.SystemAdmin
             // The cast reads the text of the combined field; forward slashes become backslashes to
             // form a Windows path.
             string physicalPath = ((TextSetting)txtMailbox).Text.Trim().Replace("/", "\\");
-            AdministrativeLog.Instance.Log(string.Format("Folder restored for user '{0}' by '{1}'", email, Global.CurrentAdmin), LogLevels.Information);
+            AdministrativeLog.Instance.Log(string.Format("Folder restored for user '{0}' by '{1}'", email, Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
             return RemoteWrapper.RestoreFolder(Global.CurrentAdmin, email, physicalPath, txtMailbox.Checked);
         }
 
         private string AttachUser()
         {
             string email = txtUser.Text.Trim();
-            AdministrativeLog.Instance.Log(string.Format("User '{0}' restored by '{1}'", email, Global.CurrentAdmin), LogLevels.Information);
+            AdministrativeLog.Instance.Log(string.Format("User '{0}' restored by '{1}'", email, Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
             return RemoteWrapper.AttachUser(Global.CurrentAdmin,  email);
         }
     }

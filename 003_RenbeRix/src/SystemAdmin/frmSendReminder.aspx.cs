@@ -2,10 +2,10 @@ using System;
 using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings;
+using static RenbeRix.HelperClasses.Strings;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
+using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 using MenuItem = EvbeDex.Web.WebControls.MenuItem;
 
 namespace RenbeRix.SystemAdmin

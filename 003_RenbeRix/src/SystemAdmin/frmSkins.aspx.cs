@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using ZallaLio.Config.GlobalSettings;
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using EvbeDex.Web;
 using EvbeDex.Web.WebControls;
 using EvbeDex.HyperControls;

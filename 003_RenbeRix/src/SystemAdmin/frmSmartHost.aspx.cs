@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.UI.WebControls;
-using ZallaLio.Config.SmartHosts;
+using ZallaLio.Config.Smarthost;
 using EvbeDex.Common.Logging;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
@@ -150,7 +150,7 @@ namespace RenbeRix.SystemAdmin
             // so repeated toggles never leave duplicates.
             foreach (ListItem item in ddUserVerification.Items)
             {
-                if (item.Value == SmartHostUserVerficiationType.ZallaLio.ToString())
+                if (item.Value == SmartHostUserVerficiationType.WebService.ToString())
                 {
                     ddUserVerification.Items.Remove(item);
                     break;
@@ -158,14 +158,14 @@ namespace RenbeRix.SystemAdmin
             }
             if (chkZallaLio.Checked)
             {
-                ddUserVerification.Items.Add(new ListItem(GlobalStrings.WebService, SmartHostUserVerficiationType.ZallaLio.ToString()));
+                ddUserVerification.Items.Add(new ListItem(GlobalStrings.WebService, SmartHostUserVerficiationType.WebService.ToString()));
             }
 
-            // The None value here is the "all (web service)" entry, which exists only while web
+            // The WebService value here is the "all (web service)" entry, which exists only while web
             // service verification is enabled.
             foreach (ListItem item in ddDomainVerification.Items)
             {
-                if (item.Value == DomainVerficationType.None.ToString())
+                if (item.Value == DomainVerficationType.WebService.ToString())
                 {
                     ddDomainVerification.Items.Remove(item);
                     break;
@@ -173,7 +173,7 @@ namespace RenbeRix.SystemAdmin
             }
             if (chkZallaLio.Checked)
             {
-                ddDomainVerification.Items.Add(new ListItem(string.Format("{0} ({1})", GlobalStrings.All, GlobalStrings.WebService), DomainVerficationType.None.ToString()));
+                ddDomainVerification.Items.Add(new ListItem(string.Format("{0} ({1})", GlobalStrings.All, GlobalStrings.WebService), DomainVerficationType.WebService.ToString()));
             }
         }
 
@@ -238,11 +238,11 @@ namespace RenbeRix.SystemAdmin
 
                 if (editing)
                 {
-                    HelperClasses.Logs.AdministrativeLog.Instance.Log(String.Format("Incoming gateway edited by '{0}'", Global.CurrentAdmin), LogLevels.FrontEndInfo);
+                    HelperClasses.Logs.AdministrativeLog.Instance.Log(String.Format("Incoming gateway edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
                 }
                 else
                 {
-                    HelperClasses.Logs.AdministrativeLog.Instance.Log(String.Format("Incoming Gateway added by '{0}'", Global.CurrentAdmin), LogLevels.OnlyLogErrorsOrAdminOrWatchDog);
+                    HelperClasses.Logs.AdministrativeLog.Instance.Log(String.Format("Incoming Gateway added by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
                 }
                 // The full list is saved in one call; any exception, including from Enum.Parse or
                 // the redirect, shows the save failure message.
@@ -264,7 +264,7 @@ namespace RenbeRix.SystemAdmin
             // by CheckBox_CheckedChanged.
             if (chkZallaLio.Checked)
             {
-                ddDomainVerification.Items.Add(string.Format("{0} ({1})", GlobalStrings.All, GlobalStrings.WebService), DomainVerficationType.None.ToString());
+                ddDomainVerification.Items.Add(string.Format("{0} ({1})", GlobalStrings.All, GlobalStrings.WebService), DomainVerficationType.WebService.ToString());
             }
 
             ddMode.Items.Clear();
@@ -275,16 +275,16 @@ namespace RenbeRix.SystemAdmin
             ddUserVerification.Items.Add(GlobalStrings.None, SmartHostUserVerficiationType.None.ToString());
             if (chkZallaLio.Checked)
             {
-                ddUserVerification.Items.Add(GlobalStrings.WebService, SmartHostUserVerficiationType.ZallaLio.ToString());
+                ddUserVerification.Items.Add(GlobalStrings.WebService, SmartHostUserVerficiationType.WebService.ToString());
             }
 
             foreach (DropDownSetting ddl in new DropDownSetting[] { ddNoSpamAction, ddSpamLowAction, ddSpamMedAction, ddSpamHighAction })
             {
                 ddl.Items.Clear();
                 ddl.Items.Add(GlobalStrings.NoAction, SmartHostSpamActionType.None.ToString());
-                ddl.Items.Add(GlobalStrings.PrefixSubject, SmartHostSpamActionType.PrefixSubject.ToString());
-                ddl.Items.Add(GlobalStrings.AddHeader, SmartHostSpamActionType.AddHeader.ToString());
-                ddl.Items.Add(GlobalStrings.RerouteMessage, SmartHostSpamActionType.RerouteMessage.ToString());
+                ddl.Items.Add(GlobalStrings.PrefixSubject, SmartHostSpamActionType.Subject.ToString());
+                ddl.Items.Add(GlobalStrings.AddHeader, SmartHostSpamActionType.Header.ToString());
+                ddl.Items.Add(GlobalStrings.RerouteMessage, SmartHostSpamActionType.Reroute.ToString());
                 ddl.Items.Add(GlobalStrings.Delete, SmartHostSpamActionType.Delete.ToString());
                 ddl.Items.Add(GlobalStrings.PassScore, SmartHostSpamActionType.PassScore.ToString());
             }

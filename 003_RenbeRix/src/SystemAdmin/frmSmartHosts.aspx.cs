@@ -4,9 +4,9 @@ using System.Linq;
 using System.Web.UI;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
-using ZallaLio.Config.SmartHosts;
+using static RenbeRix.HelperClasses.Strings;
+using static RenbeRix.HelperClasses.Strings.SystemAdmin;
+using ZallaLio.Config.Smarthost;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -139,7 +139,7 @@ namespace RenbeRix.SystemAdmin
             }
             LoadList();
 
-            RenbeRix.HelperClasses.Logs.AdministrativeLog.Instance.Log(String.Format("SMTP auth bypass rule(s) deleted by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.INFORMATION);
+            RenbeRix.HelperClasses.Logs.AdministrativeLog.Instance.Log(String.Format("SMTP auth bypass rule(s) deleted by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
         }
 
         /// <summary>The load routine for the page</summary>

@@ -118,7 +118,7 @@ namespace RenbeRix.SystemAdmin
             if (Request.QueryString["edit"] != null && Request.QueryString["edit"] != "")
                 AdministrativeLog.Instance.Log(string.Format("SMTP auth bypass rule edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
             else
-                AdministrativeLog.Instance.Log(string.Format("SMTP auth bypass rule added by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Exceptional);
+                AdministrativeLog.Instance.Log(string.Format("SMTP auth bypass rule added by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Error);
 
             ScriptManager.RegisterStartupScript(this, GetType(), "closewindow", "ClosePopup();", true);
         }

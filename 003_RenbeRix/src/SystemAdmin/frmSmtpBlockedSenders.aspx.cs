@@ -80,9 +80,9 @@ namespace RenbeRix.SystemAdmin
 
         private void GenerateGrid()
         {
-            // The ap tuple's component order must match the column field names below: ID,
-            // AddressToBlock, BlockType, Description.
-            List<ap<string, string, string, string>> blockList = BlockRules.Select(r => new ap<string, string, string, string>(r.ID, r.AddressToBlock, this.GetTypeText(r), r.Description)).ToList();
+            // The property names must match the column field names below: ID, AddressToBlock,
+            // BlockType, Description.
+            var blockList = BlockRules.Select(r => new { ID = r.ID, AddressToBlock = r.AddressToBlock, BlockType = this.GetTypeText(r), Description = r.Description }).ToList();
             this.ShowGridFooter = true;
             HyperGrid1.Columns = new List<HGDataColumn>
 			{
@@ -129,7 +129,7 @@ namespace RenbeRix.SystemAdmin
             // back. An empty selection rewrites the list unchanged. The log entry is written in
             // every case.
             BlockRules = BlockRules.Where(r => !this.HyperGrid1.CheckedRows.Contains(r.ID)).ToArray();
-            RenbeRix.HelperClasses.Logs.AdministrativeLog.Instance.Log(String.Format("SMTP blocking item(s) deleted by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.INFORMATION);
+            RenbeRix.HelperClasses.Logs.AdministrativeLog.Instance.Log(String.Format("SMTP blocking item(s) deleted by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
             GenerateGrid();
         }
     }

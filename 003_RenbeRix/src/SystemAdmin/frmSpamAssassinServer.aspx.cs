@@ -2,7 +2,6 @@ using ZallaLio.Config;
 using ZallaLio.Config.Spam;
 using ZallaLio.Config.GlobalSettings;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.RemoteInterface.Datasets;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using EvbeDex.Common.Logging;
@@ -135,11 +134,11 @@ namespace RenbeRix.SystemAdmin
             // log the add/ modify action
             if (!string.IsNullOrEmpty(ipToEdit))
             {
-                AdministrativeLog.Instance.Log(string.Format("SpamAssassin server edited by '{0}'", Global.CurrentAdmin), LogLevels.Terse);
+                AdministrativeLog.Instance.Log(string.Format("SpamAssassin server edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
             }
             else
             {
-                AdministrativeLog.Instance.Log(string.Format("SpamAssassin Server added by '{0}'", Global.CurrentAdmin), LogLevels.Verbose);
+                AdministrativeLog.Instance.Log(string.Format("SpamAssassin Server added by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Verbose);
             }
 
             // close popup window

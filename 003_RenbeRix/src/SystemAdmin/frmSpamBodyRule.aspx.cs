@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings;
+using static RenbeRix.HelperClasses.Strings;
 using ZallaLio.Config;
 using ZallaLio.Config.GlobalSettings;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -157,7 +157,7 @@ namespace RenbeRix.SystemAdmin
                     _theRule.SpamWeight = int.Parse(WeightSetting.Text);
                     _theRule.RuleName = RuleNameSetting.Text;
                     _theRule.MatchMultiple = WeightSetting.Checked;
-                    AdministrativeLog.Instance.Log(String.Format("Antispam custom rules edited by '{0}'", Global.CurrentAdmin), LogLevels.Normal);
+                    AdministrativeLog.Instance.Log(String.Format("Antispam custom rules edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
                 }
                 else
                 {

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Strings;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
+using static RenbeRix.HelperClasses.Strings;
+using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 using ZallaLio.Config;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;

@@ -1,3 +1,4 @@
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using System;
 using System.Web;
 using System.Web.UI;
@@ -55,7 +56,7 @@ namespace RenbeRix.SystemAdmin
             get
             {
                 if (this._globalSpamSettings == null)
-                    this._globalSpamSettings = RenbeRix.HelperClasses.RemoteWrapper.GetGlobalSpamSettings(RenbeRix.HelperClasses.Global.CurrentUser);
+                    this._globalSpamSettings = RenbeRix.HelperClasses.RemoteWrapper.GetGlobalSpamSettings(RenbeRix.Global.CurrentUser);
                 return this._globalSpamSettings;
             }
         }
@@ -139,8 +140,8 @@ namespace RenbeRix.SystemAdmin
             this.GlobalSpamSettings.DkSettings.MaxKeySize = Int32.Parse(lstMaxKeySize.SelectedValue);
             // Every field is assigned before the single send, so the stored settings are replaced
             // in one call.
-            RenbeRix.HelperClasses.RemoteWrapper.SetGlobalSpamSettings(RenbeRix.HelperClasses.Global.CurrentUser, this.GlobalSpamSettings);
-            AdministrativeLog.Instance.Log(string.Format("Antispam DomainKeys rules edited by '{0}'", Global.CurrentAdmin), LogLevels.Administrative);
+            RenbeRix.HelperClasses.RemoteWrapper.SetGlobalSpamSettings(RenbeRix.Global.CurrentUser, this.GlobalSpamSettings);
+            AdministrativeLog.Instance.Log(string.Format("Antispam DomainKeys rules edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
             // The popup closes only after the settings have been sent and the change logged.
             ScriptManager.RegisterStartupScript(this, this.GetType(), "CloseWindow", "ClosePopup();", true);
         }

@@ -56,7 +56,7 @@ namespace RenbeRix.SystemAdmin
             get
             {
                 if (this.globalSpamSettings == null)
-                    this.globalSpamSettings = RenbeRix.HelperClasses.RemoteWrapper.GetGlobalSpamSettings(RenbeRix.HelperClasses.Global.CurrentUser);
+                    this.globalSpamSettings = RenbeRix.HelperClasses.RemoteWrapper.GetGlobalSpamSettings(RenbeRix.Global.CurrentUser);
                 return this.globalSpamSettings;
             }
         }
@@ -152,9 +152,30 @@ namespace RenbeRix.SystemAdmin
             ScriptManager.RegisterStartupScript(this, this.GetType(), "closewindow", "ClosePopup();", true);
             // Edits and additions are logged at different levels.
             if (edit.HasValue())
-                AdministrativeLog.Instance.Log(string.Format("Antispam RBL edited by '{0}'", Global.CurrentAdmin), LogLevels.Administrative);
+                AdministrativeLog.Instance.Log(string.Format("Antispam RBL edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
             else
-                AdministrativeLog.Instance.Log(string.Format("Antispam RBL added by '{0}'", Global.CurrentAdmin), LogLevels.Add);
+                AdministrativeLog.Instance.Log(string.Format("Antispam RBL added by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
+        }
+
+        /// <summary>
+        /// Fills the form from the stored lookup of that name (the form's fields, as btnSave_Click
+        /// reads them back)
+        /// </summary>
+        private void LoadRBL(string name)
+        {
+            Ip4rLookup lookup = RenbeRix.HelperClasses.RemoteWrapper.GetSpamIp4rLookup(Global.CurrentUser, name);
+            if (lookup == null)
+            {
+                LoadDefaults();
+                return;
+            }
+            this.txtName.Text = lookup.name;
+            this.txtDomainLookup.Text = lookup.lookupDomain;
+            this.txtNewDescription.Text = lookup.description;
+            this.txtRequiredIP.Text = lookup.requiredIP;
+            this.txtRequiredIP.Checked = lookup.requireLookupMatch;
+            this.txtWeight.Text = lookup.weight.ToString();
+            this.chkBitmap.Checked = lookup.useBitmap;
         }
 
         /// <summary>

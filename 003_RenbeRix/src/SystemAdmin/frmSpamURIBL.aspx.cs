@@ -60,7 +60,7 @@ namespace RenbeRix.SystemAdmin
             get
             {
                 if (this.globalSpamSettings == null)
-                    this.globalSpamSettings = RenbeRix.HelperClasses.RemoteWrapper.GetGlobalSpamSettings(RenbeRix.HelperClasses.Global.CurrentUser);
+                    this.globalSpamSettings = RenbeRix.HelperClasses.RemoteWrapper.GetGlobalSpamSettings(RenbeRix.Global.CurrentUser);
                 return this.globalSpamSettings;
             }
         }
@@ -157,9 +157,31 @@ namespace RenbeRix.SystemAdmin
             ScriptManager.RegisterStartupScript(this, this.GetType(), "closewindow", "ClosePopup();", true);
             // Edits and additions are logged at different levels, as on the address lookup page.
             if (edit.HasValue())
-                AdministrativeLog.Instance.Log(string.Format("Antispam URIBL edited by '{0}'", Global.CurrentAdmin), LogLevels.Administrative);
+                AdministrativeLog.Instance.Log(string.Format("Antispam URIBL edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
             else
-                AdministrativeLog.Instance.Log(string.Format("Antispam URIBL added by '{0}'", Global.CurrentAdmin), LogLevels.Add);
+                AdministrativeLog.Instance.Log(string.Format("Antispam URIBL added by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
+        }
+
+        /// <summary>
+        /// Fills the form from the stored lookup of that name (the form's fields, as btnSave_Click
+        /// reads them back)
+        /// </summary>
+        private void LoadRBL(string name)
+        {
+            Ip4rLookup lookup = RenbeRix.HelperClasses.RemoteWrapper.GetSpamIp4rLookup(Global.CurrentUser, name);
+            if (lookup == null)
+            {
+                LoadDefaults();
+                return;
+            }
+            this.txtName.Text = lookup.name;
+            this.txtDomainLookup.Text = lookup.lookupDomain;
+            this.txtNewDescription.Text = lookup.description;
+            this.txtRequiredIP.Text = lookup.requiredIP;
+            this.txtRequiredIP.Checked = lookup.requireLookupMatch;
+            this.txtWeight.Text = lookup.weight.ToString();
+            this.txtMaxWeight.Text = lookup.maxWeight.ToString();
+            this.chkBitmap.Checked = lookup.useBitmap;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -136,7 +136,7 @@ namespace RenbeRix.SystemAdmin
 			{
 				RemoteWrapper.RemoveSpoolMessage(Global.CurrentUser, uid, "");
 			}
-			AdministrativeLog.Instance.Log(string.Format("Messages deleted from spool by '{0}'", Global.CurrentAdmin), LogLevels.Info);
+			AdministrativeLog.Instance.Log(string.Format("Messages deleted from spool by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
 
 			HyperGrid1.ClearInternalCheckedRows();
 			Refresh();
@@ -156,10 +156,10 @@ namespace RenbeRix.SystemAdmin
 				// pushed.
 				foreach (SpoolMessageData smd in PageMetaData.Messages)
 				{
-					if (smd.FileName == selectedFileName)
+					if (smd.fileName == selectedFileName)
 					{
 						pushedMessages++;
-						RemoteWrapper.PushSpoolMessageDelivery(Global.CurrentUser, selectedFileName, smd.SpoolName);
+						RemoteWrapper.PushSpoolMessageDelivery(Global.CurrentUser, selectedFileName, smd.spoolName);
 						break;
 					}
 				}
@@ -232,11 +232,11 @@ namespace RenbeRix.SystemAdmin
 			{
 				foreach (SpoolMessageData smd in PageMetaData.Messages)
 				{
-					if (smd.FileName == selectedFileName)
+					if (smd.fileName == selectedFileName)
 					{
 						prioritizedMessages++;
 
-						RemoteWrapper.SetSpoolMessagePriority(Global.CurrentUser, selectedFileName, smd.SpoolName, priority);
+						RemoteWrapper.SetSpoolMessagePriority(Global.CurrentUser, selectedFileName, smd.spoolName, priority);
 						break;
 					}
 				}
@@ -317,7 +317,7 @@ namespace RenbeRix.SystemAdmin
 						// comes from the current request's Global.CurrentAdmin, not from the
 						// CurrentAdmin property on this object.
 						SpoolListData messages = RemoteWrapper.GetSpoolMessages(Global.CurrentAdmin, -1, SortString, SearchString, Filter);
-						_messages = new List<SpoolMessageData>(messages.Messages);
+						_messages = new List<SpoolMessageData>(messages.messages);
 					}
 					return _messages;
 				}
@@ -368,7 +368,7 @@ namespace RenbeRix.SystemAdmin
 
 			// Every uid is fetched, in the current sort order, so that range selection matches the
 			// order the user sees on screen.
-			IEnumerable<string> allItems = GetGridDataSource(SessionKey, out virtualCount, out lastUpdated, 0, int.MaxValue).Select(n => n.FileName);
+			IEnumerable<string> allItems = GetGridDataSource(SessionKey, out virtualCount, out lastUpdated, 0, int.MaxValue).Select(n => n.fileName);
 
 			var uids = allItems.ToList();
 
@@ -509,13 +509,13 @@ namespace RenbeRix.SystemAdmin
 								MaxWidth = Unit.Pixel(100),
 								AutoSort = "timeinquarantine"
 							},
-							timeCol = new HGDateTimeColumn("timeuntilremoval", SpoolStrings.QuarantineDuration)
+							(timeCol = new HGDateTimeColumn("timeuntilremoval", SpoolStrings.QuarantineDuration)
 							{
 								MinWidth = Unit.Pixel(100),
 								MaxWidth = Unit.Pixel(150),
 								DataFormatString = "{0:" + CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + " " + CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern + "}",
 								AutoSort = "timeuntilremoval"
-							}
+							})
 					};
 			}
 			else
@@ -579,13 +579,13 @@ namespace RenbeRix.SystemAdmin
 								MaxWidth = Unit.Pixel(120),
 								AutoSort = "status"
 							},
-							timeCol = new HGDateTimeColumn("nextDeliveryAttempt", SpoolStrings.NextDeliveryAttempt)
+							(timeCol = new HGDateTimeColumn("nextDeliveryAttempt", SpoolStrings.NextDeliveryAttempt)
 							{
 								MinWidth = Unit.Pixel(100),
 								MaxWidth = Unit.Pixel(150),
 								DataFormatString = "{0:" + CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + " " + CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern + "}",
 								AutoSort = "nextDeliveryAttempt"
-							}
+							})
 					};
 			}
 			hyperGrid1.DoubleClickCallback = "OpenMessage";

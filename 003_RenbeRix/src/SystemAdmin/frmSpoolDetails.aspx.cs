@@ -104,11 +104,11 @@ namespace RenbeRix.SystemAdmin
                         // if a recip is pending the message is either waiting to
                         // be processed or it is being retried
 						string errorMessage = string.Empty;
-						if (recip.Status == SpoolMessageRecipientStatus.Pending)
+						if (recip.status == SpoolMessageRecipientStatus.Pending)
 						{
-							if (recip.ErrorMessage.HasValue())
+							if (recip.errorMessage.HasValue())
 							{
-								errorMessage = recip.ErrorMessage;
+								errorMessage = recip.errorMessage;
 							}
 							status = GlobalStrings.Pending;
 						}
@@ -116,7 +116,7 @@ namespace RenbeRix.SystemAdmin
 						// The address and error are HTML-encoded but the status string is not; the
 						// break tag is added even when the error is empty.
 						strDetailHTML.AppendFormat("<tr><td class=\"Indent Fixed\">{0}</td><td class=\"Setting\">{1}{2}</td></tr>",
-                                                   HttpUtility.HtmlEncode(recip.Address), status, "<br />" + HttpUtility.HtmlEncode(errorMessage));
+                                                   HttpUtility.HtmlEncode(recip.address), status, "<br />" + HttpUtility.HtmlEncode(errorMessage));
 					}
 					strDetailHTML.Append("</table>");
 					

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web.UI;
 using System.Web.UI.WebControls;
+using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.ReportEngine;
 using EvbeDex.MasterPages.V5;
@@ -57,14 +59,14 @@ namespace RenbeRix.SystemAdmin
                 rptInboundUsers.UsedDefinition.ShowDateRange = false;
                 rptInboundRcpts.UsedDefinition.ShowDateRange = false;
 
-                rptInboundDomains.Target = 1;
-                rptInboundIps.Target = 1;
-                rptInboundUsers.Target = 1;
-                rptInboundRcpts.Target = 1;
+                rptInboundDomains.Target = ReportTarget.WebDisplay;
+                rptInboundIps.Target = ReportTarget.WebDisplay;
+                rptInboundUsers.Target = ReportTarget.WebDisplay;
+                rptInboundRcpts.Target = ReportTarget.WebDisplay;
 
-                rptOutboundDomains.Target = 1;
-                rptOutboundIps.Target = 1;
-                rptOutboundUsers.Target = 1;
+                rptOutboundDomains.Target = ReportTarget.WebDisplay;
+                rptOutboundIps.Target = ReportTarget.WebDisplay;
+                rptOutboundUsers.Target = ReportTarget.WebDisplay;
 
                 // The order of concatenation sets the order of the report blocks on the page.
                 html = rptInboundRcpts.Generate(true) + rptOutboundDomains.Generate(true) + rptInboundUsers.Generate(true) + rptOutboundIps.Generate(true) +
@@ -178,7 +180,7 @@ namespace RenbeRix.SystemAdmin
                 {
                     AddressToBlock = data,
                     Description = "Block from Spool Dashboard",
-                    Direction = SmtpBlockRuleDirection.Inbound,
+                    Direction = SmtpBlockRuleDirection.Incoming,
                     ID = "SPB" + rand.Next(1000, 100000),
                     Type = SmtpBlockRuleType.EmailAddress
                 });
@@ -190,7 +192,7 @@ namespace RenbeRix.SystemAdmin
         {
             // This toggles a blacklist entry for the Web service only, matching the address
             // exactly.
-            var list = RemoteWrapper.GetIpAccess(Global.CurrentAdmin, ServiceType.Web).ToList();
+            var list = RemoteWrapper.GetIpAccess(Global.CurrentAdmin, ServiceType.Webmail).ToList();
             var found = list.FirstOrDefault(s => s.Address == ip);
             if (found != null)
                 list.Remove(found);
@@ -201,7 +203,7 @@ namespace RenbeRix.SystemAdmin
                     DataType = IPAccessDataType.BlackList,
                     Description = "Block from Spool Dashboard"
                 });
-            RemoteWrapper.SetIpAccess(Global.CurrentAdmin, list.ToArray(), ServiceType.Web);
+            RemoteWrapper.SetIpAccess(Global.CurrentAdmin, list.ToArray(), ServiceType.Webmail);
         }
     }
 }

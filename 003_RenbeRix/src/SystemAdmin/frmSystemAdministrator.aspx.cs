@@ -11,7 +11,7 @@ using EvbeDex.Web;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
+using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 using MenuItem = EvbeDex.Web.WebControls.MenuItem;
 
 namespace RenbeRix.SystemAdmin
@@ -247,7 +247,7 @@ namespace RenbeRix.SystemAdmin
         /// <param name="eventArgs">event arguments</param>
         private void DeleteIpButtonOnClick(object sender, EventArgs eventArgs)
         {
-            var items = new List<ZallaLio.Config.IPAccesses.IpAccess>();
+            var items = new List<ZallaLio.Config.IpAccess>();
 
             //Save everything but items checked
             for (var i = 0; i < _currentLogin.IpAccessRestrictions.Count; i++)
@@ -364,12 +364,12 @@ namespace RenbeRix.SystemAdmin
                 AdministrativeLog.Instance.Log(
                     string.Format("System administrator '{0}' settings edited by '{1}'", txtAdminUsername.Text,
                         Global.CurrentAdmin),
-                    LogLevels.Information);
+                    EvbeDex.Common.Logging.LogLevels.Information);
             else
                 AdministrativeLog.Instance.Log(
                     string.Format("System administrator '{0}' added by '{1}'", txtAdminUsername.Text,
                         Global.CurrentAdmin),
-                    LogLevels.Audit);
+                    EvbeDex.Common.Logging.LogLevels.Information);
 
             // Re-read by the new username to get the ID the server assigned. After this a created
             // admin is treated as an edit on the next postback, so a second Save does not create
@@ -417,7 +417,7 @@ namespace RenbeRix.SystemAdmin
             {
                 Key = i,
                 Value = accessIp.IPStr,
-                Type = accessIp.Type == ZallaLio.Config.IPAccesses.IPType.IPAddress ? GlobalStrings.IPAddress : GlobalStrings.IPRange,
+                Type = accessIp.Type == ZallaLio.Config.IPType.Single ? GlobalStrings.IPAddress : GlobalStrings.IPRange,
                 Description = accessIp.Description,
                 LoginID = _currentId,
                 IsPrimaryAdmin = _currentLogin.IsPrimaryAdmin

@@ -9,7 +9,7 @@ using EvbeDex.Web;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
+using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 using RenbeRix.UserControls;
 using MenuItem = EvbeDex.Web.WebControls.MenuItem;
 
@@ -141,7 +141,7 @@ namespace RenbeRix.SystemAdmin {
             // and it does not name them.
             AdministrativeLog.Instance.Log(
                 string.Format(@"System administrator deleted by '{0}'", Global.CurrentAdmin),
-                LogLevels.Audit);
+                EvbeDex.Common.Logging.LogLevels.Information);
             BindGrid();
         }
 

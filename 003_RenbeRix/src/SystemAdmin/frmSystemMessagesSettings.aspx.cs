@@ -70,9 +70,9 @@ namespace RenbeRix.SystemAdmin
             SystemMessagesGrid.DoubleClickUrlColumn = (HGUrlColumn)SystemMessagesGrid.Columns[0];
             SystemMessagesGrid.DoubleClickCallback = "DoubleClick";
             
-            var settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
+            var systemMessages = RemoteWrapper.GetSystemMessages(Global.CurrentUser);
             // Messages are listed sorted by Key, and only the four displayed fields are projected.
-            var data = from m in settings.SystemMessages.OrderBy(m =>m.Key) select new {m.Key, m.Subject, m.SenderName, m.SenderEmail};
+            var data = from m in systemMessages.OrderBy(m =>m.Key) select new {m.Key, m.Subject, m.SenderName, m.SenderEmail};
 
             SystemMessagesGrid.QuickBind(data.ToList());
 
@@ -84,7 +84,7 @@ namespace RenbeRix.SystemAdmin
         {
             // The HTML is converted to plain text first. Longer results are cut to 100 characters
             // plus "...".
-            string returnValue = EvbeDex.Web.HtmlConverter.HtmlToPlainText(oldString, false);
+            string returnValue = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(oldString);
 
             if (returnValue.Length > 100)
                 return returnValue.Substring(0, 100) + "...";

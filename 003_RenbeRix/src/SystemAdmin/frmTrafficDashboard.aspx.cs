@@ -2,21 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using HyperForms;
-using EvbeDex.Common.GeneralData;
 using EvbeDex.ReportEngine;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Web.HttpHandlers;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
+using Users = RenbeRix.HelperClasses.Users;
 using EvbeDex.Web;
 using EvbeDex.HyperControls;
-using EvbeDex.ReportEngine.TableData;
 using ZallaLio.RemoteInterface.DataClasses;
-using EvbeDex.ReportEngine.ChartData;
 
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -39,7 +36,7 @@ namespace RenbeRix.SystemAdmin
                 // Start and end are both now, which limits the report to the current day.
                 var reportParms = new Dictionary<string, object> { { "StartDate", DateTime.Now }, { "EndDate", DateTime.Now } };
                 var report = ReportingEngine.GetReport("8B17C984A1854521B4836F340CEFF54F", reportParms);
-                report.Target = ReportTargetTypes.Html;
+                report.Target = ReportTarget.WebDisplay;
                 report.UsedDefinition.ShowDateRange = false;
                 tableCode = report.Generate(true);
                 // Kept for only 2 seconds, so the table is regenerated almost on every refresh.
@@ -59,7 +56,7 @@ namespace RenbeRix.SystemAdmin
 
                 var reportParms = new Dictionary<string, object> { { "StartDate", DateTime.Now }, { "EndDate", DateTime.Now } };
                 var report = ReportingEngine.GetReport("217F5E2EE7A94FEF85810664D02D1413", reportParms);
-                report.Target = ReportTargetTypes.Html;
+                report.Target = ReportTarget.WebDisplay;
                 report.UsedDefinition.ShowDateRange = false;
                 chartCode = report.Generate(true);
                 // Absolute expiry: the chart is rebuilt at most every 5 minutes no matter how
@@ -106,16 +103,16 @@ namespace RenbeRix.SystemAdmin
         {
             var currentStats = RemoteWrapper.GetCurrentStatistics(Global.CurrentUser);
 
-            txtServerStatus.Text = currentStats.SMTPThreads.ToString();
+            txtServerStatus.Text = currentStats.smtpThreads.ToString();
             txtServerStatus.CssClass = "indicator";
 
-            txtPopCon.Text = currentStats.POPThreads.ToString();
+            txtPopCon.Text = currentStats.popThreads.ToString();
             txtPopCon.CssClass = "indicator";
 
-            txtImapStatus.Text = currentStats.IMAPThreads.ToString();
+            txtImapStatus.Text = currentStats.imapThreads.ToString();
             txtImapStatus.CssClass = "indicator";
 
-            txtDeliveryThreads.Text = currentStats.DeliveryThreads.ToString();
+            txtDeliveryThreads.Text = currentStats.deliveryThreads.ToString();
             txtDeliveryThreads.CssClass = "indicator";
         }
     }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Web;
 using System.Web.UI;
 using ZallaLio.Config.GlobalSettings;
@@ -126,7 +126,7 @@ namespace RenbeRix.SystemAdmin
             foreach (string id in HyperGrid1.CheckedRows)
             {
                 data.EmailWhitelist.RemoveID(id);
-                AdministrativeLog.Instance.Log(string.Format("Trusted sender(s) deleted by '{0}'", Global.CurrentAdmin), LogLevels.Verbose);
+                AdministrativeLog.Instance.Log(string.Format("Trusted sender(s) deleted by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Verbose);
             }
             RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, data);
             GenerateGrid();

@@ -4,6 +4,7 @@ namespace RenbeRix.SystemAdmin
     using RenbeRix.HelperClasses.Misc;
     using ZallaLio.RemoteInterface;
     using ZallaLio.RemoteInterface.FileStorage;
+    using RenbeRix.HelperClasses.FileStorage;
     using EvbeDex.HyperControls;
     using EvbeDex.Web.WebControls;
     using System;
@@ -179,7 +180,7 @@ namespace RenbeRix.SystemAdmin
             // Stretches the end date to the last minute of that day, so a range of one day covers
             // all of it; an end of 5 March becomes 23:59 on 5 March.
             DateTime time2 = this.ViewLogsDateRange.EndDate.Value.AddDays(1.0).AddMinutes(-1.0);
-            FileSenderBasedOnStream fileSenderBasedOnStream = this.IsWebType(selectedValue) ? Utility.GetLogFilesSender(dt, time2, selectedValue) : RemoteWrapper.GetLogFilesSender(Global.CurrentAdmin, dt, time2, selectedValue);
+            FileSenderBasedOnStream fileSenderBasedOnStream = this.IsWebType(selectedValue) ? HelperClasses.Misc.Utility.GetLogFilesSender(dt, time2, selectedValue) : RemoteWrapper.GetLogFilesSender(Global.CurrentAdmin, dt, time2, selectedValue);
             // A null sender means no log file exists for the range; the page stays rendered with
             // an error.
             if (fileSenderBasedOnStream == null)
@@ -224,7 +225,7 @@ namespace RenbeRix.SystemAdmin
             DateTime time2 = this.ViewLogsDateRange.EndDate.Value.AddDays(1.0).AddMinutes(-1.0);
             // The search text is lower-cased before the call; only the remote path receives the
             // check box value.
-            string str3 = this.IsWebType(selectedValue) ? Utility.SearchLogFiles(dt, time2, selectedValue, text.ToLowerInvariant()) : RemoteWrapper.SearchLogFiles(Global.CurrentAdmin, dt, time2, selectedValue, text.ToLowerInvariant(), checked1);
+            string str3 = this.IsWebType(selectedValue) ? HelperClasses.Misc.Utility.SearchLogFiles(dt, time2, selectedValue, text.ToLowerInvariant()) : RemoteWrapper.SearchLogFiles(Global.CurrentAdmin, dt, time2, selectedValue, text.ToLowerInvariant(), checked1);
             // "filenotfound" is a sentinel string from the readers and must be tested before the
             // empty check.
             if (str3 == "filenotfound")

@@ -1,3 +1,4 @@
+using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using System;
 using System.Web;
 using System.Web.UI.WebControls;
@@ -6,17 +7,12 @@ using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using RenbeRix.HelperClasses.Misc;
 using EvbeDex.HyperControls;
-using ZallaLio.Common.Settings.Client;
 using ZallaLio.Config.GlobalSettings;
 using EvbeDex.LicensingEx;
-using EvbeDex.Common.Security;
-using EvbeDex.Remoting;
 using EvbeDex.Web.WebControls;
 using System.Web.UI;
-using EvbeDex.Common.Helpers;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
-using RenbeRix.HelperClasses.Extensions;
 using ListItem = System.Web.UI.WebControls.ListItem;
 using MenuItem = EvbeDex.Web.WebControls.MenuItem;
 
@@ -101,14 +97,14 @@ namespace RenbeRix.SystemAdmin
 		#region Private Methods
 		
 		/// <summary>
-		/// The matching text box is shown only when the action is Prefix, the only action whose
+		/// The matching text box is shown only when the action is PrependSubject, the only action whose
 		/// data field applies.
 		/// </summary>
 		private void AdjustCommtouchDisplay(ListControl setting)
 		{
 			// Relies on the list values being the integer values of CommtouchAntiVirusAction, as
 			// GetActionListItems sets them.
-			bool showTextBox = setting.SelectedValueInt() == (int)Commtouch.CommtouchAntiVirusAction.Prefix;
+			bool showTextBox = Convert.ToInt32(setting.SelectedValue) == (int)ZallaLio.Config.Spam.CommtouchAntiVirusAction.PrependSubject;
 			if (setting == this.ddlHighAction.DropDownList)
                 this.txtHighActionData.Visible = showTextBox;
 			else if (setting == this.ddlMediumAction.DropDownList)
@@ -263,17 +259,17 @@ namespace RenbeRix.SystemAdmin
             sset.SpamCheckCommtouchSettings.AntiVirusEnabled = this.chkCommtouchEnabled.Checked;
 			// Value is read without a null check, so each action list needs a selected item
 			// holding an integer.
-			sset.SpamCheckCommtouchSettings.HighAntiVirusAction = (Commtouch.CommtouchAntiVirusAction) this.ddlHighAction.SelectedValueInt.Value;
+			sset.SpamCheckCommtouchSettings.HighAntiVirusAction = (ZallaLio.Config.Spam.CommtouchAntiVirusAction) this.ddlHighAction.SelectedValueInt.Value;
 			sset.SpamCheckCommtouchSettings.HighAntiVirusActionData = this.txtHighActionData.Text;
-			sset.SpamCheckCommtouchSettings.MediumAntiVirusAction = (Commtouch.CommtouchAntiVirusAction)this.ddlMediumAction.SelectedValueInt.Value;
+			sset.SpamCheckCommtouchSettings.MediumAntiVirusAction = (ZallaLio.Config.Spam.CommtouchAntiVirusAction)this.ddlMediumAction.SelectedValueInt.Value;
 			sset.SpamCheckCommtouchSettings.MediumAntiVirusActionData = this.txtMediumActionData.Text;
-			sset.SpamCheckCommtouchSettings.VirusAntiVirusAction = (Commtouch.CommtouchAntiVirusAction)this.ddlVirusAction.SelectedValueInt.Value;
+			sset.SpamCheckCommtouchSettings.VirusAntiVirusAction = (ZallaLio.Config.Spam.CommtouchAntiVirusAction)this.ddlVirusAction.SelectedValueInt.Value;
 			sset.SpamCheckCommtouchSettings.VirusAntiVirusActionData = this.txtVirusActionData.Text;
 
 			RemoteWrapper.SetGlobalSpamSettings(Global.CurrentUser, sset);
 			AdministrativeLog.Instance.Log(
 				String.Format("Antivirus settings edited by '{0}'", Global.CurrentAdmin),
-				LogLevels.Diagnostic);
+				EvbeDex.Common.Logging.LogLevels.Information);
 		}
 
         /// <summary>
@@ -304,7 +300,7 @@ namespace RenbeRix.SystemAdmin
 			catch (Exception ex)
 			{
                 this.ResultFailure = GlobalStrings.FailedToSaveSettings;
-                Utility.LogError(ex, "Failed to save virus settings.");
+                HelperClasses.Misc.Utility.LogError(ex, "Failed to save virus settings.");
 			}
 		}
 		

@@ -119,7 +119,7 @@ namespace RenbeRix.UserControls
 				"  {3}{4}" +
 				"</SCRIPT>{4}",
 				UniqueID.Replace(':', '_'),
-				Utility.WebSiteConstants.VirtualAppPath,
+				EvbeDex.Web.WebPath.VirtualAppPath,
 				"{",
 				"}",
 				Environment.NewLine
@@ -129,7 +129,7 @@ namespace RenbeRix.UserControls
 			// to match the enclosing form's name.
 			lblDate.Text = string.Format("<a onclick=\"show_calendar{2}(\'{0}.{2}_txtDate\', {0}.{2}_txtDate.value)\"  onmouseover='document[\"{2}_DateDropdownButtonImg\"].src = \"{1}images/BTN-calenderdrop-h.gif\"; return true;'  onmouseout='document[\"{2}_DateDropdownButtonImg\"].src = \"{1}images/BTN-calenderdrop-n.gif\"; return true;'  name=\"{2}_DateDropdownButton\"><IMG align=\"absmiddle\" name=\"{2}_DateDropdownButtonImg\" src=\"{1}images/BTN-calenderdrop-n.gif\" border=\"0\"></A>",
 				FormName,
-				Utility.WebSiteConstants.VirtualAppPath,
+				EvbeDex.Web.WebPath.VirtualAppPath,
 				this.UniqueID.Replace(':', '_'));
 
 			// Setting the value to itself copies any posted text into the read-only label and

@@ -299,7 +299,7 @@ namespace RenbeRix.UserControls
         /// <summary>
         /// Left empty, so no client-side validation modules are registered.
         /// </summary>
-        protected override void RegisterClientModules(ValidationSettings settings)
+        protected override void RegisterClientModules(EvbeDex.HyperControls.ValidationSettings settings)
         {
 
         }

@@ -263,7 +263,7 @@ namespace RenbeRix.UserControls
             base.Render(output);
         }
 
-        protected override void RegisterClientModules(ValidationSettings settings)
+        protected override void RegisterClientModules(EvbeDex.HyperControls.ValidationSettings settings)
         {
 
         }

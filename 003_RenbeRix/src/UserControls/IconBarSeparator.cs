@@ -14,7 +14,7 @@ namespace RenbeRix.UserControls
 			if (Site != null && Site.DesignMode)
 				output.Write(" &nbsp;<img src=\"/RenbeRix3/Skins/_default/Images/Icons/Sep.gif\" align=absMiddle>&nbsp; ");
 			else
-                output.Write(" &nbsp;<img src=\"" + Global.SelectedSkinVPath + "Images/Icons/Sep.gif\" align=absMiddle>&nbsp; ");
+                output.Write(" &nbsp;<img src=\"" + WebPath.VirtualSkinPath + Page.Theme + "/" + "Images/Icons/Sep.gif\" align=absMiddle>&nbsp; ");
 		}
 	}
 }

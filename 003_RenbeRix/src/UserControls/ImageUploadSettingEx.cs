@@ -203,7 +203,7 @@ namespace RenbeRix.UserControls
         /// <summary>
         /// Register client validation methods
         /// </summary>
-        protected override void RegisterClientModules(ValidationSettings settings)
+        protected override void RegisterClientModules(EvbeDex.HyperControls.ValidationSettings settings)
         {
         }
     }

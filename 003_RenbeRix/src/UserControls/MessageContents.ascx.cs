@@ -150,7 +150,7 @@ namespace RenbeRix.UserControls
             if (isHTML)
                 messageText = HttpUtility.HtmlEncode(messageText);
             else
-                messageText = HtmlConverter.HtmlToPlainText(messageText, false);
+                messageText = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(messageText, false);
 
             // Make URLs clickable links
             if (!PageMode.EqualsInvariant("print"))

@@ -107,7 +107,7 @@ function show_calendar(formloc, caldate)
 	onmouseover='document[""{2}_img""].src = ""{1}Misc/Cal-h.gif""; return true;' 
 	onmouseout='document[""{2}_img""].src = ""{1}Misc/Cal.gif""; return true;'> 
 <IMG align=""absmiddle"" name=""{2}_img"" src=""{1}Misc/Cal.gif"" border=""0""></A>
-", this.FormName, Global.SelectedSkinVPath + "Images/", this.UniqueID.Replace( ":", "_" ), this.txtDate.UniqueID.Replace( ":", "_" ) ) );
+", this.FormName, WebPath.VirtualSkinPath + Page.Theme + "/" + "Images/", this.UniqueID.Replace( ":", "_" ), this.txtDate.UniqueID.Replace( ":", "_" ) ) );
 		}
 	}
 }

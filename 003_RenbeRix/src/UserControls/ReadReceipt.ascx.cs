@@ -257,7 +257,7 @@ namespace RenbeRix.UserControls
             MessageFlagsUpdateData flags = new MessageFlagsUpdateData();
             // The receipt is flagged as handled before the panel is hidden, so the prompt does not
             // come back the next time the message is opened.
-            flags.IsReceiptChecked = MessageFlagUpdateType.SetTrue;
+            flags.IsReceiptChecked = MessageFlagUpdateType.True;
             RemoteWrapper.StoreMessageFlags(Global.CurrentUser, ResourceOwnerEmail, FolderName, this.Message.uid, flags);
 
             cntReadReceipt.Visible = false;
@@ -277,7 +277,7 @@ namespace RenbeRix.UserControls
         {
             // Update the messages read receipt response data
             MessageFlagsUpdateData flags = new MessageFlagsUpdateData();
-            flags.IsReceiptChecked = MessageFlagUpdateType.SetTrue;
+            flags.IsReceiptChecked = MessageFlagUpdateType.True;
             RemoteWrapper.StoreMessageFlags(Global.CurrentUser, ResourceOwnerEmail, FolderName, this.Message.uid, flags);
 
             Message msgMe;
@@ -292,7 +292,7 @@ namespace RenbeRix.UserControls
                 from = new string[] { Global.CurrentUser.EmailAddress };
 
             string date = RenbeRix.HelperClasses.Misc.Utility.GetRfc822Date();
-            GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
+            ZallaLio.Config.GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
             // Built before the message so it can be prepended as the first line of the raw MIME
             // text further down.
             string recievedHeader = string.Format("Received: from [{0}] by {1} via HTTP; {2}", Request.UserHostAddress, settings.ServerSettings.hostName, date);
@@ -328,14 +328,14 @@ namespace RenbeRix.UserControls
             // Removing an existing charset before adding avoids a duplicate parameter.
             textPart.ContentSubtypeParameters.Remove("charset");
             textPart.ContentSubtypeParameters.Add("charset", encodedBody.encoding.HeaderName);
-            textPart.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", encodedBody.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.quotedPrintable ? "quoted-printable" : "7bit");
+            textPart.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", encodedBody.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit");
             msgMe.Parts.Add(textPart);
             // Create the html mime part
             Part htmlPart = new Part("text", "html");
             htmlPart.Body = emailBody;
             htmlPart.ContentSubtypeParameters.Remove("charset");
             htmlPart.ContentSubtypeParameters.Add("charset", encodedBody.encoding.HeaderName);
-            htmlPart.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", encodedBody.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.quotedPrintable ? "quoted-printable" : "7bit");
+            htmlPart.Headers["Content-Transfer-Encoding"] = new Header("Content-Transfer-Encoding", encodedBody.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.QuotedPrintable ? "quoted-printable" : "7bit");
             msgMe.Parts.Add(htmlPart);
 
             // Set the email subject
@@ -371,7 +371,7 @@ namespace RenbeRix.UserControls
             string msgText = "";
             // The Received line is prepended only when the server is configured to append it for
             // untrusted sources.
-            if (settings.SMTPSettings.recievedAppendOption == ZallaLio.Config.SMTP.AppendReceivedOption.appendForUntrusted)
+            if (settings.SMTPSettings.recievedAppendOption == ZallaLio.Config.SMTP.AppendReceivedOption.NonAuthenticatedMessages)
                 msgText = msgText + recievedHeader + "\r\n";
             msgText = msgText + msgMe.GetMimeText();
 

@@ -29,7 +29,7 @@ namespace RenbeRix.UserControls
 			if (Site != null && Site.DesignMode)
 				output.Write("<img src=\"/RenbeRix2/Skins/_default/Images/" + ImageFile + "\" align=absMiddle border=0>");
 			else
-				output.Write("<img src=\"" + Global.SelectedSkinVPath + "Images/" + ImageFile + "\" align=absMiddle border=0>");
+				output.Write("<img src=\"" + EvbeDex.Web.WebPath.VirtualSkinPath + Page.Theme + "/" + "Images/" + ImageFile + "\" align=absMiddle border=0>");
 		}
 	}
 }

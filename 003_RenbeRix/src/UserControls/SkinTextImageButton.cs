@@ -163,7 +163,7 @@ namespace RenbeRix.UserControls
 				if (Site != null && Site.DesignMode)
 					output.AddAttribute("src", "/RenbeRix3/Skins/_default/Images/" + this.ImageFile);
 				else
-					output.AddAttribute("src", Global.SelectedSkinVPath + "Images/" + this.ImageFile);
+					output.AddAttribute("src", WebPath.VirtualSkinPath + Page.Theme + "/" + "Images/" + this.ImageFile);
 
 				output.AddAttribute("align", "absmiddle");
 				output.AddAttribute("border", "0");

@@ -4,11 +4,13 @@ using System.Text;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Telerik.Web.UI;
-using Common = EvbeDex.Common;
 using Web = EvbeDex.Web;
 
 namespace RenbeRix.UserControls
 {
+	// Inside the namespace so it wins over the RenbeRix.Common namespace.
+	using Common = EvbeDex.Common;
+
 	public class UploadAttachments : HelperClasses.CustomPage
 	{
 		protected EvbeDex.Web.Controls.GlobalizedLabel Gl0;

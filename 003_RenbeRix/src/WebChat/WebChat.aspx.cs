@@ -4,7 +4,6 @@ using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web;
 using EvbeDex.Web.HttpHandlers;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Misc;
 
 namespace RenbeRix.WebChat
 {

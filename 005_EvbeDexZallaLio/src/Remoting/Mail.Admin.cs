@@ -342,7 +342,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
         private static UserGroup AdminConvertUserGroup(MailStore.UserGroup group, bool includeUserNames)
         {
-            return new UserGroup(group.Guid, group.Name, includeUserNames ? group.UserNames : new string[0], group.IsProtected);
+            return new UserGroup(group.Guid, group.Name, includeUserNames ? group.UserNames : new string[0], group.IsProtected) { Type = (global::ZallaLio.RemoteInterface.DataClasses.UserGroupType)Enum.Parse(typeof(global::ZallaLio.RemoteInterface.DataClasses.UserGroupType), group.Type.ToString()) };
         }
 
         #endregion

@@ -47,7 +47,7 @@ namespace EvbeDex.ZallaLio.Remoting
                         continue;
                     if (!string.IsNullOrEmpty(searchString) && (user.UserName + "@" + domain.name).IndexOf(searchString, StringComparison.OrdinalIgnoreCase) < 0)
                         continue;
-                    list.Add(new UsersOutOfPasswordCompliance { Username = user.UserName, Domain = domain.name, RequirementFlags = flags });
+                    list.Add(new UsersOutOfPasswordCompliance { Username = user.UserName, Domain = domain.name, RequirementFlags = flags, DisplayName = user.contactInformation.Name.DisplayAs });
                 }
             }
             return list;

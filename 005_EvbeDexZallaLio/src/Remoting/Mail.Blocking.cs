@@ -24,6 +24,7 @@ namespace EvbeDex.ZallaLio.Remoting
                 IpBlockInfo info = new IpBlockInfo();
                 info.IP = block.Key;
                 info.RuleDescription = block.Value.description;
+                info.Protocol = serverType;
                 switch (block.Value.type)
                 {
                     case MailStore.IntrusionDetectionType.EmailHarvesting: info.BlockType = IpBlockInfo.BlockTypes.Harvesting; break;

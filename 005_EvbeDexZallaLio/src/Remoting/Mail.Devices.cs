@@ -215,6 +215,7 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             MailStore.SyncMLDevice stored = new MailStore.SyncMLDevice(DevicesUserPath(domainName, userName), deviceName);
             stored.Name = device.Name;
+            stored.FriendlyName = device.FriendlyName;
             stored.Type = device.Type;
             stored.SmsAddress = device.SmsAddress;
             stored.SmsEnabled = device.SmsEnabled;
@@ -318,6 +319,7 @@ namespace EvbeDex.ZallaLio.Remoting
             SyncMLDevice device = new SyncMLDevice();
             device.DeviceID = stored.DeviceID;
             device.Name = stored.Name;
+            device.FriendlyName = stored.FriendlyName;
             device.Type = stored.Type;
             device.SmsAddress = stored.SmsAddress;
             device.SmsEnabled = stored.SmsEnabled;

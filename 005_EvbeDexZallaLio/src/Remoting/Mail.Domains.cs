@@ -145,6 +145,7 @@ namespace EvbeDex.ZallaLio.Remoting
             d.userCount = domain.UserCount;
             d.aliasCount = domain.AliasCount;
             d.listCount = domain.MailingListCount;
+            d.domainAliasCount = mailman.GetDomainAliases(domain.name).Length;
             d.size = domain.Size;
             return d;
         }
@@ -257,6 +258,8 @@ namespace EvbeDex.ZallaLio.Remoting
             d.allowSkinSettingForUsers = s.allowSkinSettingForUsers;
             d.ActiveDirectoryIntegration = s.activeDirectoryIntegration;
             d.bypassGreyListing = s.bypassGreyListing;
+            d.whitelistAddresses = s.emailWhitelist.EmailAddresses;
+            d.whitelistDomains = s.emailWhitelist.Domains;
             DomainSettingsToData(s, d);
             return d;
         }
@@ -310,6 +313,9 @@ namespace EvbeDex.ZallaLio.Remoting
             s.allowSkinSettingForUsers = settings.allowSkinSettingForUsers;
             s.activeDirectoryIntegration = settings.ActiveDirectoryIntegration;
             s.bypassGreyListing = settings.bypassGreyListing;
+            List<string> whitelist = new List<string>(global::ZallaLio.Config.EmailWhiteListEntry.ToValues(settings.WhitelistAddresses));
+            whitelist.AddRange(global::ZallaLio.Config.EmailWhiteListEntry.ToValues(settings.WhitelistDomains));
+            s.emailWhitelist.SetList(whitelist.ToArray());
             DataToDomainSettings(settings, s);
             domain.SaveSettings();
             if (oldListCommandAddress != s.listCommandAddress)
@@ -329,7 +335,7 @@ namespace EvbeDex.ZallaLio.Remoting
             Alias alias;
             if (!mailman.GetAlias(domainName, forwardName, out alias))
                 return AliasData.Empty;
-            return new AliasData(alias.Name, alias.AliasTargetList, alias.BypassGreylist);
+            return new AliasData(alias.Name, alias.AliasTargetList, alias.BypassGreylist, alias.EnableForXmpp, alias.HideFromGAL, alias.InternalOnly, alias.IncludeAllDomainUsers, false, DateTime.MinValue, "");
         }
 
         public void AddAlias(string sessionStr, string domainName, AliasData aliasData)
@@ -337,6 +343,22 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             if (!mailman.AddAlias(domainName, aliasData.name, aliasData.aliasTargetList, aliasData.bypassGreylist))
                 throw new Exception(string.Format("The alias {0} could not be added to {1}.", aliasData.name, domainName));
+            SaveAliasFlags(domainName, aliasData);
+        }
+
+        /// <summary>
+        /// Stores the alias's chat, address list, internal-only and all-users flags of aliasData.
+        /// </summary>
+        private static void SaveAliasFlags(string domainName, AliasData aliasData)
+        {
+            Alias alias;
+            if (!mailman.GetAlias(domainName, aliasData.name, out alias))
+                return;
+            alias.EnableForXmpp = aliasData.enableForXmpp;
+            alias.HideFromGAL = aliasData.hideFromGAL;
+            alias.InternalOnly = aliasData.internalOnly;
+            alias.IncludeAllDomainUsers = aliasData.includeAllDomainUsers;
+            alias.Save();
         }
 
         public void DeleteAlias(string sessionStr, string domainName, string forwardName)
@@ -349,6 +371,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             CheckSession(sessionStr);
             mailman.UpdateAlias(domainName, aliasData.name, aliasData.aliasTargetList, aliasData.bypassGreylist);
+            SaveAliasFlags(domainName, aliasData);
         }
 
         /// <summary>

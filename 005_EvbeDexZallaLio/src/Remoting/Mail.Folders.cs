@@ -93,6 +93,9 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             MailboxInformation info = new MailboxInformation();
             info.SizeInBytes = FoldersGetManager(email).Size;
+            User user = GetUser(email);
+            if (user.maxMailboxSize > 0)
+                info.SizeLeftInBytes = Math.Max(0, (long)user.maxMailboxSize * 1024 * 1024 - info.SizeInBytes);
             return info;
         }
 
@@ -187,6 +190,7 @@ namespace EvbeDex.ZallaLio.Remoting
             MessageData data = new MessageData();
             data.uid = message.Uid;
             data.header = message.Header.ToString();
+            data.isUTF8 = System.Linq.Enumerable.Any(data.header, c => c > 127);
             data.from = message.Header["from"];
             data.to = message.Header["to"];
             data.subject = message.Header["subject"];
@@ -337,6 +341,8 @@ namespace EvbeDex.ZallaLio.Remoting
                     message.Flags.isReplied = FoldersFlag(messageFlags.IsReplied, message.Flags.isReplied);
                     message.Flags.isForwarded = FoldersFlag(messageFlags.IsForwarded, message.Flags.isForwarded);
                     message.Flags.isReceiptChecked = FoldersFlag(messageFlags.IsReceiptChecked, message.Flags.isReceiptChecked);
+                    message.Flags.isAnswered = FoldersFlag(messageFlags.IsAnswered, message.Flags.isAnswered);
+                    message.Flags.isDraft = FoldersFlag(messageFlags.IsDraft, message.Flags.isDraft);
                     changed.Add(new MessageID(id, mailbox.MessageArr.IndexOf(message) + 1));
                 }
             }

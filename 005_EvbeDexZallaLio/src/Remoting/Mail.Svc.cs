@@ -39,6 +39,7 @@ namespace EvbeDex.ZallaLio.Remoting
                 BindingsAdd(bindings, IPBindingType.POP, ssl.POP, true, ssl.Certificate);
                 BindingsAdd(bindings, IPBindingType.IMAP, ssl.IMAP, true, ssl.Certificate);
             }
+            BindingsAddAddresses(bindings);
             return bindings;
         }
 

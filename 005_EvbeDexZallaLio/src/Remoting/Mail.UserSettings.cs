@@ -177,8 +177,8 @@ namespace EvbeDex.ZallaLio.Remoting
             user.maxMailboxSize = settings.maxSize;
             user.LockPassword = settings.lockPassword;
             ApplyUserThrottle(changedThrottle, stored);
-            List<string> whitelist = new List<string>(settings.whitelistAddresses);
-            whitelist.AddRange(settings.whitelistDomains);
+            List<string> whitelist = new List<string>(global::ZallaLio.Config.EmailWhiteListEntry.ToValues(settings.WhitelistAddresses));
+            whitelist.AddRange(global::ZallaLio.Config.EmailWhiteListEntry.ToValues(settings.WhitelistDomains));
             stored.emailWhitelist.SetList(whitelist.ToArray());
             user.Save();
         }
@@ -245,7 +245,7 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             User user = GetUser(email);
             AutoResponder ar = user.Settings.autoResponder;
-            return new global::ZallaLio.Config.UserSettings.AutoResponder(user.Settings.useAutoResponse, ar.subject, ar.body, ar.ishtml, ar.restriction);
+            return new global::ZallaLio.Config.UserSettings.AutoResponder(user.Settings.useAutoResponse, ar.subject, ar.body, ar.ishtml, ar.restriction) { autoRespondOnDirectMailOnly = user.Settings.autoRespondOnDirectMailOnly };
         }
 
         public void SetUsersAutoResponseSettings(string sessionStr, string email, global::ZallaLio.Config.UserSettings.AutoResponder responseData)
@@ -260,6 +260,7 @@ namespace EvbeDex.ZallaLio.Remoting
             ar.restriction = responseData.Restriction;
             user.Settings.autoResponder = ar;
             user.Settings.useAutoResponse = responseData.Enabled;
+            user.Settings.autoRespondOnDirectMailOnly = responseData.autoRespondOnDirectMailOnly;
             user.Save();
         }
 

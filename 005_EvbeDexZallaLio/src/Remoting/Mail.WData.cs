@@ -14,6 +14,7 @@ namespace EvbeDex.ZallaLio.Remoting
         private static void DomainSettingsToData(DomainSettings s, DomainSettingsData d)
         {
             d.defaultSkin = s.defaultSkin;
+            d.MainDomainAdmin = s.mainDomainAdmin;
             d.primarySignatureGuid = s.primarySignatureGuid;
             d.domainUrl = s.domainUrl;
             d.allowUnlimitedAutoResponders = s.allowUnlimitedAutoResponders;
@@ -68,6 +69,13 @@ namespace EvbeDex.ZallaLio.Remoting
             d.messagePrioritySizeThreshold = s.messagePriority_SizeThreshold;
             d.messagePrioritySizeThresholdEnabled = s.messagePriority_SizeThresholdEnabled;
             d.messagePrioritySizeThresholdPriority = s.messagePriority_SizeThresholdPriority;
+            d.publicAvailability = s.publicAvailability;
+            d.overrideRedirect = s.overrideRedirect;
+            d.redirectOnLogout = s.redirectOnLogout;
+            d.disableMailingListDeliveryEnabled = s.DisableMailingListDeliveryEnabled;
+            d.disableMailingListDeliveryAfterXBounces = s.DisableMailingListDeliveryAfterXBounces;
+            d.mailingListBaseUrlEnabled = s.MailingListBaseUrlEnabled;
+            d.mailingListHostHeader = s.MailingListBaseUrl;
         }
 
         private static void DataToDomainSettings(DomainSettingsData d, DomainSettings s)
@@ -132,6 +140,13 @@ namespace EvbeDex.ZallaLio.Remoting
             s.messagePriority_SizeThreshold = d.messagePrioritySizeThreshold;
             s.messagePriority_SizeThresholdEnabled = d.messagePrioritySizeThresholdEnabled;
             s.messagePriority_SizeThresholdPriority = d.messagePrioritySizeThresholdPriority;
+            s.publicAvailability = d.publicAvailability;
+            s.overrideRedirect = d.overrideRedirect;
+            s.redirectOnLogout = d.redirectOnLogout;
+            s.DisableMailingListDeliveryEnabled = d.disableMailingListDeliveryEnabled;
+            s.DisableMailingListDeliveryAfterXBounces = d.disableMailingListDeliveryAfterXBounces;
+            s.MailingListBaseUrlEnabled = d.mailingListBaseUrlEnabled;
+            s.MailingListBaseUrl = d.mailingListHostHeader ?? string.Empty;
         }
 
         private static void UserThrottleToData(MailSettings s, UserMailSettingsData d)

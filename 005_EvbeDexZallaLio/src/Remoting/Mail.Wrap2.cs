@@ -253,6 +253,12 @@ namespace EvbeDex.ZallaLio.Remoting
                 arguments.Add("TEXT");
                 arguments.Add(query.Query);
             }
+            foreach (string messageID in query.MessageIDs)
+            {
+                arguments.Add("HEADER");
+                arguments.Add("Message-ID");
+                arguments.Add(messageID);
+            }
             if (arguments.Count == 0)
                 arguments.Add("ALL");
             totalCount = 0;

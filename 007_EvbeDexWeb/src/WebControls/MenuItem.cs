@@ -78,6 +78,11 @@ namespace EvbeDex.Web.WebControls
         /// </summary>
         public string HyperGridID { get; set; }
 
+        /// <summary>
+        /// Check items sharing a non-empty group on one menu: checking one unchecks the others.
+        /// </summary>
+        public string Checkgroup { get; set; }
+
         public bool Checked
         {
             get { return (bool)(ViewState["Checked"] ?? false); }
@@ -197,6 +202,10 @@ namespace EvbeDex.Web.WebControls
         {
             if (Mode == Modes.Toggle || Mode == Modes.CheckBox)
                 Checked = !Checked;
+            if (Checked && !string.IsNullOrEmpty(Checkgroup) && Parent != null)
+                foreach (Control sibling in Parent.Controls)
+                    if (sibling != this && sibling is MenuItem && ((MenuItem)sibling).Checkgroup == Checkgroup)
+                        ((MenuItem)sibling).Checked = false;
             OnClick(EventArgs.Empty);
             for (Control parent = Parent; parent != null; parent = parent.Parent)
             {

@@ -75,7 +75,20 @@ namespace EvbeDex.ZallaLio.MailStore
 		private string aliasPath = "";
 		private List<string> aliasTargetList = new List<string>();
 		private bool bypassGreylist = false;
+		private bool enableForXmpp;
+		private bool hideFromGAL;
+		private bool internalOnly;
+		private bool includeAllDomainUsers;
 		object aliasLockObj = new object();
+
+		/// <summary>Whether the alias is offered to chat (XMPP) clients.</summary>
+		public bool EnableForXmpp { get { return this.enableForXmpp; } set { this.enableForXmpp = value; } }
+		/// <summary>Whether the alias is left out of the domain's global address list.</summary>
+		public bool HideFromGAL { get { return this.hideFromGAL; } set { this.hideFromGAL = value; } }
+		/// <summary>Whether only senders of the domain may write to the alias.</summary>
+		public bool InternalOnly { get { return this.internalOnly; } set { this.internalOnly = value; } }
+		/// <summary>Whether the alias also reaches every user of the domain.</summary>
+		public bool IncludeAllDomainUsers { get { return this.includeAllDomainUsers; } set { this.includeAllDomainUsers = value; } }
 		#region Functions
 
 		/// <summary>
@@ -181,6 +194,18 @@ namespace EvbeDex.ZallaLio.MailStore
 								// setting stays in place.
 								this.bypassGreylist = bool.Parse(reader.Value);
 								break;
+							case "enableforxmpp":
+								this.enableForXmpp = bool.Parse(reader.Value);
+								break;
+							case "hidefromgal":
+								this.hideFromGAL = bool.Parse(reader.Value);
+								break;
+							case "internalonly":
+								this.internalOnly = bool.Parse(reader.Value);
+								break;
+							case "includealldomainusers":
+								this.includeAllDomainUsers = bool.Parse(reader.Value);
+								break;
 						}
 					}
 					catch { }
@@ -225,6 +250,10 @@ namespace EvbeDex.ZallaLio.MailStore
 				writer.WriteStartElement("AliasConfig");
 				writer.WriteElementString("name", this.name);
 				writer.WriteElementString("bypassGreylist", this.bypassGreylist.ToString());
+				writer.WriteElementString("enableForXmpp", this.enableForXmpp.ToString());
+				writer.WriteElementString("hideFromGAL", this.hideFromGAL.ToString());
+				writer.WriteElementString("internalOnly", this.internalOnly.ToString());
+				writer.WriteElementString("includeAllDomainUsers", this.includeAllDomainUsers.ToString());
 				writer.WriteEndElement();
 				foreach (string address in aliasTargetList)
 				{

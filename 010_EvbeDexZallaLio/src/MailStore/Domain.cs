@@ -1693,9 +1693,8 @@ namespace EvbeDex.ZallaLio.MailStore
 						case "domainurl":
 							settings.domainUrl = reader.Value;
 							break;
-						// Reads "redirectoverride" while SaveSettings writes "overrideRedirect",
-						// so a saved value is not read back here and the default from Clear stays.
-						case "redirectoverride":
+						// SaveSettings writes "overrideRedirect".
+						case "overrideredirect":
 							settings.overrideRedirect = bool.Parse(reader.Value);
 							break;
 						case "publicavailability":
@@ -3210,6 +3209,29 @@ namespace EvbeDex.ZallaLio.MailStore
 				return false;
 			}
 
+			return true;
+		}
+
+		/// <summary>
+		/// Adds to the account list a user whose folder (GetUserDirectory) already holds the
+		/// user's files; false when the name is taken or there is no such folder.
+		/// </summary>
+		public bool AttachUser(string userName)
+		{
+			string directory = GetUserDirectory(userName);
+			lock (addressesLockObj)
+			{
+				if (AccountList.Exists(userName) || !System.IO.Directory.Exists(directory))
+					return false;
+				User user = new User(directory, userName, name);
+				user.Load();
+				AccountList.AddUser(userName);
+				AccountList.Save(AccountListXmlPath);
+				userList.Add(user);
+				usersDict.Add(user.GetHashKey(), user);
+				string fullName = user.contactInformation.Name.DisplayAs;
+				this.GetGAL().AddUser(user.Guid, user.HiddenFromLDAP, fullName, userName + "@" + name, fullName);
+			}
 			return true;
 		}
 

@@ -546,6 +546,12 @@ namespace EvbeDex.ZallaLio.MailStore
                         case "maxsize":
                             FileStorageSettings.FileRestriction.MaxSizeInKb = int.Parse(reader.Value);
                             break;
+                        case "urloverrideenabled":
+                            FileStorageSettings.StorageUrl.urlOverrideEnabled = bool.Parse(reader.Value);
+                            break;
+                        case "urloverride":
+                            FileStorageSettings.StorageUrl.urlOverride = reader.Value;
+                            break;
                     }
                 }
             }
@@ -1801,6 +1807,9 @@ namespace EvbeDex.ZallaLio.MailStore
                                 break;
                             case "usebitmap":
                                 item.useBitmap = bool.Parse(reader.Value);
+                                break;
+                            case "maxweight":
+                                item.maxWeight = int.Parse(reader.Value);
                                 break;
                             case "requirelookupmatch":
                                 item.requireLookupMatch = bool.Parse(reader.Value);
@@ -3953,6 +3962,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						writer.WriteElementString("weight", lookup.weight.ToString());
 						writer.WriteElementString("useBitmap", lookup.useBitmap.ToString());
 						writer.WriteElementString("isURIBL", lookup.isURIBL.ToString());
+						writer.WriteElementString("maxWeight", lookup.maxWeight.ToString());
 						writer.WriteElementString("requiredIP", lookup.requiredIP);
 						writer.WriteElementString("requireLookupMatch", lookup.requireLookupMatch.ToString());
 						writer.WriteElementString("enabled", lookup.enabled.ToString());
@@ -3982,6 +3992,8 @@ namespace EvbeDex.ZallaLio.MailStore
                     writer.WriteStartElement("FileStorage");
                     writer.WriteElementString("MaxSizeEnabled", FileStorageSettings.FileRestriction.MaxSizeEnabled.ToString());
                     writer.WriteElementString("MaxSize", FileStorageSettings.FileRestriction.MaxSizeInKb.ToString());
+                    writer.WriteElementString("UrlOverrideEnabled", FileStorageSettings.StorageUrl.urlOverrideEnabled.ToString());
+                    writer.WriteElementString("UrlOverride", FileStorageSettings.StorageUrl.urlOverride);
                     if (FileStorageSettings.FileRestriction.BlackList.Count > 0)
                     {
                         writer.WriteStartElement("BlackLists");

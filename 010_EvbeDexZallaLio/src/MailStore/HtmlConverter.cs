@@ -126,6 +126,16 @@ namespace EvbeDex.ZallaLio.MailStore
             return HttpUtility.HtmlDecode(html).Replace('\u00A0', ' ');
         }
 
+        /// <summary>
+        /// As HtmlToPlainText(html); with decodeEntities false the text stays HTML-encoded (a bare "&lt;"
+        /// or "&amp;" comes back encoded), ready to be shown inside a page.
+        /// </summary>
+        public static string HtmlToPlainText(string html, bool decodeEntities)
+        {
+            string text = HtmlToPlainText(html);
+            return decodeEntities ? text : HttpUtility.HtmlEncode(text);
+        }
+
         public static string PlainTextToHtml(string text)
 		{	
             if (text == null) text = "";

@@ -34,6 +34,10 @@ namespace EvbeDex.ZallaLio.MailStore
 			catch{throw new Exception("Invalid ip address");}
 		}
 
+		/// <summary>The low and the high end of the range, as given.</summary>
+		public string IpAddressLow { get { return ipLow; } }
+		public string IpAddressHigh { get { return ipHigh; } }
+
 		/// <summary>Returns a string representation of the IPRange.</summary>
         /// <returns>String representation of the IPRange.</returns>
 		public override string ToString()

@@ -179,6 +179,11 @@ namespace EvbeDex.ZallaLio.MailStore
         /// </summary>
         public string replyMessageIndicator = ">";
         /// <summary>
+        /// The last CalDAV / CardDAV access as "ip|binary date"
+        /// </summary>
+        public string LastCalDAVAccess = string.Empty;
+        public string LastCardDAVAccess = string.Empty;
+        /// <summary>
         /// Gets or sets a string indicating the signature that should be appended to the end of the user's email, text should be HTML encoded
         /// </summary>
         public string signature = string.Empty;
@@ -392,6 +397,12 @@ namespace EvbeDex.ZallaLio.MailStore
         /// Gets or sets the view options for task
         /// </summary>
         public List<GridColumnConfig> taskColumns = new List<GridColumnConfig>();
+
+        /// <summary>
+        /// Gets or sets the view options for notes and, for an administrator, the domains list
+        /// </summary>
+        public List<GridColumnConfig> noteColumns = new List<GridColumnConfig>();
+        public List<GridColumnConfig> domainColumns = new List<GridColumnConfig>();
 
         #endregion
 

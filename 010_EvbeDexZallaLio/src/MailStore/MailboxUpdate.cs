@@ -70,6 +70,10 @@ namespace EvbeDex.ZallaLio.MailStore
         /// </summary>
         public long size;
         /// <summary>
+        /// The folder's path in the mailbox
+        /// </summary>
+        public string Name = "";
+        /// <summary>
         /// Array of messages in the folder
         /// </summary>
         public MailMessageInfo[] messages = new MailMessageInfo[0];

@@ -1800,6 +1800,27 @@ namespace EvbeDex.ZallaLio.MailStore
             return true;
         }
 
+        /// <summary>
+        /// Takes back into the domain a user whose folder is on disk under the domain's Users
+        /// folder but who is not in its account list (a restored user). The licence's user limit
+        /// holds as for a new user: false when it is reached, when the domain or folder is missing.
+        /// </summary>
+        public bool AttachUser(string domainName, string userName)
+        {
+            Domain domain = null;
+            if (this.Exists(userName + "@" + domainName))
+                throw new NameInUseException();
+            if (!GetDomain(domainName, out domain))
+                return false;
+            if (settings.ServerSettings.maxUsers != -1 && userCount >= settings.ServerSettings.maxUsers)
+                return false;
+            if (!domain.AttachUser(userName))
+                return false;
+            this.userCount++;
+            this.LastLoginTimes.UpdateUser(userName + "@" + domainName);
+            return true;
+        }
+
         public void DeleteUser(string domainName, string userName)
         {
             Domain domain = null;

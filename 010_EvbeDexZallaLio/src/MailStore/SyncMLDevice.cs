@@ -204,6 +204,9 @@ namespace EvbeDex.ZallaLio.MailStore
             set { name = value; }
         }
 
+        /// <summary>The name the user gave the device; empty shows Name.</summary>
+        public string FriendlyName = string.Empty;
+
         /// <summary>The last cal anchor.</summary>
         public string CalSyncAnchor
         {
@@ -397,6 +400,7 @@ namespace EvbeDex.ZallaLio.MailStore
                                 switch (node)
                                 {
                                     case "name": name = reader.Value; break;
+                                    case "friendlyname": FriendlyName = reader.Value; break;
                                     case "deviceid": deviceId = reader.Value; break;
                                     case "type": type = reader.Value; break;
                                     case "smsaddress": smsAddress = reader.Value; break;
@@ -553,6 +557,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
                     writer.WriteElementString("DeviceID", DeviceID);
                     writer.WriteElementString("Name", Name);
+                    writer.WriteElementString("FriendlyName", FriendlyName);
                     writer.WriteElementString("Type", Type);
                     writer.WriteElementString("CalSyncAnchor", CalSyncAnchor);
                     writer.WriteElementString("ContactSyncAnchor", ContactSyncAnchor);

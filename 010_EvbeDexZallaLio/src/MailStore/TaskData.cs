@@ -46,6 +46,8 @@ namespace EvbeDex.ZallaLio.MailStore
         /// The user's first and last name
         /// </summary>
         public string Name = "";
+        /// <summary>The task list's ID: its name in the user's store ("" for the default list).</summary>
+        public string UniqueID = "";
         /// <summary>
         /// The user's task events
         /// </summary>
@@ -59,6 +61,14 @@ namespace EvbeDex.ZallaLio.MailStore
         /// The reminders we've already shown
         /// </summary>
         public Hashtable ActiveReminders = new Hashtable();
+
+        /// <summary>
+        /// Whether the task list may be shared; as for calendars, every task list may.
+        /// </summary>
+        public bool SharingEnabled
+        {
+            get { return true; }
+        }
 
         [NonSerialized]
         private ArrayList parsedEvents = new ArrayList();
@@ -236,6 +246,9 @@ namespace EvbeDex.ZallaLio.MailStore
                         case "dataversion":
                             item.DataVersion = int.Parse(reader.Value);
                             break;
+                        case "attachedmessageid":
+                            item.AttachedMessageID = reader.Value;
+                            break;
                         default:
                             break;
                     }
@@ -375,6 +388,8 @@ namespace EvbeDex.ZallaLio.MailStore
                 writer.WriteElementString("NextEvent", anItem.NextEvent.ToString(CultureInfo.InvariantCulture));
                 writer.WriteElementString("DataVersion", anItem.DataVersion.ToString());
                 writer.WriteElementString("LastModifiedUTC", anItem.LastModifiedUTC.Ticks.ToString());
+                if (!string.IsNullOrEmpty(anItem.AttachedMessageID))
+                    writer.WriteElementString("AttachedMessageID", anItem.AttachedMessageID);
                 writer.WriteEndElement();
             }
         }
@@ -454,5 +469,7 @@ namespace EvbeDex.ZallaLio.MailStore
         public int DataVersion;
         public DateTime NextEvent;
         public DateTime LastModifiedUTC = DateTime.UtcNow;
+        /// <summary>The id of the message the task was made from (frmTask), kept with the task.</summary>
+        public string AttachedMessageID;
     }
 }

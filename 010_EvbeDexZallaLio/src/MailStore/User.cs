@@ -221,6 +221,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			TaskData taskData = new TaskData();
 			taskData.MailboxTaskPath = Path.Combine(directory, name);
+			taskData.UniqueID = name;
 			taskData.Load();
 			return taskData;
 		}

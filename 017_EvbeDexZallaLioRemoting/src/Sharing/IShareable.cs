@@ -44,5 +44,9 @@ namespace ZallaLio.RemoteInterface.Sharing
 		Owner = 16,
 		/// <summary>Per-item permissions set by hand; ranks below every plain grant.</summary>
 		Customized = 1,
+		/// <summary>May add to a shared distribution list only (the web's sharing check honours it for that type alone); the store grants none.</summary>
+		Create = 32,
+		/// <summary>The web's calendar edit lets a share's default flag change only with this access; the store grants none.</summary>
+		AdminViewOnly = 64,
     }
 }

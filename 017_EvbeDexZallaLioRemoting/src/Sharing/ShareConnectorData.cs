@@ -16,6 +16,15 @@ namespace ZallaLio.RemoteInterface.Sharing
         public bool Mapped;
         /// <summary>A domain resource's (room's) share; the store keeps no domain resources.</summary>
         public bool IsDomainResource;
+        /// <summary>How the web shows the share (its colour, the views it appears in, the default to receive new items); the pages set them from the user's view settings.</summary>
+        public string CalendarColor;
+        public bool ShowInCalendar;
+        public bool ShowInTasks;
+        public bool ShowInContacts;
+        public bool ShowInNotes;
+        public bool IsDefault2;
+        /// <summary>Whether the shared calendar is its owner's default one (the web then asks for "default", not the ID); the store marks none.</summary>
+        public bool IsDefault;
         #endregion
         #region Object Methods
 

@@ -18,7 +18,16 @@ namespace ZallaLio.RemoteInterface.Sharing
 		AddressBook,
 		Calendar,
 		Tasks,
-		Notes
+		Notes,
+		DistributionLists,
+		/// <summary>
+		/// The free/busy times of the owner's calendars.
+		/// </summary>
+		Availability,
+		/// <summary>
+		/// A domain resource's (room's) calendar; the store keeps no domain resources.
+		/// </summary>
+		Room
 	}
 	#endregion
 }

@@ -10,6 +10,10 @@ namespace ZallaLio.Config.Bindings
 	public class IPBindingManager
 	{
 		public List<IPBindingPort> BindingPorts = new List<IPBindingPort>();
+		/// <summary>The addresses of the server's network interfaces.</summary>
+		public List<System.Net.IPAddress> AvailableAddresses = new List<System.Net.IPAddress>();
+		/// <summary>Which ports (by UID) each IP address binds.</summary>
+		public List<IPBindingInfo> BindingInfo = new List<IPBindingInfo>();
 
 		/// <summary>
 		/// The port with that UID, or null.

@@ -16,5 +16,7 @@ namespace ZallaLio.Config.Bindings
 		public bool IsSSL;
 		public bool IsTls;
 		public string CertificatePath = "";
+		/// <summary>The password of the certificate file (a .pfx).</summary>
+		public string Password = "";
 	}
 }

@@ -52,6 +52,12 @@ namespace ZallaLio.Config.Calendaring
         }
 
         public string Name = "";
+        /// <summary>The calendar's ID (its name in the user's store) as the web gave it.</summary>
+        public string UniqueID = "";
+        /// <summary>
+        /// The path of the calendar in the owner's mailbox; the service does not send it, so it stays empty.
+        /// </summary>
+        public string MailboxCalendarPath = "";
         public DateTime LastReminderCheck = DateTime.MinValue;
 
         public ArrayList Events = new ArrayList();

@@ -12,5 +12,7 @@ namespace ZallaLio.Config.ChatHistory
 		public int PercentProgress { get; set; }
 		public int StartIndex { get; set; }
 		public int TotalItems { get; set; }
+		/// <summary>The items of the page, from StartIndex on.</summary>
+		public System.Collections.Generic.List<ChatHistoryItem> Results { get; set; } = new System.Collections.Generic.List<ChatHistoryItem>();
 	}
 }

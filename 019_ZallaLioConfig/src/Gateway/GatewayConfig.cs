@@ -28,6 +28,22 @@ namespace ZallaLio.Config.Gateway
         public string smUserName = "";
         public string smPassword = "";
 
+        public string Guid { get { return guid; } set { guid = value; } }
+        public string Description { get { return description; } set { description = value; } }
+        public bool IsEnabled { get { return enabled; } set { enabled = value; } }
+        public string Address { get { return address; } set { address = value; } }
+        public int Port { get { return port; } set { port = value; } }
+        public SmtpConnectionEncryptionType EncryptionType { get { return encryptionType; } set { encryptionType = value; } }
+        public bool ShouldAuthenticate { get { return shouldAuthenticate; } set { shouldAuthenticate = value; } }
+        public string AuthUsername { get { return authUsername; } set { authUsername = value; } }
+        public string AuthPassword { get { return authPassword; } set { authPassword = value; } }
+        public int PriorityLow { get { return priorityLow; } set { priorityLow = value; } }
+        public int PriorityHigh { get { return priorityHigh; } set { priorityHigh = value; } }
+        public bool IsZallaLioServer { get { return isZallaLioServer; } set { isZallaLioServer = value; } }
+        public string SmUrl { get { return smUrl; } set { smUrl = value; } }
+        public string SmUserName { get { return smUserName; } set { smUserName = value; } }
+        public string SmPassword { get { return smPassword; } set { smPassword = value; } }
+
         public bool HandlesPriority(int priority)
         {
             return priority >= priorityLow && priority <= priorityHigh;

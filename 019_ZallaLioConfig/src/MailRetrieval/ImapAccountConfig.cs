@@ -12,7 +12,14 @@ namespace ZallaLio.Config.MailRetrieval
         public ImapAccountConfig() : base()
         {
             ServerPort = 143;
+            FolderTransferMethod = "RootFolders";
         }
+
+        /// <summary>
+        /// "RootFolders": the account's folders are retrieved as root folders of the mailbox;
+        /// "SubFolders": under DownloadToFolder.
+        /// </summary>
+        public string FolderTransferMethod { get; set; }
 
         public static MailboxImportItem ImportCapabilities
         {
@@ -23,6 +30,7 @@ namespace ZallaLio.Config.MailRetrieval
         {
             xmlWriter.WriteStartElement("ImapAccount");
             SaveBaseInformation(xmlWriter);
+            xmlWriter.WriteElementString("FolderTransferMethod", FolderTransferMethod);
             xmlWriter.WriteEndElement();
         }
 
@@ -41,6 +49,8 @@ namespace ZallaLio.Config.MailRetrieval
 
                 if (xmlReader.NodeType == XmlNodeType.Element)
                     currentTag = xmlReader.Name;
+                else if (xmlReader.NodeType == XmlNodeType.Text && currentTag.ToLowerInvariant() == "foldertransfermethod")
+                    accountConfig.FolderTransferMethod = xmlReader.Value.Trim();
                 else if (xmlReader.NodeType == XmlNodeType.Text)
                     LoadBaseValue(currentTag, xmlReader.Value.Trim(), ref accountConfig);
             }

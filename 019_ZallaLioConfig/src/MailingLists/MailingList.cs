@@ -95,6 +95,12 @@ namespace ZallaLio.Config.MailingLists
         public string ListReplyToAddress { get; set; }
         /// <summary>List of all the list system messages.</summary>
         public List<SystemMessage> SystemMessages { get; set; }
+        // Carried for the list settings page; mailinglist.db has no columns for them yet, so
+        // they are not stored.
+        /// <summary>Whether the list uses its own unsubscribe link text.</summary>
+        public bool CustomUnsubscribe { get; set; }
+        /// <summary>The list's own unsubscribe link text.</summary>
+        public string UnsubscribeText { get; set; }
 
 		/// <summary>
 		/// Strings start empty rather than null and the digest defaults to weekly for both

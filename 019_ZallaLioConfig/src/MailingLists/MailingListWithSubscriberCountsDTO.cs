@@ -15,5 +15,6 @@ namespace ZallaLio.Config.MailingLists
         public string Description { get; set; }
         public int SubscriberCount { get; set; }
         public int DigestSubscriberCount { get; set; }
+        public bool HasDoubleOptIn { get; set; }
     }
 }

@@ -40,6 +40,27 @@ namespace ZallaLio.Config.Messages
 		public bool isReplied = false;
 		public bool isForwarded = false;
 		public bool isReceiptChecked = false;
+		/// <summary>
+		/// Whether the header carries raw UTF-8 text (8-bit characters, not encoded words).
+		/// </summary>
+		public bool isUTF8;
+
+		/// <summary>
+		/// The value of the message's Importance header (High, Normal, Low), from the header text;
+		/// empty when the header has none.
+		/// </summary>
+		public string importance
+		{
+			get
+			{
+				foreach (string line in (header ?? "").Split('\n'))
+				{
+					if (line.StartsWith("Importance:", StringComparison.OrdinalIgnoreCase))
+						return line.Substring(11).Trim();
+				}
+				return "";
+			}
+		}
 
 		/// <summary>
 		/// The first part under (and including) part whose type is text/calendar, or null.

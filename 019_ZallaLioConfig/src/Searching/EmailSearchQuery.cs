@@ -12,6 +12,10 @@ namespace ZallaLio.Config.Searching
 		public string SearchersEmailAddress;
 		public DateTime MessagesSince = DateTime.MinValue;
 		public DateTime MessagesBefore = DateTime.MaxValue;
+		/// <summary>
+		/// Message-ID header values the messages must carry (each one: the search has no OR).
+		/// </summary>
+		public System.Collections.Generic.List<string> MessageIDs = new System.Collections.Generic.List<string>();
 
 		public EmailSearchQuery(string searchersEmailAddress)
 		{

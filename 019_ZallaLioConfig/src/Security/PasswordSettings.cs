@@ -36,5 +36,10 @@ namespace ZallaLio.Config.Security
 		public bool EnablePasswordRetrieval = false;
 		public bool PreventCommonPasswords = false;
 		public bool preventPreviousPasswords = false;
+		public bool passExpirationEnabled = false;
+		public int passExpirationInMonths = 6;
+		public bool enableAutoblockOutgoingSmtp = false;
+		public int autoblockGracePeriod = 7;
+		public int[] autoBlockNotificationTimings = new int[] { 7, 3, 1 };
 	}	
 }

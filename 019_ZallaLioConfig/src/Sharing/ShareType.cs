@@ -40,6 +40,10 @@ namespace ZallaLio.Config.Sharing
         /// </summary>
         PersonalCalendar = 6,
         PersonalTask = 7,
-        PersonalContact = 8
+        PersonalContact = 8,
+        /// <summary>
+        /// A calendar of the user whose free/busy times are published.
+        /// </summary>
+        Publisher = 9
 	}
 }

@@ -32,6 +32,12 @@ namespace ZallaLio.Config.Spam
 		public bool useBitmap = false;
 
 		/// <summary>
+		/// URIBL only: the most weight the lookup adds to one message, however many of its links
+		/// are listed (0: no limit)
+		/// </summary>
+		public int maxWeight = 0;
+
+		/// <summary>
 		/// Constructs an empty Ip4rLookup
 		/// </summary>
 		public Ip4rLookup()

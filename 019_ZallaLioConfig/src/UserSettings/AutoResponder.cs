@@ -15,6 +15,11 @@ namespace ZallaLio.Config.UserSettings
 		public bool IsHTML;
 		public AutoResponseRestrictionOptions Restriction = AutoResponseRestrictionOptions.OncePerDayPerSender;
 		public bool UseActiveDateRange;
+		/// <summary>
+		/// Respond only to messages addressed to the user directly (kept in the user's mail
+		/// settings).
+		/// </summary>
+		public bool autoRespondOnDirectMailOnly;
 		public DateTime StartDateUtc = DateTime.MinValue;
 		public DateTime EndDateUtc = DateTime.MaxValue;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses.Messages;
-using EvbeDex.Common.Collections;
 
 namespace RenbeRix.Common.Controls
 {

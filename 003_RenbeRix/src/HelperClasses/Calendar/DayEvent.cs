@@ -1,6 +1,5 @@
 using System;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Dates;
 using EvbeDex.Common;
 using EvbeDex.HyperControls;
 using System.Web;

@@ -47,6 +47,18 @@ namespace RenbeRix.HelperClasses.Calendar
     /// Is something planned for event time
     /// </summary>
     public Transparencies Transparent { get; set; }
+    /// <summary>
+    /// background colour of the event (its calendar's colour)
+    /// </summary>
+    public String Color { get; set; }
+    /// <summary>
+    /// text colour readable on Color
+    /// </summary>
+    public String TextColor { get; set; }
+    /// <summary>
+    /// key of the event's context menu entry
+    /// </summary>
+    public String MenuKey { get; set; }
   }
 
   /// <summary>

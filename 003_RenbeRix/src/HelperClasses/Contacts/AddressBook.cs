@@ -43,6 +43,18 @@ namespace RenbeRix.HelperClasses.Contacts
 
 		public bool SharingEnabled { get; private set; }
 
+		/// <summary>
+		/// How many contacts the book holds in all.
+		/// </summary>
+		public int TotalCount
+		{
+			get
+			{
+				using (_contactDatas.FullLock())
+					return _contactDatas.Count;
+			}
+		}
+
 		public ContactData GetContact(string id)
 		{
 			using (_contactDatas.FullLock())
@@ -144,6 +156,32 @@ namespace RenbeRix.HelperClasses.Contacts
 			catch {}
 
 			return new AddressBook(email);
+		}
+
+		/// <summary>
+		/// The domain's address book (its global address list); like LoadUserAddressBook, a failure
+		/// yields an empty book.
+		/// </summary>
+		public static AddressBook LoadDomainAB(string domain)
+		{
+			var book = new AddressBook(domain);
+			try
+			{
+				ContactData[] contactDatas;
+				ContactGroupData[] groupDatas;
+				RemoteWrapper.GetDomainAddressBook(Global.CurrentUser, domain, out contactDatas, out groupDatas);
+
+				using (book._contactDatas.FullLock())
+					foreach (ContactData cd in contactDatas)
+						book._contactDatas[cd.Guid] = cd;
+
+				using (book._contactGroupDatas.FullLock())
+					foreach (ContactGroupData cg in groupDatas)
+						book._contactGroupDatas[cg.ID] = cg;
+			}
+			catch {}
+
+			return book;
 		}
 
 		/// <summary>

@@ -29,12 +29,12 @@ namespace RenbeRix.HelperClasses.Events
         switch (key)
         {
           case "longtext":
-            // Resource keys are built from the event Guid, for example "~EventText_<guid>_Long".
-            return GlobalString("~EventText_" + e.Guid + "_Long");
+            // Resource keys are built from the event Key, for example "~EventText_DomainAdded_Long".
+            return GlobalString("~EventText_" + e.Key + "_Long");
           case "shorttext":
-            return GlobalString("~EventText_" + e.Guid + "_Short");
+            return GlobalString("~EventText_" + e.Key + "_Short");
           case "subjecttext":
-            return GlobalString("~EventText_" + e.Guid + "_Subject");
+            return GlobalString("~EventText_" + e.Key + "_Subject");
           case "toaddress":
             // A placeholder token left in the text for later substitution rather than a resolved
             // address.
@@ -78,10 +78,10 @@ namespace RenbeRix.HelperClasses.Events
           case "taskstatus":
             return new Dictionary<string, string>()
             {
-              {GlobalStrings.NeedsAction,TodoStatus.NeedsAction.ToString()},
-              {GlobalStrings.InProcess,TodoStatus.InProcess.ToString()},
-              {GlobalStrings.Completed,TodoStatus.Completed.ToString()},
-              {GlobalStrings.Canceled,TodoStatus.Canceled.ToString()}
+              {GlobalStrings.NeedsAction,EvbeDex.Standards.Calendaring.EventStatus.NotStarted.ToString()},
+              {GlobalStrings.InProcess,EvbeDex.Standards.Calendaring.EventStatus.InProgress.ToString()},
+              {GlobalStrings.Completed,EvbeDex.Standards.Calendaring.EventStatus.Completed.ToString()},
+              {GlobalStrings.Canceled,EvbeDex.Standards.Calendaring.EventStatus.Cancelled.ToString()}
             };
           case "spamlevels":
             return new Dictionary<string, string>()

@@ -1,4 +1,3 @@
-using ZallaLio.Localization;
 using ZallaLio.Config.GridColumn;
 using ZallaLio.RemoteInterface.DataClasses;
 using System.Collections.Generic;
@@ -106,7 +105,7 @@ namespace RenbeRix.HelperClasses.GridColumn
         {
             // This returns the list stored in the settings object itself, not a copy. Renaming the
             // items changes the settings in place.
-            var retVal = umsd.CalendarColumns;
+            var retVal = umsd.calendarColumns;
             foreach(var item in retVal)
             {
                 // Stored names are overwritten with current translations, so saved settings never
@@ -120,7 +119,7 @@ namespace RenbeRix.HelperClasses.GridColumn
         {
             // The list replaces the stored columns as given and is persisted to the server
             // straight away.
-            umsd.CalendarColumns = columnConfigs;
+            umsd.calendarColumns = columnConfigs;
             RemoteWrapper.SetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress, umsd);
         }
 	}

@@ -2,10 +2,8 @@
 
 using System.Collections.Generic;
 using System.Linq;
-using ZallaLio.Accounts.Appearance;
 using ZallaLio.Config.GridColumn;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLioWebClient;
 
 #endregion
 
@@ -255,8 +253,8 @@ namespace RenbeRix.HelperClasses.GridColumn
             
             // An empty saved list counts as "never customised". A user can't save zero columns and
             // have that kept, because the defaults come back.
-            if (umsd != null && umsd.ContactColumns.Count > 0)
-                gridColumnConfig = umsd.ContactColumns;
+            if (umsd != null && umsd.contactColumns.Count > 0)
+                gridColumnConfig = umsd.contactColumns;
 
             // The filter runs after the saved list is chosen, so retired columns disappear even
             // from older saved settings. Nothing is written back, so the stored list still holds
@@ -273,7 +271,7 @@ namespace RenbeRix.HelperClasses.GridColumn
         /// </summary>
         public virtual void SetAll(List<GridColumnConfig> columnConfigs, UserMailSettingsData umsd)
         {
-            umsd.ContactColumns = columnConfigs;
+            umsd.contactColumns = columnConfigs;
             RemoteWrapper.SetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress, umsd);
         }
     }
@@ -374,8 +372,8 @@ namespace RenbeRix.HelperClasses.GridColumn
             List<GridColumnConfig> gridColumnConfig = new List<GridColumnConfig>(DefaultColumns.Values);
 
             // A non-null umsd whose NoteColumns is null throws here.
-            if (umsd != null && umsd.NoteColumns.Count > 0)
-                gridColumnConfig = umsd.NoteColumns;
+            if (umsd != null && umsd.noteColumns.Count > 0)
+                gridColumnConfig = umsd.noteColumns;
 
             return gridColumnConfig;
         }
@@ -385,7 +383,7 @@ namespace RenbeRix.HelperClasses.GridColumn
         /// </summary>
         public virtual void SetAll(List<GridColumnConfig> columnConfigs, UserMailSettingsData umsd)
         {
-            umsd.NoteColumns = columnConfigs;
+            umsd.noteColumns = columnConfigs;
             RemoteWrapper.SetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress, umsd);
         }
     }
@@ -471,8 +469,8 @@ namespace RenbeRix.HelperClasses.GridColumn
         {
             List<GridColumnConfig> gridColumnConfig = new List<GridColumnConfig>(DefaultColumns.Values);
 
-            if (umsd != null && umsd.TaskColumns.Count > 0)
-                gridColumnConfig = umsd.TaskColumns;
+            if (umsd != null && umsd.taskColumns.Count > 0)
+                gridColumnConfig = umsd.taskColumns;
 
             return gridColumnConfig;
         }
@@ -482,7 +480,7 @@ namespace RenbeRix.HelperClasses.GridColumn
         /// </summary>
         public virtual void SetAll(List<GridColumnConfig> columnConfigs, UserMailSettingsData umsd)
         {
-            umsd.TaskColumns = columnConfigs;
+            umsd.taskColumns = columnConfigs;
             RemoteWrapper.SetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress, umsd);
         }
     }

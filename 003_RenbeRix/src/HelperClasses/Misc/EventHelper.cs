@@ -23,16 +23,16 @@ namespace RenbeRix.HelperClasses.Misc
                     case "longtext":
                         // When a "toaddress" requirement condition exists, the resource key
                         // switches to its WithToCondition variant, e.g.
-                        // "~EventText_{guid}_LongWithToCondition".
+                        // "~EventText_{key}_LongWithToCondition".
                         return (requirementConditions != null && requirementConditions.FirstOrDefault(x => x.Key == "toaddress") != null) ?
-                                EvbeDex.Common.ResourceManager.GetGlobalResourceString("~EventText_" + e.Guid + "_LongWithToCondition") :
-                                EvbeDex.Common.ResourceManager.GetGlobalResourceString("~EventText_" + e.Guid + "_Long");
+                                EvbeDex.Common.ResourceManager.GetGlobalResourceString("~EventText_" + e.Key + "_LongWithToCondition") :
+                                EvbeDex.Common.ResourceManager.GetGlobalResourceString("~EventText_" + e.Key + "_Long");
                     case "shorttext":
                         return (requirementConditions != null && requirementConditions.FirstOrDefault(x => x.Key == "toaddress") != null) ?
-                                EvbeDex.Common.ResourceManager.GetGlobalResourceString("~EventText_" + e.Guid + "_ShortWithToCondition") :
-                                EvbeDex.Common.ResourceManager.GetGlobalResourceString("~EventText_" + e.Guid + "_Short");
+                                EvbeDex.Common.ResourceManager.GetGlobalResourceString("~EventText_" + e.Key + "_ShortWithToCondition") :
+                                EvbeDex.Common.ResourceManager.GetGlobalResourceString("~EventText_" + e.Key + "_Short");
                     case "subjecttext":
-                        return EvbeDex.Common.ResourceManager.GetGlobalResourceString("~EventText_" + e.Guid + "_Subject");
+                        return EvbeDex.Common.ResourceManager.GetGlobalResourceString("~EventText_" + e.Key + "_Subject");
                     case "toaddress":
                         // Returns a literal placeholder token rather than an address.
                         return "#toaddress#";
@@ -55,7 +55,7 @@ namespace RenbeRix.HelperClasses.Misc
                     case "service":
                         return new Dictionary<string, string>() { { GlobalStrings.SMTP, "SMTP" }, { GlobalStrings.POP, "POP" }, { GlobalStrings.IMAP, "IMAP" }, { GlobalStrings.Delivery, "Delivery" }, { GlobalStrings.POPRetrieval, "POPRetrieval" } };
                     case "taskstatus":
-                        return new Dictionary<string, string>() { { GlobalStrings.NeedsAction, TodoStatus.NeedsAction.ToString() }, { GlobalStrings.InProcess, TodoStatus.InProcess.ToString() }, { GlobalStrings.Completed, TodoStatus.Completed.ToString() }, { GlobalStrings.Canceled, TodoStatus.Canceled.ToString() } };
+                        return new Dictionary<string, string>() { { GlobalStrings.NeedsAction, EvbeDex.Standards.Calendaring.EventStatus.NotStarted.ToString() }, { GlobalStrings.InProcess, EvbeDex.Standards.Calendaring.EventStatus.InProgress.ToString() }, { GlobalStrings.Completed, EvbeDex.Standards.Calendaring.EventStatus.Completed.ToString() }, { GlobalStrings.Canceled, EvbeDex.Standards.Calendaring.EventStatus.Cancelled.ToString() } };
                     case "spamlevels":
                         return new Dictionary<string, string>() { { GlobalStrings.None, "none" }, { GlobalStrings.Low, "low" }, { GlobalStrings.Medium, "medium" }, { GlobalStrings.High, "high" } };
                     case "alertprofiles":

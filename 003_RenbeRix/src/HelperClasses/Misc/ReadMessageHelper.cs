@@ -85,7 +85,7 @@ namespace RenbeRix.HelperClasses.Misc
 				{
 					// Unlike CheckForAtts, this fetch and parse has no try block, so a fetch or
 					// parse failure propagates to the caller.
-					TnefFile atts = TnefFile.ParseFromWinmailData(RemoteWrapper.GetMessagePart(Global.CurrentUser, WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain, currentFolder, msg.uid, part.partID).GetBytes(false));
+					TnefFile atts = TnefFile.ParseFromWinmailData(RemoteWrapper.GetMessagePart(Global.CurrentUser, WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain, currentFolder, msg.uid, part.partID).GetBytes());
 
 					foreach (TnefAttachment att in atts.Attachments)
 					{
@@ -275,7 +275,7 @@ namespace RenbeRix.HelperClasses.Misc
 				{
 					// For an attached message, the winmail.dat bytes come from the file in the
 					// processing folder, not from the mail store.
-					TnefFile atts = TnefFile.ParseFromWinmailData(GetAttachedMessagePart(part.partID, attachedMessageFilename).GetBytes(false));
+					TnefFile atts = TnefFile.ParseFromWinmailData(GetAttachedMessagePart(part.partID, attachedMessageFilename).GetBytes());
 					foreach (TnefAttachment att in atts.Attachments)
 					{
 						if (att.IsValid)
@@ -356,7 +356,7 @@ namespace RenbeRix.HelperClasses.Misc
 
 				if (part.fileName.EqualsInvariant("winmail.dat"))
 				{
-					TnefFile atts = TnefFile.ParseFromWinmailData(RemoteWrapper.GetMessageArchiveMessagePart(Global.CurrentUser, searchGuid, messageIndex, part.partID).GetBytes(false));
+					TnefFile atts = TnefFile.ParseFromWinmailData(RemoteWrapper.GetMessageArchiveMessagePart(Global.CurrentUser, searchGuid, messageIndex, part.partID).GetBytes());
 
 					foreach (TnefAttachment att in atts.Attachments)
 					{
@@ -443,7 +443,7 @@ namespace RenbeRix.HelperClasses.Misc
 						// A failed fetch or parse is swallowed. Attachments counted before the
 						// failure stay in the totals, and the winmail.dat part itself is not
 						// counted.
-						TnefFile atts = TnefFile.ParseFromWinmailData(RemoteWrapper.GetMessagePart(Global.CurrentUser, WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain, currentFolder, msg.uid, part.partID).GetBytes(false));
+						TnefFile atts = TnefFile.ParseFromWinmailData(RemoteWrapper.GetMessagePart(Global.CurrentUser, WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain, currentFolder, msg.uid, part.partID).GetBytes());
 						foreach (TnefAttachment att in atts.Attachments)
 						{
 							if (att.IsValid)
@@ -475,7 +475,7 @@ namespace RenbeRix.HelperClasses.Misc
 		/// <returns>The address tooltip</returns>
 		private static string GenerateAddressTooltip(string addressList, string type)
 		{
-			EmailAddress[] addresses = EmailParser.GetEmailAddressesFromString(addressList, true);
+			EmailAddress[] addresses = EmailParser.GetEmailAddressesFromString(addressList);
 			StringBuilder list = new StringBuilder();
 			bool first = true;
 			int count = 0;

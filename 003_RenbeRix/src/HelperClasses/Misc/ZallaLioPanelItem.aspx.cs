@@ -21,6 +21,19 @@ namespace RenbeRix.HelperClasses.Misc
         public string VR => WebPath.VirtualAppPath;
 
         /// <summary>
+        /// This panel's key for its grid data in the session, made once and kept in the view state.
+        /// </summary>
+        protected string SessionKey
+        {
+            get
+            {
+                if (ViewState["sessionKey"] == null)
+                    ViewState["sessionKey"] = System.Guid.NewGuid().ToString("n");
+                return (string)ViewState["sessionKey"];
+            }
+        }
+
+        /// <summary>
         /// Looks up panelName in the PanelLoadedJson map. On success it returns true and gives the
         /// mapped id. Malformed JSON, a null map or a missing key returns false with idLoaded null.
         /// </summary>
@@ -77,7 +90,7 @@ namespace RenbeRix.HelperClasses.Misc
             if (UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain).SharedContacts == false) return;
 
             IEnumerable<ShareConnectorData> sharedContacts =
-                UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.Contacts && share.Access == ShareAccess.Editor).ToArray();
+                UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.AddressBook && share.Access == ShareAccess.Full).ToArray();
             // With no editable shares the submenu is skipped, so the item keeps its plain single
             // action instead of a one-entry list.
             if (sharedContacts.Count() == 0) return;
@@ -96,8 +109,8 @@ namespace RenbeRix.HelperClasses.Misc
             if (!CustomMailPage.HasEnterpriseFunctionality) return;
             if (UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain).SharedCalendars == false) return;
 
-            IEnumerable<CalendarTaskViewSettings> calViews = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).CalendarSettings.ViewSettings.Where(p => p.Type == ZallaLio.Config.Sharing.ShareType.User);
-            IEnumerable<ShareConnectorData> sharedCalendars = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Calendars && p.Access == ShareAccess.Editor);
+            IEnumerable<CalendarTaskViewSettings> calViews = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).CalendarSettings.ViewSettings.Where(p => p.Type == ZallaLio.Config.Sharing.ShareType.PersonalCalendar);
+            IEnumerable<ShareConnectorData> sharedCalendars = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Calendar && p.Access == ShareAccess.Full);
             // A submenu is built only when there is a choice: at least two own calendars, or at
             // least one editable shared calendar.
             if (calViews.Count() < 2 && (sharedCalendars == null || sharedCalendars.Count() == 0))
@@ -124,7 +137,7 @@ namespace RenbeRix.HelperClasses.Misc
             if (UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain).SharedNotes == false) return;
 
             IEnumerable<ShareConnectorData> sharedNotes =
-                UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.Notes && share.Access == ShareAccess.Editor).ToArray();
+                UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.Notes && share.Access == ShareAccess.Full).ToArray();
             if (sharedNotes.Count() == 0) return;
 
             item.Mode = MenuItem.Modes.ItemTemplate;
@@ -141,7 +154,7 @@ namespace RenbeRix.HelperClasses.Misc
             if (UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain).SharedTasks == false) return;
 
             IEnumerable<ShareConnectorData> sharedTasks =
-                UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.Tasks && share.Access == ShareAccess.Editor).ToArray();
+                UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.Tasks && share.Access == ShareAccess.Full).ToArray();
             if (sharedTasks.Count() == 0) return;
 
             item.Mode = MenuItem.Modes.ItemTemplate;

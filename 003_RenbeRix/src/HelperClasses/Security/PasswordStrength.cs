@@ -41,6 +41,16 @@ namespace RenbeRix.HelperClasses.Security
 			return flags == 0;
 		}
 
+		/// <summary>
+		/// The requirements <paramref name="password"/> fails for <paramref name="userName"/> at
+		/// <paramref name="domain"/>, as text (empty when it meets them); <paramref name="reason"/> gets the same.
+		/// </summary>
+		public static string GetRequirementsText(UserData authUser, string userName, string domain, string password, out string reason, bool fromLogin)
+		{
+			reason = GetReasonText(RemoteWrapper.CheckForPasswordRequirements(authUser, userName, domain, password, fromLogin));
+			return reason;
+		}
+
 		private static string GetReasonText(PasswordRequirementFlags flags)
 		{
 			List<string> reasons = new List<string>();

@@ -9,7 +9,7 @@ namespace RenbeRix.HelperClasses.Sharing
     [Serializable]
     public class SAddressBook : Contacts.AddressBook, IShareable
     {
-        public SAddressBook(string owner, bool ownerIsUser) : base(owner, ownerIsUser)
+        public SAddressBook(string owner, bool ownerIsUser) : base(owner)
         {
         }
 
@@ -19,15 +19,15 @@ namespace RenbeRix.HelperClasses.Sharing
         public SharingPermission GetSharingPermission(UserGroup group)
         {
             if(!SharingEnabled)
-                return SharingPermission.Private;
-            return SharingPermission.Private;
+                return SharingPermission.None;
+            return SharingPermission.None;
         }
 
         SharingPermission IShareable.GetSharingPermission(UserData user)
         {
             if(!SharingEnabled)
-                return SharingPermission.Private;
-            return SharingPermission.Private;
+                return SharingPermission.None;
+            return SharingPermission.None;
         }
 
         public UserData GetOwner()
@@ -74,7 +74,7 @@ namespace RenbeRix.HelperClasses.Sharing
                 // false.
                 foreach(var s in GetPeopleSharedWith())
                 {
-                    if(s.Permission != SharingPermission.Private)
+                    if(s.Permission != SharingPermission.None)
                     {
                         shared = true;
                         break;

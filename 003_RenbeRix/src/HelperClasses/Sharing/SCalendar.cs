@@ -19,20 +19,20 @@ namespace RenbeRix.HelperClasses.Sharing
         }
 
         /// <summary>
-        /// Returns NoAccess whether sharing is on or off.
+        /// Returns None whether sharing is on or off.
         /// </summary>
         public SharingPermission GetSharingPermission(UserGroup group)
         {
             if (!SharingEnabled)
-                return SharingPermission.NoAccess;
-            return SharingPermission.NoAccess;
+                return SharingPermission.None;
+            return SharingPermission.None;
         }
 
         SharingPermission IShareable.GetSharingPermission(UserData user)
         {
             if (!SharingEnabled)
-                return SharingPermission.NoAccess;
-            return SharingPermission.NoAccess;
+                return SharingPermission.None;
+            return SharingPermission.None;
         }
 
         public UserData GetOwner()
@@ -76,7 +76,7 @@ namespace RenbeRix.HelperClasses.Sharing
                 // must come first or this loop throws.
                 foreach (SharedWith sharedWith in GetPeopleSharedWith())
                 {
-                    if (sharedWith.Permission != SharingPermission.NoAccess)
+                    if (sharedWith.Permission != SharingPermission.None)
                     {
                         Shared = true;
                         break;

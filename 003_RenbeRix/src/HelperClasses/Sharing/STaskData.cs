@@ -3,6 +3,7 @@ using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.Config.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
 
 namespace RenbeRix.HelperClasses.Sharing
 {
@@ -14,20 +15,20 @@ namespace RenbeRix.HelperClasses.Sharing
         }
 
         /// <summary>
-        /// Returns NoAccess whether sharing is on or off.
+        /// Returns None whether sharing is on or off.
         /// </summary>
         public SharingPermission GetSharingPermission(UserGroup group)
         {
             if (!SharingEnabled)
-                return SharingPermission.NoAccess;
-            return SharingPermission.NoAccess;
+                return SharingPermission.None;
+            return SharingPermission.None;
         }
 
         SharingPermission IShareable.GetSharingPermission(UserData user)
         {
             if (!SharingEnabled)
-                return SharingPermission.NoAccess;
-            return SharingPermission.NoAccess;
+                return SharingPermission.None;
+            return SharingPermission.None;
         }
 
         public UserData GetOwner()
@@ -71,7 +72,7 @@ namespace RenbeRix.HelperClasses.Sharing
                 // must come first or this loop throws.
                 foreach (SharedWith sharedWith in GetPeopleSharedWith())
                 {
-                    if (sharedWith.Permission != SharingPermission.NoAccess)
+                    if (sharedWith.Permission != SharingPermission.None)
                     {
                         Shared = true;
                         break;

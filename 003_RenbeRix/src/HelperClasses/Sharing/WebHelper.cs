@@ -36,10 +36,10 @@ namespace RenbeRix.HelperClasses.Sharing
 
         public bool GetSharingItemFromQuery(out SharingItem result)
         {
-            // A missing or unknown "type" gives false, with Email as the fallback value. Matching
+            // A missing or unknown "type" gives false, with Folder as the fallback value. Matching
             // is case-insensitive.
             try { result = (SharingItem)Enum.Parse(typeof(SharingItem), HttpContext.Current.Request.QueryString["type"], true); return true; }
-            catch { result = SharingItem.Email; return false; }
+            catch { result = SharingItem.Folder; return false; }
         }
 
         public bool GetDataFromQuery(out string result)
@@ -182,11 +182,11 @@ namespace RenbeRix.HelperClasses.Sharing
                         currentShare = share;
                 }
 
-                // With no connector, the owner gets Self and anyone else gets None. Any exception,
+                // With no connector, the owner gets Owner and anyone else gets None. Any exception,
                 // including a null owner name, also yields None.
                 if (currentShare == null && shareuser.userName.ToLowerInvariant() == ownerUsername)
                 {
-                    return ShareAccess.Self;
+                    return ShareAccess.Owner;
                 }
                 else if (currentShare == null)
                 {
@@ -277,13 +277,13 @@ namespace RenbeRix.HelperClasses.Sharing
                 else
                 {
                     // When no user matches, the owner name is tried as a mailing list. Its
-                    // moderator or a domain admin gets ReadWrite.
+                    // moderator or a domain admin gets Full.
                     ZallaLio.Config.MailingLists.MailingList foundML = RemoteWrapper.GetMailListByName(Global.CurrentUser, ResourceOwnerUsername);
                     if (foundML != null)
                     {
                         username = ResourceOwnerUsername + "@" + Global.CurrentUser.domain;
                         if (foundML.ModeratorAddress == Global.CurrentUser.userName || Global.CurrentUser.securityFlags.IsDomainAdmin)
-                            access = ShareAccess.ReadWrite;
+                            access = ShareAccess.Full;
                         else
                             access = ShareAccess.None;
                     }
@@ -409,9 +409,9 @@ namespace RenbeRix.HelperClasses.Sharing
         public RenbeRix.HelperClasses.Contacts.AddressBook GetUserAddressBook(string username, int startIndex, int endIndex, string category)
         {
             // If loading fails, a new AddressBook is returned instead of an exception being
-            // thrown.
-            try { return RenbeRix.HelperClasses.Contacts.AddressBook.LoadUserAB(username + '@' + Global.CurrentUser.domain, startIndex, endIndex, category); }
-            catch { return new RenbeRix.HelperClasses.Contacts.AddressBook(username, true); }
+            // thrown. The whole book loads: startIndex, endIndex and category select nothing.
+            try { return RenbeRix.HelperClasses.Contacts.AddressBook.LoadUserAddressBook(username + '@' + Global.CurrentUser.domain); }
+            catch { return new RenbeRix.HelperClasses.Contacts.AddressBook(username); }
         }
 
         public RenbeRix.HelperClasses.Contacts.AddressBook GetUserAddressBook(int startIndex, int endIndex, string category)
@@ -421,8 +421,8 @@ namespace RenbeRix.HelperClasses.Sharing
 
         public RenbeRix.HelperClasses.Contacts.AddressBook GetUserAddressBook(string username)
         {
-            try { return RenbeRix.HelperClasses.Contacts.AddressBook.LoadUserAB(username + '@' + Global.CurrentUser.domain); }
-            catch { return new RenbeRix.HelperClasses.Contacts.AddressBook(username, true); }
+            try { return RenbeRix.HelperClasses.Contacts.AddressBook.LoadUserAddressBook(username + '@' + Global.CurrentUser.domain); }
+            catch { return new RenbeRix.HelperClasses.Contacts.AddressBook(username); }
         }
 
         public RenbeRix.HelperClasses.Contacts.AddressBook GetUserAddressBook()

@@ -7,6 +7,7 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.ProductInfo;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses.Users;
 
 namespace RenbeRix.HelperClasses.Skinning
 {

@@ -95,7 +95,7 @@ namespace RenbeRix.HelperClasses.Skinning
       {
         foreach (ShareConnectorData data in RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser))
         {
-          if (data.ShareType == SharingItem.Folder && data.Access == ShareAccess.Enterprise)
+          if (data.ShareType == SharingItem.Folder && data.Access == ShareAccess.Full)
           {
             // Skips only the share that is the folder currently being viewed, matched by owner and
             // item id.

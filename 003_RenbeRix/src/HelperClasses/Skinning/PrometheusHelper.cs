@@ -14,6 +14,7 @@ using EvbeDex.Web;
 using EvbeDex.Web.HttpHandlers;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses.Users;
 
 namespace RenbeRix.HelperClasses.Skinning {
   public class PrometheusHelper : RadHelper {
@@ -106,7 +107,7 @@ namespace RenbeRix.HelperClasses.Skinning {
               return false;
             case "AUTORESPONDER":
               try {
-                if (globalSet.DeliverySettings.arRestrictionLevel == ZallaLio.Config.Delivery.AutoResponseRestrictionLevel.None)
+                if (globalSet.DeliverySettings.arRestrictionLevel == ZallaLio.Config.Delivery.AutoResponseRestrictionLevel.Disabled)
                   return false;
               }
               catch {

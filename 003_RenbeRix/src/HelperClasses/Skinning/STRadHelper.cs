@@ -12,6 +12,7 @@ using Telerik.Web.UI.Calendar;
 
 using EvbeDex.Web;
 using EvbeDex.Web.HttpHandlers;
+using RenbeRix.HelperClasses.Users;
 
 
 namespace RenbeRix.HelperClasses.Skinning
@@ -229,7 +230,7 @@ namespace RenbeRix.HelperClasses.Skinning
 			editor.EnableEmbeddedBaseStylesheet = false;
 
 
-			editor.DialogsCssFile = CommonCssHandler.GetCommonCssFile(thePage, "EditorDialogs;Telerik");
+			editor.DialogsCssFile = CommonCssHandler.GetCommonCssLink("EditorDialogs;Telerik");
 			editor.DialogsScriptFile = CommonJSHandler.GetCommonJSLink(thePage, "Specific/_jquery;Specific/jQueryPlugins");
 			editor.ContentAreaCssFile = WebPath.VirtualAppPath + @"App_Themes/Default/Controls/Editor/EditorContentArea.css";
 			// Mobile browsers get a plain textarea instead of the rich editor.

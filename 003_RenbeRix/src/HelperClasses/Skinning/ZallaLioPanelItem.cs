@@ -8,6 +8,7 @@ namespace RenbeRix.HelperClasses.Skinning
     using EvbeDex.HyperControls;
     using EvbeDex.Web;
     using RenbeRix;
+    using RenbeRix.HelperClasses.Users;
 
     /// <summary>
     /// Inherits from SmarterPanelItem
@@ -111,7 +112,7 @@ namespace RenbeRix.HelperClasses.Skinning
         return;
       // Only shares the user can modify are listed, since each entry opens a form that creates a
       // new item in that owner's store.
-      ShareConnectorData[] array = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where<ShareConnectorData>(share => share.ShareType == SharingItem.Contact && share.Access == ShareAccess.Modify).ToArray<ShareConnectorData>();
+      ShareConnectorData[] array = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where<ShareConnectorData>(share => share.ShareType == SharingItem.AddressBook && share.Access == ShareAccess.Full).ToArray<ShareConnectorData>();
       if (array.Length == 0)
         return;
       // Cleared only once a submenu will be added, so the parent stops running its own command and
@@ -146,7 +147,7 @@ namespace RenbeRix.HelperClasses.Skinning
       if (!UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain).sharedCalendars)
         return;
       // The same Modify-only filter as contacts, applied to calendar shares.
-      ShareConnectorData[] array = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where<ShareConnectorData>(share => share.ShareType == SharingItem.Calendar && share.Access == ShareAccess.Modify).ToArray<ShareConnectorData>();
+      ShareConnectorData[] array = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where<ShareConnectorData>(share => share.ShareType == SharingItem.Calendar && share.Access == ShareAccess.Full).ToArray<ShareConnectorData>();
       if (array.Length == 0)
         return;
       item.ClientSideCommand = "";
@@ -178,7 +179,7 @@ namespace RenbeRix.HelperClasses.Skinning
       if (!UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain).sharedNotes)
         return;
       // The same Modify-only filter, applied to note shares.
-      ShareConnectorData[] array = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where<ShareConnectorData>(share => share.ShareType == SharingItem.Note && share.Access == ShareAccess.Modify).ToArray<ShareConnectorData>();
+      ShareConnectorData[] array = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where<ShareConnectorData>(share => share.ShareType == SharingItem.Notes && share.Access == ShareAccess.Full).ToArray<ShareConnectorData>();
       if (array.Length == 0)
         return;
       item.ClientSideCommand = "";
@@ -208,7 +209,7 @@ namespace RenbeRix.HelperClasses.Skinning
       if (!UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain).sharedTasks)
         return;
       // The same Modify-only filter, applied to task shares.
-      ShareConnectorData[] array = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where<ShareConnectorData>(share => share.ShareType == SharingItem.Task && share.Access == ShareAccess.Modify).ToArray<ShareConnectorData>();
+      ShareConnectorData[] array = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where<ShareConnectorData>(share => share.ShareType == SharingItem.Tasks && share.Access == ShareAccess.Full).ToArray<ShareConnectorData>();
       if (array.Length == 0)
         return;
       item.ClientSideCommand = "";

@@ -10,6 +10,7 @@ using EvbeDex.Events;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
 using EvbeDex.Common.Utilities;
+using EvbeDex.Common.XSS;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 

@@ -361,7 +361,7 @@ namespace RenbeRix.Main.Calendar
 		{
 			try
 			{
-				CryptographyHelper inboundHelper = new CryptographyHelper(System.Security.Cryptography.CryptographyProvider.BCRYPT);
+				CryptographyHelper inboundHelper = new CryptographyHelper(CryptographyHelper.Method.ModifiedBlock);
 				inboundHelper.SetKey(cld.UserName + "KEY_SUFFIX_PLACEHOLDER");
 				string password = inboundHelper.DecodeFromBase64(cld.Password);
 				userData = HelperClasses.RemoteWrapper.Login(cld.UserName, password);

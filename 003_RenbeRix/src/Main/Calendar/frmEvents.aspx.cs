@@ -287,7 +287,7 @@ namespace RenbeRix.Main.Calendar
             }
 
             // Hide the editing items unless they can manage the calendar
-            if (access != ZallaLio.RemoteInterface.Sharing.ShareAccess.Manage)
+            if (access != ZallaLio.RemoteInterface.Sharing.ShareAccess.Owner)
             {
                 btnAddEvent.Visible = false;
                 btnDelete.Visible = false;
@@ -389,7 +389,7 @@ namespace RenbeRix.Main.Calendar
 
             if (calData != null)
             {
-                List<EvbeDex.Standards.Calendaring.VCalendar> vCalendars = calData.ParsedEvents;
+                List<EvbeDex.Standards.Calendaring.VCalendar> vCalendars = calData.ParsedEvents.Cast<EvbeDex.Standards.Calendaring.VCalendar>().ToList();
                 foreach (EvbeDex.Standards.Calendaring.VCalendar cal in vCalendars)
                 foreach (EvbeDex.Standards.Calendaring.Event e in cal.EventList)
                     events.Add(e);

@@ -9,6 +9,9 @@ using EvbeDex.Web;
 using System.Web.UI.WebControls.WebParts;
 using EvbeDex.Standards.Calendaring;
 using RenbeRix.HelperClasses;
+using ZallaLio.Config.Calendaring;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 
 namespace RenbeRix.Main.Calendar
 {
@@ -142,7 +145,7 @@ namespace RenbeRix.Main.Calendar
                             EventWhenLabel.Text = GlobalString("Main.frmTasks_" + tempEvent.Status.ToString());
                             // The task's due time is shifted by the user's time-zone bias before
                             // display; for tasks this label shows the due date.
-                            EventWhereLabel.Text = String.Format("{0:MM/dd/yy} {0:t}", jcal.Adjust(tempEvent.Due, UserInformation.GetUserTimeZoneBias()));
+                            EventWhereLabel.Text = String.Format("{0:MM/dd/yy} {0:t}", jcal.Adjust(tempEvent.Due, UserInformation.GetUserTimeZoneBias(DateTime.UtcNow)));
                             DescriptionLabel.Text = HttpUtility.HtmlEncode(tempEvent.Description).Replace("\r\n", "<br>");
                         }
                     }
@@ -189,7 +192,7 @@ namespace RenbeRix.Main.Calendar
                                 EventAttendeesLabel.Text = Global.CurrentUser.EmailAddress;
                             }
 
-                            EventWhenLabel.Text = tempEvent.RRule.Describe(jcal.Adjust(tempEvent.DateStart, UserInformation.GetUserTimeZoneBias()));
+                            EventWhenLabel.Text = tempEvent.RRule.Describe(jcal.Adjust(tempEvent.DateStart, UserInformation.GetUserTimeZoneBias(DateTime.UtcNow)));
                             EventWhereLabel.Text = HttpUtility.HtmlEncode(tempEvent.Location);
                             DescriptionLabel.Text = HttpUtility.HtmlEncode(tempEvent.Description).Replace("\r\n", "<br>");
                         }

@@ -6,6 +6,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.Config.Messages;
 
 namespace RenbeRix.Main.MailReadFiles
 {

@@ -2,12 +2,8 @@ using System;
 using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.Common.Folders;
 using RenbeRix.HelperClasses.Misc;
 using ZallaLio.RemoteInterface;
-using ZallaLio.Globalization;
-using ZallaLio.Common.Enums;
-using RenbeRix.HelperClasses.Bindings.Sharing;
 using EvbeDex.Common.Text;
 using EvbeDex.Common.Utilities;
 using EvbeDex.HyperControls;
@@ -18,6 +14,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.Web.WebControls;
+using MenuItem = EvbeDex.Web.WebControls.MenuItem;
+using FolderInfo = EvbeDex.ZallaLio.MailStore.FolderInfo;
 
 namespace RenbeRix.Main.Sharing
 {
@@ -97,7 +95,7 @@ namespace RenbeRix.Main.Sharing
 			string id = Request.QueryString["id"];
 			// A type, an owner and an id are all required. Redirect with true ends the request, so
 			// nothing below runs without them.
-			if (!Misc.WebHelper.Current.GetSharingItemFromQuery(out type) || owner == null || id == null)
+			if (!HelperClasses.Misc.WebHelper.Current.GetSharingItemFromQuery(out type) || owner == null || id == null)
 				Response.Redirect("frmMyShares.aspx", true);
 
 			//grab the share
@@ -141,13 +139,13 @@ namespace RenbeRix.Main.Sharing
 			// real folder name, which is looked up in the owner's mailbox.
 			switch (m_conn.ShareType)
 			{
-				case SharingItem.Contacts:
+				case SharingItem.AddressBook:
 					lblFolderOriginalName.Text = GlobalStrings.MyContacts;
 					break;
 				case SharingItem.Calendar:
 					lblFolderOriginalName.Text = GlobalStrings.MyCalendar;
 					break;
-				case SharingItem.MailFolder:
+				case SharingItem.Folder:
 					// get info about the folder
 					m_item = RemoteWrapper.GetFolderInfo(Global.CurrentUser, ud.EmailAddress, m_conn.ItemID);
 					// m_item is set only for mail folders, and always holds a FolderInfo.

@@ -27,7 +27,7 @@ namespace RenbeRix.Main.Syncs
 
 				DateTime loginTime;
 				HelperClasses.RemoteWrapper.CheckExchangeWebServicesSync(Global.CurrentUser, out loginTime);
-				lblLastSync.Text = HelperClasses.Users.UserInformation.ConvertUtcToLocal(loginTime).ToString();
+				lblLastSync.Text = HelperClasses.UserInformation.ConvertUtcToLocal(loginTime).ToString();
 			}
 		}
 	}

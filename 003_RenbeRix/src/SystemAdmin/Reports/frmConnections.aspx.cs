@@ -4,13 +4,14 @@ namespace RenbeRix.SystemAdmin.Reports
     using SmartAssembly.Attributes;
     using ZallaLio.Config.Security;
     using ZallaLio.RemoteInterface.DataClasses;
+    using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
     using EvbeDex.HyperControls;
     using EvbeDex.Web.WebControls;
     using System;
     using System.Collections.Generic;
     using System.Data;
     using System.Linq;
-    using System.Linq.Dynamic;
+    using System.Linq.Dynamic.Core;
     using System.Web;
     using System.Web.UI;
     using System.Web.UI.WebControls;
@@ -91,11 +92,11 @@ namespace RenbeRix.SystemAdmin.Reports
             switch (base.Request.QueryString["mode"].ToLowerInvariant())
             {
                 case "imap":
-                    this.LoadConnections(ServiceType.IMAP, dict);
+                    this.LoadConnections(ServiceType.Imap, dict);
                     break;
 
                 case "pop":
-                    this.LoadConnections(ServiceType.POP, dict);
+                    this.LoadConnections(ServiceType.Pop, dict);
                     break;
 
                 case "ldap":
@@ -111,9 +112,9 @@ namespace RenbeRix.SystemAdmin.Reports
                     break;
 
                 case "all":
-                    this.LoadConnections(ServiceType.SMTP, dict);
-                    this.LoadConnections(ServiceType.IMAP, dict);
-                    this.LoadConnections(ServiceType.POP, dict);
+                    this.LoadConnections(ServiceType.Smtp, dict);
+                    this.LoadConnections(ServiceType.Imap, dict);
+                    this.LoadConnections(ServiceType.Pop, dict);
                     this.LoadConnections(ServiceType.LDAP, dict);
                     this.LoadConnections(ServiceType.XMPP, dict);
                     this.LoadConnections(ServiceType.EAS, dict);
@@ -121,7 +122,7 @@ namespace RenbeRix.SystemAdmin.Reports
 
                 // Any unknown mode shows SMTP connections.
                 default:
-                    this.LoadConnections(ServiceType.SMTP, dict);
+                    this.LoadConnections(ServiceType.Smtp, dict);
                     break;
             }
             List<GridData> list = new List<GridData>();
@@ -189,7 +190,8 @@ namespace RenbeRix.SystemAdmin.Reports
                 {
                     connectionArray = this.GetActiveSyncConnections();
                 }
-                connectionArray = RemoteWrapper.GetConnections(Global.CurrentUser, type);
+                else
+                    connectionArray = RemoteWrapper.GetConnections(Global.CurrentUser, type);
             }
             catch
             {
@@ -200,15 +202,19 @@ namespace RenbeRix.SystemAdmin.Reports
         private ServerConnection[] GetActiveSyncConnections()
         {
             List<ServerConnection> list = new List<ServerConnection>();
-            foreach (KeyValuePair<string, HelperClasses.ActiveSync.EasHandlerState> pair in HelperClasses.ActiveSync.PingThread.GetCurrentPings())
+            List<EvbeDex.ActiveSync.AsyncRequest> pings;
+            lock (EvbeDex.ActiveSync.PingThread.lockObj)
+                pings = new List<EvbeDex.ActiveSync.AsyncRequest>(EvbeDex.ActiveSync.PingThread.Requests.Values);
+            foreach (EvbeDex.ActiveSync.AsyncRequest ping in pings)
             {
+                System.Web.HttpContext context = ping.State._ctx;
                 // Each pending ping counts as one connection, keyed by the requesting host and the
                 // port it was reached on.
                 ServerConnection item = new ServerConnection {
-                    ConnectedName = pair.Value.TheContext.Request.UserHostName,
+                    ConnectedName = context.Request.UserHostName,
                     Count = 1,
-                    IsSSL = pair.Value.TheContext.Request.IsSecureConnection,
-                    Port = pair.Value.TheContext.Request.Url.Port
+                    IsSSL = context.Request.IsSecureConnection,
+                    Port = context.Request.Url.Port
                 };
                 list.Add(item);
             }

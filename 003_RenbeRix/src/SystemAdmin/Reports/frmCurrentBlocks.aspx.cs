@@ -1,6 +1,7 @@
 namespace RenbeRix.SystemAdmin.Reports
 {
-    using Login;
+    using LoginAttemptsInfo = RenbeRix.Mobile.HelperClasses.UserHelper.loginattempts;
+    using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
     using HelperClasses;
     using HelperClasses.Users;
     using ZallaLio.Config.Security;
@@ -14,7 +15,7 @@ namespace RenbeRix.SystemAdmin.Reports
     using System.Configuration;
     using System.IO;
     using System.Linq;
-    using System.Linq.Dynamic;
+    using System.Linq.Dynamic.Core;
     using System.Web;
     using System.Web.UI.WebControls;
     using System.Web.Caching;
@@ -144,13 +145,13 @@ namespace RenbeRix.SystemAdmin.Reports
             switch ((Request.QueryString["mode"] ?? "all").ToLowerInvariant())
             {
                 case "smtp":
-                    LoadIPs(items, ServiceType.SMTP);
+                    LoadIPs(items, ServiceType.Smtp);
                     break;
                 case "imap":
-                    LoadIPs(items, ServiceType.IMAP);
+                    LoadIPs(items, ServiceType.Imap);
                     break;
                 case "pop":
-                    LoadIPs(items, ServiceType.POP);
+                    LoadIPs(items, ServiceType.Pop);
                     break;
                 case "delivery":
                     LoadIPs(items, ServiceType.Delivery);
@@ -162,13 +163,13 @@ namespace RenbeRix.SystemAdmin.Reports
                     LoadIPs(items, ServiceType.XMPP);
                     break;
                 case "harvest":
-                    LoadIPs(items, ServiceType.Harvest);
+                    LoadIPs(items, ServiceType.EmailHarvesting);
                     break;
                 case "webmail":
                     LoadIPs(items, ServiceType.Webmail);
                     break;
                 default:
-                    LoadIPs(items, ServiceType.SMTP, ServiceType.IMAP, ServiceType.POP, ServiceType.Delivery, ServiceType.LDAP, ServiceType.XMPP, ServiceType.Harvest, ServiceType.Webmail);
+                    LoadIPs(items, ServiceType.Smtp, ServiceType.Imap, ServiceType.Pop, ServiceType.Delivery, ServiceType.LDAP, ServiceType.XMPP, ServiceType.EmailHarvesting, ServiceType.Webmail);
                     break;
             }
 
@@ -391,16 +392,16 @@ namespace RenbeRix.SystemAdmin.Reports
                     string text = null;
                     switch (BlockProtocol)
                     {
-                        case ServiceType.IMAP:
+                        case ServiceType.Imap:
                             text = GlobalStrings.IMAP;
                             break;
                         case ServiceType.LDAP:
                             text = GlobalStrings.LDAP;
                             break;
-                        case ServiceType.POP:
+                        case ServiceType.Pop:
                             text = GlobalStrings.POP;
                             break;
-                        case ServiceType.SMTP:
+                        case ServiceType.Smtp:
                             text = GlobalStrings.SMTP;
                             break;
                         case ServiceType.XMPP:

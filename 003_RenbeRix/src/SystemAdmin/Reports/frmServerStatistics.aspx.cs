@@ -4,7 +4,6 @@ namespace RenbeRix.SystemAdmin.Reports
 	using System.Data;
 	using EvbeDex.Web.Controls;
 	using RenbeRix.HelperClasses;
-	using RenbeRix.HelperClasses.Licensing;
 	using EvbeDex.ZallaLio.Remoting;
 	using global::ZallaLio.RemoteInterface.DataClasses;
 	
@@ -98,13 +97,13 @@ namespace RenbeRix.SystemAdmin.Reports
 
 				// Setup the auto refresh interval box
 				this.AutoRefreshBox.Items.Clear();
-				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 1, this.GlobalString(GLOBAL_Minute)), "1"));
-				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 2, this.GlobalString(GLOBAL_Minutes)), "2"));
-				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 5, this.GlobalString(GLOBAL_Minutes)), "5"));
-				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 10, this.GlobalString(GLOBAL_Minutes)), "10"));
-				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 15, this.GlobalString(GLOBAL_Minutes)), "15"));
-				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 30, this.GlobalString(GLOBAL_Minutes)), "30"));
-				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 60, this.GlobalString(GLOBAL_Minutes)), "60"));
+				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 1, this.GlobalString("@Minute")), "1"));
+				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 2, this.GlobalString("@Minutes")), "2"));
+				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 5, this.GlobalString("@Minutes")), "5"));
+				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 10, this.GlobalString("@Minutes")), "10"));
+				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 15, this.GlobalString("@Minutes")), "15"));
+				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 30, this.GlobalString("@Minutes")), "30"));
+				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0} {1}", 60, this.GlobalString("@Minutes")), "60"));
 				this.AutoRefreshBox.Items.Add(new System.Web.UI.WebControls.ListItem(string.Format("{0}", this.PageString("NoAutoRefresh")), "0"));
 				// Defaults to the first item, which is 1 minute. If the cookie is absent or holds
 				// a value not in the list, the assignment below throws and the catch keeps this
@@ -161,6 +160,21 @@ namespace RenbeRix.SystemAdmin.Reports
 
 
 
+
+		/// <summary>
+		/// Fills the page from the service's statistics: when it started and how long it has run,
+		/// the threads grid and the messages grid.
+		/// </summary>
+		private void LoadInfo()
+		{
+			ServerStatInfoGroup info = RemoteWrapper.GetStats(Global.CurrentUser);
+			lblStartTime.Text = info.LastServiceStart.ToString();
+			lblUpTime.Text = GetFriendlyTimeSpanString(DateTime.Now - info.LastServiceStart);
+			HoverGridThreads.DataSource = GenerateData(info);
+			HoverGridThreads.DataBind();
+			HoverGridMessages.DataSource = GenerateDataMsgs(info);
+			HoverGridMessages.DataBind();
+		}
 
 		private DataTable GenerateData(ServerStatInfoGroup info)
 		{
@@ -382,16 +396,16 @@ namespace RenbeRix.SystemAdmin.Reports
 				nr = data.NewRow();
 				nr["Description"] = Description;
 				nr["DescriptionAlt"] = DescriptionAlt;
-				nr["ImapThreadCount"] = this.GlobalString(GLOBAL_NA);
-				nr["PopThreadCount"] = this.GlobalString(GLOBAL_NA);
-				nr["SmtpThreadCount"] = this.GlobalString(GLOBAL_NA);
-				nr["RelayThreadCount"] = this.GlobalString(GLOBAL_NA);
+				nr["ImapThreadCount"] = this.GlobalString("@NA");
+				nr["PopThreadCount"] = this.GlobalString("@NA");
+				nr["SmtpThreadCount"] = this.GlobalString("@NA");
+				nr["RelayThreadCount"] = this.GlobalString("@NA");
 				if (CustomPage.HasEnterpriseFunctionality)
 				{
-					nr["LdapThreadCount"] = this.GlobalString(GLOBAL_NA);
+					nr["LdapThreadCount"] = this.GlobalString("@NA");
 				}
-				nr["SpoolMessageCount"] = this.GlobalString(GLOBAL_NA);
-				nr["DeliveryCount"] = this.GlobalString(GLOBAL_NA);
+				nr["SpoolMessageCount"] = this.GlobalString("@NA");
+				nr["DeliveryCount"] = this.GlobalString("@NA");
 				data.Rows.Add(nr);
 			}
 			else

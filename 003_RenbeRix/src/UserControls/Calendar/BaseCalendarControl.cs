@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Web;
-using ZallaLio.Common.Config.Calendaring;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
@@ -13,6 +12,7 @@ using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Common.Text;
 using EvbeDex.Web;
+using EvbeDex.Common.XSS;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Calendar;
 using RenbeRix.HelperClasses.Misc;
@@ -137,8 +137,8 @@ namespace RenbeRix.UserControls.Calendar
                         }
                     }
 
-                    DateTime taskStart = cal.Adjust(todo.DateStart, UserInformation.GetUserTimeZoneBias(todo.DateStart.Date), false);
-                    DateTime taskDue = cal.Adjust(todo.Due, UserInformation.GetUserTimeZoneBias(todo.Due.Date), false);
+                    DateTime taskStart = cal.Adjust(todo.DateStart, UserInformation.GetUserTimeZoneBias(todo.DateStart.Date));
+                    DateTime taskDue = cal.Adjust(todo.Due, UserInformation.GetUserTimeZoneBias(todo.Due.Date));
 
                     if (BusinessHours.ShowTaskStarts == true && local.Date == taskStart.Date)
                     {
@@ -327,7 +327,7 @@ namespace RenbeRix.UserControls.Calendar
 
                 if (scd != null)
                 {
-                    if (scd.Access < ShareAccess.Edit || evt.Class != ClassTypes.Public)
+                    if (scd.Access < ShareAccess.Full || evt.Class != ClassTypes.Public)
                     {
                         navigateTo += "&fc=false";
                     }
@@ -340,7 +340,7 @@ namespace RenbeRix.UserControls.Calendar
 
                 if (scd != null)
                 {
-                    if (scd.Access == ShareAccess.Busy || (evt.Class != ClassTypes.Public && scd.Access < ShareAccess.Edit))
+                    if (scd.Access == ShareAccess.Availability || (evt.Class != ClassTypes.Public && scd.Access < ShareAccess.Full))
                     {
                         hover = string.Format(GlobalStrings.CalendarTooltip, GlobalStrings.BusyTime, GlobalStrings.BusyTime, time);
                         fix = GlobalStrings.BusyTime;

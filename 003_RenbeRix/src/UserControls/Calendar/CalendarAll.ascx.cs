@@ -18,6 +18,7 @@ using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.Web;
+using EvbeDex.Common.XSS;
 using EvbeDex.Web.WebControls;
 using EvbeDex.Web.WebHandlers;
 using EvbeDex.Web.Controls;
@@ -29,7 +30,6 @@ using EvbeDex.HyperControls;
 using RenbeRix.HelperClasses.Calendar;
 using RenbeRix.Services;
 using RenbeRix.Main;
-using RenbeRix.Services.AJAXServices;
 
 namespace RenbeRix.UserControls.Calendar
 {
@@ -203,7 +203,7 @@ namespace RenbeRix.UserControls.Calendar
                 else
                 {
                     var share = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.OwnerUsername.EqualsInvariant(owner) && p.ItemID.EqualsInvariant(calname.IsNullOrEmpty() ? "Calendar_" : calname));
-                    if (!owner.EqualsInvariant(Global.CurrentUser.UserName) && (share == null || share.Access != ShareAccess.AdministerItem))
+                    if (!owner.EqualsInvariant(Global.CurrentUser.UserName) && (share == null || share.Access != ShareAccess.Owner))
                         continue;
 
                     cd = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, owner, calname);
@@ -314,7 +314,7 @@ namespace RenbeRix.UserControls.Calendar
                 else
                 {
                     var share = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.OwnerUsername.EqualsInvariant(owner) && p.ItemID.EqualsInvariant(calname.IsNullOrEmpty() ? "Calendar_" : calname));
-                    if (owner.EqualsInvariant(Global.CurrentUser.UserName) || (share != null && share.Access == ShareAccess.AdministerItem))
+                    if (owner.EqualsInvariant(Global.CurrentUser.UserName) || (share != null && share.Access == ShareAccess.Owner))
                     {
                         CalendarData cd = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, owner, calname);
 
@@ -474,17 +474,17 @@ namespace RenbeRix.UserControls.Calendar
                 result.AlarmCSV = evt.AlarmCsv.ReplaceInvariant("MAILTO:", "");
                 result.RecurringFrequency = evt.RecurringFrequency;
                 result.ReminderTimeSpan = evt.ReminderTimeSpan.Negate();
-                result.Categories = evt.Categories.SplitAndTrim(StringSplitOptions.RemoveEmptyEntries, ',');
+                result.Categories = evt.Categories.SplitAndTrim(',');
                 result.CalendarName = calName;
                 result.FriendlyName = friendlyName;
 
-                DateTime dateStart = vc.Adjust(evt.DateStart, RenbeRix.HelperClasses.Users.UserInformation.GetUserTimeZoneBias(evt.DateStart.Date), false);
-                DateTime dateEnd = vc.Adjust(evt.DateEnd, RenbeRix.HelperClasses.Users.UserInformation.GetUserTimeZoneBias(evt.DateEnd.Date), false);
+                DateTime dateStart = vc.Adjust(evt.DateStart, RenbeRix.HelperClasses.UserInformation.GetUserTimeZoneBias(evt.DateStart.Date));
+                DateTime dateEnd = vc.Adjust(evt.DateEnd, RenbeRix.HelperClasses.UserInformation.GetUserTimeZoneBias(evt.DateEnd.Date));
 
                 if (evt.RRule.Frequency != RecurringRule.FrequencyTypes.None)
                 {
                     if (evt.RRule.Until.Year > 1900)
-                        dateEnd = vc.Adjust(new DateTimeZone(evt.RRule.Until, "UTC"), RenbeRix.HelperClasses.Users.UserInformation.GetUserTimeZoneBias(evt.RRule.Until), false);
+                        dateEnd = vc.Adjust(new DateTimeZone(evt.RRule.Until, "UTC"), RenbeRix.HelperClasses.UserInformation.GetUserTimeZoneBias(evt.RRule.Until));
                     else
                     {
                         var ends = evt.RRule.GetDates(dateStart.Add(evt.Duration));
@@ -635,7 +635,7 @@ namespace RenbeRix.UserControls.Calendar
                 foreach (var share in RenbeRix.HelperClasses.Users.UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar))
                 {
                     searchname = string.Format("cal|{0}|{1}", share.OwnerUsername, share.ItemID);
-                    if (AllCalendarSettings.Calendars.ContainsKey(searchname) && AllCalendarSettings.Calendars[searchname] && share.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.ViewItem)
+                    if (AllCalendarSettings.Calendars.ContainsKey(searchname) && AllCalendarSettings.Calendars[searchname] && share.Access >= ZallaLio.RemoteInterface.Sharing.ShareAccess.Read)
                     {
                         cd = null;
                         if (share.IsDomainResource)
@@ -707,7 +707,7 @@ namespace RenbeRix.UserControls.Calendar
                                 //when the frmCalendarAll.aspx page is called directly from a url with owners==all, then all the calendars are in session (see frmCalenderAll.aspx.cs)
                                 //then a share was called that doesn't have caldav set up which means there will be a password issue when decrypting, but we don't want to fail - we just want to not show the share contents
                                 ZallaLio.RemoteInterface.Sharing.ShareConnectorData share = RenbeRix.HelperClasses.Users.UserCache.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar && p.OwnerUsername == owner);
-                                if (share != null && share.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.AdministerItem) // this should always be the case, but check just to be safe
+                                if (share != null && share.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Owner) // this should always be the case, but check just to be safe
                                 {
                                     retVal.Add(CalInfo.FromEvent(vc, evt, owner, calendarName, friendlyName));
                                 }

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Web;
 using EvbeDex.Web;
-using ZallaLio.Common.Config.Calendaring;
+using EvbeDex.Common.XSS;
 using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config.Calendaring;
@@ -14,6 +14,7 @@ using RenbeRix.Main;
 using System.Globalization;
 using System.Collections.Generic;
 using RenbeRix.HelperClasses;
+using RenbeRix.HelperClasses.Calendar;
 using ZallaLio.Config.Sharing;
 using EvbeDex.Common.Utilities;
 using RenbeRix.HelperClasses.Users;
@@ -151,34 +152,34 @@ namespace RenbeRix.UserControls.Calendar
 				case "domaincalendar":
 					dictKey = string.Format("domaincalendar|{0}", calId);
 					if (!calEventsDict.TryGetValue(dictKey, out calEvents))
-						calEventsDict[dictKey] = calEvents = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, calId).ParsedEvents;
+						calEventsDict[dictKey] = calEvents = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, calId).ParsedEvents.Cast<VCalendar>().ToList();
 					break;
 				case "domainresource":
 					dictKey = string.Format("domainresource|{0}", calId);
 					if (!calEventsDict.TryGetValue(dictKey, out calEvents))
-						calEventsDict[dictKey] = calEvents = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, calId).ParsedEvents;
+						calEventsDict[dictKey] = calEvents = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, calId).ParsedEvents.Cast<VCalendar>().ToList();
 					break;
 				case "sharedcalendar":
 					// Shared calendar key omits calId, so one entry per owner and domain.
 					dictKey = string.Format("sharedcalendar|{0}|{1}", userName, domainName);
 					if (!calEventsDict.TryGetValue(dictKey, out calEvents))
-						calEventsDict[dictKey] = calEvents = UserCache.GetUsersCalendar(Global.CurrentUser, domainName, userName, "").ParsedEvents;
+						calEventsDict[dictKey] = calEvents = UserCache.GetUsersCalendar(Global.CurrentUser, domainName, userName, "").ParsedEvents.Cast<VCalendar>().ToList();
 					break;
 				case "sharedtasks":
 					dictKey = string.Format("sharedtasks|{0}|{1}", userName, domainName);
 					if (!calEventsDict.TryGetValue(dictKey, out calEvents))
-						calEventsDict[dictKey] = calEvents = UserCache.GetUsersTasks(Global.CurrentUser, domainName, userName, "").ParsedEvents;
+						calEventsDict[dictKey] = calEvents = UserCache.GetUsersTasks(Global.CurrentUser, domainName, userName, "").ParsedEvents.Cast<VCalendar>().ToList();
 					break;
 				case "usercalendar":
 					dictKey = string.Format("usercalendar|{0}|{1}|{2}", userName, domainName, calId);
 					if (!calEventsDict.TryGetValue(dictKey, out calEvents))
-						calEventsDict[dictKey] = calEvents = UserCache.GetUsersCalendar(Global.CurrentUser, domainName, userName, calId).ParsedEvents;
+						calEventsDict[dictKey] = calEvents = UserCache.GetUsersCalendar(Global.CurrentUser, domainName, userName, calId).ParsedEvents.Cast<VCalendar>().ToList();
 					break;
 				case "usertasks":
 					dictKey = string.Format("usertasks|{0}|{1}", userName, domainName);
 					// Ignores userName and domainName and always loads the current user's tasks.
 					if (!calEventsDict.TryGetValue(dictKey, out calEvents))
-						calEventsDict[dictKey] = calEvents = UserCache.GetUsersTasks(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, "").ParsedEvents;
+						calEventsDict[dictKey] = calEvents = UserCache.GetUsersTasks(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, "").ParsedEvents.Cast<VCalendar>().ToList();
 					break;
 				// Unknown types give an empty list and are not cached.
 				default:
@@ -299,7 +300,7 @@ namespace RenbeRix.UserControls.Calendar
 							// label; if the label is missing IndexOf gives -1 and only the room
 							// name is shown. For rooms with view access timeIndex stays 0 and the
 							// whole hover text is appended.
-							if (share.Access < ShareAccess.CanView) //Private Rooms
+							if (share.Access < ShareAccess.Read) //Private Rooms
 								timeIndex = eo.HoverText.IndexOfInvariant(GlobalStrings.Time);
 
 							// Room entries always show a reserved label instead of the event
@@ -393,7 +394,7 @@ namespace RenbeRix.UserControls.Calendar
 			// Shared events are hidden as busy time when the share is free/busy only, or when the
 			// event is not public and the share is below CanView. Own calendars (scd null) always
 			// show the title.
-			if (scd != null && (scd.Access == ShareAccess.FreeBusyOnly || evt.Class != ClassTypes.Public && scd.Access < ShareAccess.CanView))
+			if (scd != null && (scd.Access == ShareAccess.Availability || evt.Class != ClassTypes.Public && scd.Access < ShareAccess.Read))
 				display = GlobalStrings.BusyTime;
 
 			// The base builds the occurrence; only its Text is replaced.

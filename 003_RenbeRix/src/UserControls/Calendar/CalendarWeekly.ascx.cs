@@ -9,7 +9,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using SmartAssembly.Attributes;
-using ZallaLio.Common.Config.Calendaring;
 using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
@@ -17,10 +16,11 @@ using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
-using ZallaLio.RemoteInterface.Users;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Web;
+using EvbeDex.Common.XSS;
 using RenbeRix.HelperClasses;
+using RenbeRix.HelperClasses.Calendar;
 using RenbeRix.HelperClasses.Users;
 using RenbeRix.Main;
 using System.Globalization;
@@ -191,7 +191,7 @@ namespace RenbeRix.UserControls.Calendar
                     // The default calendar is fetched with an empty UID. Other calendars are
                     // fetched with their own UID.
                     string uid = setting.IsDefault ? "" : setting.UID;
-                    items = UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, uid).ParsedEvents;
+                    items = UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, uid).ParsedEvents.Cast<VCalendar>().ToList();
 		            myEvents.AddRange(GetOccurrencesForDay(iterationDate, CalendarSettings.SearchString, CalendarSettings.Category, items, Global.CurrentUser.UserName, null, usersMailSettings, uid ).Select( eo => new EventOccurrenceAndType { Occurrence = eo, Type = OccurrenceType.Calendar, Color = setting.CalendarViewColor }).ToList()); 
 	            }
             }
@@ -214,14 +214,14 @@ namespace RenbeRix.UserControls.Calendar
                         // get the calendar
                         if (share.IsDomainResource)
                         {
-                            items = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, share.ItemID).ParsedEvents;
+                            items = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, share.ItemID).ParsedEvents.Cast<VCalendar>().ToList();
                         }
                         else
                         {
                             // Shared non-resource calendars always load the owner's default
                             // calendar (empty UID), while share.ItemID is passed on for colour
                             // lookup.
-                            items = UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, share.OwnerUsername, "").ParsedEvents;
+                            items = UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, share.OwnerUsername, "").ParsedEvents.Cast<VCalendar>().ToList();
                         }
                         
                         // get the events
@@ -233,7 +233,7 @@ namespace RenbeRix.UserControls.Calendar
 
             #region Tasks
             // Task calendars
-            foreach( var setting in usersMailSettings.CalendarSettings.ViewSettings.Where( p => p.Type == ShareType.Task ) )
+            foreach( var setting in usersMailSettings.CalendarSettings.ViewSettings.Where( p => p.Type == ShareType.Tasks ) )
             {
                 // determine folder ID
                 // folder ID is different than UID since it must match between default, shared 
@@ -243,7 +243,7 @@ namespace RenbeRix.UserControls.Calendar
                 // is the calendar on ?
                 if (CalendarSettings.Tasks.ContainsKey(folderId) && CalendarSettings.Tasks[folderId])
                 {
-                    items = UserCache.GetUsersTasks(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, "").ParsedEvents;
+                    items = UserCache.GetUsersTasks(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, "").ParsedEvents.Cast<VCalendar>().ToList();
                     // Assigns rather than appends, so each matching task view setting replaces the
                     // list built so far. Every iteration loads the current user's default task
                     // list (empty UID), not setting.UID, so only one pass's tasks survive,
@@ -268,7 +268,7 @@ namespace RenbeRix.UserControls.Calendar
                     // is the calendar on ?
                     if (CalendarSettings.Tasks.ContainsKey(folderId) && CalendarSettings.Tasks[folderId] && share.Access > ShareAccess.None)
                     {
-                        items = UserCache.GetUsersTasks(Global.CurrentUser, Global.CurrentUser.Domain, share.OwnerUsername, "" ).ParsedEvents;
+                        items = UserCache.GetUsersTasks(Global.CurrentUser, Global.CurrentUser.Domain, share.OwnerUsername, "" ).ParsedEvents.Cast<VCalendar>().ToList();
                         myTasks.AddRange(GetTasksForDay(iterationDate, CalendarSettings.SearchString, CalendarSettings.Category, items, share.OwnerUsername, 
                             share.CalendarColor).Where(eo => BusinessHours.ShowTaskStarts || BusinessHours.ShowTaskDues)
                             .Select(eo => new EventOccurrenceAndType { Occurrence = eo, Type = OccurrenceType.Task, Color = setting != null ? setting.CalendarViewColor : share.CalendarColor }));
@@ -303,12 +303,12 @@ namespace RenbeRix.UserControls.Calendar
                                 color = ColorFunctions.NextColor;
                             }
                         }
-                        items = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, share.ItemID).ParsedEvents;
+                        items = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, share.ItemID).ParsedEvents.Cast<VCalendar>().ToList();
                         
                         foreach (var o in GetOccurrencesForDay(iterationDate, CalendarSettings.SearchString, CalendarSettings.Category, items, share.OwnerUsername, share, null, share.ItemID ))
                         {
                             int lastTime = 0;
-                            if (share.Access < ShareAccess.GroupReadAccess)
+                            if (share.Access < ShareAccess.Read)
                             {
                                 // Below GroupReadAccess the hover text keeps only the part from
                                 // the Time label onward. With full read access lastTime stays 0,
@@ -468,7 +468,7 @@ namespace RenbeRix.UserControls.Calendar
                 // Shared items collapse to the busy-time label when the share is ReadOnlyACL, or
                 // when the event is not Public and access is below GroupReadAccess. This test must
                 // stay the same as the one in the timed branch below.
-                body = scd != null && (scd.Access == ShareAccess.ReadOnlyACL || evt.Class != ClassTypes.Public && scd.Access < ShareAccess.GroupReadAccess)
+                body = scd != null && (scd.Access == ShareAccess.Availability || evt.Class != ClassTypes.Public && scd.Access < ShareAccess.Read)
                            ? string.Format("{0}", HttpUtility.HtmlEncode(GlobalStrings.BusyTime))
                            : string.Format("{0}{1}", shortSummary, dateOnlyAppend);
             }
@@ -491,7 +491,7 @@ namespace RenbeRix.UserControls.Calendar
 
                 // Same privacy rule as the all-day branch. A private event keeps its start and end
                 // times but loses its summary and location.
-                if (scd != null && (scd.Access == ShareAccess.ReadOnlyACL || evt.Class != ClassTypes.Public && scd.Access < ShareAccess.GroupReadAccess))
+                if (scd != null && (scd.Access == ShareAccess.Availability || evt.Class != ClassTypes.Public && scd.Access < ShareAccess.Read))
                 {
                     // sStart and sEnd are already strings, so the time format inside the
                     // placeholders has no effect on them.

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ZallaLio.Config.Tasks;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
@@ -84,8 +84,8 @@ namespace RenbeRix.UserControls.MailControls
                     writer.Write("<h4><a href=\"javascript:OpenNewMessage('{2}', 600, 500)\"><span class='icon'></span>{0}: {1}</a></h4>", GlobalStrings.Task, HttpUtility.HtmlEncode(todo.Summary), "frmTask.aspx?popup=true&edit=" + todo.UID);
                     var details = new System.Collections.Generic.List<string>
                         {
-                            string.Format("{0}: {1}", GlobalStrings.StartDate, vCal.Adjust(todo.DateStart, UserInformation.GetUserTimeZoneBias(todo.DateStart.Date), false)),
-                            string.Format("{0}: {1}", GlobalStrings.DueDate, vCal.Adjust(todo.Due, UserInformation.GetUserTimeZoneBias(todo.Due.Date), false)),
+                            string.Format("{0}: {1}", GlobalStrings.StartDate, vCal.Adjust(todo.DateStart, UserInformation.GetUserTimeZoneBias(todo.DateStart.Date))),
+                            string.Format("{0}: {1}", GlobalStrings.DueDate, vCal.Adjust(todo.Due, UserInformation.GetUserTimeZoneBias(todo.Due.Date))),
                         };
                     string status = string.Empty;
                     switch (todo.Status)

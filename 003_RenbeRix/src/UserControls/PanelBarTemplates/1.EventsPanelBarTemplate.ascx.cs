@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
+using EvbeDex.Common.XSS;
 using EvbeDex.Common.Utilities;
 
 namespace RenbeRix.UserControls.PanelBarTemplates

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses;
+using RenbeRix.HelperClasses.Users;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using EvbeDex.HyperControls;

@@ -18,6 +18,8 @@ using RenbeRix.HelperClasses.Contacts;
 using RenbeRix.HelperClasses.GridColumn;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
+using EvbeDex.Common.XSS;
+using MenuClickedEventArgs = EvbeDex.Web.WebControls.MenuClickedEventArgs;
 
 namespace RenbeRix.UserControls.PanelBarTemplates
 {
@@ -987,9 +989,9 @@ namespace RenbeRix.UserControls.PanelBarTemplates
             else if (metadata.SortType.EqualsInvariant("email"))
             {
                 if (metadata.SortAscending)
-                    contacts = contacts.OrderBy(n => n.Email).ToList();
+                    contacts = contacts.OrderBy(n => n.email).ToList();
                 else
-                    contacts = contacts.OrderByDescending(n => n.Email).ToList();
+                    contacts = contacts.OrderByDescending(n => n.email).ToList();
             }
             else
             {
@@ -1077,7 +1079,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                         {
                             if (metadata.Category == "@@NOCATEGORY@@")
                             {
-                                if (cd.categories.Count != 0)
+                                if (cd.categories.Length != 0)
                                     continue;
                             }
                             else
@@ -1111,7 +1113,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                             {
                                 if (metadata.Category == "@@NOCATEGORY@@")
                                 {
-                                    if (cd.categories.Count != 0)
+                                    if (cd.categories.Length != 0)
                                         continue;
                                 }
                                 else

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ZallaLio.Common.DBTypes;
 using EvbeDex.Common.Logging;
 using ZallaLio.RemoteInterface.DataClasses;
 using System.Xml.Linq;
@@ -211,7 +210,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                 // of breaking the page.
                 stats = RemoteWrapper.GetSystemAdminQuickStats(Global.CurrentAdmin);
 
-                statText = ResourceStringHelper.FormatItemCounter(stats.TotalSites, GlobalStrings.DomainCounterFormatterSingular, GlobalStrings.DomainCounterFormatterPlural) + ", " + ResourceStringHelper.FormatItemCounter(stats.TotalUsers, GlobalStrings.UserCounterFormatterSingular, GlobalStrings.UserCounterFormatterPlural);
+                statText = ResourceStringHelper.FormatItemCounter(stats.totalSites, GlobalStrings.DomainCounterFormatterSingular, GlobalStrings.DomainCounterFormatterPlural) + ", " + ResourceStringHelper.FormatItemCounter(stats.totalUsers, GlobalStrings.UserCounterFormatterSingular, GlobalStrings.UserCounterFormatterPlural);
             }
             catch
             {
@@ -263,7 +262,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
             }
             catch (Exception ex)
             {
-                Utility.LogError(ex, "Domain Deletion Failed: " + delDomain);
+                HelperClasses.Misc.Utility.LogError(ex, "Domain Deletion Failed: " + delDomain);
             }
 
             // The cached totals are dropped whether or not the delete worked, so the next title

@@ -15,6 +15,7 @@ using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses;
+using RenbeRix.HelperClasses.Users;
 using EvbeDex.Common.XSS;
 using ZallaLio.RemoteInterface.DataClasses;
 

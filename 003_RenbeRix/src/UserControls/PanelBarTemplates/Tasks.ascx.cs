@@ -10,8 +10,8 @@ using EvbeDex;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
 
-using RenbeRix.PageControllers;
 using RenbeRix.HelperClasses;
+using RenbeRix.HelperClasses.Users;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -128,7 +128,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
             foreach (ShareConnectorData share in shares)
             {
                 // Other shared item types are skipped, so each task share gets one top-level node.
-                if (share.ShareType == SharingItem.Task)
+                if (share.ShareType == SharingItem.Tasks)
                 {
                     pNode = CreateNode(share.FriendlyName, "tasks-mapped.gif", "");
                     treeTask.Nodes.Add(pNode);

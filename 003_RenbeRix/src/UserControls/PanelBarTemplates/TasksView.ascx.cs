@@ -2,7 +2,8 @@ using ZallaLio.Config;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.Sharing;
-using ZallaLio.Config.Tasks;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common.Utilities;
@@ -89,10 +90,10 @@ namespace RenbeRix.UserControls.PanelBarTemplates
 				// The bias is taken for the due date's own day, not today, so a due date on the
 				// far side of a daylight-saving change gets that day's offset.
 				item.bias = UserInformation.GetUserTimeZoneBias(task.Due.Date);
-				item.DueDate = vc.Adjust(task.Due, item.bias, false);
+				item.DueDate = vc.Adjust(task.Due, item.bias);
 				// The start date uses the bias for its own day for the same reason, so start and
 				// due can be adjusted by different offsets.
-				item.BeginDate = vc.Adjust(task.DateStart, UserInformation.GetUserTimeZoneBias(task.DateStart.Date), false);
+				item.BeginDate = vc.Adjust(task.DateStart, UserInformation.GetUserTimeZoneBias(task.DateStart.Date));
 
 				if (task.AlarmList.Count == 0)
 				{
@@ -135,7 +136,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                 // A category string like "Work, Home,," becomes ["Work", "Home"]. Empty entries
                 // are dropped, so a task with no categories gets an empty array, which the
                 // no-category filter relies on.
-                item.Categories = task.Categories.SplitAndTrim(StringSplitOptions.RemoveEmptyEntries, ',');
+                item.Categories = task.Categories.SplitAndTrim(',');
 
                 return item;
 			}
@@ -229,7 +230,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                 {
                     // A shared owner's tasks are deleted only when the share grants at least
                     // Write. Lower access silently skips that owner's rows.
-                    if (share.Access < ShareAccess.Write)
+                    if (share.Access < ShareAccess.Full)
                         continue;
                 }
                 else if (!owner.EqualsInvariant(Global.CurrentUser.UserName))
@@ -272,7 +273,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                         ShareConnectorData share = shares.FirstOrDefault(p => p.OwnerUsername == kvp.Key);
                         if (share != null)
                         {
-                            if (share.Access < ShareAccess.Write)
+                            if (share.Access < ShareAccess.Full)
                                 continue;
                         }
 
@@ -710,7 +711,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                 foreach (var share in shares)
                 {
                     // Shares with no access get no view setting.
-                    if (share.Access == ShareAccess.NoAccess)
+                    if (share.Access == ShareAccess.None)
                     {
                         continue;
                     }

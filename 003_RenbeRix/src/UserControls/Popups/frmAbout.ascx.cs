@@ -3,16 +3,12 @@ using EvbeDex;
 using ZallaLio.Common.RemoteInterface;
 using ZallaLio.Common.RemoteInterface.DataClasses;
 using ZallaLio.Config;
-using ZallaLio.Config.Languages;
 using ZallaLio.RemoteInterface;
-using ZallaLio.RemoteInterface.Settings;
 using ZallaLio.RemoteInterface.Sharing;
-using ZallaLio.SearchManagement;
 using ZallaLio.Common;
 using EvbeDex.Common;
 using RenbeRix.HelperClasses;
 using ZallaLio;
-using ZallaLio.UserInfo;
 
 namespace RenbeRix.UserControls.Popups
 {

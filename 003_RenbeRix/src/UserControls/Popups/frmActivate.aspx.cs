@@ -1,8 +1,9 @@
 using System;
 using System.Reflection;
 using RenbeRix.HelperClasses;
-using EvbeDex.Common.Licensing;
-using EvbeDex.Common.Licensing.Models;
+using ActivationResult = RenbeRix.HelperClasses.ActivationResult;
+using EvbeDex.LicensingEx;
+using EvbeDex.LicensingEx.Storage.ActivationDetails;
 
 namespace RenbeRix.UserControls.Popups
 {
@@ -136,7 +137,7 @@ namespace RenbeRix.UserControls.Popups
 			ActivationResult result = manager.Activate(inputs);
 			switch (result.ResultCode)
 			{
-				case ActivationResult.ResultCodes.Success:
+				case ActivationResult.ResultCodes.OK:
 				    // The key and activation data are stored before the version info and services
 				    // are refreshed, since those steps follow the new licence.
 				    LicensingHelper.CurrentLicenseKey = result.LicenseData.LicenseKey;

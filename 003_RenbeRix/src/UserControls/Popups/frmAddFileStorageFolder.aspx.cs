@@ -6,6 +6,7 @@ using RenbeRix.HelperClasses.Misc;
 using ZallaLio.Config.FileStorage;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Web;
+using EvbeDex.Common.XSS;
 using EvbeDex.Web.Rendering;
 using System.Web.UI.WebControls;
 

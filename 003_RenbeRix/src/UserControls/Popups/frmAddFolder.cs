@@ -7,7 +7,6 @@ using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
-using RenbeRix.UserControls.Providers;
 
 namespace RenbeRix.UserControls.Popups
 {
@@ -44,9 +43,9 @@ namespace RenbeRix.UserControls.Popups
 			AddFolders(folders, "|--");
 		}
 
-		private void AddFolders(ZallaLio.Config.Folder[] folders, string levelText)
+		private void AddFolders(ZallaLio.RemoteInterface.DataClasses.Folder[] folders, string levelText)
 		{
-			foreach (ZallaLio.Config.Folder f in folders)
+			foreach (ZallaLio.RemoteInterface.DataClasses.Folder f in folders)
 			{
 				if (f == null)
 					continue;

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Text;
 using System.Web.UI;
 using RenbeRix.HelperClasses;
-using ZallaLio.Config.RSS;
+using RSSFeed = ZallaLio.RemoteInterface.DataClasses.RSSData;
+using RSSFeedItem = ZallaLio.RemoteInterface.DataClasses.RSSFeedData;
+using EvbeDex.Common.XSS;
 using EvbeDex.Common.Utilities;
 
 namespace RenbeRix.UserControls.Popups

@@ -104,7 +104,7 @@ namespace RenbeRix.UserControls.Popups
             if (!HelperClasses.LicensingHelper.Details.HasEnterpriseFunctionality)return;
             if (!RenbeRix.HelperClasses.Users.UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain).SharedCalendars)return;
 
-            var shareConnectors = HelperClasses.Users.UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar && p.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Write).ToList();
+            var shareConnectors = HelperClasses.Users.UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar && p.Access == ZallaLio.RemoteInterface.Sharing.ShareAccess.Full).ToList();
             foreach (var cal in shareConnectors)
             {
                 this.CalendarListDropDown.Items.Add(cal.FriendlyName, cal.OwnerUsername + "|" + cal.ItemID);
@@ -172,7 +172,10 @@ namespace RenbeRix.UserControls.Popups
                 eventData.UID = mainEvent.UID;
                 eventData.Data = @event.ToString();
                 eventData.NextEvent = DateTime.UtcNow;
-                calendar.Events[eventData.UID] = eventData;
+                // Events is a list: an event of the same UID is replaced.
+                foreach (ZallaLio.Config.Calendaring.CalendarEventData old in calendar.Events.ToArray())
+                    if (old.UID == eventData.UID) calendar.Events.Remove(old);
+                calendar.Events.Add(eventData);
             }
 
             try

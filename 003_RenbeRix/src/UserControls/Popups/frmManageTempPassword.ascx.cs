@@ -101,7 +101,7 @@ namespace RenbeRix.UserControls.Popups
             if (results.Success)
             {
                 SetNewTempValues();
-                AdministrativeLog.Instance.Log("Temporary password revoked for '" + UserDetails.EmailAddress + "' by '" + Global.CurrentUser.EmailAddress + "'", LogLevels.FullDebug);
+                AdministrativeLog.Instance.Log("Temporary password revoked for '" + UserDetails.EmailAddress + "' by '" + Global.CurrentUser.EmailAddress + "'", LogLevels.Verbose);
             }
             else
             {
@@ -129,7 +129,7 @@ namespace RenbeRix.UserControls.Popups
             {
                 UserDetails.TempPasswordExpUtc = results.TemporaryPasswordExpUtc;
                 SetCurrentTempValues();
-                AdministrativeLog.Instance.Log($"Temporary password extended for '{UserDetails.EmailAddress}' by '{Global.CurrentUser.EmailAddress}' (expires: {results.TemporaryPasswordExpUtc.ToLocalTime():G})", LogLevels.FullDebug);
+                AdministrativeLog.Instance.Log($"Temporary password extended for '{UserDetails.EmailAddress}' by '{Global.CurrentUser.EmailAddress}' (expires: {results.TemporaryPasswordExpUtc.ToLocalTime():G})", LogLevels.Verbose);
             }
             else
             {
@@ -153,7 +153,7 @@ namespace RenbeRix.UserControls.Popups
                 UserDetails.TempPasswordExpUtc = results.TemporaryPasswordExpUtc;
 
                 SetCurrentTempValues();
-                AdministrativeLog.Instance.Log($"Temporary password created for '{UserDetails.EmailAddress}' by '{Global.CurrentUser.EmailAddress}' (expires: {results.TemporaryPasswordExpUtc.ToLocalTime():G})", LogLevels.FullDebug);
+                AdministrativeLog.Instance.Log($"Temporary password created for '{UserDetails.EmailAddress}' by '{Global.CurrentUser.EmailAddress}' (expires: {results.TemporaryPasswordExpUtc.ToLocalTime():G})", LogLevels.Verbose);
             }
             else
             {

@@ -42,7 +42,7 @@ namespace RenbeRix.UserControls.Popups
 			// Both null and UserData.Empty count as a failed login, and no wipe is sent.
 			if (result != null && result != UserData.Empty)
 			{
-				AdministrativeLog.Instance.Log(string.Format("Remote wipe requested for '{0}' by '{1}'", Global.CurrentUser.EmailAddress, Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Full);
+				AdministrativeLog.Instance.Log(string.Format("Remote wipe requested for '{0}' by '{1}'", Global.CurrentUser.EmailAddress, Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Verbose);
 				RemoteWrapper.ActiveSyncRemoteWipeDevice(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, _deviceName);
 				CloseWindow();
 			}

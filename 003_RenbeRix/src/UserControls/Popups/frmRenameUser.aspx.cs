@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
-using ZallaLio.Config.Domain;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Web;
 using EvbeDex.Web.Rendering;
@@ -96,7 +95,7 @@ namespace RenbeRix.UserControls.Popups
             {
                 // Any failure is logged with both names and shown as a generic error, and the
                 // pop-up stays open.
-                Utility.LogError(ex, String.Format("Failed to rename the user '{0}' to '{1}'", UserName, newUserName));
+                HelperClasses.Misc.Utility.LogError(ex, String.Format("Failed to rename the user '{0}' to '{1}'", UserName, newUserName));
                 ResultFailure = RenbeRix.HelperClasses.Strings.UserControls.Popups.frmRenameUser.ErrorRenameFailed;
                 return;
             }

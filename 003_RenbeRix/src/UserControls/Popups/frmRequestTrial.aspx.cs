@@ -1,7 +1,8 @@
 using System;
-using EvbeDex.Common.Licensing;
+using EvbeDex.LicensingEx;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Strings.SystemAdmin;
+using ActivationResult = RenbeRix.HelperClasses.ActivationResult;
+using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 using EvbeDex.Web.Controls;
 
 namespace RenbeRix.UserControls.Popups
@@ -77,7 +78,7 @@ namespace RenbeRix.UserControls.Popups
                 var refreshResult = LicensingHelper.RefreshActivation();
                 // The trial can be granted even if the refresh fails. That case gets its own
                 // message instead of an error.
-                if (refreshResult.ResultCode == ActivationResult.ResultCodes.Success)
+                if (refreshResult.ResultCode == ActivationResult.ResultCodes.OK)
                 {
                     //Update our licensing cache
                     LicensingHelper.CurrentLicenseKey = refreshResult.LicenseData.LicenseKey;

@@ -617,7 +617,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
                                     // If the count does not parse, the multiplier stays 0 and
                                     // nothing is added.
                                     int.TryParse(itemCheck.Substring(itemCheck.LastIndexOf(':') + 1), out multiplier);
-                                    w += lookup.weight * multiplier;
+                                    w += lookup.maxWeight > 0 ? Math.Min(lookup.weight * multiplier, lookup.maxWeight) : lookup.weight * multiplier;
                                 }
                             }
                             break;

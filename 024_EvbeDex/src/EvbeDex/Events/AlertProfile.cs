@@ -18,6 +18,19 @@ namespace EvbeDex.Events
         public string EmailAddress = "";
         public string SMSAddress = "";
 
+        /// <summary>The ways the profile alerts, as listed in the profiles grid (Popup, Email, SMS).</summary>
+        public string Type
+        {
+            get
+            {
+                System.Collections.Generic.List<string> ways = new System.Collections.Generic.List<string>();
+                if (DoPopup) ways.Add("Popup");
+                if (DoEmail) ways.Add("Email");
+                if (DoSMS) ways.Add("SMS");
+                return string.Join(", ", ways.ToArray());
+            }
+        }
+
         /// <summary>
         /// The profile every owner starts with: popups only, named by its resource id.
         /// </summary>

@@ -21,6 +21,14 @@ namespace EvbeDex.Events
         public int MinFrequency;
         public int DefaultFrequency;
         public bool AllowReset;
+        /// <summary>The numeric id the event is registered under (the id hooks store).</summary>
+        public int EventId;
+
+        /// <summary>The resource id of the event's display name.</summary>
+        public string NameResourceId { get { return Name; } }
+
+        /// <summary>The resource id of the event's category.</summary>
+        public string CategoryResourceId { get { return Category; } }
 
         public Event()
         {

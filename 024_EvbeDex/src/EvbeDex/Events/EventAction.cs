@@ -28,6 +28,10 @@ namespace EvbeDex.Events
             Name = name;
         }
 
+        /// <summary>The action's id, and the resource id of its display name, as the web names them.</summary>
+        public string Key { get { return Id; } }
+        public string ResourceID { get { return Name; } }
+
         public ActionInput LastInput
         {
             get { return Inputs.Count == 0 ? null : Inputs[Inputs.Count - 1]; }

@@ -66,6 +66,9 @@ namespace EvbeDex.Events
             return condition;
         }
 
+        /// <summary>The resource id of the condition's description (its name).</summary>
+        public string DescriptionResourceId { get { return Name; } }
+
         public EventCondition Clone()
         {
             return (EventCondition)MemberwiseClone();

@@ -45,6 +45,14 @@ namespace EvbeDex.Events
             return actions.ConvertAll(a => a.Clone());
         }
 
+        /// <summary>
+        /// Copies of the conditions, to edit without changing the hook.
+        /// </summary>
+        public List<EventCondition> GetConditionsClone()
+        {
+            return conditions.ConvertAll(c => c.Clone());
+        }
+
         public void SetActions(List<EventAction> actions)
         {
             this.actions = new List<EventAction>(actions);

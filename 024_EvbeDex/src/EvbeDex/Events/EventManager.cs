@@ -68,6 +68,7 @@ namespace EvbeDex.Events
 
         public void RegisterEvent(int eventId, Event ev)
         {
+            ev.EventId = eventId;
             lock (syncRoot)
                 events[eventId] = ev;
         }

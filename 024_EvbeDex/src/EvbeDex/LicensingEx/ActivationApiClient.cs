@@ -10,5 +10,13 @@ namespace EvbeDex.LicensingEx
         {
             return new StartTrialOutputs { Result = false, Message = "Trials are not available." };
         }
+
+        /// <summary>
+        /// Looks the key up: refused like every request, so the key is reported as unknown.
+        /// </summary>
+        public static LicenseTypeInfoOutputs GetLicenseInformation(string licenseKey)
+        {
+            return new LicenseTypeInfoOutputs { Exists = false };
+        }
     }
 }

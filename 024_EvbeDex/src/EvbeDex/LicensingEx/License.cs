@@ -178,6 +178,42 @@ namespace EvbeDex.LicensingEx
             return Activate(GetActivationUrl(true), inputs);
         }
 
+        /// <summary>
+        /// Whether this machine provides the cryptography the licence and activation use (RSA
+        /// signatures, SHA-1/SHA-256/MD5 hashes, Rijndael); false with the first failure's message
+        /// in errorInfo otherwise (for example a FIPS-only policy refusing MD5 or RijndaelManaged).
+        /// </summary>
+        public static bool AreEncryptionMethodsAvailable(out string errorInfo)
+        {
+            errorInfo = "";
+            byte[] data = System.Text.Encoding.UTF8.GetBytes("cryptography test");
+            try
+            {
+                using (var rsa = new System.Security.Cryptography.RSACryptoServiceProvider())
+                {
+                    byte[] signature = rsa.SignData(data, "SHA1");
+                    if (!rsa.VerifyData(data, "SHA1", signature))
+                    {
+                        errorInfo = "RSA signature did not verify.";
+                        return false;
+                    }
+                }
+                using (var sha = System.Security.Cryptography.SHA256.Create())
+                    sha.ComputeHash(data);
+                using (var md5 = System.Security.Cryptography.MD5.Create())
+                    md5.ComputeHash(data);
+                using (var rijndael = new System.Security.Cryptography.RijndaelManaged())
+                using (var encryptor = rijndael.CreateEncryptor())
+                    encryptor.TransformFinalBlock(data, 0, data.Length);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                errorInfo = ex.Message;
+                return false;
+            }
+        }
+
         private static void Log(string text)
         {
             LicenseLogDelegate handler = logDelegate;

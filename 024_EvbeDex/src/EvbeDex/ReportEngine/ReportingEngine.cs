@@ -130,6 +130,42 @@ namespace EvbeDex.ReportEngine
             return table;
         }
 
+        /// <summary>
+        /// The period a report shows when none is chosen: its definition's TimeFrame variable
+        /// (a named period such as "LAST7DAYS"), or empty when it names none.
+        /// </summary>
+        public static string GetReportTimeFrame(string reportId)
+        {
+            ReportDefinition definition;
+            string timeFrame;
+            if (definitions.TryGetValue(reportId, out definition) && definition.CustomVariables.TryGetValue("TimeFrame", out timeFrame))
+                return timeFrame ?? string.Empty;
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// One list item (title, report id) a report whose definition's variable
+        /// <paramref name="variable"/> equals <paramref name="value"/> (ignoring case), by title
+        /// when <paramref name="sortByTitle"/>; each item carries the report level it was listed
+        /// for in its "level" attribute.
+        /// </summary>
+        public static List<System.Web.UI.WebControls.ListItem> GetReportListItems(bool sortByTitle, string variable, string value, string level)
+        {
+            var items = new List<System.Web.UI.WebControls.ListItem>();
+            foreach (ReportDefinition definition in definitions.Values)
+            {
+                string setting;
+                if (!definition.CustomVariables.TryGetValue(variable, out setting) || !string.Equals(setting, value, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                var item = new System.Web.UI.WebControls.ListItem(definition.ReportTitle, definition.ReportID);
+                item.Attributes["level"] = level;
+                items.Add(item);
+            }
+            if (sortByTitle)
+                items.Sort((a, b) => string.Compare(a.Text, b.Text, StringComparison.CurrentCultureIgnoreCase));
+            return items;
+        }
+
         public static Dictionary<string, string> GetCustomVariables(string reportId)
         {
             ReportDefinition definition;

@@ -1,5 +1,6 @@
 using System;
 using EvbeDex.ZallaLio.Utilities;
+using RemoteIMInterface;
 using ZallaLio.Config.Exceptions;
 
 namespace EvbeDex.ZalsaNix.Remoting
@@ -25,7 +26,7 @@ namespace EvbeDex.ZalsaNix.Remoting
 
 		private static byte[] Encrypt(string key, byte[] encryptBytes)
 		{
-			Cryptography cryptography = new Cryptography(0);
+			CryptographyHelper cryptography = new CryptographyHelper(0);
 			System.Random rndRejindael = new System.Random(key.GetHashCode());
 			cryptography.SetKey(ref rndRejindael);
 			return cryptography.Encode(encryptBytes);
@@ -38,7 +39,7 @@ namespace EvbeDex.ZalsaNix.Remoting
 
 		private static byte[] Decrypt(string key, byte[] decryptBytes)
 		{
-			Cryptography cryptography = new Cryptography(0);
+			CryptographyHelper cryptography = new CryptographyHelper(0);
 			System.Random rndRejindael = new System.Random(key.GetHashCode());
 			cryptography.SetKey(ref rndRejindael);
 			return cryptography.Decode(decryptBytes);

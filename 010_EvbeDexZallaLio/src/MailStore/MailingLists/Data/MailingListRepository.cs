@@ -374,6 +374,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 										ml.ModeratorAddress,
 										ml.Description,
 										ml.Disabled,
+										ml.DoubleOptIn,
 										(Select count(*)
 										from MailingListSubscribers mls
 										where MailingListID = ml.ID and mls.SubscriberType = 0) as SubscriberCount,
@@ -394,7 +395,8 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
                     Disabled = r.ReadBool("Disabled"),
                     ListName = r.ReadString("ListAddress"),
                     Moderator = r.ReadString("ModeratorAddress"),
-                    SubscriberCount = r.ReadInt32("SubscriberCount")
+                    SubscriberCount = r.ReadInt32("SubscriberCount"),
+                    HasDoubleOptIn = r.ReadBool("DoubleOptIn")
                 }).ToList();
         }
 

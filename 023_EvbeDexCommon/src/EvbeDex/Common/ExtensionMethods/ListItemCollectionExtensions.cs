@@ -11,5 +11,14 @@ namespace EvbeDex.Common.ExtensionMethods
         {
             items.Add(new ListItem(text, value));
         }
+
+        /// <summary>
+        /// Adds an item of the given text whose value is the number (invariant culture):
+        /// <c>lst.Items.Add(list.ListAddress, list.ID)</c>.
+        /// </summary>
+        public static void Add(this ListItemCollection items, string text, int value)
+        {
+            items.Add(new ListItem(text, value.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+        }
     }
 }

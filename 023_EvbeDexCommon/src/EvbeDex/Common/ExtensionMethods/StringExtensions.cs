@@ -31,6 +31,17 @@ namespace EvbeDex.Common.ExtensionMethods
             return string.Equals(s, value, StringComparison.InvariantCultureIgnoreCase);
         }
 
+        /// <summary>
+        /// Whether the string equals one of the values, case ignored.
+        /// </summary>
+        public static bool EqualsAnyInvariant(this string s, params string[] values)
+        {
+            foreach (string value in values)
+                if (EqualsInvariant(s, value))
+                    return true;
+            return false;
+        }
+
         public static bool StartsWithInvariant(this string s, string value)
         {
             return s != null && s.StartsWith(value, StringComparison.InvariantCultureIgnoreCase);
@@ -101,6 +112,18 @@ namespace EvbeDex.Common.ExtensionMethods
                     parts.Add(trimmed);
             }
             return parts.ToArray();
+        }
+
+        /// <summary>
+        /// The string cut to at most maxLength characters, the last three of a cut one being "...".
+        /// </summary>
+        public static string SizeDownStringElipses(this string s, int maxLength)
+        {
+            if (s == null || s.Length <= maxLength)
+                return s;
+            if (maxLength <= 3)
+                return s.Substring(0, maxLength);
+            return s.Substring(0, maxLength - 3) + "...";
         }
 
         /// <summary>

@@ -34,6 +34,36 @@ namespace EvbeDex.Common.ExtensionMethods
             return (long)(value.ToUniversalTime() - UnixEpoch).TotalSeconds;
         }
 
+        /// <summary>
+        /// The short date and short time in the current culture, e.g. "11/18/2009 7:15 AM" (DateTime.TryParse
+        /// reads it back).
+        /// </summary>
+        public static string ToShortDateAndTimeString(this DateTime value)
+        {
+            return value.ToShortDateString() + " " + value.ToShortTimeString();
+        }
+
+        /// <summary>
+        /// A span as text, largest unit first ("2 Days 5 Hours 30 Minutes"): whole days always
+        /// (when any), then hours, minutes and seconds each when asked for; a negative span reads
+        /// as zero. The unit names are the global resources @Days, @Hours, @Minutes, @Seconds.
+        /// </summary>
+        public static string ToDurationString(this TimeSpan value, bool includeSeconds, bool includeMinutes, bool includeHours)
+        {
+            if (value < TimeSpan.Zero)
+                value = TimeSpan.Zero;
+            var parts = new System.Collections.Generic.List<string>();
+            if (value.Days > 0)
+                parts.Add(value.Days + " " + ResourceManager.GetGlobalResourceStringNoReplaceIfNotPresent("@Days").TrimStart('@'));
+            if (includeHours && (value.Hours > 0 || parts.Count > 0))
+                parts.Add(value.Hours + " " + ResourceManager.GetGlobalResourceStringNoReplaceIfNotPresent("@Hours").TrimStart('@'));
+            if (includeMinutes)
+                parts.Add(value.Minutes + " " + ResourceManager.GetGlobalResourceStringNoReplaceIfNotPresent("@Minutes").TrimStart('@'));
+            if (includeSeconds)
+                parts.Add(value.Seconds + " " + ResourceManager.GetGlobalResourceStringNoReplaceIfNotPresent("@Seconds").TrimStart('@'));
+            return string.Join(" ", parts);
+        }
+
         private static readonly string[] XmlDateTimeFormats = { "yyyy-MM-dd'T'HH:mm:ss.fff'Z'", "yyyy-MM-dd'T'HH:mm:ss'Z'", "yyyyMMdd'T'HHmmss'Z'" };
 
         /// <summary>

@@ -9,6 +9,11 @@ namespace EvbeDex.Common.Logging
         Verbose = 0,
         Information = 1,
         Warning = 2,
-        Error = 3
+        Error = 3,
+        Important = 4,
+        Audit = 5,
+        Auth = 6,
+        Security = 7,
+        Administrative = 8
     }
 }

@@ -23,6 +23,19 @@ namespace EvbeDex.Common.RSS
         public string Url { get; private set; }
 
         /// <summary>
+        /// Asks for the feed now. The feed is never fetched from its address (see the class
+        /// summary), so there is nothing to start and IsUpdating stays false.
+        /// </summary>
+        public void UpdateNoMatterWhat()
+        {
+        }
+
+        public bool IsUpdating
+        {
+            get { return false; }
+        }
+
+        /// <summary>
         /// The items of the file, in file order; none when the file is missing.
         /// </summary>
         public RSSItem[] Items

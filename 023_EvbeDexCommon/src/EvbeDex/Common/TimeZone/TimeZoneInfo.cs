@@ -26,6 +26,14 @@ namespace EvbeDex.Common.TimeZone
 
         public int Index { get; private set; }
 
+        /// <summary>
+        /// The framework time zone this one wraps.
+        /// </summary>
+        public System.TimeZoneInfo SystemTZI
+        {
+            get { return zone; }
+        }
+
         public int UTCBias
         {
             get { return -(int)zone.BaseUtcOffset.TotalMinutes; }
@@ -62,6 +70,11 @@ namespace EvbeDex.Common.TimeZone
         public string DaylightName
         {
             get { return zone.DaylightName; }
+        }
+
+        public string DisplayName
+        {
+            get { return zone.DisplayName; }
         }
 
         /// <summary>

@@ -13,6 +13,42 @@ namespace EvbeDex.Standards.Calendaring
     [Serializable]
     public class Event : CalendarComponent
     {
+        /// <summary>Orders events by summary, case-insensitively; descending when asked.</summary>
+        public class EventDataSubjectComparer : IComparer<Event>
+        {
+            private readonly bool descending;
+            public EventDataSubjectComparer(bool descending) { this.descending = descending; }
+            public int Compare(Event x, Event y)
+            {
+                int result = string.Compare(x.Summary, y.Summary, StringComparison.OrdinalIgnoreCase);
+                return descending ? -result : result;
+            }
+        }
+
+        /// <summary>Orders events by start; descending when asked.</summary>
+        public class EventDataStartTimeComparer : IComparer<Event>
+        {
+            private readonly bool descending;
+            public EventDataStartTimeComparer(bool descending) { this.descending = descending; }
+            public int Compare(Event x, Event y)
+            {
+                int result = x.DateStart.Date.CompareTo(y.DateStart.Date);
+                return descending ? -result : result;
+            }
+        }
+
+        /// <summary>Orders events by end; descending when asked.</summary>
+        public class EventDataEndTimeComparer : IComparer<Event>
+        {
+            private readonly bool descending;
+            public EventDataEndTimeComparer(bool descending) { this.descending = descending; }
+            public int Compare(Event x, Event y)
+            {
+                int result = x.DateEnd.Date.CompareTo(y.DateEnd.Date);
+                return descending ? -result : result;
+            }
+        }
+
         private static readonly string[] BusyNames = { "FREE", "BUSY", "OOF", "TENTATIVE" };
 
         public DateTimeZone DateEnd = new DateTimeZone(DateTime.MinValue, "LOCAL");
@@ -99,7 +135,32 @@ namespace EvbeDex.Standards.Calendaring
         /// </summary>
         public DateTime[] DatesInRange(DateTime start, DateTime end, VCalendar calendar, int timeZoneIndex)
         {
+            if (preloadedDates != null && timeZoneIndex == preloadedZone && start >= preloadedStart && end <= preloadedEnd)
+            {
+                TimeSpan duration = Duration;
+                return preloadedDates.Where(d => d <= end && d.Add(duration) >= start).ToArray();
+            }
             return DatesInRange(start, end, d => d.Add(GetBias(d, timeZoneIndex)));
+        }
+
+        [NonSerialized]
+        private DateTime[] preloadedDates;
+        private DateTime preloadedStart, preloadedEnd;
+        private int preloadedZone;
+
+        /// <summary>
+        /// Works out once the occurrences that overlap start..end (in the zone of the index), so that
+        /// DatesInRange for the ranges inside it (a view's days) filters them instead of expanding the
+        /// rule again.
+        /// </summary>
+        public void PreloadDates(DateTime start, DateTime end, VCalendar calendar, int timeZoneIndex)
+        {
+            preloadedDates = null;
+            DateTime[] dates = DatesInRange(start, end, calendar, timeZoneIndex);
+            preloadedStart = start;
+            preloadedEnd = end;
+            preloadedZone = timeZoneIndex;
+            preloadedDates = dates;
         }
 
         /// <summary>
@@ -108,6 +169,14 @@ namespace EvbeDex.Standards.Calendaring
         public DateTime[] DatesInRange(DateTime start, DateTime end, VCalendar calendar, TimeSpan bias)
         {
             return DatesInRange(start, end, d => DateStart.IsUtc ? d.Add(bias) : d);
+        }
+
+        /// <summary>
+        /// The part of the occurrence within the day that day falls on (midnight to midnight).
+        /// </summary>
+        public DateTime[] Constrain(DateTime occurrenceStart, DateTime day)
+        {
+            return Constrain(occurrenceStart, day.Date, day.Date.AddDays(1));
         }
 
         /// <summary>

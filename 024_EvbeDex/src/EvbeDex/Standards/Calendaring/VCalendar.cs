@@ -76,6 +76,17 @@ namespace EvbeDex.Standards.Calendaring
         }
 
         /// <summary>
+        /// Adds the other calendar's time zones that this one lacks (matched by TZID), so the events copied
+        /// from it keep the zones their dates name.
+        /// </summary>
+        public void CopyTimeZoneDataIfMissing(VCalendar other)
+        {
+            foreach (VTimeZone timeZone in other.TimeZoneList)
+                if (!TimeZoneList.Exists(t => string.Equals(t.TZID, timeZone.TZID, StringComparison.OrdinalIgnoreCase)))
+                    TimeZoneList.Add(timeZone);
+        }
+
+        /// <summary>
         /// The calendar's first event, or null when it has none.
         /// </summary>
         public Event GetMainEvent()

@@ -12,5 +12,13 @@ namespace ZallaLio.Common.Config.Security
 		public string Username { get; set; }
 		public string Domain { get; set; }
 		public PasswordRequirementFlags RequirementFlags { get; set; }
+		public string DisplayName { get; set; }
+		public string Email { get { return Username + "@" + Domain; } }
+
+		/// <summary>
+		/// Whether the user's outgoing SMTP is blocked for it: the mail store has no such
+		/// automatic block (PasswordSettings.enableAutoblockOutgoingSmtp is only carried), so "NA".
+		/// </summary>
+		public string AutoBlockSmtpStatus { get { return "NA"; } }
 	}
 }

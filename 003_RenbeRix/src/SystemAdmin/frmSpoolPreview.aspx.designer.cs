@@ -1,0 +1,7 @@
+namespace RenbeRix.SystemAdmin
+{
+    public partial class frmSpoolPreview
+    {
+        protected global::System.Web.UI.WebControls.Literal litReport;
+    }
+}

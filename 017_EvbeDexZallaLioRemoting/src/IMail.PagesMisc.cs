@@ -1,0 +1,12 @@
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// The members the spell checker page (003 Common/Controls/Keyoti) calls through
+	/// RemoteWrapper.PagesMisc.cs.
+	/// </summary>
+	public partial interface IMail
+	{
+		System.Collections.Generic.List<string> GetUserDictionary(string sessionStr, string email);
+		void SetUserDictionary(string sessionStr, string email, System.Collections.Generic.List<string> words);
+	}
+}

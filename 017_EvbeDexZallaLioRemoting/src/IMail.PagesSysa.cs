@@ -1,0 +1,12 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// Members the system admin pages (first half) call.
+	/// </summary>
+	public partial interface IMail
+	{
+		global::ZallaLio.Config.Bindings.CertificateTestResult VerifyCertificate(string sessionStr, string certificatePath, string password);
+	}
+}

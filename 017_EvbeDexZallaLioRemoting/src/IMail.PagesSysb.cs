@@ -1,0 +1,12 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// Members the system admin pages (second half) call.
+	/// </summary>
+	public partial interface IMail
+	{
+		string AttachUser(string sessionStr, string email);
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for ComponentArt.Web.UI (ComponentArt navigation controls), which cannot be had. Only the members
+// the web interface calls; renders plain HTML.
+
+namespace ComponentArt.Web.UI
+{
+    public enum ContextMenuType
+    {
+        None,
+        ControlSpecific,
+        Custom
+    }
+}

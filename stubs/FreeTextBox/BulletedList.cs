@@ -1,0 +1,10 @@
+// Stand-in for FreeTextBox (FreeTextBoxControls, an HTML editor control), which cannot be had. Only the members
+// the web interface calls; renders plain HTML.
+
+namespace FreeTextBoxControls
+{
+    public class BulletedList : ToolbarItem
+    {
+        public BulletedList() : base("insertunorderedlist") { }
+    }
+}

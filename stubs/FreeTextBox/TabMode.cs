@@ -1,0 +1,13 @@
+// Stand-in for FreeTextBox (FreeTextBoxControls, an HTML editor control), which cannot be had. Only the members
+// the web interface calls; renders plain HTML.
+
+namespace FreeTextBoxControls
+{
+    public enum TabMode
+    {
+        InsertSpaces,
+        NextControl,
+        Disabled,
+        SpecialCase
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for FreeTextBox (FreeTextBoxControls, an HTML editor control), which cannot be had. Only the members
+// the web interface calls; renders plain HTML.
+
+namespace FreeTextBoxControls
+{
+    public enum ToolbarStyleConfiguration
+    {
+        Office2000,
+        OfficeXP,
+        Office2003,
+        OfficeMac,
+        NotSet
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for Telerik.Web.UI (Telerik ASP.NET AJAX controls), which cannot be had. Only the members the web
+// interface calls; renders plain HTML.
+
+namespace Telerik.Web.UI
+{
+    public delegate void RadComboBoxItemsRequestedEventHandler(object sender, RadComboBoxItemsRequestedEventArgs e);
+}

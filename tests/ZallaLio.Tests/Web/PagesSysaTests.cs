@@ -1,0 +1,65 @@
+using System.IO;
+using global::EvbeDex.ZallaLio.Remoting;
+using ZallaLio.Config.Bindings;
+using ZallaLio.Tests.Remoting;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Web
+{
+	// The bindings pages (frmBindings, frmBinding, frmBindingPort): which ports each IP address
+	// binds, and the check of a port's certificate file.
+	[Collection("Servers")]
+	public class PagesSysaTests
+	{
+		private readonly ServerStore store;
+
+		public PagesSysaTests(ServerStore store)
+		{
+			this.store = store;
+		}
+
+		[Fact]
+		public void BindingInfoListsEachDomainsPortsUnderItsServerIP()
+		{
+			Mail mail = new Mail();
+			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
+			global::EvbeDex.ZallaLio.MailStore.Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			string serverIP = domain.settings.serverIP;
+			domain.settings.serverIP = "127.0.0.1";
+			try
+			{
+				IPBindingManager bindings = mail.GetBindingInfo(session);
+
+				IPBindingInfo onIP = bindings.BindingInfo.Find(b => b.IPAddress == "127.0.0.1");
+				Assert.NotNull(onIP);
+				Assert.Contains("smtp-" + domain.settings.smtpPort, onIP.Items);
+				Assert.All(onIP.Items, uid => Assert.NotNull(bindings.GetPort(uid)));
+			}
+			finally
+			{
+				domain.settings.serverIP = serverIP;
+			}
+		}
+
+		[Fact]
+		public void VerifyCertificateTellsAMissingFileFromOneThatIsNoCertificate()
+		{
+			Mail mail = new Mail();
+			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
+			string path = Path.Combine(store.Root, "sysa-not-a-certificate.pfx");
+
+			Assert.Equal(CertificateTestResult.FileNotFound, mail.VerifyCertificate(session, path, "pw"));
+			File.WriteAllText(path, "this is no certificate");
+			try
+			{
+				Assert.Equal(CertificateTestResult.NotValid, mail.VerifyCertificate(session, path, "pw"));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+	}
+}
