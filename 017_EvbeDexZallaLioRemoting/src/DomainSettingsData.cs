@@ -29,7 +29,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public int maxRecipients;
 		public int maxMessages;
 		public int maxIMUsers;
-		public bool isEnabled;
+		public bool isEnabled = true;
 		public bool requireSmtpAuthentication;
 		public bool bypassForwardBlackList;
 		public bool LDAP_DisallowOptOut;

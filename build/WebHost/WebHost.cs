@@ -17,10 +17,22 @@ namespace WebHost
         {
             string site = Path.GetFullPath(args.Length > 0 ? args[0] : "003_RenbeRix/src");
             int port = args.Length > 1 ? int.Parse(args[1]) : 8080;
-            SiteHost host = (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", site);
-            host.Start(port);
-            Console.WriteLine("Serving " + site + " on http://127.0.0.1:" + port + "/");
-            Thread.Sleep(Timeout.Infinite);
+            // ASP.NET unloads the site's domain when its bin or web.config changes: the host then
+            // starts the site again in a new domain.
+            while (true)
+            {
+                SiteHost host = (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", site);
+                host.Start(port);
+                Console.WriteLine("Serving " + site + " on http://127.0.0.1:" + port + "/");
+                try
+                {
+                    while (host.IsListening)
+                        Thread.Sleep(1000);
+                }
+                catch (AppDomainUnloadedException)
+                {
+                }
+            }
         }
     }
 
@@ -40,6 +52,11 @@ namespace WebHost
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
+        }
+
+        public bool IsListening
+        {
+            get { return listener.IsListening; }
         }
 
         private void Listen()

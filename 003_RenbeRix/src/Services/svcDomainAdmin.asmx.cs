@@ -218,6 +218,9 @@ namespace RenbeRix.Services
 				SetDefaultDomainSettings(newDomainSettings, globalSettings);
 
 				newDomainSettings.OutgoingIP = IP;
+				newDomainSettings.imapPort = ImapPort;
+				newDomainSettings.popPort = PopPort;
+				newDomainSettings.smtpPort = SmtpPort;
 				newDomainSettings.MaxAliases = MaxAliases;
 				// Caller sizes arrive in megabytes and are stored in kilobytes, so 500 becomes
 				// 512000. The product is a long and unchecked, so it only goes negative for inputs
