@@ -55,6 +55,7 @@ namespace EvbeDex.ZallaLio.Remoting
             info.lastUid = mailbox.LastUid;
             info.noSelect = mailbox.NoSelect;
             info.size = mailbox.Size;
+            info.Name = folder;
             List<MailMessageInfo> messages = new List<MailMessageInfo>();
             mailbox.LockMessageList();
             try

@@ -50,6 +50,24 @@ namespace ZallaLio.Tests.Remoting
             Assert.Null(RenbeRix.HelperClasses.LoginHelper.DoLogin(email, "not-the-password", false, ""));
         }
 
+        // A SOAP admin service as the web host runs it: the system admin reads a user back; a wrong
+        // admin password gets the service's failure result.
+        [Fact]
+        public void SoapGetUserAnswersTheAdminAndRefusesAWrongPassword()
+        {
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.Hosting.SimpleWorkerRequest(
+                "/", AppDomain.CurrentDomain.BaseDirectory, "Services/svcUserAdmin.asmx", "", new System.IO.StringWriter()));
+            var service = new RenbeRix.Services.svcUserAdmin();
+            var result = service.GetUser("admin", "admin", "carol@" + ServerStore.Domain);
+
+            Assert.True(result.Result);
+            Assert.Equal("carol@" + ServerStore.Domain, result.UserInfo.UserName);
+            var refused = service.GetUser("admin", "wrong", "carol@" + ServerStore.Domain);
+            Assert.False(refused.Result);
+            Assert.Equal(-1, refused.ResultCode);
+            System.Web.HttpContext.Current = null;
+        }
+
         [Fact]
         public void UserLogsInAndReadsFoldersAndMessages()
         {
