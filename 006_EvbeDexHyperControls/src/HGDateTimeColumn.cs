@@ -27,11 +27,14 @@ namespace EvbeDex.HyperControls
                 return DashString;
             if (value is DateTime && MinutesToAdjustTimeFromUTC != 0 && (DateTime)value != DateTime.MinValue)
                 value = ((DateTime)value).AddMinutes(MinutesToAdjustTimeFromUTC);
-            string text = value is DateTime && string.IsNullOrEmpty(DataFormatString) && UseMessageDateTimeFormatting && ((DateTime)value).Date == DateTime.Today
-                ? ((DateTime)value).ToString("t")
-                : value is DateTime && string.IsNullOrEmpty(DataFormatString)
-                ? ((DateTime)value).ToString("g")
-                : string.Format(string.IsNullOrEmpty(DataFormatString) ? "{0}" : DataFormatString, value);
+            string text;
+            if (value is DateTime && string.IsNullOrEmpty(DataFormatString))
+            {
+                DateTime date = (DateTime)value;
+                text = date.ToString(UseMessageDateTimeFormatting && date.Date == DateTime.Today ? "t" : "g");
+            }
+            else
+                text = string.Format(string.IsNullOrEmpty(DataFormatString) ? "{0}" : DataFormatString, value);
             return HtmlEncode ? HttpUtility.HtmlEncode(text) : text;
         }
     }

@@ -510,7 +510,7 @@ namespace RenbeRix.EWS
     };
     calendarEvent.Data = "BEGIN:VCALENDAR\r\nMETHOD:PUBLISH\r\nBEGIN:VEVENT\r\nUID:" + calendarEvent.UID + "\r\nEND:VEVENT\r\nEND:VCALENDAR";
     calendarEvent.Accepted = "!" + DateTime.Now;
-    SetCalendarEvent(calendarEvents, calendarEvent);
+    calendarEvents.SetEvent(calendarEvent);
     foreach (CalendarEvent calendarEvent1 in vcal1.EventList)
     {
      foreach (var attendee1 in calendarEvent1.AttendeeList)

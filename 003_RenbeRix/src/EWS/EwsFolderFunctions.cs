@@ -958,7 +958,7 @@ namespace RenbeRix.EWS
                         FolderInfoResponseMessageType singleMessage = new FolderInfoResponseMessageType();
                         if (personalCalView != null)
                         {
-                            HelperClasses.RemoteWrapper.RemoveUsersCalendar(user, user.Domain, user.UserName, uid);
+                            HelperClasses.Users.UserCache.RemoveUsersCalendar(user, user.Domain, user.UserName, uid);
                             settings.CalendarSettings.ViewSettings.Remove(personalCalView);
                             HelperClasses.RemoteWrapper.SetUsersMailSettings(user, user.EmailAddress, settings);
                             HelperClasses.RemoteWrapper.RemoveFolderIDEntry(user, folderPath);

@@ -268,7 +268,7 @@ namespace RenbeRix.EWS
 
                                     // If nothing matches, eventData is null. If calendar is null,
                                     // the lookup throws, and the exception is caught per item.
-                                    CalendarEventData eventData = FindCalendarEvent(calendar, tokens[1]);
+                                    CalendarEventData eventData = calendar.FindEvent(tokens[1]);
 
                                     if (eventData == null && user.EmailAddress != ownerEmail)
                                     {
@@ -303,7 +303,7 @@ namespace RenbeRix.EWS
                                         System.Collections.ArrayList newEvents = new System.Collections.ArrayList(calendar.Events);
                                         // If no event has the UID, nothing is saved and nothing is
                                         // reported for the item.
-                                        CalendarEventData calendarEvent = FindCalendarEvent(calendar, tokens[1]);
+                                        CalendarEventData calendarEvent = calendar.FindEvent(tokens[1]);
 
                                         if (calendarEvent != null)
                                         {
@@ -320,8 +320,8 @@ namespace RenbeRix.EWS
                                             // The entry is put back under the event's UID after the
                                             // update, so any UID change made by the update replaces
                                             // the old entry.
-                                            RemoveCalendarEvent(calendar.Events, tokens[1]);
-                                            SetCalendarEvent(calendar, calendarEvent);
+                                            calendar.RemoveEvents(tokens[1]);
+                                            calendar.SetEvent(calendarEvent);
 
                                             // The event is saved under the calendar owner's
                                             // username, and the "Sync-EWS-UpdateItem" tag is

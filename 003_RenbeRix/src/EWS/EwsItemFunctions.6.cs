@@ -80,7 +80,7 @@ namespace RenbeRix.EWS
                             CalendarData data = RemoteWrapper.GetCalendarEvents(user, user.Domain, ownerUser.UserName, calname);
 
                             System.Collections.ArrayList evnt = new System.Collections.ArrayList(data.Events);
-                            CalendarEventData evt = FindCalendarEvent(data, decoded[1]);
+                            CalendarEventData evt = data.FindEvent(decoded[1]);
                             if (evt != null)
                             {
                                 var vcs = EvbeDex.Standards.Calendaring.VCalendar.Parse(evt.Data);
@@ -95,8 +95,8 @@ namespace RenbeRix.EWS
                                 }
                                 evt.LastModifiedUTC = DateTime.UtcNow;
                                 data.Events = evnt;
-                                RemoveCalendarEvent(data.Events, decoded[1]);
-                                SetCalendarEvent(data, evt);
+                                data.RemoveEvents(decoded[1]);
+                                data.SetEvent(evt);
                                 RemoteWrapper.UpdateCalendarEvents(user, user.Domain, ownerUser.UserName, calname, data, "Sync-EWS-DeleteItem", false);
                             }
                         }
@@ -215,7 +215,7 @@ namespace RenbeRix.EWS
                                 string calname = folderPath.IndexOf('|') > -1 ? folderPath.Split('|')[1] : "Calendar_";
 
                                 var defaultCal = RemoteWrapper.GetCalendarEvents(user, user.Domain, user.UserName, calname);
-                                var existing = FindCalendarEvent(defaultCal, tokens[1]);
+                                var existing = defaultCal.FindEvent(tokens[1]);
                                 if (existing == null)
                                 { 
                                     if(user.EmailAddress != ownerEmail)
@@ -242,7 +242,7 @@ namespace RenbeRix.EWS
                                 if (success)
                                 {
                                     CalendarData data = RemoteWrapper.GetCalendarEvents(user, ownerUser.Domain, ownerUser.UserName, calname);
-                                    CalendarEventData evt = FindCalendarEvent(data, tokens[1]);
+                                    CalendarEventData evt = data.FindEvent(tokens[1]);
                                     if (evt != null)
                                     {
                                         if ( request.SendMeetingCancellationsSpecified && request.SendMeetingCancellations != CalendarItemCreateOrDeleteOperationType.SendToNone)

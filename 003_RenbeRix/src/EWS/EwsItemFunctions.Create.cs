@@ -27,15 +27,21 @@ namespace RenbeRix.EWS
         {
             var folderId = request.SavedItemFolderId == null ? null : request.SavedItemFolderId.Item as FolderIdType;
             path = folderId == null ? defaultPath : RemoteWrapper.GetFolderPathFromID(user, folderId.Id);
+            return SplitOwnerPath(user, path, out ownerEmail);
+        }
+
+        /// <summary>
+        /// The owner's own path of a folder path and the owner's address: a shared folder,
+        /// "publicfoldersroot*\owner|path", belongs to its owner; any other to the user.
+        /// </summary>
+        private static string SplitOwnerPath(UserData user, string path, out string ownerEmail)
+        {
             ownerEmail = user.EmailAddress;
-            string ownerPath = path;
-            if (ownerPath.StartsWith("publicfoldersroot*\\"))
-            {
-                var parts = ownerPath.Replace("publicfoldersroot*\\", "").Split('|');
-                ownerEmail = parts[0] + "@" + user.Domain;
-                ownerPath = parts[1];
-            }
-            return ownerPath;
+            if (!path.StartsWith("publicfoldersroot*\\"))
+                return path;
+            var parts = path.Replace("publicfoldersroot*\\", "").Split('|');
+            ownerEmail = parts[0] + "@" + user.Domain;
+            return parts[1];
         }
 
         /// <summary>
@@ -257,7 +263,7 @@ namespace RenbeRix.EWS
             eventData.NextEvent = DateTime.UtcNow;
 
             CalendarData calendar = RemoteWrapper.GetCalendarEvents(user, owner.Domain, owner.UserName, calendarName);
-            SetCalendarEvent(calendar, eventData);
+            calendar.SetEvent(eventData);
             RemoteWrapper.UpdateCalendarEvents(user, owner.Domain, owner.UserName, calendarName, calendar, "Sync-EWS-CreateItem", false);
 
             if (hasAttendees && request.SendMeetingInvitations != CalendarItemCreateOrDeleteOperationType.SendToNone)

@@ -118,22 +118,18 @@ namespace RenbeRix.EWS
 
         private SyncFolderItemsResponseMessageType SyncFolder(UserData user, string folderPath, ItemResponseShapeType shape, string syncState, int maxChanges, HashSet<string> ignoredIds)
         {
-            string ownerEmail = user.EmailAddress;
-            string ownerPath = folderPath;
-            if (ownerPath.StartsWith("publicfoldersroot*\\"))
-            {
-                var parts = ownerPath.Replace("publicfoldersroot*\\", "").Split('|');
-                ownerEmail = parts[0] + "@" + user.Domain;
-                ownerPath = parts[1];
-            }
+            string ownerEmail;
+            string ownerPath = SplitOwnerPath(user, folderPath, out ownerEmail);
             UserData owner = ownerEmail.EqualsInvariant(user.EmailAddress) ? null : RemoteWrapper.GetUser(user, ownerEmail);
             UserData storeUser = owner ?? user;
             bool isMail = !ownerPath.Contains('*');
 
             List<SyncItem> items = GetSyncItems(user, storeUser, owner, folderPath, ownerPath, shape);
             Dictionary<string, string> known = ParseSyncState(syncState);
+            // The folder's id is looked up once, on the first mail item that needs it.
+            string mailFolderId = null;
             Func<string, string> itemIdOf = id => isMail
-                ? ExchangeHelpers.GenerateMessageID(RemoteWrapper.GetFolderID(_currentUser, folderPath), uint.Parse(id))
+                ? ExchangeHelpers.GenerateMessageID(mailFolderId ?? (mailFolderId = RemoteWrapper.GetFolderID(_currentUser, folderPath)), uint.Parse(id))
                 : GenerateItemID(id, folderPath);
 
             var changes = new List<object>();

@@ -275,7 +275,7 @@ namespace RenbeRix.EWS {
 
                 // The event replaces any stored event with the same UID, so accepting the
                 // same invitation twice leaves one entry, not two.
-                SetCalendarEvent(apptInvite, em);
+                apptInvite.SetEvent(em);
 
                 RemoteWrapper.UpdateCalendarEvents(user, user.Domain, user.UserName, "Calendar_", apptInvite, "Sync-EWS-AcceptInvite", false);
 
@@ -316,7 +316,7 @@ namespace RenbeRix.EWS {
                 var cals = RemoteWrapper.GetCalendarEvents(user, calOwner.Domain, calOwner.UserName, calendarFolder);
 
                 // check the event end time (don't allow canceling of events that have expired)
-                var ceCancel = FindCalendarEvent(cals, realSeparatedInformation[1]);
+                var ceCancel = cals.FindEvent(realSeparatedInformation[1]);
                 // An unknown UID is not an error: nothing is cancelled and the client still gets a
                 // success response.
                 if (ceCancel != null) {

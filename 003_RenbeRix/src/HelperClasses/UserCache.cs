@@ -368,8 +368,7 @@ namespace RenbeRix.HelperClasses.Users
         public static bool RemoveUsersCalendar(UserData USER, string domainName, string userName, string calendarName)
         {
             bool removed = RemoteWrapper.RemoveUsersCalendar(USER, domainName, userName, calendarName);
-            string key = domainName + userName + "--UserCalendar--" + GetUsersMailSettings(USER, userName + "@" + domainName).timeZoneIndex;
-            RemoveCachedItem(key.ToLowerInvariant());
+            InvalidateUsersCalendar(USER, domainName, userName, calendarName);
             return removed;
         }
 

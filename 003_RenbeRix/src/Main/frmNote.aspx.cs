@@ -130,7 +130,7 @@ namespace RenbeRix.Main
             Title = Request.QueryString["friendlyName"] != null ? XSSHelper.SanitizeForHtml(Request.QueryString["friendlyName"]) : GlobalStrings.MyNotes;
             ckeditor.ConfigString = "{toolbar:'" + GetDefaultFullToolbar(Context) + "', startupFocus:true}";
             
-            if (shareAccess == ShareAccess.Read || shareAccess == ShareAccess.Read)
+            if (shareAccess == ShareAccess.Read)
             {
                 btnDelete.Visible = false;
                 btnSave.Visible = false;

@@ -232,7 +232,7 @@ namespace RenbeRix.Mobile
                     string eventUID = info.Guid;
                     calendarData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, info.ResourceOwner.Split(new char[] { '@' })[0], calId);
 
-                    CalendarEventData calEvent = calendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == eventUID);
+                    CalendarEventData calEvent = calendarData.FindEvent(eventUID);
                     if (calEvent != null)
                     {
                         existingEvent = calEvent;
@@ -900,7 +900,8 @@ namespace RenbeRix.Mobile
                         existingEvent.UID = calendarEvent.UID;
                         existingEvent.Data = parsedEvents.ToString();
                         existingEvent.NextEvent = DateTime.UtcNow;
-                        calendarData.Events.Remove(calendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == existingEvent.UID)); calendarData.Events.Add(existingEvent);
+                        calendarData.Events.Remove(calendarData.FindEvent(existingEvent.UID));
+                        calendarData.Events.Add(existingEvent);
                     }
 
                     // set the sensitivity value now
@@ -1048,7 +1049,7 @@ namespace RenbeRix.Mobile
 
                     // Variable pre-population based on event guid
                     calendarData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, owner.Split(new char[] { '@' })[0], CalID);
-                    calendarEventData = calendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == Guid);
+                    calendarEventData = calendarData.FindEvent(Guid);
 
                     if (calendarEventData != null)
                     {

@@ -1643,13 +1643,13 @@ namespace RenbeRix.Mobile
                 case "shared":
                     if (NavArgs.ownerUserName.HasValue())
                     {
-                        if (access == ShareAccess.Full || access == ShareAccess.Full)
+                        if (access == ShareAccess.Full)
                             href = String.Format("{0}Mobile/ViewEvent.aspx?guid={1}&ownerId={2}", WebPath.VirtualAppPath, HttpUtility.UrlEncode(appointment.Uid.ToLowerInvariant()), HttpUtility.UrlEncode(NavArgs.ownerUserName));
                     }
                     break;
             }
             nav.AppendFormat("<li data-role=\"fieldcontain\" data-line=\"true\" data-icon=\"false\">");
-            if(access == ShareAccess.Full || access == ShareAccess.Full)
+            if(access == ShareAccess.Full)
                 nav.AppendFormat("<a style=\"padding-bottom:1px;\" href=\"{0}\">", href);
             
             String startTime = "", endTime = "", duration = "";
@@ -1676,7 +1676,7 @@ namespace RenbeRix.Mobile
             String location = appointment.Location;
             String availability = appointment.Availability;
 
-            if (access == ShareAccess.Full || access == ShareAccess.Full)
+            if (access == ShareAccess.Full)
             {
                 nav.AppendFormat("<p class=\"clear ui-li-subject\">{0}</p>", summary);
                 nav.AppendFormat("<p class=\"clear ui-li-subject\">{0}</p>", location);
@@ -1685,7 +1685,7 @@ namespace RenbeRix.Mobile
             else
                 nav.AppendFormat("<p class=\"clear ui-li-subject\">{0}</p>", GlobalStrings.BusyTime);
 
-            if (access == ShareAccess.Full || access == ShareAccess.Full)
+            if (access == ShareAccess.Full)
                 nav.AppendFormat("</a>");
             nav.AppendFormat("</li>");
         }

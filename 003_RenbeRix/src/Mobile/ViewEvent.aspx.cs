@@ -119,7 +119,7 @@ namespace RenbeRix.Mobile
                 var data = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, eventInfo.ResourceOwner.Split('@')[0], eventInfo.CalID);
                 VCalendar vcal = null;
 
-                var posApp = data.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == eventInfo.Guid);
+                var posApp = data.FindEvent(eventInfo.Guid);
                 if (posApp != null)
                 {
                     RemoteWrapper.OnDeletedAppointments(Global.CurrentUser, eventInfo.ResourceOwner, new List<string> { eventInfo.Guid });
@@ -209,7 +209,7 @@ namespace RenbeRix.Mobile
                     data = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, eventInfo.ResourceOwner.Split('@')[0], CalID);
                 }
 
-                var posApp = data.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == evtGuid);
+                var posApp = data.FindEvent(evtGuid);
                 if (posApp != null)
                 {
                     eventInfo.Guid = evtGuid;

@@ -561,7 +561,8 @@ namespace RenbeRix.Mobile
                         }
                     }
                 }
-                calendarData.Events.Remove(calendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == eventData.UID)); calendarData.Events.Add(eventData);
+                calendarData.Events.Remove(calendarData.FindEvent(eventData.UID));
+                calendarData.Events.Add(eventData);
 
                 string owner = calendarData.MailboxCalendarPath.EndsWith("AE1279A3") ? "" : calendarData.UniqueID;
                 RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, email.Split('@')[0], owner, calendarData, "WebInterface-ViewMessages", false);
@@ -604,7 +605,8 @@ namespace RenbeRix.Mobile
                     Accepted = "!" + DateTime.Now.ToString()
                 };
 
-                calendarData.Events.Remove(calendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == eventData.UID)); calendarData.Events.Add(eventData);
+                calendarData.Events.Remove(calendarData.FindEvent(eventData.UID));
+                calendarData.Events.Add(eventData);
 
                 foreach (CalendarEvent evt in response.EventList)
                 {
@@ -944,7 +946,7 @@ namespace RenbeRix.Mobile
                                     if (!isCalResponse)
                                     {
                                         CalendarData inBoxCalendarData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, ownerEmail.Split('@')[0], "");
-                                        CalendarEventData eventData = inBoxCalendarData.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == calInfo.UID);
+                                        CalendarEventData eventData = inBoxCalendarData.FindEvent(calInfo.UID);
 
                                         if (eventData != null)
                                         {

@@ -58,16 +58,13 @@ namespace RenbeRix.SystemAdmin
 
         private void SetupForm()
         {
-            // QueryInt gives 0 for a missing key; a missing key must stay null here (add mode).
-            int? key = Request.QueryString["accesskey"] != null ? Request.QueryInt("accesskey", -1) : (int?)null;
+            // Without an access key (or with one that is not an index) the form stays empty and a
+            // save adds a new entry.
+            int key = Request.QueryInt("accesskey", -1);
             if (key < 0)
                 return;
 
-            // Without an access key the form stays empty and a save adds a new entry.
-            if (key == null)
-                return;
-
-            IpAccess access = GetIPAccess(_adminLogin, key.Value);
+            IpAccess access = GetIPAccess(_adminLogin, key);
             if (access == null)
                 return;
 

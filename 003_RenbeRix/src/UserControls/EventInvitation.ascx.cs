@@ -157,7 +157,7 @@ namespace RenbeRix.UserControls
             if (Global.CurrentUser != null && owner != null && owner.Domain.HasValue() && owner.UserName.HasValue())
             {
                 CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName, "");
-                CalendarEventData existingCalendarEventData = calendar.Events.Cast<CalendarEventData>().FirstOrDefault(x => x.UID == _calendarEvent.UID);
+                CalendarEventData existingCalendarEventData = calendar.FindEvent(_calendarEvent.UID);
                 bool isOrganizer = _calendarEvent.OrganizedBy.AddressStripped.EqualsInvariant(owner.EmailAddress);
                 // An event counts as accepted only when Accepted holds text that does not start
                 // with "!"; a decline stores "!" plus the decline time, so such an entry reads as
@@ -387,7 +387,7 @@ namespace RenbeRix.UserControls
         {
             CalendarData calendar = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName, "");
 
-            if (calendar.Events.Cast<CalendarEventData>().Any(x => x.UID == _calendarEvent.UID))
+            if (calendar.FindEvent(_calendarEvent.UID) != null)
             {
                 btnDelete.Visible = true;
             }
@@ -610,7 +610,7 @@ namespace RenbeRix.UserControls
                     // The calendar is written back and other parts are notified only when the UID
                     // was actually present, so deleting an event that is already gone does nothing
                     // remotely.
-                    if (calendar.Events.Cast<CalendarEventData>().FirstOrDefault(x => x.UID == id) is CalendarEventData found)
+                    if (calendar.FindEvent(id) is CalendarEventData found)
                     {
                         calendar.Events.Remove(found);
                         RemoteWrapper.OnDeletedAppointments(Global.CurrentUser, owner.EmailAddress, new List<string> { id });
@@ -718,7 +718,7 @@ namespace RenbeRix.UserControls
                 }
 
                 updatedCalendarEventData.Data = vcal.ToString();
-                calendar.Events.Remove(calendar.Events.Cast<CalendarEventData>().FirstOrDefault(x => x.UID == updatedCalendarEventData.UID));
+                calendar.Events.Remove(calendar.FindEvent(updatedCalendarEventData.UID));
                 calendar.Events.Add(updatedCalendarEventData);
 
                 RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, owner.Domain, owner.UserName, "", calendar, "WebInterface-EventInvitation", false);
@@ -748,7 +748,7 @@ namespace RenbeRix.UserControls
                 var data = "BEGIN:VCALENDAR\r\nMETHOD:PUBLISH\r\nBEGIN:VEVENT\r\nUID:" + vcal.EventList[0].UID + "\r\nEND:VEVENT\r\nEND:VCALENDAR";
                 CalendarEventData updatedCalendarEventData = new CalendarEventData { UID = vcal.EventList[0].UID, Data = data, Accepted = "!" + DateTime.Now.ToString() };
 
-                calendar.Events.Remove(calendar.Events.Cast<CalendarEventData>().FirstOrDefault(x => x.UID == updatedCalendarEventData.UID));
+                calendar.Events.Remove(calendar.FindEvent(updatedCalendarEventData.UID));
                 calendar.Events.Add(updatedCalendarEventData);
 
                 foreach (CalendarEvent ev in vcal.EventList)

@@ -135,9 +135,14 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         private static readonly Dictionary<string, EwsSyncState> ewsSyncStates = new Dictionary<string, EwsSyncState>();
 
+        private static string EwsKey(string email)
+        {
+            return email.Trim().ToLowerInvariant();
+        }
+
         private static EwsSyncState EwsGetSyncState(string email)
         {
-            string key = email.Trim().ToLowerInvariant();
+            string key = EwsKey(email);
             EwsSyncState state;
             if (!ewsSyncStates.TryGetValue(key, out state))
                 ewsSyncStates[key] = state = new EwsSyncState();
@@ -258,7 +263,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             CheckSession(sessionStr);
             lock (ewsSyncStates)
-                ewsSyncStates.Remove(email.Trim().ToLowerInvariant());
+                ewsSyncStates.Remove(EwsKey(email));
         }
 
         /// <summary>
@@ -272,7 +277,7 @@ namespace EvbeDex.ZallaLio.Remoting
             lock (ewsSyncStates)
             {
                 EwsSyncState state;
-                if (!ewsSyncStates.TryGetValue(email.Trim().ToLowerInvariant(), out state) || state.LastSyncUtc == DateTime.MinValue)
+                if (!ewsSyncStates.TryGetValue(EwsKey(email), out state) || state.LastSyncUtc == DateTime.MinValue)
                     return false;
                 ewsLastSync = state.LastSyncUtc;
                 return true;

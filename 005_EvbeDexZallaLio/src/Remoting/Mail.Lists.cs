@@ -573,7 +573,14 @@ namespace EvbeDex.ZallaLio.Remoting
         public global::ZallaLio.Config.Calendaring.CalendarData GetCalendarEvents(string sessionStr, string domainName, string userName, string calendarName)
         {
             CheckSession(sessionStr);
-            MailStore.Calendaring.CalendarData stored = ListsGetUser(domainName, userName).GetCalendarEventList(calendarName);
+            return ListsCalendarToData(ListsGetUser(domainName, userName).GetCalendarEventList(calendarName));
+        }
+
+        /// <summary>
+        /// The stored calendar's name, events and reminders (a user's calendar or a domain resource's).
+        /// </summary>
+        private static global::ZallaLio.Config.Calendaring.CalendarData ListsCalendarToData(MailStore.Calendaring.CalendarData stored)
+        {
             global::ZallaLio.Config.Calendaring.CalendarData data = new global::ZallaLio.Config.Calendaring.CalendarData();
             data.Name = stored.Name;
             data.LastReminderCheck = stored.LastReminderCheck;

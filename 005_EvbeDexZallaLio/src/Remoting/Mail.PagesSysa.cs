@@ -33,11 +33,9 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// Fills in the addresses of this machine's network interfaces, and per IP address the
-        /// ports bound on it (as MailServer.LoadEndPoints binds them): each domain's ports on its
-        /// server IP, each SSL setting's ports on its IP. UIDs are those GetBindingInfo gives.
+        /// Fills in the addresses of this machine's network interfaces.
         /// </summary>
-        private void BindingsAddAddresses(IPBindingManager bindings)
+        private static void BindingsAddAddresses(IPBindingManager bindings)
         {
             try
             {
@@ -49,30 +47,15 @@ namespace EvbeDex.ZallaLio.Remoting
             catch (NetworkInformationException)
             {
             }
-
-            foreach (Domain domain in mailman.DomainsArr)
-            {
-                DomainSettings settings = domain.settings;
-                BindingsAddOnIP(bindings, settings.serverIP, IPBindingType.SMTP, settings.smtpPort);
-                if (settings.altSmtpPortEnabled && settings.altSmtpPort > 0)
-                    BindingsAddOnIP(bindings, settings.serverIP, IPBindingType.SMTP, settings.altSmtpPort);
-                BindingsAddOnIP(bindings, settings.serverIP, IPBindingType.POP, settings.popPort);
-                BindingsAddOnIP(bindings, settings.serverIP, IPBindingType.IMAP, settings.imapPort);
-                BindingsAddOnIP(bindings, settings.serverIP, IPBindingType.LDAP, settings.ldapPort);
-            }
-            foreach (global::ZallaLio.Config.SSLSetting ssl in mailman.settings.ServerSettings.sslSettings.settings)
-            {
-                BindingsAddOnIP(bindings, ssl.IP, IPBindingType.SMTP, ssl.SMTP);
-                BindingsAddOnIP(bindings, ssl.IP, IPBindingType.POP, ssl.POP);
-                BindingsAddOnIP(bindings, ssl.IP, IPBindingType.IMAP, ssl.IMAP);
-            }
         }
 
-        private static void BindingsAddOnIP(IPBindingManager bindings, string ip, IPBindingType type, int port)
+        /// <summary>
+        /// Lists the port (by UID) among those bound on the IP address; nothing for an empty one.
+        /// </summary>
+        private static void BindingsAddOnIP(IPBindingManager bindings, string ip, string uid)
         {
-            if (port <= 0 || string.IsNullOrEmpty(ip))
+            if (string.IsNullOrEmpty(ip))
                 return;
-            string uid = (type + "-" + port).ToLowerInvariant();
             IPBindingInfo info = bindings.BindingInfo.Find(b => b.IPAddress == ip);
             if (info == null)
             {

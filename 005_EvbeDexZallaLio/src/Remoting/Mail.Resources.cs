@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.RemoteInterface.Sharing;
 using global::ZallaLio.Config.Sharing;
@@ -81,10 +80,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public ShareUser[] GetDomainResourceShares(UserData usr, string domain, string shareID)
         {
             CheckSession(usr.sessionStr);
-            List<ShareUser> list = new List<ShareUser>();
-            foreach (Share share in ResourcesCalendar(domain, shareID).Shares)
-                list.Add(SharingToShareUser(share));
-            return list.ToArray();
+            return SharingShareUsers(SharingCalendarTarget(ResourcesCalendar(domain, shareID)));
         }
 
         /// <summary>
@@ -94,22 +90,13 @@ namespace EvbeDex.ZallaLio.Remoting
         public void ShareDomainResource(UserData usr, SharingItem sharingItem, string shareID, ShareUser[] shareusers)
         {
             CheckSession(usr.sessionStr);
-            MailStore.Calendaring.CalendarData calendar = ResourcesCalendar(usr.domain, shareID);
-            foreach (ShareUser shareUser in shareusers)
-            {
-                bool isGroup = !string.IsNullOrEmpty(shareUser.Group);
-                string id = isGroup ? shareUser.Group : SharingUserId(shareUser.User, usr.domain);
-                calendar.AddShare(new Share(id, isGroup, (SharingPermission)(int)shareUser.Access));
-            }
-            calendar.Save();
+            SharingAddShareUsers(SharingCalendarTarget(ResourcesCalendar(usr.domain, shareID)), usr.domain, shareusers);
         }
 
         public void RemoveDomainResourceShareUser(UserData usr, string domain, string shareID, bool shareuserIsUserGroup, string shareuserID)
         {
             CheckSession(usr.sessionStr);
-            MailStore.Calendaring.CalendarData calendar = ResourcesCalendar(domain, shareID);
-            calendar.RemoveShare(shareuserIsUserGroup ? shareuserID : SharingUserId(shareuserID, domain));
-            calendar.Save();
+            SharingRemoveShareUser(SharingCalendarTarget(ResourcesCalendar(domain, shareID)), domain, shareuserIsUserGroup, shareuserID);
         }
 
         /// <summary>
@@ -119,22 +106,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public ShareUser GetDomainResourceShareUser(UserData usr, string domain, string shareID, string shareUserID, bool shareUserIsGroup)
         {
             CheckSession(usr.sessionStr);
-            Share[] shares = ResourcesCalendar(domain, shareID).Shares;
-            ShareUser result = new ShareUser();
-            if (shareUserIsGroup)
-            {
-                result.Group = shareUserID;
-                foreach (Share share in shares)
-                {
-                    if (share.IsShareuserUserGroup && string.Equals(share.ID, shareUserID, StringComparison.OrdinalIgnoreCase))
-                        result.Access = (ShareAccess)(int)share.Permission;
-                }
-                return result;
-            }
-            string email = SharingUserId(shareUserID, domain);
-            result.User = Parser.StripUserName(email);
-            result.Access = (ShareAccess)(int)SharingPermissionFor(shares, GetDomain(domain), GetUser(email));
-            return result;
+            return SharingShareUser(ResourcesCalendar(domain, shareID).Shares, domain, shareUserID, shareUserIsGroup);
         }
 
         /// <summary>
@@ -143,13 +115,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public global::ZallaLio.Config.Calendaring.CalendarData GetDomainResourceCalendarData(UserData usr, string id)
         {
             CheckSession(usr.sessionStr);
-            MailStore.Calendaring.CalendarData stored = ResourcesCalendar(usr.domain, id);
-            global::ZallaLio.Config.Calendaring.CalendarData data = new global::ZallaLio.Config.Calendaring.CalendarData();
-            data.Name = stored.Name;
-            data.LastReminderCheck = stored.LastReminderCheck;
-            data.Events = stored.Events;
-            data.ActiveReminders = stored.ActiveReminders;
-            return data;
+            return ListsCalendarToData(ResourcesCalendar(usr.domain, id));
         }
 
         /// <summary>

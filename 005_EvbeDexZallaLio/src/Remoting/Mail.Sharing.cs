@@ -31,10 +31,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public ShareUser[] GetShareUsers(UserData owner, SharingItem sharingItem, string shareID)
         {
             CheckSession(owner.sessionStr);
-            List<ShareUser> list = new List<ShareUser>();
-            foreach (Share share in SharingGetTarget(owner.EmailAddress, sharingItem, shareID).GetShares())
-                list.Add(SharingToShareUser(share));
-            return list.ToArray();
+            return SharingShareUsers(SharingGetTarget(owner.EmailAddress, sharingItem, shareID));
         }
 
         /// <summary>
@@ -44,22 +41,13 @@ namespace EvbeDex.ZallaLio.Remoting
         public void ShareItem(UserData itemOwner, SharingItem sharingItem, string shareID, ShareUser[] shareusers)
         {
             CheckSession(itemOwner.sessionStr);
-            SharingTarget target = SharingGetTarget(itemOwner.EmailAddress, sharingItem, shareID);
-            foreach (ShareUser shareUser in shareusers)
-            {
-                bool isGroup = !string.IsNullOrEmpty(shareUser.Group);
-                string id = isGroup ? shareUser.Group : SharingUserId(shareUser.User, itemOwner.domain);
-                target.Add(new Share(id, isGroup, (SharingPermission)(int)shareUser.Access));
-            }
-            target.Save();
+            SharingAddShareUsers(SharingGetTarget(itemOwner.EmailAddress, sharingItem, shareID), itemOwner.domain, shareusers);
         }
 
         public void RemoveShareuserFromShare(UserData owner, SharingItem item, string shareID, bool shareuserIsUserGroup, string shareuserID)
         {
             CheckSession(owner.sessionStr);
-            SharingTarget target = SharingGetTarget(owner.EmailAddress, item, shareID);
-            target.Remove(shareuserIsUserGroup ? shareuserID : SharingUserId(shareuserID, owner.domain));
-            target.Save();
+            SharingRemoveShareUser(SharingGetTarget(owner.EmailAddress, item, shareID), owner.domain, shareuserIsUserGroup, shareuserID);
         }
 
         /// <summary>
@@ -69,22 +57,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public ShareUser GetShareUser(UserData owner, SharingItem sharingItem, string shareID, string shareuserID, bool shareuserIsGroup)
         {
             CheckSession(owner.sessionStr);
-            Share[] shares = SharingGetTarget(owner.EmailAddress, sharingItem, shareID).GetShares();
-            ShareUser result = new ShareUser();
-            if (shareuserIsGroup)
-            {
-                result.Group = shareuserID;
-                foreach (Share share in shares)
-                {
-                    if (share.IsShareuserUserGroup && string.Equals(share.ID, shareuserID, StringComparison.OrdinalIgnoreCase))
-                        result.Access = (ShareAccess)(int)share.Permission;
-                }
-                return result;
-            }
-            string email = SharingUserId(shareuserID, owner.domain);
-            result.User = Parser.StripUserName(email);
-            result.Access = (ShareAccess)(int)SharingPermissionFor(shares, GetDomain(owner.domain), GetUser(email));
-            return result;
+            return SharingShareUser(SharingGetTarget(owner.EmailAddress, sharingItem, shareID).GetShares(), owner.domain, shareuserID, shareuserIsGroup);
         }
 
         /// <summary>
@@ -226,12 +199,7 @@ namespace EvbeDex.ZallaLio.Remoting
                     target.Save = mailbox.SaveShareXml;
                     break;
                 case SharingItem.Calendar:
-                    MailStore.Calendaring.CalendarData calendar = owner.GetCalendarEventList(shareID ?? "");
-                    target.GetShares = () => calendar.Shares;
-                    target.Add = calendar.AddShare;
-                    target.Remove = calendar.RemoveShare;
-                    target.Save = calendar.Save;
-                    break;
+                    return SharingCalendarTarget(owner.GetCalendarEventList(shareID ?? ""));
                 case SharingItem.Tasks:
                     TaskData tasks = owner.GetTaskList(shareID ?? "");
                     target.GetShares = () => tasks.Shares;
@@ -257,6 +225,71 @@ namespace EvbeDex.ZallaLio.Remoting
                     throw new ArgumentException("Not a shareable item: " + item);
             }
             return target;
+        }
+
+        /// <summary>
+        /// The shares of a calendar (a user's, or a domain resource's).
+        /// </summary>
+        private static SharingTarget SharingCalendarTarget(MailStore.Calendaring.CalendarData calendar)
+        {
+            SharingTarget target = new SharingTarget();
+            target.GetShares = () => calendar.Shares;
+            target.Add = calendar.AddShare;
+            target.Remove = calendar.RemoveShare;
+            target.Save = calendar.Save;
+            return target;
+        }
+
+        private static ShareUser[] SharingShareUsers(SharingTarget target)
+        {
+            List<ShareUser> list = new List<ShareUser>();
+            foreach (Share share in target.GetShares())
+                list.Add(SharingToShareUser(share));
+            return list.ToArray();
+        }
+
+        /// <summary>
+        /// Gives each of the users (of the owner's domain unless named by address) and groups its
+        /// access to the target; one already given access gets the new access.
+        /// </summary>
+        private static void SharingAddShareUsers(SharingTarget target, string domainName, ShareUser[] shareusers)
+        {
+            foreach (ShareUser shareUser in shareusers)
+            {
+                bool isGroup = !string.IsNullOrEmpty(shareUser.Group);
+                string id = isGroup ? shareUser.Group : SharingUserId(shareUser.User, domainName);
+                target.Add(new Share(id, isGroup, (SharingPermission)(int)shareUser.Access));
+            }
+            target.Save();
+        }
+
+        private static void SharingRemoveShareUser(SharingTarget target, string domainName, bool shareuserIsUserGroup, string shareuserID)
+        {
+            target.Remove(shareuserIsUserGroup ? shareuserID : SharingUserId(shareuserID, domainName));
+            target.Save();
+        }
+
+        /// <summary>
+        /// The access the shares give the user of the domain (also through the groups the user is
+        /// in) or the group; Access None when they give none.
+        /// </summary>
+        private static ShareUser SharingShareUser(Share[] shares, string domainName, string shareuserID, bool shareuserIsGroup)
+        {
+            ShareUser result = new ShareUser();
+            if (shareuserIsGroup)
+            {
+                result.Group = shareuserID;
+                foreach (Share share in shares)
+                {
+                    if (share.IsShareuserUserGroup && string.Equals(share.ID, shareuserID, StringComparison.OrdinalIgnoreCase))
+                        result.Access = (ShareAccess)(int)share.Permission;
+                }
+                return result;
+            }
+            string email = SharingUserId(shareuserID, domainName);
+            result.User = Parser.StripUserName(email);
+            result.Access = (ShareAccess)(int)SharingPermissionFor(shares, GetDomain(domainName), GetUser(email));
+            return result;
         }
 
         /// <summary>

@@ -13,7 +13,9 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// The ports MailServer.LoadEndPoints binds: each domain's SMTP (and enabled alternate
         /// SMTP), POP, IMAP and LDAP port, the submission port when it is on, and the ports of the
-        /// SSL settings (SSL, with their certificate). A protocol and port appear once.
+        /// SSL settings (SSL, with their certificate). A protocol and port appear once. Per IP
+        /// address, the ports bound on it: each domain's on its server IP, each SSL setting's on
+        /// its IP (see BindingsAddAddresses for the machine's addresses).
         /// </summary>
         public IPBindingManager GetBindingInfo(string sessionStr)
         {
@@ -22,22 +24,22 @@ namespace EvbeDex.ZallaLio.Remoting
             foreach (Domain domain in mailman.DomainsArr)
             {
                 DomainSettings settings = domain.settings;
-                BindingsAdd(bindings, IPBindingType.SMTP, settings.smtpPort, false, "");
+                BindingsAdd(bindings, IPBindingType.SMTP, settings.smtpPort, false, "", settings.serverIP);
                 if (settings.altSmtpPortEnabled && settings.altSmtpPort > 0)
-                    BindingsAdd(bindings, IPBindingType.SMTP, settings.altSmtpPort, false, "");
-                BindingsAdd(bindings, IPBindingType.POP, settings.popPort, false, "");
-                BindingsAdd(bindings, IPBindingType.IMAP, settings.imapPort, false, "");
-                BindingsAdd(bindings, IPBindingType.LDAP, settings.ldapPort, false, "");
+                    BindingsAdd(bindings, IPBindingType.SMTP, settings.altSmtpPort, false, "", settings.serverIP);
+                BindingsAdd(bindings, IPBindingType.POP, settings.popPort, false, "", settings.serverIP);
+                BindingsAdd(bindings, IPBindingType.IMAP, settings.imapPort, false, "", settings.serverIP);
+                BindingsAdd(bindings, IPBindingType.LDAP, settings.ldapPort, false, "", settings.serverIP);
             }
 
             if (mailman.settings.SMTPSettings.SubEnabled)
-                BindingsAdd(bindings, IPBindingType.SubmissionPort, mailman.settings.SMTPSettings.SubPort, false, "");
+                BindingsAdd(bindings, IPBindingType.SubmissionPort, mailman.settings.SMTPSettings.SubPort, false, "", null);
 
             foreach (global::ZallaLio.Config.SSLSetting ssl in mailman.settings.ServerSettings.sslSettings.settings)
             {
-                BindingsAdd(bindings, IPBindingType.SMTP, ssl.SMTP, true, ssl.Certificate);
-                BindingsAdd(bindings, IPBindingType.POP, ssl.POP, true, ssl.Certificate);
-                BindingsAdd(bindings, IPBindingType.IMAP, ssl.IMAP, true, ssl.Certificate);
+                BindingsAdd(bindings, IPBindingType.SMTP, ssl.SMTP, true, ssl.Certificate, ssl.IP);
+                BindingsAdd(bindings, IPBindingType.POP, ssl.POP, true, ssl.Certificate, ssl.IP);
+                BindingsAdd(bindings, IPBindingType.IMAP, ssl.IMAP, true, ssl.Certificate, ssl.IP);
             }
             BindingsAddAddresses(bindings);
             return bindings;
@@ -53,14 +55,18 @@ namespace EvbeDex.ZallaLio.Remoting
             return FoldersGetMailbox(userName + "@" + domainName, folder).lastChanged;
         }
 
-        private static void BindingsAdd(IPBindingManager bindings, IPBindingType type, int port, bool ssl, string certificate)
+        /// <summary>
+        /// Adds the port (once per protocol and port) and lists it on the IP address (none for an
+        /// empty one).
+        /// </summary>
+        private static void BindingsAdd(IPBindingManager bindings, IPBindingType type, int port, bool ssl, string certificate, string ip)
         {
             if (port <= 0)
                 return;
             string uid = (type + "-" + port).ToLowerInvariant();
-            if (bindings.GetPort(uid) != null)
-                return;
-            bindings.BindingPorts.Add(new IPBindingPort { UID = uid, Name = type + " " + port, Port = port, Type = type, IsSSL = ssl, CertificatePath = certificate ?? "" });
+            if (bindings.GetPort(uid) == null)
+                bindings.BindingPorts.Add(new IPBindingPort { UID = uid, Name = type + " " + port, Port = port, Type = type, IsSSL = ssl, CertificatePath = certificate ?? "" });
+            BindingsAddOnIP(bindings, ip, uid);
         }
     }
 }

@@ -41,16 +41,11 @@ namespace EvbeDex.Web.Controls
                     writer.WriteAttribute("selected", "selected");
                 writer.WriteAttribute("value", item.Value, true);
                 writer.Write(HtmlTextWriter.TagRightChar);
-                HttpUtilityEncode(writer, item.Text);
+                writer.Write(System.Web.HttpUtility.HtmlEncode(item.Text));
                 writer.WriteEndTag("option");
             }
             if (groupOpen)
                 writer.WriteEndTag("optgroup");
-        }
-
-        private static void HttpUtilityEncode(HtmlTextWriter writer, string text)
-        {
-            writer.Write(System.Web.HttpUtility.HtmlEncode(text));
         }
     }
 }

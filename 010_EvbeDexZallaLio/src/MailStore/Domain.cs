@@ -3180,15 +3180,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					else if (!User.Create(directory, userName, fullName, userName + "@" + name, password, securityFlags, lockPassword, maxMailboxSize, description, out user))
 						return false;
 
-					AccountList.AddUser(userName);
-					AccountList.Save(AccountListXmlPath);
-
-					userList.Add(user);
-					usersDict.Add(user.GetHashKey(), user);
-
-					// The new user is added to the GAL after being registered, so GetGAL's first
-					// build already includes them.
-					this.GetGAL().AddUser(user.Guid, user.HiddenFromLDAP, fullName, userName + "@" + name, fullName);
+					RegisterUser(user, userName, fullName);
 
 					try
 					{
@@ -3225,14 +3217,26 @@ namespace EvbeDex.ZallaLio.MailStore
 					return false;
 				User user = new User(directory, userName, name);
 				user.Load();
-				AccountList.AddUser(userName);
-				AccountList.Save(AccountListXmlPath);
-				userList.Add(user);
-				usersDict.Add(user.GetHashKey(), user);
-				string fullName = user.contactInformation.Name.DisplayAs;
-				this.GetGAL().AddUser(user.Guid, user.HiddenFromLDAP, fullName, userName + "@" + name, fullName);
+				RegisterUser(user, userName, user.contactInformation.Name.DisplayAs);
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Takes a user whose files exist into the account list (saved), the user lists and the
+		/// GAL; the caller holds addressesLockObj.
+		/// </summary>
+		private void RegisterUser(User user, string userName, string fullName)
+		{
+			AccountList.AddUser(userName);
+			AccountList.Save(AccountListXmlPath);
+
+			userList.Add(user);
+			usersDict.Add(user.GetHashKey(), user);
+
+			// The user is added to the GAL after being registered, so GetGAL's first build
+			// already includes them.
+			this.GetGAL().AddUser(user.Guid, user.HiddenFromLDAP, fullName, userName + "@" + name, fullName);
 		}
 
 		/// <summary>

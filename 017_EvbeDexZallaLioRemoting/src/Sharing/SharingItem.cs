@@ -25,7 +25,7 @@ namespace ZallaLio.RemoteInterface.Sharing
 		/// </summary>
 		Availability,
 		/// <summary>
-		/// A domain resource's (room's) calendar; the store keeps no domain resources.
+		/// A domain resource's (room's) calendar.
 		/// </summary>
 		Room
 	}

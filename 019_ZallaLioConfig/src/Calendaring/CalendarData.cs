@@ -64,6 +64,40 @@ namespace ZallaLio.Config.Calendaring
         public Hashtable ActiveReminders = new Hashtable();
 
         /// <summary>
+        /// The first event (CalendarEventData) whose UID is uid, or null.
+        /// </summary>
+        public CalendarEventData FindEvent(string uid)
+        {
+            foreach (CalendarEventData ev in Events)
+            {
+                if (ev.UID == uid)
+                    return ev;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Takes out every event whose UID is uid.
+        /// </summary>
+        public void RemoveEvents(string uid)
+        {
+            for (int i = Events.Count - 1; i >= 0; i--)
+            {
+                if (((CalendarEventData)Events[i]).UID == uid)
+                    Events.RemoveAt(i);
+            }
+        }
+
+        /// <summary>
+        /// Puts ev in place of every event with its UID, so one UID is kept once.
+        /// </summary>
+        public void SetEvent(CalendarEventData ev)
+        {
+            RemoveEvents(ev.UID);
+            Events.Add(ev);
+        }
+
+        /// <summary>
         /// The invitations the user declined, by event UID. The service's calendar store keeps no
         /// such list, so it holds what the web side adds to this copy only.
         /// </summary>

@@ -46,6 +46,7 @@ namespace EvbeDex.ActiveSync
 			switch (GlobalSettings.SMTPSettings.recievedAppendOption)
 			{
 				case global::ZallaLio.Config.SMTP.AppendReceivedOption.None:
+				case global::ZallaLio.Config.SMTP.AppendReceivedOption.NonAuthenticatedMessages: // a device's mail is authenticated
 					from = string.Format("{0}", from);
 					break;
 				default:

@@ -130,6 +130,20 @@ namespace RenbeRix.HelperClasses.Contacts
 		}
 
 		/// <summary>
+		/// Puts the loaded contacts and groups in the book, each under its own lock.
+		/// </summary>
+		private void Fill(ContactData[] contactDatas, ContactGroupData[] groupDatas)
+		{
+			using (_contactDatas.FullLock())
+				foreach (ContactData cd in contactDatas)
+					_contactDatas[cd.Guid] = cd;
+
+			using (_contactGroupDatas.FullLock())
+				foreach (ContactGroupData cg in groupDatas)
+					_contactGroupDatas[cg.ID] = cg;
+		}
+
+		/// <summary>
 		/// Any failure while loading yields an empty book for the same owner instead of an
 		/// exception.
 		/// </summary>
@@ -142,14 +156,7 @@ namespace RenbeRix.HelperClasses.Contacts
 				ContactGroupData[] groupDatas;
 				ContactGroupData noGroup;
 				RemoteWrapper.GetAddressBook(Global.CurrentUser, book._owner, out contactDatas, out groupDatas, out noGroup);
-
-				using (book._contactDatas.FullLock())
-					foreach (ContactData cd in contactDatas)
-						book._contactDatas[cd.Guid] = cd;
-
-				using (book._contactGroupDatas.FullLock())
-					foreach (ContactGroupData cg in groupDatas)
-						book._contactGroupDatas[cg.ID] = cg;
+				book.Fill(contactDatas, groupDatas);
 
 				return book;
 			}
@@ -170,14 +177,7 @@ namespace RenbeRix.HelperClasses.Contacts
 				ContactData[] contactDatas;
 				ContactGroupData[] groupDatas;
 				RemoteWrapper.GetDomainAddressBook(Global.CurrentUser, domain, out contactDatas, out groupDatas);
-
-				using (book._contactDatas.FullLock())
-					foreach (ContactData cd in contactDatas)
-						book._contactDatas[cd.Guid] = cd;
-
-				using (book._contactGroupDatas.FullLock())
-					foreach (ContactGroupData cg in groupDatas)
-						book._contactGroupDatas[cg.ID] = cg;
+				book.Fill(contactDatas, groupDatas);
 			}
 			catch {}
 

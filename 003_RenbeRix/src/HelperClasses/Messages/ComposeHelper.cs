@@ -524,14 +524,9 @@ namespace RenbeRix.HelperClasses.Messages
 				//before we move on, make sure this is safe
 				if (isMsgHtml)
 				{
-					var sanitizer = new Ganss.Xss.HtmlSanitizer();
-					bool hadUnsafeCode = false;
-					sanitizer.RemovingTag += (s, e) => hadUnsafeCode = true;
-					sanitizer.RemovingAttribute += (s, e) => hadUnsafeCode = true;
-					sanitizer.RemovingStyle += (s, e) => hadUnsafeCode = true;
-					string sanitized = sanitizer.Sanitize(msgRaw);
-					if (hadUnsafeCode)
-						msgRaw = sanitized;
+					var results = HtmlSanitizer.Sanitize(msgRaw, null, null);
+					if (results.HadUnsafeCode)
+						msgRaw = results.Html;
 				}
 
 				msgRaw = isMsgHtml ?

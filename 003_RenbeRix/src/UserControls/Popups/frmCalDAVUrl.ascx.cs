@@ -173,9 +173,7 @@ namespace RenbeRix.UserControls.Popups
                 eventData.Data = @event.ToString();
                 eventData.NextEvent = DateTime.UtcNow;
                 // Events is a list: an event of the same UID is replaced.
-                foreach (ZallaLio.Config.Calendaring.CalendarEventData old in calendar.Events.ToArray())
-                    if (old.UID == eventData.UID) calendar.Events.Remove(old);
-                calendar.Events.Add(eventData);
+                calendar.SetEvent(eventData);
             }
 
             try

@@ -156,7 +156,7 @@ namespace RenbeRix.HelperClasses.WebDAV.Providers
             string uid = FileUid(path);
             if (!uid.HasValue())
                 return null;
-            return Calendar.Events.Cast<CalendarEventData>().FirstOrDefault(ev => ev.UID == uid);
+            return Calendar.FindEvent(uid);
         }
 
         private static string FileUid(string path)
