@@ -12,7 +12,7 @@ namespace EvbeDex.MasterPages.V5
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl ShareInfo;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl Footer;
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl FooterVert;
-        protected global::System.Web.UI.HtmlControls.HtmlIframe ContentFrame;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl ContentFrame;
         protected global::System.Web.UI.WebControls.ContentPlaceHolder Scripts;
         protected global::System.Web.UI.WebControls.ContentPlaceHolder ShPH;
         protected global::System.Web.UI.WebControls.ContentPlaceHolder MPH;

@@ -1,0 +1,91 @@
+// The site's shared functions that pages, popups and the main page (Default.aspx) call.
+// The main page keeps the current section and the content frame; pages inside the frame reach
+// them through parent, popups through opener.
+
+var modules = {};
+
+// Runs a function once the document is loaded (the pages' startup scripts wrap their calls in it).
+if (!window.$) {
+	window.$ = function (f) {
+		if (typeof f != 'function') return null;
+		if (document.readyState == 'loading') document.addEventListener('DOMContentLoaded', f);
+		else f();
+	};
+	$.fn = {};
+}
+
+// A setting's client validation: focuses its input when the setting asks.
+function $vc(settings, focus) {
+	var input = document.getElementById(settings.vcID);
+	if (focus && input) input.focus();
+}
+
+function MainWindow() {
+	var w = window;
+	while (w.parent && w.parent != w && !w.MainFrame) w = w.parent;
+	return w;
+}
+
+// Shows the url in the main page's content frame.
+function UpdateFrame(url) {
+	var main = MainWindow();
+	var frame = main.document.getElementById('MainFrame');
+	if (frame) frame.src = url;
+	else main.location.href = url;
+}
+
+// Opens a section of the main page; 'reload' opens the current section again, keeping its page.
+function UpdateSection(section) {
+	var main = MainWindow();
+	var frame = main.document.getElementById('MainFrame');
+	var url = (main.VR || '/') + 'Default.aspx?section=' + encodeURIComponent(section == 'reload' ? main.currentSection : section);
+	if (section == 'reload' && frame) url += '&page=' + encodeURIComponent(frame.contentWindow.location.pathname + frame.contentWindow.location.search);
+	main.location.href = url;
+}
+
+// Shows a count beside a section's name in the main page.
+function UpdateSidebarCounts(section, count) {
+	var item = MainWindow().document.getElementById('SectionCount_' + section);
+	if (item) item.innerHTML = count > 0 ? count : '';
+}
+
+function OpenNewMessage(url, width, height, name) {
+	return window.open(url, name || '_blank', 'width=' + (width || 800) + ',height=' + (height || 600) + ',resizable=yes,scrollbars=yes');
+}
+
+// Opens a popup; the callback runs in this window when the popup closes through ClosePopup.
+function SpawnHyperWindow(url, width, height, callback) {
+	window.HyperWindowClosed = callback;
+	return OpenNewMessage(url, width, height);
+}
+
+function ClosePopup() {
+	if (window.opener && !window.opener.closed && window.opener.HyperWindowClosed)
+		window.opener.HyperWindowClosed();
+	window.close();
+}
+
+// Opens a domain's page in a popup (the system admin's domain menus).
+function DoPopup(domain, page) {
+	return OpenNewMessage((MainWindow().VR || '/') + page + (page.indexOf('?') < 0 ? '?' : '&') + 'popup=true&domain=' + encodeURIComponent(domain), 800, 600);
+}
+
+function ExpandWindow() {
+	OpenNewMessage(location.href + (location.search ? '&' : '?') + 'popup=true', 800, 600);
+}
+
+function DoExport(url) {
+	location.href = url;
+}
+
+function UpdateGrid() {
+	location.reload();
+}
+
+function ShowAlertWindow(text) {
+	alert(text);
+}
+
+function ShowConfirmWindow(text, kind, name, callback) {
+	if (confirm(text) && callback) callback();
+}
