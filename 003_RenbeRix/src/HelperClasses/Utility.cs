@@ -251,7 +251,7 @@ namespace RenbeRix.HelperClasses
                         // One file per day. The date is part of the name, e.g. "ErrorLog
                         // 2011.03.04.txt" for that day's entries, and StreamWriter with
                         // append=true creates the file on first use.
-                        string path = string.Format(@"{0}App_Data\Logs\ErrorLog {1:yyyy.MM.dd}.txt", WebPath.PhysicalAppPath, DateTime.Now);
+                        string path = string.Format("{0}ErrorLog {1:yyyy.MM.dd}.txt", appDataLogPath, DateTime.Now);
 						using( StreamWriter f = new StreamWriter( path, true ) )
 						{
 							f.Write( "=======\r\n" + errorStr + "\r\n" );
@@ -294,7 +294,7 @@ namespace RenbeRix.HelperClasses
 						}
 					}
 
-                    string path = string.Format(@"{0}App_Data\Logs\ErrorLog {1:yyyy.MM.dd}.txt", WebPath.PhysicalAppPath, DateTime.Now);
+                    string path = string.Format("{0}ErrorLog {1:yyyy.MM.dd}.txt", appDataLogPath, DateTime.Now);
 					using( StreamWriter f = new StreamWriter( path, true ) )
 					{
 						f.Write( "=======\r\n" + error + "\r\n" );

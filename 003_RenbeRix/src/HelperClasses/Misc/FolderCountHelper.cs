@@ -75,7 +75,7 @@ namespace RenbeRix.HelperClasses.Misc
                     sb.AppendLine("ChangeFolderListBold('" + folderId + "','" + label + " <span class=\"Unread\">(" + folder.UnRead + ")</span>');");
             }
 
-            sb.AppendLine("UpdateSidebarCounts('UserMail', " + totalUnread + ");");
+            sb.AppendLine("UpdateSidebarCounts('UserEmail', " + totalUnread + ");");
             return sb.ToString();
         }
     }

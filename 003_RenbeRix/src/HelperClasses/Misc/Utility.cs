@@ -166,8 +166,8 @@ namespace RenbeRix.HelperClasses.Misc
 
         #region (public) static void LogError(Exception ex, string note)
         private static readonly object _logLockObject = new object();
-        private static readonly string _appDataLogPath = WebPath.PhysicalAppPath + @"App_Data\Logs\";
-        private static readonly string _appDataPath = WebPath.PhysicalAppPath + @"App_Data\";
+        private static readonly string _appDataLogPath = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Logs") + Path.DirectorySeparatorChar;
+        private static readonly string _appDataPath = Path.Combine(WebPath.PhysicalAppPath, "App_Data") + Path.DirectorySeparatorChar;
 
         public static void LogError(Exception ex, string note)
         {
@@ -212,7 +212,7 @@ namespace RenbeRix.HelperClasses.Misc
 
                     // The yyyy.MM.dd date in the name gives one error file per day, and true opens
                     // it in append mode.
-                    using (StreamWriter sw = new StreamWriter(string.Format(@"{0}App_Data\Logs\ErrorLog {1:yyyy.MM.dd}.txt", WebPath.PhysicalAppPath, DateTime.Now), true))
+                    using (StreamWriter sw = new StreamWriter(string.Format("{0}ErrorLog {1:yyyy.MM.dd}.txt", _appDataLogPath, DateTime.Now), true))
                     {
                         sw.Write("=======\r\n" + log.Trim() + "\r\n");
                     }
@@ -248,7 +248,7 @@ namespace RenbeRix.HelperClasses.Misc
                         }
                     }
 
-                    using (StreamWriter sw = new StreamWriter(string.Format(@"{0}App_Data\Logs\ErrorLog {1:yyyy.MM.dd}.txt", WebPath.PhysicalAppPath, DateTime.Now), true))
+                    using (StreamWriter sw = new StreamWriter(string.Format("{0}ErrorLog {1:yyyy.MM.dd}.txt", _appDataLogPath, DateTime.Now), true))
                     {
                         sw.Write("=======\r\n" + log + "\r\n");
                     }

@@ -1,4 +1,3 @@
-using Microsoft.JScript;
 using ZallaLio.Config;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Web;
@@ -98,10 +97,10 @@ namespace RenbeRix.HelperClasses.Misc
             item.Mode = MenuItem.Modes.ItemTemplate;
             item.Items.Add(new MenuItem() { ID = "menuNewMyContacts", Text = GlobalStrings.MyContacts, ClientSideCommand = string.Format("OpenNewMessage('{0}Main/frmContact.aspx?popup=true', 600, 650); return false;", WebPath.VirtualAppPath) });
             // The menu ID uses only the owner name, so two shared sources from the same owner get
-            // the same ID. The friendly name is URL-escaped with JScript escape because it goes
+            // the same ID. The friendly name is URL-escaped because it goes
             // into the query string.
             foreach (ShareConnectorData sc in sharedContacts)
-                item.Items.Add(new MenuItem() { ID = "menuNewContact" + sc.OwnerUsername, Text = sc.FriendlyName, ClientSideCommand = string.Format("OpenNewMessage('{0}Main/frmContact.aspx?user={1}&mapped=true&popup=true&friendlyName={2}', 600, 650); return false;", WebPath.VirtualAppPath, sc.OwnerUsername, GlobalObject.escape(sc.FriendlyName)) });
+                item.Items.Add(new MenuItem() { ID = "menuNewContact" + sc.OwnerUsername, Text = sc.FriendlyName, ClientSideCommand = string.Format("OpenNewMessage('{0}Main/frmContact.aspx?user={1}&mapped=true&popup=true&friendlyName={2}', 600, 650); return false;", WebPath.VirtualAppPath, sc.OwnerUsername, System.Uri.EscapeDataString(sc.FriendlyName)) });
         }
 
         private static void FillCalendars(MenuItem item)
@@ -143,7 +142,7 @@ namespace RenbeRix.HelperClasses.Misc
             item.Mode = MenuItem.Modes.ItemTemplate;
             item.Items.Add(new MenuItem() { ID = "menuNewMyNote", Text = GlobalStrings.MyNotes, ClientSideCommand = string.Format("OpenNewMessage('{0}Main/frmNote.aspx?popup=true', 600, 400); return false;", WebPath.VirtualAppPath) });
             foreach (ShareConnectorData sn in sharedNotes)
-                item.Items.Add(new MenuItem() { ID = "menuNewNote" + sn.OwnerUsername, Text = sn.FriendlyName, ClientSideCommand = string.Format("OpenNewMessage('{0}Main/frmNote.aspx?user={1}&mapped=true&popup=true&friendlyName={2}', 600, 400); return false;", WebPath.VirtualAppPath, sn.OwnerUsername, GlobalObject.escape(sn.FriendlyName)) });
+                item.Items.Add(new MenuItem() { ID = "menuNewNote" + sn.OwnerUsername, Text = sn.FriendlyName, ClientSideCommand = string.Format("OpenNewMessage('{0}Main/frmNote.aspx?user={1}&mapped=true&popup=true&friendlyName={2}', 600, 400); return false;", WebPath.VirtualAppPath, sn.OwnerUsername, System.Uri.EscapeDataString(sn.FriendlyName)) });
         }
 
         private static void FillTasks(MenuItem item)
@@ -160,7 +159,7 @@ namespace RenbeRix.HelperClasses.Misc
             item.Mode = MenuItem.Modes.ItemTemplate;
             item.Items.Add(new MenuItem() { ID = "menuNewMyTasks", Text = GlobalStrings.MyTasks, ClientSideCommand = string.Format("OpenNewMessage('{0}Main/frmTask.aspx?popup=true', 600, 400); return false;", WebPath.VirtualAppPath) });
             foreach (ShareConnectorData st in sharedTasks)
-                item.Items.Add(new MenuItem() { ID = "menuNewTask" + st.OwnerUsername, Text = st.FriendlyName, ClientSideCommand = string.Format("OpenNewMessage('{0}Main/frmTask.aspx?user={1}&mapped=true&popup=true&friendlyName={2}', 600, 400); return false;", WebPath.VirtualAppPath, st.OwnerUsername, GlobalObject.escape(st.FriendlyName)) });
+                item.Items.Add(new MenuItem() { ID = "menuNewTask" + st.OwnerUsername, Text = st.FriendlyName, ClientSideCommand = string.Format("OpenNewMessage('{0}Main/frmTask.aspx?user={1}&mapped=true&popup=true&friendlyName={2}', 600, 400); return false;", WebPath.VirtualAppPath, st.OwnerUsername, System.Uri.EscapeDataString(st.FriendlyName)) });
         }
     }
 }
