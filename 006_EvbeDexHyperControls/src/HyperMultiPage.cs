@@ -51,6 +51,9 @@ namespace EvbeDex.HyperControls
         {
             base.OnPreRender(e);
             HyperTabStrip strip = NamingContainer != null ? FindTabStrip(NamingContainer) : null;
+            // A master's tabs and pages sit in different placeholders (TPH, MPH).
+            if (strip == null && Page != null)
+                strip = FindTabStrip(Page);
             int selected = strip != null ? strip.SelectedIndex : SelectedIndex;
             List<HyperPageView> views = PageViews;
             for (int i = 0; i < views.Count; i++)

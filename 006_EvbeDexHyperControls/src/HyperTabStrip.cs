@@ -40,9 +40,26 @@ namespace EvbeDex.HyperControls
             set { ViewState["SelectedIndex"] = value; }
         }
 
+        /// <summary>
+        /// The multi-page beside the strip, else the page's one of that ID (a master's tabs and
+        /// pages sit in different placeholders, TPH and MPH).
+        /// </summary>
         internal HyperMultiPage MultiPage
         {
-            get { return string.IsNullOrEmpty(MultiPageID) || NamingContainer == null ? null : NamingContainer.FindControl(MultiPageID) as HyperMultiPage; }
+            get { return string.IsNullOrEmpty(MultiPageID) || NamingContainer == null ? null : (NamingContainer.FindControl(MultiPageID) ?? FindMultiPage(Page, MultiPageID)) as HyperMultiPage; }
+        }
+
+        private static Control FindMultiPage(Control parent, string id)
+        {
+            if (parent == null)
+                return null;
+            foreach (Control control in parent.Controls)
+            {
+                Control found = control is HyperMultiPage && control.ID == id ? control : FindMultiPage(control, id);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         protected override void OnInit(EventArgs e)
