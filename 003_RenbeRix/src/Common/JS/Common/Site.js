@@ -53,6 +53,23 @@ function OpenNewMessage(url, width, height, name) {
 	return window.open(url, name || '_blank', 'width=' + (width || 800) + ',height=' + (height || 600) + ',resizable=yes,scrollbars=yes');
 }
 
+// One window per name: a second open of the same item comes back to its window.
+function OpenUniqueNewMessage(url, width, height, name) {
+	return OpenNewMessage(url, width, height, 'item' + name);
+}
+
+function OpenNewWindow(url, width, height) {
+	return OpenNewMessage(url, width, height);
+}
+
+function BringUpAbout(url) {
+	return OpenNewMessage(url, 500, 400, 'about');
+}
+
+function BringUpHelp(url) {
+	return OpenNewMessage(url, 800, 600, 'help');
+}
+
 // Opens a popup; the callback runs in this window when the popup closes through ClosePopup.
 function SpawnHyperWindow(url, width, height, callback) {
 	window.HyperWindowClosed = callback;
