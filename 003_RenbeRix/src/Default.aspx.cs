@@ -51,7 +51,10 @@ namespace RenbeRix
 			litSections.Text = sections.ToString();
 			litUser.Text = HttpUtility.HtmlEncode(Global.CurrentUser.EmailAddress ?? Global.CurrentUser.UserName);
 
-			string page = Request.QueryString["page"] ?? VR + section.PageURL;
+			// A page of this site only (a path under the application).
+			string page = Request.QueryString["page"];
+			if (page == null || !page.StartsWith(VR) || page.StartsWith("//") || page.StartsWith("/\\"))
+				page = VR + section.PageURL;
 			MainFrame.Attributes["src"] = page;
 
 			if (!section.NoLeftTree && section.UserControl.HasValue())

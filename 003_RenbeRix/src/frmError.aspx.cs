@@ -7,13 +7,12 @@ namespace RenbeRix
 {
 	/// <summary>
 	/// frmError.aspx: the page a refused page sends its user to (?permerror=true&amp;PageURL=),
-	/// and the last error of a page (?PageURL=) otherwise.
+	/// and the page of an unknown error otherwise.
 	/// </summary>
 	public class frmError : CustomPage
 	{
 		protected Literal litMessage;
 		protected Literal litPage;
-		protected HyperLink lnkPage;
 
 		protected override void OnInit(EventArgs e)
 		{
@@ -26,9 +25,7 @@ namespace RenbeRix
 		{
 			string pageUrl = Request.QueryString["PageURL"];
 			litMessage.Text = Request.QueryBool("permerror") ? Strings.frmError.Error : Strings.frmError.UnknownException;
-			litPage.Text = Strings.frmError.Page;
-			lnkPage.Text = HttpUtility.HtmlEncode(pageUrl);
-			lnkPage.NavigateUrl = pageUrl;
+			litPage.Text = Strings.frmError.Page + " " + HttpUtility.HtmlEncode(pageUrl);
 		}
 	}
 }
