@@ -11,9 +11,8 @@ namespace EvbeDex.ZallaLio.Mime
 			// The offset is taken once per process, so dates formatted after a daylight-saving
 			// change keep the old offset.
 			TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-			// Negative offsets yield hours and minutes each formatted with their own sign, and
-			// there is no leading '+' for positive ones.
-			gmtOffsetStr = string.Format("{0:d2}{1:d2}",offset.Hours, offset.Minutes); 
+			// RFC 2822 zone: a sign, then hours and minutes (+0000, -0500).
+			gmtOffsetStr = string.Format("{0}{1:d2}{2:d2}", offset < TimeSpan.Zero ? "-" : "+", Math.Abs(offset.Hours), Math.Abs(offset.Minutes)); 
 		}
 
 		public static string FormatDate(DateTime date)

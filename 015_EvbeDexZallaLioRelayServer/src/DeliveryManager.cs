@@ -4435,7 +4435,7 @@ NotifyClamd {3}".Replace("\r\n", "\n"),
                 // blocks its subject for the hour.
                 type3HamHT[subj] = 0;
 
-                string hamDir = Path.Combine(DataManager.mailRootPath, @"Ham\Type3");
+                string hamDir = DataManager.BayesianType3HamPath;
 
                 if (spoolMessage.Size > 30 * 1024)
                     return;

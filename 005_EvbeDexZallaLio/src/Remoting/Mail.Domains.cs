@@ -280,7 +280,7 @@ namespace EvbeDex.ZallaLio.Remoting
             s.altSmtpPort = settings.altSmtpPort;
             s.popPort = settings.popPort;
             s.imapPort = settings.imapPort;
-            s.ldapPort = settings.LDAP_Port;
+            s.ldapPort = settings.LDAP_Port > 0 ? settings.LDAP_Port : mailman.settings.LDAPSettings.LDAP_Port;
             s.maxSize = settings.maxSize;
             s.maxUsers = settings.maxUsers;
             s.maxAliases = settings.maxAliases;

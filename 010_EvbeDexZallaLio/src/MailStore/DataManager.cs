@@ -134,7 +134,7 @@ namespace EvbeDex.ZallaLio.MailStore
             get
             {
                 if (bayesianType1SpamPath.Length == 0)
-                    bayesianType1SpamPath = Path.Combine(mailRootPath, @"Spam\Type1");
+                    bayesianType1SpamPath = Path.Combine(mailRootPath, "Spam", "Type1");
 
                 return bayesianType1SpamPath;
             }
@@ -145,7 +145,7 @@ namespace EvbeDex.ZallaLio.MailStore
             get
             {
                 if (bayesianType2SpamPath.Length == 0)
-                    bayesianType2SpamPath = Path.Combine(mailRootPath, @"Spam\Type2");
+                    bayesianType2SpamPath = Path.Combine(mailRootPath, "Spam", "Type2");
 
                 return bayesianType2SpamPath;
             }
@@ -156,7 +156,7 @@ namespace EvbeDex.ZallaLio.MailStore
             get
             {
                 if (bayesianType1HamPath.Length == 0)
-                    bayesianType1HamPath = Path.Combine(mailRootPath, @"Ham\Type1");
+                    bayesianType1HamPath = Path.Combine(mailRootPath, "Ham", "Type1");
 
                 return bayesianType1HamPath;
             }
@@ -167,7 +167,7 @@ namespace EvbeDex.ZallaLio.MailStore
             get
             {
                 if (bayesianType2HamPath.Length == 0)
-                    bayesianType2HamPath = Path.Combine(mailRootPath, @"Ham\Type2");
+                    bayesianType2HamPath = Path.Combine(mailRootPath, "Ham", "Type2");
 
                 return bayesianType2HamPath;
             }
@@ -178,7 +178,7 @@ namespace EvbeDex.ZallaLio.MailStore
             get
             {
                 if (bayesianType3HamPath.Length == 0)
-                    bayesianType3HamPath = Path.Combine(mailRootPath, @"Ham\Type3");
+                    bayesianType3HamPath = Path.Combine(mailRootPath, "Ham", "Type3");
 
                 return bayesianType3HamPath;
             }

@@ -595,9 +595,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						string[] statFolders = Directory.GetDirectories(statDir);
 						foreach (string statFolder in statFolders)
 						{
-							// Folder names are split on backslash only, so this relies on Windows
-							// paths.
-							int index = statFolder.LastIndexOf('\\');
+							int index = statFolder.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
 							if (index != -1)
 							{
 								string key = statFolder.Substring(index + 1);
@@ -3603,7 +3601,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// <returns>The mailbox storage of the list.  WITHOUT a trailing slash.</returns>
 		public string GetListDirectory(string listName)
 		{
-			return System.IO.Path.Combine(directory, string.Format("Lists\\{0}\\", listName));
+			return System.IO.Path.Combine(System.IO.Path.Combine(directory, "Lists"), listName) + System.IO.Path.DirectorySeparatorChar;
 		}
 
 		/// <summary>

@@ -693,7 +693,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			Mailbox tempMailbox;
 			foreach (string tempPath in dirList)
 			{
-				tempStr = tempPath.Substring(path.Length, tempPath.Length - path.Length);
+				tempStr = tempPath.Substring(path.Length, tempPath.Length - path.Length).Replace(System.IO.Path.DirectorySeparatorChar, '\\');
 
 				if(tempStr.StartsWith(@"\"))
 					tempStr = tempStr.Substring(1);
@@ -752,7 +752,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				}
 				else
 				{
-					tempMailbox = new Mailbox(System.IO.Path.Combine(path, string.Format(@"{0}\", subFolderName)), subFolderName);
+					tempMailbox = new Mailbox(System.IO.Path.Combine(path, string.Format("{0}{1}", subFolderName.Replace('\\', System.IO.Path.DirectorySeparatorChar), System.IO.Path.DirectorySeparatorChar)), subFolderName);
 					tempMailbox.sizeUpdateEvent += new MailboxSizeUpdateDelegate(UpdateMailboxSize);
 					UpdateMailboxSize(normalizedMailboxName, tempMailbox.Size);
 
@@ -816,7 +816,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 
 			//the mailbox didn't already exist so lets put it in our respective collections
-			mailbox = new Mailbox(System.IO.Path.Combine(path, string.Format(@"{0}\", subFolderName)), subFolderName);
+			mailbox = new Mailbox(System.IO.Path.Combine(path, string.Format("{0}{1}", subFolderName.Replace('\\', System.IO.Path.DirectorySeparatorChar), System.IO.Path.DirectorySeparatorChar)), subFolderName);
 			mailbox.sizeUpdateEvent += new MailboxSizeUpdateDelegate(UpdateMailboxSize);
 			subMailboxPaths.Add(new MailboxInfo(subFolderName, mailbox.Size));
 
@@ -860,7 +860,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 
 			//the mailbox didn't already exist so lets put it in our respective collections
-			if (!Mailbox.Create(System.IO.Path.Combine(path, mailboxName.Trim('\\')), mailboxName, out mailbox))
+			if (!Mailbox.Create(System.IO.Path.Combine(path, mailboxName.Trim('\\').Replace('\\', System.IO.Path.DirectorySeparatorChar)), mailboxName, out mailbox))
 				return false;
 			mailbox.sizeUpdateEvent += new MailboxSizeUpdateDelegate(UpdateMailboxSize);
 			subMailboxPaths.Add(new MailboxInfo(mailboxName, 0));
@@ -1073,7 +1073,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
 						//create the new one
 						newMailbox = null;
-						if (!Mailbox.Create(System.IO.Path.Combine(path, fullNewMbName), info.name, out newMailbox))
+						if (!Mailbox.Create(System.IO.Path.Combine(path, fullNewMbName.Replace('\\', System.IO.Path.DirectorySeparatorChar)), info.name, out newMailbox))
 							return false;
 						newMailboxList.Add(newMailbox);
 					}
