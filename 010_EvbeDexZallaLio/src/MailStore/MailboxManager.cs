@@ -737,6 +737,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					if (normalizedMailboxName == temp.name.ToUpperInvariant())
 					{
 						foundMailbox = true;
+						subFolderName = temp.name; // the folder on disk has the stored name's case
 						break;
 					}
 				}

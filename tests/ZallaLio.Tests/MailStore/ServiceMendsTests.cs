@@ -64,7 +64,7 @@ namespace ZallaLio.Tests.MailStore
 			Assert.Empty(Array.FindAll(Directory.GetFileSystemEntries(domainPath, "*", SearchOption.AllDirectories), p => p.Contains("\\")));
 			Assert.NotEmpty(Directory.GetFiles(Path.Combine(mm.Path, "Inbox"), "*.grp"));
 			Assert.True(File.Exists(Path.Combine(domainPath, "Lists", "news", "Inbox", "mailbox.cfg")));
-			Assert.Contains(new MailboxManager("frank@" + DomainName, mm.Path).GetMailbox("Inbox").MessageArr, m => m.Header["subject"] == "filed");
+			Assert.Contains(new MailboxManager("frank@" + DomainName, mm.Path).GetMailbox("INBOX").MessageArr, m => m.Header["subject"] == "filed");
 		}
 
 		[Fact]
