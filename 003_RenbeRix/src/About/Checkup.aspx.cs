@@ -111,7 +111,7 @@ namespace RenbeRix.About
             ///MailProcessing
             try
             {
-                filename = EvbeDex.Web.WebPath.PhysicalAppPath + "MailProcessing\\AboutThisFolder.txt";
+                filename = EvbeDex.Web.WebPath.PhysicalAppPath + "MailProcessing/AboutThisFolder.txt";
                 StreamReader sr = new StreamReader(filename);
                 sr.Close();
                 CanRead = true;
@@ -120,7 +120,7 @@ namespace RenbeRix.About
 
             try
             {
-                filename = EvbeDex.Web.WebPath.PhysicalAppPath + "MailProcessing\\TestFile-DeleteMe.txt";
+                filename = EvbeDex.Web.WebPath.PhysicalAppPath + "MailProcessing/TestFile-DeleteMe.txt";
                 StreamWriter sw = new StreamWriter(filename, false);
                 sw.WriteLine("This is a test file.  Feel free to delete it.");
                 sw.Close();
@@ -131,7 +131,7 @@ namespace RenbeRix.About
                 {
                     try
                     {
-                        filename = EvbeDex.Web.WebPath.PhysicalAppPath + "MailProcessing\\TestFile-DeleteMe.txt";
+                        filename = EvbeDex.Web.WebPath.PhysicalAppPath + "MailProcessing/TestFile-DeleteMe.txt";
                         StreamReader sr = new StreamReader(filename);
                         sr.Close();
                         CanRead = true;
@@ -141,7 +141,7 @@ namespace RenbeRix.About
 
                 try
                 {
-                    filename = EvbeDex.Web.WebPath.PhysicalAppPath + "MailProcessing\\TestFile-DeleteMe.txt";
+                    filename = EvbeDex.Web.WebPath.PhysicalAppPath + "MailProcessing/TestFile-DeleteMe.txt";
                     File.Delete(filename);
                     CanDelete = true;
                 }
@@ -176,7 +176,7 @@ namespace RenbeRix.About
             {
                 // CanRead, CanWrite and CanDelete are reused from the MailProcessing test, so each
                 // must be set again on every path here before the summary row reads them.
-                filename = EvbeDex.Web.WebPath.PhysicalAppPath + "App_Data\\PagePermissions.txt";
+                filename = EvbeDex.Web.WebPath.PhysicalAppPath + "App_Data/PagePermissions.txt";
                 StreamReader sr = new StreamReader(filename);
                 sr.Close();
                 CanRead = true;
@@ -185,7 +185,7 @@ namespace RenbeRix.About
 
             try
             {
-                filename = EvbeDex.Web.WebPath.PhysicalAppPath + "App_Data\\TestFile-DeleteMe.txt";
+                filename = EvbeDex.Web.WebPath.PhysicalAppPath + "App_Data/TestFile-DeleteMe.txt";
                 StreamWriter sw = new StreamWriter(filename, false);
                 sw.WriteLine("This is a test file.  Feel free to delete it.");
                 sw.Close();
@@ -194,7 +194,7 @@ namespace RenbeRix.About
                 // file, so a missing PagePermissions.txt always reports READ as failing.
                 try
                 {
-                    filename = EvbeDex.Web.WebPath.PhysicalAppPath + "App_Data\\TestFile-DeleteMe.txt";
+                    filename = EvbeDex.Web.WebPath.PhysicalAppPath + "App_Data/TestFile-DeleteMe.txt";
                     File.Delete(filename);
                     CanDelete = true;
                 }
