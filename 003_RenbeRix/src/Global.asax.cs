@@ -58,7 +58,7 @@ namespace RenbeRix
 	/// <summary>
 	/// ZallaLio WebMail Global.asax file
 	/// </summary>
-	public class Global : HttpApplication
+	public partial class Global : HttpApplication
 	{
 		#region Public Static Variables and Methods
 

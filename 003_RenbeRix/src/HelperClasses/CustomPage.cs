@@ -18,7 +18,7 @@ using RenbeRix.HelperClasses.Misc;
 
 namespace RenbeRix.HelperClasses
 {
-    public class CustomPage : CustomMailPage
+    public partial class CustomPage : CustomMailPage
     {
         /// <summary>
         /// Whether to allow the password check and user check on page load, validating the password does not expire and the user exists
@@ -162,9 +162,11 @@ namespace RenbeRix.HelperClasses
                 else if (failure.Length > 0)
                     return string.Format("<p class=\"failure\">{0}</p>", failure);
 
-                return String.Empty;
+                return tipText;
             }
+            set { tipText = value ?? String.Empty; }
         }
+        private string tipText = String.Empty;
 
         public bool ShowShareInfo;
 

@@ -8,9 +8,11 @@ using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common;
 using RenbeRix.HelperClasses.Paging;
-using RenbeRix.HelperClasses.Licensing;
 using Unit = System.Web.UI.WebControls.Unit;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses.Users;
+using ZallaLio.Config;
+using ZallaLio.Config.Delivery;
 
 namespace RenbeRix.HelperClasses
 {
@@ -18,7 +20,7 @@ namespace RenbeRix.HelperClasses
 	/// MENU_Functions provides the static methods and constants for building and
 	/// configuring the application's menus.
 	/// </summary>
-	public class MENU_Functions
+	public partial class MENU_Functions
 	{
 		#region Menu constants
 		protected const string CLASS_TOP_GROUP      = "topmenugroup";
@@ -330,7 +332,7 @@ namespace RenbeRix.HelperClasses
 			menu.ScrollDownLook.ImageUrl = Global.SelectedSkinVPath + "Images/Misc/Down.gif";
 
 
-			if (access == ShareAccess.Edit)
+			if (access == ShareAccess.Full)
 			{
 				// Actions Menu
 				group         = AddMenuItemWithBreak(menu, item, "@ChooseAnAction", "");
@@ -404,10 +406,10 @@ namespace RenbeRix.HelperClasses
 			
 			// Move To Menu
 			group         = null;
-			// Only CustomPermissions turns the header into Copy; every other access, Read
+			// Only Customized turns the header into Copy; every other access, Read
 			// included, keeps Move. The menu built by BuildActionsMenu_MessagesCombinedMenus
-			// compares against Edit instead.
-			if (access == ShareAccess.CustomPermissions)
+			// compares against Full instead.
+			if (access == ShareAccess.Customized)
 				// Copy Menu
 				item = AddMenuItemWithBreak(menu, group, "Main.frmMessages_CopyToFolder", "");
 			else
@@ -465,7 +467,7 @@ namespace RenbeRix.HelperClasses
 				ShareConnectorData[] shareConnectorDatas = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser);
 				foreach (ShareConnectorData sharedItem in shareConnectorDatas)
 				{
-					if (sharedItem.ShareType == SharingItem.Folder && sharedItem.Access == ShareAccess.Edit)
+					if (sharedItem.ShareType == SharingItem.Folder && sharedItem.Access == ShareAccess.Full)
 					{
 						// When the view is a shared folder, the share with the same ItemID is
 						// skipped so the current folder is not listed twice.
@@ -566,7 +568,7 @@ namespace RenbeRix.HelperClasses
 			group         = null;
 			// Anything below Edit can only copy, since moving would delete from a folder the user
 			// cannot change.
-			if (selectedFolderAccess < ShareAccess.Edit)
+			if (selectedFolderAccess < ShareAccess.Full)
 				// Copy Menu
 				item = AddMenuItemWithBreak(menu, group, "Main.frmMessages_CopyToFolder", "");
 			else
@@ -620,7 +622,7 @@ namespace RenbeRix.HelperClasses
 				ShareConnectorData[] shareConnectorDatas = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser);
 				foreach (ShareConnectorData sharedItem in shareConnectorDatas)
 				{
-					if (sharedItem.ShareType == SharingItem.Folder && sharedItem.Access == ShareAccess.Edit)
+					if (sharedItem.ShareType == SharingItem.Folder && sharedItem.Access == ShareAccess.Full)
 					{
 						// Shared folders are offered as targets unless the view is shared and the
 						// share's ItemID matches the current folder.
@@ -662,7 +664,7 @@ namespace RenbeRix.HelperClasses
 			menu.ScrollUpLook.ImageUrl = Global.SelectedSkinVPath + "Images/Misc/Up.gif";
 			menu.ScrollDownLook.ImageUrl = Global.SelectedSkinVPath + "Images/Misc/Down.gif";
 			
-			if (access == ShareAccess.Edit)
+			if (access == ShareAccess.Full)
 			{
 				// Actions Menu
 				group         = AddMenuItemWithBreak(menu, item, "@ChooseAnAction", "");
@@ -736,7 +738,7 @@ namespace RenbeRix.HelperClasses
 			// Move To Menu
 			group         = null;
 			// Any access below Edit builds a Copy header, so the enum's order matters here.
-			if (access < ShareAccess.Edit)
+			if (access < ShareAccess.Full)
 				item = AddMenuItemWithBreak(menu, group, "Main.frmMessages_CopyToFolder", "");
 			else
 				item = AddMenuItemWithBreak(menu, group, "Main.frmMessages_MoveToFolder", "");
@@ -783,7 +785,7 @@ namespace RenbeRix.HelperClasses
 				ShareConnectorData[] shareConnectorDatas = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser);
 				foreach (ShareConnectorData sharedItem in shareConnectorDatas)
 				{
-					if (sharedItem.ShareType == SharingItem.Folder && sharedItem.Access == ShareAccess.Edit)
+					if (sharedItem.ShareType == SharingItem.Folder && sharedItem.Access == ShareAccess.Full)
 					{
 						if (!shared || (folderLower != sharedItem.ItemID.ToLower()))
 						{
@@ -849,8 +851,8 @@ namespace RenbeRix.HelperClasses
 			// The search item also gets the sharing-permissions URL, but the client command set
 			// next is what runs on click.
 			group.NavigateUrl = thePage.AppendReturnPath("Main/frmSharingPermissions.aspx?type=folder&data=" + System.Web.HttpUtility.UrlEncode(folder.Name), thePage.PageFilenameAndQuery);
-			// thePage must be a frmMessages page, or this cast throws InvalidCastException.
-			group.ClientSideCommand = ((RenbeRix.Main.frmMessages) thePage).BuildSearchButtonClientCode();
+			// thePage must be a frmMessages page (bound at run time), or this call throws.
+			group.ClientSideCommand = ((dynamic) thePage).BuildSearchButtonClientCode();
 		}
 		
 		/// <summary>
@@ -1249,7 +1251,7 @@ namespace RenbeRix.HelperClasses
 							break;
 						// Requirest the program to be activated
 						case "ACTIVATED":
-							if (!Global.IsActivated)
+							if (!LicensingHelper.IsLicenseActivated)
 								return false;
 							break;
 						// Requires AutoResponders
@@ -1257,7 +1259,7 @@ namespace RenbeRix.HelperClasses
 							// This makes a remote call for every item that lists AUTORESPONDER;
 							// the result is not kept between items.
 							GlobalMailSettingsData mailSettings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
-							if (mailSettings.arRestrictionLevel == AutoResponseRestrictionLevel.NoAutoResponder)
+							if (mailSettings.DeliverySettings.arRestrictionLevel == AutoResponseRestrictionLevel.Disabled)
 								return false;
 							break;
 						// Requires Decluding
@@ -1265,7 +1267,7 @@ namespace RenbeRix.HelperClasses
 							data = RemoteWrapper.GetGlobalSpamSettings(Global.CurrentUser);
 							// DECLUDE returns at once, so any restriction listed after it in the
 							// same Requires string is never checked; put DECLUDE last.
-							return data.spamCheckDecludeEnabled;
+							return data.spamCheckDeclude.Enabled;
 
 						// Requires the free version of the license
 						case "FREEVERSION":

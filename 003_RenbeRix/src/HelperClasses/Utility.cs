@@ -24,7 +24,7 @@ namespace RenbeRix.HelperClasses
 	/// App_Data\Logs, size and date formatting, address splitting, folder checks, table ranking and
 	/// help links.
 	/// </summary>
-	public class Utility
+	public partial class Utility
 	{
 		/// <summary>
 		/// Guards the dated ErrorLog file. Both LogError overloads must take this same lock so

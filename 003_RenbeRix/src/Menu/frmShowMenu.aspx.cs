@@ -1,11 +1,10 @@
-namespace RenbeRix.Menu
+namespace RenbeRix
 {
 	using System;
 	using System.Web;
 	using System.Text;
 	
 	using RenbeRix.HelperClasses;
-	using Utility;
     /// <summary>
     /// Summary description for frmShowMenu.
     /// </summary>

@@ -122,6 +122,14 @@ namespace RenbeRix.UserControls
 			}
 		}
         
+		/// <summary>
+		/// The text of the title bar: the global string TitleResourceIDGlobal names.
+		/// </summary>
+		protected virtual string TitleText
+		{
+			get { return ResourceManager.GetGlobalResourceString(this.TitleResourceIDGlobal); }
+		}
+
 		public string GenerateInnerHTML()
 		{
 			if (!this.ManualOverride)
@@ -215,7 +223,7 @@ namespace RenbeRix.UserControls
 										<tr class=""settingscontent"">
 											<TD vAlign=""middle"" align=""right"" colspan=""{2}"">
 												<br>", 
-					ResourceManager.GetGlobalResourceString(this.TitleResourceIDGlobal), // 0
+					TitleText, // 0
 					GenerateInnerHTML(), 
 					this.ColumnCount));
 

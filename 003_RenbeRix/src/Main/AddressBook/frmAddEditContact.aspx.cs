@@ -11,7 +11,7 @@ using RenbeRix.Utilities;
 using ZallaLio.RemoteInterface.DataClasses;
 
 
-namespace RenbeRix.Main.AddressBook
+namespace RenbeRix.Main
 {
 	public class frmAddEditContact : CustomPage
 	{
