@@ -3,6 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Web;
 using System.Web.Services;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.WebServices
 {
@@ -57,7 +58,7 @@ namespace RenbeRix.WebServices
 
             GenericResult result; result.Message = ""; result.ResultCode = 0; result.Result = true;
 
-            ZallaLio.RemoteInterface.DataClasses.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            ZallaLio.RemoteInterface.DataClasses.UserData userData = RemoteWrapper.Login(AuthUserName, AuthPassword);
             // Every method returns -1 for a failed login and -20 for insufficient permissions.
             // Result is true only when ResultCode is 0.
             if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
@@ -83,7 +84,7 @@ namespace RenbeRix.WebServices
 
 
                     ZallaLio.RemoteInterface.DataClasses.AliasData alias = new ZallaLio.RemoteInterface.DataClasses.AliasData(AliasName, (string[])addList.ToArray(typeof(string)), false);
-                    EvbeDex.ZallaLio.Remoting.RemoteWrapper.AddAlias(userData, DomainName, alias);
+                    RemoteWrapper.AddAlias(userData, DomainName, alias);
 		        }
                 catch (ZallaLio.Config.Exceptions.DomainLimitExceededException)
                 {
@@ -131,7 +132,7 @@ namespace RenbeRix.WebServices
 
             GenericResult result; result.Message = ""; result.ResultCode = 0; result.Result = true;
 
-            ZallaLio.RemoteInterface.DataClasses.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            ZallaLio.RemoteInterface.DataClasses.UserData userData = RemoteWrapper.Login(AuthUserName, AuthPassword);
             if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
@@ -142,7 +143,7 @@ namespace RenbeRix.WebServices
             {
                 try
                 {
-                    EvbeDex.ZallaLio.Remoting.RemoteWrapper.SetCatchAll(userData, DomainName, AliasName);
+                    RemoteWrapper.SetCatchAll(userData, DomainName, AliasName);
                 }
                 catch
                 {
@@ -177,7 +178,7 @@ namespace RenbeRix.WebServices
 
             GenericResult result; result.Message = ""; result.ResultCode = 0; result.Result = true;
 
-            ZallaLio.RemoteInterface.DataClasses.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            ZallaLio.RemoteInterface.DataClasses.UserData userData = RemoteWrapper.Login(AuthUserName, AuthPassword);
             if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
@@ -199,7 +200,7 @@ namespace RenbeRix.WebServices
                     }
 
                     ZallaLio.RemoteInterface.DataClasses.AliasData alias = new ZallaLio.RemoteInterface.DataClasses.AliasData(AliasName, (string[])addList.ToArray(typeof(string)), false);
-                    EvbeDex.ZallaLio.Remoting.RemoteWrapper.UpdateAlias(userData, DomainName, alias);
+                    RemoteWrapper.UpdateAlias(userData, DomainName, alias);
                 }
                 catch
                 {
@@ -233,7 +234,7 @@ namespace RenbeRix.WebServices
 
             GenericResult result; result.Message = ""; result.ResultCode = 0; result.Result = true;
 
-            ZallaLio.RemoteInterface.DataClasses.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            ZallaLio.RemoteInterface.DataClasses.UserData userData = RemoteWrapper.Login(AuthUserName, AuthPassword);
             if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
@@ -244,7 +245,7 @@ namespace RenbeRix.WebServices
             {
                 try
                 {
-                    EvbeDex.ZallaLio.Remoting.RemoteWrapper.DeleteAlias(userData, DomainName, AliasName);
+                    RemoteWrapper.DeleteAlias(userData, DomainName, AliasName);
                 }
                 catch (Exception)
                 {
@@ -279,7 +280,7 @@ namespace RenbeRix.WebServices
             // default() is needed so AliasInfo is assigned on failure paths; on failure it stays
             // empty, with null fields.
             AliasInfoResult result = default(AliasInfoResult); result.Message = ""; result.ResultCode = 0; result.Result = true;
-            ZallaLio.RemoteInterface.DataClasses.UserData userData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            ZallaLio.RemoteInterface.DataClasses.UserData userData = RemoteWrapper.Login(AuthUserName, AuthPassword);
             if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
@@ -290,7 +291,7 @@ namespace RenbeRix.WebServices
             {
                 try
                 {
-                    ZallaLio.RemoteInterface.DataClasses.AliasData aliasData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetAlias(userData, DomainName, AliasName);
+                    ZallaLio.RemoteInterface.DataClasses.AliasData aliasData = RemoteWrapper.GetAlias(userData, DomainName, AliasName);
 
                     AliasInfo aliasInfo = new AliasInfo(); 
                     // The alias's targets are returned as they are stored.
@@ -326,7 +327,7 @@ namespace RenbeRix.WebServices
         {
             AliasInfoListResult result = default(AliasInfoListResult); result.Message = ""; result.ResultCode = 0; result.Result = true;
 
-            ZallaLio.RemoteInterface.DataClasses.UserData userData =EvbeDex.ZallaLio.Remoting.RemoteWrapper.Login(AuthUserName, AuthPassword);
+            ZallaLio.RemoteInterface.DataClasses.UserData userData =RemoteWrapper.Login(AuthUserName, AuthPassword);
             if (userData == ZallaLio.RemoteInterface.DataClasses.UserData.Empty)
             {
                 result.ResultCode = -1;
@@ -339,7 +340,7 @@ namespace RenbeRix.WebServices
                 {
                     // One GetAlias call per listed alias; if any of them throws, the whole call
                     // returns -2 with no partial list.
-                    string[] aliases = EvbeDex.ZallaLio.Remoting.RemoteWrapper.ListAliases(userData, DomainName);
+                    string[] aliases = RemoteWrapper.ListAliases(userData, DomainName);
 
                     //loop through aliases
                     if (aliases.Length > 0)
@@ -347,7 +348,7 @@ namespace RenbeRix.WebServices
                         ArrayList aliasInfoList = new ArrayList();
                         foreach (string alias in aliases)
                         {
-                            ZallaLio.RemoteInterface.DataClasses.AliasData aliasData = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetAlias(userData, DomainName, alias);
+                            ZallaLio.RemoteInterface.DataClasses.AliasData aliasData = RemoteWrapper.GetAlias(userData, DomainName, alias);
 
                             // A struct local with both fields assigned before use, so no new() is
                             // needed.

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Text;
 using System.Web;
 using System.Web.Services;
+using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
 using GlobalMailSettingsData = ZallaLio.Config.GlobalMailSettingsData;
 using ZallaLio.RemoteInterface.DataClasses;

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Web;
 using System.Web.Services;
+using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common;
 using ZallaLio.RemoteInterface.DataClasses;

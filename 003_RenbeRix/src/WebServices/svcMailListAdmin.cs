@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Web.Caching;
 using System.Web.Services;
+using RenbeRix.HelperClasses;
 using System.Web.SessionState;
 using System.Collections;
 using System.ComponentModel;
@@ -795,7 +796,7 @@ namespace RenbeRix.WebServices
             {
                 try
                 {
-                    string[] subs = RemoteWrapper.GetMailListSubscribers(userData, ListName.Split('@')[0] + "@" + DomainName, listType);
+                    string[] subs = RemoteWrapper.GetMailListSubscribers(userData, DomainName, ListName.Split('@')[0] + "@" + DomainName, listType);
 
                     foreach (string sub in subs)
                     {
@@ -907,7 +908,7 @@ namespace RenbeRix.WebServices
             {
                 try
                 {
-                    string[] subs = RemoteWrapper.GetMailListSubscribers(userData, ListName.Split('@')[0] + "@" + DomainName, listType);
+                    string[] subs = RemoteWrapper.GetMailListSubscribers(userData, DomainName, ListName.Split('@')[0] + "@" + DomainName, listType);
                     // The new array is sized one smaller than the current list because exactly one
                     // entry is expected to be removed. With an empty list the size is negative,
                     // which throws and is reported as code -2.
@@ -1036,7 +1037,7 @@ namespace RenbeRix.WebServices
                 {
                     // The array is returned exactly as read, with no sorting or de-duplication. On
                     // failure Subscribers stays null.
-                    res.Subscribers = RemoteWrapper.GetMailListSubscribers(userData, ListName.Split('@')[0] + "@" + DomainName, listType);
+                    res.Subscribers = RemoteWrapper.GetMailListSubscribers(userData, DomainName, ListName.Split('@')[0] + "@" + DomainName, listType);
                     res.Message = "Success";
                 }
                 catch

@@ -3,6 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using EvbeDex.ZallaLio.Remoting;
 using System.Web.Services;
+using RenbeRix.HelperClasses;
 using ZallaLio.Config.Security;
 using ZallaLio.RemoteInterface.DataClasses;
 using DeleteOptionType = ZallaLio.Config.DeleteOptionType;
@@ -496,7 +497,7 @@ namespace RenbeRix.WebServices
 
 			try
 			{
-				UserAutoResponseData m = new UserAutoResponseData(Enabled, Subject, Body, false);
+				ZallaLio.Config.UserSettings.AutoResponder m = new ZallaLio.Config.UserSettings.AutoResponder(Enabled, Subject, Body, false);
 				RemoteWrapper.SetUsersAutoResponseSettings(d, EmailAddress, m);
 			}
 			catch
@@ -1053,7 +1054,7 @@ namespace RenbeRix.WebServices
 			
 			try
 			{
-				UserAutoResponseData ard = RemoteWrapper.GetUsersAutoResponseSettings(d, EmailAddress);
+				ZallaLio.Config.UserSettings.AutoResponder ard = RemoteWrapper.GetUsersAutoResponseSettings(d, EmailAddress);
 				Result.Enabled = ard.Enabled;
 				Result.Subject = ard.Subject;
 				Result.Body = ard.Body;
