@@ -5,26 +5,27 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio;
-using OrmInterface=EvbeDex.ZallaLio.Remoting;
+using OrmInterface=ZallaLio.Config;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix
 {
-	public class SidebarFrames : RenbeRix.CustomPage
+	public class SidebarFrames : RenbeRix.HelperClasses.CustomPage
 	{
 		private void Page_Load(object sender, System.EventArgs e)
 		{									
 			if (Request.QueryString["disablehelp"] == "true") 
 			{
-				OrmInterface.GlobalMailSettingsData gp = OrmInterface.RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
+				OrmInterface.GlobalMailSettingsData gp = RemoteWrapper.GetGlobalMailSettings(Global.CurrentAdmin);
 				gp.sideBarHelpEnabled = false;
-				OrmInterface.RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser,gp);					
+				RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin,gp);					
 				Response.Redirect("default.aspx");
 			}
 			else if (Request.QueryString["enablehelp"] == "true") 
 			{
-				OrmInterface.GlobalMailSettingsData gp = OrmInterface.RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
+				OrmInterface.GlobalMailSettingsData gp = RemoteWrapper.GetGlobalMailSettings(Global.CurrentAdmin);
 				gp.sideBarHelpEnabled = true;
-				OrmInterface.RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser,gp);					
+				RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin,gp);					
 			}
 		}
 

@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.Caching;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix
 {

@@ -11,6 +11,7 @@ using System.Web.UI.HtmlControls;
 
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses;
 
 #endregion
 
@@ -153,7 +154,7 @@ namespace RenbeRix
 
                 ucYesNoDialog.Items.Clear();
                 ucYesNoDialog.Items.Add(new ListItem("Alias Name:", this.lbAliases.SelectedItem.Value));
-                ucYesNoDialog.Items.Add(new ListItem("Emails:", al.aliasList.Count.ToString()));
+                ucYesNoDialog.Items.Add(new ListItem("Emails:", al.aliasTargetList.Length.ToString()));
 			}
 		}
 

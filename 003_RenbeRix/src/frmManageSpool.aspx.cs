@@ -7,6 +7,7 @@ namespace RenbeRix {
     using EvbeDex;
     using EvbeDex.ZallaLio;
     using EvbeDex.ZallaLio.Remoting;
+    using RenbeRix.HelperClasses;
     using global::ZallaLio.RemoteInterface.DataClasses;
 
     public class frmManageSpool : CustomPage {
@@ -75,7 +76,7 @@ namespace RenbeRix {
 
         private string GetMessageStatusFriendlyStr(SpoolMessageData msg) {
             switch(msg.status) {
-                case(SpoolMessageStatus.DelayedDelivery):
+                case(SpoolMessageStatus.Delay):
                     return "Delay";
                 case(SpoolMessageStatus.LocalDelivery):
                     return "Local Delivery";
@@ -193,7 +194,7 @@ namespace RenbeRix {
         private void UpdateStoredData(int maxLength) {
             SpoolListData messages;
 
-            messages = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetSpoolMessages(Global.CurrentUser, int.Parse(this.lstListLength.SelectedValue));
+            messages = RemoteWrapper.GetSpoolMessages(Global.CurrentAdmin, int.Parse(this.lstListLength.SelectedValue));
             SpoolMessageData[] RMDs = messages.messages;
 
             DataTable data = new DataTable();
@@ -238,7 +239,7 @@ namespace RenbeRix {
                 }
                 r["pending"] = smd.pending;
                 r["size"] = smd.size;
-                r["sizefriendly"] = Utility.GetStatsString(smd.size);
+                r["sizefriendly"] = Utility.GetStatsString(smd.size, GlobalString(GLOBAL_KB));
                 r["totalrecipients"] = smd.TotalRecipients;
                 r["deliveredratio"] = string.Format("{0}/{1}", smd.completed, smd.TotalRecipients);
 			    data.Rows.Add(r);
@@ -276,21 +277,21 @@ namespace RenbeRix {
                 case("delete"):
                     foreach(System.Web.UI.WebControls.DataGridItem i in this.dgMessages.Items) {
                         if(((System.Web.UI.WebControls.CheckBox)((System.Web.UI.WebControls.TableRow)i).Cells[0].Controls[1]).Checked) {
-                            EvbeDex.ZallaLio.Remoting.RemoteWrapper.RemoveSpoolMessage(Global.CurrentUser, ((System.Web.UI.WebControls.TableRow)i).Cells[2].Text);
+                            RemoteWrapper.RemoveSpoolMessage(Global.CurrentAdmin, ((System.Web.UI.WebControls.TableRow)i).Cells[2].Text, "");
                         }
                     }
                     break;
                 case("force"):
                     foreach(System.Web.UI.WebControls.DataGridItem i in this.dgMessages.Items) {
                         if(((System.Web.UI.WebControls.CheckBox)((System.Web.UI.WebControls.TableRow)i).Cells[0].Controls[1]).Checked) {
-                            EvbeDex.ZallaLio.Remoting.RemoteWrapper.RemoveSpoolMessage(Global.CurrentUser, ((System.Web.UI.WebControls.TableRow)i).Cells[2].Text);
+                            RemoteWrapper.RemoveSpoolMessage(Global.CurrentAdmin, ((System.Web.UI.WebControls.TableRow)i).Cells[2].Text, "");
                         }
                     }
                     break;
                 case("clearall"):
                     foreach(System.Web.UI.WebControls.DataGridItem i in this.dgMessages.Items) {
                         if(((System.Web.UI.WebControls.CheckBox)((System.Web.UI.WebControls.TableRow)i).Cells[0].Controls[1]).Checked) {
-                            EvbeDex.ZallaLio.Remoting.RemoteWrapper.RemoveAllSpoolMessages(Global.CurrentUser);
+                            RemoteWrapper.RemoveAllSpoolMessages(Global.CurrentAdmin);
                         }
                     }
                     break;

@@ -52,6 +52,11 @@ namespace ZallaLio.Config
         public GreylistSettings greyList = new GreylistSettings();
 
         /// <summary>
+        /// Whether the web interface's sidebar shows its help (SidebarFrames.aspx turns it on and off).
+        /// </summary>
+        public bool sideBarHelpEnabled = true;
+
+        /// <summary>
         /// Manager for grey list's black/white list functionality
         /// </summary>
         public global::EvbeDex.ZallaLio.MailStore.EmailWhitelist emailWhitelist = new global::EvbeDex.ZallaLio.MailStore.EmailWhitelist();

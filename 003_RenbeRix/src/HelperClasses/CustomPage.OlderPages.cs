@@ -120,6 +120,11 @@ namespace RenbeRix.HelperClasses
         /// </summary>
         public string FooterContent = string.Empty;
 
+        /// <summary>
+        /// Markup the skin's header control puts in the page's head.
+        /// </summary>
+        public string HeadItems = string.Empty;
+
         #region Input validation methods
         /// <summary>
         /// Recursively searches a Control's child controls for all controls of a type

@@ -6,6 +6,7 @@ namespace RenbeRix.Skins._controls
 	using System.Web.UI.HtmlControls;
 
 	using EvbeDex.Web;
+	using RenbeRix.HelperClasses;
 
 	/// <summary>
 	/// Exposes page and skin values as strings for the markup to bind to. Most of them dereference

@@ -4,6 +4,7 @@ namespace RenbeRix.Skins._controls
 
 	using EvbeDex.Web;
 	using EvbeDex.ZallaLio.Remoting;
+	using RenbeRix.HelperClasses;
 	using global::ZallaLio.RemoteInterface.DataClasses;
 
 	/// <summary>

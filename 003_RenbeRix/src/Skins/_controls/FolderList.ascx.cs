@@ -13,7 +13,6 @@ namespace RenbeRix.Skins._controls
 	using Nevron.GraphicsCore;
 	using Nevron.NChart;
 	using Nevron.NChartServer;
-	using Nevron.Standard;
 	using EvbeDex.Standards;
 	using System.Data;
 	using RenbeRix.HelperClasses;

@@ -4,6 +4,7 @@ using System.Web.Security;
 using System.Web.UI;
 using EvbeDex.Web;
 using System.Text;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.Skins._controls
 {

@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using EvbeDex.Web;
 using System.Resources;
 using System.Text;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.Skins._controls
 {

@@ -5,6 +5,7 @@ using System.Web.UI.HtmlControls;
 using System.Text;
 using System.Globalization;
 using EvbeDex.Web.Controls;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.Skins._controls
 {

@@ -8,10 +8,11 @@ using System.Text;
 using EvbeDex.Common.RSS;
 using ComponentArt.Web.UI;
 using EvbeDex.Web.Controls;
-using RenbeRix.HelperClasses.Licensing;
+using Licensing = RenbeRix.HelperClasses.LicensingHelper;
 using Nevron.NChartServer;
 using Nevron.NChart;
 using Nevron.Utility;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.Skins._controls
 {

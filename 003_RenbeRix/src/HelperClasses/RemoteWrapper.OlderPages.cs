@@ -1,11 +1,13 @@
 using System;
+using System.Collections;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.HelperClasses
 {
 	/// <summary>
-	/// The statistics, domain forwarding and mailing list calls of the older SOAP services (WebServices/*.cs).
+	/// The statistics, domain forwarding, mailing list and spool calls of the older SOAP services
+	/// (WebServices/*.cs) and root pages.
 	/// </summary>
 	public static partial class RemoteWrapper
 	{
@@ -62,6 +64,21 @@ namespace RenbeRix.HelperClasses
 		public static void DeleteMailList(UserData usr, string listAddress)
 		{
 			SessionCallWithConnection(usr, s => RemoteMail.DeleteMailList(s, listAddress));
+		}
+
+		public static ArrayList SystemStatSearchByDomain(UserData usr, DateTime dateStart, DateTime dateEnd)
+		{
+			return SessionCallWithConnection(usr, s => RemoteMail.SystemStatSearchByDomain(s, dateStart, dateEnd));
+		}
+
+		public static SpoolListData GetSpoolMessages(UserData usr, int count)
+		{
+			return SessionCall(usr, s => RemoteSpool.GetSpoolMessages(s, count));
+		}
+
+		public static void RemoveAllSpoolMessages(UserData usr)
+		{
+			SessionCall(usr, s => RemoteSpool.RemoveAllMessages(s));
 		}
 	}
 }
