@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="RenbeRix.SidebarFrames" AutoEventWireup="false" MasterPageFile="~/MasterPages/Default/Inner.master" %>
