@@ -87,7 +87,7 @@ namespace RenbeRix.HelperClasses
 			return new VirtualMenuItem[] {
 				new VirtualMenuItem("Inbox", path + "Main/" + ZallaLioPaths.UserDefaultPage),
 				new VirtualMenuItem("View All Folders", path + "Main/frmViewAllFolders.aspx"),
-				new VirtualMenuItem("Add Folder", path + "frmAddFolder.aspx") };
+				new VirtualMenuItem("Add Folder", path + "Main/frmAddFolder.aspx") };
 		}
 
 		public static ICollection GetUserAddressBookMenu()

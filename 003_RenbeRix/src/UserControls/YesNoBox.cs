@@ -163,14 +163,41 @@ namespace RenbeRix.UserControls
 		{
 			get 
 			{
-				if ( this.ViewState[ "Items" ] == null )
-					this.ViewState[ "Items" ] = new ListItemCollection();
-				return (ListItemCollection) this.ViewState[ "Items" ];
+				if ( this.items == null )
+				{
+					this.items = new ListItemCollection();
+					if ( this.IsTrackingViewState )
+						((IStateManager) this.items).TrackViewState();
+				}
+				return this.items;
 			}
 			set 
 			{
-				this.ViewState[ "Items" ] = value;
+				this.items = value;
 			}
+		}
+		private ListItemCollection items;
+
+		// The items keep their state as a list control's do: a ListItemCollection is not serializable
+		// into the view state as one value.
+		protected override void TrackViewState()
+		{
+			base.TrackViewState();
+			if ( this.items != null )
+				((IStateManager) this.items).TrackViewState();
+		}
+
+		protected override object SaveViewState()
+		{
+			return new Pair(base.SaveViewState(), this.items == null ? null : ((IStateManager) this.items).SaveViewState());
+		}
+
+		protected override void LoadViewState(object savedState)
+		{
+			Pair state = (Pair) savedState;
+			base.LoadViewState(state.First);
+			if ( state.Second != null )
+				((IStateManager) this.Items).LoadViewState(state.Second);
 		}
         
 		protected override void OnInit(EventArgs e)
