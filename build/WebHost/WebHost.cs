@@ -74,6 +74,7 @@ namespace WebHost
     {
         private readonly HttpListenerContext context;
         private readonly byte[] body;
+        private readonly string uriPath;
 
         public ListenerWorkerRequest(HttpListenerContext context)
             : base(context.Request.Url.AbsolutePath.TrimStart('/'), context.Request.Url.Query.TrimStart('?'), TextWriter.Null)
@@ -82,6 +83,10 @@ namespace WebHost
             MemoryStream buffer = new MemoryStream();
             context.Request.InputStream.CopyTo(buffer);
             body = buffer.ToArray();
+            // A folder ("/m/") is served by its Default.aspx, as a web server's default document.
+            uriPath = context.Request.Url.AbsolutePath;
+            if (uriPath.EndsWith("/") && File.Exists(Path.Combine(HttpRuntime.AppDomainAppPath, uriPath.TrimStart('/'), "Default.aspx")))
+                uriPath += "Default.aspx";
         }
 
         // "/dir/page.asmx/Method": the file is up to the first ".as?x" segment, the rest is path info.
@@ -89,16 +94,16 @@ namespace WebHost
         {
             get
             {
-                string path = context.Request.Url.AbsolutePath;
+                string path = uriPath;
                 int i = path.IndexOf('.');
                 int slash = i < 0 ? -1 : path.IndexOf('/', i);
                 return slash < 0 ? path : path.Substring(0, slash);
             }
         }
 
-        public override string GetUriPath() { return context.Request.Url.AbsolutePath; }
+        public override string GetUriPath() { return uriPath; }
         public override string GetFilePath() { return FilePath; }
-        public override string GetPathInfo() { return context.Request.Url.AbsolutePath.Substring(FilePath.Length); }
+        public override string GetPathInfo() { return uriPath.Substring(FilePath.Length); }
         public override string GetFilePathTranslated() { return Path.Combine(HttpRuntime.AppDomainAppPath, FilePath.TrimStart('/')); }
         public override string GetHttpVerbName() { return context.Request.HttpMethod; }
         public override string GetRawUrl() { return context.Request.RawUrl; }

@@ -96,11 +96,12 @@ namespace EvbeDex.ZallaLio.Remoting
         #region Settings
 
         /// <summary>
-        /// A copy of every setting of the service's settings (the data part of GlobalSettings).
+        /// A copy of every setting of the service's settings (the data part of GlobalSettings). It
+        /// needs no session: the web asks before a login (UserData.Empty: the default skin, the
+        /// mobile login's check that the service runs).
         /// </summary>
         public global::ZallaLio.Config.GlobalMailSettingsData GetGlobalMailSettings(string sessionStr)
         {
-            CheckSession(sessionStr);
             global::ZallaLio.Config.GlobalMailSettingsData data = new global::ZallaLio.Config.GlobalMailSettingsData();
             foreach (FieldInfo field in typeof(global::ZallaLio.Config.GlobalMailSettingsData).GetFields(BindingFlags.Public | BindingFlags.Instance))
                 field.SetValue(data, field.GetValue(mailman.settings));

@@ -440,23 +440,8 @@ namespace RenbeRix.Mobile.HelperClasses
         }
         private static UserData login(string email, string password, bool impersonationLogin, string visitorIpAddress)
         {
-            email = email.Trim();
-            string sessionID = RemoteMail.InitializeSession();
-            byte[] keyBytes = Convert.FromBase64String(sessionID);
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            foreach (byte b in keyBytes)
-            {
-                sb.Append((char)b);
-            }
-            string key = sb.ToString();
-
-            byte[] ce = Encrypt(key, email);
-            byte[] pe = Encrypt(key, password);
-            UserData ud = RemoteMail.Login(sessionID, ce, pe, true, impersonationLogin);
-            if (ud == UserData.Empty)
-                return ud;
-
-            if (ud.Permissions.HasFlag(UserServicePermissions.WebMail) == false)
+            UserData ud = LoginHelper.DoLogin(email, password, impersonationLogin, visitorIpAddress);
+            if (ud == null)
                 return UserData.Empty;
 
             try

@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="RenbeRix.Mobile.ViewContact" MasterPageFile="~/MasterPages/mp_MobileMain.master" AutoEventWireup="false" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+  <h2><asp:Label ID="lblHeaderTitle" runat="server" /></h2>
+  <asp:HiddenField ID="NavHistory" runat="server" />
+  <asp:HiddenField ID="ContactParameters" runat="server" />
+  <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePageMethods="true" />
+  <asp:Literal ID="ltrlContactView" runat="server" />
+</asp:Content>

@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="RenbeRix.Mobile.ViewEvent" MasterPageFile="~/MasterPages/mp_MobileMain.master" AutoEventWireup="false" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+  <h2><asp:Label ID="lblHeaderTitle" runat="server" /></h2>
+  <asp:HiddenField ID="NavHistory" runat="server" />
+  <asp:HiddenField ID="EventParameters" runat="server" />
+  <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePageMethods="true" />
+  <asp:Literal ID="ltrlEventView" runat="server" />
+</asp:Content>
