@@ -203,7 +203,7 @@ namespace RenbeRix.Mobile
                     BusCountry = workCountry
                 };
 
-                contact.EmailAddressList.Add(emailAddress);
+                contact.SetEmailAddress(emailAddress, 0);
                 contact.SetPhoneNumber(PhoneNumberType.Home, homePhone);
                 contact.SetPhoneNumber(PhoneNumberType.Business, workPhone);
                 contact.SetPhoneNumber(PhoneNumberType.Mobile, mobilePhone);

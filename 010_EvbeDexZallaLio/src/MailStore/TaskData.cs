@@ -71,15 +71,20 @@ namespace EvbeDex.ZallaLio.MailStore
         }
 
         [NonSerialized]
-        private ArrayList parsedEvents = new ArrayList();
+        private ArrayList parsedEvents;
 
         /// <summary>
-        /// The events as parsed by the last ParseAllEvents (empty before it, and after the list
-        /// crossed remoting).
+        /// The events as parsed by the last ParseAllEvents; parsed on the first read when no
+        /// parse has run yet (also after the list crossed remoting).
         /// </summary>
         public ArrayList ParsedEvents
         {
-            get { return parsedEvents ?? (parsedEvents = new ArrayList()); }
+            get
+            {
+                if (parsedEvents == null)
+                    ParseAllEvents();
+                return parsedEvents;
+            }
         }
 
         /// <summary>
