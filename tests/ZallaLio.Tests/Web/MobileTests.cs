@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Specialized;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Web;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using ZallaLio.Tests.Remoting;
+using ZallaLio.Tests.Servers;
+
+namespace ZallaLio.Tests.Web
+{
+    // The web host (build/WebHost, as the README starts it) serving the site folder, to the service
+    // objects hosted in this process.
+    public sealed class MobileHost : IDisposable
+    {
+        public readonly string Url;
+        private readonly Process process;
+
+        public MobileHost()
+        {
+            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+            string site = Path.Combine(root, "003_RenbeRix", "src");
+            int port = ServerStore.FreePort();
+            Url = "http://127.0.0.1:" + port + "/";
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(site, "bin", "WebHost.exe") + "\" \"" + site + "\" " + port)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            });
+            ManualResetEvent serving = new ManualResetEvent(false);
+            process.OutputDataReceived += (sender, e) => { if (e.Data != null && e.Data.StartsWith("Serving")) serving.Set(); };
+            process.BeginOutputReadLine();
+            Assert.True(serving.WaitOne(60000));
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+        }
+    }
+
+    // The mobile pages as a phone's browser uses them: the login form, the pages' lists and views,
+    // and the page methods their scripts call (Page.aspx/Method, JSON).
+    [Collection("Servers")]
+    public class MobileTests : IClassFixture<MobileHost>
+    {
+        private const string User = "mobile";
+        private readonly ServerStore store;
+        private readonly MobileHost host;
+        private readonly CookieContainer cookies = new CookieContainer();
+        private string page;
+
+        public MobileTests(ServerStore store, MobileHost host)
+        {
+            this.store = store;
+            this.host = host;
+            // RemoteMailTests hosts the service's remoting objects once for the collection.
+            RuntimeHelpers.RunClassConstructor(typeof(RemoteMailTests).TypeHandle);
+            global::EvbeDex.ZallaLio.MailStore.User existing;
+            if (!store.Mailman.GetUser(User + "@" + ServerStore.Domain, out existing))
+                Assert.True(store.Mailman.AddUser(ServerStore.Domain, User, "mobile-pw", "Mobile Example", global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicUser, false, 0, ""));
+        }
+
+        private string Request(string path, string body = null, string contentType = "application/x-www-form-urlencoded")
+        {
+            // The first request starts the site and compiles its pages.
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(host.Url + path);
+            request.CookieContainer = cookies;
+            request.Timeout = 120000;
+            if (body != null)
+            {
+                request.Method = "POST";
+                request.ContentType = contentType;
+                byte[] data = Encoding.UTF8.GetBytes(body);
+                using (Stream stream = request.GetRequestStream())
+                    stream.Write(data, 0, data.Length);
+            }
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+            {
+                page = reader.ReadToEnd();
+                return response.ResponseUri.PathAndQuery;
+            }
+        }
+
+        private string Hidden(string id)
+        {
+            Match m = Regex.Match(page, "id=\"" + id + "\"[^>]*value=\"([^\"]*)\"");
+            return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : "";
+        }
+
+        private string LogIn(string password)
+        {
+            Assert.Equal("/Mobile/Login.aspx", Request("m/"));
+            NameValueCollection form = HttpUtility.ParseQueryString("");
+            foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\""))
+                form[m.Groups[1].Value] = HttpUtility.HtmlDecode(m.Groups[2].Value);
+            form["ctl00$MPH$txtUserName"] = User + "@" + ServerStore.Domain;
+            form["ctl00$MPH$txtPassword"] = password;
+            form["ctl00$MPH$btnLogin"] = "Login";
+            return Request("Mobile/Login.aspx", form.ToString());
+        }
+
+        private JObject Call(string pagePath, string method, object args)
+        {
+            Request(pagePath + "/" + method, JsonConvert.SerializeObject(args), "application/json; charset=utf-8");
+            return (JObject)JObject.Parse(page)["d"];
+        }
+
+        // Opens the first page of the list that links to viewPage.
+        private void OpenFirst(string listPath, string viewPage)
+        {
+            Request(listPath);
+            Match link = Regex.Match(page, "href=\"/(Mobile/" + viewPage + "\\.aspx\\?[^\"]+)\"");
+            Assert.True(link.Success, page);
+            Request(HttpUtility.HtmlDecode(link.Groups[1].Value));
+        }
+
+        [Fact]
+        public void LoginLeadsToTheStartPageAndAWrongPasswordShowsTheError()
+        {
+            Assert.Equal("/Mobile/Login.aspx", LogIn("wrong"));
+            Assert.Contains("Login_ErrorUsernameNotFound", page);
+
+            Assert.Equal("/Mobile/Navigation.aspx?level=Root", LogIn("mobile-pw"));
+            Assert.Contains("/Mobile/Navigation.aspx?level=Folders", page);
+            Assert.NotNull(cookies.GetCookies(new Uri(host.Url))["MOBILE.ASPXAUTH"]);
+        }
+
+        [Fact]
+        public void MessageIsReadAndAReplyIsSentFromCompose()
+        {
+            store.AddInboxMessage(User, "Mobile hello", "Lunch at noon?");
+            LogIn("mobile-pw");
+            OpenFirst("Mobile/Navigation.aspx?level=Messages&folderId=Inbox&name=Inbox", "ViewMessage");
+            Assert.Contains("Mobile hello", page);
+            Assert.Contains("Lunch at noon?", page);
+
+            Request("Mobile/Compose.aspx");
+            JObject sent = Call("Mobile/Compose.aspx", "SendMessage", new
+            {
+                messageParams = Hidden("ctl00_MPH_QueryParameters"), queryParams = Hidden("ctl00_MPH_AccountVal"),
+                rcpts = "mobile-reply@remote.test", cc = "", bcc = "", subject = "Re: Mobile hello", content = "{\"body\":\"Yes, noon.\"}",
+            });
+            Assert.True((bool)sent["Result"]);
+            string eml = Directory.GetFiles(store.Mailman.settings.PathSettings.spoolPath, "*.eml", SearchOption.AllDirectories)
+                .Single(f => File.ReadAllText(f).Contains("Subject: Re: Mobile hello"));
+            string text = File.ReadAllText(eml);
+            File.Delete(eml);
+            File.Delete(Path.ChangeExtension(eml, ".hdr"));
+            Assert.Contains("From: " + User + "@" + ServerStore.Domain, text);
+            Assert.Contains("Yes, noon.", text);
+        }
+
+        [Fact]
+        public void ContactIsAddedAndViewed()
+        {
+            LogIn("mobile-pw");
+            Request("Mobile/Contact.aspx");
+            JObject saved = Call("Mobile/Contact.aspx", "SaveContact", new
+            {
+                contactParameters = Hidden("ctl00_MPH_ContactParameters"), displayName = "Carol Cook", title = "", firstName = "Carol", middleName = "", lastName = "Cook", suffix = "",
+                emailAddress = "carol.cook@remote.test", im = "", homePage = "", dateOfBirth = "", homePhone = "555-0100", workPhone = "", mobilePhone = "", pager = "", homeFax = "", workFax = "",
+                homeAddress = "", homeCity = "", homeState = "", homeZip = "", homeCountry = "", company = "Acme", jobTitle = "", department = "",
+                workAddress = "", workCity = "", workState = "", workZip = "", workCountry = "", categories = "", additonalInfo = "",
+            });
+            Assert.True((bool)saved["Result"]);
+
+            OpenFirst("Mobile/Navigation.aspx?level=MyContacts", "ViewContact");
+            Assert.Contains("Carol Cook", page);
+            Assert.Contains("carol.cook@remote.test", page);
+            Assert.Contains("555-0100", page);
+        }
+
+        [Fact]
+        public void AppointmentIsAddedAndViewed()
+        {
+            LogIn("mobile-pw");
+            Request("Mobile/Appointment.aspx");
+            string day = DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            JObject saved = Call("Mobile/Appointment.aspx", "SaveEvent", new
+            {
+                eventParameters = Hidden("ctl00_MPH_EventParameters"), summary = "Dentist", attendees = "", location = "Main St", doNotification = false, notifyEmail = "",
+                availability = "Opaque", reminder = 0, categories = "", isAllDay = false, startDate = day + " 12:00", endDate = day + " 13:00", description = "Checkup",
+                recurrenceInfo = "once", endrecurrenceInfo = "", calId = "", isPrivate = "false",
+            });
+            Assert.True((bool)saved["Result"]);
+
+            OpenFirst("Mobile/Navigation.aspx?level=MyEvents&calIndex=0", "ViewEvent");
+            Assert.Contains("Dentist", page);
+            Assert.Contains("Main St", page);
+        }
+
+        [Fact]
+        public void TaskIsAddedAndViewed()
+        {
+            LogIn("mobile-pw");
+            Request("Mobile/Task.aspx");
+            JObject saved = Call("Mobile/Task.aspx", "SaveTask", new
+            {
+                taskParameters = Hidden("ctl00_MPH_TaskParameter"), summary = "File taxes", status = "NotStarted", reminder = 0, categories = "",
+                startDate = "12/14/2026 09:00", endDate = "12/20/2026 17:00", priority = 5, percentComplete = 0, description = "Before Friday",
+            });
+            Assert.True((bool)saved["Result"]);
+
+            OpenFirst("Mobile/Navigation.aspx?level=MyTasks", "ViewTask");
+            Assert.Contains("File taxes", page);
+            Assert.Contains("Before Friday", page);
+        }
+
+        [Fact]
+        public void NoteIsAddedAndViewed()
+        {
+            LogIn("mobile-pw");
+            Request("Mobile/Note.aspx");
+            JObject saved = Call("Mobile/Note.aspx", "SaveNote", new { noteParamters = Hidden("ctl00_MPH_NoteParameters"), color = "yellow", categories = "", note = "Buy milk" });
+            Assert.True((bool)saved["Result"]);
+
+            OpenFirst("Mobile/Navigation.aspx?level=MyNotes", "ViewNote");
+            Assert.Contains("Buy milk", page);
+        }
+    }
+}
