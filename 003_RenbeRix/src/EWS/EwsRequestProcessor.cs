@@ -51,6 +51,12 @@ namespace RenbeRix.EWS
 
         public bool isAsync = false;
 
+        /// <summary>
+        /// The translator of the request; for GetStreamingEvents (isAsync) the handler keeps the
+        /// connection open with it.
+        /// </summary>
+        public EwsXmlTranslator xmlTranslator = null;
+
         private bool hardCodeRequest = false;
 
         public EwsRequestProcessor(HttpRequest httpRequest, UserData user)
@@ -118,6 +124,8 @@ namespace RenbeRix.EWS
                 if (EwsXmlTranslator.TryGet(reader, out xmlTrans))
                 {
                     isSuccess = true;
+                    isAsync = xmlTrans.IsAsync;
+                    xmlTranslator = xmlTrans;
 
                     // GetResponse is called only after TryGet reports success. If it throws,
                     // isSuccess has already been set to true, but the catch below resets it to

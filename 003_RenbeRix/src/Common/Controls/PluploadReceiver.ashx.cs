@@ -7,7 +7,7 @@ using RenbeRix.HelperClasses.Messages;
 
 namespace RenbeRix.Common.Controls
 {
-	public partial class PluploadReceiver : System.Web.UI.Page
+	public partial class PluploadReceiver : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 	{
 		private int _chunk;
 		private int _chunks;
@@ -81,7 +81,7 @@ namespace RenbeRix.Common.Controls
 					{
 						ActualFileName = _fileName,
 						Size = 0,
-						TempFileName = WebPath.PhysicalAppPath + @"App_Data\Temp\att_" + Guid.NewGuid().ToString("n") + Path.GetExtension(_fileName)
+						TempFileName = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Temp", "att_" + Guid.NewGuid().ToString("n") + Path.GetExtension(_fileName))
 					};
 					AttachmentsHelper.UserUploadedAttachments(InstanceGuid).Add(file);
 					// CreateNew fails if the temp name exists, which the GUID in the name makes

@@ -143,6 +143,7 @@ namespace EvbeDex.AutoDiscover
                     UserResponse user = null;
                     if (emailAddressNode != null && !String.IsNullOrEmpty(emailAddressNode.Value))
                     {
+                        emailAddress = emailAddressNode.Value;
                         user = new UserResponse();
                         user.EMailAddress = emailAddressNode.Value;
                         user.DisplayName = emailAddressNode.Value;
