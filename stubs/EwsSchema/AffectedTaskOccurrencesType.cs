@@ -3,6 +3,8 @@ namespace EWS
 {
     public enum AffectedTaskOccurrencesType
     {
+        AllOccurrences,
+        SpecifiedOccurrenceOnly
 
     }
 }

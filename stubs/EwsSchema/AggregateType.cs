@@ -3,6 +3,8 @@ namespace EWS
 {
     public enum AggregateType
     {
+        Minimum,
+        Maximum
 
     }
 }

@@ -3,6 +3,8 @@ namespace EWS
 {
     public enum BodyTypeResponseType
     {
-        Text
+        Text,
+        Best,
+        HTML
     }
 }

@@ -3,6 +3,8 @@ namespace EWS
 {
     public enum CalendarItemCreateOrDeleteOperationType
     {
-        SendToNone
+        SendToNone,
+        SendOnlyToAll,
+        SendToAllAndSaveCopy
     }
 }

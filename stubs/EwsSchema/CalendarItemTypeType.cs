@@ -4,6 +4,8 @@ namespace EWS
     public enum CalendarItemTypeType
     {
         RecurringMaster,
-        Single
+        Single,
+        Occurrence,
+        Exception
     }
 }

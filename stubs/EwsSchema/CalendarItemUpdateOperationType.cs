@@ -3,6 +3,11 @@ namespace EWS
 {
     public enum CalendarItemUpdateOperationType
     {
+        SendToNone,
+        SendOnlyToAll,
+        SendOnlyToChanged,
+        SendToAllAndSaveCopy,
+        SendToChangedAndSaveCopy
 
     }
 }

@@ -3,6 +3,9 @@ namespace EWS
 {
     public enum ConflictResolutionType
     {
+        NeverOverwrite,
+        AutoResolve,
+        AlwaysOverwrite
 
     }
 }

@@ -3,6 +3,7 @@ namespace EWS
 {
     public enum ContactSourceType
     {
-        ActiveDirectory
+        ActiveDirectory,
+        Store
     }
 }

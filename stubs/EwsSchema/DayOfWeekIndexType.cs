@@ -3,6 +3,11 @@ namespace EWS
 {
     public enum DayOfWeekIndexType
     {
+        First,
+        Second,
+        Third,
+        Fourth,
+        Last
 
     }
 }

@@ -3,6 +3,15 @@ namespace EWS
 {
     public enum DayOfWeekType
     {
-        Sunday
+        Sunday,
+        Monday,
+        Tuesday,
+        Wednesday,
+        Thursday,
+        Friday,
+        Saturday,
+        Day,
+        Weekday,
+        WeekendDay
     }
 }

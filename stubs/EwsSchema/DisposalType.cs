@@ -3,6 +3,8 @@ namespace EWS
 {
     public enum DisposalType
     {
-        HardDelete
+        HardDelete,
+        SoftDelete,
+        MoveToDeletedItems
     }
 }

@@ -5,6 +5,13 @@ namespace EWS
     {
         Common,
         Appointment,
-        Address
+        Address,
+        Meeting,
+        PublicStrings,
+        InternetHeaders,
+        CalendarAssistant,
+        UnifiedMessaging,
+        Task,
+        Sharing
     }
 }

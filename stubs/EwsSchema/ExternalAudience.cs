@@ -4,6 +4,7 @@ namespace EWS
     public enum ExternalAudience
     {
         All,
-        None
+        None,
+        Known
     }
 }

@@ -3,6 +3,23 @@ namespace EWS
 {
     public enum FileAsMappingType
     {
-        LastCommaFirst
+        LastCommaFirst,
+        None,
+        FirstSpaceLast,
+        Company,
+        LastCommaFirstCompany,
+        CompanyLastFirst,
+        LastFirst,
+        LastFirstCompany,
+        CompanyLastCommaFirst,
+        LastFirstSuffix,
+        LastSpaceFirstCompany,
+        CompanyLastSpaceFirst,
+        LastSpaceFirst,
+        DisplayName,
+        FirstName,
+        LastFirstMiddleSuffix,
+        LastName,
+        Empty
     }
 }

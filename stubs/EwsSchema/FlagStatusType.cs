@@ -3,6 +3,9 @@ namespace EWS
 {
     public enum FlagStatusType
     {
+        NotFlagged,
+        Flagged,
+        Complete
 
     }
 }

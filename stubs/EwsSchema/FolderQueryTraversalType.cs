@@ -3,6 +3,8 @@ namespace EWS
 {
     public enum FolderQueryTraversalType
     {
-        Deep
+        Deep,
+        Shallow,
+        SoftDeleted
     }
 }

@@ -3,6 +3,11 @@ namespace EWS
 {
     public enum FreeBusyViewType
     {
-        FreeBusy
+        FreeBusy,
+        None,
+        MergedOnly,
+        FreeBusyMerged,
+        Detailed,
+        DetailedMerged
     }
 }

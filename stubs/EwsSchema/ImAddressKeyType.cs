@@ -3,6 +3,8 @@ namespace EWS
 {
     public enum ImAddressKeyType
     {
-        ImAddress1
+        ImAddress1,
+        ImAddress2,
+        ImAddress3
     }
 }

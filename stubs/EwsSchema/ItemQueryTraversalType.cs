@@ -3,6 +3,9 @@ namespace EWS
 {
     public enum ItemQueryTraversalType
     {
+        Shallow,
+        SoftDeleted,
+        Associated
 
     }
 }

@@ -6,5 +6,8 @@ namespace EWS
         Free,
         Tentative,
         Busy,
+        OOF,
+        WorkingElsewhere,
+        NoData
     }
 }

@@ -5,5 +5,13 @@ namespace EWS
     {
         Unknown,
         Mailbox,
+        OneOff,
+        PublicDL,
+        PrivateDL,
+        Contact,
+        PublicFolder,
+        GroupMailbox,
+        ImplicitContact,
+        User
     }
 }

@@ -5,5 +5,6 @@ namespace EWS
     {
         None,
         All,
+        Owned
     }
 }

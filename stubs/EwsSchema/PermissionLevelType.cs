@@ -4,5 +4,14 @@ namespace EWS
     public enum PermissionLevelType
     {
         Custom,
+        None,
+        Owner,
+        PublishingEditor,
+        Editor,
+        PublishingAuthor,
+        Author,
+        NoneditingAuthor,
+        Reviewer,
+        Contributor
     }
 }

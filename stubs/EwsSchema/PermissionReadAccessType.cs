@@ -5,5 +5,7 @@ namespace EWS
     {
         None,
         FullDetails,
+        TimeOnly,
+        TimeAndSubjectAndLocation
     }
 }

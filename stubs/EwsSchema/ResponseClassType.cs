@@ -5,5 +5,6 @@ namespace EWS
     {
         Success,
         Error,
+        Warning
     }
 }

@@ -6,5 +6,8 @@ namespace EWS
         Unknown,
         Organizer,
         Accept,
+        Tentative,
+        Decline,
+        NoResponseReceived
     }
 }

@@ -5,5 +5,7 @@ namespace EWS
     {
         Normal,
         Private,
+        Personal,
+        Confidential
     }
 }
