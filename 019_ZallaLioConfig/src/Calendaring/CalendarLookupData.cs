@@ -65,6 +65,7 @@ namespace ZallaLio.Config.Calendaring
         public string Password { get { return password; } set { password = value; } }
         public string CalendarName { get { return calendarName; } set { calendarName = value; } }
         public string ShareOwner { get { return shareOwner; } set { shareOwner = value; } }
+        public string CalendarType { get { return type; } set { type = value; } }
         public int LastCounter { get { return lastCounter; } set { lastCounter = value; } }
         public DateTime LastSyncTimeUtc { get { return lastAccessed; } set { lastAccessed = value; } }
 

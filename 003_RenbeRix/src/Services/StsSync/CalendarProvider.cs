@@ -2,6 +2,7 @@ using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.Config.StsSync;
+using StsLink = ZallaLio.Config.StsLink;
 using ZallaLio.RemoteInterface.Sharing;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
@@ -55,7 +56,7 @@ namespace RenbeRix.Services.StsSync
 			// This local map hides the eventDict field. Only its keys matter: any link whose guid
 			// is not among the current event UIDs is reported as deleted.
 			Dictionary<string, int> eventDict = new Dictionary<string, int>();
-			foreach (CalendarEventData eventData in calendarData.Events.Values)
+			foreach (CalendarEventData eventData in calendarData.Events)
 				eventDict[CleanGuid(eventData.UID)] = 0;
 
 			return GetLinksNotInDictionary(eventDict);
@@ -76,7 +77,7 @@ namespace RenbeRix.Services.StsSync
 			foreach (StsLink link in stsMap.links)
 				linkDict[CleanGuid(link.guid)] = link;
 
-			foreach (CalendarEventData eventData in calendarData.Events.Values)
+			foreach (CalendarEventData eventData in calendarData.Events)
 			{
 				string eventGuid = CleanGuid(eventData.UID);
 				// An event with no link yet is new to the client. It gets version 1 and a fresh
@@ -92,7 +93,7 @@ namespace RenbeRix.Services.StsSync
 					{
 						guid = eventGuid,
 						id = nextId++,
-						lastModifiedUtc = eventData.LastModifiedUtc,
+						lastModifiedUtc = eventData.LastModifiedUTC,
 						versionHistoryGuid = CleanGuid(Guid.NewGuid().ToString()),
 						version = 1,
 					};
@@ -103,9 +104,9 @@ namespace RenbeRix.Services.StsSync
 					if (modifiedLinks.Count == maxItems)
 						break;
 				}
-				else if (eventData.LastModifiedUtc > matchingLink.lastModifiedUtc)
+				else if (eventData.LastModifiedUTC > matchingLink.lastModifiedUtc)
 				{
-					matchingLink.lastModifiedUtc = eventData.LastModifiedUtc;
+					matchingLink.lastModifiedUtc = eventData.LastModifiedUTC;
 					// This changes the cached link in place. The new version only persists if the
 					// caller later passes the link to UpdateMapFile.
 					matchingLink.version++;
@@ -196,9 +197,9 @@ namespace RenbeRix.Services.StsSync
 			// SetEventFields assigns the new UID. It must run before the event is stored under
 			// that UID.
 			SetEventFields(eventData, fields, true);
-			eventData.LastModifiedUtc = nowUTC;
+			eventData.LastModifiedUTC = nowUTC;
 
-			calendarData.Events[eventData.UID] = eventData;
+			calendarData.SetEvent(eventData);
 			string tmpOwner = owner.StripUserName();
 			// The calendar is saved before the link is written. A failure in between leaves a
 			// server event with no link, which the next change listing then reports as new.
@@ -233,7 +234,7 @@ namespace RenbeRix.Services.StsSync
 				return;
 
 			SetEventFields(eventData, fields, false);
-			eventData.LastModifiedUtc = DateTime.UtcNow;
+			eventData.LastModifiedUTC = DateTime.UtcNow;
 
 			string tmpOwner = owner.StripUserName();
 			RemoteWrapper.UpdateCalendarEvents(userData, userData.Domain, tmpOwner, lookupData.CalendarName, calendarData, "WebInterface-AddToOutlook", false);
@@ -243,7 +244,7 @@ namespace RenbeRix.Services.StsSync
 			{
 				guid = CleanGuid(eventData.UID),
 				id = id,
-				lastModifiedUtc = eventData.LastModifiedUtc,
+				lastModifiedUtc = eventData.LastModifiedUTC,
 				versionHistory = versionHistory,
 				version = GetVersionFromVersionHistory(versionHistory),
 			};
@@ -266,8 +267,9 @@ namespace RenbeRix.Services.StsSync
 
 			// The link is dropped only if the event was actually removed. Otherwise the stale link
 			// stays and is later reported as deleted.
-			if (calendarData.Events.Remove(eventGuid))
+			if (calendarData.FindEvent(eventGuid) != null)
 			{
+				calendarData.RemoveEvents(eventGuid);
 				string tmpOwner = owner.StripUserName();
 				SharePointLog.Instance.Log("[" + userData.EmailAddress + "] Deleting appt item - guid: " + eventGuid, LogLevels.Debug);
 				RemoteWrapper.UpdateCalendarEvents(userData, userData.Domain, tmpOwner, lookupData.CalendarName, calendarData, "WebInterface-AddToOutlook", false);
@@ -307,7 +309,7 @@ namespace RenbeRix.Services.StsSync
 			CalendarEvent vCalEvent = vCal.GetMainEvent();
 
 			bool isAllDayEvent = vCalEvent.IsAllDay();
-			bool isRecurring = vCalEvent.RRule.Frequency != Frequencies.None;
+			bool isRecurring = vCalEvent.RRule.Frequency != RecurringRule.FrequencyTypes.None;
 
 			// Only the date parts are used, so the duration counts whole days in seconds. For
 			// example, the 1st to the 3rd gives 172800, whatever the times of day.
@@ -316,8 +318,8 @@ namespace RenbeRix.Services.StsSync
 
 			// Each end is adjusted with the bias in effect on its own date, so a span across a
 			// daylight-saving change gets two different offsets.
-			DateTime local = vCal.Adjust(vCalEvent.DateStart, UserInformation.GetUserTimeZoneBias(vCalEvent.DateStart.Date, userData, owner), false);
-			DateTime localRecurrenceOffset = vCal.Adjust(vCalEvent.DateEnd, UserInformation.GetUserTimeZoneBias(vCalEvent.DateEnd.Date, userData, owner), false);
+			DateTime local = vCal.Adjust(vCalEvent.DateStart, UserInformation.GetUserTimeZoneBias(userData, vCalEvent.DateStart.Date, owner));
+			DateTime localRecurrenceOffset = vCal.Adjust(vCalEvent.DateEnd, UserInformation.GetUserTimeZoneBias(userData, vCalEvent.DateEnd.Date, owner));
 
 			// This fixes events coming from Exchange that are rooms and don't have timezone information on the dates. These will be set to the users timezone in the library but if DateEnd is specified as floating and DateStart is specified as a real timezone it messes up the time calculation.
 			if (vCalEvent.DateStart.TimeZone != vCalEvent.DateEnd.TimeZone)
@@ -341,8 +343,8 @@ namespace RenbeRix.Services.StsSync
 			// All-day events stay as local dates. Only timed events are sent to the client in UTC.
 			if (!isAllDayEvent)
 			{
-				local = UserInformation.ConvertLocalToUtc(local, userData, owner);
-				localRecurrenceOffset = UserInformation.ConvertLocalToUtc(localRecurrenceOffset, userData, owner);
+				local = local.Subtract(UserInformation.GetUserTimeZoneBias(userData, local, owner));
+				localRecurrenceOffset = localRecurrenceOffset.Subtract(UserInformation.GetUserTimeZoneBias(userData, localRecurrenceOffset, owner));
 			}
 
 			// These strings are taken before the recurring all-day trim below. The trimmed end
@@ -361,7 +363,7 @@ namespace RenbeRix.Services.StsSync
 			ShareAccess access = GetAccessLevel();
 			// Busy-only viewers get a placeholder title and description and an empty location.
 			// Times, recurrence and busy state are still real.
-			if (access == ShareAccess.BusyTimeOnly)
+			if (access == ShareAccess.Availability)
 			{
 				AddCommonAttributes(node, link.id, vCalEvent.Summary, "", listType, link, isUpdateReturn);
 				AddAttribute(node, "ows_Title", GlobalStrings.BusyTime);
@@ -409,8 +411,8 @@ namespace RenbeRix.Services.StsSync
 		/// <param name="isAllDayEvent">True if the event is set to All Day</param>
 		private DateTime GetUtcDate(VCalendar vCal, DateTimeZone dtz, bool isAllDayEvent)
 		{
-			TimeSpan bias = UserInformation.GetUserTimeZoneBias(dtz.Date, userData, owner);
-			DateTime udt = vCal.Adjust(dtz, bias, false);
+			TimeSpan bias = UserInformation.GetUserTimeZoneBias(userData, dtz.Date, owner);
+			DateTime udt = vCal.Adjust(dtz, bias);
 
 			if (isAllDayEvent)
 			{
@@ -616,7 +618,7 @@ namespace RenbeRix.Services.StsSync
 			LoadStsMap();
 
 			eventDict.Clear();
-			foreach (CalendarEventData eventData in calendarData.Events.Values)
+			foreach (CalendarEventData eventData in calendarData.Events)
 				eventDict[CleanGuid(eventData.UID)] = eventData;
 
 			isLoaded = true;

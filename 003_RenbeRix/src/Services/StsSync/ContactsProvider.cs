@@ -1,6 +1,7 @@
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Logs;
 using ZallaLio.Config.StsSync;
+using StsLink = ZallaLio.Config.StsLink;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using EvbeDex.Common.ExtensionMethods;
@@ -55,7 +56,7 @@ namespace RenbeRix.Services.StsSync
             // The domain address book is always read-only. AddItem, UpdateItem and DeleteItem also
             // refuse to change it.
             if (isDomainAddressBook)
-                return ShareAccess.Reviewer;
+                return ShareAccess.Read;
             // Sharing rights are looked up by the owner's name with the user part stripped out.
             string strOwnerUsername = Parser.StripUserName(owner);
             return GetShareAccessLevel(userData, strOwnerUsername, lookupData.CalendarName, SharingItem.AddressBook);
@@ -157,7 +158,7 @@ namespace RenbeRix.Services.StsSync
                 string email = contact.EmailAddressList.Count > 0 ? contact.EmailAddressList[0] : string.Empty;
                 string email2 = contact.EmailAddressList.Count > 1 ? contact.EmailAddressList[1] : string.Empty;
                 SharePointLog.Instance.Log("[" + userData.EmailAddress + "] Filling contact item attributes");
-                SharePointLog.Instance.Log("[" + userData.EmailAddress + "] " + $"author: {author}; title: {title}; email: {email}; email2: {email2}; gal add: {contact.GalAddress};");
+                SharePointLog.Instance.Log("[" + userData.EmailAddress + "] " + $"author: {author}; title: {title}; email: {email}; email2: {email2};");
 
                 AddCommonAttributes(node, link.id, title, author, listType, link, isUpdateReturn);
                 AddContactAttributes(node, contact);
@@ -215,7 +216,7 @@ namespace RenbeRix.Services.StsSync
             // in the map just below.
             int linkId = stsMap.nextId;
             StsLink link = new StsLink() { guid = guid, id = linkId++, lastModifiedUtc = now, versionHistory = versionHistory, versionHistoryGuid = CleanGuid(System.Guid.NewGuid().ToString()), version = GetVersionFromVersionHistory(versionHistory) };
-            SharePointLog.Instance.Log("[" + userData.EmailAddress + "] Adding contact item - guid: " + guid + "; displayAs: " + contact.DisplayAs + "; emails: " + contact.GetEmailAddresses(false).Join(", "));
+            SharePointLog.Instance.Log("[" + userData.EmailAddress + "] Adding contact item - guid: " + guid + "; displayAs: " + contact.DisplayAs + "; emails: " + string.Join(", ", contact.email, contact.email2, contact.email3));
 
             UpdateMapFile(new StsLink[0], new StsLink[] { link });
             return link.id;
@@ -241,7 +242,7 @@ namespace RenbeRix.Services.StsSync
             RemoteWrapper.SetAddressBook(userData, owner, contacts, new ContactGroupData[0], new ContactGroupData());
 
             StsLink link = new StsLink() { guid = CleanGuid(contact.Guid), id = id, lastModifiedUtc = contact.LastModifiedUtc, versionHistory = versionHistory, version = GetVersionFromVersionHistory(versionHistory) };
-            SharePointLog.Instance.Log("[" + userData.EmailAddress + "] Updating contact item - guid: " + CleanGuid(contact.Guid) + "; displayAs: " + contact.DisplayAs + "; emails: " + contact.GetEmailAddresses(false).Join(", "));
+            SharePointLog.Instance.Log("[" + userData.EmailAddress + "] Updating contact item - guid: " + CleanGuid(contact.Guid) + "; displayAs: " + contact.DisplayAs + "; emails: " + string.Join(", ", contact.email, contact.email2, contact.email3));
             UpdateMapFile(new StsLink[0], new StsLink[] { link });
         }
 
@@ -425,10 +426,10 @@ namespace RenbeRix.Services.StsSync
                         contact.SetPhoneNumber(PhoneNumberType.Home, fieldValue);
                         break;
                     case "workphone":
-                        contact.SetPhoneNumber(PhoneNumberType.Work, fieldValue);
+                        contact.SetPhoneNumber(PhoneNumberType.Business, fieldValue);
                         break;
                     case "cellphone":
-                        contact.SetPhoneNumber(PhoneNumberType.Cellular, fieldValue);
+                        contact.SetPhoneNumber(PhoneNumberType.Mobile, fieldValue);
                         break;
                     case "pagernumber":
                         contact.SetPhoneNumber(PhoneNumberType.Pager, fieldValue);
@@ -437,10 +438,10 @@ namespace RenbeRix.Services.StsSync
                         contact.SetPhoneNumber(PhoneNumberType.HomeFax, fieldValue);
                         break;
                     case "workfax":
-                        contact.SetPhoneNumber(PhoneNumberType.WorkFax, fieldValue);
+                        contact.SetPhoneNumber(PhoneNumberType.BusinessFax, fieldValue);
                         break;
                     case "othernumber":
-                        contact.SetPhoneNumber(PhoneNumberType.IP, fieldValue);
+                        contact.SetPhoneNumber(PhoneNumberType.Business, fieldValue, 1);
                         break;
                     case "homeaddress":
                         contact.HomeStreet = fieldValue;

@@ -9,6 +9,7 @@ using EvbeDex.Standards.Calendaring;
 using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses.Users;
+using UserInformation = RenbeRix.HelperClasses.UserInformation;
 namespace RenbeRix.Services.StsSync
 {
 	/// <summary>
@@ -403,8 +404,8 @@ namespace RenbeRix.Services.StsSync
 			{
 				// The start is shifted by the user's time zone bias first. This way a start near
 				// midnight yields the user's local month and day rather than the stored one.
-				TimeSpan timeSpan = UserInformation.GetUserTimeZoneBias(vCalEvent.DateStart.Date, userData);
-				DateTime vEventAdjusted = vCal.Adjust(vCalEvent.DateStart, timeSpan, false);
+				TimeSpan timeSpan = UserInformation.GetUserTimeZoneBias(userData, vCalEvent.DateStart.Date);
+				DateTime vEventAdjusted = vCal.Adjust(vCalEvent.DateStart, timeSpan);
 				month = vEventAdjusted.Month;
 				monthDay = vEventAdjusted.Day;
 			}

@@ -12,6 +12,7 @@ using ZallaLio.Config.Directory;
 using ZallaLio.Config.Calendaring;
 using ZallaLio.Config.Folders.Appointments;
 using ZallaLio.Config.StsSync;
+using StsLink = ZallaLio.Config.StsLink;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses;
@@ -117,10 +118,10 @@ namespace RenbeRix.Services.StsSync
 
 			switch (accessLevel)
 			{
-				case ShareAccess.Edit:
+				case ShareAccess.Read:
 					listItems.SetAttribute("EffectivePermMask", "ViewListItems, OpenItems, ViewVersions, ViewFormPages, Open, ViewPages, CreateSSCSite, BrowseUserInfo, UseClientIntegration, UseRemoteAPIs, CreateAlerts");
 					break;
-				case ShareAccess.FullControl:
+				case ShareAccess.Full:
 					listItems.SetAttribute("EffectivePermMask", "FullMask");
 					break;
 				default:
@@ -314,7 +315,7 @@ namespace RenbeRix.Services.StsSync
 			StsProviderFactory.TryGetStsProvider(listName, string.Empty, out listProvider);
 
 			// Verify the list permissions allow a change to be made
-			if (listProvider != null && listProvider.GetAccessLevel() != ZallaLio.RemoteInterface.Sharing.ShareAccess.FullControl)
+			if (listProvider != null && listProvider.GetAccessLevel() != ZallaLio.RemoteInterface.Sharing.ShareAccess.Full)
 				return null;
 
 			// Build the results
@@ -520,12 +521,12 @@ namespace RenbeRix.Services.StsSync
 		/// <param name="cld"><code>CalendarLookupData</code> - the data access class for a calendar lookup.</param>
 		/// <param name="userData">The out parameter for the user data class if successful.</param>
 		/// <returns>True if the user could be logged in.</returns>
-		private static bool TryGetUser(CalendarLookupData cld, out UserData userData)
+		internal static bool TryGetUser(CalendarLookupData cld, out UserData userData)
 		{
 			try
 			{
 				CryptographyHelper crypto = new CryptographyHelper(0);
-				crypto.SetKey(cld.UserName + "<KEY_SUFFIX_PLACEHOLDER>", null);
+				crypto.SetKey(cld.UserName + "ENCRYPTION_KEY_SUFFIX_PLACEHOLDER", null);
 
 				string password = crypto.DecodeFromBase64(cld.Password);
 

@@ -10,7 +10,10 @@ using RenbeRix.HelperClasses.Users;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
 using ZallaLio.Config.StsSync;
+using StsLink = ZallaLio.Config.StsLink;
 using ZallaLio.Config.Tasks;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 using ZallaLio.RemoteInterface.Sharing;
 
 using EvbeDex.Common.ExtensionMethods;
@@ -260,8 +263,8 @@ namespace RenbeRix.Services.StsSync {
 		/// 00:00 local, which is 1 Mar 22:00 UTC.
 		/// </summary>
 		private DateTime GetUtcDate(VCalendar vCal, DateTimeZone dtz) {
-			TimeSpan bias = UserInformation.GetUserTimeZoneBias(dtz.Date, userData, owner);
-			DateTime dt = vCal.Adjust(dtz, bias, false);
+			TimeSpan bias = UserInformation.GetUserTimeZoneBias(userData, dtz.Date, owner);
+			DateTime dt = vCal.Adjust(dtz, bias);
 			DateTime userLocalStart = new DateTime(dt.Year, dt.Month, dt.Day, 0, 0, 0);
 			return userLocalStart.Subtract(bias);
 		}
@@ -273,8 +276,8 @@ namespace RenbeRix.Services.StsSync {
 		/// date-only edits from SharePoint.
 		/// </summary>
 		private DateTime GetUtcDateWithTimeComponent(VCalendar vCal, DateTimeZone oldDtz, DateTime newDateUtc) {
-			TimeSpan bias = UserInformation.GetUserTimeZoneBias(oldDtz.Date, userData, owner);
-			DateTime dt = vCal.Adjust(oldDtz, bias, false);
+			TimeSpan bias = UserInformation.GetUserTimeZoneBias(userData, oldDtz.Date, owner);
+			DateTime dt = vCal.Adjust(oldDtz, bias);
 			int hour = dt.Hour;
 			int minute = dt.Minute;
 
@@ -448,7 +451,7 @@ namespace RenbeRix.Services.StsSync {
 			// fields are built, and fields is assigned before fieldsLoaded is set.
 			if (fieldsLoaded) return fields;
 
-			using (RWLSExtension.FullLock(fieldsLockObj)) {
+			using (fieldsLockObj.FullLock()) {
 				if (fieldsLoaded) return fields;
 
 				StsField priority = new StsField("{a8eb573e-9e11-481a-a8c9-1104a54b2fbd}", "Priority", "Priority", "Priority", StsFieldType.Choice, false);

@@ -6,6 +6,7 @@ namespace EvbeDex.Common.Logging
     /// </summary>
     public enum LogLevels
     {
+        Debug = -1,
         Verbose = 0,
         Information = 1,
         Warning = 2,
@@ -14,6 +15,8 @@ namespace EvbeDex.Common.Logging
         Audit = 5,
         Auth = 6,
         Security = 7,
-        Administrative = 8
+        Administrative = 8,
+        Critical = 9,
+        AllFull = 10
     }
 }

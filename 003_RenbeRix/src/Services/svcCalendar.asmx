@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="RenbeRix.Services.svcSharePointSync" %>
