@@ -138,7 +138,7 @@ namespace RenbeRix.HelperClasses
 
                 // An unknown index falls back to the server's own offset.
                 if (obj == null)
-                    return DateTime.Now.Subtract(DateTime.UtcNow);
+                    return System.TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
 
                 TimeZoneInfo zone = (TimeZoneInfo)obj;
                 // UTCBias plus the daylight or standard bias, in minutes, with the sign flipped;

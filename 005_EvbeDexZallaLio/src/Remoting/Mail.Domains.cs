@@ -252,6 +252,7 @@ namespace EvbeDex.ZallaLio.Remoting
             d.enablePopRetrieval = s.enablePopRetrieval;
             d.enableImapRetrieval = s.enableIMAPRetrieval;
             d.syncML = s.syncML;
+            d.enableEWS = s.enableEWS;
             d.showUserReports = s.showUserReports;
             d.showDomainReports = s.showDomainReports;
             d.showCalendar = s.showCalendar;
@@ -307,6 +308,7 @@ namespace EvbeDex.ZallaLio.Remoting
             s.enablePopRetrieval = settings.enablePopRetrieval;
             s.enableIMAPRetrieval = settings.enableImapRetrieval;
             s.syncML = settings.syncML;
+            s.enableEWS = settings.enableEWS;
             s.showUserReports = settings.showUserReports;
             s.showDomainReports = settings.showDomainReports;
             s.showCalendar = settings.showCalendar;

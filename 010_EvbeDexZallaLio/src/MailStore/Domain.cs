@@ -1079,6 +1079,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					writer.WriteElementString("showNotes", this.settings.showNotes.ToString());
 					writer.WriteElementString("showTasks", this.settings.showTasks.ToString());
 					writer.WriteElementString("syncML", this.settings.syncML.ToString());
+					writer.WriteElementString("enableEWS", this.settings.enableEWS.ToString());
 					writer.WriteElementString("caRestrictionLevel", this.settings.caRestrictionLevel.ToString());
 					writer.WriteElementString("smtpPort", this.settings.smtpPort.ToString());
 					writer.WriteElementString("LDAP_Port", this.settings.ldapPort.ToString());
@@ -1954,6 +1955,9 @@ namespace EvbeDex.ZallaLio.MailStore
 							break;
 						case "syncml":
 							settings.syncML = bool.Parse(reader.Value);
+							break;
+						case "enableews":
+							settings.enableEWS = bool.Parse(reader.Value);
 							break;
 						case "showtasks":
 							settings.showTasks = bool.Parse(reader.Value);

@@ -150,5 +150,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public global::ZallaLio.Config.Spam.SPF_Settings spfSettings = new global::ZallaLio.Config.Spam.SPF_Settings();
 		public SyncToolLicense[] syncLicense = new SyncToolLicense[0];
 		public bool syncML;
+		/// <summary>Exchange Web Services for the domain's users (the web's EWS entry checks it).</summary>
+		public bool enableEWS;
 	}
 }

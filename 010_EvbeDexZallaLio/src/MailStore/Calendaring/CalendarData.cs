@@ -178,6 +178,9 @@ namespace EvbeDex.ZallaLio.MailStore.Calendaring
                         case "accepted":
                             evt.Accepted = reader.Value;
                             break;
+                        case "lastmodifiedutc":
+                            evt.LastModifiedUTC = new DateTime(long.Parse(reader.Value, CultureInfo.InvariantCulture), DateTimeKind.Utc);
+                            break;
                     }
                 }
             }
@@ -300,6 +303,7 @@ namespace EvbeDex.ZallaLio.MailStore.Calendaring
                 writer.WriteElementString("Data", evt.Data);
                 writer.WriteElementString("NextEvent", evt.NextEvent.ToString(CultureInfo.InvariantCulture));
                 writer.WriteElementString("Accepted", evt.Accepted);
+                writer.WriteElementString("LastModifiedUTC", evt.LastModifiedUTC.Ticks.ToString(CultureInfo.InvariantCulture));
                 writer.WriteEndElement();
             }
         }

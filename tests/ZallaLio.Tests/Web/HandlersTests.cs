@@ -1,0 +1,291 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Web;
+using System.Xml;
+using EvbeDex.Common;
+using ZallaLio.Config.Calendaring;
+using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Tests.Servers;
+using Xunit;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
+
+namespace ZallaLio.Tests.Web
+{
+	// The web interface's protocol handlers, each called as the web host calls it (a request with
+	// its headers and body in this process), against the service hosted over remoting as
+	// RemoteMailTests hosts it. Licence gates answer as a free edition does; where a job sits
+	// behind one, the test itself sets the licence details the web reads.
+	[Collection("Servers")]
+	public class HandlersTests
+	{
+		private static readonly string Carol = "carol@" + ServerStore.Domain;
+		private readonly ServerStore store;
+
+		public HandlersTests(ServerStore store)
+		{
+			this.store = store;
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
+		}
+
+		private static string Basic(string user, string password)
+		{
+			return "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password));
+		}
+
+		private static void SetLicence(RenbeRix.HelperClasses.LicensingDetails details)
+		{
+			typeof(RenbeRix.HelperClasses.LicensingHelper).GetField("_details", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, details);
+		}
+
+		private static RenbeRix.HelperClasses.LicensingDetails Enterprise()
+		{
+			return new RenbeRix.HelperClasses.LicensingDetails { HasEnterpriseFunctionality = true, IsExchangeWebServicesEnabled = true };
+		}
+
+		// An asynchronous handler's whole answer: status and body.
+		private static Request RunAsync(IHttpAsyncHandler handler, Request request)
+		{
+			HttpContext.Current = request.Context;
+			try
+			{
+				ManualResetEvent done = new ManualResetEvent(false);
+				IAsyncResult result = handler.BeginProcessRequest(request.Context, r => done.Set(), null);
+				Assert.True(done.WaitOne(30000));
+				handler.EndProcessRequest(result);
+				request.Context.Response.Flush();
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+			return request;
+		}
+
+		private static string Ews(string operation)
+		{
+			return "<soap:Envelope xmlns:soap='http://schemas.xmlsoap.org/soap/envelope/' xmlns:t='http://schemas.microsoft.com/exchange/services/2006/types' xmlns:m='http://schemas.microsoft.com/exchange/services/2006/messages'>" +
+				"<soap:Header><t:RequestServerVersion Version='Exchange2010_SP2'/></soap:Header><soap:Body>" + operation + "</soap:Body></soap:Envelope>";
+		}
+
+		private static readonly string GetInbox = Ews("<m:GetFolder><m:FolderShape><t:BaseShape>IdOnly</t:BaseShape></m:FolderShape><m:FolderIds><t:DistinguishedFolderId Id='inbox'/></m:FolderIds></m:GetFolder>");
+
+		private static string FindItems(string folderId)
+		{
+			return Ews("<m:FindItem Traversal='Shallow'><m:ItemShape><t:BaseShape>IdOnly</t:BaseShape><t:AdditionalProperties><t:FieldURI FieldURI='item:Subject'/></t:AdditionalProperties></m:ItemShape><m:ParentFolderIds><t:FolderId Id='" + folderId + "'/></m:ParentFolderIds></m:FindItem>");
+		}
+
+		[Fact]
+		public void EwsFindsTheInboxBehindTheLicenceAndRefusesAFreeEditionOrAWrongPassword()
+		{
+			store.AddInboxMessage("carol", "Over EWS", "Hello EWS");
+			RenbeRix.EWS.ExchangeHandler handler = new RenbeRix.EWS.ExchangeHandler();
+
+			Request free = RunAsync(handler, new Request("POST", "/EWS/Exchange.asmx", GetInbox, "text/xml", Basic(Carol, "carol-pw")));
+			Assert.Equal(401, free.Status);
+
+			global::EvbeDex.ZallaLio.MailStore.Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			domain.settings.enableEWS = true;
+			SetLicence(Enterprise());
+			try
+			{
+				Request inbox = RunAsync(handler, new Request("POST", "/EWS/Exchange.asmx", GetInbox, "text/xml", Basic(Carol, "carol-pw")));
+				Assert.Equal(200, inbox.Status);
+				string folderId = System.Text.RegularExpressions.Regex.Match(inbox.Body, "FolderId Id=\"([^\"]+)\"").Groups[1].Value;
+				Request found = RunAsync(handler, new Request("POST", "/EWS/Exchange.asmx", FindItems(folderId), "text/xml", Basic(Carol, "carol-pw")));
+				Assert.True(found.Body.Contains("<t:Subject>Over EWS</t:Subject>"), found.Body);
+
+				Request wrong = RunAsync(handler, new Request("POST", "/EWS/Exchange.asmx", GetInbox, "text/xml", Basic(Carol, "wrong")));
+				Assert.Equal(401, wrong.Status);
+			}
+			finally
+			{
+				SetLicence(null);
+				domain.settings.enableEWS = false;
+			}
+		}
+
+		[Fact]
+		public void AutoDiscoverNamesTheDomainsImapSmtpAndPopSettings()
+		{
+			IHttpAsyncHandler handler = (IHttpAsyncHandler)Activator.CreateInstance(Type.GetType("EvbeDex.AutoDiscover.AutoDiscoverHandler, RenbeRix"));
+			string body = "<Autodiscover xmlns='http://schemas.microsoft.com/exchange/autodiscover/outlook/requestschema/2006'><Request><EMailAddress>" + Carol +
+				"</EMailAddress><AcceptableResponseSchema>http://schemas.microsoft.com/exchange/autodiscover/outlook/responseschema/2006a</AcceptableResponseSchema></Request></Autodiscover>";
+
+			Request answer = RunAsync(handler, new Request("POST", "/autodiscover/autodiscover.xml", body, "text/xml", null));
+
+			XmlDocument xml = new XmlDocument();
+			xml.LoadXml(answer.Body.TrimStart('\uFEFF'));
+			XmlNamespaceManager ns = new XmlNamespaceManager(xml.NameTable);
+			ns.AddNamespace("a", "http://schemas.microsoft.com/exchange/autodiscover/outlook/responseschema/2006a");
+			Assert.Equal(new[] { "IMAP", "SMTP", "POP" }, Types(xml.SelectNodes("//a:Protocol/a:Type", ns)));
+			Assert.Equal(Carol, xml.SelectSingleNode("//a:Protocol[a:Type='IMAP']/a:LoginName", ns).InnerText);
+			Assert.Null(xml.SelectSingleNode("//a:Protocol[a:Type='EXPR']", ns));
+		}
+
+		private static string[] Types(XmlNodeList nodes)
+		{
+			List<string> types = new List<string>();
+			foreach (XmlNode node in nodes)
+				types.Add(node.InnerText);
+			return types.ToArray();
+		}
+
+		[Fact]
+		public void SyncToolLogsInAndCountsTheUsersItems()
+		{
+			HttpContext.Current = new Request("POST", "/Services/Syncronize.asmx", "", "text/xml", null).Context;
+			try
+			{
+				RenbeRix.Services.Syncronize service = new RenbeRix.Services.Syncronize();
+				Assert.True(service.Login("ivy@" + ServerStore.Domain, "ivy-pw").Result);
+				Assert.Equal(-1, service.Login("ivy@" + ServerStore.Domain, "wrong").ResultCode);
+
+				UserData ivy = RemoteWrapper.Login("ivy@" + ServerStore.Domain, "ivy-pw", false);
+				CalendarData calendar = RemoteWrapper.GetCalendarEvents(ivy, ServerStore.Domain, "ivy", "");
+				int before = service.GetItemCount("ivy@" + ServerStore.Domain, "ivy-pw").CalendarCount;
+				calendar.SetEvent(new CalendarEventData { UID = "count-1", Data = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nUID:count-1\r\nDTSTART:20261220T100000Z\r\nDTEND:20261220T110000Z\r\nSUMMARY:Counted\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n" });
+				RemoteWrapper.UpdateCalendarEvents(ivy, ServerStore.Domain, "ivy", "", calendar);
+				Assert.Equal(before + 1, service.GetItemCount("ivy@" + ServerStore.Domain, "ivy-pw").CalendarCount);
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+		}
+
+		[Fact]
+		public void SharePointListSyncGivesACalendarsEventOnceUntilItChanges()
+		{
+			UserData paul = RemoteWrapper.Login("paul@" + ServerStore.Domain, "paul-pw", false);
+			string listGuid = Guid.NewGuid().ToString("B");
+			CryptographyHelper crypt = new CryptographyHelper();
+			crypt.SetKey(paul.EmailAddress + "ENCRYPTION_KEY_SUFFIX_PLACEHOLDER");
+			RemoteWrapper.AddCalendarLookupData(paul, new CalendarLookupData { Guid = listGuid, CalendarType = "calendar", UserName = paul.EmailAddress, Password = crypt.EncodeToBase64("paul-pw"), ShareOwner = "paul" });
+			CalendarData calendar = RemoteWrapper.GetCalendarEvents(paul, ServerStore.Domain, "paul", "");
+			calendar.SetEvent(new CalendarEventData { UID = "sts-event-1", Data = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nUID:sts-event-1\r\nDTSTART:20261220T100000Z\r\nDTEND:20261220T110000Z\r\nSUMMARY:Planning\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n" });
+			RemoteWrapper.UpdateCalendarEvents(paul, ServerStore.Domain, "paul", "", calendar);
+
+			HttpContext.Current = new Request("POST", "/Services/svcCalendar.asmx", "", "text/xml", null).Context;
+			try
+			{
+				RenbeRix.Services.svcSharePointSync service = new RenbeRix.Services.svcSharePointSync();
+				XmlNode first = service.GetListItemChangesSinceToken(listGuid, "");
+				XmlNamespaceManager ns = new XmlNamespaceManager(new NameTable());
+				ns.AddNamespace("z", "#RowsetSchema");
+				ns.AddNamespace("s", "http://schemas.microsoft.com/sharepoint/soap/");
+				XmlElement row = (XmlElement)first.SelectSingleNode("//z:row", ns);
+				Assert.Equal("Planning", row.GetAttribute("ows_Title"));
+				Assert.Equal("2026-12-20 10:00:00", row.GetAttribute("ows_EventDate"));
+
+				string token = ((XmlElement)first.SelectSingleNode("s:Changes", ns)).GetAttribute("LastChangeToken");
+				XmlNode next = service.GetListItemChangesSinceToken(listGuid, token);
+				Assert.Null(next.SelectSingleNode("//z:row", ns));
+				Assert.Throws<Exception>(() => service.GetListItemChangesSinceToken(Guid.NewGuid().ToString("B"), ""));
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+		}
+
+		[Fact]
+		public void AnUploadWithItsTokenIsStoredAndOneWithoutIsRefused()
+		{
+			UserData bob = RemoteWrapper.Login("bob@" + ServerStore.Domain, "bob-pw", false);
+			string token = Guid.NewGuid().ToString("N");
+			RenbeRix.HelperClasses.FileStorage.FileStorageAuthorizer.AddAuthorization(token, bob, "");
+			RenbeRix.HelperClasses.FileStorage.UploadHandler handler = new RenbeRix.HelperClasses.FileStorage.UploadHandler();
+
+			Request refused = new Request("POST", "/UploadHandler.ashx?name=notes.txt&pathField=x&uploadValidationToken=other&userField=bob&domainField=" + ServerStore.Domain, "hello", "application/octet-stream", null);
+			handler.ProcessRequest(refused.Context);
+			Assert.Equal(500, refused.Status);
+
+			Request stored = new Request("POST", "/UploadHandler.ashx?name=notes.txt&pathField=%5C&uploadValidationToken=" + token + "&userField=bob&domainField=" + ServerStore.Domain, "hello", "application/octet-stream", null);
+			HttpContext.Current = stored.Context;
+			handler.ProcessRequest(stored.Context);
+			HttpContext.Current = null;
+			Assert.Equal(200, stored.Status);
+			Assert.Contains(Directory.GetFiles(store.Root, "notes.txt", SearchOption.AllDirectories), f => File.ReadAllText(f) == "hello");
+		}
+
+		// One request as the web host hands it to ASP.NET, answered into memory.
+		private class Request : HttpWorkerRequest
+		{
+			private readonly string verb, path, query, contentType, authorization;
+			private readonly byte[] body;
+			private readonly MemoryStream output = new MemoryStream();
+			public readonly HttpContext Context;
+			public int Status = 200;
+
+			public Request(string verb, string url, string body, string contentType, string authorization)
+			{
+				if (AppDomain.CurrentDomain.GetData(".appVPath") == null)
+				{
+					AppDomain.CurrentDomain.SetData(".appVPath", "/");
+					AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+				}
+				this.verb = verb;
+				int q = url.IndexOf('?');
+				path = q < 0 ? url : url.Substring(0, q);
+				query = q < 0 ? "" : url.Substring(q + 1);
+				this.body = Encoding.UTF8.GetBytes(body);
+				this.contentType = contentType;
+				this.authorization = authorization;
+				Context = new HttpContext(this);
+				Context.ApplicationInstance = new HttpApplication();
+			}
+
+			public string Body
+			{
+				get { return Encoding.UTF8.GetString(output.ToArray()); }
+			}
+
+			public override string GetUriPath() { return path; }
+			public override string GetQueryString() { return query; }
+			public override string GetRawUrl() { return query.Length > 0 ? path + "?" + query : path; }
+			public override string GetHttpVerbName() { return verb; }
+			public override string GetHttpVersion() { return "HTTP/1.0"; }
+			public override string GetRemoteAddress() { return "127.0.0.1"; }
+			public override int GetRemotePort() { return 50000; }
+			public override string GetLocalAddress() { return "127.0.0.1"; }
+			public override int GetLocalPort() { return 80; }
+			public override string GetServerName() { return "127.0.0.1"; }
+			public override string GetAppPath() { return "/"; }
+			public override string GetFilePath() { return path; }
+			public override string GetAppPathTranslated() { return AppDomain.CurrentDomain.BaseDirectory; }
+			public override string GetFilePathTranslated() { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path.TrimStart('/')); }
+			public override string MapPath(string virtualPath) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, (virtualPath ?? "").TrimStart('/', '~')); }
+
+			public override string GetKnownRequestHeader(int index)
+			{
+				switch (index)
+				{
+					case HeaderContentType: return contentType;
+					case HeaderContentLength: return body.Length.ToString();
+					case HeaderAuthorization: return authorization;
+					case HeaderHost: return "127.0.0.1";
+					default: return null;
+				}
+			}
+
+			public override byte[] GetPreloadedEntityBody() { return body; }
+			public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+			public override int GetTotalEntityBodyLength() { return body.Length; }
+			public override int GetPreloadedEntityBodyLength() { return body.Length; }
+
+			public override void SendStatus(int statusCode, string statusDescription) { Status = statusCode; }
+			public override void SendKnownResponseHeader(int index, string value) { }
+			public override void SendUnknownResponseHeader(string name, string value) { }
+			public override void SendResponseFromMemory(byte[] data, int length) { output.Write(data, 0, length); }
+			public override void SendResponseFromFile(string filename, long offset, long length) { }
+			public override void SendResponseFromFile(IntPtr handle, long offset, long length) { }
+			public override void FlushResponse(bool finalFlush) { }
+			public override void EndOfRequest() { }
+		}
+	}
+}
