@@ -213,6 +213,64 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains(Directory.GetFiles(store.Root, "notes.txt", SearchOption.AllDirectories), f => File.ReadAllText(f) == "hello");
 		}
 
+		// A WebDAV request as the module hands it on once Global has let it through (Enterprise
+		// edition) and the user has logged in: WebDAVRequestHandler.ProcessRequest.
+		private static global::ZallaLio.WebDAV.Commands.CommandResult Dav(string verb, string url, string body, string user, string password)
+		{
+			Request request = new Request(verb, url, body, "text/xml", Basic(user, password)) { Depth = "1" };
+			HttpApplication app = new HttpApplication();
+			typeof(HttpApplication).GetField("context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(app, request.Context);
+			RenbeRix.HelperClasses.WebDAV.HelperClasses.RequestSettings settings = new RenbeRix.HelperClasses.WebDAV.HelperClasses.RequestSettings();
+			settings.AuthenticationInfo = new RenbeRix.HelperClasses.WebDAV.HelperClasses.AuthenticationInfo(Basic(user, password));
+			Type handler = typeof(global::ZallaLio.WebDAV.WebDAVModule).Assembly.GetType("ZallaLio.WebDAV.WebDAVRequestHandler");
+			// HttpApplication hands out its Request once ASP.NET has started the application.
+			Type factoryType = typeof(HttpApplication).Assembly.GetType("System.Web.HttpApplicationFactory");
+			object factory = factoryType.GetField("theFactory", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			FieldInfo startNeeded = factoryType.GetField("app_start_needed", BindingFlags.NonPublic | BindingFlags.Instance);
+			object started = startNeeded.GetValue(factory);
+			startNeeded.SetValue(factory, false);
+			HttpContext.Current = request.Context;
+			try
+			{
+				return (global::ZallaLio.WebDAV.Commands.CommandResult)handler.GetMethod("ProcessRequest", BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(Activator.CreateInstance(handler, true), new object[] { app, settings });
+			}
+			finally
+			{
+				HttpContext.Current = null;
+				startNeeded.SetValue(factory, started);
+			}
+		}
+
+		[Fact]
+		public void CalDavListsAndReportsAnEventAddedInTheWebInterface()
+		{
+			UserData alice = RemoteWrapper.Login("alice@" + ServerStore.Domain, "alice-pw", false);
+			CalendarData calendar = RemoteWrapper.GetCalendarEvents(alice, ServerStore.Domain, "alice", "");
+			calendar.SetEvent(new CalendarEventData { UID = "dav-event-1", Data = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nUID:dav-event-1\r\nDTSTART:20261221T090000Z\r\nDTEND:20261221T100000Z\r\nSUMMARY:Dav review\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n" });
+			RemoteWrapper.UpdateCalendarEvents(alice, ServerStore.Domain, "alice", "", calendar, "WebInterface");
+
+			var listing = Dav("PROPFIND", "/WebDAV/cal/", "<D:propfind xmlns:D='DAV:'><D:prop><D:getetag/></D:prop></D:propfind>", "alice@" + ServerStore.Domain, "alice-pw");
+			Assert.True(listing.ResultXML != null && listing.ResultXML.Contains("dav-event-1"), listing.ResultCode + " " + listing.ResultXML + listing.ResultText + listing.ResultError);
+			var report = Dav("REPORT", "/WebDAV/cal/", "<C:calendar-query xmlns:D='DAV:' xmlns:C='urn:ietf:params:xml:ns:caldav'><D:prop><D:getetag/><C:calendar-data/></D:prop>" +
+				"<C:filter><C:comp-filter name='VCALENDAR'><C:comp-filter name='VEVENT'/></C:comp-filter></C:filter></C:calendar-query>", "alice@" + ServerStore.Domain, "alice-pw");
+			Assert.Equal(207, report.ResultCode);
+			Assert.Contains("SUMMARY:Dav review", report.ResultXML);
+		}
+
+		[Fact]
+		public void CardDavListsAndReportsTheAddressBooksContact()
+		{
+			UserData bob = RemoteWrapper.Login("bob@" + ServerStore.Domain, "bob-pw", false);
+			RemoteWrapper.AddContactToAddressBook(bob, bob.EmailAddress, new ContactData { Guid = "dav-contact-1", DisplayAs = "Dana Dav", email = "dana@dav.example" });
+
+			var listing = Dav("PROPFIND", "/WebDAV/ab/", "<D:propfind xmlns:D='DAV:'><D:prop><D:getetag/></D:prop></D:propfind>", bob.EmailAddress, "bob-pw");
+			Assert.True(listing.ResultXML != null && listing.ResultXML.Contains("dav-contact-1"), listing.ResultCode + " " + listing.ResultXML + listing.ResultText + listing.ResultError);
+			var report = Dav("REPORT", "/WebDAV/ab/", "<B:addressbook-query xmlns:D='DAV:' xmlns:B='urn:ietf:params:xml:ns:carddav'><D:prop><D:getetag/><B:address-data/></D:prop></B:addressbook-query>", bob.EmailAddress, "bob-pw");
+			Assert.Equal(207, report.ResultCode);
+			Assert.Contains("dana@dav.example", report.ResultXML);
+		}
+
 		// One request as the web host hands it to ASP.NET, answered into memory.
 		private class Request : HttpWorkerRequest
 		{
@@ -221,6 +279,7 @@ namespace ZallaLio.Tests.Web
 			private readonly MemoryStream output = new MemoryStream();
 			public readonly HttpContext Context;
 			public int Status = 200;
+			public string Depth;
 
 			public Request(string verb, string url, string body, string contentType, string authorization)
 			{
@@ -272,6 +331,9 @@ namespace ZallaLio.Tests.Web
 					default: return null;
 				}
 			}
+
+			public override string GetUnknownRequestHeader(string name) { return name == "Depth" ? Depth : null; }
+			public override string[][] GetUnknownRequestHeaders() { return Depth == null ? new string[0][] : new[] { new[] { "Depth", Depth } }; }
 
 			public override byte[] GetPreloadedEntityBody() { return body; }
 			public override bool IsEntireEntityBodyIsPreloaded() { return true; }
