@@ -213,6 +213,42 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains(Directory.GetFiles(store.Root, "notes.txt", SearchOption.AllDirectories), f => File.ReadAllText(f) == "hello");
 		}
 
+		private static string SyncMLAlert(string credentials)
+		{
+			return "<SyncML><SyncHdr><VerDTD>1.1</VerDTD><VerProto>SyncML/1.1</VerProto><SessionID>1</SessionID><MsgID>1</MsgID>" +
+				"<Target><LocURI>http://127.0.0.1/Sync/Default.aspx</LocURI></Target><Source><LocURI>dev-handlers</LocURI></Source>" +
+				"<Cred><Meta><Type xmlns='syncml:metinf'>syncml:auth-basic</Type><Format xmlns='syncml:metinf'>b64</Format></Meta><Data>" + Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials)) + "</Data></Cred></SyncHdr>" +
+				"<SyncBody><Final/></SyncBody></SyncML>";
+		}
+
+		// What Sync/Default.aspx does past its edition check: the engine logs the device in.
+		[Fact]
+		public void SyncMLAcceptsTheUsersCredentialsAndRefusesAWrongPassword()
+		{
+			global::EvbeDex.ZallaLio.MailStore.Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			domain.settings.syncML = true;
+			bool serviceEnabled = store.Mailman.settings.ServiceSettings.syncMLServiceEnabled;
+			store.Mailman.settings.ServiceSettings.syncMLServiceEnabled = true;
+			SetLicence(Enterprise());
+			try
+			{
+				RenbeRix.HelperClasses.Syncing.SyncEngine engine = new RenbeRix.HelperClasses.Syncing.SyncEngine(SyncMLAlert("alice@" + ServerStore.Domain + ":alice-pw"), new RenbeRix.HelperClasses.Syncing.SyncSession(), false);
+				Assert.True(engine.ValidateUser());
+				Assert.Contains("<Data>212</Data>", engine.GetSyncMLResponse().OuterXml);
+
+				engine = new RenbeRix.HelperClasses.Syncing.SyncEngine(SyncMLAlert("alice@" + ServerStore.Domain + ":wrong"), new RenbeRix.HelperClasses.Syncing.SyncSession(), false);
+				Assert.False(engine.ValidateUser());
+				Assert.Contains("<Data>407</Data>", engine.GetSyncMLResponse().OuterXml);
+			}
+			finally
+			{
+				SetLicence(null);
+				domain.settings.syncML = false;
+				store.Mailman.settings.ServiceSettings.syncMLServiceEnabled = serviceEnabled;
+			}
+		}
+
 		// A WebDAV request as the module hands it on once Global has let it through (Enterprise
 		// edition) and the user has logged in: WebDAVRequestHandler.ProcessRequest.
 		private static global::ZallaLio.WebDAV.Commands.CommandResult Dav(string verb, string url, string body, string user, string password)
