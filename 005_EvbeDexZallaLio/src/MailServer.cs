@@ -21,7 +21,9 @@ namespace EvbeDex.ZallaLio
     using EvbeDex.ZallaLio.MailStore;
     using EvbeDex.ZallaLio.MailStore.Spam1;
     using EvbeDex.ZallaLio.RelayServer;
+    using EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval;
     using EvbeDex.ZallaLio.RelayServer.ImapRetrieval;
+    using EvbeDex.ZallaLio.RelayServer.MessageRetrieval;
     using EvbeDex.ZallaLio.RelayServer.PopRetrieval;
     using EvbeDex.ZallaLio.Remoting;
     using EvbeDex.ZallaLio.Remoting.EmailReports;
@@ -188,6 +190,12 @@ namespace EvbeDex.ZallaLio
         /// The IMAP retrieval server.
         /// </summary>
         private static ImapRetrievalManager imapRetrievalServer = null;
+
+        /// <summary>
+        /// The Gmail and Exchange retrieval, run with the IMAP retrieval.
+        /// </summary>
+        private static GmailRetrievalManager gmailRetrievalServer = null;
+        private static ExchangeRetrievalManager exchangeRetrievalServer = null;
 
         /// <summary>
         /// An array of ipEndPoints for the smtp server to listen on.
@@ -2052,9 +2060,15 @@ namespace EvbeDex.ZallaLio
             {
                 imapRetrievalServer = new ImapRetrievalManager();
                 imapRetrievalServer.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "imapRetrieval.log"), mailman.settings.LogSettings.imapRetrievalLogLevel);
+                gmailRetrievalServer = new GmailRetrievalManager();
+                gmailRetrievalServer.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "gmailRetrieval.log"), mailman.settings.LogSettings.imapRetrievalLogLevel);
+                exchangeRetrievalServer = new ExchangeRetrievalManager();
+                exchangeRetrievalServer.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "exchangeRetrieval.log"), mailman.settings.LogSettings.imapRetrievalLogLevel);
             }
 
             imapRetrievalServer.StartAll();
+            gmailRetrievalServer.StartAll();
+            exchangeRetrievalServer.StartAll();
 
             try
             {
@@ -2081,6 +2095,8 @@ namespace EvbeDex.ZallaLio
             if (!IsImapRetrievalRunning()) { return; }
 
             imapRetrievalServer.StopAll();
+            gmailRetrievalServer.StopAll();
+            exchangeRetrievalServer.StopAll();
 
             try
             {
@@ -2185,6 +2201,8 @@ namespace EvbeDex.ZallaLio
             if (imapRetrievalServer != null)
             {
                 imapRetrievalServer.KillSessions();
+                gmailRetrievalServer.KillSessions();
+                exchangeRetrievalServer.KillSessions();
             }
         }
 

@@ -3,6 +3,8 @@ namespace EWS
 {
     public enum ImportanceChoicesType
     {
-        Normal
+        Normal,
+        Low,
+        High
     }
 }

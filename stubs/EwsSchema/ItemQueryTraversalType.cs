@@ -3,6 +3,6 @@ namespace EWS
 {
     public enum ItemQueryTraversalType
     {
-
+        Shallow
     }
 }

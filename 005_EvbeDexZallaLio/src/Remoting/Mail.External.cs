@@ -1,50 +1,48 @@
 using System;
-using EvbeDex.ZallaLio.RelayServer.ImapRetrieval;
+using System.IO;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval;
+using EvbeDex.ZallaLio.RelayServer.MessageRetrieval;
 using ZallaLio.Config.MailRetrieval;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
     /// <summary>
-    /// Gmail and Exchange accounts. A Gmail account's mail is retrieved over IMAP, through the
-    /// service's IMAP retrieval; its contacts and calendars need Google's services, which no code
-    /// of the service reaches. No Exchange Web Services client is part of the service, so
-    /// Exchange servers cannot be reached.
+    /// Gmail and Exchange accounts: a one-time import is stored as an account of the user (it
+    /// removes itself once run) and run by the Gmail or Exchange retrieval in the background.
     /// </summary>
     public partial class Mail
     {
-        /// <summary>
-        /// Fails: there is no Exchange Web Services client to retrieve with.
-        /// </summary>
         public void DoOneTimeExchangeRetrieval(string sessionStr, string email, ExchangeAccountConfig exchangeAccount)
         {
             CheckSession(sessionStr);
-            GetUser(email);
-            throw new InvalidOperationException("No Exchange Web Services client is available to retrieve from " + exchangeAccount.ServerAddress);
+            User user = GetUser(email);
+            user.exchangeAccountCollection.AddExchangeAccount(exchangeAccount);
+            user.Save();
+            mailman.exchangeRetrievalUserCache.UpdateCache(email, user.exchangeAccountCollection.Count);
+            ExchangeRetrievalManager manager = new ExchangeRetrievalManager();
+            manager.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "exchangeRetrieval.log"), mailman.settings.LogSettings.imapRetrievalLogLevel);
+            manager.UserEmail = email;
+            manager.StartSingle(exchangeAccount.Guid);
         }
 
-        /// <summary>
-        /// False: there is no Exchange Web Services client to connect with.
-        /// </summary>
         public bool TestExchangeWebServiceConnection(string sessionStr, string email, ExchangeAccountConfig exchangeAccount)
         {
             CheckSession(sessionStr);
-            return false;
+            return new ExchangeRetrievalManager { UserEmail = email }.TestConnection(exchangeAccount);
         }
 
-        /// <summary>
-        /// Retrieves the account's mail once over IMAP, as a one-time IMAP account of the user.
-        /// </summary>
         public void DoOneTimeGmailRetrieval(string sessionStr, string email, GmailAccountConfig gmailAccount)
         {
-            ImapAccountConfig imapAccount = ExternalToImap(gmailAccount);
-            imapAccount.UseOnlyOnce = true;
-            imapAccount.UserDisplayed = gmailAccount.UserDisplayed;
-            imapAccount.DeleteEverythingBeforeImport = gmailAccount.DeleteEverythingBeforeImport;
-            imapAccount.DownloadToFolder = gmailAccount.DownloadToFolder;
-            imapAccount.EnableSpamFilter = gmailAccount.EnableSpamFilter;
-            imapAccount.IsManualRetrieval = gmailAccount.IsManualRetrieval;
-            imapAccount.AccountTypeDescription = gmailAccount.AccountTypeDescription;
-            DoOneTimeImapRetrieval(sessionStr, email, imapAccount);
+            CheckSession(sessionStr);
+            User user = GetUser(email);
+            user.gmailAccountCollection.AddGmailAccount(gmailAccount);
+            user.Save();
+            mailman.gmailRetrievalUserCache.UpdateCache(email, user.gmailAccountCollection.Count);
+            GmailRetrievalManager manager = new GmailRetrievalManager();
+            manager.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "gmailRetrieval.log"), mailman.settings.LogSettings.imapRetrievalLogLevel);
+            manager.UserEmail = email;
+            manager.StartSingle(gmailAccount.Guid);
         }
 
         /// <summary>
@@ -53,19 +51,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public bool TestGmailWebServiceConnection(string sessionStr, string email, GmailAccountConfig exchangeAccount)
         {
             CheckSession(sessionStr);
-            return new ImapRetrievalManager().TestConnection(ExternalToImap(exchangeAccount));
-        }
-
-        private static ImapAccountConfig ExternalToImap(GmailAccountConfig gmailAccount)
-        {
-            ImapAccountConfig imapAccount = new ImapAccountConfig();
-            imapAccount.Guid = gmailAccount.Guid ?? "";
-            imapAccount.ServerAddress = gmailAccount.ServerAddress;
-            imapAccount.ServerPort = gmailAccount.ServerPort;
-            imapAccount.UseSsl = gmailAccount.UseSsl;
-            imapAccount.Username = gmailAccount.Username;
-            imapAccount.Password = gmailAccount.Password;
-            return imapAccount;
+            return new GmailRetrievalManager().TestConnection(exchangeAccount);
         }
     }
 }

@@ -176,7 +176,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval
 			catch (Exception ex)
 			{
 				if (log != null)
-					log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.Fatal);
+					log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.Exception);
 			}
 			finally
 			{
@@ -218,7 +218,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval
 			catch (Exception ex)
 			{
 				if (log != null)
-					log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.Fatal);
+					log.Add(string.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.Exception);
 			}
 			finally
 			{
@@ -318,7 +318,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval
 		private void exchangeRetrievalSession_logEvent(string logText, string emailAddress, global::ZallaLio.Config.Logging.LogLevels importance)
 		{
 			if (log != null)
-				log.Add(logText, global::ZallaLio.Config.Logging.LogLevels.Debug);
+				log.Add(logText, global::ZallaLio.Config.Logging.LogLevels.Detailed);
 
 			mailman.mailboxImportLog.Add(string.Format("(Exchange) [{0}] - {1}", emailAddress, logText), importance);
 		}
@@ -332,7 +332,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval
 				if (exchangeSessionDict.ContainsKey(emailEntryKey))
 					exchangeSessionDict.Remove(emailEntryKey);
 			}
-			exchangeRetrievalSession_logEvent(string.Format("Finished processing for {0}", emailAddress), emailAddress, global::ZallaLio.Config.Logging.LogLevels.Debug);
+			exchangeRetrievalSession_logEvent(string.Format("Finished processing for {0}", emailAddress), emailAddress, global::ZallaLio.Config.Logging.LogLevels.Detailed);
 		}
 	}
 }

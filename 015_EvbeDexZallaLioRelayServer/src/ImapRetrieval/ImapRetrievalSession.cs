@@ -110,17 +110,21 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
             }
         }
 
-        private void ProcessAccount(User user, ImapAccountConfig account)
+        /// <summary>
+        /// Copies the account's new messages; the number copied (the Gmail retrieval runs it too).
+        /// </summary>
+        internal int ProcessAccount(User user, ImapAccountConfig account)
         {
             string uidPath = Path.Combine(user.MailboxPath, String.Format("imap_{0}.dat", account.Guid));
             string downloadPath = Path.Combine(imapRetrievalFolderPath, account.Guid);
             int lastUid = 0;
+            int copied = 0;
             if (File.Exists(uidPath))
                 int.TryParse(File.ReadAllText(uidPath).Trim(), out lastUid);
 
             MailboxManager mm;
             if (!mailman.GetMailboxManager(zallaLioAddress, out mm))
-                return;
+                return 0;
             string folder = String.IsNullOrEmpty(account.DownloadToFolder) ? "Inbox" : account.DownloadToFolder;
             Mailbox destination = mm.GetMailbox(folder);
             if (destination == null)
@@ -131,7 +135,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
             if (destination == null)
             {
                 AddLog("Failed to retrieve inbox.");
-                return;
+                return 0;
             }
 
             EvbeDex.IMAPClient.IMAPClient client = new EvbeDex.IMAPClient.IMAPClient(account.ServerAddress, account.ServerPort);
@@ -141,12 +145,12 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
                 if (!client.Connect() || !client.Authenticate(account.Username, account.Password))
                 {
                     AddLog(String.Format("Could not log in to {0} as {1}", account.ServerAddress, account.Username));
-                    return;
+                    return 0;
                 }
                 if (!client.SelectFolder("INBOX") || !client.RefreshMessageListingQuick(lastUid + 1))
                 {
                     AddLog(String.Format("Could not list the INBOX of {0} on {1}", account.Username, account.ServerAddress));
-                    return;
+                    return 0;
                 }
 
                 Directory.CreateDirectory(downloadPath);
@@ -168,6 +172,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
                     File.Delete(filePath);
 
                     lastUid = uid;
+                    copied++;
                     File.WriteAllText(uidPath, lastUid.ToString());
                 }
                 client.Disconnect();
@@ -182,6 +187,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
             {
                 AddLog(String.Format("IMAP retrieval from {0} failed: {1}", account.ServerAddress, ex.Message));
             }
+            return copied;
         }
 
         private void AddLog(string logText)

@@ -212,7 +212,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval
             {
                 if (log != null)
                 {
-                    log.Add(String.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.Error);
+                    log.Add(String.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.Exception);
                 }
             }
             finally
@@ -265,7 +265,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval
             {
                 if (log != null)
                 {
-                    log.Add(String.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.Error);
+                    log.Add(String.Format("Exception: {0}\r\n{1}", ex.Message, ex.StackTrace), global::ZallaLio.Config.Logging.LogLevels.Exception);
                 }
             }
             finally
@@ -337,7 +337,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval
         {
             string emailAddress = String.Format("{0}@{1}", gmailUserItem.userName, gmailUserItem.domainName).Trim().ToLowerInvariant();
 
-            gmailRetrievalSession_logEvent("Starting processing", null, emailAddress, global::ZallaLio.Config.Logging.LogLevels.Verbose);
+            gmailRetrievalSession_logEvent("Starting processing", null, emailAddress, global::ZallaLio.Config.Logging.LogLevels.Detailed);
 
             User user = null;
             if (!mailman.GetUser(gmailUserItem.domainName, gmailUserItem.userName, out user))
@@ -391,9 +391,9 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval
         {
             if (log != null)
             {
-                // Every message is written to the server log at Verbose, whatever its importance;
+                // Every message is written to the server log at Detailed, whatever its importance;
                 // the importance is used only for the import log.
-                log.Add(logText, global::ZallaLio.Config.Logging.LogLevels.Verbose);
+                log.Add(logText, global::ZallaLio.Config.Logging.LogLevels.Detailed);
             }
 
             // If single import, then only log to mailbox import log
@@ -416,7 +416,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval
                 }
             }
 
-            gmailRetrievalSession_logEvent("Finished processing", null, emailAddress, global::ZallaLio.Config.Logging.LogLevels.Verbose);
+            gmailRetrievalSession_logEvent("Finished processing", null, emailAddress, global::ZallaLio.Config.Logging.LogLevels.Detailed);
         }
         #endregion
     }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZallaLio.Config.MailRetrieval;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.RelayServer.ExchangeWebSvc;
+using EWS;
 using EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval;
 
 namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval.Exchange
@@ -83,7 +83,9 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval.Exchange
 					SyncFolderHierarchyResponseMessageType sync = (SyncFolderHierarchyResponseMessageType)message;
 					foreach (SyncFolderHierarchyCreateOrUpdateType change in sync.Changes.Items)
 					{
-						if (change.Item is FolderType)
+						// A calendar folder is a FolderType too in the schema classes: it is taken
+						// below, once.
+						if (change.Item is FolderType && !(change.Item is CalendarFolderType))
 						{
 							FolderType folder = change.Item as FolderType;
 							FolderTreeNode node = GetNode(folder, tree);
@@ -102,8 +104,6 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval.Exchange
 								tree.Root.AddChildNode(node, folder.FolderId);
 							}
 						}
-						// These are separate ifs, not else-ifs, so an item that matches more than
-						// one type check is added twice and hits the duplicate-id throw.
 						if (change.Item is ContactsFolderType)
 						{
 							ContactsFolderType folder = change.Item as ContactsFolderType;

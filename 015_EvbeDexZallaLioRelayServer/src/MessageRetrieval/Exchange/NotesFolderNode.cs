@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Exc = EvbeDex.ZallaLio.RelayServer.ExchangeWebSvc;
+using Exc = EWS;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval;
+using ZallaLio.Config.MailRetrieval;
 
 namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval.Exchange
 {
@@ -17,7 +18,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval.Exchange
 		public override void DownloadAllItems(string destinationPath)
 		{
 			// Does nothing unless Notes was chosen for import.
-			if ((containingTree.WhatToImport & WhatToRetrieve.Notes) != WhatToRetrieve.Notes)
+			if ((containingTree.WhatToImport & MailboxImportItem.Notes) != MailboxImportItem.Notes)
 				return;
 
 			// Child folders are imported before this one.

@@ -3,8 +3,9 @@ using System.Linq;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval;
-using EvbeDex.ZallaLio.RelayServer.ExchangeWebSvc;
+using EWS;
 using EvbeDex.Standards.Calendaring;
+using ZallaLio.Config.MailRetrieval;
 
 namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval.Exchange {
 	public class TasksFolderNode : FolderTreeNode {
@@ -12,7 +13,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval.Exchange {
 			: base(containingTree, exchangeClient, user, userEmailAddress, logDelegate) { }
 
 		public override void DownloadAllItems(string destinationPath) {
-			if ((containingTree.WhatToImport & ExchangeRetrievalSession.ExchangeImportFilter.Tasks) != ExchangeRetrievalSession.ExchangeImportFilter.Tasks)
+			if ((containingTree.WhatToImport & MailboxImportItem.Tasks) != MailboxImportItem.Tasks)
 				return;
 			Children.Each(ft => ft.DownloadAllItems(destinationPath));
 

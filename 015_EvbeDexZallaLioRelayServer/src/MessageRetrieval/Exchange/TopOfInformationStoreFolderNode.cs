@@ -1,4 +1,4 @@
-using Exc = EvbeDex.ZallaLio.RelayServer.ExchangeWebSvc;
+using Exc = EWS;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval;
 
