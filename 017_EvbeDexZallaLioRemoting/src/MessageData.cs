@@ -47,6 +47,12 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// </summary>
         public string ActiveSyncCollectionId { get; set; }
 
+        /// <summary>
+        /// How many attachments the message has, and the file name of the first.
+        /// </summary>
+        public int AttachmentCount { get; set; }
+        public string AttachmentName { get; set; }
+
         public string To
         {
             get

@@ -10,5 +10,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
 	{
 		public MessageInfo[] MessageInfoList = new MessageInfo[0];
 		public int MailboxMessageCount;
+		/// <summary>
+		/// When the listing was taken (UTC ticks).
+		/// </summary>
+		public long LastUpdate = DateTime.UtcNow.Ticks;
 	}
 }

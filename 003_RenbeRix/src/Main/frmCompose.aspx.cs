@@ -24,6 +24,9 @@ using ZallaLio.Common.Config.ConnectedServices;
 using System.Runtime.InteropServices;
 using EvbeDex.Common.ExtensionMethods;
 using Utility = RenbeRix.HelperClasses.Misc.Utility;
+using EvbeDex.Common.XSS;
+using EvbeDex.HyperControls;
+using EvbeDex.ZallaLio.MailStore;
 
 namespace RenbeRix.Main
 {
@@ -92,7 +95,7 @@ namespace RenbeRix.Main
         protected LinkButton lnkAttachmentError;
         protected LinkButton lnkDeleteAttachment;
         protected HiddenField HiddenDeleteCode;
-        protected HtmlIframe keepaliveIFrame;
+        protected HtmlGenericControl keepaliveIFrame;
         protected HiddenField HiddenGuid;
         protected EvbeDex.Web.Controls.ButtonBarIcon CancelButton;
         protected EvbeDex.Web.Controls.ButtonBarIcon SaveButton;
@@ -234,7 +237,7 @@ namespace RenbeRix.Main
         /// <summary>
         /// Gets the global mail settings.
         /// </summary>
-        private ZallaLio.Config.GlobalSettings.GlobalMailSettingsData GlobalSettings
+        private ZallaLio.Config.GlobalMailSettingsData GlobalSettings
         {
             get { return UserCache.GetGlobalMailSettings(Global.CurrentUser); }
         }
@@ -870,7 +873,7 @@ namespace RenbeRix.Main
 
         private void SetupFromAddressList()
         {
-            ZallaLio.Config.SMTP.SmtpAccountConfig[] smtpAccounts = DomainSettings.EnableSmtpAccounts && Global.CurrentUser.EnableSmtpAccounts ? RemoteWrapper.GetUsersSmtpAccounts(Global.CurrentUser, Global.CurrentUser.EmailAddress) : new ZallaLio.Config.SMTP.SmtpAccountConfig[0];
+            ZallaLio.Config.SmtpAccount.SmtpAccountConfig[] smtpAccounts = DomainSettings.EnableSmtpAccounts && Global.CurrentUser.EnableSmtpAccounts ? RemoteWrapper.GetUsersSmtpAccounts(Global.CurrentUser, Global.CurrentUser.EmailAddress) : new ZallaLio.Config.SmtpAccount.SmtpAccountConfig[0];
 
             FromField.Visible = false;
             // The From row stays hidden when there are no aliases, no SMTP accounts and no custom
@@ -888,7 +891,7 @@ namespace RenbeRix.Main
                 ddFromList.Items.Add(domainAliasAddress, string.Format("DomainAlias:{0}", domainAliasAddress));
             }
 
-            foreach (ZallaLio.Config.SMTP.SmtpAccountConfig smtpAccount in smtpAccounts)
+            foreach (ZallaLio.Config.SmtpAccount.SmtpAccountConfig smtpAccount in smtpAccounts)
             {
                 ddFromList.Items.Add(smtpAccount.emailAddress, string.Format("SmtpAccount:{0}", smtpAccount.guid));
             }
@@ -1235,11 +1238,11 @@ namespace RenbeRix.Main
         /// <returns></returns>
         private EmailAddress[] GetCurrentUserEmailAddresses()
         {
-            List<EmailAddress> addresses = new List<EmailAddress>() { new EmailAddress() { Address = Global.CurrentUser.EmailAddress } };
+            List<EmailAddress> addresses = new List<EmailAddress>() { new EmailAddress("", Global.CurrentUser.EmailAddress) };
 
             foreach (DomainAliasData alias in DomainAliases)
             {
-                addresses.Add(new EmailAddress() { Address = String.Format("{0}@{1}", Global.CurrentUser.UserName, alias.Name) });
+                addresses.Add(new EmailAddress("", String.Format("{0}@{1}", Global.CurrentUser.UserName, alias.Name)));
             }
 
             return addresses.ToArray();
@@ -1428,7 +1431,7 @@ namespace RenbeRix.Main
                 if (UserSettings.WhitelistAddresses.Any(w => w.Value.Equals(recipientAddress.Trim(), StringComparison.InvariantCultureIgnoreCase)))
                     continue;
 
-                entries.Add(new ZallaLio.Config.EmailWhiteListEntry() { Type = ZallaLio.Config.AddressOrDomain.Address, Value = recipientAddress.Trim() });
+                entries.Add(new ZallaLio.Config.EmailWhiteListEntry(ZallaLio.Config.AddressOrDomain.Address, recipientAddress.Trim()));
             }
 
             if (entries.Count == 0)
@@ -1584,7 +1587,7 @@ namespace RenbeRix.Main
             }
 
             //Received headers SHOULD be on the messages you send
-            if (this.GlobalSettings.SMTPSettings.recievedAppendOption == ZallaLio.Config.SMTP.AppendReceivedOption.RFC2822)
+            if (this.GlobalSettings.SMTPSettings.recievedAppendOption == ZallaLio.Config.SMTP.AppendReceivedOption.All)
                 msg.SetHeader("Received", receivedText);
 
             return msg;
@@ -1702,7 +1705,7 @@ namespace RenbeRix.Main
                     args.senderAddress = addressing[1];
                     break;
                 case "smtpaccount":
-                    ZallaLio.Config.SMTP.SmtpAccountConfig smtpAccount = RemoteWrapper.GetUsersSmtpAccount(Global.CurrentUser, Global.CurrentUser.EmailAddress, addressing[1]);
+                    ZallaLio.Config.SmtpAccount.SmtpAccountConfig smtpAccount = RemoteWrapper.GetUsersSmtpAccount(Global.CurrentUser, Global.CurrentUser.EmailAddress, addressing[1]);
                     if (smtpAccount != null)
                     {
                         args.senderAddress = smtpAccount.emailAddress;

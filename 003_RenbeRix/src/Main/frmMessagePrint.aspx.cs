@@ -32,6 +32,7 @@ using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;
 
 using RenbeRix.UserControls;
+using ReadMessageHelper = RenbeRix.HelperClasses.Misc.ReadMessageHelper;
 using EvbeDex.HyperControls;
 
 namespace RenbeRix.Main

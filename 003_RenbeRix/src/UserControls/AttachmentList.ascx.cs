@@ -94,10 +94,10 @@ namespace RenbeRix.UserControls
         {
             if (IsMessageArchiveMessage)
             {
-                return string.Format(attStringAll_MessageArchive, MessageArchiveSearchGuid, MessageArchiveMessageIndex, partsWithAtt.Join(), EncodeUrlPart(allAttachmentsName));
+                return string.Format(attStringAll_MessageArchive, MessageArchiveSearchGuid, MessageArchiveMessageIndex, string.Join(",", partsWithAtt), EncodeUrlPart(allAttachmentsName));
             }
 
-            return String.Format(attStringAll, EncodeUrlPart(FolderName), msg.uid, partsWithAtt.Join(), EncodeUrlPart(allAttachmentsName), "All Attachments", WebHelper.Current.ResourceOwnerUsername, WebHelper.Current.IsSharedResource);
+            return String.Format(attStringAll, EncodeUrlPart(FolderName), msg.uid, string.Join(",", partsWithAtt), EncodeUrlPart(allAttachmentsName), "All Attachments", WebHelper.Current.ResourceOwnerUsername, WebHelper.Current.IsSharedResource);
         }
 
         private string EncodeUrlPart(string input)

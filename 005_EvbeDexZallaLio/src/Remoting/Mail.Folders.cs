@@ -535,24 +535,28 @@ namespace EvbeDex.ZallaLio.Remoting
             info.importanceLow = priority.StartsWith("4") || priority.StartsWith("5") || importance == "low";
 
             bool hasAttachments = false, isCalendar = false;
-            FoldersScanParts(message.MainPart, ref hasAttachments, ref isCalendar);
+            FoldersScanParts(message.MainPart, info, ref hasAttachments, ref isCalendar);
             info.HasAttachments = hasAttachments;
             info.IsCalendar = isCalendar;
             return info;
         }
 
-        private static void FoldersScanParts(MimePart part, ref bool hasAttachments, ref bool isCalendar)
+        private static void FoldersScanParts(MimePart part, MessageInfo info, ref bool hasAttachments, ref bool isCalendar)
         {
             if (part == null)
                 return;
             MessagePartData data = new MessagePartData();
             FoldersCopyHeader(part, data);
             if (data.disposition.ToUpperInvariant() == "ATTACHMENT")
+            {
                 hasAttachments = true;
+                if (info.AttachmentCount++ == 0)
+                    info.AttachmentName = data.fileName;
+            }
             if (data.type.ToLowerInvariant() == "text" && data.subType.ToLowerInvariant() == "calendar")
                 isCalendar = true;
             foreach (MimePart child in part.Parts)
-                FoldersScanParts(child, ref hasAttachments, ref isCalendar);
+                FoldersScanParts(child, info, ref hasAttachments, ref isCalendar);
         }
 
         private static MimePart FoldersFindPart(MimePart part, int partID)

@@ -233,7 +233,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         /// <summary>
         /// The query as the IMAP search the folder search runs: its text anywhere in the message
-        /// (TEXT), within its date window (SINCE / BEFORE, by date); everything without them.
+        /// (TEXT), within its date window (SINCE / BEFORE, by date), with its flags set or unset
+        /// (NOT); everything without them. With attachments
+        /// only, the matches with none are dropped.
         /// </summary>
         public MessageInfo[] SearchMailbox(string sessionStr, string email, string folder, global::ZallaLio.Config.Searching.EmailSearchQuery query, int startIndex, int endIndex, out int totalCount)
         {
@@ -259,10 +261,21 @@ namespace EvbeDex.ZallaLio.Remoting
                 arguments.Add("Message-ID");
                 arguments.Add(messageID);
             }
+            foreach (KeyValuePair<global::ZallaLio.Config.Searching.EmailSearchMessageFlags, bool> flag in query.SearchFlags)
+            {
+                if (!flag.Value)
+                    arguments.Add("NOT");
+                arguments.Add(flag.Key == global::ZallaLio.Config.Searching.EmailSearchMessageFlags.Read ? "SEEN" : flag.Key.ToString().ToUpperInvariant());
+            }
             if (arguments.Count == 0)
                 arguments.Add("ALL");
             totalCount = 0;
-            return SearchMailbox(sessionStr, email, folder, arguments.ToArray(), startIndex, endIndex, ref totalCount);
+            MessageInfo[] found = SearchMailbox(sessionStr, email, folder, arguments.ToArray(), startIndex, endIndex, ref totalCount);
+            if (!query.WithAttachmentsOnly)
+                return found;
+            found = Array.FindAll(found, m => m.HasAttachments);
+            totalCount = found.Length;
+            return found;
         }
 
         /// <summary>

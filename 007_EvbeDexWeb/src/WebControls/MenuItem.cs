@@ -83,6 +83,15 @@ namespace EvbeDex.Web.WebControls
         /// </summary>
         public string Checkgroup { get; set; }
 
+        /// <summary>
+        /// A check item: clicked, it flips Checked (the CheckBox mode).
+        /// </summary>
+        public bool Checkable
+        {
+            get { return Mode == Modes.CheckBox; }
+            set { Mode = value ? Modes.CheckBox : Modes.Standard; }
+        }
+
         public bool Checked
         {
             get { return (bool)(ViewState["Checked"] ?? false); }

@@ -48,5 +48,9 @@ namespace ZallaLio.RemoteInterface.Sharing
 		Create = 32,
 		/// <summary>The web's calendar edit lets a share's default flag change only with this access; the store grants none.</summary>
 		AdminViewOnly = 64,
+		/// <summary>
+		/// The shared folder's name is listed, its messages are not (ranks between Availability and Read).
+		/// </summary>
+		List = 3,
     }
 }

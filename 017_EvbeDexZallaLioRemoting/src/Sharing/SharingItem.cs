@@ -27,7 +27,11 @@ namespace ZallaLio.RemoteInterface.Sharing
 		/// <summary>
 		/// A domain resource's (room's) calendar.
 		/// </summary>
-		Room
+		Room,
+		/// <summary>
+		/// Sending as the owner of a shared folder.
+		/// </summary>
+		From
 	}
 	#endregion
 }

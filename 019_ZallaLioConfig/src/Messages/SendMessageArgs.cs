@@ -15,5 +15,9 @@ namespace ZallaLio.Config.Messages
 		/// </summary>
 		public string[] recipients = new string[0];
 		public string smtpAccountGuid = "";
+		/// <summary>
+		/// The copy kept in Sent Items is flagged for follow-up.
+		/// </summary>
+		public bool markForFollowUp;
 	}
 }

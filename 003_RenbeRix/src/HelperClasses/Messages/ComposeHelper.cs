@@ -115,6 +115,21 @@ namespace RenbeRix.HelperClasses.Messages
 		}
 
 		/// <summary>
+		/// The subject with the indicator (such as "re: ") in front, unless it already starts with
+		/// one of the given indicators (case ignored).
+		/// </summary>
+		public static string AddIndicatorToSubject(string subject, string indicator, string[] existingIndicators)
+		{
+			subject = subject ?? "";
+			foreach (string existing in existingIndicators)
+			{
+				if (subject.TrimStart().StartsWith(existing, StringComparison.OrdinalIgnoreCase))
+					return subject;
+			}
+			return indicator + subject;
+		}
+
+		/// <summary>
 		/// Extracts the values from our custom bcc header
 		/// </summary>
 		/// <param name="message"></param>

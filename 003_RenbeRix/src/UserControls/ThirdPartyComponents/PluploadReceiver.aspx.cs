@@ -39,7 +39,7 @@ namespace RenbeRix.UserControls.ThirdPartyComponents
         {
             try
             {
-                string file = WebPath.PhysicalAppPath + @"App_Data\Logs\Log_Attachments.log";
+                string file = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Logs", "Log_Attachments.log");
                 if (format.IsNullOrEmpty())
                     File.AppendAllText(file, "\r\n");
                 else
@@ -97,11 +97,13 @@ try {
             if (Chunk == 0)
             {
                 // new file
+                string temp = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Temp");
+                Directory.CreateDirectory(temp);
                 u = new AttachmentsHelper.AttachmentFileInfo()
                 {
                     ActualFileName = FileName,
                     Size = 0,
-                    TempFileName = WebPath.PhysicalAppPath + @"App_Data\Temp\att_" + Guid.NewGuid().ToString("n") + Path.GetExtension(FileName)
+                    TempFileName = Path.Combine(temp, "att_" + Guid.NewGuid().ToString("n") + Path.GetExtension(FileName))
                 };
 
                 AttachmentsHelper.UserUploadedAttachments(InstanceGuid).Add(u);

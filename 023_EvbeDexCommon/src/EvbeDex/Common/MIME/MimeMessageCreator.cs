@@ -32,6 +32,17 @@ namespace EvbeDex.Common.MIME
         {
         }
 
+        /// <summary>
+        /// A message whose body is <paramref name="body"/>, with a new Message-ID in the sender's domain.
+        /// </summary>
+        public MimeMessageCreator(MimePart body, string domain)
+            : base(body.ContentType, body.ContentSubtype, body.CodePage, body.TransferEncoding)
+        {
+            Data = body.Data;
+            Parts = body.Parts;
+            SetHeader("Message-ID", "<" + Guid.NewGuid().ToString("N") + "@" + domain + ">");
+        }
+
         public override string ToString()
         {
             var sb = new StringBuilder();

@@ -1,0 +1,21 @@
+using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.Common.Config.ConnectedServices;
+using ZallaLio.RemoteInterface.DataClasses;
+
+namespace RenbeRix.HelperClasses
+{
+	/// <summary>
+	/// The service calls of the webmail pages (message list, reading, compose, folders).
+	/// </summary>
+	public static partial class RemoteWrapper
+	{
+		/// <summary>
+		/// The outside accounts the user has connected. No part stores such accounts yet (nothing
+		/// adds one), so the user has none.
+		/// </summary>
+		public static ConnectedServiceAccount[] GetUsersConnectedServiceAccounts(UserData usr)
+		{
+			return new ConnectedServiceAccount[0];
+		}
+	}
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Web;
+using EvbeDex.MasterPages.V5;
+using EvbeDex.Web.WebControls;
+using RenbeRix.HelperClasses;
+using RenbeRix.HelperClasses.Misc;
+using EvbeDex.Common.ExtensionMethods;
+using RenbeRix.UserControls;
+using ZallaLio.Config.Messages;
+using ZallaLio.RemoteInterface.Sharing;
+using ReadMessageHelper = RenbeRix.HelperClasses.Misc.ReadMessageHelper;
+
+namespace RenbeRix.Main
+{
+	/// <summary>
+	/// A message read in the list's preview pane (mode=preview) or on its own: its headers (the
+	/// InnerPreview master's header lines), body, attachments, and the reply and forward buttons.
+	/// Opening it marks it read.
+	/// </summary>
+	public class frmMessage : CustomPage
+	{
+		protected MenuBar menuMessage;
+		protected MenuItem btnReply;
+		protected MenuItem btnReplyAll;
+		protected MenuItem btnForward;
+		protected MenuItem btnEdit;
+		protected AttachmentList AttachmentList1;
+		protected MessageContents MessageContents;
+
+		private bool IsShared;
+
+		string Folder
+		{
+			get { return Request.QueryString["folder"] ?? "Inbox"; }
+		}
+
+		uint MessageID
+		{
+			get { return Request.QueryUInt("messageid", uint.MaxValue); }
+		}
+
+		protected void Page_Load(object sender, EventArgs e)
+		{
+			InnerPreview masterPage = Master as InnerPreview;
+			if (masterPage != null)
+				masterPage.NotAPreview = Request.QueryString["mode"] != "preview";
+
+			ShareAccess access;
+			WebHelper.Current.VerifyAccess(SharingItem.Folder, Folder, out IsShared, out access);
+
+			string owner = WebHelper.Current.ResourceOwnerUsername;
+			MessageData message = RemoteWrapper.GetMessage(Global.CurrentUser, owner + "@" + Global.CurrentUser.Domain, HttpUtility.UrlDecode(Folder), MessageID, true);
+			Title = message.subject;
+			btnEdit.Visible = Folder.Equals("drafts", StringComparison.OrdinalIgnoreCase);
+			ReadMessageHelper.GenerateHeader(new ReadMessageHelper.GenerateHeaderParams(this, message, btnReply, btnReplyAll, btnForward, btnEdit, Folder, MessageID, owner, IsShared, Request.QueryString["rowNumber"] ?? "0", false, Request.QueryString["mode"] == "preview", false));
+
+			MessageContents.Message = message;
+			MessageContents.IsUTF8 = message.isUTF8;
+			MessageContents.FolderName = Folder;
+			MessageContents.MessageID = MessageID;
+			MessageContents.ResourceOwnerUsername = owner;
+			MessageContents.MessageType = Request.QueryString["view"] ?? "html";
+			MessageContents.LoadMessage();
+
+			AttachmentList1.msg = message;
+			AttachmentList1.FolderName = Folder;
+		}
+	}
+}
