@@ -4,7 +4,8 @@ using System.Web;
 using RenbeRix.HelperClasses;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
-using RenbeRix.HelperClasses.Sharing;
+using RenbeRix.HelperClasses.Misc;
+using ReadMessageHelper = RenbeRix.HelperClasses.Misc.ReadMessageHelper;
 
 namespace RenbeRix.UserControls
 {
