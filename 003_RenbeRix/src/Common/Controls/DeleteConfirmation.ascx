@@ -1,4 +1,4 @@
-<%@ Control Language="C#" Inherits="RenbeRix.Common.Controls.DeleteConfirmation" %>
-<asp:Literal ID="HeaderText" runat="server" />
-<ev:ButtonBarIcon ID="SaveButton" runat="server" ResourceIDGlobal="@OK" />
-<ev:ButtonBarIcon ID="CancelButton" runat="server" ResourceIDGlobal="@Cancel" />
+<%@ Control Language="C#" AutoEventWireup="true" Inherits="RenbeRix.Common.Controls.DeleteConfirmation" %>
+  <ev:ButtonBarIcon ID="CancelButton" runat="server" />
+  <ev:ButtonBarIcon ID="SaveButton" runat="server" />
+  <asp:Literal ID="HeaderText" runat="server" />
