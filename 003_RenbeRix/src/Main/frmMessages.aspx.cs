@@ -1245,7 +1245,7 @@ namespace RenbeRix.Main
                     RemoteWrapper.CopyMessage(MMD.CurrentUser, ml.owner, ml.folder, ml.selected.ToArray(), folder, username);
                     // Below Full access the source messages are only copied and never deleted,
                     // which is why the menu item is relabelled "@Copy".
-                    if (MMD.SharingAccess == ShareAccess.Full)
+                    if (MMD.SharingAccess >= ShareAccess.Full)
                     {
                         RemoteWrapper.DeleteMessages(MMD.CurrentUser, ml.owner, ml.folder, ml.selected.ToArray(), true);
                     }

@@ -271,7 +271,8 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// Moves every message of the folder into Deleted Items (made when missing).
+        /// Moves the folder's messages marked deleted into Deleted Items (made when missing), where
+        /// they are no longer marked.
         /// </summary>
         public void MoveMessagesToDeletedItems(string sessionStr, string email, string folder)
         {
@@ -293,6 +294,9 @@ namespace EvbeDex.ZallaLio.Remoting
                 uint newUid;
                 foreach (MailMessage message in source.MessageArr.ToArray())
                 {
+                    if (!message.Flags.isDeleted)
+                        continue;
+                    message.Flags.isDeleted = false;
                     deletedItems.AddMessageCopy(message, out newUid);
                     message.Flags.isDeleted = true;
                 }
