@@ -71,6 +71,8 @@ namespace ZallaLio.Config
         // failover address ("NONE"), and the machine that serves is this one.
         public global::ZallaLio.Config.GlobalSettings.FailoverClusterSettings FailoverClusterSettings = new global::ZallaLio.Config.GlobalSettings.FailoverClusterSettings();
         public string FailoverIPAddress = "NONE";
+        public global::ZallaLio.Config.GlobalSettings.XMPPSettings XMPPSettings = new global::ZallaLio.Config.GlobalSettings.XMPPSettings();
+        public global::ZallaLio.Config.GlobalSettings.EWSSettings EWSSettings = new global::ZallaLio.Config.GlobalSettings.EWSSettings();
         public string MachineName { get { return Environment.MachineName; } }
         public System.Collections.Generic.List<global::ZallaLio.Config.GlobalSettings.SystemMessage> SystemMessages = new System.Collections.Generic.List<global::ZallaLio.Config.GlobalSettings.SystemMessage>();
         public global::ZallaLio.Config.GettingStarted.GettingStartedSettings GettingStartedSettings = new global::ZallaLio.Config.GettingStarted.GettingStartedSettings();

@@ -71,6 +71,9 @@ namespace ZallaLio.Config
 
 		// Carried for the newer web pages; the mail store does not read it yet.
 		public System.Collections.Generic.List<string> reservedDomainNames = new System.Collections.Generic.List<string>();
+		public bool disableRemoteBounces;
+		public bool requireSendAddressAuthMatch;
+		public bool requireSendDomainAuthMatch;
 
 		// Set once the system administrator has opened the configuration tutorial videos popup.
 		public bool hasSeenConfigVideo;

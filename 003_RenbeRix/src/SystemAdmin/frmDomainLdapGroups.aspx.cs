@@ -1,6 +1,7 @@
 namespace RenbeRix.SystemAdmin
 {
 	using System;
+	using RenbeRix.HelperClasses;
 	using EvbeDex.Web.Controls;
 	using EvbeDex.ZallaLio.Remoting;
 

@@ -1,5 +1,6 @@
 namespace RenbeRix.SystemAdmin {
 	using System;
+	using RenbeRix.HelperClasses;
 	using System.Text;
 
 	public class frmNotifications : CustomPage {

@@ -1,4 +1,3 @@
-using ZallaLio.Common.Settings;
 using ZallaLio.Config;
 using ZallaLio.Config.Bindings;
 using ZallaLio.Config.Delivery;
@@ -316,10 +315,10 @@ namespace RenbeRix.SystemAdmin
                 // Set default IP
                 switch (bindingOption)
                 {
-                    case OutboundDeliveryBindingOption.Primary:
+                    case OutboundDeliveryBindingOption.PrimaryIP:
                         dropDownList.SelectedIndex = 0;
                         break;
-                    case OutboundDeliveryBindingOption.DomainIP:
+                    case OutboundDeliveryBindingOption.DomainsIP:
                         dropDownList.SelectedIndex = 1;
                         break;
                     default:
@@ -504,15 +503,15 @@ namespace RenbeRix.SystemAdmin
                 switch (lstOutboundIP.SelectedValue.ToLowerInvariant())
                 {
                     case "primary":
-                        settings.DeliverySettings.OutboundDeliveryBinding = OutboundDeliveryBindingOption.Primary;
+                        settings.DeliverySettings.OutboundDeliveryBinding = OutboundDeliveryBindingOption.PrimaryIP;
                         break;
                     case "domainip":
-                        settings.DeliverySettings.OutboundDeliveryBinding = OutboundDeliveryBindingOption.DomainIP;
+                        settings.DeliverySettings.OutboundDeliveryBinding = OutboundDeliveryBindingOption.DomainsIP;
                         break;
                     // Any value that is not a keyword is a local IP address, so the binding
                     // becomes an override to that address.
                     default:
-                        settings.DeliverySettings.OutboundDeliveryBinding = OutboundDeliveryBindingOption.Override;
+                        settings.DeliverySettings.OutboundDeliveryBinding = OutboundDeliveryBindingOption.SpecifiedIP;
                         break;
                 }
 
@@ -521,10 +520,10 @@ namespace RenbeRix.SystemAdmin
                 switch (lstOutboundIPv6.SelectedValue.ToLowerInvariant())
                 {
                     case "primary":
-                        settings.DeliverySettings.OutboundDeliveryBindingIPv6 = OutboundDeliveryBindingOption.Primary;
+                        settings.DeliverySettings.OutboundDeliveryBindingIPv6 = OutboundDeliveryBindingOption.PrimaryIP;
                         break;
                     case "domainip":
-                        settings.DeliverySettings.OutboundDeliveryBindingIPv6 = OutboundDeliveryBindingOption.DomainIP;
+                        settings.DeliverySettings.OutboundDeliveryBindingIPv6 = OutboundDeliveryBindingOption.DomainsIP;
                         break;
                     // Only the IPv6 list offers "Disable". For IPv4 that value cannot occur, so it
                     // would fall to Override.
@@ -532,7 +531,7 @@ namespace RenbeRix.SystemAdmin
                         settings.DeliverySettings.OutboundDeliveryBindingIPv6 = OutboundDeliveryBindingOption.Disable;
                         break;
                     default:
-                        settings.DeliverySettings.OutboundDeliveryBindingIPv6 = OutboundDeliveryBindingOption.Override;
+                        settings.DeliverySettings.OutboundDeliveryBindingIPv6 = OutboundDeliveryBindingOption.SpecifiedIP;
                         break;
                 }
 

@@ -16,6 +16,10 @@ namespace ZallaLio.Config.Delivery
 		/// <summary>
 		/// Outbound delivery uses the IP matching PTR record for the host
 		/// </summary>
-		DomainsIP = 2
+		DomainsIP = 2,
+		/// <summary>
+		/// No outbound delivery over this address family
+		/// </summary>
+		Disable = 3
 	}
 }

@@ -44,6 +44,8 @@ namespace ZallaLio.Config.GlobalSettings
     	public int BounceDnsErrorsAfterXAttempts { get { return bounceDNSErrorsAfterXAttempts; } set { bounceDNSErrorsAfterXAttempts = value; } }
     	public bool DisableOriginatingIP { get { return disableOriginatingIP; } set { disableOriginatingIP = value; } }
     	public int MaxMessageSizeInMb { get { return maxMessageSizeInMB; } set { maxMessageSizeInMB = value; } }
+    	public int DeliveryCommandTimeout { get { return deliveryCommandTimeout; } set { deliveryCommandTimeout = value; } }
+    	public bool FallbackToPrimary { get { return fallbackToPrimary; } set { fallbackToPrimary = value; } }
     	public int MaxRelayThreads { get { return maxRelayThreads; } set { maxRelayThreads = value; } }
     	public OutboundDeliveryBindingOption OutboundDeliveryBinding { get { return outboundDeliveryBinding; } set { outboundDeliveryBinding = value; } }
     	public int RelayInterval { get { return relayInterval; } set { relayInterval = value; } }

@@ -30,5 +30,12 @@ namespace ZallaLio.Config.Logging
     	public int maintenanceLogLevel = 1000;
     	public int webDAVLogLevel = 1000;
     	public int webMailLogLevel = 1000;
+    	public int autoCleanFoldersLogLevel = 1000;
+    	public int calendarsLogLevel = 1000;
+    	public int mailingListDebugLogLevel = 1000;
+    	public int sharePointLogLevel = 1000;
+    	public int logCompressionInterval;
+    	public bool logCompressionEnabled;
+    	public bool EnableMailboxWatchDebugLog;
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using RenbeRix.HelperClasses;
 using System.Data;
 using System.Web;
 using System.Web.Security;
