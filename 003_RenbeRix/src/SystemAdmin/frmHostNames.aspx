@@ -1,0 +1,17 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="RenbeRix.SystemAdmin.frmHostNames" MasterPageFile="~/MasterPages/Default/Inner.master" %>
+<asp:Content ContentPlaceHolderID="BPH" runat="server">
+  <wc:MenuBar ID="menuHostNames" runat="server">
+    <wc:MenuItem ID="btnAdd" runat="server" />
+    <wc:MenuItem ID="btnEdit" runat="server" />
+    <wc:MenuItem ID="btnDelete" runat="server" />
+  </wc:MenuBar>
+</asp:Content>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+  <wc:MenuContext ID="contextMenuHostNames" runat="server" />
+  <asp:UpdatePanel ID="UpdatePanel1" runat="server">
+    <ContentTemplate>
+      <hc:HyperGrid ID="HyperGrid1" runat="server" />
+    </ContentTemplate>
+  </asp:UpdatePanel>
+  <asp:LinkButton ID="lnkRefresh" runat="server" />
+</asp:Content>
