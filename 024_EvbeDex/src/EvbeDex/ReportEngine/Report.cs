@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -71,7 +74,8 @@ namespace EvbeDex.ReportEngine
 
         /// <summary>
         /// The report as HTML: with includeTitle its title and pre-summary (the date range, unless
-        /// the definition's ShowDateRange is off) first, then a table of
+        /// the definition's ShowDateRange is off) first, then each chart of its definition as an
+        /// inline PNG image, then a table of
         /// the columns its definition's table shows (all of DT's when it has none), sorted and cut
         /// to the table's DefaultRows, then the SummaryDT rows. A File target gets the styles inline.
         /// </summary>
@@ -93,6 +97,10 @@ namespace EvbeDex.ReportEngine
                     html.Append("</table>");
                 }
             }
+
+            if (UsedDefinition != null && DT != null)
+                foreach (ReportChartConfig chart in UsedDefinition.ChartConfig)
+                    html.AppendFormat("<img class='reportChart' alt='{0}' src='data:image/png;base64,{1}' />", Encode(Title), Convert.ToBase64String(DrawChart(chart)));
 
             ReportTableConfig config = UsedDefinition != null && UsedDefinition.TableConfig.Count > 0 ? UsedDefinition.TableConfig[0] : null;
             List<string> columns = config != null
@@ -151,6 +159,51 @@ namespace EvbeDex.ReportEngine
             if (config != null && int.TryParse(config.DefaultRows, out max) && max > 0)
                 rows = rows.Take(max);
             return rows;
+        }
+
+        /// <summary>
+        /// A line chart of the chart's columns over the rows of DT, one line a column in its colour,
+        /// the rows' LabelCol values along the bottom.
+        /// </summary>
+        private byte[] DrawChart(ReportChartConfig chart)
+        {
+            const int width = 600, height = 250, left = 40, bottom = 30, top = 10;
+            List<string> columns = chart.YDataItem.Column.Where(c => DT.Columns.Contains(c)).ToList();
+            List<DataRow> rows = DT.Rows.Cast<DataRow>().ToList();
+            double max = 1;
+            foreach (DataRow row in rows)
+                foreach (string column in columns)
+                    max = Math.Max(max, Value(row[column]));
+            using (Bitmap bitmap = new Bitmap(width, height))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            using (Font font = new Font(FontFamily.GenericSansSerif, 8))
+            using (MemoryStream stream = new MemoryStream())
+            {
+                graphics.Clear(Color.White);
+                graphics.DrawLine(Pens.Gray, left, top, left, height - bottom);
+                graphics.DrawLine(Pens.Gray, left, height - bottom, width - 10, height - bottom);
+                graphics.DrawString(max.ToString("0.##"), font, Brushes.Black, 2, top);
+                float step = rows.Count > 1 ? (width - 10 - left) / (float)(rows.Count - 1) : 0;
+                for (int i = 0; i < rows.Count; i++)
+                    if (chart.LabelCol.Length > 0 && DT.Columns.Contains(chart.LabelCol))
+                        graphics.DrawString(Convert.ToString(rows[i][chart.LabelCol]), font, Brushes.Black, left + i * step - 10, height - bottom + 4);
+                for (int c = 0; c < columns.Count; c++)
+                {
+                    Color color = c < chart.YValueColor.Count && chart.YValueColor[c].Length > 0 ? ColorTranslator.FromHtml(chart.YValueColor[c]) : Color.Black;
+                    PointF[] points = rows.Select((row, i) => new PointF(left + i * step, (float)(height - bottom - Value(row[columns[c]]) / max * (height - bottom - top)))).ToArray();
+                    using (Pen pen = new Pen(color, 2))
+                        if (points.Length > 1)
+                            graphics.DrawLines(pen, points);
+                }
+                bitmap.Save(stream, ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+
+        private static double Value(object value)
+        {
+            double number;
+            return double.TryParse(Convert.ToString(value), out number) ? number : 0;
         }
 
         private static bool IsNumeric(Type type)
