@@ -10,7 +10,7 @@
   </wc:MenuBar>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="TPH" runat="server">
-  <hc:HyperTabStrip ID="TabStrip" runat="server">
+  <hc:HyperTabStrip ID="TabStrip" runat="server" MultiPageID="MP1">
     <hc:HyperTabItem ID="tabEditCustomReport" runat="server" />
     <hc:HyperTabItem ID="tabEditReportItems" runat="server" />
   </hc:HyperTabStrip>

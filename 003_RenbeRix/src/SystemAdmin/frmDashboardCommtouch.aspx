@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="RenbeRix.SystemAdmin.frmDashboardCommtouch" MasterPageFile="~/MasterPages/Default/Inner.master" %>
 <asp:Content ContentPlaceHolderID="TPH" runat="server">
-  <hc:HyperTabStrip ID="TabStrip1" runat="server">
+  <hc:HyperTabStrip ID="TabStrip1" runat="server" MultiPageID="MP1">
     <hc:HyperTabItem ID="OutbreakTab" runat="server" />
     <hc:HyperTabItem ID="SenderTab" runat="server" />
     <hc:HyperTabItem ID="RecentSpamTab" runat="server" />

@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="RenbeRix.SystemAdmin.frmDashboardSystem" MasterPageFile="~/MasterPages/Default/Inner.master" %>
 <asp:Content ContentPlaceHolderID="TPH" runat="server">
-  <hc:HyperTabStrip ID="TabStrip" runat="server">
+  <hc:HyperTabStrip ID="TabStrip" runat="server" MultiPageID="MP1">
     <hc:HyperTabItem ID="Tab1" runat="server" />
     <hc:HyperTabItem ID="Tab3" runat="server" />
   </hc:HyperTabStrip>

@@ -9,7 +9,7 @@
   </wc:MenuBar>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="TPH" runat="server">
-  <hc:HyperTabStrip ID="Tabs" runat="server">
+  <hc:HyperTabStrip ID="Tabs" runat="server" MultiPageID="MultiPage">
     <hc:HyperTabItem ID="OptionsTab" runat="server" />
     <hc:HyperTabItem ID="BlacklistTab" runat="server" />
   </hc:HyperTabStrip>

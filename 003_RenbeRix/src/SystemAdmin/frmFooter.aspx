@@ -5,7 +5,7 @@
   </wc:MenuBar>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="TPH" runat="server">
-  <hc:HyperTabStrip ID="TabStrip" runat="server">
+  <hc:HyperTabStrip ID="TabStrip" runat="server" MultiPageID="MP1">
     <hc:HyperTabItem ID="Tab1" runat="server" />
     <hc:HyperTabItem ID="Tab2" runat="server" />
   </hc:HyperTabStrip>

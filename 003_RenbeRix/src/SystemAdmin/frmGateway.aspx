@@ -8,7 +8,7 @@
 <asp:Content ContentPlaceHolderID="TPH" runat="server">
   <asp:UpdatePanel ID="UpdatePanel2" runat="server">
     <ContentTemplate>
-      <hc:HyperTabStrip ID="TabStrip" runat="server">
+      <hc:HyperTabStrip ID="TabStrip" runat="server" MultiPageID="MP1">
         <hc:HyperTabItem ID="Tab1" runat="server" />
         <hc:HyperTabItem ID="Tab2" runat="server" />
       </hc:HyperTabStrip>

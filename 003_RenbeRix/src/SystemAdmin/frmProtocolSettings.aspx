@@ -5,7 +5,7 @@
   </wc:MenuBar>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="TPH" runat="server">
-  <hc:HyperTabStrip ID="TabStrip" runat="server">
+  <hc:HyperTabStrip ID="TabStrip" runat="server" MultiPageID="MP1">
     <hc:HyperTabItem ID="Tab1" runat="server" />
     <hc:HyperTabItem ID="Tab2" runat="server" />
     <hc:HyperTabItem ID="Tab3" runat="server" />
@@ -26,11 +26,11 @@
             <hc:NumberSetting ID="txtPOPCommandTimeout" runat="server" />
             <hc:NumberSetting ID="txtPOPMaxBadCommands" runat="server" />
             <hc:NumberSetting ID="txtPOPMaxThreads" runat="server" />
-            <hc:FilePathSetting ID="txtPopRetrievalDownloadPath" runat="server" />
+            <hc:FilePathSetting ID="txtPopRetrievalDownloadPath" runat="server" RequiresValue="false" />
             <hc:NumberSetting ID="txtPOPMaxThreadsRetrieval" runat="server" />
             <hc:NumberSetting ID="txtPopRetrievalInterval" runat="server" />
             <hc:TextSetting ID="PopHost" runat="server" />
-            <hc:NumberCheckBoxSetting ID="POPPort" runat="server" />
+            <hc:NumberCheckBoxSetting ID="POPPort" runat="server" RequiresValue="false" />
           </hc:SettingsContainer>
         </hc:HyperPageView>
         <hc:HyperPageView ID="PageViewSMTP" runat="server">
@@ -48,7 +48,7 @@
             <hc:DropDownSetting ID="ddAuthMatch" runat="server" />
             <hc:NumberSetting ID="txtMaxMessagesPerSession" runat="server" />
             <hc:TextSetting ID="SMTPHost" runat="server" />
-            <hc:NumberCheckBoxSetting ID="SMTPPort" runat="server" />
+            <hc:NumberCheckBoxSetting ID="SMTPPort" runat="server" RequiresValue="false" />
             <hc:CheckBoxSetting ID="chkEnableVRFY" runat="server" />
             <hc:CheckBoxSetting ID="chkEnableEXPN" runat="server" />
             <hc:CheckBoxSetting ID="chksmtpAuthBypassRelay" runat="server" />
@@ -62,11 +62,11 @@
             <hc:NumberSetting ID="txtIMAPCommandTimeout" runat="server" />
             <hc:NumberSetting ID="txtIMAPMaxBadCommands" runat="server" />
             <hc:NumberSetting ID="txtIMAPMaxConnections" runat="server" />
-            <hc:FilePathSetting ID="txtIMAPRetrievalDownloadPath" runat="server" />
+            <hc:FilePathSetting ID="txtIMAPRetrievalDownloadPath" runat="server" RequiresValue="false" />
             <hc:NumberSetting ID="txtIMAPMaxRetrievalThreads" runat="server" />
             <hc:NumberSetting ID="txtIMAPRetrievalInterval" runat="server" />
             <hc:TextSetting ID="IMAPHost" runat="server" />
-            <hc:NumberCheckBoxSetting ID="IMAPPort" runat="server" />
+            <hc:NumberCheckBoxSetting ID="IMAPPort" runat="server" RequiresValue="false" />
             <hc:CheckBoxSetting ID="chkIdleEnabled" runat="server" />
           </hc:SettingsContainer>
         </hc:HyperPageView>

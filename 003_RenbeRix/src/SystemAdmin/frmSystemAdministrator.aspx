@@ -12,7 +12,7 @@
 <asp:Content ContentPlaceHolderID="TPH" runat="server">
   <asp:UpdatePanel ID="TabUpdatePanel" runat="server">
     <ContentTemplate>
-      <hc:HyperTabStrip ID="TabStrip" runat="server">
+      <hc:HyperTabStrip ID="TabStrip" runat="server" MultiPageID="Multipage">
         <hc:HyperTabItem ID="OptionsTab" runat="server" />
         <hc:HyperTabItem ID="LoginAccessTab" runat="server" />
       </hc:HyperTabStrip>
