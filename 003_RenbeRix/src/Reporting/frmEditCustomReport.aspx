@@ -30,6 +30,6 @@
       </hc:HyperMultiPage>
     </ContentTemplate>
   </asp:UpdatePanel>
-  <hc:HyperGrid ID="HyperGrid1" runat="server" />
+  <hc:HyperGrid ID="HyperGrid1" runat="server" OnRegenerateGrid="HyperGrid1_RegenerateGrid" />
   <asp:LinkButton ID="RefreshGridLink" runat="server" />
 </asp:Content>

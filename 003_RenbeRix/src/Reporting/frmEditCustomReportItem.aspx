@@ -1,12 +1,12 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="RenbeRix.Reports.frmEditCustomReportItem" MasterPageFile="~/MasterPages/Default/Inner.master" %>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
-  <ev:ButtonBarIcon ID="CancelIcon" runat="server" />
-  <ev:ButtonBarIcon ID="SaveIcon" runat="server" />
+  <ev:ButtonBarIcon ID="CancelIcon" runat="server" OnClick="CancelIcon_Click" />
+  <ev:ButtonBarIcon ID="SaveIcon" runat="server" OnClick="SaveIcon_Click" />
 </asp:Content>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
   <asp:UpdatePanel ID="UP1" runat="server">
     <ContentTemplate>
-      <hc:DropDownSetting ID="drpReportItem" runat="server" />
+      <hc:DropDownSetting ID="drpReportItem" runat="server" OnSelectedIndexChanged="drpReportItem_SelectedIndexChanged" />
     </ContentTemplate>
   </asp:UpdatePanel>
   <hc:TextSetting ID="txtName" runat="server" />

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" AutoEventWireup="false" Inherits="RenbeRix.SystemAdmin.frmBlackListAdd" MasterPageFile="~/MasterPages/Default/Inner.master" %>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
   <ev:ButtonBarIcon ID="CancelTextImageButton" runat="server" />
-  <ev:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+  <ev:ButtonBarIcon ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
 </asp:Content>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
   <asp:UpdatePanel ID="UpdatePanel1" runat="server">

@@ -4,7 +4,7 @@
 </asp:Content>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
   <wc:MenuContext ID="contextMenuFailoverSettings" runat="server" />
-  <hc:HyperGrid ID="HyperGrid1" runat="server" />
+  <hc:HyperGrid ID="HyperGrid1" runat="server" OnRegenerateGrid="HyperGrid1_RegenerateGrid" />
   <ev:WarningMessage ID="FailoverNotEnabledWarning" runat="server" />
   <ev:WarningMessage ID="FailoverAddServerWarning" runat="server" />
 </asp:Content>

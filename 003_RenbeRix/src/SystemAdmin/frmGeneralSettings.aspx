@@ -80,7 +80,7 @@
     </ContentTemplate>
   </asp:UpdatePanel>
   <ev:WarningMessage ID="HostNameWarningMessage" runat="server" />
-  <asp:Button ID="btnUpload" runat="server" />
+  <asp:Button ID="btnUpload" runat="server" OnClick="btnUpload_Click" />
   <asp:TextBox ID="codeEditor" runat="server" />
   <ev:JavascriptIncludeControl ID="DropScript" runat="server" />
 </asp:Content>

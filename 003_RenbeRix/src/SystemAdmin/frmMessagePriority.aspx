@@ -14,7 +14,7 @@
   <wc:MenuContext ID="contextMenuMessagePriority" runat="server" />
   <asp:UpdatePanel ID="UpdatePanel1" runat="server">
     <ContentTemplate>
-      <hc:HyperGrid ID="HyperGrid1" runat="server" />
+      <hc:HyperGrid ID="HyperGrid1" runat="server" OnRegenerateGrid="HyperGrid1_RegenerateGrid" />
     </ContentTemplate>
   </asp:UpdatePanel>
   <asp:LinkButton ID="lnkRefresh" runat="server" />

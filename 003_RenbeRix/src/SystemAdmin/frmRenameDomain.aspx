@@ -1,6 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="false" Inherits="RenbeRix.SystemAdmin.frmRenameDomain" MasterPageFile="~/MasterPages/Default/Inner.master" %>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
-  <ev:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+  <ev:ButtonBarIcon ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
   <ev:ButtonBarIcon ID="btnCancel" runat="server" />
 </asp:Content>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">

@@ -10,7 +10,7 @@
   <wc:MenuContext ID="contextSmtpBlockSenders" runat="server" />
   <asp:UpdatePanel ID="UP1" runat="server">
     <ContentTemplate>
-      <hc:HyperGrid ID="HyperGrid1" runat="server" />
+      <hc:HyperGrid ID="HyperGrid1" runat="server" OnRegenerateGrid="HyperGrid1_RegenerateGrid" />
     </ContentTemplate>
   </asp:UpdatePanel>
   <asp:LinkButton ID="lnkRefresh" runat="server" />
