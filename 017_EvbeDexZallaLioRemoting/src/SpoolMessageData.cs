@@ -51,6 +51,19 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// <summary>
         ///     The total number of recipients
         /// </summary>
+        // The spool grid (SystemAdmin/frmSpool) binds its columns to these by name.
+        public string FileName { get { return fileName; } }
+        public string SpoolName { get { return spoolName; } }
+        public string ShortSpool { get { return System.IO.Path.GetFileName(spoolName.TrimEnd('/', '\\')); } }
+        public string From { get { return from; } }
+        public string DeliveredRatio { get { return completed + "/" + TotalRecipients; } }
+        public int SizeKB { get { return (size + 1023) / 1024; } }
+        public int DeliveryAttempts { get { return deliveryAttempts; } }
+        public TimeSpan TimeInSpool { get { return DateTime.Now - creationDate; } }
+        public int Priority { get { return priority; } }
+        public string StatusStr { get { return status.ToString(); } }
+        public DateTime NextDeliveryAttempt { get { return nextDeliveryAttempt; } }
+
         public int TotalRecipients
         {
             // Worked out on every read, not stored. For example, 3 completed and 2 pending gives
