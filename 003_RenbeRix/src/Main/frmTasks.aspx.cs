@@ -475,6 +475,7 @@ namespace RenbeRix.Main
 
                 row["priority"] = todo.Priority;
                 row["id"] = todo.UID;
+                row["Account"] = WebHelper.Current.ResourceOwnerUsername;
 
                 table.Rows.Add(row);
             }
@@ -526,6 +527,7 @@ namespace RenbeRix.Main
             table.Columns.Add("url");
             table.Columns.Add("deleteLink");
             table.Columns.Add("rowNum", System.Type.GetType("System.Int32"));
+            table.Columns.Add("Account");
 
             return table;
         }
