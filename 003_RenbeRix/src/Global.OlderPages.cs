@@ -1,4 +1,5 @@
 using System.Web;
+using EvbeDex.Common.RSS;
 using EvbeDex.Web;
 using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -91,5 +92,11 @@ namespace RenbeRix
 		/// The window name of the popup a message is read in.
 		/// </summary>
 		public const string ReadMessageWindowTitle = "ReadMessage";
+
+		/// <summary>
+		/// The product announcements the system administrator's sidebar shows. They come from the
+		/// vendor's feed, outside this machine, which nothing here fetches: there are none.
+		/// </summary>
+		public static RSSItem[] RssItems = new RSSItem[0];
 	}
 }

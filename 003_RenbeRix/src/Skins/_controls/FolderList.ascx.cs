@@ -16,6 +16,7 @@ namespace RenbeRix.Skins._controls
 	using EvbeDex.Standards;
 	using System.Data;
 	using RenbeRix.HelperClasses;
+	using RenbeRix.HelperClasses.Users;
 	using RenbeRix.Services;
 	using EvbeDex.Common.RSS;
 	using global::ZallaLio.RemoteInterface.DataClasses;
@@ -216,7 +217,7 @@ namespace RenbeRix.Skins._controls
 		public TreeViewNode2 AddContactsNodes(TreeViewNode2 parentNode)
 		{
 			#region Member Initialization
-			SharingItem shareItem = SharingItem.Contact;
+			SharingItem shareItem = SharingItem.AddressBook;
 			bool isFolderShared = RemoteWrapper.IsItemShared(Global.CurrentUser, shareItem, "");
 			string friendlyName = ParentPage.GlobalString("MENU_Contacts");
 			#endregion
@@ -332,7 +333,7 @@ namespace RenbeRix.Skins._controls
 		{
 		
 			#region Member Initialization
-			SharingItem shareItem = SharingItem.Task;
+			SharingItem shareItem = SharingItem.Tasks;
 			bool isFolderShared = RemoteWrapper.IsItemShared(Global.CurrentUser, shareItem, "");
 			string friendlyName = ParentPage.GlobalString("MENU_Tasks");
 			#endregion
@@ -382,7 +383,7 @@ namespace RenbeRix.Skins._controls
 		public TreeViewNode2 AddNotesNodes(TreeViewNode2 parentNode)
 		{
 			#region Member Initialization
-			SharingItem shareItem = SharingItem.Note;
+			SharingItem shareItem = SharingItem.Notes;
 			bool isFolderShared = RemoteWrapper.IsItemShared(Global.CurrentUser, shareItem, "");
 			string friendlyName = ParentPage.GlobalString("MENU_Notes");
 			#endregion
@@ -595,16 +596,16 @@ namespace RenbeRix.Skins._controls
                     string id = sharedItem.ItemID + r.Next();
 					switch(sharedItem.ShareType)
 					{
-						case SharingItem.Contact:
+						case SharingItem.AddressBook:
 							contactsMapped.Add(id, sharedItem);
 							break;
 						case SharingItem.Calendar:
 							calendarMapped.Add(id, sharedItem);
 							break;
-						case SharingItem.Task:
+						case SharingItem.Tasks:
 							tasksMapped.Add(id, sharedItem);
 							break;
-						case SharingItem.Note:
+						case SharingItem.Notes:
 							notesMapped.Add(id, sharedItem);
 							break;
 						case SharingItem.Folder:

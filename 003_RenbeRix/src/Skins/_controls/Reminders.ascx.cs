@@ -10,6 +10,9 @@ using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Standards.Calendaring;
 using EvbeDex.Web;
+using ZallaLio.Config.Calendaring;
+using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
+using TaskEventData = EvbeDex.ZallaLio.MailStore.TaskEventData;
 
 namespace RenbeRix.Skins._controls
 {
@@ -191,7 +194,7 @@ namespace RenbeRix.Skins._controls
 								// alert is picked up once. The user's time-zone bias is passed in
 								// for events, whereas task alert times get the bias added
 								// afterwards.
-								DateTime alertTime = ev.GetAlertsInRange(ad.LastReminderCheck.ToUniversalTime(), now, c, UserInformation.GetUserTimeZoneBias());
+								DateTime alertTime = ev.GetAlertsInRange(ad.LastReminderCheck.ToUniversalTime(), now, c, UserInformation.GetUserTimeZoneBias(DateTime.UtcNow));
 								if (alertTime != DateTime.MinValue)
 								{
 									// Add this event to the active reminders
@@ -254,7 +257,7 @@ namespace RenbeRix.Skins._controls
 				currentUserTime = DateTime.MinValue.Date;
 				// The user's local "now": UTC plus the user's bias, which is the same frame as the
 				// stored reminder times.
-				DateTime serverTime = DateTime.UtcNow.Add(UserInformation.GetUserTimeZoneBias());
+				DateTime serverTime = DateTime.UtcNow.Add(UserInformation.GetUserTimeZoneBias(DateTime.UtcNow));
 				foreach (DateTime cur in sl.Keys)
 				{
 					strContextMenu = "";
@@ -390,7 +393,7 @@ namespace RenbeRix.Skins._controls
 							if (alertTime != DateTime.MinValue)
 							{
 								// Add this task to the active reminders
-								ad.ActiveReminders[ev.UID] = alertTime.Add(UserInformation.GetUserTimeZoneBias());
+								ad.ActiveReminders[ev.UID] = alertTime.Add(UserInformation.GetUserTimeZoneBias(DateTime.UtcNow));
 							}
 						}
 					}

@@ -8,7 +8,6 @@ using System.Text;
 using EvbeDex.Common.RSS;
 using ComponentArt.Web.UI;
 using EvbeDex.Web.Controls;
-using Licensing = RenbeRix.HelperClasses.LicensingHelper;
 using Nevron.NChartServer;
 using Nevron.NChart;
 using Nevron.Utility;
@@ -75,7 +74,7 @@ namespace RenbeRix.Skins._controls
 			{
 				if(((CustomPage)Page).SkinPart == "SystemAdmin")
 				{
-					if(!Licensing.IsLicenseActivated || Licensing.CurrentLicenseKey == "" || Licensing.CurrentLicenseKey == "7F1AA3-60508A-8B4926-B57AC5-FC9434-FD2F63")
+					if(!LicensingHelper.IsLicenseActivated || LicensingHelper.CurrentLicenseKey == "" || LicensingHelper.CurrentLicenseKey == "7F1AA3-60508A-8B4926-B57AC5-FC9434-FD2F63")
 					{
 						sb.Append(SidebarCommon.GetPreTextHilite(PageString("Header")));
 						sb.Append("<table class=lbitemhilite cellpadding=2 cellspacing=0 width=100%>");
@@ -119,7 +118,7 @@ namespace RenbeRix.Skins._controls
 				if(showCompatible)
 				{
 					sb.Append("<table class=lbitem cellpadding=2 cellspacing=0 width=100%>");
-					sb.AppendFormat("<tr><td class=lbitem><b>{0}</b></td></tr>", latestItemMatchingThisVersion.PubDate.ToString("MMM dd, yyyy"));
+					sb.AppendFormat("<tr><td class=lbitem><b>{0}</b></td></tr>", DateTime.Parse(latestItemMatchingThisVersion.DateString).ToString("MMM dd, yyyy"));
 					sb.AppendFormat("<tr><td class=lbitem>{0}</td></tr>", latestItemMatchingThisVersion.Description);
 					sb.AppendFormat("<tr><td class=lbitem align=right><a href=\"{0}\" target=\"_blank\">{1}</a></td></tr>", latestItemMatchingThisVersion.Link, PageString("MoreInformation"));
 					sb.Append("</table>");
@@ -132,7 +131,7 @@ namespace RenbeRix.Skins._controls
 				if(showLatest)
 				{
 					sb.Append("<table class=lbitem cellpadding=2 cellspacing=0 width=100%>");
-					sb.AppendFormat("<tr><td class=lbitem><b>{0}</b></td></tr>", latestItem.PubDate.ToString("MMM dd, yyyy"));
+					sb.AppendFormat("<tr><td class=lbitem><b>{0}</b></td></tr>", DateTime.Parse(latestItem.DateString).ToString("MMM dd, yyyy"));
 					sb.AppendFormat("<tr><td class=lbitem>{0}</td></tr>", latestItem.Description);
 					sb.AppendFormat("<tr><td class=lbitem align=right><a href=\"{0}\" target=\"_blank\">{1}</a></td></tr>", latestItem.Link, PageString("MoreInformation"));
 					sb.Append("</table>");
