@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Runtime.Remoting.Channels;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Hosting;
+using EvbeDex.ZallaLio;
+using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Web
+{
+	// The webmail screens as the web host runs them: the site folder served by WebHost's SiteHost
+	// in its own application domain, over the service's remoting hosted in this process, and a
+	// user's browser session (cookies, the pages' hidden fields, post-backs).
+	[Collection("Servers")]
+	public class WebmailTests
+	{
+		private static readonly int port = HostSite();
+		private readonly ServerStore store;
+
+		private static int HostSite()
+		{
+			if (ChannelServices.GetChannel("tcp") == null)
+				RemoteManager.Start();
+			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
+			WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
+			int free = ServerStore.FreePort();
+			host.Start(free);
+			return free;
+		}
+
+		public WebmailTests(ServerStore store)
+		{
+			this.store = store;
+			MailboxManager mm;
+			foreach (string user in new[] { "wendy", "xavier" })
+				if (!store.Mailman.GetMailboxManager(user + "@" + ServerStore.Domain, out mm))
+					store.Mailman.AddUser(ServerStore.Domain, user, "Secret-88y", user, SecurityFlags.BasicUser, false, 0, "");
+		}
+
+		private class Browser
+		{
+			private readonly CookieContainer cookies = new CookieContainer();
+			public string Html;
+
+			public Browser(string user)
+			{
+				Get("login.aspx");
+				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + user + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=Secret-88y");
+			}
+
+			public byte[] Get(string page, byte[] body = null)
+			{
+				return Send(page, body);
+			}
+
+			// Posts the page last read back to itself: its hidden fields, the event target and the fields given.
+			public void Post(string page, string target, params string[] fields)
+			{
+				Dictionary<string, string> form = new Dictionary<string, string>();
+				foreach (Match input in Regex.Matches(Html, "<input type=\"hidden\"[^>]*>"))
+				{
+					Match name = Regex.Match(input.Value, "name=\"([^\"]*)\""), value = Regex.Match(input.Value, "value=\"([^\"]*)\"");
+					form[name.Groups[1].Value] = HttpUtility.HtmlDecode(value.Groups[1].Value);
+				}
+				form["__EVENTTARGET"] = target;
+				foreach (string field in fields)
+					form[field.Substring(0, field.IndexOf('='))] = field.Substring(field.IndexOf('=') + 1);
+				Send(page, Encoding.UTF8.GetBytes(string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)))));
+			}
+
+			private byte[] Send(string page, byte[] body)
+			{
+				HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
+				request.CookieContainer = cookies;
+				if (body != null)
+				{
+					request.Method = "POST";
+					request.ContentType = "application/x-www-form-urlencoded";
+					using (Stream stream = request.GetRequestStream())
+						stream.Write(body, 0, body.Length);
+				}
+				using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+				using (MemoryStream data = new MemoryStream())
+				{
+					response.GetResponseStream().CopyTo(data);
+					Html = Encoding.UTF8.GetString(data.ToArray());
+					return data.ToArray();
+				}
+			}
+		}
+
+		private void AddInboxMessage(string user, string subject, string attachmentName, string attachmentText)
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager(user + "@" + ServerStore.Domain, out mm));
+			string text = "From: wendy@" + ServerStore.Domain + "\r\nTo: " + user + "@" + ServerStore.Domain + "\r\nSubject: " + subject
+				+ "\r\nMessage-ID: <" + Guid.NewGuid().ToString("N") + "@" + ServerStore.Domain + ">\r\nMIME-Version: 1.0\r\nContent-Type: multipart/mixed; boundary=\"b\"\r\n\r\n"
+				+ "--b\r\nContent-Type: text/plain\r\n\r\nSee the file.\r\n--b\r\nContent-Type: text/plain; name=\"" + attachmentName + "\"\r\nContent-Disposition: attachment; filename=\"" + attachmentName
+				+ "\"\r\nContent-Transfer-Encoding: base64\r\n\r\n" + Convert.ToBase64String(Encoding.ASCII.GetBytes(attachmentText)) + "\r\n--b--\r\n";
+			mm.AddMessage(ref text, "Inbox", false);
+		}
+
+		private static uint[] Uids(string user, string folder)
+		{
+			MailboxManager mm;
+			Mailman.Get().GetMailboxManager(user + "@" + ServerStore.Domain, out mm);
+			Mailbox mailbox = mm.GetMailbox(folder);
+			return mailbox == null ? new uint[0] : mailbox.MessageArr.Cast<MailMessage>().Where(m => !m.Flags.isDeleted).Select(m => m.Uid).ToArray();
+		}
+
+		// The message list of a folder shows each message's subject, with its attachment's name.
+		[Fact]
+		public void InboxListShowsMessagesWithTheirAttachment()
+		{
+			string subject = "List " + Guid.NewGuid().ToString("N");
+			AddInboxMessage("xavier", subject, "plan.txt", "the plan");
+			Browser xavier = new Browser("xavier");
+
+			xavier.Get("Main/frmMessages.aspx?folder=Inbox");
+
+			Assert.Contains(">" + subject + "<", xavier.Html);
+			Assert.Contains("title=\"plan.txt\"", xavier.Html);
+		}
+
+		// Reading a message shows its subject and a link to its attachment, which downloads the file.
+		[Fact]
+		public void ReadMessageDownloadsItsAttachment()
+		{
+			string subject = "Read " + Guid.NewGuid().ToString("N");
+			AddInboxMessage("xavier", subject, "notes.txt", "quarterly numbers");
+			uint uid = Uids("xavier", "Inbox").Max();
+			Browser xavier = new Browser("xavier");
+
+			xavier.Get("Main/frmMessage.aspx?mode=preview&folder=Inbox&messageid=" + uid);
+			Assert.Contains(subject, xavier.Html);
+			string link = HttpUtility.HtmlDecode(Regex.Match(xavier.Html, "frmReadMail_Attachment.aspx\\?folder=[^\"']*partid=[^\"']*").Value);
+
+			Assert.Equal("quarterly numbers", Encoding.ASCII.GetString(xavier.Get("Main/" + link)));
+		}
+
+		// Compose: a file uploaded through the Plupload receiver goes out attached; with no recipient
+		// the page shows the code's error and sends nothing.
+		[Fact]
+		public void ComposeSendsWithAnAttachmentAndRefusesNoRecipient()
+		{
+			Browser wendy = new Browser("wendy");
+			string token = Guid.NewGuid().ToString("N");
+			wendy.Get("Main/frmCompose.aspx");
+			wendy.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSend", "ctl00$MPH$txtTo=", "ctl00$MPH$txtSubject=" + token);
+			Assert.Contains("[Main.frmCompose_ErrorNoRecipients]", wendy.Html);
+
+			wendy.Get("Main/frmCompose.aspx");
+			string page = wendy.Html;
+			string guid = Regex.Match(page, "name=\"ctl00\\$MPH\\$HiddenGuid\" value=\"([^\"]*)\"").Groups[1].Value;
+			wendy.Get("UserControls/ThirdPartyComponents/PluploadReceiver.aspx?InstanceGuid=" + guid + "&name=report.txt", Encoding.ASCII.GetBytes("numbers 42"));
+			wendy.Html = page;
+			wendy.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSend", "ctl00$MPH$txtTo=xavier@" + ServerStore.Domain, "ctl00$MPH$txtSubject=" + token, "ctl00$MPH$ckeditor=<p>Hello</p>");
+			Assert.Contains("DoPopupWindowClose", wendy.Html);
+
+			string sent = Directory.GetFiles(store.Root, "*", SearchOption.AllDirectories).Select(f => File.ReadAllText(f)).FirstOrDefault(t => t.Contains("Subject: " + token));
+			Assert.NotNull(sent);
+			Assert.Contains("filename=\"report.txt\"", sent);
+			Assert.Contains(Convert.ToBase64String(Encoding.ASCII.GetBytes("numbers 42")), sent);
+		}
+
+		// The search bar lists the folder's messages that hold the text, and only those.
+		[Fact]
+		public void SearchListsOnlyMatchingMessages()
+		{
+			string token = Guid.NewGuid().ToString("N");
+			AddInboxMessage("xavier", "Find " + token, "a.txt", "a");
+			AddInboxMessage("xavier", "Other " + Guid.NewGuid().ToString("N"), "b.txt", "b");
+			Browser xavier = new Browser("xavier");
+			xavier.Get("Main/frmMessages.aspx?folder=Inbox");
+
+			xavier.Post("Main/frmMessages.aspx?folder=Inbox", "ctl00$SPH$searchBar$btnGo", "ctl00$SPH$searchBar$FilterBox=" + token);
+
+			Assert.Single(Regex.Matches(xavier.Html, "data-id=\"").Cast<Match>());
+			Assert.Contains("Find " + token, xavier.Html);
+		}
+
+		// A message moved to another folder leaves the Inbox; deleted there, it goes to Deleted Items
+		// and the folder's other messages stay.
+		[Fact]
+		public void MoveToFolderThenDeleteOnlyThatMessage()
+		{
+			AddInboxMessage("wendy", "Move " + Guid.NewGuid().ToString("N"), "c.txt", "c");
+			AddInboxMessage("wendy", "Stay " + Guid.NewGuid().ToString("N"), "d.txt", "d");
+			uint moved = Uids("wendy", "Inbox").Max();
+			MailboxManager mm;
+			store.Mailman.GetMailboxManager("wendy@" + ServerStore.Domain, out mm);
+			mm.CreateMailbox("Projects");
+			Browser wendy = new Browser("wendy");
+			wendy.Get("Main/frmMessages.aspx?folder=Inbox");
+
+			wendy.Post("Main/frmMessages.aspx?folder=Inbox", "ctl00$Split$GP$MPH$lnkMoveFolder", "ctl00$Split$GP$MPH$HyperGrid1$cb=Inbox*wendy*" + moved, "ctl00$Split$GP$MPH$hfSelectedFolder=Projects");
+			Assert.DoesNotContain(moved, Uids("wendy", "Inbox"));
+			uint[] projects = Uids("wendy", "Projects");
+			Assert.Single(projects);
+			int deletedBefore = Uids("wendy", "Deleted Items").Length;
+
+			wendy.Get("Main/frmMessages.aspx?folder=Projects");
+			wendy.Post("Main/frmMessages.aspx?folder=Projects", "ctl00$BPH$btnDelete", "ctl00$Split$GP$MPH$HyperGrid1$cb=Projects*wendy*" + projects[0]);
+
+			Assert.Empty(Uids("wendy", "Projects"));
+			Assert.Equal(deletedBefore + 1, Uids("wendy", "Deleted Items").Length);
+			Assert.NotEmpty(Uids("wendy", "Inbox"));
+		}
+	}
+}
