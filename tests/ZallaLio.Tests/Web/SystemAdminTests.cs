@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Hosting;
+using EvbeDex.ZallaLio.MailStore;
+using TcpServerLib.Pooled;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Web
+{
+	// The system administrator's screens as the web host serves them: the site folder hosted by
+	// WebHost's SiteHost in its own application domain, talking to this process's service objects
+	// over remoting, driven over HTTP as a browser posts them.
+	[Collection("Servers")]
+	public class SystemAdminTests
+	{
+		private static readonly int port = StartSite();
+		private readonly ServerStore store;
+		private readonly CookieContainer cookies = new CookieContainer();
+
+		public SystemAdminTests(ServerStore store)
+		{
+			this.store = store;
+			string login = Get("login.aspx");
+			Post("login.aspx", login, "", new NameValueCollection { { "ctl00$MPH$txtUserName", "admin" }, { "ctl00$MPH$txtPassword", "admin" }, { "ctl00$MPH$btnLogin", "Login" } });
+		}
+
+		private static int StartSite()
+		{
+			RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
+			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../003_RenbeRix/src"));
+			Type hostType = Assembly.LoadFrom(Path.Combine(site, "bin", "WebHost.exe")).GetType("WebHost.SiteHost");
+			object host = ApplicationHost.CreateApplicationHost(hostType, "/", site);
+			int free = ServerStore.FreePort();
+			hostType.GetMethod("Start").Invoke(host, new object[] { free });
+			return free;
+		}
+
+		private string Send(string page, byte[] body)
+		{
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
+			request.CookieContainer = cookies;
+			if (body != null)
+			{
+				request.Method = "POST";
+				request.ContentType = "application/x-www-form-urlencoded";
+				using (Stream stream = request.GetRequestStream())
+					stream.Write(body, 0, body.Length);
+			}
+			using (WebResponse response = request.GetResponse())
+			using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+				return reader.ReadToEnd();
+		}
+
+		private string Get(string page)
+		{
+			return Send(page, null);
+		}
+
+		// Posts the page's form back as a browser does: its fields as shown, the changed ones, and
+		// the control that raised the postback.
+		private string Post(string page, string html, string target, NameValueCollection changes)
+		{
+			Dictionary<string, string> form = new Dictionary<string, string>();
+			foreach (Match input in Regex.Matches(html, "<input type=\"(?:text|hidden|password)\"[^>]*>"))
+			{
+				Match name = Regex.Match(input.Value, "name=\"([^\"]+)\"");
+				Match value = Regex.Match(input.Value, "value=\"([^\"]*)\"");
+				if (name.Success)
+					form[name.Groups[1].Value] = value.Success ? HttpUtility.HtmlDecode(value.Groups[1].Value) : "";
+			}
+			foreach (Match select in Regex.Matches(html, "<select name=\"([^\"]+)\"[^>]*>\\s*(?:<option[^>]*value=\"([^\"]*)\")?"))
+				form[select.Groups[1].Value] = Regex.Match(select.Value + html.Substring(select.Index + select.Length), "selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
+			foreach (string key in changes)
+				form[key] = changes[key];
+			form["__EVENTTARGET"] = target;
+			StringBuilder body = new StringBuilder();
+			foreach (KeyValuePair<string, string> field in form)
+				body.Append(HttpUtility.UrlEncode(field.Key)).Append('=').Append(HttpUtility.UrlEncode(field.Value)).Append('&');
+			return Send(page, Encoding.ASCII.GetBytes(body.ToString()));
+		}
+
+		private static string Notice(string html)
+		{
+			return Regex.Match(html, "notifier.spawn\\(\\{[^}]*text: \"([^\"]*)\"").Groups[1].Value;
+		}
+
+		[Fact]
+		public void DomainIsAddedWithItsAdminAndItsPortsEdited()
+		{
+			string page = Get("SystemAdmin/frmDomain.aspx");
+			Assert.Contains("Validation_NotBlank", Notice(Post("SystemAdmin/frmDomain.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection())));
+
+			Post("SystemAdmin/frmDomain.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection
+			{
+				{ "ctl00$MPH$txtDomainName_SettingText", "sysadmin.test" }, { "ctl00$MPH$txtDomainPath_SettingText", Path.Combine(store.Root, "sysadmin.test") },
+				{ "ctl00$MPH$txtAdminUserName_SettingText", "chief" }, { "ctl00$MPH$txtAdminPassword_SettingText", "Chief#2026pw" },
+				{ "ctl00$MPH$txtPortSMTP_SettingText", "2526" }, { "ctl00$MPH$lstIPs_SettingDropDown", "127.0.0.1" }
+			});
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain("sysadmin.test", out domain));
+			Assert.Equal(2526, domain.settings.smtpPort);
+			Assert.Equal("chief", domain.settings.mainDomainAdmin);
+
+			page = Get("SystemAdmin/frmDomain.aspx?domain=sysadmin.test");
+			Post("SystemAdmin/frmDomain.aspx?domain=sysadmin.test", page, "ctl00$BPH$btnSave", new NameValueCollection { { "ctl00$MPH$txtPortSMTP_SettingText", "2527" } });
+			Assert.Equal(2527, domain.settings.smtpPort);
+		}
+
+		[Fact]
+		public void LogLevelSavedOnTheLoggingPageReachesTheService()
+		{
+			int level = store.Mailman.settings.LogSettings.smtpLogLevel;
+			try
+			{
+				string page = Get("SystemAdmin/frmLogging.aspx");
+				string saved = Post("SystemAdmin/frmLogging.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection { { "ctl00$MPH$lstLogLevelSMTP_SettingDropDown", "-1000" } });
+				Assert.Contains("SettingsSaved", Notice(saved));
+				Assert.Equal(-1000, store.Mailman.settings.LogSettings.smtpLogLevel);
+			}
+			finally
+			{
+				store.Mailman.settings.LogSettings.smtpLogLevel = level;
+			}
+		}
+
+		[Fact]
+		public void BlockedIpIsRefusedByTheSmtpListener()
+		{
+			string page = Get("SystemAdmin/frmBlackListAdd.aspx?add=blacklist");
+			Post("SystemAdmin/frmBlackListAdd.aspx?add=blacklist", page, "ctl00$BPH$SaveTextImageButton", new NameValueCollection
+			{
+				{ "ctl00$MPH$AddIPAddress_SettingText", "127.0.0.2" }, { "ctl00$MPH$AddSMTPBox_SettingCheck", "on" }
+			});
+			int smtpPort = ServerStore.FreePort();
+			PooledSMTPServer server = new PooledSMTPServer(new PooledTcpServerSettings { name = "smtp", processingThreads = 2, logFilePath = Path.Combine(store.Mailman.settings.PathSettings.logPath, "smtpLog.log") });
+			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, smtpPort));
+			server.Start();
+			try
+			{
+				ServerStore.WaitUntil(() => server.IsRunning);
+				using (TcpClient blocked = new TcpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 0)))
+				{
+					blocked.Connect(IPAddress.Loopback, smtpPort);
+					blocked.ReceiveTimeout = 15000;
+					Assert.Null(new StreamReader(blocked.GetStream()).ReadLine());
+				}
+				using (LineClient allowed = new LineClient(smtpPort))
+					Assert.StartsWith("220", allowed.ReadLine());
+			}
+			finally
+			{
+				server.Stop();
+				store.Mailman.settings.smtpIPAccessList.Clear();
+			}
+		}
+
+		[Fact]
+		public void TrafficReportComesBackWithAChart()
+		{
+			Assert.Contains("<img class='reportChart'", Get("SystemAdmin/frmTrafficDashboard.aspx"));
+		}
+
+		[Fact]
+		public void LicencePageRefusesAMadeUpKey()
+		{
+			string page = Get("UserControls/Popups/frmActivate.aspx");
+			string refused = Post("UserControls/Popups/frmActivate.aspx", page, "ctl00$BPH$btnNext", new NameValueCollection { { "ctl00$MPH$txtLicenseKey_SettingText", "ABCDEF-123456-ABCDEF-123456-ABCDEF-123456" } });
+			Assert.Equal("[Errors.Activation_InvalidLicenseKey]", Notice(refused));
+		}
+	}
+}
