@@ -5,13 +5,15 @@ using EvbeDex.Common.Logging;
 namespace RenbeRix.HelperClasses.Logs
 {
 	/// <summary>
-	/// The log of the SharePoint list sync: lines go to the day's "SharePoint Log" file under
-	/// App_Data\Logs while the level set by ChangeLogLevel (LogSettings.sharePointLogLevel:
-	/// Exception = none, Normal, Detailed) keeps them, as AdministrativeLog does.
+	/// The web interface's SharePoint list sync log: lines go to the day's "SharePoint Log" file
+	/// under App_Data/Logs. The server's level (LogSettings.sharePointLogLevel, handed on by
+	/// ChangeLogLevel) decides what is kept: errors only at "Exception", all but Debug and Verbose
+	/// lines at "Normal", all at "Detailed" and below.
 	/// </summary>
 	public class SharePointLog
 	{
 		private static readonly SharePointLog instance = new SharePointLog();
+		private static readonly object lockObj = new object();
 		private int logLevel = (int)ZallaLio.Config.Logging.LogLevels.Exception;
 
 		public static SharePointLog Instance
@@ -24,18 +26,30 @@ namespace RenbeRix.HelperClasses.Logs
 			logLevel = level;
 		}
 
+		public void Log(string text)
+		{
+			Log(text, LogLevels.Information);
+		}
+
 		public void Log(string text, LogLevels level)
 		{
-			if (logLevel > (int)ZallaLio.Config.Logging.LogLevels.Normal)
+			bool isError = level == LogLevels.Error || level == LogLevels.Critical;
+			bool isDebug = level == LogLevels.Debug || level == LogLevels.Verbose;
+			if (logLevel >= (int)ZallaLio.Config.Logging.LogLevels.Exception && !isError && level != LogLevels.AllFull)
 				return;
-			if (level == LogLevels.Verbose && logLevel > (int)ZallaLio.Config.Logging.LogLevels.Detailed)
+			if (logLevel > (int)ZallaLio.Config.Logging.LogLevels.Detailed && isDebug)
 				return;
-			lock (Utility.WebMailLogLockObject)
+			try
 			{
-				Directory.CreateDirectory(Utility.appDataLogPath);
-				File.AppendAllText(string.Format("{0}SharePoint Log {1:yyyy.MM.dd}.txt", Utility.appDataLogPath, DateTime.Now),
-					string.Format("{0} [{1}] {2}\r\n", DateTime.Now.ToString("HH:mm:ss tt"), level, text));
+				lock (lockObj)
+				{
+					Directory.CreateDirectory(Utility.appDataLogPath);
+					string path = string.Format("{0}SharePoint Log {1:yyyy.MM.dd}.txt", Utility.appDataLogPath, DateTime.Now);
+					File.AppendAllText(path, string.Format("{0:HH:mm:ss} [{1}] {2}\r\n", DateTime.Now, level, text));
+				}
 			}
+			catch
+			{ }
 		}
 	}
 }
