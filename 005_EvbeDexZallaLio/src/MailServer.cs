@@ -2331,6 +2331,8 @@ namespace EvbeDex.ZallaLio
                     if (deliveryServer != null) { FlushLog(deliveryServer.Log); }
                     if (popRetrievalServer != null) { FlushLog(popRetrievalServer.Log); }
                     if (imapRetrievalServer != null) { FlushLog(imapRetrievalServer.Log); }
+                    if (gmailRetrievalServer != null) { FlushLog(gmailRetrievalServer.Log); }
+                    if (exchangeRetrievalServer != null) { FlushLog(exchangeRetrievalServer.Log); }
                     if (LDAP_Server != null) { FlushLog(LDAP_Server.Log); }
                     if (archiveZipper != null) { FlushLog(archiveZipper.debugLog); }
                     if (reportSender != null) { FlushLog(reportSender.Log); }

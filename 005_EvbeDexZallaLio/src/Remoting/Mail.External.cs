@@ -20,6 +20,7 @@ namespace EvbeDex.ZallaLio.Remoting
             user.exchangeAccountCollection.AddExchangeAccount(exchangeAccount);
             user.Save();
             mailman.exchangeRetrievalUserCache.UpdateCache(email, user.exchangeAccountCollection.Count);
+            mailman.SaveExchangeRetrievalCache();
             ExchangeRetrievalManager manager = new ExchangeRetrievalManager();
             manager.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "exchangeRetrieval.log"), mailman.settings.LogSettings.imapRetrievalLogLevel);
             manager.UserEmail = email;
@@ -39,6 +40,7 @@ namespace EvbeDex.ZallaLio.Remoting
             user.gmailAccountCollection.AddGmailAccount(gmailAccount);
             user.Save();
             mailman.gmailRetrievalUserCache.UpdateCache(email, user.gmailAccountCollection.Count);
+            mailman.SaveGmailRetrievalCache();
             GmailRetrievalManager manager = new GmailRetrievalManager();
             manager.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "gmailRetrieval.log"), mailman.settings.LogSettings.imapRetrievalLogLevel);
             manager.UserEmail = email;

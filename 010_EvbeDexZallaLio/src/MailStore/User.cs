@@ -401,14 +401,16 @@ namespace EvbeDex.ZallaLio.MailStore
 								case "contactcategory": categories.Add(ReadText(reader)); break;
 								case "contact": contactInformation = ContactInfo.Read(reader, userName); break;
 								case "settings": ReadSettings(reader); break;
-								case "signatures": signatureCollection = Signatures.SignatureCollection.LoadFromXml(reader); break;
+								// A list written empty (<Signatures />, <PopRetrieval />) has no end
+								// tag for its reader to stop at, so it is not read.
+								case "signatures": if (!reader.IsEmptyElement) signatureCollection = Signatures.SignatureCollection.LoadFromXml(reader); break;
 								case "signaturemap": maps.Add(global::ZallaLio.Config.Signatures.SignatureMap.LoadFromXml(reader)); break;
 								case "shareconnector": shareConnectors.Add(ReadShareConnector(reader)); break;
-								case "popretrieval": popAccountCollection = PopAccountCollection.LoadFromXml(reader); break;
-								case "smtpaccounts": smtpAccountCollection = SmtpAccountCollection.LoadFromXml(reader); break;
-								case "imapretrieval": imapAccountCollection = IMAPAccountCollection.LoadFromXml(reader); break;
-								case "gmailretrieval": gmailAccountCollection = GmailAccountCollection.LoadFromXml(reader); break;
-								case "exchangeretrieval": exchangeAccountCollection = ExchangeAccountCollection.LoadFromXml(reader); break;
+								case "popretrieval": if (!reader.IsEmptyElement) popAccountCollection = PopAccountCollection.LoadFromXml(reader); break;
+								case "smtpaccounts": if (!reader.IsEmptyElement) smtpAccountCollection = SmtpAccountCollection.LoadFromXml(reader); break;
+								case "imapretrieval": if (!reader.IsEmptyElement) imapAccountCollection = IMAPAccountCollection.LoadFromXml(reader); break;
+								case "gmailretrieval": if (!reader.IsEmptyElement) gmailAccountCollection = GmailAccountCollection.LoadFromXml(reader); break;
+								case "exchangeretrieval": if (!reader.IsEmptyElement) exchangeAccountCollection = ExchangeAccountCollection.LoadFromXml(reader); break;
 							}
 						}
 						ForwardList = forwards.ToArray();

@@ -151,6 +151,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval
                     user.exchangeAccountCollection.RemoveExchangeAccount(account.Guid);
                     user.Save();
                     mailman.exchangeRetrievalUserCache.UpdateCache(zallaLioAddress, user.exchangeAccountCollection.Count);
+                    mailman.SaveExchangeRetrievalCache();
                 }
             }
         }

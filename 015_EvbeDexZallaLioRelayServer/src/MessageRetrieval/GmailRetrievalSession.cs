@@ -125,6 +125,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval
                     user.gmailAccountCollection.RemoveGmailAccount(account.Guid);
                     user.Save();
                     mailman.gmailRetrievalUserCache.UpdateCache(zallaLioAddress, user.gmailAccountCollection.Count);
+                    mailman.SaveGmailRetrievalCache();
                 }
             }
         }

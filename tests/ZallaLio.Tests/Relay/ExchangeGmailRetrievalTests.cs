@@ -105,6 +105,20 @@ namespace ZallaLio.Tests.Relay
 		}
 
 		[Fact]
+		public void AStoredExchangeAccountIsReadBackAfterTheEmptyAccountListsBeforeIt()
+		{
+			string folder = Path.Combine(store.Root, "reload-user");
+			Directory.CreateDirectory(folder);
+			User user = new User(folder, "reload", ServerStore.Domain);
+			user.exchangeAccountCollection.AddExchangeAccount(Exchange("jo-pw"));
+			user.Save();
+
+			User loaded = new User(folder, "reload", ServerStore.Domain);
+			loaded.Load();
+			Assert.Equal("jo", loaded.exchangeAccountCollection.ExchangeAccounts.Single().Username);
+		}
+
+		[Fact]
 		public void GmailRetrievalBringsInTheMessagesOfTheImapAccount()
 		{
 			int port = ServerStore.FreePort();

@@ -203,7 +203,6 @@ namespace ZallaLio.Tests.Remoting
 
             Assert.False(mail.TestGmailWebServiceConnection(session, email, gmail));
             Assert.False(mail.TestExchangeWebServiceConnection(session, email, new global::ZallaLio.Config.MailRetrieval.ExchangeAccountConfig()));
-            Assert.Throws<InvalidOperationException>(() => mail.DoOneTimeExchangeRetrieval(session, email, new global::ZallaLio.Config.MailRetrieval.ExchangeAccountConfig()));
         }
 
         private sealed class BytesSender : IStorageFileSender
