@@ -30,7 +30,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval.Exchange
 				ContactInfo info = new ContactInfo();
 				info.ID = Guid.NewGuid().ToString();
 				CompleteNameType name = contact.CompleteName ?? new CompleteNameType();
-				info.Name = PersonName.GetPersonName(contact.DisplayName ?? "", contact.GivenName ?? "", contact.MiddleName ?? "", contact.Surname ?? "", name.Title ?? "", name.Suffix ?? "");
+				info.Name = PersonName.GetPersonName(contact.DisplayName, contact.GivenName, contact.MiddleName, contact.Surname, name.Title, name.Suffix);
 				info.Name.FullName = contact.DisplayName ?? "";
 				info.EmailAddress = (contact.EmailAddresses ?? new EmailAddressDictionaryEntryType[0]).Select(e => e.Value).FirstOrDefault() ?? "";
 				foreach (PhoneNumberDictionaryEntryType phone in contact.PhoneNumbers ?? new PhoneNumberDictionaryEntryType[0])
