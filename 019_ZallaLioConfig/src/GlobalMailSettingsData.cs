@@ -52,6 +52,11 @@ namespace ZallaLio.Config
         public GreylistSettings greyList = new GreylistSettings();
 
         /// <summary>
+        /// Whether the web interface's sidebar shows its help (SidebarFrames.aspx turns it on and off).
+        /// </summary>
+        public bool sideBarHelpEnabled = true;
+
+        /// <summary>
         /// Manager for grey list's black/white list functionality
         /// </summary>
         public global::EvbeDex.ZallaLio.MailStore.EmailWhitelist emailWhitelist = new global::EvbeDex.ZallaLio.MailStore.EmailWhitelist();
@@ -71,6 +76,8 @@ namespace ZallaLio.Config
         // failover address ("NONE"), and the machine that serves is this one.
         public global::ZallaLio.Config.GlobalSettings.FailoverClusterSettings FailoverClusterSettings = new global::ZallaLio.Config.GlobalSettings.FailoverClusterSettings();
         public string FailoverIPAddress = "NONE";
+        public global::ZallaLio.Config.GlobalSettings.XMPPSettings XMPPSettings = new global::ZallaLio.Config.GlobalSettings.XMPPSettings();
+        public global::ZallaLio.Config.GlobalSettings.EWSSettings EWSSettings = new global::ZallaLio.Config.GlobalSettings.EWSSettings();
         public string MachineName { get { return Environment.MachineName; } }
         public System.Collections.Generic.List<global::ZallaLio.Config.GlobalSettings.SystemMessage> SystemMessages = new System.Collections.Generic.List<global::ZallaLio.Config.GlobalSettings.SystemMessage>();
         public global::ZallaLio.Config.GettingStarted.GettingStartedSettings GettingStartedSettings = new global::ZallaLio.Config.GettingStarted.GettingStartedSettings();

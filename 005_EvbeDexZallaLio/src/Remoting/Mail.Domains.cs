@@ -252,6 +252,7 @@ namespace EvbeDex.ZallaLio.Remoting
             d.enablePopRetrieval = s.enablePopRetrieval;
             d.enableImapRetrieval = s.enableIMAPRetrieval;
             d.syncML = s.syncML;
+            d.enableEWS = s.enableEWS;
             d.showUserReports = s.showUserReports;
             d.showDomainReports = s.showDomainReports;
             d.showCalendar = s.showCalendar;
@@ -280,7 +281,7 @@ namespace EvbeDex.ZallaLio.Remoting
             s.altSmtpPort = settings.altSmtpPort;
             s.popPort = settings.popPort;
             s.imapPort = settings.imapPort;
-            s.ldapPort = settings.LDAP_Port;
+            s.ldapPort = settings.LDAP_Port > 0 ? settings.LDAP_Port : mailman.settings.LDAPSettings.LDAP_Port;
             s.maxSize = settings.maxSize;
             s.maxUsers = settings.maxUsers;
             s.maxAliases = settings.maxAliases;
@@ -307,6 +308,7 @@ namespace EvbeDex.ZallaLio.Remoting
             s.enablePopRetrieval = settings.enablePopRetrieval;
             s.enableIMAPRetrieval = settings.enableImapRetrieval;
             s.syncML = settings.syncML;
+            s.enableEWS = settings.enableEWS;
             s.showUserReports = settings.showUserReports;
             s.showDomainReports = settings.showDomainReports;
             s.showCalendar = settings.showCalendar;

@@ -595,9 +595,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						string[] statFolders = Directory.GetDirectories(statDir);
 						foreach (string statFolder in statFolders)
 						{
-							// Folder names are split on backslash only, so this relies on Windows
-							// paths.
-							int index = statFolder.LastIndexOf('\\');
+							int index = statFolder.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
 							if (index != -1)
 							{
 								string key = statFolder.Substring(index + 1);
@@ -1079,6 +1077,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					writer.WriteElementString("showNotes", this.settings.showNotes.ToString());
 					writer.WriteElementString("showTasks", this.settings.showTasks.ToString());
 					writer.WriteElementString("syncML", this.settings.syncML.ToString());
+					writer.WriteElementString("enableEWS", this.settings.enableEWS.ToString());
 					writer.WriteElementString("caRestrictionLevel", this.settings.caRestrictionLevel.ToString());
 					writer.WriteElementString("smtpPort", this.settings.smtpPort.ToString());
 					writer.WriteElementString("LDAP_Port", this.settings.ldapPort.ToString());
@@ -1954,6 +1953,9 @@ namespace EvbeDex.ZallaLio.MailStore
 							break;
 						case "syncml":
 							settings.syncML = bool.Parse(reader.Value);
+							break;
+						case "enableews":
+							settings.enableEWS = bool.Parse(reader.Value);
 							break;
 						case "showtasks":
 							settings.showTasks = bool.Parse(reader.Value);
@@ -3603,7 +3605,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// <returns>The mailbox storage of the list.  WITHOUT a trailing slash.</returns>
 		public string GetListDirectory(string listName)
 		{
-			return System.IO.Path.Combine(directory, string.Format("Lists\\{0}\\", listName));
+			return System.IO.Path.Combine(System.IO.Path.Combine(directory, "Lists"), listName) + System.IO.Path.DirectorySeparatorChar;
 		}
 
 		/// <summary>
