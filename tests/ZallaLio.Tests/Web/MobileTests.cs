@@ -51,7 +51,7 @@ namespace ZallaLio.Tests.Web
     // The mobile pages as a phone's browser uses them: the login form, the pages' lists and views,
     // and the page methods their scripts call (Page.aspx/Method, JSON).
     [Collection("Servers")]
-    public class MobileTests : IClassFixture<MobileHost>
+    public class MobileTests : IClassFixture<MobileHost>, IDisposable
     {
         private const string User = "mobile";
         private readonly ServerStore store;
@@ -68,6 +68,12 @@ namespace ZallaLio.Tests.Web
             global::EvbeDex.ZallaLio.MailStore.User existing;
             if (!store.Mailman.GetUser(User + "@" + ServerStore.Domain, out existing))
                 Assert.True(store.Mailman.AddUser(ServerStore.Domain, User, "mobile-pw", "Mobile Example", global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicUser, false, 0, ""));
+        }
+
+        // The free edition counts the store's users: the user goes again after each test.
+        public void Dispose()
+        {
+            store.Mailman.DeleteUser(ServerStore.Domain, User);
         }
 
         private string Request(string path, string body = null, string contentType = "application/x-www-form-urlencoded")
