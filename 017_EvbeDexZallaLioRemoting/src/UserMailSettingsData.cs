@@ -252,6 +252,14 @@ namespace ZallaLio.RemoteInterface.DataClasses
 			return sortBy + (sortDescending ? " desc" : "");
 		}
 
+		/// <summary>
+		/// The folder list's sort, the same way (Example:  "name desc")
+		/// </summary>
+		public string GetFolderSortString()
+		{
+			return folderSortBy + (folderSortDescending ? " desc" : "");
+		}
+
 		#region virtual equals and GetHashCode overrides
 
 		public override bool Equals(object obj)

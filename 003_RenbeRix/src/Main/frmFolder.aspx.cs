@@ -4,6 +4,7 @@ namespace RenbeRix.Main
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using EvbeDex.ZallaLio.Remoting;
+    using RenbeRix.HelperClasses;
 
     public class frmFolder : CustomPage
     {

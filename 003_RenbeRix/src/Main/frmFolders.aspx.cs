@@ -7,8 +7,8 @@ namespace RenbeRix.Main
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
-    using EvbeDex.Standards.Email;
     using EvbeDex.ZallaLio.Remoting;
+    using RenbeRix.HelperClasses;
     using EvbeDex.Web.Controls;
     using global::ZallaLio.RemoteInterface.DataClasses;
 

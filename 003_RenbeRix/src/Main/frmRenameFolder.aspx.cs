@@ -2,7 +2,8 @@ namespace RenbeRix.Main
 {
 	using System;
 	using EvbeDex.ZallaLio.Remoting;
-	using Utility;
+	using RenbeRix.HelperClasses;
+	using Utility = RenbeRix.HelperClasses.Misc.Utility;
 	using CYBERAKT.WebControls.Navigation;
 	using global::ZallaLio.RemoteInterface.DataClasses;
 

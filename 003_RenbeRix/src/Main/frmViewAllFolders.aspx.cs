@@ -7,7 +7,7 @@ namespace RenbeRix.Main
 	using RenbeRix.HelperClasses;
 	using EvbeDex.ZallaLio.Remoting;
 	using EvbeDex.WebControls;
-	using Utility;
+	using Utility = RenbeRix.HelperClasses.Misc.Utility;
 	using CYBERAKT.WebControls.Navigation;
 	using global::ZallaLio.RemoteInterface.DataClasses;
 

@@ -213,5 +213,24 @@ namespace ZallaLio.Tests.Web
 			Assert.Equal(deletedBefore + 1, Uids("wendy", "Deleted Items").Length);
 			Assert.NotEmpty(Uids("wendy", "Inbox"));
 		}
+
+		// The all-folders screen: a folder renamed on its rename page, then deleted after the confirmation.
+		[Fact]
+		public void RenameThenDeleteAFolder()
+		{
+			MailboxManager mm;
+			store.Mailman.GetMailboxManager("xavier@" + ServerStore.Domain, out mm);
+			mm.CreateMailbox("Reports");
+			Browser xavier = new Browser("xavier");
+
+			xavier.Get("Main/frmRenameFolder.aspx?folder=Reports");
+			xavier.Post("Main/frmRenameFolder.aspx?folder=Reports", "ctl00$BPH$btnOK", "ctl00$MPH$txtFolderName=Archive");
+			Assert.Null(mm.GetMailbox("Reports"));
+			Assert.NotNull(mm.GetMailbox("Archive"));
+
+			xavier.Get("Main/frmViewAllFolders.aspx?deletefolder=Archive");
+			xavier.Post("Main/frmViewAllFolders.aspx?deletefolder=Archive", "ctl00$MPH$ctl00");
+			Assert.Null(mm.GetMailbox("Archive"));
+		}
 	}
 }
