@@ -71,6 +71,11 @@ namespace ZallaLio.RemoteInterface.DataClasses
     /// -1 means that no position has been assigned.
     /// </summary>
     public int index = -1;
+
+    /// <summary>
+    /// Raised on each save from the web's contact page, so that the photo's address changes with it.
+    /// </summary>
+    public int photoVersion;
     /// <summary>
     /// An empty contact data
     /// </summary>
@@ -113,6 +118,20 @@ namespace ZallaLio.RemoteInterface.DataClasses
     public DateTime LastModifiedUTC = DateTime.UtcNow;
 
     public DateTime LastModifiedUtc { get { return LastModifiedUTC; } set { LastModifiedUTC = value; } }
+
+    // The names the web's contact columns (GridColumnFactory.Contacts) bind to.
+    public string Email { get { return email; } }
+    public string BusinessPhone { get { return busPhone; } }
+    public string MobilePhone { get { return mobilePhone; } }
+    public string HomePhone { get { return homePhone; } }
+    public string PersonalFaxNumber { get { return PersonalFax; } }
+    public string CompanyFaxNumber { get { return CompanyFax; } }
+
+    /// <summary>
+    /// The owner of the address book the contact is listed from, and the name the list shows for it.
+    /// </summary>
+    public string Account { get; set; }
+    public string AccountFriendlyName { get; set; }
 
     public string BirthDate { get { return birthDate; } set { birthDate = value; } }
     public string BusCity { get { return busCity; } set { busCity = value; } }

@@ -8,13 +8,12 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using ZallaLio.RemoteInterface.DataClasses;
-using ZallaLio.RemoteInterface.Mini.Base;
 using EvbeDex.Common.Utilities;
+using EvbeDex.Common.XSS;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Contacts;
 using RenbeRix.HelperClasses.Files;
 using RenbeRix.HelperClasses.Misc;
-using RenbeRix.HelperClasses.Strings;
 using RenbeRix.HelperClasses.Users;
 using ZallaLio.RemoteInterface.Sharing;
 using BrowserDownload = RenbeRix.HelperClasses.Files.BrowserDownload;
@@ -141,10 +140,10 @@ namespace RenbeRix.Main
         /// </summary>
         private void btnDelete_Click(object sender, EventArgs e)
         {
-            WebHelper.Current.VerifyAccess(SharingItem.Contacts, string.Empty, out m_shared, out m_access);
+            WebHelper.Current.VerifyAccess(SharingItem.AddressBook, string.Empty, out m_shared, out m_access);
             // Access is checked again when the button is clicked, independently of what Page_Load
             // hid. A share below ReadWriteDelete deletes nothing.
-            if (m_shared && m_access != ShareAccess.ReadWriteDelete)
+            if (m_shared && m_access != ShareAccess.Full)
                 return;
 
             string guid = Request.QueryString["guid"];
@@ -231,7 +230,7 @@ namespace RenbeRix.Main
                 // m_access keeps its default value for the rest of the request.
                 try
                 {
-                    WebHelper.Current.VerifyAccess(SharingItem.Contacts, string.Empty, out m_shared, out m_access);
+                    WebHelper.Current.VerifyAccess(SharingItem.AddressBook, string.Empty, out m_shared, out m_access);
                 }
                 catch (Exception ex)
                 {
@@ -249,7 +248,7 @@ namespace RenbeRix.Main
                 wucContactInfo.ValidateEmailAddress = true;
                 
                 // Make the contact read only if it's part of a share which has read access or if it's from the GAL
-                if ((m_shared && m_access == ShareAccess.ReadOnly) || contactType == "global")
+                if ((m_shared && m_access == ShareAccess.Read) || contactType == "global")
                 {
                     wucContactInfo.ReadOnly = !CanEditGALEntry;
                     if (wucContactInfo.ReadOnly)
@@ -258,7 +257,7 @@ namespace RenbeRix.Main
 
                 // This compares the integer values of the access levels, so any access level
                 // numbered below ReadWriteDelete hides Delete.
-                if (m_shared && (int)m_access < (int)ShareAccess.ReadWriteDelete)
+                if (m_shared && (int)m_access < (int)ShareAccess.Full)
                     btnDelete.Visible = false;
 
                 if (m_shared)
@@ -302,10 +301,10 @@ namespace RenbeRix.Main
                             {
                                 // The first GAL user whose Guid matches wins. If none matches,
                                 // contact stays null and the popup closes below.
-                                if (user.Guid.EqualsInvariant(guid))
+                                if (user.guid.EqualsInvariant(guid))
                                 {
-                                    wucContactInfo.PrimaryEmailAddress = user.Email;
-                                    contact = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, user.Email).UserContactInfo;
+                                    wucContactInfo.PrimaryEmailAddress = user.email;
+                                    contact = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, user.email).UserContactInfo;
                                     break;
                                 }
                             }
@@ -416,7 +415,7 @@ namespace RenbeRix.Main
 
             // This runs for both first loads and postbacks, so Save stays hidden whenever a share
             // lacks ReadWriteDelete.
-            if (m_shared && (int)m_access < (int)ShareAccess.ReadWriteDelete)
+            if (m_shared && (int)m_access < (int)ShareAccess.Full)
                 btnSave.Visible = false;
         }
 
@@ -453,7 +452,7 @@ namespace RenbeRix.Main
                     GALCache galCache = RemoteWrapper.GetGAL(Global.CurrentUser, Global.CurrentUser.Domain);
                     // The loop walks a copy while writing back into galCache.RawUserList. index
                     // keeps both lists aligned by position.
-                    List<GALUser> rawUserList = new List<GALUser>(galCache.RawUserList);
+                    List<GALUser> rawUserList = galCache.RawUserList.Cast<GALUser>().ToList();
                     string galuser = Request.QueryString["galuser"];
                     if (galuser != null)
                         galuser = galuser + "@" + Global.CurrentUser.Domain;
@@ -463,13 +462,13 @@ namespace RenbeRix.Main
                     {
                         // A user matches by Guid or by the full galuser address. Only the first
                         // match is saved, because the loop breaks after it.
-                        if (user.Guid == guid || user.Email == galuser)
+                        if (user.guid == guid || user.email == galuser)
                         {
-                            UserMailSettingsData userSettings = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, user.Email);
+                            UserMailSettingsData userSettings = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, user.email);
                             userSettings.UserContactInfo = wucContactInfo.ContactData;
                             // The modification time is stamped in UTC on every GAL save.
                             userSettings.UserContactInfo.LastModifiedUtc = DateTime.UtcNow;
-                            RemoteWrapper.SetUsersMailSettings(Global.CurrentUser, user.Email, userSettings);
+                            RemoteWrapper.SetUsersMailSettings(Global.CurrentUser, user.email, userSettings);
                             
                             // Update GALCache
                             user.DisplayAs = userSettings.UserContactInfo.DisplayAs;
@@ -487,7 +486,7 @@ namespace RenbeRix.Main
                 {
                     // The access check is repeated at save time, so a read-only share cannot save
                     // even if the button was shown.
-                    if (m_shared && (int)m_access < (int)ShareAccess.ReadWriteDelete)
+                    if (m_shared && (int)m_access < (int)ShareAccess.Full)
                         return;
 
                     // Applys the new settings and writes out the changes to the database

@@ -6,7 +6,13 @@
   <ev:ButtonBarIcon ID="btnGridSetup" runat="server" ResourceIDGlobal="GridSetup" />
   <ev:ButtonBarIcon ID="OutlookButton" runat="server" ResourceIDGlobal="AddToOutlook" />
   <ev:ButtonBarIcon ID="btnNewMessage" runat="server" ResourceIDGlobal="NewMessage" />
-  <hc:HyperMenu ID="menuActions" runat="server" />
+  <hc:HyperMenu ID="menuActions" runat="server"><Items>
+    <hc:HyperMenuItem ID="menuImportExport" ResourceID="ImportExport"><Items>
+      <hc:HyperMenuItem ID="menuImport" ResourceID="Import" Value="Import" />
+      <hc:HyperMenuItem ResourceID="ExportAll" Value="ExportAll" />
+      <hc:HyperMenuItem ResourceID="Export" Value="Export" />
+    </Items></hc:HyperMenuItem>
+  </Items></hc:HyperMenu>
   <ev:ButtonBarIcon ID="btnShowHideSearchBar" runat="server" ResourceIDGlobal="Search" />
 </asp:Content>
 <asp:Content ContentPlaceHolderID="SPH" runat="server">

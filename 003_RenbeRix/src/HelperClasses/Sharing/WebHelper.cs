@@ -27,9 +27,10 @@ namespace RenbeRix.HelperClasses.Sharing
         {
             get
             {
-                if (HttpContext.Current.Session["SharingHelperObject"] == null)
-                    HttpContext.Current.Session["SharingHelperObject"] = new WebHelper();
-                return (WebHelper)HttpContext.Current.Session["SharingHelperObject"];
+                // Misc.WebHelper keeps its object under "SharingHelperObject": this one has a key of its own.
+                if (HttpContext.Current.Session["SharingWebHelperObject"] == null)
+                    HttpContext.Current.Session["SharingWebHelperObject"] = new WebHelper();
+                return (WebHelper)HttpContext.Current.Session["SharingWebHelperObject"];
             }
         }
         #endregion

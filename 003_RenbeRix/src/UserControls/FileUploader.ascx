@@ -1,0 +1,3 @@
+<%@ Control Language="C#" Inherits="RenbeRix.UserControls.FileUploader" %>
+<input type="file" id="fileInput" runat="server" />
+<asp:Label ID="lblMaxSize" runat="server" />
