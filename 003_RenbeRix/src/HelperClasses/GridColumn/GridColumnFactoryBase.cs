@@ -97,7 +97,8 @@ namespace RenbeRix.HelperClasses.GridColumn
         /// </summary>
         protected List<GridColumnConfig> GetSelected()
         {
-            UserMailSettingsData umsd = Global.CurrentUser == null ? null
+            // A system administrator has no mailbox, so no saved columns: the list's defaults.
+            UserMailSettingsData umsd = Global.CurrentUser == null || Global.CurrentUser.SecurityFlags.IsSystemAdmin ? null
                 : UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
             return GetAll(umsd)
                 .Where(c => c.Selected && DataFieldLookup(c.ID) != null)
