@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.RelayServer;
 using TcpServerLib.Pooled;
 using ZallaLio.Tests.Servers;
 using Xunit;
@@ -161,6 +162,30 @@ namespace ZallaLio.Tests.Web
 			{
 				server.Stop();
 				store.Mailman.settings.smtpIPAccessList.Clear();
+			}
+		}
+
+		[Fact]
+		public void QueuedMessageIsListedInTheSpoolAndDeleted()
+		{
+			SpoolMessage.AddMessageToSpool(store.Mailman.settings.PathSettings.spoolPath, "queued@remote.test", new[] { "someone@remote.example" }, "Subject: queued\r\n\r\nqueued\r\n");
+			int interval = store.Mailman.settings.DeliverySettings.relayInterval;
+			store.Mailman.settings.DeliverySettings.relayInterval = 600000;
+			DeliveryManager delivery = DeliveryManager.Get();
+			delivery.Start();
+			try
+			{
+				ServerStore.WaitUntil(() => delivery.SpoolMessages.Length == 1);
+				string page = Get("SystemAdmin/frmSpool.aspx");
+				Assert.Contains("<td>queued@remote.test</td>", page);
+				string id = Regex.Match(page, "data-id=\"(\\d+)\"").Groups[1].Value;
+				Post("SystemAdmin/frmSpool.aspx", page, "ctl00$BPH$btnDelete", new NameValueCollection { { "ctl00$MPH$HyperGrid1$cb", id } });
+				ServerStore.WaitUntil(() => delivery.SpoolMessages.Length == 0);
+			}
+			finally
+			{
+				delivery.Stop();
+				store.Mailman.settings.DeliverySettings.relayInterval = interval;
 			}
 		}
 
