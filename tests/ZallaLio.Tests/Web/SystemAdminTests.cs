@@ -101,20 +101,28 @@ namespace ZallaLio.Tests.Web
 			string page = Get("SystemAdmin/frmDomain.aspx");
 			Assert.Contains("Validation_NotBlank", Notice(Post("SystemAdmin/frmDomain.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection())));
 
-			Post("SystemAdmin/frmDomain.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection
+			try
 			{
-				{ "ctl00$MPH$txtDomainName_SettingText", "sysadmin.test" }, { "ctl00$MPH$txtDomainPath_SettingText", Path.Combine(store.Root, "sysadmin.test") },
-				{ "ctl00$MPH$txtAdminUserName_SettingText", "chief" }, { "ctl00$MPH$txtAdminPassword_SettingText", "Chief#2026pw" },
-				{ "ctl00$MPH$txtPortSMTP_SettingText", "2526" }, { "ctl00$MPH$lstIPs_SettingDropDown", "127.0.0.1" }
-			});
-			Domain domain;
-			Assert.True(store.Mailman.GetDomain("sysadmin.test", out domain));
-			Assert.Equal(2526, domain.settings.smtpPort);
-			Assert.Equal("chief", domain.settings.mainDomainAdmin);
+				Post("SystemAdmin/frmDomain.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection
+				{
+					{ "ctl00$MPH$txtDomainName_SettingText", "sysadmin.test" }, { "ctl00$MPH$txtDomainPath_SettingText", Path.Combine(store.Root, "sysadmin.test") },
+					{ "ctl00$MPH$txtAdminUserName_SettingText", "chief" }, { "ctl00$MPH$txtAdminPassword_SettingText", "Chief#2026pw" },
+					{ "ctl00$MPH$txtPortSMTP_SettingText", "2526" }, { "ctl00$MPH$lstIPs_SettingDropDown", "127.0.0.1" }
+				});
+				Domain domain;
+				Assert.True(store.Mailman.GetDomain("sysadmin.test", out domain));
+				Assert.Equal(2526, domain.settings.smtpPort);
+				Assert.Equal("chief", domain.settings.mainDomainAdmin);
 
-			page = Get("SystemAdmin/frmDomain.aspx?domain=sysadmin.test");
-			Post("SystemAdmin/frmDomain.aspx?domain=sysadmin.test", page, "ctl00$BPH$btnSave", new NameValueCollection { { "ctl00$MPH$txtPortSMTP_SettingText", "2527" } });
-			Assert.Equal(2527, domain.settings.smtpPort);
+				page = Get("SystemAdmin/frmDomain.aspx?domain=sysadmin.test");
+				Post("SystemAdmin/frmDomain.aspx?domain=sysadmin.test", page, "ctl00$BPH$btnSave", new NameValueCollection { { "ctl00$MPH$txtPortSMTP_SettingText", "2527" } });
+				Assert.Equal(2527, domain.settings.smtpPort);
+			}
+			finally
+			{
+				// The free edition runs one domain: the store's other tests need it alone.
+				store.Mailman.DeleteDomain("sysadmin.test", true);
+			}
 		}
 
 		[Fact]
