@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.RelayServer;
 using TcpServerLib.Pooled;
 using ZallaLio.Tests.Servers;
 using Xunit;
@@ -100,20 +101,28 @@ namespace ZallaLio.Tests.Web
 			string page = Get("SystemAdmin/frmDomain.aspx");
 			Assert.Contains("Validation_NotBlank", Notice(Post("SystemAdmin/frmDomain.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection())));
 
-			Post("SystemAdmin/frmDomain.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection
+			try
 			{
-				{ "ctl00$MPH$txtDomainName_SettingText", "sysadmin.test" }, { "ctl00$MPH$txtDomainPath_SettingText", Path.Combine(store.Root, "sysadmin.test") },
-				{ "ctl00$MPH$txtAdminUserName_SettingText", "chief" }, { "ctl00$MPH$txtAdminPassword_SettingText", "Chief#2026pw" },
-				{ "ctl00$MPH$txtPortSMTP_SettingText", "2526" }, { "ctl00$MPH$lstIPs_SettingDropDown", "127.0.0.1" }
-			});
-			Domain domain;
-			Assert.True(store.Mailman.GetDomain("sysadmin.test", out domain));
-			Assert.Equal(2526, domain.settings.smtpPort);
-			Assert.Equal("chief", domain.settings.mainDomainAdmin);
+				Post("SystemAdmin/frmDomain.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection
+				{
+					{ "ctl00$MPH$txtDomainName_SettingText", "sysadmin.test" }, { "ctl00$MPH$txtDomainPath_SettingText", Path.Combine(store.Root, "sysadmin.test") },
+					{ "ctl00$MPH$txtAdminUserName_SettingText", "chief" }, { "ctl00$MPH$txtAdminPassword_SettingText", "Chief#2026pw" },
+					{ "ctl00$MPH$txtPortSMTP_SettingText", "2526" }, { "ctl00$MPH$lstIPs_SettingDropDown", "127.0.0.1" }
+				});
+				Domain domain;
+				Assert.True(store.Mailman.GetDomain("sysadmin.test", out domain));
+				Assert.Equal(2526, domain.settings.smtpPort);
+				Assert.Equal("chief", domain.settings.mainDomainAdmin);
 
-			page = Get("SystemAdmin/frmDomain.aspx?domain=sysadmin.test");
-			Post("SystemAdmin/frmDomain.aspx?domain=sysadmin.test", page, "ctl00$BPH$btnSave", new NameValueCollection { { "ctl00$MPH$txtPortSMTP_SettingText", "2527" } });
-			Assert.Equal(2527, domain.settings.smtpPort);
+				page = Get("SystemAdmin/frmDomain.aspx?domain=sysadmin.test");
+				Post("SystemAdmin/frmDomain.aspx?domain=sysadmin.test", page, "ctl00$BPH$btnSave", new NameValueCollection { { "ctl00$MPH$txtPortSMTP_SettingText", "2527" } });
+				Assert.Equal(2527, domain.settings.smtpPort);
+			}
+			finally
+			{
+				// The free edition runs one domain: the store's other tests need it alone.
+				store.Mailman.DeleteDomain("sysadmin.test", true);
+			}
 		}
 
 		[Fact]
@@ -161,6 +170,30 @@ namespace ZallaLio.Tests.Web
 			{
 				server.Stop();
 				store.Mailman.settings.smtpIPAccessList.Clear();
+			}
+		}
+
+		[Fact]
+		public void QueuedMessageIsListedInTheSpoolAndDeleted()
+		{
+			SpoolMessage.AddMessageToSpool(store.Mailman.settings.PathSettings.spoolPath, "queued@remote.test", new[] { "someone@remote.example" }, "Subject: queued\r\n\r\nqueued\r\n");
+			int interval = store.Mailman.settings.DeliverySettings.relayInterval;
+			store.Mailman.settings.DeliverySettings.relayInterval = 600000;
+			DeliveryManager delivery = DeliveryManager.Get();
+			delivery.Start();
+			try
+			{
+				ServerStore.WaitUntil(() => delivery.SpoolMessages.Length == 1);
+				string page = Get("SystemAdmin/frmSpool.aspx");
+				Assert.Contains("<td>queued@remote.test</td>", page);
+				string id = Regex.Match(page, "data-id=\"(\\d+)\"").Groups[1].Value;
+				Post("SystemAdmin/frmSpool.aspx", page, "ctl00$BPH$btnDelete", new NameValueCollection { { "ctl00$MPH$HyperGrid1$cb", id } });
+				ServerStore.WaitUntil(() => delivery.SpoolMessages.Length == 0);
+			}
+			finally
+			{
+				delivery.Stop();
+				store.Mailman.settings.DeliverySettings.relayInterval = interval;
 			}
 		}
 
