@@ -278,7 +278,9 @@ namespace RenbeRix.EWS
                         WriteResponse(xmlWriter, message.Attachments, false);
                     break;
                 case UnindexedFieldURIType.itemBody:
-                    WriteResponse(xmlWriter, message.Body);
+                    // FindItem's Default shape lists the body without reading it (only AllProperties does).
+                    if (message.Body != null)
+                        WriteResponse(xmlWriter, message.Body);
                     break;
                 case UnindexedFieldURIType.itemDateTimeCreated:
                     if (message.DateTimeCreatedSpecified)

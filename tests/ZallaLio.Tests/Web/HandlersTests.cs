@@ -75,7 +75,7 @@ namespace ZallaLio.Tests.Web
 
 		private static string FindItems(string folderId)
 		{
-			return Ews("<m:FindItem Traversal='Shallow'><m:ItemShape><t:BaseShape>IdOnly</t:BaseShape><t:AdditionalProperties><t:FieldURI FieldURI='item:Subject'/></t:AdditionalProperties></m:ItemShape><m:ParentFolderIds><t:FolderId Id='" + folderId + "'/></m:ParentFolderIds></m:FindItem>");
+			return Ews("<m:FindItem Traversal='Shallow'><m:ItemShape><t:BaseShape>Default</t:BaseShape></m:ItemShape><m:ParentFolderIds><t:FolderId Id='" + folderId + "'/></m:ParentFolderIds></m:FindItem>");
 		}
 
 		[Fact]

@@ -166,8 +166,8 @@ namespace RenbeRix.HelperClasses.Misc
 
         #region (public) static void LogError(Exception ex, string note)
         private static readonly object _logLockObject = new object();
-        private static readonly string _appDataLogPath = WebPath.PhysicalAppPath + @"App_Data\Logs\";
-        private static readonly string _appDataPath = WebPath.PhysicalAppPath + @"App_Data\";
+        private static readonly string _appDataLogPath = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Logs") + Path.DirectorySeparatorChar;
+        private static readonly string _appDataPath = Path.Combine(WebPath.PhysicalAppPath, "App_Data") + Path.DirectorySeparatorChar;
 
         public static void LogError(Exception ex, string note)
         {
