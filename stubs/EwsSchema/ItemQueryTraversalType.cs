@@ -6,6 +6,5 @@ namespace EWS
         Shallow,
         SoftDeleted,
         Associated
-
     }
 }

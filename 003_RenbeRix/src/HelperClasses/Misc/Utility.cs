@@ -212,7 +212,7 @@ namespace RenbeRix.HelperClasses.Misc
 
                     // The yyyy.MM.dd date in the name gives one error file per day, and true opens
                     // it in append mode.
-                    using (StreamWriter sw = new StreamWriter(string.Format(@"{0}App_Data\Logs\ErrorLog {1:yyyy.MM.dd}.txt", WebPath.PhysicalAppPath, DateTime.Now), true))
+                    using (StreamWriter sw = new StreamWriter(string.Format("{0}ErrorLog {1:yyyy.MM.dd}.txt", _appDataLogPath, DateTime.Now), true))
                     {
                         sw.Write("=======\r\n" + log.Trim() + "\r\n");
                     }
@@ -248,7 +248,7 @@ namespace RenbeRix.HelperClasses.Misc
                         }
                     }
 
-                    using (StreamWriter sw = new StreamWriter(string.Format(@"{0}App_Data\Logs\ErrorLog {1:yyyy.MM.dd}.txt", WebPath.PhysicalAppPath, DateTime.Now), true))
+                    using (StreamWriter sw = new StreamWriter(string.Format("{0}ErrorLog {1:yyyy.MM.dd}.txt", _appDataLogPath, DateTime.Now), true))
                     {
                         sw.Write("=======\r\n" + log + "\r\n");
                     }

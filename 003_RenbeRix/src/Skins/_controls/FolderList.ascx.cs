@@ -13,10 +13,10 @@ namespace RenbeRix.Skins._controls
 	using Nevron.GraphicsCore;
 	using Nevron.NChart;
 	using Nevron.NChartServer;
-	using Nevron.Standard;
 	using EvbeDex.Standards;
 	using System.Data;
 	using RenbeRix.HelperClasses;
+	using RenbeRix.HelperClasses.Users;
 	using RenbeRix.Services;
 	using EvbeDex.Common.RSS;
 	using global::ZallaLio.RemoteInterface.DataClasses;
@@ -217,7 +217,7 @@ namespace RenbeRix.Skins._controls
 		public TreeViewNode2 AddContactsNodes(TreeViewNode2 parentNode)
 		{
 			#region Member Initialization
-			SharingItem shareItem = SharingItem.Contact;
+			SharingItem shareItem = SharingItem.AddressBook;
 			bool isFolderShared = RemoteWrapper.IsItemShared(Global.CurrentUser, shareItem, "");
 			string friendlyName = ParentPage.GlobalString("MENU_Contacts");
 			#endregion
@@ -333,7 +333,7 @@ namespace RenbeRix.Skins._controls
 		{
 		
 			#region Member Initialization
-			SharingItem shareItem = SharingItem.Task;
+			SharingItem shareItem = SharingItem.Tasks;
 			bool isFolderShared = RemoteWrapper.IsItemShared(Global.CurrentUser, shareItem, "");
 			string friendlyName = ParentPage.GlobalString("MENU_Tasks");
 			#endregion
@@ -383,7 +383,7 @@ namespace RenbeRix.Skins._controls
 		public TreeViewNode2 AddNotesNodes(TreeViewNode2 parentNode)
 		{
 			#region Member Initialization
-			SharingItem shareItem = SharingItem.Note;
+			SharingItem shareItem = SharingItem.Notes;
 			bool isFolderShared = RemoteWrapper.IsItemShared(Global.CurrentUser, shareItem, "");
 			string friendlyName = ParentPage.GlobalString("MENU_Notes");
 			#endregion
@@ -596,16 +596,16 @@ namespace RenbeRix.Skins._controls
                     string id = sharedItem.ItemID + r.Next();
 					switch(sharedItem.ShareType)
 					{
-						case SharingItem.Contact:
+						case SharingItem.AddressBook:
 							contactsMapped.Add(id, sharedItem);
 							break;
 						case SharingItem.Calendar:
 							calendarMapped.Add(id, sharedItem);
 							break;
-						case SharingItem.Task:
+						case SharingItem.Tasks:
 							tasksMapped.Add(id, sharedItem);
 							break;
-						case SharingItem.Note:
+						case SharingItem.Notes:
 							notesMapped.Add(id, sharedItem);
 							break;
 						case SharingItem.Folder:
