@@ -6,6 +6,7 @@ using System.Text;
 using EvbeDex.ZallaLio.MailStore;
 using TcpServerLib.Pooled;
 using Xunit;
+using ZallaLio.Tests.EvbeDex;
 
 namespace ZallaLio.Tests.Servers
 {
@@ -16,10 +17,14 @@ namespace ZallaLio.Tests.Servers
 		private readonly ServerStore store;
 		private readonly PooledSMTPServer server;
 		private readonly int port = ServerStore.FreePort();
+		// RCPT looks up the recipient domain's MX (smart-host check): a name server on this
+		// machine answers it at once, whatever ran before.
+		private readonly FakeDnsServer dns = new FakeDnsServer();
 
 		public SmtpServerTests(ServerStore store)
 		{
 			this.store = store;
+			global::EvbeDex.DNS.DnsManager.DnsServers = new[] { "127.0.0.1" };
 			GlobalSettings settings = store.Mailman.settings;
 			server = new PooledSMTPServer(new PooledTcpServerSettings()
 			{
@@ -102,6 +107,7 @@ namespace ZallaLio.Tests.Servers
 		{
 			server.Stop();
 			server.KillSessions();
+			dns.Dispose();
 		}
 	}
 }
