@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Web;
-using EvbeDex.Web;
 using ZallaLio.RemoteInterface;
 using ZallaLio.RemoteInterface.DataClasses;
 
@@ -96,16 +95,16 @@ namespace RenbeRix.HelperClasses.Messages
         }
 
         /// <summary>
-        /// The status image: read or unread.
+        /// The status image: the unread mark, none when read.
         /// </summary>
         public string Icon2
         {
-            get { return WebPath.VirtualSkinPath + "Default/Images/16x16/" + (IsNew ? "MessageUnread.gif" : "MessageRead.gif"); }
+            get { return IsNew ? Global.SelectedSkinVPath + "Images/Misc/Unread.gif" : ""; }
         }
 
         public string IconFlagged
         {
-            get { return WebPath.VirtualSkinPath + "Default/Images/16x16/" + (baseMessage.MessageFlags.IsFlagged ? "MessageFlagIndicatorOn.gif" : "MessageFlagIndicatorOff.gif"); }
+            get { return Global.SelectedSkinVPath + "Images/16x16/" + (baseMessage.MessageFlags.IsFlagged ? "MessageFlagIndicatorOn.gif" : "MessageFlagIndicatorOff.gif"); }
         }
 
         /// <summary>
