@@ -13,11 +13,12 @@ namespace RenbeRix.HelperClasses
         {
             get
             {
-                // An empty string marks the path as not yet computed. It is built once and then
-                // reused for the lifetime of the application.
+                // An empty string marks the path as not yet computed. It is built (and the folder
+                // made) once and then reused for the lifetime of the application.
                 if (_MailProcessingPath == "")
                 {
-                    _MailProcessingPath = WebPath.PhysicalAppPath + "MailProcessing\\";
+                    _MailProcessingPath = WebPath.PhysicalAppPath + "MailProcessing" + System.IO.Path.DirectorySeparatorChar;
+                    System.IO.Directory.CreateDirectory(_MailProcessingPath);
                 }
                 return _MailProcessingPath;
             }
