@@ -771,6 +771,9 @@ namespace RenbeRix.Mobile
                                             break;
                                         }
                                     }
+                                    // A user on the server's zone (index -1) matches none of the table.
+                                    if (timeZoneFound == null)
+                                        timeZoneFound = TimeZoneImporter.GetCurrentTimeZone();
 
                                     VTimeZone timeZone = new VTimeZone();
                                     string displayName = timeZoneFound.DisplayName;
