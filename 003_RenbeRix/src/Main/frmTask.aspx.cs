@@ -668,10 +668,11 @@ namespace RenbeRix.Main
 
             // Only index 0 and 3 disagree with the save mapping (0 becomes InProcess, 3 becomes
             // NeedsAction), so the label shown may not match the status saved.
-            this.ComboStatus.Items.Add(GlobalStrings.NeedsAction);
+            // In the order of the indexes the task is loaded and saved by (0 in process ... 3 needs action).
             this.ComboStatus.Items.Add(GlobalStrings.InProcess);
             this.ComboStatus.Items.Add(GlobalStrings.Completed);
             this.ComboStatus.Items.Add(GlobalStrings.Canceled);
+            this.ComboStatus.Items.Add(GlobalStrings.NeedsAction);
         }
 
         //pulls the passed in message ID and loads its details into the email table
