@@ -5,6 +5,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses;
+using Users = RenbeRix.HelperClasses.Users;
+using Misc = RenbeRix.HelperClasses.Misc;
+using Caching = RenbeRix.HelperClasses.Caching;
 
 namespace RenbeRix.Main
 {
@@ -91,7 +94,7 @@ namespace RenbeRix.Main
             }
 
             //Clear the cached calendars by view settings.
-            foreach (ZallaLio.Config.CalendarTaskViewSettings ts in Users.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).CalendarSettings.ViewSettings.Where(p => p.Type == ZallaLio.Config.Sharing.ShareType.None))
+            foreach (ZallaLio.Config.CalendarTaskViewSettings ts in Users.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).CalendarSettings.ViewSettings.Where(p => p.Type == ZallaLio.Config.Sharing.ShareType.PersonalCalendar))
                 Users.UserCache.InvalidateUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, ts.IsDefault ? "" : ts.UID);
 
             //Clear Calendar by Share Settings
@@ -107,7 +110,7 @@ namespace RenbeRix.Main
                 RemoteWrapper.SetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress, mail);
                 ResultSuccess = HelperClasses.GlobalStrings.SettingsSaved;
             }
-            catch (ZallaLio.Config.Exceptions.ForwardNotAllowedException ex1)
+            catch (ZallaLio.RemoteInterface.DataClasses.ForwardNotAllowedException ex1)
             {
                 ResultFailure = HelperClasses.GlobalStrings.Error_ForwardNotAllowed;
                 // Each rejected forward address is appended on its own line after the message.
@@ -137,18 +140,18 @@ namespace RenbeRix.Main
                 bool doAdd = true;
                 foreach (ZallaLio.RemoteInterface.DataClasses.GALUser info in cache.RawUserList)
                 {
-                    if (info.Email == modify.EmailAddress)
+                    if (info.email == modify.EmailAddress)
                     {
                         info.DisplayAs = mail.UserContactInfo.DisplayAs;
                         info.HideFromLdap = mail.UserContactInfo.HideFromLdap;
                         info.FullName = mail.UserContactInfo.FullName;
-                        info.Guid = mail.UserContactInfo.Guid;
+                        info.guid = mail.UserContactInfo.Guid;
                         doAdd = false;
                     }
                 }
 
                 if (doAdd)
-                    cache.RawUserList.Add(new ZallaLio.RemoteInterface.DataClasses.GALUser(mail.UserContactInfo.DisplayAs, modify.EmailAddress) { Guid = mail.UserContactInfo.Guid, FullName = mail.UserContactInfo.FullName, HideFromLdap = mail.UserContactInfo.HideFromLdap });
+                    cache.RawUserList.Add(new ZallaLio.RemoteInterface.DataClasses.GALUser(mail.UserContactInfo.DisplayAs, modify.EmailAddress) { guid = mail.UserContactInfo.Guid, FullName = mail.UserContactInfo.FullName, HideFromLdap = mail.UserContactInfo.HideFromLdap });
 
                 HelperClasses.RemoteWrapper.SetGAL(modify, modify.Domain, cache);
 
