@@ -146,6 +146,7 @@ namespace EvbeDex.ZallaLio.Remoting
             data.lockPassword = user.LockPassword;
             data.whitelistAddresses = settings.emailWhitelist.EmailAddresses;
             data.whitelistDomains = settings.emailWhitelist.Domains;
+            data.UserContactInfo = ContactsConvert(user.contactInformation);
             UserThrottleToData(settings, data);
             return data;
         }
@@ -180,6 +181,8 @@ namespace EvbeDex.ZallaLio.Remoting
             List<string> whitelist = new List<string>(global::ZallaLio.Config.EmailWhiteListEntry.ToValues(settings.WhitelistAddresses));
             whitelist.AddRange(global::ZallaLio.Config.EmailWhiteListEntry.ToValues(settings.WhitelistDomains));
             stored.emailWhitelist.SetList(whitelist.ToArray());
+            if (settings.UserContactInfo != null)
+                user.contactInformation = ContactsConvert(settings.UserContactInfo);
             user.Save();
         }
 
