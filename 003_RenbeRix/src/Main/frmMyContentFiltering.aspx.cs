@@ -2,7 +2,7 @@ namespace RenbeRix.Main
 {
 	using System;
 	using EvbeDex.ZallaLio.Remoting;
-	using Utility;
+	using RenbeRix.HelperClasses;
 	using CYBERAKT.WebControls.Navigation;
 
 	/// <summary>

@@ -9,7 +9,7 @@ using EvbeDex.WebControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
 
-using Utility;
+using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.UserControls
@@ -383,7 +383,7 @@ namespace RenbeRix.UserControls
 			// Folders are loaded only once; after that the list persists across postbacks.
 			if (lstFolders.Items.Count == 0) 
 			{
-				string[] buckets = UserCache.ListFolderNames(Global.CurrentUser, Global.CurrentUser.EmailAddress);
+				string[] buckets = HelperClasses.Users.UserCache.ListFolderNames(Global.CurrentUser, Global.CurrentUser.EmailAddress);
 				foreach (string bucket in buckets) 
 				{
 					lstFolders.Items.Add(bucket);
@@ -417,11 +417,11 @@ namespace RenbeRix.UserControls
 				rule.SetType(lstCondition.SelectedItem.Value);
 			}
 
-			if (rule.Action == ContentFilterRule.ContentFilterAction.MoveToFolder) 
+			if (rule.Action == ContentFilterAction.MoveToFolder) 
 			{
 				rule.ActionArgument = lstFolders.SelectedItem.Text;
 			} 
-			else if (rule.Action == ContentFilterRule.ContentFilterAction.ForwardMessage) 
+			else if (rule.Action == ContentFilterAction.ForwardMessage) 
 			{
 				if (Parser.VerifyEmail(txtForwardAddress.Text) == false) 
 				{

@@ -7,6 +7,7 @@ using EvbeDex.ZallaLio;
 using OrmInterface=EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.UserControls
 {

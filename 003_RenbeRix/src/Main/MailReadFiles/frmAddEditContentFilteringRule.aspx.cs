@@ -33,7 +33,7 @@ namespace RenbeRix.Main.MailReadFiles
       MENU_Functions.BuildDynamicMenu(WinXpMenu, this, ref lblAltMenu);
 			if(!IsPostBack)
 			{
-        crbMain.ReturnURL = Utility.Utility.WebSiteConstants.VirtualAppPath + "main/frmMyContentFiltering.aspx";
+        crbMain.ReturnURL = Utility.WebSiteConstants.VirtualAppPath + "Main/frmMyContentFiltering.aspx";
 				this.Title = "Add Content Filter";
 			}
 		}
