@@ -12,9 +12,9 @@
   <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate>
     <hc:SettingsContainer ID="tblPopRetrievalSettings" runat="server">
       <hc:DropDownSetting ID="ddRetrievalType" runat="server" LabelResourceID="@Type" AutoPostBack="true" />
-      <hc:TextSetting ID="txtServerAddress" runat="server" LabelResourceID="@ServerAddress" />
+      <hc:TextSetting ID="txtServerAddress" runat="server" LabelResourceID="@ServerAddress" RequiresValue="true" />
       <hc:NumberSetting ID="txtPort" runat="server" LabelResourceID="@Port" />
-      <hc:TextSetting ID="txtUserName" runat="server" LabelResourceID="@Username" />
+      <hc:TextSetting ID="txtUserName" runat="server" LabelResourceID="@Username" RequiresValue="true" />
       <hc:PasswordSetting ID="txtPassword" runat="server" LabelResourceID="@Password" />
       <hc:DropDownSetting ID="ddRetrievalMethod" runat="server" LabelResourceID="@RetrievalMethod" />
       <hc:DropDownSetting ID="ddFolderTransferType" runat="server" LabelResourceID="@FolderTransferType" AutoPostBack="true" />
