@@ -3,7 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using Utility;
+using RenbeRix.HelperClasses;
 using EvbeDex.WebControls;
 using EvbeDex.ZallaLio.Remoting;
 using System.Collections;
@@ -82,7 +82,7 @@ namespace RenbeRix.DomainAdmin
 						return;
 					}
 
-					foreach (string email in data.aliasList)
+					foreach (string email in data.aliasTargetList)
 					{
 						sb.Append(email + "\r\n");
 					}
@@ -150,11 +150,11 @@ namespace RenbeRix.DomainAdmin
 						{
 							if (txtName.ReadOnly)
 							{
-								RemoteWrapper.UpdateAlias(Global.CurrentUser, Global.CurrentUser.domain, new AliasData(txtName.Text, validAddresses));
+								RemoteWrapper.UpdateAlias(Global.CurrentUser, Global.CurrentUser.domain, new AliasData(txtName.Text, (string[])validAddresses.ToArray(typeof(string)), false));
 							}
 							else
 							{
-								RemoteWrapper.AddAlias(Global.CurrentUser, Global.CurrentUser.domain, new AliasData(txtName.Text, validAddresses));
+								RemoteWrapper.AddAlias(Global.CurrentUser, Global.CurrentUser.domain, new AliasData(txtName.Text, (string[])validAddresses.ToArray(typeof(string)), false));
 							}
 
 							ShowSuccess();

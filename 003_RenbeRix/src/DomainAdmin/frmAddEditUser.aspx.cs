@@ -11,6 +11,8 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Config.Exceptions;
+using RenbeRix.HelperClasses;
+using ZallaLio.Config;
 
 #endregion
 
@@ -119,7 +121,7 @@ namespace RenbeRix.DomainAdmin
 						this.txtReplyToAddress.Text = newSettings.replyToAddress;
 
 						this.TipText += "<br><br>* denotes a field that can be set to unlimited by using a value of 0.";
-						this.txtMaxMailboxSize.Text = Convert.ToString(RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser).defaultMaxMailboxSize / (1024));
+						this.txtMaxMailboxSize.Text = Convert.ToString(RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser).DomainDefaultSettings.MaxMailboxSize / (1024));
 
 						this.pnlPassChange.Visible = true;
 						this.pnlPassChange2.Visible = true;
@@ -151,7 +153,7 @@ namespace RenbeRix.DomainAdmin
 						
 						UserMailSettingsData logSets	= RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, loginUser.EmailAddress);
 						MailboxForwardList list			= RemoteWrapper.GetMailboxForwardList(Global.CurrentUser, loginUser.EmailAddress);
-						MailboxInformation info			= RemoteWrapper.GetMailboxInformation(Global.CurrentUser, loginUser.EmailAddress);
+						MailboxInformation info			= RemoteWrapper.GetMailboxInformation(Global.CurrentUser, loginUser.UserName, loginUser.domain);
 						
 						this.chkDomainAdmin.Checked				= loginUser.securityFlags.IsDomainAdmin;
 						this.chkEmbedReplies.Checked			= logSets.embedReplies;
@@ -172,7 +174,7 @@ namespace RenbeRix.DomainAdmin
 						
 						this.TipText += "<br><br>* denotes a field that can be set to unlimited by using a value of 0.";
 						this.txtMaxMailboxSize.Text				= logSets.maxSize.ToString();
-						this.lblCurrentSize.Text				= String.Format("(Currently using {0})", Utility.GetStatsString(info.SizeInBytes));
+						this.lblCurrentSize.Text				= String.Format("(Currently using {0})", Utility.GetStatsString(info.SizeInBytes, GLOBAL_KB));
 						
 						this.lblUserName.Visible				= true;
 						
@@ -216,10 +218,10 @@ namespace RenbeRix.DomainAdmin
 			{
 				switch(lstDeletionOptions.SelectedIndex)
 				{
-					case 0: return DeleteOptionType.Never;
-					case 1: return DeleteOptionType.ZallaLio;
-					case 2: return DeleteOptionType.POP;
-					case 3: return DeleteOptionType.IMAP;
+					case 0: return DeleteOptionType.MoveToDeletedFolder;
+					case 1: return DeleteOptionType.AutoPurge;
+					case 2: return DeleteOptionType.MarkDeleted;
+					case 3: return DeleteOptionType.MarkDeletedAndHide;
 					default:
 						throw new Exception("invalid index");
 				}
@@ -228,16 +230,17 @@ namespace RenbeRix.DomainAdmin
 			{
 				switch(value)
 				{
-					case DeleteOptionType.Never:
+					case DeleteOptionType.MoveToDeletedFolder:
+					case DeleteOptionType.None: // a new user's settings keep the stored (default) option
 						lstDeletionOptions.SelectedIndex = 0;
 						break;
-					case DeleteOptionType.ZallaLio:
+					case DeleteOptionType.AutoPurge:
 						lstDeletionOptions.SelectedIndex = 1;
 						break;
-					case DeleteOptionType.POP:
+					case DeleteOptionType.MarkDeleted:
 						lstDeletionOptions.SelectedIndex = 2;
 						break;
-					case DeleteOptionType.IMAP:
+					case DeleteOptionType.MarkDeletedAndHide:
 						lstDeletionOptions.SelectedIndex = 3;
 						break;
 					default:
@@ -380,7 +383,7 @@ namespace RenbeRix.DomainAdmin
 
 			if(forwardAddress.Split('@').Length > 2)
 			{
-				this.ErrorText = Main.frmMySettings.MultiForwardErrorMessage;
+				this.ErrorText = GlobalStrings.Error_ForwardNotAllowed;
 				return;
 			}
 			
@@ -405,7 +408,7 @@ namespace RenbeRix.DomainAdmin
 				{
 					UserData user = RemoteWrapper.GetUser(Global.CurrentUser, Request.QueryString["email"]);
 
-					RemoteWrapper.UpdateUser(Global.CurrentUser, user.EmailAddress, this.txtFirstName.Text, this.txtLastName.Text, password, this.chkLockPassword.Checked);
+					RemoteWrapper.UpdateUser(Global.CurrentUser, user.EmailAddress, (this.txtFirstName.Text + " " + this.txtLastName.Text).Trim(), password, this.chkLockPassword.Checked);
 				}
 				else
 				{
