@@ -77,24 +77,25 @@ namespace RenbeRix.DomainAdmin
                         // A share names either one user or a group; only group shares need
                         // expanding to find whose share cache is stale.
                         if (shareUser.User != null)
-                            HelperClasses.Users.UserCache.InvalidateGetUsersShareConntectors(shareUser.User);
+                            HelperClasses.Users.UserCache.InvalidateGetUsersShareConntectors(RemoteWrapper.GetUser(Global.CurrentUser, shareUser.User + "@" + Global.CurrentUser.Domain));
                         else
                         {
                             List<ZallaLio.RemoteInterface.DataClasses.UserData> users = new List<ZallaLio.RemoteInterface.DataClasses.UserData>();
-                            switch (shareUser.Group.Type)
+                            ZallaLio.RemoteInterface.DataClasses.UserGroup group = RemoteWrapper.GetUserGroup(Global.CurrentUser, Global.CurrentUser.Domain, shareUser.Group);
+                            switch (group.Type)
                             {
-                                case ZallaLio.RemoteInterface.DataClasses.UserGroupType.System:
+                                case ZallaLio.RemoteInterface.DataClasses.UserGroupType.Administrator:
                                     // System group shares reach only domain administrators, so
                                     // only their caches are cleared.
                                     users.AddRange(RemoteWrapper.ListUsers(Global.CurrentUser, Global.CurrentUser.Domain).Where(p => p.SecurityFlags.IsDomainAdmin));
                                     break;
-                                case ZallaLio.RemoteInterface.DataClasses.UserGroupType.All:
+                                case ZallaLio.RemoteInterface.DataClasses.UserGroupType.Everyone:
                                     users.AddRange(RemoteWrapper.ListUsers(Global.CurrentUser, Global.CurrentUser.Domain));
                                     break;
                                 case ZallaLio.RemoteInterface.DataClasses.UserGroupType.Custom:
                                     // Custom groups hold bare user names, so the current domain is
                                     // appended to build each full address.
-                                    users.AddRange(shareUser.Group.UserNames.Select(p => RemoteWrapper.GetUser(Global.CurrentUser, p + "@" + Global.CurrentUser.Domain)));
+                                    users.AddRange(group.UserNames.Select(p => RemoteWrapper.GetUser(Global.CurrentUser, p + "@" + Global.CurrentUser.Domain)));
                                     break;
                             }
 
