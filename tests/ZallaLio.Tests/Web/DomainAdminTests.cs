@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Hosting;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Web
+{
+	// The domain administrator's screens as the web host serves them (the site in its own
+	// application domain, the service objects of this process over remoting), driven over HTTP.
+	[Collection("Servers")]
+	public class DomainAdminTests : IDisposable
+	{
+		private const string Admin = "dadmin";
+		private const string Password = "Chief#2026pw";
+		private static readonly int port = StartSite();
+		private readonly ServerStore store;
+		private readonly Mail mail = new Mail();
+		private readonly string pass = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
+		private readonly CookieContainer cookies = new CookieContainer();
+
+		public DomainAdminTests(ServerStore store)
+		{
+			this.store = store;
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, Admin, Password, "Domain Admin", SecurityFlags.BasicDomainAdmin, false, 0, ""));
+			string login = Get("login.aspx");
+			Post("login.aspx", login, "", new NameValueCollection { { "ctl00$MPH$txtUserName", Admin + "@" + ServerStore.Domain }, { "ctl00$MPH$txtPassword", Password }, { "ctl00$MPH$btnLogin", "Login" } });
+		}
+
+		// The free edition counts the store's users: the admin goes again after each test.
+		public void Dispose()
+		{
+			store.Mailman.DeleteUser(ServerStore.Domain, Admin);
+		}
+
+		private static int StartSite()
+		{
+			RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
+			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../003_RenbeRix/src"));
+			Type hostType = Assembly.LoadFrom(Path.Combine(site, "bin", "WebHost.exe")).GetType("WebHost.SiteHost");
+			object host = ApplicationHost.CreateApplicationHost(hostType, "/", site);
+			int free = ServerStore.FreePort();
+			hostType.GetMethod("Start").Invoke(host, new object[] { free });
+			return free;
+		}
+
+		private string Send(string page, byte[] body)
+		{
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
+			request.CookieContainer = cookies;
+			if (body != null)
+			{
+				request.Method = "POST";
+				request.ContentType = "application/x-www-form-urlencoded";
+				using (Stream stream = request.GetRequestStream())
+					stream.Write(body, 0, body.Length);
+			}
+			using (WebResponse response = request.GetResponse())
+			using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+				return reader.ReadToEnd();
+		}
+
+		private string Get(string page)
+		{
+			return Send(page, null);
+		}
+
+		// Posts the page's form back as a browser does: its fields as shown, the changed ones, and
+		// the control that raised the postback.
+		private string Post(string page, string html, string target, NameValueCollection changes)
+		{
+			Dictionary<string, string> form = new Dictionary<string, string>();
+			foreach (Match input in Regex.Matches(html, "<input type=\"(?:text|hidden|password)\"[^>]*>"))
+			{
+				Match name = Regex.Match(input.Value, "name=\"([^\"]+)\"");
+				Match value = Regex.Match(input.Value, "value=\"([^\"]*)\"");
+				if (name.Success)
+					form[name.Groups[1].Value] = value.Success ? HttpUtility.HtmlDecode(value.Groups[1].Value) : "";
+			}
+			foreach (Match select in Regex.Matches(html, "<select name=\"([^\"]+)\"[^>]*>\\s*(?:<option[^>]*value=\"([^\"]*)\")?"))
+				form[select.Groups[1].Value] = Regex.Match(select.Value + html.Substring(select.Index + select.Length), "selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
+			foreach (string key in changes)
+				form[key] = changes[key];
+			form["__EVENTTARGET"] = target;
+			StringBuilder body = new StringBuilder();
+			foreach (KeyValuePair<string, string> field in form)
+				body.Append(HttpUtility.UrlEncode(field.Key)).Append('=').Append(HttpUtility.UrlEncode(field.Value)).Append('&');
+			return Send(page, Encoding.ASCII.GetBytes(body.ToString()));
+		}
+
+		private static string Notice(string html)
+		{
+			return Regex.Match(html, "notifier.spawn\\(\\{[^}]*text: \"([^\"]*)\"").Groups[1].Value;
+		}
+
+		[Fact]
+		public void UserIsAddedWithItsQuotaEditedAndAnEmptyNameRefused()
+		{
+			const string page = "DomainAdmin/frmAddEditUser.aspx";
+			string form = Get(page);
+			Assert.Equal("Invalid UserName", Notice(Post(page, form, "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtPass1", "Quota#2026pw" }, { "ctl00$MPH$txtPass2", "Quota#2026pw" } })));
+			Assert.Equal("The password cannot be blank.", Notice(Post(page, form, "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtUserName", "quota" } })));
+			try
+			{
+				Post(page, form, "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtUserName", "quota" }, { "ctl00$MPH$txtPass1", "Quota#2026pw" }, { "ctl00$MPH$txtPass2", "Quota#2026pw" } });
+				const string edit = page + "?mode=edit&email=quota@" + ServerStore.Domain;
+				Post(edit, Get(edit), "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtMaxMailboxSize", "75" } });
+				Assert.Equal(75, mail.GetUsersMailSettings(pass, "quota@" + ServerStore.Domain).maxSize);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, "quota");
+			}
+		}
+
+		[Fact]
+		public void AliasIsMadeToTwoUsers()
+		{
+			const string page = "DomainAdmin/frmAddEditAlias.aspx";
+			try
+			{
+				Post(page, Get(page), "ctl00$MPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtName", "team" }, { "ctl00$MPH$txtEmails", "alice@" + ServerStore.Domain + "\r\nbob@" + ServerStore.Domain } });
+				Assert.Contains("alice@" + ServerStore.Domain + "\r\nbob@" + ServerStore.Domain, HttpUtility.HtmlDecode(Get(page + "?mode=Edit&Alias=team")));
+			}
+			finally
+			{
+				mail.DeleteAlias(pass, ServerStore.Domain, "team");
+			}
+		}
+
+		[Fact]
+		public void MailingListIsCreatedWithADigestAndTwoSubscribers()
+		{
+			const string page = "DomainAdmin/frmListSettings.aspx";
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			domain.settings.showListMenu = true; // the lists page logs out a domain that doesn't show lists
+			try
+			{
+				Post(page, Get(page), "ctl00$BPH$btnSave", new NameValueCollection
+				{
+					{ "ctl00$MPH$txtListName_SettingText", "news" }, { "ctl00$MPH$lstListAdmin_SettingDropDown", Admin + "@" + ServerStore.Domain },
+					{ "ctl00$MPH$chkEnableDigestMode_SettingCheck", "on" }, { "ctl00$MPH$txtDigestSubject_SettingText", "News digest" }
+				});
+				string id = Regex.Match(Get("DomainAdmin/frmLists.aspx"), "data-id=\"(\\d+)\"").Groups[1].Value;
+				string subscriber = "DomainAdmin/frmListSubscriber.aspx?id=0&listtype=subscribers&listid=" + id;
+				Assert.Contains("ClosePopup()", Post(subscriber, Get(subscriber), "ctl00$BPH$SaveIcon", new NameValueCollection { { "ctl00$MPH$EmailAddressSettingMulti_SettingText", "alice@" + ServerStore.Domain + "\r\nbob@" + ServerStore.Domain } }));
+
+				Assert.Contains("value=\"News digest\"", Get(page + "?id=" + id));
+				string subscribers = Get("DomainAdmin/frmListSubscribers.aspx?list=subscribers&listid=" + id);
+				Assert.Contains("<td>alice@" + ServerStore.Domain + "</td>", subscribers);
+				Assert.Contains("<td>bob@" + ServerStore.Domain + "</td>", subscribers);
+			}
+			finally
+			{
+				mail.DeleteMailListByName(pass, ServerStore.Domain, "news");
+				domain.settings.showListMenu = false;
+			}
+		}
+
+		[Fact]
+		public void ResourceIsAddedToTheDomainsList()
+		{
+			const string page = "DomainAdmin/frmDomainResource.aspx";
+			Assert.Contains("ClosePopup()", Post(page, Get(page), "ctl00$BPH$SaveButton", new NameValueCollection { { "ctl00$MPH$txtName_SettingText", "Board room" }, { "ctl00$MPH$cbIsRoom_SettingCheck", "on" } }));
+			string id = Regex.Match(Get("DomainAdmin/frmDomainResources.aspx"), "data-id=\"(\\w+)\"[^>]*>.*?<td>Board room</td>").Groups[1].Value;
+			Assert.NotEmpty(id);
+			mail.DeleteDomainResource(new UserData { userName = Admin, domain = ServerStore.Domain, sessionStr = pass }, ServerStore.Domain, id);
+		}
+	}
+}
