@@ -14,15 +14,21 @@ using Xunit;
 namespace ZallaLio.Tests.Relay
 {
 	// The delivery thread's jobs beyond plain local filing, each through a spooled message, and
-	// POP retrieval. Three users of their own: the store's edition allows ten.
+	// POP retrieval. Three users of their own, gone again after each test: the store's edition allows ten.
 	[Collection("Servers")]
-	public class DeliveryJobTests
+	public class DeliveryJobTests : IDisposable
 	{
 		private readonly ServerStore store;
 
 		public DeliveryJobTests(ServerStore store)
 		{
 			this.store = store;
+		}
+
+		public void Dispose()
+		{
+			foreach (string name in new[] { "rl-owner", "rl-sender", "rl-target" })
+				store.Mailman.DeleteUser(ServerStore.Domain, name);
 		}
 
 		private User NewUser(string name)

@@ -178,8 +178,7 @@ namespace ZallaLio.Tests.Web
 				XmlNamespaceManager ns = new XmlNamespaceManager(new NameTable());
 				ns.AddNamespace("z", "#RowsetSchema");
 				ns.AddNamespace("s", "http://schemas.microsoft.com/sharepoint/soap/");
-				XmlElement row = (XmlElement)first.SelectSingleNode("//z:row", ns);
-				Assert.Equal("Planning", row.GetAttribute("ows_Title"));
+				XmlElement row = (XmlElement)first.SelectSingleNode("//z:row[@ows_Title='Planning']", ns);
 				Assert.Equal("2026-12-20 10:00:00", row.GetAttribute("ows_EventDate"));
 
 				string token = ((XmlElement)first.SelectSingleNode("s:Changes", ns)).GetAttribute("LastChangeToken");

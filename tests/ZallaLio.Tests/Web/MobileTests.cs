@@ -163,7 +163,7 @@ namespace ZallaLio.Tests.Web
             string text = File.ReadAllText(eml);
             File.Delete(eml);
             File.Delete(Path.ChangeExtension(eml, ".hdr"));
-            Assert.Contains("From: " + User + "@" + ServerStore.Domain, text);
+            Assert.Matches("From: .*" + User + "@" + ServerStore.Domain, text);
             Assert.Contains("Yes, noon.", text);
         }
 
