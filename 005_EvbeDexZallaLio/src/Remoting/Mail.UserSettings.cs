@@ -37,7 +37,8 @@ namespace EvbeDex.ZallaLio.Remoting
 
         /// <summary>
         /// Spools a message from the sender the user picked; with an SMTP account guid the message
-        /// leaves through that account of the requesting user.
+        /// leaves through that account of the requesting user. When the user keeps copies of sent
+        /// messages, one goes to Sent Items, flagged when marked for follow-up.
         /// </summary>
         public void SendMessage(string sessionStr, SendMessageArgs sendArgs, string messageText)
         {
@@ -46,6 +47,11 @@ namespace EvbeDex.ZallaLio.Remoting
             if (!string.IsNullOrEmpty(sendArgs.smtpAccountGuid))
                 extra = string.Format("smtpAccountUserAddress: {0}\r\nsmtpAccountGuid: {1}\r\n", sendArgs.requestingUsersAddress, sendArgs.smtpAccountGuid);
             UserSettingsSpool(sendArgs.senderAddress, sendArgs.recipients, messageText, sendArgs.requestingUsersAddress, extra);
+            if (sendArgs.recipients.Length == 0 || !GetUser(sendArgs.requestingUsersAddress).Settings.saveCopyAsSent)
+                return;
+            uint uid = Wrap1SaveSent(sendArgs.requestingUsersAddress, messageText);
+            if (sendArgs.markForFollowUp)
+                StoreMessageFlags(sessionStr, sendArgs.requestingUsersAddress, Wrap1SentItems, new[] { uid }, new MessageFlagsUpdateData { IsFlagged = MessageFlagUpdateType.True });
         }
 
         /// <summary>

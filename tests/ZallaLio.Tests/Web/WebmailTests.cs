@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Runtime.Remoting.Channels;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
-using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.Tests.Servers;
 using Xunit;
@@ -26,8 +24,7 @@ namespace ZallaLio.Tests.Web
 
 		private static int HostSite()
 		{
-			if (ChannelServices.GetChannel("tcp") == null)
-				RemoteManager.Start();
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
 			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
 			WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
 			int free = ServerStore.FreePort();
@@ -145,8 +142,8 @@ namespace ZallaLio.Tests.Web
 			Assert.Equal("quarterly numbers", Encoding.ASCII.GetString(xavier.Get("Main/" + link)));
 		}
 
-		// Compose: a file uploaded through the Plupload receiver goes out attached; with no recipient
-		// the page shows the code's error and sends nothing.
+		// Compose: a file uploaded through the Plupload receiver goes out attached, and a copy is kept
+		// in Sent Items; with no recipient the page shows the code's error and sends nothing.
 		[Fact]
 		public void ComposeSendsWithAnAttachmentAndRefusesNoRecipient()
 		{
@@ -156,6 +153,7 @@ namespace ZallaLio.Tests.Web
 			wendy.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSend", "ctl00$MPH$txtTo=", "ctl00$MPH$txtSubject=" + token);
 			Assert.Contains("[Main.frmCompose_ErrorNoRecipients]", wendy.Html);
 
+			int sentItems = Uids("wendy", "Sent Items").Length;
 			wendy.Get("Main/frmCompose.aspx");
 			string page = wendy.Html;
 			string guid = Regex.Match(page, "name=\"ctl00\\$MPH\\$HiddenGuid\" value=\"([^\"]*)\"").Groups[1].Value;
@@ -164,10 +162,12 @@ namespace ZallaLio.Tests.Web
 			wendy.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSend", "ctl00$MPH$txtTo=xavier@" + ServerStore.Domain, "ctl00$MPH$txtSubject=" + token, "ctl00$MPH$ckeditor=<p>Hello</p>");
 			Assert.Contains("DoPopupWindowClose", wendy.Html);
 
-			string sent = Directory.GetFiles(store.Root, "*", SearchOption.AllDirectories).Select(f => File.ReadAllText(f)).FirstOrDefault(t => t.Contains("Subject: " + token));
+			string sent = Directory.GetFiles(store.Root, "*", SearchOption.AllDirectories).Where(f => f.Contains("Spool") || f.Contains("xavier"))
+				.Select(f => File.ReadAllText(f)).FirstOrDefault(t => t.Contains("Subject: " + token));
 			Assert.NotNull(sent);
 			Assert.Contains("filename=\"report.txt\"", sent);
 			Assert.Contains(Convert.ToBase64String(Encoding.ASCII.GetBytes("numbers 42")), sent);
+			Assert.Equal(sentItems + 1, Uids("wendy", "Sent Items").Length);
 		}
 
 		// The search bar lists the folder's messages that hold the text, and only those.
