@@ -1,0 +1,6 @@
+<%@ Control Language="C#" AutoEventWireup="true" Inherits="RenbeRix.UserControls.PanelBarTemplates.Contacts" %>
+<asp:Literal ID="HeaderText" runat="server" />
+<hc:HyperMenu ID="menuContacts" runat="server"><Items><hc:HyperMenuItem ID="menuGlobalNew" ResourceID="New" /></Items></hc:HyperMenu>
+<hc:HyperTreeView ID="treeCon" runat="server" />
+<div id="Footer" runat="server"></div>
+<ev:ScriptBlock ID="ScriptBlock1" runat="server" />
