@@ -117,9 +117,14 @@ namespace ZallaLio.Tests.Web
             RemoteWrapper.UpdateCalendarEvents(user, user.Domain, "paul", "", calendar, "WebInterface-Appointment", false);
 
             user = SignIn("Main/Calendar/frmEvents.aspx");
-            string data = RemoteWrapper.GetCalendarEvents(user, user.Domain, "paul", "").FindEvent(weekly.UID).Data;
+            calendar = RemoteWrapper.GetCalendarEvents(user, user.Domain, "paul", "");
+            string data = calendar.FindEvent(weekly.UID).Data;
             Assert.Contains("RRULE:FREQ=WEEKLY;BYDAY=WE", data);
             Assert.Contains("TRIGGER:-PT0H15M0S", data);
+
+            // paul's calendar is read by other tests: the event goes again.
+            calendar.Events.Remove(calendar.FindEvent(weekly.UID));
+            RemoteWrapper.UpdateCalendarEvents(user, user.Domain, "paul", "", calendar, "WebInterface-Appointment", false);
         }
 
         // frmTask stores a task; marked complete, it reads back completed.
