@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Runtime.Remoting.Channels;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Web;
+using System.Web.Hosting;
+using EvbeDex.ZallaLio;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.RelayServer;
+using ZallaLio.Tests.Relay;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Web
+{
+	// The user's settings screens as the web host runs them (WebHost's SiteHost over the service's
+	// remoting in this process), each job through a browser session, and the mail it acts on
+	// through the delivery engine.
+	[Collection("Servers")]
+	public class SettingsPagesTests
+	{
+		private const string User = "settings";
+		private const string Password = "Secret-88y";
+		private static readonly int port = HostSite();
+		private readonly ServerStore store;
+
+		private static int HostSite()
+		{
+			if (ChannelServices.GetChannel("tcp") == null)
+				RemoteManager.Start();
+			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
+			WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
+			int free = ServerStore.FreePort();
+			host.Start(free);
+			return free;
+		}
+
+		public SettingsPagesTests(ServerStore store)
+		{
+			this.store = store;
+			global::EvbeDex.ZallaLio.MailStore.User user;
+			if (!store.Mailman.GetUser(ServerStore.Domain, User, out user))
+				Assert.True(store.Mailman.AddUser(ServerStore.Domain, User, Password, User, SecurityFlags.BasicUser, false, 0, ""));
+			store.Mailman.GetUser(ServerStore.Domain, User, out user);
+			user.Password = Password;
+		}
+
+		private class Browser
+		{
+			private readonly CookieContainer cookies = new CookieContainer();
+			public string Html;
+			public string Url;
+
+			public Browser(string password = Password)
+			{
+				Get("login.aspx");
+				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + password);
+			}
+
+			public void Get(string page)
+			{
+				Send(page, null);
+			}
+
+			// Posts the page last read back to itself: its hidden fields, the event target and the fields given.
+			public void Post(string page, string target, params string[] fields)
+			{
+				Dictionary<string, string> form = new Dictionary<string, string>();
+				foreach (Match input in Regex.Matches(Html, "<input type=\"hidden\"[^>]*>"))
+				{
+					Match name = Regex.Match(input.Value, "name=\"([^\"]*)\""), value = Regex.Match(input.Value, "value=\"([^\"]*)\"");
+					form[name.Groups[1].Value] = HttpUtility.HtmlDecode(value.Groups[1].Value);
+				}
+				form["__EVENTTARGET"] = target;
+				foreach (string field in fields)
+					form[field.Substring(0, field.IndexOf('='))] = field.Substring(field.IndexOf('=') + 1);
+				Send(page, Encoding.UTF8.GetBytes(string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)))));
+			}
+
+			private void Send(string page, byte[] body)
+			{
+				HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
+				request.CookieContainer = cookies;
+				request.Timeout = 120000;
+				if (body != null)
+				{
+					request.Method = "POST";
+					request.ContentType = "application/x-www-form-urlencoded";
+					using (Stream stream = request.GetRequestStream())
+						stream.Write(body, 0, body.Length);
+				}
+				using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+				using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+				{
+					Html = reader.ReadToEnd();
+					Url = response.ResponseUri.AbsolutePath;
+				}
+			}
+		}
+
+		private MailboxManager Mailbox(string name)
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager(name + "@" + ServerStore.Domain, out mm));
+			return mm;
+		}
+
+		private static bool HasSubject(Mailbox mailbox, string subject)
+		{
+			return mailbox != null && mailbox.MessageArr.Cast<MailMessage>().Any(m => m.Header["subject"].Contains(subject));
+		}
+
+		// A message spooled as the SMTP listener spools it, and the delivery engine run until done.
+		private void Deliver(string from, string to, string subject, Func<bool> done)
+		{
+			SpoolMessage.AddMessageToSpool(store.Mailman.settings.PathSettings.spoolPath, from, new[] { to },
+				"From: " + from + "\r\nTo: " + to + "\r\nSubject: " + subject + "\r\n\r\nhello\r\n");
+			store.Mailman.settings.DeliverySettings.relayInterval = 100;
+			DeliveryManager delivery = DeliveryManager.Get();
+			delivery.Start();
+			try
+			{
+				for (int i = 0; i < 300 && !done(); i++)
+					Thread.Sleep(100);
+				Assert.True(done());
+			}
+			finally
+			{
+				delivery.Stop();
+			}
+		}
+
+		[Fact]
+		public void MySettingsKeepDisplayNameAndTimeZoneForTheNextLogin()
+		{
+			const string field = "ctl00$MPH$wucUserSettings$";
+			Browser browser = new Browser();
+			browser.Get("Main/frmMySettings.aspx");
+			browser.Post("Main/frmMySettings.aspx", "ctl00$BPH$btnSave", field + "txtDisplayName_SettingText=Set Tings", field + "ddTimeZone_SettingDropDown=4",
+				field + "ddComposeAs_SettingDropDown=text", field + "ddDisplayMessagesAs_SettingDropDown=html", field + "txtReplyIndicator_SettingText=|");
+			Assert.Contains("[@SettingsSaved]", browser.Html);
+
+			browser = new Browser();
+			browser.Get("Main/frmMySettings.aspx");
+			Assert.Contains("value=\"Set Tings\" name=\"" + field + "txtDisplayName_SettingText\"", browser.Html);
+			Assert.Contains("selected=\"selected\" value=\"4\"", browser.Html);
+			Assert.Contains("value=\"|\" name=\"" + field + "txtReplyIndicator_SettingText\"", browser.Html);
+		}
+
+		[Fact]
+		public void AutoResponderAnswersAndForwardSendsOnAMessage()
+		{
+			const string field = "ctl00$MPH$wucUserSettings$";
+			Browser browser = new Browser();
+			browser.Get("Main/frmMyAutoResponder.aspx");
+			browser.Post("Main/frmMyAutoResponder.aspx", "ctl00$BPH$btnSave", "ctl00$MPH$chkEnabled_SettingCheck=on", "ctl00$MPH$txtSubject_SettingText=Away this week",
+				"ctl00$MPH$drpOptions_SettingDropDown=text", "ctl00$MPH$txtBody=Back soon.");
+			Assert.Contains("[@SettingsSaved]", browser.Html);
+			browser.Get("Main/frmMySettings.aspx");
+			browser.Post("Main/frmMySettings.aspx", "ctl00$BPH$btnSave", field + "txtForwardingAddress_SettingText=paul@" + ServerStore.Domain, field + "ddTimeZone_SettingDropDown=4",
+				field + "ddComposeAs_SettingDropDown=html", field + "ddDisplayMessagesAs_SettingDropDown=html");
+			Assert.Contains("[@SettingsSaved]", browser.Html);
+
+			string subject = "answer me " + Guid.NewGuid().ToString("N");
+			Deliver("carol@" + ServerStore.Domain, User + "@" + ServerStore.Domain, subject,
+				() => HasSubject(Mailbox("carol").Inbox, "Away this week") && HasSubject(Mailbox("paul").Inbox, subject));
+		}
+
+		[Fact]
+		public void ContentFilterRuleMovesAMatchingMessageToItsFolder()
+		{
+			MailboxManager mm = Mailbox(User);
+			if (mm.GetMailbox("Filed") == null)
+				mm.CreateMailbox("Filed");
+			const string rule = "Main/frmaddeditcontentfilteringrule.aspx";
+			Browser browser = new Browser();
+			browser.Get("Main/frmMyContentFiltering.aspx");
+			browser.Post("Main/frmMyContentFiltering.aspx", "ctl00$MPH$btnAddRule");
+			Assert.Equal("/" + rule, browser.Url);
+			browser.Post(rule, "crbMain$btnNext", "crbMain$lstRuleType=Subject");
+			browser.Post(rule, "crbMain$btnNext", "crbMain$txtText=file-me");
+			browser.Post(rule, "crbMain$btnNext", "crbMain$lstCondition=Contains");
+			browser.Post(rule, "crbMain$lstActions", "crbMain$lstActions=Move to Folder");
+			browser.Post(rule, "crbMain$btnAdd", "crbMain$lstActions=Move to Folder", "crbMain$lstFolders=Filed");
+			Assert.Contains("then move to Filed", browser.Html);
+
+			string subject = "please file-me " + Guid.NewGuid().ToString("N");
+			Deliver("carol@" + ServerStore.Domain, User + "@" + ServerStore.Domain, subject, () => HasSubject(mm.GetMailbox("Filed"), subject));
+			Assert.False(HasSubject(mm.Inbox, subject));
+		}
+
+		[Fact]
+		public void PopRetrievalAccountFetchesFromAPop3Server()
+		{
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			domain.settings.enablePopRetrieval = true;
+			global::EvbeDex.ZallaLio.MailStore.User user;
+			Assert.True(store.Mailman.GetUser(ServerStore.Domain, User, out user));
+			user.enablePopRetrieval = true;
+			store.Mailman.settings.PathSettings.popRetrievalDownloadPath = Path.Combine(store.Root, "PopDownload");
+			const string field = "ctl00$MPH$";
+			using (ScriptedServer pop = new ScriptedServer("+OK ready", command =>
+			{
+				if (command == "UIDL")
+					return "+OK\r\n1 settings-uid-1\r\n.";
+				if (command.StartsWith("RETR 1"))
+					return "+OK\r\nFrom: far@remote.test\r\nSubject: fetched for settings\r\n\r\nbody\r\n.";
+				return command == "QUIT" ? "+OK bye" : "+OK";
+			}))
+			{
+				Browser browser = new Browser();
+				browser.Get("Main/frmMessageRetrieval.aspx");
+				Assert.Equal("/Main/frmMessageRetrieval.aspx", browser.Url);
+				browser.Post("Main/frmMessageRetrieval.aspx", "ctl00$BPH$btnSave", field + "ddRetrievalType_SettingDropDown=POP", field + "txtServerAddress_SettingText=",
+					field + "txtPort_SettingText=" + pop.Port, field + "txtUserName_SettingText=far", field + "txtPassword_SettingText=secret", field + "ddRetrievalMethod_SettingDropDown=Manual", field + "ddFolders_SettingDropDown=Inbox");
+				Assert.Contains("Validation_NotBlank", browser.Html);
+
+				browser.Post("Main/frmMessageRetrieval.aspx", "ctl00$BPH$btnSave", field + "ddRetrievalType_SettingDropDown=POP", field + "txtServerAddress_SettingText=127.0.0.1",
+					field + "txtPort_SettingText=" + pop.Port, field + "txtUserName_SettingText=far", field + "txtPassword_SettingText=secret", field + "ddRetrievalMethod_SettingDropDown=Manual", field + "ddFolders_SettingDropDown=Inbox");
+				Assert.Equal("/Main/frmMessageRetrievals.aspx", browser.Url);
+				string guid = Regex.Match(browser.Html, "data-id=\"(\\w+)\"").Groups[1].Value;
+				browser.Post("Main/frmMessageRetrievals.aspx", "ctl00$BPH$btnRetrieve", "ctl00$MPH$HyperGrid1$cb=" + guid);
+
+				for (int i = 0; i < 300 && !HasSubject(Mailbox(User).Inbox, "fetched for settings"); i++)
+					Thread.Sleep(100);
+				Assert.Contains("RETR 1", pop.Received);
+				Assert.True(HasSubject(Mailbox(User).Inbox, "fetched for settings"));
+				browser.Post("Main/frmMessageRetrievals.aspx", "ctl00$BPH$btnDelete", "ctl00$MPH$HyperGrid1$cb=" + guid);
+			}
+		}
+
+		[Fact]
+		public void PasswordChangeRefusesAWeakPasswordAndTakesAStrongOne()
+		{
+			const string field = "ctl00$MPH$";
+			Browser browser = new Browser();
+			browser.Get("Main/frmChangePasswordWizard.aspx");
+			browser.Post("Main/frmChangePasswordWizard.aspx", "ctl00$MPH$SaveTextImageButton", field + "txtOldPassword_SettingText=" + Password,
+				field + "txtNewPassword_SettingText=a", field + "txtConfNewPassword_SettingText=a");
+			Assert.Contains("type: \"error\", text: \"[@PasswordLength]\"", browser.Html);
+
+			try
+			{
+				browser.Post("Main/frmChangePasswordWizard.aspx", "ctl00$MPH$SaveTextImageButton", field + "txtOldPassword_SettingText=" + Password,
+					field + "txtNewPassword_SettingText=Renewed-55q", field + "txtConfNewPassword_SettingText=Renewed-55q");
+			}
+			catch (WebException)
+			{
+				// The start page it goes on to (Main/frmWelcome.aspx) has no markup.
+			}
+			Assert.Equal("/Default.aspx", new Browser("Renewed-55q").Url);
+			Assert.Equal("/login.aspx", new Browser(Password).Url);
+		}
+	}
+}
