@@ -61,6 +61,9 @@ namespace ZallaLio.Tests.Web
 		private static string Site(string folder)
 		{
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RemoteMailTests).TypeHandle);
+			// The site watches its files from pool threads, which this process's servers share:
+			// a test site needs no watching.
+			Environment.SetEnvironmentVariable("MONO_MANAGED_WATCHER", "disabled");
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
@@ -71,10 +74,11 @@ namespace ZallaLio.Tests.Web
 			return "http://127.0.0.1:" + port + "/";
 		}
 
-		// A user whose password the domain's password policy takes (else the site asks to change it).
+		private readonly ServerStore store;
+
 		public MainPageTests(ServerStore store)
 		{
-			store.Mailman.AddUser(ServerStore.Domain, "shell", "Secret123!x", "Shell Example", global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicUser, false, 0, "");
+			this.store = store;
 		}
 
 		private class Browser
@@ -145,22 +149,31 @@ namespace ZallaLio.Tests.Web
 		[Fact]
 		public void UserAndSystemAdminOpenEachSectionOfTheMainPage()
 		{
-			Browser user = new Browser();
-			user.Login("shell@" + ServerStore.Domain, "Secret123!x");
-			OpensEverySection(user, "Navigation.xml", "UserEmail");
+			// A user whose password the domain's password policy takes (else the site asks to change it).
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "shell", "Secret123!x", "Shell Example", global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicUser, false, 0, ""));
+			try
+			{
+				Browser user = new Browser();
+				user.Login("shell@" + ServerStore.Domain, "Secret123!x");
+				OpensEverySection(user, "Navigation.xml", "UserEmail");
 
-			Browser admin = new Browser();
-			admin.Login("admin", "admin");
-			OpensEverySection(admin, "AdminNavigation.xml", "AdminDomainsView");
+				Browser admin = new Browser();
+				admin.Login("admin", "admin");
+				OpensEverySection(admin, "AdminNavigation.xml", "AdminDomainsView");
 
-			// A user is refused the system admin's pages; logging out ends the session.
-			string html;
-			Assert.Equal(302, user.Get("SystemAdmin/frmDomains.aspx", out html));
-			Assert.Contains("/frmError.aspx?permerror=true", user.Location);
-			Assert.Equal(302, user.Get("Logout.aspx", out html));
-			Assert.EndsWith("/login.aspx", user.Location);
-			Assert.Equal(302, user.Get("Default.aspx", out html));
-			Assert.Contains("/login.aspx?RedirectUrl=", user.Location);
+				// A user is refused the system admin's pages; logging out ends the session.
+				string html;
+				Assert.Equal(302, user.Get("SystemAdmin/frmDomains.aspx", out html));
+				Assert.Contains("/frmError.aspx?permerror=true", user.Location);
+				Assert.Equal(302, user.Get("Logout.aspx", out html));
+				Assert.EndsWith("/login.aspx", user.Location);
+				Assert.Equal(302, user.Get("Default.aspx", out html));
+				Assert.Contains("/login.aspx?RedirectUrl=", user.Location);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, "shell");
+			}
 		}
 	}
 }
