@@ -13,6 +13,14 @@ namespace EvbeDex.Web.HttpHandlers
     {
         public const string HandlerPath = "CommonCssHandler.ashx";
 
+        /// <summary>
+        /// The address of the shared style sheets of the given folders (";"-separated), for a page's link tag.
+        /// </summary>
+        public static string GetCommonCssFile(System.Web.UI.Page page, string files)
+        {
+            return WebPath.VirtualAppPath + HandlerPath + "?file=" + HttpUtility.UrlEncode(files);
+        }
+
         public class CssGuidEventArgs : EventArgs
         {
             public string CssGuid { get; set; }

@@ -13,6 +13,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using System.Web;
 using System.Web.UI;
@@ -20,14 +21,12 @@ using System.Web.UI;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Sharing;
 using RenbeRix.HelperClasses.WebDAV;
-using RenbeRix.Main.Mail;
 using RenbeRix.UserControls;
 
 using Telerik.Web.UI;
 
 using EvbeDex.Common;
 using EvbeDex.Standards.Calendaring;
-using RestrictionTypes = ZallaLio.Config.Calendaring.CalendarEventData.RestrictionTypes;
 using ZallaLio.RemoteInterface.DataClasses;
 
 #endregion Using Directives
@@ -305,12 +304,12 @@ namespace RenbeRix.Main.Calendar
                 if (!this.calData.Parsed)
                     this.calData.ParseAllEvents();
 
-                List<VCalendar> calendars = this.calData.ParsedEvents;
+                List<VCalendar> calendars = this.calData.ParsedEvents.Cast<VCalendar>().ToList();
                 foreach (VCalendar cal in calendars)
                 {
                     foreach (Event curEvent in cal.EventList)
                     {
-                        curEvent.PreloadDates(firstDate, lastDate, cal, UserInformation.GetUserTimeZoneBias(curEvent.DateStart.Date));
+                        curEvent.PreloadDates(firstDate, lastDate, cal, RenbeRix.HelperClasses.Users.UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).TimeZoneIndex);
                     }
                 }
             }
@@ -337,7 +336,7 @@ namespace RenbeRix.Main.Calendar
                         break;
                     case "week":
                         DateTime today = this.UsersNow.Date;
-                        DateTime startingDate = today.BackToWeekday(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek);
+                        DateTime startingDate = today.AddDays(-(((int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
                         for (int i = 0; i < 7; i++)
                             this.CalNav.SelectedDates.Add(new RadDate(startingDate.AddDays(i).Date));
                         break;
@@ -447,7 +446,7 @@ namespace RenbeRix.Main.Calendar
 				}
 			}
 
-			if (m_access != ShareAccess.Author)
+			if (m_access < ShareAccess.Full)
 			{
 				AddEventButton.Visible = false;
 				menuDelete.Visible = false;
@@ -494,7 +493,7 @@ namespace RenbeRix.Main.Calendar
                 if (!preloaded)
                     PreloadDates();
 
-                List<VCalendar> calEvents = this.calData.ParsedEvents;
+                List<VCalendar> calEvents = this.calData.ParsedEvents.Cast<VCalendar>().ToList();
                 foreach (VCalendar cal in calEvents)
                 {
                     foreach (Event curEvent in cal.EventList)
@@ -515,7 +514,7 @@ namespace RenbeRix.Main.Calendar
 						    string altImg = "";
 						    if (curEvent.RRule.Frequency != RecurringRule.FrequencyTypes.None)
 							    altImg = string.Format("<img src=\"{0}Misc/RecurringSM.gif\">",SkinImages);
-						    if (m_access == ShareAccess.FreeBusy)
+						    if (m_access == ShareAccess.Availability)
 						    {
 							    ret.Add(new DayEvent("", ndt[0], ndt[1],
 								    GlobalStrings.BusyTime,
