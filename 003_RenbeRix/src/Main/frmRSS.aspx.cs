@@ -1,7 +1,8 @@
 using System;
 using System.Linq;
 using System.Web.UI;
-using ZallaLio.Config.RSS;
+using RSSFeed = ZallaLio.RemoteInterface.DataClasses.RSSData;
+using RSSFeedItem = ZallaLio.RemoteInterface.DataClasses.RSSFeedData;
 using EvbeDex.Common.RSS;
 using EvbeDex.Common.Utilities;
 using EvbeDex.HyperControls;
@@ -231,7 +232,7 @@ namespace RenbeRix.Main
 
       RSSFeed feed = RemoteWrapper.GetRSSFeeds(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName);
       // SingleOrDefault throws when two feeds share the UID; the loop below covers that case.
-      RSSFeedItem item = feed.Feeds.SingleOrDefault(p => p.UID == uid);
+      RSSFeedItem item = feed.Feeds.Cast<RSSFeedItem>().SingleOrDefault(p => p.UID == uid);
       if (item != null)
       {
         try

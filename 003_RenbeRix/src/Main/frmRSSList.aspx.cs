@@ -8,7 +8,8 @@ using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
-using ZallaLio.Config.RSS;
+using RSSFeed = ZallaLio.RemoteInterface.DataClasses.RSSData;
+using RSSFeedItem = ZallaLio.RemoteInterface.DataClasses.RSSFeedData;
 using RenbeRix.HelperClasses.Users;
 using SmartAssembly.Attributes;
 using EvbeDex.Common.XSS;
@@ -110,7 +111,7 @@ namespace RenbeRix.Main
                 {
                     // The icon is served from MailProcessing when it is cached there. Touching its
                     // write time marks it as recently used.
-                    var md5HashFile = Path.Combine(ZallaLioPaths.MailProcessingPath, this.Guid + @".png");
+                    var md5HashFile = Path.Combine(RenbeRix.HelperClasses.ZallaLioPaths.MailProcessingPath, this.Guid + @".png");
                     var md5HashFileInfo = new FileInfo(md5HashFile);
                     if (md5HashFileInfo.Exists)
                     {
@@ -208,7 +209,7 @@ namespace RenbeRix.Main
         {
             var feeds = RemoteWrapper.GetRSSFeeds(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName);
 
-            foreach (var rssFeedItem in feeds.Feeds)
+            foreach (RSSFeedItem rssFeedItem in feeds.Feeds)
             {
                 if (rssFeedItem.UID == uid)
                 {

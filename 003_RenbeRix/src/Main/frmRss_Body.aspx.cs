@@ -1,7 +1,8 @@
 using System;
 using System.Linq;
 using System.Web.UI.WebControls;
-using ZallaLio.Config.RSS;
+using RSSFeed = ZallaLio.RemoteInterface.DataClasses.RSSData;
+using RSSFeedItem = ZallaLio.RemoteInterface.DataClasses.RSSFeedData;
 using EvbeDex.Common.RSS;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Common.Text;
@@ -44,7 +45,7 @@ namespace RenbeRix.Main
         return;
 
       RSSFeed feed = RemoteWrapper.GetRSSFeeds(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName);
-      RSSFeedItem item = feed.Feeds.FirstOrDefault(p => p.UID == PassedID);
+      RSSFeedItem item = feed.Feeds.Cast<RSSFeedItem>().FirstOrDefault(p => p.UID == PassedID);
       if (item != null)
         ShowArticle(item);
     }

@@ -1,14 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Xml;
+using EvbeDex.Common.IO.Rss;
 
 namespace EvbeDex.Common.RSS
 {
     /// <summary>
-    /// An RSS 2.0 feed read from a file (rss/channel/item). The feed's address is kept in
-    /// <see cref="Url"/> but not fetched: the program makes no connection beyond this machine,
-    /// so whatever puts the file in place refreshes it.
+    /// An RSS 2.0 feed (rss/channel/item) kept in a file, which <see cref="UpdateNoMatterWhat"/>
+    /// refreshes from its address over HTTP.
     /// </summary>
     public class RSS
     {
@@ -23,16 +24,59 @@ namespace EvbeDex.Common.RSS
         public string Url { get; private set; }
 
         /// <summary>
-        /// Asks for the feed now. The feed is never fetched from its address (see the class
-        /// summary), so there is nothing to start and IsUpdating stays false.
+        /// Fetches the feed in the background; IsUpdating is true until the file is written or
+        /// the fetch failed. A fetch already running is not started twice.
         /// </summary>
         public void UpdateNoMatterWhat()
         {
+            lock (this)
+            {
+                if (IsUpdating)
+                    return;
+                IsUpdating = true;
+            }
+            new Thread(() =>
+            {
+                try
+                {
+                    FeedDownloader.Download(Url, fileName);
+                }
+                catch (Exception)
+                {
+                }
+                IsUpdating = false;
+            }) { IsBackground = true }.Start();
         }
 
-        public bool IsUpdating
+        public bool IsUpdating { get; private set; }
+
+        /// <summary>
+        /// When the file was last written (local time); DateTime.MinValue before the first fetch.
+        /// </summary>
+        public DateTime LastUpdate
         {
-            get { return false; }
+            get { return File.Exists(fileName) ? File.GetLastWriteTime(fileName) : DateTime.MinValue; }
+        }
+
+        public string Title
+        {
+            get { return ChannelText("title"); }
+        }
+
+        public string Description
+        {
+            get { return ChannelText("description"); }
+        }
+
+        private string ChannelText(string name)
+        {
+            if (!File.Exists(fileName))
+                return string.Empty;
+            var doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.Load(fileName);
+            XmlNode channel = doc.SelectSingleNode("/rss/channel");
+            return channel == null ? string.Empty : Text(channel, name);
         }
 
         /// <summary>
@@ -57,6 +101,8 @@ namespace EvbeDex.Common.RSS
                         Link = Text(node, "link"),
                         DateString = Text(node, "pubDate")
                     });
+                    RSSItem item = items[items.Count - 1];
+                    item.UID = TextHelper.HashString(item.Title + item.Description + item.DateString).ToString();
                 }
                 return items.ToArray();
             }

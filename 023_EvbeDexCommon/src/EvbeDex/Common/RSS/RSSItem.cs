@@ -18,5 +18,22 @@ namespace EvbeDex.Common.RSS
         /// The item's pubDate as written in the feed.
         /// </summary>
         public string DateString { get; set; }
+
+        /// <summary>
+        /// The hash of title, description and date: the item's id in links.
+        /// </summary>
+        public string UID { get; set; }
+
+        /// <summary>
+        /// Set by the page that lists the items: read before, and where a double click leads.
+        /// </summary>
+        public bool read { get; set; }
+
+        public string DblClickLink { get; set; }
+
+        public bool IsNew
+        {
+            get { return !read; }
+        }
     }
 }
