@@ -22,7 +22,7 @@ namespace ZallaLio.Tests.Web
 	// remoting in this process), each job through a browser session, and the mail it acts on
 	// through the delivery engine.
 	[Collection("Servers")]
-	public class SettingsPagesTests
+	public class SettingsPagesTests : IDisposable
 	{
 		private const string User = "settings";
 		private const string Password = "Secret-88y";
@@ -46,8 +46,12 @@ namespace ZallaLio.Tests.Web
 			global::EvbeDex.ZallaLio.MailStore.User user;
 			if (!store.Mailman.GetUser(ServerStore.Domain, User, out user))
 				Assert.True(store.Mailman.AddUser(ServerStore.Domain, User, Password, User, SecurityFlags.BasicUser, false, 0, ""));
-			store.Mailman.GetUser(ServerStore.Domain, User, out user);
-			user.Password = Password;
+		}
+
+		// The user goes again after each test: the store's free edition counts ten users.
+		public void Dispose()
+		{
+			store.Mailman.DeleteUser(ServerStore.Domain, User);
 		}
 
 		private class Browser
