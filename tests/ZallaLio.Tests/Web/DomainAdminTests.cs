@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -25,6 +26,9 @@ namespace ZallaLio.Tests.Web
 	{
 		private const string Admin = "dadmin";
 		private const string Password = "Chief#2026pw";
+		// The IM server replacement listens on 17002 before the site starts: the site's own two-way
+		// remoting takes the first free port from 17002.
+		private static readonly Process im = StartImServer();
 		private static readonly int port = StartSite();
 		private readonly ServerStore store;
 		private readonly Mail mail = new Mail();
@@ -43,6 +47,15 @@ namespace ZallaLio.Tests.Web
 		public void Dispose()
 		{
 			store.Mailman.DeleteUser(ServerStore.Domain, Admin);
+		}
+
+		private static Process StartImServer()
+		{
+			string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+			Process server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "RemoteIMInterface", "Server", "bin", "Debug", "RemoteIMServer.exe") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Kill();
+			Assert.StartsWith("Instant messaging server", server.StandardOutput.ReadLine());
+			return server;
 		}
 
 		private static int StartSite()
@@ -178,6 +191,20 @@ namespace ZallaLio.Tests.Web
 			string id = Regex.Match(Get("DomainAdmin/frmDomainResources.aspx"), "data-id=\"(\\w+)\"[^>]*>.*?<td>Board room</td>").Groups[1].Value;
 			Assert.NotEmpty(id);
 			mail.DeleteDomainResource(new UserData { userName = Admin, domain = ServerStore.Domain, sessionStr = pass }, ServerStore.Domain, id);
+		}
+		[Fact]
+		public void ImGroupIsAddedWithAMemberOnTheImServerReplacement()
+		{
+			const string access = "DomainAdmin/IMAdmin/frmEditUserAccess.aspx";
+			string page = Get(access); // the IM server gets the domain on the first visit
+			page = Get(access);
+			string alice = Regex.Match(page, "name=\"([^\"]+)\" />\\s*</td><td>[^<]*</td><td>[^<]*</td><td>alice@").Groups[1].Value;
+			Assert.Equal("User IM access has been saved.", Notice(Post(access, page, "ctl00$MPH$btnSave", new NameValueCollection { { alice, "on" } })));
+
+			const string group = "DomainAdmin/IMAdmin/frmAddEditGroup.aspx";
+			Post(group, Get(group), "ctl00$MPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtName", "chatters" }, { "ctl00$MPH$txtEmails", "alice@" + ServerStore.Domain } });
+			Assert.Contains(">chatters@" + ServerStore.Domain + "<", Get("DomainAdmin/IMAdmin/frmGroupAdministration.aspx"));
+			Assert.Contains(">\r\nalice@" + ServerStore.Domain + "<", Get(group + "?mode=Edit&Group=chatters@" + ServerStore.Domain));
 		}
 	}
 }

@@ -7,6 +7,7 @@ using CYBERAKT.WebControls.Navigation;
 
 
 using EvbeDex.ZalsaNix.Remoting;
+using RemoteIMInterface;
 using EvbeDex.ZallaLio.Utilities;
 
 

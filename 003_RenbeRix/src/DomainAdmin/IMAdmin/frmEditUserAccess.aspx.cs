@@ -12,6 +12,7 @@ using CYBERAKT.WebControls.Navigation;
 using RenbeRix.HelperClasses;
 
 using EvbeDex.ZalsaNix.Remoting;
+using RemoteIMInterface;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
 

@@ -10,6 +10,7 @@ using RenbeRix.HelperClasses;
 
 
 using EvbeDex.ZalsaNix.Remoting;
+using RemoteIMInterface;
 using EvbeDex.ZallaLio.Utilities;
 
 namespace RenbeRix.DomainAdmin.IMAdmin
@@ -34,7 +35,7 @@ namespace RenbeRix.DomainAdmin.IMAdmin
 			get { return (string)ViewState["__delGroupEmail"]; }
 			set {ViewState["__delGroupEmail"]= value; }
 		}
-		private EvbeDex.ZalsaNix.Remoting.Group delGroup = null;
+		private RemoteIMInterface.Group delGroup = null;
 
 		#endregion
 

@@ -1,0 +1,6 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="RenbeRix.DomainAdmin.IMAdmin.frmIMAdministration" MasterPageFile="~/MasterPages/Default/Inner.master" %>
+<%@ Register TagPrefix="cy" Namespace="CYBERAKT.WebControls.Navigation" Assembly="CYBERAKT.WebControls.Navigation" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+  <asp:Label ID="lblAltMenu" runat="server" />
+  <cy:ASPnetMenu ID="WinXpMenu" runat="server" />
+</asp:Content>
