@@ -128,7 +128,12 @@ namespace ZallaLio.Tests.Web
 		[Fact]
 		public void LogLevelSavedOnTheLoggingPageReachesTheService()
 		{
-			int level = store.Mailman.settings.LogSettings.smtpLogLevel;
+			// Saving sets the service's settings and reloads them from its file: the store's other
+			// tests get back the settings they set in memory.
+			FieldInfo[] fields = store.Mailman.settings.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
+			Dictionary<FieldInfo, object> kept = new Dictionary<FieldInfo, object>();
+			foreach (FieldInfo field in fields)
+				kept[field] = field.GetValue(store.Mailman.settings);
 			try
 			{
 				string page = Get("SystemAdmin/frmLogging.aspx");
@@ -138,7 +143,10 @@ namespace ZallaLio.Tests.Web
 			}
 			finally
 			{
-				store.Mailman.settings.LogSettings.smtpLogLevel = level;
+				foreach (KeyValuePair<FieldInfo, object> field in kept)
+					if (!field.Key.IsInitOnly)
+						field.Key.SetValue(store.Mailman.settings, field.Value);
+				store.Mailman.settings.Save();
 			}
 		}
 
@@ -170,6 +178,7 @@ namespace ZallaLio.Tests.Web
 			{
 				server.Stop();
 				store.Mailman.settings.smtpIPAccessList.Clear();
+				store.Mailman.settings.Save();
 			}
 		}
 
