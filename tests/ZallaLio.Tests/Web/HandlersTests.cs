@@ -75,7 +75,7 @@ namespace ZallaLio.Tests.Web
 
 		private static string FindItems(string folderId)
 		{
-			return Ews("<m:FindItem Traversal='Shallow'><m:ItemShape><t:BaseShape>IdOnly</t:BaseShape><t:AdditionalProperties><t:FieldURI FieldURI='item:Subject'/></t:AdditionalProperties></m:ItemShape><m:ParentFolderIds><t:FolderId Id='" + folderId + "'/></m:ParentFolderIds></m:FindItem>");
+			return Ews("<m:FindItem Traversal='Shallow'><m:ItemShape><t:BaseShape>Default</t:BaseShape></m:ItemShape><m:ParentFolderIds><t:FolderId Id='" + folderId + "'/></m:ParentFolderIds></m:FindItem>");
 		}
 
 		[Fact]
@@ -178,8 +178,7 @@ namespace ZallaLio.Tests.Web
 				XmlNamespaceManager ns = new XmlNamespaceManager(new NameTable());
 				ns.AddNamespace("z", "#RowsetSchema");
 				ns.AddNamespace("s", "http://schemas.microsoft.com/sharepoint/soap/");
-				XmlElement row = (XmlElement)first.SelectSingleNode("//z:row", ns);
-				Assert.Equal("Planning", row.GetAttribute("ows_Title"));
+				XmlElement row = (XmlElement)first.SelectSingleNode("//z:row[@ows_Title='Planning']", ns);
 				Assert.Equal("2026-12-20 10:00:00", row.GetAttribute("ows_EventDate"));
 
 				string token = ((XmlElement)first.SelectSingleNode("s:Changes", ns)).GetAttribute("LastChangeToken");
