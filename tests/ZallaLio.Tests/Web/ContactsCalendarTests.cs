@@ -23,12 +23,18 @@ namespace ZallaLio.Tests.Web
     /// (the session the pages read Global.CurrentUser from), read back as the next login reads them.
     /// </summary>
     [Collection("Servers")]
-    public class ContactsCalendarTests
+    public class ContactsCalendarTests : IDisposable
     {
         private const string Email = "paul@" + ServerStore.Domain;
 
         public ContactsCalendarTests(ServerStore store)
         {
+        }
+
+        // The request each test signs in with ends with the test.
+        public void Dispose()
+        {
+            HttpContext.Current = null;
         }
 
         // A request of the site with a session, paul signed in through the login page's helper; the
