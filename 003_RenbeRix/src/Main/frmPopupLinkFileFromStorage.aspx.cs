@@ -21,7 +21,7 @@ namespace RenbeRix.Main
     /// </summary>
     public class frmPopupLinkFileFromStorage : CustomPage
     {
-        private const string DownloadLinkKey = @"DOWNLOAD_LINK_KEY_PLACEHOLDER";
+        private const string DownloadLinkKey = @"YOUR_LINK_ENCRYPTION_KEY";
 
         private FileStoreData _theStore;
 
@@ -93,7 +93,7 @@ namespace RenbeRix.Main
                     var globalSettings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
                     // When a storage URL override is enabled it replaces the application's
                     // absolute root as the link host.
-                    var link = String.Format(@"{1}public/downloadfile.aspx?f={2}|{0}", XSSHelper.SanitizeForScript(file.FileName), globalSettings.FileStorageSettings.StorageUrl.urlOverrideEnabled ? globalSettings.FileStorageSettings.StorageUrl.urlOverride : WebPath.HttpAbsoluteRootPath, Server.UrlEncode(encodedLink));
+                    var link = String.Format(@"{1}Public/downloadfile.aspx?f={2}|{0}", XSSHelper.SanitizeForScript(file.FileName), globalSettings.FileStorageSettings.StorageUrl.urlOverrideEnabled ? globalSettings.FileStorageSettings.StorageUrl.urlOverride : WebPath.HttpAbsoluteRootPath, Server.UrlEncode(encodedLink));
 
                     sb.AppendFormat(@"radElement[{0}] = '{1}';", i++, link);
                 }

@@ -84,7 +84,7 @@ namespace RenbeRix.Public
 
             try
             {
-                decryptedRequest = CryptographyHelper.DecodeFromBase64(0, _key, itemToDecrypt);
+                decryptedRequest = CryptographyHelper.DecodeFromBase64(0, _key, itemToDecrypt.Split('|')[0]); // the link adds "|<file name>"
             }
             catch
             {

@@ -260,7 +260,9 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             string dir = root;
             foreach (string part in (folderPath ?? "").Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries))
-                dir = Path.Combine(dir, part);
+                // The pages name the root "root folder" (frmPopupLinkFileFromStorage).
+                if (dir != root || !string.Equals(part, "root folder", StringComparison.OrdinalIgnoreCase))
+                    dir = Path.Combine(dir, part);
             return dir;
         }
 

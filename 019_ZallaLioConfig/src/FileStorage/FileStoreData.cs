@@ -18,6 +18,9 @@ namespace ZallaLio.Config.FileStorage
 			StoredFolderData folder = RootFolder;
 			foreach (string name in (path ?? "").Split(new char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries))
 			{
+				// The pages name the root "root folder" (frmPopupLinkFileFromStorage).
+				if (folder == RootFolder && string.Equals(name, "root folder", StringComparison.OrdinalIgnoreCase))
+					continue;
 				folder = folder == null ? null : folder.Subfolders.Find(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
 			}
 			return folder;

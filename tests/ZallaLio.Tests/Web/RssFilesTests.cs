@@ -49,8 +49,12 @@ namespace ZallaLio.Tests.Web
 			private readonly CookieContainer cookies = new CookieContainer();
 			public string Html;
 
-			public Browser()
+			public byte[] Bytes;
+
+			public Browser(bool login = true)
 			{
+				if (!login)
+					return;
 				Send("login.aspx", null);
 				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + Password);
 			}
@@ -82,8 +86,9 @@ namespace ZallaLio.Tests.Web
 				using (MemoryStream data = new MemoryStream())
 				{
 					response.GetResponseStream().CopyTo(data);
-					Html = Encoding.UTF8.GetString(data.ToArray());
-					return data.ToArray();
+					Bytes = data.ToArray();
+					Html = Encoding.UTF8.GetString(Bytes);
+					return Bytes;
 				}
 			}
 		}
@@ -149,6 +154,36 @@ namespace ZallaLio.Tests.Web
 				user.Send("Main/frmRSS_Body.aspx?ID=" + uid + "&show=" + show, null);
 				Assert.Contains("Body " + token, user.Html);
 			}
+		}
+
+		// A file uploaded to storage and published gets a download link from the link popup; another
+		// client downloads the same bytes through Public/downloadfile.aspx.
+		[Fact]
+		public void UploadedFileDownloadsThroughItsLink()
+		{
+			Browser user = new Browser();
+			user.Send("Main/frmStoredFiles.aspx?path=%5C", null);
+			string token = Regex.Match(user.Html, "name=\"ctl00\\$MPH\\$uploadValidationToken\" value=\"([^\"]*)\"").Groups[1].Value;
+			byte[] content = Encoding.UTF8.GetBytes("stored " + Guid.NewGuid().ToString("N"));
+			user.Send("UploadHandler.ashx?uploadValidationToken=" + token + "&pathField=%5C&userField=" + User + "&domainField=" + ServerStore.Domain + "&name=report.txt", content, "application/octet-stream");
+			user.Send("Main/frmStoredFiles.aspx?path=%5C", null);
+			Assert.Contains("report.txt", user.Html);
+
+			// Publishing is the absent frmStoredFile page's: the test publishes through the wrapper.
+			var login = RenbeRix.HelperClasses.LoginHelper.DoLogin(User + "@" + ServerStore.Domain, Password, false, "");
+			var file = RenbeRix.HelperClasses.RemoteWrapper.GetStoredFilesInFolder(login, ServerStore.Domain, User, "\\").Single(f => f.FileName == "report.txt");
+			file.Published = true;
+			RenbeRix.HelperClasses.RemoteWrapper.UpdateStoredFile(login, ServerStore.Domain, User, "\\", file.ID, file);
+
+			user.Send("Main/frmPopupLinkFileFromStorage.aspx", null);
+			user.Post("Main/frmPopupLinkFileFromStorage.aspx", "ctl00$BPH$OkButton", "ctl00$MPH$hiddenField2=" + file.ID);
+			string link = Regex.Match(user.Html, "radElement\\[0\\] = '([^']*)'").Groups[1].Value;
+			Assert.Contains("downloadfile.aspx?f=", link);
+
+			Browser other = new Browser(false);
+			other.Send(link, null);
+			other.Post(link, "DownloadButton");
+			Assert.Equal(content, other.Bytes);
 		}
 	}
 }
