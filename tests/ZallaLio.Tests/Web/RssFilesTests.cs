@@ -42,6 +42,7 @@ namespace ZallaLio.Tests.Web
 		public void Dispose()
 		{
 			store.Mailman.DeleteUser(ServerStore.Domain, User);
+			RenbeRix.HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(new global::ZallaLio.RemoteInterface.DataClasses.RSSData());
 		}
 
 		private class Browser
