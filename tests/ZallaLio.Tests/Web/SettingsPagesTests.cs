@@ -166,13 +166,13 @@ namespace ZallaLio.Tests.Web
 				"ctl00$MPH$drpOptions_SettingDropDown=text", "ctl00$MPH$txtBody=Back soon.");
 			Assert.Contains("[@SettingsSaved]", browser.Html);
 			browser.Get("Main/frmMySettings.aspx");
-			browser.Post("Main/frmMySettings.aspx", "ctl00$BPH$btnSave", field + "txtForwardingAddress_SettingText=paul@" + ServerStore.Domain, field + "ddTimeZone_SettingDropDown=4",
+			browser.Post("Main/frmMySettings.aspx", "ctl00$BPH$btnSave", field + "txtForwardingAddress_SettingText=carol@" + ServerStore.Domain, field + "ddTimeZone_SettingDropDown=4",
 				field + "ddComposeAs_SettingDropDown=html", field + "ddDisplayMessagesAs_SettingDropDown=html");
 			Assert.Contains("[@SettingsSaved]", browser.Html);
 
 			string subject = "answer me " + Guid.NewGuid().ToString("N");
 			Deliver("carol@" + ServerStore.Domain, User + "@" + ServerStore.Domain, subject,
-				() => HasSubject(Mailbox("carol").Inbox, "Away this week") && HasSubject(Mailbox("paul").Inbox, subject));
+				() => HasSubject(Mailbox("carol").Inbox, "Away this week") && HasSubject(Mailbox("carol").Inbox, subject));
 		}
 
 		[Fact]
