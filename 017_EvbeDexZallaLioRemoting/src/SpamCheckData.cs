@@ -10,6 +10,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 	{
 		public string Name = "";
 		public int Weight;
+		public string Description = "";
 
 		public SpamCheckData()
 		{

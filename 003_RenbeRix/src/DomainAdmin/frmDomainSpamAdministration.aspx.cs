@@ -1,4 +1,5 @@
 using System;
+using RenbeRix.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
 using System.Collections;
 using EvbeDex.WebControls;

@@ -261,6 +261,7 @@ namespace EvbeDex.ZallaLio.Remoting
             d.bypassGreyListing = s.bypassGreyListing;
             d.whitelistAddresses = s.emailWhitelist.EmailAddresses;
             d.whitelistDomains = s.emailWhitelist.Domains;
+            d.spamChecks = Array.ConvertAll(s.spamFilters, f => new SpamCheckData(f.check.name, f.Weight) { Description = f.check.description });
             DomainSettingsToData(s, d);
             return d;
         }
@@ -298,6 +299,7 @@ namespace EvbeDex.ZallaLio.Remoting
             s.showContentFilteringMenu = settings.showContentFilteringMenu;
             s.showDomainAliasMenu = settings.showDomainAliasMenu;
             s.showListMenu = settings.showListMenu;
+            s.spamFilters = Array.ConvertAll(settings.spamChecks, c => new SpamFilter(new global::ZallaLio.Config.Spam.SpamCheck(c.Name, c.Description), c.Weight));
             s.sharedCalendars = settings.sharedCalendars;
             s.sharedContacts = settings.sharedContacts;
             s.sharedFolders = settings.sharedFolders;

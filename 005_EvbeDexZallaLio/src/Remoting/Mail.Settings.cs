@@ -38,7 +38,7 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             List<SpamCheckData> list = new List<SpamCheckData>();
             foreach (global::ZallaLio.Config.Spam.SpamCheck check in mailman.settings.SpamChecks)
-                list.Add(new SpamCheckData(check.name, check.weight));
+                list.Add(new SpamCheckData(check.name, check.weight) { Description = check.description });
             return list.ToArray();
         }
 

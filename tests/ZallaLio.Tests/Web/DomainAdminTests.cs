@@ -206,5 +206,25 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains(">chatters@" + ServerStore.Domain + "<", Get("DomainAdmin/IMAdmin/frmGroupAdministration.aspx"));
 			Assert.Contains(">\r\nalice@" + ServerStore.Domain + "<", Get(group + "?mode=Edit&Group=chatters@" + ServerStore.Domain));
 		}
+
+		[Fact]
+		public void SpamCheckWeightSetByTheDomainAdminIsTheDomainsSpamFilter()
+		{
+			const string page = "DomainAdmin/frmDomainSpamAdministration.aspx";
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			try
+			{
+				string adding = Post(page, Get(page), "ctl00$MPH$btnAdd", new NameValueCollection());
+				string check = Regex.Match(adding, "<option selected=\"selected\" value=\"([^\"]+)\"").Groups[1].Value;
+				Post(page, adding, "ctl00$MPH$btnOK", new NameValueCollection { { "ctl00$MPH$lstExclusive", check }, { "ctl00$MPH$txtWeight", "15" } });
+				Assert.Equal(15, domain.settings.spamFilters.Single(f => f.check.name == check).Weight);
+				Assert.Contains(check + " [Weight = 15]", Get(page));
+			}
+			finally
+			{
+				domain.settings.spamFilters = new SpamFilter[0];
+			}
+		}
 	}
 }
