@@ -53,7 +53,8 @@ namespace ZallaLio.Tests.Web
 		{
 			string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
 			Process server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(root, "stubs", "RemoteIMInterface", "Server", "bin", "Debug", "RemoteIMServer.exe") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
-			AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Kill();
+			// xunit runs the tests in an application domain of their own: it unloads before the process ends.
+			AppDomain.CurrentDomain.DomainUnload += (sender, e) => server.Kill();
 			Assert.StartsWith("Instant messaging server", server.StandardOutput.ReadLine());
 			return server;
 		}
