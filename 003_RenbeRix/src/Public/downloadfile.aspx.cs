@@ -180,6 +180,9 @@ namespace RenbeRix.Public
                     downloader.DownloadFile(remoteStream, sender.FileName, sender.TotalSize);
                 }
 
+                // Mono's End does not stop the page where no request timeout runs: the page's HTML is kept out.
+                Context.Response.Flush();
+                Context.Response.SuppressContent = true;
                 Context.Response.End();
             }
             catch (Exception)
