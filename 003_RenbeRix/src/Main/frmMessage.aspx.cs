@@ -45,14 +45,26 @@ namespace RenbeRix.Main
 			if (masterPage != null)
 				masterPage.NotAPreview = Request.QueryString["mode"] != "preview";
 
-			ShareAccess access;
-			WebHelper.Current.VerifyAccess(SharingItem.Folder, Folder, out IsShared, out access);
-
-			string owner = WebHelper.Current.ResourceOwnerUsername;
-			MessageData message = RemoteWrapper.GetMessage(Global.CurrentUser, owner + "@" + Global.CurrentUser.Domain, HttpUtility.UrlDecode(Folder), MessageID, true);
+			// The spool page opens a queued message here by its file and spool folder (system admin only).
+			string spoolMessage = Request.QueryString["spoolmessage"];
+			bool isSpool = !string.IsNullOrEmpty(spoolMessage);
+			if (isSpool && Global.CurrentAdmin == null)
+				throw new HttpException(403, "Spool messages are shown to the system administrator only.");
+			string owner = "";
+			MessageData message;
+			if (isSpool)
+				message = RemoteWrapper.GetSpoolMessage(Global.CurrentAdmin, spoolMessage, Request.QueryString["spoolpath"]);
+			else
+			{
+				ShareAccess access;
+				WebHelper.Current.VerifyAccess(SharingItem.Folder, Folder, out IsShared, out access);
+				owner = WebHelper.Current.ResourceOwnerUsername;
+				message = RemoteWrapper.GetMessage(Global.CurrentUser, owner + "@" + Global.CurrentUser.Domain, HttpUtility.UrlDecode(Folder), MessageID, true);
+			}
 			Title = message.subject;
 			btnEdit.Visible = Folder.Equals("drafts", StringComparison.OrdinalIgnoreCase);
-			ReadMessageHelper.GenerateHeader(new ReadMessageHelper.GenerateHeaderParams(this, message, btnReply, btnReplyAll, btnForward, btnEdit, Folder, MessageID, owner, IsShared, Request.QueryString["rowNumber"] ?? "0", false, Request.QueryString["mode"] == "preview", false));
+			menuMessage.Visible = AttachmentList1.Visible = !isSpool;
+			ReadMessageHelper.GenerateHeader(new ReadMessageHelper.GenerateHeaderParams(this, message, btnReply, btnReplyAll, btnForward, btnEdit, Folder, MessageID, owner, IsShared, Request.QueryString["rowNumber"] ?? "0", isSpool, Request.QueryString["mode"] == "preview", false));
 
 			MessageContents.Message = message;
 			MessageContents.IsUTF8 = message.isUTF8;

@@ -136,6 +136,9 @@ namespace EvbeDex.ZallaLio.Remoting
         public UserMailSettingsData GetUsersMailSettings(string sessionStr, string email)
         {
             CheckSession(sessionStr);
+            // The system administrator ("name@") has no mailbox: he reads (spooled messages) with the defaults.
+            if (email.EndsWith("@"))
+                return new UserMailSettingsData();
             User user = GetUser(email);
             MailSettings settings = user.Settings;
             UserMailSettingsData data = new UserMailSettingsData();

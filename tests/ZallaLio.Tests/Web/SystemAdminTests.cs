@@ -196,6 +196,8 @@ namespace ZallaLio.Tests.Web
 				string page = Get("SystemAdmin/frmSpool.aspx");
 				Assert.Contains("<td>queued@remote.test</td>", page);
 				string id = Regex.Match(page, "data-id=\"(\\d+)\"").Groups[1].Value;
+				string view = Get(HttpUtility.HtmlDecode(Regex.Match(page, "data-url=\"/([^\"]+)\"").Groups[1].Value));
+				Assert.Contains("<div class='PreviewPrimary'>queued</div>", view);
 				Post("SystemAdmin/frmSpool.aspx", page, "ctl00$BPH$btnDelete", new NameValueCollection { { "ctl00$MPH$HyperGrid1$cb", id } });
 				ServerStore.WaitUntil(() => delivery.SpoolMessages.Length == 0);
 			}
