@@ -5,6 +5,8 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.WebControls;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses;
+using ZallaLio.Config;
 
 // This page will allow a user to either edit the existing settings of a domain,
 // or to add a new domain
@@ -447,29 +449,29 @@ namespace RenbeRix.SystemAdmin
 		private void ShowDefaults()
 		{
 			// get the defaults
-			GlobalMailSettingsData gmsd = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
+			DomainDefaultSettings gmsd = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser).DomainDefaultSettings;
 			
 			this.chkEnabled.Checked = false;
-			this.chkSMTPAuthentication.Checked = gmsd.defaultSmtpAuthenticationRequired;
+			this.chkSMTPAuthentication.Checked = gmsd.SmtpAuthenticationRequired;
 			
 			// load defaults
-			this.txtPortSMTPAlt.Text = gmsd.defaultAltSmtpPort.ToString();
-			this.txtPortSMTP.Text = gmsd.defaultSmtpPort.ToString();
-			this.txtPortPOP.Text = gmsd.defaultPopPort.ToString();
-			this.txtPortIMAP.Text = gmsd.defaultImapPort.ToString();
-			this.txtMaxDomainSize.Text = Convert.ToString(gmsd.defaultMaxDomainSize / 1024);
-			this.txtMaxMailboxUsers.Text = gmsd.defaultMaxDomainUsers.ToString();
-			this.txtMaxAliases.Text = gmsd.defaultMaxAliases.ToString();
-			this.txtMaxMessageSize.Text = gmsd.defaultMaxMessageSize.ToString();
-			this.txtMaxRecipients.Text = gmsd.defaultMaxRecipients.ToString();
-			this.txtMaxDomainAliases.Text = gmsd.defaultMaxDomainAliases.ToString();
-			this.txtMaxLists.Text = gmsd.defaultMaxLists.ToString();
+			this.txtPortSMTPAlt.Text = gmsd.AltSmtpPort.ToString();
+			this.txtPortSMTP.Text = gmsd.SmtpPort.ToString();
+			this.txtPortPOP.Text = gmsd.PopPort.ToString();
+			this.txtPortIMAP.Text = gmsd.ImapPort.ToString();
+			this.txtMaxDomainSize.Text = Convert.ToString(gmsd.MaxDomainSize / 1024);
+			this.txtMaxMailboxUsers.Text = gmsd.MaxUsers.ToString();
+			this.txtMaxAliases.Text = gmsd.MaxAliases.ToString();
+			this.txtMaxMessageSize.Text = gmsd.MaxMessageSize.ToString();
+			this.txtMaxRecipients.Text = gmsd.MaxRecipients.ToString();
+			this.txtMaxDomainAliases.Text = gmsd.MaxDomainAliases.ToString();
+			this.txtMaxLists.Text = gmsd.MaxLists.ToString();
 			
-			this.chkAllowDomainAliases.Checked = gmsd.defaultShowDomainAliasMenu;
-			this.chkShowSpam.Checked = gmsd.defaultShowSpamMenu;
-			this.chkShowContentFiltering.Checked = gmsd.defaultShowContentFilteringMenu;
-			this.chkShowEnableStatistics.Checked = gmsd.defaultShowStatsMenu;
-			this.chkShowListMenu.Checked = gmsd.defaultShowListMenu;
+			this.chkAllowDomainAliases.Checked = gmsd.ShowDomainAliasMenu;
+			this.chkShowSpam.Checked = gmsd.ShowSpamMenu;
+			this.chkShowContentFiltering.Checked = gmsd.ShowContentFilteringMenu;
+			this.chkShowEnableStatistics.Checked = gmsd.ShowDomainReports;
+			this.chkShowListMenu.Checked = gmsd.ShowListMenu;
 		}
 
 		/// <summary>
@@ -560,7 +562,7 @@ namespace RenbeRix.SystemAdmin
 				else
 				{
 					// specify what type of user this is
-					UserData update = new UserData(SecurityFlagsData.BasicDomainAdmin, txtAdminEditFirstName.Text, txtAdminEditLastName.Text, this.txtAdminEditUserName.Text, CurrentDomain, txtAdminEditPassword.Text);
+					UserData update = new UserData(SecurityFlagsData.BasicDomainAdmin, (txtAdminEditFirstName.Text + " " + txtAdminEditLastName.Text).Trim(), this.txtAdminEditUserName.Text, CurrentDomain, txtAdminEditPassword.Text, ZallaLio.Config.Security.UserServicePermissions.All);
 					// The user is added before being made primary admin, because
 					// SetPrimaryDomainAdmin takes an existing username.
 					RemoteWrapper.AddUser(Global.CurrentUser, CurrentDomain, update);
@@ -619,7 +621,7 @@ namespace RenbeRix.SystemAdmin
 					// create the domain admin
 					try
 					{
-						UserData admin = new UserData(SecurityFlagsData.BasicDomainAdmin, txtAdminNewFirstName.Text, this.txtAdminNewLastName.Text, this.txtAdminNewUserName.Text, this.txtDomainName.Text, this.txtAdminNewPassword.Text);
+						UserData admin = new UserData(SecurityFlagsData.BasicDomainAdmin, (txtAdminNewFirstName.Text + " " + this.txtAdminNewLastName.Text).Trim(), this.txtAdminNewUserName.Text, this.txtDomainName.Text, this.txtAdminNewPassword.Text, ZallaLio.Config.Security.UserServicePermissions.All);
 						RemoteWrapper.AddUser(Global.CurrentUser, this.txtDomainName.Text, admin);
 			
 						// set the domain admin

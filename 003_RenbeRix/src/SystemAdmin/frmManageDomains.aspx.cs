@@ -1,4 +1,5 @@
 namespace RenbeRix.SystemAdmin {
+    using RenbeRix.HelperClasses;
 	using System;
 	using System.Web;
 	using System.Web.UI.WebControls;
@@ -53,7 +54,7 @@ namespace RenbeRix.SystemAdmin {
 
                 if (ReloadDomain != null && ReloadDomain.Length > 0) {
                     try {
-                        EvbeDex.ZallaLio.Remoting.RemoteWrapper.ReloadDomain(Global.CurrentUser, ReloadDomain);
+                        RemoteWrapper.ReloadDomain(Global.CurrentUser, ReloadDomain);
 
                         //show the label saying the domain has been reloaded (if we aren't in NT Event Viewer mode)
                         if (Request.QueryString["hideresult"] == null) {
@@ -75,7 +76,7 @@ namespace RenbeRix.SystemAdmin {
                 string dom = Request.QueryString["ImpersonateDomain"];
                 if (dom != null && dom != "") {
                     //there is a domain to impersonate
-                    UserData u = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetPrimaryDomainAdmin(Global.CurrentUser, dom);
+                    UserData u = RemoteWrapper.GetPrimaryDomainAdmin(Global.CurrentUser, dom);
 
                     if (u.Equals(UserData.Empty)) {
                         //the user was empty, lets just redirect
@@ -84,7 +85,7 @@ namespace RenbeRix.SystemAdmin {
                     }
                     else {
                         //we got an admin, lets log him in
-                        Global.CurrentUser = Login.login(u.EmailAddress, u.password);
+                        Global.CurrentUser = RenbeRix.Login.login(u.EmailAddress, u.password);
 
                         //check to see if a new window needs to be opened
                         string Page = Request.QueryString["page"];
@@ -100,8 +101,8 @@ namespace RenbeRix.SystemAdmin {
                 string deleteDomain = Request.QueryString["deletedomain"];
                 if (deleteDomain != null && deleteDomain != "") {
                     //we've got a domain we want to check if we want to delete
-                    int numUsers = EvbeDex.ZallaLio.Remoting.RemoteWrapper.ListUsers(Global.CurrentUser, deleteDomain).Length;
-                    int numAliases = EvbeDex.ZallaLio.Remoting.RemoteWrapper.ListAliases(Global.CurrentUser, deleteDomain).Length;
+                    int numUsers = RemoteWrapper.ListUsers(Global.CurrentUser, deleteDomain).Length;
+                    int numAliases = RemoteWrapper.ListAliases(Global.CurrentUser, deleteDomain).Length;
 
                     ucYesNo.TitleBarText = "Delete Domain";
                     ucYesNo.Items.Clear();
@@ -132,7 +133,7 @@ namespace RenbeRix.SystemAdmin {
                     string chkDeleteFiles = Request["chkDeleteFiles"];
                     bool deleteFiles = (chkDeleteFiles != null && chkDeleteFiles == "on");
 
-                    EvbeDex.ZallaLio.Remoting.RemoteWrapper.DeleteDomain(Global.CurrentUser, domainName, deleteFiles);
+                    RemoteWrapper.DeleteDomain(Global.CurrentUser, domainName, deleteFiles);
 
                     this.ucYesNo.Visible = false;
 
@@ -142,7 +143,7 @@ namespace RenbeRix.SystemAdmin {
                     this.ErrorText = string.Empty;
                 } catch(Exception ex){
                     this.ErrorText = "Deletion failed.";
-                    RenbeRix.Utility.LogError(ex, "Domain Deletion Failed: " + domainName);
+                    Utility.LogError(ex, "Domain Deletion Failed: " + domainName);
 
                     this.ucYesNo.Visible = false;
 
@@ -171,7 +172,7 @@ namespace RenbeRix.SystemAdmin {
 
                 DomainData[] domains;
 
-                domains = EvbeDex.ZallaLio.Remoting.RemoteWrapper.ListDomains(Global.CurrentUser);
+                domains = RemoteWrapper.ListDomains(Global.CurrentUser);
 
                 //filter the data
                 domains = this.FilterDomains(domains, this.txtSearch.Text);
@@ -264,7 +265,7 @@ namespace RenbeRix.SystemAdmin {
 			string domain = ((TableRow)e.Item).Cells[0].Text;
 		}
 
-		private void btnAddNewDomain_Click(object sender, System.EventArgs e) {
+		protected void btnAddNewDomain_Click(object sender, System.EventArgs e) {
             Response.Redirect("frmAddEditDomain.aspx");
 		}
 

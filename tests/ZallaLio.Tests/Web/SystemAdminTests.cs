@@ -126,6 +126,29 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void DomainWizardRefusesAnEmptyNameAndAddsADomainWithItsAdmin()
+		{
+			const string page = "SystemAdmin/frmAddEditDomain.aspx";
+			string step = Get(page);
+			Assert.EndsWith("Domain Name", Notice(Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection())));
+			try
+			{
+				step = Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection { { "ctl00$MPH$txtDomainName", "wizard.test" }, { "ctl00$MPH$txtPortSMTP", "2528" } });
+				step = Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection { { "ctl00$MPH$txtDomainPath", Path.Combine(store.Root, "wizard.test") }, { "ctl00$MPH$txtAdminNewUserName", "boss" }, { "ctl00$MPH$txtAdminNewPassword", "Boss#2026pw" } });
+				step = Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection());
+				Post(page, step, "ctl00$MPH$btnSave", new NameValueCollection());
+				Domain domain;
+				Assert.True(store.Mailman.GetDomain("wizard.test", out domain));
+				Assert.Equal(2528, domain.settings.smtpPort);
+				Assert.Equal("boss", domain.settings.mainDomainAdmin);
+			}
+			finally
+			{
+				store.Mailman.DeleteDomain("wizard.test", true);
+			}
+		}
+
+		[Fact]
 		public void LogLevelSavedOnTheLoggingPageReachesTheService()
 		{
 			// Saving sets the service's settings and reloads them from its file: the store's other
