@@ -22,5 +22,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public string RuleDescription = "";
 		/// <summary>The service whose list holds the block.</summary>
 		public ServerType Protocol;
+		/// <summary>Connections from the address within the rule's watch period that led to its block.</summary>
+		public int Count;
 	}
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.ZallaLio.Remoting;
 
@@ -11,6 +13,45 @@ namespace RenbeRix.HelperClasses
         public static string GetDefaultDomainPath(UserData usr, string domainName)
         {
             return SessionCall(usr, sessionStr => RemoteMail.GetDefaultDomainPath(sessionStr, domainName));
+        }
+
+        /// <summary>
+        /// The denial-of-service blocking rule of one protocol (the first the service holds), or a
+        /// new one with no limits when it holds none.
+        /// </summary>
+        public static TemporaryIPBlockingData GetTemporaryIPBlocking(UserData usr, ServerType serverType)
+        {
+            foreach (TemporaryIPBlockingData rule in GetTemporaryIPBlockingList(usr))
+                if (rule.type == IntrusionDetectionType.DenialOfService && rule.service == serverType)
+                    return rule;
+            return new TemporaryIPBlockingData { type = IntrusionDetectionType.DenialOfService, service = serverType };
+        }
+
+        /// <summary>
+        /// Stores the protocol's denial-of-service rule in the service's rule list, in place of the
+        /// rule of the same id, or added.
+        /// </summary>
+        public static void SetTemporaryIPBlocking(UserData usr, ServerType serverType, TemporaryIPBlockingData block)
+        {
+            block.type = IntrusionDetectionType.DenialOfService;
+            block.service = serverType;
+            List<TemporaryIPBlockingData> rules = new List<TemporaryIPBlockingData>(GetTemporaryIPBlockingList(usr));
+            int index = rules.FindIndex(rule => rule.guid == block.guid);
+            if (index < 0)
+                rules.Add(block);
+            else
+                rules[index] = block;
+            SetTemporaryIPBlockingList(usr, rules.ToArray());
+        }
+
+        public static SenderBlockInfo[] GetCurrentlyBlockedSenders(UserData usr)
+        {
+            return SessionCall(usr, sessionStr => RemoteMail.GetCurrentlyBlockedSenders(sessionStr));
+        }
+
+        public static void UnblockSender(UserData usr, string sender)
+        {
+            SessionCall(usr, sessionStr => RemoteMail.UnblockSender(sessionStr, sender));
         }
     }
 }

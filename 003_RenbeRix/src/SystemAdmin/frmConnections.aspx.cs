@@ -57,9 +57,9 @@ namespace RenbeRix.SystemAdmin
 
 		private void LoadConnections()
 		{
-			this.LoadConnections(this.dgSmtp, ServerType.SMTP);
-			this.LoadConnections(this.dgIMAP, ServerType.IMAP);
-			this.LoadConnections(this.dgPOP, ServerType.POP);
+			this.LoadConnections(this.dgSmtp, ServerType.Smtp);
+			this.LoadConnections(this.dgIMAP, ServerType.Imap);
+			this.LoadConnections(this.dgPOP, ServerType.Pop);
 		}
 		private void LoadConnections(DataGrid grid, ServerType type)
 		{

@@ -125,11 +125,11 @@ namespace RenbeRix.SystemAdmin
 			s = s.ToLower();
 			ServerType type;
 			if (s.IndexOf("smtp") > -1)
-				type = ServerType.SMTP;
+				type = ServerType.Smtp;
 			else if (s.IndexOf("pop") > -1)
-				type = ServerType.POP;
+				type = ServerType.Pop;
 			else if (s.IndexOf("imap") > -1)
-				type = ServerType.IMAP;
+				type = ServerType.Imap;
 			else	
 				throw new Exception("Invalid ServerType: " + s);
 			return type;
@@ -137,9 +137,9 @@ namespace RenbeRix.SystemAdmin
 		
 		private void LoadIPs()
 		{
-			LoadIPs(this.dgSMTP, ServerType.SMTP);
-			LoadIPs(this.dgPOP, ServerType.POP);
-			LoadIPs(this.dgIMAP, ServerType.IMAP);
+			LoadIPs(this.dgSMTP, ServerType.Smtp);
+			LoadIPs(this.dgPOP, ServerType.Pop);
+			LoadIPs(this.dgIMAP, ServerType.Imap);
 		}
 		
 		private void LoadBlockedSenders()

@@ -10,6 +10,7 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
 using ZallaLio.RemoteInterface.DataClasses;
 
+using RenbeRix.HelperClasses;
 namespace RenbeRix.SystemAdmin
 {
 	/// <summary>
@@ -103,9 +104,9 @@ namespace RenbeRix.SystemAdmin
 
 				// Each ShowInfo call also runs LoadAttackStatus, which fills the blocking boxes of
 				// all three services. So this first request fetches those settings three times.
-				ShowInfo(ServerType.SMTP);
-				ShowInfo(ServerType.POP);
-				ShowInfo(ServerType.IMAP);
+				ShowInfo(ServerType.Smtp);
+				ShowInfo(ServerType.Pop);
+				ShowInfo(ServerType.Imap);
 			}
 		}
 		
@@ -119,15 +120,15 @@ namespace RenbeRix.SystemAdmin
             LoadAttackStatus();
 			switch (serverType)
 			{
-				case ServerType.SMTP:
+				case ServerType.Smtp:
 					foreach (IPAccessData access in accessList)
 					{
 						switch (access.type)
 						{
-							case IPAccessDataType.Permitted:
+							case IPAccessDataType.WhiteList:
 								lbSmtpWhiteList.Items.Add(access.address);
 								break;
-							case IPAccessDataType.Blocked:
+							case IPAccessDataType.BlackList:
 								lbSmtpBlackList.Items.Add(access.address);
 								break;
 							// An entry of any other type is left out of both boxes. Only the last
@@ -138,15 +139,15 @@ namespace RenbeRix.SystemAdmin
 						}
 					}
 					break;
-				case ServerType.POP:
+				case ServerType.Pop:
 					foreach (IPAccessData access in accessList)
 					{
 						switch (access.type)
 						{
-							case IPAccessDataType.Permitted:
+							case IPAccessDataType.WhiteList:
 								lbPopWhiteList.Items.Add(access.address);
 								break;
-							case IPAccessDataType.Blocked:
+							case IPAccessDataType.BlackList:
 								lbPopBlackList.Items.Add(access.address);
 								break;
 							default:
@@ -155,15 +156,15 @@ namespace RenbeRix.SystemAdmin
 						}
 					}
 					break;
-				case ServerType.IMAP:
+				case ServerType.Imap:
 					foreach (IPAccessData access in accessList)
 					{
 						switch (access.type)
 						{
-							case IPAccessDataType.Permitted:
+							case IPAccessDataType.WhiteList:
 								lbImapWhiteList.Items.Add(access.address);
 								break;
-							case IPAccessDataType.Blocked:
+							case IPAccessDataType.BlackList:
 								lbImapBlackList.Items.Add(access.address);
 								break;
 							default:
@@ -195,25 +196,25 @@ namespace RenbeRix.SystemAdmin
         /// </summary>
         private void SaveAttackStatus()
         {
-            TemporaryIPBlockingData tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.SMTP);
+            TemporaryIPBlockingData tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.Smtp);
             // int.Parse throws on empty, non-numeric or out-of-range text such as "99999999999".
             // The only guard in this class is the VerifyInput check in btnSave_Click.
             tempBlock.tempBlockConnectionThreshold = int.Parse(txtSmtpAttackNumber.Text);
             tempBlock.tempBlockWatchPeriod = int.Parse(txtSmtpAttackLength.Text);
             tempBlock.tempBlockPeriod = int.Parse(txtSmtpAttackBlock.Text);
-            RemoteWrapper.SetTemporaryIPBlocking(Global.CurrentUser, ServerType.SMTP, tempBlock);
+            RemoteWrapper.SetTemporaryIPBlocking(Global.CurrentUser, ServerType.Smtp, tempBlock);
 
-            tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.POP);
+            tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.Pop);
             tempBlock.tempBlockConnectionThreshold = int.Parse(txtPopAttackNumber.Text);
             tempBlock.tempBlockWatchPeriod = int.Parse(txtPopAttackLength.Text);
             tempBlock.tempBlockPeriod = int.Parse(txtPopAttackBlock.Text);
-            RemoteWrapper.SetTemporaryIPBlocking(Global.CurrentUser, ServerType.POP, tempBlock);
+            RemoteWrapper.SetTemporaryIPBlocking(Global.CurrentUser, ServerType.Pop, tempBlock);
 
-            tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.IMAP);
+            tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.Imap);
             tempBlock.tempBlockConnectionThreshold = int.Parse(txtImapAttackNumber.Text);
             tempBlock.tempBlockWatchPeriod = int.Parse(txtImapAttackLength.Text);
             tempBlock.tempBlockPeriod = int.Parse(txtImapAttackBlock.Text);
-            RemoteWrapper.SetTemporaryIPBlocking(Global.CurrentUser, ServerType.IMAP, tempBlock);
+            RemoteWrapper.SetTemporaryIPBlocking(Global.CurrentUser, ServerType.Imap, tempBlock);
         }
 
         /// <summary>
@@ -222,17 +223,17 @@ namespace RenbeRix.SystemAdmin
         /// </summary>
         private void LoadAttackStatus()
         {
-            TemporaryIPBlockingData tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.SMTP);
+            TemporaryIPBlockingData tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.Smtp);
             txtSmtpAttackNumber.Text = tempBlock.tempBlockConnectionThreshold.ToString();
             txtSmtpAttackLength.Text = tempBlock.tempBlockWatchPeriod.ToString();
             txtSmtpAttackBlock.Text = tempBlock.tempBlockPeriod.ToString();
 
-            tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.POP);
+            tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.Pop);
             txtPopAttackNumber.Text = tempBlock.tempBlockConnectionThreshold.ToString();
             txtPopAttackLength.Text = tempBlock.tempBlockWatchPeriod.ToString();
             txtPopAttackBlock.Text = tempBlock.tempBlockPeriod.ToString();
 
-            tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.IMAP);
+            tempBlock = (TemporaryIPBlockingData)RemoteWrapper.GetTemporaryIPBlocking(Global.CurrentUser, ServerType.Imap);
             txtImapAttackNumber.Text = tempBlock.tempBlockConnectionThreshold.ToString();
             txtImapAttackLength.Text = tempBlock.tempBlockWatchPeriod.ToString();
             txtImapAttackBlock.Text = tempBlock.tempBlockPeriod.ToString();
@@ -247,39 +248,39 @@ namespace RenbeRix.SystemAdmin
 		{
 			ArrayList list = new ArrayList();
 			foreach (ListItem item in lbSmtpBlackList.Items)
-				list.Add(new IPAccessData(item.Value, IPAccessDataType.Blocked));
+				list.Add(new IPAccessData(item.Value, "", IPAccessDataType.BlackList));
 			foreach (ListItem item in lbSmtpWhiteList.Items)
-				list.Add(new IPAccessData(item.Value, IPAccessDataType.Permitted));
+				list.Add(new IPAccessData(item.Value, "", IPAccessDataType.WhiteList));
 			
 			
 			IPAccessData[] listAccess = (IPAccessData[])list.ToArray(typeof(IPAccessData));
-			RemoteWrapper.SetIpAccess(Global.CurrentUser, listAccess, ServerType.SMTP);
+			RemoteWrapper.SetIpAccess(Global.CurrentUser, listAccess, ServerType.Smtp);
 		}
 		
 		private void SavePop()
 		{
 			ArrayList list = new ArrayList();
 			foreach (ListItem item in lbPopBlackList.Items)
-				list.Add(new IPAccessData(item.Value, IPAccessDataType.Blocked));
+				list.Add(new IPAccessData(item.Value, "", IPAccessDataType.BlackList));
 			foreach (ListItem item in lbPopWhiteList.Items)
-				list.Add(new IPAccessData(item.Value, IPAccessDataType.Permitted));
+				list.Add(new IPAccessData(item.Value, "", IPAccessDataType.WhiteList));
 			
 			
 			IPAccessData[] listAccess = (IPAccessData[])list.ToArray(typeof(IPAccessData));
-			RemoteWrapper.SetIpAccess(Global.CurrentUser, listAccess, ServerType.POP);
+			RemoteWrapper.SetIpAccess(Global.CurrentUser, listAccess, ServerType.Pop);
 		}
 		
 		private void SaveImap()
 		{
 			ArrayList list = new ArrayList();
 			foreach (ListItem item in lbImapBlackList.Items)
-				list.Add(new IPAccessData(item.Value, IPAccessDataType.Blocked));
+				list.Add(new IPAccessData(item.Value, "", IPAccessDataType.BlackList));
 			foreach (ListItem item in lbImapWhiteList.Items)
-				list.Add(new IPAccessData(item.Value, IPAccessDataType.Permitted));
+				list.Add(new IPAccessData(item.Value, "", IPAccessDataType.WhiteList));
 			
 			
 			IPAccessData[] listAccess = (IPAccessData[])list.ToArray(typeof(IPAccessData));
-			RemoteWrapper.SetIpAccess(Global.CurrentUser, listAccess, ServerType.IMAP);
+			RemoteWrapper.SetIpAccess(Global.CurrentUser, listAccess, ServerType.Imap);
 		}
 		
 		/// <summary>

@@ -25,6 +25,7 @@ namespace EvbeDex.ZallaLio.Remoting
                 info.IP = block.Key;
                 info.RuleDescription = block.Value.description;
                 info.Protocol = serverType;
+                info.Count = block.Value.tempBlockConnectionThreshold + 1;
                 switch (block.Value.type)
                 {
                     case MailStore.IntrusionDetectionType.EmailHarvesting: info.BlockType = IpBlockInfo.BlockTypes.Harvesting; break;

@@ -80,7 +80,8 @@ namespace ZallaLio.Tests.Web
 					form[name.Groups[1].Value] = value.Success ? HttpUtility.HtmlDecode(value.Groups[1].Value) : "";
 			}
 			foreach (Match select in Regex.Matches(html, "<select name=\"([^\"]+)\"[^>]*>\\s*(?:<option[^>]*value=\"([^\"]*)\")?"))
-				form[select.Groups[1].Value] = Regex.Match(select.Value + html.Substring(select.Index + select.Length), "selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
+				if (!select.Value.Contains("multiple"))
+					form[select.Groups[1].Value] = Regex.Match(select.Value + html.Substring(select.Index + select.Length), "selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
 			foreach (string key in changes)
 				form[key] = changes[key];
 			form["__EVENTTARGET"] = target;
@@ -202,6 +203,33 @@ namespace ZallaLio.Tests.Web
 				server.Stop();
 				store.Mailman.settings.smtpIPAccessList.Clear();
 				store.Mailman.settings.Save();
+			}
+		}
+
+		[Fact]
+		public void AttackLimitOfTheIpAccessPageBlocksAnAddressUntilItIsRemoved()
+		{
+			TemporaryIPBlocking[] rules = store.Mailman.settings.TempBlocking_DosSmtp;
+			string page = Get("SystemAdmin/frmIPBlackListWhiteList.aspx");
+			Assert.Contains("Your settings have been saved.", Notice(Post("SystemAdmin/frmIPBlackListWhiteList.aspx", page, "ctl00$MPH$btnSave", new NameValueCollection
+			{
+				{ "ctl00$MPH$txtSmtpAttackNumber", "1" }, { "ctl00$MPH$txtSmtpAttackLength", "5" }, { "ctl00$MPH$txtSmtpAttackBlock", "5" }
+			})));
+			AccessManager smtp = store.Mailman.settings.AccessManagers_Smtp;
+			try
+			{
+				Assert.False(smtp.IsBlackListed("127.0.0.3"));
+				Assert.True(smtp.IsBlackListed("127.0.0.3"));
+				Assert.Contains("<td class=\"datagriditem\">127.0.0.3</td><td class=\"datagriditem\">2</td>", Get("SystemAdmin/frmCurrentlyBlockedIPs.aspx"));
+				Get("SystemAdmin/frmCurrentlyBlockedIPs.aspx?servertype=smtp&remove=127.0.0.3");
+				Assert.False(smtp.IsBlackListedNoIncrement("127.0.0.3"));
+			}
+			finally
+			{
+				store.Mailman.settings.TempBlocking_DosSmtp = rules;
+				store.Mailman.settings.TempBlocking_DosPop = store.Mailman.settings.TempBlocking_DosImap = new TemporaryIPBlocking[0];
+				store.Mailman.settings.Save();
+				store.Mailman.settings.Load();
 			}
 		}
 
