@@ -106,3 +106,15 @@ function ShowAlertWindow(text) {
 function ShowConfirmWindow(text, kind, name, callback) {
 	if (confirm(text) && callback) callback();
 }
+
+// The window of a domain the system administrator impersonates (its domain admin is signed in
+// beside him): the main page, whose ?Impersonating= keeps that window's section apart.
+function OpenImpersonationWindow() {
+	window.open((MainWindow().VR || '/') + 'Default.aspx?Impersonating=true', 'impersonation');
+}
+
+// No domain to impersonate: the impersonation window, if one is open, closes.
+function CloseImpersonationWindow() {
+	var w = window.open('', 'impersonation');
+	if (w) w.close();
+}
