@@ -1,6 +1,7 @@
 namespace RenbeRix.SystemAdmin
 {
 	using System;
+	using RenbeRix.HelperClasses;
 	using System.Data;
 	using ComponentArt.Web.UI;
 	using EvbeDex.Web.Controls;
@@ -53,12 +54,12 @@ namespace RenbeRix.SystemAdmin
 		public void RemoveBlock(int blockID)
 		{
 			try{
-				EvbeDex.ZallaLio.Remoting.RemoteWrapper.DeleteDomainForwardingBlock(Global.CurrentUser,blockID);
+				RemoteWrapper.DeleteDomainForwardingBlock(Global.CurrentUser,blockID);
 			}catch{}
 		}
 		public void AddBlock(string target, string[] domains)
 		{
-			ZallaLio.RemoteInterface.DataClasses.DomainForwardingData addresses = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwarding(Global.CurrentUser,true);
+			ZallaLio.RemoteInterface.DataClasses.DomainForwardingData addresses = RemoteWrapper.GetDomainForwarding(Global.CurrentUser,true);
 			ArrayList blocks = new ArrayList();
 			ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData block = null;
 			foreach(ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData data in addresses.blocks){
@@ -74,7 +75,7 @@ namespace RenbeRix.SystemAdmin
 						NotNullDomains.Add(domain);
 					}
 				}
-				EvbeDex.ZallaLio.Remoting.RemoteWrapper.AddDomainForwardingBlock(Global.CurrentUser, target, (string[])NotNullDomains.ToArray(typeof(string)));
+				RemoteWrapper.AddDomainForwardingBlock(Global.CurrentUser, target, (string[])NotNullDomains.ToArray(typeof(string)));
 			}
 			else{
 				Hashtable domainsToKeep = CollectionsUtil.CreateCaseInsensitiveHashtable();
@@ -91,13 +92,13 @@ namespace RenbeRix.SystemAdmin
 					}
 				}
 				block.domains = (string[])NotNullDomains.ToArray(typeof(string));
-				EvbeDex.ZallaLio.Remoting.RemoteWrapper.SetDomainForwardingBlock(Global.CurrentUser, block.blockID, block.targetAddress, block.domains);
+				RemoteWrapper.SetDomainForwardingBlock(Global.CurrentUser, block.blockID, block.targetAddress, block.domains);
 			}
 		}
 		
 		public void EditBlock(int blockID, string target, string[] domains)
 		{
-			ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData block = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwardingBlock(Global.CurrentUser,blockID);
+			ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData block = RemoteWrapper.GetDomainForwardingBlock(Global.CurrentUser,blockID);
 			block.targetAddress = target;
 			Hashtable domainsToKeep = CollectionsUtil.CreateCaseInsensitiveHashtable();
 			foreach(string domain in domains){
@@ -110,7 +111,7 @@ namespace RenbeRix.SystemAdmin
 				}
 			}
 			block.domains = (string[])NotNullDomains.ToArray(typeof(string));
-			EvbeDex.ZallaLio.Remoting.RemoteWrapper.SetDomainForwardingBlock(Global.CurrentUser, block.blockID, block.targetAddress, block.domains);
+			RemoteWrapper.SetDomainForwardingBlock(Global.CurrentUser, block.blockID, block.targetAddress, block.domains);
 		}
 		public void AddIfRequested()
 		{
@@ -130,7 +131,7 @@ namespace RenbeRix.SystemAdmin
 			}
 			Globalizedlabel3.ResourceIDPage = "EditStoreAndForwardServer";
 			try{
-				ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData block = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwardingBlock(Global.CurrentUser,int.Parse(edit));
+				ZallaLio.RemoteInterface.DataClasses.DomainForwardingBlockData block = RemoteWrapper.GetDomainForwardingBlock(Global.CurrentUser,int.Parse(edit));
 				TargetBox.Text = block.targetAddress;
 				StringBuilder domains = new StringBuilder();
 				foreach(string domain in block.domains){
@@ -153,7 +154,7 @@ namespace RenbeRix.SystemAdmin
 		private void LoadList()
 		{
 			try{
-				ZallaLio.RemoteInterface.DataClasses.DomainForwardingData addresses = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainForwarding(Global.CurrentUser,false);
+				ZallaLio.RemoteInterface.DataClasses.DomainForwardingData addresses = RemoteWrapper.GetDomainForwarding(Global.CurrentUser,false);
 				System.Data.DataTable blockTable = new DataTable();
 				blockTable.Columns.Add("img");
 				blockTable.Columns.Add("Item");

@@ -1,5 +1,6 @@
 namespace RenbeRix.SystemAdmin {
     using System;
+    using RenbeRix.HelperClasses;
     using System.ComponentModel;
     using System.Web;
     using System.Web.SessionState;
@@ -99,10 +100,10 @@ namespace RenbeRix.SystemAdmin {
         private void LoadList() {
             //this method attempts to load the white list
             try {
-                string[] data = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetSMTPAuthWhiteList(Global.CurrentUser);
+                System.Collections.Generic.List<ZallaLio.Config.SMTPAuthBypassItem> data = RemoteWrapper.GetSMTPAuthWhiteList(Global.CurrentUser);
                 this.lbWhiteList.Items.Clear();
-                foreach(string item in data) {
-                    this.lbWhiteList.Items.Add(item);
+                foreach(ZallaLio.Config.SMTPAuthBypassItem item in data) {
+                    this.lbWhiteList.Items.Add(item.address);
                 }
             }
             catch {
@@ -113,11 +114,11 @@ namespace RenbeRix.SystemAdmin {
         private void SaveList() {
             //this method attempts to save the current list
             try {
-                string[] items = new string[this.lbWhiteList.Items.Count];
+                System.Collections.Generic.List<ZallaLio.Config.SMTPAuthBypassItem> items = new System.Collections.Generic.List<ZallaLio.Config.SMTPAuthBypassItem>();
                 for(int i=0; i<this.lbWhiteList.Items.Count; i++) {
-                    items[i] = this.lbWhiteList.Items[i].Text;
+                    items.Add(new ZallaLio.Config.SMTPAuthBypassItem { address = this.lbWhiteList.Items[i].Text });
                 }
-                EvbeDex.ZallaLio.Remoting.RemoteWrapper.SetSMTPAuthWhiteList(Global.CurrentUser, items);
+                RemoteWrapper.SetSMTPAuthWhiteList(Global.CurrentUser, items);
             }
             catch(System.Exception ex) {
                 Utility.LogError(ex, "Failed to save IP bypass list");

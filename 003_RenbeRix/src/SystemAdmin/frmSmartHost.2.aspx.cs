@@ -1,6 +1,7 @@
 namespace RenbeRix.SystemAdmin
 {
 	using System;
+	using RenbeRix.HelperClasses;
 	using System.Data;
 	using System.Web;
 	using System.Web.UI.WebControls;
