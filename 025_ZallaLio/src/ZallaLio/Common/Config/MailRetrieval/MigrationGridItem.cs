@@ -9,6 +9,9 @@ namespace ZallaLio.Common.Config.MailRetrieval
 	public class MigrationGridItem
 	{
 		public Guid ID { get; set; }
-		public string EmailAddress { get; set; } = string.Empty;
+		/// <summary>The mailbox the migration brings mail into.</summary>
+		public string DestinationAddress { get; set; } = string.Empty;
+		/// <summary>The migration's state as the grid shows it.</summary>
+		public string statusString { get; set; } = string.Empty;
 	}
 }
