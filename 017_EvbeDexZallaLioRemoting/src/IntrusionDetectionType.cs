@@ -7,6 +7,10 @@ namespace ZallaLio.RemoteInterface.DataClasses
     {
         DenialOfService,
         EmailHarvesting,
-        InternalSpammer
+        InternalSpammer,
+        /// <summary>Failed logins from one address (the service keeps no such rule).</summary>
+        PasswordBruteForce,
+        /// <summary>Bounces that show a sender to be a spammer (the service keeps no such rule).</summary>
+        BouncesIndicateSpammer
     }
 }

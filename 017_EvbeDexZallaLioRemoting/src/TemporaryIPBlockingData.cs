@@ -48,5 +48,19 @@ namespace ZallaLio.RemoteInterface.DataClasses
         /// The service we are blocking for
         /// </summary>
         public ServerType service;
+
+        /// <summary>
+        /// What an internal-spammer rule does to the sender it catches.
+        /// </summary>
+        public IntrusionDetectionActionType Action;
+
+        public string UniqueId { get { return guid; } set { guid = value; } }
+        public IntrusionDetectionType DetectionType { get { return type; } set { type = value; } }
+        public int TempBlockWatchPeriod { get { return tempBlockWatchPeriod; } set { tempBlockWatchPeriod = value; } }
+        public int TempBlockConnectionThreshold { get { return tempBlockConnectionThreshold; } set { tempBlockConnectionThreshold = value; } }
+        public int TempBlockPeriod { get { return tempBlockPeriod; } set { tempBlockPeriod = value; } }
+        public string NotifyEmail { get { return notifyEmail; } set { notifyEmail = value; } }
+        public string Description { get { return description; } set { description = value; } }
+        public ServerType Service { get { return service; } set { service = value; } }
     }
 }

@@ -654,6 +654,14 @@ namespace TcpServerLib
         return;
       }
 
+      if (fromAddress.Length > 0 && mailman.settings.AccessManagers_Sender.IsBlackListedNoIncrement(fromAddress.ToLowerInvariant()))
+      {
+        SendData("550 Sender is temporarily blocked.\r\n");
+        quit = true;
+        ReportTermination();
+        return;
+      }
+
       Domain domain;
       if (isSenderLocal && mailman.GetDomain(StripDomain(fromAddress), out domain))
       {
@@ -2701,6 +2709,9 @@ namespace TcpServerLib
     }
     private void SignalEndSession_MaxBadRecipients()
     {
+      // A session ended for bad recipients counts against its sender (temporary sender blocking).
+      if (!string.IsNullOrEmpty(reversePath))
+        mailman.settings.AccessManagers_Sender.IsBlackListed(reversePath.ToLowerInvariant());
       SendData("550 Too many bad consecutive recipients.\r\n");
       ReportTermination();
       quit = true;

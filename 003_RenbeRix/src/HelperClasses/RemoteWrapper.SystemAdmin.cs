@@ -53,5 +53,25 @@ namespace RenbeRix.HelperClasses
         {
             SessionCall(usr, sessionStr => RemoteMail.UnblockSender(sessionStr, sender));
         }
+
+        public static SmtpKillItem[] GetSmtpKillItems(UserData usr)
+        {
+            return SessionCall(usr, sessionStr => RemoteMail.GetSmtpKillItems(sessionStr));
+        }
+
+        public static void SetSmtpKillItems(UserData usr, SmtpKillItem[] items)
+        {
+            SessionCall(usr, sessionStr => RemoteMail.SetSmtpKillItems(sessionStr, items));
+        }
+
+        public static TemporarySenderBlockingData GetTemporarySenderBlocking(UserData usr)
+        {
+            return SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.GetTemporarySenderBlocking(sessionStr));
+        }
+
+        public static void SetTemporarySenderBlocking(UserData usr, TemporarySenderBlockingData blocking)
+        {
+            SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetTemporarySenderBlocking(sessionStr, blocking));
+        }
     }
 }

@@ -8,6 +8,7 @@ using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix;
 using RenbeRix.HelperClasses;
+using ZallaLio.Config;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -47,16 +48,16 @@ namespace RenbeRix.SystemAdmin
 				// Loaded only on the first request; on postbacks the boxes keep the values the
 				// user posted.
 				GlobalMailSettingsData gms = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
-				iSessionIdleTimeout = gms.imapSessionIdleTimeout;
-				iCommandIdleTimeout = gms.imapCommandIdleTimeout;
+				iSessionIdleTimeout = gms.IMAPSettings.imapSessionIdleTimeout;
+				iCommandIdleTimeout = gms.IMAPSettings.imapCommandIdleTimeoutInMinutes;
 		
 				this.sessionTimeOutBox.Text = iSessionIdleTimeout.ToString();
 				this.commandTimeOutBox.Text = iCommandIdleTimeout.ToString();
 				
-				this.maxBadCommandsBox.Text = gms.imapMaxBadCommands.ToString();
+				this.maxBadCommandsBox.Text = gms.IMAPSettings.imapMaxBadCommands.ToString();
 				// The log level is matched by its numeric value as a string against the drop-down
 				// items.
-				Utility.SetComboBoxValue(this.lstLogLevel, gms.imapLogLevel.ToString(), false, true);
+				Utility.SetComboBoxValue(this.lstLogLevel, gms.LogSettings.imapLogLevel.ToString(), false, true);
 			} // End If !IsPostBack
 		} // End Sub Page_Load
 		
@@ -90,12 +91,12 @@ namespace RenbeRix.SystemAdmin
 				// The full global mail settings object is read and written back, so only the four
 				// IMAP fields change and the others are resent as read.
 				GlobalMailSettingsData gms = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
-				gms.imapSessionIdleTimeout = Convert.ToInt32(this.sessionTimeOutBox.Text);
-				gms.imapCommandIdleTimeout = Convert.ToInt32(this.commandTimeOutBox.Text);
-				gms.imapMaxBadCommands = Convert.ToInt32(this.maxBadCommandsBox.Text);
+				gms.IMAPSettings.imapSessionIdleTimeout = Convert.ToInt32(this.sessionTimeOutBox.Text);
+				gms.IMAPSettings.imapCommandIdleTimeoutInMinutes = Convert.ToInt32(this.commandTimeOutBox.Text);
+				gms.IMAPSettings.imapMaxBadCommands = Convert.ToInt32(this.maxBadCommandsBox.Text);
 				// The selected item value must be an integer string; SelectedItem is null if the
 				// list has no selection, which lands in the catch.
-				gms.imapLogLevel = Convert.ToInt32(this.lstLogLevel.SelectedItem.Value);
+				gms.LogSettings.imapLogLevel = Convert.ToInt32(this.lstLogLevel.SelectedItem.Value);
 				
 				RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, gms);
 				

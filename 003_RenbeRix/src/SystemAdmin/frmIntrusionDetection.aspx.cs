@@ -10,6 +10,9 @@ using RenbeRix.HelperClasses.Logs;
 using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 using SmartAssembly.Attributes;
 using MenuItem = EvbeDex.Web.WebControls.MenuItem;
+using ZallaLio.RemoteInterface.DataClasses;
+using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
+using TemporaryIPBlocking = ZallaLio.RemoteInterface.DataClasses.TemporaryIPBlockingData;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -122,13 +125,13 @@ namespace RenbeRix.SystemAdmin
             // Any service type without a case here shows as an empty cell instead of throwing.
             switch (serviceType)
             {
-                case ServiceType.IMAP:
+                case ServiceType.Imap:
                     return GlobalStrings.IMAP;
                 case ServiceType.LDAP:
                     return GlobalStrings.LDAP;
-                case ServiceType.POP:
+                case ServiceType.Pop:
                     return GlobalStrings.POP;
-                case ServiceType.SMTP:
+                case ServiceType.Smtp:
                     return GlobalStrings.SMTP;
                 case ServiceType.XMPP:
                     return GlobalStrings.XMPP;
@@ -152,9 +155,9 @@ namespace RenbeRix.SystemAdmin
                     return HelperClasses.Strings.SystemAdmin.frmIntrusionDetectionAdd.EmailHarvesting;
                 case IntrusionDetectionType.InternalSpammer:
                     return HelperClasses.Strings.SystemAdmin.frmIntrusionDetectionAdd.InternalSpammer;
-                case IntrusionDetectionType.PasswordBruteForceByIP:
+                case IntrusionDetectionType.PasswordBruteForce:
                     return GlobalStrings.PasswordBruteForceByIp;
-                case IntrusionDetectionType.BounceBackScramMail:
+                case IntrusionDetectionType.BouncesIndicateSpammer:
                     return GlobalStrings.BouncesIndicateSpammer;
             }
 
@@ -177,7 +180,7 @@ namespace RenbeRix.SystemAdmin
                 BlockTime = item.TempBlockPeriod,
                 ID = item.UniqueId,
                 Description = item.Description,
-                Service = item.DetectionType == IntrusionDetectionType.DenialOfService || item.DetectionType == IntrusionDetectionType.PasswordBruteForceByIP ? GetServiceFriendlyName(item.Service) : string.Empty
+                Service = item.DetectionType == IntrusionDetectionType.DenialOfService || item.DetectionType == IntrusionDetectionType.PasswordBruteForce ? GetServiceFriendlyName(item.Service) : string.Empty
             }).ToList();
 
             // The grid's columns are built in code on every load. The first column must stay the

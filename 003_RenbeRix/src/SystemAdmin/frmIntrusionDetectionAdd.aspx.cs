@@ -1,6 +1,9 @@
 namespace RenbeRix.SystemAdmin
 {
     using ZallaLio.Config.Security;
+    using ZallaLio.RemoteInterface.DataClasses;
+    using ServiceType = ZallaLio.RemoteInterface.DataClasses.ServerType;
+    using TemporaryIPBlocking = ZallaLio.RemoteInterface.DataClasses.TemporaryIPBlockingData;
     using EvbeDex.Web.Controls;
     using System;
     using System.Linq;
@@ -41,7 +44,7 @@ namespace RenbeRix.SystemAdmin
                 {
                     // A new rule starts from these defaults. The empty id leaves lblHiddenID
                     // blank, which Save reads as "add" rather than "edit".
-                    this.FillAbuseDetectionItemForm(IntrusionDetectionType.DenialOfService, ServiceType.SMTP, IntrusionDetectionActionType.Notify, 0, 0, 0, string.Empty, string.Empty, string.Empty);
+                    this.FillAbuseDetectionItemForm(IntrusionDetectionType.DenialOfService, ServiceType.Smtp, IntrusionDetectionActionType.Notify, 0, 0, 0, string.Empty, string.Empty, string.Empty);
                 }
             }
         }
@@ -83,9 +86,9 @@ namespace RenbeRix.SystemAdmin
             // selection changes.
             this.SetFieldVisibility(type);
             this.ddServiceType.Items.Clear();
-            this.ddServiceType.Items.Add(HelperClasses.GlobalStrings.SMTP, ServiceType.SMTP.ToString());
-            this.ddServiceType.Items.Add(HelperClasses.GlobalStrings.IMAP, ServiceType.IMAP.ToString());
-            this.ddServiceType.Items.Add(HelperClasses.GlobalStrings.POP, ServiceType.POP.ToString());
+            this.ddServiceType.Items.Add(HelperClasses.GlobalStrings.SMTP, ServiceType.Smtp.ToString());
+            this.ddServiceType.Items.Add(HelperClasses.GlobalStrings.IMAP, ServiceType.Imap.ToString());
+            this.ddServiceType.Items.Add(HelperClasses.GlobalStrings.POP, ServiceType.Pop.ToString());
             this.ddServiceType.Items.Add(HelperClasses.GlobalStrings.XMPP, ServiceType.XMPP.ToString());
             this.ddServiceType.Items.Add(HelperClasses.GlobalStrings.LDAP, ServiceType.LDAP.ToString());
             // If the setter throws for a value not in the list, the error is ignored and the list
@@ -150,7 +153,7 @@ namespace RenbeRix.SystemAdmin
             {
                 // TryParse leaves Service at its default if the value cannot be parsed, and does
                 // not throw.
-                Enum.TryParse<ServiceType>(this.ddServiceType.SelectedValue, out b.Service);
+                Enum.TryParse<ServiceType>(this.ddServiceType.SelectedValue, out b.service);
             }
             // The action, like the notify address below, is stored only for the two spam types
             // that show those fields.

@@ -5,6 +5,7 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.WebControls;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses;
+using ZallaLio.Config;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -38,16 +39,16 @@ namespace RenbeRix.SystemAdmin
 
 				GlobalMailSettingsData settings=RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
 					
-				SessionTimeout = settings.popSessionIdleTimeout;
-				CommandTimeout = settings.popCommandIdleTimeout;
+				SessionTimeout = settings.POPSettings.popSessionIdleTimeout;
+				CommandTimeout = settings.POPSettings.popCommandIdleTimeoutInMinutes;
 
 				sessionTimeOutBox.Text=SessionTimeout.ToString();
 				commandTimeOutBox.Text=CommandTimeout.ToString();
-				maxBadCommandsBox.Text = settings.popMaxBadCommands.ToString();
-				maxThreadsBox.Text = settings.maxPopThreads.ToString();
+				maxBadCommandsBox.Text = settings.POPSettings.popMaxBadCommands.ToString();
+				maxThreadsBox.Text = settings.POPSettings.maxPopThreads.ToString();
 				
 				// Hightlight the items that already exist in the database
-				Utility.SetComboBoxValue(lstLogLevel, settings.popLogLevel.ToString(), false, true);
+				Utility.SetComboBoxValue(lstLogLevel, settings.LogSettings.popLogLevel.ToString(), false, true);
 			}
 		}
 
@@ -94,14 +95,14 @@ namespace RenbeRix.SystemAdmin
 				bool statusChanged = false;
 				// Compared before overwriting, because only a change in thread count needs the
 				// restart notice.
-				if(newMaxThreads != settings.maxPopThreads)
+				if(newMaxThreads != settings.POPSettings.maxPopThreads)
 					statusChanged = true;
 				
-				settings.maxPopThreads = newMaxThreads;
-				settings.popSessionIdleTimeout = Convert.ToInt32(sessionTimeOutBox.Text);
-				settings.popCommandIdleTimeout = Convert.ToInt32(commandTimeOutBox.Text);
-				settings.popMaxBadCommands = Convert.ToInt32(maxBadCommandsBox.Text);
-				settings.popLogLevel = Convert.ToInt32(lstLogLevel.SelectedItem.Value);
+				settings.POPSettings.maxPopThreads = newMaxThreads;
+				settings.POPSettings.popSessionIdleTimeout = Convert.ToInt32(sessionTimeOutBox.Text);
+				settings.POPSettings.popCommandIdleTimeoutInMinutes = Convert.ToInt32(commandTimeOutBox.Text);
+				settings.POPSettings.popMaxBadCommands = Convert.ToInt32(maxBadCommandsBox.Text);
+				settings.LogSettings.popLogLevel = Convert.ToInt32(lstLogLevel.SelectedItem.Value);
 
 				RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, settings);
 				this.ResultSuccess = "Your settings have been saved.";

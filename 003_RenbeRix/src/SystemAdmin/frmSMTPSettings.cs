@@ -5,6 +5,8 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio;
 using EvbeDex.WebControls;
 using EvbeDex.ZallaLio.Remoting;
+using RenbeRix.HelperClasses;
+using ZallaLio.Config;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -50,29 +52,29 @@ namespace RenbeRix.SystemAdmin
 
 				GlobalMailSettingsData settings=RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
 
-				SessionTimeout = settings.smtpSessionIdleTimeout;
-				CommandTimeout = settings.smtpCommandIdleTimeout;
+				SessionTimeout = settings.SMTPSettings.smtpSessionTimeout;
+				CommandTimeout = settings.SMTPSettings.smtpCommandIdleTimeout;
 					
-				txtSpoolPath.Text=settings.spoolPath;
-				txtMaximumThreads.Text = settings.maxSmtpThreads.ToString();
+				txtSpoolPath.Text=settings.PathSettings.spoolPath;
+				txtMaximumThreads.Text = settings.SMTPSettings.maxSmtpThreads.ToString();
 				txtSessionTimeout.Text=SessionTimeout.ToString();
 				txtCommandTimeout.Text=CommandTimeout.ToString();
-				txtMaximumBadCommands.Text = settings.smtpMaxBadCommands.ToString();
+				txtMaximumBadCommands.Text = settings.SMTPSettings.smtpMaxBadCommands.ToString();
 
-				chkEnableEXPN.Checked = settings.smtpEnableExpn;
-				chkEnableVRFY.Checked = settings.smtpEnableVrfy;
+				chkEnableEXPN.Checked = settings.SMTPSettings.smtpEnableExpn;
+				chkEnableVRFY.Checked = settings.SMTPSettings.smtpEnableVrfy;
 
 				// Hightlight the items that already exist in the database
-				Utility.SetComboBoxValue(lstLogLevel, settings.smtpLogLevel.ToString(), false, true);
+				Utility.SetComboBoxValue(lstLogLevel, settings.LogSettings.smtpLogLevel.ToString(), false, true);
 				// Execute on spool 
-				chkLaunchSpoolExecutable.Checked = settings.runExecutableOnSpoolMessages; 
-				txtSpoolExecutableCmdLine.Text = settings.spoolExecutableCmdLine;
+				chkLaunchSpoolExecutable.Checked = settings.VirusSettings.runExecutableOnSpoolMessages; 
+				txtSpoolExecutableCmdLine.Text = settings.VirusSettings.spoolExecutableCmdLine;
 
 				// Auto Spam Notification
-				txtAutoSpamNotificationAddress.Text = settings.autoSpamNotificationAddress;
-				txtAutoSpamNotificationCountThreshold.Text = settings.autoSpamNotificationCountThreshold.ToString();
-				txtAutoSpamNotificationMonitorTime.Text = settings.autoSpamNotificationMonitorTimeInMinutes.ToString();
-				chkEnableAutoSpamNotification.Checked = settings.autoSpamNotificationEnabled;
+				txtAutoSpamNotificationAddress.Text = settings.SMTPSettings.autoSpamNotificationAddress;
+				txtAutoSpamNotificationCountThreshold.Text = settings.SMTPSettings.autoSpamNotificationCountThreshold.ToString();
+				txtAutoSpamNotificationMonitorTime.Text = settings.SMTPSettings.autoSpamNotificationMonitorTimeInMinutes.ToString();
+				chkEnableAutoSpamNotification.Checked = settings.SMTPSettings.autoSpamNotificationEnabled;
 			}
 		}
 
@@ -116,27 +118,27 @@ namespace RenbeRix.SystemAdmin
 				int newMaxThreads = int.Parse(txtMaximumThreads.Text);
 				bool statusChanged = false;
 				// The restart notice appears only when the thread limit actually changed.
-				if(newMaxThreads != settings.maxSmtpThreads)
+				if(newMaxThreads != settings.SMTPSettings.maxSmtpThreads)
 					statusChanged = true;
 					
-				settings.maxSmtpThreads = newMaxThreads;
-				settings.spoolPath = txtSpoolPath.Text;
-				settings.smtpSessionIdleTimeout = Convert.ToInt32(txtSessionTimeout.Text);
-				settings.smtpCommandIdleTimeout = Convert.ToInt32(txtCommandTimeout.Text);
-				settings.smtpMaxBadCommands = Convert.ToInt32(txtMaximumBadCommands.Text);
-				settings.smtpEnableExpn = chkEnableEXPN.Checked;
-				settings.smtpEnableVrfy = chkEnableVRFY.Checked;
-				settings.runExecutableOnSpoolMessages = chkLaunchSpoolExecutable.Checked;
-				settings.spoolExecutableCmdLine = txtSpoolExecutableCmdLine.Text;
-				settings.autoSpamNotificationAddress = txtAutoSpamNotificationAddress.Text;
+				settings.SMTPSettings.maxSmtpThreads = newMaxThreads;
+				settings.PathSettings.spoolPath = txtSpoolPath.Text;
+				settings.SMTPSettings.smtpSessionTimeout = Convert.ToInt32(txtSessionTimeout.Text);
+				settings.SMTPSettings.smtpCommandIdleTimeout = Convert.ToInt32(txtCommandTimeout.Text);
+				settings.SMTPSettings.smtpMaxBadCommands = Convert.ToInt32(txtMaximumBadCommands.Text);
+				settings.SMTPSettings.smtpEnableExpn = chkEnableEXPN.Checked;
+				settings.SMTPSettings.smtpEnableVrfy = chkEnableVRFY.Checked;
+				settings.VirusSettings.runExecutableOnSpoolMessages = chkLaunchSpoolExecutable.Checked;
+				settings.VirusSettings.spoolExecutableCmdLine = txtSpoolExecutableCmdLine.Text;
+				settings.SMTPSettings.autoSpamNotificationAddress = txtAutoSpamNotificationAddress.Text;
 				// Count threshold and monitor time must parse as integers or the whole save is
 				// abandoned with a generic error.
-				settings.autoSpamNotificationCountThreshold = Convert.ToInt32(txtAutoSpamNotificationCountThreshold.Text);
-				settings.autoSpamNotificationMonitorTimeInMinutes = Convert.ToInt32(txtAutoSpamNotificationMonitorTime.Text);
-				settings.autoSpamNotificationEnabled = chkEnableAutoSpamNotification.Checked;
+				settings.SMTPSettings.autoSpamNotificationCountThreshold = Convert.ToInt32(txtAutoSpamNotificationCountThreshold.Text);
+				settings.SMTPSettings.autoSpamNotificationMonitorTimeInMinutes = Convert.ToInt32(txtAutoSpamNotificationMonitorTime.Text);
+				settings.SMTPSettings.autoSpamNotificationEnabled = chkEnableAutoSpamNotification.Checked;
 				// The log level comes from the selected list value, so the list values must be the
 				// integer levels the server expects.
-				settings.smtpLogLevel = Convert.ToInt32(lstLogLevel.SelectedItem.Value);
+				settings.LogSettings.smtpLogLevel = Convert.ToInt32(lstLogLevel.SelectedItem.Value);
 
 				RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, settings);
 				this.ResultSuccess = "Your settings have been saved.";

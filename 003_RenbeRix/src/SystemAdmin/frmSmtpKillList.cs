@@ -5,6 +5,7 @@ using EvbeDex.WebControls;
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.SystemAdmin
 {

@@ -393,6 +393,7 @@ namespace EvbeDex.ZallaLio.Remoting
                     data.tempBlockWatchPeriod = rule.tempBlockWatchPeriod;
                     data.type = (IntrusionDetectionType)Enum.Parse(typeof(IntrusionDetectionType), rule.type.ToString());
                     data.service = (ServerType)Enum.Parse(typeof(ServerType), rule.service.ToString(), true);
+                    data.Action = rule.action;
                     list.Add(data);
                 }
             }
@@ -418,7 +419,10 @@ namespace EvbeDex.ZallaLio.Remoting
                 rule.tempBlockConnectionThreshold = data.tempBlockConnectionThreshold;
                 rule.tempBlockPeriod = data.tempBlockPeriod;
                 rule.tempBlockWatchPeriod = data.tempBlockWatchPeriod;
-                rule.type = (MailStore.IntrusionDetectionType)Enum.Parse(typeof(MailStore.IntrusionDetectionType), data.type.ToString());
+                rule.action = data.Action;
+                // Password brute-force and bounce rules have no list in the settings: not kept.
+                if (!Enum.TryParse(data.type.ToString(), out rule.type))
+                    continue;
                 string key = data.type.ToString();
                 if (data.type == IntrusionDetectionType.DenialOfService)
                 {

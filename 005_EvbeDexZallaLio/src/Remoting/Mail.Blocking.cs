@@ -46,21 +46,45 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// No part of the service blocks senders for a time (the kill list is a standing list of
-        /// its own), so none is blocked now.
+        /// The senders SMTP refuses for now, after too many bad sessions (temporary sender blocking).
         /// </summary>
         public SenderBlockInfo[] GetCurrentlyBlockedSenders(string sessionStr)
         {
             CheckSession(sessionStr);
-            return new SenderBlockInfo[0];
+            List<SenderBlockInfo> list = new List<SenderBlockInfo>();
+            foreach (string sender in mailman.settings.AccessManagers_Sender.GetTemporaryBlocks().Keys)
+                list.Add(new SenderBlockInfo(sender));
+            return list.ToArray();
         }
 
-        /// <summary>
-        /// Nothing to lift: no sender is blocked for a time (see GetCurrentlyBlockedSenders).
-        /// </summary>
         public void UnblockSender(string sessionStr, string sender)
         {
             CheckSession(sessionStr);
+            mailman.settings.AccessManagers_Sender.Unblock(sender);
+        }
+
+        public TemporarySenderBlockingData GetTemporarySenderBlocking(string sessionStr)
+        {
+            CheckSession(sessionStr);
+            TemporarySenderBlockingData data = new TemporarySenderBlockingData();
+            data.badSenderMaxBadSessions = mailman.settings.badSenderMaxBadSessions;
+            data.badSenderTempWatchPeriod = mailman.settings.badSenderTempWatchPeriod;
+            data.badSenderTempBlockPeriod = mailman.settings.badSenderTempBlockPeriod;
+            return data;
+        }
+
+        /// <summary>
+        /// Stores the limits; the reload rebuilds the sender blocking over them, keeping the
+        /// senders blocked now.
+        /// </summary>
+        public void SetTemporarySenderBlocking(string sessionStr, TemporarySenderBlockingData blocking)
+        {
+            CheckSession(sessionStr);
+            mailman.settings.badSenderMaxBadSessions = blocking.badSenderMaxBadSessions;
+            mailman.settings.badSenderTempWatchPeriod = blocking.badSenderTempWatchPeriod;
+            mailman.settings.badSenderTempBlockPeriod = blocking.badSenderTempBlockPeriod;
+            mailman.settings.Save();
+            mailman.settings.Load();
         }
 
         /// <summary>

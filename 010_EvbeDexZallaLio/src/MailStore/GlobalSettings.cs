@@ -48,6 +48,15 @@ namespace EvbeDex.ZallaLio.MailStore
         public AccessManager AccessManagers_Smtp;
         public AccessManager AccessManagers_Ldap;
         public AccessManager AccessManagers_EmailHarvesting;
+        /// <summary>
+        /// Temporary sender blocking, kept by sender address: a sender whose SMTP sessions end
+        /// badly more than badSenderMaxBadSessions times within badSenderTempWatchPeriod minutes
+        /// is refused for badSenderTempBlockPeriod minutes (0 sessions: off).
+        /// </summary>
+        public AccessManager AccessManagers_Sender;
+        public int badSenderMaxBadSessions = 0;
+        public int badSenderTempWatchPeriod = 0;
+        public int badSenderTempBlockPeriod = 0;
 
         public IntrusionDetectionNewBlockDelegate newBlockEvent;
 
@@ -420,6 +429,15 @@ namespace EvbeDex.ZallaLio.MailStore
                 AccessManagers_EmailHarvesting = new AccessManager(TempBlocking_EmailHarvest, new List<IPAccess>());
                 AccessManager.CopyTempInfo(oldEhIPAM, AccessManagers_EmailHarvesting);
 
+                AccessManager oldSenderAM = AccessManagers_Sender;
+                TemporaryIPBlocking senderRule = new TemporaryIPBlocking();
+                senderRule.tempBlockConnectionThreshold = badSenderMaxBadSessions;
+                senderRule.tempBlockWatchPeriod = badSenderTempWatchPeriod;
+                senderRule.tempBlockPeriod = badSenderTempBlockPeriod;
+                senderRule.description = "Bad SMTP sessions";
+                AccessManagers_Sender = new AccessManager(new TemporaryIPBlocking[] { senderRule }, new List<IPAccess>());
+                AccessManager.CopyTempInfo(oldSenderAM, AccessManagers_Sender);
+
                 // Handlers are attached to the new managers, so block events from every protocol
                 // go through NewIntrusionBlockHandler to newBlockEvent.
                 AccessManagers_Smtp.newBlockEvent += new IntrusionDetectionNewBlockDelegate(NewIntrusionBlockHandler);
@@ -728,6 +746,9 @@ namespace EvbeDex.ZallaLio.MailStore
                             break;
                         case "notifyemail":
                             temp_ipBlocking.notifyEmail = reader.Value;
+                            break;
+                        case "action":
+                            Enum.TryParse(reader.Value, out temp_ipBlocking.action);
                             break;
                         case "description":
                             temp_ipBlocking.description = reader.Value;
@@ -2316,6 +2337,33 @@ namespace EvbeDex.ZallaLio.MailStore
                             case "smtpthreads":
                                 SMTPSettings.maxSmtpThreads = int.Parse(reader.Value);
                                 break;
+                            case "autospamnotificationenabled":
+                                SMTPSettings.autoSpamNotificationEnabled = bool.Parse(reader.Value);
+                                break;
+                            case "autospamnotificationaddress":
+                                SMTPSettings.autoSpamNotificationAddress = reader.Value;
+                                break;
+                            case "autospamnotificationcountthreshold":
+                                SMTPSettings.autoSpamNotificationCountThreshold = int.Parse(reader.Value);
+                                break;
+                            case "autospamnotificationmonitortimeinminutes":
+                                SMTPSettings.autoSpamNotificationMonitorTimeInMinutes = int.Parse(reader.Value);
+                                break;
+                            case "imapsessionidletimeout":
+                                IMAPSettings.imapSessionIdleTimeout = int.Parse(reader.Value);
+                                break;
+                            case "popsessionidletimeout":
+                                POPSettings.popSessionIdleTimeout = int.Parse(reader.Value);
+                                break;
+                            case "badsendermaxbadsessions":
+                                badSenderMaxBadSessions = int.Parse(reader.Value);
+                                break;
+                            case "badsendertempwatchperiod":
+                                badSenderTempWatchPeriod = int.Parse(reader.Value);
+                                break;
+                            case "badsendertempblockperiod":
+                                badSenderTempBlockPeriod = int.Parse(reader.Value);
+                                break;
                             case "disablereceivedappend":
                                 SMTPSettings.disableReceivedAppend = bool.Parse(reader.Value);
                                 break;
@@ -3418,6 +3466,13 @@ namespace EvbeDex.ZallaLio.MailStore
 						writer.WriteElementString("smtpSessionTimeout", SMTPSettings.smtpSessionTimeout.ToString());
 						writer.WriteElementString("smtpThreads", SMTPSettings.maxSmtpThreads.ToString());
 						writer.WriteElementString("disableReceivedAppend", SMTPSettings.disableReceivedAppend.ToString());
+						writer.WriteElementString("autoSpamNotificationEnabled", SMTPSettings.autoSpamNotificationEnabled.ToString());
+						writer.WriteElementString("autoSpamNotificationAddress", SMTPSettings.autoSpamNotificationAddress);
+						writer.WriteElementString("autoSpamNotificationCountThreshold", SMTPSettings.autoSpamNotificationCountThreshold.ToString());
+						writer.WriteElementString("autoSpamNotificationMonitorTimeInMinutes", SMTPSettings.autoSpamNotificationMonitorTimeInMinutes.ToString());
+						writer.WriteElementString("badSenderMaxBadSessions", badSenderMaxBadSessions.ToString());
+						writer.WriteElementString("badSenderTempWatchPeriod", badSenderTempWatchPeriod.ToString());
+						writer.WriteElementString("badSenderTempBlockPeriod", badSenderTempBlockPeriod.ToString());
                         writer.WriteElementString("SubPortIP", SMTPSettings.SubPortIP);
                         writer.WriteElementString("SubEnabled", SMTPSettings.SubEnabled.ToString());
                         writer.WriteElementString("validateAllCerts", SMTPSettings.validateAllCerts.ToString());
@@ -3510,6 +3565,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						writer.WriteElementString("imapCommandIdleTimeoutInMinutes", IMAPSettings.imapCommandIdleTimeoutInMinutes.ToString());
 						writer.WriteElementString("imapBanner", IMAPSettings.imapBanner);
 						writer.WriteElementString("imapMaxBadCommands", IMAPSettings.imapMaxBadCommands.ToString());
+						writer.WriteElementString("imapSessionIdleTimeout", IMAPSettings.imapSessionIdleTimeout.ToString());
 						writer.WriteElementString("imapIdle", IMAPSettings.imapIdle.ToString());
 						writer.WriteElementString("imapConnections", IMAPSettings.imapConnections.ToString());
 						writer.WriteElementString("imapIdleConnections", IMAPSettings.imapIdleConnections.ToString());
@@ -3519,6 +3575,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						writer.WriteElementString("popCommandIdleTimeoutInMinutes", POPSettings.popCommandIdleTimeoutInMinutes.ToString());
 						writer.WriteElementString("popBanner", POPSettings.popBanner);
 						writer.WriteElementString("popMaxBadCommands", POPSettings.popMaxBadCommands.ToString());
+						writer.WriteElementString("popSessionIdleTimeout", POPSettings.popSessionIdleTimeout.ToString());
 						writer.WriteElementString("popThreads", POPSettings.maxPopThreads.ToString());
 
 						writer.WriteComment( " ** SPAM Settings ******************************* ");
@@ -4112,7 +4169,10 @@ namespace EvbeDex.ZallaLio.MailStore
                     writer.WriteElementString("violationCount", item.tempBlockConnectionThreshold.ToString());
                     writer.WriteElementString("blockTime", item.tempBlockPeriod.ToString());
                     if (item.type == IntrusionDetectionType.InternalSpammer)
+                    {
                         writer.WriteElementString("notifyEmail", item.notifyEmail);
+                        writer.WriteElementString("action", item.action.ToString());
+                    }
                     writer.WriteElementString("description", item.description);
 
                     writer.WriteEndElement();

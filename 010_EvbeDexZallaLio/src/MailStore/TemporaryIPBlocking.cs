@@ -18,6 +18,10 @@ namespace EvbeDex.ZallaLio.MailStore
     public IntrusionDetectionType type;
     public ServerType service;
     public string description = "";
+    /// <summary>
+    /// What an internal-spammer rule does to the sender; the monitor notifies in every case.
+    /// </summary>
+    public global::ZallaLio.RemoteInterface.DataClasses.IntrusionDetectionActionType action;
 
     #region Constructors
 

@@ -15,6 +15,10 @@ namespace ZallaLio.Config.GlobalSettings
         /// 30 minutes, the IMAP session's own default (RFC 3501's autologout minimum).
         /// </summary>
         public int imapCommandIdleTimeoutInMinutes = 30;
+        /// <summary>
+        /// Minutes the older IMAP page keeps for a whole idle session; no listener reads it.
+        /// </summary>
+        public int imapSessionIdleTimeout = 30;
         public int imapMaxBadCommands = 10;
         public string imapBanner = "";
     }

@@ -49,5 +49,13 @@ namespace ZallaLio.Config.GlobalSettings
     	// Carried for the newer web pages; the mail store does not read it yet.
     	public bool AuthHeaderOnOut = false;
     	public int MaxMessagesPerSession = 0;
+        /// <summary>
+        /// The older SMTP page's automatic spam notification: a mail to the address when one sender
+        /// sends more than the threshold of messages within the minutes.
+        /// </summary>
+        public bool autoSpamNotificationEnabled = false;
+        public string autoSpamNotificationAddress = "";
+        public int autoSpamNotificationCountThreshold = 0;
+        public int autoSpamNotificationMonitorTimeInMinutes = 0;
     }
 }
