@@ -2709,8 +2709,9 @@ namespace TcpServerLib
     }
     private void SignalEndSession_MaxBadRecipients()
     {
-      // A session ended for bad recipients counts against its sender (temporary sender blocking).
-      if (!string.IsNullOrEmpty(reversePath))
+      // A session ended for bad recipients counts once against its sender (temporary sender
+      // blocking); commands the client sent on before the end come here again.
+      if (!quit && !string.IsNullOrEmpty(reversePath))
         mailman.settings.AccessManagers_Sender.IsBlackListed(reversePath.ToLowerInvariant());
       SendData("550 Too many bad consecutive recipients.\r\n");
       ReportTermination();

@@ -1,0 +1,18 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="RenbeRix.SystemAdmin.frmIntrusionDetection" MasterPageFile="~/MasterPages/Default/Inner.master" %>
+<asp:Content ContentPlaceHolderID="BPH" runat="server">
+  <wc:MenuBar ID="menuAbuseDetection" runat="server">
+    <wc:MenuItem ID="btnAdd" runat="server" />
+    <wc:MenuItem ID="btnEdit" runat="server" />
+    <wc:MenuItem ID="btnDelete" runat="server" />
+    <wc:MenuItem ID="btnWizard" runat="server" />
+  </wc:MenuBar>
+</asp:Content>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+  <wc:MenuContext ID="contextAbuseDetection" runat="server" />
+  <asp:UpdatePanel ID="UpdatePanel1" runat="server">
+    <ContentTemplate>
+      <hc:HyperGrid ID="HyperGrid1" runat="server" />
+    </ContentTemplate>
+  </asp:UpdatePanel>
+  <asp:LinkButton ID="lnkRefresh" runat="server" />
+</asp:Content>
