@@ -174,6 +174,117 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
+		// Runs a job that saves the service's settings, then gives the store's other tests back the
+		// settings they set in memory.
+		private void KeepingSettings(Action job)
+		{
+			Dictionary<FieldInfo, object> kept = new Dictionary<FieldInfo, object>();
+			foreach (FieldInfo field in store.Mailman.settings.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+				kept[field] = field.GetValue(store.Mailman.settings);
+			try
+			{
+				job();
+			}
+			finally
+			{
+				foreach (KeyValuePair<FieldInfo, object> field in kept)
+					if (!field.Key.IsInitOnly)
+						field.Key.SetValue(store.Mailman.settings, field.Value);
+				store.Mailman.settings.Save();
+				store.Mailman.settings.Load();
+			}
+		}
+
+		[Fact]
+		public void SmtpSettingsPageSavesSessionTimeoutAndAutoSpamNotification()
+		{
+			KeepingSettings(() =>
+			{
+				string page = Get("SystemAdmin/frmSMTPSettings.aspx");
+				Assert.Contains("Your settings have been saved.", Notice(Post("SystemAdmin/frmSMTPSettings.aspx", page, "ctl00$MPH$submitImgButton", new NameValueCollection
+				{
+					{ "ctl00$MPH$txtSessionTimeout", "25" }, { "ctl00$MPH$chkEnableAutoSpamNotification", "on" }, { "ctl00$MPH$txtAutoSpamNotificationAddress", "watch@servers.test" },
+					{ "ctl00$MPH$txtAutoSpamNotificationCountThreshold", "40" }, { "ctl00$MPH$txtAutoSpamNotificationMonitorTime", "15" }
+				})));
+				// The service saved the settings to its file and loaded them again.
+				Assert.Equal(25, store.Mailman.settings.SMTPSettings.smtpSessionTimeout);
+				Assert.Equal("watch@servers.test", store.Mailman.settings.SMTPSettings.autoSpamNotificationAddress);
+				Assert.Equal(40, store.Mailman.settings.SMTPSettings.autoSpamNotificationCountThreshold);
+				Assert.Contains("value=\"watch@servers.test\"", Get("SystemAdmin/frmSMTPSettings.aspx"));
+			});
+		}
+
+		[Fact]
+		public void IntrusionRuleOfThePopupIsKeptWithItsActionAndListed()
+		{
+			KeepingSettings(() =>
+			{
+				const string popup = "SystemAdmin/frmIntrusionDetectionAdd.aspx";
+				string page = Post(popup, Get(popup), "ctl00$MPH$ddAbuseDetectionTypes$SettingDropDown", new NameValueCollection { { "ctl00$MPH$ddAbuseDetectionTypes_SettingDropDown", "2" } });
+				Post(popup, page, "ctl00$BPH$btnSave", new NameValueCollection
+				{
+					{ "ctl00$MPH$ddActionType_SettingDropDown", "Tarpit" }, { "ctl00$MPH$txtTimeFrame_SettingText", "10" }, { "ctl00$MPH$txtTriggerItemCount_SettingText", "50" },
+					{ "ctl00$MPH$txtBlockTime_SettingText", "30" }, { "ctl00$MPH$txtNotifyEmail_SettingText", "watch@servers.test" }, { "ctl00$MPH$txtDescription_SettingText", "outbound spam" }
+				});
+				TemporaryIPBlocking rule = Array.Find(store.Mailman.settings.TempBlocking_InternalSpam, r => r.description == "outbound spam");
+				Assert.Equal(50, rule.tempBlockConnectionThreshold);
+				Assert.Equal("watch@servers.test", rule.notifyEmail);
+				Assert.Equal(global::ZallaLio.RemoteInterface.DataClasses.IntrusionDetectionActionType.Tarpit, rule.action);
+				Assert.Contains("frmIntrusionDetectionAdd.aspx?id=" + rule.guid, Get("SystemAdmin/frmIntrusionDetection.aspx"));
+			});
+		}
+
+		[Fact]
+		public void SenderWithTooManyBadSessionsIsRefusedBySmtpUntilRemoved()
+		{
+			KeepingSettings(() =>
+			{
+				string page = Get("SystemAdmin/frmSmtpKillList.aspx");
+				Assert.Contains("Your settings have been saved.", Notice(Post("SystemAdmin/frmSmtpKillList.aspx", page, "ctl00$MPH$btnSave", new NameValueCollection
+				{
+					{ "ctl00$MPH$txtMaxBadSmtpSessions", "1" }, { "ctl00$MPH$txtBadSenderWatchPeriod", "10" }, { "ctl00$MPH$txtBadSenderBlockPeriod", "10" }
+				})));
+				store.Mailman.settings.SMTPSettings.MaxBadConsecutiveRecipients = 1;
+				int smtpPort = ServerStore.FreePort();
+				PooledSMTPServer server = new PooledSMTPServer(new PooledTcpServerSettings { name = "smtp", processingThreads = 2, logFilePath = Path.Combine(store.Mailman.settings.PathSettings.logPath, "smtpLog.log") });
+				server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, smtpPort));
+				server.Start();
+				try
+				{
+					ServerStore.WaitUntil(() => server.IsRunning);
+					// Two sessions end for unknown recipients: more than the one allowed.
+					for (int session = 0; session < 2; session++)
+						using (LineClient client = new LineClient(smtpPort))
+						{
+							client.SmtpReply();
+							client.Command("HELO spammer.test");
+							Assert.StartsWith("250", client.Command("MAIL FROM:<spam@bad.test>"));
+							client.Command("RCPT TO:<nobody1@" + ServerStore.Domain + ">");
+							client.Command("RCPT TO:<nobody2@" + ServerStore.Domain + ">");
+							Assert.Equal("550 Too many bad consecutive recipients.", client.ReadLine());
+						}
+					using (LineClient client = new LineClient(smtpPort))
+					{
+						client.SmtpReply();
+						client.Command("HELO spammer.test");
+						Assert.Equal("550 Sender is temporarily blocked.", client.Command("MAIL FROM:<spam@bad.test>"));
+					}
+					Assert.Contains("removeSender=spam@bad.test", Get("SystemAdmin/frmCurrentlyBlockedIPs.aspx"));
+					Get("SystemAdmin/frmCurrentlyBlockedIPs.aspx?removeSender=spam@bad.test");
+					using (LineClient client = new LineClient(smtpPort))
+					{
+						client.SmtpReply();
+						client.Command("HELO spammer.test");
+						Assert.StartsWith("250", client.Command("MAIL FROM:<spam@bad.test>"));
+					}
+				}
+				finally
+				{
+					server.Stop();
+				}
+			});
+		}
+
 		[Fact]
 		public void BlockedIpIsRefusedByTheSmtpListener()
 		{
