@@ -69,22 +69,22 @@ namespace RenbeRix.SystemAdmin
 			// global spam settings are sent back unchanged.
 			SpamSettingsData info = RemoteWrapper.GetGlobalSpamSettings(Global.CurrentUser);
 			
-			this.chkReverseDNS.Checked = info.reverseDnsEnabled;
-			this.chkVerifySender.Checked = info.verifySenderEnabled;
+			this.chkReverseDNS.Checked = info.spamCheckReverseDns.Enabled;
+			this.chkVerifySender.Checked = info.SpamCheckSettings.verifySenderEnabled;
 			this.txtTimeout.Text = info.timeOut.ToString();
-			this.chkSkipIntraDomainSpamCheck.Checked = info.skipIntraDomainSpamCheck;
+			this.chkSkipIntraDomainSpamCheck.Checked = info.SpamCheckSettings.skipIntraDomainSpamFiltering;
 		}
 		
 		private void SaveSettings()
 		{
 			SpamSettingsData info = RemoteWrapper.GetGlobalSpamSettings(Global.CurrentUser);
 			
-			info.reverseDnsEnabled = this.chkReverseDNS.Checked;
-			info.verifySenderEnabled = this.chkVerifySender.Checked;
+			info.spamCheckReverseDns.Enabled = this.chkReverseDNS.Checked;
+			info.SpamCheckSettings.verifySenderEnabled = this.chkVerifySender.Checked;
 			// Relies on VerifyInput having checked the validated text box; a non-numeric value
 			// would throw here with no catch on this path.
 			info.timeOut = Convert.ToInt32(this.txtTimeout.Text);
-			info.skipIntraDomainSpamCheck = this.chkSkipIntraDomainSpamCheck.Checked;
+			info.SpamCheckSettings.skipIntraDomainSpamFiltering = this.chkSkipIntraDomainSpamCheck.Checked;
 			
 			RemoteWrapper.SetGlobalSpamSettings(Global.CurrentUser, info);
 		}

@@ -9,6 +9,8 @@ using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
 
+using RenbeRix.HelperClasses;
+using ZallaLio.Config.Spam;
 namespace RenbeRix.SystemAdmin
 {
 	/// <summary>
@@ -65,32 +67,32 @@ namespace RenbeRix.SystemAdmin
 
 		private void LoadStuff()
 		{
-			SpamIp4rLookupData[] lookupData;
+			Ip4rLookup[] lookupData;
 		
 			lookupData = RemoteWrapper.GetSpamIp4rList(Global.CurrentUser);
 
 			lstInfo.Items.Clear();
-			foreach(SpamIp4rLookupData lookup in lookupData)
+			foreach(Ip4rLookup lookup in lookupData)
 			{
 				// The item value is the lookup name, which remove and edit pass to the server to
 				// find the entry.
-				lstInfo.Items.Add(new ListItem(string.Format("{0} ({1})", lookup.name, lookup.domainLookup), lookup.name));
+				lstInfo.Items.Add(new ListItem(string.Format("{0} ({1})", lookup.name, lookup.lookupDomain), lookup.name));
 			}
 		}
 
-		private DataView GetView(SpamIp4rLookupData[] lookupData, string sortString)
+		private DataView GetView(Ip4rLookup[] lookupData, string sortString)
 		{
 			DataTable tbl=new DataTable("data");
 			tbl.Columns.Add(new DataColumn("name", "".GetType()));
 			tbl.Columns.Add(new DataColumn("domainLookup", "".GetType()));
 			tbl.Columns.Add(new DataColumn("description", "".GetType()));
 
-			foreach(SpamIp4rLookupData lookup in lookupData)
+			foreach(Ip4rLookup lookup in lookupData)
 			{
 				DataRow row=tbl.NewRow();
 				// Line breaks in the name become HTML breaks for display in the grid.
 				row["name"]=lookup.name.Replace("\r\n", "<br>");
-				row["domainLookup"]=lookup.domainLookup;
+				row["domainLookup"]=lookup.lookupDomain;
 				row["description"] = lookup.description;
 				tbl.Rows.Add(row);
 			}
@@ -154,7 +156,7 @@ namespace RenbeRix.SystemAdmin
 
             // Editing also goes through this add call with the loaded values, so its effect on an
             // existing name is decided by the server.
-            SpamIp4rLookupData newData = new SpamIp4rLookupData(txtName.Text, txtNewDescription.Text, txtDomainLookup.Text);
+            Ip4rLookup newData = new Ip4rLookup(txtName.Text, txtDomainLookup.Text, txtNewDescription.Text, "127.0.0.2", false);
             RemoteWrapper.AddSpamIp4rLookup(Global.CurrentUser, newData);
             LoadStuff();
 			this.AddMode = false;
@@ -215,10 +217,10 @@ namespace RenbeRix.SystemAdmin
 			// lookup.
 			this.AddMode = true;
 
-			SpamIp4rLookupData lookup = RemoteWrapper.GetSpamIp4rLookup(Global.CurrentUser, this.lstInfo.SelectedValue);
+			Ip4rLookup lookup = RemoteWrapper.GetSpamIp4rLookup(Global.CurrentUser, this.lstInfo.SelectedValue);
 
 			txtName.Text = lookup.name;
-			txtDomainLookup.Text = lookup.domainLookup;
+			txtDomainLookup.Text = lookup.lookupDomain;
 			txtNewDescription.Text = lookup.description;
 		}
 

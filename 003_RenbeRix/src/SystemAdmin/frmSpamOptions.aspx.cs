@@ -9,6 +9,9 @@ using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
 
+using RenbeRix.HelperClasses;
+using ZallaLio.Config.ContentFilters;
+using ZallaLio.Config.Spam;
 namespace RenbeRix.SystemAdmin
 {
 	/// <summary>
@@ -104,30 +107,30 @@ namespace RenbeRix.SystemAdmin
 		public void LoadLists()
 		{
 			SpamSettingsData vars = RemoteWrapper.GetGlobalSpamSettings(Global.CurrentUser);
-			chkAllowDomainOverride.Checked = vars.spamCheckAllowDomainOverride;
-			chkSkipIntraDomainSpamCheck.Checked = vars.skipIntraDomainSpamCheck;
+			chkAllowDomainOverride.Checked = vars.SpamCheckSettings.spamCheckAllowDomainOverride;
+			chkSkipIntraDomainSpamCheck.Checked = vars.SpamCheckSettings.skipIntraDomainSpamFiltering;
 
-			WeightLow.Text = vars.spamLevelLowWeight.ToString();
-			WeightMedium.Text = vars.spamLevelMedWeight.ToString();
-			WeightHigh.Text = vars.spamLevelHighWeight.ToString();
+			WeightLow.Text = vars.SpamCheckSettings.spamLevelLowWeight.ToString();
+			WeightMedium.Text = vars.SpamCheckSettings.spamLevelMedWeight.ToString();
+			WeightHigh.Text = vars.SpamCheckSettings.spamLevelHighWeight.ToString();
 
 			// Setting SelectedValue to a value not in the list throws, so every server action type
 			// must be one of the four items.
-			DropDownListLow.SelectedValue = vars.spamLevelLowAction.type.ToString();
+			DropDownListLow.SelectedValue = vars.SpamCheckSettings.spamLevelLowAction.type.ToString();
 			// The subject text row is shown only for PrefixSubject; the argument is still loaded
 			// into the text box for other actions.
 			SubjectTextLowRow.Visible = DropDownListLow.SelectedValue.ToLower() == "prefixsubject";				
-			TextBoxLow.Text = vars.spamLevelLowAction.argument;
+			TextBoxLow.Text = vars.SpamCheckSettings.spamLevelLowAction.argument;
 			
-			DropdownlistMedium.SelectedValue = vars.spamLevelMedAction.type.ToString();
+			DropdownlistMedium.SelectedValue = vars.SpamCheckSettings.spamLevelMedAction.type.ToString();
 			SubjectTextMediumRow.Visible = DropdownlistMedium.SelectedValue.ToLower() == "prefixsubject";				
-			TextBoxMed.Text = vars.spamLevelMedAction.argument;
+			TextBoxMed.Text = vars.SpamCheckSettings.spamLevelMedAction.argument;
 
-			DropdownlistHigh.SelectedValue = vars.spamLevelHighAction.type.ToString();
+			DropdownlistHigh.SelectedValue = vars.SpamCheckSettings.spamLevelHighAction.type.ToString();
 			SubjectTextHighRow.Visible = DropdownlistHigh.SelectedValue.ToLower() == "prefixsubject";				
-			TextBoxHigh.Text = vars.spamLevelHighAction.argument;
+			TextBoxHigh.Text = vars.SpamCheckSettings.spamLevelHighAction.argument;
 
-			SpamIp4rLookupData[] lsts;
+			Ip4rLookup[] lsts;
 			
 			DataRow r;
 			System.Data.DataTable tbl = new DataTable();
@@ -140,10 +143,10 @@ namespace RenbeRix.SystemAdmin
 			// discarded and the SPF branch creates its own.
 			r = tbl.NewRow();
 
-			if (vars.spamCheckBayesianFilteringEnabled)
+			if (vars.spamCheckBayesian.FilteringEnabled)
 			{
 				r["SpamCheck"] = PageString("BayesianFiltering");
-				r["Weight"] = vars.spamCheckBayesianFilteringWeight;
+				r["Weight"] = vars.spamCheckBayesian.FilteringWeight;
 				tbl.Rows.Add(r);
 			}
 
@@ -173,17 +176,17 @@ namespace RenbeRix.SystemAdmin
 				tbl.Rows.Add(r);
 			}
 
-			if (vars.spamCheckReverseDnsEnabled)
+			if (vars.spamCheckReverseDns.Enabled)
 			{
 				r = tbl.NewRow();
 				r["SpamCheck"] = PageString("ReverseDNS");
-				r["Weight"] = vars.spamCheckReverseDnsWeight;
+				r["Weight"] = vars.spamCheckReverseDns.Weight;
 				tbl.Rows.Add(r);
 			}
 
 			// Sorting requires SpamIp4rLookupData to be comparable, otherwise Array.Sort throws.
 			Array.Sort(lsts);
-			foreach (SpamIp4rLookupData ip4r in lsts)
+			foreach (Ip4rLookup ip4r in lsts)
 			{
 				r = tbl.NewRow();
 				// A row is created for every list but only enabled lists are added, so disabled
@@ -191,7 +194,7 @@ namespace RenbeRix.SystemAdmin
 				if (ip4r.enabled)
 				{
 					// SpamListFormat receives the list name as {0} and its lookup domain as {1}.
-					r["SpamCheck"] = string.Format(PageString("SpamListFormat"), ip4r.name, ip4r.domainLookup);
+					r["SpamCheck"] = string.Format(PageString("SpamListFormat"), ip4r.name, ip4r.lookupDomain);
 					r["Weight"] = ip4r.weight;
 					tbl.Rows.Add(r);
 				}
@@ -233,64 +236,64 @@ namespace RenbeRix.SystemAdmin
 			{
 				// Settings are re-read so fields not on this page are sent back unchanged.
 				SpamSettingsData vars = RemoteWrapper.GetGlobalSpamSettings(Global.CurrentUser);
-				vars.spamCheckAllowDomainOverride = chkAllowDomainOverride.Checked;
-				vars.skipIntraDomainSpamCheck = chkSkipIntraDomainSpamCheck.Checked;
+				vars.SpamCheckSettings.spamCheckAllowDomainOverride = chkAllowDomainOverride.Checked;
+				vars.SpamCheckSettings.skipIntraDomainSpamFiltering = chkSkipIntraDomainSpamCheck.Checked;
 
 				// A non-numeric or out-of-range weight throws here; the catch reports failure and
 				// nothing is saved.
-				vars.spamLevelLowWeight = int.Parse(WeightLow.Text);
-				vars.spamLevelMedWeight = int.Parse(WeightMedium.Text);
-				vars.spamLevelHighWeight = int.Parse(WeightHigh.Text);
+				vars.SpamCheckSettings.spamLevelLowWeight = int.Parse(WeightLow.Text);
+				vars.SpamCheckSettings.spamLevelMedWeight = int.Parse(WeightMedium.Text);
+				vars.SpamCheckSettings.spamLevelHighWeight = int.Parse(WeightHigh.Text);
 
 				// An unmatched value leaves the level's current action as read from the server.
 				switch (DropDownListLow.SelectedValue.ToLower())
 				{
 					case "none":
-						vars.spamLevelLowAction = new ContentFilterAction2("None","");
+						vars.SpamCheckSettings.spamLevelLowAction = new ContentFilterAction2("None","");
 						break;
 					case "delete":
-						vars.spamLevelLowAction = new ContentFilterAction2("Delete","");
+						vars.SpamCheckSettings.spamLevelLowAction = new ContentFilterAction2("Delete","");
 						break;
 					case "movetofolder":
 						// Move-to-folder always targets the "Junk E-Mail" folder; the page offers
 						// no folder choice.
-						vars.spamLevelLowAction = new ContentFilterAction2("MoveToFolder","Junk E-Mail");
+						vars.SpamCheckSettings.spamLevelLowAction = new ContentFilterAction2("MoveToFolder","Junk E-Mail");
 						break;
 					case "prefixsubject":						
 						// Prefix text is taken as typed, including an empty box.
-						vars.spamLevelLowAction = new ContentFilterAction2("PrefixSubject",this.TextBoxLow.Text);
+						vars.SpamCheckSettings.spamLevelLowAction = new ContentFilterAction2("PrefixSubject",this.TextBoxLow.Text);
 						break;
 				}
 
 				switch (DropdownlistMedium.SelectedValue.ToLower())
 				{
 					case "none":
-						vars.spamLevelMedAction = new ContentFilterAction2("None","");
+						vars.SpamCheckSettings.spamLevelMedAction = new ContentFilterAction2("None","");
 						break;
 					case "delete":
-						vars.spamLevelMedAction = new ContentFilterAction2("Delete","");
+						vars.SpamCheckSettings.spamLevelMedAction = new ContentFilterAction2("Delete","");
 						break;
 					case "movetofolder":
-						vars.spamLevelMedAction = new ContentFilterAction2("MoveToFolder","Junk E-Mail");
+						vars.SpamCheckSettings.spamLevelMedAction = new ContentFilterAction2("MoveToFolder","Junk E-Mail");
 						break;
 					case "prefixsubject":						
-						vars.spamLevelMedAction = new ContentFilterAction2("PrefixSubject",this.TextBoxMed.Text);
+						vars.SpamCheckSettings.spamLevelMedAction = new ContentFilterAction2("PrefixSubject",this.TextBoxMed.Text);
 						break;
 				}
 
 				switch (DropdownlistHigh.SelectedValue.ToLower())
 				{
 					case "none":
-						vars.spamLevelHighAction = new ContentFilterAction2("None","");
+						vars.SpamCheckSettings.spamLevelHighAction = new ContentFilterAction2("None","");
 						break;
 					case "delete":
-						vars.spamLevelHighAction = new ContentFilterAction2("Delete","");
+						vars.SpamCheckSettings.spamLevelHighAction = new ContentFilterAction2("Delete","");
 						break;
 					case "movetofolder":
-						vars.spamLevelHighAction = new ContentFilterAction2("MoveToFolder","Junk E-Mail");
+						vars.SpamCheckSettings.spamLevelHighAction = new ContentFilterAction2("MoveToFolder","Junk E-Mail");
 						break;
 					case "prefixsubject":						
-						vars.spamLevelHighAction = new ContentFilterAction2("PrefixSubject",this.TextBoxHigh.Text);
+						vars.SpamCheckSettings.spamLevelHighAction = new ContentFilterAction2("PrefixSubject",this.TextBoxHigh.Text);
 						break;
 				}
 

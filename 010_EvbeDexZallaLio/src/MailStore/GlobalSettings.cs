@@ -2643,6 +2643,9 @@ namespace EvbeDex.ZallaLio.MailStore
                             case "skipintradomainspamfiltering":
                                 SpamCheckSettings.skipIntraDomainSpamFiltering = bool.Parse(reader.Value);
                                 break;
+                            case "verifysenderenabled":
+                                SpamCheckSettings.verifySenderEnabled = bool.Parse(reader.Value);
+                                break;
                             case "useprocfolder":
                                 SpamCheckSettings.useProcFolder = bool.Parse(reader.Value);
                                 break;
@@ -3581,6 +3584,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						writer.WriteComment( " ** SPAM Settings ******************************* ");
 						writer.WriteElementString("maxSpamThreads", SpamCheckSettings.maxSpamThreads.ToString());
 						writer.WriteElementString("skipIntraDomainSpamFiltering", SpamCheckSettings.skipIntraDomainSpamFiltering.ToString());
+						writer.WriteElementString("verifySenderEnabled", SpamCheckSettings.verifySenderEnabled.ToString());
 						writer.WriteElementString("skipSmtpWhiteListedIPSpamCheck", SpamCheckSettings.skipSmtpWhiteListedIPSpamCheck.ToString());
 						writer.WriteElementString("useProcFolder", SpamCheckSettings.useProcFolder.ToString());
 

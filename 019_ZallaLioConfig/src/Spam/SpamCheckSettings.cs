@@ -23,6 +23,10 @@ namespace ZallaLio.Config.Spam
 
         public bool useProcFolder = false;
         public bool skipIntraDomainSpamFiltering = false;
+        /// <summary>
+        /// The older spam page's "verify sender" check; kept, no spam check reads it.
+        /// </summary>
+        public bool verifySenderEnabled = false;
         public bool spamOutgoingSpamBlockingEnabled = false;
         public bool spamSmtpBlockingEnabled = false;
 
