@@ -215,6 +215,52 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void GeneralSpamPageSavesVerifySenderAndReverseDns()
+		{
+			KeepingSettings(() =>
+			{
+				string page = Get("SystemAdmin/frmGeneralSpamSettings.aspx");
+				Assert.Contains("Your settings have been saved.", Notice(Post("SystemAdmin/frmGeneralSpamSettings.aspx", page, "ctl00$MPH$btnSave", new NameValueCollection
+				{
+					{ "ctl00$MPH$chkVerifySender", "on" }, { "ctl00$MPH$chkReverseDNS", "on" }, { "ctl00$MPH$txtTimeout", "7" }
+				})));
+				Assert.True(store.Mailman.settings.SpamCheckSettings.verifySenderEnabled);
+				Assert.True(store.Mailman.settings.spamCheckReverseDns.Enabled);
+				Assert.Equal(7, store.Mailman.settings.DeliverySettings.spamCheckTimeout);
+			});
+		}
+
+		[Fact]
+		public void SpamLevelOfTheSpamOptionsPageIsKept()
+		{
+			KeepingSettings(() =>
+			{
+				string page = Get("SystemAdmin/frmSpamOptions.aspx");
+				Post("SystemAdmin/frmSpamOptions.aspx", page, "ctl00$MPH$Skintextimagebutton1", new NameValueCollection
+				{
+					{ "ctl00$MPH$WeightLow", "12" }, { "ctl00$MPH$DropDownListLow", "PrefixSubject" }, { "ctl00$MPH$TextBoxLow", "[LOW]" }
+				});
+				Assert.Equal(12, store.Mailman.settings.SpamCheckSettings.spamLevelLowWeight);
+				Assert.Equal("[LOW]", store.Mailman.settings.SpamCheckSettings.spamLevelLowAction.argument);
+			});
+		}
+
+		[Fact]
+		public void SpamListAddedOnTheSpamListPageIsListed()
+		{
+			KeepingSettings(() =>
+			{
+				string page = Get("SystemAdmin/frmSpamListAdministration.aspx");
+				string listed = Post("SystemAdmin/frmSpamListAdministration.aspx", page, "ctl00$MPH$btnAddIP4R", new NameValueCollection
+				{
+					{ "ctl00$MPH$txtName", "LocalList" }, { "ctl00$MPH$txtDomainLookup", "bl.servers.test" }, { "ctl00$MPH$txtNewDescription", "a list" }
+				});
+				Assert.Contains("<option value=\"LocalList\">LocalList (bl.servers.test)</option>", listed);
+				Assert.Contains(store.Mailman.settings.SpamCheckSettings.spamIp4rLookups, l => l.lookupDomain == "bl.servers.test");
+			});
+		}
+
+		[Fact]
 		public void IntrusionRuleOfThePopupIsKeptWithItsActionAndListed()
 		{
 			KeepingSettings(() =>
