@@ -54,6 +54,11 @@ namespace RenbeRix.HelperClasses
             SessionCall(usr, sessionStr => RemoteMail.UnblockSender(sessionStr, sender));
         }
 
+        public static bool IsDecludeInstalled(UserData usr)
+        {
+            return SessionCall(usr, sessionStr => RemoteServers.IsDecludeInstalled(sessionStr));
+        }
+
         public static SmtpKillItem[] GetSmtpKillItems(UserData usr)
         {
             return SessionCall(usr, sessionStr => RemoteMail.GetSmtpKillItems(sessionStr));

@@ -6,7 +6,9 @@ namespace RenbeRix.SystemAdmin
 	using EvbeDex.ZallaLio.Remoting;
 	using System.Web;
 	using RenbeRix.HelperClasses;
-	using RenbeRix.HelperClasses.Licensing;
+	using Licensing = RenbeRix.Licensing.Licensing;
+	using FunctionalityKeyType = RenbeRix.Licensing.FunctionalityKeyType;
+	using ZallaLio.Config;
 
 	/// <summary>
 	/// Declude enable page.
@@ -28,16 +30,16 @@ namespace RenbeRix.SystemAdmin
             {
                 // Reloads first, so the key and the limits below reflect the license currently
                 // installed.
-                Licensing.ReloadProductLicense();
+                LicensingHelper.RefreshVersionInfo();
 
                 string serialCode = Licensing.CurrentLicenseKey;
 
 				int Domains = Licensing.ProductLicense.MaxSites;
 				int Users = Licensing.ProductLicense.MaxUsers;
 				GlobalMailSettingsData data = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
-				string Host = data.hostName;
+				string Host = data.ServerSettings.hostName;
 
-				bool IsDeclude = EvbeDex.ZallaLio.Remoting.RemoteWrapper.IsDecludeInstalled(Global.CurrentUser);
+				bool IsDeclude = RemoteWrapper.IsDecludeInstalled(Global.CurrentUser);
 				//-------------------------------------------------------------
 				//-------------------------------------------------------------
 
