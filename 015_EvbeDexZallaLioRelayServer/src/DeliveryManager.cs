@@ -446,6 +446,17 @@ namespace EvbeDex.ZallaLio.RelayServer
                 this.spamMonitors[i].NotifyEmailAddress = mailman.settings.TempBlocking_InternalSpam[i].notifyEmail;
                 this.spamMonitors[i].spamAlertEvent += new SpamAlertDelegate(spamMonitor_spamAlertEvent);
             }
+
+            // The SMTP settings' automatic spam notification is one more such monitor.
+            var smtp = mailman.settings.SMTPSettings;
+            if (smtp.autoSpamNotificationEnabled && smtp.autoSpamNotificationAddress.Length > 0)
+            {
+                SpamMonitor monitor = new SpamMonitor(smtp.autoSpamNotificationCountThreshold, smtp.autoSpamNotificationMonitorTimeInMinutes);
+                monitor.NotifyEmailAddress = smtp.autoSpamNotificationAddress;
+                monitor.spamAlertEvent += new SpamAlertDelegate(spamMonitor_spamAlertEvent);
+                Array.Resize(ref this.spamMonitors, this.spamMonitors.Length + 1);
+                this.spamMonitors[this.spamMonitors.Length - 1] = monitor;
+            }
         }
 
         /// <summary>

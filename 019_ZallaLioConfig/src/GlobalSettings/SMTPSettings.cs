@@ -51,7 +51,8 @@ namespace ZallaLio.Config.GlobalSettings
     	public int MaxMessagesPerSession = 0;
         /// <summary>
         /// The older SMTP page's automatic spam notification: a mail to the address when one sender
-        /// sends more than the threshold of messages within the minutes.
+        /// sends more than the threshold of messages within the minutes (a spam monitor of the
+        /// delivery, set up when it starts).
         /// </summary>
         public bool autoSpamNotificationEnabled = false;
         public string autoSpamNotificationAddress = "";
