@@ -1,12 +1,12 @@
 using Nevron.NChart;
 using Nevron.Standard;
-using Nevron.GLCore;
+using Nevron.GraphicsCore;
 using System;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Web;
-using Utility;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix
 {
@@ -186,7 +186,7 @@ namespace RenbeRix
             m_ChartControl1.RenderToBitmap (bitmap);
 
             String strGuid = System.Guid.NewGuid().ToString();
-            bitmap.Save(Utility.WebSiteConstants.PhysicalAppPathNS+"\\mailprocessing\\chartwsu"+strGuid+".jpg",ImageFormat.Jpeg);
+            bitmap.Save(System.IO.Path.Combine(Utility.WebSiteConstants.MailProcessingPath, "chartwsu"+strGuid+".jpg"),ImageFormat.Jpeg);
             m_ChartControl1.Dispose();
             bitmap.Dispose();
 

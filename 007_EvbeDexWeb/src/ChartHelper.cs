@@ -73,7 +73,9 @@ namespace EvbeDex.Web
 		public enum PieChartTemplate
 		{
 			/// <summary>A pie chart</summary>
-			Standard
+			Standard,
+			/// <summary>The sidebar folder list's pie (drawn as Standard)</summary>
+			SidebarFolderList
 		}
 
 
@@ -105,7 +107,17 @@ namespace EvbeDex.Web
 			/// <summary>A Standard Bar Chart that has the major axis labels as disk space in short label format</summary>
 			StandardDiskSizeShort,
 			/// <summary>A Standard Bar Chart that has the major axis labels with a reduced displayable number</summary>
-			StandardReduceNumbers
+			StandardReduceNumbers,
+			/// <summary>The statistics pages' bar charts, drawn as Standard: flat, seen from the side,
+			/// heavy 3D, vertical, horizontal with data, ten value-axis steps (with the domain, or the
+			/// estimated MB received)</summary>
+			Flat,
+			Side,
+			Heavy3D,
+			Vertical,
+			HorizontalWithData,
+			TenYAxisWDomain,
+			TenYAxisEstMBsReceived
 		}
 
 		/// <summary>

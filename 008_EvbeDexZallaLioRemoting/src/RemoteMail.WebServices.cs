@@ -333,8 +333,8 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// One StatisticUserData for each account of the domain whose statistics type is among
-        /// the given ones: its address, kind, traffic over the range and (users) mailbox size.
+        /// One UserStatistics for each account of the domain whose statistics type is among
+        /// the given ones: its address, traffic over the range and (users) mailbox size.
         /// </summary>
         private static ArrayList DomainStatSearchByType(string sessionStr, string domainName, DateTime dateStart, DateTime dateEnd, params StatAccountType[] accountTypes)
         {
@@ -346,13 +346,10 @@ namespace EvbeDex.ZallaLio.Remoting
             {
                 if (Array.IndexOf(accountTypes, result.accountType) < 0)
                     continue;
-                UserType userType = result.accountType == StatAccountType.User ? UserType.Mailbox
-                    : result.accountType == StatAccountType.Alias ? UserType.Alias
-                    : result.accountType == StatAccountType.List ? UserType.List : UserType.None;
                 long size = 0;
-                if (userType == UserType.Mailbox)
+                if (result.accountType == StatAccountType.User)
                     sizes.TryGetValue(result.userName, out size);
-                list.Add(new StatisticUserData(result.userName + "@" + domainName, userType, ToStatisticData(UserTotals(result.results), size)));
+                list.Add(new UserStatistics(result.userName + "@" + domainName, ToStatisticData(UserTotals(result.results), size)));
             }
             return list;
         }

@@ -7,6 +7,7 @@ namespace Nevron.NChart
     public enum AppearanceFillMode
     {
         UserSeriesFillEffect,
-        Gradient
+        Gradient,
+        Custom
     }
 }

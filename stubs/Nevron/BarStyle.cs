@@ -6,6 +6,7 @@ namespace Nevron.NChart
 {
     public enum BarStyle
     {
-        Bar
+        Bar,
+        Rectangular
     }
 }

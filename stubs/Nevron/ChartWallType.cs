@@ -7,6 +7,9 @@ namespace Nevron.NChart
     public enum ChartWallType
     {
         BottomWall,
-        Floor
+        Floor,
+        Back,
+        Left,
+        Right
     }
 }

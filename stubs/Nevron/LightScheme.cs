@@ -6,6 +6,8 @@ namespace Nevron.NChart
 {
     public enum LightScheme
     {
-        Blue
+        Blue,
+        RedGoldenRod,
+        BusinessBig
     }
 }

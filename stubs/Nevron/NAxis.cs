@@ -22,6 +22,14 @@ namespace Nevron.NChart
         public NValueFormatting ValueFormat = new NValueFormatting();
         public NDateTimeScale DateTimeScale = new NDateTimeScale();
         public PredefinedTextLayout TextLayout;
+        public Nevron.GraphicsCore.NLineProperties MinorTickLine = new Nevron.GraphicsCore.NLineProperties();
+        public Nevron.GraphicsCore.NLineProperties OuterTickLine = new Nevron.GraphicsCore.NLineProperties();
+        public NAxisText Text = new NAxisText();
+        public NNumericScale NumericScale = new NNumericScale();
+
+        public void SetMajorShowAtWall(ChartWallType wall, bool show)
+        {
+        }
 
         public void SetPredefinedTextLayout(PredefinedTextLayout layout)
         {

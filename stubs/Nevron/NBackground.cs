@@ -10,5 +10,6 @@ namespace Nevron.NChartServer
     {
         public NFillEffect FillEffect = new NFillEffect();
         public NStandardFrame StandardFrame = new NStandardFrame();
+        public Nevron.Standard.NStandardBackgroundFrame Frame;
     }
 }

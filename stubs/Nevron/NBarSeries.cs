@@ -6,7 +6,7 @@ using Nevron.GraphicsCore;
 
 namespace Nevron.NChart
 {
-    public class NBarSeries : NSeriesBase
+    public class NBarSeries : NSeries
     {
         public BarStyle BarStyle;
         public MultiBarMode MultiBarMode = MultiBarMode.Series;
@@ -14,6 +14,7 @@ namespace Nevron.NChart
         public int GapPercent;
         public int WidthPercent = 70;
         public NFillEffect BarFillEffect = new NFillEffect();
+        public NLineProperties BarBorder = new NLineProperties();
 
         public void Add(double value, string label)
         {

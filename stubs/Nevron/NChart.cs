@@ -14,12 +14,19 @@ namespace Nevron.NChart
     public class NChart
     {
         public MarginMode MarginMode = MarginMode.AutoWalls;
-        public Rectangle Margins = new Rectangle(10, 10, 80, 80);
+        public RectangleF Margins = new RectangleF(10, 10, 80, 80);
+        public float Width = 1, Height = 1;
+        public NChart3DView Chart3DView = new NChart3DView();
         public NLightModel LightModel = new NLightModel();
         public NSeriesCollection Series = new NSeriesCollection();
         public NChartWalls Walls = new NChartWalls();
 
         private readonly Dictionary<StandardAxis, NAxis> axes = new Dictionary<StandardAxis, NAxis>();
+
+        public NChartWall Wall(ChartWallType type)
+        {
+            return Walls.GetWall(type);
+        }
 
         public NAxis Axis(StandardAxis axis)
         {

@@ -15,6 +15,15 @@ namespace Nevron.GraphicsCore
         public Color Color2 = Color.White;
         public bool IsGradient;
 
+        public NFillEffect()
+        {
+        }
+
+        public NFillEffect(Color color)
+        {
+            SetSolidColor(color);
+        }
+
         public void SetSolidColor(Color color)
         {
             Color1 = Color2 = color;

@@ -67,7 +67,7 @@ namespace Nevron.NChartServer
             }
         }
 
-        private void Draw(Graphics g, int width, int height)
+        internal void Draw(Graphics g, int width, int height)
         {
             g.SmoothingMode = control.Settings.EnableAntialiasing ? SmoothingMode.AntiAlias : SmoothingMode.None;
             g.Clear(control.Background.FillEffect.Color1);

@@ -10,5 +10,7 @@ namespace Nevron.NChart
     public class NLegend
     {
         public LegendMode Mode = LegendMode.Disabled;
+        public NLegendBackplane Backplane = new NLegendBackplane();
+        public NLegendData Data = new NLegendData();
     }
 }

@@ -10,6 +10,7 @@ namespace Nevron.NChart
     public class NLightModel
     {
         public LightScheme Scheme;
+        public bool EnableLighting;
 
         public void SetPredefinedScheme(LightScheme scheme)
         {

@@ -8,5 +8,6 @@ namespace Nevron.NChart
     {
         public AppearanceFillMode FillMode = AppearanceFillMode.UserSeriesFillEffect;
         public AppearanceLineMode LineMode = AppearanceLineMode.NeverUserSeriesLineStyle;
+        public System.Collections.Generic.List<Nevron.GraphicsCore.NFillEffect> FillEffects = new System.Collections.Generic.List<Nevron.GraphicsCore.NFillEffect>();
     }
 }

@@ -20,6 +20,7 @@ namespace Nevron.NChart
         public int DepthPercent;
         public bool InflateMargins;
         public bool UseXValues;
+        public NSeriesValues Values = new NSeriesValues();
 
         public readonly List<NDataPoint> Points = new List<NDataPoint>();
 

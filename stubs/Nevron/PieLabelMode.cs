@@ -6,6 +6,7 @@ namespace Nevron.NChart
 {
     public enum PieLabelMode
     {
-        LabelPlaceOutsideLabelArc
+        LabelPlaceOutsideLabelArc,
+        None
     }
 }

@@ -7,6 +7,7 @@ namespace Nevron.NChart
     public enum SeriesLegendMode
     {
         Never,
-        ValuesInOrder
+        ValuesInOrder,
+        SeriesLabels
     }
 }

@@ -8,6 +8,9 @@ namespace Nevron.NChart
     {
         PrimaryX,
         PrimaryY,
-        Secondary_Y
+        Secondary_Y,
+        PrimaryZ,
+        OrdinalX = PrimaryX,
+        Primary = PrimaryY
     }
 }

@@ -7,6 +7,9 @@ namespace Nevron.Utility
     public enum ValueFormat
     {
         Number,
-        DateTime
+        DateTime,
+        Custom,
+        Float,
+        TwoFractions
     }
 }

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using Nevron.NChart;
 using Nevron.NChartServer;
 using EvbeDex.Web;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.DomainAdmin
 {
@@ -199,15 +200,15 @@ namespace RenbeRix.DomainAdmin
 				case "hovergriduser":
 					// The end date is pushed to the last millisecond of its day so the whole end
 					// day is included, e.g. an end of 3/5 becomes 3/5 23:59:59.999.
-					stats = EvbeDex.ZallaLio.Remoting.RemoteWrapper.DomainStatSearchByUser(Global.CurrentUser, Global.CurrentUser.domain, Convert.ToDateTime(calStartDate.DateValue), Convert.ToDateTime(calEndDate.DateValue).AddDays(1).AddMilliseconds(-1));
+					stats = RemoteWrapper.DomainStatSearchByUser(Global.CurrentUser, Global.CurrentUser.domain, Convert.ToDateTime(calStartDate.DateValue), Convert.ToDateTime(calEndDate.DateValue).AddDays(1).AddMilliseconds(-1));
 					break;
 
 				case "hovergridalias":
-					stats = EvbeDex.ZallaLio.Remoting.RemoteWrapper.DomainStatSearchByAlias(Global.CurrentUser, Global.CurrentUser.domain, Convert.ToDateTime(calStartDate.DateValue), Convert.ToDateTime(calEndDate.DateValue).AddDays(1).AddMilliseconds(-1));
+					stats = RemoteWrapper.DomainStatSearchByAlias(Global.CurrentUser, Global.CurrentUser.domain, Convert.ToDateTime(calStartDate.DateValue), Convert.ToDateTime(calEndDate.DateValue).AddDays(1).AddMilliseconds(-1));
 					break;
 
 				case "hovergridother":
-					stats = EvbeDex.ZallaLio.Remoting.RemoteWrapper.DomainStatSearchByOther(Global.CurrentUser, Global.CurrentUser.domain, Convert.ToDateTime(calStartDate.DateValue), Convert.ToDateTime(calEndDate.DateValue).AddDays(1).AddMilliseconds(-1));
+					stats = RemoteWrapper.DomainStatSearchByOther(Global.CurrentUser, Global.CurrentUser.domain, Convert.ToDateTime(calStartDate.DateValue), Convert.ToDateTime(calEndDate.DateValue).AddDays(1).AddMilliseconds(-1));
 					break;
 			}
 

@@ -11,6 +11,7 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web.Controls;
 using ZallaLio.RemoteInterface.DataClasses;
 
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.DomainAdmin
 {

@@ -8,6 +8,7 @@ using System.Data;
 
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.DomainAdmin
 {
@@ -27,7 +28,7 @@ namespace RenbeRix.DomainAdmin
         protected System.Web.UI.WebControls.Label lblTotalChart;
         protected System.Web.UI.WebControls.Label lblAltMenu;
 
-        private System.Drawing.Size chartSize;
+        private System.Drawing.Size chartSize { get { return GLOBALDATA_ReportChartSize; } }
 
         private void Page_Load(object sender, System.EventArgs e)
         {
@@ -224,11 +225,11 @@ namespace RenbeRix.DomainAdmin
             int i = 0;
             grid.Columns[i++].FooterText = "";
             grid.Columns[i++].FooterText = "Total";
-            grid.Columns[i++].FooterText = Utility.GetStatsString( total.BytesReceived );
-            grid.Columns[i++].FooterText = Utility.GetStatsString( total.BytesSent );
+            grid.Columns[i++].FooterText = Utility.GetStatsString( total.BytesReceived, GLOBAL_KB );
+            grid.Columns[i++].FooterText = Utility.GetStatsString( total.BytesSent, GLOBAL_KB );
             grid.Columns[i++].FooterText = total.MessagesReceived.ToString();
             grid.Columns[i++].FooterText = total.MessagesSent.ToString();
-            grid.Columns[i].FooterText = Utility.GetStatsString( total.Size );
+            grid.Columns[i].FooterText = Utility.GetStatsString( total.Size, GLOBAL_KB );
 
         }
 
@@ -355,13 +356,13 @@ namespace RenbeRix.DomainAdmin
         {
             row["Title"] = title;
             row["BytesReceived"] = data.BytesReceived;
-            row["BytesReceivedFriendly"] = Utility.GetStatsString( data.BytesReceived );
+            row["BytesReceivedFriendly"] = Utility.GetStatsString( data.BytesReceived, GLOBAL_KB );
             row["BytesSent"] = data.BytesSent;
-            row["BytesSentFriendly"] = Utility.GetStatsString( data.BytesSent );
+            row["BytesSentFriendly"] = Utility.GetStatsString( data.BytesSent, GLOBAL_KB );
             row["MessagesReceived"] = data.MessagesReceived;
             row["MessagesSent"] = data.MessagesSent;
             row["SpaceUsed"] = data.Size;
-            row["SpaceUsedFriendly"] = Utility.GetStatsString( data.Size );
+            row["SpaceUsedFriendly"] = Utility.GetStatsString( data.Size, GLOBAL_KB );
         }
 
         private void dgOutput_SortCommand( object sender, System.Web.UI.WebControls.DataGridSortCommandEventArgs e )

@@ -14,6 +14,25 @@ namespace RenbeRix.HelperClasses
 		#region Statistics
 
 		/// <summary>
+		/// The domain's users, aliases, or other accounts (lists and unknown) with their traffic
+		/// over the range (UserStatistics), for the domain statistics and bandwidth charts.
+		/// </summary>
+		public static System.Collections.ArrayList DomainStatSearchByUser(UserData usr, string domainName, DateTime dateStart, DateTime dateEnd)
+		{
+			return SessionCallWithConnection(usr, s => RemoteMail.DomainStatSearchByUser(s, domainName, dateStart, dateEnd));
+		}
+
+		public static System.Collections.ArrayList DomainStatSearchByAlias(UserData usr, string domainName, DateTime dateStart, DateTime dateEnd)
+		{
+			return SessionCallWithConnection(usr, s => RemoteMail.DomainStatSearchByAlias(s, domainName, dateStart, dateEnd));
+		}
+
+		public static System.Collections.ArrayList DomainStatSearchByOther(UserData usr, string domainName, DateTime dateStart, DateTime dateEnd)
+		{
+			return SessionCallWithConnection(usr, s => RemoteMail.DomainStatSearchByOther(s, domainName, dateStart, dateEnd));
+		}
+
+		/// <summary>
 		/// The server-wide statistics series the request names, over its dates and step.
 		/// </summary>
 		public static StatisticDataResult GetStats2(UserData usr, StatisticData2Request request)

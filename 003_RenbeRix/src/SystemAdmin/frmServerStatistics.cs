@@ -7,6 +7,7 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.SystemAdmin
 {

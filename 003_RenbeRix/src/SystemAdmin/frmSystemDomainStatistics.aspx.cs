@@ -4,6 +4,7 @@ using System.Data;
 using System.Web.UI.WebControls;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -76,13 +77,13 @@ namespace RenbeRix.SystemAdmin
 				dr = dt.NewRow();
 				dr["DomainName"]            = result.Name;
 				dr["BytesReceived"]         = result.StatData.BytesReceived;
-				dr["BytesReceivedFriendly"] = Utility.GetStatsString(result.StatData.BytesReceived);
+				dr["BytesReceivedFriendly"] = Utility.GetStatsString( result.StatData.BytesReceived, GLOBAL_KB );
 				dr["BytesSent"]             = result.StatData.BytesSent;
-				dr["BytesSentFriendly"]     = Utility.GetStatsString(result.StatData.BytesSent);
+				dr["BytesSentFriendly"]     = Utility.GetStatsString( result.StatData.BytesSent, GLOBAL_KB );
 				dr["MessagesReceived"]      = result.StatData.MessagesReceived;
 				dr["MessagesSent"]          = result.StatData.MessagesSent;
 				dr["SpaceUsed"]             = result.StatData.Size;
-				dr["SpaceUsedFriendly"]     = Utility.GetStatsString(result.StatData.Size);
+				dr["SpaceUsedFriendly"]     = Utility.GetStatsString( result.StatData.Size, GLOBAL_KB );
 				dt.Rows.Add(dr);
 
 				TotalBytesReceived += result.StatData.BytesReceived;
@@ -145,11 +146,11 @@ namespace RenbeRix.SystemAdmin
 		private void BindFooter()
 		{
 			dgOutput.Columns[1].FooterText = "Total";
-			dgOutput.Columns[2].FooterText = Utility.GetStatsString(TotalBytesReceived);
-			dgOutput.Columns[3].FooterText = Utility.GetStatsString(TotalBytesSent);
+			dgOutput.Columns[2].FooterText = Utility.GetStatsString( TotalBytesReceived, GLOBAL_KB );
+			dgOutput.Columns[3].FooterText = Utility.GetStatsString( TotalBytesSent, GLOBAL_KB );
 			dgOutput.Columns[4].FooterText = TotalMessagesReceived.ToString();
 			dgOutput.Columns[5].FooterText = TotalMessagesSent.ToString();
-			dgOutput.Columns[6].FooterText = Utility.GetStatsString(TotalSpacedUsed);
+			dgOutput.Columns[6].FooterText = Utility.GetStatsString( TotalSpacedUsed, GLOBAL_KB );
 		}
 
 		#region Properties

@@ -591,8 +591,9 @@ namespace EvbeDex.ZallaLio.MailStore
 							}
 						}
 
-						// Load any stat folders that don't have an actual account
-						string[] statFolders = Directory.GetDirectories(statDir);
+						// Load any stat folders that don't have an actual account (none before the
+						// domain's first statistics are written)
+						string[] statFolders = Directory.Exists(statDir) ? Directory.GetDirectories(statDir) : new string[0];
 						foreach (string statFolder in statFolders)
 						{
 							int index = statFolder.LastIndexOf(System.IO.Path.DirectorySeparatorChar);

@@ -17,6 +17,7 @@ using ComponentArt.Web.UI;
 using Nevron.NChartServer;
 using Nevron.NChart;
 using Nevron.Utility;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.SystemAdmin.Reports
 {

@@ -10,6 +10,7 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using RenbeRix.UserControls;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.SystemAdmin.Reports
 {

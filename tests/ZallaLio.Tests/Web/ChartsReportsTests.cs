@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Hosting;
+using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.Tests.Servers;
+using Xunit;
+
+namespace ZallaLio.Tests.Web
+{
+	// The charts and reports screens as the web host serves them (the site in its own application
+	// domain, the service objects of this process over remoting), driven over HTTP.
+	[Collection("Servers")]
+	public class ChartsReportsTests : IDisposable
+	{
+		private const string Admin = "chartadmin";
+		private const string Password = "Chart#2026pw";
+		private static readonly int port = StartSite();
+		private readonly ServerStore store;
+		private readonly CookieContainer cookies = new CookieContainer();
+
+		public ChartsReportsTests(ServerStore store)
+		{
+			this.store = store;
+		}
+
+		// The free edition counts the store's users: the admin goes again after each test.
+		public void Dispose()
+		{
+			store.Mailman.DeleteUser(ServerStore.Domain, Admin);
+		}
+
+		private static int StartSite()
+		{
+			RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
+			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../003_RenbeRix/src"));
+			Type hostType = Assembly.LoadFrom(Path.Combine(site, "bin", "WebHost.exe")).GetType("WebHost.SiteHost");
+			object host = ApplicationHost.CreateApplicationHost(hostType, "/", site);
+			int free = ServerStore.FreePort();
+			hostType.GetMethod("Start").Invoke(host, new object[] { free });
+			return free;
+		}
+
+		private void LogIn(string name, string password)
+		{
+			Post("login.aspx", Get("login.aspx"), "", new NameValueCollection { { "ctl00$MPH$txtUserName", name }, { "ctl00$MPH$txtPassword", password }, { "ctl00$MPH$btnLogin", "Login" } });
+		}
+
+		private byte[] Send(string page, byte[] body)
+		{
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page.TrimStart('/'));
+			request.CookieContainer = cookies;
+			if (body != null)
+			{
+				request.Method = "POST";
+				request.ContentType = "application/x-www-form-urlencoded";
+				using (Stream stream = request.GetRequestStream())
+					stream.Write(body, 0, body.Length);
+			}
+			using (WebResponse response = request.GetResponse())
+			using (MemoryStream content = new MemoryStream())
+			{
+				response.GetResponseStream().CopyTo(content);
+				return content.ToArray();
+			}
+		}
+
+		private string Get(string page)
+		{
+			return Encoding.UTF8.GetString(Send(page, null));
+		}
+
+		// Posts the page's form back as a browser does: its fields as shown, the changed ones, and
+		// the control that raised the postback.
+		private string Post(string page, string html, string target, NameValueCollection changes)
+		{
+			Dictionary<string, string> form = new Dictionary<string, string>();
+			foreach (Match input in Regex.Matches(html, "<input (?:[^>]*?)type=\"(?:text|hidden|password)\"[^>]*>|<input type=\"(?:text|hidden|password)\"[^>]*>"))
+			{
+				Match name = Regex.Match(input.Value, "name=\"([^\"]+)\"");
+				Match value = Regex.Match(input.Value, "value=\"([^\"]*)\"");
+				if (name.Success)
+					form[name.Groups[1].Value] = value.Success ? HttpUtility.HtmlDecode(value.Groups[1].Value) : "";
+			}
+			foreach (Match select in Regex.Matches(html, "<select name=\"([^\"]+)\"[^>]*>"))
+				form[select.Groups[1].Value] = Regex.Match(html.Substring(select.Index), "selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
+			foreach (string key in changes)
+				form[key] = changes[key];
+			form["__EVENTTARGET"] = target;
+			StringBuilder body = new StringBuilder();
+			foreach (KeyValuePair<string, string> field in form)
+				body.Append(HttpUtility.UrlEncode(field.Key)).Append('=').Append(HttpUtility.UrlEncode(field.Value)).Append('&');
+			return Encoding.UTF8.GetString(Send(page, Encoding.ASCII.GetBytes(body.ToString())));
+		}
+
+		// The image the page's chart tag names, as the browser fetches it.
+		private byte[] Chart(string html, string id)
+		{
+			Match image = Regex.Match(html, "<img[^>]*?(?:id=\"[^\"]*" + id + "\"[^>]*?src=\"([^\"]+)\"|src=\"?([^\" >]+)\"?[^>]*id=\"[^\"]*" + id + "\")");
+			if (!image.Success)
+				image = Regex.Match(html, "id=\"[^\"]*" + id + "\"[^>]*><img src=([^ >]+)>");
+			Assert.True(image.Success, html);
+			string src = image.Groups[1].Value.Length > 0 ? image.Groups[1].Value : image.Groups[2].Value;
+			return Send(HttpUtility.HtmlDecode(src), null);
+		}
+
+		[Fact]
+		public void DomainStatisticsAndBandwidthChartsComeBackAsImages()
+		{
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, Admin, Password, "Chart Admin", SecurityFlags.BasicDomainAdmin, false, 0, ""));
+			LogIn(Admin + "@" + ServerStore.Domain, Password);
+
+			const string statistics = "DomainAdmin/frmDomainStatistics.aspx";
+			byte[] jpeg = Chart(Post(statistics, Get(statistics), "ctl00$MPH$btnGetReport", new NameValueCollection()), "lblUserChart");
+			Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpeg[0], jpeg[1] });
+
+			const string bandwidth = "DomainAdmin/frmDomainBandwidth.aspx";
+			jpeg = Chart(Post(bandwidth, Get(bandwidth), "ctl00$MPH$GetReportButton", new NameValueCollection()), "imgUserChart");
+			Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpeg[0], jpeg[1] });
+		}
+	}
+}
