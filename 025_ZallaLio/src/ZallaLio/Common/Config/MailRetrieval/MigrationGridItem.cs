@@ -9,6 +9,7 @@ namespace ZallaLio.Common.Config.MailRetrieval
 	public class MigrationGridItem
 	{
 		public Guid ID { get; set; }
-		public string EmailAddress { get; set; } = string.Empty;
+		public string DestinationAddress { get; set; } = string.Empty;
+		public string statusString { get; set; } = string.Empty;
 	}
 }
