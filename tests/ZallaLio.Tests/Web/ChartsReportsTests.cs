@@ -125,5 +125,20 @@ namespace ZallaLio.Tests.Web
 			jpeg = Chart(Post(bandwidth, Get(bandwidth), "ctl00$MPH$GetReportButton", new NameValueCollection()), "imgUserChart");
 			Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpeg[0], jpeg[1] });
 		}
+
+		[Fact]
+		public void SpoolPreviewAndSystemDashboardRunTheirReports()
+		{
+			LogIn("admin", "admin");
+
+			string spool = Get("SystemAdmin/frmSpoolPreview.aspx");
+			Assert.Equal(7, Regex.Matches(spool, "<h2 class='reportTitle'>").Count);
+			Assert.Contains("[@InboundRecipients]", HttpUtility.HtmlDecode(spool));
+
+			// Activity, domain count, storage and database, the activity table with its columns.
+			string dashboard = Get("SystemAdmin/frmDashboardSystem.aspx");
+			Assert.Equal(4, Regex.Matches(dashboard, "<h2 class='reportTitle'>").Count);
+			Assert.Contains("[@LocalDeliveries]", HttpUtility.HtmlDecode(dashboard));
+		}
 	}
 }
