@@ -7,5 +7,6 @@ namespace Nevron.NChart
     public class NChartWall
     {
         public float Width = 1;
+        public Nevron.GraphicsCore.NFillEffect FillEffect = new Nevron.GraphicsCore.NFillEffect();
     }
 }
