@@ -16,9 +16,11 @@ using Xunit;
 namespace ZallaLio.Tests.Web
 {
 	// The charts and reports screens as the web host serves them (the site in its own application
-	// domain, the service objects of this process over remoting), driven over HTTP.
+	// domain, the service objects of this process over remoting), driven over HTTP. The class runs
+	// after DomainAdminTests (classes run in name order): the IM server replacement those start
+	// must have port 17002 before any site's two-way remoting takes the first free port from it.
 	[Collection("Servers")]
-	public class ChartsReportsTests : IDisposable
+	public class ReportsChartsTests : IDisposable
 	{
 		private const string Admin = "chartadmin";
 		private const string Password = "Chart#2026pw";
@@ -26,7 +28,7 @@ namespace ZallaLio.Tests.Web
 		private readonly ServerStore store;
 		private readonly CookieContainer cookies = new CookieContainer();
 
-		public ChartsReportsTests(ServerStore store)
+		public ReportsChartsTests(ServerStore store)
 		{
 			this.store = store;
 		}
