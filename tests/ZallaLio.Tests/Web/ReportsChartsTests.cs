@@ -102,15 +102,12 @@ namespace ZallaLio.Tests.Web
 			return Encoding.UTF8.GetString(Send(page, Encoding.ASCII.GetBytes(body.ToString())));
 		}
 
-		// The image the page's chart tag names, as the browser fetches it.
+		// The chart image the page shows in the control of that id, as the browser fetches it.
 		private byte[] Chart(string html, string id)
 		{
-			Match image = Regex.Match(html, "<img[^>]*?(?:id=\"[^\"]*" + id + "\"[^>]*?src=\"([^\"]+)\"|src=\"?([^\" >]+)\"?[^>]*id=\"[^\"]*" + id + "\")");
-			if (!image.Success)
-				image = Regex.Match(html, "id=\"[^\"]*" + id + "\"[^>]*><img src=([^ >]+)>");
+			Match image = Regex.Match(html, "id=\"ctl00_MPH_" + id + "\"[^>]*?(?:src=\"|><img src=)(/MailProcessing/[^\" >]+)");
 			Assert.True(image.Success, html);
-			string src = image.Groups[1].Value.Length > 0 ? image.Groups[1].Value : image.Groups[2].Value;
-			return Send(HttpUtility.HtmlDecode(src), null);
+			return Send(image.Groups[1].Value, null);
 		}
 
 		[Fact]
