@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="RenbeRix.SystemAdmin.frmOnlineUsers" AutoEventWireup="true" MasterPageFile="~/MasterPages/Default/Inner.master" %>
+<%@ Page Language="C#" Inherits="RenbeRix.SystemAdmin.frmOnlineUsers" MasterPageFile="~/MasterPages/Default/Inner.master" %>
 <%@ Register TagPrefix="uc" TagName="SearchBar" Src="~/UserControls/SearchBar.ascx" %>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
   <wc:MenuBar ID="menuOnlineUsers" runat="server">
