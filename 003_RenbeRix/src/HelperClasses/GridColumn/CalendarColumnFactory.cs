@@ -105,7 +105,8 @@ namespace RenbeRix.HelperClasses.GridColumn
         {
             // This returns the list stored in the settings object itself, not a copy. Renaming the
             // items changes the settings in place.
-            var retVal = umsd.calendarColumns;
+            // A user who never set up the list's columns gets its defaults.
+            var retVal = umsd != null && umsd.calendarColumns.Count > 0 ? umsd.calendarColumns : new List<GridColumnConfig>(DefaultColumns.Values);
             foreach(var item in retVal)
             {
                 // Stored names are overwritten with current translations, so saved settings never

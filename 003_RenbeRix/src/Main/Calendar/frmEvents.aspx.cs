@@ -491,6 +491,8 @@ namespace RenbeRix.Main.Calendar
             dt.Columns.Add("AlarmCSV", typeof(string));
             dt.Columns.Add("RecurringFrequency", typeof(string));
             dt.Columns.Add("ReminderTimeSpan", typeof(TimeSpan));
+            // The calendar column of the list's columns: the one calendar this page lists.
+            dt.Columns.Add("FriendlyName", typeof(string)).DefaultValue = calData != null ? calData.Name : string.Empty;
 
             foreach (EvbeDex.Standards.Calendaring.Event _event in allEvents)
             {
