@@ -4,6 +4,8 @@ using System.Web.Script.Serialization;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using EvbeDex.HyperControls;
+using EvbeDex.Standards.Calendaring;
+using ZallaLio.Config.Calendaring;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Misc;
 using EventStrings = RenbeRix.HelperClasses.Strings.Main.Calendar.frmEvent;
@@ -11,9 +13,10 @@ using EventStrings = RenbeRix.HelperClasses.Strings.Main.Calendar.frmEvent;
 namespace RenbeRix.Main.Calendar
 {
     /// <summary>
-    /// The new-event page that the calendar pages, panels and "New" menus open (Main/Calendar/frmEvent.aspx,
-    /// ?dt= a day, ?user= a shared owner, ?cal= a calendar): subject, location, time, all day, recurrence and
-    /// reminder, saved through the calendar save that Mobile/Appointment holds.
+    /// The event page that the calendar pages, panels and "New" menus open (Main/Calendar/frmEvent.aspx,
+    /// ?dt= a day, ?user= a shared owner, ?cal= a calendar, ?edit= the event's UID that the lists and views
+    /// open): subject, location, time, all day, recurrence and reminder, saved through the calendar save that
+    /// Mobile/Appointment holds.
     /// </summary>
     public class frmEvent : CustomPage
     {
@@ -65,7 +68,48 @@ namespace RenbeRix.Main.Calendar
                 ddReminder.Items.Add(new ListItem(string.Format(GlobalStrings.DaysFormatString, days), ddReminder.Items.Count.ToString()));
             foreach (int weeks in new int[] { 1, 2 })
                 ddReminder.Items.Add(new ListItem(string.Format(GlobalStrings.WeeksFormatString, weeks), ddReminder.Items.Count.ToString()));
+
+            if (!string.IsNullOrEmpty(Request.QueryString["edit"]))
+                LoadEvent(Request.QueryString["edit"]);
         }
+
+        // The event to edit, as the save finds it: the owner's calendar, the event's UID.
+        private void LoadEvent(string uid)
+        {
+            CalendarEventData data = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, WebHelper.Current.ResourceOwnerUsername,
+                Request.QueryString["cal"] ?? string.Empty).FindEvent(uid);
+            if (data == null)
+                return;
+            Event ev = (Event)VCalendar.Parse(data.Data).EventList[0];
+            txtSubject.Text = ev.Summary;
+            txtLocation.Text = ev.Location;
+            txtDescription.Text = ev.Description;
+            chkAllDay.Checked = ev.IsAllDay();
+            VCalendar cal = new VCalendar();
+            EventTimePicker.StartDateTime = ev.IsAllDay() ? ev.DateStart.Date : cal.Adjust(ev.DateStart, UserInformation.GetUserTimeZoneBias(ev.DateStart.Date));
+            EventTimePicker.EndDateTime = ev.IsAllDay() ? ev.DateEnd.Date.AddDays(-1) : cal.Adjust(ev.DateEnd, UserInformation.GetUserTimeZoneBias(ev.DateEnd.Date));
+            switch (ev.RRule.Frequency)
+            {
+                case RecurringRule.FrequencyTypes.Daily: ddRecurrence.SelectedValue = "daily"; break;
+                case RecurringRule.FrequencyTypes.Weekly: ddRecurrence.SelectedValue = "weekly"; break;
+                case RecurringRule.FrequencyTypes.Monthly: ddRecurrence.SelectedValue = "monthly"; break;
+                case RecurringRule.FrequencyTypes.Yearly: ddRecurrence.SelectedValue = "yearly"; break;
+            }
+            // The reminder item whose span covers the alarm's, as the mobile event page picks it.
+            foreach (Alarm alarm in ev.AlarmList)
+                for (int index = 0; index < ReminderSpans.Length; index++)
+                    if (ReminderSpans[index] >= alarm.Trigger.Relative.Negate())
+                    {
+                        ddReminder.SelectedValue = index.ToString();
+                        break;
+                    }
+        }
+
+        // The save's reminder spans, by the reminder list's index.
+        private static readonly TimeSpan[] ReminderSpans = { TimeSpan.Zero, TimeSpan.FromMinutes(5), TimeSpan.FromMinutes(10), TimeSpan.FromMinutes(15),
+            TimeSpan.FromMinutes(30), TimeSpan.FromHours(1), TimeSpan.FromHours(2), TimeSpan.FromHours(3), TimeSpan.FromHours(4), TimeSpan.FromHours(5),
+            TimeSpan.FromHours(6), TimeSpan.FromHours(7), TimeSpan.FromHours(8), TimeSpan.FromHours(9), TimeSpan.FromHours(10), TimeSpan.FromHours(11),
+            TimeSpan.FromHours(12), TimeSpan.FromHours(24), TimeSpan.FromDays(2), TimeSpan.FromDays(3), TimeSpan.FromDays(4), TimeSpan.FromDays(7), TimeSpan.FromDays(14) };
 
         private void btnSave_Click(object sender, EventArgs e)
         {
@@ -83,7 +127,7 @@ namespace RenbeRix.Main.Calendar
             string endRecurrence = int.TryParse(txtOccurrences.Text, out count) && count > 0 ? "endAfter," + count : "forever";
 
             string owner = WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain;
-            string info = new JavaScriptSerializer().Serialize(new Mobile.HelperClasses.MobilePage.EventInfo { ResourceOwner = owner, CalID = Request.QueryString["cal"] ?? string.Empty });
+            string info = new JavaScriptSerializer().Serialize(new Mobile.HelperClasses.MobilePage.EventInfo { Guid = Request.QueryString["edit"], ResourceOwner = owner, CalID = Request.QueryString["cal"] ?? string.Empty });
             Mobile.HelperClasses.MobilePage.GenericResult result = Mobile.Appointment.SaveEvent(info, txtSubject.Text, string.Empty, txtLocation.Text, false, string.Empty, "Opaque",
                 int.Parse(ddReminder.SelectedValue), string.Empty, chkAllDay.Checked, start.ToString("s"), end.ToString("s"), txtDescription.Text,
                 recurrence, endRecurrence, Request.QueryString["cal"] ?? string.Empty, "false");
