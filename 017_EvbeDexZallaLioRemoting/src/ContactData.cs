@@ -292,6 +292,14 @@ namespace ZallaLio.RemoteInterface.DataClasses
         }
         return sb.ToString().Trim();
       }
+      // A name typed whole (the quick add's full name): its first word is the first name, the rest the last name.
+      set
+      {
+        string[] parts = (value ?? string.Empty).Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        FirstName = parts.Length > 0 ? parts[0] : string.Empty;
+        LastName = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+        MiddleName = Suffix = string.Empty;
+      }
     }
 
     /// <summary>

@@ -10,6 +10,7 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.Web.Controls;
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
+using RenbeRix.HelperClasses;
 using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main

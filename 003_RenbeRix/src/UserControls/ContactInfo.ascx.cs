@@ -51,8 +51,12 @@ namespace RenbeRix.UserControls
         public bool ShowGroups;
         public bool ShowVCardLink = true;
         public bool pictureChanged;
-        public string Email;
-        public string DisplayAs;
+        /// <summary>
+        /// The address and display name a new contact starts with (frmContact's ?email= and ?displ=, the
+        /// message's add-contact link).
+        /// </summary>
+        public string Email { get { return txtEmail.Text; } set { txtEmail.Text = value ?? string.Empty; } }
+        public string DisplayAs { get { return txtDisplayAs.Text; } set { txtDisplayAs.Text = value ?? string.Empty; } }
         public string RedirUrl;
 
         /// <summary>
@@ -169,7 +173,7 @@ namespace RenbeRix.UserControls
                     emails.Add(PrimaryEmailAddress);
                 foreach (string email in new string[] { txtEmail.Text.Trim(), txtEmail2.Text.Trim() })
                 {
-                    if (email.Length == 0)
+                    if (email.Length == 0 || emails.Contains(email, StringComparer.OrdinalIgnoreCase))
                         continue;
                     if (ValidateEmailAddress && !EvbeDex.Common.Text.EmailParser.IsValidEmail(email))
                         throw new UserInputException(GlobalStrings.ErrorInvalidInput + " " + email);
