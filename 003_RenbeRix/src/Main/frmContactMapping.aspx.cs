@@ -3,7 +3,6 @@ using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using ZallaLio.Config.Files;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.RemoteInterface.Sharing;
 using RenbeRix.HelperClasses.Contacts;
@@ -14,7 +13,6 @@ using EvbeDex.HyperControls;
 using EvbeDex.MasterPages.V5;
 using EvbeDex.Web.WebControls;
 
-using ZallaLio.Config.Contacts;
 using RenbeRix.HelperClasses;
 
 namespace RenbeRix.Main
@@ -25,7 +23,7 @@ namespace RenbeRix.Main
         /// Both of these are filled by VerifyAccess in Page_Load and are left at their defaults if
         /// that call throws.
         /// </summary>
-        private ShareAccess _shareAccess = null;
+        private ShareAccess _shareAccess;
         private bool _shared = false;
 
         protected override void OnInit(EventArgs e)
@@ -147,7 +145,7 @@ namespace RenbeRix.Main
             try
             {
                 //Check for shared contact access
-                WebHelper.Current.VerifyAccess(SharingItem.Contacts, "", out _shared, out _shareAccess);
+                WebHelper.Current.VerifyAccess(SharingItem.AddressBook, "", out _shared, out _shareAccess);
             }
             catch (Exception ex)
             {
@@ -229,7 +227,7 @@ namespace RenbeRix.Main
                     // All three email choices append to the same list, so the order of the
                     // addresses follows the column order. Mapping two columns to "email" keeps
                     // both.
-                    contact.EmailAddressList.Add(field.Value);
+                    contact.SetEmailAddress(field.Value, contact.EmailAddressList.Count);
                     break;
                 case "title":
                     contact.Title = field.Value;
@@ -256,24 +254,24 @@ namespace RenbeRix.Main
                     contact.WebPage = field.Value;
                     break;
                 case "homephone":
-                    // Each phone column adds a new entry instead of replacing one, so two columns
-                    // mapped to the same phone type give two numbers.
-                    contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Home, field.Value));
+                    // The contact keeps one number of each kind, so when two columns map to the
+                    // same phone type the later column wins.
+                    contact.SetPhoneNumber(PhoneNumberType.Home, field.Value);
                     break;
                 case "mobilephone":
-                    contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Mobile, field.Value));
+                    contact.SetPhoneNumber(PhoneNumberType.Mobile, field.Value);
                     break;
                 case "busphone":
-                    contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Business, field.Value));
+                    contact.SetPhoneNumber(PhoneNumberType.Business, field.Value);
                     break;
                 case "companyfax":
-                    contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.BusinessFax, field.Value));
+                    contact.SetPhoneNumber(PhoneNumberType.BusinessFax, field.Value);
                     break;
                 case "personalfax":
-                    contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.HomeFax, field.Value));
+                    contact.SetPhoneNumber(PhoneNumberType.HomeFax, field.Value);
                     break;
                 case "pager":
-                    contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.Pager, field.Value));
+                    contact.SetPhoneNumber(PhoneNumberType.Pager, field.Value);
                     break;
                 case "jobtitle":
                     contact.JobTitle = field.Value;
@@ -321,12 +319,12 @@ namespace RenbeRix.Main
                     contact.HomeCountry = field.Value;
                     break;
                 case "businessipphone":
-                    contact.PhoneNumberList.Add(new PhoneNumber(PhoneNumberType.IPPhone, field.Value));
+                    contact.BusinessIpPhone = field.Value;
                     break;
                 case "categories":
                     // One cell becomes several categories, so "Work, Friends" adds "Work" and
                     // "Friends".
-                    contact.categories.AddRange(field.Value.SplitAndTrim(new char[] { ',' }));
+                    contact.categories = contact.categories.Concat(field.Value.SplitAndTrim(new char[] { ',' })).ToArray();
                     break;
                 case "-1": // Ignore
                     break;
