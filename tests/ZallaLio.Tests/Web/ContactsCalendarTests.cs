@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
@@ -164,6 +166,203 @@ namespace ZallaLio.Tests.Web
             NoteData listed = RemoteWrapper.GetNotes(SignIn("Main/frmNotes.aspx"), Email).Single(n => n.guid == stored.guid);
             Assert.Contains("bread", listed.text);
             Assert.Equal("yellow", listed.color);
+        }
+    }
+}
+
+namespace ZallaLio.Tests.Web
+{
+    /// <summary>
+    /// The contacts and calendar screens as the web host runs them: the site folder served by WebHost's
+    /// SiteHost over the service's remoting hosted in this process, a user's browser session posting the pages.
+    /// </summary>
+    [Collection("Servers")]
+    public class ContactsCalendarPagesTests : IDisposable
+    {
+        private const string User = "rita";
+        private static readonly int port = HostSite();
+        private readonly ServerStore store;
+
+        private static int HostSite()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
+            string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
+            WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
+            int free = ServerStore.FreePort();
+            host.Start(free);
+            return free;
+        }
+
+        public ContactsCalendarPagesTests(ServerStore store)
+        {
+            this.store = store;
+            global::EvbeDex.ZallaLio.MailStore.User user;
+            if (!store.Mailman.GetUser(ServerStore.Domain, User, out user))
+                Assert.True(store.Mailman.AddUser(ServerStore.Domain, User, "Secret-88y", User, SecurityFlags.BasicUser, false, 0, ""));
+        }
+
+        // The user goes again after each test: the store's free edition counts ten users.
+        public void Dispose()
+        {
+            store.Mailman.DeleteUser(ServerStore.Domain, User);
+        }
+
+        private class Browser
+        {
+            private readonly System.Net.CookieContainer cookies = new System.Net.CookieContainer();
+            public string Html;
+
+            public Browser()
+            {
+                Get("login.aspx");
+                Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=Secret-88y");
+            }
+
+            public void Get(string page)
+            {
+                Send(page, null, null);
+            }
+
+            // Posts the page last read back to itself: its hidden fields, the event target and the fields given.
+            public void Post(string page, string target, params string[] fields)
+            {
+                Send(page, "application/x-www-form-urlencoded", Encoding.UTF8.GetBytes(string.Join("&",
+                    Form(target, fields).Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)))));
+            }
+
+            // Posts the page last read back with a file in the field named, as a browser's form upload.
+            public void Upload(string page, string target, string fileField, string fileName, string content)
+            {
+                string boundary = Guid.NewGuid().ToString("N");
+                StringBuilder body = new StringBuilder();
+                foreach (var field in Form(target))
+                    body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
+                body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + fileField + "\"; filename=\"" + fileName
+                    + "\"\r\nContent-Type: text/plain\r\n\r\n" + content + "\r\n--" + boundary + "--\r\n");
+                Send(page, "multipart/form-data; boundary=" + boundary, Encoding.UTF8.GetBytes(body.ToString()));
+            }
+
+            private System.Collections.Generic.Dictionary<string, string> Form(string target, params string[] fields)
+            {
+                var form = new System.Collections.Generic.Dictionary<string, string>();
+                foreach (Match input in Regex.Matches(Html, "<input type=[\"']hidden[\"'][^>]*>"))
+                {
+                    Match name = Regex.Match(input.Value, "name=[\"']([^\"']*)[\"']"), value = Regex.Match(input.Value, "value=[\"']([^\"']*)[\"']");
+                    form[name.Groups[1].Value] = HttpUtility.HtmlDecode(value.Groups[1].Value);
+                }
+                form["__EVENTTARGET"] = target;
+                foreach (string field in fields)
+                    form[field.Substring(0, field.IndexOf('='))] = field.Substring(field.IndexOf('=') + 1);
+                return form;
+            }
+
+            private void Send(string page, string contentType, byte[] body)
+            {
+                System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
+                request.CookieContainer = cookies;
+                if (body != null)
+                {
+                    request.Method = "POST";
+                    request.ContentType = contentType;
+                    using (Stream stream = request.GetRequestStream())
+                        stream.Write(body, 0, body.Length);
+                }
+                using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("iso-8859-1")))
+                    Html = reader.ReadToEnd();
+            }
+        }
+
+        private const string ContactField = "ctl00$MPH$wucContactInfo$";
+
+        // A contact with no name is refused with the form's error; one added from a message's add-contact link
+        // (its address and name given) is listed, edited, and in the exported address book.
+        [Fact]
+        public void QuickAddedContactIsEditedAndExportedAndANamelessOneRefused()
+        {
+            Browser rita = new Browser();
+            rita.Get("Main/frmContact.aspx?nc=true");
+            rita.Post("Main/frmContact.aspx?nc=true", "ctl00$BPH$btnSave");
+            Assert.Contains("[@Validation_NotBlank]", rita.Html);
+
+            string name = "Quick " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string add = "Main/frmContact.aspx?email=quick@other.test&displ=" + HttpUtility.UrlEncode(name) + "&nc=true&inpopup=true";
+            rita.Get(add);
+            rita.Post(add, "ctl00$BPH$btnSavePopup");
+            rita.Get("Main/frmContacts.aspx?mapped=false");
+            string guid = Regex.Match(rita.Html, "data-id=\"([^\"]+)\"[^>]*>(?:(?!</tr>).)*" + name, RegexOptions.Singleline).Groups[1].Value;
+            Assert.NotEmpty(guid);
+
+            string edit = "Main/frmContact.aspx?popup=true&guid=" + guid + "&mapped=false&user=" + User + "";
+            rita.Get(edit);
+            Assert.Contains("value=\"quick@other.test\"", rita.Html);
+            rita.Post(edit, "ctl00$BPH$btnSave", ContactField + "txtDisplayAs_SettingText=" + name + " Edited", ContactField + "txtEmail_SettingText=quick@other.test");
+            rita.Get("Main/frmContacts.aspx?mapped=false");
+            Assert.Contains(name + " Edited", rita.Html);
+
+            rita.Post("Main/frmContacts.aspx?mapped=false", "ctl00$BPH$menuActions", "__EVENTARGUMENT=ExportAll");
+            Assert.Contains(name + " Edited", rita.Html);
+        }
+
+        // A CSV file uploaded on the import page goes through the column mapping page into the address book.
+        [Fact]
+        public void CsvFileIsImportedThroughTheColumnMapping()
+        {
+            Browser rita = new Browser();
+            string address = Guid.NewGuid().ToString("N").Substring(0, 8) + "@csv.test";
+            rita.Get("Main/frmUploadContacts.aspx?dest=user");
+            rita.Upload("Main/frmUploadContacts.aspx?dest=user", "ctl00$BPH$btnNext", "ctl00$MPH$Uploader$fileInput", "book.csv",
+                "First Name,Last Name,E-mail Address\r\nDora,Csv," + address + "\r\n");
+            MatchCollection columns = Regex.Matches(rita.Html, "<select name=\"(ctl00\\$MPH\\$\\w+_SettingDropDown)\"(?:(?!</select>).)*selected=\"selected\" value=\"(\\w+)\"", RegexOptions.Singleline);
+            Assert.Equal(3, columns.Count);
+
+            rita.Post("Main/frmContactMapping.aspx?mapped=true&user=" + User, "ctl00$BPH$btnNext", columns.Cast<Match>().Select(c => c.Groups[1].Value + "=" + c.Groups[2].Value).ToArray());
+
+            rita.Get("Main/frmContacts.aspx?mapped=false");
+            Assert.Contains(address, rita.Html);
+        }
+
+        // An event with no subject is refused; a weekly event added on the event page shows on its days in the
+        // day, week and month views and the events list, and an edit through the list's ?edit= link is kept.
+        [Fact]
+        public void WeeklyEventIsSeenInTheViewsAndEdited()
+        {
+            Browser rita = new Browser();
+            const string field = "ctl00$MPH$";
+            string subject = "Review " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            rita.Get("Main/Calendar/frmEvent.aspx?popup=true");
+            string page = rita.Html;
+            rita.Post("Main/Calendar/frmEvent.aspx?popup=true", "ctl00$BPH$btnSave", field + "txtSubject_SettingText=");
+            Assert.Contains("[@Validation_NotBlank]", rita.Html);
+            rita.Html = page;
+            rita.Post("Main/Calendar/frmEvent.aspx?popup=true", "ctl00$BPH$btnSave", field + "txtSubject_SettingText=" + subject,
+                field + "EventTimePicker_SettingStart=2027-03-03T10:00", field + "EventTimePicker_SettingEnd=2027-03-03T11:00",
+                field + "ddRecurrence_SettingDropDown=weekly", field + "ddReminder_SettingDropDown=3");
+            Assert.Contains("ClosePopup", rita.Html);
+
+            rita.Get("Main/Calendar/frmOverview.aspx?dt=2027-03-10");
+            Assert.Contains(subject, rita.Html);
+            rita.Get("Main/Calendar/frmOverview.aspx?dt=2027-03-09");
+            Assert.DoesNotContain(subject, rita.Html);
+            rita.Get("Main/Calendar/frmOverview.aspx?wt=2027-03-15");
+            Assert.Contains(subject, rita.Html);
+            rita.Get("Main/Calendar/frmOverview.aspx?mt=2027-03-01");
+            Assert.Contains(subject, rita.Html);
+
+            rita.Get("Main/Calendar/frmEvents.aspx");
+            string uid = Regex.Match(rita.Html, "data-id=\"(\\w+)\"(?:(?!</tr>).)*" + subject, RegexOptions.Singleline).Groups[1].Value;
+            string edit = "Main/Calendar/frmEvent.aspx?popup=true&edit=" + uid + "&returnTo=frmEvents&mapped=false&user=" + User + "";
+            rita.Get(edit);
+            Assert.Contains("value=\"2027-03-03T10:00\"", rita.Html);
+            Assert.Contains("<option selected=\"selected\" value=\"weekly\"", rita.Html);
+            rita.Post(edit, "ctl00$BPH$btnSave", field + "txtSubject_SettingText=" + subject + " moved",
+                field + "EventTimePicker_SettingStart=2027-03-03T10:00", field + "EventTimePicker_SettingEnd=2027-03-03T11:00");
+            rita.Get("Main/Calendar/frmEvents.aspx");
+            Assert.Contains(subject + " moved", rita.Html);
+            Assert.Single(Regex.Matches(rita.Html, subject).Cast<Match>());
+
+            rita.Post("Main/Calendar/frmEvents.aspx", "ctl00$BPH$btnDelete", field + "HyperGrid1$cb=" + uid);
+            Assert.DoesNotContain(subject, rita.Html);
         }
     }
 }
