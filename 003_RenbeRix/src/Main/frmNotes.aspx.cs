@@ -13,7 +13,8 @@ namespace RenbeRix.Main
 {
     /// <summary>
     /// The notes list that the Notes panel, frmNote and the folder list open (Main/frmNotes.aspx): the notes of
-    /// the user (or of the shared owner in ?user=) in a grid with the Notes columns; a row opens frmNote.aspx.
+    /// the user (or of the shared owner in ?user=), of one colour with ?color=, in a grid with the Notes columns;
+    /// a row opens frmNote.aspx.
     /// </summary>
     public class frmNotes : CustomPage
     {
@@ -49,6 +50,9 @@ namespace RenbeRix.Main
 
             foreach (Note note in RemoteWrapper.GetNotes(Global.CurrentUser, owner + "@" + Global.CurrentUser.Domain))
             {
+                // The panel's colour links (?color=) list the notes of that colour.
+                if (!string.IsNullOrEmpty(Request.QueryString["color"]) && !string.Equals(note.color, Request.QueryString["color"], StringComparison.OrdinalIgnoreCase))
+                    continue;
                 string[] lines = EvbeDex.ZallaLio.MailStore.HtmlConverter.HtmlToPlainText(note.text, false).SplitAndTrim('\n');
                 DataRow row = table.NewRow();
                 row["id"] = note.guid;
