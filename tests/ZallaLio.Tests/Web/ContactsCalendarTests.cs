@@ -364,5 +364,26 @@ namespace ZallaLio.Tests.Web
             rita.Post("Main/Calendar/frmEvents.aspx", "ctl00$BPH$btnDelete", field + "HyperGrid1$cb=" + uid);
             Assert.DoesNotContain(subject, rita.Html);
         }
+
+        // The Events panel's event group popup adds a group to the user's list, renames it and deletes it.
+        [Fact]
+        public void EventGroupIsAddedRenamedAndDeleted()
+        {
+            Browser rita = new Browser();
+            const string page = "UserControls/Popups/frmEventGroup.aspx";
+            rita.Get(page + "?level=user");
+            rita.Post(page + "?level=user", "ctl00$BPH$btnSave", "ctl00$MPH$txtName_SettingText=Travel");
+            rita.Get("Default.aspx?section=UserEvents");
+            Assert.Contains("bygroup=Travel", rita.Html);
+
+            rita.Get(page + "?editfolder=Travel&level=user");
+            rita.Post(page + "?editfolder=Travel&level=user", "ctl00$BPH$btnSave", "ctl00$MPH$txtName_SettingText=Trips");
+            rita.Get(page + "?deletefolder=@DefaultEventGroup&level=user");
+            rita.Post(page + "?deletefolder=@DefaultEventGroup&level=user", "ctl00$BPH$btnSave");
+            rita.Get("Default.aspx?section=UserEvents");
+            Assert.Contains("bygroup=Trips", rita.Html);
+            Assert.DoesNotContain("bygroup=Travel", rita.Html);
+            Assert.DoesNotContain("bygroup=@DefaultEventGroup", rita.Html);
+        }
     }
 }
