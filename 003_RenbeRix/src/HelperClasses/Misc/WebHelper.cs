@@ -27,10 +27,10 @@ namespace RenbeRix.HelperClasses.Misc
         {
             get
             {
-                // An empty string marks "not yet built"; the path is computed on first read and
-                // never recomputed afterwards.
+                // An empty string marks "not yet built"; the path is computed (and the folder made) on first
+                // read and never recomputed afterwards.
                 if (_mailProcessingPath == "")
-                    _mailProcessingPath = EvbeDex.Web.WebPath.PhysicalAppPath + "MailProcessing\\";
+                    _mailProcessingPath = RenbeRix.HelperClasses.ZallaLioPaths.MailProcessingPath;
 
                 return _mailProcessingPath;
             }
