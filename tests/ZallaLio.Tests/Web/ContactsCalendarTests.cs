@@ -185,7 +185,9 @@ namespace ZallaLio.Tests.Web
 
         private static int HostSite()
         {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
+            // The IM server replacement that the domain admin tests start takes 17002 before any site's
+            // two-way remoting does (a site takes the first free port from 17002).
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DomainAdminTests).TypeHandle);
             string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
             WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
             int free = ServerStore.FreePort();
