@@ -136,7 +136,7 @@ namespace RenbeRix.Main
                 Resource = resource,
                 EditUrl = "frmSharingPermissions.aspx?" + edit,
                 TypeData = delete,
-                NumPermissions = RemoteWrapper.GetShareUsers(Global.CurrentUser, type, name).Length
+                NumPermissions = RemoteWrapper.GetShareUsers(Global.CurrentUser, type, HttpUtility.UrlDecode(edit.Substring(edit.IndexOf("&data=") + 6))).Length
             };
             dt.Add(row);
         }

@@ -387,7 +387,8 @@ namespace EvbeDex.ZallaLio.Remoting
             data.ItemID = itemID;
             data.OwnerUsername = ownerUsername;
             data.Access = (ShareAccess)(int)permission;
-            data.FriendlyName = connector != null ? connector.ItemFriendlyName : itemID;
+            // No friendly name until the user connects: frmMappedFolder then suggests one.
+            data.FriendlyName = connector != null ? connector.ItemFriendlyName : null;
             data.Mapped = connector != null && connector.Subscribed;
             return data;
         }

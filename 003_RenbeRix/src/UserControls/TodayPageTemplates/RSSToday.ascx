@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="RenbeRix.UserControls.TodayPageTemplates.RSSToday" %>
+<asp:Literal ID="litNews" runat="server" />
