@@ -52,12 +52,12 @@ namespace ZallaLio.Tests.Web
 
 			public byte[] Bytes;
 
-			public Browser(bool login = true)
+			public Browser(bool login = true, string user = User)
 			{
 				if (!login)
 					return;
 				Send("login.aspx", null);
-				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + Password);
+				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + user + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + Password);
 			}
 
 			// Posts the page last read back to itself: its hidden fields, the event target and the fields given.
@@ -185,6 +185,74 @@ namespace ZallaLio.Tests.Web
 			other.Send(link, null);
 			other.Post(link, "DownloadButton");
 			Assert.Equal(content, other.Bytes);
+		}
+	
+		// The owner shares the calendar through the wizard (frmSelectResource, frmSharingPeople); the
+		// permissions page lists the second user, who finds it among the items shared with him,
+		// connects to it under a name of his own and finds it among his shares.
+		[Fact]
+		public void CalendarSharedWithAnotherUserIsSeenAndConnected()
+		{
+			const string Other = "rssfiles2";
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, Other, Password, Other, global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicUser, false, 0, ""));
+			try
+			{
+				Browser owner = new Browser();
+				owner.Send("Main/frmSelectResource.aspx", null);
+				owner.Post("Main/frmSelectResource.aspx", "ctl00$BPH$btnNext", "ctl00$MPH$resource=radCals_SettingRadio");
+				owner.Post("Main/frmSharingPeople.aspx?mode=add&wiz=true&type=Calendar&data=", "ctl00$BPH$btnSave",
+					"ctl00$MPH$txtUser_SettingText=" + Other, "ctl00$MPH$ddAccess_SettingDropDown=Read");
+				Assert.Contains(Other + "@" + ServerStore.Domain, owner.Html);
+
+				Browser other = new Browser(true, Other);
+				other.Send("Main/Sharing/frmMappedFolders.aspx", null);
+				string connect = HttpUtility.HtmlDecode(Regex.Match(other.Html, "data-url=\"([^\"]*frmMappedFolder.aspx\\?type=Calendar&amp;owner=" + User + "[^\"]*)\"").Groups[1].Value);
+				Assert.NotEmpty(connect);
+				other.Send(connect.TrimStart('/'), null);
+				other.Post(connect.TrimStart('/'), "ctl00$BPH$btnSave", "ctl00$MPH$txtFolderFriendlyName_SettingText=Team calendar");
+				Assert.Contains("Team calendar", other.Html);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, Other);
+			}
+		}
+
+		// An event of today and an open task saved through their pages show on the today page (its
+		// calendar and task panels show while the domain shows calendar and tasks).
+		[Fact]
+		public void TodayPageShowsTheUsersEventsAndTasks()
+		{
+			global::EvbeDex.ZallaLio.MailStore.Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			bool showCalendar = domain.settings.showCalendar, showTasks = domain.settings.showTasks;
+			domain.settings.showCalendar = domain.settings.showTasks = true;
+			try
+			{
+				TodayPageShowsEventAndTask();
+			}
+			finally
+			{
+				domain.settings.showCalendar = showCalendar;
+				domain.settings.showTasks = showTasks;
+			}
+		}
+
+		private static void TodayPageShowsEventAndTask()
+		{
+			Browser user = new Browser();
+			string token = Guid.NewGuid().ToString("N").Substring(0, 12);
+			user.Send("Main/Calendar/frmEvent.aspx?popup=true", null);
+			string start = Regex.Match(user.Html, "value=\"([^\"]*)\" name=\"ctl00\\$MPH\\$EventTimePicker_SettingStart\"").Groups[1].Value;
+			string day = start.Substring(0, 10);
+			user.Post("Main/Calendar/frmEvent.aspx?popup=true", "ctl00$BPH$btnSave", "ctl00$MPH$txtSubject_SettingText=Event " + token,
+				"ctl00$MPH$EventTimePicker_SettingStart=" + day + "T00:10", "ctl00$MPH$EventTimePicker_SettingEnd=" + day + "T00:40");
+			user.Send("Main/frmTask.aspx?popup=true", null);
+			user.Post("Main/frmTask.aspx?popup=true", "ctl00$BPH$btnSaveText", "ctl00$MPH$SubjectBox_SettingText=Task " + token);
+
+			user.Send("Main/frmToday.aspx", null);
+			Assert.Contains("Event " + token, user.Html);
+			Assert.Contains("Task " + token, user.Html);
 		}
 	}
 }
