@@ -21,7 +21,7 @@ namespace RenbeRix.Main
     /// </summary>
     public class frmPopupLinkFileFromStorage : CustomPage
     {
-        private const string DownloadLinkKey = @"YOUR_LINK_ENCRYPTION_KEY";
+        internal const string DownloadLinkKey = @"YOUR_LINK_ENCRYPTION_KEY";
 
         private FileStoreData _theStore;
 

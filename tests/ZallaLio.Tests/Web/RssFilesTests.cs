@@ -157,7 +157,7 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
-		// A file uploaded to storage and published gets a download link from the link popup; another
+		// A file uploaded to storage and published on its page gets a download link from the link popup; another
 		// client downloads the same bytes through Public/downloadfile.aspx.
 		[Fact]
 		public void UploadedFileDownloadsThroughItsLink()
@@ -170,14 +170,15 @@ namespace ZallaLio.Tests.Web
 			user.Send("Main/frmStoredFiles.aspx?path=%5C", null);
 			Assert.Contains("report.txt", user.Html);
 
-			// Publishing is the absent frmStoredFile page's: the test publishes through the wrapper.
-			var login = RenbeRix.HelperClasses.LoginHelper.DoLogin(User + "@" + ServerStore.Domain, Password, false, "");
-			var file = RenbeRix.HelperClasses.RemoteWrapper.GetStoredFilesInFolder(login, ServerStore.Domain, User, "\\").Single(f => f.FileName == "report.txt");
-			file.Published = true;
-			RenbeRix.HelperClasses.RemoteWrapper.UpdateStoredFile(login, ServerStore.Domain, User, "\\", file.ID, file);
+			// The file's row opens frmStoredFile, which publishes it.
+			string filePage = HttpUtility.HtmlDecode(Regex.Match(user.Html, "data-url=\"/(Main/frmStoredFile.aspx[^\"]*)\"").Groups[1].Value);
+			string id = filePage.Substring(filePage.IndexOf("ID=") + 3);
+			user.Send(filePage, null);
+			user.Post(filePage, "ctl00$BPH$btnSave", "ctl00$MPH$txtFileName_SettingText=report.txt", "ctl00$MPH$chkPublic_SettingCheck=on");
+			Assert.Contains("downloadfile.aspx?f=", user.Html);
 
 			user.Send("Main/frmPopupLinkFileFromStorage.aspx", null);
-			user.Post("Main/frmPopupLinkFileFromStorage.aspx", "ctl00$BPH$OkButton", "ctl00$MPH$hiddenField2=" + file.ID);
+			user.Post("Main/frmPopupLinkFileFromStorage.aspx", "ctl00$BPH$OkButton", "ctl00$MPH$hiddenField2=" + id);
 			string link = Regex.Match(user.Html, "radElement\\[0\\] = '([^']*)'").Groups[1].Value;
 			Assert.Contains("downloadfile.aspx?f=", link);
 
