@@ -302,7 +302,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         // Chat runs in the separate instant-messaging server (RemoteIM), which keeps no history and
         // no offline roster, and this service runs no search indexer and no mailbox migration
-        // (MailServer starts neither): their queues are empty and their actions are refused.
+        // (MailServer starts neither): their queues are empty and their actions are refused. A chat
+        // history search runs over the logs this service holds, which are none: it ends at once
+        // with no conversation found, and a transcript is empty.
 
         public string GetOfflineChatRoster(string sessionStr, string ownerEmail, string ownerDomain)
         {
@@ -313,25 +315,25 @@ namespace EvbeDex.ZallaLio.Remoting
         public global::ZallaLio.Config.ChatHistory.ChatHistoryPackage GetChatHistoryByUser(string sessionStr, string domainName, string requestingUserName, string ownerEmail, string contactEmail)
         {
             CheckSession(sessionStr);
-            throw new InvalidOperationException("This mail service keeps no chat history.");
+            return new global::ZallaLio.Config.ChatHistory.ChatHistoryPackage { OwnerEmail = ownerEmail, ContactEmail = contactEmail };
         }
 
         public string BeginChatHistorySearch(string sessionStr, string domainName, string requestingUserName, global::ZallaLio.Config.ChatHistory.ChatHistorySearchArgs args)
         {
             CheckSession(sessionStr);
-            throw new InvalidOperationException("This mail service keeps no chat history.");
+            return Guid.NewGuid().ToString("n");
         }
 
         public global::ZallaLio.Config.ChatHistory.ChatHistorySearchResults GetChatHistorySearchResults(string sessionStr, string searchGuid, int startIndex, int readCount)
         {
             CheckSession(sessionStr);
-            throw new InvalidOperationException("This mail service keeps no chat history.");
+            return new global::ZallaLio.Config.ChatHistory.ChatHistorySearchResults { PercentProgress = 100, StartIndex = startIndex };
         }
 
         public string GetChatHistoryTranscript(string sessionStr, string domainName, string requestingUserName, global::ZallaLio.Config.ChatHistory.ChatHistorySearchArgs args)
         {
             CheckSession(sessionStr);
-            throw new InvalidOperationException("This mail service keeps no chat history.");
+            return string.Empty;
         }
 
         public List<global::ZallaLio.Config.Indexing.UserIndexItem> GetIndexProcessingUsers(string sessionStr)

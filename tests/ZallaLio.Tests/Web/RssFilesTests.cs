@@ -255,5 +255,26 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains("Event " + token, user.Html);
 			Assert.Contains("Task " + token, user.Html);
 		}
+	
+		// A domain admin's chat history search runs on the service and opens its results page, which
+		// shows the search complete; the service holds no chat logs, so it finds none.
+		[Fact]
+		public void ChatHistorySearchShowsTheServicesResults()
+		{
+			const string Admin = "rssfiles3";
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, Admin, Password, Admin, global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicDomainAdmin, false, 0, ""));
+			try
+			{
+				Browser admin = new Browser(true, Admin);
+				admin.Send("Main/frmChatHistorySearch.aspx", null);
+				admin.Post("Main/frmChatHistorySearch.aspx", "ctl00$BPH$btnSearch", "ctl00$MPH$txtFrom_SettingText=" + User);
+				Assert.Contains("frmChatHistorySearchResults.aspx?searchGuid=", admin.Html);
+				Assert.Matches("100[^0-9]{0,40}PerComplete", admin.Html);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, Admin);
+			}
+		}
 	}
 }
