@@ -276,5 +276,40 @@ namespace ZallaLio.Tests.Web
 				store.Mailman.DeleteUser(ServerStore.Domain, Admin);
 			}
 		}
+	
+		// A visitor signs up to a double opt-in list on Public/list.aspx; the confirmation link
+		// (Public/optin.aspx, as the opt-in message gives it) confirms the subscription.
+		[Fact]
+		public void SignUpToAListConfirmedThroughOptIn()
+		{
+			var list = new global::ZallaLio.Config.MailingLists.MailingList { ListAddress = "rssfiles-list", ModeratorAddress = User + "@" + ServerStore.Domain, DoubleOptIn = true };
+			Assert.True(store.Mailman.AddList(ServerStore.Domain, list));
+			try
+			{
+				Browser visitor = new Browser(false);
+				string page = "Public/list.aspx?action=subscribe&email=visitor@remote.test&domain=" + ServerStore.Domain + "&list=rssfiles-list";
+				visitor.Send(page, null);
+				visitor.Post(page, "SubscribeButton");
+				Assert.Contains("SubscriptionRequestReceived", visitor.Html);
+
+				global::EvbeDex.ZallaLio.MailStore.MailingLists.MailingListManager manager;
+				Assert.True(store.Mailman.GetMailingListManager(ServerStore.Domain, "rssfiles-list", out manager));
+				Assert.DoesNotContain(manager.GetSubscribers(), s => s.EmailAddress == "visitor@remote.test");
+				global::EvbeDex.ZallaLio.MailStore.Domain domain;
+				Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+				var subscriber = new global::EvbeDex.ZallaLio.MailStore.MailingLists.Data.SubscriberRepository(domain.Path)
+					.GetSubscribersWithDetails().Single(s => s.EmailAddress == "visitor@remote.test");
+				string message = new global::EvbeDex.ZallaLio.MailStore.MailingLists.DoubleOptInMessageFactory(domain.directory).GetDoubleOptInMessage(ServerStore.Domain, subscriber, manager.List).Value;
+				string link = Regex.Match(message, "http://[^/\\s\"]*/([^\\s\"<]*optin\\.aspx\\?[^\\s\"<]*)").Groups[1].Value;
+				visitor.Send(HttpUtility.HtmlDecode(link), null);
+				Assert.Contains("visitor@remote.test", manager.GetSubscribers().Select(s => s.EmailAddress));
+			}
+			finally
+			{
+				global::EvbeDex.ZallaLio.MailStore.Domain owner;
+				if (store.Mailman.GetDomain(ServerStore.Domain, out owner))
+					owner.DeleteList("rssfiles-list");
+			}
+		}
 	}
 }

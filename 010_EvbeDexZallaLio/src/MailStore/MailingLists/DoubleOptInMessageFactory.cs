@@ -64,7 +64,8 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
 			if (!url.EndsWithInvariant("/"))
 				url += "/";
 
-			return string.Format("{0}public/optin.aspx?id={1}&ml={2}&domain={3}", url, subscriber.BounceAddress, list.ID, domainName);
+			// The site's folder is Public: the link names it so on a case-sensitive file system.
+			return string.Format("{0}Public/optin.aspx?id={1}&ml={2}&domain={3}", url, subscriber.BounceAddress, list.ID, domainName);
 		}
 	}
 }
