@@ -13,9 +13,10 @@ namespace ZallaLio.Config
     [Serializable]
     public class EmailWhiteListEntry
     {
-        public string ID;
-        public AddressOrDomain Type;
-        public string Value;
+        // Properties: the trusted-senders grids bind their columns by property name.
+        public string ID { get; set; }
+        public AddressOrDomain Type { get; set; }
+        public string Value { get; set; }
 
         public EmailWhiteListEntry(AddressOrDomain type, string value)
         {

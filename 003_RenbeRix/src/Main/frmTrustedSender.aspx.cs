@@ -77,7 +77,7 @@ namespace RenbeRix.Main
             if (!ValidateSettingsAndResize())
                 return;
 
-            string[] inputs = ValueSetting.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            string[] inputs = ValueSetting.Text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries); // a browser posts CRLF whatever the server's newline
             inputs = inputs.DistinctBy(o => o.ToLowerInvariant()).ToArray();
 
             // Each line re-reads and re-stores the whole settings object, so each save sees the
