@@ -79,16 +79,16 @@ namespace RenbeRix.Common.Controls.Keyoti
                 // nl-nl.dict first.
                 var dictLoc = sl.Length > 1 ? sl[1] : sl[0];
 
-                string dFile = WebPath.PhysicalAppPath + @"App_Data\Dictionaries\" + dictLang + "-" + dictLoc + ".dict";
+                string dFile = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Dictionaries", dictLang + "-" + dictLoc + ".dict");
 
                 // Lookup order: language-locale file, then language file, then en.dict; if none
                 // exists the engine keeps its default dictionary.
                 if (!File.Exists(dFile))
                 {
-                    dFile = WebPath.PhysicalAppPath + @"App_Data\Dictionaries\" + dictLang + ".dict";
+                    dFile = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Dictionaries", dictLang + ".dict");
                     if (!File.Exists(dFile))
                     {
-                        dFile = WebPath.PhysicalAppPath + @"App_Data\Dictionaries\en.dict";
+                        dFile = Path.Combine(WebPath.PhysicalAppPath, "App_Data", "Dictionaries", "en.dict");
                     }
                 }
 
