@@ -311,5 +311,21 @@ namespace ZallaLio.Tests.Web
 					owner.DeleteList("rssfiles-list");
 			}
 		}
+	
+		// Trusted senders typed one a line (as a browser posts them, CRLF) are saved by
+		// frmTrustedSender and listed once each by frmTrustedSenders.
+		[Fact]
+		public void TrustedSendersAddedAreListedOnce()
+		{
+			Browser user = new Browser();
+			for (int i = 0; i < 2; i++)
+			{
+				user.Send("Main/frmTrustedSender.aspx?popup=true", null);
+				user.Post("Main/frmTrustedSender.aspx?popup=true", "ctl00$BPH$SaveButton", "ctl00$MPH$ValueSetting_SettingText=friend@remote.test\r\ntrusted.test");
+			}
+			user.Send("Main/frmTrustedSenders.aspx", null);
+			Assert.Equal(1, Regex.Matches(user.Html, ">friend@remote.test<").Count);
+			Assert.Equal(1, Regex.Matches(user.Html, ">trusted.test<").Count);
+		}
 	}
 }
