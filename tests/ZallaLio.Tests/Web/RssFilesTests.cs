@@ -309,6 +309,16 @@ namespace ZallaLio.Tests.Web
 				global::EvbeDex.ZallaLio.MailStore.Domain owner;
 				if (store.Mailman.GetDomain(ServerStore.Domain, out owner))
 					owner.DeleteList("rssfiles-list");
+				// The opt-in message waits in the spool (no delivery runs here): it goes, header and all.
+				foreach (string header in Directory.GetFiles(store.Mailman.settings.PathSettings.spoolPath, "*.hdr", SearchOption.AllDirectories))
+				{
+					string message = Path.ChangeExtension(header, ".eml");
+					if (File.Exists(message) && File.ReadAllText(message).Contains("visitor@remote.test"))
+					{
+						File.Delete(header);
+						File.Delete(message);
+					}
+				}
 			}
 		}
 	
