@@ -52,12 +52,12 @@ namespace ZallaLio.Tests.Web
 
 			public byte[] Bytes;
 
-			public Browser(bool login = true)
+			public Browser(bool login = true, string user = User)
 			{
 				if (!login)
 					return;
 				Send("login.aspx", null);
-				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + Password);
+				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + user + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + Password);
 			}
 
 			// Posts the page last read back to itself: its hidden fields, the event target and the fields given.
@@ -157,7 +157,7 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
-		// A file uploaded to storage and published gets a download link from the link popup; another
+		// A file uploaded to storage and published on its page gets a download link from the link popup; another
 		// client downloads the same bytes through Public/downloadfile.aspx.
 		[Fact]
 		public void UploadedFileDownloadsThroughItsLink()
@@ -170,14 +170,15 @@ namespace ZallaLio.Tests.Web
 			user.Send("Main/frmStoredFiles.aspx?path=%5C", null);
 			Assert.Contains("report.txt", user.Html);
 
-			// Publishing is the absent frmStoredFile page's: the test publishes through the wrapper.
-			var login = RenbeRix.HelperClasses.LoginHelper.DoLogin(User + "@" + ServerStore.Domain, Password, false, "");
-			var file = RenbeRix.HelperClasses.RemoteWrapper.GetStoredFilesInFolder(login, ServerStore.Domain, User, "\\").Single(f => f.FileName == "report.txt");
-			file.Published = true;
-			RenbeRix.HelperClasses.RemoteWrapper.UpdateStoredFile(login, ServerStore.Domain, User, "\\", file.ID, file);
+			// The file's row opens frmStoredFile, which publishes it.
+			string filePage = HttpUtility.HtmlDecode(Regex.Match(user.Html, "data-url=\"/(Main/frmStoredFile.aspx[^\"]*)\"").Groups[1].Value);
+			string id = filePage.Substring(filePage.IndexOf("ID=") + 3);
+			user.Send(filePage, null);
+			user.Post(filePage, "ctl00$BPH$btnSave", "ctl00$MPH$txtFileName_SettingText=report.txt", "ctl00$MPH$chkPublic_SettingCheck=on");
+			Assert.Contains("downloadfile.aspx?f=", user.Html);
 
 			user.Send("Main/frmPopupLinkFileFromStorage.aspx", null);
-			user.Post("Main/frmPopupLinkFileFromStorage.aspx", "ctl00$BPH$OkButton", "ctl00$MPH$hiddenField2=" + file.ID);
+			user.Post("Main/frmPopupLinkFileFromStorage.aspx", "ctl00$BPH$OkButton", "ctl00$MPH$hiddenField2=" + id);
 			string link = Regex.Match(user.Html, "radElement\\[0\\] = '([^']*)'").Groups[1].Value;
 			Assert.Contains("downloadfile.aspx?f=", link);
 
@@ -185,6 +186,156 @@ namespace ZallaLio.Tests.Web
 			other.Send(link, null);
 			other.Post(link, "DownloadButton");
 			Assert.Equal(content, other.Bytes);
+		}
+	
+		// The owner shares the calendar through the wizard (frmSelectResource, frmSharingPeople); the
+		// permissions page lists the second user, who finds it among the items shared with him,
+		// connects to it under a name of his own and finds it among his shares.
+		[Fact]
+		public void CalendarSharedWithAnotherUserIsSeenAndConnected()
+		{
+			const string Other = "rssfiles2";
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, Other, Password, Other, global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicUser, false, 0, ""));
+			try
+			{
+				Browser owner = new Browser();
+				owner.Send("Main/frmSelectResource.aspx", null);
+				owner.Post("Main/frmSelectResource.aspx", "ctl00$BPH$btnNext", "ctl00$MPH$resource=radCals_SettingRadio");
+				owner.Post("Main/frmSharingPeople.aspx?mode=add&wiz=true&type=Calendar&data=", "ctl00$BPH$btnSave",
+					"ctl00$MPH$txtUser_SettingText=" + Other, "ctl00$MPH$ddAccess_SettingDropDown=Read");
+				Assert.Contains(Other + "@" + ServerStore.Domain, owner.Html);
+
+				Browser other = new Browser(true, Other);
+				other.Send("Main/Sharing/frmMappedFolders.aspx", null);
+				string connect = HttpUtility.HtmlDecode(Regex.Match(other.Html, "data-url=\"([^\"]*frmMappedFolder.aspx\\?type=Calendar&amp;owner=" + User + "[^\"]*)\"").Groups[1].Value);
+				Assert.NotEmpty(connect);
+				other.Send(connect.TrimStart('/'), null);
+				other.Post(connect.TrimStart('/'), "ctl00$BPH$btnSave", "ctl00$MPH$txtFolderFriendlyName_SettingText=Team calendar");
+				Assert.Contains("Team calendar", other.Html);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, Other);
+			}
+		}
+
+		// An event of today and an open task saved through their pages show on the today page (its
+		// calendar and task panels show while the domain shows calendar and tasks).
+		[Fact]
+		public void TodayPageShowsTheUsersEventsAndTasks()
+		{
+			global::EvbeDex.ZallaLio.MailStore.Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			bool showCalendar = domain.settings.showCalendar, showTasks = domain.settings.showTasks;
+			domain.settings.showCalendar = domain.settings.showTasks = true;
+			try
+			{
+				TodayPageShowsEventAndTask();
+			}
+			finally
+			{
+				domain.settings.showCalendar = showCalendar;
+				domain.settings.showTasks = showTasks;
+			}
+		}
+
+		private static void TodayPageShowsEventAndTask()
+		{
+			Browser user = new Browser();
+			string token = Guid.NewGuid().ToString("N").Substring(0, 12);
+			user.Send("Main/Calendar/frmEvent.aspx?popup=true", null);
+			string start = Regex.Match(user.Html, "value=\"([^\"]*)\" name=\"ctl00\\$MPH\\$EventTimePicker_SettingStart\"").Groups[1].Value;
+			string day = start.Substring(0, 10);
+			user.Post("Main/Calendar/frmEvent.aspx?popup=true", "ctl00$BPH$btnSave", "ctl00$MPH$txtSubject_SettingText=Event " + token,
+				"ctl00$MPH$EventTimePicker_SettingStart=" + day + "T00:10", "ctl00$MPH$EventTimePicker_SettingEnd=" + day + "T00:40");
+			user.Send("Main/frmTask.aspx?popup=true", null);
+			user.Post("Main/frmTask.aspx?popup=true", "ctl00$BPH$btnSaveText", "ctl00$MPH$SubjectBox_SettingText=Task " + token);
+
+			user.Send("Main/frmToday.aspx", null);
+			Assert.Contains("Event " + token, user.Html);
+			Assert.Contains("Task " + token, user.Html);
+		}
+	
+		// A domain admin's chat history search runs on the service and opens its results page, which
+		// shows the search complete; the service holds no chat logs, so it finds none.
+		[Fact]
+		public void ChatHistorySearchShowsTheServicesResults()
+		{
+			const string Admin = "rssfiles3";
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, Admin, Password, Admin, global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicDomainAdmin, false, 0, ""));
+			try
+			{
+				Browser admin = new Browser(true, Admin);
+				admin.Send("Main/frmChatHistorySearch.aspx", null);
+				admin.Post("Main/frmChatHistorySearch.aspx", "ctl00$BPH$btnSearch", "ctl00$MPH$txtFrom_SettingText=" + User);
+				Assert.Contains("frmChatHistorySearchResults.aspx?searchGuid=", admin.Html);
+				Assert.Matches("100[^0-9]{0,40}PerComplete", admin.Html);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, Admin);
+			}
+		}
+	
+		// A visitor signs up to a double opt-in list on Public/list.aspx; the confirmation link
+		// (Public/optin.aspx, as the opt-in message gives it) confirms the subscription.
+		[Fact]
+		public void SignUpToAListConfirmedThroughOptIn()
+		{
+			var list = new global::ZallaLio.Config.MailingLists.MailingList { ListAddress = "rssfiles-list", ModeratorAddress = User + "@" + ServerStore.Domain, DoubleOptIn = true };
+			Assert.True(store.Mailman.AddList(ServerStore.Domain, list));
+			try
+			{
+				Browser visitor = new Browser(false);
+				string page = "Public/list.aspx?action=subscribe&email=visitor@remote.test&domain=" + ServerStore.Domain + "&list=rssfiles-list";
+				visitor.Send(page, null);
+				visitor.Post(page, "SubscribeButton");
+				Assert.Contains("SubscriptionRequestReceived", visitor.Html);
+
+				global::EvbeDex.ZallaLio.MailStore.MailingLists.MailingListManager manager;
+				Assert.True(store.Mailman.GetMailingListManager(ServerStore.Domain, "rssfiles-list", out manager));
+				Assert.DoesNotContain(manager.GetSubscribers(), s => s.EmailAddress == "visitor@remote.test");
+				global::EvbeDex.ZallaLio.MailStore.Domain domain;
+				Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+				var subscriber = new global::EvbeDex.ZallaLio.MailStore.MailingLists.Data.SubscriberRepository(domain.Path)
+					.GetSubscribersWithDetails().Single(s => s.EmailAddress == "visitor@remote.test");
+				string message = new global::EvbeDex.ZallaLio.MailStore.MailingLists.DoubleOptInMessageFactory(domain.directory).GetDoubleOptInMessage(ServerStore.Domain, subscriber, manager.List).Value;
+				string link = Regex.Match(message, "http://[^/\\s\"]*/([^\\s\"<]*optin\\.aspx\\?[^\\s\"<]*)").Groups[1].Value;
+				visitor.Send(HttpUtility.HtmlDecode(link), null);
+				Assert.Contains("visitor@remote.test", manager.GetSubscribers().Select(s => s.EmailAddress));
+			}
+			finally
+			{
+				global::EvbeDex.ZallaLio.MailStore.Domain owner;
+				if (store.Mailman.GetDomain(ServerStore.Domain, out owner))
+					owner.DeleteList("rssfiles-list");
+				// The opt-in message waits in the spool (no delivery runs here): it goes, header and all.
+				foreach (string header in Directory.GetFiles(store.Mailman.settings.PathSettings.spoolPath, "*.hdr", SearchOption.AllDirectories))
+				{
+					string message = Path.ChangeExtension(header, ".eml");
+					if (File.Exists(message) && File.ReadAllText(message).Contains("visitor@remote.test"))
+					{
+						File.Delete(header);
+						File.Delete(message);
+					}
+				}
+			}
+		}
+	
+		// Trusted senders typed one a line (as a browser posts them, CRLF) are saved by
+		// frmTrustedSender and listed once each by frmTrustedSenders.
+		[Fact]
+		public void TrustedSendersAddedAreListedOnce()
+		{
+			Browser user = new Browser();
+			for (int i = 0; i < 2; i++)
+			{
+				user.Send("Main/frmTrustedSender.aspx?popup=true", null);
+				user.Post("Main/frmTrustedSender.aspx?popup=true", "ctl00$BPH$SaveButton", "ctl00$MPH$ValueSetting_SettingText=friend@remote.test\r\ntrusted.test");
+			}
+			user.Send("Main/frmTrustedSenders.aspx", null);
+			Assert.Equal(1, Regex.Matches(user.Html, ">friend@remote.test<").Count);
+			Assert.Equal(1, Regex.Matches(user.Html, ">trusted.test<").Count);
 		}
 	}
 }
