@@ -1,4 +1,5 @@
 using System;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.DomainAdmin
 {

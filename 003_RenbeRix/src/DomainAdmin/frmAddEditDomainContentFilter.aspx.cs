@@ -9,7 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.Services;
 using System.Web.Caching;
 
-using Utility;
+using RenbeRix.HelperClasses;
 
 using EvbeDex.Common;
 
@@ -61,7 +61,7 @@ namespace RenbeRix.DomainAdmin
 
 			if(!IsPostBack)
 			{
-                crbMain.ReturnURL = Utility.WebSiteConstants.VirtualAppPath + "domainadmin/frmDomainContentFiltering.aspx";
+                crbMain.ReturnURL = Utility.WebSiteConstants.VirtualAppPath + "DomainAdmin/frmDomainContentFiltering.aspx";
                 crbMain.DomainMode = true;
 
                 this.Title = "Add Content Filter";

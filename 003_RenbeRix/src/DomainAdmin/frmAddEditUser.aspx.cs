@@ -403,6 +403,14 @@ namespace RenbeRix.DomainAdmin
 
 				string address = this.txtUserName.Text + "@" + this.CurrentDomain;
 
+				// A new or changed password meets the password requirements, as on the user's own settings
+				string reason;
+				if(this.pnlPassChange.Visible && !string.IsNullOrEmpty(RenbeRix.HelperClasses.Security.PasswordStrength.GetRequirementsText(Global.CurrentUser, this.txtUserName.Text, this.CurrentDomain, password, out reason, false)))
+				{
+					this.ErrorText = reason;
+					return;
+				}
+
 				//Save user data
 				if(Request.QueryString["mode"] == "edit")
 				{

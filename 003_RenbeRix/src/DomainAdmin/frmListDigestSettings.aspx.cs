@@ -1,4 +1,5 @@
 using System;
+using RenbeRix.HelperClasses;
 using System.ComponentModel;
 using System.Web;
 using System.Web.UI;

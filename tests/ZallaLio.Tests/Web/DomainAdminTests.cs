@@ -11,7 +11,9 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
+using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.RelayServer;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Tests.Servers;
@@ -120,15 +122,17 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
-		public void UserIsAddedWithItsQuotaEditedAndAnEmptyNameRefused()
+		public void UserIsAddedWithItsQuotaEditedAndAnEmptyNameOrAWeakPasswordRefused()
 		{
 			const string page = "DomainAdmin/frmAddEditUser.aspx";
 			string form = Get(page);
-			Assert.Equal("Invalid UserName", Notice(Post(page, form, "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtPass1", "Quota#2026pw" }, { "ctl00$MPH$txtPass2", "Quota#2026pw" } })));
+			Assert.Equal("Invalid UserName", Notice(Post(page, form, "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtPass1", "Kite#2026pw" }, { "ctl00$MPH$txtPass2", "Kite#2026pw" } })));
 			Assert.Equal("The password cannot be blank.", Notice(Post(page, form, "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtUserName", "quota" } })));
+			Assert.Equal("[@PasswordLength]", Notice(Post(page, form, "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtUserName", "quota" }, { "ctl00$MPH$txtPass1", "ab" }, { "ctl00$MPH$txtPass2", "ab" } })));
+			Assert.False(store.Mailman.GetUser(ServerStore.Domain, "quota", out global::EvbeDex.ZallaLio.MailStore.User refused));
 			try
 			{
-				Post(page, form, "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtUserName", "quota" }, { "ctl00$MPH$txtPass1", "Quota#2026pw" }, { "ctl00$MPH$txtPass2", "Quota#2026pw" } });
+				Post(page, form, "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtUserName", "quota" }, { "ctl00$MPH$txtPass1", "Kite#2026pw" }, { "ctl00$MPH$txtPass2", "Kite#2026pw" } });
 				const string edit = page + "?mode=edit&email=quota@" + ServerStore.Domain;
 				Post(edit, Get(edit), "ctl00$BPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtMaxMailboxSize", "75" } });
 				Assert.Equal(75, mail.GetUsersMailSettings(pass, "quota@" + ServerStore.Domain).maxSize);
@@ -206,6 +210,42 @@ namespace ZallaLio.Tests.Web
 			Post(group, Get(group), "ctl00$MPH$btnOK", new NameValueCollection { { "ctl00$MPH$txtName", "chatters" }, { "ctl00$MPH$txtEmails", "alice@" + ServerStore.Domain } });
 			Assert.Contains(">chatters@" + ServerStore.Domain + "<", Get("DomainAdmin/IMAdmin/frmGroupAdministration.aspx"));
 			Assert.Contains(">\r\nalice@" + ServerStore.Domain + "<", Get(group + "?mode=Edit&Group=chatters@" + ServerStore.Domain));
+		}
+
+		[Fact]
+		public void DomainContentFilterDeletesAMatchingMessage()
+		{
+			const string rule = "DomainAdmin/frmaddeditdomaincontentfilter.aspx";
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			try
+			{
+				Assert.Contains("frmaddeditdomaincontentfilter", Post("DomainAdmin/frmDomainContentFiltering.aspx", Get("DomainAdmin/frmDomainContentFiltering.aspx"), "ctl00$MPH$btnAddRule", new NameValueCollection()));
+				string html = Post(rule, Get(rule), "crbMain$btnNext", new NameValueCollection { { "crbMain$lstRuleType", "Subject" } });
+				html = Post(rule, html, "crbMain$btnNext", new NameValueCollection { { "crbMain$txtText", "drop-me" } });
+				html = Post(rule, html, "crbMain$btnNext", new NameValueCollection { { "crbMain$lstCondition", "Contains" } });
+				Assert.Contains("then delete message", Post(rule, html, "crbMain$btnAdd", new NameValueCollection { { "crbMain$lstActions", "Delete Message" } }));
+
+				MailboxManager mm;
+				Assert.True(store.Mailman.GetMailboxManager("alice@" + ServerStore.Domain, out mm));
+				string tag = Guid.NewGuid().ToString("N");
+				string spool = store.Mailman.settings.PathSettings.spoolPath;
+				foreach (string subject in new[] { "drop-me " + tag, "keep " + tag })
+					SpoolMessage.AddMessageToSpool(spool, "carol@" + ServerStore.Domain, new[] { "alice@" + ServerStore.Domain }, "Subject: " + subject + "\r\n\r\nhello\r\n");
+				store.Mailman.settings.DeliverySettings.relayInterval = 100;
+				DeliveryManager delivery = DeliveryManager.Get();
+				delivery.Start();
+				Func<string, bool> delivered = subject => mm.Inbox.MessageArr.Cast<MailMessage>().Any(m => m.Header["subject"].Contains(subject));
+				for (int i = 0; i < 300 && !(delivered("keep " + tag) && Directory.GetFiles(spool, "*.eml", SearchOption.AllDirectories).Length == 0); i++)
+					System.Threading.Thread.Sleep(100);
+				delivery.Stop();
+				Assert.True(delivered("keep " + tag));
+				Assert.False(delivered("drop-me " + tag));
+			}
+			finally
+			{
+				domain.settings.contentFilterGroups = new global::ZallaLio.Config.ContentFilters.ContentFilterGroup[0];
+			}
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 namespace RenbeRix.DomainAdmin.ListAdmin {
 	using System;
+using RenbeRix.HelperClasses;
 	using System.Web;
 	using System.Web.UI;
 	using System.Web.UI.WebControls;

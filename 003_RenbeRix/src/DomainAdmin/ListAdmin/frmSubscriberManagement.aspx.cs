@@ -6,7 +6,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using Utility;
+using RenbeRix.HelperClasses;
 using EvbeDex.WebControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
