@@ -95,7 +95,7 @@ namespace RenbeRix.DomainAdmin
 			{
 				// System admins pass false as the last argument so domain limits are not enforced
 				// for them; everyone else gets the default call.
-				if (Global.CurrentAdmin.securityFlags.IsSystemAdmin)	// If admin, don't restrict limits.
+				if (Global.CurrentAdmin != null && Global.CurrentAdmin.securityFlags.IsSystemAdmin)	// If admin, don't restrict limits.
                     RemoteWrapper.AddDomainAlias(Global.CurrentUser, txtAddDomainAlias.Text, Global.CurrentUser.domain, false);
 				else
                     RemoteWrapper.AddDomainAlias(Global.CurrentUser, txtAddDomainAlias.Text, Global.CurrentUser.domain);
