@@ -42,7 +42,17 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		/// <summary>
 		/// Only manually sent
 		/// </summary>
-		Manual
+		Manual,
+
+		// The same triggers under the names the older list pages use.
+		DayInMinutes = Daily,
+		WeekDay = Weekly,
+		BiweekDay = Biweekly,
+		MonthDay = Monthly,
+		SizeInKB = SizeExceeds,
+		DigestSize = SizeExceeds,
+		UserDefinedDay = UserDefined,
+		Days = UserDefined
 	}
 	#endregion
 	

@@ -18,6 +18,11 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		/// <summary>
 		/// Plain text only
 		/// </summary>
-		PlainText
+		PlainText,
+
+		/// <summary>
+		/// HTML type only, as the older list pages name it
+		/// </summary>
+		Html = HTML
 	}
 }

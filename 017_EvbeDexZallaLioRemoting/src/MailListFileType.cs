@@ -15,7 +15,16 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		DigestFooter,
 		DigestSeparator,
 		SubscribeResponse,
-		HelpResponse
+		HelpResponse,
+		// The same files under the names the older list pages use.
+		HeaderDigest = DigestHeader,
+		FooterDigest = DigestFooter,
+		Separator = DigestSeparator,
+		Trailer = Footer,
+		Help = HelpResponse,
+		HelpFile = HelpResponse,
+		Subscribe = SubscribeResponse,
+		SubscribeFile = SubscribeResponse
 	}
 	#endregion
 	

@@ -7,6 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using RenbeRix.HelperClasses;
+using WebSiteConstants = RenbeRix.HelperClasses.Utility.WebSiteConstants;
 using EvbeDex.WebControls;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Utilities;
