@@ -189,6 +189,32 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void OlderListPagesSetADigestSettingAndASubscriber()
+		{
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			domain.settings.showListMenu = true; // the save returns to the lists page
+			mail.AddMailList(pass, ServerStore.Domain, new global::ZallaLio.Config.MailingLists.MailingList { ListAddress = "oldnews", ModeratorAddress = Admin + "@" + ServerStore.Domain });
+			try
+			{
+				const string digest = "DomainAdmin/frmListDigestSettings.aspx?listname=oldnews";
+				Post(digest, Get(digest), "ctl00$MPH$SaveTextImageButton", new NameValueCollection { { "ctl00$MPH$txtSubject", "Old digest" }, { "ctl00$MPH$txtSeparator", "----" } });
+				const string subscribers = "DomainAdmin/ListAdmin/frmSubscriberManagement.aspx?listname=oldnews";
+				Post(subscribers, Get(subscribers), "ctl00$MPH$btnAdd", new NameValueCollection { { "ctl00$MPH$txtAdd", "alice@" + ServerStore.Domain } });
+
+				global::ZallaLio.Config.MailingLists.MailingList list = mail.GetMailListByName(pass, ServerStore.Domain, "oldnews");
+				Assert.Equal("Old digest", list.DigestSubject);
+				Assert.Equal("----", mail.GetMailListFile(pass, ServerStore.Domain, list.ID, global::ZallaLio.Config.MailingLists.SystemMessageType.DigestSeparator).Value);
+				Assert.Equal(new[] { "alice@" + ServerStore.Domain }, mail.GetMailListSubscribers(pass, ServerStore.Domain, "oldnews").Select(s => s.EmailAddress));
+			}
+			finally
+			{
+				mail.DeleteMailListByName(pass, ServerStore.Domain, "oldnews");
+				domain.settings.showListMenu = false;
+			}
+		}
+
+		[Fact]
 		public void ResourceIsAddedToTheDomainsList()
 		{
 			const string page = "DomainAdmin/frmDomainResource.aspx";
