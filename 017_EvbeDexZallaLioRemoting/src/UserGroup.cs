@@ -31,6 +31,18 @@ namespace ZallaLio.RemoteInterface.DataClasses
 
     	public string Uid { get { return guid; } set { guid = value; } }
     	public bool IsProtected { get { return isProtected; } set { isProtected = value; } }
+
+        /// <summary>Adds the user name unless the group holds it already (any case).</summary>
+        public void AddUser(string userName)
+        {
+            if (Array.FindIndex(userNames, n => string.Equals(n, userName, StringComparison.OrdinalIgnoreCase)) < 0)
+                userNames = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(userNames, new[] { userName }));
+        }
+
+        public void RemoveUser(string userName)
+        {
+            userNames = Array.FindAll(userNames, n => !string.Equals(n, userName, StringComparison.OrdinalIgnoreCase));
+        }
         /// <summary>
         /// Everyone and Administrator stand for the domain's users and its administrators; a
         /// Custom group holds userNames.

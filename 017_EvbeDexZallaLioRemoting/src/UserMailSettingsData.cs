@@ -154,6 +154,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public System.Collections.Generic.List<global::ZallaLio.Config.EmailWhiteListEntry> WhitelistAddresses { get { return whitelistAddressEntries ?? (whitelistAddressEntries = global::ZallaLio.Config.EmailWhiteListEntry.FromValues(whitelistAddresses, global::ZallaLio.Config.AddressOrDomain.Address)); } }
 		public System.Collections.Generic.List<global::ZallaLio.Config.EmailWhiteListEntry> WhitelistDomains { get { return whitelistDomainEntries ?? (whitelistDomainEntries = global::ZallaLio.Config.EmailWhiteListEntry.FromValues(whitelistDomains, global::ZallaLio.Config.AddressOrDomain.Domain)); } }
 		public UserGroup[] UserGroups = new UserGroup[0];
+		/// <summary>Set by the user page while it saves the settings of a user it has just added.</summary>
+		public bool IsNew;
 
 		// Carried for the newer web pages; the mail store's MailSettings has no place for them yet.
 		public string backupEmailAddress = string.Empty;

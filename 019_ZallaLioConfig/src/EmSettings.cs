@@ -28,6 +28,8 @@ namespace ZallaLio.Config
         public string sysAdminPasswordEncrypted = string.Empty;   // Holds the encrypted admin password.
 
         public int pageSize = 15;
+        /// <summary>Whether the system administrator may look at a user's password on the user page.</summary>
+        public bool allowViewingOfPasswords = false;
         /// <summary>
         /// Starts true for a newly created settings object.
         /// </summary>

@@ -204,7 +204,7 @@ namespace RenbeRix.DomainAdmin
 
 			// Every address book entry for this address is updated; newUser stays true only when
 			// none matched.
-			foreach(GALUser user2 in gal.RawUserList.Where(gu => gu.Email == UserData.EmailAddress))
+			foreach(GALUser user2 in gal.RawUserList.Cast<GALUser>().Where(gu => gu.Email == UserData.EmailAddress))
 			{
 				user2.FullName = UserSettings.UserContactInfo.FullName;
 				user2.DisplayAs = UserSettings.UserContactInfo.DisplayAs;

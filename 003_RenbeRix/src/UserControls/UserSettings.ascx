@@ -2,6 +2,7 @@
 <hc:HyperMultiPage ID="MultiPage" runat="server">
   <hc:HyperPageView ID="UserPage" runat="server">
     <hc:SettingsContainer ID="tblUser" runat="server">
+      <hc:TextSetting ID="txtUserName" runat="server" LabelResourceID="@Username" Visible="false" />
       <hc:TextSetting ID="txtDisplayName" runat="server" LabelResourceID="@DisplayName" />
       <hc:PasswordSetting ID="txtCurrentPassword" runat="server" LabelResourceID="UserControls.UserSettings_CurrentPassword" />
       <hc:PasswordSetting ID="txtPassword" runat="server" LabelResourceID="@Password" />

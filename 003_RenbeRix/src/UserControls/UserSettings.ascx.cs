@@ -13,7 +13,7 @@ namespace RenbeRix.UserControls
     /// A user's account settings (the user, display, compose, forwarding and plus addressing tabs of
     /// the page that holds it): filled from the user's records and read back into them for the save.
     /// </summary>
-    public class UserSettings : System.Web.UI.UserControl
+    public partial class UserSettings : System.Web.UI.UserControl
     {
         public class InvalidInputException : RenbeRix.UserControls.InvalidInputException
         {
@@ -56,9 +56,11 @@ namespace RenbeRix.UserControls
         {
             if (IsPostBack)
                 return;
-            UserMailSettingsData mail = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
-            MailboxForwardList forward = RemoteWrapper.GetMailboxForwardList(Global.CurrentUser, Global.CurrentUser.EmailAddress);
+            DisplaySettings(RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress), RemoteWrapper.GetMailboxForwardList(Global.CurrentUser, Global.CurrentUser.EmailAddress));
+        }
 
+        private void DisplaySettings(UserMailSettingsData mail, MailboxForwardList forward)
+        {
             txtDisplayName.Text = mail.UserContactInfo.DisplayAs;
             foreach (EvbeDex.Common.TimeZone.TimeZoneInfo zone in TimeZoneImporter.ImportDefaults())
                 ddTimeZone.Items.Add(new ListItem(zone.DisplayName, zone.Index.ToString()));
@@ -100,7 +102,11 @@ namespace RenbeRix.UserControls
                     throw new InvalidInputException(requirements);
                 user.Password = txtPassword.Text;
             }
+            ReadSettings(mail, forward);
+        }
 
+        private void ReadSettings(UserMailSettingsData mail, MailboxForwardList forward)
+        {
             mail.UserContactInfo.DisplayAs = txtDisplayName.Text.Trim();
             mail.timeZoneIndex = int.Parse(ddTimeZone.SelectedValue);
             mail.viewMessagesAs = ddDisplayMessagesAs.SelectedValue;

@@ -50,6 +50,12 @@ namespace ZallaLio.RemoteInterface.DataClasses
     }
 
     /// <summary>
+    /// The guid and email under the names the newer pages use
+    /// </summary>
+    public string Guid { get { return _guid; } set { _guid = value; } }
+    public string Email { get { return _email; } set { _email = value; } }
+
+    /// <summary>
     /// The unique GUID stored for this contact's primary email address in the GAL
     /// </summary>
     public string guid
