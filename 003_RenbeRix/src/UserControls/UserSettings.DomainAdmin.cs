@@ -8,7 +8,7 @@ namespace RenbeRix.UserControls
     /// <summary>
     /// The same settings on the domain administrator's user page (DomainAdmin/frmUser.aspx): a new user
     /// with its name and password, or the user its "username" and "domain" query values name, whose
-    /// password the administrator sets without the current one.
+    /// password the administrator sets without the current one; and the domain's defaults for new users.
     /// </summary>
     public partial class UserSettings
     {
@@ -24,7 +24,7 @@ namespace RenbeRix.UserControls
             txtUserName.Visible = true;
             txtCurrentPassword.Visible = false;
             if (!IsPostBack)
-                DisplaySettings(new UserMailSettingsData(), new MailboxForwardList(new string[0]));
+                DisplayDefaults();
         }
 
         public void DisplayEditUserForm()
@@ -61,6 +61,45 @@ namespace RenbeRix.UserControls
             }
             user.FullName = txtDisplayName.Text.Trim();
             ReadSettings(mail, forward);
+        }
+
+        /// <summary>The settings new users of the domain start with (DomainAdmin/frmNewUserDefaultSettings.aspx),
+        /// which the new user form starts with too.</summary>
+        public void DisplayDomainDefaultsForm()
+        {
+            txtDisplayName.Visible = txtCurrentPassword.Visible = txtPassword.Visible = txtConfirmPassword.Visible = false;
+            if (!IsPostBack)
+                DisplayDefaults();
+        }
+
+        private void DisplayDefaults()
+        {
+            ZallaLio.RemoteInterface.DataClasses.UserSettings defaults = RemoteWrapper.GetNewUserDefaultSettings(Global.CurrentUser, Global.CurrentUser.Domain);
+            UserMailSettingsData mail = new UserMailSettingsData
+            {
+                timeZoneIndex = defaults.timeZoneIndex, viewMessagesAs = defaults.viewMessagesAs, previewAutoMarkAsRead = defaults.previewAutoMarkAsRead,
+                blockImages = defaults.blockImages, composeMethod = defaults.composeMethod, replyMessageIndicator = defaults.replyMessageIndicator,
+                saveCopyAsSent = defaults.saveCopyAsSent, plusAddressingEnabled = defaults.plusAddressingEnabled,
+            };
+            DisplaySettings(mail, new MailboxForwardList(defaults.forwardingAddress.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries), defaults.deleteMailOnForward, defaults.spamForwardOption));
+        }
+
+        public void GetDefaultSettings(out ZallaLio.RemoteInterface.DataClasses.UserSettings settings)
+        {
+            settings = RemoteWrapper.GetNewUserDefaultSettings(Global.CurrentUser, Global.CurrentUser.Domain);
+            UserMailSettingsData mail = new UserMailSettingsData();
+            MailboxForwardList forward = new MailboxForwardList(new string[0]);
+            ReadSettings(mail, forward);
+            settings.timeZoneIndex = mail.timeZoneIndex;
+            settings.viewMessagesAs = mail.viewMessagesAs;
+            settings.previewAutoMarkAsRead = mail.previewAutoMarkAsRead;
+            settings.blockImages = mail.blockImages;
+            settings.composeMethod = mail.composeMethod;
+            settings.replyMessageIndicator = mail.replyMessageIndicator;
+            settings.saveCopyAsSent = mail.saveCopyAsSent;
+            settings.plusAddressingEnabled = mail.plusAddressingEnabled;
+            settings.forwardingAddress = string.Join(",", forward.ForwardList);
+            settings.deleteMailOnForward = forward.DeleteOnForward;
         }
 
         /// <summary>Shows the edited user's password to the system administrator.</summary>

@@ -144,6 +144,30 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void UserPageAddsAUserWithTheDomainsNewUserDefaults()
+		{
+			const string field = "ctl00$MPH$wucUserSettings$";
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			DefaultUserSettings defaults = domain.settings.NewUserDefaultSettings;
+			try
+			{
+				const string defaultsPage = "DomainAdmin/frmNewUserDefaultSettings.aspx";
+				Assert.Equal("[@SettingsSaved]", Notice(Post(defaultsPage, Get(defaultsPage), "ctl00$BPH$btnSave", new NameValueCollection { { field + "txtReplyIndicator_SettingText", "]]" } })));
+				const string page = "DomainAdmin/frmUser.aspx";
+				string form = Get(page);
+				Assert.Equal("[@PasswordLength]", Notice(Post(page, form, "ctl00$BPH$btnSave", new NameValueCollection { { field + "txtUserName_SettingText", "newbie" }, { field + "txtPassword_SettingText", "ab" }, { field + "txtConfirmPassword_SettingText", "ab" } })));
+				Post(page, form, "ctl00$BPH$btnSave", new NameValueCollection { { field + "txtUserName_SettingText", "newbie" }, { field + "txtPassword_SettingText", "Kite#2026pw" }, { field + "txtConfirmPassword_SettingText", "Kite#2026pw" } });
+				Assert.Equal("]]", mail.GetUsersMailSettings(pass, "newbie@" + ServerStore.Domain).replyMessageIndicator);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, "newbie");
+				domain.settings.NewUserDefaultSettings = defaults;
+			}
+		}
+
+		[Fact]
 		public void AliasIsMadeToTwoUsers()
 		{
 			const string page = "DomainAdmin/frmAddEditAlias.aspx";
