@@ -1,0 +1,15 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="RenbeRix.DomainAdmin.frmUserGroups" MasterPageFile="~/MasterPages/Default/Inner.master" %>
+<asp:Content ContentPlaceHolderID="BPH" runat="server">
+  <wc:MenuBar ID="menuUserGroups" runat="server">
+    <wc:MenuItem ID="btnAdd" runat="server" />
+    <wc:MenuItem ID="btnEdit" runat="server" />
+    <wc:MenuItem ID="btnDelete" runat="server" />
+  </wc:MenuBar>
+</asp:Content>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+  <wc:MenuContext ID="contextMenuUserGroups" runat="server" />
+  <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate>
+    <hc:HyperGrid ID="HyperGrid1" runat="server" />
+    <asp:LinkButton ID="lnkRefresh" runat="server" />
+  </ContentTemplate></asp:UpdatePanel>
+</asp:Content>
