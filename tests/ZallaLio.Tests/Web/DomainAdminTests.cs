@@ -239,6 +239,25 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void DomainSettingsPageSetsTheMailingListAddressOfDoubleOptIn()
+		{
+			const string page = "DomainAdmin/frmDomainSettings.aspx";
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			try
+			{
+				Assert.Equal("[@SettingsSaved]", Notice(Post(page, Get(page), "ctl00$BPH$btnSave", new NameValueCollection { { "ctl00$MPH$txtMailingListHostHeader_SettingText", "lists.example.test" }, { "ctl00$MPH$txtMailingListHostHeader_SettingCheck", "on" }, { "ctl00$MPH$txtDisableDelivery_SettingText", "5" } })));
+				Assert.True(domain.settings.MailingListBaseUrlEnabled);
+				Assert.Equal("lists.example.test", domain.settings.MailingListBaseUrl);
+			}
+			finally
+			{
+				domain.settings.MailingListBaseUrlEnabled = false;
+				domain.settings.MailingListBaseUrl = "";
+			}
+		}
+
+		[Fact]
 		public void ResourceIsAddedToTheDomainsList()
 		{
 			const string page = "DomainAdmin/frmDomainResource.aspx";
