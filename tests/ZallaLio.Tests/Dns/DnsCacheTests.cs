@@ -8,7 +8,7 @@ namespace ZallaLio.Tests.Dns
 	public class DnsCacheTests
 	{
 		[Fact]
-		public void CachedMxAnswerOutlivesTheServerUntilTheCacheIsCleared()
+		public void CachedMxAnswerOutlivesTheServersChangeUntilTheCacheIsCleared()
 		{
 			DnsManager.DnsServers = new[] { "127.0.0.1" };
 			MXLookup.dnsLookupType = DnsLookupOption.UsePrimaryTryOthers;
@@ -17,17 +17,20 @@ namespace ZallaLio.Tests.Dns
 			long hits = DnsManager.totalCacheHits;
 			try
 			{
+				// the server stays up and stops knowing the name: a lookup that reached it answers at once (a lookup
+				// sent to no server waits on Mono's receive timeout, which a busy machine's GC signals keep restarting)
 				using (FakeDnsServer dns = new FakeDnsServer())
 				{
 					dns.Mx["cached.test"] = new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(10, "mx.cached.test") };
 					Assert.Single(MXLookup.Lookup("cached.test"));
+					dns.Mx.Clear();
+
+					Assert.Equal("mx.cached.test", Assert.Single(MXLookup.Lookup("cached.test")).exchange);
+					Assert.Equal(hits + 1, DnsManager.totalCacheHits);
+
+					DnsManager.ClearCache();
+					Assert.Empty(MXLookup.Lookup("cached.test"));
 				}
-
-				Assert.Equal("mx.cached.test", Assert.Single(MXLookup.Lookup("cached.test")).exchange);
-				Assert.Equal(hits + 1, DnsManager.totalCacheHits);
-
-				DnsManager.ClearCache();
-				Assert.Empty(MXLookup.Lookup("cached.test"));
 			}
 			finally
 			{
