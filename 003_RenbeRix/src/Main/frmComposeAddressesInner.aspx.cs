@@ -92,7 +92,7 @@ namespace RenbeRix.Main
 		/// <returns>a table with the first name, last name and email of each contact</returns>
 		private DataTable GetInfo()
 		{
-			ZallaLio.RemoteInterface.DataClasses.ContactData[] contacts = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetAddressBook(Global.CurrentUser, Global.CurrentUser.EmailAddress);
+			ZallaLio.RemoteInterface.DataClasses.ContactData[] contacts = Global.GetUserAddressBook().GetContacts();
 			
 			/* create a new table to place the data in */
 			DataTable tbl = new DataTable("data");
@@ -103,8 +103,8 @@ namespace RenbeRix.Main
 			foreach(ZallaLio.RemoteInterface.DataClasses.ContactData data in contacts)
 			{
 				DataRow r = tbl.NewRow();
-				r["firstname"] = data.firstName;
-				r["lastname"] = data.lastName;
+				r["firstname"] = data.FirstName;
+				r["lastname"] = data.LastName;
 				r["email"] = data.email;
 				tbl.Rows.Add(r);
 			}

@@ -13,6 +13,7 @@ using EvbeDex.Web.Controls;
 using EvbeDex.ZallaLio;
 
 using EvbeDex.ZallaLio.Remoting;
+using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.Contacts;
 using ZallaLio.RemoteInterface.DataClasses;
 
@@ -89,7 +90,7 @@ namespace RenbeRix.Main
 		private AddressBook GetUserContactsMatchingCategory(string category)
 		{
 			AddressBook ucl = Global.GetUserAddressBook();
-			AddressBook cList = new AddressBook(Global.CurrentUser.userName, true);
+			AddressBook cList = new AddressBook(Global.CurrentUser.userName);
 
 			string searchCategory = category.Trim().ToLower();
 
@@ -126,11 +127,11 @@ namespace RenbeRix.Main
 
 				foreach (ZallaLio.RemoteInterface.Sharing.ShareConnectorData share in shareList)
 				{
-					if (share.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Contacts &&
+					if (share.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.AddressBook &&
 						share.FriendlyName.Trim().ToLower() == searchFriendlyName)
 					{
 						string emailAddy = share.OwnerUsername + "@" + Global.CurrentUser.domain;
-						cList = AddressBook.LoadUserAB(emailAddy);
+						cList = AddressBook.LoadUserAddressBook(emailAddy);
 						break;
 					}
 				}
@@ -152,7 +153,7 @@ namespace RenbeRix.Main
 
 		private AddressBook GetGlobalContactList()
 		{
-			AddressBook gal = new AddressBook(Global.CurrentUser.userName, true);
+			AddressBook gal = new AddressBook(Global.CurrentUser.userName);
 
 			ZallaLio.RemoteInterface.DataClasses.GALCache localGAL = RemoteWrapper.GetGAL(Global.CurrentUser, Global.CurrentUser.domain);
 			foreach (ZallaLio.RemoteInterface.DataClasses.GALUser user in localGAL.RawUserList)

@@ -15,6 +15,7 @@ namespace RenbeRix.Main {
 
 	using EvbeDex.ZallaLio.Remoting;
 
+    using RenbeRix.HelperClasses;
     using RenbeRix.UserControls;
     using global::ZallaLio.RemoteInterface.DataClasses;
 
