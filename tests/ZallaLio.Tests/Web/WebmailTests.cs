@@ -232,5 +232,24 @@ namespace ZallaLio.Tests.Web
 			xavier.Post("Main/frmViewAllFolders.aspx?deletefolder=Archive", "ctl00$MPH$ctl00");
 			Assert.Null(mm.GetMailbox("Archive"));
 		}
+
+		// The compose address picker lists the user's contacts; the checked one goes back to the
+		// compose field the picker was opened for.
+		[Fact]
+		public void AddressPickerHandsTheCheckedContactToTheField()
+		{
+			string address = "quinn" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@elsewhere.test";
+			ZallaLio.RemoteInterface.DataClasses.UserData user = RenbeRix.HelperClasses.LoginHelper.DoLogin("wendy@" + ServerStore.Domain, "Secret-88y", false, "");
+			RenbeRix.HelperClasses.RemoteWrapper.AddContactToAddressBook(user, "wendy@" + ServerStore.Domain,
+				new ZallaLio.RemoteInterface.DataClasses.ContactData { DisplayAs = "Quinn Picker", FirstName = "Quinn", LastName = "Picker", email = address });
+			Browser wendy = new Browser("wendy");
+
+			wendy.Get("Main/frmComposeAddressesInner.aspx?cname=txtCC");
+			Match row = Regex.Match(wendy.Html, "name=\"(dgContacts\\$ctl\\d+\\$chkSelect)\"(?:(?!</tr>).)*>" + Regex.Escape(address) + "<", RegexOptions.Singleline);
+			Assert.True(row.Success);
+			wendy.Post("Main/frmComposeAddressesInner.aspx?cname=txtCC", "", "doit=true", row.Groups[1].Value + "=on");
+
+			Assert.Contains("Form1.txtCC.value += '; " + address + "; '", wendy.Html);
+		}
 	}
 }
