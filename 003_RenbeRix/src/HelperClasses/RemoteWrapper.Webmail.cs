@@ -17,5 +17,10 @@ namespace RenbeRix.HelperClasses
 		{
 			return new ConnectedServiceAccount[0];
 		}
+
+		public static void SaveAdvancedSearch(UserData usr, string domain, string username, global::ZallaLio.Config.Searching.AdvancedSearch search)
+		{
+			SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SaveAdvancedSearch(sessionStr, domain, username, search));
+		}
 	}
 }

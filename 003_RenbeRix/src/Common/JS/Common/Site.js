@@ -106,3 +106,8 @@ function ShowAlertWindow(text) {
 function ShowConfirmWindow(text, kind, name, callback) {
 	if (confirm(text) && callback) callback();
 }
+
+// The archive search results' copy: the popup reads the checked messages kept under the search.
+function OpenCopyArchiveMessagesPopup(searchGuid) {
+	return SpawnHyperWindow('frmPopupCopyArchiveMessagesToMailbox.aspx?searchGuid=' + encodeURIComponent(searchGuid), 500, 300);
+}
