@@ -45,14 +45,24 @@ namespace RenbeRix.Main
 			if (masterPage != null)
 				masterPage.NotAPreview = Request.QueryString["mode"] != "preview";
 
-			ShareAccess access;
-			WebHelper.Current.VerifyAccess(SharingItem.Folder, Folder, out IsShared, out access);
-
-			string owner = WebHelper.Current.ResourceOwnerUsername;
-			MessageData message = RemoteWrapper.GetMessage(Global.CurrentUser, owner + "@" + Global.CurrentUser.Domain, HttpUtility.UrlDecode(Folder), MessageID, true);
+			// An archive search's result (MessageArchiveSearchGuid, MessageIndex) is read from the
+			// archive, not from a mailbox folder.
+			string searchGuid = Request.QueryString["MessageArchiveSearchGuid"];
+			bool archived = !string.IsNullOrEmpty(searchGuid);
+			string owner = null;
+			MessageData message;
+			if (archived)
+				message = RemoteWrapper.GetMessageArchiveMessageData(Global.CurrentUser, searchGuid, Request.QueryInt("MessageIndex", 0));
+			else
+			{
+				ShareAccess access;
+				WebHelper.Current.VerifyAccess(SharingItem.Folder, Folder, out IsShared, out access);
+				owner = WebHelper.Current.ResourceOwnerUsername;
+				message = RemoteWrapper.GetMessage(Global.CurrentUser, owner + "@" + Global.CurrentUser.Domain, HttpUtility.UrlDecode(Folder), MessageID, true);
+			}
 			Title = message.subject;
 			btnEdit.Visible = Folder.Equals("drafts", StringComparison.OrdinalIgnoreCase);
-			ReadMessageHelper.GenerateHeader(new ReadMessageHelper.GenerateHeaderParams(this, message, btnReply, btnReplyAll, btnForward, btnEdit, Folder, MessageID, owner, IsShared, Request.QueryString["rowNumber"] ?? "0", false, Request.QueryString["mode"] == "preview", false));
+			ReadMessageHelper.GenerateHeader(new ReadMessageHelper.GenerateHeaderParams(this, message, btnReply, btnReplyAll, btnForward, btnEdit, Folder, MessageID, owner, IsShared, Request.QueryString["rowNumber"] ?? "0", false, Request.QueryString["mode"] == "preview", archived));
 
 			MessageContents.Message = message;
 			MessageContents.IsUTF8 = message.isUTF8;
