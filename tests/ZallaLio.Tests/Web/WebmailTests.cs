@@ -93,7 +93,7 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
-		private void AddInboxMessage(string user, string subject, string attachmentName, string attachmentText)
+		private string AddInboxMessage(string user, string subject, string attachmentName, string attachmentText)
 		{
 			MailboxManager mm;
 			Assert.True(store.Mailman.GetMailboxManager(user + "@" + ServerStore.Domain, out mm));
@@ -102,6 +102,7 @@ namespace ZallaLio.Tests.Web
 				+ "--b\r\nContent-Type: text/plain\r\n\r\nSee the file.\r\n--b\r\nContent-Type: text/plain; name=\"" + attachmentName + "\"\r\nContent-Disposition: attachment; filename=\"" + attachmentName
 				+ "\"\r\nContent-Transfer-Encoding: base64\r\n\r\n" + Convert.ToBase64String(Encoding.ASCII.GetBytes(attachmentText)) + "\r\n--b--\r\n";
 			mm.AddMessage(ref text, "Inbox", false);
+			return text;
 		}
 
 		private static uint[] Uids(string user, string folder)
@@ -250,6 +251,37 @@ namespace ZallaLio.Tests.Web
 			wendy.Post("Main/frmComposeAddressesInner.aspx?cname=txtCC", "", "doit=true", row.Groups[1].Value + "=on");
 
 			Assert.Contains("Form1.txtCC.value += '; " + address + "; '", wendy.Html);
+		}
+
+		// A domain admin's archive search finds an archived message, which opens from the results
+		// with its attachment.
+		[Fact]
+		public void ArchiveSearchOpensAMessageAndItsAttachment()
+		{
+			string subject = "Archived " + Guid.NewGuid().ToString("N");
+			store.Mailman.settings.ArchiveSettings.domainArchiveRules = new[] { new ZallaLio.Config.MessageArchive.MessageArchiveRule { domain = ServerStore.Domain, archivePath = Path.Combine(store.Root, "Archive"), incoming = true } };
+			string eml = Path.Combine(store.Root, subject + ".eml");
+			File.WriteAllText(eml, AddInboxMessage("wendy", subject, "minutes.txt", "decisions"));
+			global::EvbeDex.ZallaLio.MailStore.MessageArchive.MessageArchive archive;
+			Assert.True(global::EvbeDex.ZallaLio.MailStore.MessageArchive.MessageArchiveManager.TryGetArchive(ServerStore.Domain, out archive));
+			archive.ArchiveMessage(eml, "wendy@" + ServerStore.Domain, new global::EvbeDex.ZallaLio.Mime.MimeReader(eml));
+			MailboxManager mm;
+			if (!store.Mailman.GetMailboxManager("yvonne@" + ServerStore.Domain, out mm))
+				store.Mailman.AddUser(ServerStore.Domain, "yvonne", "Secret-88y", "yvonne", SecurityFlags.BasicDomainAdmin, false, 0, "");
+			Browser yvonne = new Browser("yvonne");
+			yvonne.Get("Main/frmMessageArchiveSearch.aspx");
+
+			yvonne.Post("Main/frmMessageArchiveSearch.aspx", "ctl00$BPH$btnSearch", "ctl00$MPH$txtSubject_SettingText=" + subject);
+			string results = Regex.Match(yvonne.Html, "frmMessageArchiveSearchResults.aspx\\?searchGuid=\\w+").Value;
+			Match row = Match.Empty;
+			for (int tries = 0; tries < 50 && !row.Success; tries++, System.Threading.Thread.Sleep(200))
+				row = Regex.Match(Encoding.UTF8.GetString(yvonne.Get("Main/" + results)), "frmMessage.aspx\\?popup=true&amp;MessageArchiveSearchGuid=\\w+&amp;MessageIndex=\\d+");
+			Assert.True(row.Success);
+			yvonne.Get("Main/" + HttpUtility.HtmlDecode(row.Value));
+			Assert.Contains(subject, yvonne.Html);
+			string link = HttpUtility.HtmlDecode(Regex.Match(yvonne.Html, "frmReadMail_Attachment.aspx\\?searchGuid=[^\"']*").Value);
+
+			Assert.Equal("decisions", Encoding.ASCII.GetString(yvonne.Get("Main/" + link)));
 		}
 	}
 }
