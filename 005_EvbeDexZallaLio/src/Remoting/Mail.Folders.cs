@@ -23,7 +23,8 @@ namespace EvbeDex.ZallaLio.Remoting
         public void AddFolder(string sessionStr, string email, string folderName)
         {
             CheckSession(sessionStr);
-            if (!FoldersGetManager(email).CreateMailbox(folderName))
+            // The web pages separate subfolders with a backslash; the store takes a slash.
+            if (!FoldersGetManager(email).CreateMailbox(folderName.Replace('\\', '/')))
                 throw new ArgumentException("The folder could not be created: " + folderName);
         }
 

@@ -283,5 +283,26 @@ namespace ZallaLio.Tests.Web
 
 			Assert.Equal("decisions", Encoding.ASCII.GetString(yvonne.Get("Main/" + link)));
 		}
+
+		// Folder auto-clean: with the user's own rules on, a rule added in the add popup is listed
+		// on the folder auto-clean page.
+		[Fact]
+		public void FolderAutoCleanRuleAddedIsListed()
+		{
+			MailboxManager mm;
+			store.Mailman.GetMailboxManager("xavier@" + ServerStore.Domain, out mm);
+			string folder = "Old " + Guid.NewGuid().ToString("N").Substring(0, 8);
+			mm.CreateMailbox(folder);
+			Browser xavier = new Browser("xavier");
+			xavier.Get("Main/frmFolderAutoClean.aspx");
+			xavier.Post("Main/frmFolderAutoClean.aspx", "ctl00$BPH$btnSave", "ctl00$MPH$override=OverrideOnRadio_SettingRadio");
+
+			xavier.Get("Main/frmFolderAutoCleanAdd.aspx?level=user");
+			xavier.Post("Main/frmFolderAutoCleanAdd.aspx?level=user", "ctl00$BPH$SaveTextImageButton", "ctl00$MPH$ddFolder_SettingDropDown=" + folder,
+				"ctl00$MPH$drpType_SettingDropDown=size", "ctl00$MPH$txtBefore_SettingText=12", "ctl00$MPH$txtAfter_SettingText=6", "ctl00$MPH$chkEnable_SettingCheck=on");
+			xavier.Get("Main/frmFolderAutoClean.aspx");
+
+			Assert.Contains("<td>" + folder + "</td>", xavier.Html);
+		}
 	}
 }
