@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="RenbeRix.Main.frmAutocomplete" MasterPageFile="~/MasterPages/Default/Inner.master" %>
+<%@ Page Language="C#" ValidateRequest="false" Inherits="RenbeRix.Main.frmAutocomplete" MasterPageFile="~/MasterPages/Default/Inner.master" %>
 <%@ Register TagPrefix="uc" TagName="SearchBar" Src="~/UserControls/SearchBar.ascx" %>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
   <wc:MenuBar ID="menuAutoComplete" runat="server">

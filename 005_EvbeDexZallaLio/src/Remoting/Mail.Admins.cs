@@ -134,30 +134,30 @@ namespace EvbeDex.ZallaLio.Remoting
             };
         }
 
-        // The store records no acquaintances (addresses a user wrote to), so a user has none: the
-        // lists are empty and there is nothing to delete.
+        // A user's acquaintances are the addresses the user wrote to (Mail.Webmail.cs).
 
         public List<BasicUserEmailData> GetMiscellaneousUserEmailDataForAutoComplete(string sessionStr, string username, string domain)
         {
             CheckSession(sessionStr);
-            return new List<BasicUserEmailData>();
+            return WebmailAcquaintances(domain, username, null, null).Cast<BasicUserEmailData>().ToList();
         }
 
         public AcquaintanceInfo GetAcquaintances(string sessionStr, string domain, string username, int high, int low, string filter, string sortString)
         {
             CheckSession(sessionStr);
-            return new AcquaintanceInfo();
+            return WebmailAcquaintancePage(domain, username, high, low, filter, sortString);
         }
 
         public void DeleteAcquaintances(string sessionStr, string domain, string userName, List<string> idsToDelete)
         {
             CheckSession(sessionStr);
+            WebmailRemoveAcquaintances(domain, userName, idsToDelete);
         }
 
         public List<string> GetAcquaintanceIdsInRange(string sessionStr, string domain, string username, string start, string end, bool all, string filter, string sortString)
         {
             CheckSession(sessionStr);
-            return new List<string>();
+            return WebmailAcquaintanceIds(domain, username, start, end, all, filter, sortString);
         }
 
         /// <summary>

@@ -304,5 +304,27 @@ namespace ZallaLio.Tests.Web
 
 			Assert.Contains("<td>" + folder + "</td>", xavier.Html);
 		}
+
+		// The known addresses page lists an address the user wrote to (a Sent Items recipient);
+		// deleted there, it is not listed again.
+		[Fact]
+		public void KnownAddressWrittenToIsListedUntilDeleted()
+		{
+			string address = "pat" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@elsewhere.test";
+			MailboxManager mm;
+			store.Mailman.GetMailboxManager("wendy@" + ServerStore.Domain, out mm);
+			string text = "From: wendy@" + ServerStore.Domain + "\r\nTo: \"Pat Known\" <" + address + ">\r\nSubject: Hello\r\n\r\nHi.\r\n";
+			mm.AddMessage(ref text, "Sent Items", false);
+			Browser wendy = new Browser("wendy");
+
+			wendy.Get("Main/frmAutocomplete.aspx");
+			Match row = Regex.Match(wendy.Html, "name=\"ctl00\\$MPH\\$HyperGrid1\\$cb\" value=\"([^\"]*)\"(?:(?!</tr>).)*>" + Regex.Escape(address) + "<", RegexOptions.Singleline);
+			Assert.True(row.Success);
+			wendy.Post("Main/frmAutocomplete.aspx", "ctl00$BPH$btnDelete", "ctl00$MPH$HyperGrid1$cb=" + HttpUtility.HtmlDecode(row.Groups[1].Value));
+
+			Assert.DoesNotContain(address, wendy.Html);
+			wendy.Get("Main/frmAutocomplete.aspx");
+			Assert.DoesNotContain(address, wendy.Html);
+		}
 	}
 }
