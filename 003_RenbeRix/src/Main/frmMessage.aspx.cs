@@ -45,13 +45,20 @@ namespace RenbeRix.Main
 			if (masterPage != null)
 				masterPage.NotAPreview = Request.QueryString["mode"] != "preview";
 
+			// The spool page opens a queued message here by its file and spool folder (system admin only).
+			string spoolMessage = Request.QueryString["spoolmessage"];
+			bool isSpool = !string.IsNullOrEmpty(spoolMessage);
+			if (isSpool && Global.CurrentAdmin == null)
+				throw new HttpException(403, "Spool messages are shown to the system administrator only.");
 			// An archive search's result (MessageArchiveSearchGuid, MessageIndex) is read from the
 			// archive, not from a mailbox folder.
 			string searchGuid = Request.QueryString["MessageArchiveSearchGuid"];
 			bool archived = !string.IsNullOrEmpty(searchGuid);
-			string owner = null;
+			string owner = "";
 			MessageData message;
-			if (archived)
+			if (isSpool)
+				message = RemoteWrapper.GetSpoolMessage(Global.CurrentAdmin, spoolMessage, Request.QueryString["spoolpath"]);
+			else if (archived)
 				message = RemoteWrapper.GetMessageArchiveMessageData(Global.CurrentUser, searchGuid, Request.QueryInt("MessageIndex", 0));
 			else
 			{
@@ -62,7 +69,8 @@ namespace RenbeRix.Main
 			}
 			Title = message.subject;
 			btnEdit.Visible = Folder.Equals("drafts", StringComparison.OrdinalIgnoreCase);
-			ReadMessageHelper.GenerateHeader(new ReadMessageHelper.GenerateHeaderParams(this, message, btnReply, btnReplyAll, btnForward, btnEdit, Folder, MessageID, owner, IsShared, Request.QueryString["rowNumber"] ?? "0", false, Request.QueryString["mode"] == "preview", archived));
+			menuMessage.Visible = AttachmentList1.Visible = !isSpool;
+			ReadMessageHelper.GenerateHeader(new ReadMessageHelper.GenerateHeaderParams(this, message, btnReply, btnReplyAll, btnForward, btnEdit, Folder, MessageID, owner, IsShared, Request.QueryString["rowNumber"] ?? "0", isSpool, Request.QueryString["mode"] == "preview", archived));
 
 			MessageContents.Message = message;
 			MessageContents.IsUTF8 = message.isUTF8;

@@ -107,6 +107,18 @@ function ShowConfirmWindow(text, kind, name, callback) {
 	if (confirm(text) && callback) callback();
 }
 
+// The window of a domain the system administrator impersonates (its domain admin is signed in
+// beside him): the main page, whose ?Impersonating= keeps that window's section apart.
+function OpenImpersonationWindow() {
+	window.open((MainWindow().VR || '/') + 'Default.aspx?Impersonating=true', 'impersonation');
+}
+
+// No domain to impersonate: the impersonation window, if one is open, closes.
+function CloseImpersonationWindow() {
+	var w = window.open('', 'impersonation');
+	if (w) w.close();
+}
+
 // The archive search results' copy: the popup reads the checked messages kept under the search.
 function OpenCopyArchiveMessagesPopup(searchGuid) {
 	return SpawnHyperWindow('frmPopupCopyArchiveMessagesToMailbox.aspx?searchGuid=' + encodeURIComponent(searchGuid), 500, 300);
