@@ -52,7 +52,7 @@ namespace RenbeRix.Main
             {
                 SortExpression = "Name";
 
-                DomainSettingsData ds = EvbeDex.ZallaLio.Remoting.RemoteWrapper.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);
+                DomainSettingsData ds = RemoteWrapper.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);
 
                 if (ds.sharedFolders == false || HasEnterpriseFunctionality == false)
                     this.HoverGridResults.Columns[6].Visible = false;

@@ -234,6 +234,19 @@ namespace ZallaLio.Tests.Web
 			Assert.Null(mm.GetMailbox("Archive"));
 		}
 
+		// A folder added on the folder page lands, after the save's redirect, on the all-folders view that lists it.
+		[Fact]
+		public void FolderAddedIsListedOnTheFoldersPage()
+		{
+			Browser xavier = new Browser("xavier");
+			xavier.Get("Main/frmFolder.aspx");
+			xavier.Post("Main/frmFolder.aspx", "ctl00$BPH$SaveTextImageButton", "ctl00$MPH$txtFolderName=Invoices");
+			Assert.Contains("<a href='frmMessages.aspx?folder=Invoices'>Invoices</a>", xavier.Html);
+			Assert.Contains("frmFolderRename.aspx?folder=Invoices", xavier.Html);
+			xavier.Get("Main/frmFolders.aspx?deletefolder=Invoices");
+			Assert.DoesNotContain("folder=Invoices'", xavier.Html);
+		}
+
 		// The compose address picker lists the user's contacts; the checked one goes back to the
 		// compose field the picker was opened for.
 		[Fact]
