@@ -50,10 +50,16 @@ namespace RenbeRix.Main
 			bool isSpool = !string.IsNullOrEmpty(spoolMessage);
 			if (isSpool && Global.CurrentAdmin == null)
 				throw new HttpException(403, "Spool messages are shown to the system administrator only.");
+			// An archive search's result (MessageArchiveSearchGuid, MessageIndex) is read from the
+			// archive, not from a mailbox folder.
+			string searchGuid = Request.QueryString["MessageArchiveSearchGuid"];
+			bool archived = !string.IsNullOrEmpty(searchGuid);
 			string owner = "";
 			MessageData message;
 			if (isSpool)
 				message = RemoteWrapper.GetSpoolMessage(Global.CurrentAdmin, spoolMessage, Request.QueryString["spoolpath"]);
+			else if (archived)
+				message = RemoteWrapper.GetMessageArchiveMessageData(Global.CurrentUser, searchGuid, Request.QueryInt("MessageIndex", 0));
 			else
 			{
 				ShareAccess access;
@@ -64,7 +70,7 @@ namespace RenbeRix.Main
 			Title = message.subject;
 			btnEdit.Visible = Folder.Equals("drafts", StringComparison.OrdinalIgnoreCase);
 			menuMessage.Visible = AttachmentList1.Visible = !isSpool;
-			ReadMessageHelper.GenerateHeader(new ReadMessageHelper.GenerateHeaderParams(this, message, btnReply, btnReplyAll, btnForward, btnEdit, Folder, MessageID, owner, IsShared, Request.QueryString["rowNumber"] ?? "0", isSpool, Request.QueryString["mode"] == "preview", false));
+			ReadMessageHelper.GenerateHeader(new ReadMessageHelper.GenerateHeaderParams(this, message, btnReply, btnReplyAll, btnForward, btnEdit, Folder, MessageID, owner, IsShared, Request.QueryString["rowNumber"] ?? "0", isSpool, Request.QueryString["mode"] == "preview", archived));
 
 			MessageContents.Message = message;
 			MessageContents.IsUTF8 = message.isUTF8;

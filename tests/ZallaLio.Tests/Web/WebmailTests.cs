@@ -93,7 +93,7 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
-		private void AddInboxMessage(string user, string subject, string attachmentName, string attachmentText)
+		private string AddInboxMessage(string user, string subject, string attachmentName, string attachmentText)
 		{
 			MailboxManager mm;
 			Assert.True(store.Mailman.GetMailboxManager(user + "@" + ServerStore.Domain, out mm));
@@ -102,6 +102,7 @@ namespace ZallaLio.Tests.Web
 				+ "--b\r\nContent-Type: text/plain\r\n\r\nSee the file.\r\n--b\r\nContent-Type: text/plain; name=\"" + attachmentName + "\"\r\nContent-Disposition: attachment; filename=\"" + attachmentName
 				+ "\"\r\nContent-Transfer-Encoding: base64\r\n\r\n" + Convert.ToBase64String(Encoding.ASCII.GetBytes(attachmentText)) + "\r\n--b--\r\n";
 			mm.AddMessage(ref text, "Inbox", false);
+			return text;
 		}
 
 		private static uint[] Uids(string user, string folder)
@@ -231,6 +232,112 @@ namespace ZallaLio.Tests.Web
 			xavier.Get("Main/frmViewAllFolders.aspx?deletefolder=Archive");
 			xavier.Post("Main/frmViewAllFolders.aspx?deletefolder=Archive", "ctl00$MPH$ctl00");
 			Assert.Null(mm.GetMailbox("Archive"));
+		}
+
+		// A folder added on the folder page lands, after the save's redirect, on the all-folders view that lists it.
+		[Fact]
+		public void FolderAddedIsListedOnTheFoldersPage()
+		{
+			Browser xavier = new Browser("xavier");
+			xavier.Get("Main/frmFolder.aspx");
+			xavier.Post("Main/frmFolder.aspx", "ctl00$BPH$SaveTextImageButton", "ctl00$MPH$txtFolderName=Invoices");
+			Assert.Contains("<a href='frmMessages.aspx?folder=Invoices'>Invoices</a>", xavier.Html);
+			Assert.Contains("frmFolderRename.aspx?folder=Invoices", xavier.Html);
+			xavier.Get("Main/frmFolders.aspx?deletefolder=Invoices");
+			Assert.DoesNotContain("folder=Invoices'", xavier.Html);
+		}
+
+		// The compose address picker lists the user's contacts; the checked one goes back to the
+		// compose field the picker was opened for.
+		[Fact]
+		public void AddressPickerHandsTheCheckedContactToTheField()
+		{
+			string address = "quinn" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@elsewhere.test";
+			ZallaLio.RemoteInterface.DataClasses.UserData user = RenbeRix.HelperClasses.LoginHelper.DoLogin("wendy@" + ServerStore.Domain, "Secret-88y", false, "");
+			RenbeRix.HelperClasses.RemoteWrapper.AddContactToAddressBook(user, "wendy@" + ServerStore.Domain,
+				new ZallaLio.RemoteInterface.DataClasses.ContactData { DisplayAs = "Quinn Picker", FirstName = "Quinn", LastName = "Picker", email = address });
+			Browser wendy = new Browser("wendy");
+
+			wendy.Get("Main/frmComposeAddressesInner.aspx?cname=txtCC");
+			Match row = Regex.Match(wendy.Html, "name=\"(dgContacts\\$ctl\\d+\\$chkSelect)\"(?:(?!</tr>).)*>" + Regex.Escape(address) + "<", RegexOptions.Singleline);
+			Assert.True(row.Success);
+			wendy.Post("Main/frmComposeAddressesInner.aspx?cname=txtCC", "", "doit=true", row.Groups[1].Value + "=on");
+
+			Assert.Contains("Form1.txtCC.value += '; " + address + "; '", wendy.Html);
+		}
+
+		// A domain admin's archive search finds an archived message, which opens from the results
+		// with its attachment.
+		[Fact]
+		public void ArchiveSearchOpensAMessageAndItsAttachment()
+		{
+			string subject = "Archived " + Guid.NewGuid().ToString("N");
+			store.Mailman.settings.ArchiveSettings.domainArchiveRules = new[] { new ZallaLio.Config.MessageArchive.MessageArchiveRule { domain = ServerStore.Domain, archivePath = Path.Combine(store.Root, "Archive"), incoming = true } };
+			string eml = Path.Combine(store.Root, subject + ".eml");
+			File.WriteAllText(eml, AddInboxMessage("wendy", subject, "minutes.txt", "decisions"));
+			global::EvbeDex.ZallaLio.MailStore.MessageArchive.MessageArchive archive;
+			Assert.True(global::EvbeDex.ZallaLio.MailStore.MessageArchive.MessageArchiveManager.TryGetArchive(ServerStore.Domain, out archive));
+			archive.ArchiveMessage(eml, "wendy@" + ServerStore.Domain, new global::EvbeDex.ZallaLio.Mime.MimeReader(eml));
+			MailboxManager mm;
+			if (!store.Mailman.GetMailboxManager("yvonne@" + ServerStore.Domain, out mm))
+				store.Mailman.AddUser(ServerStore.Domain, "yvonne", "Secret-88y", "yvonne", SecurityFlags.BasicDomainAdmin, false, 0, "");
+			Browser yvonne = new Browser("yvonne");
+			yvonne.Get("Main/frmMessageArchiveSearch.aspx");
+
+			yvonne.Post("Main/frmMessageArchiveSearch.aspx", "ctl00$BPH$btnSearch", "ctl00$MPH$txtSubject_SettingText=" + subject);
+			string results = Regex.Match(yvonne.Html, "frmMessageArchiveSearchResults.aspx\\?searchGuid=\\w+").Value;
+			Match row = Match.Empty;
+			for (int tries = 0; tries < 50 && !row.Success; tries++, System.Threading.Thread.Sleep(200))
+				row = Regex.Match(Encoding.UTF8.GetString(yvonne.Get("Main/" + results)), "frmMessage.aspx\\?popup=true&amp;MessageArchiveSearchGuid=\\w+&amp;MessageIndex=\\d+");
+			Assert.True(row.Success);
+			yvonne.Get("Main/" + HttpUtility.HtmlDecode(row.Value));
+			Assert.Contains(subject, yvonne.Html);
+			string link = HttpUtility.HtmlDecode(Regex.Match(yvonne.Html, "frmReadMail_Attachment.aspx\\?searchGuid=[^\"']*").Value);
+
+			Assert.Equal("decisions", Encoding.ASCII.GetString(yvonne.Get("Main/" + link)));
+		}
+
+		// Folder auto-clean: with the user's own rules on, a rule added in the add popup is listed
+		// on the folder auto-clean page.
+		[Fact]
+		public void FolderAutoCleanRuleAddedIsListed()
+		{
+			MailboxManager mm;
+			store.Mailman.GetMailboxManager("xavier@" + ServerStore.Domain, out mm);
+			string folder = "Old " + Guid.NewGuid().ToString("N").Substring(0, 8);
+			mm.CreateMailbox(folder);
+			Browser xavier = new Browser("xavier");
+			xavier.Get("Main/frmFolderAutoClean.aspx");
+			xavier.Post("Main/frmFolderAutoClean.aspx", "ctl00$BPH$btnSave", "ctl00$MPH$override=OverrideOnRadio_SettingRadio");
+
+			xavier.Get("Main/frmFolderAutoCleanAdd.aspx?level=user");
+			xavier.Post("Main/frmFolderAutoCleanAdd.aspx?level=user", "ctl00$BPH$SaveTextImageButton", "ctl00$MPH$ddFolder_SettingDropDown=" + folder,
+				"ctl00$MPH$drpType_SettingDropDown=size", "ctl00$MPH$txtBefore_SettingText=12", "ctl00$MPH$txtAfter_SettingText=6", "ctl00$MPH$chkEnable_SettingCheck=on");
+			xavier.Get("Main/frmFolderAutoClean.aspx");
+
+			Assert.Contains("<td>" + folder + "</td>", xavier.Html);
+		}
+
+		// The known addresses page lists an address the user wrote to (a Sent Items recipient);
+		// deleted there, it is not listed again.
+		[Fact]
+		public void KnownAddressWrittenToIsListedUntilDeleted()
+		{
+			string address = "pat" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@elsewhere.test";
+			MailboxManager mm;
+			store.Mailman.GetMailboxManager("wendy@" + ServerStore.Domain, out mm);
+			string text = "From: wendy@" + ServerStore.Domain + "\r\nTo: \"Pat Known\" <" + address + ">\r\nSubject: Hello\r\n\r\nHi.\r\n";
+			mm.AddMessage(ref text, "Sent Items", false);
+			Browser wendy = new Browser("wendy");
+
+			wendy.Get("Main/frmAutocomplete.aspx");
+			Match row = Regex.Match(wendy.Html, "name=\"ctl00\\$MPH\\$HyperGrid1\\$cb\" value=\"([^\"]*)\"(?:(?!</tr>).)*>" + Regex.Escape(address) + "<", RegexOptions.Singleline);
+			Assert.True(row.Success);
+			wendy.Post("Main/frmAutocomplete.aspx", "ctl00$BPH$btnDelete", "ctl00$MPH$HyperGrid1$cb=" + HttpUtility.HtmlDecode(row.Groups[1].Value));
+
+			Assert.DoesNotContain(address, wendy.Html);
+			wendy.Get("Main/frmAutocomplete.aspx");
+			Assert.DoesNotContain(address, wendy.Html);
 		}
 	}
 }

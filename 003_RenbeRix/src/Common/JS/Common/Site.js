@@ -118,3 +118,8 @@ function CloseImpersonationWindow() {
 	var w = window.open('', 'impersonation');
 	if (w) w.close();
 }
+
+// The archive search results' copy: the popup reads the checked messages kept under the search.
+function OpenCopyArchiveMessagesPopup(searchGuid) {
+	return SpawnHyperWindow('frmPopupCopyArchiveMessagesToMailbox.aspx?searchGuid=' + encodeURIComponent(searchGuid), 500, 300);
+}
