@@ -6,6 +6,7 @@ cd "$(dirname "$0")/.."
 dotnet build ZallaLio.sln -nologo -v quiet
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 status=0
+rm -f tests/ZallaLio.Tests/bin/results.xml
 timeout 1200 xvfb-run -a mono "$runner" tests/ZallaLio.Tests/bin/Debug/ZallaLio.Tests.dll -noshadow -parallel none -xml tests/ZallaLio.Tests/bin/results.xml || status=$?
 python3 - <<'PY'
 import xml.etree.ElementTree as ET
