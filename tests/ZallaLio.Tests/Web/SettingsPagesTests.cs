@@ -240,6 +240,37 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void AlertCreatedWithAConditionAndAnAction()
+		{
+			const string page = "Main/Alerts/frmAlert.aspx?level=user", field = "ctl00$MPH$";
+			string owner = User + "@" + ServerStore.Domain;
+			Browser browser = new Browser();
+			browser.Get(page);
+			browser.Post(page, "ctl00$BPH$btnSave", field + "txtHookName_SettingText=From carol", field + "ddEventType_SettingDropDown=30000",
+				field + "enabled_fromaddress=on", field + "conditiontype_fromaddress=Contains", field + "condition_fromaddress=carol", field + "chkHookEnabled_SettingCheck=on");
+			Assert.Equal("/Main/Alerts/frmAlerts.aspx", browser.Url);
+			Assert.Contains("From carol", browser.Html);
+			global::EvbeDex.Events.EventHook hook = store.Mailman.eventManager.GetHooksByOwner(owner).Single(h => h.Name == "From carol");
+			try
+			{
+				Assert.Equal(30000, hook.EventGuid);
+				Assert.Equal("Contains", hook.ConditionsByKey["fromaddress"].Operator);
+
+				string action = "Main/Alerts/frmAlertAction.aspx?level=user&eventGuid=" + hook.Guid;
+				browser.Get(action);
+				browser.Post(action, "ctl00$BPH$btnSave", field + "ddAction_SettingDropDown=AlertUserAction", field + "ddlFrequency_SettingDropDown=0",
+					field + "input_alertsubject=Mail from carol");
+				Assert.Contains("ClosePopup", browser.Html);
+				hook = store.Mailman.eventManager.GetHooksByOwner(owner).Single(h => h.Name == "From carol");
+				Assert.Equal("Mail from carol", global::EvbeDex.Events.ActionInput.GetValue(hook.Actions.Single().Inputs, "alertsubject"));
+			}
+			finally
+			{
+				store.Mailman.eventManager.UnhookEvent(hook.Guid);
+			}
+		}
+
+		[Fact]
 		public void PasswordChangeRefusesAWeakPasswordAndTakesAStrongOne()
 		{
 			const string field = "ctl00$MPH$";

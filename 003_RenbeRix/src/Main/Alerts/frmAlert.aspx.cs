@@ -5,7 +5,6 @@ using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using RenbeRix.HelperClasses;
-using RenbeRix.HelperClasses.Filtering;
 using RenbeRix.HelperClasses.Logs;
 using RenbeRix.HelperClasses.Misc;
 using RenbeRix.HelperClasses.Users;

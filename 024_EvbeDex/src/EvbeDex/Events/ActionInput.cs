@@ -27,6 +27,14 @@ namespace EvbeDex.Events
             Value = value;
         }
 
+        public ActionInput(string name, string key, string value, bool hidden) : this(name, key, value)
+        {
+            Hidden = hidden;
+        }
+
+        /// <summary>The resource id of the input's description (its name).</summary>
+        public string DescriptionResourceId { get { return Name; } }
+
         /// <summary>
         /// The value of the input with the given key (case-insensitive), or "" when there is none.
         /// </summary>

@@ -7,6 +7,11 @@ namespace EvbeDex.Events
     {
         Unconstrained = 0,
         ValidValues = 1,
-        Text = 2
+        Text = 2,
+        TextBox = 3,
+        MultiLineText = 4,
+        DropDownList = 5,
+        Textbox = TextBox,
+        MultilineTextbox = MultiLineText
     }
 }

@@ -30,6 +30,9 @@ namespace EvbeDex.Events
         /// <summary>The resource id of the event's category.</summary>
         public string CategoryResourceId { get { return Category; } }
 
+        /// <summary>The id the web pages pick the event by (its numeric id as text).</summary>
+        public string Guid { get { return EventId.ToString(); } }
+
         public Event()
         {
         }

@@ -10,6 +10,8 @@ namespace EvbeDex.Events
     [Serializable]
     public class EventAction
     {
+        /// <summary>Names this action among a hook's actions (the web edits and deletes it by this).</summary>
+        public string Guid = System.Guid.NewGuid().ToString("n");
         public string Id = "";
         public string Name = "";
         public List<ActionInput> Inputs = new List<ActionInput>();
@@ -26,6 +28,12 @@ namespace EvbeDex.Events
         {
             Id = id;
             Name = name;
+        }
+
+        /// <summary>An action with its constraint frequency in minutes.</summary>
+        public EventAction(string id, string name, int constraintMinutes) : this(id, name)
+        {
+            ConstraintFrequency = TimeSpan.FromMinutes(constraintMinutes);
         }
 
         /// <summary>The action's id, and the resource id of its display name, as the web names them.</summary>

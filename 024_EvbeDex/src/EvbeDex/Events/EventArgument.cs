@@ -22,6 +22,9 @@ namespace EvbeDex.Events
             Key = key;
         }
 
+        /// <summary>The resource id of the argument's description (its name).</summary>
+        public string DescriptionResourceId { get { return Name; } }
+
         public virtual string GetValue()
         {
             return "";

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace EvbeDex.Events
 {
@@ -18,6 +19,10 @@ namespace EvbeDex.Events
         public ConditionInputType InputType = ConditionInputType.Unconstrained;
         public EventRequirements Requirements = EventRequirements.None;
         public bool AffectsReset;
+        /// <summary>Not offered on the alert page.</summary>
+        public bool Ignore;
+        /// <summary>Set from its prefill value, not shown for editing.</summary>
+        public bool Hidden;
 
         protected EventCondition()
         {
@@ -39,6 +44,29 @@ namespace EvbeDex.Events
             Value2 = value;
         }
 
+        /// <summary>The comparison (Operator).</summary>
+        public string GetCondition()
+        {
+            return Operator;
+        }
+
+        /// <summary>The comparisons this kind of condition offers.</summary>
+        public virtual List<string> GetConditions()
+        {
+            return new List<string> { "Equals", "NotEquals" };
+        }
+
+        /// <summary>The first value, typed as the condition reads it.</summary>
+        public virtual object GetValue1()
+        {
+            return Value1;
+        }
+
+        public virtual object GetValue2()
+        {
+            return Value2;
+        }
+
         /// <summary>
         /// Whether the argument's value passes this condition.
         /// </summary>
@@ -57,6 +85,8 @@ namespace EvbeDex.Events
                 condition = new EventConditionString(name, key);
             else if (string.Equals(typeName, typeof(EventConditionBool).FullName, StringComparison.OrdinalIgnoreCase))
                 condition = new EventConditionBool(name, key);
+            else if (string.Equals(typeName, typeof(EventConditionTime).FullName, StringComparison.OrdinalIgnoreCase))
+                condition = new EventConditionTime(name, key);
             else
                 return null;
 

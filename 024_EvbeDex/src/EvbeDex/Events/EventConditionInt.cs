@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
 namespace EvbeDex.Events
@@ -15,6 +16,11 @@ namespace EvbeDex.Events
 
         public EventConditionInt(string name, string key) : base(name, key)
         {
+        }
+
+        public override List<string> GetConditions()
+        {
+            return new List<string> { "Equals", "NotEquals", "GreaterThan", "LessThan", "Between" };
         }
 
         public override bool IsMet(EventArgument argument)

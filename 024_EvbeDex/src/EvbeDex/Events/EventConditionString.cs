@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace EvbeDex.Events
 {
@@ -14,6 +15,11 @@ namespace EvbeDex.Events
 
         public EventConditionString(string name, string key) : base(name, key)
         {
+        }
+
+        public override List<string> GetConditions()
+        {
+            return new List<string> { "Equals", "NotEquals", "Contains", "NotContains", "StartsWith", "EndsWith" };
         }
 
         public override bool IsMet(EventArgument argument)

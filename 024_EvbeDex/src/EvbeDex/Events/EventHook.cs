@@ -17,6 +17,9 @@ namespace EvbeDex.Events
         public string GroupID = "";
         public string Owner = "";
         public bool Enabled = true;
+        /// <summary>Minutes between repeats of the hook's actions while Repeating.</summary>
+        public int RepeatFrequency;
+        public bool Repeating;
 
         private List<EventAction> actions = new List<EventAction>();
         private List<EventCondition> conditions = new List<EventCondition>();

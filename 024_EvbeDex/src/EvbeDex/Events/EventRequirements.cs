@@ -10,6 +10,15 @@ namespace EvbeDex.Events
         DomainPresent = 2,
         MessagesPresent = 3,
         ActionConstrained = 4,
-        ThrottlingPresent = 5
+        ThrottlingPresent = 5,
+        // Flags the web pages test with '&': the level an alert, condition or action needs.
+        DomainLevel = 8,
+        OnlyDomainLevel = 16,
+        SystemLevel = 32,
+        EnterpriseOnly = 64,
+        Domain = DomainLevel,
+        NoSystem = OnlyDomainLevel,
+        SystemOnly = SystemLevel,
+        Enterprise = EnterpriseOnly
     }
 }

@@ -17,6 +17,9 @@ namespace EvbeDex.Common.Logging
         Security = 7,
         Administrative = 8,
         Critical = 9,
-        AllFull = 10
+        AllFull = 10,
+        // The names the web's administrative log calls an edit (Low) and an addition (Production).
+        Low = Verbose,
+        Production = Information
     }
 }
