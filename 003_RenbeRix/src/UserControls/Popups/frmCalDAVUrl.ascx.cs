@@ -42,7 +42,7 @@ namespace RenbeRix.UserControls.Popups
                 {
                     calDAVInfo.Append("<br><p>");
                     calDAVInfo.AppendFormat("<b>{0}{1}:</b><br>", HttpUtility.HtmlEncode(cal.FriendlyName), cal.IsDefault ? string.Format(" ({0})", HelperClasses.GlobalStrings.Primary) : "");
-                    calDAVInfo.AppendFormat("{0}WebDAV/cal/{1}/", EvbeDex.Web.WebPath.HttpAbsoluteRootPath, cal.IsDefault ? "default" : HttpUtility.HtmlEncode(cal.UID));
+                    calDAVInfo.AppendFormat("{0}WebDAV/{1}/", EvbeDex.Web.WebPath.HttpAbsoluteRootPath, cal.IsDefault ? "cal" : HttpUtility.HtmlEncode(cal.UID));
                     calDAVInfo.Append("</p>");
                 }
 
