@@ -10,6 +10,7 @@ using EvbeDex.Web.Controls;
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses;
 
 
 namespace RenbeRix.Main
