@@ -10,12 +10,11 @@ namespace RenbeRix.HelperClasses
 	public static partial class RemoteWrapper
 	{
 		/// <summary>
-		/// The outside accounts the user has connected. No part stores such accounts yet (nothing
-		/// adds one), so the user has none.
+		/// The outside accounts the user has connected (the connected services pages add them).
 		/// </summary>
 		public static ConnectedServiceAccount[] GetUsersConnectedServiceAccounts(UserData usr)
 		{
-			return new ConnectedServiceAccount[0];
+			return SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.GetUsersConnectedServiceAccounts(sessionStr, usr.EmailAddress));
 		}
 	}
 }

@@ -1,6 +1,4 @@
-using Google.Apis.Auth.OAuth2;
 using SmarterNotify;
-using SmarterNotify.Message;
 using EvbeDex.Common.Utilities;
 using EvbeDex.Web;
 using EvbeDex.Web.WebControls;

@@ -131,6 +131,10 @@ namespace EvbeDex.ZallaLio.MailStore
         /// </summary>
         public List<PopupAlertItem> popupAlerts = new List<PopupAlertItem>();
         /// <summary>
+        /// The outside accounts (cloud storage, Google) the user has connected
+        /// </summary>
+        public List<global::ZallaLio.Common.Config.ConnectedServices.ConnectedServiceAccount> connectedServiceAccounts = new List<global::ZallaLio.Common.Config.ConnectedServices.ConnectedServiceAccount>();
+        /// <summary>
         /// Gets or sets the time to automatically pop up alerts
         /// </summary>
         public DateTime popupAlertTimeUTC = DateTime.MaxValue;

@@ -509,6 +509,8 @@ namespace EvbeDex.ZallaLio.MailStore
 				profile.ToXML(writer);
 			foreach (PopupAlertItem item in Settings.popupAlerts)
 				item.ToXML(writer);
+			foreach (global::ZallaLio.Common.Config.ConnectedServices.ConnectedServiceAccount account in Settings.connectedServiceAccounts)
+				account.ToXML(writer);
 
 			writer.WriteEndElement();
 		}
@@ -540,6 +542,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					case "autocleanoption": autoClean.Add(AutoCleanSetting.LoadFromXml(reader, "autocleanoption")); continue;
 					case "alertprofile": settings.alertProfiles.Add(AlertProfile.FromXML(reader)); continue;
 					case "popupalertitem": settings.popupAlerts.Add(PopupAlertItem.FromXML(reader)); continue;
+					case "connectedserviceaccount": settings.connectedServiceAccounts.Add(global::ZallaLio.Common.Config.ConnectedServices.ConnectedServiceAccount.FromXML(reader)); continue;
 				}
 
 				FieldInfo field = typeof(MailSettings).GetField(name, BindingFlags.Public | BindingFlags.Instance);
