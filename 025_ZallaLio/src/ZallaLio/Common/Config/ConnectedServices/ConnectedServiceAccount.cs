@@ -9,11 +9,12 @@ namespace ZallaLio.Common.Config.ConnectedServices
     [Serializable]
     public class ConnectedServiceAccount
     {
-        public Guid ID = Guid.NewGuid();
-        public ServiceAccountType Type;
-        public string FriendlyName = "";
+        // Properties, as the list binds them.
+        public Guid ID { get; set; } = Guid.NewGuid();
+        public ServiceAccountType Type { get; set; }
+        public string FriendlyName { get; set; } = "";
         /// <summary>The grant the service gave (its refresh token, or its access token where it gives no other).</summary>
-        public string OAuthRefreshToken = "";
+        public string OAuthRefreshToken { get; set; } = "";
 
         /// <summary>The account's type as the list shows it.</summary>
         public string TypeStr { get { return Type.ToString(); } }
