@@ -1,8 +1,9 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -268,6 +269,61 @@ namespace ZallaLio.Tests.Web
 			{
 				store.Mailman.eventManager.UnhookEvent(hook.Guid);
 			}
+		}
+
+		// The sign-in service's token endpoint, where the site's ConnectedServicesSignInUrl setting points.
+		[Fact]
+		public void ConnectedServiceAccountAddedAfterSignInAndRemoved()
+		{
+			TcpListener signIn = new TcpListener(IPAddress.Loopback, 17080);
+			signIn.Start();
+			try
+			{
+				string request = "";
+				// A run that never reaches the endpoint ends its wait when the listener stops.
+				Thread server = new Thread(() =>
+				{
+					try
+					{
+						using (TcpClient client = signIn.AcceptTcpClient())
+						using (NetworkStream stream = client.GetStream())
+						{
+							byte[] buffer = new byte[8192];
+							while (!Regex.IsMatch(request, "\r\n\r\n.*code=\\w+", RegexOptions.Singleline))
+								request += Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+							string json = request.Contains("code=granted") ? "{\"access_token\":\"token-1\",\"refresh_token\":\"refresh-1\"}" : "{}";
+							byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + json.Length + "\r\nConnection: close\r\n\r\n" + json);
+							stream.Write(answer, 0, answer.Length);
+						}
+					}
+					catch (SocketException)
+					{
+					}
+				}) { IsBackground = true };
+				server.Start();
+
+				Browser browser = new Browser();
+				browser.Get("Main/frmAddDropbox.aspx?code=granted");
+				browser.Post("Main/frmAddDropbox.aspx?code=granted", "ctl00$BPH$btnSave", "ctl00$MPH$txtDisplayName_SettingText=Team files");
+				Assert.Contains("ClosePopup", browser.Html);
+				Assert.Contains("POST /dropbox/oauth2/token", request);
+			}
+			finally
+			{
+				signIn.Stop();
+			}
+
+			Browser list = new Browser();
+			list.Get("Main/frmConnectedServices.aspx");
+			Assert.Contains("Team files", list.Html);
+			global::EvbeDex.ZallaLio.MailStore.User user;
+			Assert.True(store.Mailman.GetUser(ServerStore.Domain, User, out user));
+			global::ZallaLio.Common.Config.ConnectedServices.ConnectedServiceAccount account = user.Settings.connectedServiceAccounts.Single();
+			Assert.Equal("token-1", account.OAuthRefreshToken);
+
+			list.Post("Main/frmConnectedServices.aspx", "ctl00$BPH$btnDelete", "ctl00$MPH$HyperGrid1$cb=" + account.ID);
+			Assert.DoesNotContain("Team files", list.Html);
+			Assert.Empty(user.Settings.connectedServiceAccounts);
 		}
 
 		[Fact]
