@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using ZallaLio_WebApp.AppCode;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
@@ -17,6 +16,7 @@ using EvbeDex.ZallaLio;
 using RenbeRix;
 using RenbeRix.UserControls;
 using ZallaLio.RemoteInterface.DataClasses;
+using RenbeRix.HelperClasses;
 
 namespace RenbeRix.Main
 {
