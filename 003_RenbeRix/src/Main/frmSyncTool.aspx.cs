@@ -4,7 +4,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
-using RenbeRix.HelperClasses.Licensing;
+using RenbeRix.HelperClasses;
+using RenbeRix.Licensing;
 using RenbeRix.ProductInfo;
 using EvbeDex.Common;
 
@@ -12,6 +13,8 @@ using System.Text;
 
 namespace RenbeRix.Main
 {
+	using Licensing = RenbeRix.Licensing.Licensing;
+
 	/// <summary>
 	/// frmSyncTool lists the sync products available for download
 	/// </summary>

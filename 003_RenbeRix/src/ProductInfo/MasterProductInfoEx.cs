@@ -7,5 +7,8 @@ namespace RenbeRix.ProductInfo
     [Serializable]
     public class MasterProductInfoEx
     {
+        public string ProductName;
+        /// <summary>The product's "name=value" variables (download.url, moreinfo.url).</summary>
+        public string[] Variables = new string[0];
     }
 }
