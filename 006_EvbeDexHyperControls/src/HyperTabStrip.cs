@@ -41,6 +41,18 @@ namespace EvbeDex.HyperControls
         }
 
         /// <summary>
+        /// The ClientID of the selected tab ("" when there is none).
+        /// </summary>
+        public string SelectedTabID
+        {
+            get
+            {
+                List<HyperTabItem> tabs = Tabs;
+                return SelectedIndex >= 0 && SelectedIndex < tabs.Count ? tabs[SelectedIndex].ClientID : "";
+            }
+        }
+
+        /// <summary>
         /// The multi-page beside the strip, else the page's one of that ID (a master's tabs and
         /// pages sit in different placeholders, TPH and MPH).
         /// </summary>

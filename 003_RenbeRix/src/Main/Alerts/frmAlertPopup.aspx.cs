@@ -5,7 +5,7 @@ namespace RenbeRix.Main.Alerts
     using System.Collections.Generic;
     using System.Collections.Specialized;
     using System.Linq;
-    using System.Linq.Dynamic;
+    using System.Linq.Dynamic.Core;
     using System.Text.RegularExpressions;
     using System.Web;
     using System.Web.Services;
@@ -23,6 +23,8 @@ namespace RenbeRix.Main.Alerts
     using RenbeRix.HelperClasses.Users;
     using UserCache = RenbeRix.HelperClasses.Users.UserCache;
     using MenuItem = EvbeDex.Web.WebControls.MenuItem;
+    using MenuClickedEventArgs = EvbeDex.Web.WebControls.MenuClickedEventArgs;
+    using VCalendar = EvbeDex.Standards.Calendaring.VCalendar;
     #endregion
     
     /// <summary>
@@ -334,13 +336,14 @@ namespace RenbeRix.Main.Alerts
             string minutesFormat = GlobalStrings.MinutesFormatString;
             string daysFormat = GlobalStrings.DaysFormatString;
 
+            // Set by key: while the language files are absent, the texts are their ids and repeat.
             var dict = new Dictionary<string, TimeSpan>
             {
-                { string.Format(minutesFormat, 15), 15.Minutes() },
-                { string.Format(hourFormat, 1), 1.Hours() },
-                { string.Format(hoursFormat, 4), 4.Hours() },
-                { string.Format(hoursFormat, 24), 24.Hours() },
-                { string.Format(daysFormat, 2), 2.Days() },
+                [string.Format(minutesFormat, 15)] = 15.Minutes(),
+                [string.Format(hourFormat, 1)] = 1.Hours(),
+                [string.Format(hoursFormat, 4)] = 4.Hours(),
+                [string.Format(hoursFormat, 24)] = 24.Hours(),
+                [string.Format(daysFormat, 2)] = 2.Days(),
             };
 
             foreach (var item in dict)
@@ -496,11 +499,11 @@ namespace RenbeRix.Main.Alerts
             {
                 if (calData.IsDefault)
                 {
-                    calendarCache.Add(UserCache.GetUsersCalendar(Global.CurrentUser, ""));
+                    calendarCache.Add(UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, ""));
                 }
                 else
                 {
-                    calendarCache.Add(UserCache.GetUsersCalendar(Global.CurrentUser, calData.UID));
+                    calendarCache.Add(UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, calData.UID));
                 }
             }
 
@@ -544,9 +547,9 @@ namespace RenbeRix.Main.Alerts
 
                 foreach (var calendar in calendarCache)
                 {
-                    if (calendar.Events.ContainsKey(queryStringValues[0]))
+                    if (calendar.FindEvent(queryStringValues[0]) != null)
                     {
-                        var eventCompo = VCalendar.Parse(calendar.Events[queryStringValues[0]].Data);
+                        var eventCompo = VCalendar.Parse(calendar.FindEvent(queryStringValues[0]).Data);
                         if (eventCompo.GetMainEvent().Duration.TotalHours == 24)
                         {
                             isAllDay = true;

@@ -19,6 +19,10 @@ namespace EvbeDex.Events
         /// Set for calendar reminders, which are raised at TimeOccuredUTC.
         /// </summary>
         public bool IsReminder;
+        /// <summary>
+        /// The page of the alert's item, "{0}" standing for the site's root (empty when there is none).
+        /// </summary>
+        public string relatedUrl = "";
 
         public PopupAlertItem()
         {
@@ -45,6 +49,7 @@ namespace EvbeDex.Events
             writer.WriteElementString("TimeOccuredUTC", TimeOccuredUTC.ToBinary().ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("SnoozeTimeUTC", SnoozeTimeUTC.ToBinary().ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("IsReminder", IsReminder.ToString());
+            writer.WriteElementString("RelatedUrl", relatedUrl ?? "");
             writer.WriteEndElement();
         }
 
@@ -75,6 +80,7 @@ namespace EvbeDex.Events
                             case "timeoccuredutc": item.TimeOccuredUTC = DateTime.FromBinary(long.Parse(reader.Value, CultureInfo.InvariantCulture)); break;
                             case "snoozetimeutc": item.SnoozeTimeUTC = DateTime.FromBinary(long.Parse(reader.Value, CultureInfo.InvariantCulture)); break;
                             case "isreminder": item.IsReminder = bool.Parse(reader.Value); break;
+                            case "relatedurl": item.relatedUrl = reader.Value; break;
                         }
                     }
                     catch (FormatException) { }
