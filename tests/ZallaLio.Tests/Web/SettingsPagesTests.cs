@@ -61,10 +61,10 @@ namespace ZallaLio.Tests.Web
 			public string Html;
 			public string Url;
 
-			public Browser(string password = Password)
+			public Browser(string password = Password, string user = User)
 			{
 				Get("login.aspx");
-				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + password);
+				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + user + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + password);
 			}
 
 			public void Get(string page)
@@ -324,6 +324,32 @@ namespace ZallaLio.Tests.Web
 			list.Post("Main/frmConnectedServices.aspx", "ctl00$BPH$btnDelete", "ctl00$MPH$HyperGrid1$cb=" + account.ID);
 			Assert.DoesNotContain("Team files", list.Html);
 			Assert.Empty(user.Settings.connectedServiceAccounts);
+		}
+
+		[Fact]
+		public void RenameUserPopupGivesTheUserANewLoginName()
+		{
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "settingsadmin", Password, "Admin", SecurityFlags.BasicDomainAdmin, false, 0, ""));
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "oldname", Password, "Old", SecurityFlags.BasicUser, false, 0, ""));
+			try
+			{
+				const string page = "UserControls/Popups/frmRenameUser.aspx?User=oldname";
+				Browser admin = new Browser(Password, "settingsadmin");
+				admin.Get(page);
+				admin.Post(page, "ctl00$BPH$btnOK", "ctl00$MPH$txtNewUserName_SettingText=newname");
+				Assert.Contains("CloseAndUpdateUser", admin.Html);
+
+				global::EvbeDex.ZallaLio.MailStore.User user;
+				Assert.False(store.Mailman.GetUser(ServerStore.Domain, "oldname", out user));
+				Assert.True(store.Mailman.GetUser(ServerStore.Domain, "newname", out user));
+				Assert.Equal("/Default.aspx", new Browser(Password, "newname").Url);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, "settingsadmin");
+				store.Mailman.DeleteUser(ServerStore.Domain, "oldname");
+				store.Mailman.DeleteUser(ServerStore.Domain, "newname");
+			}
 		}
 
 		[Fact]
