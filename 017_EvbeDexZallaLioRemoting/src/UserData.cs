@@ -138,6 +138,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public bool isPasswordExpired;
 		public bool IsPasswordExpired { get { return isPasswordExpired; } set { isPasswordExpired = value; } }
 		public string SessionStr { get { return sessionStr; } set { sessionStr = value; } }
+		/// <summary>A second password an administrator gave the user, valid until TempPasswordExpUtc ("" when none).</summary>
+		public string TempPassword = string.Empty;
+		public System.DateTime TempPasswordExpUtc = System.DateTime.MinValue;
 		public bool EnablePopRetrieval { get { return enablePopRetrieval; } set { enablePopRetrieval = value; } }
 		public bool EnableImapRetrieval { get { return enableImapRetrieval; } set { enableImapRetrieval = value; } }
 		public bool EnableSmtpAccounts { get { return enableSmtpAccounts; } set { enableSmtpAccounts = value; } }

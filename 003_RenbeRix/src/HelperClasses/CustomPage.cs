@@ -129,8 +129,8 @@ namespace RenbeRix.HelperClasses
             ResultFailure = String.Empty;
             ResultSuccess = String.Empty;
 
-            // Make sure the current users password is not expired.
-            if (!AllowEveryone && !RenbeRix.HelperClasses.Security.PasswordStrength.IsPasswordSecure())
+            // Make sure the current users password is not expired (the wizard that changes it is the way out).
+            if (!AllowEveryone && !(Page is RenbeRix.Main.frmChangePasswordWizard) && !RenbeRix.HelperClasses.Security.PasswordStrength.IsPasswordSecure())
             {
                 Page.Response.Redirect(WebPath.VirtualAppPath + "Main/frmChangePasswordWizard.aspx");
                 return;

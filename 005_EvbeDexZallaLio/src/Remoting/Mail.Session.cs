@@ -237,6 +237,8 @@ namespace EvbeDex.ZallaLio.Remoting
             userData.securityFlags.AuthenticatingWindowsDomain = user.Security.AuthenticatingWindowsDomain;
             userData.firstName = user.contactInformation.Name.FirstName;
             userData.lastName = user.contactInformation.Name.LastName;
+            userData.TempPassword = user.Settings.tempPassword;
+            userData.TempPasswordExpUtc = user.Settings.tempPasswordExpUtc;
             return userData;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using EvbeDex.ZallaLio.MailStore;
+using global::ZallaLio.Common.RemoteInterface.DataClasses;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
@@ -25,6 +26,48 @@ namespace EvbeDex.ZallaLio.Remoting
             User renamed = GetUser(newUserName + "@" + domainName);
             renamed.contactInformation.EmailAddress = newUserName + "@" + domainName;
             renamed.Save();
+        }
+
+        /// <summary>
+        /// Gives the user a new temporary password, valid for a day.
+        /// </summary>
+        public TemporaryPasswordData GenerateTemporaryPassword(string sessionStr, string email)
+        {
+            CheckSession(sessionStr);
+            User user = GetUser(email);
+            user.Settings.tempPassword = Guid.NewGuid().ToString("N").Substring(0, 12);
+            user.Settings.tempPasswordExpUtc = DateTime.UtcNow.AddDays(1);
+            user.Save();
+            return TemporaryPassword(user);
+        }
+
+        /// <summary>
+        /// Gives the user's temporary password another day.
+        /// </summary>
+        public TemporaryPasswordData ExtendTemporaryPassword(string sessionStr, string email)
+        {
+            CheckSession(sessionStr);
+            User user = GetUser(email);
+            if (user.Settings.tempPassword == "" || user.Settings.tempPasswordExpUtc <= DateTime.UtcNow)
+                return new TemporaryPasswordData();
+            user.Settings.tempPasswordExpUtc = user.Settings.tempPasswordExpUtc.AddDays(1);
+            user.Save();
+            return TemporaryPassword(user);
+        }
+
+        public TemporaryPasswordData RevokeTemporaryPassword(string sessionStr, string email)
+        {
+            CheckSession(sessionStr);
+            User user = GetUser(email);
+            user.Settings.tempPassword = "";
+            user.Settings.tempPasswordExpUtc = DateTime.MinValue;
+            user.Save();
+            return new TemporaryPasswordData { Success = true };
+        }
+
+        private static TemporaryPasswordData TemporaryPassword(User user)
+        {
+            return new TemporaryPasswordData { Success = true, TemporaryPassword = user.Settings.tempPassword, TemporaryPasswordExpUtc = user.Settings.tempPasswordExpUtc };
         }
     }
 }

@@ -131,6 +131,11 @@ namespace EvbeDex.ZallaLio.MailStore
         /// </summary>
         public List<PopupAlertItem> popupAlerts = new List<PopupAlertItem>();
         /// <summary>
+        /// A second password an administrator gave the user, taken at login until tempPasswordExpUtc
+        /// </summary>
+        public string tempPassword = "";
+        public DateTime tempPasswordExpUtc = DateTime.MinValue;
+        /// <summary>
         /// The outside accounts (cloud storage, Google) the user has connected
         /// </summary>
         public List<global::ZallaLio.Common.Config.ConnectedServices.ConnectedServiceAccount> connectedServiceAccounts = new List<global::ZallaLio.Common.Config.ConnectedServices.ConnectedServiceAccount>();

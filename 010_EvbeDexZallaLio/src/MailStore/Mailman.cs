@@ -2301,6 +2301,8 @@ namespace EvbeDex.ZallaLio.MailStore
             {
                 if (user.Password == password)
                     return true;
+                if (user.Settings.tempPassword != "" && user.Settings.tempPassword == password && user.Settings.tempPasswordExpUtc > DateTime.UtcNow)
+                    return true;
 
                 user = null;
                 return false;

@@ -353,6 +353,32 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void TemporaryPasswordLetsTheUserLogInUntilRevoked()
+		{
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "settingsadmin", Password, "Admin", SecurityFlags.BasicDomainAdmin, false, 0, ""));
+			try
+			{
+				string page = "UserControls/Popups/frmManageTempPassword.aspx?emailAddress=" + User + "@" + ServerStore.Domain;
+				Browser admin = new Browser(Password, "settingsadmin");
+				admin.Get(page);
+				admin.Post(page, "ctl00$BPH$btnGenerate");
+				string temporary = Regex.Match(admin.Html, "lblTempPassword_ReadOnlyLabel\">(\\w+)<").Groups[1].Value;
+				Assert.NotEmpty(temporary);
+				Assert.Equal("/Default.aspx", new Browser(temporary).Url);
+
+				admin.Post(page, "ctl00$BPH$btnRevoke");
+				Assert.Equal("/login.aspx", new Browser(temporary).Url);
+				Browser user = new Browser();
+				user.Get(page);
+				Assert.Equal("/frmError.aspx", user.Url);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, "settingsadmin");
+			}
+		}
+
+		[Fact]
 		public void PasswordChangeRefusesAWeakPasswordAndTakesAStrongOne()
 		{
 			const string field = "ctl00$MPH$";
