@@ -362,6 +362,9 @@ namespace EvbeDex.ZallaLio.Remoting
             alias.HideFromGAL = aliasData.hideFromGAL;
             alias.InternalOnly = aliasData.internalOnly;
             alias.IncludeAllDomainUsers = aliasData.includeAllDomainUsers;
+            alias.IsDisposable = aliasData.isDisposable;
+            alias.DisposeExpireTime = aliasData.disposeExpireTime;
+            alias.DisposeFolder = aliasData.disposeFolder ?? "";
             alias.Save();
         }
 

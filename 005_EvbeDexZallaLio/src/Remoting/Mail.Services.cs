@@ -54,9 +54,19 @@ namespace EvbeDex.ZallaLio.Remoting
         /// The store's aliases have no expiry, so it keeps no disposable alias: null, which the
         /// caller takes as none.
         /// </summary>
+        /// <summary>
+        /// The user's disposable address in the domain that has not expired, or null.
+        /// </summary>
         public AliasData GetDisposableAlias(UserData usr, string sessionStr, string domain)
         {
             CheckSession(sessionStr);
+            foreach (Alias alias in GetDomain(domain).ListAlias(""))
+            {
+                Alias found;
+                if (GetDomain(domain).GetAlias(alias.Name, out found) && found.IsDisposable
+                    && Array.Exists(found.AliasTargetList, t => string.Equals(t, usr.EmailAddress, StringComparison.OrdinalIgnoreCase)))
+                    return new AliasData(found.Name, found.AliasTargetList, found.BypassGreylist, found.EnableForXmpp, found.HideFromGAL, found.InternalOnly, found.IncludeAllDomainUsers, true, found.DisposeExpireTime, found.DisposeFolder);
+            }
             return null;
         }
 

@@ -89,6 +89,11 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool InternalOnly { get { return this.internalOnly; } set { this.internalOnly = value; } }
 		/// <summary>Whether the alias also reaches every user of the domain.</summary>
 		public bool IncludeAllDomainUsers { get { return this.includeAllDomainUsers; } set { this.includeAllDomainUsers = value; } }
+		/// <summary>Whether the alias is a user's disposable address, which exists until DisposeExpireTime.</summary>
+		public bool IsDisposable { get; set; }
+		public DateTime DisposeExpireTime { get; set; } = DateTime.MinValue;
+		/// <summary>The folder the disposable address was made for.</summary>
+		public string DisposeFolder { get; set; } = "";
 		#region Functions
 
 		/// <summary>
@@ -206,6 +211,15 @@ namespace EvbeDex.ZallaLio.MailStore
 							case "includealldomainusers":
 								this.includeAllDomainUsers = bool.Parse(reader.Value);
 								break;
+							case "isdisposable":
+								this.IsDisposable = bool.Parse(reader.Value);
+								break;
+							case "disposeexpiretime":
+								this.DisposeExpireTime = DateTime.FromBinary(long.Parse(reader.Value, System.Globalization.CultureInfo.InvariantCulture));
+								break;
+							case "disposefolder":
+								this.DisposeFolder = reader.Value;
+								break;
 						}
 					}
 					catch { }
@@ -254,6 +268,9 @@ namespace EvbeDex.ZallaLio.MailStore
 				writer.WriteElementString("hideFromGAL", this.hideFromGAL.ToString());
 				writer.WriteElementString("internalOnly", this.internalOnly.ToString());
 				writer.WriteElementString("includeAllDomainUsers", this.includeAllDomainUsers.ToString());
+				writer.WriteElementString("isDisposable", this.IsDisposable.ToString());
+				writer.WriteElementString("disposeExpireTime", this.DisposeExpireTime.ToBinary().ToString(System.Globalization.CultureInfo.InvariantCulture));
+				writer.WriteElementString("disposeFolder", this.DisposeFolder ?? "");
 				writer.WriteEndElement();
 				foreach (string address in aliasTargetList)
 				{

@@ -2970,6 +2970,13 @@ namespace EvbeDex.ZallaLio.MailStore
 				if (!alias.IsLoaded)
 					alias.Load();
 
+				// A disposable address is gone once it expires.
+				if (alias.IsDisposable && alias.DisposeExpireTime <= DateTime.Now)
+				{
+					alias = null;
+					return false;
+				}
+
 				return true;
 			}
 		}

@@ -379,6 +379,24 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void DisposableAddressDeliversToTheUserUntilRevoked()
+		{
+			const string page = "UserControls/Popups/frmNewDisposableAddress.aspx";
+			Browser browser = new Browser();
+			browser.Get(page);
+			browser.Post(page, "ctl00$BPH$NextButton", "ctl00$MPH$numTime_SettingText=4", "ctl00$MPH$drpFolderParent_SettingDropDown=Inbox");
+			string name = Regex.Match(browser.Html, "txtDisposableAddress_ReadOnlyLabel\">(\\w+)@").Groups[1].Value;
+			Assert.NotEmpty(name);
+
+			string subject = "disposable " + Guid.NewGuid().ToString("N");
+			Deliver("carol@" + ServerStore.Domain, name + "@" + ServerStore.Domain, subject, () => HasSubject(Mailbox(User).Inbox, subject));
+
+			browser.Post(page, "ctl00$BPH$RevokeButton");
+			global::EvbeDex.ZallaLio.MailStore.Alias alias;
+			Assert.False(store.Mailman.GetAlias(ServerStore.Domain, name, out alias));
+		}
+
+		[Fact]
 		public void PasswordChangeRefusesAWeakPasswordAndTakesAStrongOne()
 		{
 			const string field = "ctl00$MPH$";
