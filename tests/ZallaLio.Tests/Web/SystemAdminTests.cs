@@ -80,7 +80,8 @@ namespace ZallaLio.Tests.Web
 					form[name.Groups[1].Value] = value.Success ? HttpUtility.HtmlDecode(value.Groups[1].Value) : "";
 			}
 			foreach (Match select in Regex.Matches(html, "<select name=\"([^\"]+)\"[^>]*>\\s*(?:<option[^>]*value=\"([^\"]*)\")?"))
-				form[select.Groups[1].Value] = Regex.Match(select.Value + html.Substring(select.Index + select.Length), "selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
+				if (!select.Value.Contains("multiple"))
+					form[select.Groups[1].Value] = Regex.Match(select.Value + html.Substring(select.Index + select.Length), "selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
 			foreach (string key in changes)
 				form[key] = changes[key];
 			form["__EVENTTARGET"] = target;
@@ -122,6 +123,29 @@ namespace ZallaLio.Tests.Web
 			{
 				// The free edition runs one domain: the store's other tests need it alone.
 				store.Mailman.DeleteDomain("sysadmin.test", true);
+			}
+		}
+
+		[Fact]
+		public void DomainWizardRefusesAnEmptyNameAndAddsADomainWithItsAdmin()
+		{
+			const string page = "SystemAdmin/frmAddEditDomain.aspx";
+			string step = Get(page);
+			Assert.EndsWith("Domain Name", Notice(Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection())));
+			try
+			{
+				step = Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection { { "ctl00$MPH$txtDomainName", "wizard.test" }, { "ctl00$MPH$txtPortSMTP", "2528" } });
+				step = Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection { { "ctl00$MPH$txtDomainPath", Path.Combine(store.Root, "wizard.test") }, { "ctl00$MPH$txtAdminNewUserName", "boss" }, { "ctl00$MPH$txtAdminNewPassword", "Boss#2026pw" } });
+				step = Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection());
+				Post(page, step, "ctl00$MPH$btnSave", new NameValueCollection());
+				Domain domain;
+				Assert.True(store.Mailman.GetDomain("wizard.test", out domain));
+				Assert.Equal(2528, domain.settings.smtpPort);
+				Assert.Equal("boss", domain.settings.mainDomainAdmin);
+			}
+			finally
+			{
+				store.Mailman.DeleteDomain("wizard.test", true);
 			}
 		}
 
@@ -183,6 +207,33 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void AttackLimitOfTheIpAccessPageBlocksAnAddressUntilItIsRemoved()
+		{
+			TemporaryIPBlocking[] rules = store.Mailman.settings.TempBlocking_DosSmtp;
+			string page = Get("SystemAdmin/frmIPBlackListWhiteList.aspx");
+			Assert.Contains("Your settings have been saved.", Notice(Post("SystemAdmin/frmIPBlackListWhiteList.aspx", page, "ctl00$MPH$btnSave", new NameValueCollection
+			{
+				{ "ctl00$MPH$txtSmtpAttackNumber", "1" }, { "ctl00$MPH$txtSmtpAttackLength", "5" }, { "ctl00$MPH$txtSmtpAttackBlock", "5" }
+			})));
+			AccessManager smtp = store.Mailman.settings.AccessManagers_Smtp;
+			try
+			{
+				Assert.False(smtp.IsBlackListed("127.0.0.3"));
+				Assert.True(smtp.IsBlackListed("127.0.0.3"));
+				Assert.Contains("<td class=\"datagriditem\">127.0.0.3</td><td class=\"datagriditem\">2</td>", Get("SystemAdmin/frmCurrentlyBlockedIPs.aspx"));
+				Get("SystemAdmin/frmCurrentlyBlockedIPs.aspx?servertype=smtp&remove=127.0.0.3");
+				Assert.False(smtp.IsBlackListedNoIncrement("127.0.0.3"));
+			}
+			finally
+			{
+				store.Mailman.settings.TempBlocking_DosSmtp = rules;
+				store.Mailman.settings.TempBlocking_DosPop = store.Mailman.settings.TempBlocking_DosImap = new TemporaryIPBlocking[0];
+				store.Mailman.settings.Save();
+				store.Mailman.settings.Load();
+			}
+		}
+
+		[Fact]
 		public void QueuedMessageIsListedInTheSpoolAndDeleted()
 		{
 			SpoolMessage.AddMessageToSpool(store.Mailman.settings.PathSettings.spoolPath, "queued@remote.test", new[] { "someone@remote.example" }, "Subject: queued\r\n\r\nqueued\r\n");
@@ -196,6 +247,8 @@ namespace ZallaLio.Tests.Web
 				string page = Get("SystemAdmin/frmSpool.aspx");
 				Assert.Contains("<td>queued@remote.test</td>", page);
 				string id = Regex.Match(page, "data-id=\"(\\d+)\"").Groups[1].Value;
+				string view = Get(HttpUtility.HtmlDecode(Regex.Match(page, "data-url=\"/([^\"]+)\"").Groups[1].Value));
+				Assert.Contains("<div class='PreviewPrimary'>queued</div>", view);
 				Post("SystemAdmin/frmSpool.aspx", page, "ctl00$BPH$btnDelete", new NameValueCollection { { "ctl00$MPH$HyperGrid1$cb", id } });
 				ServerStore.WaitUntil(() => delivery.SpoolMessages.Length == 0);
 			}
