@@ -1,8 +1,9 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -60,10 +61,10 @@ namespace ZallaLio.Tests.Web
 			public string Html;
 			public string Url;
 
-			public Browser(string password = Password)
+			public Browser(string password = Password, string user = User)
 			{
 				Get("login.aspx");
-				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + password);
+				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + user + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + password);
 			}
 
 			public void Get(string page)
@@ -237,6 +238,162 @@ namespace ZallaLio.Tests.Web
 				Assert.True(HasSubject(Mailbox(User).Inbox, "fetched for settings"));
 				browser.Post("Main/frmMessageRetrievals.aspx", "ctl00$BPH$btnDelete", "ctl00$MPH$HyperGrid1$cb=" + guid);
 			}
+		}
+
+		[Fact]
+		public void AlertCreatedWithAConditionAndAnAction()
+		{
+			const string page = "Main/Alerts/frmAlert.aspx?level=user", field = "ctl00$MPH$";
+			string owner = User + "@" + ServerStore.Domain;
+			Browser browser = new Browser();
+			browser.Get(page);
+			browser.Post(page, "ctl00$BPH$btnSave", field + "txtHookName_SettingText=From carol", field + "ddEventType_SettingDropDown=30000",
+				field + "enabled_fromaddress=on", field + "conditiontype_fromaddress=Contains", field + "condition_fromaddress=carol", field + "chkHookEnabled_SettingCheck=on");
+			Assert.Equal("/Main/Alerts/frmAlerts.aspx", browser.Url);
+			Assert.Contains("From carol", browser.Html);
+			global::EvbeDex.Events.EventHook hook = store.Mailman.eventManager.GetHooksByOwner(owner).Single(h => h.Name == "From carol");
+			try
+			{
+				Assert.Equal(30000, hook.EventGuid);
+				Assert.Equal("Contains", hook.ConditionsByKey["fromaddress"].Operator);
+
+				string action = "Main/Alerts/frmAlertAction.aspx?level=user&eventGuid=" + hook.Guid;
+				browser.Get(action);
+				browser.Post(action, "ctl00$BPH$btnSave", field + "ddAction_SettingDropDown=AlertUserAction", field + "ddlFrequency_SettingDropDown=0",
+					field + "input_alertsubject=Mail from carol");
+				Assert.Contains("ClosePopup", browser.Html);
+				hook = store.Mailman.eventManager.GetHooksByOwner(owner).Single(h => h.Name == "From carol");
+				Assert.Equal("Mail from carol", global::EvbeDex.Events.ActionInput.GetValue(hook.Actions.Single().Inputs, "alertsubject"));
+			}
+			finally
+			{
+				store.Mailman.eventManager.UnhookEvent(hook.Guid);
+			}
+		}
+
+		// The sign-in service's token endpoint, where the site's ConnectedServicesSignInUrl setting points.
+		[Fact]
+		public void ConnectedServiceAccountAddedAfterSignInAndRemoved()
+		{
+			TcpListener signIn = new TcpListener(IPAddress.Loopback, 17080);
+			signIn.Start();
+			try
+			{
+				string request = "";
+				// A run that never reaches the endpoint ends its wait when the listener stops.
+				Thread server = new Thread(() =>
+				{
+					try
+					{
+						using (TcpClient client = signIn.AcceptTcpClient())
+						using (NetworkStream stream = client.GetStream())
+						{
+							byte[] buffer = new byte[8192];
+							while (!Regex.IsMatch(request, "\r\n\r\n.*code=\\w+", RegexOptions.Singleline))
+								request += Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+							string json = request.Contains("code=granted") ? "{\"access_token\":\"token-1\",\"refresh_token\":\"refresh-1\"}" : "{}";
+							byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + json.Length + "\r\nConnection: close\r\n\r\n" + json);
+							stream.Write(answer, 0, answer.Length);
+						}
+					}
+					catch (SocketException)
+					{
+					}
+				}) { IsBackground = true };
+				server.Start();
+
+				Browser browser = new Browser();
+				browser.Get("Main/frmAddDropbox.aspx?code=granted");
+				browser.Post("Main/frmAddDropbox.aspx?code=granted", "ctl00$BPH$btnSave", "ctl00$MPH$txtDisplayName_SettingText=Team files");
+				Assert.Contains("ClosePopup", browser.Html);
+				Assert.Contains("POST /dropbox/oauth2/token", request);
+			}
+			finally
+			{
+				signIn.Stop();
+			}
+
+			Browser list = new Browser();
+			list.Get("Main/frmConnectedServices.aspx");
+			Assert.Contains("Team files", list.Html);
+			global::EvbeDex.ZallaLio.MailStore.User user;
+			Assert.True(store.Mailman.GetUser(ServerStore.Domain, User, out user));
+			global::ZallaLio.Common.Config.ConnectedServices.ConnectedServiceAccount account = user.Settings.connectedServiceAccounts.Single();
+			Assert.Equal("token-1", account.OAuthRefreshToken);
+
+			list.Post("Main/frmConnectedServices.aspx", "ctl00$BPH$btnDelete", "ctl00$MPH$HyperGrid1$cb=" + account.ID);
+			Assert.DoesNotContain("Team files", list.Html);
+			Assert.Empty(user.Settings.connectedServiceAccounts);
+		}
+
+		[Fact]
+		public void RenameUserPopupGivesTheUserANewLoginName()
+		{
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "settingsadmin", Password, "Admin", SecurityFlags.BasicDomainAdmin, false, 0, ""));
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "oldname", Password, "Old", SecurityFlags.BasicUser, false, 0, ""));
+			try
+			{
+				const string page = "UserControls/Popups/frmRenameUser.aspx?User=oldname";
+				Browser admin = new Browser(Password, "settingsadmin");
+				admin.Get(page);
+				admin.Post(page, "ctl00$BPH$btnOK", "ctl00$MPH$txtNewUserName_SettingText=newname");
+				Assert.Contains("CloseAndUpdateUser", admin.Html);
+
+				global::EvbeDex.ZallaLio.MailStore.User user;
+				Assert.False(store.Mailman.GetUser(ServerStore.Domain, "oldname", out user));
+				Assert.True(store.Mailman.GetUser(ServerStore.Domain, "newname", out user));
+				Assert.Equal("/Default.aspx", new Browser(Password, "newname").Url);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, "settingsadmin");
+				store.Mailman.DeleteUser(ServerStore.Domain, "oldname");
+				store.Mailman.DeleteUser(ServerStore.Domain, "newname");
+			}
+		}
+
+		[Fact]
+		public void TemporaryPasswordLetsTheUserLogInUntilRevoked()
+		{
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "settingsadmin", Password, "Admin", SecurityFlags.BasicDomainAdmin, false, 0, ""));
+			try
+			{
+				string page = "UserControls/Popups/frmManageTempPassword.aspx?emailAddress=" + User + "@" + ServerStore.Domain;
+				Browser admin = new Browser(Password, "settingsadmin");
+				admin.Get(page);
+				admin.Post(page, "ctl00$BPH$btnGenerate");
+				string temporary = Regex.Match(admin.Html, "lblTempPassword_ReadOnlyLabel\">(\\w+)<").Groups[1].Value;
+				Assert.NotEmpty(temporary);
+				Assert.Equal("/Default.aspx", new Browser(temporary).Url);
+
+				admin.Post(page, "ctl00$BPH$btnRevoke");
+				Assert.Equal("/login.aspx", new Browser(temporary).Url);
+				Browser user = new Browser();
+				user.Get(page);
+				Assert.Equal("/frmError.aspx", user.Url);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, "settingsadmin");
+			}
+		}
+
+		[Fact]
+		public void DisposableAddressDeliversToTheUserUntilRevoked()
+		{
+			const string page = "UserControls/Popups/frmNewDisposableAddress.aspx";
+			Browser browser = new Browser();
+			browser.Get(page);
+			browser.Post(page, "ctl00$BPH$NextButton", "ctl00$MPH$numTime_SettingText=4", "ctl00$MPH$drpFolderParent_SettingDropDown=Inbox");
+			string name = Regex.Match(browser.Html, "txtDisposableAddress_ReadOnlyLabel\">(\\w+)@").Groups[1].Value;
+			Assert.NotEmpty(name);
+
+			string subject = "disposable " + Guid.NewGuid().ToString("N");
+			Deliver("carol@" + ServerStore.Domain, name + "@" + ServerStore.Domain, subject, () => HasSubject(Mailbox(User).Inbox, subject));
+
+			browser.Post(page, "ctl00$BPH$RevokeButton");
+			global::EvbeDex.ZallaLio.MailStore.Alias alias;
+			Assert.False(store.Mailman.GetAlias(ServerStore.Domain, name, out alias));
 		}
 
 		[Fact]
