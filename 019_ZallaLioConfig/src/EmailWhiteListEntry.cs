@@ -17,6 +17,8 @@ namespace ZallaLio.Config
         public string ID { get; set; }
         public AddressOrDomain Type { get; set; }
         public string Value { get; set; }
+        // The store keeps no description: the system trusted-senders grid shows the column empty.
+        public string Description { get; set; }
 
         public EmailWhiteListEntry(AddressOrDomain type, string value)
         {

@@ -177,8 +177,8 @@ namespace RenbeRix.SystemAdmin
             // Domains are listed before addresses, then filtered by a case-insensitive substring;
             // the sort is applied afterwards across both kinds. An empty search string keeps every
             // entry.
-            var items = settings.EmailWhitelist.Domains
-                .Concat(settings.EmailWhitelist.EmailAddresses)
+            var items = settings.EmailWhitelist.DomainEntries
+                .Concat(settings.EmailWhitelist.AddressEntries)
                 .Where(i => i.Value.ContainsInvariant(SearchString))
                 .AsQueryable()
                 .OrderBy(PageMetaData.SortString)

@@ -126,6 +126,37 @@ namespace EvbeDex.ZallaLio.MailStore
         }
 
         /// <summary>
+        /// The domains as entries with an ID (the system trusted-senders page lists and edits them).
+        /// </summary>
+        public List<global::ZallaLio.Config.EmailWhiteListEntry> DomainEntries
+        {
+            get { return global::ZallaLio.Config.EmailWhiteListEntry.FromValues(Domains, global::ZallaLio.Config.AddressOrDomain.Domain); }
+        }
+
+        /// <summary>
+        /// The email addresses as entries with an ID.
+        /// </summary>
+        public List<global::ZallaLio.Config.EmailWhiteListEntry> AddressEntries
+        {
+            get { return global::ZallaLio.Config.EmailWhiteListEntry.FromValues(EmailAddresses, global::ZallaLio.Config.AddressOrDomain.Address); }
+        }
+
+        /// <summary>
+        /// Removes the address or domain whose entry has the given ID.
+        /// </summary>
+        public void RemoveID(string id)
+        {
+            foreach (global::ZallaLio.Config.EmailWhiteListEntry entry in AddressEntries.Concat(DomainEntries))
+            {
+                if (entry.ID == id)
+                {
+                    RemoveAddress(entry.Value);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
         /// Removes a whitelisted address
         /// </summary>
         /// <param name="address">The address to remove.  Can be user@domain.tld or domain.tld</param>

@@ -417,6 +417,22 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void TrustedSenderIsAddedListedAndDeleted()
+		{
+			KeepingSettings(() =>
+			{
+				const string popup = "SystemAdmin/frmTrustedSender.aspx";
+				Post(popup, Get(popup), "ctl00$BPH$SaveButton", new NameValueCollection { { "ctl00$MPH$ValueSetting_SettingText", "Friend@Trusted.test" } });
+				Assert.True(store.Mailman.settings.emailWhitelist.IsWhitelisted("friend@trusted.test"));
+				string list = Get("SystemAdmin/frmTrustedSenders.aspx");
+				string id = Regex.Match(list, "frmTrustedSender.aspx\\?id=([0-9a-f]+)").Groups[1].Value;
+				Assert.Contains("value=\"friend@trusted.test\"", Get(popup + "?id=" + id));
+				Post("SystemAdmin/frmTrustedSenders.aspx", list, "ctl00$BPH$btnDelete", new NameValueCollection { { "ctl00$MPH$HyperGrid1$cb", id } });
+				Assert.False(store.Mailman.settings.emailWhitelist.IsWhitelisted("friend@trusted.test"));
+			});
+		}
+
+		[Fact]
 		public void TrafficReportComesBackWithAChart()
 		{
 			Assert.Contains("<img class='reportChart'", Get("SystemAdmin/frmTrafficDashboard.aspx"));
