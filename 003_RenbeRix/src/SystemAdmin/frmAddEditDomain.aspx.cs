@@ -441,6 +441,7 @@ namespace RenbeRix.SystemAdmin
 			this.chkShowContentFiltering.Checked = ds.showContentFilteringMenu;
 			this.chkShowEnableStatistics.Checked = ds.showStatsMenu;
 			this.chkShowListMenu.Checked = ds.showListMenu;
+			this.chkShowIMMenu.Checked = ds.showIMMenu;
 		}
 
 		/// <summary>
@@ -472,6 +473,7 @@ namespace RenbeRix.SystemAdmin
 			this.chkShowContentFiltering.Checked = gmsd.ShowContentFilteringMenu;
 			this.chkShowEnableStatistics.Checked = gmsd.ShowDomainReports;
 			this.chkShowListMenu.Checked = gmsd.ShowListMenu;
+			this.chkShowIMMenu.Checked = gmsd.ShowIMMenu;
 		}
 
 		/// <summary>
@@ -504,6 +506,7 @@ namespace RenbeRix.SystemAdmin
 			settings.showContentFilteringMenu = this.chkShowContentFiltering.Checked;
 			settings.showStatsMenu = this.chkShowEnableStatistics.Checked;
 			settings.showListMenu = this.chkShowListMenu.Checked;
+			settings.showIMMenu = this.chkShowIMMenu.Checked;
 		}
 
 		/// <summary>

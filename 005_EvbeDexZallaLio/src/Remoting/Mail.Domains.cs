@@ -137,6 +137,7 @@ namespace EvbeDex.ZallaLio.Remoting
             d.showContentFilteringMenu = s.showContentFilteringMenu;
             d.showDomainAliasMenu = s.showDomainAliasMenu;
             d.showListMenu = s.showListMenu;
+            d.showIMMenu = s.showIMMenu;
             d.sharedCalendars = s.sharedCalendars;
             d.sharedContacts = s.sharedContacts;
             d.sharedFolders = s.sharedFolders;
@@ -242,6 +243,7 @@ namespace EvbeDex.ZallaLio.Remoting
             d.showContentFilteringMenu = s.showContentFilteringMenu;
             d.showDomainAliasMenu = s.showDomainAliasMenu;
             d.showListMenu = s.showListMenu;
+            d.showIMMenu = s.showIMMenu;
             d.sharedCalendars = s.sharedCalendars;
             d.sharedContacts = s.sharedContacts;
             d.sharedFolders = s.sharedFolders;
@@ -299,6 +301,7 @@ namespace EvbeDex.ZallaLio.Remoting
             s.showContentFilteringMenu = settings.showContentFilteringMenu;
             s.showDomainAliasMenu = settings.showDomainAliasMenu;
             s.showListMenu = settings.showListMenu;
+            s.showIMMenu = settings.showIMMenu;
             s.spamFilters = Array.ConvertAll(settings.spamChecks, c => new SpamFilter(new global::ZallaLio.Config.Spam.SpamCheck(c.Name, c.Description), c.Weight));
             s.sharedCalendars = settings.sharedCalendars;
             s.sharedContacts = settings.sharedContacts;

@@ -1070,6 +1070,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					writer.WriteElementString("showContentFilteringMenu", this.settings.showContentFilteringMenu.ToString());
 					writer.WriteElementString("showDomainAliasMenu", this.settings.showDomainAliasMenu.ToString());
 					writer.WriteElementString("showListMenu", this.settings.showListMenu.ToString());
+					writer.WriteElementString("showIMMenu", this.settings.showIMMenu.ToString());
 					writer.WriteElementString("showSpamMenu", this.settings.showSpamMenu.ToString());
 					writer.WriteElementString("showUserReports", this.settings.showUserReports.ToString());
 					writer.WriteElementString("showDomainReports", this.settings.showDomainReports.ToString());
@@ -1443,6 +1444,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (settings.listCommandAddress.Trim().Length == 0) settings.listCommandAddress = "stserv";
 			settings.showDomainAliasMenu = DomainSettings.defaultSettings.showDomainAliasMenu;
 			settings.showListMenu = DomainSettings.defaultSettings.showListMenu;
+			settings.showIMMenu = DomainSettings.defaultSettings.showIMMenu;
 			settings.showSpamMenu = DomainSettings.defaultSettings.showSpamMenu;
 			settings.showUserReports = DomainSettings.defaultSettings.showUserReports;
 			settings.showDomainReports = DomainSettings.defaultSettings.showDomainReports;
@@ -1921,6 +1923,9 @@ namespace EvbeDex.ZallaLio.MailStore
 							break;
 						case "showlistmenu":
 							settings.showListMenu = bool.Parse(reader.Value);
+							break;
+						case "showimmenu":
+							settings.showIMMenu = bool.Parse(reader.Value);
 							break;
 						case "disablemailinglistdeliveryenabled":
 							settings.DisableMailingListDeliveryEnabled = bool.Parse(reader.Value);

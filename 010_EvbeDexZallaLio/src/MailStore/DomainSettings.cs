@@ -126,6 +126,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool showDomainAliasMenu;
 		public bool showDomainReports;
 		public bool showListMenu;
+		public bool showIMMenu;
 		public bool showNotes;
 		public bool showSpamMenu;
 		public bool showTasks;

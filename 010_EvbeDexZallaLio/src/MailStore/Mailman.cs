@@ -1438,6 +1438,7 @@ namespace EvbeDex.ZallaLio.MailStore
             domainSettings.showUserReports = settings.domainDefaultSettings.ShowUserReports;
             domainSettings.showDomainReports = settings.domainDefaultSettings.ShowDomainReports;
             domainSettings.showListMenu = settings.domainDefaultSettings.ShowListMenu;
+            domainSettings.showIMMenu = settings.domainDefaultSettings.ShowIMMenu;
             domainSettings.smtpPort = settings.domainDefaultSettings.SmtpPort;
             domainSettings.altSmtpPort = settings.domainDefaultSettings.AltSmtpPort;
         }

@@ -277,6 +277,45 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 	
+		// A domain's instant messaging flag set through the service stays in domainConfig.xml across a
+		// reload, and its admin then gets the chat section, whose search page opens. A domain of its own, so
+		// that no settings the web host cached for the servers' domain stand in the way.
+		[Fact]
+		public void ChatShownForADomainWhoseIMMenuIsSaved()
+		{
+			const string Chat = "chat.test";
+			string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
+			string path = Path.Combine(store.Root, "Domains", Chat);
+			global::EvbeDex.ZallaLio.Remoting.Mail mail = new global::EvbeDex.ZallaLio.Remoting.Mail();
+			mail.AddDomain(session, new global::ZallaLio.RemoteInterface.DataClasses.DomainData(Chat, path));
+			try
+			{
+				var settings = mail.GetDomainSettings(session, Chat);
+				settings.showIMMenu = true;
+				mail.SetDomainSettings(session, Chat, settings);
+				store.Mailman.UnloadDomain(Chat);
+				store.Mailman.LoadDomain(Chat);
+				Assert.Contains("<showIMMenu>True</showIMMenu>", File.ReadAllText(Path.Combine(path, "domainConfig.xml")));
+				Assert.True(mail.GetDomainSettings(session, Chat).showIMMenu);
+
+				// The chat history pages let in only the domain's admins.
+				Assert.True(store.Mailman.AddUser(Chat, User, Password, User, global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicDomainAdmin, false, 0, ""));
+				Browser user = new Browser(false);
+				user.Send("login.aspx", null);
+				user.Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + Chat, "ctl00$MPH$txtPassword=" + Password);
+				user.Send("Default.aspx", null);
+				Assert.Contains("Default.aspx?section=UserChat", user.Html);
+				user.Send("Default.aspx?section=UserChat", null);
+				Assert.Contains("Main/frmChatHistorySearch.aspx", user.Html);
+				user.Send("Main/frmChatHistorySearch.aspx", null);
+				Assert.Contains("btnSearch", user.Html);
+			}
+			finally
+			{
+				store.Mailman.DeleteDomain(Chat, true);
+			}
+		}
+	
 		// A visitor signs up to a double opt-in list on Public/list.aspx; the confirmation link
 		// (Public/optin.aspx, as the opt-in message gives it) confirms the subscription.
 		[Fact]
