@@ -505,6 +505,9 @@ namespace EvbeDex.ZallaLio.MailStore
 				option.SaveToXml(writer, "AutoCleanOption");
 			writer.WriteEndElement();
 
+			// Ensure a default alert profile exists before saving, as a domain's settings do
+			if (Settings.alertProfiles.Count == 0)
+				Settings.alertProfiles.Add(AlertProfile.GetDefaultAlertProfile());
 			foreach (AlertProfile profile in Settings.alertProfiles)
 				profile.ToXML(writer);
 			foreach (PopupAlertItem item in Settings.popupAlerts)
@@ -569,6 +572,8 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			settings.emailWhitelist.SetList(whitelist.ToArray());
 			settings.autoCleanUserSettings = autoClean.ToArray();
+			if (settings.alertProfiles.Count == 0)
+				settings.alertProfiles.Add(AlertProfile.GetDefaultAlertProfile());
 			Settings = settings;
 		}
 

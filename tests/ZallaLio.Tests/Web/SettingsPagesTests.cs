@@ -271,6 +271,34 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
+		// The user's default alert profile shows popups: a delivered message that meets the alert's
+		// condition lists the action's subject on the user's popup alerts page.
+		[Fact]
+		public void AlertFiresOnADeliveredMessage()
+		{
+			const string page = "Main/Alerts/frmAlert.aspx?level=user", field = "ctl00$MPH$";
+			Browser browser = new Browser();
+			browser.Get(page);
+			browser.Post(page, "ctl00$BPH$btnSave", field + "txtHookName_SettingText=Urgent", field + "ddEventType_SettingDropDown=30000",
+				field + "enabled_subject=on", field + "conditiontype_subject=Contains", field + "condition_subject=urgent", field + "chkHookEnabled_SettingCheck=on");
+			global::EvbeDex.Events.EventHook hook = store.Mailman.eventManager.GetHooksByOwner(User + "@" + ServerStore.Domain).Single(h => h.Name == "Urgent");
+			try
+			{
+				string action = "Main/Alerts/frmAlertAction.aspx?level=user&eventGuid=" + hook.Guid;
+				browser.Get(action);
+				browser.Post(action, "ctl00$BPH$btnSave", field + "ddAction_SettingDropDown=AlertUserAction", field + "ddlFrequency_SettingDropDown=0",
+					field + "input_alertsubject=Urgent mail came");
+				string subject = "urgent " + Guid.NewGuid().ToString("N");
+				Deliver("carol@" + ServerStore.Domain, User + "@" + ServerStore.Domain, subject, () => HasSubject(Mailbox(User).Inbox, subject));
+				browser.Get("Main/Alerts/frmAlertPopup.aspx");
+				Assert.Contains("Urgent mail came", browser.Html);
+			}
+			finally
+			{
+				store.Mailman.eventManager.UnhookEvent(hook.Guid);
+			}
+		}
+
 		// The sign-in service's token endpoint, where the site's ConnectedServicesSignInUrl setting points.
 		[Fact]
 		public void ConnectedServiceAccountAddedAfterSignInAndRemoved()
