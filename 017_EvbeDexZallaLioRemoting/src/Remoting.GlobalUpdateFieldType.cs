@@ -3,7 +3,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
 	/// <summary>
 	/// Fields an administrator can set in one bulk update across all hosted domains. The numbers
 	/// are fixed explicitly because both ends of the remoting call exchange them, so add new fields
-	/// after 77 and never renumber or reuse a value.
+	/// after 102 and never renumber or reuse a value.
 	/// </summary>
 	public enum GlobalUpdateFieldType
 	{
@@ -93,6 +93,73 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		SizeThresholdPriority = 76,
 		EnableDomainUserServiceControl = 77,
 		allowUnlimitedAutoResponders = 78,
+		/// <summary>
+		/// Fields the publish-domain-defaults page sends that a domain's stored settings hold
+		/// nowhere except enableEws; the service leaves the others unapplied.
+		/// </summary>
+		AllowDomainsToOverrideMailingListMaximumMessageSize = 79,
+		CalendarAutoCleanMonths = 80,
+		DeliverLocallyForExternalDomain = 81,
+		DeliverPostmasterToDomainAdmin = 82,
+		DomainLocation = 83,
+		EnableActiveSyncAccountMgmt = 84,
+		EnableCustomLoginDisplay = 85,
+		EnableDisposableAddresses = 86,
+		EnableDomainHistory = 87,
+		EnableEws = 88,
+		EnableFileStorageMenu = 89,
+		EnableGoogleDriveIntegration = 90,
+		EnableRemoteWipe = 91,
+		EnableSRS = 92,
+		EnableSmtpAccounts = 93,
+		EnableTLS = 94,
+		EnableXmpp = 95,
+		ExcludeIPFromReceivedLine = 96,
+		MailingListMaxMessageSize = 97,
+		MaxActiveSyncAccounts = 98,
+		PropagateExcludeIPFromReceivedLine = 99,
+		ThrottleBandwidthAction = 100,
+		ThrottleBouncesAction = 101,
+		ThrottleMessagesAction = 102,
+		/// <summary>
+		/// The names the publish-domain-defaults page uses for members above of the same meaning.
+		/// </summary>
+		CatchAllRestricted = CaRestrictionLevel,
+		DefaultSpamForward = SpamForwardOption,
+		DefaultSpamRelay = SpamRelayOption,
+		EnableCalendarMenu = ShowCalendar,
+		EnableCalendarSharing = EnableSharedCalendars,
+		EnableContactSharing = EnableSharedContacts,
+		EnableContactsMenu = ShowContacts,
+		EnableContentFilteringMenu = ShowContentFilteringMenu,
+		EnableDomainAliasMenu = ShowDomainAliasMenu,
+		EnableDomainReports = ShowDomainReports,
+		EnableFolderSharing = EnableSharedFolders,
+		EnableForwardBlacklist = BypassForwardBlacklist,
+		EnableGlobalAddressListSharing = EnableSharedGAL,
+		EnableGreylist = BypassGreylisting,
+		EnableListMenu = ShowListMenu,
+		EnableNoteSharing = EnableSharedNotes,
+		EnableNotesMenu = ShowNotes,
+		EnableSpamMenu = ShowSpamMenu,
+		EnableSyncML = SyncML,
+		EnableTaskSharing = EnableSharedTasks,
+		EnableTasksMenu = ShowTasks,
+		EnableUserReports = ShowUserReports,
+		FreeAutoResponders = allowUnlimitedAutoResponders,
+		LDAP_DisallowOptOut = LDAPDisallowOptOut,
+		MaxDomainSize = MaxSize,
+		MaxMailingList = MaxLists,
+		MaxUserAliases = MaxAliases,
+		ReportPriority = EmailReportPriority,
+		ReportPriorityEnabled = EmailReportPriorityEnabled,
+		SMTPAuthRequired = IsSmtpAuthenticationRequired,
+		SizeThreshold = PrioritySizeThreshold,
+		StandardMsgPriority = MessagePriority,
+		StandardMsgPriorityEnabled = MessagePriorityEnabled,
+		ThrottleBandwidthPerHour = MaxSmtpOutBandwidthPerHour,
+		ThrottleBouncesPerHour = MaxBouncesReceivedPerHour,
+		ThrottleMessagesPerHour = MaxMessagesSentPerHour,
 		/// <summary>
 		/// The names the service's GlobalUpdater switches on, each equal to the member of the same
 		/// meaning above.

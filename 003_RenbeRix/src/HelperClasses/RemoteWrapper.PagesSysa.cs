@@ -9,6 +9,15 @@ namespace RenbeRix.HelperClasses
     public static partial class RemoteWrapper
     {
         /// <summary>
+        /// Hands the selected domain defaults to the service, which applies them to every hosted
+        /// domain on its own thread.
+        /// </summary>
+        public static void UpdateAllDomainSettings(UserData usr, GlobalUpdate[] updateItems)
+        {
+            SessionCallWithConnection(usr, s => RemoteMail.mail.UpdateAllDomainSettings(s, updateItems));
+        }
+
+        /// <summary>
         /// The domains whose name contains searchString (any case). With includeAliases, also the
         /// domain of each domain alias whose name contains it, so a domain can come back more than
         /// once (callers reduce the list to distinct names).

@@ -25,6 +25,7 @@ using System.Web.UI.HtmlControls;
 using static RenbeRix.HelperClasses.Strings.SystemAdmin;
 using EvbeDex.HyperControls;
 using EvbeDex.Web.WebControls;
+using MenuItem = EvbeDex.Web.WebControls.MenuItem;
 
 namespace RenbeRix.SystemAdmin
 {
@@ -177,16 +178,16 @@ namespace RenbeRix.SystemAdmin
             string val = "";
             switch (enumVal)
             {
-                case RelayForwardSpamType.WhenHigh:
+                case RelayForwardSpamType.High:
                     val = GlobalStrings.High;
                     break;
-                case RelayForwardSpamType.WhenLow:
+                case RelayForwardSpamType.Low:
                     val = GlobalStrings.Low;
                     break;
-                case RelayForwardSpamType.WhenMedium:
+                case RelayForwardSpamType.Medium:
                     val = GlobalStrings.Medium;
                     break;
-                case RelayForwardSpamType.WhenNone:
+                case RelayForwardSpamType.None:
                     val = GlobalStrings.None;
                     break;
             }
@@ -213,7 +214,7 @@ namespace RenbeRix.SystemAdmin
                 case SettingsOptionType.Enabled:
                     val = GlobalStrings.Enabled;
                     break;
-                case SettingsOptionType.UseDefault:
+                case SettingsOptionType.ServerDefault:
                     val = GlobalStrings.UseServerDefault;
                     break;
             }
@@ -407,7 +408,7 @@ namespace RenbeRix.SystemAdmin
             }
             // The catch-all level is collapsed to a yes/no: only Restricted shows Yes. Line 534
             // pushes the same comparison result as a bool, not the enum level.
-            CatchAllRestriction.Text = CreateSettingString(RenbeRix.HelperClasses.GlobalStrings.CatchAllAlias, global.DomainDefaultSettings.defaultCaRestrictionLevel == CatchAllRestrictionLevel.Restricted);
+            CatchAllRestriction.Text = CreateSettingString(RenbeRix.HelperClasses.GlobalStrings.CatchAllAlias, global.DomainDefaultSettings.defaultCaRestrictionLevel == CatchAllRestrictionLevel.Enabled);
             EnableSyncML.Text = CreateSettingString(RenbeRix.HelperClasses.GlobalStrings.SyncML, global.DomainDefaultSettings.SyncML);
 
             // Limits
@@ -605,13 +606,13 @@ namespace RenbeRix.SystemAdmin
                 if (EnablePersonalizeUserOverride.Checked)
                     updateList.Add(new GlobalUpdate(GlobalUpdateFieldType.PropagateExcludeIPFromReceivedLine, globalContainer.DomainDefaultSettings.ExcludeIPFromReceivedLine));
                 if (CatchAllRestriction.Checked)
-                    updateList.Add(new GlobalUpdate(GlobalUpdateFieldType.CatchAllRestricted, globalContainer.DomainDefaultSettings.defaultCaRestrictionLevel == CatchAllRestrictionLevel.Restricted));
+                    updateList.Add(new GlobalUpdate(GlobalUpdateFieldType.CatchAllRestricted, globalContainer.DomainDefaultSettings.defaultCaRestrictionLevel == CatchAllRestrictionLevel.Enabled));
 
                 // Limits
                 if (MaxDomainSize.Checked)
                     updateList.Add(new GlobalUpdate(GlobalUpdateFieldType.MaxDomainSize, globalContainer.DomainDefaultSettings.MaxDomainSize));
                 if (MaxDomainAliases.Checked)
-                    updateList.Add(new GlobalUpdate(GlobalUpdateFieldType.MaxAliases, globalContainer.DomainDefaultSettings.MaxDomainAliases));
+                    updateList.Add(new GlobalUpdate(GlobalUpdateFieldType.MaxDomainAliases, globalContainer.DomainDefaultSettings.MaxDomainAliases));
                 if (MaxUsers.Checked)
                     updateList.Add(new GlobalUpdate(GlobalUpdateFieldType.MaxUsers, globalContainer.DomainDefaultSettings.MaxUsers));
                 if (MaxAliases.Checked)

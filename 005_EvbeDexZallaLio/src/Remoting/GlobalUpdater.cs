@@ -1273,6 +1273,10 @@ namespace EvbeDex.ZallaLio.Remoting
                                     // enables catch-alls and false disables them.
                                     d.settings.caRestrictionLevel = item.boolValue ? global::ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Enabled : global::ZallaLio.Config.Delivery.CatchAllRestrictionLevel.Disabled;
                                     break;
+
+                                case GlobalUpdateFieldType.EnableEws:
+                                    d.settings.enableEWS = item.boolValue;
+                                    break;
                             }
 
                             // The domain is saved after each item, not once at the end. If an

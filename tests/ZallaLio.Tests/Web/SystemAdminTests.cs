@@ -433,6 +433,31 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void PublishedDomainDefaultsReachTheDomain()
+		{
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			int users = domain.settings.maxUsers, defaultUsers = store.Mailman.settings.domainDefaultSettings.MaxUsers;
+			bool calendar = domain.settings.showCalendar, defaultCalendar = store.Mailman.settings.domainDefaultSettings.ShowCalendar;
+			try
+			{
+				store.Mailman.settings.domainDefaultSettings.MaxUsers = 77;
+				store.Mailman.settings.domainDefaultSettings.ShowCalendar = !calendar;
+				const string page = "SystemAdmin/frmPublishDomainDefaults.aspx";
+				Post(page, Get(page), "ctl00$BPH$btnPropagate", new NameValueCollection { { "ctl00$MPH$MaxUsers_SettingCheck", "on" }, { "ctl00$MPH$EnableCalendar_SettingCheck", "on" } });
+				ServerStore.WaitUntil(() => domain.settings.maxUsers == 77 && domain.settings.showCalendar != calendar);
+			}
+			finally
+			{
+				store.Mailman.settings.domainDefaultSettings.MaxUsers = defaultUsers;
+				store.Mailman.settings.domainDefaultSettings.ShowCalendar = defaultCalendar;
+				domain.settings.maxUsers = users;
+				domain.settings.showCalendar = calendar;
+				domain.SaveSettings();
+			}
+		}
+
+		[Fact]
 		public void TrafficReportComesBackWithAChart()
 		{
 			Assert.Contains("<img class='reportChart'", Get("SystemAdmin/frmTrafficDashboard.aspx"));
