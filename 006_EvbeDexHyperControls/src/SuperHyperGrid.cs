@@ -24,7 +24,14 @@ namespace EvbeDex.HyperControls
         public string dirtyKey { get; set; }
         public string EmptyPreviewUrl { get; set; }
         public string DragMultipleText { get; set; }
-        public int TotalRows { get; set; }
+        /// <summary>
+        /// Kept across postbacks, so a postback's handler knows whether the list it acts on had rows.
+        /// </summary>
+        public int TotalRows
+        {
+            get { return (int)(ViewState["TotalRows"] ?? 0); }
+            set { ViewState["TotalRows"] = value; }
+        }
         public int StartRow { get; set; }
         public bool UseAutoFocus { get; set; }
         public bool AutoMarkAsRead { get; set; }

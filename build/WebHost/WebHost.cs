@@ -151,7 +151,8 @@ namespace WebHost
 
         public override void SendResponseFromMemory(byte[] data, int length)
         {
-            context.Response.OutputStream.Write(data, 0, length);
+            if (!closed)
+                context.Response.OutputStream.Write(data, 0, length);
         }
 
         public override void SendResponseFromFile(string filename, long offset, long length)
@@ -166,12 +167,24 @@ namespace WebHost
 
         public override void FlushResponse(bool finalFlush)
         {
-            context.Response.OutputStream.Flush();
+            if (!closed)
+                context.Response.OutputStream.Flush();
+        }
+
+        // Response.Close() (a download page's end) ends the response here: what the page renders after it is dropped,
+        // as a closed connection drops it, so it does not run past Content-Length into the next response.
+        private bool closed;
+
+        public override void CloseConnection()
+        {
+            EndOfRequest();
+            closed = true;
         }
 
         public override void EndOfRequest()
         {
-            context.Response.Close();
+            if (!closed)
+                context.Response.Close();
         }
     }
 }

@@ -17,6 +17,7 @@ namespace RenbeRix.Main {
     using ZallaLio.Config.Calendaring;
     using EvbeDex.Standards.Calendaring;
     using CalendarEvent = EvbeDex.Standards.Calendaring.Event;
+    using MenuClickedEventArgs = EvbeDex.Web.WebControls.MenuClickedEventArgs;
     using ZallaLio.Config.Sharing;
     using ZallaLio.Config.Tasks;
     using ZallaLio.RemoteInterface;
@@ -38,6 +39,8 @@ namespace RenbeRix.Main {
     using RenbeRix.HelperClasses.Weather;
     using RenbeRix.UserControls;
     using RenbeRix.UserControls.Calendar;
+    using RenbeRix.Components;
+    using EvbeDex.Common.XSS;
     using EvbeDex.Common.Text;
     using EvbeDex.Common.Utilities;
 
@@ -173,11 +176,11 @@ namespace RenbeRix.Main {
         /// </summary>
         private ShareConnectorData[] SharedResources_Tasks {
             get {
-                if (!this._resources.ContainsKey(SharingItem.Task)) {
-                    this._resources[SharingItem.Task] = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.Task).ToArray();
+                if (!this._resources.ContainsKey(SharingItem.Tasks)) {
+                    this._resources[SharingItem.Tasks] = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(share => share.ShareType == SharingItem.Tasks).ToArray();
                 }
 
-                return this._resources[SharingItem.Task];
+                return this._resources[SharingItem.Tasks];
             }
         }
 
@@ -358,7 +361,7 @@ namespace RenbeRix.Main {
             CalendarData calData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, user, cal);
 
             CalendarEventData calendarEventData = null;
-            if (!calData.Events.TryGetValue(UID, out calendarEventData)) {
+            if ((calendarEventData = calData.FindEvent(UID)) == null) {
                 this.ResultFailure = string.Format(failureMessage, "CalendarEventData UID not found.");
                 return;
             }
@@ -366,7 +369,7 @@ namespace RenbeRix.Main {
             VCalendar vCalendar = null;
             // Prefer the already parsed calendar when present. Otherwise parse the raw data, and
             // stop if the parse fails.
-            if (!calData.ParsedHt.TryGetValue(UID, out vCalendar)) {
+            if ((vCalendar = calData.ParsedHt[UID] as VCalendar) == null) {
                 vCalendar = VCalendar.Parse(calendarEventData.Data);
                 if (vCalendar == null) {
                     this.ResultFailure = string.Format(failureMessage, "Failed to parse event data.");
@@ -414,8 +417,6 @@ namespace RenbeRix.Main {
             // example "!<timestamp>".
             calendarEventData.Accepted = (isAccepted ? "" : "!") + DateTime.UtcNow.ToString();
             calendarEventData.Data = vCalendar.ToString();
-            // Save is called on the data before it is sent back to the server.
-            calData.Save(null);
             RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, user, cal, calData, "WebInterface-FrmCalendar");
 
             // The reply carries only the identifying fields and the current user as the only
@@ -486,7 +487,7 @@ namespace RenbeRix.Main {
             }
 
             CalendarData sourceData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, sourceUser, sourceCal);
-            if (!sourceData.Events.ContainsKey(UID)) {
+            if (sourceData.FindEvent(UID) == null) {
                 ResultFailure = _.Main.frmCalendar.UIDNotFound;
                 return;
             }
@@ -494,7 +495,7 @@ namespace RenbeRix.Main {
             CalendarData destData = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, destUser, destCal);
             // Refused when the destination already holds the UID, so an existing event is never
             // overwritten.
-            if (destData.Events.ContainsKey(UID)) {
+            if (destData.FindEvent(UID) != null) {
                 ResultFailure = _.Main.frmCalendar.UIDAlreadyExists;
                 return;
             }
@@ -503,8 +504,8 @@ namespace RenbeRix.Main {
                 // The entry is copied to the destination before it is removed from the source. The
                 // source is saved first, so a failure on the second save can leave the event in
                 // neither calendar. Any exception here is swallowed and nothing is reported.
-                destData.Events[UID] = sourceData.Events[UID];
-                sourceData.Events.Remove(UID);
+                destData.SetEvent(sourceData.FindEvent(UID));
+                sourceData.RemoveEvents(UID);
 
                 RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, sourceUser, sourceCal, sourceData, "WebInterface-FrmCalendar");
                 RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, destUser, destCal, destData, "WebInterface-FrmCalendar");
@@ -543,7 +544,7 @@ namespace RenbeRix.Main {
             CalendarData data = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, user, cal);
             var vcal = new VCalendar();
             var cEvent = new CalendarEvent();
-            var calEventData = data.Events.ContainsKey(UID) ? data.Events[UID] : null;
+            var calEventData = data.FindEvent(UID);
 
             if (calEventData != null) {
                 vcal = VCalendar.Parse(calEventData.Data);
@@ -687,7 +688,7 @@ namespace RenbeRix.Main {
         /// <param name="emails">The emails</param>
         /// <returns>The list of emails</returns>
         private string[] ParseAddresses(string emails) {
-            var addresses = EmailParser.GetEmailAddressesFromString(emails.Trim(new[] { ' ', ';' }), false);
+            var addresses = EmailParser.GetEmailAddressesFromString(emails.Trim(new[] { ' ', ';' }));
             var value = new List<string>();
 
             foreach (var address in addresses) {
@@ -975,7 +976,7 @@ namespace RenbeRix.Main {
                 calendarData = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, curCal);
             }
 
-            var calEventData = calendarData.Events.ContainsKey(UUID) ? calendarData.Events[UUID] : null;
+            var calEventData = calendarData.FindEvent(UUID);
 
             if (calEventData != null) {
                 // Deletion notifications go out only for mailbox calendars. The address is built
@@ -999,7 +1000,8 @@ namespace RenbeRix.Main {
                         CalendarData resCalendar = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, cEvent.ResourceID);
 
                         // if it has info and remvoing was successfull
-                        if ((resCalendar != null) && resCalendar.Events.Remove(UUID)) {
+                        if ((resCalendar != null) && resCalendar.FindEvent(UUID) != null) {
+                            resCalendar.RemoveEvents(UUID);
                             RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.Domain, cEvent.ResourceID, resCalendar, "WebInterface-FrmCalendar");
                         }
                     }
@@ -1035,7 +1037,7 @@ namespace RenbeRix.Main {
                     }
                 }
 
-                calendarData.Events.Remove(calEventData.UID);
+                calendarData.RemoveEvents(calEventData.UID);
                 if (shareConnectorData != null) {
                     // A shared calendar is saved under the share's item ID, or under "" when the
                     // share is the owner's default calendar, instead of the cal part of the key.
@@ -1276,7 +1278,7 @@ namespace RenbeRix.Main {
             // if the selected user id and current user are equal, use the settings, otherwise update the share connection
             if (user.EqualsInvariant(Global.CurrentUser.UserName)) {
                 var umsd = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
-                var calViewSettings = umsd.CalendarSettings.ViewSettings.FirstOrDefault(p => p.Type == ShareType.Task && p.UID == uid);
+                var calViewSettings = umsd.CalendarSettings.ViewSettings.FirstOrDefault(p => p.Type == ShareType.Tasks && p.UID == uid);
 
                 if ((calViewSettings != null) && (calViewSettings.ShowInCalendar != state.Tasks[key])) {
                     calViewSettings.ShowInCalendar = state.Tasks[key];
@@ -1284,7 +1286,7 @@ namespace RenbeRix.Main {
                 }
             }
             else {
-                var sca = RemoteWrapper.GetAvailableShare(Global.CurrentUser, user, SharingItem.Task, uid);
+                var sca = RemoteWrapper.GetAvailableShare(Global.CurrentUser, user, SharingItem.Tasks, uid);
                 if ((sca != null) && (sca.ShowInCalendar != state.Tasks[key])) {
                     sca.ShowInCalendar = state.Tasks[key];
                     RemoteWrapper.ConnectToShare(Global.CurrentUser, sca);
@@ -1466,10 +1468,10 @@ namespace RenbeRix.Main {
                         // Domain resource calendars are read through the resource API, not the
                         // owner's mailbox.
                         if (share.IsDomainResource) {
-                            count += RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, share.ItemID).Events.Count(p => p.Value.SensitivityType == SensitivityTypes.Normal || share.Access == ShareAccess.Full);
+                            count += RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, share.ItemID).Events.Cast<CalendarEventData>().Count(p => p.SensitivityType == SensitivityTypes.Normal || share.Access == ShareAccess.Full);
                         }
                         else {
-                            count += UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, share.OwnerUsername, share.IsDefault ? "" : share.ItemID).Events.Count(p => p.Value.SensitivityType == SensitivityTypes.Normal || share.Access == ShareAccess.Full);
+                            count += UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, share.OwnerUsername, share.IsDefault ? "" : share.ItemID).Events.Cast<CalendarEventData>().Count(p => p.SensitivityType == SensitivityTypes.Normal || share.Access == ShareAccess.Full);
                         }
                     }
                 }
@@ -1795,7 +1797,7 @@ namespace RenbeRix.Main {
             }
 
             var umsd = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
-            var userTasks = umsd.CalendarSettings.ViewSettings.Where(p => p.Type == ShareType.Task);
+            var userTasks = umsd.CalendarSettings.ViewSettings.Where(p => p.Type == ShareType.Tasks);
 
             // there are no views to show... need to add them
             if (userTasks.Count() == 0) {
@@ -1851,7 +1853,7 @@ namespace RenbeRix.Main {
         /// <param name="umsd">the user's mail settings</param>
         private void PopulateDefaultTasks(UserMailSettingsData umsd) {
             var ctvs = new CalendarTaskViewSettings {
-                Type = ShareType.Task,
+                Type = ShareType.Tasks,
                 UID = UserCache.GetUsersTasks(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, "").UniqueID,
                 FriendlyName = GlobalStrings.MyTasks,
                 CalendarViewColor = "#7FC56F",

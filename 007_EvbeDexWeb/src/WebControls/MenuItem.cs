@@ -215,7 +215,7 @@ namespace EvbeDex.Web.WebControls
                 foreach (Control sibling in Parent.Controls)
                     if (sibling != this && sibling is MenuItem && ((MenuItem)sibling).Checkgroup == Checkgroup)
                         ((MenuItem)sibling).Checked = false;
-            OnClick(EventArgs.Empty);
+            OnClick(new MenuItemEventArgs { argument = eventArgument });
             for (Control parent = Parent; parent != null; parent = parent.Parent)
             {
                 MenuBar bar = parent as MenuBar;

@@ -16,6 +16,7 @@ namespace ZallaLio.Config.Calendaring
 		public System.Collections.Generic.List<global::ZallaLio.Config.CalendarTaskViewSettings> ViewSettings = new System.Collections.Generic.List<global::ZallaLio.Config.CalendarTaskViewSettings>();
 		/// <summary>The view the calendar opens in.</summary>
 		public string DefaultView = "";
+		public string DefaultCalendar = "";
 		public bool ShowWeekendsMonthly = true;
 		public bool ShowWeekendsWeekly = true;
 		public bool ShowTaskStarts;

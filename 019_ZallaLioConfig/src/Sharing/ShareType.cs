@@ -44,6 +44,7 @@ namespace ZallaLio.Config.Sharing
         /// <summary>
         /// A calendar of the user whose free/busy times are published.
         /// </summary>
-        Publisher = 9
+        Publisher = 9,
+        Room = 10
 	}
 }

@@ -367,6 +367,29 @@ namespace ZallaLio.Tests.Web
             Assert.DoesNotContain(subject, rita.Html);
         }
 
+        // A weekly event from today on shows on the calendar page's month tab, and the list tab's ICS export
+        // of all its events holds it.
+        [Fact]
+        public void WeeklyEventIsInTheMonthViewAndTheIcsExport()
+        {
+            Browser rita = new Browser();
+            const string field = "ctl00$MPH$";
+            string subject = "Standup " + Guid.NewGuid().ToString("N").Substring(0, 8), today = DateTime.Now.ToString("yyyy-MM-dd");
+            rita.Get("Main/Calendar/frmEvent.aspx?popup=true");
+            rita.Post("Main/Calendar/frmEvent.aspx?popup=true", "ctl00$BPH$btnSave", field + "txtSubject_SettingText=" + subject,
+                field + "EventTimePicker_SettingStart=" + today + "T10:00", field + "EventTimePicker_SettingEnd=" + today + "T11:00",
+                field + "ddRecurrence_SettingDropDown=weekly");
+
+            rita.Get("Main/frmCalendar.aspx");
+            rita.Post("Main/frmCalendar.aspx", field + "lnkTabSelector", "__EVENTARGUMENT=monthly");
+            Assert.Contains(subject, rita.Html);
+
+            rita.Post("Main/frmCalendar.aspx", field + "lnkTabSelector", "__EVENTARGUMENT=all");
+            rita.Post("Main/frmCalendar.aspx", "ctl00$BPH$menuExportICS", field + "calAll$grdAllAppts$cb=all");
+            rita.Get(Regex.Match(rita.Html, "Main/frmCalendarExport.aspx\\?sessionkey=[\\w-]+").Value);
+            Assert.Contains("SUMMARY:" + subject, rita.Html);
+        }
+
         // The Events panel's event group popup adds a group to the user's list, renames it and deletes it.
         [Fact]
         public void EventGroupIsAddedRenamedAndDeleted()

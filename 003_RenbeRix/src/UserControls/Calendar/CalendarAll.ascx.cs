@@ -125,13 +125,13 @@ namespace RenbeRix.UserControls.Calendar
                     var destCal = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, destUser, destCalName);
                     foreach (string uid in moveEvents.Value)
                     {
-                        if (origCal.Events.ContainsKey(uid) && !destCal.Events.ContainsKey(uid))
+                        if (origCal.FindEvent(uid) != null && destCal.FindEvent(uid) == null)
                         {
                             //move the event to the other collection
                             try
                             {
-                                destCal.Events[uid] = origCal.Events[uid];
-                                origCal.Events.Remove(uid);
+                                destCal.SetEvent(origCal.FindEvent(uid));
+                                origCal.RemoveEvents(uid);
 
                                 successCount++;
                             }
@@ -214,7 +214,7 @@ namespace RenbeRix.UserControls.Calendar
                     foreach (var uid in moveEvents.Value)
                     {
                         CalendarEventData ced;
-                        if (cd.Events.TryGetValue(uid, out ced))
+                        if ((ced = cd.FindEvent(uid)) != null)
                         {
                             var lines = ced.Data.ReplaceInvariant("\r\n","\n").Split(new char[] {'\n'}, StringSplitOptions.RemoveEmptyEntries);
                             foreach(var line in lines)
@@ -261,7 +261,7 @@ namespace RenbeRix.UserControls.Calendar
                     CalendarData cd = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, calname);
                     foreach (var uid in moveEvents.Value)
                     {
-                        CalendarEventData ced = cd.Events.ContainsKey(uid) ? cd.Events[uid] : null;
+                        CalendarEventData ced = cd.FindEvent(uid);
                         if (ced != null)
                         {
                             VCalendar vc = VCalendar.Parse(ced.Data);
@@ -274,8 +274,10 @@ namespace RenbeRix.UserControls.Calendar
                                     CalendarData resourceCd = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, calendarEvent.ResourceID);
                                     if (resourceCd != null)
                                     {
-                                        if (resourceCd.Events.Remove(calendarEvent.UID))
+                                        if (resourceCd.FindEvent(calendarEvent.UID) != null) {
+                                            resourceCd.RemoveEvents(calendarEvent.UID);
                                             RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.Domain, calendarEvent.ResourceID, resourceCd, "WebInterface-CalenderAll", false);
+                                        }
                                     }
                                 }
                             }
@@ -304,7 +306,7 @@ namespace RenbeRix.UserControls.Calendar
                                     EventInvitation.CancelInvitation(vc);
                             }
 
-                            cd.Events.Remove(ced.UID);
+                            cd.RemoveEvents(ced.UID);
                             successCount++;
                         }
                     }
@@ -319,7 +321,7 @@ namespace RenbeRix.UserControls.Calendar
                         CalendarData cd = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, owner, calname);
 
                         List<string> uids = new List<string>();
-                        Dictionary<string, CalendarEventData> events = new Dictionary<string, CalendarEventData>(cd.Events);
+                        Dictionary<string, CalendarEventData> events = cd.Events.Cast<CalendarEventData>().ToDictionary(p => p.UID);
                         foreach (var uid in moveEvents.Value)
                         {
                             if (events.ContainsKey(uid))
@@ -334,8 +336,10 @@ namespace RenbeRix.UserControls.Calendar
                                         CalendarData resourceCd = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, calendarEvent.ResourceID);
                                         if (resourceCd != null)
                                         {
-                                            if (resourceCd.Events.Remove(events[uid].UID))
+                                            if (resourceCd.FindEvent(events[uid].UID) != null) {
+                                                resourceCd.RemoveEvents(events[uid].UID);
                                                 RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.Domain, calendarEvent.ResourceID, resourceCd, "WebInterface-CalenderAll", false);
+                                            }
                                         }
                                     }
                                 }
@@ -365,7 +369,7 @@ namespace RenbeRix.UserControls.Calendar
                                 }
 
                                 uids.Add(uid);
-                                cd.Events.Remove(calendarEvent.UID);
+                                cd.RemoveEvents(calendarEvent.UID);
                                 successCount++;
                             }
                         }

@@ -60,6 +60,10 @@ namespace EvbeDex.Standards.Calendaring
         public int Priority;
         public EventStatus Status = EventStatus.None;
         public DateTimeZone[] ExcludedDates = new DateTimeZone[0];
+        /// <summary>RECURRENCE-ID: the occurrence of the series that this separately edited copy replaces.</summary>
+        public DateTimeZone RecurrenceID;
+        /// <summary>The domain resource (room) calendar the event is booked in, kept as X-RESOURCE-ID.</summary>
+        public string ResourceID = "";
 
         /// <summary>
         /// DTEND minus DTSTART, or zero without an end.
@@ -237,6 +241,8 @@ namespace EvbeDex.Standards.Calendaring
             switch (line.Name)
             {
                 case "DTEND": DateEnd = line.ToDateTimeZone(); break;
+                case "RECURRENCE-ID": RecurrenceID = line.ToDateTimeZone(); break;
+                case "X-RESOURCE-ID": ResourceID = line.Value.Trim(); break;
                 case "ATTENDEE": AttendeeList.Add(ReadAttendee(line)); break;
                 case "SEQUENCE": int.TryParse(line.Value.Trim(), out Sequence); break;
                 case "PRIORITY": int.TryParse(line.Value.Trim(), out Priority); break;
@@ -269,6 +275,9 @@ namespace EvbeDex.Standards.Calendaring
         protected override void WriteProperties(StringBuilder sb)
         {
             WriteDate(sb, "DTEND", DateEnd);
+            WriteDate(sb, "RECURRENCE-ID", RecurrenceID);
+            if (!string.IsNullOrEmpty(ResourceID))
+                ContentLine.Write(sb, "X-RESOURCE-ID:" + ResourceID);
             ContentLine.Write(sb, "TRANSP:" + Transparent.ToString().ToUpperInvariant());
             ContentLine.Write(sb, "X-MICROSOFT-CDO-BUSYSTATUS:" + BusyNames[(int)Busy]);
             if (XMicrosoftCdoAllDayEvent)

@@ -94,6 +94,14 @@ namespace EvbeDex.Standards.Calendaring
             return EventList.Count > 0 ? EventList[0] : null;
         }
 
+        /// <summary>
+        /// The separately edited occurrences of the series: the other events with its UID and a RECURRENCE-ID.
+        /// </summary>
+        public List<Event> GetSubEvents(Event main)
+        {
+            return EventList.FindAll(e => e != main && e.UID == main.UID && e.RecurrenceID != null);
+        }
+
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder();
