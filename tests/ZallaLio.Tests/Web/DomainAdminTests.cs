@@ -41,6 +41,22 @@ namespace ZallaLio.Tests.Web
 		{
 			this.store = store;
 			Assert.True(store.Mailman.AddUser(ServerStore.Domain, Admin, Password, "Domain Admin", SecurityFlags.BasicDomainAdmin, false, 0, ""));
+			// The login is tried a second time with a new form when the site fails its first post (seen now and then
+			// when this class runs after another hosted site); a constructor that throws still removes its admin.
+			try
+			{
+				try { LogIn(); }
+				catch (WebException) { LogIn(); }
+			}
+			catch
+			{
+				Dispose();
+				throw;
+			}
+		}
+
+		private void LogIn()
+		{
 			string login = Get("login.aspx");
 			Post("login.aspx", login, "", new NameValueCollection { { "ctl00$MPH$txtUserName", Admin + "@" + ServerStore.Domain }, { "ctl00$MPH$txtPassword", Password }, { "ctl00$MPH$btnLogin", "Login" } });
 		}
