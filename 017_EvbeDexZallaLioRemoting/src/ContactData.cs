@@ -1256,6 +1256,20 @@ namespace ZallaLio.RemoteInterface.DataClasses
       return (string[])returnValues.ToArray(typeof(string));
     }
 
+    /// <summary>
+    /// Appends the contact as one CSV line in the column order of the contacts export's header.
+    /// </summary>
+    public void ToCSV(StringBuilder csv)
+    {
+      string[] values = { Title, FirstName, MiddleName, LastName, Suffix, Company, CompanyDepartment, JobTitle,
+        BusStreet, BusCity, BusState, BusZip, BusCountry, CompanyOffice, CompanyUrl,
+        HomeStreet, HomeCity, HomeState, HomeZip, HomeCountry, CompanyFax, busPhone, PersonalFax, homePhone, mobilePhone,
+        BirthDate, DisplayAs, email, email2, email3, AdditionalInfo, WebPage, IM, BusinessPager, string.Join(";", categories) };
+      for (int i = 0; i < values.Length; i++)
+        csv.Append(i == 0 ? "\"" : ",\"").Append((values[i] ?? string.Empty).Replace("\"", "\"\"")).Append('"');
+      csv.AppendLine();
+    }
+
     public static ContactData[] FromCSV(string csv, bool ignoreInvalidEntries)
     {
       // Line endings become \n before splitting; they are turned back into \r\n in the field

@@ -13,6 +13,7 @@ namespace RenbeRix.Main {
     using ZallaLio.RemoteInterface.Sharing;
     using EvbeDex.Common.Utilities;
     using EvbeDex.Common.Text;
+    using EvbeDex.Common.XSS;
     using EvbeDex.Web;
     using EvbeDex.Web.Controls;
     using EvbeDex.Web.WebControls;
@@ -128,11 +129,11 @@ namespace RenbeRix.Main {
         private void btnDelete_Click(object sender, EventArgs e) {
             bool shared;
             ShareAccess access;
-            WebHelper.Current.VerifyAccess(SharingItem.Contacts, "", out shared, out access);
+            WebHelper.Current.VerifyAccess(SharingItem.AddressBook, "", out shared, out access);
 
             // On a shared address book only full access may delete; an unshared book is always the
             // owner's own.
-            if ((shared) && (access != ShareAccess.DeleteEditRead))
+            if ((shared) && (access != ShareAccess.Full))
                 return;
 
             // Get guid from web request
@@ -165,7 +166,7 @@ namespace RenbeRix.Main {
         private void HideButtons() {
             // Anything short of full access hides both edit and delete, since CheckSharing never
             // returns a lower level for an owner.
-            if (CheckSharing() != ShareAccess.DeleteEditRead) {
+            if (CheckSharing() != ShareAccess.Full) {
                 btnEdit.Visible = false;
                 btnDelete.Visible = false;
             }
@@ -196,7 +197,7 @@ namespace RenbeRix.Main {
                 BrowserDownload dl = new BrowserDownload(this.Context);
                 dl.BrowserSaveAsVcf(item);
 
-            } catch (HelperClasses.Users.UserInputException ex) {
+            } catch (HelperClasses.UserInputException ex) {
                 // Only input errors are caught; a contact that was not found reaches
                 // BrowserSaveAsVcf as null.
                 this.ResultFailure = ex.Message;
@@ -209,12 +210,12 @@ namespace RenbeRix.Main {
         private ShareAccess CheckSharing() {
             bool shared;
             ShareAccess access;
-            WebHelper.Current.VerifyAccess(SharingItem.Contacts, "", out shared, out access);
+            WebHelper.Current.VerifyAccess(SharingItem.AddressBook, "", out shared, out access);
 
             if (shared) {
                 return access;
             }
-            return ShareAccess.DeleteEditRead;
+            return ShareAccess.Full;
         }
         
         public string GenerateAddressTooltip(string email) {
@@ -247,7 +248,7 @@ namespace RenbeRix.Main {
             }
             // Only the first address counts for related items; an empty contact list gives "" and
             // leaves emailAddressForRelated empty.
-            EmailAddress[] emails = EmailParser.GetEmailAddressesFromString(contactEmailAddresses[0], false);
+            EmailAddress[] emails = EmailParser.GetEmailAddressesFromString(contactEmailAddresses[0]);
 
             if (emails.Length > 0) {
                 this.emailAddressForRelated = emails[0].Address;
@@ -271,9 +272,8 @@ namespace RenbeRix.Main {
             this.tiledPhone.HeaderText = GlobalStrings.Phone;
             contact.HomePhones.Each(p => this.tiledPhone.AddSubHeader(GlobalStrings.Home, HttpUtility.HtmlEncode(p)));
             contact.BusinessPhones.Each(p => this.tiledPhone.AddSubHeader(GlobalStrings.Work, HttpUtility.HtmlEncode(p)));
-            var phoneInfo = contact.GetPhoneList(PhoneNumberType.Voice, true);
-            phoneInfo.Where(p => p.device == DeviceType.IPhone).Select(x => x.number).Each(p => this.tiledPhone.AddSubHeader(GlobalStrings.IPhone, HttpUtility.HtmlEncode(p)));
-            phoneInfo.Where(p => p.device == DeviceType.Phone).Select(x => x.number).Each(p => this.tiledPhone.AddSubHeader(GlobalStrings.Mobile, HttpUtility.HtmlEncode(p)));
+            // The contact keeps one mobile number and no device kind, so no iPhone line.
+            contact.MobilePhones.Each(p => this.tiledPhone.AddSubHeader(GlobalStrings.Mobile, HttpUtility.HtmlEncode(p)));
             contact.PersonalFaxNumbers.Each(p => tiledPhone.AddSubHeader(GlobalStrings.HomeFax, HttpUtility.HtmlEncode(p)));
             contact.CompanyFaxNumbers.Each(p => tiledPhone.AddSubHeader(GlobalStrings.WorkFax, HttpUtility.HtmlEncode(p)));
             contact.BusinessPagers.Each(p => tiledPhone.AddSubHeader(GlobalStrings.Pager, HttpUtility.HtmlEncode(p)));
@@ -368,7 +368,7 @@ namespace RenbeRix.Main {
 
             // ******************* Categories **********************
             this.tiledCategories.HeaderText = GlobalStrings.Categories;
-            this.tiledCategories.BodyText = ((contact.categories.Count > 0) && (contact.categories.All(string.IsNullOrWhiteSpace) == false)) ? HttpUtility.HtmlEncode(String.Join(", ", contact.categories)) : GlobalStrings.None;
+            this.tiledCategories.BodyText = ((contact.categories.Length > 0) && (contact.categories.All(string.IsNullOrWhiteSpace) == false)) ? HttpUtility.HtmlEncode(String.Join(", ", contact.categories)) : GlobalStrings.None;
         }
 
         /// <summary>

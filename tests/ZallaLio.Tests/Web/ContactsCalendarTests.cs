@@ -306,6 +306,32 @@ namespace ZallaLio.Tests.Web
             Assert.Contains(name + " Edited", rita.Html);
         }
 
+        // A contact opened from the list on the contact view page shows its tiles, downloads as a vCard and is
+        // deleted from there.
+        [Fact]
+        public void ContactViewShowsDownloadsAndDeletesTheContact()
+        {
+            Browser rita = new Browser();
+            string name = "Viewed " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string add = "Main/frmContact.aspx?email=viewed@other.test&displ=" + HttpUtility.UrlEncode(name) + "&nc=true&inpopup=true";
+            rita.Get(add);
+            rita.Post(add, "ctl00$BPH$btnSavePopup");
+            rita.Get("Main/frmContacts.aspx?mapped=false");
+            string guid = Regex.Match(rita.Html, "data-id=\"([^\"]+)\"[^>]*>(?:(?!</tr>).)*" + name, RegexOptions.Singleline).Groups[1].Value;
+
+            string view = "Main/frmContactView.aspx?guid=" + guid + "&user=" + User + "&mapped=true";
+            rita.Get(view);
+            Assert.Contains(name, rita.Html);
+            Assert.Contains("viewed@other.test", rita.Html);
+            rita.Post(view, "ctl00$BPH$btnDownload");
+            Assert.Contains("FN:" + name, rita.Html);
+
+            rita.Get(view);
+            rita.Post(view, "ctl00$BPH$btnDelete");
+            rita.Get("Main/frmContacts.aspx?mapped=false");
+            Assert.DoesNotContain(name, rita.Html);
+        }
+
         // A CSV file uploaded on the import page goes through the column mapping page into the address book.
         [Fact]
         public void CsvFileIsImportedThroughTheColumnMapping()

@@ -1044,8 +1044,8 @@ namespace RenbeRix.UserControls.PanelBarTemplates
             {
                 // The GAL address is added to the contact's email list if missing, so searches and
                 // later views of this contact can match it.
-                if (!cd.EmailAddressList.Contains(cd.GalAddress))
-                    cd.EmailAddressList.Add(cd.GalAddress);
+                if (!cd.EmailAddressList.Contains((cd.Username + "@" + Global.CurrentUser.Domain)))
+                    cd.EmailAddressList.Add((cd.Username + "@" + Global.CurrentUser.Domain));
 
                 if (!metadata.SearchString.HasValueTrimmed() || MatchQueryWithContact(cd, metadata.SearchString))
                 {
@@ -1139,7 +1139,6 @@ namespace RenbeRix.UserControls.PanelBarTemplates
             switch (access)
             {
                 case ShareAccess.None:
-                case ShareAccess.Private:
                     return GlobalStrings.Sharing_None;
                 case ShareAccess.Read:
                     return GlobalStrings.Sharing_Read;
