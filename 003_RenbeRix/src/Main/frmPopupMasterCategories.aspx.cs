@@ -18,6 +18,7 @@ namespace RenbeRix.Main
 	using EvbeDex.ZallaLio.Remoting;
 
 	using RenbeRix.UserControls;
+	using RenbeRix.HelperClasses;
 
 	/// <summary>
 	/// Summary description for frmPopupMasterCategories.
