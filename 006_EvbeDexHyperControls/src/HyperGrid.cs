@@ -248,7 +248,7 @@ namespace EvbeDex.HyperControls
                 + "g.addEventListener('click',function(e){var r=e.target.closest('tr[data-id]');if(!r)return;"
                 + "g.querySelector('input[name$=\"$selected\"]').value=r.getAttribute('data-id');"
                 + "g.querySelector('input[name$=\"$selectedindex\"]').value=r.sectionRowIndex;"
-                + (string.IsNullOrEmpty(PreviewPaneCallback) ? "" : "if(window." + PreviewPaneCallback + ")" + PreviewPaneCallback + "(r.getAttribute('data-url'));")
+                + (string.IsNullOrEmpty(PreviewPaneCallback) ? "" : "if(window." + PreviewPaneCallback + ")" + PreviewPaneCallback + "(r.getAttribute('data-preview')||r.getAttribute('data-url'));")
                 + "});"
                 + (string.IsNullOrEmpty(DeleteKeyCallback) ? "" : "g.addEventListener('keydown',function(e){if(e.keyCode==46&&window." + DeleteKeyCallback + "){" + DeleteKeyCallback + "();e.preventDefault();}});")
                 + (UseAutoFocus ? "g.focus();" : "")
@@ -324,6 +324,9 @@ namespace EvbeDex.HyperControls
                 {
                     string url = urlColumn.GetUrl(item);
                     writer.Write(" data-url=\"{0}\"", HttpUtility.HtmlAttributeEncode(url));
+                    // A click's preview shows the preview column's page, a double click the row's own.
+                    if (PreviewUrlColumn != null && PreviewUrlColumn != urlColumn)
+                        writer.Write(" data-preview=\"{0}\"", HttpUtility.HtmlAttributeEncode(PreviewUrlColumn.GetUrl(item)));
                     if (!string.IsNullOrEmpty(DoubleClickCallback))
                         writer.Write(" ondblclick=\"{0}\"", HttpUtility.HtmlAttributeEncode(DoubleClickCallback + "('" + HttpUtility.JavaScriptStringEncode(url) + "', '" + HttpUtility.JavaScriptStringEncode(rowId) + "');"));
                     else

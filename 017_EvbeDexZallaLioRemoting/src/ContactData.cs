@@ -133,6 +133,11 @@ namespace ZallaLio.RemoteInterface.DataClasses
     public string Account { get; set; }
     public string AccountFriendlyName { get; set; }
 
+    /// <summary>
+    /// The contacts panel's row key: the owner of the listed book and the contact's id ("owner|guid").
+    /// </summary>
+    public string MenuID { get { return Account + "|" + Guid; } }
+
     public string BirthDate { get { return birthDate; } set { birthDate = value; } }
     public string BusCity { get { return busCity; } set { busCity = value; } }
     public string BusCountry { get { return busCountry; } set { busCountry = value; } }

@@ -70,15 +70,20 @@ function BringUpHelp(url) {
 	return OpenNewMessage(url, 800, 600, 'help');
 }
 
-// Opens a popup; the callback runs in this window when the popup closes through ClosePopup.
+// Opens a popup; the callback runs in this window when the popup closes through ClosePopup,
+// with what the popup handed back through ReturnData.
 function SpawnHyperWindow(url, width, height, callback) {
 	window.HyperWindowClosed = callback;
 	return OpenNewMessage(url, width, height);
 }
 
+function ReturnData(data) {
+	window.HyperWindowData = data;
+}
+
 function ClosePopup() {
 	if (window.opener && !window.opener.closed && window.opener.HyperWindowClosed)
-		window.opener.HyperWindowClosed();
+		window.opener.HyperWindowClosed(window.HyperWindowData);
 	window.close();
 }
 
