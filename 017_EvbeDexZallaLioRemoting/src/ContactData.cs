@@ -65,7 +65,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
     /// <summary>
     /// The username of the user that owns this contact 
     /// </summary>
-    public string Username = "";
+    public string Username { get; set; } = "";
 
     /// <summary>
     /// -1 means that no position has been assigned.

@@ -17,7 +17,7 @@ namespace ZallaLio.Config
 		public string CalendarViewColor = "";
 		public bool ShowInCalendar;
 		public bool ShowInTasks;
-		public bool ShowInContacts;
+		public bool ShowInContacts = true;
 		/// <summary>The user's main calendar (task list, address book) of its type.</summary>
 		public bool IsDefault;
 		/// <summary>The one the user chose to receive new items.</summary>

@@ -48,6 +48,7 @@
 <hc:SuperHyperGrid ID="grdContacts" runat="server" />
 <ev:ScriptBlock ID="ScriptBlock1" runat="server">
 function NavPreviewPane(url) { UpdateFrame(url); }
+function UpdateGrid() { __doPostBack('<%= lnkFilter.UniqueID %>', ''); }
 function DoubleClick(url) { OpenNewMessage(url, 800, 725); }
 function DoDelete() { <%= btnDelete.GetDeleteScriptName() %>(); }
 function CheckRows(on) { var boxes = document.getElementById('<%= grdContacts.ClientID %>').querySelectorAll('input[type=checkbox]'); for (var i = 0; i < boxes.length; i++) boxes[i].checked = on; }

@@ -885,6 +885,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                 Type = ShareType.Calendar,
                 UID = String.Empty,
                 FriendlyName = GlobalStrings.MyContacts,
+                ShowInCalendar = true,
                 ShowInContacts = true,
                 IsDefault = true
             };

@@ -42,6 +42,7 @@
 <hc:SuperHyperGrid ID="grdTasks" runat="server" />
 <ev:ScriptBlock ID="ScriptBlock1" runat="server">
 function NavPreviewPane(url) { UpdateFrame(url); }
+function UpdateGrid() { __doPostBack('<%= lnkFilter.UniqueID %>', ''); }
 function DoubleClick(url) { OpenNewMessage(url, 800, 600); }
 function SelectAll() { var boxes = document.getElementById('<%= grdTasks.ClientID %>').querySelectorAll('input[type=checkbox]'); for (var i = 0; i < boxes.length; i++) boxes[i].checked = true; }
 function SpawnCategoryModal() {
