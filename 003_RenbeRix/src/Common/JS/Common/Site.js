@@ -104,6 +104,12 @@ function UpdateGrid() {
 	location.reload();
 }
 
+// A popup's save refreshes the list of the window that opened it.
+function UpdateParentWindows() {
+	if (window.opener && !window.opener.closed && window.opener.UpdateGrid)
+		window.opener.UpdateGrid();
+}
+
 function ShowAlertWindow(text) {
 	alert(text);
 }
