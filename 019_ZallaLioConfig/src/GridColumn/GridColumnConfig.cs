@@ -17,6 +17,14 @@ namespace ZallaLio.Config.GridColumn
 		public string PrefixValue { get; set; }
 		public bool IsSortable { get; set; }
 
+		/// <summary>
+		/// The column's check box on the grid setup popup, posted as chk_column_ID while checked.
+		/// </summary>
+		public string SelectedCheckbox
+		{
+			get { return string.Format("<input type=\"checkbox\" name=\"chk_column_{0}\"{1} />", ID, Selected ? " checked=\"checked\"" : ""); }
+		}
+
 		public GridColumnConfig()
 		{
 		}

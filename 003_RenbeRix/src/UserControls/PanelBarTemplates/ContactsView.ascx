@@ -54,7 +54,7 @@ function DoDelete() { <%= btnDelete.GetDeleteScriptName() %>(); }
 function CheckRows(on) { var boxes = document.getElementById('<%= grdContacts.ClientID %>').querySelectorAll('input[type=checkbox]'); for (var i = 0; i < boxes.length; i++) boxes[i].checked = on; }
 function SelectAll() { CheckRows(true); }
 function DeSelectAll() { CheckRows(false); }
-function ShowColumnSelector() { }
+function ShowColumnSelector() { SpawnHyperWindow(VR + 'UserControls/Popups/frmGridSetup.aspx?type=contacts', 500, 500, UpdateGrid); }
 function SpawnCategoryModal() {
   SpawnHyperWindow(VR + 'Main/frmCategoryFilter.aspx?popup=true', 400, 450, function (category) {
     if (category == null) return;

@@ -30,7 +30,7 @@
       <wc:MenuItem ID="menuTasksSortPriority" runat="server" ResourceID="@Priority" Value="sortpriority" Mode="CheckBox" Checkgroup="field" />
     </wc:MenuItem>
     <wc:MenuItem ID="menuViewSeparator" runat="server" Mode="Separator" />
-    <wc:MenuItem ID="menuColumns" runat="server" ResourceID="@VisibleFields" ClientSideCommand="return false;" />
+    <wc:MenuItem ID="menuColumns" runat="server" ResourceID="@VisibleFields" ClientSideCommand="SpawnHyperWindow(VR + 'UserControls/Popups/frmGridSetup.aspx?type=tasks', 500, 500, UpdateGrid); return false;" />
     <wc:MenuItem ID="menuOverlay" runat="server" ResourceID="@OverlayTasks" Value="overlaytasks" Mode="CheckBox" />
   </wc:MenuItem>
 </wc:MenuBar>
