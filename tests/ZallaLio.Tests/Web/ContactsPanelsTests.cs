@@ -193,8 +193,9 @@ namespace ZallaLio.Tests.Web
             Assert.Contains("dirk@other.test", user.Html);
         }
 
-        // The panel's delete removes the checked contact from the book; the next login lists the other one. The
-        // calendar page opened first does not hide the user's own contacts from the panel.
+        // The panel's delete removes the checked contact from the book, as does the contact view the panel
+        // previews, after which the section opens with the rest; the next login lists it. The calendar page
+        // opened first does not hide the user's own contacts from the panel.
         [Fact]
         public void ContactsPanelDeletesTheCheckedContact()
         {
@@ -202,15 +203,22 @@ namespace ZallaLio.Tests.Web
             user.Get("Main/frmCalendar.aspx");
             user.AddContact("Emil Panel", "emil@other.test");
             user.AddContact("Fay Panel", "fay@other.test");
+            user.AddContact("Gil Panel", "gil@other.test");
             user.Get(Contacts);
             string panel = user.Panel("grdContacts");
+            string view = user.Rows("Fay Panel")[0][2];
             user.Post(Contacts, panel + "btnDelete", panel + "grdContacts$cb=" + user.Rows("Emil Panel")[0][0]);
             Assert.DoesNotContain("Emil Panel", user.Html);
 
+            user.Get(view);
+            user.Post(view, "ctl00$BPH$btnDelete");
+            user.Get(Contacts);
+            Assert.Single(user.Rows("Gil Panel"));
+            Assert.Single(user.Rows());
+
             user = new Browser();
             user.Get(Contacts);
-            Assert.Single(user.Rows());
-            Assert.Contains("Fay Panel", user.Html);
+            Assert.Single(user.Rows("Gil Panel"));
         }
 
         // The tasks section's panel lists the user's tasks, previewing the task view; its filters hide the

@@ -743,9 +743,10 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                 }
             }
 
-            // The "ContactsViewDeleteClicked" flag skips the reset and rebuild here; GenerateGrid
-            // later removes the flag and clears the checked rows.
-            if (HttpContext.Current.Session["ContactsViewDeleteClicked"] == null)
+            // On a postback, the "ContactsViewDeleteClicked" flag skips the reset and rebuild here;
+            // GenerateGrid later removes the flag and clears the checked rows. A first load has no
+            // filters to keep and builds the grid.
+            if (HttpContext.Current.Session["ContactsViewDeleteClicked"] == null || !IsPostBack)
             {
                 metadata.Category = "";
                 metadata.SkinPath = SkinPath;

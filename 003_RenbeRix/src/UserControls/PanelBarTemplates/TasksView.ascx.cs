@@ -600,9 +600,10 @@ namespace RenbeRix.UserControls.PanelBarTemplates
 				}
 			}
 
-			// The delete flag keeps the current filters and grid through this load. GenerateGrid
-			// removes the flag and clears the checked rows.
-			if (HttpContext.Current.Session["TasksViewDeleteClicked"] == null)
+			// On a postback, the delete flag keeps the current filters and grid through this load.
+			// GenerateGrid removes the flag and clears the checked rows. A first load has no filters
+			// to keep and builds the grid.
+			if (HttpContext.Current.Session["TasksViewDeleteClicked"] == null || !IsPostBack)
 			{
 				metadata.Category = "";
 				metadata.SkinPath = SkinPath;
