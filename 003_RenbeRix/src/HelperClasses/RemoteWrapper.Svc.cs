@@ -71,6 +71,7 @@ namespace RenbeRix.HelperClasses
 		public static void SetUsersMailSettings(UserData usr, string email, UserMailSettingsData settings)
 		{
 			SessionCallWithConnection(usr, s => RemoteMail.mail.SetUsersMailSettings(s, email, settings));
+			Users.UserCache.UpdateUsersMailSettings(usr, email);
 		}
 
 		public static AutoResponder GetUsersAutoResponseSettings(UserData usr, string email)

@@ -120,7 +120,7 @@ namespace RenbeRix.Main
             }
             else if (ListType.EqualsInvariant("tasks"))
             {
-                var mytasks = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).CalendarSettings.ViewSettings.FirstOrDefault(p => p.Type == ShareType.Task && p.IsDefault);
+                var mytasks = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).CalendarSettings.ViewSettings.FirstOrDefault(p => p.Type == ShareType.Tasks && p.IsDefault);
                 
                 var name = mytasks != null ? mytasks.FriendlyName : GlobalStrings.MyTasks;
                 lstTasks.Items.Add(new ListItem(name, string.Format("{0}|{1}", Global.CurrentUser.UserName, "")));

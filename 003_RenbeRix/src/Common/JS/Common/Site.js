@@ -123,3 +123,17 @@ function CloseImpersonationWindow() {
 function OpenCopyArchiveMessagesPopup(searchGuid) {
 	return SpawnHyperWindow('frmPopupCopyArchiveMessagesToMailbox.aspx?searchGuid=' + encodeURIComponent(searchGuid), 500, 300);
 }
+
+// The Add To Outlook popup that the calendar, contacts, global address list and tasks pages open:
+// (list type, calendar name, its owner, display name); the tasks page passes (host, owner, display name).
+function OpenPopup(type, calname, shareowner, name) {
+	if (arguments.length == 3) return OpenPopup('tasks', '', calname, shareowner);
+	return OpenNewMessage((MainWindow().VR || '/') + 'Main/frmPopupAddToOutlook.aspx?type=' + encodeURIComponent(type)
+		+ '&calname=' + encodeURIComponent(calname || '') + '&shareowner=' + encodeURIComponent(shareowner || '')
+		+ '&name=' + encodeURIComponent(name || ''), 500, 400);
+}
+
+// A popup that has handed its link to another program closes shortly after.
+function ClosePopupOnDelay() {
+	setTimeout(ClosePopup, 2000);
+}
