@@ -39,21 +39,22 @@ namespace RenbeRix
 		}
 
 		/// <summary>
-		/// The current user's contacts, loaded once a session and replaced by the pages that edit them.
+		/// The current user's contacts, loaded once a request (so that what the service holds shows on
+		/// the next page) and replaced by the pages that edit them.
 		/// </summary>
 		public static ContactData[] AddressBook
 		{
 			get
 			{
-				ContactData[] contacts = HttpContext.Current.Session["--AddressBook--"] as ContactData[];
+				ContactData[] contacts = HttpContext.Current.Items["--AddressBook--"] as ContactData[];
 				if (contacts == null && CurrentUser != null)
 				{
 					contacts = GetUserAddressBook().GetContacts();
-					HttpContext.Current.Session["--AddressBook--"] = contacts;
+					HttpContext.Current.Items["--AddressBook--"] = contacts;
 				}
 				return contacts;
 			}
-			set { HttpContext.Current.Session["--AddressBook--"] = value; }
+			set { HttpContext.Current.Items["--AddressBook--"] = value; }
 		}
 
 		public static HelperClasses.Contacts.AddressBook GetUserAddressBook()

@@ -76,6 +76,12 @@ namespace ZallaLio.RemoteInterface.DataClasses
     /// Raised on each save from the web's contact page, so that the photo's address changes with it.
     /// </summary>
     public int photoVersion;
+
+    /// <summary>
+    /// Above 0 when the contact is one of the owner's favorites (the address book's favorites
+    /// group); -1, as the store's contact, when it is not rated.
+    /// </summary>
+    public int favoriteRating = -1;
     /// <summary>
     /// An empty contact data
     /// </summary>

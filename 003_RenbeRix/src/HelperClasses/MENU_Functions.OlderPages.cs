@@ -94,7 +94,7 @@ namespace RenbeRix.HelperClasses
 		{
 			string path = WebPath.VirtualAppPath;
 			return new VirtualMenuItem[] {
-				new VirtualMenuItem("View Contacts", path + "Main/frmViewContacts.aspx"),
+				new VirtualMenuItem("View Contacts", path + "Main/AddressBook/frmViewContacts.aspx"),
 				new VirtualMenuItem("Add Contact", path + "Main/AddressBook/frmAddEditContact.aspx") };
 		}
 

@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using RenbeRix.HelperClasses;
-using RenbeRix.Utilities;
 using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
@@ -162,8 +161,8 @@ namespace RenbeRix.Main
 
                     ContactData c = new ContactData();
                     c.email = email;
-                    c.firstName = first;
-                    c.lastName = last;
+                    c.FirstName = first;
+                    c.LastName = last;
                     items.Add( c );
                 }
             }

@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 
 using RenbeRix.UserControls;
 using RenbeRix.HelperClasses;
-using RenbeRix.Utilities;
 using ZallaLio.RemoteInterface.DataClasses;
 
 namespace RenbeRix.Main
@@ -79,7 +78,7 @@ namespace RenbeRix.Main
 				{
 					Title = "View Contacts";
 					TipText = "From this page you can search for contacts, edit contacts or delete contacts.  When you mark a contact as a Favorite, it will then display in the Address Book menu.";
-					if(Global.AddressBook == null) RenbeRix.HelperClasses.AddressBook.PopulateGlobalAddress();
+					if(Global.AddressBook == null) Global.AddressBook = Global.GetUserAddressBook().GetContacts();
 
 					DataTable dt = this.BuildOutputTable( Global.AddressBook );
 
@@ -143,8 +142,8 @@ namespace RenbeRix.Main
 				}
 
 				myDataRow["IsFavorite"] = isFavorite;
-                myDataRow["FirstName"] = ContactInfo.firstName;
-				myDataRow["LastName"] = ContactInfo.lastName;
+                myDataRow["FirstName"] = ContactInfo.FirstName;
+				myDataRow["LastName"] = ContactInfo.LastName;
                 myDataRow["Email"] = ContactInfo.email;
 				myDataRow["guid"] = ContactInfo.guid;
 

@@ -25,7 +25,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// The contacts of the category (all for an empty one) from startIndex to endIndex, both
         /// counted (a negative endIndex: to the last), sorted as ContactData sorts; count is the
-        /// number of contacts of the category.
+        /// number of contacts of the category. Those in the favorites group are rated 1.
         /// </summary>
         public void GetAddressBook(string session, string email, out ContactData[] contacts, out ContactGroupData[] groups, out ContactGroupData favorites, int startIndex, int endIndex, string category, out int count)
         {
@@ -55,6 +55,11 @@ namespace EvbeDex.ZallaLio.Remoting
             if (favorites == null)
                 favorites = new ContactGroupData();
             groups = groupList.ToArray();
+            foreach (ContactData cd in contacts)
+            {
+                if (Array.Exists(favorites.ContactIDs, id => string.Equals(id, cd.guid, StringComparison.OrdinalIgnoreCase)))
+                    cd.favoriteRating = 1;
+            }
         }
 
         public ContactData GetContactFromAddressBook(string sessionStr, string email, string id)
@@ -189,6 +194,7 @@ namespace EvbeDex.ZallaLio.Remoting
             cd.guid = info.ID;
             cd.Username = info.Username;
             cd.HideFromLdap = info.HideFromLdap;
+            cd.favoriteRating = info.FavoriteRating;
             cd.categories = info.Categories;
             cd.LastModifiedUTC = info.LastModifiedUTC;
             cd.DisplayAs = info.Name.DisplayAs;

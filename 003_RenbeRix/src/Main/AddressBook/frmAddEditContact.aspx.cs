@@ -7,7 +7,6 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 
 using RenbeRix.HelperClasses;
-using RenbeRix.Utilities;
 using ZallaLio.RemoteInterface.DataClasses;
 
 
@@ -44,7 +43,6 @@ namespace RenbeRix.Main
         protected System.Web.UI.WebControls.Label label2;
         protected System.Web.UI.WebControls.Label Label4;
         protected System.Web.UI.WebControls.Label Label5;
-        protected System.Web.UI.WebControls.TextBox txtIM;
         protected System.Web.UI.WebControls.Label Label14;
         protected System.Web.UI.WebControls.Label Label10;
         protected System.Web.UI.WebControls.Label lblAltMenu;
@@ -83,7 +81,7 @@ namespace RenbeRix.Main
 					PopulateEdit(guid);
 				}
 
-				if(Global.AddressBook == null) RenbeRix.HelperClasses.AddressBook.PopulateGlobalAddress();
+				if(Global.AddressBook == null) Global.AddressBook = Global.GetUserAddressBook().GetContacts();
 
                 //count the number of existing favorites
                 int faves = 0;
@@ -108,8 +106,8 @@ namespace RenbeRix.Main
 			{				
 				if(ContactInfo.guid == guid)
 				{	
-					txtFirstName.Text = ContactInfo.firstName;
-					txtLastName.Text = ContactInfo.lastName;
+					txtFirstName.Text = ContactInfo.FirstName;
+					txtLastName.Text = ContactInfo.LastName;
 					txtJobTitle.Text = ContactInfo.jobTitle;
 					txtCompanyName.Text = ContactInfo.company;
 
@@ -214,8 +212,8 @@ namespace RenbeRix.Main
 
 			ContactData oldAB = new ContactData();
 			oldAB.guid = guid;
-			oldAB.lastName = txtLastName.Text;
-			oldAB.firstName = txtFirstName.Text;
+			oldAB.LastName = txtLastName.Text;
+			oldAB.FirstName = txtFirstName.Text;
 			oldAB.email = txtEmailAddress.Text;
 			
 			oldAB.birthDate = txtBirthDate.Text;
@@ -289,8 +287,8 @@ namespace RenbeRix.Main
 			ContactData oldAB = new ContactData();
 			oldAB.index = AB.Count;
 
-			oldAB.lastName = txtLastName.Text;
-			oldAB.firstName = txtFirstName.Text;
+			oldAB.LastName = txtLastName.Text;
+			oldAB.FirstName = txtFirstName.Text;
 			oldAB.email = txtEmailAddress.Text;
 			
 			oldAB.birthDate = txtBirthDate.Text;
