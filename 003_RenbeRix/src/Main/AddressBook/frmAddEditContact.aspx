@@ -18,7 +18,7 @@
     <tr><td><asp:TextBox ID="txtBusinessPhone" runat="server" /></td></tr>
     <tr><td><asp:TextBox ID="txtHomePhone" runat="server" /></td></tr>
     <tr><td><asp:TextBox ID="txtMobilePhone" runat="server" /></td></tr>
-    <tr><td><asp:Label ID="Label4" runat="server" /><wc2:ValidatedTextBox ID="txtEmailAddress" runat="server" /></td></tr>
+    <tr><td><asp:Label ID="Label4" runat="server" /><wc2:ValidatedTextBox ID="txtEmailAddress" runat="server" CheckIsEmail="true" /></td></tr>
     <tr><td><asp:Label ID="Label5" runat="server" /><asp:TextBox ID="txtIm" runat="server" /></td></tr>
     <tr><td><asp:TextBox ID="txtWebPage" runat="server" /></td></tr>
     <tr><td><asp:TextBox ID="txtBirthDate" runat="server" /></td></tr>
