@@ -374,6 +374,9 @@ namespace ZallaLio.Tests.Web
             Assert.DoesNotContain(subject, rita.Html);
             rita.Get("Main/Calendar/frmOverview.aspx?wt=2027-03-15");
             Assert.Contains(subject, rita.Html);
+            // The view's own link to the event (its empty user= is the signed-in user's calendar) opens it.
+            rita.Get("Main/Calendar/" + HttpUtility.HtmlDecode(Regex.Match(rita.Html, "(frmEvent\\.aspx\\?edit=[^']+)'[^>]*title=\"[^\"]*" + subject).Groups[1].Value));
+            Assert.Contains("value=\"" + subject + "\"", rita.Html);
             rita.Get("Main/Calendar/frmOverview.aspx?mt=2027-03-01");
             Assert.Contains(subject, rita.Html);
 

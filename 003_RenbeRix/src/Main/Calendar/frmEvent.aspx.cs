@@ -76,7 +76,7 @@ namespace RenbeRix.Main.Calendar
         // The event to edit, as the save finds it: the owner's calendar, the event's UID.
         private void LoadEvent(string uid)
         {
-            CalendarEventData data = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, WebHelper.Current.ResourceOwnerUsername,
+            CalendarEventData data = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, HelperClasses.Sharing.WebHelper.Current.ResourceOwnerUsername,
                 Request.QueryString["cal"] ?? string.Empty).FindEvent(uid);
             if (data == null)
                 return;
@@ -126,7 +126,7 @@ namespace RenbeRix.Main.Calendar
             int count;
             string endRecurrence = int.TryParse(txtOccurrences.Text, out count) && count > 0 ? "endAfter," + count : "forever";
 
-            string owner = WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain;
+            string owner = HelperClasses.Sharing.WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.Domain;
             string info = new JavaScriptSerializer().Serialize(new Mobile.HelperClasses.MobilePage.EventInfo { Guid = Request.QueryString["edit"], ResourceOwner = owner, CalID = Request.QueryString["cal"] ?? string.Empty });
             Mobile.HelperClasses.MobilePage.GenericResult result = Mobile.Appointment.SaveEvent(info, txtSubject.Text, string.Empty, txtLocation.Text, false, string.Empty, "Opaque",
                 int.Parse(ddReminder.SelectedValue), string.Empty, chkAllDay.Checked, start.ToString("s"), end.ToString("s"), txtDescription.Text,
