@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="false" Inherits="RenbeRix.Main.frmContact" MasterPageFile="~/MasterPages/Default/Inner.master" %>
+<%@ Page Language="C#" AutoEventWireup="false" ValidateRequest="false" Inherits="RenbeRix.Main.frmContact" MasterPageFile="~/MasterPages/Default/Inner.master" %>
 <%@ Register TagPrefix="uc" TagName="ContactInfo" Src="~/UserControls/ContactInfo.ascx" %>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
   <wc:MenuBar ID="menuContact" runat="server">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="false" Inherits="RenbeRix.Main.frmContacts" MasterPageFile="~/MasterPages/Default/Inner.master" %>
+<%@ Page Language="C#" AutoEventWireup="false" ValidateRequest="false" Inherits="RenbeRix.Main.frmContacts" MasterPageFile="~/MasterPages/Default/Inner.master" %>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
   <ev:ButtonBarIcon ID="AddContactLabel" runat="server" ResourceIDGlobal="NewContact" />
   <ev:ButtonBarEditIcon ID="btnEdit" runat="server" />
