@@ -600,6 +600,7 @@ namespace EvbeDex.ZallaLio.Remoting
             stored.Events = data.Events;
             stored.ActiveReminders = data.ActiveReminders;
             stored.Save();
+            ListsMarkReminders(domainName, userName);
         }
 
         public TaskData GetTasks(string sessionStr, string domainName, string userName, string taskName)
@@ -619,6 +620,19 @@ namespace EvbeDex.ZallaLio.Remoting
             stored.Events = data.Events;
             stored.ActiveReminders = data.ActiveReminders;
             stored.Save();
+            ListsMarkReminders(domainName, userName);
+        }
+
+        /// <summary>
+        /// Marks the user for the service's reminder run (every 15 minutes), which visits only the users of the
+        /// domain's mailbox list marked as having reminders; the user's mailbox size puts him on that list.
+        /// </summary>
+        private static void ListsMarkReminders(string domainName, string userName)
+        {
+            MailboxManager mailbox;
+            if (mailman.GetMailboxManager(userName + "@" + domainName, out mailbox))
+                GetDomain(domainName).UpdateMailboxManagerSize(userName, mailbox.Size);
+            GetDomain(domainName).SetUsersReminders(userName.ToLowerInvariant(), true);
         }
 
         public void UpdateCalendarLookupData(global::ZallaLio.Config.Calendaring.CalendarLookupData cld)

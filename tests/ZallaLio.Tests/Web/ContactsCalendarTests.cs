@@ -396,6 +396,28 @@ namespace ZallaLio.Tests.Web
             Assert.DoesNotContain(subject, rita.Html);
         }
 
+        // An event whose 15-minute reminder falls due before the service's next reminder run (every 15 minutes)
+        // is among the user's reminders after that run.
+        [Fact]
+        public void EventReminderComesUpAtTheServicesReminderRun()
+        {
+            Browser rita = new Browser();
+            const string field = "ctl00$MPH$";
+            string subject = "Call " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            DateTime start = DateTime.Now.AddMinutes(20);
+            rita.Get("Main/Calendar/frmEvent.aspx?popup=true");
+            rita.Post("Main/Calendar/frmEvent.aspx?popup=true", "ctl00$BPH$btnSave", field + "txtSubject_SettingText=" + subject,
+                field + "EventTimePicker_SettingStart=" + start.ToString("yyyy-MM-dd'T'HH:mm"), field + "EventTimePicker_SettingEnd=" + start.AddHours(1).ToString("yyyy-MM-dd'T'HH:mm"),
+                field + "ddReminder_SettingDropDown=3");
+
+            // The run takes the events saved at least 5 seconds before it.
+            System.Threading.Thread.Sleep(6000);
+            store.Mailman.ProcessEmailRemindersThread();
+            global::EvbeDex.ZallaLio.MailStore.User user;
+            Assert.True(store.Mailman.GetUser(ServerStore.Domain, User, out user));
+            Assert.Contains(user.Settings.popupAlerts, alert => alert.Subject == subject && alert.IsReminder);
+        }
+
         // A weekly event from today on shows on the calendar page's month tab, and the list tab's ICS export
         // of all its events holds it.
         [Fact]
