@@ -397,8 +397,7 @@ namespace EvbeDex.ZallaLio.MailStore
         public List<GridColumnConfig> calendarColumns = new List<GridColumnConfig>();
 
         /// <summary>
-        /// The user's calendar options and calendar/task/contact views (UserMailSettingsData.calendarSettings);
-        /// kept while the service runs, not written to the user's file.
+        /// The user's calendar options and calendar/task/contact views (UserMailSettingsData.calendarSettings)
         /// </summary>
         public global::ZallaLio.Config.Calendaring.CalendarSettings calendarSettings = new global::ZallaLio.Config.Calendaring.CalendarSettings();
 

@@ -514,8 +514,29 @@ namespace EvbeDex.ZallaLio.MailStore
 				item.ToXML(writer);
 			foreach (global::ZallaLio.Common.Config.ConnectedServices.ConnectedServiceAccount account in Settings.connectedServiceAccounts)
 				account.ToXML(writer);
+			foreach (FieldInfo field in typeof(MailSettings).GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (IsSerializedField(field))
+					SerializerFor(field).Serialize(writer, field.GetValue(Settings), NoNamespaces);
+			}
 
 			writer.WriteEndElement();
+		}
+
+		private static readonly System.Xml.Serialization.XmlSerializerNamespaces NoNamespaces = new System.Xml.Serialization.XmlSerializerNamespaces(new[] { new XmlQualifiedName("", "") });
+
+		/// <summary>
+		/// True for the settings fields written whole by XmlSerializer, under their own names: the
+		/// calendar settings (calendars, views, business hours) and the grid column lists.
+		/// </summary>
+		private static bool IsSerializedField(FieldInfo field)
+		{
+			return field.FieldType == typeof(List<global::ZallaLio.Config.GridColumn.GridColumnConfig>) || field.FieldType == typeof(global::ZallaLio.Config.Calendaring.CalendarSettings);
+		}
+
+		private static System.Xml.Serialization.XmlSerializer SerializerFor(FieldInfo field)
+		{
+			return new System.Xml.Serialization.XmlSerializer(field.FieldType, new System.Xml.Serialization.XmlRootAttribute(field.Name));
 		}
 
 		private void ReadSettings(XmlTextReader reader)
@@ -549,6 +570,12 @@ namespace EvbeDex.ZallaLio.MailStore
 				}
 
 				FieldInfo field = typeof(MailSettings).GetField(name, BindingFlags.Public | BindingFlags.Instance);
+				if (field != null && IsSerializedField(field))
+				{
+					using (XmlReader element = reader.ReadSubtree())
+						field.SetValue(settings, SerializerFor(field).Deserialize(element));
+					continue;
+				}
 				if (field == null || !IsPlainField(field))
 					continue;
 

@@ -1,4 +1,6 @@
 using System;
+using System.Xml;
+using System.Xml.Serialization;
 
 namespace ZallaLio.Config.Calendaring
 {
@@ -10,7 +12,15 @@ namespace ZallaLio.Config.Calendaring
 	{
 		public DayOfWeek Day;
 		public bool Enabled;
+		[XmlIgnore]
 		public TimeSpan Start = new TimeSpan(8, 0, 0);
+		[XmlIgnore]
 		public TimeSpan End = new TimeSpan(17, 0, 0);
+
+		/// <summary>Start and End as xs:duration text in the user's settings file (XmlSerializer writes a TimeSpan empty).</summary>
+		[XmlElement("Start")]
+		public string StartText { get { return XmlConvert.ToString(Start); } set { Start = XmlConvert.ToTimeSpan(value); } }
+		[XmlElement("End")]
+		public string EndText { get { return XmlConvert.ToString(End); } set { End = XmlConvert.ToTimeSpan(value); } }
 	}
 }

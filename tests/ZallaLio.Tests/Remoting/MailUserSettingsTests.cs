@@ -67,6 +67,45 @@ namespace ZallaLio.Tests.Remoting
         }
 
         [Fact]
+        public void CalendarSettingsAndColumnsAreReadBackFromTheUsersFile()
+        {
+            string email = "ivy@" + ServerStore.Domain;
+            Mail mail = new Mail();
+            UserMailSettingsData data = mail.GetUsersMailSettings(session, email);
+            try
+            {
+                data.calendarSettings.DefaultView = "week";
+                data.calendarSettings.ViewSettings.Add(new global::ZallaLio.Config.CalendarTaskViewSettings { Type = global::ZallaLio.Config.Sharing.ShareType.AddressBook, UID = "book", ShowInContacts = false });
+                data.calendarSettings.ToDictionary()[System.DayOfWeek.Monday].Start = new System.TimeSpan(9, 30, 0);
+                data.contactColumns.Add(new global::ZallaLio.Config.GridColumn.GridColumnConfig(4, "Email", true) { SortOrder = 1 });
+                data.taskColumns.Add(new global::ZallaLio.Config.GridColumn.GridColumnConfig(2, "Due"));
+                mail.SetUsersMailSettings(session, email, data);
+
+                User stored;
+                Assert.True(store.Mailman.GetUser(email, out stored));
+                var reloaded = new User(stored.MailboxPath, "ivy", ServerStore.Domain);
+                reloaded.Load();
+
+                var calendar = reloaded.Settings.calendarSettings;
+                Assert.Equal("week", calendar.DefaultView);
+                Assert.False(calendar.ViewSettings.Single(v => v.UID == "book").ShowInContacts);
+                Assert.Equal(new System.TimeSpan(9, 30, 0), calendar.ToDictionary()[System.DayOfWeek.Monday].Start);
+                Assert.Equal(new System.TimeSpan(17, 0, 0), calendar.ToDictionary()[System.DayOfWeek.Monday].End);
+                var column = reloaded.Settings.contactColumns.Single();
+                Assert.Equal(new object[] { 4, "Email", true, 1 }, new object[] { column.ID, column.Name, column.Selected, column.SortOrder });
+                Assert.False(reloaded.Settings.taskColumns.Single().Selected);
+                Assert.Empty(reloaded.Settings.calendarColumns);
+            }
+            finally
+            {
+                data.calendarSettings = new global::ZallaLio.Config.Calendaring.CalendarSettings();
+                data.contactColumns.Clear();
+                data.taskColumns.Clear();
+                mail.SetUsersMailSettings(session, email, data);
+            }
+        }
+
+        [Fact]
         public void SendMessageLeavesHeaderAndMessageInTheSpool()
         {
             string spool = store.Mailman.settings.PathSettings.spoolPath;
