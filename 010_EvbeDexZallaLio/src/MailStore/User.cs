@@ -534,9 +534,20 @@ namespace EvbeDex.ZallaLio.MailStore
 			return field.FieldType == typeof(List<global::ZallaLio.Config.GridColumn.GridColumnConfig>) || field.FieldType == typeof(global::ZallaLio.Config.Calendaring.CalendarSettings);
 		}
 
+		private static readonly Dictionary<string, System.Xml.Serialization.XmlSerializer> serializers = new Dictionary<string, System.Xml.Serialization.XmlSerializer>();
+
+		/// <summary>
+		/// The field's serializer, made once (making one takes milliseconds, and every save writes each field).
+		/// </summary>
 		private static System.Xml.Serialization.XmlSerializer SerializerFor(FieldInfo field)
 		{
-			return new System.Xml.Serialization.XmlSerializer(field.FieldType, new System.Xml.Serialization.XmlRootAttribute(field.Name));
+			lock (serializers)
+			{
+				System.Xml.Serialization.XmlSerializer serializer;
+				if (!serializers.TryGetValue(field.Name, out serializer))
+					serializers[field.Name] = serializer = new System.Xml.Serialization.XmlSerializer(field.FieldType, new System.Xml.Serialization.XmlRootAttribute(field.Name));
+				return serializer;
+			}
 		}
 
 		private void ReadSettings(XmlTextReader reader)
