@@ -4,7 +4,7 @@
   <wc:MenuBar ID="menuContact" runat="server">
     <wc:MenuItem ID="btnSave" runat="server" ResourceID="Save" />
     <wc:MenuItem ID="btnDownload" runat="server" ResourceID="Download" />
-    <wc:MenuItem ID="btnCategories" runat="server" ResourceID="ManageCategories" />
+    <wc:MenuItem ID="btnCategories" runat="server" ResourceID="ManageCategories" Mode="ClientSide" ClientSideCommand="SpawnHyperWindow('frmPopupContactCategories.aspx', 450, 400, function () { document.forms[0].submit(); }); return false;" />
     <wc:MenuItem ID="btnDelete" runat="server" ResourceID="Delete" />
   </wc:MenuBar>
   <ev:ButtonBarIcon ID="btnCancel" runat="server" ResourceIDGlobal="Cancel" Visible="false" ClientSideScriptOnClick="ClosePopup();" />

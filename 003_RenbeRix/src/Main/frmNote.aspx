@@ -3,7 +3,7 @@
   <wc:MenuBar ID="menuContact" runat="server">
     <wc:MenuItem ID="btnSave" runat="server" ResourceID="Save" />
     <wc:MenuItem ID="btnDelete" runat="server" ResourceID="Delete" />
-    <wc:MenuItem ID="btnManageCategories" runat="server" ResourceID="ManageCategories" />
+    <wc:MenuItem ID="btnManageCategories" runat="server" ResourceID="ManageCategories" Mode="ClientSide" ClientSideCommand="SpawnHyperWindow('frmPopupContactCategories.aspx', 450, 400, function () { document.forms[0].submit(); }); return false;" />
   </wc:MenuBar>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">

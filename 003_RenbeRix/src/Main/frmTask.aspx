@@ -2,7 +2,7 @@
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
   <wc:MenuBar ID="menuTaskView" runat="server">
     <wc:MenuItem ID="btnSaveText" runat="server" ResourceID="Save" />
-    <wc:MenuItem ID="btnManageCategories" runat="server" ResourceID="ManageCategories" />
+    <wc:MenuItem ID="btnManageCategories" runat="server" ResourceID="ManageCategories" Mode="ClientSide" ClientSideCommand="SpawnHyperWindow('frmPopupContactCategories.aspx', 450, 400, function () { document.forms[0].submit(); }); return false;" />
     <wc:MenuItem ID="btnDelete" runat="server" ResourceID="Delete" />
   </wc:MenuBar>
 </asp:Content>
