@@ -141,5 +141,27 @@ namespace ZallaLio.Tests.Web
             Assert.StartsWith("/Main/frmContact.aspx?guid=", cara.Url);
             Assert.Contains("value=\"Linked\"", cara.Html);
         }
+
+        // The recipients popup lists the contacts' addresses (a category's contacts only, once chosen) and hands
+        // the checked ones back to its opener.
+        [Fact]
+        public void RecipientsPopupHandsBackTheCheckedAddresses()
+        {
+            Browser cara = new Browser();
+            cara.Get("Main/frmContactLinkGen.aspx?email=picked@other.test&displ=Picked");
+            cara.Post(cara.Url.TrimStart('/'), "ctl00$BPH$btnSavePopup");
+            string list = "Main/frmPopupContactsList.aspx";
+            cara.Get("Main/frmPopupContactCategories.aspx");
+            cara.Post("Main/frmPopupContactCategories.aspx", "ctl00$BPH$OKImageButton", "ctl00$MPH$txtCategories_SettingText=Work");
+
+            cara.Get(list);
+            Assert.Contains("value=\"picked@other.test\"", cara.Html);
+            cara.Post(list, "ctl00$TPH$cmboContactLists", "ctl00$TPH$cmboContactLists=1 " + Convert.ToBase64String(Encoding.UTF8.GetBytes("work")));
+            Assert.DoesNotContain("picked@other.test", cara.Html);
+
+            cara.Get(list);
+            cara.Post(list, "ctl00$BPH$OKImageButton", "ctl00$TPH$cmboContactLists=0", "ctl00$MPH$HyperGrid1$cb=picked@other.test");
+            Assert.Contains("ReturnData('\\\"Picked\\\" \\x3cpicked@other.test\\x3e; '); ClosePopup();", cara.Html);
+        }
     }
 }
