@@ -334,7 +334,7 @@ namespace RenbeRix.HelperClasses.Users
         {
             // The key includes the user's current time-zone index, so calendar data cached under
             // an earlier zone is neither found nor removed here and waits for its sliding expiry.
-            string key = domainName + userName + "--UserCalendar--" + GetUsersMailSettings(USER, userName + "@" + domainName).timeZoneIndex;
+            string key = domainName + userName + calendarName + "--UserCalendar--" + GetUsersMailSettings(USER, userName + "@" + domainName).timeZoneIndex;
             cache.Remove(key.ToLowerInvariant());
         }
 
@@ -350,7 +350,7 @@ namespace RenbeRix.HelperClasses.Users
         {
             // Each call here looks up the mail settings to build the key, which may itself query
             // the server on a cache miss.
-            string key = domainName + userName + "--UserCalendar--" + GetUsersMailSettings(USER, userName + "@" + domainName).timeZoneIndex;
+            string key = domainName + userName + calendarName + "--UserCalendar--" + GetUsersMailSettings(USER, userName + "@" + domainName).timeZoneIndex;
 
             // exists in cache?
             object obj = cache[key.ToLowerInvariant()];
@@ -382,7 +382,7 @@ namespace RenbeRix.HelperClasses.Users
         /// <returns>CalendarData</returns>
         private static CalendarData UpdateUsersCalendar(UserData USER, string domainName, string userName, string calendarName)
         {
-            string key = domainName + userName + "--UserCalendar--" + GetUsersMailSettings(USER, userName + "@" + domainName).timeZoneIndex;
+            string key = domainName + userName + calendarName + "--UserCalendar--" + GetUsersMailSettings(USER, userName + "@" + domainName).timeZoneIndex;
 
             //update the users calendar
             CalendarData calendar = RemoteWrapper.GetCalendarEvents(USER, domainName, userName, calendarName);

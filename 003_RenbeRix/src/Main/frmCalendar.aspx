@@ -7,49 +7,49 @@
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
   <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate>
     <wc:MenuBar ID="menuCalendarSourceTitle" runat="server">
-      <wc:MenuItem ID="menuCalendarSource" runat="server" />
-      <wc:MenuItem ID="menuTaskSource" runat="server" />
-      <wc:MenuItem ID="menuRoomSource" runat="server" />
+      <wc:MenuItem ID="menuCalendarSource" runat="server" ClientSideCommand="return false;" />
+      <wc:MenuItem ID="menuTaskSource" runat="server" ClientSideCommand="return false;" />
+      <wc:MenuItem ID="menuRoomSource" runat="server" ClientSideCommand="return false;" />
     </wc:MenuBar>
     <asp:HiddenField ID="hfSelectedCalendar" runat="server" />
     <wc:MenuBar ID="menuCalendar" runat="server">
-      <wc:MenuItem ID="btnNewCalendarEvent" runat="server" />
-      <wc:MenuItem ID="gridButton" runat="server" />
-      <wc:MenuItem ID="btnEdit" runat="server" />
-      <wc:MenuItem ID="btnDelete" runat="server" />
-      <wc:MenuItem ID="btnMove" runat="server" />
-      <wc:MenuItem ID="menuCalendarActions" runat="server">
-        <wc:MenuItem ID="menuAddToOutlook" runat="server" />
-        <wc:MenuItem ID="menuCalDAVUrl" runat="server" />
-        <wc:MenuItem ID="menuImportICS" runat="server" />
-        <wc:MenuItem ID="menuExportICS" runat="server" Value="exportics" />
+      <wc:MenuItem ID="btnNewCalendarEvent" runat="server" ResourceID="@New" />
+      <wc:MenuItem ID="gridButton" runat="server" Mode="Separator" />
+      <wc:MenuItem ID="btnEdit" runat="server" ResourceID="@Edit" ClientSideCommand="EditChecked(); return false;" />
+      <wc:MenuItem ID="btnDelete" runat="server" ResourceID="@Delete" Value="delete" />
+      <wc:MenuItem ID="btnMove" runat="server" ResourceID="@Move" Value="move" ClientSideCommand="MoveChecked(); return false;" />
+      <wc:MenuItem ID="menuCalendarActions" runat="server" ResourceID="@Actions" ClientSideCommand="return false;">
+        <wc:MenuItem ID="menuAddToOutlook" runat="server" ResourceID="@AddToOutlook" />
+        <wc:MenuItem ID="menuCalDAVUrl" runat="server" ResourceID="@CalDAV" ClientSideCommand="SpawnHyperWindow('../UserControls/Popups/frmCalDAVUrl.aspx', 500, 400); return false;" />
+        <wc:MenuItem ID="menuImportICS" runat="server" ResourceID="@ImportICS" ClientSideCommand="SpawnHyperWindow('../UserControls/Popups/frmImportICS.aspx', 500, 300, UpdateGrid); return false;" />
+        <wc:MenuItem ID="menuExportICS" runat="server" ResourceID="@ExportICS" Value="exportics" />
       </wc:MenuItem>
-      <wc:MenuItem ID="menuCalView" runat="server">
-        <wc:MenuItem ID="menuCalFilter" runat="server">
-          <wc:MenuItem ID="menuCalFilterCategory" runat="server" />
-          <wc:MenuItem ID="menuCalFilterRecurring" runat="server" Value="showrecurring" />
-          <wc:MenuItem ID="menuCalFilterAllDay" runat="server" Value="showallday" />
-          <wc:MenuItem ID="menuSep2" runat="server" />
-          <wc:MenuItem ID="menuCalFilterClear" runat="server" Value="clear" />
+      <wc:MenuItem ID="menuCalView" runat="server" ResourceID="@View" ClientSideCommand="return false;">
+        <wc:MenuItem ID="menuCalFilter" runat="server" ResourceID="@Filter" ClientSideCommand="return false;">
+          <wc:MenuItem ID="menuCalFilterCategory" runat="server" ResourceID="@Category" ClientSideCommand="SpawnCategoryModal(); return false;" />
+          <wc:MenuItem ID="menuCalFilterRecurring" runat="server" ResourceID="@Recurring" Value="showrecurring" />
+          <wc:MenuItem ID="menuCalFilterAllDay" runat="server" ResourceID="@AllDay" Value="showallday" />
+          <wc:MenuItem ID="menuSep2" runat="server" Mode="Separator" />
+          <wc:MenuItem ID="menuCalFilterClear" runat="server" ResourceID="@Clear" Value="clear" />
         </wc:MenuItem>
-        <wc:MenuItem ID="HyperMenuItem2" runat="server">
-          <wc:MenuItem ID="menuColumns" runat="server" />
-          <wc:MenuItem ID="menuOverlay" runat="server" Value="overlaycalendars" />
+        <wc:MenuItem ID="HyperMenuItem2" runat="server" ResourceID="@Options" ClientSideCommand="return false;">
+          <wc:MenuItem ID="menuColumns" runat="server" ResourceID="@VisibleFields" ClientSideCommand="SpawnHyperWindow('../UserControls/Popups/frmGridSetup.aspx?type=calendar', 500, 500, UpdateGrid); return false;" />
+          <wc:MenuItem ID="menuOverlay" runat="server" ResourceID="@OverlayCalendars" Value="overlaycalendars" />
         </wc:MenuItem>
       </wc:MenuItem>
-      <wc:MenuItem ID="btnPrint" runat="server" />
+      <wc:MenuItem ID="btnPrint" runat="server" ResourceID="@Print" Visible="false" ClientSideCommand="window.print(); return false;" />
     </wc:MenuBar>
-    <wc:MenuBar ID="menuContextAddHolder" runat="server">
-      <wc:MenuItem ID="menuNew2" runat="server" />
+    <wc:MenuBar ID="menuContextAddHolder" runat="server" style="display:none">
+      <wc:MenuItem ID="menuNew2" runat="server" ResourceID="@New" ClientSideCommand="OpenNewMessage('Calendar/frmEvent.aspx', 800, 600); return false;" />
     </wc:MenuBar>
-    <wc:MenuBar ID="menuContextHolder" runat="server">
-      <wc:MenuItem ID="menuAccept" runat="server" />
-      <wc:MenuItem ID="menuDecline" runat="server" />
-      <wc:MenuItem ID="menuEdit" runat="server" />
-      <wc:MenuItem ID="menuView" runat="server" />
-      <wc:MenuItem ID="menuDelete" runat="server" />
-      <wc:MenuItem ID="menuDeleteInstance" runat="server" />
-      <wc:MenuItem ID="menuMove" runat="server" />
+    <wc:MenuBar ID="menuContextHolder" runat="server" style="display:none">
+      <wc:MenuItem ID="menuAccept" runat="server" ResourceID="@Accept" />
+      <wc:MenuItem ID="menuDecline" runat="server" ResourceID="@Decline" />
+      <wc:MenuItem ID="menuEdit" runat="server" ResourceID="@Edit" />
+      <wc:MenuItem ID="menuView" runat="server" ResourceID="@View" />
+      <wc:MenuItem ID="menuDelete" runat="server" ResourceID="@Delete" Value="delete" />
+      <wc:MenuItem ID="menuDeleteInstance" runat="server" ResourceID="@DeleteInstance" />
+      <wc:MenuItem ID="menuMove" runat="server" ResourceID="@Move" />
     </wc:MenuBar>
     <wc:MenuContext ID="contextCalendar" runat="server" />
     <wc:MenuContext ID="contextCalendarAdd" runat="server" />
@@ -88,5 +88,36 @@
   </ContentTemplate></asp:UpdatePanel>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="Scripts" runat="server">
-  <script type="text/javascript">function TabChanged(i) { __doPostBack('<%= lnkTabSelector.UniqueID %>', ['daily', 'weekly', 'monthly', 'all'][i]); }</script>
+  <script type="text/javascript">
+    function TabChanged(i) { __doPostBack('<%= lnkTabSelector.UniqueID %>', ['daily', 'weekly', 'monthly', 'all'][i]); }
+    // A calendar, task list or room of the sources menu shows or hides its items (the page's Initialize call).
+    function Initialize() {
+      var bar = '<%= menuCalendarSourceTitle.ClientID %>', name = '<%= menuCalendarSourceTitle.UniqueID %>';
+      var clientPrefix = bar.substring(0, bar.length - 23), namePrefix = name.substring(0, name.length - 23);
+      var items = document.getElementById(bar).querySelectorAll('li[data-value] > a');
+      for (var i = 0; i < items.length; i++)
+        items[i].onclick = function () { __doPostBack(namePrefix + this.parentNode.id.substring(clientPrefix.length), ''); return false; };
+    }
+    function UpdateGrid() { __doPostBack('<%= lnkUpdate.UniqueID %>', ''); }
+    function DoubleClick(url) { OpenNewMessage(url, 800, 600); }
+    function EditChecked() {
+      var box = document.querySelector('tr[data-url] input[type=checkbox]:checked');
+      if (box) DoubleClick(box.closest('tr').getAttribute('data-url'));
+    }
+    // The Move button takes the checked events of the list to the calendar picked on frmMoveEvent.
+    function MoveChecked() {
+      SpawnHyperWindow('frmMoveEvent.aspx?popup=true', 350, 400, function (calendar) {
+        if (calendar == null) return;
+        document.getElementById('<%= hfSelectedCalendar.ClientID %>').value = calendar;
+        __doPostBack('<%= btnMove.UniqueID %>', '');
+      });
+    }
+    function SpawnCategoryModal() {
+      SpawnHyperWindow('frmCategoryFilter.aspx?popup=true', 400, 450, function (category) {
+        if (category == null) return;
+        document.getElementById('<%= hfCatFilter.ClientID %>').value = category;
+        UpdateGrid();
+      });
+    }
+  </script>
 </asp:Content>

@@ -289,7 +289,7 @@ namespace RenbeRix.Main
                     UserMailSettingsData userMailSettings = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
                     CalendarTaskViewSettings view = new CalendarTaskViewSettings()
                     {
-                        Type = ShareType.Folder,
+                        Type = ShareType.Calendar,
                         UID = id,
                         FriendlyName = txtName.Text,
                         CalendarViewColor = cpColor.Color,
@@ -323,9 +323,9 @@ namespace RenbeRix.Main
                 ShareConnectorData IsDefaultSharedCalendarInfo = IsDefaultCalendarInfo as ShareConnectorData;
 
                 UserMailSettingsData userMailSettings = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
-                // Every own folder view except the new default has its flag cleared; if the
+                // Every own calendar view except the new default has its flag cleared; if the
                 // default is a share, all of them are cleared.
-                foreach (CalendarTaskViewSettings setting in userMailSettings.CalendarSettings.ViewSettings.Where(p => p.Type == ShareType.Folder))
+                foreach (CalendarTaskViewSettings setting in userMailSettings.CalendarSettings.ViewSettings.Where(p => p.Type == ShareType.Calendar))
                 {
                     if (IsDefaultCalendarSettingsInfo == null || IsDefaultCalendarSettingsInfo.UID != setting.UID)
                     {

@@ -4,5 +4,5 @@
   <asp:Literal ID="lblCalDAVUrl" runat="server" />
 </asp:Content>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
-  <ev:ButtonBarIcon ID="btnClose" runat="server" ResourceIDGlobal="Close" />
+  <ev:ButtonBarIcon ID="btnClose" runat="server" ResourceIDGlobal="Close" ClientSideScriptOnClick="ClosePopup(); return false;" />
 </asp:Content>
