@@ -573,7 +573,16 @@ namespace EvbeDex.ZallaLio.Remoting
         public global::ZallaLio.Config.Calendaring.CalendarData GetCalendarEvents(string sessionStr, string domainName, string userName, string calendarName)
         {
             CheckSession(sessionStr);
-            return ListsCalendarToData(ListsGetUser(domainName, userName).GetCalendarEventList(calendarName));
+            return ListsCalendarToData(ListsGetUser(domainName, userName).GetCalendarEventList(ListsCalendarName(calendarName)));
+        }
+
+        /// <summary>
+        /// The stored name of a user's calendar: the web pages name the default calendar "", "default" or
+        /// "Calendar_" (its share id).
+        /// </summary>
+        private static string ListsCalendarName(string calendarName)
+        {
+            return calendarName == "default" || calendarName == "Calendar_" ? "" : calendarName;
         }
 
         /// <summary>
@@ -595,7 +604,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void UpdateCalendarEvents(string sessionStr, string domainName, string userName, string calendarName, global::ZallaLio.Config.Calendaring.CalendarData data)
         {
             CheckSession(sessionStr);
-            MailStore.Calendaring.CalendarData stored = ListsGetUser(domainName, userName).GetCalendarEventList(calendarName);
+            MailStore.Calendaring.CalendarData stored = ListsGetUser(domainName, userName).GetCalendarEventList(ListsCalendarName(calendarName));
             stored.LastReminderCheck = data.LastReminderCheck;
             stored.Events = data.Events;
             stored.ActiveReminders = data.ActiveReminders;
