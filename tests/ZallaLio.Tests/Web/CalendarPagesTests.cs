@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Hosting;
+using ZallaLio.Tests.Servers;
+using Xunit;
+using StoredCalendar = EvbeDex.ZallaLio.MailStore.Calendaring.CalendarData;
+using CalendarEventData = ZallaLio.Config.Calendaring.CalendarEventData;
+
+namespace ZallaLio.Tests.Web
+{
+    /// <summary>
+    /// The calendar's own pages as the web host runs them (the tabbed calendar's menus and its popups: calendar
+    /// settings, a calendar's edit, the move, the ICS import, a reminder), a user's browser session posting them.
+    /// </summary>
+    [Collection("Servers")]
+    public class CalendarPagesTests : IDisposable
+    {
+        // A new user each test: the site keeps a user's settings and calendars cached for minutes.
+        private static string User;
+        private const string Password = "Secret-88y";
+        private static readonly int port = HostSite();
+        private readonly ServerStore store;
+
+        private static int HostSite()
+        {
+            // The IM server replacement that the domain admin tests start takes 17002 before the site's
+            // two-way remoting does.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DomainAdminTests).TypeHandle);
+            string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
+            WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
+            int free = ServerStore.FreePort();
+            host.Start(free);
+            return free;
+        }
+
+        public CalendarPagesTests(ServerStore store)
+        {
+            this.store = store;
+            User = "cal" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            Assert.True(store.Mailman.AddUser(ServerStore.Domain, User, Password, User, global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicUser, false, 0, ""));
+        }
+
+        // The free edition counts the store's users: the user goes again after each test.
+        public void Dispose()
+        {
+            store.Mailman.DeleteUser(ServerStore.Domain, User);
+        }
+
+        private StoredCalendar Calendar(string name)
+        {
+            global::EvbeDex.ZallaLio.MailStore.User user;
+            Assert.True(store.Mailman.GetUser(ServerStore.Domain, User, out user));
+            return user.GetCalendarEventList(name);
+        }
+
+        // The stored event of the user's calendar named, or null.
+        private CalendarEventData Event(string calendar, string uid)
+        {
+            return Calendar(calendar).Events.Cast<CalendarEventData>().FirstOrDefault(e => e.UID == uid);
+        }
+
+        private class Browser
+        {
+            private readonly CookieContainer cookies = new CookieContainer();
+            public string Html;
+
+            public Browser()
+            {
+                Get("login.aspx");
+                Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + Password);
+            }
+
+            public void Get(string page)
+            {
+                Send(page, null, null);
+            }
+
+            // Posts the page last read back to itself: its hidden fields, the event target and the fields given.
+            public void Post(string page, string target, params string[] fields)
+            {
+                Send(page, "application/x-www-form-urlencoded", Encoding.UTF8.GetBytes(string.Join("&",
+                    Form(target, fields).Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)))));
+            }
+
+            // Posts the page last read back with a file in the field named, as a browser's form upload.
+            public void Upload(string page, string target, string fileField, string fileName, string content, params string[] fields)
+            {
+                string boundary = Guid.NewGuid().ToString("N");
+                StringBuilder body = new StringBuilder();
+                foreach (var field in Form(target, fields))
+                    body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
+                body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + fileField + "\"; filename=\"" + fileName
+                    + "\"\r\nContent-Type: text/calendar\r\n\r\n" + content + "\r\n--" + boundary + "--\r\n");
+                Send(page, "multipart/form-data; boundary=" + boundary, Encoding.UTF8.GetBytes(body.ToString()));
+            }
+
+            private Dictionary<string, string> Form(string target, string[] fields)
+            {
+                Dictionary<string, string> form = new Dictionary<string, string>();
+                foreach (Match input in Regex.Matches(Html, "<input type=[\"']hidden[\"'][^>]*>"))
+                    form[Regex.Match(input.Value, "name=[\"']([^\"']*)[\"']").Groups[1].Value] = HttpUtility.HtmlDecode(Regex.Match(input.Value, "value=[\"']([^\"']*)[\"']").Groups[1].Value);
+                form["__EVENTTARGET"] = target;
+                foreach (string field in fields)
+                    form[field.Substring(0, field.IndexOf('='))] = field.Substring(field.IndexOf('=') + 1);
+                return form;
+            }
+
+            private void Send(string page, string contentType, byte[] body)
+            {
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
+                request.CookieContainer = cookies;
+                if (body != null)
+                {
+                    request.Method = "POST";
+                    request.ContentType = contentType;
+                    using (Stream stream = request.GetRequestStream())
+                        stream.Write(body, 0, body.Length);
+                }
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("iso-8859-1")))
+                    Html = reader.ReadToEnd();
+            }
+
+            // The rows of the calendar's list tab: event uid|owner|calendar.
+            public string[] ListRows()
+            {
+                Get("Main/frmCalendar.aspx");
+                Post("Main/frmCalendar.aspx", "ctl00$MPH$lnkTabSelector", "__EVENTARGUMENT=all");
+                return Regex.Matches(Html, "data-id=\"([^\"]*\\|" + User + "\\|[^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            }
+        }
+
+        private const string Calendar1 = "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nBEGIN:VEVENT\r\nUID:{0}\r\nDTSTART:20261215T140000Z\r\nDTEND:20261215T150000Z\r\nSUMMARY:{1}\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
+
+        // A calendar added on the settings' Add popup is listed; an event imported from an .ics file on the Import ICS
+        // popup is in the default calendar; checked on the list tab, it is moved by Move to the calendar that
+        // frmMoveEvent hands back; the calendar is deleted from the settings' grid, the default calendar refused.
+        // No item of the calendar page's menu bar posts back without a value (its click handler reads the value).
+        [Fact]
+        public void IcsImportedEventIsMovedToACalendarAddedOnTheSettings()
+        {
+            Browser user = new Browser();
+            user.Get("Main/frmCalendar.aspx");
+            string menu = user.Html.Substring(user.Html.IndexOf("id=\"ctl00_BPH_menuCalendar\""));
+            menu = menu.Substring(0, menu.IndexOf("id=\"ctl00_BPH_menuContextAddHolder\""));
+            Assert.DoesNotMatch("class=\"menuitem[^\"]*\"><a href=\"#\" onclick=\"__doPostBack", menu);
+
+            user.Get("Main/frmCalendarEdit.aspx");
+            user.Post("Main/frmCalendarEdit.aspx", "ctl00$BPH$btnSave", "ctl00$MPH$txtName_SettingText=Projects");
+            user.Get("Main/frmCalendarSettings.aspx");
+            string projects = Regex.Match(user.Html, "data-id=\"Calendar\\|" + User + "\\|(\\w+)\"").Groups[1].Value;
+            Assert.NotEmpty(projects);
+
+            string uid = Guid.NewGuid().ToString("N");
+            user.Get("UserControls/Popups/frmImportICS.aspx");
+            user.Upload("UserControls/Popups/frmImportICS.aspx", "ctl00$BPH$btnOK", "ctl00$MPH$Uploader$fileInput", "review.ics",
+                string.Format(Calendar1, uid, "Imported review"), "ctl00$MPH$CalendarListDropDown_SettingDropDown=" + User + "|");
+            Assert.Contains("[@Uploaded]", user.Html);
+            Assert.Contains("SUMMARY:Imported review", Event("", uid).Data);
+            Assert.Contains(uid + "|" + User + "|", user.ListRows());
+
+            user.Get("Main/frmMoveEvent.aspx?popup=true");
+            user.Post("Main/frmMoveEvent.aspx?popup=true", "ctl00$BPH$btnOK", "ctl00$MPH$selectedCalendar=" + User + "|" + projects);
+            string picked = Regex.Match(user.Html, "ReturnData\\('([^']*)'\\)").Groups[1].Value;
+            Assert.Equal(User + "|" + projects, picked);
+            user.ListRows();
+            user.Post("Main/frmCalendar.aspx", "ctl00$BPH$btnMove", "ctl00$MPH$calAll$grdAllAppts$cb=" + uid + "|" + User + "|", "ctl00$BPH$hfSelectedCalendar=" + picked);
+            Assert.Null(Event("", uid));
+            Assert.NotNull(Event(projects, uid));
+            Assert.Equal(new[] { uid + "|" + User + "|" + projects }, user.ListRows());
+
+            user.Get("Main/frmCalendarSettings.aspx");
+            user.Post("Main/frmCalendarSettings.aspx", "ctl00$BPH$btnDelete", "ctl00$MPH$HyperGrid1$cb=Calendar|" + User + "|" + projects);
+            Assert.DoesNotContain(projects, user.Html);
+            user.Post("Main/frmCalendarSettings.aspx", "ctl00$BPH$btnDelete", "ctl00$MPH$HyperGrid1$cb=Calendar|" + User + "|");
+            Assert.Contains("[Main.frmCalendarSettings_DeleteErrorMessage]", user.Html);
+        }
+
+        // The settings' options and business hours are saved, and the calendar page opens on the chosen view.
+        [Fact]
+        public void CalendarSettingsChooseTheViewTheCalendarOpensOn()
+        {
+            Browser user = new Browser();
+            user.Get("Main/frmCalendarSettings.aspx");
+            user.Post("Main/frmCalendarSettings.aspx", "ctl00$BPH$btnSave", "ctl00$MPH$ddDefaultView_SettingDropDown=monthly",
+                "ctl00$MPH$timeMonday_SettingStart=07:30", "ctl00$MPH$timeMonday_SettingEnd=16:00");
+            Assert.Contains("[@SettingsSaved]", user.Html);
+
+            user.Get("Main/frmCalendarSettings.aspx");
+            Assert.Contains("value=\"07:30\"", user.Html);
+            user.Get("Main/frmCalendar.aspx");
+            Assert.Contains("id=\"ctl00_MPH_tabMonthly\" class=\"tab selected\"", user.Html);
+        }
+
+        // A reminder of the default calendar shows on frmReminder; Snooze puts it off by the first span (15 minutes),
+        // Dismiss takes it from the calendar's active reminders.
+        [Fact]
+        public void ReminderIsSnoozedAndDismissed()
+        {
+            string uid = Guid.NewGuid().ToString("N");
+            DateTime due = new DateTime(2026, 12, 15, 13, 45, 0);
+            StoredCalendar calendar = Calendar("");
+            calendar.Events.Add(new CalendarEventData { UID = uid, Data = string.Format(Calendar1, uid, "Budget call"), NextEvent = DateTime.UtcNow });
+            calendar.ActiveReminders[uid] = due;
+            calendar.Save();
+
+            Browser user = new Browser();
+            string page = "Main/Calendar/frmReminder.aspx?view=E" + uid;
+            user.Get(page);
+            Assert.Contains("Budget call", user.Html);
+            user.Post(page, "ctl00$BPH$SnoozeButton");
+            Assert.Equal(due.AddMinutes(15), (DateTime)Calendar("").ActiveReminders[uid]);
+
+            user.Get(page);
+            user.Post(page, "ctl00$BPH$DismissImageButton");
+            Assert.False(Calendar("").ActiveReminders.ContainsKey(uid));
+        }
+    }
+}
