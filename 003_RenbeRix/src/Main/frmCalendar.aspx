@@ -92,8 +92,8 @@
     function TabChanged(i) { __doPostBack('<%= lnkTabSelector.UniqueID %>', ['daily', 'weekly', 'monthly', 'all'][i]); }
     // A calendar, task list or room of the sources menu shows or hides its items (the page's Initialize call).
     function Initialize() {
-      var bar = '<%= menuCalendarSourceTitle.ClientID %>', name = '<%= menuCalendarSourceTitle.UniqueID %>';
-      var clientPrefix = bar.substring(0, bar.length - 23), namePrefix = name.substring(0, name.length - 23);
+      var bar = '<%= menuCalendarSourceTitle.ClientID %>';
+      var clientPrefix = bar.replace(/menuCalendarSourceTitle$/, ''), namePrefix = '<%= menuCalendarSourceTitle.UniqueID %>'.replace(/menuCalendarSourceTitle$/, '');
       var items = document.getElementById(bar).querySelectorAll('li[data-value] > a');
       for (var i = 0; i < items.length; i++)
         items[i].onclick = function () { __doPostBack(namePrefix + this.parentNode.id.substring(clientPrefix.length), ''); return false; };

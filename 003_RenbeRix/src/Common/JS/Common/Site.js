@@ -148,3 +148,31 @@ function OpenPopup(type, calname, shareowner, name) {
 function ClosePopupOnDelay() {
 	setTimeout(ClosePopup, 2000);
 }
+
+// $(selector): the set of the elements, on which the pages' startup scripts call the plug-ins of $.fn.
+(function (ready) {
+	window.$ = function (f) {
+		if (typeof f != 'string') return ready(f);
+		var set = Object.create(ready.fn);
+		set.elements = document.querySelectorAll(f);
+		return set;
+	};
+	$.fn = ready.fn;
+})(window.$);
+
+// The calendar's day view ($('.cal-wrapper').dailyCalendarItem(items), the day control's startup call): each event
+// goes into the cell of its starting hour, an all-day event into the all-day row; a click opens the event.
+$.fn.dailyCalendarItem = function (items) {
+	items.Occurrences.forEach(function (o) {
+		var cell = document.getElementById(o.IsAllDay ? items.AllDayCellID : items.CellIDPrefix + o.HourStart);
+		if (!cell) return;
+		var a = document.createElement('a');
+		a.href = '#';
+		a.className = o.CssClass;
+		a.textContent = o.Text;
+		a.style.backgroundColor = o.Color;
+		a.style.color = o.TextColor;
+		a.onclick = function () { OpenNewMessage(o.Url, 800, 600); return false; };
+		cell.appendChild(a);
+	});
+};
