@@ -43,13 +43,13 @@
       <wc:MenuItem ID="menuNew2" runat="server" ResourceID="@New" ClientSideCommand="OpenNewMessage('Calendar/frmEvent.aspx', 800, 600); return false;" />
     </wc:MenuBar>
     <wc:MenuBar ID="menuContextHolder" runat="server" style="display:none">
-      <wc:MenuItem ID="menuAccept" runat="server" ResourceID="@Accept" />
-      <wc:MenuItem ID="menuDecline" runat="server" ResourceID="@Decline" />
-      <wc:MenuItem ID="menuEdit" runat="server" ResourceID="@Edit" />
-      <wc:MenuItem ID="menuView" runat="server" ResourceID="@View" />
-      <wc:MenuItem ID="menuDelete" runat="server" ResourceID="@Delete" Value="delete" />
-      <wc:MenuItem ID="menuDeleteInstance" runat="server" ResourceID="@DeleteInstance" />
-      <wc:MenuItem ID="menuMove" runat="server" ResourceID="@Move" />
+      <wc:MenuItem ID="menuAccept" runat="server" ResourceID="@Accept" ClientSideCommand="EventPostBack('menuAccept'); return false;" />
+      <wc:MenuItem ID="menuDecline" runat="server" ResourceID="@Decline" ClientSideCommand="EventPostBack('menuDecline'); return false;" />
+      <wc:MenuItem ID="menuEdit" runat="server" ResourceID="@Edit" ClientSideCommand="OpenNewMessage(eventUrl, 800, 600); return false;" />
+      <wc:MenuItem ID="menuView" runat="server" ResourceID="@View" ClientSideCommand="OpenNewMessage(eventUrl, 800, 600); return false;" />
+      <wc:MenuItem ID="menuDelete" runat="server" ResourceID="@Delete" Value="delete" ClientSideCommand="EventPostBack('menuDelete'); return false;" />
+      <wc:MenuItem ID="menuDeleteInstance" runat="server" ResourceID="@DeleteInstance" ClientSideCommand="EventPostBack('menuDeleteInstance'); return false;" />
+      <wc:MenuItem ID="menuMove" runat="server" ResourceID="@Move" ClientSideCommand="PickCalendar(function () { EventPostBack('menuMove'); }); return false;" />
     </wc:MenuBar>
     <wc:MenuContext ID="contextCalendar" runat="server" />
     <wc:MenuContext ID="contextCalendarAdd" runat="server" />
@@ -90,13 +90,36 @@
 <asp:Content ContentPlaceHolderID="Scripts" runat="server">
   <script type="text/javascript">
     function TabChanged(i) { __doPostBack('<%= lnkTabSelector.UniqueID %>', ['daily', 'weekly', 'monthly', 'all'][i]); }
-    // A calendar, task list or room of the sources menu shows or hides its items (the page's Initialize call).
+    // A calendar, task list or room of the sources menu shows or hides its items (the page's Initialize call);
+    // an event of the day, week or month view opens on a click, its right click opens the event menu.
+    var eventUrl = '';
     function Initialize() {
       var bar = '<%= menuCalendarSourceTitle.ClientID %>';
       var clientPrefix = bar.replace(/menuCalendarSourceTitle$/, ''), namePrefix = '<%= menuCalendarSourceTitle.UniqueID %>'.replace(/menuCalendarSourceTitle$/, '');
       var items = document.getElementById(bar).querySelectorAll('li[data-value] > a');
       for (var i = 0; i < items.length; i++)
         items[i].onclick = function () { __doPostBack(namePrefix + this.parentNode.id.substring(clientPrefix.length), ''); return false; };
+      var events = document.querySelectorAll('div[calurl]');
+      for (var i = 0; i < events.length; i++)
+        events[i].onclick = function () { OpenNewMessage(this.getAttribute('calurl'), 800, 600); };
+      var menu = document.getElementById('<%= contextCalendar.ClientID %>');
+      document.addEventListener('click', function () { menu.style.display = 'none'; });
+      document.addEventListener('contextmenu', function (e) {
+        var item = e.target.closest('[calurl]');
+        if (!item) return;
+        eventUrl = item.getAttribute('calurl');
+        var query = {};
+        eventUrl.substring(eventUrl.indexOf('?') + 1).split('&').forEach(function (p) { query[p.split('=')[0]] = decodeURIComponent(p.split('=')[1] || ''); });
+        document.getElementById('<%= MenuID.ClientID %>').value = query.edit + '|' + query.user + '|' + query.cal;
+        menu.style.left = e.pageX + 'px';
+        menu.style.top = e.pageY + 'px';
+        menu.style.display = 'block';
+        e.preventDefault();
+      });
+    }
+    // An item of the event menu posts with the event's address.
+    function EventPostBack(item) {
+      __doPostBack('<%= menuContextHolder.UniqueID %>'.replace(/menuContextHolder$/, item), eventUrl);
     }
     function UpdateGrid() { __doPostBack('<%= lnkUpdate.UniqueID %>', ''); }
     function DoubleClick(url) { OpenNewMessage(url, 800, 600); }
@@ -104,14 +127,16 @@
       var box = document.querySelector('tr[data-url] input[type=checkbox]:checked');
       if (box) DoubleClick(box.closest('tr').getAttribute('data-url'));
     }
-    // The Move button takes the checked events of the list to the calendar picked on frmMoveEvent.
-    function MoveChecked() {
+    // The calendar picked on frmMoveEvent: the Move button takes the checked events of the list to it, the event
+    // menu's Move the event of the menu.
+    function PickCalendar(move) {
       SpawnHyperWindow('frmMoveEvent.aspx?popup=true', 350, 400, function (calendar) {
         if (calendar == null) return;
         document.getElementById('<%= hfSelectedCalendar.ClientID %>').value = calendar;
-        __doPostBack('<%= btnMove.UniqueID %>', '');
+        move();
       });
     }
+    function MoveChecked() { PickCalendar(function () { __doPostBack('<%= btnMove.UniqueID %>', ''); }); }
     function SpawnCategoryModal() {
       SpawnHyperWindow('frmCategoryFilter.aspx?popup=true', 400, 450, function (category) {
         if (category == null) return;

@@ -172,6 +172,7 @@ $.fn.dailyCalendarItem = function (items) {
 		a.textContent = o.Text;
 		a.style.backgroundColor = o.Color;
 		a.style.color = o.TextColor;
+		a.setAttribute('calurl', o.Url);
 		a.onclick = function () { OpenNewMessage(o.Url, 800, 600); return false; };
 		cell.appendChild(a);
 	});
