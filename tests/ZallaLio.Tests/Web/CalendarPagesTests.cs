@@ -182,6 +182,30 @@ namespace ZallaLio.Tests.Web
             Assert.Contains("[Main.frmCalendarSettings_DeleteErrorMessage]", user.Html);
         }
 
+        // The month view's event menu (as its right click posts the items): Delete instance leaves out the
+        // occurrence clicked, Delete takes the whole weekly event.
+        [Fact]
+        public void WeeklyEventLosesAnOccurrenceAndIsDeletedFromTheEventMenu()
+        {
+            Browser user = new Browser();
+            string subject = "Standup " + Guid.NewGuid().ToString("N").Substring(0, 8), today = DateTime.Now.ToString("yyyy-MM-dd");
+            user.Get("Main/Calendar/frmEvent.aspx?popup=true");
+            user.Post("Main/Calendar/frmEvent.aspx?popup=true", "ctl00$BPH$btnSave", "ctl00$MPH$txtSubject_SettingText=" + subject,
+                "ctl00$MPH$EventTimePicker_SettingStart=" + today + "T10:00", "ctl00$MPH$EventTimePicker_SettingEnd=" + today + "T11:00",
+                "ctl00$MPH$ddRecurrence_SettingDropDown=weekly");
+            string uid = Calendar("").Events.Cast<CalendarEventData>().Single().UID;
+
+            user.Get("Main/frmCalendar.aspx");
+            user.Post("Main/frmCalendar.aspx", "ctl00$MPH$lnkTabSelector", "__EVENTARGUMENT=monthly");
+            string url = HttpUtility.HtmlDecode(Regex.Match(user.Html, "calurl='([^']*occurStart=[^']*)'").Groups[1].Value);
+            Assert.Contains("edit=" + uid, url);
+            user.Post("Main/frmCalendar.aspx", "ctl00$BPH$menuDeleteInstance", "__EVENTARGUMENT=" + url);
+            Assert.Contains("EXDATE", Event("", uid).Data);
+
+            user.Post("Main/frmCalendar.aspx", "ctl00$BPH$menuDelete", "ctl00$MPH$MenuID=" + uid + "|" + User + "|");
+            Assert.Null(Event("", uid));
+        }
+
         // The settings' options and business hours are saved, and the calendar page opens on the chosen view.
         [Fact]
         public void CalendarSettingsChooseTheViewTheCalendarOpensOn()
