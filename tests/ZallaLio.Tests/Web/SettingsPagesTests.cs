@@ -117,7 +117,11 @@ namespace ZallaLio.Tests.Web
 
 		private static bool HasSubject(Mailbox mailbox, string subject)
 		{
-			return mailbox != null && mailbox.MessageArr.Cast<MailMessage>().Any(m => m.Header["subject"].Contains(subject));
+			if (mailbox == null)
+				return false;
+			// Read under the list's own lock: the delivery engine adds to it while the test polls.
+			lock (mailbox.MessageArr)
+				return mailbox.MessageArr.Cast<MailMessage>().Any(m => m.Header["subject"].Contains(subject));
 		}
 
 		// A message spooled as the SMTP listener spools it, and the delivery engine run until done.
