@@ -1,12 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
-using System.Web.Hosting;
 using ZallaLio.Tests.Servers;
 using Xunit;
 using StoredCalendar = EvbeDex.ZallaLio.MailStore.Calendaring.CalendarData;
@@ -24,20 +19,8 @@ namespace ZallaLio.Tests.Web
         // A new user each test: the site keeps a user's settings and calendars cached for minutes.
         private static string User;
         private const string Password = "Secret-88y";
-        private static readonly int port = HostSite();
+        private static readonly int port = SiteBrowser.HostSite();
         private readonly ServerStore store;
-
-        private static int HostSite()
-        {
-            // The IM server replacement that the domain admin tests start takes 17002 before the site's
-            // two-way remoting does.
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DomainAdminTests).TypeHandle);
-            string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
-            WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
-            int free = ServerStore.FreePort();
-            host.Start(free);
-            return free;
-        }
 
         public CalendarPagesTests(ServerStore store)
         {
@@ -65,66 +48,10 @@ namespace ZallaLio.Tests.Web
             return Calendar(calendar).Events.Cast<CalendarEventData>().FirstOrDefault(e => e.UID == uid);
         }
 
-        private class Browser
+        private class Browser : SiteBrowser
         {
-            private readonly CookieContainer cookies = new CookieContainer();
-            public string Html;
-
-            public Browser()
+            public Browser() : base(port, User, Password)
             {
-                Get("login.aspx");
-                Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + Password);
-            }
-
-            public void Get(string page)
-            {
-                Send(page, null, null);
-            }
-
-            // Posts the page last read back to itself: its hidden fields, the event target and the fields given.
-            public void Post(string page, string target, params string[] fields)
-            {
-                Send(page, "application/x-www-form-urlencoded", Encoding.UTF8.GetBytes(string.Join("&",
-                    Form(target, fields).Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)))));
-            }
-
-            // Posts the page last read back with a file in the field named, as a browser's form upload.
-            public void Upload(string page, string target, string fileField, string fileName, string content, params string[] fields)
-            {
-                string boundary = Guid.NewGuid().ToString("N");
-                StringBuilder body = new StringBuilder();
-                foreach (var field in Form(target, fields))
-                    body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
-                body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + fileField + "\"; filename=\"" + fileName
-                    + "\"\r\nContent-Type: text/calendar\r\n\r\n" + content + "\r\n--" + boundary + "--\r\n");
-                Send(page, "multipart/form-data; boundary=" + boundary, Encoding.UTF8.GetBytes(body.ToString()));
-            }
-
-            private Dictionary<string, string> Form(string target, string[] fields)
-            {
-                Dictionary<string, string> form = new Dictionary<string, string>();
-                foreach (Match input in Regex.Matches(Html, "<input type=[\"']hidden[\"'][^>]*>"))
-                    form[Regex.Match(input.Value, "name=[\"']([^\"']*)[\"']").Groups[1].Value] = HttpUtility.HtmlDecode(Regex.Match(input.Value, "value=[\"']([^\"']*)[\"']").Groups[1].Value);
-                form["__EVENTTARGET"] = target;
-                foreach (string field in fields)
-                    form[field.Substring(0, field.IndexOf('='))] = field.Substring(field.IndexOf('=') + 1);
-                return form;
-            }
-
-            private void Send(string page, string contentType, byte[] body)
-            {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
-                request.CookieContainer = cookies;
-                if (body != null)
-                {
-                    request.Method = "POST";
-                    request.ContentType = contentType;
-                    using (Stream stream = request.GetRequestStream())
-                        stream.Write(body, 0, body.Length);
-                }
-                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("iso-8859-1")))
-                    Html = reader.ReadToEnd();
             }
 
             // The rows of the calendar's list tab: event uid|owner|calendar.
@@ -159,7 +86,7 @@ namespace ZallaLio.Tests.Web
 
             string uid = Guid.NewGuid().ToString("N");
             user.Get("UserControls/Popups/frmImportICS.aspx");
-            user.Upload("UserControls/Popups/frmImportICS.aspx", "ctl00$BPH$btnOK", "ctl00$MPH$Uploader$fileInput", "review.ics",
+            user.Upload("UserControls/Popups/frmImportICS.aspx", "ctl00$BPH$btnOK", "ctl00$MPH$Uploader$fileInput", "review.ics", "text/calendar",
                 string.Format(Calendar1, uid, "Imported review"), "ctl00$MPH$CalendarListDropDown_SettingDropDown=" + User + "|");
             Assert.Contains("[@Uploaded]", user.Html);
             Assert.Contains("SUMMARY:Imported review", Event("", uid).Data);

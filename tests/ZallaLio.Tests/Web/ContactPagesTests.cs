@@ -1,11 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
-using System.Web.Hosting;
 using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.Tests.Servers;
 using Xunit;
@@ -20,19 +17,8 @@ namespace ZallaLio.Tests.Web
     public class ContactPagesTests : IDisposable
     {
         private const string User = "cara";
-        private static readonly int port = HostSite();
+        private static readonly int port = SiteBrowser.HostSite();
         private readonly ServerStore store;
-
-        private static int HostSite()
-        {
-            // The IM server replacement that the domain admin tests start takes 17002 before the site's two-way remoting.
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DomainAdminTests).TypeHandle);
-            string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
-            WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
-            int free = ServerStore.FreePort();
-            host.Start(free);
-            return free;
-        }
 
         public ContactPagesTests(ServerStore store)
         {
@@ -48,60 +34,12 @@ namespace ZallaLio.Tests.Web
             store.Mailman.DeleteUser(ServerStore.Domain, User);
         }
 
-        private class Browser
-        {
-            private readonly CookieContainer cookies = new CookieContainer();
-            public string Html;
-            public string Url;
-
-            public Browser()
-            {
-                Get("login.aspx");
-                Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=Secret-88y");
-            }
-
-            public void Get(string page)
-            {
-                Send(page, null);
-            }
-
-            // Posts the page last read back to itself: its hidden fields, the event target and the fields given.
-            public void Post(string page, string target, params string[] fields)
-            {
-                var form = Regex.Matches(Html, "<input type=[\"']hidden[\"'][^>]*>").Cast<Match>()
-                    .Select(input => new[] { Regex.Match(input.Value, "name=[\"']([^\"']*)[\"']").Groups[1].Value, HttpUtility.HtmlDecode(Regex.Match(input.Value, "value=[\"']([^\"']*)[\"']").Groups[1].Value) })
-                    .Where(f => f[0] != "__EVENTTARGET").ToList();
-                form.Add(new[] { "__EVENTTARGET", target });
-                form.AddRange(fields.Select(f => new[] { f.Substring(0, f.IndexOf('=')), f.Substring(f.IndexOf('=') + 1) }));
-                Send(page, Encoding.UTF8.GetBytes(string.Join("&", form.Select(f => HttpUtility.UrlEncode(f[0]) + "=" + HttpUtility.UrlEncode(f[1])))));
-            }
-
-            private void Send(string page, byte[] body)
-            {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
-                request.CookieContainer = cookies;
-                if (body != null)
-                {
-                    request.Method = "POST";
-                    request.ContentType = "application/x-www-form-urlencoded";
-                    using (Stream stream = request.GetRequestStream())
-                        stream.Write(body, 0, body.Length);
-                }
-                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
-                {
-                    Url = response.ResponseUri.PathAndQuery;
-                    Html = reader.ReadToEnd();
-                }
-            }
-        }
-
         // Each form's Manage categories opens the categories popup; its OK keeps the list once per name, and the
         // form posted back when the popup closes offers the new category; a contact saved with it keeps it.
         [Fact]
         public void ManagedCategoriesReachTheContactTaskAndNoteForms()
         {
-            Browser cara = new Browser();
+            SiteBrowser cara = new SiteBrowser(port, User, "Secret-88y");
             string category = null;
             foreach (string form in new[] { "Main/frmTask.aspx", "Main/frmNote.aspx", "Main/frmContact.aspx?nc=true" })
             {
@@ -132,7 +70,7 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void ContactLinkOpensTheAddressContactOrANewOne()
         {
-            Browser cara = new Browser();
+            SiteBrowser cara = new SiteBrowser(port, User, "Secret-88y");
             cara.Get("Main/frmContactLinkGen.aspx?email=linked@other.test&displ=Linked");
             Assert.Equal("/Main/frmContact.aspx?email=linked@other.test&displ=Linked&nc=true&inpopup=true", cara.Url);
             cara.Post(cara.Url.TrimStart('/'), "ctl00$BPH$btnSavePopup");
@@ -147,7 +85,7 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void RecipientsPopupHandsBackTheCheckedAddresses()
         {
-            Browser cara = new Browser();
+            SiteBrowser cara = new SiteBrowser(port, User, "Secret-88y");
             cara.Get("Main/frmContactLinkGen.aspx?email=picked@other.test&displ=Picked");
             cara.Post(cara.Url.TrimStart('/'), "ctl00$BPH$btnSavePopup");
             string list = "Main/frmPopupContactsList.aspx";

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
@@ -180,20 +179,8 @@ namespace ZallaLio.Tests.Web
     public class ContactsCalendarPagesTests : IDisposable
     {
         private const string User = "rita";
-        private static readonly int port = HostSite();
+        private static readonly int port = SiteBrowser.HostSite();
         private readonly ServerStore store;
-
-        private static int HostSite()
-        {
-            // The IM server replacement that the domain admin tests start takes 17002 before any site's
-            // two-way remoting does (a site takes the first free port from 17002).
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DomainAdminTests).TypeHandle);
-            string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
-            WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
-            int free = ServerStore.FreePort();
-            host.Start(free);
-            return free;
-        }
 
         public ContactsCalendarPagesTests(ServerStore store)
         {
@@ -209,72 +196,6 @@ namespace ZallaLio.Tests.Web
             store.Mailman.DeleteUser(ServerStore.Domain, User);
         }
 
-        private class Browser
-        {
-            private readonly System.Net.CookieContainer cookies = new System.Net.CookieContainer();
-            public string Html;
-
-            public Browser()
-            {
-                Get("login.aspx");
-                Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=Secret-88y");
-            }
-
-            public void Get(string page)
-            {
-                Send(page, null, null);
-            }
-
-            // Posts the page last read back to itself: its hidden fields, the event target and the fields given.
-            public void Post(string page, string target, params string[] fields)
-            {
-                Send(page, "application/x-www-form-urlencoded", Encoding.UTF8.GetBytes(string.Join("&",
-                    Form(target, fields).Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)))));
-            }
-
-            // Posts the page last read back with a file in the field named, as a browser's form upload.
-            public void Upload(string page, string target, string fileField, string fileName, string content)
-            {
-                string boundary = Guid.NewGuid().ToString("N");
-                StringBuilder body = new StringBuilder();
-                foreach (var field in Form(target))
-                    body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
-                body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + fileField + "\"; filename=\"" + fileName
-                    + "\"\r\nContent-Type: text/plain\r\n\r\n" + content + "\r\n--" + boundary + "--\r\n");
-                Send(page, "multipart/form-data; boundary=" + boundary, Encoding.UTF8.GetBytes(body.ToString()));
-            }
-
-            private System.Collections.Generic.Dictionary<string, string> Form(string target, params string[] fields)
-            {
-                var form = new System.Collections.Generic.Dictionary<string, string>();
-                foreach (Match input in Regex.Matches(Html, "<input type=[\"']hidden[\"'][^>]*>"))
-                {
-                    Match name = Regex.Match(input.Value, "name=[\"']([^\"']*)[\"']"), value = Regex.Match(input.Value, "value=[\"']([^\"']*)[\"']");
-                    form[name.Groups[1].Value] = HttpUtility.HtmlDecode(value.Groups[1].Value);
-                }
-                form["__EVENTTARGET"] = target;
-                foreach (string field in fields)
-                    form[field.Substring(0, field.IndexOf('='))] = field.Substring(field.IndexOf('=') + 1);
-                return form;
-            }
-
-            private void Send(string page, string contentType, byte[] body)
-            {
-                System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
-                request.CookieContainer = cookies;
-                if (body != null)
-                {
-                    request.Method = "POST";
-                    request.ContentType = contentType;
-                    using (Stream stream = request.GetRequestStream())
-                        stream.Write(body, 0, body.Length);
-                }
-                using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse())
-                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("iso-8859-1")))
-                    Html = reader.ReadToEnd();
-            }
-        }
-
         private const string ContactField = "ctl00$MPH$wucContactInfo$";
 
         // A contact with no name is refused with the form's error; one added from a message's add-contact link
@@ -282,7 +203,7 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void QuickAddedContactIsEditedAndExportedAndANamelessOneRefused()
         {
-            Browser rita = new Browser();
+            SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
             rita.Get("Main/frmContact.aspx?nc=true");
             rita.Post("Main/frmContact.aspx?nc=true", "ctl00$BPH$btnSave");
             Assert.Contains("[@Validation_NotBlank]", rita.Html);
@@ -311,7 +232,7 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void ContactViewShowsDownloadsAndDeletesTheContact()
         {
-            Browser rita = new Browser();
+            SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
             string name = "Viewed " + Guid.NewGuid().ToString("N").Substring(0, 8);
             string add = "Main/frmContact.aspx?email=viewed@other.test&displ=" + HttpUtility.UrlEncode(name) + "&nc=true&inpopup=true";
             rita.Get(add);
@@ -336,10 +257,10 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void CsvFileIsImportedThroughTheColumnMapping()
         {
-            Browser rita = new Browser();
+            SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
             string address = Guid.NewGuid().ToString("N").Substring(0, 8) + "@csv.test";
             rita.Get("Main/frmUploadContacts.aspx?dest=user");
-            rita.Upload("Main/frmUploadContacts.aspx?dest=user", "ctl00$BPH$btnNext", "ctl00$MPH$Uploader$fileInput", "book.csv",
+            rita.Upload("Main/frmUploadContacts.aspx?dest=user", "ctl00$BPH$btnNext", "ctl00$MPH$Uploader$fileInput", "book.csv", "text/plain",
                 "First Name,Last Name,E-mail Address\r\nDora,Csv," + address + "\r\n");
             MatchCollection columns = Regex.Matches(rita.Html, "<select name=\"(ctl00\\$MPH\\$\\w+_SettingDropDown)\"(?:(?!</select>).)*selected=\"selected\" value=\"(\\w+)\"", RegexOptions.Singleline);
             Assert.Equal(3, columns.Count);
@@ -355,7 +276,7 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void WeeklyEventIsSeenInTheViewsAndEdited()
         {
-            Browser rita = new Browser();
+            SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
             const string field = "ctl00$MPH$";
             string subject = "Review " + Guid.NewGuid().ToString("N").Substring(0, 8);
             rita.Get("Main/Calendar/frmEvent.aspx?popup=true");
@@ -401,7 +322,7 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void EventReminderComesUpAtTheServicesReminderRun()
         {
-            Browser rita = new Browser();
+            SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
             const string field = "ctl00$MPH$";
             string subject = "Call " + Guid.NewGuid().ToString("N").Substring(0, 8);
             DateTime start = DateTime.Now.AddMinutes(20);
@@ -423,7 +344,7 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void WeeklyEventIsInTheMonthViewAndTheIcsExport()
         {
-            Browser rita = new Browser();
+            SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
             const string field = "ctl00$MPH$";
             string subject = "Standup " + Guid.NewGuid().ToString("N").Substring(0, 8), today = DateTime.Now.ToString("yyyy-MM-dd");
             rita.Get("Main/Calendar/frmEvent.aspx?popup=true");
@@ -445,7 +366,7 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void EventGroupIsAddedRenamedAndDeleted()
         {
-            Browser rita = new Browser();
+            SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
             const string page = "UserControls/Popups/frmEventGroup.aspx";
             rita.Get(page + "?level=user");
             rita.Post(page + "?level=user", "ctl00$BPH$btnSave", "ctl00$MPH$txtName_SettingText=Travel");

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
-using System.Web.Hosting;
 using ZallaLio.Tests.Servers;
 using Xunit;
 
@@ -22,20 +18,8 @@ namespace ZallaLio.Tests.Web
         // A new user each test (the tests run one at a time): the site keeps a user's settings cached for minutes.
         private static string User;
         private const string Password = "Secret-88y";
-        private static readonly int port = HostSite();
+        private static readonly int port = SiteBrowser.HostSite();
         private readonly ServerStore store;
-
-        private static int HostSite()
-        {
-            // The IM server replacement that the domain admin tests start takes 17002 before the site's
-            // two-way remoting does.
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DomainAdminTests).TypeHandle);
-            string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
-            WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
-            int free = ServerStore.FreePort();
-            host.Start(free);
-            return free;
-        }
 
         private readonly global::EvbeDex.ZallaLio.MailStore.Domain domain;
 
@@ -56,63 +40,16 @@ namespace ZallaLio.Tests.Web
             domain.settings.showContacts = domain.settings.showTasks = false;
         }
 
-        private class Browser
+        private class Browser : SiteBrowser
         {
-            private readonly CookieContainer cookies = new CookieContainer();
-            public string Html;
-            public string Disposition;
-
-            public Browser()
+            public Browser() : base(port, User, Password)
             {
-                Get("login.aspx");
-                Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + Password);
             }
 
             // The panel's naming prefix on the main page (the control the page loads has no ID of its own).
             public string Panel(string grid)
             {
                 return Regex.Match(Html, "id=\"(\\w+)_" + grid + "\"").Groups[1].Value + "$";
-            }
-
-            public void Get(string page)
-            {
-                Send(page, null);
-            }
-
-            // Posts the page last read back to itself: its hidden fields, the event target and the fields given
-            // (a name given twice posts both values).
-            public void Post(string page, string target, params string[] fields)
-            {
-                List<KeyValuePair<string, string>> form = new List<KeyValuePair<string, string>>();
-                foreach (Match input in Regex.Matches(Html, "<input type=[\"']hidden[\"'][^>]*>"))
-                {
-                    string name = Regex.Match(input.Value, "name=[\"']([^\"']*)[\"']").Groups[1].Value;
-                    if (name != "__EVENTTARGET" && !fields.Any(f => f.StartsWith(name + "=")))
-                        form.Add(new KeyValuePair<string, string>(name, HttpUtility.HtmlDecode(Regex.Match(input.Value, "value=[\"']([^\"']*)[\"']").Groups[1].Value)));
-                }
-                form.Add(new KeyValuePair<string, string>("__EVENTTARGET", target));
-                foreach (string field in fields)
-                    form.Add(new KeyValuePair<string, string>(field.Substring(0, field.IndexOf('=')), field.Substring(field.IndexOf('=') + 1)));
-                Send(page, Encoding.UTF8.GetBytes(string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)))));
-            }
-
-            private void Send(string page, byte[] body)
-            {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page.TrimStart('/'));
-                request.CookieContainer = cookies;
-                if (body != null)
-                {
-                    request.Method = "POST";
-                    request.ContentType = "application/x-www-form-urlencoded";
-                    using (Stream stream = request.GetRequestStream())
-                        stream.Write(body, 0, body.Length);
-                }
-                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("iso-8859-1")))
-                {
-                    Disposition = response.Headers["Content-Disposition"];
-                    Html = reader.ReadToEnd();
-                }
             }
 
             // A contact added as a message's add-contact link adds it.
