@@ -28,7 +28,7 @@ namespace EvbeDex.HyperControls
             if (string.IsNullOrEmpty(CssClass))
                 CssClass = "HyperButton";
             base.AddAttributesToRender(writer);
-            writer.AddAttribute(HtmlTextWriterAttribute.Href, Enabled && !string.IsNullOrEmpty(NavigateURL) ? ResolveUrl(NavigateURL) : "#");
+            writer.AddAttribute(HtmlTextWriterAttribute.Href, Enabled && !string.IsNullOrEmpty(NavigateURL) ? Page.ResolveUrl(NavigateURL) : "#");
             if (!string.IsNullOrEmpty(NavigateTarget))
                 writer.AddAttribute(HtmlTextWriterAttribute.Target, NavigateTarget);
             if (!Enabled)

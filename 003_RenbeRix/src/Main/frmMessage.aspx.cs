@@ -26,6 +26,7 @@ namespace RenbeRix.Main
 		protected MenuItem btnEdit;
 		protected AttachmentList AttachmentList1;
 		protected MessageContents MessageContents;
+		protected EventInvitation EventInvitation1;
 
 		private bool IsShared;
 
@@ -82,6 +83,11 @@ namespace RenbeRix.Main
 
 			AttachmentList1.msg = message;
 			AttachmentList1.FolderName = Folder;
+
+			// The invitation panel shows only for a message that carries an iCalendar part.
+			EventInvitation1.msg = message;
+			EventInvitation1.FolderName = Folder;
+			EventInvitation1.Visible = message.FindCalendarSubPart(message.mainPart) != null;
 		}
 	}
 }

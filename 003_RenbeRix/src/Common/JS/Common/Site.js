@@ -177,3 +177,8 @@ $.fn.dailyCalendarItem = function (items) {
 		cell.appendChild(a);
 	});
 };
+
+// Opens a popup window by name with the window features given (the invitation's availability check).
+function GenericPopup(url, name, features) {
+	return window.open(url, name, features);
+}
