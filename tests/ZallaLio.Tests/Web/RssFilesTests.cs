@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,7 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
-using System.Web.Hosting;
 using ZallaLio.Tests.Servers;
 using Xunit;
 
@@ -22,14 +20,11 @@ namespace ZallaLio.Tests.Web
 		private readonly ServerStore store;
 		private static readonly int port = HostSite();
 
+		// The service's remoting of the remote mail tests first, then the site.
 		private static int HostSite()
 		{
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
-			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
-			WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
-			int free = ServerStore.FreePort();
-			host.Start(free);
-			return free;
+			return SiteBrowser.HostSite();
 		}
 
 		public RssFilesTests(ServerStore store)
@@ -45,52 +40,10 @@ namespace ZallaLio.Tests.Web
 			RenbeRix.HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(new global::ZallaLio.RemoteInterface.DataClasses.RSSData());
 		}
 
-		private class Browser
+		private class Browser : SiteBrowser
 		{
-			private readonly CookieContainer cookies = new CookieContainer();
-			public string Html;
-
-			public byte[] Bytes;
-
-			public Browser(bool login = true, string user = User)
+			public Browser(bool login = true, string user = User) : base(port, login ? user : null, Password)
 			{
-				if (!login)
-					return;
-				Send("login.aspx", null);
-				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + user + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + Password);
-			}
-
-			// Posts the page last read back to itself: its hidden fields, the event target and the fields given.
-			public void Post(string page, string target, params string[] fields)
-			{
-				Dictionary<string, string> form = new Dictionary<string, string>();
-				foreach (Match input in Regex.Matches(Html, "<input type=\"hidden\"[^>]*>"))
-					form[Regex.Match(input.Value, "name=\"([^\"]*)\"").Groups[1].Value] = HttpUtility.HtmlDecode(Regex.Match(input.Value, "value=\"([^\"]*)\"").Groups[1].Value);
-				form["__EVENTTARGET"] = target;
-				foreach (string field in fields)
-					form[field.Substring(0, field.IndexOf('='))] = field.Substring(field.IndexOf('=') + 1);
-				Send(page, Encoding.UTF8.GetBytes(string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)))));
-			}
-
-			public byte[] Send(string page, byte[] body, string contentType = "application/x-www-form-urlencoded")
-			{
-				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(page.StartsWith("http") ? page : "http://127.0.0.1:" + port + "/" + page);
-				request.CookieContainer = cookies;
-				if (body != null)
-				{
-					request.Method = "POST";
-					request.ContentType = contentType;
-					using (Stream stream = request.GetRequestStream())
-						stream.Write(body, 0, body.Length);
-				}
-				using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-				using (MemoryStream data = new MemoryStream())
-				{
-					response.GetResponseStream().CopyTo(data);
-					Bytes = data.ToArray();
-					Html = Encoding.UTF8.GetString(Bytes);
-					return Bytes;
-				}
 			}
 		}
 
@@ -139,20 +92,20 @@ namespace ZallaLio.Tests.Web
 				+ "<item><title>Item " + token + "</title><description>Body " + token + "</description><pubDate>Mon, 14 Dec 2026 00:00:00 GMT</pubDate></item></channel></rss>"))
 			{
 				Browser user = new Browser();
-				user.Send("Main/frmAddRss.aspx", null);
+				user.Get("Main/frmAddRss.aspx");
 				user.Post("Main/frmAddRss.aspx", "ctl00$BPH$SaveNewFeed", "ctl00$MPH$NewFeedName_SettingText=News", "ctl00$MPH$NewFeedURL_SettingText=");
 				Assert.Contains("Validation_NotBlank", user.Html);
 
-				user.Send("Main/frmAddRss.aspx", null);
+				user.Get("Main/frmAddRss.aspx");
 				user.Post("Main/frmAddRss.aspx", "ctl00$BPH$SaveNewFeed", "ctl00$MPH$NewFeedName_SettingText=News", "ctl00$MPH$NewFeedURL_SettingText=" + feed.Url);
 				Assert.Contains("ClosePopup", user.Html);
 
 				string uid = global::EvbeDex.Common.TextHelper.HashString(feed.Url).ToString();
-				user.Send("Main/frmRSS.aspx?id=" + uid, null);
+				user.Get("Main/frmRSS.aspx?id=" + uid);
 				Assert.Contains("Item " + token.Substring(0, 16), user.Html);
 				string show = Regex.Match(user.Html, "frmRSS_Body.aspx\\?ID=" + uid + "&amp;show=(-?[0-9]+)").Groups[1].Value;
 
-				user.Send("Main/frmRSS_Body.aspx?ID=" + uid + "&show=" + show, null);
+				user.Get("Main/frmRSS_Body.aspx?ID=" + uid + "&show=" + show);
 				Assert.Contains("Body " + token, user.Html);
 			}
 		}
@@ -163,29 +116,29 @@ namespace ZallaLio.Tests.Web
 		public void UploadedFileDownloadsThroughItsLink()
 		{
 			Browser user = new Browser();
-			user.Send("Main/frmStoredFiles.aspx?path=%5C", null);
+			user.Get("Main/frmStoredFiles.aspx?path=%5C");
 			string token = Regex.Match(user.Html, "name=\"ctl00\\$MPH\\$uploadValidationToken\" value=\"([^\"]*)\"").Groups[1].Value;
-			byte[] content = Encoding.UTF8.GetBytes("stored " + Guid.NewGuid().ToString("N"));
-			user.Send("UploadHandler.ashx?uploadValidationToken=" + token + "&pathField=%5C&userField=" + User + "&domainField=" + ServerStore.Domain + "&name=report.txt", content, "application/octet-stream");
-			user.Send("Main/frmStoredFiles.aspx?path=%5C", null);
+			string content = "stored " + Guid.NewGuid().ToString("N");
+			user.Send("UploadHandler.ashx?uploadValidationToken=" + token + "&pathField=%5C&userField=" + User + "&domainField=" + ServerStore.Domain + "&name=report.txt", "application/octet-stream", content);
+			user.Get("Main/frmStoredFiles.aspx?path=%5C");
 			Assert.Contains("report.txt", user.Html);
 
 			// The file's row opens frmStoredFile, which publishes it.
 			string filePage = HttpUtility.HtmlDecode(Regex.Match(user.Html, "data-url=\"/(Main/frmStoredFile.aspx[^\"]*)\"").Groups[1].Value);
 			string id = filePage.Substring(filePage.IndexOf("ID=") + 3);
-			user.Send(filePage, null);
+			user.Get(filePage);
 			user.Post(filePage, "ctl00$BPH$btnSave", "ctl00$MPH$txtFileName_SettingText=report.txt", "ctl00$MPH$chkPublic_SettingCheck=on");
 			Assert.Contains("downloadfile.aspx?f=", user.Html);
 
-			user.Send("Main/frmPopupLinkFileFromStorage.aspx", null);
+			user.Get("Main/frmPopupLinkFileFromStorage.aspx");
 			user.Post("Main/frmPopupLinkFileFromStorage.aspx", "ctl00$BPH$OkButton", "ctl00$MPH$hiddenField2=" + id);
 			string link = Regex.Match(user.Html, "radElement\\[0\\] = '([^']*)'").Groups[1].Value;
 			Assert.Contains("downloadfile.aspx?f=", link);
 
 			Browser other = new Browser(false);
-			other.Send(link, null);
+			other.Get(link);
 			other.Post(link, "DownloadButton");
-			Assert.Equal(content, other.Bytes);
+			Assert.Equal(Encoding.UTF8.GetBytes(content), Encoding.GetEncoding("iso-8859-1").GetBytes(other.Html));
 		}
 	
 		// The owner shares the calendar through the wizard (frmSelectResource, frmSharingPeople); the
@@ -199,17 +152,17 @@ namespace ZallaLio.Tests.Web
 			try
 			{
 				Browser owner = new Browser();
-				owner.Send("Main/frmSelectResource.aspx", null);
+				owner.Get("Main/frmSelectResource.aspx");
 				owner.Post("Main/frmSelectResource.aspx", "ctl00$BPH$btnNext", "ctl00$MPH$resource=radCals_SettingRadio");
 				owner.Post("Main/frmSharingPeople.aspx?mode=add&wiz=true&type=Calendar&data=", "ctl00$BPH$btnSave",
 					"ctl00$MPH$txtUser_SettingText=" + Other, "ctl00$MPH$ddAccess_SettingDropDown=Read");
 				Assert.Contains(Other + "@" + ServerStore.Domain, owner.Html);
 
 				Browser other = new Browser(true, Other);
-				other.Send("Main/Sharing/frmMappedFolders.aspx", null);
+				other.Get("Main/Sharing/frmMappedFolders.aspx");
 				string connect = HttpUtility.HtmlDecode(Regex.Match(other.Html, "data-url=\"([^\"]*frmMappedFolder.aspx\\?type=Calendar&amp;owner=" + User + "[^\"]*)\"").Groups[1].Value);
 				Assert.NotEmpty(connect);
-				other.Send(connect.TrimStart('/'), null);
+				other.Get(connect.TrimStart('/'));
 				other.Post(connect.TrimStart('/'), "ctl00$BPH$btnSave", "ctl00$MPH$txtFolderFriendlyName_SettingText=Team calendar");
 				Assert.Contains("Team calendar", other.Html);
 			}
@@ -243,15 +196,15 @@ namespace ZallaLio.Tests.Web
 		{
 			Browser user = new Browser();
 			string token = Guid.NewGuid().ToString("N").Substring(0, 12);
-			user.Send("Main/Calendar/frmEvent.aspx?popup=true", null);
+			user.Get("Main/Calendar/frmEvent.aspx?popup=true");
 			string start = Regex.Match(user.Html, "value=\"([^\"]*)\" name=\"ctl00\\$MPH\\$EventTimePicker_SettingStart\"").Groups[1].Value;
 			string day = start.Substring(0, 10);
 			user.Post("Main/Calendar/frmEvent.aspx?popup=true", "ctl00$BPH$btnSave", "ctl00$MPH$txtSubject_SettingText=Event " + token,
 				"ctl00$MPH$EventTimePicker_SettingStart=" + day + "T00:10", "ctl00$MPH$EventTimePicker_SettingEnd=" + day + "T00:40");
-			user.Send("Main/frmTask.aspx?popup=true", null);
+			user.Get("Main/frmTask.aspx?popup=true");
 			user.Post("Main/frmTask.aspx?popup=true", "ctl00$BPH$btnSaveText", "ctl00$MPH$SubjectBox_SettingText=Task " + token);
 
-			user.Send("Main/frmToday.aspx", null);
+			user.Get("Main/frmToday.aspx");
 			Assert.Contains("Event " + token, user.Html);
 			Assert.Contains("Task " + token, user.Html);
 		}
@@ -266,7 +219,7 @@ namespace ZallaLio.Tests.Web
 			try
 			{
 				Browser admin = new Browser(true, Admin);
-				admin.Send("Main/frmChatHistorySearch.aspx", null);
+				admin.Get("Main/frmChatHistorySearch.aspx");
 				admin.Post("Main/frmChatHistorySearch.aspx", "ctl00$BPH$btnSearch", "ctl00$MPH$txtFrom_SettingText=" + User);
 				Assert.Contains("frmChatHistorySearchResults.aspx?searchGuid=", admin.Html);
 				Assert.Matches("100[^0-9]{0,40}PerComplete", admin.Html);
@@ -301,13 +254,13 @@ namespace ZallaLio.Tests.Web
 				// The chat history pages let in only the domain's admins.
 				Assert.True(store.Mailman.AddUser(Chat, User, Password, User, global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicDomainAdmin, false, 0, ""));
 				Browser user = new Browser(false);
-				user.Send("login.aspx", null);
+				user.Get("login.aspx");
 				user.Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + User + "@" + Chat, "ctl00$MPH$txtPassword=" + Password);
-				user.Send("Default.aspx", null);
+				user.Get("Default.aspx");
 				Assert.Contains("Default.aspx?section=UserChat", user.Html);
-				user.Send("Default.aspx?section=UserChat", null);
+				user.Get("Default.aspx?section=UserChat");
 				Assert.Contains("Main/frmChatHistorySearch.aspx", user.Html);
-				user.Send("Main/frmChatHistorySearch.aspx", null);
+				user.Get("Main/frmChatHistorySearch.aspx");
 				Assert.Contains("btnSearch", user.Html);
 			}
 			finally
@@ -327,7 +280,7 @@ namespace ZallaLio.Tests.Web
 			{
 				Browser visitor = new Browser(false);
 				string page = "Public/list.aspx?action=subscribe&email=visitor@remote.test&domain=" + ServerStore.Domain + "&list=rssfiles-list";
-				visitor.Send(page, null);
+				visitor.Get(page);
 				visitor.Post(page, "SubscribeButton");
 				Assert.Contains("SubscriptionRequestReceived", visitor.Html);
 
@@ -340,7 +293,7 @@ namespace ZallaLio.Tests.Web
 					.GetSubscribersWithDetails().Single(s => s.EmailAddress == "visitor@remote.test");
 				string message = new global::EvbeDex.ZallaLio.MailStore.MailingLists.DoubleOptInMessageFactory(domain.directory).GetDoubleOptInMessage(ServerStore.Domain, subscriber, manager.List).Value;
 				string link = Regex.Match(message, "http://[^/\\s\"]*/([^\\s\"<]*optin\\.aspx\\?[^\\s\"<]*)").Groups[1].Value;
-				visitor.Send(HttpUtility.HtmlDecode(link), null);
+				visitor.Get(HttpUtility.HtmlDecode(link));
 				Assert.Contains("visitor@remote.test", manager.GetSubscribers().Select(s => s.EmailAddress));
 			}
 			finally
@@ -369,10 +322,10 @@ namespace ZallaLio.Tests.Web
 			Browser user = new Browser();
 			for (int i = 0; i < 2; i++)
 			{
-				user.Send("Main/frmTrustedSender.aspx?popup=true", null);
+				user.Get("Main/frmTrustedSender.aspx?popup=true");
 				user.Post("Main/frmTrustedSender.aspx?popup=true", "ctl00$BPH$SaveButton", "ctl00$MPH$ValueSetting_SettingText=friend@remote.test\r\ntrusted.test");
 			}
-			user.Send("Main/frmTrustedSenders.aspx", null);
+			user.Get("Main/frmTrustedSenders.aspx");
 			Assert.Equal(1, Regex.Matches(user.Html, ">friend@remote.test<").Count);
 			Assert.Equal(1, Regex.Matches(user.Html, ">trusted.test<").Count);
 		}

@@ -1,15 +1,11 @@
 ﻿using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.Remoting.Channels;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Web;
-using System.Web.Hosting;
 using EvbeDex.ZallaLio;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer;
@@ -27,19 +23,8 @@ namespace ZallaLio.Tests.Web
 	{
 		private const string User = "settings";
 		private const string Password = "Secret-88y";
-		private static readonly int port = HostSite();
+		private static readonly int port = SiteBrowser.HostSite();
 		private readonly ServerStore store;
-
-		private static int HostSite()
-		{
-			if (ChannelServices.GetChannel("tcp") == null)
-				RemoteManager.Start();
-			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
-			WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
-			int free = ServerStore.FreePort();
-			host.Start(free);
-			return free;
-		}
 
 		public SettingsPagesTests(ServerStore store)
 		{
@@ -55,56 +40,16 @@ namespace ZallaLio.Tests.Web
 			store.Mailman.DeleteUser(ServerStore.Domain, User);
 		}
 
-		private class Browser
+		private class Browser : SiteBrowser
 		{
-			private readonly CookieContainer cookies = new CookieContainer();
-			public string Html;
-			public string Url;
-
-			public Browser(string password = Password, string user = User)
+			public Browser(string password = Password, string user = User) : base(port, user, password)
 			{
-				Get("login.aspx");
-				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + user + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + password);
 			}
 
-			public void Get(string page)
+			// The path of the page last read, without its query.
+			public new string Url
 			{
-				Send(page, null);
-			}
-
-			// Posts the page last read back to itself: its hidden fields, the event target and the fields given.
-			public void Post(string page, string target, params string[] fields)
-			{
-				Dictionary<string, string> form = new Dictionary<string, string>();
-				foreach (Match input in Regex.Matches(Html, "<input type=\"hidden\"[^>]*>"))
-				{
-					Match name = Regex.Match(input.Value, "name=\"([^\"]*)\""), value = Regex.Match(input.Value, "value=\"([^\"]*)\"");
-					form[name.Groups[1].Value] = HttpUtility.HtmlDecode(value.Groups[1].Value);
-				}
-				form["__EVENTTARGET"] = target;
-				foreach (string field in fields)
-					form[field.Substring(0, field.IndexOf('='))] = field.Substring(field.IndexOf('=') + 1);
-				Send(page, Encoding.UTF8.GetBytes(string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)))));
-			}
-
-			private void Send(string page, byte[] body)
-			{
-				HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
-				request.CookieContainer = cookies;
-				request.Timeout = 120000;
-				if (body != null)
-				{
-					request.Method = "POST";
-					request.ContentType = "application/x-www-form-urlencoded";
-					using (Stream stream = request.GetRequestStream())
-						stream.Write(body, 0, body.Length);
-				}
-				using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-				using (StreamReader reader = new StreamReader(response.GetResponseStream()))
-				{
-					Html = reader.ReadToEnd();
-					Url = response.ResponseUri.AbsolutePath;
-				}
+				get { return base.Url.Split('?')[0]; }
 			}
 		}
 

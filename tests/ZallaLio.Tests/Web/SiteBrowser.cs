@@ -35,10 +35,12 @@ namespace ZallaLio.Tests.Web
 			return free;
 		}
 
-		// Signs the user in on the login page of the site on the port given.
-		public SiteBrowser(int port, string user, string password)
+		// Signs the user in on the login page of the site on the port given (a visitor's session with no user).
+		public SiteBrowser(int port, string user = null, string password = null)
 		{
 			this.port = port;
+			if (user == null)
+				return;
 			Get("login.aspx");
 			Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + user + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=" + password);
 		}
@@ -82,10 +84,10 @@ namespace ZallaLio.Tests.Web
 			return form;
 		}
 
-		// Reads the page, or posts the body given to it.
+		// Reads the page (of the site, or at the full address given), or posts the body given to it.
 		public void Send(string page, string contentType = null, string body = null, string soapAction = null)
 		{
-			HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page.TrimStart('/'));
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(page.StartsWith("http") ? page : "http://127.0.0.1:" + port + "/" + page.TrimStart('/'));
 			request.CookieContainer = cookies;
 			if (soapAction != null)
 				request.Headers["SOAPAction"] = soapAction;

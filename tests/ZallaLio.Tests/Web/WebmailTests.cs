@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
-using System.Web.Hosting;
 using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.Tests.Servers;
 using Xunit;
@@ -22,14 +19,11 @@ namespace ZallaLio.Tests.Web
 		private static readonly int port = HostSite();
 		private readonly ServerStore store;
 
+		// The service's remoting of the remote mail tests first, then the site.
 		private static int HostSite()
 		{
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
-			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
-			WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
-			int free = ServerStore.FreePort();
-			host.Start(free);
-			return free;
+			return SiteBrowser.HostSite();
 		}
 
 		public WebmailTests(ServerStore store)
@@ -39,58 +33,6 @@ namespace ZallaLio.Tests.Web
 			foreach (string user in new[] { "wendy", "xavier" })
 				if (!store.Mailman.GetMailboxManager(user + "@" + ServerStore.Domain, out mm))
 					store.Mailman.AddUser(ServerStore.Domain, user, "Secret-88y", user, SecurityFlags.BasicUser, false, 0, "");
-		}
-
-		private class Browser
-		{
-			private readonly CookieContainer cookies = new CookieContainer();
-			public string Html;
-
-			public Browser(string user)
-			{
-				Get("login.aspx");
-				Post("login.aspx", "ctl00$MPH$btnLogin", "ctl00$MPH$txtUserName=" + user + "@" + ServerStore.Domain, "ctl00$MPH$txtPassword=Secret-88y");
-			}
-
-			public byte[] Get(string page, byte[] body = null)
-			{
-				return Send(page, body);
-			}
-
-			// Posts the page last read back to itself: its hidden fields, the event target and the fields given.
-			public void Post(string page, string target, params string[] fields)
-			{
-				Dictionary<string, string> form = new Dictionary<string, string>();
-				foreach (Match input in Regex.Matches(Html, "<input type=\"hidden\"[^>]*>"))
-				{
-					Match name = Regex.Match(input.Value, "name=\"([^\"]*)\""), value = Regex.Match(input.Value, "value=\"([^\"]*)\"");
-					form[name.Groups[1].Value] = HttpUtility.HtmlDecode(value.Groups[1].Value);
-				}
-				form["__EVENTTARGET"] = target;
-				foreach (string field in fields)
-					form[field.Substring(0, field.IndexOf('='))] = field.Substring(field.IndexOf('=') + 1);
-				Send(page, Encoding.UTF8.GetBytes(string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)))));
-			}
-
-			private byte[] Send(string page, byte[] body)
-			{
-				HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/" + page);
-				request.CookieContainer = cookies;
-				if (body != null)
-				{
-					request.Method = "POST";
-					request.ContentType = "application/x-www-form-urlencoded";
-					using (Stream stream = request.GetRequestStream())
-						stream.Write(body, 0, body.Length);
-				}
-				using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-				using (MemoryStream data = new MemoryStream())
-				{
-					response.GetResponseStream().CopyTo(data);
-					Html = Encoding.UTF8.GetString(data.ToArray());
-					return data.ToArray();
-				}
-			}
 		}
 
 		private string AddInboxMessage(string user, string subject, string attachmentName, string attachmentText)
@@ -119,7 +61,7 @@ namespace ZallaLio.Tests.Web
 		{
 			string subject = "List " + Guid.NewGuid().ToString("N");
 			AddInboxMessage("xavier", subject, "plan.txt", "the plan");
-			Browser xavier = new Browser("xavier");
+			SiteBrowser xavier = new SiteBrowser(port, "xavier", "Secret-88y");
 
 			xavier.Get("Main/frmMessages.aspx?folder=Inbox");
 
@@ -134,13 +76,14 @@ namespace ZallaLio.Tests.Web
 			string subject = "Read " + Guid.NewGuid().ToString("N");
 			AddInboxMessage("xavier", subject, "notes.txt", "quarterly numbers");
 			uint uid = Uids("xavier", "Inbox").Max();
-			Browser xavier = new Browser("xavier");
+			SiteBrowser xavier = new SiteBrowser(port, "xavier", "Secret-88y");
 
 			xavier.Get("Main/frmMessage.aspx?mode=preview&folder=Inbox&messageid=" + uid);
 			Assert.Contains(subject, xavier.Html);
 			string link = HttpUtility.HtmlDecode(Regex.Match(xavier.Html, "frmReadMail_Attachment.aspx\\?folder=[^\"']*partid=[^\"']*").Value);
 
-			Assert.Equal("quarterly numbers", Encoding.ASCII.GetString(xavier.Get("Main/" + link)));
+			xavier.Get("Main/" + link);
+			Assert.Equal("quarterly numbers", xavier.Html);
 		}
 
 		// Compose: a file uploaded through the Plupload receiver goes out attached, and a copy is kept
@@ -148,7 +91,7 @@ namespace ZallaLio.Tests.Web
 		[Fact]
 		public void ComposeSendsWithAnAttachmentAndRefusesNoRecipient()
 		{
-			Browser wendy = new Browser("wendy");
+			SiteBrowser wendy = new SiteBrowser(port, "wendy", "Secret-88y");
 			string token = Guid.NewGuid().ToString("N");
 			wendy.Get("Main/frmCompose.aspx");
 			wendy.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSend", "ctl00$MPH$txtTo=", "ctl00$MPH$txtSubject=" + token);
@@ -158,7 +101,7 @@ namespace ZallaLio.Tests.Web
 			wendy.Get("Main/frmCompose.aspx");
 			string page = wendy.Html;
 			string guid = Regex.Match(page, "name=\"ctl00\\$MPH\\$HiddenGuid\" value=\"([^\"]*)\"").Groups[1].Value;
-			wendy.Get("UserControls/ThirdPartyComponents/PluploadReceiver.aspx?InstanceGuid=" + guid + "&name=report.txt", Encoding.ASCII.GetBytes("numbers 42"));
+			wendy.Send("UserControls/ThirdPartyComponents/PluploadReceiver.aspx?InstanceGuid=" + guid + "&name=report.txt", "application/x-www-form-urlencoded", "numbers 42");
 			wendy.Html = page;
 			wendy.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSend", "ctl00$MPH$txtTo=xavier@" + ServerStore.Domain, "ctl00$MPH$txtSubject=" + token, "ctl00$MPH$ckeditor=<p>Hello</p>");
 			Assert.Contains("DoPopupWindowClose", wendy.Html);
@@ -178,7 +121,7 @@ namespace ZallaLio.Tests.Web
 			string token = Guid.NewGuid().ToString("N");
 			AddInboxMessage("xavier", "Find " + token, "a.txt", "a");
 			AddInboxMessage("xavier", "Other " + Guid.NewGuid().ToString("N"), "b.txt", "b");
-			Browser xavier = new Browser("xavier");
+			SiteBrowser xavier = new SiteBrowser(port, "xavier", "Secret-88y");
 			xavier.Get("Main/frmMessages.aspx?folder=Inbox");
 
 			xavier.Post("Main/frmMessages.aspx?folder=Inbox", "ctl00$SPH$searchBar$btnGo", "ctl00$SPH$searchBar$FilterBox=" + token);
@@ -198,7 +141,7 @@ namespace ZallaLio.Tests.Web
 			MailboxManager mm;
 			store.Mailman.GetMailboxManager("wendy@" + ServerStore.Domain, out mm);
 			mm.CreateMailbox("Projects");
-			Browser wendy = new Browser("wendy");
+			SiteBrowser wendy = new SiteBrowser(port, "wendy", "Secret-88y");
 			wendy.Get("Main/frmMessages.aspx?folder=Inbox");
 
 			wendy.Post("Main/frmMessages.aspx?folder=Inbox", "ctl00$Split$GP$MPH$lnkMoveFolder", "ctl00$Split$GP$MPH$HyperGrid1$cb=Inbox*wendy*" + moved, "ctl00$Split$GP$MPH$hfSelectedFolder=Projects");
@@ -222,7 +165,7 @@ namespace ZallaLio.Tests.Web
 			MailboxManager mm;
 			store.Mailman.GetMailboxManager("xavier@" + ServerStore.Domain, out mm);
 			mm.CreateMailbox("Reports");
-			Browser xavier = new Browser("xavier");
+			SiteBrowser xavier = new SiteBrowser(port, "xavier", "Secret-88y");
 
 			xavier.Get("Main/frmRenameFolder.aspx?folder=Reports");
 			xavier.Post("Main/frmRenameFolder.aspx?folder=Reports", "ctl00$BPH$btnOK", "ctl00$MPH$txtFolderName=Archive");
@@ -238,7 +181,7 @@ namespace ZallaLio.Tests.Web
 		[Fact]
 		public void FolderAddedIsListedOnTheFoldersPage()
 		{
-			Browser xavier = new Browser("xavier");
+			SiteBrowser xavier = new SiteBrowser(port, "xavier", "Secret-88y");
 			xavier.Get("Main/frmFolder.aspx");
 			xavier.Post("Main/frmFolder.aspx", "ctl00$BPH$SaveTextImageButton", "ctl00$MPH$txtFolderName=Invoices");
 			Assert.Contains("<a href='frmMessages.aspx?folder=Invoices'>Invoices</a>", xavier.Html);
@@ -256,7 +199,7 @@ namespace ZallaLio.Tests.Web
 			ZallaLio.RemoteInterface.DataClasses.UserData user = RenbeRix.HelperClasses.LoginHelper.DoLogin("wendy@" + ServerStore.Domain, "Secret-88y", false, "");
 			RenbeRix.HelperClasses.RemoteWrapper.AddContactToAddressBook(user, "wendy@" + ServerStore.Domain,
 				new ZallaLio.RemoteInterface.DataClasses.ContactData { DisplayAs = "Quinn Picker", FirstName = "Quinn", LastName = "Picker", email = address });
-			Browser wendy = new Browser("wendy");
+			SiteBrowser wendy = new SiteBrowser(port, "wendy", "Secret-88y");
 
 			wendy.Get("Main/frmComposeAddressesInner.aspx?cname=txtCC");
 			Match row = Regex.Match(wendy.Html, "name=\"(dgContacts\\$ctl\\d+\\$chkSelect)\"(?:(?!</tr>).)*>" + Regex.Escape(address) + "<", RegexOptions.Singleline);
@@ -281,20 +224,24 @@ namespace ZallaLio.Tests.Web
 			MailboxManager mm;
 			if (!store.Mailman.GetMailboxManager("yvonne@" + ServerStore.Domain, out mm))
 				store.Mailman.AddUser(ServerStore.Domain, "yvonne", "Secret-88y", "yvonne", SecurityFlags.BasicDomainAdmin, false, 0, "");
-			Browser yvonne = new Browser("yvonne");
+			SiteBrowser yvonne = new SiteBrowser(port, "yvonne", "Secret-88y");
 			yvonne.Get("Main/frmMessageArchiveSearch.aspx");
 
 			yvonne.Post("Main/frmMessageArchiveSearch.aspx", "ctl00$BPH$btnSearch", "ctl00$MPH$txtSubject_SettingText=" + subject);
 			string results = Regex.Match(yvonne.Html, "frmMessageArchiveSearchResults.aspx\\?searchGuid=\\w+").Value;
 			Match row = Match.Empty;
 			for (int tries = 0; tries < 50 && !row.Success; tries++, System.Threading.Thread.Sleep(200))
-				row = Regex.Match(Encoding.UTF8.GetString(yvonne.Get("Main/" + results)), "frmMessage.aspx\\?popup=true&amp;MessageArchiveSearchGuid=\\w+&amp;MessageIndex=\\d+");
+			{
+				yvonne.Get("Main/" + results);
+				row = Regex.Match(yvonne.Html, "frmMessage.aspx\\?popup=true&amp;MessageArchiveSearchGuid=\\w+&amp;MessageIndex=\\d+");
+			}
 			Assert.True(row.Success);
 			yvonne.Get("Main/" + HttpUtility.HtmlDecode(row.Value));
 			Assert.Contains(subject, yvonne.Html);
 			string link = HttpUtility.HtmlDecode(Regex.Match(yvonne.Html, "frmReadMail_Attachment.aspx\\?searchGuid=[^\"']*").Value);
 
-			Assert.Equal("decisions", Encoding.ASCII.GetString(yvonne.Get("Main/" + link)));
+			yvonne.Get("Main/" + link);
+			Assert.Equal("decisions", yvonne.Html);
 		}
 
 		// Folder auto-clean: with the user's own rules on, a rule added in the add popup is listed
@@ -306,7 +253,7 @@ namespace ZallaLio.Tests.Web
 			store.Mailman.GetMailboxManager("xavier@" + ServerStore.Domain, out mm);
 			string folder = "Old " + Guid.NewGuid().ToString("N").Substring(0, 8);
 			mm.CreateMailbox(folder);
-			Browser xavier = new Browser("xavier");
+			SiteBrowser xavier = new SiteBrowser(port, "xavier", "Secret-88y");
 			xavier.Get("Main/frmFolderAutoClean.aspx");
 			xavier.Post("Main/frmFolderAutoClean.aspx", "ctl00$BPH$btnSave", "ctl00$MPH$override=OverrideOnRadio_SettingRadio");
 
@@ -328,7 +275,7 @@ namespace ZallaLio.Tests.Web
 			store.Mailman.GetMailboxManager("wendy@" + ServerStore.Domain, out mm);
 			string text = "From: wendy@" + ServerStore.Domain + "\r\nTo: \"Pat Known\" <" + address + ">\r\nSubject: Hello\r\n\r\nHi.\r\n";
 			mm.AddMessage(ref text, "Sent Items", false);
-			Browser wendy = new Browser("wendy");
+			SiteBrowser wendy = new SiteBrowser(port, "wendy", "Secret-88y");
 
 			wendy.Get("Main/frmAutocomplete.aspx");
 			Match row = Regex.Match(wendy.Html, "name=\"ctl00\\$MPH\\$HyperGrid1\\$cb\" value=\"([^\"]*)\"(?:(?!</tr>).)*>" + Regex.Escape(address) + "<", RegexOptions.Singleline);
