@@ -638,10 +638,11 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         private static void ListsMarkReminders(string domainName, string userName)
         {
+            Domain domain = GetDomain(domainName);
             MailboxManager mailbox;
             if (mailman.GetMailboxManager(userName + "@" + domainName, out mailbox))
-                GetDomain(domainName).UpdateMailboxManagerSize(userName, mailbox.Size);
-            GetDomain(domainName).SetUsersReminders(userName.ToLowerInvariant(), true);
+                domain.UpdateMailboxManagerSize(userName, mailbox.Size);
+            domain.SetUsersReminders(userName.ToLowerInvariant(), true);
         }
 
         public void UpdateCalendarLookupData(global::ZallaLio.Config.Calendaring.CalendarLookupData cld)

@@ -1046,8 +1046,9 @@ namespace RenbeRix.UserControls.PanelBarTemplates
             {
                 // The GAL address is added to the contact's email list if missing, so searches and
                 // later views of this contact can match it.
-                if (!cd.EmailAddressList.Contains((cd.Username + "@" + Global.CurrentUser.Domain)))
-                    cd.EmailAddressList.Add((cd.Username + "@" + Global.CurrentUser.Domain));
+                string galAddress = cd.Username + "@" + Global.CurrentUser.Domain;
+                if (!cd.EmailAddressList.Contains(galAddress))
+                    cd.EmailAddressList.Add(galAddress);
 
                 if (!metadata.SearchString.HasValueTrimmed() || MatchQueryWithContact(cd, metadata.SearchString))
                 {
