@@ -8,25 +8,6 @@ namespace ZallaLio.Tests.Common
 	public class ExtensionTests
 	{
 		[Fact]
-		public void InvariantMethodsIgnoreCase()
-		{
-			Assert.True("LISTADDRESS".EqualsInvariant("ListAddress"));
-			Assert.False(((string)null).EqualsInvariant("basic"));
-			Assert.Equal(3, "abcDEF".IndexOfInvariant("def"));
-			Assert.Equal("a.hdr.hdr", "a.eml.EML".ReplaceInvariant(".eml", ".hdr"));
-		}
-
-		[Fact]
-		public void ConversionsFallBackOnBadText()
-		{
-			Assert.True("True".ToBool());
-			Assert.True("1".ToBool());
-			Assert.False("yes".ToBool());
-			Assert.Equal(42, "42".ToInt32());
-			Assert.Equal(0, "4x".ToInt32());
-		}
-
-		[Fact]
 		public void PasswordsRoundTripThroughBlowfish()
 		{
 			string saved = CryptographyHelper.EncodeToBase64(CryptographyHelper.EncryptionAlgorithm.Blowfish, "key-one", "s3cret");

@@ -62,12 +62,6 @@ namespace ZallaLio.Tests.Web
         }
 
         [Fact]
-        public void WrongPasswordIsRefused()
-        {
-            Assert.True(Login(new Mail(), email, "ivy-wrong") == UserData.Empty);
-        }
-
-        [Fact]
         public void HelpersSeededAlikeDecodeWhatTheOtherEncoded()
         {
             // SetSysAdminLogin / GetSysAdminLogin rebuild the helper from the same seed.

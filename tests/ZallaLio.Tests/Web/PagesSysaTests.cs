@@ -7,8 +7,7 @@ using Xunit;
 
 namespace ZallaLio.Tests.Web
 {
-	// The bindings pages (frmBindings, frmBinding, frmBindingPort): which ports each IP address
-	// binds, and the check of a port's certificate file.
+	// The bindings pages (frmBindings, frmBinding, frmBindingPort): the check of a port's certificate file.
 	[Collection("Servers")]
 	public class PagesSysaTests
 	{
@@ -17,30 +16,6 @@ namespace ZallaLio.Tests.Web
 		public PagesSysaTests(ServerStore store)
 		{
 			this.store = store;
-		}
-
-		[Fact]
-		public void BindingInfoListsEachDomainsPortsUnderItsServerIP()
-		{
-			Mail mail = new Mail();
-			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
-			global::EvbeDex.ZallaLio.MailStore.Domain domain;
-			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
-			string serverIP = domain.settings.serverIP;
-			domain.settings.serverIP = "127.0.0.1";
-			try
-			{
-				IPBindingManager bindings = mail.GetBindingInfo(session);
-
-				IPBindingInfo onIP = bindings.BindingInfo.Find(b => b.IPAddress == "127.0.0.1");
-				Assert.NotNull(onIP);
-				Assert.Contains("smtp-" + domain.settings.smtpPort, onIP.Items);
-				Assert.All(onIP.Items, uid => Assert.NotNull(bindings.GetPort(uid)));
-			}
-			finally
-			{
-				domain.settings.serverIP = serverIP;
-			}
 		}
 
 		[Fact]

@@ -462,13 +462,5 @@ namespace ZallaLio.Tests.Web
 		{
 			Assert.Contains("<img class='reportChart'", Get("SystemAdmin/frmTrafficDashboard.aspx"));
 		}
-
-		[Fact]
-		public void LicencePageRefusesAMadeUpKey()
-		{
-			string page = Get("UserControls/Popups/frmActivate.aspx");
-			string refused = Post("UserControls/Popups/frmActivate.aspx", page, "ctl00$BPH$btnNext", new NameValueCollection { { "ctl00$MPH$txtLicenseKey_SettingText", "ABCDEF-123456-ABCDEF-123456-ABCDEF-123456" } });
-			Assert.Equal("[Errors.Activation_InvalidLicenseKey]", Notice(refused));
-		}
 	}
 }

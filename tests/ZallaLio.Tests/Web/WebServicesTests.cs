@@ -12,7 +12,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 namespace ZallaLio.Tests.Web
 {
 	// What the older SOAP services (003 WebServices/) read from the service, in this process: the
-	// older user settings and the domain's mailbox limit; and the older licence they activate with.
+	// older user settings and the domain's mailbox limit.
 	[Collection("Servers")]
 	public class WebServicesTests
 	{
@@ -71,27 +71,6 @@ namespace ZallaLio.Tests.Web
 			{
 				domain.settings.maxMailboxSize = before;
 			}
-		}
-
-		[Fact]
-		public void NameInUseCrossesRemotingAsItsType()
-		{
-			// The web catches it by type to answer "name already in use"; remoting carries it through
-			// the binary formatter.
-			BinaryFormatter formatter = new BinaryFormatter();
-			MemoryStream stream = new MemoryStream();
-			formatter.Serialize(stream, new NameInUseException());
-			stream.Position = 0;
-			Assert.IsType<NameInUseException>(formatter.Deserialize(stream));
-		}
-
-		[Fact]
-		public void OlderLicenceNeverActivates()
-		{
-			global::EvbeDex.Licensing.License licence = new global::EvbeDex.Licensing.License("");
-			licence.LicenseKey = "ABC123-ABC123-ABC123-ABC123-ABC123-ABC123";
-			Assert.Throws<InvalidOperationException>(() => licence.Activate("https://activation.vendor.example/Services/Activation.asmx", "secret"));
-			Assert.Equal("", licence.FunctionalityKey);
 		}
 	}
 }

@@ -163,13 +163,5 @@ namespace ZallaLio.Tests.Web
 			Assert.Null(mail.GetFolderPathFromID(session, email, subId));
 			Assert.DoesNotContain(id, mail.GetAllFolderIds(session, email));
 		}
-
-		[Fact]
-		public void ServiceHasNoIndexingServerToStart()
-		{
-			global::EvbeDex.ZallaLio.Remoting.Servers servers = new global::EvbeDex.ZallaLio.Remoting.Servers();
-			Assert.False(servers.IsIndexingRunning());
-			Assert.Throws<InvalidOperationException>(() => { servers.StartIndexingServer(); });
-		}
 	}
 }

@@ -8,12 +8,12 @@ using Xunit;
 namespace ZallaLio.Tests.Web
 {
     [Collection("Servers")]
-    public class WSyncTests
+    public class ActiveSyncTests
     {
         private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
         private readonly ServerStore store;
 
-        public WSyncTests(ServerStore store)
+        public ActiveSyncTests(ServerStore store)
         {
             this.store = store;
         }

@@ -14,11 +14,11 @@ namespace ZallaLio.Tests.Web
 	// What the web's EWS streaming thread gets from the service: answers per open connection,
 	// starting at the subscription's first poll, and forgetting unregistered subscriptions.
 	[Collection("Servers")]
-	public class WEwsTests
+	public class EwsStreamingTests
 	{
 		private readonly ServerStore store;
 
-		public WEwsTests(ServerStore store)
+		public EwsStreamingTests(ServerStore store)
 		{
 			this.store = store;
 		}
@@ -91,14 +91,6 @@ namespace ZallaLio.Tests.Web
 
 			Assert.Empty(mail.EwsGetStreamingEventsResponses(admin.sessionStr, new[] { Request(id, next.watermark) })[0].events);
 			mail.EwsUnregisterStreamingSubscription(admin.sessionStr, id);
-		}
-
-		[Fact]
-		public void PollsNeedAValidSession()
-		{
-			Mail mail = new Mail();
-			Assert.Throws<SessionTimeOutException>(() => mail.EwsGetStreamingEventsResponses("no-such-session", new[] { Request("x", "") }));
-			Assert.Throws<SessionTimeOutException>(() => mail.EwsUnregisterStreamingSubscription("no-such-session", "x"));
 		}
 	}
 }

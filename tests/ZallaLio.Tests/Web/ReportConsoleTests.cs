@@ -17,7 +17,7 @@ namespace ZallaLio.Tests.Web
 	/// groupings of the trend queries, and the spool statistics of the service.
 	/// </summary>
 	[Collection("Servers")]
-	public class WReportsTests
+	public class ReportConsoleTests
 	{
 		private static Report DiskReport()
 		{

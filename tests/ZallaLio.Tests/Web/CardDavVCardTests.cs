@@ -10,7 +10,7 @@ namespace ZallaLio.Tests.Web
     // The vCard text the CardDAV provider reads (PUT: ContactData.FromVCard(VCard.Parse(body)))
     // and writes (GET/REPORT: contact.ToVCard(..).ToString(), the text tests of addressbook-query).
     [Collection("Servers")]
-    public class WDavTests
+    public class CardDavVCardTests
     {
         private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
         private readonly string email = "paul@" + ServerStore.Domain;
@@ -20,7 +20,7 @@ namespace ZallaLio.Tests.Web
             "item1.EMAIL;type=INTERNET;type=WORK:jane@acme.example\r\nTEL;TYPE=CELL,VOICE:+1 555 0100\r\n" +
             "ADR;TYPE=HOME:;;1 Long Road;Springfield;IL;62701;USA\r\nNOTE:first line\\nsecond line that is long enough to be fol\r\n ded by the client\r\nEND:VCARD\r\n";
 
-        public WDavTests(ServerStore store)
+        public CardDavVCardTests(ServerStore store)
         {
         }
 

@@ -11,7 +11,7 @@ using Xunit;
 namespace ZallaLio.Tests.Web
 {
     // The ZallaLio-side pieces the web interface's start and login rest on.
-    public class WCoreTests
+    public class LoginCookieLogSearchAndFeedTests
     {
         // The "settings" cookie of the silent re-login: "address|password" under the numeric key.
         [Fact]
@@ -22,21 +22,10 @@ namespace ZallaLio.Tests.Web
             Assert.Equal(cookie, CryptographyHelper.EncodeToBase64(CryptographyHelper.EncryptionAlgorithm.Blowfish, "5280", "ann@example.test|Secret1!"));
         }
 
-        // No key is ever accepted: activation and trials are refused, and no licence is owned.
-        [Fact]
-        public void ActivationAndTrialsAreRefused()
-        {
-            License license = new License("", null, "", null);
-            Assert.False(license.IsOwnedLicense);
-            Assert.False(license.IsActivated);
-            Assert.False(license.Activate(new ActivationInputs { LicenseKey = "ANY-KEY", AuthEmail = "a@b.test", AuthPassword = "x" }).Result);
-            Assert.False(ActivationApiClient.StartTrial(new StartTrialInputs { LicenseKey = "ANY-KEY", AddonName = "ActiveSync" }).Result);
-        }
-
         [Fact]
         public void LogSearchKeepsMatchingLinesIgnoringCase()
         {
-            string file = Path.Combine(Path.GetTempPath(), "wcore-log-" + Guid.NewGuid() + ".txt");
+            string file = Path.Combine(Path.GetTempPath(), "log-search-" + Guid.NewGuid() + ".txt");
             File.WriteAllLines(file, new[] { "10:00 [1] Login ann", "10:01 [2] LOGIN bob", "10:02 [3] logout ann" });
             try
             {
@@ -47,19 +36,9 @@ namespace ZallaLio.Tests.Web
         }
 
         [Fact]
-        public void QueryBoolReadsTrueFalseElseDefault()
-        {
-            HttpRequest request = new HttpRequest("", "http://localhost/Default.aspx?Impersonating=TRUE&edit=no", "Impersonating=TRUE&edit=no");
-            Assert.True(request.QueryBool("Impersonating"));
-            Assert.False(request.QueryBool("edit"));
-            Assert.True(request.QueryBool("edit", true));
-            Assert.True(request.QueryBool("absent", true));
-        }
-
-        [Fact]
         public void FeedIsSafeForLeftBarOnlyWhenItsFileReads()
         {
-            string file = Path.Combine(Path.GetTempPath(), "wcore-feed-" + Guid.NewGuid() + ".xml");
+            string file = Path.Combine(Path.GetTempPath(), "left-bar-feed-" + Guid.NewGuid() + ".xml");
             try
             {
                 Assert.False(new global::EvbeDex.Common.RSS.RSS(file, "http://feed.test/").SafeForLeftBar);

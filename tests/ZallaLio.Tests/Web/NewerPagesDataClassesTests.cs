@@ -12,12 +12,12 @@ namespace ZallaLio.Tests.Web
     /// The newer web pages' names on the remoting data classes reach the mail store.
     /// </summary>
     [Collection("Servers")]
-    public class WDataTests
+    public class NewerPagesDataClassesTests
     {
         private readonly ServerStore store;
         private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
 
-        public WDataTests(ServerStore store)
+        public NewerPagesDataClassesTests(ServerStore store)
         {
             this.store = store;
         }

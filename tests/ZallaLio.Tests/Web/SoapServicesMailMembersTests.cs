@@ -10,14 +10,14 @@ using Xunit;
 
 namespace ZallaLio.Tests.Web
 {
-	// What the SOAP services reach through the Mail members W-svc added: the ports the service
+	// What the SOAP services reach through the Mail members: the ports the service
 	// binds (svcServerAdmin's ports), and a folder's last change (svcRealTimeService).
 	[Collection("Servers")]
-	public class WSvcTests
+	public class SoapServicesMailMembersTests
 	{
 		private readonly ServerStore store;
 
-		public WSvcTests(ServerStore store)
+		public SoapServicesMailMembersTests(ServerStore store)
 		{
 			this.store = store;
 		}
