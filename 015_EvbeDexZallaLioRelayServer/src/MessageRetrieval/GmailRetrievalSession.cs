@@ -7,150 +7,160 @@ using ZallaLio.Config.MailRetrieval;
 
 namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval
 {
-    /// <summary>
-    /// Retrieves a user's Gmail accounts: their mail over IMAP (the account's server, port and
-    /// SSL), as the IMAP retrieval copies an INBOX. A one-time account reports its progress to
-    /// the mailbox import status and is removed once run.
-    /// </summary>
-    public class GmailRetrievalSession
-    {
-        public event GmailRetrievalSessionCompletedDelegate sessionCompletionEvent;
-        public event GmailRetrievalSessionLogDelegate logEvent;
+	/// <summary>
+	/// Retrieves a user's Gmail accounts: their mail over IMAP (the account's server, port and
+	/// SSL), as the IMAP retrieval copies an INBOX. A one-time account reports its progress to
+	/// the mailbox import status and is removed once run.
+	/// </summary>
+	public class GmailRetrievalSession
+	{
+		#region Properties
+		public bool IsRunning
+		{
+			get { return runThread != null && runThread.IsAlive; }
+		}
 
-        /// <summary>
-        /// Each account gets a subfolder named after its guid under this root.
-        /// </summary>
-        public string gmailRetrievalFolderPath = "";
+		public string ZallaLioAddress
+		{
+			get { return zallaLioAddress; }
+		}
+		#endregion
 
-        private readonly Mailman mailman = Mailman.Get();
-        private readonly string zallaLioAddress;
-        private readonly string userName;
-        private readonly string domainName;
-        private string gmailAccountGUID = "";
-        private Thread runThread;
-        private readonly object runThreadLockObj = new object();
+		#region Events
+		public event GmailRetrievalSessionCompletedDelegate sessionCompletionEvent;
+		public event GmailRetrievalSessionLogDelegate logEvent;
+		#endregion
 
-        public bool IsRunning
-        {
-            get { return runThread != null && runThread.IsAlive; }
-        }
+		public GmailRetrievalSession(string zallaLioAddress, string userName, string domainName)
+		{
+			this.zallaLioAddress = zallaLioAddress;
+			this.userName = userName;
+			this.domainName = domainName;
+		}
 
-        public string ZallaLioAddress
-        {
-            get { return zallaLioAddress; }
-        }
+		#region Retrieval Control
+		public void Run()
+		{
+			Start("");
+		}
 
-        public GmailRetrievalSession(string zallaLioAddress, string userName, string domainName)
-        {
-            this.zallaLioAddress = zallaLioAddress;
-            this.userName = userName;
-            this.domainName = domainName;
-        }
+		public void RunSingle(string guid)
+		{
+			Start(guid);
+		}
 
-        public void Run()
-        {
-            Start("");
-        }
+		public void Kill()
+		{
+			try
+			{
+				if (runThread != null && runThread.IsAlive)
+					runThread.Abort();
+			}
+			catch { }
+		}
 
-        public void RunSingle(string guid)
-        {
-            Start(guid);
-        }
+		private void Start(string guid)
+		{
+			lock (runThreadLockObj)
+			{
+				if (runThread != null)
+					return;
+				gmailAccountGUID = guid;
+				runThread = new Thread(ProcessAccounts);
+				runThread.IsBackground = true;
+				runThread.Start();
+			}
+		}
+		#endregion
 
-        public void Kill()
-        {
-            try
-            {
-                if (runThread != null && runThread.IsAlive)
-                    runThread.Abort();
-            }
-            catch { }
-        }
+		#region Account/Message Processing
+		/// <summary>
+		/// Every account not retrieved by hand, or only the one chosen by RunSingle.
+		/// </summary>
+		private void ProcessAccounts()
+		{
+			try
+			{
+				User user;
+				if (!mailman.GetUser(domainName, userName, out user))
+					return;
 
-        private void Start(string guid)
-        {
-            lock (runThreadLockObj)
-            {
-                if (runThread != null)
-                    return;
-                gmailAccountGUID = guid;
-                runThread = new Thread(ProcessAccounts);
-                runThread.IsBackground = true;
-                runThread.Start();
-            }
-        }
+				foreach (GmailAccountConfig account in user.gmailAccountCollection.GmailAccounts)
+				{
+					if (gmailAccountGUID.Length > 0 ? account.Guid == gmailAccountGUID : !account.IsManualRetrieval)
+						ProcessAccount(user, account);
+				}
+			}
+			finally
+			{
+				if (sessionCompletionEvent != null)
+					sessionCompletionEvent(zallaLioAddress);
+			}
+		}
 
-        /// <summary>
-        /// Every account not retrieved by hand, or only the one chosen by RunSingle.
-        /// </summary>
-        private void ProcessAccounts()
-        {
-            try
-            {
-                User user;
-                if (!mailman.GetUser(domainName, userName, out user))
-                    return;
+		private void ProcessAccount(User user, GmailAccountConfig account)
+		{
+			if (account.UseOnlyOnce)
+				mailman.MailboxImportManager.AddNewImport(zallaLioAddress, account.AccountTypeDescription, MailboxImportItem.Email);
+			try
+			{
+				ImapRetrievalSession imapSession = new ImapRetrievalSession(zallaLioAddress, userName, domainName);
+				imapSession.imapRetrievalFolderPath = gmailRetrievalFolderPath;
+				imapSession.logEvent += logText => AddLog(logText, account, LogLevels.Exception);
+				int count = imapSession.ProcessAccount(user, ToImapAccount(account));
+				if (account.UseOnlyOnce)
+					mailman.MailboxImportManager.UpdateCurrentStatus(zallaLioAddress, "email", count, false);
+			}
+			finally
+			{
+				if (account.UseOnlyOnce)
+				{
+					mailman.MailboxImportManager.SetAsDone(zallaLioAddress);
+					user.gmailAccountCollection.RemoveGmailAccount(account.Guid);
+					user.Save();
+					mailman.gmailRetrievalUserCache.UpdateCache(zallaLioAddress, user.gmailAccountCollection.Count);
+					mailman.SaveGmailRetrievalCache();
+				}
+			}
+		}
+		#endregion
 
-                foreach (GmailAccountConfig account in user.gmailAccountCollection.GmailAccounts)
-                {
-                    if (gmailAccountGUID.Length > 0 ? account.Guid == gmailAccountGUID : !account.IsManualRetrieval)
-                        ProcessAccount(user, account);
-                }
-            }
-            finally
-            {
-                if (sessionCompletionEvent != null)
-                    sessionCompletionEvent(zallaLioAddress);
-            }
-        }
+		#region Helper Methods / Events
+		/// <summary>
+		/// The account as an IMAP account of the same guid, so the IMAP retrieval keeps its last
+		/// message copied.
+		/// </summary>
+		public static ImapAccountConfig ToImapAccount(GmailAccountConfig gmailAccount)
+		{
+			ImapAccountConfig imapAccount = new ImapAccountConfig();
+			imapAccount.Guid = gmailAccount.Guid ?? "";
+			imapAccount.ServerAddress = gmailAccount.ServerAddress;
+			imapAccount.ServerPort = gmailAccount.ServerPort;
+			imapAccount.UseSsl = gmailAccount.UseSsl;
+			imapAccount.Username = gmailAccount.Username;
+			imapAccount.Password = gmailAccount.Password;
+			imapAccount.DownloadToFolder = gmailAccount.DownloadToFolder;
+			return imapAccount;
+		}
 
-        private void ProcessAccount(User user, GmailAccountConfig account)
-        {
-            if (account.UseOnlyOnce)
-                mailman.MailboxImportManager.AddNewImport(zallaLioAddress, account.AccountTypeDescription, MailboxImportItem.Email);
-            try
-            {
-                ImapRetrievalSession imapSession = new ImapRetrievalSession(zallaLioAddress, userName, domainName);
-                imapSession.imapRetrievalFolderPath = gmailRetrievalFolderPath;
-                imapSession.logEvent += logText => AddLog(logText, account, LogLevels.Exception);
-                int count = imapSession.ProcessAccount(user, ToImapAccount(account));
-                if (account.UseOnlyOnce)
-                    mailman.MailboxImportManager.UpdateCurrentStatus(zallaLioAddress, "email", count, false);
-            }
-            finally
-            {
-                if (account.UseOnlyOnce)
-                {
-                    mailman.MailboxImportManager.SetAsDone(zallaLioAddress);
-                    user.gmailAccountCollection.RemoveGmailAccount(account.Guid);
-                    user.Save();
-                    mailman.gmailRetrievalUserCache.UpdateCache(zallaLioAddress, user.gmailAccountCollection.Count);
-                    mailman.SaveGmailRetrievalCache();
-                }
-            }
-        }
+		private void AddLog(string logText, GmailAccountConfig account, LogLevels importance)
+		{
+			if (logEvent != null)
+				logEvent(logText, account, zallaLioAddress, importance);
+		}
+		#endregion
 
-        /// <summary>
-        /// The account as an IMAP account of the same guid, so the IMAP retrieval keeps its last
-        /// message copied.
-        /// </summary>
-        public static ImapAccountConfig ToImapAccount(GmailAccountConfig gmailAccount)
-        {
-            ImapAccountConfig imapAccount = new ImapAccountConfig();
-            imapAccount.Guid = gmailAccount.Guid ?? "";
-            imapAccount.ServerAddress = gmailAccount.ServerAddress;
-            imapAccount.ServerPort = gmailAccount.ServerPort;
-            imapAccount.UseSsl = gmailAccount.UseSsl;
-            imapAccount.Username = gmailAccount.Username;
-            imapAccount.Password = gmailAccount.Password;
-            imapAccount.DownloadToFolder = gmailAccount.DownloadToFolder;
-            return imapAccount;
-        }
+		/// <summary>
+		/// Each account gets a subfolder named after its guid under this root.
+		/// </summary>
+		public string gmailRetrievalFolderPath = "";
 
-        private void AddLog(string logText, GmailAccountConfig account, LogLevels importance)
-        {
-            if (logEvent != null)
-                logEvent(logText, account, zallaLioAddress, importance);
-        }
-    }
+		private readonly Mailman mailman = Mailman.Get();
+		private readonly string zallaLioAddress;
+		private readonly string userName;
+		private readonly string domainName;
+		private string gmailAccountGUID = "";
+		private Thread runThread;
+		private readonly object runThreadLockObj = new object();
+	}
 }
