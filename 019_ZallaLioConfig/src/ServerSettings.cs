@@ -69,7 +69,7 @@ namespace ZallaLio.Config
 		public List<ZallaLio.Config.Gateway.GatewayIP> gatewayIPs = new List<Gateway.GatewayIP>();
 		public SSLSettings sslSettings           = new SSLSettings();
 
-		// Carried for the newer web pages; the mail store does not read it yet.
+		// Saved with the other server settings; the web checks the reserved names, nothing enforces the three switches.
 		public System.Collections.Generic.List<string> reservedDomainNames = new System.Collections.Generic.List<string>();
 		public bool disableRemoteBounces;
 		public bool requireSendAddressAuthMatch;

@@ -223,6 +223,7 @@ namespace EvbeDex.ZallaLio.MailStore
                     
                 SMTPSettings.smtpAuthBypassList.Clear();
                 ServerSettings.ipHostnameMaps.Clear();
+                ServerSettings.reservedDomainNames.Clear();
                 ServerSettings.sslSettings.Clear();
                 ServerSettings.gatewayIPs.Clear();
                 SysAdminSettings.sysAdminAccessIPs.Clear();
@@ -2681,6 +2682,18 @@ namespace EvbeDex.ZallaLio.MailStore
                             case "iphostnamemap":
                                 ServerSettings.ipHostnameMaps.Add(reader.Value);
                                 break;
+                            case "reserveddomainname":
+                                ServerSettings.reservedDomainNames.Add(reader.Value);
+                                break;
+                            case "disableremotebounces":
+                                ServerSettings.disableRemoteBounces = bool.Parse(reader.Value);
+                                break;
+                            case "requiresendaddressauthmatch":
+                                ServerSettings.requireSendAddressAuthMatch = bool.Parse(reader.Value);
+                                break;
+                            case "requiresenddomainauthmatch":
+                                ServerSettings.requireSendDomainAuthMatch = bool.Parse(reader.Value);
+                                break;
                             case "licensekey":
                                 temp_licenseKey = reader.Value;
                                 break;
@@ -3614,6 +3627,11 @@ namespace EvbeDex.ZallaLio.MailStore
 						writer.WriteElementString("enableLiteMode", ServerSettings.enableLiteMode.ToString());
 						foreach (string iphostnamemap in ServerSettings.ipHostnameMaps)
 							writer.WriteElementString("ipHostnameMap", iphostnamemap);
+						foreach (string reservedDomainName in ServerSettings.reservedDomainNames)
+							writer.WriteElementString("reservedDomainName", reservedDomainName);
+						writer.WriteElementString("disableRemoteBounces", ServerSettings.disableRemoteBounces.ToString());
+						writer.WriteElementString("requireSendAddressAuthMatch", ServerSettings.requireSendAddressAuthMatch.ToString());
+						writer.WriteElementString("requireSendDomainAuthMatch", ServerSettings.requireSendDomainAuthMatch.ToString());
 						writer.WriteElementString("listenerQueueLength", ServerSettings.listenerQueueLength.ToString());
 						writer.WriteElementString("spoolsubspoolcount", SpoolManager.SubSpools.ToString());
 
