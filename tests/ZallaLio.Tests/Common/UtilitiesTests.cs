@@ -1,4 +1,3 @@
-using System;
 using EvbeDex.Common.Utilities;
 using Xunit;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.Common.RemoteInterface.DataClasses.EWS;
-using ZallaLio.Config.Exceptions;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Tests.Remoting;
 using ZallaLio.Tests.Servers;

@@ -1,11 +1,7 @@
 using System;
 using System.IO;
-using System.Web;
 using EvbeDex.Common;
-using EvbeDex.Common.ExtensionMethods;
 using EvbeDex.Common.ZallaLioLogAnalyzer;
-using EvbeDex.LicensingEx;
-using EvbeDex.LicensingEx.Storage.ActivationDetails;
 using Xunit;
 
 namespace ZallaLio.Tests.Web

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Tests.Remoting;
