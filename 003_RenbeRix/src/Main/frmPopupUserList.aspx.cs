@@ -26,7 +26,6 @@ namespace RenbeRix.Main
       private void Page_Load(object sender, System.EventArgs e)
       {
         Title = GlobalStrings.Users;
-        PopupStyle = PopupType.DataEntry;
         // The handler is attached on every load, postbacks included, so the click is handled each
         // time.
         OKImageButton.Click += new EventHandler(btnSubmit_Click);

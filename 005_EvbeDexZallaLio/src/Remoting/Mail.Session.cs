@@ -194,7 +194,7 @@ namespace EvbeDex.ZallaLio.Remoting
             UserSettings result = new UserSettings();
             DefaultUserSettings defaults = GetDomain(domainName).settings.NewUserDefaultSettings;
             if (defaults == null)
-                return result;
+                return SystemNewUserDefaults(result);
             foreach (FieldInfo to in typeof(UserSettings).GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 FieldInfo from = typeof(DefaultUserSettings).GetField(to.Name, BindingFlags.Public | BindingFlags.Instance);
@@ -208,6 +208,24 @@ namespace EvbeDex.ZallaLio.Remoting
             result.throttleSettings.messagesAction = result.maxMessagesSentPerHourEnabled ? global::ZallaLio.Config.Throttling.ThrottlingActions.Delay : global::ZallaLio.Config.Throttling.ThrottlingActions.Disabled;
             result.throttleSettings.bandwidthPerHour = result.maxSmtpOutBandwidthPerHour;
             result.throttleSettings.bandwidthAction = result.maxSmtpOutBandwidthPerHourEnabled ? global::ZallaLio.Config.Throttling.ThrottlingActions.Delay : global::ZallaLio.Config.Throttling.ThrottlingActions.Disabled;
+            return result;
+        }
+
+        /// <summary>
+        /// The system's settings for new users, where the domain has none of its own; their fields
+        /// are named as these but capitalised.
+        /// </summary>
+        private UserSettings SystemNewUserDefaults(UserSettings result)
+        {
+            global::ZallaLio.Config.UserDefaultSettings defaults = mailman.settings.userDefaultSettings;
+            foreach (FieldInfo to in typeof(UserSettings).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                FieldInfo from = typeof(global::ZallaLio.Config.UserDefaultSettings).GetField(to.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                if (from != null && to.FieldType.IsAssignableFrom(from.FieldType))
+                    to.SetValue(result, from.GetValue(defaults));
+            }
+            result.plusAddressingEnabled = defaults.PlusAddressingEnable;
+            result.ThrottleSettings = defaults.ThrottleSettings;
             return result;
         }
 

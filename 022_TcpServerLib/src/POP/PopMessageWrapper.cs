@@ -51,8 +51,10 @@ namespace TcpServerLib.POP
 
             try
             {
-                // open the file
-                textReaderObject = new BufferedStream(new FileStream(message.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read));
+                // read the message out of its group file
+                textReaderObject = new MemoryStream();
+                message.FeedMessage((byte[] block) => textReaderObject.Write(block, 0, block.Length));
+                textReaderObject.Position = 0;
                 reader = new StreamReader(textReaderObject);
 
                 // if the message has no headers and no body, you can't retrieve anything, though 

@@ -9,6 +9,7 @@
   <asp:ListBox ID="lbMainList" runat="server" />
   <asp:LinkButton ID="btnBack" runat="server" Text="Back" />
   <asp:LinkButton ID="btnUploadReplace" runat="server" Text="UploadReplace" />
+  <a href="<%= DownloadLink %>">Download</a>
   <asp:LinkButton ID="btnAttachmentOK" runat="server" Text="AttachmentOK" />
   <input type="file" id="fiUpload" runat="server" />
   <asp:LinkButton ID="btnAttachmentCancel" runat="server" Text="AttachmentCancel" />

@@ -530,7 +530,7 @@ namespace RenbeRix.DomainAdmin.ListAdmin
 		{
 			get
 			{
-				return WebSiteConstants.HttpAbsoluteRootPath + "/main/mailreadfiles/frmGetAttachment.aspx?list=true&" + Request.QueryString.ToString();
+				return WebSiteConstants.HttpAbsoluteRootPath + "Main/MailReadFiles/frmGetAttachment.aspx?list=true&" + Request.QueryString.ToString();
 			}
 		}
 	}

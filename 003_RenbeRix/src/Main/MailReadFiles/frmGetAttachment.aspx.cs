@@ -7,8 +7,9 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.IO;
-using EvbeDex.ZallaLio.Remoting;
-using Utility;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
+using Utility = RenbeRix.HelperClasses;
+using ZallaLio.Config.Messages;
 
 namespace RenbeRix.Main.MailReadFiles
 {
@@ -61,13 +62,13 @@ namespace RenbeRix.Main.MailReadFiles
 
           string path;
 
-          path=Utility.Utility.WebSiteConstants.MailProcessingPath + "\\maillist-" + Global.CurrentUser.EmailAddress + "\\" + DateTime.Now.Ticks + "\\";
+          path=Path.Combine(Utility.Utility.WebSiteConstants.MailProcessingPath, "maillist-" + Global.CurrentUser.EmailAddress, DateTime.Now.Ticks.ToString());
 
           System.IO.Directory.CreateDirectory(path);
 
           string fname;
 
-          fname = path + "list.txt";
+          fname = Path.Combine(path, "list.txt");
 
 
           StreamWriter writer = new StreamWriter(fname,false);

@@ -182,3 +182,15 @@ $.fn.dailyCalendarItem = function (items) {
 function GenericPopup(url, name, features) {
 	return window.open(url, name, features);
 }
+
+// The popup's window as the user list popup (frmPopupUserList) uses it: element is the opener's field that the
+// popup fills, which the opener keeps as HyperWindowElement.
+function GetRadWindow() {
+	return { element: (window.opener && window.opener.HyperWindowElement) || {} };
+}
+
+// The user list popup keeps the field's addresses, whose rows it ticks.
+function LoadContents() {
+	var contents = document.querySelector('input[id$="txtContents"]');
+	if (contents) contents.value = GetRadWindow().element.value || '';
+}
