@@ -1,7 +1,7 @@
 <%@ Page Language="C#" AutoEventWireup="false" Inherits="RenbeRix.Main.frmPopupUserList" MasterPageFile="~/MasterPages/Default/InnerPopup.master" %>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
-  <ev:ButtonBarIcon ID="CancelTextImageButton" runat="server" ResourceIDGlobal="Cancel" ClientSideScriptOnClick="ClosePopup(); return false;" />
-  <ev:ButtonBarIcon ID="OKImageButton" runat="server" ResourceIDGlobal="OK" />
+  <ev:ButtonBarIcon ID="CancelTextImageButton" runat="server" ResourceIDGlobal="@Cancel" ClientSideScriptOnClick="ClosePopup(); return false;" />
+  <ev:ButtonBarIcon ID="OKImageButton" runat="server" ResourceIDGlobal="@OK" />
 </asp:Content>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
   <asp:HiddenField ID="txtContents" runat="server" />
