@@ -14,7 +14,8 @@ namespace RenbeRix.HelperClasses
 		/// The web interface's own session for calls made outside any user's session (background
 		/// jobs, uploads, autodiscover): the system admin's login with the credentials the service
 		/// hands out (GetCredentials, decrypted as the older wrapper's GetSysAdminLogin does), made
-		/// once and kept. A refused login is not kept, so the next read tries again.
+		/// once and kept until the service forgets it (RenewBypass). A refused login is not kept, so
+		/// the next read tries again.
 		/// </summary>
 		public static string bypassStr
 		{
@@ -39,6 +40,20 @@ namespace RenbeRix.HelperClasses
 					return bypassSession;
 				}
 			}
+		}
+
+		/// <summary>
+		/// The callers hand the bypass session in a UserData of no name: when the service has
+		/// forgotten it (a restart), it is dropped and the web interface logs in again.
+		/// </summary>
+		private static UserData RenewBypass(string forgotten)
+		{
+			lock (bypassLock)
+			{
+				if (bypassSession == forgotten)
+					bypassSession = null;
+			}
+			return new UserData { SessionStr = bypassStr };
 		}
 	}
 }

@@ -890,10 +890,16 @@ namespace RenbeRix.HelperClasses
 
 		/// <summary>
 		/// Logs the user in again after its session timed out (the system admin, who has no domain,
-		/// by name; others by address) and replaces usr with the new login.
+		/// by name; others by address; the web interface's own session of no name as bypassStr
+		/// does) and replaces usr with the new login.
 		/// </summary>
 		private static void RefreshSession(ref UserData usr)
 		{
+			if (string.IsNullOrEmpty(usr.UserName))
+			{
+				usr = RenewBypass(usr.SessionStr);
+				return;
+			}
 			RefreshSession(string.IsNullOrEmpty(usr.Domain) ? usr.UserName : usr.UserName + "@" + usr.Domain, usr.Password, ref usr);
 		}
 

@@ -64,7 +64,8 @@ namespace RenbeRix.Main
 
             if (ListType.EqualsInvariant("calendar"))
             {
-                txtStsDisplayName.Text = lstCalendars.SelectedItem.Text;
+                if (!IsPostBack)
+                    txtStsDisplayName.Text = lstCalendars.SelectedItem.Text;
                 ShareOwner = lstCalendars.SelectedItem.Value.Split('|')[0];
                 ListName = lstCalendars.SelectedItem.Value.Split('|')[1];
                 if (ListName.EqualsInvariant("Calendar_"))
@@ -72,7 +73,8 @@ namespace RenbeRix.Main
             } 
             else if (ListType.EqualsInvariant("contacts"))
             {
-                txtStsDisplayName.Text = lstContacts.SelectedItem.Text;
+                if (!IsPostBack)
+                    txtStsDisplayName.Text = lstContacts.SelectedItem.Text;
                 if (lstContacts.SelectedItem.Value != "gal")
                 {
                     ShareOwner = lstContacts.SelectedItem.Value.Split('|')[0];
@@ -86,7 +88,8 @@ namespace RenbeRix.Main
             }
             else if (ListType.EqualsInvariant("tasks"))
             {
-                txtStsDisplayName.Text = lstTasks.SelectedItem.Text;
+                if (!IsPostBack)
+                    txtStsDisplayName.Text = lstTasks.SelectedItem.Text;
                 ShareOwner = lstTasks.SelectedItem.Value.Split('|')[0];
                 ListName = lstTasks.SelectedItem.Value.Split('|')[1];
             }

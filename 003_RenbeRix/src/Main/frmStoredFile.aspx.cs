@@ -73,13 +73,18 @@ namespace RenbeRix.Main
 		private void btnSave_Click(object sender, EventArgs e)
 		{
 			string name = txtFileName.Text.Trim();
-			if (name.Length > 0 && name != _file.FileName)
-				RemoteWrapper.RenameStoredFile(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, _path, _file.ID, _file, name);
-			_file = RemoteWrapper.GetStoredFileInFolder(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, _path, _file.ID);
 			_file.Published = chkPublic.Checked;
 			_file.Password = txtPassword.Text;
+			if (name.Length > 0 && name != _file.FileName)
+			{
+				// The rename keeps the publishing given, and the file's id follows its new name:
+				// the page opens again on the new id.
+				RemoteWrapper.RenameStoredFile(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, _path, _file.ID, _file, name);
+				_file = RemoteWrapper.GetStoredFilesInFolder(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, _path).Find(f => f.FileName == name);
+				Response.Redirect("frmStoredFile.aspx?path=" + HttpUtility.UrlEncode(_path) + "&ID=" + _file.ID, true);
+				return;
+			}
 			RemoteWrapper.UpdateStoredFile(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName, _path, _file.ID, _file);
-			txtFileName.Text = _file.FileName;
 			txtPublicUrl.Text = _file.Published ? PublicUrl(_file) : "";
 			ResultSuccess = GlobalStrings.SettingsSaved;
 		}
