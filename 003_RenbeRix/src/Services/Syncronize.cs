@@ -203,9 +203,10 @@ namespace RenbeRix.Services {
 				bool isExpired = false;
 				bool isTrial = false;
 				foreach(SyncToolLicense lic in domainData.syncLicense) {
-					EvbeDex.LicensingEx.License L = new EvbeDex.LicensingEx.License(lic.ActivationKey);
+					EvbeDex.Licensing.License L = new EvbeDex.Licensing.License(lic.ActivationKey);
 					// Product IDs are compared without regard to case, using ToUpper.
-					if(L.Details.Product.MasterProductName.ToUpper() == productID.ToUpper()) {
+					// A key that does not verify names no product (null): no productID matches it.
+					if(L.MasterProductName != null && L.MasterProductName.ToUpper() == productID.ToUpper()) {
 						// An expired licence does not stop the scan. Any later unexpired licence
 						// for the same product still returns success. isTrial reflects the last
 						// expired match found.

@@ -29,10 +29,13 @@ namespace EvbeDex.ZallaLio.Remoting
 
         /// <summary>
         /// Adds the domain by its name and path; its settings are set afterwards by SetDomainSettings.
+        /// Past the licence's domain limit it throws SystemLimitExceededException and adds nothing.
         /// </summary>
         public void AddDomain(string sessionStr, DomainData domainData)
         {
             CheckSession(sessionStr);
+            if (!mailman.WithinLimits(mailman.DomainsArr.Count + 1, 0))
+                throw new global::ZallaLio.Config.Exceptions.SystemLimitExceededException();
             if (!mailman.AddDomain(domainData.name, domainData.path))
                 throw new Exception(string.Format("The domain {0} could not be added.", domainData.name));
         }

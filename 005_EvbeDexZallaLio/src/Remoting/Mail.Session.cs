@@ -92,6 +92,8 @@ namespace EvbeDex.ZallaLio.Remoting
         public void AddUser(string sessionStr, string domainName, UserData userData)
         {
             CheckSession(sessionStr);
+            if (!mailman.WithinLimits(0, mailman.UserCount + 1))
+                throw new global::ZallaLio.Config.Exceptions.SystemLimitExceededException();
             SecurityFlags flags = new SecurityFlags(userData.securityFlags.IsSystemAdmin, userData.securityFlags.IsDomainAdmin);
             if (!mailman.AddUser(domainName, userData.userName, userData.password, userData.fullName, flags, userData.passwordLocked, userData.maxMailboxSize, userData.Description))
                 throw new ArgumentException("The user could not be added: " + userData.userName + "@" + domainName);

@@ -437,17 +437,25 @@ namespace EvbeDex.ZallaLio.MailStore
         {
             get
             {
-                bool domainsWithinLimit = false;
-                bool usersWithinLimit = false;
-
-                if (mailman.settings.ServerSettings.maxDomains == -1 || mailman.settings.ServerSettings.maxDomains >= mailman.domainsArr.Count)
-                    domainsWithinLimit = true;
-
-                if (mailman.settings.ServerSettings.maxUsers == -1 || mailman.settings.ServerSettings.maxUsers >= userCount)
-                    usersWithinLimit = true;
-
-                return mailman.settings.ServerSettings.isActivated && domainsWithinLimit && usersWithinLimit;
+                return mailman.settings.ServerSettings.isActivated && WithinLimits(mailman.domainsArr.Count, userCount);
             }
+        }
+
+        /// <summary>
+        /// Whether the licence's limits (maxDomains, maxUsers; -1 is unlimited) allow this many domains and users.
+        /// </summary>
+        public bool WithinLimits(int domains, int users)
+        {
+            bool domainsWithinLimit = false;
+            bool usersWithinLimit = false;
+
+            if (mailman.settings.ServerSettings.maxDomains == -1 || mailman.settings.ServerSettings.maxDomains >= domains)
+                domainsWithinLimit = true;
+
+            if (mailman.settings.ServerSettings.maxUsers == -1 || mailman.settings.ServerSettings.maxUsers >= users)
+                usersWithinLimit = true;
+
+            return domainsWithinLimit && usersWithinLimit;
         }
 
         public bool IsEnterprise
@@ -1813,7 +1821,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 throw new NameInUseException();
             if (!GetDomain(domainName, out domain))
                 return false;
-            if (settings.ServerSettings.maxUsers != -1 && userCount >= settings.ServerSettings.maxUsers)
+            if (!WithinLimits(0, userCount + 1))
                 return false;
             if (!domain.AttachUser(userName))
                 return false;

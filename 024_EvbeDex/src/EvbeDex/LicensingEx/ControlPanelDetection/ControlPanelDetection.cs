@@ -1,18 +1,17 @@
 using System;
-using System.IO;
 using Microsoft.Win32;
 
 namespace EvbeDex.LicensingEx.ControlPanelDetection
 {
     /// <summary>
     /// Detects hosting control panels installed on this machine (which make the Lite editions
-    /// available), from their registry keys or install folders.
+    /// available), from their registry keys.
     /// </summary>
     public static class ControlPanelDetection
     {
         public static bool ControlPanelDetected
         {
-            get { return Directory.Exists("/usr/local/cpanel") || RegistryKeyExists(@"SOFTWARE\cPanel"); }
+            get { return RegistryKeyExists(@"SOFTWARE\cPanel"); }
         }
 
         public static bool DotNetPanelDetected
@@ -22,7 +21,7 @@ namespace EvbeDex.LicensingEx.ControlPanelDetection
 
         public static bool PleskDetected
         {
-            get { return Directory.Exists("/usr/local/psa") || RegistryKeyExists(@"SOFTWARE\PLESK\PSA Config\Config"); }
+            get { return RegistryKeyExists(@"SOFTWARE\PLESK\PSA Config\Config"); }
         }
 
         /// <summary>
