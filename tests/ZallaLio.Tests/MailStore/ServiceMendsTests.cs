@@ -26,7 +26,11 @@ namespace ZallaLio.Tests.MailStore
 		{
 			this.store = store;
 			domainPath = Path.Combine(store.Root, "Domains", DomainName);
+			// The free edition runs one domain: the test lifts the limit for its second one.
+			int maxDomains = store.Mailman.settings.ServerSettings.maxDomains;
+			store.Mailman.settings.ServerSettings.maxDomains = -1;
 			new Mail().AddDomain(session, new DomainData(DomainName, domainPath));
+			store.Mailman.settings.ServerSettings.maxDomains = maxDomains;
 		}
 
 		public void Dispose()

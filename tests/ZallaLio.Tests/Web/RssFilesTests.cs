@@ -240,7 +240,11 @@ namespace ZallaLio.Tests.Web
 			string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
 			string path = Path.Combine(store.Root, "Domains", Chat);
 			global::EvbeDex.ZallaLio.Remoting.Mail mail = new global::EvbeDex.ZallaLio.Remoting.Mail();
+			// The free edition runs one domain: the test lifts the limit for its second one.
+			int maxDomains = store.Mailman.settings.ServerSettings.maxDomains;
+			store.Mailman.settings.ServerSettings.maxDomains = -1;
 			mail.AddDomain(session, new global::ZallaLio.RemoteInterface.DataClasses.DomainData(Chat, path));
+			store.Mailman.settings.ServerSettings.maxDomains = maxDomains;
 			try
 			{
 				var settings = mail.GetDomainSettings(session, Chat);

@@ -102,6 +102,9 @@ namespace ZallaLio.Tests.Web
 			string page = Get("SystemAdmin/frmDomain.aspx");
 			Assert.Contains("Validation_NotBlank", Notice(Post("SystemAdmin/frmDomain.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection())));
 
+			// The free edition runs one domain: the test lifts the limit for its second one.
+			int maxDomains = store.Mailman.settings.ServerSettings.maxDomains;
+			store.Mailman.settings.ServerSettings.maxDomains = -1;
 			try
 			{
 				Post("SystemAdmin/frmDomain.aspx", page, "ctl00$BPH$btnSave", new NameValueCollection
@@ -121,6 +124,7 @@ namespace ZallaLio.Tests.Web
 			}
 			finally
 			{
+				store.Mailman.settings.ServerSettings.maxDomains = maxDomains;
 				// The free edition runs one domain: the store's other tests need it alone.
 				store.Mailman.DeleteDomain("sysadmin.test", true);
 			}
@@ -132,6 +136,9 @@ namespace ZallaLio.Tests.Web
 			const string page = "SystemAdmin/frmAddEditDomain.aspx";
 			string step = Get(page);
 			Assert.EndsWith("Domain Name", Notice(Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection())));
+			// The free edition runs one domain: the test lifts the limit for its second one.
+			int maxDomains = store.Mailman.settings.ServerSettings.maxDomains;
+			store.Mailman.settings.ServerSettings.maxDomains = -1;
 			try
 			{
 				step = Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection { { "ctl00$MPH$txtDomainName", "wizard.test" }, { "ctl00$MPH$txtPortSMTP", "2528" } });
@@ -145,6 +152,7 @@ namespace ZallaLio.Tests.Web
 			}
 			finally
 			{
+				store.Mailman.settings.ServerSettings.maxDomains = maxDomains;
 				store.Mailman.DeleteDomain("wizard.test", true);
 			}
 		}
