@@ -897,6 +897,9 @@ namespace EvbeDex.ZallaLio
                 logWriterThread.Name = "logWriterThread";
                 logWriterThread.Start();
 
+                // Start the mailbox migration queue's thread
+                MigrationQueue.Start();
+
                 // Start server stat tracking
                 DateTime serverStartTime = DateTime.UtcNow;
                 // The stat fields are set before the collection thread starts. The first loop pass

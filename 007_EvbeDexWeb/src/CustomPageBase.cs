@@ -85,9 +85,10 @@ namespace EvbeDex.Web
 
         /// <summary>
         /// Validates every setting of the group (all for an empty group). The first that fails
-        /// puts its reason into ResultFailure and takes the focus; then false.
+        /// puts its reason into ResultFailure and, with setFocus, takes the focus; with resize the
+        /// popup holding the page is asked (document.ResizeEvent) to fit the message; then false.
         /// </summary>
-        public bool ValidateSettings(string validationGroup = "")
+        public bool ValidateSettings(string validationGroup = "", bool setFocus = true, bool resize = false)
         {
             List<BaseSetting> settings;
             FindValidatedControls(out settings);
@@ -98,7 +99,10 @@ namespace EvbeDex.Web
                 {
                     ResultFailure = reason;
                     setting.RecentlyValidated = true;
-                    setting.Focus();
+                    if (setFocus)
+                        setting.Focus();
+                    if (resize)
+                        ScriptManager.RegisterStartupScript(this, GetType(), "ResizeWindow", "if (document.ResizeEvent) document.ResizeEvent();", true);
                     return false;
                 }
             }
@@ -107,14 +111,11 @@ namespace EvbeDex.Web
 
         /// <summary>
         /// ValidateSettings for all settings; when one fails, the popup holding the page is asked
-        /// (document.ResizeEvent) to resize to fit the failure message now shown.
+        /// to resize to fit the failure message now shown.
         /// </summary>
         public bool ValidateSettingsAndResize()
         {
-            if (ValidateSettings())
-                return true;
-            ScriptManager.RegisterStartupScript(this, GetType(), "ResizeWindow", "if (document.ResizeEvent) document.ResizeEvent();", true);
-            return false;
+            return ValidateSettings("", true, true);
         }
 
         /// <summary>

@@ -922,6 +922,27 @@ namespace RenbeRix.HelperClasses
 		}
 
 		/// <summary>
+		/// Ends the migration of the guid (the account import page's): it leaves the migration
+		/// queue. An empty guid (no import started from the page) ends none.
+		/// </summary>
+		public static void KillMigration(UserData usr, string migrationGuid)
+		{
+			Guid g;
+			if (Guid.TryParse(migrationGuid, out g))
+				RemoveFromMigrationQueue(g);
+		}
+
+		/// <summary>
+		/// Whether the user's mailbox has room for a migration into it: its use is below its
+		/// limit (the source account's size is not asked).
+		/// </summary>
+		public static bool CheckMigrationSize(UserData usr, string email, IMailAccountConfig account)
+		{
+			DiskSpaceUsage usage = GetDiskSpaceForUser(usr, email);
+			return usage.maxDiskSpace == 0 || usage.diskSpace < usage.maxDiskSpace;
+		}
+
+		/// <summary>
 		/// Returns the current migrations
 		/// </summary>
 		/// <param name="usr"><see cref="UserData"/> of the administrator performing the action</param>

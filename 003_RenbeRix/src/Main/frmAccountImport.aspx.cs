@@ -10,6 +10,7 @@ using System.Web.UI.WebControls;
 using ZallaLio.Common.Config.ConnectedServices;
 using ZallaLio.Config;
 using ZallaLio.Config.MailRetrieval;
+using ZallaLio.Config.PopRetrieval;
 using ZallaLio.RemoteInterface.DataClasses;
 using EvbeDex.HyperControls;
 using EvbeDex.Web;
@@ -17,8 +18,8 @@ using EvbeDex.Web.Controls;
 using RenbeRix.HelperClasses;
 using RenbeRix.HelperClasses.GoogleAccess;
 using RenbeRix.HelperClasses.Misc;
-using RenbeRix.HelperClasses.Strings;
-using RenbeRix.HelperClasses.Strings.Main;
+using static RenbeRix.HelperClasses.Strings;
+using static RenbeRix.HelperClasses.Strings.Main;
 using RenbeRix.HelperClasses.Users;
 using Utility = RenbeRix.HelperClasses.Misc.Utility;
 

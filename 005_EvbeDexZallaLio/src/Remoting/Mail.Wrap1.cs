@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using EvbeDex.LicensingEx;
 using EvbeDex.LicensingEx.Storage.ActivationDetails;
 using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.RemoteInterface.DataClasses;
 using FileSenderBasedOnStream = RenbeRix.HelperClasses.FileStorage.FileSenderBasedOnStream;
+using MigrationQueue = EvbeDex.ZallaLio.RelayServer.MessageRetrieval.MigrationQueue;
 using StoreFlags = EvbeDex.ZallaLio.MailStore.MessageFlags;
 
 namespace EvbeDex.ZallaLio.Remoting
@@ -356,23 +358,26 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public void RemoveFromMigrationQueue(Guid g)
         {
-            throw new InvalidOperationException("This mail service has no migration queue.");
+            MigrationQueue.Remove(g);
         }
 
         public List<global::ZallaLio.Common.Config.MailRetrieval.MigrationGridItem> GetCurrentMigrations(string sessionStr)
         {
             CheckSession(sessionStr);
-            return new List<global::ZallaLio.Common.Config.MailRetrieval.MigrationGridItem>();
+            return MigrationQueue.Items;
         }
 
+        /// <summary>
+        /// Each migration as "id,destination,status".
+        /// </summary>
         public string[] GetMigrationQueueStatus()
         {
-            return new string[0];
+            return MigrationQueue.Items.Select(m => m.ID + "," + m.DestinationAddress + "," + m.statusString).ToArray();
         }
 
         public void QueueMigrationRequest(Dictionary<string, string> configParameters)
         {
-            throw new InvalidOperationException("This mail service has no migration queue.");
+            MigrationQueue.Add(configParameters);
         }
 
         #endregion

@@ -96,7 +96,14 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
                 foreach (ImapAccountConfig account in user.imapAccountCollection.IMAPAccounts)
                 {
                     if (imapAccountGUID.Length > 0 ? account.Guid == imapAccountGUID : !account.IsManualRetrieval)
+                    {
+                        // A one-time account reports its progress to the mailbox import status.
+                        if (account.UseOnlyOnce)
+                            mailman.MailboxImportManager.AddNewImport(zallaLioAddress, account.AccountTypeDescription, MailboxImportItem.Email);
                         ProcessAccount(user, account);
+                        if (account.UseOnlyOnce)
+                            mailman.MailboxImportManager.SetAsDone(zallaLioAddress);
+                    }
                 }
             }
             catch (Exception ex)
@@ -173,6 +180,8 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
 
                     lastUid = uid;
                     copied++;
+                    if (account.UseOnlyOnce)
+                        mailman.MailboxImportManager.UpdateCurrentStatus(zallaLioAddress, "email", copied, false);
                     File.WriteAllText(uidPath, lastUid.ToString());
                 }
                 client.Disconnect();
