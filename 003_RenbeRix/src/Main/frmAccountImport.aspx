@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="false" Inherits="RenbeRix.Main.frmAccountImport" MasterPageFile="~/MasterPages/Default/Inner.master" %>
+<%@ Page Language="C#" Inherits="RenbeRix.Main.frmAccountImport" MasterPageFile="~/MasterPages/Default/Inner.master" %>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
   <asp:UpdatePanel ID="ButtonUpdatePanel" runat="server">
     <ContentTemplate>

@@ -148,6 +148,8 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval
                         {
                             PopAccountConfig pop = Fill(new PopAccountConfig(), args, guid, args["IMPORTTYPE"]);
                             pop.LeaveMailOnServer = true;
+                            // The folder the POP session delivers to (it warns of an empty one).
+                            pop.DownloadToFolder = "Inbox";
                             user.popAccountCollection.AddPopAccount(pop);
                             PopRetrievalSession popSession = new PopRetrievalSession(destination, user.UserName, Parser.StripDomain(destination)) { popRetrievalFolderPath = mailman.settings.PathSettings.popRetrievalDownloadPath };
                             // The POP client also logs its connection; the rest are failures.
