@@ -5,7 +5,7 @@ using System.Web.UI;
 namespace EvbeDex.HyperControls
 {
     /// <summary>
-    /// A node of a <see cref="HyperTreeView"/>: an item of a nested list with its text, image,
+    /// A node of a <see cref="HyperTreeView"/>: an item of a nested list with its text (markup, written as given), image,
     /// address or client-side command; its attributes become the item's attributes, its ID the
     /// item's id when its ClientIDMode is Static.
     /// </summary>
@@ -49,7 +49,7 @@ namespace EvbeDex.HyperControls
             writer.Write(">");
             if (!string.IsNullOrEmpty(ImageName))
                 writer.Write("<img src=\"{0}\" alt=\"\" /> ", HttpUtility.HtmlAttributeEncode((imagePath ?? string.Empty) + ImageName));
-            writer.Write(HttpUtility.HtmlEncode(Text));
+            writer.Write(Text);
             writer.Write("</a>");
             if (Nodes.Count > 0)
             {

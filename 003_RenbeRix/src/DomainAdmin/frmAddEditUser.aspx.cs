@@ -415,13 +415,19 @@ namespace RenbeRix.DomainAdmin
 				if(Request.QueryString["mode"] == "edit")
 				{
 					UserData user = RemoteWrapper.GetUser(Global.CurrentUser, Request.QueryString["email"]);
+					user.fullName = (this.txtFirstName.Text + " " + this.txtLastName.Text).Trim();
+					user.firstName = this.txtFirstName.Text;
+					user.lastName = this.txtLastName.Text;
+					user.password = password;
+					user.passwordLocked = this.chkLockPassword.Checked;
 
-					RemoteWrapper.UpdateUser(Global.CurrentUser, user.EmailAddress, (this.txtFirstName.Text + " " + this.txtLastName.Text).Trim(), password, this.chkLockPassword.Checked);
+					RemoteWrapper.UpdateUser(Global.CurrentUser, user.EmailAddress, user);
 				}
 				else
 				{
 					UserData userData		= new UserData();
 					userData.UserName		= this.txtUserName.Text;
+					userData.fullName		= (this.txtFirstName.Text + " " + this.txtLastName.Text).Trim();
 					userData.firstName		= this.txtFirstName.Text;
 					userData.lastName		= this.txtLastName.Text;
 					userData.password		= password;

@@ -15,5 +15,5 @@
   <wc2:ValidatedTextBox ID="txtThreshhold_old" runat="server" />
   <asp:Label ID="lblAltMenu" runat="server" />
   <asp:Label ID="lblDescription" runat="server" />
-  <wc2:ValidatedTextBox ID="txtWeight" runat="server" />
+  <wc2:ValidatedTextBox ID="txtWeight" runat="server" CheckIsInt="true" />
 </asp:Content>

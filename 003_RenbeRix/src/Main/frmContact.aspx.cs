@@ -241,11 +241,11 @@ namespace RenbeRix.Main
 
             // Determine whether the contact data is in one of the user's address books or is part of the global address book
             wucContactInfo.ShowEmailAddressAsSecondary = (contactType == "global");
+            wucContactInfo.ValidateEmailAddress = true;
 
             if (!IsPostBack)
             {
                 string guid = Request.QueryString["guid"];
-                wucContactInfo.ValidateEmailAddress = true;
                 
                 // Make the contact read only if it's part of a share which has read access or if it's from the GAL
                 if ((m_shared && m_access == ShareAccess.Read) || contactType == "global")

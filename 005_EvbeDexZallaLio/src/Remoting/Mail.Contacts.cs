@@ -236,7 +236,8 @@ namespace EvbeDex.ZallaLio.Remoting
         private static ContactInfo ContactsConvert(ContactData cd)
         {
             ContactInfo info = new ContactInfo();
-            info.ID = cd.guid;
+            if (!string.IsNullOrEmpty(cd.guid))
+                info.ID = cd.guid;
             info.Username = cd.Username;
             info.HideFromLdap = cd.HideFromLdap;
             info.Categories = cd.categories ?? new string[0];

@@ -32,7 +32,14 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             CheckSession(sessionStr);
             string rejectionInfo;
-            if (!FoldersGetManager(email).DeleteMailbox(folderName, out rejectionInfo))
+            MailboxManager mm = FoldersGetManager(email);
+            // The folder goes with its subfolders, the deepest first: the store keeps a folder that still has
+            // subfolders (emptied, as IMAP's \Noselect).
+            List<MailboxInfo> subFolders = mm.MailboxNames.FindAll(m => m.name.StartsWith(folderName.Replace('/', '\\') + "\\", StringComparison.OrdinalIgnoreCase));
+            subFolders.Sort((a, b) => b.name.Length - a.name.Length);
+            foreach (MailboxInfo subFolder in subFolders)
+                mm.DeleteMailbox(subFolder.name, out rejectionInfo);
+            if (!mm.DeleteMailbox(folderName, out rejectionInfo))
                 throw new ArgumentException(rejectionInfo);
         }
 

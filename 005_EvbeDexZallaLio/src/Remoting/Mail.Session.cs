@@ -102,6 +102,8 @@ namespace EvbeDex.ZallaLio.Remoting
                 user.enableImapRetrieval = userData.enableImapRetrieval;
                 user.Settings.serviceLevelMap = userData.permissions;
                 user.Settings.enableAnimations = userData.enableAnimations;
+                user.contactInformation.Name.FirstName = userData.firstName;
+                user.contactInformation.Name.LastName = userData.lastName;
                 user.Save();
             }
         }
@@ -115,6 +117,8 @@ namespace EvbeDex.ZallaLio.Remoting
             User user = GetUser(email);
             user.Password = userData.password;
             user.contactInformation.Name.DisplayAs = userData.fullName;
+            user.contactInformation.Name.FirstName = userData.firstName;
+            user.contactInformation.Name.LastName = userData.lastName;
             user.Security.isSystemAdmin = userData.securityFlags.IsSystemAdmin;
             user.Security.isDomainAdmin = userData.securityFlags.IsDomainAdmin;
             user.maxMailboxSize = userData.maxMailboxSize;

@@ -232,7 +232,7 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// The query as the IMAP search the folder search runs: its text anywhere in the message
+        /// The query as the IMAP search the folder search runs: each word of its text anywhere in the message
         /// (TEXT), within its date window (SINCE / BEFORE, by date), with its flags set or unset
         /// (NOT); everything without them. With attachments
         /// only, the matches with none are dropped.
@@ -250,10 +250,10 @@ namespace EvbeDex.ZallaLio.Remoting
                 arguments.Add("BEFORE");
                 arguments.Add(query.MessagesBefore.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture));
             }
-            if (!string.IsNullOrEmpty(query.Query))
+            foreach (string word in (query.Query ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 arguments.Add("TEXT");
-                arguments.Add(query.Query);
+                arguments.Add(word);
             }
             foreach (string messageID in query.MessageIDs)
             {

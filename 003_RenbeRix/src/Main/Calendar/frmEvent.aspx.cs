@@ -95,6 +95,8 @@ namespace RenbeRix.Main.Calendar
                 case RecurringRule.FrequencyTypes.Monthly: ddRecurrence.SelectedValue = "monthly"; break;
                 case RecurringRule.FrequencyTypes.Yearly: ddRecurrence.SelectedValue = "yearly"; break;
             }
+            if (ev.RRule.Count > 0)
+                txtOccurrences.Text = ev.RRule.Count.ToString();
             // The reminder item whose span covers the alarm's, as the mobile event page picks it.
             foreach (Alarm alarm in ev.AlarmList)
                 for (int index = 0; index < ReminderSpans.Length; index++)
@@ -123,6 +125,10 @@ namespace RenbeRix.Main.Calendar
                 recurrence = "weekly,1,{\"" + start.DayOfWeek + "\"}";
             else if (recurrence == "daily")
                 recurrence = "daily,true,1,false";
+            else if (recurrence == "monthly")
+                recurrence = "monthly,1,true," + start.Day;
+            else if (recurrence == "yearly")
+                recurrence = "yearly,true," + (start.Month - 1) + "," + start.Day;
             int count;
             string endRecurrence = int.TryParse(txtOccurrences.Text, out count) && count > 0 ? "endAfter," + count : "forever";
 

@@ -169,6 +169,11 @@ namespace RenbeRix.UserControls.Calendar
         {
             if (!CheckForNumRows())
                 return;
+            if (grdAllAppts.CheckedRows.Count == 0)
+            {
+                ScriptManager.RegisterStartupScript(this.Page, this.GetType(), "NoItemsSelected", "ShowAlertWindow('" + RenbeRix.HelperClasses.GlobalStrings.NoItemSelected + "');", true);
+                return;
+            }
 
             Dictionary<string, List<string>> calToEventUids = new Dictionary<string, List<string>>();
             foreach (string encodedId in grdAllAppts.CheckedRows)
@@ -189,7 +194,10 @@ namespace RenbeRix.UserControls.Calendar
                 }
             }
 
-            StringBuilder sb = new StringBuilder();
+            // One calendar for all the events: the head of the first stored calendar (BEGIN:VCALENDAR, VERSION...),
+            // then the components of each, a component that several share (their time zone) once.
+            StringBuilder sb = new StringBuilder(), head = new StringBuilder(), component = new StringBuilder();
+            HashSet<string> written = new HashSet<string>();
             foreach(var moveEvents in calToEventUids)
             {
                 string owner = moveEvents.Key.Split('|')[0];
@@ -217,13 +225,31 @@ namespace RenbeRix.UserControls.Calendar
                         if ((ced = cd.FindEvent(uid)) != null)
                         {
                             var lines = ced.Data.ReplaceInvariant("\r\n","\n").Split(new char[] {'\n'}, StringSplitOptions.RemoveEmptyEntries);
+                            bool first = head.Length == 0;
+                            int depth = 0;
                             foreach(var line in lines)
-                                sb.AppendLine(line);
+                            {
+                                bool begin = line.StartsWith("BEGIN:", StringComparison.OrdinalIgnoreCase), end = line.StartsWith("END:", StringComparison.OrdinalIgnoreCase);
+                                if (begin)
+                                    depth++;
+                                if (depth > 1)
+                                    component.AppendLine(line);
+                                else if (first && !end)
+                                    head.AppendLine(line);
+                                if (end && --depth == 1)
+                                {
+                                    if (written.Add(component.ToString()))
+                                        sb.Append(component);
+                                    component.Clear();
+                                }
+                            }
                         }
                     }
                 }
             }
 
+            if (head.Length > 0)
+                sb.Insert(0, head.ToString()).AppendLine("END:VCALENDAR");
             frmCalendarExport.GetMetaData(CalendarSettings.Guid).sb = sb;
             ScriptManager.RegisterStartupScript(this, this.GetType(), "export", "setTimeout(function(){DoExport('"+EvbeDex.Web.WebPath.VirtualAppPath + "Main/frmCalendarExport.aspx?sessionkey=" + CalendarSettings.Guid +"');},1);", true);
         }
