@@ -56,7 +56,9 @@ namespace RenbeRix.HelperClasses.Files
             PrepareResponseObject(suggestedname + ".ics");
             _httpContext.Response.AddHeader("Content-Length", buffer.Length.ToString());
 
-            _httpContext.Response.BinaryWrite(buffer);
+            // Mono's response stream refuses an empty buffer: an empty export is an empty file.
+            if (buffer.Length > 0)
+                _httpContext.Response.BinaryWrite(buffer);
             CloseResponse();
         }
 
