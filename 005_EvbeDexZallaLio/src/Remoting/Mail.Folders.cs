@@ -33,14 +33,17 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             string rejectionInfo;
             MailboxManager mm = FoldersGetManager(email);
-            // The folder goes with its subfolders, the deepest first: the store keeps a folder that still has
-            // subfolders (emptied, as IMAP's \Noselect).
+            if (!mm.DeleteMailbox(folderName, out rejectionInfo))
+                throw new ArgumentException(rejectionInfo);
+            // The store keeps a folder that has subfolders (emptied, as IMAP's \Noselect): the folder goes with
+            // them, the deepest first.
             List<MailboxInfo> subFolders = mm.MailboxNames.FindAll(m => m.name.StartsWith(folderName.Replace('/', '\\') + "\\", StringComparison.OrdinalIgnoreCase));
+            if (subFolders.Count == 0)
+                return;
             subFolders.Sort((a, b) => b.name.Length - a.name.Length);
             foreach (MailboxInfo subFolder in subFolders)
                 mm.DeleteMailbox(subFolder.name, out rejectionInfo);
-            if (!mm.DeleteMailbox(folderName, out rejectionInfo))
-                throw new ArgumentException(rejectionInfo);
+            mm.DeleteMailbox(folderName, out rejectionInfo);
         }
 
         public void RenameFolder(string sessionStr, string email, string folderName, string newFolderName)
