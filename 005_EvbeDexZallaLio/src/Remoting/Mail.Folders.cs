@@ -32,8 +32,18 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             CheckSession(sessionStr);
             string rejectionInfo;
-            if (!FoldersGetManager(email).DeleteMailbox(folderName, out rejectionInfo))
+            MailboxManager mm = FoldersGetManager(email);
+            if (!mm.DeleteMailbox(folderName, out rejectionInfo))
                 throw new ArgumentException(rejectionInfo);
+            // The store keeps a folder that has subfolders (emptied, as IMAP's \Noselect): the folder goes with
+            // them, the deepest first.
+            List<MailboxInfo> subFolders = mm.MailboxNames.FindAll(m => m.name.StartsWith(folderName.Replace('/', '\\') + "\\", StringComparison.OrdinalIgnoreCase));
+            if (subFolders.Count == 0)
+                return;
+            subFolders.Sort((a, b) => b.name.Length - a.name.Length);
+            foreach (MailboxInfo subFolder in subFolders)
+                mm.DeleteMailbox(subFolder.name, out rejectionInfo);
+            mm.DeleteMailbox(folderName, out rejectionInfo);
         }
 
         public void RenameFolder(string sessionStr, string email, string folderName, string newFolderName)
