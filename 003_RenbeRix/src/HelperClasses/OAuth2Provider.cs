@@ -193,5 +193,33 @@ namespace RenbeRix.HelperClasses
 
             return true;
         }
+
+        /// <summary>
+        /// Calls the service with the grant's access token: a GET, or a POST of the JSON given. Its answer's text, or
+        /// null where the service can't be reached or refuses.
+        /// </summary>
+        protected string CallService(string url, string json = null)
+        {
+            try
+            {
+                var req = (HttpWebRequest)WebRequest.Create(url);
+                req.UserAgent = UserAgent;
+                req.Headers[HttpRequestHeader.Authorization] = "Bearer " + AccessToken;
+                if (json != null)
+                {
+                    byte[] requestData = Encoding.UTF8.GetBytes(json);
+                    req.Method = "POST";
+                    req.ContentType = "application/json";
+                    using (var stream = req.GetRequestStream())
+                        stream.Write(requestData, 0, requestData.Length);
+                }
+                using (var sr = new StreamReader(req.GetResponse().GetResponseStream()))
+                    return sr.ReadToEnd();
+            }
+            catch (WebException)
+            {
+                return null;
+            }
+        }
     }
 }

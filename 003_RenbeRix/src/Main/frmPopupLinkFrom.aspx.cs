@@ -46,7 +46,7 @@ namespace RenbeRix.Main
             // link. The friendly name is HTML-encoded because it is free text.
             return account.Type switch
             {
-                ServiceAccountType.Google when domainSettings.EnableGoogleDriveIntegration => String.Format(
+                ServiceAccountType.GoogleDrive when domainSettings.EnableGoogleDriveIntegration => String.Format(
                     "<a class='imgbtn' href='frmPopupGoogleDrive.aspx?id={0}'><img src='../App_Themes/Default/Images/Misc/drive_icon.png' /><div><span>{1}</span></div><span>{2}</span></a>",
                     account.ID, HttpUtility.HtmlEncode(GlobalStrings.GoogleDrive),
                     HttpUtility.HtmlEncode(account.FriendlyName)),

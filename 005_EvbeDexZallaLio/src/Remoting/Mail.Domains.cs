@@ -244,6 +244,8 @@ namespace EvbeDex.ZallaLio.Remoting
             d.showDomainAliasMenu = s.showDomainAliasMenu;
             d.showListMenu = s.showListMenu;
             d.showIMMenu = s.showIMMenu;
+            d.EnableFileStorage = s.enableFileStorage;
+            d.EnableGoogleDriveIntegration = s.enableGoogleDriveIntegration;
             d.sharedCalendars = s.sharedCalendars;
             d.sharedContacts = s.sharedContacts;
             d.sharedFolders = s.sharedFolders;
@@ -302,6 +304,8 @@ namespace EvbeDex.ZallaLio.Remoting
             s.showDomainAliasMenu = settings.showDomainAliasMenu;
             s.showListMenu = settings.showListMenu;
             s.showIMMenu = settings.showIMMenu;
+            s.enableFileStorage = settings.EnableFileStorage;
+            s.enableGoogleDriveIntegration = settings.EnableGoogleDriveIntegration;
             s.spamFilters = Array.ConvertAll(settings.spamChecks, c => new SpamFilter(new global::ZallaLio.Config.Spam.SpamCheck(c.Name, c.Description), c.Weight));
             s.sharedCalendars = settings.sharedCalendars;
             s.sharedContacts = settings.sharedContacts;

@@ -1071,6 +1071,8 @@ namespace EvbeDex.ZallaLio.MailStore
 					writer.WriteElementString("showDomainAliasMenu", this.settings.showDomainAliasMenu.ToString());
 					writer.WriteElementString("showListMenu", this.settings.showListMenu.ToString());
 					writer.WriteElementString("showIMMenu", this.settings.showIMMenu.ToString());
+					writer.WriteElementString("enableFileStorage", this.settings.enableFileStorage.ToString());
+					writer.WriteElementString("enableGoogleDriveIntegration", this.settings.enableGoogleDriveIntegration.ToString());
 					writer.WriteElementString("showSpamMenu", this.settings.showSpamMenu.ToString());
 					writer.WriteElementString("showUserReports", this.settings.showUserReports.ToString());
 					writer.WriteElementString("showDomainReports", this.settings.showDomainReports.ToString());
@@ -1445,6 +1447,8 @@ namespace EvbeDex.ZallaLio.MailStore
 			settings.showDomainAliasMenu = DomainSettings.defaultSettings.showDomainAliasMenu;
 			settings.showListMenu = DomainSettings.defaultSettings.showListMenu;
 			settings.showIMMenu = DomainSettings.defaultSettings.showIMMenu;
+			settings.enableFileStorage = DomainSettings.defaultSettings.enableFileStorage;
+			settings.enableGoogleDriveIntegration = DomainSettings.defaultSettings.enableGoogleDriveIntegration;
 			settings.showSpamMenu = DomainSettings.defaultSettings.showSpamMenu;
 			settings.showUserReports = DomainSettings.defaultSettings.showUserReports;
 			settings.showDomainReports = DomainSettings.defaultSettings.showDomainReports;
@@ -1926,6 +1930,12 @@ namespace EvbeDex.ZallaLio.MailStore
 							break;
 						case "showimmenu":
 							settings.showIMMenu = bool.Parse(reader.Value);
+							break;
+						case "enablefilestorage":
+							settings.enableFileStorage = bool.Parse(reader.Value);
+							break;
+						case "enablegoogledriveintegration":
+							settings.enableGoogleDriveIntegration = bool.Parse(reader.Value);
 							break;
 						case "disablemailinglistdeliveryenabled":
 							settings.DisableMailingListDeliveryEnabled = bool.Parse(reader.Value);

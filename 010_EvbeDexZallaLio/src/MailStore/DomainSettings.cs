@@ -127,6 +127,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool showDomainReports;
 		public bool showListMenu;
 		public bool showIMMenu;
+		public bool enableFileStorage;
+		public bool enableGoogleDriveIntegration;
 		public bool showNotes;
 		public bool showSpamMenu;
 		public bool showTasks;

@@ -1439,6 +1439,8 @@ namespace EvbeDex.ZallaLio.MailStore
             domainSettings.showDomainReports = settings.domainDefaultSettings.ShowDomainReports;
             domainSettings.showListMenu = settings.domainDefaultSettings.ShowListMenu;
             domainSettings.showIMMenu = settings.domainDefaultSettings.ShowIMMenu;
+            domainSettings.enableFileStorage = settings.domainDefaultSettings.EnableFileStorage;
+            domainSettings.enableGoogleDriveIntegration = settings.domainDefaultSettings.EnableGoogleDriveIntegration;
             domainSettings.smtpPort = settings.domainDefaultSettings.SmtpPort;
             domainSettings.altSmtpPort = settings.domainDefaultSettings.AltSmtpPort;
         }

@@ -182,3 +182,49 @@ $.fn.dailyCalendarItem = function (items) {
 function GenericPopup(url, name, features) {
 	return window.open(url, name, features);
 }
+
+// $(selector).val(value): sets the value of the elements (the tree views' nodes put the picked item in a hidden field).
+$.fn.val = function (value) {
+	this.elements.forEach(function (e) { e.value = value; });
+	return this;
+};
+
+// The tree view ($('#id').hyperTreeView(options), HyperTreeView's startup call): a click on a closed folder's node calls
+// the page's options.ClientExpanded function with the node.
+$.fn.hyperTreeView = function (options) {
+	this.elements.forEach(function (tree) {
+		tree.addEventListener('click', function (e) {
+			var node = e.target.closest('li.htvCollapsed');
+			if (node && window[options.ClientExpanded]) {
+				e.preventDefault();
+				window[options.ClientExpanded](node);
+			}
+		});
+	});
+};
+
+// The file pickers' trees: an opened folder (or "..." for the folder above) goes in the page's hidden field, posted
+// back by its refresh button.
+function Expanded(node) {
+	document.querySelector('input[id$="_hiddenField"]').value = node.id;
+	__doPostBack(document.querySelector('[id$="_RefreshBtn"]').id, '');
+}
+
+// A cloud file picker hands the link of the picked file to the compose page that opened it, and closes.
+function ReportFile(url, name) {
+	if (window.opener && !window.opener.closed && window.opener.UpdateLinks)
+		window.opener.UpdateLinks([url], [name]);
+	ClosePopup();
+}
+
+// The compose page takes links (the link popups' files) into its message: each goes at the end of the editor's text.
+function UpdateLinks(links, names) {
+	var editor = document.querySelector('textarea.HtmlEditor');
+	if (!editor) return;
+	for (var i = 0; i < links.length; i++) {
+		var a = document.createElement('a');
+		a.href = links[i];
+		a.textContent = names ? names[i] : links[i];
+		editor.value += '<p>' + a.outerHTML + '</p>';
+	}
+}
