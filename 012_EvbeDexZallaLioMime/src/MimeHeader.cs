@@ -84,6 +84,15 @@ namespace EvbeDex.ZallaLio.Mime
 			return null;
 		}
 
+		// The fields as they now stand, one a line; the caller ends the header (ActiveSync's SendMail).
+		public override string ToString()
+		{
+			string header = "";
+			foreach (MimeHeaderField field in Fields)
+				header += (header.Length > 0 ? "\r\n" : "") + field;
+			return header;
+		}
+
 		private void Parse()
 		{
 			fields = new MimeHeaderFieldCollection();

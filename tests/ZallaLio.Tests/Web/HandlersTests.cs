@@ -31,12 +31,12 @@ namespace ZallaLio.Tests.Web
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
 		}
 
-		private static string Basic(string user, string password)
+		internal static string Basic(string user, string password)
 		{
 			return "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password));
 		}
 
-		private static void SetLicence(RenbeRix.HelperClasses.LicensingDetails details)
+		internal static void SetLicence(RenbeRix.HelperClasses.LicensingDetails details)
 		{
 			typeof(RenbeRix.HelperClasses.LicensingHelper).GetField("_details", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, details);
 		}
@@ -47,7 +47,7 @@ namespace ZallaLio.Tests.Web
 		}
 
 		// An asynchronous handler's whole answer: status and body.
-		private static Request RunAsync(IHttpAsyncHandler handler, Request request)
+		internal static Request RunAsync(IHttpAsyncHandler handler, Request request)
 		{
 			HttpContext.Current = request.Context;
 			try
@@ -307,7 +307,7 @@ namespace ZallaLio.Tests.Web
 		}
 
 		// One request as the web host hands it to ASP.NET, answered into memory.
-		private class Request : HttpWorkerRequest
+		internal class Request : HttpWorkerRequest
 		{
 			private readonly string verb, path, query, contentType, authorization;
 			private readonly byte[] body;
@@ -315,8 +315,15 @@ namespace ZallaLio.Tests.Web
 			public readonly HttpContext Context;
 			public int Status = 200;
 			public string Depth;
+			// Further headers, as a device sends them (ActiveSync's protocol version and policy key).
+			public readonly Dictionary<string, string> Headers = new Dictionary<string, string>();
 
 			public Request(string verb, string url, string body, string contentType, string authorization)
+				: this(verb, url, Encoding.UTF8.GetBytes(body), contentType, authorization)
+			{
+			}
+
+			public Request(string verb, string url, byte[] body, string contentType, string authorization)
 			{
 				if (AppDomain.CurrentDomain.GetData(".appVPath") == null)
 				{
@@ -327,7 +334,7 @@ namespace ZallaLio.Tests.Web
 				int q = url.IndexOf('?');
 				path = q < 0 ? url : url.Substring(0, q);
 				query = q < 0 ? "" : url.Substring(q + 1);
-				this.body = Encoding.UTF8.GetBytes(body);
+				this.body = body;
 				this.contentType = contentType;
 				this.authorization = authorization;
 				Context = new HttpContext(this);
@@ -337,6 +344,11 @@ namespace ZallaLio.Tests.Web
 			public string Body
 			{
 				get { return Encoding.UTF8.GetString(output.ToArray()); }
+			}
+
+			public byte[] Output
+			{
+				get { return output.ToArray(); }
 			}
 
 			public override string GetUriPath() { return path; }
@@ -367,8 +379,16 @@ namespace ZallaLio.Tests.Web
 				}
 			}
 
-			public override string GetUnknownRequestHeader(string name) { return name == "Depth" ? Depth : null; }
-			public override string[][] GetUnknownRequestHeaders() { return Depth == null ? new string[0][] : new[] { new[] { "Depth", Depth } }; }
+			public override string GetUnknownRequestHeader(string name) { return name == "Depth" ? Depth : Headers.ContainsKey(name) ? Headers[name] : null; }
+			public override string[][] GetUnknownRequestHeaders()
+			{
+				List<string[]> headers = new List<string[]>();
+				foreach (KeyValuePair<string, string> header in Headers)
+					headers.Add(new[] { header.Key, header.Value });
+				if (Depth != null)
+					headers.Add(new[] { "Depth", Depth });
+				return headers.ToArray();
+			}
 
 			public override byte[] GetPreloadedEntityBody() { return body; }
 			public override bool IsEntireEntityBodyIsPreloaded() { return true; }

@@ -148,7 +148,7 @@ namespace EvbeDex.ActiveSync
         // The header block ends at the first empty line, or at the end of the file.
         while (line.HasValue())
         {
-          headerBuilder.AppendLine(line);
+          headerBuilder.Append(line + "\r\n");
           line = reader.ReadLine();
         }
 
@@ -185,7 +185,7 @@ namespace EvbeDex.ActiveSync
 
         // Two newlines bring back the blank line between header and body that the read loop
         // consumed.
-        MimeText = mh.ToString() + Environment.NewLine + Environment.NewLine + emailBody;
+        MimeText = mh.ToString() + "\r\n\r\n" + emailBody;
       }
     }
 
@@ -200,7 +200,7 @@ namespace EvbeDex.ActiveSync
         string line = reader.ReadLine();
         while (line.HasValue())
         {
-          headerBuilder.AppendLine(line);
+          headerBuilder.Append(line + "\r\n");
           line = reader.ReadLine();
         }
 
@@ -233,7 +233,7 @@ namespace EvbeDex.ActiveSync
 
         recipients = ParseAddresses(tempTo);
 
-        MimeText = mh.ToString() + Environment.NewLine + Environment.NewLine + emailBody;
+        MimeText = mh.ToString() + "\r\n\r\n" + emailBody;
       }
     }
 
