@@ -184,7 +184,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public void AddSyncMLLog(string sessionStr, string emailAddress, SyncMLDevice device, string text, int logLevel)
         {
-            CheckSession(sessionStr);
+            // No session asked: the SyncML page logs each message before (and whether or not) its device logs in.
             mailman.syncMLLog.Add(string.Format("[{0}][{1}] {2}", emailAddress, device == null ? "" : device.DeviceID, text), (global::ZallaLio.Config.Logging.LogLevels)logLevel);
         }
 

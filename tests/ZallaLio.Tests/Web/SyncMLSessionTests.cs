@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.Tests.Servers;
+using Xunit;
+using RemoteWrapper = RenbeRix.HelperClasses.RemoteWrapper;
+
+namespace ZallaLio.Tests.Web
+{
+	// A device's SyncML session as the web host hands its messages to Sync/Default.aspx, against the
+	// service hosted over remoting. Behind its gates (edition, the global SyncML service, the domain's
+	// setting), which the test itself opens and closes again.
+	[Collection("Servers")]
+	public class SyncMLSessionTests : IDisposable
+	{
+		private static readonly string Paul = "paul@" + ServerStore.Domain;
+		private readonly ServerStore store;
+		private readonly global::EvbeDex.ZallaLio.MailStore.Domain domain;
+		private readonly bool serviceEnabled;
+		private readonly string device = "syncml-dev-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+		public SyncMLSessionTests(ServerStore store)
+		{
+			this.store = store;
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			domain.settings.syncML = true;
+			serviceEnabled = store.Mailman.settings.ServiceSettings.syncMLServiceEnabled;
+			store.Mailman.settings.ServiceSettings.syncMLServiceEnabled = true;
+			HandlersTests.SetLicence(new RenbeRix.HelperClasses.LicensingDetails { HasEnterpriseFunctionality = true });
+		}
+
+		public void Dispose()
+		{
+			HandlersTests.SetLicence(null);
+			domain.settings.syncML = false;
+			store.Mailman.settings.ServiceSettings.syncMLServiceEnabled = serviceEnabled;
+		}
+
+		// One message of the device, posted to the address given, and the page's answer.
+		private static string Post(string url, string message)
+		{
+			HandlersTests.Request request = new HandlersTests.Request("POST", url, message, "application/vnd.syncml+xml", null);
+			HttpContext.Current = request.Context;
+			try
+			{
+				((IHttpHandler)new RenbeRix.Sync.Default()).ProcessRequest(request.Context);
+				request.Context.Response.Flush();
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+			return request.Body;
+		}
+
+		private string Message(int id, string body)
+		{
+			return "<SyncML><SyncHdr><VerDTD>1.1</VerDTD><VerProto>SyncML/1.1</VerProto><SessionID>1</SessionID><MsgID>" + id + "</MsgID>" +
+				"<Target><LocURI>http://127.0.0.1/Sync/Default.aspx</LocURI></Target><Source><LocURI>" + device + "</LocURI></Source>" +
+				"<Cred><Meta><Type xmlns='syncml:metinf'>syncml:auth-basic</Type><Format xmlns='syncml:metinf'>b64</Format></Meta><Data>" +
+				Convert.ToBase64String(Encoding.UTF8.GetBytes(Paul + ":paul-pw")) + "</Data></Cred></SyncHdr><SyncBody>" + body + "<Final/></SyncBody></SyncML>";
+		}
+
+		[Fact]
+		public void DevicesFirstContactSyncGetsTheUsersContactsAndStoresTheDevicesOwn()
+		{
+			UserData paul = RemoteWrapper.Login(Paul, "paul-pw", false);
+			RemoteWrapper.AddContactToAddressBook(paul, Paul, new ContactData { Guid = "syncml-contact-1", DisplayAs = "Wendy Web", FirstName = "Wendy", LastName = "Web", email = "wendy@web.example" });
+
+			string first = Post("/Sync/Default.aspx", Message(1, "<Alert><CmdID>1</CmdID><Data>200</Data><Item><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source>" +
+				"<Meta><Anchor xmlns='syncml:metinf'><Last>0</Last><Next>1001</Next></Anchor></Meta></Item></Alert>"));
+			Assert.Contains("<Data>212</Data>", first);
+			string next = HttpUtility.HtmlDecode(Regex.Match(first, "<RespURI>([^<]*)</RespURI>").Groups[1].Value);
+			next = next.Substring(next.IndexOf("/Sync/", StringComparison.Ordinal));
+
+			string second = Post(next, Message(2, "<Sync><CmdID>2</CmdID><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source>" +
+				"<Add><CmdID>3</CmdID><Meta><Type xmlns='syncml:metinf'>text/x-vcard</Type></Meta><Item><Source><LocURI>77</LocURI></Source>" +
+				"<Data>BEGIN:VCARD\r\nVERSION:2.1\r\nN:Phone;Pete\r\nFN:Pete Phone\r\nEMAIL;INTERNET:pete@phone.example\r\nEND:VCARD\r\n</Data></Item></Add></Sync>"));
+			// The server's Sync to the device: the user's contact as a vCard (base64).
+			string sent = Regex.Match(second, "<Sync>.*</Sync>").Value;
+			Assert.Contains("<LocURI>syncml-contact-1</LocURI>", sent);
+			Assert.Contains("EMAIL;INTERNET:wendy@web.example", Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(sent, "<Data>([^<]*)</Data>").Groups[1].Value)));
+			ContactData[] contacts;
+			ContactGroupData[] groups;
+			ContactGroupData favorites;
+			RemoteWrapper.GetAddressBook(paul, Paul, out contacts, out groups, out favorites);
+			Assert.Contains(contacts, c => c.email == "pete@phone.example");
+		}
+	}
+}
