@@ -162,5 +162,33 @@ namespace ZallaLio.Tests.Web
 			HandlersTests.Request file = Post("GetAttachment", null, query: "&AttachmentName=" + Uri.EscapeDataString(Value(items, "FileReference")));
 			Assert.Equal(Encoding.UTF8.GetBytes(attachment), file.Output);
 		}
+
+		[Fact]
+		public void AFreeEditionAMailboxNotEnabledAndAWrongPasswordAreRefused()
+		{
+			HandlersTests.SetLicence(null);
+			Assert.Equal(403, Post("FolderSync", "<FolderSync xmlns=\"FolderHierarchy\"><SyncKey>0</SyncKey></FolderSync>").Status);
+
+			HandlersTests.SetLicence(new RenbeRix.HelperClasses.LicensingDetails { IsActiveSyncEnabled = true });
+			store.Mailman.settings.ActiveSyncUserManager.DisableUser(Carol);
+			Assert.Equal(403, Post("FolderSync", "<FolderSync xmlns=\"FolderHierarchy\"><SyncKey>0</SyncKey></FolderSync>").Status);
+
+			store.Mailman.settings.ActiveSyncUserManager.EnableUser(Carol);
+			Assert.Equal(401, Post("FolderSync", "<FolderSync xmlns=\"FolderHierarchy\"><SyncKey>0</SyncKey></FolderSync>", "wrong").Status);
+		}
+
+		// A phone's message without From (as some send it) goes out as the user's, to the Bcc too, without the Bcc header.
+		[Fact]
+		public void SendMailFillsTheFromAndKeepsTheBccOutOfTheMessage()
+		{
+			Assert.Equal(200, Post("SendMail", "<SendMail xmlns=\"ComposeMail\"><ClientId>bcc-1</ClientId><Mime>To: bob@" + ServerStore.Domain + "\r\nBcc: ivy@" + ServerStore.Domain +
+				"\r\nSubject: Quietly copied\r\n\r\nSee you\r\n</Mime></SendMail>").Status);
+			Delivered(Mailbox(store, "ivy@" + ServerStore.Domain), "Quietly copied");
+			MailboxManager bob = Mailbox(store, "bob@" + ServerStore.Domain);
+			Delivered(bob, "Quietly copied");
+			var message = bob.Inbox.MessageArr.Find(m => m.Header["subject"] == "Quietly copied");
+			Assert.Contains(Carol, message.Header["from"]);
+			Assert.True(string.IsNullOrEmpty(message.Header["bcc"]));
+		}
 	}
 }

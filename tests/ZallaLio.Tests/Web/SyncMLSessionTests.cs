@@ -90,5 +90,19 @@ namespace ZallaLio.Tests.Web
 			RemoteWrapper.GetAddressBook(paul, Paul, out contacts, out groups, out favorites);
 			Assert.Contains(contacts, c => c.email == "pete@phone.example");
 		}
+
+		[Fact]
+		public void AFreeEditionAnswersNothingAndADomainWithoutSyncMLRefusesTheLogin()
+		{
+			string alert = Message(1, "<Alert><CmdID>1</CmdID><Data>200</Data><Item><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source></Item></Alert>");
+			HandlersTests.SetLicence(null);
+			Assert.Equal("", Post("/Sync/Default.aspx", alert));
+
+			HandlersTests.SetLicence(new RenbeRix.HelperClasses.LicensingDetails { HasEnterpriseFunctionality = true });
+			domain.settings.syncML = false;
+			string refused = Post("/Sync/Default.aspx", alert);
+			Assert.Contains("<Data>407</Data>", refused);
+			Assert.DoesNotContain("<Sync>", refused);
+		}
 	}
 }
