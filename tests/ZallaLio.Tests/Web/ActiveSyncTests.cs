@@ -99,7 +99,7 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
-		private static MailboxManager Mailbox(ServerStore store, string address)
+		private MailboxManager Mailbox(string address)
 		{
 			MailboxManager mm;
 			Assert.True(store.Mailman.GetMailboxManager(address, out mm));
@@ -122,7 +122,7 @@ namespace ZallaLio.Tests.Web
 				"Content-Type: multipart/mixed; boundary=\"b1\"\r\n\r\n--b1\r\nContent-Type: text/plain; charset=utf-8\r\n\r\nRead me on the road\r\n--b1\r\n" +
 				"Content-Type: application/octet-stream; name=\"report.pdf\"\r\nContent-Disposition: attachment; filename=\"report.pdf\"\r\nContent-Transfer-Encoding: base64\r\n\r\n" +
 				Convert.ToBase64String(Encoding.UTF8.GetBytes(attachment)) + "\r\n--b1--");
-			MailboxManager carol = Mailbox(store, Carol);
+			MailboxManager carol = Mailbox(Carol);
 			Delivered(carol, "For the phone");
 
 			string provision = Command("Provision", "<Provision xmlns=\"Provision\"><Policies><Policy><PolicyType>MS-EAS-Provisioning-WBXML</PolicyType></Policy></Policies></Provision>");
@@ -137,12 +137,13 @@ namespace ZallaLio.Tests.Web
 			string first = Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>0</SyncKey><CollectionId>" + inbox + "</CollectionId></Collection></Collections></Sync>");
 			string items = Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>" + Value(first, "SyncKey") + "</SyncKey><CollectionId>" + inbox +
 				"</CollectionId><GetChanges/><Options><BodyPreference xmlns=\"AirSyncBase\"><Type>1</Type></BodyPreference></Options></Collection></Collections></Sync>");
-			Assert.Contains("For the phone", Value(items, "Subject"));
-			Assert.Contains("Read me on the road", items);
-			string serverId = Value(items, "ServerId");
+			string item = Regex.Matches(items, "<Add>.*?</Add>", RegexOptions.Singleline).Cast<Match>().Single(m => m.Value.Contains(">For the phone</Subject>")).Value;
+			Assert.Contains("Read me on the road", Value(item, "Data"));
+			string serverId = Value(item, "ServerId");
 
-			Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>" + Value(items, "SyncKey") + "</SyncKey><CollectionId>" + inbox +
+			string changed = Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>" + Value(items, "SyncKey") + "</SyncKey><CollectionId>" + inbox +
 				"</CollectionId><Commands><Change><ServerId>" + serverId + "</ServerId><ApplicationData><Read xmlns=\"Email\">1</Read></ApplicationData></Change></Commands></Collection></Collections></Sync>");
+			Assert.Contains("<Change><ServerId>" + serverId + "</ServerId><Status>1</Status></Change>", changed);
 			using (LineClient c = new LineClient(imapPort))
 			{
 				c.ReadLine();
@@ -156,10 +157,10 @@ namespace ZallaLio.Tests.Web
 
 			Assert.Equal(200, Post("SendMail", "<SendMail xmlns=\"ComposeMail\"><ClientId>" + device + "</ClientId><SaveInSentItems/><Mime>From: " + Carol + "\r\nTo: bob@" + ServerStore.Domain +
 				"\r\nSubject: Sent from the phone\r\n\r\nOn my way\r\n</Mime></SendMail>").Status);
-			MailboxManager bob = Mailbox(store, "bob@" + ServerStore.Domain);
+			MailboxManager bob = Mailbox("bob@" + ServerStore.Domain);
 			Delivered(bob, "Sent from the phone");
 
-			HandlersTests.Request file = Post("GetAttachment", null, query: "&AttachmentName=" + Uri.EscapeDataString(Value(items, "FileReference")));
+			HandlersTests.Request file = Post("GetAttachment", null, query: "&AttachmentName=" + Uri.EscapeDataString(Value(item, "FileReference")));
 			Assert.Equal(Encoding.UTF8.GetBytes(attachment), file.Output);
 		}
 
@@ -183,8 +184,8 @@ namespace ZallaLio.Tests.Web
 		{
 			Assert.Equal(200, Post("SendMail", "<SendMail xmlns=\"ComposeMail\"><ClientId>bcc-1</ClientId><Mime>To: bob@" + ServerStore.Domain + "\r\nBcc: ivy@" + ServerStore.Domain +
 				"\r\nSubject: Quietly copied\r\n\r\nSee you\r\n</Mime></SendMail>").Status);
-			Delivered(Mailbox(store, "ivy@" + ServerStore.Domain), "Quietly copied");
-			MailboxManager bob = Mailbox(store, "bob@" + ServerStore.Domain);
+			Delivered(Mailbox("ivy@" + ServerStore.Domain), "Quietly copied");
+			MailboxManager bob = Mailbox("bob@" + ServerStore.Domain);
 			Delivered(bob, "Quietly copied");
 			var message = bob.Inbox.MessageArr.Find(m => m.Header["subject"] == "Quietly copied");
 			Assert.Contains(Carol, message.Header["from"]);
