@@ -52,6 +52,7 @@ namespace ZallaLio.Tests.Web
 
 		public void Dispose()
 		{
+			RenbeRix.HelperClasses.RemoteWrapper.DeleteActiveSyncDevice(RenbeRix.HelperClasses.RemoteWrapper.Login(Carol, "carol-pw", false), ServerStore.Domain, "carol", device);
 			store.Mailman.settings.ActiveSyncUserManager.DisableUser(Carol);
 			HandlersTests.SetLicence(null);
 			delivery.Stop();
@@ -182,9 +183,9 @@ namespace ZallaLio.Tests.Web
 		[Fact]
 		public void SendMailFillsTheFromAndKeepsTheBccOutOfTheMessage()
 		{
-			Assert.Equal(200, Post("SendMail", "<SendMail xmlns=\"ComposeMail\"><ClientId>bcc-1</ClientId><Mime>To: bob@" + ServerStore.Domain + "\r\nBcc: ivy@" + ServerStore.Domain +
+			Assert.Equal(200, Post("SendMail", "<SendMail xmlns=\"ComposeMail\"><ClientId>bcc-1</ClientId><Mime>To: bob@" + ServerStore.Domain + "\r\nBcc: alice@" + ServerStore.Domain +
 				"\r\nSubject: Quietly copied\r\n\r\nSee you\r\n</Mime></SendMail>").Status);
-			Delivered(Mailbox("ivy@" + ServerStore.Domain), "Quietly copied");
+			Delivered(Mailbox("alice@" + ServerStore.Domain), "Quietly copied");
 			MailboxManager bob = Mailbox("bob@" + ServerStore.Domain);
 			Delivered(bob, "Quietly copied");
 			var message = bob.Inbox.MessageArr.Find(m => m.Header["subject"] == "Quietly copied");

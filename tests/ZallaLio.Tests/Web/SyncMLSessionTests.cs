@@ -81,9 +81,8 @@ namespace ZallaLio.Tests.Web
 				"<Add><CmdID>3</CmdID><Meta><Type xmlns='syncml:metinf'>text/x-vcard</Type></Meta><Item><Source><LocURI>77</LocURI></Source>" +
 				"<Data>BEGIN:VCARD\r\nVERSION:2.1\r\nN:Phone;Pete\r\nFN:Pete Phone\r\nEMAIL;INTERNET:pete@phone.example\r\nEND:VCARD\r\n</Data></Item></Add></Sync>"));
 			// The server's Sync to the device: the user's contact as a vCard (base64).
-			string sent = Regex.Match(second, "<Sync>.*</Sync>").Value;
-			Assert.Contains("<LocURI>syncml-contact-1</LocURI>", sent);
-			Assert.Contains("EMAIL;INTERNET:wendy@web.example", Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Match(sent, "<Data>([^<]*)</Data>").Groups[1].Value)));
+			string sent = Regex.Match(second, "<Source><LocURI>syncml-contact-1</LocURI></Source><Data>([^<]*)</Data>").Groups[1].Value;
+			Assert.Contains("EMAIL;INTERNET:wendy@web.example", Encoding.UTF8.GetString(Convert.FromBase64String(sent)));
 			ContactData[] contacts;
 			ContactGroupData[] groups;
 			ContactGroupData favorites;
