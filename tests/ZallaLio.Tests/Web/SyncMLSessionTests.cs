@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using RenbeRix.HelperClasses.Syncing;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Tests.Servers;
 using Xunit;
@@ -40,10 +41,10 @@ namespace ZallaLio.Tests.Web
 			store.Mailman.settings.ServiceSettings.syncMLServiceEnabled = serviceEnabled;
 		}
 
-		// One message of the device, posted to the address given, and the page's answer.
+		// One message of the device in WBXML (the project's own writer), posted to the address given, and the page's answer read back.
 		private static string Post(string url, string message)
 		{
-			HandlersTests.Request request = new HandlersTests.Request("POST", url, message, "application/vnd.syncml+xml", null);
+			HandlersTests.Request request = new HandlersTests.Request("POST", url, new SyncMLWbXmlWriter(SyncMLWbXmlTokens.Get()).Translate(ref message), "application/vnd.syncml+wbxml", null);
 			HttpContext.Current = request.Context;
 			try
 			{
@@ -54,7 +55,7 @@ namespace ZallaLio.Tests.Web
 			{
 				HttpContext.Current = null;
 			}
-			return request.Body;
+			return request.Output.Length == 0 ? "" : new SyncMLWbXmlParser(SyncMLWbXmlTokens.Get()).Translate(request.Output);
 		}
 
 		private string Message(int id, string body)
