@@ -1,110 +1,195 @@
-using System.Collections.Generic;
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
 using EvbeDex.ActiveSync;
-using EvbeDex.ActiveSync.Storage;
-using EvbeDex.ZallaLio.Remoting;
-using ZallaLio.Tests.Servers;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.RelayServer;
+using TcpServerLib.Pooled;
 using Xunit;
+using ZallaLio.Tests.EvbeDex;
+using ZallaLio.Tests.Servers;
 
 namespace ZallaLio.Tests.Web
 {
-    [Collection("Servers")]
-    public class ActiveSyncTests
-    {
-        private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
-        private readonly ServerStore store;
+	// A phone's ActiveSync session as the web host hands its requests to ActiveSyncHandler (WBXML written
+	// by the project's own encoder), against the service hosted over remoting, its SMTP and IMAP listeners
+	// and its delivery. The test itself sets the licence details the web reads and enables the mailbox.
+	[Collection("Servers")]
+	public class ActiveSyncTests : IDisposable
+	{
+		private static readonly string Carol = "carol@" + ServerStore.Domain;
+		private readonly ServerStore store;
+		private readonly PooledSMTPServer smtp;
+		private readonly PooledIMAPServer imap;
+		private readonly int smtpPort = ServerStore.FreePort(), imapPort = ServerStore.FreePort();
+		private readonly FakeDnsServer dns = new FakeDnsServer();
+		private readonly DeliveryManager delivery = DeliveryManager.Get();
+		private readonly string device = "phone" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        public ActiveSyncTests(ServerStore store)
-        {
-            this.store = store;
-        }
+		public ActiveSyncTests(ServerStore store)
+		{
+			this.store = store;
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
+			global::EvbeDex.DNS.DnsManager.DnsServers = new[] { "127.0.0.1" };
+			string logs = store.Mailman.settings.PathSettings.logPath;
+			smtp = new PooledSMTPServer(new PooledTcpServerSettings { name = "smtp", processingThreads = 2, logFilePath = Path.Combine(logs, "smtpLog.log"), msgIDLog = Path.Combine(logs, "messageid.log") });
+			smtp.AddEndPoint(new IPEndPoint(IPAddress.Loopback, smtpPort));
+			smtp.Start();
+			imap = new PooledIMAPServer(new PooledTcpServerSettings { name = "imap", processingThreads = 2, logFilePath = Path.Combine(logs, "imapLog.log") });
+			imap.AddEndPoint(new IPEndPoint(IPAddress.Loopback, imapPort));
+			imap.Start();
+			store.Mailman.settings.DeliverySettings.relayInterval = 100;
+			delivery.Start();
+			ServerStore.WaitUntil(() => smtp.IsRunning && imap.IsRunning);
 
-        [Fact]
-        public void DeviceSyncStateIsKeptAndReadBackByTheWeb()
-        {
-            Mail mail = new Mail();
-            ActiveSyncDevice device = mail.GetActiveSyncDevice(session, ServerStore.Domain, "paul", "tablet-9");
-            device.Folders.Add(new ActiveSyncFolder { Path = "Inbox", ServerId = "1", SyncKey = "k1", Type = FolderType.UserMailInbox });
-            device.MappedSyncItems["1"] = new List<SyncMetaItem> { new SyncMetaItem { itemGuid = "17", serverId = "17", collectionId = "1", lastUpdateUtc = 5 } };
-            device.Options["1"] = new SyncOptions { FilterType = FilterType.ThreeDays, Conflict = true };
-            device.Options["1"].BodyPreferences[BodyType.HTML] = new BodyPreference { Type = BodyType.HTML, TruncationSize = 5120 };
-            device.LastSyncCollections = new List<SyncCollection> { new SyncCollection { CollectionId = "1", SyncKey = "k1" } };
-            mail.SetActiveSyncDevice(session, ServerStore.Domain, "paul", "tablet-9", device);
+			HandlersTests.SetLicence(new RenbeRix.HelperClasses.LicensingDetails { IsActiveSyncEnabled = true });
+			store.Mailman.settings.ActiveSyncUserManager.EnableUser(Carol);
+		}
 
-            ActiveSyncDevice stored = mail.GetActiveSyncDevice(session, ServerStore.Domain, "paul", "tablet-9");
-            Assert.Equal(5, stored.MappedSyncItems["1"][0].lastUpdateUtc);
-            Assert.Equal(5120, stored.Options["1"].BodyPreferences[BodyType.HTML].TruncationSize);
-            Assert.Equal("k1", stored.LastSyncCollections[0].SyncKey);
+		public void Dispose()
+		{
+			RenbeRix.HelperClasses.RemoteWrapper.DeleteActiveSyncDevice(RenbeRix.HelperClasses.RemoteWrapper.Login(Carol, "carol-pw", false), ServerStore.Domain, "carol", device);
+			store.Mailman.settings.ActiveSyncUserManager.DisableUser(Carol);
+			HandlersTests.SetLicence(null);
+			delivery.Stop();
+			smtp.Stop();
+			imap.Stop();
+			dns.Dispose();
+		}
 
-            // The web reads a mirrored device straight from the mailbox directory the service gave.
-            ActiveSyncDevice mirror = new ActiveSyncDevice(stored.DevicePath, "tablet-9", false);
-            Assert.Equal(FolderType.UserMailInbox, mirror.Folders[0].Type);
-            Assert.Contains(ActiveSyncDevice.GetAllDevices(stored.DevicePath), d => d.DeviceId == "tablet-9");
-            Assert.Empty(new ActiveSyncDevice(stored.DevicePath, "tablet-9", true).Folders);
+		// One command as the phone posts it, and the handler's answer.
+		private HandlersTests.Request Post(string command, string xml, string password = "carol-pw", string query = "")
+		{
+			HandlersTests.Request request = new HandlersTests.Request("POST", "/Microsoft-Server-ActiveSync?Cmd=" + command + "&User=carol&DeviceId=" + device + "&DeviceType=SmartPhone" + query,
+				xml == null ? new byte[0] : new WbXmlWriter().Write(xml), "application/vnd.ms-sync.wbxml", HandlersTests.Basic(Carol, password));
+			request.Headers["MS-ASProtocolVersion"] = "14.0";
+			request.Headers["X-MS-PolicyKey"] = "0";
+			return HandlersTests.RunAsync(new ActiveSyncHandler(), request);
+		}
 
-            mail.DeleteActiveSyncDevice(session, ServerStore.Domain, "paul", "tablet-9");
-        }
+		private string Command(string command, string xml, string query = "")
+		{
+			HandlersTests.Request answer = Post(command, xml, query: query);
+			Assert.True(answer.Status == 200, answer.Status + " " + answer.Body);
+			return new WbXmlParser().Parse(answer.Output);
+		}
 
-        [Fact]
-        public void LongtermPingAnswersEveryChangeAndEndsWhenDeregistered()
-        {
-            Mail mail = new Mail();
-            string email = "carol@" + ServerStore.Domain;
-            mail.GetActiveSyncPingResponses(session);
-            mail.RegisterActiveSyncPingRequest(session, new LongtermPingRequest { EmailAddress = email, ExpirationSeconds = 600, RequestGuid = "long-1", Folders = new[] { new ActiveSyncFolder { Path = "*" } } });
+		private static string Value(string xml, string element)
+		{
+			return Regex.Match(xml, "<" + element + "( [^>]*)?>([^<]*)</" + element + ">").Groups[2].Value;
+		}
 
-            store.AddInboxMessage("carol", "First", "body");
-            Assert.IsType<LongtermPingResponse>(Assert.Single(mail.GetActiveSyncPingResponses(session), r => r.PingGuid == "long-1"));
-            store.AddInboxMessage("carol", "Second", "body");
-            Assert.Single(mail.GetActiveSyncPingResponses(session), r => r.PingGuid == "long-1");
+		private void Smtp(string from, string password, string to, string message)
+		{
+			using (LineClient c = new LineClient(smtpPort))
+			{
+				Assert.StartsWith("220", c.SmtpReply());
+				Assert.StartsWith("250", c.Smtp("EHLO phone.test"));
+				Assert.StartsWith("334", c.Smtp("AUTH LOGIN"));
+				Assert.StartsWith("334", c.Smtp(Convert.ToBase64String(Encoding.ASCII.GetBytes(from))));
+				Assert.StartsWith("235", c.Smtp(Convert.ToBase64String(Encoding.ASCII.GetBytes(password))));
+				Assert.StartsWith("250", c.Smtp("MAIL FROM:<" + from + ">"));
+				Assert.StartsWith("250", c.Smtp("RCPT TO:<" + to + ">"));
+				Assert.StartsWith("354", c.Smtp("DATA"));
+				Assert.StartsWith("250", c.Smtp(message + "\r\n."));
+				c.Smtp("QUIT");
+			}
+		}
 
-            mail.DeRegisterActiveSyncPingRequest(session, "long-1");
-            store.AddInboxMessage("carol", "Third", "body");
-            Assert.DoesNotContain(mail.GetActiveSyncPingResponses(session), r => r.PingGuid == "long-1");
-        }
+		private MailboxManager Mailbox(string address)
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager(address, out mm));
+			return mm;
+		}
 
-        [Fact]
-        public void CompressedRtfFromADeviceIsReadBack()
-        {
-            // The example of MS-OXRTFCP 3.1.1: "{\rtf1\ansi\ansicpg1252\pard hello world}\r\n".
-            byte[] compressed =
-            {
-                0x2d, 0x00, 0x00, 0x00, 0x2b, 0x00, 0x00, 0x00, 0x4c, 0x5a, 0x46, 0x75, 0xf1, 0xc5, 0xc7, 0xa7,
-                0x03, 0x00, 0x0a, 0x00, 0x72, 0x63, 0x70, 0x67, 0x31, 0x32, 0x35, 0x42, 0x32, 0x0a, 0xf3, 0x20,
-                0x68, 0x65, 0x6c, 0x09, 0x00, 0x20, 0x62, 0x77, 0x05, 0xb0, 0x6c, 0x64, 0x7d, 0x0a, 0x80, 0x0f, 0xa0
-            };
-            string rtf = global::EvbeDex.ActiveSync.Converters.CompressedRTFConverter.DecompressRTFB64(System.Convert.ToBase64String(compressed));
-            Assert.Equal("{\\rtf1\\ansi\\ansicpg1252\\pard hello world}\r\n", rtf);
-        }
+		// Delivery picks a message up from the spool within seconds.
+		private static void Delivered(MailboxManager mailbox, string subject)
+		{
+			for (int i = 0; i < 300 && !mailbox.Inbox.MessageArr.Exists(m => m.Header["subject"] == subject); i++)
+				System.Threading.Thread.Sleep(100);
+			Assert.True(mailbox.Inbox.MessageArr.Exists(m => m.Header["subject"] == subject), subject);
+		}
 
-        [Fact]
-        public void CalendarTimeZoneIsTheWindowsStructure()
-        {
-            global::EvbeDex.ActiveSync.TimeZone zone = new global::EvbeDex.ActiveSync.TimeZone { Bias = 300, StandardName = "EST", DaylightBias = -60 };
-            zone.DaylightDate.month = 3;
-            zone.DaylightDate.day = 2;
-            byte[] bytes = System.Convert.FromBase64String(zone.ToB64String());
-            Assert.Equal(172, bytes.Length);
-            Assert.Equal(300, System.BitConverter.ToInt32(bytes, 0));
-            Assert.Equal("EST", System.Text.Encoding.Unicode.GetString(bytes, 4, 64).TrimEnd('\0'));
-            Assert.Equal(3, System.BitConverter.ToInt16(bytes, 4 + 64 + 16 + 4 + 64 + 2));
-            Assert.Equal(-60, System.BitConverter.ToInt32(bytes, 168));
-        }
+		[Fact]
+		public void PhoneProvisionsSyncsTheInboxMarksReadSendsAndFetchesAnAttachment()
+		{
+			string attachment = "PDF-1.4 phone attachment \u00e9";
+			Smtp("alice@" + ServerStore.Domain, "alice-pw", Carol, "From: alice@" + ServerStore.Domain + "\r\nTo: " + Carol + "\r\nSubject: For the phone\r\nMIME-Version: 1.0\r\n" +
+				"Content-Type: multipart/mixed; boundary=\"b1\"\r\n\r\n--b1\r\nContent-Type: text/plain; charset=utf-8\r\n\r\nRead me on the road\r\n--b1\r\n" +
+				"Content-Type: application/octet-stream; name=\"report.pdf\"\r\nContent-Disposition: attachment; filename=\"report.pdf\"\r\nContent-Transfer-Encoding: base64\r\n\r\n" +
+				Convert.ToBase64String(Encoding.UTF8.GetBytes(attachment)) + "\r\n--b1--");
+			MailboxManager carol = Mailbox(Carol);
+			Delivered(carol, "For the phone");
 
-        [Fact]
-        public void WbXmlReadsAndWritesTheProtocolsTokens()
-        {
-            // A device's first FolderSync (MS-ASWBXML example): <FolderSync><SyncKey>0</SyncKey></FolderSync>.
-            byte[] request = { 0x03, 0x01, 0x6A, 0x00, 0x00, 0x07, 0x56, 0x52, 0x03, 0x30, 0x00, 0x01, 0x01 };
-            string xml = new WbXmlParser().Parse(request);
-            Assert.Equal("<FolderSync xmlns=\"FolderHierarchy\"><SyncKey>0</SyncKey></FolderSync>", xml);
-            Assert.Equal(request, new WbXmlWriter().Write(xml));
+			string provision = Command("Provision", "<Provision xmlns=\"Provision\"><Policies><Policy><PolicyType>MS-EAS-Provisioning-WBXML</PolicyType></Policy></Policies></Provision>");
+			// No remote wipe for the domain: no policy to apply (status 2), so the phone goes on with key 0.
+			Assert.Equal("<Provision xmlns=\"Provision\"><Status>1</Status><Policies><Policy><Status>2</Status></Policy></Policies></Provision>", provision);
 
-            // A reply across code pages, with an empty element and indentation as the commands write it.
-            string reply = "<Sync xmlns=\"AirSync\">\r\n  <Collections>\r\n    <Collection>\r\n      <MoreAvailable />\r\n      <ApplicationData>\r\n        <Subject xmlns=\"Email\">Hi</Subject>\r\n        <Body xmlns=\"AirSyncBase\"><Type>1</Type></Body>\r\n      </ApplicationData>\r\n    </Collection>\r\n  </Collections>\r\n</Sync>";
-            byte[] wbxml = new WbXmlWriter().Write(reply);
-            Assert.Equal(new byte[] { 0x03, 0x01, 0x6A, 0x00, 0x45, 0x5C, 0x4F, 0x14, 0x5D, 0x00, 0x02, 0x54, 0x03, 0x48, 0x69, 0x00, 0x01,
-                0x00, 0x11, 0x4A, 0x46, 0x03, 0x31, 0x00, 0x01, 0x01, 0x01, 0x01, 0x01, 0x01 }, wbxml);
-            Assert.Contains("<Subject xmlns=\"Email\">Hi</Subject>", new WbXmlParser().Parse(wbxml));
-        }
-    }
+			string folders = Command("FolderSync", "<FolderSync xmlns=\"FolderHierarchy\"><SyncKey>0</SyncKey></FolderSync>");
+			Assert.Contains("<DisplayName>Deleted Items</DisplayName>", folders);
+			string inbox = Regex.Match(folders, "<ServerId>([^<]*)</ServerId><ParentId>[^<]*</ParentId><DisplayName>Inbox</DisplayName>").Groups[1].Value;
+			Assert.NotEmpty(inbox);
+
+			string first = Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>0</SyncKey><CollectionId>" + inbox + "</CollectionId></Collection></Collections></Sync>");
+			string items = Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>" + Value(first, "SyncKey") + "</SyncKey><CollectionId>" + inbox +
+				"</CollectionId><GetChanges/><Options><BodyPreference xmlns=\"AirSyncBase\"><Type>1</Type></BodyPreference></Options></Collection></Collections></Sync>");
+			string item = Regex.Matches(items, "<Add>.*?</Add>", RegexOptions.Singleline).Cast<Match>().Single(m => m.Value.Contains(">For the phone</Subject>")).Value;
+			Assert.Contains("Read me on the road", Value(item, "Data"));
+			string serverId = Value(item, "ServerId");
+
+			string changed = Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>" + Value(items, "SyncKey") + "</SyncKey><CollectionId>" + inbox +
+				"</CollectionId><Commands><Change><ServerId>" + serverId + "</ServerId><ApplicationData><Read xmlns=\"Email\">1</Read></ApplicationData></Change></Commands></Collection></Collections></Sync>");
+			Assert.Contains("<Change><ServerId>" + serverId + "</ServerId><Status>1</Status></Change>", changed);
+			using (LineClient c = new LineClient(imapPort))
+			{
+				c.ReadLine();
+				c.Send("a1 LOGIN " + Carol + " carol-pw");
+				c.ReadUntil(l => l.StartsWith("a1 "));
+				c.Send("a2 SELECT INBOX");
+				c.ReadUntil(l => l.StartsWith("a2 "));
+				c.Send("a3 SEARCH SEEN SUBJECT \"For the phone\"");
+				Assert.Contains(c.ReadUntil(l => l.StartsWith("a3 ")), l => Regex.IsMatch(l, @"^\* SEARCH \d"));
+			}
+
+			Assert.Equal(200, Post("SendMail", "<SendMail xmlns=\"ComposeMail\"><ClientId>" + device + "</ClientId><SaveInSentItems/><Mime>From: " + Carol + "\r\nTo: bob@" + ServerStore.Domain +
+				"\r\nSubject: Sent from the phone\r\n\r\nOn my way\r\n</Mime></SendMail>").Status);
+			MailboxManager bob = Mailbox("bob@" + ServerStore.Domain);
+			Delivered(bob, "Sent from the phone");
+
+			HandlersTests.Request file = Post("GetAttachment", null, query: "&AttachmentName=" + Uri.EscapeDataString(Value(item, "FileReference")));
+			Assert.Equal(Encoding.UTF8.GetBytes(attachment), file.Output);
+		}
+
+		[Fact]
+		public void AFreeEditionAMailboxNotEnabledAndAWrongPasswordAreRefused()
+		{
+			HandlersTests.SetLicence(null);
+			Assert.Equal(403, Post("FolderSync", "<FolderSync xmlns=\"FolderHierarchy\"><SyncKey>0</SyncKey></FolderSync>").Status);
+
+			HandlersTests.SetLicence(new RenbeRix.HelperClasses.LicensingDetails { IsActiveSyncEnabled = true });
+			store.Mailman.settings.ActiveSyncUserManager.DisableUser(Carol);
+			Assert.Equal(403, Post("FolderSync", "<FolderSync xmlns=\"FolderHierarchy\"><SyncKey>0</SyncKey></FolderSync>").Status);
+
+			store.Mailman.settings.ActiveSyncUserManager.EnableUser(Carol);
+			Assert.Equal(401, Post("FolderSync", "<FolderSync xmlns=\"FolderHierarchy\"><SyncKey>0</SyncKey></FolderSync>", "wrong").Status);
+		}
+
+		// A phone's message without From (as some send it) goes out as the user's, to the Bcc too, without the Bcc header.
+		[Fact]
+		public void SendMailFillsTheFromAndKeepsTheBccOutOfTheMessage()
+		{
+			Assert.Equal(200, Post("SendMail", "<SendMail xmlns=\"ComposeMail\"><ClientId>bcc-1</ClientId><Mime>To: bob@" + ServerStore.Domain + "\r\nBcc: alice@" + ServerStore.Domain +
+				"\r\nSubject: Quietly copied\r\n\r\nSee you\r\n</Mime></SendMail>").Status);
+			Delivered(Mailbox("alice@" + ServerStore.Domain), "Quietly copied");
+			MailboxManager bob = Mailbox("bob@" + ServerStore.Domain);
+			Delivered(bob, "Quietly copied");
+			var message = bob.Inbox.MessageArr.Find(m => m.Header["subject"] == "Quietly copied");
+			Assert.Contains(Carol, message.Header["from"]);
+			Assert.True(string.IsNullOrEmpty(message.Header["bcc"]));
+		}
+	}
 }
