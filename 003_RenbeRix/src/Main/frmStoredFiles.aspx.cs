@@ -95,10 +95,6 @@ namespace RenbeRix.Main
             uploadValidationToken.Value = guid;
             userField.Value = Global.CurrentUser.UserName;
             domainField.Value = Global.CurrentUser.Domain;
-            pathField.Value = _path;
-
-            FileStorageAuthorizer.AddAuthorization(guid, Global.CurrentUser, _path);
-
             if (_path.IsNullOrEmpty())
             {
                 var rootPath = RemoteWrapper.GetFileStore(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName).RootFolder.GetPath();
@@ -112,6 +108,10 @@ namespace RenbeRix.Main
                     return;
                 }
             }
+
+            pathField.Value = _path;
+
+            FileStorageAuthorizer.AddAuthorization(guid, Global.CurrentUser, _path);
 
             Title = XSSHelper.SanitizeForHtml(_path.TrimEnd(Path.DirectorySeparatorChar));
             Title = Title.Replace("Root Folder", g.RootFolder);

@@ -87,13 +87,13 @@ namespace ZallaLio.Tests.Web
 			Assert.NotEqual("forgotten-by-the-service", RemoteWrapper.bypassStr);
 		}
 
-		// A file uploaded to the address the page's uploader posts to, opened from the list and renamed
+		// A file uploaded to the address the uploader of the storage's default page (no folder given) posts to, opened from the list and renamed
 		// with public access and a password: the page opens again on the renamed file, which keeps both.
 		[Fact]
 		public void StoredFileUploadedFromThePageKeepsItsPasswordWhenRenamed()
 		{
 			SiteBrowser una = new SiteBrowser(port, User, Password);
-			una.Get("Main/frmStoredFiles.aspx?path=%5C");
+			una.Get("Main/frmStoredFiles.aspx");
 			Assert.Contains("onclick=\"UploadFiles(); return false;\"", una.Html);
 			string uploader = HttpUtility.HtmlDecode(Regex.Match(una.Html, "url: '(UploadHandler\\.ashx\\?[^']*)'").Groups[1].Value);
 			una.Upload("Main/" + uploader, "", "file", "figures.txt", "text/plain", "quarterly figures", "name=figures.txt");
