@@ -928,8 +928,8 @@ namespace RenbeRix.HelperClasses
 		}
 
 		/// <summary>
-		/// Ends the migration of the guid (the account import page's): it leaves the migration
-		/// queue. An empty guid (no import started from the page) ends none.
+		/// Ends the migration of the guid: a queued one leaves the queue, the account import page's
+		/// one-time import of that account stops. An empty guid (no import started from the page) ends none.
 		/// </summary>
 		public static void KillMigration(UserData usr, string migrationGuid)
 		{

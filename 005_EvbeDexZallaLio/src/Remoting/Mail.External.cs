@@ -25,6 +25,7 @@ namespace EvbeDex.ZallaLio.Remoting
             manager.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "exchangeRetrieval.log"), mailman.settings.LogSettings.imapRetrievalLogLevel);
             manager.UserEmail = email;
             manager.StartSingle(exchangeAccount.Guid);
+            AddOneTimeImport(email, exchangeAccount.Guid, manager.KillSessions);
         }
 
         public bool TestExchangeWebServiceConnection(string sessionStr, string email, ExchangeAccountConfig exchangeAccount)
@@ -45,6 +46,7 @@ namespace EvbeDex.ZallaLio.Remoting
             manager.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "gmailRetrieval.log"), mailman.settings.LogSettings.imapRetrievalLogLevel);
             manager.UserEmail = email;
             manager.StartSingle(gmailAccount.Guid);
+            AddOneTimeImport(email, gmailAccount.Guid, manager.KillSessions);
         }
 
         /// <summary>

@@ -73,10 +73,16 @@ namespace EvbeDex.ZallaLio.Remoting
         public void RetrievePopMessages(string sessionStr, string email, string popAccountGuid)
         {
             CheckSession(sessionStr);
+            StartPopRetrieval(email, popAccountGuid);
+        }
+
+        private PopRetrievalManager StartPopRetrieval(string email, string popAccountGuid)
+        {
             PopRetrievalManager manager = new PopRetrievalManager();
             manager.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "popRetrieval.log"), mailman.settings.LogSettings.popRetrievalLogLevel);
             manager.UserEmail = email;
             manager.StartSingle(popAccountGuid);
+            return manager;
         }
 
         /// <summary>
@@ -85,7 +91,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void DoOneTimePopRetrieval(string sessionStr, string email, PopAccountConfig popAccount)
         {
             AddUserPopAccount(sessionStr, email, popAccount);
-            RetrievePopMessages(sessionStr, email, popAccount.Guid);
+            AddOneTimeImport(email, popAccount.Guid, StartPopRetrieval(email, popAccount.Guid).KillSessions);
         }
 
         public bool TestPopConnection(string sessionStr, string email, PopAccountConfig popAccount)
@@ -146,10 +152,16 @@ namespace EvbeDex.ZallaLio.Remoting
         public void RetrieveImapMessages(string sessionStr, string email, string imapAccountGuid)
         {
             CheckSession(sessionStr);
+            StartImapRetrieval(email, imapAccountGuid);
+        }
+
+        private ImapRetrievalManager StartImapRetrieval(string email, string imapAccountGuid)
+        {
             ImapRetrievalManager manager = new ImapRetrievalManager();
             manager.Log = new Log(Path.Combine(mailman.settings.PathSettings.logPath, "imapRetrieval.log"), mailman.settings.LogSettings.imapRetrievalLogLevel);
             manager.UserEmail = email;
             manager.StartSingle(imapAccountGuid);
+            return manager;
         }
 
         /// <summary>
@@ -158,7 +170,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public void DoOneTimeImapRetrieval(string sessionStr, string email, ImapAccountConfig imapAccount)
         {
             AddUserImapAccount(sessionStr, email, imapAccount);
-            RetrieveImapMessages(sessionStr, email, imapAccount.Guid);
+            AddOneTimeImport(email, imapAccount.Guid, StartImapRetrieval(email, imapAccount.Guid).KillSessions);
         }
 
         public bool TestImapConnection(string sessionStr, string email, ImapAccountConfig imapAccount)

@@ -356,9 +356,41 @@ namespace EvbeDex.ZallaLio.Remoting
             throw new InvalidOperationException("This mail service has no indexing server.");
         }
 
+        /// <summary>
+        /// The running one-time imports (DoOneTime*Retrieval), by their account's guid: ending one
+        /// stops its sessions and drops its import status and account.
+        /// </summary>
+        private static readonly Dictionary<string, Action> oneTimeImports = new Dictionary<string, Action>();
+
+        private void AddOneTimeImport(string email, string guid, Action killSessions)
+        {
+            lock (oneTimeImports)
+                oneTimeImports[guid] = () =>
+                {
+                    killSessions();
+                    mailman.MailboxImportManager.RemoveImport(email);
+                    User user = GetUser(email);
+                    user.popAccountCollection.RemovePopAccount(guid);
+                    user.imapAccountCollection.RemoveImapAccount(guid);
+                    user.exchangeAccountCollection.RemoveExchangeAccount(guid);
+                    user.gmailAccountCollection.RemoveGmailAccount(guid);
+                    user.Save();
+                };
+        }
+
+        /// <summary>
+        /// Ends the queued migration of the id, or the one-time import of that account guid (the
+        /// account import page's Cancel).
+        /// </summary>
         public void RemoveFromMigrationQueue(Guid g)
         {
             MigrationQueue.Remove(g);
+            Action kill;
+            lock (oneTimeImports)
+                if (oneTimeImports.TryGetValue(g.ToString("N"), out kill))
+                    oneTimeImports.Remove(g.ToString("N"));
+            if (kill != null)
+                kill();
         }
 
         public List<global::ZallaLio.Common.Config.MailRetrieval.MigrationGridItem> GetCurrentMigrations(string sessionStr)
