@@ -393,7 +393,9 @@ namespace EvbeDex.ZallaLio.MailStore {
                 // last UID, noSelect, size, count, then fixed-size records.
                 lock (serialLockObj) {
                     using (Stream configStream = new BufferedStream(new FileStream(ConfigFilePath, FileMode.Open, FileAccess.Read))) {
-                        using (BinaryReader sr = new BinaryReader(configStream, System.Text.Encoding.Default)) {
+                        // PeekChar below looks at binary records: a one-byte encoding (Latin-1, as the ANSI default
+                        // is on Windows) reads any byte, where Mono's UTF-8 default throws on a byte such as UID 200's.
+                        using (BinaryReader sr = new BinaryReader(configStream, System.Text.Encoding.GetEncoding(28591))) {
                             // Get ID
                             newId = sr.ReadInt64();
 
@@ -1760,7 +1762,7 @@ namespace EvbeDex.ZallaLio.MailStore {
             FolderInfo folderInfo = new FolderInfo();
 
             try {
-                using (BinaryReader reader = new BinaryReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))) {
+                using (BinaryReader reader = new BinaryReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read), System.Text.Encoding.GetEncoding(28591))) {
 
                     // Get ID
                     reader.ReadInt64();

@@ -84,6 +84,24 @@ namespace ZallaLio.Tests.MailStore
 		}
 
 		[Fact]
+		public void MailboxOfMoreThan199MessagesIsReadBackWhole()
+		{
+			string dir = Path.Combine(store.Root, "big-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			Mailbox inbox;
+			Assert.True(Mailbox.Create(dir, "Inbox", out inbox));
+			for (int i = 0; i < 210; i++)
+			{
+				string text = "Subject: m" + i + "\r\n\r\nbody\r\n";
+				inbox.AddMessage(ref text, new MessageFlags(), true);
+			}
+			inbox.SaveState(true);
+
+			Assert.Equal(210, new Mailbox(dir, "Inbox").MessageArr.Count);
+			Assert.Equal(210, Mailbox.Deserialize(Path.Combine(dir, "mailbox.cfg")).messages.Length);
+		}
+
+		[Fact]
 		public void MailingListDatabaseIsCreatedWithItsSchemaVersion()
 		{
 			Domain domain;
