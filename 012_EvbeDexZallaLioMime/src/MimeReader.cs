@@ -324,7 +324,8 @@ namespace EvbeDex.ZallaLio.Mime
 			try
 			{
 				fs = new BufferedStream(File.OpenRead(filePath));
-				br = new BinaryReader(fs, Encoding.Default);
+				// One-byte encoding: PeekChar reads any byte of the message (Mono's UTF-8 default throws on some).
+				br = new BinaryReader(fs, Encoding.GetEncoding(28591));
 				while(br.PeekChar() != -1)
 				{
 					buffer = br.ReadBytes(200);
@@ -348,7 +349,7 @@ namespace EvbeDex.ZallaLio.Mime
 		{
 			byte[] buffer = null;
 			int total = 0;
-			using (BinaryReader br = new BinaryReader(File.OpenRead(filePath), Encoding.Default))
+			using (BinaryReader br = new BinaryReader(File.OpenRead(filePath), Encoding.GetEncoding(28591)))
 			{
 				br.BaseStream.Seek(startByte, SeekOrigin.Begin);
 

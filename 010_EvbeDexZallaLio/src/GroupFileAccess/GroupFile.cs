@@ -1223,7 +1223,8 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
 
 			lock(fileLockObj)
 			{
-				using(BinaryReader sr = new BinaryReader(File.OpenRead(this.filePath), Encoding.Default))
+				// A one-byte encoding, so PeekChar reads any byte of the message (Mono's UTF-8 default throws on some).
+				using(BinaryReader sr = new BinaryReader(File.OpenRead(this.filePath), Encoding.GetEncoding(28591)))
 				{
 					sr.BaseStream.Seek(startByte, SeekOrigin.Begin);
 		

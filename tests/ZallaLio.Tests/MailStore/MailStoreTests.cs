@@ -84,7 +84,7 @@ namespace ZallaLio.Tests.MailStore
 		}
 
 		[Fact]
-		public void MailboxOfMoreThan199MessagesIsReadBackWhole()
+		public void MailboxOfMoreThan199MessagesAndAnEightBitPartAreReadBackWhole()
 		{
 			string dir = Path.Combine(store.Root, "big-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
@@ -99,6 +99,13 @@ namespace ZallaLio.Tests.MailStore
 
 			Assert.Equal(210, new Mailbox(dir, "Inbox").MessageArr.Count);
 			Assert.Equal(210, Mailbox.Deserialize(Path.Combine(dir, "mailbox.cfg")).messages.Length);
+
+			// A part is read in 200-byte blocks: an 8-bit byte where a block starts is read like any other.
+			string eightBit = "Subject: eight bit\r\n\r\n" + new string('x', 178) + "\U0001F600\r\n";
+			uint uid = inbox.AddMessage(ref eightBit, new MessageFlags(), true);
+			int read = 0;
+			inbox.MessageArr.Find(m => m.Uid == uid).FeedMessagePart(block => read += block.Length, 0, 205);
+			Assert.Equal(205, read);
 		}
 
 		[Fact]
