@@ -122,21 +122,13 @@ namespace ZallaLio.Tests.Relay
 		public void GmailRetrievalBringsInTheMessagesOfTheImapAccount()
 		{
 			int port = ServerStore.FreePort();
-			PooledIMAPServer server = new PooledIMAPServer(new PooledTcpServerSettings()
-			{
-				name = "imap",
-				processingThreads = store.Mailman.settings.IMAPSettings.imapConnections,
-				logFilePath = Path.Combine(store.Mailman.settings.PathSettings.logPath, "imapLog.log")
-			});
-			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
-			server.Start();
+			PooledIMAPServer server = store.StartImapServer(port);
 			Mail mail = new Mail();
 			string email = "gmim@" + ServerStore.Domain;
 			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "gmim", "gmim-pw", "Gm Im", SecurityFlags.BasicUser, false, 0, ""));
 			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "gmsrc", "gmsrc-pw", "Gm Src", SecurityFlags.BasicUser, false, 0, ""));
 			try
 			{
-				ServerStore.WaitUntil(() => server.IsRunning);
 				store.AddInboxMessage("gmsrc", "From the other side", "Hello over IMAP.");
 				GmailAccountConfig account = new GmailAccountConfig { ServerAddress = "127.0.0.1", ServerPort = port, Username = "gmsrc@" + ServerStore.Domain, Password = "gmsrc-pw",
 					Guid = Guid.NewGuid().ToString("N"), UseOnlyOnce = true, IsManualRetrieval = true, ItemsToImport = MailboxImportItem.Email, AccountTypeDescription = "Gmail" };

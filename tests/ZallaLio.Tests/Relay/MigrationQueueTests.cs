@@ -37,14 +37,7 @@ namespace ZallaLio.Tests.Relay
 		public void QueuedImapMigrationBringsTheMessagesInAndAWrongPasswordEndsWithTheError()
 		{
 			int port = ServerStore.FreePort();
-			PooledIMAPServer server = new PooledIMAPServer(new PooledTcpServerSettings()
-			{
-				name = "imap",
-				processingThreads = store.Mailman.settings.IMAPSettings.imapConnections,
-				logFilePath = Path.Combine(store.Mailman.settings.PathSettings.logPath, "imapLog.log")
-			});
-			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
-			server.Start();
+			PooledIMAPServer server = store.StartImapServer(port);
 			Mail mail = new Mail();
 			string email = "mqdst@" + ServerStore.Domain;
 			string source = "mqsrc@" + ServerStore.Domain;
@@ -52,7 +45,6 @@ namespace ZallaLio.Tests.Relay
 			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "mqsrc", "mqsrc-pw", "Mq Src", SecurityFlags.BasicUser, false, 0, ""));
 			try
 			{
-				ServerStore.WaitUntil(() => server.IsRunning);
 				store.AddInboxMessage("mqsrc", "Moving house", "Mail from the old server.");
 				MigrationQueue.Start();
 				mail.QueueMigrationRequest(Request(email, source, "mqsrc-pw", port));

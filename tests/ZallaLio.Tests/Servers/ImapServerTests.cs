@@ -20,16 +20,7 @@ namespace ZallaLio.Tests.Servers
 		public ImapServerTests(ServerStore store)
 		{
 			this.store = store;
-			GlobalSettings settings = store.Mailman.settings;
-			server = new PooledIMAPServer(new PooledTcpServerSettings()
-			{
-				name = "imap",
-				processingThreads = settings.IMAPSettings.imapConnections,
-				logFilePath = Path.Combine(settings.PathSettings.logPath, "imapLog.log")
-			});
-			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
-			server.Start();
-			ServerStore.WaitUntil(() => server.IsRunning);
+			server = store.StartImapServer(port);
 		}
 
 		// Sends a tagged command and returns its untagged lines and the tagged OK that ends them.

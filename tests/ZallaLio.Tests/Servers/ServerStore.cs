@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using EvbeDex.ZallaLio.MailStore;
+using TcpServerLib.Pooled;
 using Xunit;
 
 namespace ZallaLio.Tests.Servers
@@ -52,6 +53,21 @@ namespace ZallaLio.Tests.Servers
 			Assert.True(Mailman.GetMailboxManager(user + "@" + Domain, out mm));
 			string text = "From: sender@remote.test\r\nTo: " + user + "@" + Domain + "\r\nSubject: " + subject + "\r\n\r\n" + body + "\r\n";
 			mm.AddMessage(ref text, "Inbox", false);
+		}
+
+		// An IMAP listener over this store on the loopback port, started and answering.
+		public PooledIMAPServer StartImapServer(int port)
+		{
+			PooledIMAPServer server = new PooledIMAPServer(new PooledTcpServerSettings()
+			{
+				name = "imap",
+				processingThreads = Mailman.settings.IMAPSettings.imapConnections,
+				logFilePath = Path.Combine(Mailman.settings.PathSettings.logPath, "imapLog.log")
+			});
+			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
+			server.Start();
+			WaitUntil(() => server.IsRunning);
+			return server;
 		}
 
 		public static int FreePort()

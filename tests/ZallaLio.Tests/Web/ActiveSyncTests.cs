@@ -38,9 +38,7 @@ namespace ZallaLio.Tests.Web
 			smtp = new PooledSMTPServer(new PooledTcpServerSettings { name = "smtp", processingThreads = 2, logFilePath = Path.Combine(logs, "smtpLog.log"), msgIDLog = Path.Combine(logs, "messageid.log") });
 			smtp.AddEndPoint(new IPEndPoint(IPAddress.Loopback, smtpPort));
 			smtp.Start();
-			imap = new PooledIMAPServer(new PooledTcpServerSettings { name = "imap", processingThreads = 2, logFilePath = Path.Combine(logs, "imapLog.log") });
-			imap.AddEndPoint(new IPEndPoint(IPAddress.Loopback, imapPort));
-			imap.Start();
+			imap = store.StartImapServer(imapPort);
 			store.Mailman.settings.DeliverySettings.relayInterval = 100;
 			delivery.Start();
 			ServerStore.WaitUntil(() => smtp.IsRunning && imap.IsRunning);
