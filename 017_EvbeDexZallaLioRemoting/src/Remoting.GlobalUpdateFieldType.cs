@@ -95,7 +95,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		allowUnlimitedAutoResponders = 78,
 		/// <summary>
 		/// Fields the publish-domain-defaults page sends that a domain's stored settings hold
-		/// nowhere except enableEws; the service leaves the others unapplied.
+		/// nowhere except enableEws, enableFileStorage and enableGoogleDriveIntegration; the service
+		/// leaves the others unapplied.
 		/// </summary>
 		AllowDomainsToOverrideMailingListMaximumMessageSize = 79,
 		CalendarAutoCleanMonths = 80,

@@ -1277,6 +1277,14 @@ namespace EvbeDex.ZallaLio.Remoting
                                 case GlobalUpdateFieldType.EnableEws:
                                     d.settings.enableEWS = item.boolValue;
                                     break;
+
+                                case GlobalUpdateFieldType.EnableFileStorageMenu:
+                                    d.settings.enableFileStorage = item.boolValue;
+                                    break;
+
+                                case GlobalUpdateFieldType.EnableGoogleDriveIntegration:
+                                    d.settings.enableGoogleDriveIntegration = item.boolValue;
+                                    break;
                             }
 
                             // The domain is saved after each item, not once at the end. If an

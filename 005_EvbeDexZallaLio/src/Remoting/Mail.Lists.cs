@@ -28,7 +28,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             CheckSession(sessionStr);
             Domain domain = GetDomain(domainName);
-            if (!domain.AddList(listToAdd))
+            if (!mailman.AddList(domainName, listToAdd))
                 throw new Exception("Unable to add the mailing list " + listToAdd.ListAddress);
             return ListsGetManager(domain, listToAdd.ListAddress).List;
         }
