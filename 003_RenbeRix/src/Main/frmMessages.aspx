@@ -66,6 +66,6 @@
 <asp:Content ContentPlaceHolderID="Scripts" runat="server">
   <script type="text/javascript">
     function ToggleFlag(guid) { document.getElementById('<%= hfToggleFlagGuid.ClientID %>').value = guid; __doPostBack('<%= lnkToggleFlag.UniqueID %>', ''); }
-    function SpawnMoveModal() { SpawnHyperWindow('frmMoveMessage.aspx', 400, 400, function (folder) { document.getElementById('<%= hfSelectedFolder.ClientID %>').value = folder; __doPostBack('<%= lnkMoveFolder.UniqueID %>', ''); }); }
+    function SpawnMoveModal() { SpawnHyperWindow('frmMoveMessage.aspx', 400, 400, function (folder) { if (folder == null) return; document.getElementById('<%= hfSelectedFolder.ClientID %>').value = folder; __doPostBack('<%= lnkMoveFolder.UniqueID %>', ''); }); }
   </script>
 </asp:Content>
