@@ -47,6 +47,7 @@ namespace MailService
             Console.WriteLine("MailService started; Ctrl+C or SIGTERM stops it.");
             UnixSignal.WaitAny(new[] { new UnixSignal(Signum.SIGINT), new UnixSignal(Signum.SIGTERM) });
             MailServer.Shutdown();
+            RemoteManager.Stop();
         }
     }
 }

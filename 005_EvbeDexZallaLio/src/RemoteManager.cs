@@ -32,6 +32,16 @@ namespace EvbeDex.ZallaLio
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(FileReceiver), "FileReceiver", WellKnownObjectMode.Singleton);
         }
 
+        /// <summary>
+        /// Unregisters the ipc channel, which removes its socket ($TMPDIR/ZallaLio), so that the next start can bind it.
+        /// </summary>
+        public static void Stop()
+        {
+            IChannel ipc = ChannelServices.GetChannel("ipc");
+            if (ipc != null)
+                ChannelServices.UnregisterChannel(ipc);
+        }
+
         private static BinaryServerFormatterSinkProvider FullFormatter()
         {
             BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();

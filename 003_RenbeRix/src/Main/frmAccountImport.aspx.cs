@@ -906,6 +906,7 @@ namespace RenbeRix.Main
             // This line runs on both branches, including after a size warning, and turns polling
             // back on; the Page_Load check on the next postback turns it off again.
             RefreshSummaryTimer.Enabled = true;
+            RefreshSummaryTimer.Interval = 5000;
             // User finished account migration, begin polling for status.
             BuildSummaryTextForRunningImport();
         

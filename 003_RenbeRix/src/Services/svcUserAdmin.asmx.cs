@@ -158,7 +158,7 @@ namespace RenbeRix.Services
                     throw new Exception("Destination mailbox not specified.");
 
                 ZallaLio.RemoteInterface.DataClasses.UserData destinationUser = RemoteWrapper.GetUser(USER, args["DESTINATION"]);
-                if (destinationUser == null)
+                if (destinationUser == null || destinationUser.Equals(ZallaLio.RemoteInterface.DataClasses.UserData.Empty))
                     throw new Exception("Destination mailbox not found.");
 
                 //check credentials

@@ -31,6 +31,8 @@ namespace RenbeRix.UserControls
 
         public void GetSystemDefaultSettings(out GlobalMailSettingsData settings)
         {
+            if (!ValidateUserEmailSettings())
+                throw new InvalidInputException(GlobalStrings.ValidationError);
             settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
             UserMailSettingsData mail = new UserMailSettingsData();
             MailboxForwardList forward = new MailboxForwardList(new string[0]);

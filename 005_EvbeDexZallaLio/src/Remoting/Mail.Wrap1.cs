@@ -303,8 +303,9 @@ namespace EvbeDex.ZallaLio.Remoting
         #region Chat, indexing and migration
 
         // Chat runs in the separate instant-messaging server (RemoteIM), which keeps no history and
-        // no offline roster, and this service runs no search indexer and no mailbox migration
-        // (MailServer starts neither): their queues are empty and their actions are refused. A chat
+        // no offline roster, and this service runs no search indexer (MailServer starts none): its
+        // queues are empty and its actions are refused. Mailbox migrations are queued to and run by
+        // the relay server's MigrationQueue, which MailServer starts. A chat
         // history search runs over the logs this service holds, which are none: it ends at once
         // with no conversation found, and a transcript is empty.
 
