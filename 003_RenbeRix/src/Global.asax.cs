@@ -1222,6 +1222,10 @@ namespace RenbeRix
 			{
 				// Make sure the app dirs exist
 				WebPath.EnsureAllCreated();
+
+				// Every TextBox renders through TextBoxAdapter, in a page's render and in an UpdatePanel's
+				// partial one (Mono's browser capabilities keep no adapters of App_Browsers files).
+				context.Request.Browser.Adapters[typeof(System.Web.UI.WebControls.TextBox)] = typeof(EvbeDex.Web.Controls.TextBoxAdapter);
 			
                 // Set the language
                 SetLanguage();

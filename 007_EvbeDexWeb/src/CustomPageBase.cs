@@ -38,16 +38,6 @@ namespace EvbeDex.Web
         }
 
         /// <summary>
-        /// The page's writer indents with no tabs: Mono's TextBox writes a text area's text after a
-        /// line break and the writer's indentation, which the browser keeps and posts back (the
-        /// line break alone it drops).
-        /// </summary>
-        protected override HtmlTextWriter CreateHtmlTextWriter(System.IO.TextWriter tw)
-        {
-            return new HtmlTextWriter(tw, string.Empty);
-        }
-
-        /// <summary>
         /// The server's current time, as the pages show it.
         /// </summary>
         public static string ServerTimeString

@@ -1,32 +1,33 @@
 using System;
-using System.Collections.Specialized;
 using System.Text.RegularExpressions;
 using System.Web;
-using System.Web.UI.HtmlControls;
-using EvbeDex.HyperControls;
-using EvbeDex.Web;
+using EvbeDex.ZallaLio.MailStore;
+using ZallaLio.Tests.Servers;
 using Xunit;
 
 namespace ZallaLio.Tests.Web
 {
-	public class TextAreaPostBackTests
+	// The site's text areas as the web host serves them: a task's description, in the page and in its
+	// UpdatePanel redrawn by the status list's async postback, as a browser's MicrosoftAjax posts it.
+	[Collection("Servers")]
+	public class TextAreaPostBackTests : IDisposable
 	{
-		// A page of the site (its page base) with a multi-line setting, as a list's description
-		// or a subscriber's addresses are edited.
-		private class TextAreaPage : CustomPageBase
-		{
-			public MultiLineTextSetting Description;
+		private const string User = "tess";
+		private static readonly int port = SiteBrowser.HostSite();
+		private readonly ServerStore store;
 
-			protected override void OnInit(EventArgs e)
-			{
-				HtmlForm form = new HtmlForm { ID = "form1" };
-				Controls.Add(form);
-				SettingsContainer container = new SettingsContainer { ID = "settings" };
-				form.Controls.Add(container);
-				Description = new MultiLineTextSetting { ID = "Description" };
-				container.Rows.Add(Description);
-				base.OnInit(e);
-			}
+		public TextAreaPostBackTests(ServerStore store)
+		{
+			this.store = store;
+			global::EvbeDex.ZallaLio.MailStore.User user;
+			if (!store.Mailman.GetUser(ServerStore.Domain, User, out user))
+				Assert.True(store.Mailman.AddUser(ServerStore.Domain, User, "Secret-88y", User, SecurityFlags.BasicUser, false, 0, ""));
+		}
+
+		// The user goes again after each test: the store's free edition counts ten users.
+		public void Dispose()
+		{
+			store.Mailman.DeleteUser(ServerStore.Domain, User);
 		}
 
 		// The text area's value as a browser takes it: entities decoded, one line break right
@@ -37,24 +38,25 @@ namespace ZallaLio.Tests.Web
 			return text.StartsWith("\r\n") ? text.Substring(2) : text.StartsWith("\n") ? text.Substring(1) : text;
 		}
 
-		// A text area posts back exactly the text it was given, save after save: no tabs of the
-		// writer's indentation come before it (a subscriber typed in stays "bob@example.test").
+		// A text area posts back exactly the text it was given, in a page's render and in an UpdatePanel's
+		// partial one: no tabs of the writer's indentation come before it, so a task saved after its status
+		// was changed keeps the description typed.
 		[Fact]
 		public void TextAreaPostsBackItsTextUnchanged()
 		{
+			SiteBrowser tess = new SiteBrowser(port, User, "Secret-88y");
+			const string page = "Main/frmTask.aspx?popup=true";
+			const string status = "ctl00$MPH$ComboStatus_SettingDropDown";
 			foreach (string typed in new[] { "bob@example.test", "A list.\r\nSecond line", "\r\nafter a blank line" })
-			{
-				string html = PageRunner.Run(new TextAreaPage());
-				for (int save = 0; save < 2; save++)
+				foreach (bool partial in new[] { false, true })
 				{
-					NameValueCollection form = PageRunner.HiddenFields(html);
-					form["Description_SettingText"] = save == 0 ? typed : BrowserValue(html);
-					TextAreaPage page = new TextAreaPage();
-					html = PageRunner.Run(page, form);
-					Assert.Equal(typed, page.Description.Text);
+					tess.Get(page);
+					tess.Post(page, status, partial
+						? new[] { "ctl00$MPH$ckeditor=" + typed, "ctl00$ScriptManager1=ctl00$MPH$UP0|" + status, "__ASYNCPOST=true" }
+						: new[] { "ctl00$MPH$ckeditor=" + typed });
+					Assert.Equal(partial, tess.Html.Contains("|updatePanel|ctl00_MPH_UP0|"));
+					Assert.Equal(typed, BrowserValue(tess.Html));
 				}
-				Assert.Equal(typed, BrowserValue(html));
-			}
 		}
 	}
 }
