@@ -16,7 +16,7 @@
       <hc:HyperPageView ID="OptionsTab" runat="server">
         <ev:WarningMessage ID="AutoResponderExclusion" runat="server" />
         <hc:SettingsContainer ID="SettingsContainer1" runat="server">
-          <hc:CheckBoxSetting ID="chkEnabled" runat="server" />
+          <hc:CheckBoxSetting ID="chkEnabled" runat="server" AutoPostBack="true" />
           <hc:CheckBoxSetting ID="chkAutoRespondOnDirectMailOnly" runat="server" />
           <hc:CheckBoxSetting ID="chkLimit" runat="server" />
         </hc:SettingsContainer>
@@ -24,9 +24,9 @@
       <hc:HyperPageView ID="SetupTab" runat="server">
         <hc:SettingsContainer ID="SettingsContainer2" runat="server">
           <hc:TextSetting ID="txtSubject" runat="server" />
-          <hc:DropDownSetting ID="drpOptions" runat="server" />
+          <hc:DropDownSetting ID="drpOptions" runat="server" AutoPostBack="true" />
           <wc:DateTimeSetting ID="dtRange" runat="server" />
-          <hc:CheckBoxSetting ID="chkEnableRange" runat="server" />
+          <hc:CheckBoxSetting ID="chkEnableRange" runat="server" AutoPostBack="true" />
         </hc:SettingsContainer>
         <asp:TextBox ID="txtBody" runat="server" TextMode="MultiLine" />
         <ev:HtmlEditor ID="ckeditor" runat="server" />
