@@ -23,7 +23,7 @@
       <hc:HyperMultiPage ID="MP1" runat="server">
         <hc:HyperPageView ID="OptionsTab" runat="server">
           <hc:SettingsContainer runat="server">
-            <hc:CheckBoxSetting ID="chkDkimEnabled" runat="server" />
+            <hc:CheckBoxSetting ID="chkDkimEnabled" runat="server" AutoPostBack="true" />
           </hc:SettingsContainer>
         </hc:HyperPageView>
         <hc:HyperPageView ID="CertificateTab" runat="server">

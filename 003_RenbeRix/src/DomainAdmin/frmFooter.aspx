@@ -17,8 +17,8 @@
     <hc:HyperMultiPage ID="MP1" runat="server">
       <hc:HyperPageView ID="OptionsTab" runat="server">
         <hc:SettingsContainer ID="SettingsContainer1" runat="server">
-          <hc:RadioSetting ID="radOverrideOff" runat="server" />
-          <hc:RadioSetting ID="radOverrideOn" runat="server" />
+          <hc:RadioSetting ID="radOverrideOff" runat="server" GroupName="override" AutoPostBack="true" />
+          <hc:RadioSetting ID="radOverrideOn" runat="server" GroupName="override" AutoPostBack="true" />
         </hc:SettingsContainer>
         <hc:SettingsContainer ID="SettingsContainer2" runat="server">
           <hc:CheckBoxSetting ID="chkEnableFooter" runat="server" />

@@ -21,7 +21,7 @@
   <asp:CheckBox ID="chkAllowUnsubscribeFromSubject" runat="server" />
   <ev:ValidatedTextBox ID="txtMaxMessageSize" runat="server" CheckIsPositiveInt="true" />
   <ev:ValidatedTextBox ID="txtNextSendDate" runat="server" />
-  <asp:DropDownList ID="lstTriggerTypes" runat="server" />
+  <asp:DropDownList ID="lstTriggerTypes" runat="server" AutoPostBack="true" />
   <ev:ValidatedTextBox ID="txtSubject" runat="server" />
   <asp:CheckBox ID="chkStripNonTextAtts" runat="server" />
   <asp:CheckBox ID="chkUseHeader" runat="server" />

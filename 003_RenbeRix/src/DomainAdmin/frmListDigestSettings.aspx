@@ -14,7 +14,7 @@
   <ev:GlobalizedLabel ID="Globalizedlabel6" runat="server" />
   <ev:ValidatedTextBox ID="txtSubject" runat="server" />
   <ev:GlobalizedLabel ID="Globalizedlabel7" runat="server" />
-  <asp:DropDownList ID="lstTriggerTypes" runat="server" />
+  <asp:DropDownList ID="lstTriggerTypes" runat="server" AutoPostBack="true" />
   <rx:SkinTextImageButton ID="SendNowImageButton" runat="server" />
   <ev:GlobalizedLabel ID="Globalizedlabel8" runat="server" />
   <ev:ValidatedTextBox ID="txtTriggerSize" runat="server" CheckIsPositiveInt="true" />

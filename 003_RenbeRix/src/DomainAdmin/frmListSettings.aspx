@@ -47,7 +47,7 @@
     </hc:HyperPageView>
     <hc:HyperPageView ID="PageViewOptions" runat="server">
       <hc:SettingsContainer ID="SettingsContainer2" runat="server">
-        <hc:CheckBoxSetting ID="chkEnableDigestMode" runat="server" />
+        <hc:CheckBoxSetting ID="chkEnableDigestMode" runat="server" AutoPostBack="true" />
         <hc:CheckBoxSetting ID="chkEnableHeader" runat="server" />
         <hc:CheckBoxSetting ID="chkEnableFooter" runat="server" />
         <hc:CheckBoxSetting ID="chkSendSubscribe" runat="server" />
@@ -64,7 +64,7 @@
       <hc:SettingsContainer ID="DigestSettings" runat="server">
         <hc:TextSetting ID="lblDigestLastSendDate" runat="server" />
         <hc:TextSetting ID="txtDigestSubject" runat="server" />
-        <hc:DropDownSetting ID="lstDigestTriggerTypes" runat="server" />
+        <hc:DropDownSetting ID="lstDigestTriggerTypes" runat="server" AutoPostBack="true" />
         <hc:TextSetting ID="txtDigestTriggerSize" runat="server" />
         <hc:DropDownSetting ID="lstDigestSendTypes" runat="server" />
         <hc:CheckBoxSetting ID="chkDigestStripNonTextAtts" runat="server" />

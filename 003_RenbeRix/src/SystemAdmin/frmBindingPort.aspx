@@ -12,8 +12,8 @@
   <asp:UpdatePanel ID="UpdatePanel1" runat="server">
     <ContentTemplate>
       <hc:SettingsContainer ID="scIP" runat="server">
-        <hc:DropDownSetting ID="ddProtocol" runat="server" />
-        <hc:DropDownSetting ID="ddEncryption" runat="server" />
+        <hc:DropDownSetting ID="ddProtocol" runat="server" AutoPostBack="true" />
+        <hc:DropDownSetting ID="ddEncryption" runat="server" AutoPostBack="true" />
         <hc:TextSetting ID="txtName" runat="server" />
         <hc:NumberSetting ID="txtPort" runat="server" />
         <hc:TextSetting ID="txtCertificate" runat="server" />

@@ -8,7 +8,7 @@
     <ContentTemplate>
       <hc:SettingsContainer ID="SettingsContainer1" runat="server">
         <hc:DropDownSetting ID="ddFolder" runat="server" />
-        <hc:DropDownSetting ID="drpType" runat="server" />
+        <hc:DropDownSetting ID="drpType" runat="server" AutoPostBack="true" />
         <hc:NumberSetting ID="txtDays" runat="server" />
         <hc:NumberSetting ID="txtBefore" runat="server" />
         <hc:NumberSetting ID="txtAfter" runat="server" />

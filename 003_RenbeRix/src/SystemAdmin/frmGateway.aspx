@@ -28,7 +28,7 @@
             <hc:DropDownSetting ID="lstEncryptionType" runat="server" />
             <hc:DoubleDropDownSetting ID="lstPriority" runat="server" />
             <hc:TextSetting ID="txtGatewayDescription" runat="server" />
-            <hc:CheckBoxSetting ID="chkIsZallaLioServer" runat="server" />
+            <hc:CheckBoxSetting ID="chkIsZallaLioServer" runat="server" AutoPostBack="true" />
           </hc:SettingsContainer>
         </hc:HyperPageView>
         <hc:HyperPageView ID="DetailsTab" runat="server">

@@ -10,7 +10,7 @@
       <hc:TextSetting ID="txtFrom" runat="server" />
     </ContentTemplate>
   </asp:UpdatePanel>
-  <hc:DropDownSetting ID="ddTo" runat="server" />
+  <hc:DropDownSetting ID="ddTo" runat="server" AutoPostBack="true" />
   <hc:TextSetting ID="txtTo" runat="server" />
   <hc:TextSetting ID="txtToHeader" runat="server" />
   <hc:TextSetting ID="txtSubject" runat="server" />

@@ -5,7 +5,7 @@
   </wc:MenuBar>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-  <hc:DropDownSetting ID="ddTo" runat="server" />
+  <hc:DropDownSetting ID="ddTo" runat="server" AutoPostBack="true" />
   <hc:TextSetting ID="txtTo" runat="server" />
   <hc:TextSetting ID="txtSubject" runat="server" />
   <hc:SettingsContainer ID="SettingsContainer1" runat="server">

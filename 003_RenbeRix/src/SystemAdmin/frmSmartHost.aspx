@@ -23,30 +23,30 @@
       <hc:HyperMultiPage ID="MP1" runat="server">
         <hc:HyperPageView ID="OptionsTab" runat="server">
           <hc:SettingsContainer ID="SettingsContainer1" runat="server">
-            <hc:DropDownSetting ID="ddMode" runat="server" />
+            <hc:DropDownSetting ID="ddMode" runat="server" AutoPostBack="true" />
             <hc:IPSetting ID="txtIPAddress" runat="server" />
             <hc:TextSetting ID="lblOr" runat="server" />
             <hc:IPSettingRange ID="txtIPRange" runat="server" />
             <hc:DropDownSetting ID="ddUserVerification" runat="server" />
-            <hc:CheckBoxSetting ID="chkZallaLio" runat="server" />
+            <hc:CheckBoxSetting ID="chkZallaLio" runat="server" AutoPostBack="true" />
             <hc:CheckBoxSetting ID="chkGreylist" runat="server" />
           </hc:SettingsContainer>
         </hc:HyperPageView>
         <hc:HyperPageView ID="DomainsTab" runat="server">
           <hc:SettingsContainer ID="SettingsContainer2" runat="server">
-            <hc:DropDownSetting ID="ddDomainVerification" runat="server" />
+            <hc:DropDownSetting ID="ddDomainVerification" runat="server" AutoPostBack="true" />
             <hc:MultiLineTextSetting ID="txtDomains" runat="server" />
           </hc:SettingsContainer>
         </hc:HyperPageView>
         <hc:HyperPageView ID="SpamTab" runat="server">
           <hc:SettingsContainer ID="SettingsContainer3" runat="server">
-            <hc:DropDownSetting ID="ddNoSpamAction" runat="server" />
+            <hc:DropDownSetting ID="ddNoSpamAction" runat="server" AutoPostBack="true" />
             <hc:TextSetting ID="txtNoValue" runat="server" />
-            <hc:DropDownSetting ID="ddSpamLowAction" runat="server" />
+            <hc:DropDownSetting ID="ddSpamLowAction" runat="server" AutoPostBack="true" />
             <hc:TextSetting ID="txtLowValue" runat="server" />
-            <hc:DropDownSetting ID="ddSpamMedAction" runat="server" />
+            <hc:DropDownSetting ID="ddSpamMedAction" runat="server" AutoPostBack="true" />
             <hc:TextSetting ID="txtMedValue" runat="server" />
-            <hc:DropDownSetting ID="ddSpamHighAction" runat="server" />
+            <hc:DropDownSetting ID="ddSpamHighAction" runat="server" AutoPostBack="true" />
             <hc:TextSetting ID="txtHighValue" runat="server" />
           </hc:SettingsContainer>
         </hc:HyperPageView>

@@ -8,7 +8,7 @@
     <ContentTemplate>
       <hc:SettingsContainer ID="RuleSettingsContainer" runat="server">
         <hc:TextSetting ID="RuleNameSetting" runat="server" />
-        <hc:DropDownSetting ID="ddSource" runat="server" />
+        <hc:DropDownSetting ID="ddSource" runat="server" AutoPostBack="true" />
         <hc:TextSetting ID="txtHeaderName" runat="server" />
         <hc:DropDownSetting ID="RuleTypeSetting" runat="server" />
         <hc:NumberCheckBoxSetting ID="WeightSetting" runat="server" />

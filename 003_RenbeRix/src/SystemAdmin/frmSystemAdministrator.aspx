@@ -29,7 +29,7 @@
         <hc:PasswordSetting ID="txtNewPassword" runat="server" />
         <hc:PasswordSetting ID="txtConfirmNewPassword" runat="server" />
         <hc:TextSetting ID="txtDescription" runat="server" />
-        <hc:CheckBoxSetting ID="chkEnableIPRestrictions" runat="server" />
+        <hc:CheckBoxSetting ID="chkEnableIPRestrictions" runat="server" AutoPostBack="true" />
         <hc:CheckBoxSetting ID="chkAllowPasswordsAPI" runat="server" />
         <hc:CheckBoxSetting ID="chkAllowImpersonation" runat="server" />
       </hc:SettingsContainer>

@@ -45,13 +45,13 @@
         <hc:HyperPageView ID="CommtouchTab" runat="server">
           <hc:SettingsContainer ID="SettingsContainer3" runat="server">
             <hc:SettingsHeader ID="VirusHeader" runat="server" />
-            <hc:DropDownSetting ID="ddlVirusAction" runat="server" />
+            <hc:DropDownSetting ID="ddlVirusAction" runat="server" AutoPostBack="true" />
             <hc:TextSetting ID="txtVirusActionData" runat="server" />
             <hc:SettingsHeader ID="HighHeader" runat="server" />
-            <hc:DropDownSetting ID="ddlHighAction" runat="server" />
+            <hc:DropDownSetting ID="ddlHighAction" runat="server" AutoPostBack="true" />
             <hc:TextSetting ID="txtHighActionData" runat="server" />
             <hc:SettingsHeader ID="MediumHeader" runat="server" />
-            <hc:DropDownSetting ID="ddlMediumAction" runat="server" />
+            <hc:DropDownSetting ID="ddlMediumAction" runat="server" AutoPostBack="true" />
             <hc:TextSetting ID="txtMediumActionData" runat="server" />
           </hc:SettingsContainer>
         </hc:HyperPageView>

@@ -24,7 +24,7 @@
   <asp:CheckBox ID="chkAllowUnsubscribeFromSubject" runat="server" />
   <wc2:ValidatedTextBox ID="txtMaxMessageSize" runat="server" CheckIsPositiveInt="true" />
   <wc2:ValidatedTextBox ID="txtNextSendDate" runat="server" />
-  <asp:DropDownList ID="lstTriggerTypes" runat="server" />
+  <asp:DropDownList ID="lstTriggerTypes" runat="server" AutoPostBack="true" />
   <wc2:ValidatedTextBox ID="txtSubject" runat="server" />
   <asp:CheckBox ID="chkStripNonTextAtts" runat="server" />
   <asp:CheckBox ID="chkUseHeader" runat="server" />

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="RenbeRix.Main.Alerts.frmAlertAction" MasterPageFile="~/MasterPages/Default/InnerPopup.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
   <hc:SettingsContainer ID="ActionsTable" runat="server">
-    <hc:DropDownSetting ID="ddAction" runat="server" />
+    <hc:DropDownSetting ID="ddAction" runat="server" AutoPostBack="true" />
     <hc:DropDownSetting ID="ddlFrequency" runat="server" />
   </hc:SettingsContainer>
 </asp:Content>

@@ -2,7 +2,7 @@
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
   <ev:CustomPageTitle ID="titleControl" runat="server" />
   <table ID="toptable" runat="server">
-    <tr><td><ev:GlobalizedLabel ID="Globalizedlabel1" runat="server" /><asp:DropDownList ID="AutoRefreshBox" runat="server" />
+    <tr><td><ev:GlobalizedLabel ID="Globalizedlabel1" runat="server" /><asp:DropDownList ID="AutoRefreshBox" runat="server" AutoPostBack="true" />
       <rx:SkinTextImageButton ID="RefreshTextImageButton" runat="server" /><rx:SkinTextImageButton ID="GetReportButton" runat="server" /><asp:LinkButton ID="btnGenericButton" runat="server" Visible="false" /></td></tr>
   </table>
   <ev:GlobalizedLabel ID="Globalizedlabel2" runat="server" /><asp:Label ID="lblStartTime" runat="server" />

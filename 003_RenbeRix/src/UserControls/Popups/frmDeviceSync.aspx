@@ -43,7 +43,7 @@
   </hc:HyperMultiPage>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="BPH" runat="server">
-  <ev:GlobalizedCheckbox ID="chkShowAtLogin" runat="server" />
+  <ev:GlobalizedCheckbox ID="chkShowAtLogin" runat="server" AutoPostBack="true" />
   <ev:ButtonBarIcon ID="btnClose" runat="server" ResourceIDGlobal="Close" />
   <ev:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
   <ev:ButtonBarEditIcon ID="btnEdit" runat="server" />
