@@ -253,7 +253,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		public bool MailingListBaseUrlEnabled { get { return mailingListBaseUrlEnabled; } set { mailingListBaseUrlEnabled = value; } }
 		/// <summary>The host of the mailing lists' links (the store's MailingListBaseUrl).</summary>
 		public string MailingListHostHeader { get { return mailingListHostHeader; } set { mailingListHostHeader = value; } }
-		// Carried for the web's settings pages; the mail store has no place for them yet.
+		// Carried for the web's settings pages; the mail store has no place for them yet, except the
+		// footer.
 		public bool enableAliasesInGAL;
 		public bool enableMailingListsInGAL;
 		public global::ZallaLio.Config.GlobalSettings.FooterSettings footerSettings = new global::ZallaLio.Config.GlobalSettings.FooterSettings();

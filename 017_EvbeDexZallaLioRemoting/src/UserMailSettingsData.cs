@@ -157,7 +157,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
 		/// <summary>Set by the user page while it saves the settings of a user it has just added.</summary>
 		public bool IsNew;
 
-		// Carried for the newer web pages; the mail store's MailSettings has no place for them yet.
+		// Carried for the newer web pages; the mail store's MailSettings has no place for them yet,
+		// except showSUSC.
 		public string backupEmailAddress = string.Empty;
 		public bool canReceiveMail = true;
 		public bool disableXOrig;

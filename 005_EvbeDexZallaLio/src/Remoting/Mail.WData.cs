@@ -76,6 +76,7 @@ namespace EvbeDex.ZallaLio.Remoting
             d.disableMailingListDeliveryAfterXBounces = s.DisableMailingListDeliveryAfterXBounces;
             d.mailingListBaseUrlEnabled = s.MailingListBaseUrlEnabled;
             d.mailingListHostHeader = s.MailingListBaseUrl;
+            d.footerSettings = s.footerSettings;
         }
 
         private static void DataToDomainSettings(DomainSettingsData d, DomainSettings s)
@@ -147,6 +148,8 @@ namespace EvbeDex.ZallaLio.Remoting
             s.DisableMailingListDeliveryAfterXBounces = d.disableMailingListDeliveryAfterXBounces;
             s.MailingListBaseUrlEnabled = d.mailingListBaseUrlEnabled;
             s.MailingListBaseUrl = d.mailingListHostHeader ?? string.Empty;
+            if (d.footerSettings != null)
+                s.footerSettings = d.footerSettings;
         }
 
         private static void UserThrottleToData(MailSettings s, UserMailSettingsData d)

@@ -1082,6 +1082,10 @@ namespace EvbeDex.ZallaLio.MailStore
 					writer.WriteElementString("showTasks", this.settings.showTasks.ToString());
 					writer.WriteElementString("syncML", this.settings.syncML.ToString());
 					writer.WriteElementString("enableEWS", this.settings.enableEWS.ToString());
+					writer.WriteElementString("footerEnabled", settings.footerSettings.Enabled.ToString());
+					writer.WriteElementString("footerText", settings.footerSettings.FooterText);
+					writer.WriteElementString("footerAllowOverride", settings.footerSettings.AllowOverride.ToString());
+					writer.WriteElementString("footerApplyToMailingLists", settings.footerSettings.ApplyToMailingLists.ToString());
 					writer.WriteElementString("caRestrictionLevel", this.settings.caRestrictionLevel.ToString());
 					writer.WriteElementString("smtpPort", this.settings.smtpPort.ToString());
 					writer.WriteElementString("LDAP_Port", this.settings.ldapPort.ToString());
@@ -1972,6 +1976,18 @@ namespace EvbeDex.ZallaLio.MailStore
 							break;
 						case "enableews":
 							settings.enableEWS = bool.Parse(reader.Value);
+							break;
+						case "footerenabled":
+							settings.footerSettings.Enabled = bool.Parse(reader.Value);
+							break;
+						case "footertext":
+							settings.footerSettings.FooterText = reader.Value;
+							break;
+						case "footerallowoverride":
+							settings.footerSettings.AllowOverride = bool.Parse(reader.Value);
+							break;
+						case "footerapplytomailinglists":
+							settings.footerSettings.ApplyToMailingLists = bool.Parse(reader.Value);
 							break;
 						case "showtasks":
 							settings.showTasks = bool.Parse(reader.Value);

@@ -155,5 +155,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool syncML;
 		/// <summary>Exchange Web Services for the domain's users (the web's EWS entry checks it).</summary>
 		public bool enableEWS;
+		/// <summary>The domain's own footer for outgoing messages (the domain admin's footer page).</summary>
+		public global::ZallaLio.Config.GlobalSettings.FooterSettings footerSettings = new global::ZallaLio.Config.GlobalSettings.FooterSettings();
 	}
 }

@@ -325,6 +325,10 @@ namespace EvbeDex.ZallaLio.MailStore
         public string folderSortBy = "name";
         public bool folderSortDescending = false;
         public bool hideDeletedItems = false;
+        /// <summary>
+        /// Gets or sets a flag that indicates if the device sync setup popup shows at login
+        /// </summary>
+        public bool showSUSC = false;
 
         #endregion
         #region User Settings - Deleting email options
