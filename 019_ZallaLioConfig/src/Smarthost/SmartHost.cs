@@ -18,12 +18,12 @@ namespace ZallaLio.Config.Smarthost
     [Serializable]
     public class SmartHost
     {
-        public string Guid = System.Guid.NewGuid().ToString("n");
+        public string Guid { get; set; } = System.Guid.NewGuid().ToString("n");
         public SmartHostType Type = SmartHostType.BackupMX;
         /// <summary>
         /// An IP address, or a range written "low-high".
         /// </summary>
-        public string Address = "";
+        public string Address { get; set; } = "";
         public string[] DomainsToForward = new string[0];
         public DomainVerficationType DomainVerifyType = DomainVerficationType.SpecifiedDomains;
         public SmartHostUserVerficiationType VerifyType = SmartHostUserVerficiationType.None;
@@ -51,6 +51,11 @@ namespace ZallaLio.Config.Smarthost
         {
             CacheObj = new object();
         }
+
+        // The gateway list's columns.
+        public string TypeFriendly { get { return ResourceManager.GetGlobalResourceString("@" + Type); } }
+        public string DomainsFriendly { get { return string.Join(", ", DomainsToForward); } }
+        public string ZallaLioModeFriendly { get { return ResourceManager.GetGlobalResourceString(ZallaLioMode ? "@Yes" : "@No"); } }
 
         public bool IsRange
         {
