@@ -10,14 +10,7 @@ namespace ZallaLio.Tests.Web
 	public class AutoResponderPageTests
 	{
 		private readonly ServerStore store;
-		private static readonly int port = HostSite();
-
-		// The service's remoting of the remote mail tests first, then the site.
-		private static int HostSite()
-		{
-			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
-			return SiteBrowser.HostSite();
-		}
+		private static readonly int port = SiteBrowser.HostSite();
 
 		public AutoResponderPageTests(ServerStore store)
 		{

@@ -16,14 +16,7 @@ namespace ZallaLio.Tests.Web
 		private readonly ServerStore store;
 		private readonly global::EvbeDex.ZallaLio.Remoting.Mail mail = new global::EvbeDex.ZallaLio.Remoting.Mail();
 		private readonly string pass = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
-		private static readonly int port = HostSite();
-
-		// The service's remoting of the remote mail tests first, then the site.
-		private static int HostSite()
-		{
-			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
-			return SiteBrowser.HostSite();
-		}
+		private static readonly int port = SiteBrowser.HostSite();
 
 		public ImportMigrationAndDefaultsChecksTests(ServerStore store)
 		{
