@@ -50,11 +50,13 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// Lists the port (by UID) among those bound on the IP address; nothing for an empty one.
+        /// Lists the port (by UID) among those bound on the IP address; nothing for one that does
+        /// not parse, as nothing listens there.
         /// </summary>
         private static void BindingsAddOnIP(IPBindingManager bindings, string ip, string uid)
         {
-            if (string.IsNullOrEmpty(ip))
+            IPAddress parsed;
+            if (!IPAddress.TryParse(ip, out parsed))
                 return;
             IPBindingInfo info = bindings.BindingInfo.Find(b => b.IPAddress == ip);
             if (info == null)

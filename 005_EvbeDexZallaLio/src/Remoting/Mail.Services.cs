@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
 using EvbeDex.ZallaLio.MailStore;
 using ZallaLio.RemoteInterface.DataClasses;
 using global::ZallaLio.Config.Bindings;
@@ -15,19 +17,26 @@ namespace EvbeDex.ZallaLio.Remoting
     {
         /// <summary>
         /// Saves a binding set as GetBindingInfo reads it from the store, which binds per domain
-        /// and per SSL setting: the submission port is on when the set lists one (and takes its
-        /// number); a domain's port the set no longer lists for its protocol moves to the set's first
-        /// port of that protocol (the alternate SMTP port goes off); an SSL setting's port the set no
-        /// longer lists goes off. A port the set adds that no domain or SSL setting uses stays unbound.
+        /// and per SSL setting. Plain ports go to the domains: a domain's port the set no longer
+        /// lists for its protocol moves to the set's first port of that protocol, and a second
+        /// plain SMTP port is the alternate SMTP port. The submission port listens on the first
+        /// address it is ticked on. Each SSL or TLS port of SMTP, POP or IMAP gets an SSL setting
+        /// (Type SSL or TLS) on each address it is ticked on, named by the port's ID when that is
+        /// a GUID. Where a port listens: ServicesAddresses.
         /// </summary>
         public void SetBindingInfo(string sessionStr, IPBindingManager bindings)
         {
             CheckSession(sessionStr);
+            IPBindingManager stored = GetBindingInfo(sessionStr);
             global::ZallaLio.Config.GlobalSettings.SMTPSettings smtp = mailman.settings.SMTPSettings;
             IPBindingPort submission = bindings.BindingPorts.Find(p => p.Type == IPBindingType.SubmissionPort && !p.IsSSL);
-            smtp.SubEnabled = submission != null;
-            if (submission != null)
+            List<string> submissionAddresses = submission == null ? new List<string>() : ServicesAddresses(bindings, stored, submission);
+            smtp.SubEnabled = submissionAddresses.Count > 0;
+            if (smtp.SubEnabled)
+            {
                 smtp.SubPort = submission.Port;
+                smtp.SubPortIP = submissionAddresses[0];
+            }
 
             foreach (Domain domain in mailman.DomainsArr)
             {
@@ -36,24 +45,30 @@ namespace EvbeDex.ZallaLio.Remoting
                 settings.popPort = ServicesBoundPort(bindings, IPBindingType.POP, false, settings.popPort);
                 settings.imapPort = ServicesBoundPort(bindings, IPBindingType.IMAP, false, settings.imapPort);
                 settings.ldapPort = ServicesBoundPort(bindings, IPBindingType.LDAP, false, settings.ldapPort);
-                if (settings.altSmtpPortEnabled && !ServicesIsBound(bindings, IPBindingType.SMTP, false, settings.altSmtpPort))
-                    settings.altSmtpPortEnabled = false;
+                List<IPBindingPort> others = bindings.BindingPorts.FindAll(p => p.Type == IPBindingType.SMTP && !p.IsSSL && !p.IsTls && p.Port != settings.smtpPort);
+                IPBindingPort alternate = others.Find(p => p.Port == settings.altSmtpPort) ?? others.FirstOrDefault();
+                settings.altSmtpPortEnabled = alternate != null;
+                if (alternate != null)
+                    settings.altSmtpPort = alternate.Port;
                 domain.SaveSettings();
             }
 
-            foreach (global::ZallaLio.Config.SSLSetting ssl in mailman.settings.ServerSettings.sslSettings.settings)
+            global::ZallaLio.Config.SSLSettings sslSettings = mailman.settings.ServerSettings.sslSettings;
+            sslSettings.Clear();
+            foreach (IPBindingPort port in bindings.BindingPorts)
             {
-                if (!ServicesIsBound(bindings, IPBindingType.SMTP, true, ssl.SMTP)) ssl.SMTP = 0;
-                if (!ServicesIsBound(bindings, IPBindingType.POP, true, ssl.POP)) ssl.POP = 0;
-                if (!ServicesIsBound(bindings, IPBindingType.IMAP, true, ssl.IMAP)) ssl.IMAP = 0;
+                if (!(port.IsSSL || port.IsTls) || port.Type == IPBindingType.LDAP || port.Type == IPBindingType.XMPP)
+                    continue;
+                Guid id;
+                string guid = Guid.TryParse(port.UID, out id) ? port.UID : Guid.NewGuid().ToString("n");
+                bool pop = port.Type == IPBindingType.POP, imap = port.Type == IPBindingType.IMAP;
+                foreach (string ip in ServicesAddresses(bindings, stored, port))
+                    sslSettings.Add(new global::ZallaLio.Config.SSLSetting(guid, ip, pop || imap ? 0 : port.Port, pop ? port.Port : 0, imap ? port.Port : 0,
+                        port.IsSSL ? "SSL" : "TLS", port.CertificatePath));
             }
             mailman.settings.Save();
         }
 
-        /// <summary>
-        /// The store's aliases have no expiry, so it keeps no disposable alias: null, which the
-        /// caller takes as none.
-        /// </summary>
         /// <summary>
         /// The user's disposable address in the domain that has not expired, or null.
         /// </summary>
@@ -105,6 +120,20 @@ namespace EvbeDex.ZallaLio.Remoting
         private static bool ServicesIsBound(IPBindingManager bindings, IPBindingType type, bool ssl, int port)
         {
             return bindings.BindingPorts.Exists(p => p.Type == type && p.IsSSL == ssl && p.Port == port);
+        }
+
+        /// <summary>
+        /// The addresses that parse on which the set ticks the port. A port that the store lists
+        /// on no address (a new one) and that the set ticks nowhere listens where the domains do
+        /// (their server IP).
+        /// </summary>
+        private List<string> ServicesAddresses(IPBindingManager bindings, IPBindingManager stored, IPBindingPort port)
+        {
+            IPAddress parsed;
+            List<string> addresses = bindings.BindingInfo.Where(i => i.Items.Contains(port.UID) && IPAddress.TryParse(i.IPAddress, out parsed)).Select(i => i.IPAddress).Distinct().ToList();
+            if (addresses.Count == 0 && !stored.BindingInfo.Exists(i => i.Items.Contains(port.UID)))
+                addresses = mailman.DomainsArr.Select(d => d.settings.serverIP).Where(ip => IPAddress.TryParse(ip, out parsed)).Distinct().ToList();
+            return addresses;
         }
 
         private static int ServicesBoundPort(IPBindingManager bindings, IPBindingType type, bool ssl, int port)

@@ -13,9 +13,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// The ports MailServer.LoadEndPoints binds: each domain's SMTP (and enabled alternate
         /// SMTP), POP, IMAP and LDAP port, the submission port when it is on, and the ports of the
-        /// SSL settings (SSL, with their certificate). A protocol and port appear once. Per IP
-        /// address, the ports bound on it: each domain's on its server IP, each SSL setting's on
-        /// its IP (see BindingsAddAddresses for the machine's addresses).
+        /// SSL settings (SSL, or TLS by their Type, with their certificate). A protocol and port
+        /// appear once. Per IP address, the ports bound on it: each domain's on its server IP, the
+        /// submission port on its IP, each SSL setting's on its IP (see BindingsAddAddresses for
+        /// the machine's addresses).
         /// </summary>
         public IPBindingManager GetBindingInfo(string sessionStr)
         {
@@ -33,13 +34,15 @@ namespace EvbeDex.ZallaLio.Remoting
             }
 
             if (mailman.settings.SMTPSettings.SubEnabled)
-                BindingsAdd(bindings, IPBindingType.SubmissionPort, mailman.settings.SMTPSettings.SubPort, false, "", null);
+                BindingsAdd(bindings, IPBindingType.SubmissionPort, mailman.settings.SMTPSettings.SubPort, false, "", mailman.settings.SMTPSettings.SubPortIP);
 
             foreach (global::ZallaLio.Config.SSLSetting ssl in mailman.settings.ServerSettings.sslSettings.settings)
             {
-                BindingsAdd(bindings, IPBindingType.SMTP, ssl.SMTP, true, ssl.Certificate, ssl.IP);
-                BindingsAdd(bindings, IPBindingType.POP, ssl.POP, true, ssl.Certificate, ssl.IP);
-                BindingsAdd(bindings, IPBindingType.IMAP, ssl.IMAP, true, ssl.Certificate, ssl.IP);
+                // A setting that holds one port is that port, named by the setting's guid.
+                string uid = string.IsNullOrEmpty(ssl.guid) || (ssl.SMTP > 0 ? 1 : 0) + (ssl.POP > 0 ? 1 : 0) + (ssl.IMAP > 0 ? 1 : 0) != 1 ? null : ssl.guid;
+                BindingsAddSecure(bindings, IPBindingType.SMTP, ssl.SMTP, ssl, uid);
+                BindingsAddSecure(bindings, IPBindingType.POP, ssl.POP, ssl, uid);
+                BindingsAddSecure(bindings, IPBindingType.IMAP, ssl.IMAP, ssl, uid);
             }
             BindingsAddAddresses(bindings);
             return bindings;
@@ -59,14 +62,33 @@ namespace EvbeDex.ZallaLio.Remoting
         /// Adds the port (once per protocol and port) and lists it on the IP address (none for an
         /// empty one).
         /// </summary>
-        private static void BindingsAdd(IPBindingManager bindings, IPBindingType type, int port, bool ssl, string certificate, string ip)
+        private static void BindingsAdd(IPBindingManager bindings, IPBindingType type, int port, bool ssl, string certificate, string ip, string uid = null)
         {
             if (port <= 0)
                 return;
-            string uid = (type + "-" + port).ToLowerInvariant();
+            uid = uid ?? (type + "-" + port).ToLowerInvariant();
             if (bindings.GetPort(uid) == null)
                 bindings.BindingPorts.Add(new IPBindingPort { UID = uid, Name = type + " " + port, Port = port, Type = type, IsSSL = ssl, CertificatePath = certificate ?? "" });
             BindingsAddOnIP(bindings, ip, uid);
+        }
+
+        /// <summary>
+        /// Adds an SSL setting's port as BindingsAdd does: SSL, or TLS when the setting's Type is
+        /// TLS. A TLS setting on a plain port already listed (for SMTP, also the submission port)
+        /// makes that port TLS.
+        /// </summary>
+        private static void BindingsAddSecure(IPBindingManager bindings, IPBindingType type, int port, global::ZallaLio.Config.SSLSetting ssl, string uid)
+        {
+            if (port <= 0)
+                return;
+            bool tls = ssl.Type == "TLS";
+            IPBindingPort plain = tls ? bindings.BindingPorts.Find(p => p.Port == port && !p.IsSSL && (p.Type == type || type == IPBindingType.SMTP && p.Type == IPBindingType.SubmissionPort)) : null;
+            uid = plain != null ? plain.UID : uid ?? (type + "-" + port).ToLowerInvariant();
+            BindingsAdd(bindings, type, port, !tls, ssl.Certificate, ssl.IP, uid);
+            IPBindingPort added = bindings.GetPort(uid);
+            added.IsSSL = !tls;
+            added.IsTls = tls;
+            added.CertificatePath = ssl.Certificate ?? "";
         }
     }
 }
