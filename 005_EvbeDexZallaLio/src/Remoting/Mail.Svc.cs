@@ -59,17 +59,19 @@ namespace EvbeDex.ZallaLio.Remoting
         }
 
         /// <summary>
-        /// Adds the port (once per protocol and port) and lists it on the IP address (none for an
-        /// empty one).
+        /// Adds the port (once per UID, by default its protocol and port) and lists it on the IP
+        /// address (none for one that does not parse); gives the listed port, or null for none.
         /// </summary>
-        private static void BindingsAdd(IPBindingManager bindings, IPBindingType type, int port, bool ssl, string certificate, string ip, string uid = null)
+        private static IPBindingPort BindingsAdd(IPBindingManager bindings, IPBindingType type, int port, bool ssl, string certificate, string ip, string uid = null)
         {
             if (port <= 0)
-                return;
+                return null;
             uid = uid ?? (type + "-" + port).ToLowerInvariant();
-            if (bindings.GetPort(uid) == null)
-                bindings.BindingPorts.Add(new IPBindingPort { UID = uid, Name = type + " " + port, Port = port, Type = type, IsSSL = ssl, CertificatePath = certificate ?? "" });
+            IPBindingPort listed = bindings.GetPort(uid);
+            if (listed == null)
+                bindings.BindingPorts.Add(listed = new IPBindingPort { UID = uid, Name = type + " " + port, Port = port, Type = type, IsSSL = ssl, CertificatePath = certificate ?? "" });
             BindingsAddOnIP(bindings, ip, uid);
+            return listed;
         }
 
         /// <summary>
@@ -83,9 +85,7 @@ namespace EvbeDex.ZallaLio.Remoting
                 return;
             bool tls = ssl.Type == "TLS";
             IPBindingPort plain = tls ? bindings.BindingPorts.Find(p => p.Port == port && !p.IsSSL && (p.Type == type || type == IPBindingType.SMTP && p.Type == IPBindingType.SubmissionPort)) : null;
-            uid = plain != null ? plain.UID : uid ?? (type + "-" + port).ToLowerInvariant();
-            BindingsAdd(bindings, type, port, !tls, ssl.Certificate, ssl.IP, uid);
-            IPBindingPort added = bindings.GetPort(uid);
+            IPBindingPort added = BindingsAdd(bindings, type, port, !tls, ssl.Certificate, ssl.IP, plain != null ? plain.UID : uid);
             added.IsSSL = !tls;
             added.IsTls = tls;
             added.CertificatePath = ssl.Certificate ?? "";
