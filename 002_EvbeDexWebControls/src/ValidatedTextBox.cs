@@ -168,8 +168,12 @@ namespace EvbeDex.WebControls
         protected RegexOptions _RegexOptions = RegexOptions.None;
         public RegexOptions RegexOptions
         {
-            get { return _RegexOptions; }
-            set { _RegexOptions = value; }
+            get
+            {
+                object val = ViewState["_VTB_RegexOptions"];
+                return ((val != null) ? ((RegexOptions)val) : _RegexOptions);
+            }
+            set { _RegexOptions = value; ViewState["_VTB_RegexOptions"] = value; }
         }
 
         [Category("Appearance"), DefaultValue(false), Bindable(true)]
