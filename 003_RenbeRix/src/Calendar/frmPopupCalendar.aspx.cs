@@ -46,7 +46,7 @@ namespace RenbeRix.Calendar
 
 			int numOfDays	= DateTime.DaysInMonth(dtDate.Year,dtDate.Month) + 1;
 
-			DateTime dtFirstDay	= DateTime.Parse(dtDate.Month + "/1/" + dtDate.Year);
+			DateTime dtFirstDay	= new DateTime(dtDate.Year, dtDate.Month, 1);
 
 			int intDayOfWeek = (int)dtFirstDay.DayOfWeek;
 			int intStartDay;
