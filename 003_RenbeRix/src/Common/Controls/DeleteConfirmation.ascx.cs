@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Web.UI;
 using EvbeDex.Web.Controls;
 using System.Web.UI.WebControls;
@@ -11,15 +12,16 @@ namespace RenbeRix.Common.Controls
 		protected void Page_Load(object sender, EventArgs e)
 		{
 			HeaderText.Text = GlobalStrings.Message;
-			// The script is registered only on a first full page load; postbacks and callbacks
+			// The script is registered on every full page load; partial postbacks and callbacks
 			// keep the variables already defined on the client.
-			if (!Page.IsAsync && !Page.IsCallback && !Page.IsPostBack)
+			ScriptManager scriptManager = ScriptManager.GetCurrent(Page);
+			if (!Page.IsAsync && !Page.IsCallback && (scriptManager == null || !scriptManager.IsInAsyncPostBack))
 			{
 				// The {0} message embeds a span with id deletecount so client script can update
 				// the count shown; values are inserted inside single-quoted script strings.
 				ScriptManager.RegisterStartupScript(Page, GetType(), "DeleteConfirmation", string.Format
 							("var confirmationDialogKeys = new Object(); \r\nconfirmationDialogKeys['@Delete'] = '{0}';\r\nconfirmationDialogKeys['@GenericDelete'] = confirmationDialogKeys['@Delete'];\r\nconfirmationDialogKeys['@DeleteConfirm'] = '{1}';\r\nconfirmationDialogKeys['@PurgeConfirm'] = '{2}';\r\nconfirmationDialogKeys['@BlockConfirm'] = '{3}';\r\n",
-							string.Format(GlobalStrings.GenericDelete, "<span id=\"deletecount\">0</span>"), GlobalStrings.DeleteConfirm, GlobalStrings.PurgeConfirm, GlobalStrings.BlockConfirm), true);
+							HttpUtility.JavaScriptStringEncode(string.Format(GlobalStrings.GenericDelete, "<span id=\"deletecount\">0</span>")), HttpUtility.JavaScriptStringEncode(GlobalStrings.DeleteConfirm), HttpUtility.JavaScriptStringEncode(GlobalStrings.PurgeConfirm), HttpUtility.JavaScriptStringEncode(GlobalStrings.BlockConfirm)), true);
 			}
 		}
 	}
