@@ -73,8 +73,8 @@ namespace RenbeRix.Common.Controls
 				Response.ExpiresAbsolute = new DateTime(1997, 07, 26, 5, 0, 0, DateTimeKind.Utc);
 
 				// The first chunk registers a new temp file under the instance; later chunks find
-				// it by sanitized original name, so two same-named uploads in one instance share
-				// the first match.
+				// the most recently registered unfinished upload with the same sanitized original
+				// name.
 				if (_chunk == 0)
 				{
 					file = new AttachmentsHelper.AttachmentFileInfo
@@ -90,7 +90,7 @@ namespace RenbeRix.Common.Controls
 				}
 				else
 				{
-					file = AttachmentsHelper.UserUploadedAttachments(InstanceGuid).FirstOrDefault(p => p.ActualFileName == _fileName);
+					file = AttachmentsHelper.UserUploadedAttachments(InstanceGuid).LastOrDefault(p => p.ActualFileName == _fileName && !p.IsDone);
 					if (file == null)
 						response = "{\"code\": 102, \"message\": \"Failed to open output stream.\"}";
 					else
