@@ -668,12 +668,15 @@ namespace RenbeRix
                 // Find the HTML Form control on the page (if one exists)
                 HtmlForm formc = GetFormControlRecursive(Controls);
 
-                Controls.Clear();
-                Controls.Add(headerOuter);
-                Controls.Add(formc);
-                formc.Controls.AddAt(0, headerInner);
-                formc.Controls.Add(footerInner);
-                Controls.Add(footerOuter);
+                if (formc != null)
+                {
+                    Controls.Clear();
+                    Controls.Add(headerOuter);
+                    Controls.Add(formc);
+                    formc.Controls.AddAt(0, headerInner);
+                    formc.Controls.Add(footerInner);
+                    Controls.Add(footerOuter);
+                }
             }
 
             base.OnInit(e);
