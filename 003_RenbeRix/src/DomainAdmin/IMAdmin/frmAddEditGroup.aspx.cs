@@ -65,7 +65,7 @@ namespace RenbeRix.DomainAdmin.IMAdmin
 					}
 					catch
 					{
-						ErrorText = "Unknown Group: " + groupName;
+						ErrorText = "Unknown Group: " + Server.HtmlEncode(groupName);
 						txtName.Text = "";
 						txtName.Enabled = false;
 						txtEmails.Enabled = false;
