@@ -63,6 +63,9 @@ namespace RenbeRix.DomainAdmin.IMAdmin
 					}
 					catch(Exception ex)
 					{
+						if(ex.Message.IndexOf("does not exist") == -1)
+							throw;
+
 						this.imUsers = new User[0];
 
 						if(ex.Message.IndexOf("does not exist") != -1)
@@ -246,6 +249,7 @@ namespace RenbeRix.DomainAdmin.IMAdmin
 						}
 						catch
 						{
+							ErrorText = string.Format("Failed to add IM access for '{0}'", emailAddress);
 						}
 
 
@@ -261,6 +265,7 @@ namespace RenbeRix.DomainAdmin.IMAdmin
 						}
 						catch
 						{
+							ErrorText = string.Format("Failed to remove IM access for '{0}'", emailAddress);
 						}
 					}
 				}
@@ -273,7 +278,8 @@ namespace RenbeRix.DomainAdmin.IMAdmin
 			
 			this.imUsers = null;
 			
-			ResultSuccess = "User IM access has been saved.";
+			if(ErrorText.Length == 0)
+				ResultSuccess = "User IM access has been saved.";
 
 		}
 		#endregion
