@@ -189,9 +189,8 @@ using RenbeRix.HelperClasses;
 			
 			try {
 				MailListDigestSettings settings = RemoteWrapper.GetMailListDigestSettings(Global.CurrentUser, FullListName);
-				// This parses again, so an unparsable hidden date throws here and is reported as a
-				// failed save.
-				settings.nextSendDate = DateTime.Parse(txtNextSendDate.Text);
+				// Uses the date parsed above, so an unparsable hidden date is stored as MaxValue.
+				settings.nextSendDate = nextSendDate;
 				settings.sendTriggerSize = int.Parse(txtTriggerSize.Text);
 				settings.sendTriggerType = (MailListDigestSendTriggerType)int.Parse(lstTriggerTypes.SelectedValue);
 				settings.stripNonTextAttachments = chkStripNonTextAtts.Checked;
