@@ -73,11 +73,6 @@ namespace RenbeRix.DomainAdmin.ListAdmin
 				Title = "Mail List Administration";
 				TipText = "From this page, you can add / delete / manage your Mailing Lists.  Mailing Lists allow communication among users through email.  Users can self subscribe if allowed or can be added manually by the administrator.";
 
-				string deleteList = Request.QueryString["deletelist"];
-				if (deleteList != null && deleteList.Trim().Length > 0)
-				{
-					DeleteList(deleteList);
-				}
 				LoadInfo();
 				ShowCommandAddress();
 			}
@@ -97,6 +92,17 @@ namespace RenbeRix.DomainAdmin.ListAdmin
 				ErrorText = "Failed to load command address";
 				Utility.LogError(err, "Failed to load command address in mail list admin for domain '" + Global.CurrentUser.domain + "'");
 			}
+		}
+
+		private bool CanDeleteList(string listname)
+		{
+			if (Global.CurrentUser.securityFlags.IsDomainAdmin) return true;
+			string name = listname.Split('@')[0].Trim().ToLower();
+			foreach (DataRow row in GetData().Rows)
+			{
+				if (row["name"].ToString().Split('@')[0].Trim().ToLower() == name) return true;
+			}
+			return false;
 		}
 
 		private void DeleteList(string listname)
@@ -234,9 +240,14 @@ namespace RenbeRix.DomainAdmin.ListAdmin
 
 		protected void OnYesClick(object sender, EventArgs e)
 		{
-			Response.Redirect(String.Format("{1}?deletelist={0}", 
-				HttpUtility.UrlEncode(ucYesNoDialog.Items[0].Value),
-				WebSiteConstants.MailListPageName));
+			string listname = ucYesNoDialog.Items[0].Value;
+			if (listname == null || listname.Trim().Length == 0 || !CanDeleteList(listname))
+			{
+				ErrorText = "You do not have permission to delete this list.";
+				return;
+			}
+			DeleteList(listname);
+			Response.Redirect(WebSiteConstants.MailListPageName);
 		}
 		
 		protected void OnNoClick(object sender, EventArgs e)
