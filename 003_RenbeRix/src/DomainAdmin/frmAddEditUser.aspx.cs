@@ -145,6 +145,7 @@ namespace RenbeRix.DomainAdmin
 						this.txtFirstName.Text			= loginUser.firstName;
 						this.txtLastName.Text			= loginUser.lastName;
 						this.lblPass.Text				= loginUser.password;
+						this.lblPass.EnableViewState	= false;
 
 						this.chkLockPassword.Checked = loginUser.passwordLocked;
 
@@ -251,6 +252,7 @@ namespace RenbeRix.DomainAdmin
 
 		private void btnShowPass_Click(object sender, System.EventArgs e)
 		{
+			this.lblPass.Text = RemoteWrapper.GetUser(Global.CurrentUser, Request.QueryString["email"]).password;
 			this.lblPass.Visible = true;
 			this.btnShowPass.Visible = false;
 		}
@@ -415,6 +417,8 @@ namespace RenbeRix.DomainAdmin
 				if(Request.QueryString["mode"] == "edit")
 				{
 					UserData user = RemoteWrapper.GetUser(Global.CurrentUser, Request.QueryString["email"]);
+					if(!this.pnlPassChange.Visible)
+						password = user.password;
 					user.fullName = (this.txtFirstName.Text + " " + this.txtLastName.Text).Trim();
 					user.firstName = this.txtFirstName.Text;
 					user.lastName = this.txtLastName.Text;
@@ -450,7 +454,7 @@ namespace RenbeRix.DomainAdmin
 				}
 			
 				//Save any users settings
-				UserMailSettingsData settings = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, this.txtUserName.Text + "@" + Global.CurrentUser.domain);
+				UserMailSettingsData settings = RemoteWrapper.GetUsersMailSettings(Global.CurrentUser, address);
 				MailboxForwardList list;
 				
 				if(this.txtForwardingAddress.Text.Trim().Length > 0)
