@@ -27,8 +27,8 @@ namespace RenbeRix.DomainAdmin
 		private string ModeIn { get { return Request.QueryString["mode"] ?? "Add"; } }
 		private SharingItem _item;
 		/// <summary>
-		/// The mode is set only while handling the first request; on a postback it keeps the enum's
-		/// default value, which the save handler then compares against Edit and Add.
+		/// The mode is set from the query string on every request, which the save handler then
+		/// compares against Edit and Add.
 		/// </summary>
 		private WebHelper.Mode _mode;
 		private string _shareID;
@@ -44,6 +44,7 @@ namespace RenbeRix.DomainAdmin
 		private void Page_Load(object sender, EventArgs e)
 		{
 			this.Title = GlobalStrings.DomainResource + (Global.IsImpersonating ? " [" + Global.CurrentUser.Domain + "]" : "");
+			_mode = ModeIn.EqualsInvariant("edit") ? WebHelper.Mode.Edit : WebHelper.Mode.Add;
 
 			if (!IsPostBack)
 			{
