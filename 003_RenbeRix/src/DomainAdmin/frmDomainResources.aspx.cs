@@ -105,21 +105,25 @@ namespace RenbeRix.DomainAdmin
                     }
 
                     // Each resource is deleted only after its users' caches are cleared; if any
-                    // call throws, the remaining checked rows are left untouched and the grid is
-                    // not rebuilt.
+                    // call throws, the remaining checked rows are left untouched and the error is
+                    // shown.
                     RemoteWrapper.DeleteDomainResource(Global.CurrentUser, Global.CurrentUser.Domain, resource);
                 }
 
                 GenerateGrid();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ResultFailure = ex.Message;
+                GenerateGrid();
+            }
         }
 
         private void btnRename_Click(object sender, EventArgs e)
         {
-            // Renaming works on one resource at a time, so more than one checked row is rejected
-            // with an error.
-            if (HyperGrid1.CheckedRows.Count > 1)
+            // Renaming works on one resource at a time, so more than one checked row, or no row
+            // at all, is rejected with an error.
+            if (HyperGrid1.CheckedRows.Count > 1 || (HyperGrid1.CheckedRows.Count == 0 && string.IsNullOrEmpty(HyperGrid1.SelectedRow)))
             {
                 ResultFailure = RenbeRix.HelperClasses.GlobalStrings.EditErrorText;
                 GenerateGrid();
