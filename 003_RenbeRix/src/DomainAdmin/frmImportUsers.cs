@@ -203,7 +203,7 @@ namespace RenbeRix.DomainAdmin
                         authFlags.AuthenticatingWindowsDomain = domain;
                         authFlags.AuthType = ZallaLio.Config.AuthenticationType.MicrosoftActiveDirectory;
 
-                        var newUser = new UserData(authFlags, user.DisplayAs, user.Username, Global.CurrentUser.AdUsername, Global.CurrentUser.Domain, string.Empty, defaultUserSettings.ServiceAccessMap);
+                        var newUser = new UserData(authFlags, user.DisplayAs, user.Username, user.Username, Global.CurrentUser.Domain, string.Empty, defaultUserSettings.ServiceAccessMap);
                         var usms = new UserMailSettingsData { UserContactInfo = user };
                         var fwds = new MailboxForwardList(new string[0]);
                         UserSettingsHelper.CopyDefaultUserSettings(usms, fwds, defaultUserSettings);
