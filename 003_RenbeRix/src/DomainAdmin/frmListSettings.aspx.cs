@@ -568,6 +568,7 @@ namespace RenbeRix.DomainAdmin
                     if (settings != null)
                     {
                         txtModeratorUsername.Text = settings.ModeratorAddress;
+                        lstListAdmin.SelectedValue = settings.ModeratorAddress;
                     }
                 }
                 else
