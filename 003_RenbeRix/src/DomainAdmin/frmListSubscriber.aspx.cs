@@ -213,8 +213,8 @@ namespace RenbeRix.DomainAdmin
 			var messages = from log in _theSubscriber.MessageLog
 							select new
 									{
-										MessageUID = log.MessageUID,
-										ListName = _allLists.FirstOrDefault(l => l.ID == log.MailingListID).ListAddress,
+										UID = log.MessageUID,
+										MailingListName = _allLists.FirstOrDefault(l => l.ID == log.MailingListID).ListAddress,
 										SentAt = log.SentAt,
 										MailingListID = log.MailingListID
 									};
