@@ -165,6 +165,7 @@ namespace RenbeRix.DomainAdmin
         private void ClearButton_Click(object sender, EventArgs e)
         {
             SubscribersGrid.ClearInternalCheckedRows();
+            GetSubscribersGridMetadata(SessionKey).SearchQuery = string.Empty;
             RemoveSearchSessionVariables();
             BindForm();
             BindGrid();
@@ -243,9 +244,8 @@ namespace RenbeRix.DomainAdmin
             try
             {
                 var csvWriter = new CsvWriter(sb);
-                // Headers are ordered by field ID and each row's values by FieldID. Columns line
-                // up only when every subscriber holds one value for every defined field; a missing
-                // value shifts the later columns left.
+                // Headers are ordered by field ID and each row's values are matched to them by
+                // FieldID; a missing value is written as an empty column.
                 var subscriberFieldDefinitions = RemoteWrapper.GetMailListSubscriberFieldDefinitions(Global.CurrentUser).OrderBy(fd => fd.ID);
                 csvWriter.Headers.Add("EmailAddress");
                 foreach (var field in subscriberFieldDefinitions)
@@ -272,7 +272,7 @@ namespace RenbeRix.DomainAdmin
                     var fieldsToWrite = new List<string>();
 
                     fieldsToWrite.Add(emailAddress);
-                    fieldsToWrite.AddRange(fieldValues.Select(field => field.Value));
+                    fieldsToWrite.AddRange(subscriberFieldDefinitions.Select(def => fieldValues.Where(field => field.FieldID == def.ID).Select(field => field.Value).FirstOrDefault() ?? string.Empty));
 
                     csvWriter.Write(fieldsToWrite);
                 }
