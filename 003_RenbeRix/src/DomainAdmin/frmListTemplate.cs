@@ -47,7 +47,8 @@ namespace RenbeRix.DomainAdmin
             theTemplate.Name = NameSetting.Text;
             theTemplate.Subject = SubjectSetting.Text;
             theTemplate.Text = MessageEditor.Content;
-            theTemplate.OwnerUsername = Global.CurrentUser.userName;
+            if (string.IsNullOrEmpty(theTemplate.OwnerUsername))
+                theTemplate.OwnerUsername = Global.CurrentUser.userName;
 
             try
             {
