@@ -69,6 +69,11 @@ namespace RenbeRix.DomainAdmin
 
             var csv = new CSVReader(FileUploader.Stream);
             var values = csv.GetCSVLine();
+            if (values == null)
+            {
+                ResultFailure = HelperClasses.Strings.DomainAdmin.frmListedUpload.UnableToImportInvalidFile;
+                return;
+            }
 
             var headerList = new List<string>(values);
 
