@@ -152,14 +152,8 @@ namespace RenbeRix.DomainAdmin
         /// </summary>
         private void btnContinue_Click(object sender, EventArgs e)
         {
-            // One settings object is built once and shared by every new user, so contact fields
-            // parsed for one new user stay on it for the next unless overwritten, and phone
-            // numbers keep accumulating.
-            UserMailSettingsData defaultSettings = new UserMailSettingsData();
-
             // Setup default settings for users
             UserSettings lUserSettings = RemoteWrapper.GetNewUserDefaultSettings(Global.CurrentUser, Global.CurrentUser.Domain);
-            UserSettingsHelper.CopyDefaultUserSettings(defaultSettings, new MailboxForwardList(new string[] { }), lUserSettings);
 
             // Keys are lowercased so matching against uploaded addresses ignores case;
             // ToDictionary throws if two existing users differ only in case.
@@ -173,6 +167,10 @@ namespace RenbeRix.DomainAdmin
             {
                 try
                 {
+                    // The settings object is rebuilt from the defaults for each user, so contact
+                    // fields parsed for one user do not carry over to the next.
+                    UserMailSettingsData defaultSettings = new UserMailSettingsData();
+                    UserSettingsHelper.CopyDefaultUserSettings(defaultSettings, new MailboxForwardList(new string[] { }), lUserSettings);
                     // Parsing runs first for every user because it sets UserName and Domain, which
                     // the EmailAddress lookup below depends on.
                     ParseCsvFields(user, domainName, defaultSettings);
