@@ -821,7 +821,6 @@ namespace RenbeRix.DomainAdmin
 						user.LastLogin = lastLogin.ToUniversalTime();
 					}
 				}
-				user.LastLogin = lastLogin == DateTime.MinValue ? (DateTime?)null : UserInformation.ConvertUtcToLocal(lastLogin);
 			}
 
 			// The count is taken before paging, so it is the total number of matches, not the page
