@@ -138,7 +138,10 @@ namespace RenbeRix.EWS
                     if (requestsDict.TryGetValue(hashKey, out requests))
                     {
                         state.Close();
-                        RemoteWrapper.EwsUnregisterStreamingSubscription(state.user, state.getStreamingEventsXmlTranslator.SubscriptionIds[0]);
+                        if (state.getStreamingEventsXmlTranslator.SubscriptionIds.Length > 0)
+                        {
+                            RemoteWrapper.EwsUnregisterStreamingSubscription(state.user, state.getStreamingEventsXmlTranslator.SubscriptionIds[0]);
+                        }
                         // An emptied list is left in the dictionary here, unlike in
                         // RemoveAsncRequest, so the count check in the timer still sees a key for
                         // that address.
