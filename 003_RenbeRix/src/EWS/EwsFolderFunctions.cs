@@ -123,6 +123,12 @@ namespace RenbeRix.EWS
                     {
                         if (request.FolderShape.BaseShape == DefaultShapeNamesType.IdOnly && request.FolderShape.AdditionalProperties == null)
                         {
+                            singleMessage.Folders = new BaseFolderType[] { new FolderType { FolderId = new FolderIdType { Id = (entry as FolderIdType).Id } } };
+                            singleMessage.ResponseCode = ResponseCodeType.NoError;
+                            singleMessage.ResponseCodeSpecified = true;
+                            singleMessage.ResponseClass = ResponseClassType.Success;
+                            messageCollection.Add(singleMessage);
+                            itemsElementCollection.Add(ItemsChoiceType4.GetFolderResponseMessage);
                             continue;
                         }
 
@@ -377,6 +383,7 @@ namespace RenbeRix.EWS
                                     case "tasks*":
                                         connector = connectors.Where(x => x.OwnerUsername == tokens[0] && x.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Tasks).FirstOrDefault();
                                         break;
+                                    case "calendar*":
                                     case "calendars*":
                                         connector = connectors.Where(x => x.OwnerUsername == tokens[0] && x.ShareType == ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar).FirstOrDefault();
                                         break;
@@ -1369,7 +1376,16 @@ namespace RenbeRix.EWS
                 {
                     if (id.GetType() == typeof(DistinguishedFolderIdType))
                     {
-                        folderIDs.Add(HelperClasses.RemoteWrapper.GetFolderID(user, GetFolderFromDistinguishedID(id as DistinguishedFolderIdType, userFolders, user).Path));
+                        ZallaLio.RemoteInterface.DataClasses.Folder distinguishedFolder = GetFolderFromDistinguishedID(id as DistinguishedFolderIdType, userFolders, user);
+                        DistinguishedFolderIdNameType distinguishedName = (id as DistinguishedFolderIdType).Id;
+                        if (distinguishedFolder != null)
+                        {
+                            folderIDs.Add(HelperClasses.RemoteWrapper.GetFolderID(user, distinguishedFolder.Path));
+                        }
+                        else if (distinguishedName == DistinguishedFolderIdNameType.calendar || distinguishedName == DistinguishedFolderIdNameType.contacts || distinguishedName == DistinguishedFolderIdNameType.tasks || distinguishedName == DistinguishedFolderIdNameType.notes)
+                        {
+                            folderIDs.Add(HelperClasses.RemoteWrapper.GetFolderID(user, distinguishedName.ToString() + "*"));
+                        }
                     }
                     else if (id.GetType() == typeof(FolderIdType))
                     {
@@ -1856,6 +1872,12 @@ namespace RenbeRix.EWS
 
             //Decode
             string authString = context.Request.Headers["Authorization"];
+            if (authString == null || authString.Length < 6)
+            {
+                user = UserData.Empty;
+                ExchangeHelpers.RejectWith401(context);
+                return false;
+            }
             authString = authString.Remove(0, 6);
             string[] credentials = Encoding.UTF8.GetString(Convert.FromBase64String(authString)).Split(new char[] { ':' }, 2);
             if (credentials[0].Contains('\\'))
@@ -2120,7 +2142,7 @@ namespace RenbeRix.EWS
                             }
                             break;
                         case UnindexedFieldURIType.folderPermissionSet:
-                            if (folder.Path.StartsWith("publicfoldersroot*"))
+                            if (folder.Path.StartsWith("publicfoldersroot*") && folder.Path != "publicfoldersroot*")
                             {
                                 string folderPath = folder.Path.Replace("publicfoldersroot*", "");
                                 folderPath = folderPath.Remove(0, 1);
@@ -2479,7 +2501,7 @@ namespace RenbeRix.EWS
                     PathToExtendedFieldType currentPropertyType = (PathToExtendedFieldType)currentProperty;
                     if (!currentPropertyType.PropertyIdSpecified)
                     {
-                        switch (currentPropertyType.PropertyTag.ToLower())
+                        switch ((currentPropertyType.PropertyTag ?? "").ToLower())
                         {
                             case "26378":
                             case "0x670a":
