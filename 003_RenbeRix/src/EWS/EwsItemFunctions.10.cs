@@ -36,6 +36,7 @@ namespace RenbeRix.EWS
             // Extended properties are collected here and assigned all at once after the loop.
             // Because of that, a requested id that is not matched simply leaves no entry.
             var items = new List<ExtendedPropertyType>();
+            var reminderDueByRequested = false;
             foreach (var prop in additionalProperties)
             {
                 // Exact type comparison is used rather than "is", so a subclass of these path
@@ -172,10 +173,9 @@ namespace RenbeRix.EWS
                             continue;
 
                         case UnindexedFieldURIType.itemReminderDueBy:
-                            // ReminderDueBy is computed from calType.Start. Start is filled only
-                            // when calendarStart appears earlier in the requested property list.
-                            // Otherwise Start still holds its default value when this line runs.
-                            calType.ReminderDueBy = calType.Start + vItem.ReminderTimeSpan;
+                            // ReminderDueBy is computed after the loop, from calType.Start when
+                            // calendarStart was requested and from the event start otherwise.
+                            reminderDueByRequested = true;
                             calType.ReminderDueBySpecified = true;
                             continue;
 
@@ -761,7 +761,7 @@ namespace RenbeRix.EWS
                                     {
                                         calType.Recurrence.Item = new RelativeMonthlyRecurrencePatternType
                                             {
-                                                DayOfWeekIndex = (DayOfWeekIndexType)vItem.RRule.Days[0],
+                                                DayOfWeekIndex = (DayOfWeekIndexType)((vItem.DateStart.Date.Day - 1) / 7),
                                                 Interval = vItem.RRule.Interval,
                                                 DaysOfWeek = (DayOfWeekType)Enum.Parse(typeof(DayOfWeekType), vItem.RRule.Days[0].ToString())
                                             };
@@ -967,6 +967,10 @@ namespace RenbeRix.EWS
             // ExtendedProperty is always assigned once the event is parsed, even when the array is
             // empty.
             calType.ExtendedProperty = items.ToArray();
+            if (reminderDueByRequested)
+            {
+                calType.ReminderDueBy = (calType.StartSpecified ? calType.Start : vItem.DateStart.Date) + vItem.ReminderTimeSpan;
+            }
 
         }
         #endregion
