@@ -248,7 +248,7 @@ namespace RenbeRix.EWS
                         alarm.Action = "DISPLAY";
                         alarm.Description = GlobalStrings.EmailReminderBody;
                         alarm.Summary = "{0}";
-                        alarm.Trigger = new Alarm.AlarmTrigger((DateTime)extProp.Item);
+                        alarm.Trigger = new Alarm.AlarmTrigger(DateTime.Parse(extProp.Item.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal));
                         todo.AlarmList.Add(alarm);
                     }
                 }
