@@ -106,10 +106,10 @@ namespace RenbeRix.EWS
 
                         if (messages.Messages.Count > 0)
                         {
-                            // The messages are walked from the end of the list backwards, so each
-                            // page is filled newest-first. The checkpoint therefore ends on the
+                            // The messages are walked from the start of the list forwards, so each
+                            // page is filled oldest-first. The checkpoint therefore ends on the
                             // last UID placed in the page.
-                            for (int i = messages.Messages.Count - 1; i > -1; i--)
+                            for (int i = 0; i < messages.Messages.Count; i++)
                             {
                                 MessageSinceInfo messageInfo = messages.Messages[i];
                                 try
@@ -202,7 +202,7 @@ namespace RenbeRix.EWS
                         ContactData[] contacts;
                         ContactGroupData[] groups;
                         ContactGroupData personalInfo;
-                        RemoteWrapper.GetAddressBook(currentUser, _currentUser.EmailAddress, out contacts, out groups, out personalInfo);
+                        RemoteWrapper.GetAddressBook(currentUser, ownerEmail, out contacts, out groups, out personalInfo);
                         var response = new FindItemResponseMessageType
                         {
                             RootFolder = new FindItemParentType
