@@ -100,6 +100,7 @@ namespace RenbeRix.EWS
                                     // shared book is only consulted when nothing is found there
                                     // and the owner is someone else.
                                     ContactData contact = RemoteWrapper.GetContact(user, user.EmailAddress, tokens[1]);
+                                    string contactOwner = user.EmailAddress;
 
                                     if (contact == null && user.EmailAddress != ownerEmail)
                                     {
@@ -110,6 +111,7 @@ namespace RenbeRix.EWS
                                         if (shares.Where(x => x.ShareType == SharingItem.AddressBook && x.Access == ShareAccess.Full && x.OwnerUsername + "@" + user.Domain == ownerEmail).FirstOrDefault() != null)
                                         {
                                             contact = RemoteWrapper.GetContactFromAddressBook(user, ownerEmail, tokens[1]);
+                                            contactOwner = ownerEmail;
                                             if (contact == null)
                                             {
                                                 // This records an error but does not stop the loop.
@@ -146,10 +148,10 @@ namespace RenbeRix.EWS
                                     {
                                         ExchangeHelpers.UpdateContact(itemChangeType.Updates, ref contact);
                                         contact.LastModifiedUtc = DateTime.UtcNow;
-                                        // The item is saved to ownerEmail's address book, so an
+                                        // The item is saved to the address book it was read from, so an
                                         // edit made through a share ends up in the owner's book
                                         // rather than the caller's.
-                                        RemoteWrapper.AddContactToAddressBook(user, ownerEmail, contact);
+                                        RemoteWrapper.AddContactToAddressBook(user, contactOwner, contact);
 
                                         global::EWS.ContactItemType messageType = new global::EWS.ContactItemType()
                                         {
@@ -257,10 +259,11 @@ namespace RenbeRix.EWS
                                 {
                                     bool continueProcessing = true;
 
-                                    // calendarUser is resolved up front. Its username picks the
+                                    // calendarUser starts as the caller and switches to the owner only
+                                    // after a share check. Its username picks the
                                     // calendar to save into, and its address decides who counts as
                                     // organizer and which attendee is excluded from the invite.
-                                    UserData calendarUser = RemoteWrapper.GetUser(user, ownerEmail);
+                                    UserData calendarUser = user;
                                     // A path like "calendar*|X" selects calendar folder X. A plain
                                     // "calendar*" falls back to the "Calendar_" folder.
                                     string calendarFolderID = folderPath.IndexOf('|') > -1 ? folderPath.Split('|')[1] : "Calendar_";
@@ -277,6 +280,7 @@ namespace RenbeRix.EWS
                                             // Once a Calendar share with Full access is
                                             // confirmed, the owner's events are loaded from the
                                             // same folder id.
+                                            calendarUser = RemoteWrapper.GetUser(user, ownerEmail);
                                             calendar = RemoteWrapper.GetCalendarEvents(user, user.Domain, calendarUser.UserName, calendarFolderID);
                                         }
                                         else
