@@ -612,7 +612,8 @@ namespace RenbeRix.EWS
                                                     }
                                                 };
 
-                            contactItem.PhysicalAddresses = paAddrs.ToArray();
+                            physicalAddr[0] = paAddrs[1];
+                            physicalAddr[1] = paAddrs[0];
                             break;
                         case UnindexedFieldURIType.contactsProfession:
                             contactItem.Profession = contactData.JobTitle;
@@ -669,9 +670,8 @@ namespace RenbeRix.EWS
                 contactItem.PhoneNumbers = phoneNumbers.ToArray();
 
             // Once any address path was seen, both fixed Business and Home entries are written,
-            // including fields nobody asked for, which stay null. This runs after the loop, so it
-            // always overwrites a full physicalAddresses result from the same request, and there
-            // the order flips from Home then Business to Business then Home.
+            // including fields nobody asked for, which stay null. A full physicalAddresses request
+            // fills both entries in place, so its result is sent here as Business then Home.
             if (setPhysicalAddr)
                 contactItem.PhysicalAddresses = physicalAddr;
 
