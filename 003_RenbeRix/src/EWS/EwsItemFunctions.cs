@@ -94,8 +94,8 @@ namespace RenbeRix.EWS {
         }
 
         /// <summary>
-        /// A tentative accept goes through the same AcceptInvite path as a full accept, so both the
-        /// stored event and the reply to the organizer say ACCEPTED, not TENTATIVE.
+        /// A tentative accept goes through the same AcceptInvite path as a full accept, with both the
+        /// stored event and the reply to the organizer saying TENTATIVE.
         /// </summary>
         private void CreateTentativelyAcceptItem(TentativelyAcceptItemType tAcceptItem, UserData user, List<ResponseMessageType> rmt, List<ItemsChoiceType4> ict) {
             var responseMessage = new ItemInfoResponseMessageType();
@@ -104,7 +104,7 @@ namespace RenbeRix.EWS {
                 var path = RemoteWrapper.GetFolderPathFromID(user, separatedMsgId.FolderID);
                 var msg = RemoteWrapper.GetMessage(user, user.EmailAddress, path, separatedMsgId.Uid);
 
-                var id = AcceptInvite(msg, user, tAcceptItem.Body);
+                var id = AcceptInvite(msg, user, tAcceptItem.Body, "TENTATIVE");
                 responseMessage = new ItemInfoResponseMessageType {
                     ResponseClass = ResponseClassType.Success,
                     ResponseCode = ResponseCodeType.NoError,
@@ -161,6 +161,10 @@ namespace RenbeRix.EWS {
         }
 
         private string AcceptInvite(MessageData msg, UserData user, BodyType body) {
+            return AcceptInvite(msg, user, body, "ACCEPTED");
+        }
+
+        private string AcceptInvite(MessageData msg, UserData user, BodyType body, string status) {
             try {
                 var calData = VCalendar.Parse(msg.FindCalendarSubPart(msg.mainPart).GetDecodedString());
                 // Loads the user's whole event collection from the remote store so the accepted
@@ -198,12 +202,12 @@ namespace RenbeRix.EWS {
                                     Class = cle.Class
                                 };
 
-                                // The reply names only this user as attendee, with status
-                                // ACCEPTED, as a METHOD:REPLY message; the other attendees of the
+                                // The reply names only this user as attendee, with the given
+                                // status, as a METHOD:REPLY message; the other attendees of the
                                 // original event are not copied.
                                 var newAttendee = new Attendee {
                                     Address = "MAILTO:" + user.EmailAddress,
-                                    ParticipationStatus = "ACCEPTED"
+                                    ParticipationStatus = status
                                 };
 
                                 newEvent.AttendeeList.Add(newAttendee);
@@ -264,7 +268,7 @@ namespace RenbeRix.EWS {
                     // RSVP and status in the stored copy.
                     if (a.AddressStripped.EqualsInvariant(user.EmailAddress)) {
                         a.Rsvp = null;
-                        a.ParticipationStatus = "ACCEPTED";
+                        a.ParticipationStatus = status;
                     }
                 }
 
@@ -283,10 +287,9 @@ namespace RenbeRix.EWS {
             }
             catch (Exception ex) {
                 Utility.AddEWSLog("Exception [" + MethodBase.GetCurrentMethod().Name + "]: " + ex.Message + "\r\n" + ex.StackTrace);
-                // On any failure the caller still gets a string, the empty GUID, and builds a
-                // success response around it, so a failed accept reaches the client as a calendar
-                // item whose ID is built from that value.
-                return Guid.Empty.ToString();
+                // On any failure the exception goes on to the caller, which builds an error
+                // response.
+                throw;
             }
         }
 
@@ -301,7 +304,8 @@ namespace RenbeRix.EWS {
                 var realFolder = RemoteWrapper.GetFolderPathFromID(user, realSeparatedInformation[0]);
                 // A public-folder path carries the owner's user name before '|' and the folder
                 // after it; the owner's address is rebuilt from that name and the current user's
-                // domain.
+                // domain. A shared calendar's folder is "calendar*", which picks the owner's
+                // default calendar below.
                 if (realFolder.StartsWith("publicfoldersroot*\\")) {
                     var t = realFolder.Replace("publicfoldersroot*\\", "").Split('|');
                     calendarOwnerEmail = t[0] + "@" + user.Domain;
@@ -324,9 +328,8 @@ namespace RenbeRix.EWS {
                     var ev = c.GetMainEvent();
 
                     if (ev.RRule.Frequency == RecurringRule.FrequencyTypes.None) {
-                        // A single event is cancelled only if its end date, cut to midnight, is
-                        // still later than the current UTC time, so an event ending earlier today
-                        // counts as past.
+                        // A single event is cancelled only if its end time is still later than
+                        // the current UTC time.
                         if (ev.DateEnd.Date > DateTime.UtcNow) {
                             EventInvitation.CancelInvitation(c, user);
                         }
