@@ -63,13 +63,12 @@ namespace RenbeRix.EWS.EwsXmlHandling
                 {
                     case "deletetype":
                         DisposalType deleteType;
-                        // Unlike DeleteItem, an unparseable DeleteType is ignored and DeleteType
-                        // keeps its default value instead of failing the request.
+                        // An unparseable DeleteType fails the whole request, so no folder is
+                        // deleted with a default disposal.
                         bool deleteTypeOk = Enum.TryParse(xmlReader.Value, out deleteType);
-                        if (deleteTypeOk)
-                        {
-                            deleteFolderRequest.DeleteType = deleteType;
-                        }
+                        if (!deleteTypeOk) return false;
+
+                        deleteFolderRequest.DeleteType = deleteType;
                         break;
                     default:
                         continue;
