@@ -134,7 +134,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
 
             if (resolutionSet.IncludesLastItemInRangeSpecified)
             {
-                xmlWriter.WriteAttributeString("IncludesLastItemInRange", resolutionSet.IncludesLastItemInRange.ToString());
+                xmlWriter.WriteAttributeString("IncludesLastItemInRange", System.Xml.XmlConvert.ToString(resolutionSet.IncludesLastItemInRange));
             }
 
             if (resolutionSet.IndexedPagingOffsetSpecified)
