@@ -102,9 +102,10 @@ namespace RenbeRix.EWS.EwsXmlHandling
         {
             xmlWriter.WriteStartElement("GetEventsResponseMessage", nsMessages);
             xmlWriter.WriteAttributeString("ResponseClass", getEventsResponseMessage.ResponseClass.ToString());
-            // ResponseCode is written on every message here. On the error branch it is written a
-            // second time when ResponseCodeSpecified is true.
-            xmlWriter.WriteElementString("ResponseCode", nsMessages, getEventsResponseMessage.ResponseCode.ToString());
+            // ResponseCode is written here unless the error branch below writes it, which it does
+            // when ResponseCodeSpecified is true.
+            if (getEventsResponseMessage.ResponseCode == ResponseCodeType.NoError || !getEventsResponseMessage.ResponseCodeSpecified)
+                xmlWriter.WriteElementString("ResponseCode", nsMessages, getEventsResponseMessage.ResponseCode.ToString());
             if (getEventsResponseMessage.ResponseCode == ResponseCodeType.NoError)
                 WriteResponse(xmlWriter, getEventsResponseMessage.Notification);
             else
@@ -212,7 +213,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
             WriteResponse(xmlWriter, item.ParentFolderId, "ParentFolderId");
             // UnreadCount is written only when its Specified flag is set.
             if (item.UnreadCountSpecified)
-                xmlWriter.WriteElementString("UnreadCount", item.UnreadCount.ToString());
+                xmlWriter.WriteElementString("UnreadCount", nsTypes, item.UnreadCount.ToString());
             xmlWriter.WriteEndElement();
         }
 
