@@ -41,11 +41,11 @@ namespace RenbeRix.EWS.EwsXmlHandling
 		}
 
 		/// <summary>
-		/// "hh" is the 12-hour clock with no AM/PM marker, so 14:05 is written as 02:05.
+		/// "HH" is the 24-hour clock, so 14:05 is written as 14:05.
 		/// </summary>
-		private string dateAndTimeFormat_StreamingEvent = "yyyy-MM-ddThh:mm:sszzz";
+		private string dateAndTimeFormat_StreamingEvent = "yyyy-MM-ddTHH:mm:sszzz";
 
-		private string dateAndTimeFormat_StreamingEvent_UTC = "yyyy-MM-ddThh:mm:ssZ";
+		private string dateAndTimeFormat_StreamingEvent_UTC = "yyyy-MM-ddTHH:mm:ssZ";
 
 		public GetStreamingEventsXmlTranslator(XmlTextReader xmlReader, EwsHeader header)
 			: base(xmlReader, header)
@@ -273,11 +273,11 @@ namespace RenbeRix.EWS.EwsXmlHandling
 				}
 				break;
 			case EWSModificationType.Moved:
-				// A move is written as a DeletedEvent carrying the old ids too, and only when all
+				// A move is written as a MovedEvent carrying the old ids too, and only when all
 				// four ids are present.
 				if (streamingEvent.itemId.HasValue() && streamingEvent.parentFolderId.HasValue() && streamingEvent.oldItemId.HasValue() && streamingEvent.oldParentFolderId.HasValue())
 				{
-					xmlWriter.WriteStartElement("DeletedEvent", nsTypes);
+					xmlWriter.WriteStartElement("MovedEvent", nsTypes);
 					xmlWriter.WriteElementString("TimeStamp", nsTypes, text);
 					ItemIdType value8 = new ItemIdType
 					{
