@@ -83,6 +83,18 @@ namespace RenbeRix.EWS.EwsXmlHandling
 								return false;
 							this._syncFolderItemsRequest.SyncFolderId = targetFolderId;
 							break;
+						case "ignore":
+							// The ItemId children are read up to the closing Ignore tag, so the
+							// elements after it are still parsed.
+							System.Collections.Generic.List<ItemIdType> items = new System.Collections.Generic.List<ItemIdType>();
+							while (xmlReader.Read() && !(xmlReader.NodeType == XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "ignore")))
+							{
+								ItemIdType item;
+								if (xmlReader.NodeType == XmlNodeType.Element && EqualsNodeName(xmlReader.Name, "itemid") && TryParse(out item))
+									items.Add(item);
+							}
+							this._syncFolderItemsRequest.Ignore = items.ToArray();
+							break;
 						default:
 							break;
 					}
@@ -113,14 +125,6 @@ namespace RenbeRix.EWS.EwsXmlHandling
 							break;
 						case "syncstate":
 							this._syncFolderItemsRequest.SyncState = xmlReader.Value;
-							break;
-						case "ignore":
-							// The empty array is replaced by the out parameter, and a parse
-							// failure fails the whole request.
-							ItemIdType[] items = new ItemIdType[] {};
-							if (!TryParse(out items))
-								return false;
-							this._syncFolderItemsRequest.Ignore = items;
 							break;
 						default:
 							break;
@@ -281,6 +285,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
 			}
 			catch
 			{
+				throw;
 			}
 		}
 
