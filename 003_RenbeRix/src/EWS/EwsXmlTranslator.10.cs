@@ -101,9 +101,9 @@ namespace RenbeRix.EWS
                         break;
                     case UnindexedFieldURIType.folderEffectiveRights:
                         xmlWriter.WriteStartElement("EffectiveRights", nsTypes);
-                        xmlWriter.WriteElementString("Delete", folder.EffectiveRights.Delete.ToIntString());
-                        xmlWriter.WriteElementString("Modify", folder.EffectiveRights.Modify.ToIntString());
-                        xmlWriter.WriteElementString("Read", folder.EffectiveRights.Read.ToIntString());
+                        xmlWriter.WriteElementString("Delete", nsTypes, folder.EffectiveRights.Delete.ToIntString());
+                        xmlWriter.WriteElementString("Modify", nsTypes, folder.EffectiveRights.Modify.ToIntString());
+                        xmlWriter.WriteElementString("Read", nsTypes, folder.EffectiveRights.Read.ToIntString());
                         xmlWriter.WriteEndElement();
                         break;
                     default:
@@ -271,9 +271,9 @@ namespace RenbeRix.EWS
                         break;
                     case UnindexedFieldURIType.folderEffectiveRights:
                         xmlWriter.WriteStartElement("EffectiveRights", nsTypes);
-                        xmlWriter.WriteElementString("Delete", folder.EffectiveRights.Delete.ToIntString());
-                        xmlWriter.WriteElementString("Modify", folder.EffectiveRights.Modify.ToIntString());
-                        xmlWriter.WriteElementString("Read", folder.EffectiveRights.Read.ToIntString());
+                        xmlWriter.WriteElementString("Delete", nsTypes, folder.EffectiveRights.Delete.ToIntString());
+                        xmlWriter.WriteElementString("Modify", nsTypes, folder.EffectiveRights.Modify.ToIntString());
+                        xmlWriter.WriteElementString("Read", nsTypes, folder.EffectiveRights.Read.ToIntString());
                         xmlWriter.WriteEndElement();
                         break;
                     default:
