@@ -264,9 +264,9 @@ namespace RenbeRix.EWS
                 case "item:mimecontent":
                     result.FieldURI = UnindexedFieldURIType.itemMimeContent;
                     break;
-                // The accepted text is "item:itemmimecontentutf8", not "item:mimecontentutf8".
+                // The accepted text is "item:mimecontentutf8".
                 // Only the exact lowercased spelling in each case matches.
-                case "item:itemmimecontentutf8":
+                case "item:mimecontentutf8":
                     result.FieldURI = UnindexedFieldURIType.itemMimeContentUTF8;
                     break;
                 case "item:parentfolderid":
