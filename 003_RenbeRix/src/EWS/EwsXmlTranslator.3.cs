@@ -40,7 +40,7 @@ namespace RenbeRix.EWS
                     // Only complex children are handled here. Simple scalar children are picked up
                     // when their Text node arrives. An element with no text, such as an empty
                     // "<Subject/>", produces no Text node, so its property stays null or unset.
-                    switch (localName.ToLower())
+                    switch (localName.ToLowerInvariant())
 					{
 						case "attachments":
                             AttachmentType[] attachments;
