@@ -287,7 +287,8 @@ namespace RenbeRix.EWS
 		protected bool TryParse(out EmailAddressDictionaryEntryType[] emailAddresses)
 		{
 			var emailAddressList = new List<EmailAddressDictionaryEntryType>();
-			while (xmlReader.Read())
+			var emailAddressesIsEmpty = xmlReader.IsEmptyElement;
+			while (!emailAddressesIsEmpty && xmlReader.Read())
 			{
 				if (xmlReader.NodeType == XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "emailaddresses"))
 					break;
@@ -351,7 +352,8 @@ namespace RenbeRix.EWS
 		protected bool TryParse(out PhoneNumberDictionaryEntryType[] phoneNumbers)
 		{
 			var phoneNumberList = new List<PhoneNumberDictionaryEntryType>();
-			while (xmlReader.Read())
+			var phoneNumbersIsEmpty = xmlReader.IsEmptyElement;
+			while (!phoneNumbersIsEmpty && xmlReader.Read())
 			{
 				if (xmlReader.NodeType == XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "phonenumbers"))
 					break;
@@ -406,7 +408,8 @@ namespace RenbeRix.EWS
 		protected bool TryParse(out PhysicalAddressDictionaryEntryType[] physicalAddresses)
 		{
 			var physicalAddressesList = new List<PhysicalAddressDictionaryEntryType>();
-			while (xmlReader.Read())
+			var physicalAddressesIsEmpty = xmlReader.IsEmptyElement;
+			while (!physicalAddressesIsEmpty && xmlReader.Read())
 			{
 				if (xmlReader.NodeType == XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "physicaladdresses"))
 					break;
@@ -488,7 +491,8 @@ namespace RenbeRix.EWS
 		protected bool TryParse(out ImAddressDictionaryEntryType[] imAddresses)
 		{
 			var imAddressList = new List<ImAddressDictionaryEntryType>();
-			while (xmlReader.Read())
+			var imAddressesIsEmpty = xmlReader.IsEmptyElement;
+			while (!imAddressesIsEmpty && xmlReader.Read())
 			{
 				if (xmlReader.NodeType == XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "imaddresses"))
 					break;
