@@ -702,9 +702,8 @@ namespace RenbeRix.EWS
                 if (xmlReader.NodeType == System.Xml.XmlNodeType.EndElement
                     && EqualsNodeName(xmlReader.Name, "deletedoccurrences"))
                 {
-                    // The method returns here, before the assignment below. The out array
-                    // therefore stays empty whenever the closing deletedoccurrences tag is found.
-                    return true;
+                    // The loop stops here, and the list is copied into the out array below.
+                    break;
                 }
                 else if (xmlReader.NodeType == System.Xml.XmlNodeType.Element)
                 {
