@@ -524,11 +524,11 @@ namespace RenbeRix.EWS
                 }
             }
 
-            // The loop stops only at an end tag named "groupby". Any end tag seen before that does
-            // not stop it.
+            // The loop stops only at an end tag named "aggregateon". Any end tag seen before that
+            // does not stop it.
             while (xmlReader.Read())
             {
-                if (xmlReader.NodeType == XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "groupby"))
+                if (xmlReader.NodeType == XmlNodeType.EndElement && EqualsNodeName(xmlReader.Name, "aggregateon"))
                 {
                     break;
                 }
@@ -1012,6 +1012,17 @@ namespace RenbeRix.EWS
                 if (xmlReader.NodeType == XmlNodeType.Element && !xmlReader.IsEmptyElement)
                 {
                     currentNodeName = GetNodeName(xmlReader.Name);
+                    switch (currentNodeName.ToLowerInvariant())
+                    {
+                        case "detailedsuggestionswindow":
+                            Duration duration;
+                            if (!TryParse(out duration, "detailedsuggestionswindow"))
+                            {
+                                return false;
+                            }
+                            viewOptions.DetailedSuggestionsWindow = duration;
+                            break;
+                    }
                 }
                 if (xmlReader.NodeType == XmlNodeType.Text)
                 {
@@ -1026,14 +1037,6 @@ namespace RenbeRix.EWS
                             }
                             viewOptions.CurrentMeetingTime = currentMeetingTime;
                             viewOptions.CurrentMeetingTimeSpecified = true;
-                            break;
-                        case "detailedsuggestionswindow":
-                            Duration duration;
-                            if (!TryParse(out duration, "detailedsuggestionswindow"))
-                            {
-                                return false;
-                            }
-                            viewOptions.DetailedSuggestionsWindow = duration;
                             break;
                         case "globalobjectid":
                             viewOptions.GlobalObjectId = xmlReader.Value;
