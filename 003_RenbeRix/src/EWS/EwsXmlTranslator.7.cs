@@ -148,7 +148,7 @@ namespace RenbeRix.EWS
                     break;
                 case UnindexedFieldURIType.itemHasAttachments:
                     if (item.HasAttachmentsSpecified)
-                        xmlWriter.WriteElementString("HasAttachments", nsTypes, item.HasAttachments.ToString());
+                        xmlWriter.WriteElementString("HasAttachments", nsTypes, item.HasAttachments.ToString().ToLowerInvariant());
                     break;
                 case UnindexedFieldURIType.itemImportance:
                     if (item.ImportanceSpecified)
@@ -296,7 +296,7 @@ namespace RenbeRix.EWS
                     break;
                 case UnindexedFieldURIType.itemHasAttachments:
                     if (message.HasAttachmentsSpecified)
-                        xmlWriter.WriteElementString("HasAttachments", nsTypes, message.HasAttachments.ToString());
+                        xmlWriter.WriteElementString("HasAttachments", nsTypes, message.HasAttachments.ToString().ToLowerInvariant());
                     break;
                 case UnindexedFieldURIType.itemImportance:
                     if (message.ImportanceSpecified)
@@ -444,10 +444,10 @@ namespace RenbeRix.EWS
             {
                 try
                 {
-                    // XmlWriter rejects characters that are invalid in XML, so a bad body throws
-                    // here; the empty catch drops the text but keeps the Body start and end tags
-                    // balanced, so the reply stays well-formed.
-                    xmlWriter.WriteString(body.Value);
+                    // Characters that are invalid in XML are verified before writing, so a bad body
+                    // throws here without touching the writer; the empty catch drops the text but keeps
+                    // the Body start and end tags balanced, so the reply stays well-formed.
+                    xmlWriter.WriteString(XmlConvert.VerifyXmlChars(body.Value));
                 }
                 catch
                 {
