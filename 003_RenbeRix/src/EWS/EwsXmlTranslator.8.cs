@@ -125,7 +125,7 @@ namespace RenbeRix.EWS
 					break;
 				case UnindexedFieldURIType.calendarMeetingRequestWasSent:
 					if (calEvent.MeetingRequestWasSentSpecified)
-						xmlWriter.WriteElementString("MeetingRequestWasSent", nsTypes, calEvent.MeetingRequestWasSent.ToString());
+						xmlWriter.WriteElementString("MeetingRequestWasSent", nsTypes, calEvent.MeetingRequestWasSent.ToString().ToLowerInvariant());
 					break;
 				case UnindexedFieldURIType.calendarMyResponseType:
 					if (calEvent.MyResponseTypeSpecified)
@@ -136,10 +136,10 @@ namespace RenbeRix.EWS
 						WriteResponse(xmlWriter, calEvent.OptionalAttendees, "OptionalAttendees");
 					break;
 				case UnindexedFieldURIType.calendarOrganizer:
-					// Organizer is dereferenced without a check, and Organizer is one of the
-					// default fields, so any non-IdOnly shape needs an event with an organizer
-					// set.
-					WriteResponse(xmlWriter, calEvent.Organizer.Item, "Organizer");
+					// Organizer is one of the default fields, so it is written only when the
+					// event has an organizer set.
+					if (calEvent.Organizer != null)
+						WriteResponse(xmlWriter, calEvent.Organizer.Item, "Organizer");
 					break;
 				case UnindexedFieldURIType.calendarRecurrence:
 					if (calEvent.Recurrence != null)
@@ -205,7 +205,7 @@ namespace RenbeRix.EWS
 					break;
 				case UnindexedFieldURIType.itemHasAttachments:
 					if (calEvent.HasAttachmentsSpecified)
-						xmlWriter.WriteElementString("HasAttachments", nsTypes, calEvent.HasAttachments.ToString());
+						xmlWriter.WriteElementString("HasAttachments", nsTypes, calEvent.HasAttachments.ToString().ToLowerInvariant());
 					break;
 				case UnindexedFieldURIType.itemImportance:
 					if (calEvent.ImportanceSpecified)
@@ -247,10 +247,8 @@ namespace RenbeRix.EWS
 					xmlWriter.WriteElementString("Subject", nsTypes, calEvent.Subject);
 					break;
 				case UnindexedFieldURIType.itemLastModifiedTime:
-					// Uses the culture-dependent default DateTime format instead of
-					// dateAndTimeFormat, so the text depends on the server's current culture;
-					// OriginalStart below does the same.
-					xmlWriter.WriteElementString("LastModifiedTime", nsTypes, calEvent.LastModifiedTime.ToString());
+					// Uses dateAndTimeFormat; OriginalStart below does the same.
+					xmlWriter.WriteElementString("LastModifiedTime", nsTypes, calEvent.LastModifiedTime.ToString(dateAndTimeFormat));
 					break;
 				case UnindexedFieldURIType.itemLastModifiedName:
 					xmlWriter.WriteElementString("LastModifiedName", nsTypes, calEvent.LastModifiedName);
@@ -260,7 +258,7 @@ namespace RenbeRix.EWS
 
 				#region CalendarItem Fields 2013
 				case UnindexedFieldURIType.calendarOriginalStart:
-					xmlWriter.WriteElementString("OriginalStart", nsTypes, calEvent.OriginalStart.ToString());
+					xmlWriter.WriteElementString("OriginalStart", nsTypes, calEvent.OriginalStart.ToString(dateAndTimeFormat));
 					break;
 				case UnindexedFieldURIType.calendarIsMeeting:
 					xmlWriter.WriteElementString("IsMeeting", nsTypes, calEvent.IsMeeting.ToString());
