@@ -85,6 +85,7 @@ namespace RenbeRix.EWS
 
                 // The Key attribute echoes the index as sent, but matching trims it and ignores
                 // case. An unknown index gives an empty Entry.
+                if (contact.EmailAddresses != null)
                 switch (indexedField.FieldIndex.Trim().ToLowerInvariant())
                 {
                     case "emailaddress1":
@@ -130,6 +131,7 @@ namespace RenbeRix.EWS
                 xmlWriter.WriteStartElement("Entry", nsTypes);
                 xmlWriter.WriteAttributeString("Key", indexedField.FieldIndex);
 
+                if (contact.ImAddresses != null)
                 switch (indexedField.FieldIndex.Trim().ToLowerInvariant())
                 {
                     case "imaddress1":
@@ -188,6 +190,7 @@ namespace RenbeRix.EWS
                 // previous entry's number.
                 ph = null;
 
+                if (contact.PhoneNumbers != null)
                 switch (indexedField.FieldIndex.Trim().ToLowerInvariant())
                 {
                     case "assistantphone":
@@ -355,6 +358,7 @@ namespace RenbeRix.EWS
         /// </summary>
         private PhysicalAddressDictionaryEntryType GetPhysicalAddress(ContactItemType contact, string keyStr)
         {
+            if (contact.PhysicalAddresses == null) return null;
             switch (keyStr.Trim().ToLowerInvariant())
             {
                 case "home":
