@@ -283,6 +283,9 @@ namespace EvbeDex.ActiveSync
                     else
                         State.CompleteRequest();
                     break;
+                default:
+                    State.CompleteRequest();
+                    break;
             }
         }
 
