@@ -128,7 +128,13 @@ namespace EvbeDex.ActiveSync
                 RemoteWrapper.RenameFolder(Handler.User, Handler.User.EmailAddress, folder.Path.Trim('\\'), newPath.Trim('\\'));
                 Handler.Device.FolderSyncKey = SyncKey = Guid.NewGuid().ToString("n");
 
+                var oldPath = folder.Path;
                 folder.Path = newPath;
+                foreach (var child in Handler.Device.Folders)
+                {
+                    if (child != folder && child.Path.StartsWith(oldPath, StringComparison.OrdinalIgnoreCase))
+                        child.Path = newPath + child.Path.Substring(oldPath.Length);
+                }
                 folder.ParentId = ParentId;
                 folder.DisplayName = DisplayName;
                 this.Status = FolderUpdateStatus.Success;
