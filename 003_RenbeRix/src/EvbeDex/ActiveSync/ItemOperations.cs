@@ -102,7 +102,8 @@ namespace EvbeDex.ActiveSync
                 ActiveSyncFolder folder = CommonOperations.GetFolder(colId, Handler.Device.Folders);
 
                 SyncApplicationData appData = new SyncApplicationData();
-                SyncEmail.FillApplicationData(serverId, ref appData, false, true, Handler, new SyncOptions { BodyPreferences = fetch.Options.BodyPreferences, MIMESupport = fetch.Options.MIMESupport }, folder);
+                FetchOptions options = fetch.Options ?? new FetchOptions();
+                SyncEmail.FillApplicationData(serverId, ref appData, false, true, Handler, new SyncOptions { BodyPreferences = options.BodyPreferences, MIMESupport = options.MIMESupport }, folder);
                 fetch.Properties.AppData = appData;
                 fetch.Class = "Email";
                 fetch.LongId = "";
@@ -173,8 +174,9 @@ namespace EvbeDex.ActiveSync
                     int start = int.Parse(rParts[0]);
                     int end = int.Parse(rParts[1]);
 
-                    if (start >= 0 && start < end && end < src.Length)
+                    if (start >= 0 && start <= end && start < src.Length)
                     {
+                        end = Math.Min(end, src.Length - 1);
                         byte[] bytes = new byte[(end - start) + 1];
                         Array.Copy(src, start, bytes, 0, bytes.Length);
                         return bytes;
@@ -285,7 +287,7 @@ namespace EvbeDex.ActiveSync
                     {
                         WriteProperties(writer, fetch.Properties.AppData);
 
-                        if (fetch.Properties.AppData.Body.Data.HasValue())
+                        if (fetch.Properties.AppData.Body != null && fetch.Properties.AppData.Body.Data.HasValue())
                             fetch.Properties.Data = Encoding.UTF8.GetBytes(fetch.Properties.AppData.Body.Data);
                         else
                             fetch.Properties.Data = new byte[] { };
