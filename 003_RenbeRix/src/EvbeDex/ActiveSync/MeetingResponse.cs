@@ -40,13 +40,17 @@ namespace EvbeDex.ActiveSync
                             busy = BusyStatus.Tentative;
                         CalendarEventData eventData = AcceptCal(folder, uid, busy);
                         string calId = System.Guid.NewGuid().ToString("n");
-                        Handler.Device.MappedSyncItems[Request.CollectionId].Add(new SyncMetaItem
-                        {
-                            collectionId = CommonOperations.GetFolder(FolderType.UserCreatedMailCalendar, Handler.Device.Folders).ServerId,
-                            itemGuid = eventData.UID,
-                            lastUpdateUtc = eventData.LastModifiedUTC.AddSeconds(-5).Ticks,
-                            serverId = calId,
-                        });
+                        // The event is mapped in the calendar's list, which exists once the device has synced the calendar.
+                        ActiveSyncFolder calendar = CommonOperations.GetFolder(FolderType.UserCreatedMailCalendar, Handler.Device.Folders);
+                        List<SyncMetaItem> calendarItems;
+                        if (calendar != null && Handler.Device.MappedSyncItems.TryGetValue(calendar.ServerId, out calendarItems))
+                            calendarItems.Add(new SyncMetaItem
+                            {
+                                collectionId = calendar.ServerId,
+                                itemGuid = eventData.UID,
+                                lastUpdateUtc = eventData.LastModifiedUTC.AddSeconds(-5).Ticks,
+                                serverId = calId,
+                            });
 
                         Result.CalendarId = calId;
                         Result.Status = MeetingResponseStatus.Success;
