@@ -90,12 +90,13 @@ namespace EvbeDex.ActiveSync
                 }
             }
 
-            // Trimming needs more results than endId. With 25 results and range "0-9", items 0 to
-            // 9 are kept; with 8 results the full "0-7" range is reported instead.
-            if (!rtnAll && results.Count > endId && startId < results.Count)
+            // Each folder's search returns only the requested slice, so the results are already
+            // the range; with several folders they are cut to its length. With 25 results and range
+            // "20-29", items 20 to 24 come back, reported as "20-24".
+            if (!rtnAll && results.Count > 0)
             {
-                results = results.GetRange(startId, endId - startId + 1);
-                store.Range = startId + "-" + endId;
+                results = results.GetRange(0, Math.Min(results.Count, endId - startId + 1));
+                store.Range = startId + "-" + (startId + results.Count - 1);
             }
             else if (results.Count == 0)
             {
