@@ -374,7 +374,7 @@ namespace EvbeDex.ActiveSync
                     // With no Collections element, the stored list is reused as it is, not copied.
                     sync.Collections = handler.Device.LastSyncCollections;
                 }
-                else
+                else if (handler.Device.LastSyncCollections != null)
                 {
                     // Requested collections take precedence. A stored collection is added only if
                     // its id is not already in the request.
@@ -908,6 +908,8 @@ namespace EvbeDex.ActiveSync
         {
             string name = string.Empty;
             Dictionary<string, bool> supported = new Dictionary<string, bool>();
+            if (reader.IsEmptyElement)
+                return supported;
             while (reader.Read())
             {
                 if (reader.NodeType == XmlNodeType.EndElement && reader.Name.EqualsInvariant("supported"))
