@@ -288,11 +288,11 @@ namespace EvbeDex.ActiveSync
                         ad.Recurrence.MonthOfYear = (appt.RRule.Months.Length == 0 ? appt.DateStart.Date.Month : appt.RRule.Months[0]);
 
                     var until = appt.RRule.Until;
-                    // Until is sent one second earlier than stored. This turns an UNTIL that is
-                    // exactly midnight into 23:59:59 of the day before; a rule with no Until keeps
+                    // An UNTIL that is exactly midnight is sent one second earlier, as 23:59:59 of
+                    // the day before; other times are sent as stored. A rule with no Until keeps
                     // DateTime.MinValue and sends no field.
                     if(until.Date != DateTime.MinValue)
-                        ad.Recurrence.Until = GetDate(appt.RRule.Until.Date.AddSeconds(-1));
+                        ad.Recurrence.Until = GetDate(until.TimeOfDay == TimeSpan.Zero ? until.AddSeconds(-1) : until);
 
                     switch (appt.RRule.Frequency)
                     {
@@ -497,7 +497,7 @@ namespace EvbeDex.ActiveSync
 
                 var until = appt.RRule.Until;
                 if (until.Date != DateTime.MinValue)
-                    ad.Recurrence.Until = GetDate2(appt.RRule.Until.Date.AddSeconds(-1));
+                    ad.Recurrence.Until = GetDate2(until.TimeOfDay == TimeSpan.Zero ? until.AddSeconds(-1) : until);
 
                 switch (appt.RRule.Frequency)
                 {
