@@ -10,6 +10,8 @@ namespace EvbeDex.ActiveSync
     public class SyncContact : SyncBase
     {
         private Dictionary<string, ContactData> _cdCache;
+        private ContactGroupData[] _groups = new ContactGroupData[0];
+        private ContactGroupData _defGroup = new ContactGroupData();
 
         public SyncContact(ActiveSyncFolder folder)
             : base(folder)
@@ -24,12 +26,14 @@ namespace EvbeDex.ActiveSync
                 // this cache until SaveItems.
                 if (_cdCache == null)
                 {
-                    ContactData[] cds = null;
+                    ContactData[] cds = new ContactData[0];
                     if (this.Folder.Path == "\\")
                     {
                         ContactGroupData[] groups;
                         ContactGroupData defGroup;
                         RenbeRix.HelperClasses.RemoteWrapper.GetAddressBook(Handler.User, Handler.User.EmailAddress, out cds, out groups, out defGroup);
+                        _groups = groups;
+                        _defGroup = defGroup;
                     }
 
                     _cdCache = new Dictionary<string, ContactData>();
@@ -337,9 +341,9 @@ namespace EvbeDex.ActiveSync
 
         protected override void SaveItems()
         {
-            // The whole cached contact list is written back in one call, with an empty group list
-            // and a new default group.
-            RenbeRix.HelperClasses.RemoteWrapper.SetAddressBook(Handler.User, Handler.User.EmailAddress, Contacts.Values.ToArray(), new ContactGroupData[0], new ContactGroupData());
+            // The whole cached contact list is written back in one call, with the group list and
+            // default group that were loaded with the address book.
+            RenbeRix.HelperClasses.RemoteWrapper.SetAddressBook(Handler.User, Handler.User.EmailAddress, Contacts.Values.ToArray(), _groups, _defGroup);
         }
 
         protected override SyncStatus AddItem(SyncChange command)
