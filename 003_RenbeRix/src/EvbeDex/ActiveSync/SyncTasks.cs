@@ -305,8 +305,9 @@ namespace EvbeDex.ActiveSync
       else if (GetField("StartDate", ref value, ref appData)) //StartDate
       {
         tempDate = GetDate(value);
-        // Add returns a new DateTime that is not stored, so the bias never reaches tempDate.
-        tempDate.Date.Add(UserInformation.GetUserTimeZoneBias(Handler.User, tempDate.Date));
+        // The local time less the user's bias is UTC; Subtract returns a new DateTime, so the
+        // result is wrapped in a new DateTimeZone.
+        tempDate = new DateTimeZone(tempDate.Date.Subtract(UserInformation.GetUserTimeZoneBias(Handler.User, tempDate.Date)), "UTC");
         task.DateStart = tempDate;
       }
       if (GetField("UTCDueDate", ref value, ref appData)) // UTCDueDate
@@ -314,7 +315,7 @@ namespace EvbeDex.ActiveSync
       else if (GetField("DueDate", ref value, ref appData)) // DueDate
       {
         tempDate = GetDate(value);
-        tempDate.Date.Add(UserInformation.GetUserTimeZoneBias(Handler.User, tempDate.Date));
+        tempDate = new DateTimeZone(tempDate.Date.Subtract(UserInformation.GetUserTimeZoneBias(Handler.User, tempDate.Date)), "UTC");
         task.Due = tempDate;
       }
       // Anything except Complete = "1", including a missing field, marks the task open at 0%.
@@ -341,9 +342,9 @@ namespace EvbeDex.ActiveSync
 
           Alarm alarm = new Alarm();
           alarm.Action = "DISPLAY";
-          // A positive 15-minute span here is read back by GetApplicationData as Negate = -15,
-          // giving alarmMinutes -15, which Math.Abs then turns into 15 minutes before due.
-          alarm.Trigger = new Alarm.AlarmTrigger(new TimeSpan(0, minutes, 0), false);
+          // A span of -15 minutes here is read back by GetApplicationData as Negate = 15,
+          // giving alarmMinutes 15, which means 15 minutes before due.
+          alarm.Trigger = new Alarm.AlarmTrigger(new TimeSpan(0, -minutes, 0), false);
           alarm.Description = task.Description;
           alarm.Summary = task.Summary;
           task.AlarmList.Add(alarm);
@@ -394,8 +395,9 @@ namespace EvbeDex.ActiveSync
 
     protected override SyncStatus UpdateItem(SyncChange command)
     {
-      // The indexer throws if the ServerId was never mapped, unlike DeleteItem, which returns
-      // ObjectNotFound.
+      // A ServerId that was never mapped returns ObjectNotFound, as in DeleteItem.
+      if (!MappedItems.ContainsKey(command.ServerId))
+        return SyncStatus.ObjectNotFound;
       SyncMetaItem metaItem = MappedItems[command.ServerId];
       TaskEventData taskEventData = GetTask(metaItem.itemGuid);
       if (taskEventData == null)
