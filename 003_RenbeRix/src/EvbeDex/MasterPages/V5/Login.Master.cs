@@ -36,7 +36,7 @@ namespace EvbeDex.MasterPages.V5
                 loginPageCompanyHTML = Regex.Replace(loginPageCompanyHTML, @"\t|\n|\r", "");
                 loginPageCompanyHTML = loginPageCompanyHTML.Replace("\"", "\\\"");
             }
-            string loginPageCompanyCSS = companyInfoContent[1];
+            string loginPageCompanyCSS = HttpUtility.JavaScriptStringEncode(companyInfoContent[1]);
             if (!loginPageCompanyHTML.IsNullOrEmpty() || !loginPageCompanyCSS.IsNullOrEmpty())
             {
                 ScriptManager.RegisterStartupScript(this, this.Page.GetType(), "injectInfo", "InjectInfo(\"" + loginPageCompanyHTML + "\", \"" + loginPageCompanyCSS + "\");", true);
