@@ -124,9 +124,13 @@ namespace EvbeDex.Reports
 	        }
 
             // Empty saved arrays fall back to "10" rows and empty sort, order and group; the chart
-            // string always starts with "smooth,clustered,".
-            ReportUpdater.UpdateReportConfig(TheReport, Rows.Length > 0 ? Rows[0] : "10", Sort.Length > 0 ? Sort[0] : "", 
-                SortOrder.Length > 0 ? SortOrder[0] : "", DetermineChart(ChartType, true, true, false), ChartVariables.ToList(), GroupBy.Length > 0 ? GroupBy[0] : "");
+            // string always starts with "smooth,clustered,". The settings are shared statics, so
+            // they are set and applied under the same lock as UpdateReportConfig below.
+            lock (ReportHelperLocker)
+            {
+                ReportUpdater.UpdateReportConfig(TheReport, Rows.Length > 0 ? Rows[0] : "10", Sort.Length > 0 ? Sort[0] : "", 
+                    SortOrder.Length > 0 ? SortOrder[0] : "", DetermineChart(ChartType, true, true, false), ChartVariables.ToList(), GroupBy.Length > 0 ? GroupBy[0] : "");
+            }
         }
         #endregion
 
@@ -302,13 +306,16 @@ namespace EvbeDex.Reports
         {
             // Each argument is turned into a string with ToString, so a null argument throws
             // NullReferenceException.
-            ReportUpdater.MaxRows = defaultRows.ToString();
-            ReportUpdater.Sort = sort.ToString();
-            ReportUpdater.SortOrder = sortOrder.ToString();
-            ReportUpdater.ChartType = chartType.ToString();
-            ReportUpdater.Values = new List<string> { value1.ToString(), value2.ToString() };
-            ReportUpdater.GroupBy = groupby;
-            return ReportUpdater.UpdateReportConfig(rptToUpdate);
+            lock (ReportHelperLocker)
+            {
+                ReportUpdater.MaxRows = defaultRows.ToString();
+                ReportUpdater.Sort = sort.ToString();
+                ReportUpdater.SortOrder = sortOrder.ToString();
+                ReportUpdater.ChartType = chartType.ToString();
+                ReportUpdater.Values = new List<string> { value1.ToString(), value2.ToString() };
+                ReportUpdater.GroupBy = groupby;
+                return ReportUpdater.UpdateReportConfig(rptToUpdate);
+            }
         }
 
         /// <summary>
@@ -319,9 +326,8 @@ namespace EvbeDex.Reports
         public static bool CheckViewingSettings(string rptId)
         {
             bool alwaysShow;
-            // The flag is only checked for being a valid boolean, so "false" also makes the report
-            // always shown.
-            if (ReportingEngine.GetCustomVariables(rptId).ContainsKey("alwaysShow") && bool.TryParse(ReportingEngine.GetCustomVariables(rptId)["alwaysShow"], out alwaysShow))
+            // Only a flag that parses as true makes the report always shown.
+            if (ReportingEngine.GetCustomVariables(rptId).ContainsKey("alwaysShow") && bool.TryParse(ReportingEngine.GetCustomVariables(rptId)["alwaysShow"], out alwaysShow) && alwaysShow)
                 return true;
             // Any signed-in admin sees every report, and the domain settings below are only
             // fetched for other users.
