@@ -281,7 +281,7 @@ namespace EvbeDex.ZallaLio.Remoting
             {
                 try
                 {
-                    sortedFolders[folder.Name.ToLower()] = folder;
+                    sortedFolders.Add(folder.Name.ToLower(), folder);
                 }
                 catch
                 {
