@@ -54,7 +54,7 @@ namespace RenbeRix.HelperClasses.AdvancedSearch.Controls
             base.CreateControls();
             // Takes the base text box out of the container so only the dropdown carries the value;
             // the items are cast to Control before removal.
-            OuterContainer.Controls.OfType<TextBox>().Cast<Control>().Each(tb => OuterContainer.Controls.Remove(tb));
+            OuterContainer.Controls.OfType<TextBox>().Cast<Control>().ToList().Each(tb => OuterContainer.Controls.Remove(tb));
             // Items are copied in only when the controls are created, so later changes to
             // ListItems do not reach an already built dropdown.
             _dropDownList.Items.AddRange(ListItems.ToArray());
