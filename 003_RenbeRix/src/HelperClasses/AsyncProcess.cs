@@ -119,7 +119,7 @@ namespace RenbeRix.HelperClasses
             _state = state;
             ThreadStart workerStart = new ThreadStart(InternalWorkerThread);
             // Runs on a dedicated thread, not a pool thread; an exception thrown by the worker is
-            // not caught, so CompleteRequest is never reached.
+            // caught, so CompleteRequest is still reached.
             Thread worker = new Thread(workerStart);
             worker.Name = "AsyncProcessingThread";
             worker.Start();
@@ -161,7 +161,15 @@ namespace RenbeRix.HelperClasses
         /// </summary>
         private void InternalWorkerThread()
         {
-            _workerThread(_state);
+            try
+            {
+                _workerThread(_state);
+            }
+            catch (Exception)
+            {
+                // Not rethrown, so the dedicated thread ends normally and completion is still signalled.
+            }
+
             CompleteRequest();
         }
 
@@ -235,10 +243,9 @@ namespace RenbeRix.HelperClasses
                 {
                     if (_callCompleteEvent == null)
                     {
-                        // Created on demand and not signalled, even when the work has already
-                        // finished, so a caller that reads this handle only after completion waits
-                        // on an event that was never Set.
-                        _callCompleteEvent = new ManualResetEvent(false);
+                        // Created on demand, already signalled when the work has finished, so a
+                        // caller that reads this handle only after completion does not wait.
+                        _callCompleteEvent = new ManualResetEvent(_isCompleted);
                     }
 
                     return _callCompleteEvent;
