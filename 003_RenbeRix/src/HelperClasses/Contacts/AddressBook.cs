@@ -22,6 +22,8 @@ namespace RenbeRix.HelperClasses.Contacts
 		readonly Dictionary<string, ContactData> _contactDatas;
 		readonly Dictionary<string, ContactGroupData> _contactGroupDatas;
 		readonly string _owner;
+		[NonSerialized]
+		bool _loadFailed;
 
 		internal AddressBook(string owner)
 		{
@@ -145,7 +147,7 @@ namespace RenbeRix.HelperClasses.Contacts
 
 		/// <summary>
 		/// Any failure while loading yields an empty book for the same owner instead of an
-		/// exception.
+		/// exception; Save then leaves the server's book alone.
 		/// </summary>
 		public static AddressBook LoadUserAddressBook(string email)
 		{
@@ -162,7 +164,9 @@ namespace RenbeRix.HelperClasses.Contacts
 			}
 			catch {}
 
-			return new AddressBook(email);
+			var emptyBook = new AddressBook(email);
+			emptyBook._loadFailed = true;
+			return emptyBook;
 		}
 
 		/// <summary>
@@ -186,10 +190,13 @@ namespace RenbeRix.HelperClasses.Contacts
 
 		/// <summary>
 		/// Both dictionaries are copied under their own locks, then sent together, replacing the
-		/// server's address book.
+		/// server's address book; a book whose load failed sends nothing.
 		/// </summary>
 		public void Save()
 		{
+			if (_loadFailed)
+				return;
+
 			ContactData[] cds;
 			ContactGroupData[] cgs;
 			using (_contactDatas.FullLock())
