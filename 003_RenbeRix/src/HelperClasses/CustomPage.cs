@@ -279,9 +279,9 @@ namespace RenbeRix.HelperClasses
         public void Notify(string type, string text, string elem = "")
         {
             string json = string.Format("{{ elem: '{0}', type: '{1}', text: '{2}' }}",
-                elem.HasValue() ? elem : "div.tiptext",
-                type == "failure" ? "error" : type, // "error" changes to "failure" when read back from plain text; this covers the conversion both ways
-                text
+                HttpUtility.JavaScriptStringEncode(elem.HasValue() ? elem : "div.tiptext"),
+                HttpUtility.JavaScriptStringEncode(type == "failure" ? "error" : type), // "error" changes to "failure" when read back from plain text; this covers the conversion both ways
+                HttpUtility.JavaScriptStringEncode(text)
             );
             var script = string.Format("if (top.notifier) {{ top.notifier.spawn({0}); }} else {{ notifier.spawn({0}); }}", json);
             ScriptManager.RegisterStartupScript(this, GetType(), "Notify", script, true);
