@@ -7,8 +7,8 @@ using EvbeDex.Common.ExtensionMethods;
 namespace RenbeRix.HelperClasses.FileStorage
 {
     /// <summary>
-    /// Process-wide table of upload tokens. Adding and cleaning take the lock, but IsAuthorized
-    /// reads without it.
+    /// Process-wide table of upload tokens. Adding, cleaning and IsAuthorized all take the
+    /// lock.
     /// </summary>
     public static class FileStorageAuthorizer
     {
@@ -53,10 +53,12 @@ namespace RenbeRix.HelperClasses.FileStorage
         /// </summary>
         public static bool IsAuthorized(String uploadToken, string path, String username, String domain)
         {
-            if (!FileStorageAuthorizationMap.ContainsKey(uploadToken))
-                return false;
-
-            FileStorageAuthorization fsa = FileStorageAuthorizationMap[uploadToken];
+            FileStorageAuthorization fsa;
+            using (Locker.FullLock())
+            {
+                if (!FileStorageAuthorizationMap.TryGetValue(uploadToken, out fsa))
+                    return false;
+            }
             return (fsa.AuthorizedPath.Trim(new char[] { '\\' }) == path.Trim(new char[] { '\\' })
                 && username == fsa.AuthorizedUser.UserName
                 && domain == fsa.AuthorizedUser.Domain);
