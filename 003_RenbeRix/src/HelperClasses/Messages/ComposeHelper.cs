@@ -210,7 +210,7 @@ namespace RenbeRix.HelperClasses.Messages
 		{
 			List<string> validEmailAddresses = new List<string>();
 			validEmailAddresses.AddRange(ParseAndVerifyEmailAddresses(msg.to).Select(p => p.Trim().ToLowerInvariant()));
-			validEmailAddresses.AddRange(ParseAndVerifyEmailAddresses(msg.cc).Select(p => p.Trim().ToLowerInvariant()));
+			validEmailAddresses.AddRange(ParseAndVerifyEmailAddresses(msg.cc ?? "").Select(p => p.Trim().ToLowerInvariant()));
 
 			string userEmail = Global.CurrentUser.EmailAddress.Trim().ToLowerInvariant();
 			if (validEmailAddresses.Contains(userEmail))
@@ -240,7 +240,7 @@ namespace RenbeRix.HelperClasses.Messages
 		{
 			List<string> validEmailAddresses = new List<string>();
 			validEmailAddresses.AddRange(ParseAndVerifyEmailAddresses(msg.to).Select(p => p.Trim().ToLowerInvariant()));
-			validEmailAddresses.AddRange(ParseAndVerifyEmailAddresses(msg.cc).Select(p => p.Trim().ToLowerInvariant()));
+			validEmailAddresses.AddRange(ParseAndVerifyEmailAddresses(msg.cc ?? "").Select(p => p.Trim().ToLowerInvariant()));
 
 			string userEmail = Global.CurrentUser.EmailAddress.Trim().ToLowerInvariant();
 			if (validEmailAddresses.Contains(userEmail))
