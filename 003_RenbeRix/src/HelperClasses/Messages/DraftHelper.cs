@@ -234,13 +234,14 @@ namespace RenbeRix.HelperClasses.Messages
                 outgoingMessage.MessageID = string.Format("<{0}@{1}>", (Guid.NewGuid().ToString().Replace("-", "")), Global.SystemDnsName);
                 string mimeMessage = outgoingMessage.GetMimeText();
 
-                // The previous copies are deleted before the new one is saved. If saving then
-                // fails, the user is left without any draft on the server.
-                DeleteOldDraft(false, saveDraftParams.Context, saveDraftParams.CurrentMessageID, saveDraftParams.PassedDraftIndicator, saveDraftParams.PassedMessageID);
+                // The previous copies are deleted only once the new one has been saved, so a
+                // failed save leaves them on the server.
                 uint newDraftMessageID = RemoteWrapper.SaveDraftMessage(Global.CurrentUser, Global.CurrentUser.EmailAddress, mimeMessage);
                 // uint.MaxValue is the save call's failure value.
                 if (newDraftMessageID == uint.MaxValue)
                     retVal = false;
+                else
+                    DeleteOldDraft(false, saveDraftParams.Context, saveDraftParams.CurrentMessageID, saveDraftParams.PassedDraftIndicator, saveDraftParams.PassedMessageID);
 
                 // With auto-save on, the new ID becomes the current ID, so the next save deletes
                 // this copy instead of leaving duplicates.
