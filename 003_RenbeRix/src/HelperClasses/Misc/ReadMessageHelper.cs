@@ -49,7 +49,7 @@ namespace RenbeRix.HelperClasses.Misc
 		/// <summary>
 		/// The win mail att attached message link
 		/// </summary>
-		private const string WinMailAttachedMessageLink = "frmReadMail_Attachment.aspx?attached=true&partid={0}&filename={1}&attachfilename={2}&winamildat=true";
+		private const string WinMailAttachedMessageLink = "frmReadMail_Attachment.aspx?attached=true&partid={0}&filename={1}&attachfilename={2}&winmaildat=true";
 
 		/// <summary>
 		/// Gets the attachment list.
@@ -282,7 +282,7 @@ namespace RenbeRix.HelperClasses.Misc
 						{
 							AttachmentInformation attInfo = new AttachmentInformation
 							{
-								Link = string.Format(WinMailAttachedMessageLink, part.partID, part.fileName, attachedMessageFilename),
+								Link = string.Format(WinMailAttachedMessageLink, part.partID, HttpUtility.UrlEncode(att.FileName), attachedMessageFilename),
 								Filename = att.FileName,
 								Size = att.Data.Length / 1401
 							};
