@@ -364,7 +364,7 @@ namespace RenbeRix.HelperClasses.Misc
 					{
 						var signatures = RemoteWrapper.GetUsersSignatures(Global.CurrentUser, Global.CurrentUser.EmailAddress).Where(s => s.guid.EqualsInvariant(smtpAccount.signatureGuid)).ToArray();
 						if (signatures.Length > 0)
-							return signatures[0].text;
+							return ReplaceVariables(signatures[0], userSettings, smtpAccount.emailAddress);
 					}
 					break;
 			}
