@@ -86,8 +86,11 @@ namespace RenbeRix.HelperClasses
       url = url.ToLowerInvariant();
 
       string[] ret;
-      if (hash.TryGetValue(url, out ret))
-        return ret;
+      lock (cacheLocker)
+      {
+        if (hash.TryGetValue(url, out ret))
+          return ret;
+      }
 
       // No exact entry for this page, so find the longest partial match
       // and store it under the page's url so the next lookup is direct.
