@@ -35,7 +35,7 @@ namespace RenbeRix.HelperClasses
         private const string attachedAttStringLink = @"frmReadMail_Attachment.aspx?attached=true&partid={0}&filename={1}&attachfilename={2}";
         private const string attStringLink_MessageArchive = @"frmReadMail_Attachment.aspx?searchGuid={0}&messageIndex={1}&partid={2}&filename={3}";
         private const string winMailAttStringLink_MessageArchive = @"frmReadMail_Attachment.aspx?searchGuid={0}&messageIndex={1}&partid={2}&filename={3}&winmaildat=true";
-        private const string winMailAttachedMessageLink = @"frmReadMail_Attachment.aspx?attached=true&partid={0}&filename={1}&attachfilename={2}&winamildat=true";
+        private const string winMailAttachedMessageLink = @"frmReadMail_Attachment.aspx?attached=true&partid={0}&filename={1}&attachfilename={2}&winmaildat=true";
 
 
         /// <summary>
@@ -203,10 +203,10 @@ namespace RenbeRix.HelperClasses
                         if (attachment.IsValid)
                         {
                             AttachmentInformation attachInfo = new AttachmentInformation();
-                            // This link carries the winmail.dat part id and its own file name, not
-                            // the inner attachment's name. The message file name goes in the
+                            // This link carries the winmail.dat part id and the inner
+                            // attachment's name. The message file name goes in the
                             // attachfilename slot.
-                            attachInfo.Link = string.Format(winMailAttachedMessageLink, part.partID, part.fileName, attachedMessageFilename);
+                            attachInfo.Link = string.Format(winMailAttachedMessageLink, part.partID, HttpUtility.UrlEncode(attachment.FileName), attachedMessageFilename);
                             attachInfo.Filename = attachment.FileName;
                             attachInfo.Size = (int)attachment.Data.Length / 1401;
                             if (attachInfo.Size == 0 && attachment.Data.Length > 0)
