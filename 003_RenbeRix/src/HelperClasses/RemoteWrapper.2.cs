@@ -284,7 +284,7 @@ namespace RenbeRix.HelperClasses
 		/// <returns></returns>
 		public static List<IPAccessItem> GetIpAccessList(UserData user, bool isWhitelist)
 		{
-			// Starts as null so the timeout path has a defined result.
+			// Starts as null and is set by the first call or by the retry after a timeout.
 			List<IPAccessItem> ips = null;
 			try
 			{
@@ -299,8 +299,14 @@ namespace RenbeRix.HelperClasses
 			catch (SessionTimeOutException)
 			{
 				RefreshSession(ref user);
+
+				RemoteMail.ThrowErrorIfNotConnected();
+				using (new RemotingTracker("GetIpAccessList", "C:\\Build\\Code\\ZallaLio15\\src\\RenbeRix\\HelperClasses\\Remoting\\RemoteWrapper.cs", 1016))
+				{
+					ips = RemoteMail.mail.GetIpAccessList(user.SessionStr, isWhitelist);
+				}
 			}
-			// Still null here if the timeout path was taken.
+			// Holds the list from the first call or from the retry.
 			return ips;
 		}
 
