@@ -436,9 +436,9 @@ namespace RenbeRix.HelperClasses
 			{
 				try
 				{
-					// A folder with a null name throws here and sets failure. In that case the
-					// array keeps the order the server sent.
-					list[folder.Name.ToLowerInvariant()] = folder;
+					// A folder with a null name, or a name already added, throws here and sets
+					// failure. In that case the array keeps the order the server sent.
+					list.Add(folder.Name.ToLowerInvariant(), folder);
 				}
 				catch { failure = true; }
 			}
