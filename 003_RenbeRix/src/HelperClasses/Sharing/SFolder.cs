@@ -214,8 +214,7 @@ namespace RenbeRix.HelperClasses.Sharing
 					//breaks down path into child folders of inbox (if applicable) and searches them
 					if(index > 0)
 					{
-						path = path.Substring(index + 1);
-						found = subfolder.GetFolder(path);
+						found = subfolder.GetFolder(path.Substring(index + 1));
 					}
 					else if(String.Compare(subfolder.Name, path, true, CultureInfo.InvariantCulture) == 0)
 						found = subfolder;
