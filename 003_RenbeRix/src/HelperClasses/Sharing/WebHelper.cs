@@ -289,12 +289,12 @@ namespace RenbeRix.HelperClasses.Sharing
                             access = ShareAccess.None;
                     }
                     
-                    // Any connector with a matching item id can raise access regardless of owner
-                    // or type, since it is compared with >=.
+                    // A connector with a matching item id, type and owner can raise access, since
+                    // it is compared with >=.
                     ShareConnectorData[] shares = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser);
                     foreach (ShareConnectorData share in shares)
                     {
-                        if (share.ItemID.EqualsInvariant(itemID) && share.Access >= access)
+                        if (share.ItemID.EqualsInvariant(itemID) && share.ShareType == item && share.OwnerUsername.EqualsInvariant(ResourceOwnerUsername) && share.Access >= access)
                             access = share.Access;
                     }
                 }
