@@ -56,7 +56,7 @@ namespace RenbeRix.HelperClasses.Skinning
         }
         else
           if (folder.m_subfolders.Count > 0)
-            item.ClientSideCommand = @"var links = $(a.hmHasChildren, hmArrow);//  alert(links); alert($('hmMenuBar').find('a.hmHasChildren:contains('Inbox')).html());  event.doNotCloseMenu = true; return true;";
+            item.ClientSideCommand = @"event.doNotCloseMenu = true; return true; //var links = $(a.hmHasChildren, hmArrow);//  alert(links); alert($('hmMenuBar').find('a.hmHasChildren:contains('Inbox')).html());";
       }
 
       menu.Items.Add(item);
