@@ -169,6 +169,7 @@ using RenbeRix;
                         }
                         break;
 
+                    case XmlNodeType.CDATA:
                     case XmlNodeType.Text:
 
                         //7.3.5
