@@ -56,7 +56,10 @@ namespace RenbeRix.HelperClasses.Syncing
                             break;
 
                         case XmlNodeType.CDATA:
-                            nodeValue = reader.Value;
+                            if (currElement == nodeName && startValue)
+                            {
+                                nodeValue = reader.Value;
+                            }
                             break;
 
                         case XmlNodeType.Entity:
@@ -69,7 +72,7 @@ namespace RenbeRix.HelperClasses.Syncing
             {
             }
 
-            // When nothing matched, this may still be the last CDATA value seen and not "".
+            // When no text matched, this is the last CDATA value seen inside nodeName, or "".
             return nodeValue;
         }
 
