@@ -32,9 +32,9 @@ namespace RenbeRix.HelperClasses
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			foreach (string strParam in splitParams)
 			{
-				string[] splitParamKeyValue = strParam.Split( new char[] { '=' } );
-				// Parameters with more than one '=' fall into neither branch and are dropped from
-				// the rebuilt query.
+				string[] splitParamKeyValue = strParam.Split( new char[] { '=' }, 2 );
+				// Only the first '=' separates key from value, so values containing '=' are kept
+				// whole in the rebuilt query.
 				if (splitParamKeyValue.Length == 1 && splitParamKeyValue[0].ToLower() != queryKey.ToLower())
 					sb.AppendFormat("{0}&", splitParamKeyValue[0]);
 				else if (splitParamKeyValue.Length == 2 && splitParamKeyValue[0].ToLower() != queryKey.ToLower())
@@ -51,7 +51,8 @@ namespace RenbeRix.HelperClasses
 		}
 
 		/// <summary>
-		/// The default value is also URL-decoded when decoding is requested.
+		/// The query value comes already decoded; only the default value is URL-decoded when
+		/// decoding is requested.
 		/// </summary>
 		private static string GetQuerystringValue(NameValueCollection querystring, string key, string defaultValue, bool returnValueUrlDecoded)
 		{
@@ -61,7 +62,7 @@ namespace RenbeRix.HelperClasses
 			else
 				value = querystring[key];
 			
-			if (returnValueUrlDecoded)
+			if (returnValueUrlDecoded && querystring[key] == null)
 				return System.Web.HttpUtility.UrlDecode(value);
 
 			return value;
