@@ -631,7 +631,7 @@ namespace RenbeRix.HelperClasses
 		/// <summary>
 		/// The note is expected to look like "action: detail". It is split at the first colon only,
 		/// so colons inside the detail survive. The action is logged before "by [user]" and the
-		/// detail after it. A note without a colon leaves notes with a single element.
+		/// detail after it. A note without a colon is logged with an empty detail.
 		/// </summary>
 		public static void AddDomainSettingsLog( UserData user, string domain, string note )
 		{
@@ -654,6 +654,7 @@ namespace RenbeRix.HelperClasses
 				securityLevel = "Domain Admin";
 			else
 				securityLevel = "User";
+			if( notes.Length < 2 ) notes = new string[] { notes[0], "" };
 			// An empty note leaves logText empty, so the file write appends nothing.
 			if( !string.IsNullOrEmpty( note ) )
 			{
@@ -722,6 +723,7 @@ namespace RenbeRix.HelperClasses
 			string fileIPAddress = HttpContext.Current.Request.UserHostAddress;
 			string sessionID = HttpContext.Current.Session != null ? HttpContext.Current.Session.SessionID.Substring( 0, 6 ) : "";
 			string[] notes = note.Split( new Char[] { ':' }, 2 );
+			if( notes.Length < 2 ) notes = new string[] { notes[0], "" };
 			string restOfString = "";
 			if( notes[1].Contains( "\n\n" ) )
 			{
@@ -770,6 +772,7 @@ namespace RenbeRix.HelperClasses
 		/// </summary>
 		public static void AddSystemSettingsLog( UserData user, string note )
 		{
+			if( note == null ) note = "";
 			string fileEmail = "";
 			if( Parser.VerifyEmail( user.EmailAddress ) )
 				fileEmail = user.EmailAddress;
@@ -792,6 +795,7 @@ namespace RenbeRix.HelperClasses
 			if( !string.IsNullOrEmpty( note ) )
 			{
 				string restOfString = "";
+				if( notes.Length < 2 ) notes = new string[] { notes[0], "" };
 				if( notes[1].Contains( "\n\n" ) )
 				{
 					string removeStr = "\n";
@@ -1056,10 +1060,10 @@ namespace RenbeRix.HelperClasses
 		}
         
         /// <summary>
-        /// Reports the first domain whose folder equals, contains or sits inside the given path,
-        /// comparing separator-split segments case-insensitively. For example, d:\mail conflicts
-        /// with d:\mail\example.com in either direction. The outputs are empty strings when no
-        /// domain conflicts.
+        /// Reports the first domain other than currentDomain whose folder equals, contains or sits
+        /// inside the given path, comparing separator-split segments case-insensitively. For
+        /// example, d:\mail conflicts with d:\mail\example.com in either direction. The outputs
+        /// are empty strings when no domain conflicts.
         /// </summary>
         public static bool IsFolderInUse( UserData currentUser, string path, string currentDomain, out string otherSiteName, out string otherSitePath )
 		{
@@ -1071,6 +1075,8 @@ namespace RenbeRix.HelperClasses
 			DomainData[] domains = RemoteWrapper.ListDomains( currentUser );
 			foreach( DomainData domain in domains )
 			{
+				if( currentDomain != null && string.Compare( domain.name, currentDomain, true, CultureInfo.InvariantCulture ) == 0 )
+					continue;
 				string domainPathChk = domain.path.Trim().ToLower( CultureInfo.InvariantCulture );
 				string[] domainPathChkArr = domainPathChk.Split( splitArr );
 				
