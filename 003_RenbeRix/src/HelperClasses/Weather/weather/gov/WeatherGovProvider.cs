@@ -38,6 +38,8 @@ namespace RenbeRix.HelperClasses.Weather.weather.gov
 			};
 			// Get LatLon for zip
 			var location = GetLatitudeLongitudeByZip(zipCode);
+			if (location == null)
+				return new Dictionary<DateTime, WeatherForDay>();
 
 			// Asks for a week of max and min temperature, weather and sky cover starting at
 			// today's local midnight. Result blocks this thread until the service answers.
