@@ -182,17 +182,22 @@ namespace RenbeRix.HelperClasses.WebDAV.Providers
         {
             // The privilege set only groups its children and carries no text value of its own.
             var privilegeSet = new WebDAVProperty("current-user-privilege-set", "DAV:", "");
-            var privilege = new WebDAVProperty("privilege", "DAV:", "");
             // The set is fixed: every user is reported as having read and all write rights,
             // whatever they can really do. Providers with narrower rights override this method.
-            privilege.SubProperties.Add(new WebDAVProperty("read", "DAV:", ""));
-            privilege.SubProperties.Add(new WebDAVProperty("write", "DAV:", ""));
-            privilege.SubProperties.Add(new WebDAVProperty("write-properties", "DAV:", ""));
-            privilege.SubProperties.Add(new WebDAVProperty("write-content", "DAV:", ""));
-            // All four rights sit under one privilege element, which the response then carries as
-            // the current user's privilege set.
-            privilegeSet.SubProperties.Add(privilege);
+            privilegeSet.SubProperties.Add(CreatePrivilege("read"));
+            privilegeSet.SubProperties.Add(CreatePrivilege("write"));
+            privilegeSet.SubProperties.Add(CreatePrivilege("write-properties"));
+            privilegeSet.SubProperties.Add(CreatePrivilege("write-content"));
+            // Each of the four rights sits in its own privilege element, which the response then
+            // carries as the current user's privilege set.
             return privilegeSet;
+        }
+
+        private static WebDAVProperty CreatePrivilege(string right)
+        {
+            var privilege = new WebDAVProperty("privilege", "DAV:", "");
+            privilege.SubProperties.Add(new WebDAVProperty(right, "DAV:", ""));
+            return privilege;
         }
 
     }
