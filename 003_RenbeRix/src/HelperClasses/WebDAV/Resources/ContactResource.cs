@@ -35,8 +35,8 @@ namespace RenbeRix.HelperClasses.WebDAV.Resources
 		}
 
 		/// <summary>
-		/// One context is shared through the whole tree, so a prop or param set in one branch is
-		/// still set in the branches that follow it.
+		/// Each prop or param filter evaluates its subqueries in its own context, so a prop or param
+		/// set in one branch does not carry into the branches that follow it.
 		/// </summary>
 		private bool MeetsABQueryFilter(ABQueryFilter filter, ABContext context)
 		{
@@ -69,10 +69,11 @@ namespace RenbeRix.HelperClasses.WebDAV.Resources
 				}
 				return false;
 			case ABQueryFilterType.Prop:
-				SwitchContext(context, filter.Attributes["name"], null);
+				var propContext = new ABContext();
+				SwitchContext(propContext, filter.Attributes["name"], null);
 				foreach (var subquery2 in filter.SubQueries)
 				{
-					myReturn = MeetsABQueryFilter(subquery2, context);
+					myReturn = MeetsABQueryFilter(subquery2, propContext);
 					if (filter.Attributes["binaryop"] == "and")
 					{
 						if (!myReturn)
@@ -93,17 +94,18 @@ namespace RenbeRix.HelperClasses.WebDAV.Resources
 			case ABQueryFilterType.Param:
 				// A param with no subqueries only checks that the parameter exists; otherwise
 				// every subquery must pass.
-				SwitchContext(context, null, filter.Attributes["name"]);
+				var paramContext = new ABContext { Prop = context.Prop };
+				SwitchContext(paramContext, null, filter.Attributes["name"]);
 				if (filter.SubQueries.Count == 0)
 				{
-					return IsContextDefined(context);
+					return IsContextDefined(paramContext);
 				}
 				using (var enumerator = filter.SubQueries.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
 						var subquery3 = enumerator.Current;
-						if (!MeetsABQueryFilter(subquery3, context))
+						if (!MeetsABQueryFilter(subquery3, paramContext))
 						{
 							return false;
 						}
