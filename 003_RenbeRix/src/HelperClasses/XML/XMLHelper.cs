@@ -54,16 +54,19 @@ namespace RenbeRix.HelperClasses.XML
 								}
 							break;
 						case XmlNodeType.Attribute:
-							// These cases only record the value; the loop keeps reading, so a
-							// later node may overwrite it and the last one seen is returned if
-							// nothing matches.
-							returnString = reader.Value.ToString();
+							// These cases only record the value of the requested node once the
+							// parent has been seen; the loop keeps reading, so a later match may
+							// overwrite it and the last one seen is returned.
+							if(currentNode == nodeName && parent)
+								returnString = reader.Value.ToString();
 							break;
 						case XmlNodeType.CDATA:
-							returnString = reader.Value.ToString();
+							if(currentNode == nodeName && parent)
+								returnString = reader.Value.ToString();
 							break;
 						case XmlNodeType.Entity:
-							returnString = reader.Value.ToString();
+							if(currentNode == nodeName && parent)
+								returnString = reader.Value.ToString();
 							break;
 						default:
 							break;
