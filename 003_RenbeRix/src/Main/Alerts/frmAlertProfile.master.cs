@@ -180,12 +180,12 @@ namespace RenbeRix.Main.Alerts
             if (Global.CurrentUser.SecurityFlags.IsSystemAdmin)
             {
                 RemoteWrapper.UpdateSystemAlertProfile(Global.CurrentUser, profile);
-                AdministrativeLog.Instance.Log(string.Format("System alert profile edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Auth);
+                AdministrativeLog.Instance.Log(string.Format("System alert profile edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Audit);
             }
             else if (Global.CurrentUser.SecurityFlags.IsDomainAdmin && IsDomainLevel)
             {
                 RemoteWrapper.UpdateDomainAlertProfile(Global.CurrentUser, Global.CurrentUser.Domain, profile);
-                AdministrativeLog.Instance.Log(string.Format("Domain alert profile edited on domain '{0}' by '{1}'", Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), EvbeDex.Common.Logging.LogLevels.Auth);
+                AdministrativeLog.Instance.Log(string.Format("Domain alert profile edited on domain '{0}' by '{1}'", Global.CurrentUser.Domain, Global.CurrentUser.EmailAddress), EvbeDex.Common.Logging.LogLevels.Audit);
             }
             else
             {
