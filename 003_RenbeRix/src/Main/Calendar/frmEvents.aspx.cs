@@ -153,6 +153,7 @@ namespace RenbeRix.Main.Calendar
         #endregion
 
         ZallaLio.Config.Calendaring.CalendarData _calData = null;
+        private bool _accessDenied = false;
 
         /// <summary>
         /// The data is fetched at most once per request and then reused. The "user" query value
@@ -210,7 +211,10 @@ namespace RenbeRix.Main.Calendar
             // When sharing verification fails or access is denied, the rest of the setup is
             // skipped and no grid is built.
             if (!SetupSharing())
+            {
+                _accessDenied = true;
                 return;
+            }
 
             HyperContextMenu1.CreateHyperMenu(HyperGrid1, null, btnEdit, btnDelete);
 
@@ -404,6 +408,9 @@ namespace RenbeRix.Main.Calendar
         /// </summary>
         public void GenerateGrid()
         {
+            if (_accessDenied)
+                return;
+
             // Every edit link opens as a popup. The {0} in the URL is filled with each row's GUID
             // by the URL column.
             string ssl = "popup=true&";
