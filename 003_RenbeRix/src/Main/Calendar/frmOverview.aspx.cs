@@ -1006,6 +1006,8 @@ namespace RenbeRix.Main.Calendar
             switch (args.ClickedItem.Value)
             {
                 case "delete":
+                    if (m_access < ShareAccess.Full)
+                        break;
                     string deleteId = MenuID.Value;
                     VCalendar deletedInvitation = null;
                     foreach (CalendarEventData calendarEvent in this.calData.Events)
