@@ -153,9 +153,8 @@ namespace RenbeRix.Main.Calendar
                 else if (uid[0] == 'E')
                 {
                     uid = uid.Substring(1);
-                    // Events are looked up in the "" calendar here, while dismiss and snooze use
-                    // CalendarName.
-                    CalendarData cd = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.domain, Global.CurrentUser.userName, "");
+                    // Events are looked up in CalendarName here, as dismiss and snooze do.
+                    CalendarData cd = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.domain, Global.CurrentUser.userName, CalendarName);
                     foreach (CalendarEventData ced in cd.Events)
                     {
                         if (ced.UID == uid)
