@@ -54,6 +54,19 @@ namespace RenbeRix.Main.MailReadFiles
 			return (MessageData)Session["CurrentMessage"];
 		}
 
+		private static readonly string[] serverExtensions = { ".aspx", ".asp", ".ashx", ".asmx", ".ascx", ".asax", ".axd", ".config", ".cs", ".vb", ".cshtml", ".vbhtml", ".svc", ".soap", ".rem", ".asa", ".cer", ".cdx", ".idc", ".shtm", ".shtml", ".stm", ".xamlx", ".master", ".php", ".pl", ".exe", ".dll", ".bat", ".cmd" };
+
+		/// <summary>
+		/// Gives a name that the web server will not run as a script or handler.
+		/// </summary>
+		private static string SafeFileName(string name)
+		{
+			string ext = Path.GetExtension(name.TrimEnd('.', ' ')).ToLowerInvariant();
+			if (Array.IndexOf(serverExtensions, ext) >= 0)
+				name += ".txt";
+			return name;
+		}
+
 		/// <summary>
 		/// Creates an output file of the attachment and returns an html link to that file.
 		/// </summary>
@@ -70,6 +83,7 @@ namespace RenbeRix.Main.MailReadFiles
 				Directory.CreateDirectory(filePath);
 
 				// Point this to the local file
+				fileName = SafeFileName(fileName);
 				filePath += @"\" + fileName;
 				byte[] binaryData;
 				binaryData = Convert.FromBase64String(part.text.Trim());
@@ -89,6 +103,7 @@ namespace RenbeRix.Main.MailReadFiles
 				Directory.CreateDirectory(filePath);
 
 				// Point this to the local file
+				fileName = SafeFileName(fileName);
 				filePath += @"\" + fileName;
 				StreamWriter sw = new StreamWriter(filePath, false);
 				sw.Write(part.text);
