@@ -179,9 +179,12 @@ namespace RenbeRix.Main
                 ResourceDropDown.Items.Add(GlobalStrings.Calendar);
                 ResourceDropDown.Items.Add(GlobalStrings.Tasks);
                 ResourceDropDown.Items.Add(GlobalStrings.Room);
-                // Selecting by value assumes the type part of the id matches one of the three
-                // localised item texts.
-                ResourceDropDown.SelectedValue = type;
+                // Selecting by value happens only when the type part of the id matches one of the
+                // three localised item texts.
+                if (ResourceDropDown.Items.FindByValue(type) != null)
+                {
+                    ResourceDropDown.SelectedValue = type;
+                }
                 ResourceDropDown.Enabled = false;
             }
             else
