@@ -161,7 +161,7 @@ namespace RenbeRix.Main
 			if (startIndex == -1 || endIndex == -1 || startIndex > endIndex)
 				return new List<string>();
 
-			return uids.GetRange(startIndex, endIndex - startIndex);
+			return uids.GetRange(startIndex, endIndex - startIndex + 1);
 		}
 		#endregion
 
