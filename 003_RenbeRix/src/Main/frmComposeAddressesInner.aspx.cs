@@ -140,7 +140,7 @@ namespace RenbeRix.Main
 					{
 						sb.Append("; ");
 					}
-					sb.AppendFormat("{0}", i.Cells[3].Text);
+					sb.AppendFormat("{0}", EvbeDex.Common.XSS.XSSHelper.SanitizeForScript(Server.HtmlDecode(i.Cells[3].Text)));
 				}
 			}
 			
