@@ -654,9 +654,10 @@ namespace RenbeRix.Main
                 lstTemplates.Items.Add(temp.Name, temp.ID);
             }
 
-            // This throws when the previously selected name is no longer among the templates.
-            if (selectedItemText.HasValue())
-                lstTemplates.Items.FindByText(selectedItemText).Selected = true;
+            // The previous selection is restored only when that name is still among the templates.
+            ListItem selectedItem = selectedItemText.HasValue() ? lstTemplates.Items.FindByText(selectedItemText) : null;
+            if (selectedItem != null)
+                selectedItem.Selected = true;
         }
 
         private void CheckAndSetupListMode()
@@ -1893,7 +1894,7 @@ namespace RenbeRix.Main
 
         /// <summary>
         /// Writes the full original message to a temp .eml and lists it as an attachment. The
-        /// source is the current user's mailbox, not the resource owner's.
+        /// source is the mailbox given by the email argument.
         /// </summary>
         private void AttachOriginalMessage(string email, string folder, uint uid)
         {
@@ -2210,7 +2211,7 @@ namespace RenbeRix.Main
                 sbMessageHTML.Append("<span style='font-family: tahoma,arial,sans-serif; font-size: 10pt;'>Original message attached.</span>");
                 try
                 {
-                    AttachOriginalMessage(Global.CurrentUser.EmailAddress, Request.QueryString["folder"], uint.Parse(Request.QueryString["uid"]));
+                    AttachOriginalMessage(ResourceOwnerEmail, Request.QueryString["folder"], uint.Parse(Request.QueryString["uid"]));
                 }
                 catch (Exception err)
                 {
@@ -2917,6 +2918,7 @@ namespace RenbeRix.Main
             catch (Exception e)
             {
                 Utility.LogError(e, "Failed to save message");
+                failedToSaveDraft = true;
                 ResultFailure = RenbeRix.HelperClasses.GlobalStrings.FailedToSaveSettings;
             }
         }
