@@ -27,8 +27,9 @@ namespace RenbeRix.Main
 
 			string guid = HelperClasses.Contacts.AddressBook.LoadUserAddressBook(Global.CurrentUser.EmailAddress).GetUIDFromEmail(email);
 			
+			// The values are encoded for the query; the address's "@" is kept as it is.
 			if (string.IsNullOrEmpty(guid))
-				return string.Format("{1}Main/frmContact.aspx?email={0}&displ={2}&nc=true&inpopup=true", email, EvbeDex.Web.WebPath.VirtualAppPath, displ);
+				return string.Format("{1}Main/frmContact.aspx?email={0}&displ={2}&nc=true&inpopup=true", Server.UrlEncode(email).Replace("%40", "@"), EvbeDex.Web.WebPath.VirtualAppPath, Server.UrlEncode(displ));
 
 			return string.Format("{1}Main/frmContact.aspx?guid={0}&inpopup=true", guid, EvbeDex.Web.WebPath.VirtualAppPath);
 		}
