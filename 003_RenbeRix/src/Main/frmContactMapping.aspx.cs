@@ -25,6 +25,7 @@ namespace RenbeRix.Main
         /// </summary>
         private ShareAccess _shareAccess;
         private bool _shared = false;
+        private bool _accessFailed = false;
 
         protected override void OnInit(EventArgs e)
         {
@@ -93,7 +94,7 @@ namespace RenbeRix.Main
         {
             // The inner list gets its own Guid-based ID. The value is still read back through the
             // setting's posted name.
-            ddl.ID = "ddl_" + field.Guid;
+            ddl.ID = field.Guid + "_SettingDropDown";
             // The first item added becomes the default selection, so unmapped columns go to the
             // notes unless the user changes them.
             ddl.Items.Add(new ListItem(GlobalStrings.AddToNote, "0"));
@@ -150,6 +151,7 @@ namespace RenbeRix.Main
             catch (Exception ex)
             {
                 ResultFailure = ex.Message;
+                _accessFailed = true;
                 return;
             }
         }
@@ -162,6 +164,10 @@ namespace RenbeRix.Main
         /// <param name="e"></param>
         private void btnContinue_Click(object sender, EventArgs e)
         {
+            if (_accessFailed)
+            {
+                return;
+            }
             // Loop through each uploaded contact
             foreach(ContactData contact in SessionData.UploadedContacts)
             {
