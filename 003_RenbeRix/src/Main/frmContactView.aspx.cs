@@ -87,7 +87,7 @@ namespace RenbeRix.Main {
                 var mailUrl = string.Format("{0}Main/frmContact.aspx?guid={1}&galuser={2}&ab=global&mapped=true", EvbeDex.Web.WebPath.VirtualAppPath, guid, user);
                 // The guid without dashes names the popup window, so opening the same contact
                 // again reuses one window.
-                btnEdit.ClientSideCommand = "OpenUniqueNewMessage('" + XSSHelper.SanitizeForScript(mailUrl) + "', 800, 700, '" + guid.Replace("-", "") + "')";
+                btnEdit.ClientSideCommand = "OpenUniqueNewMessage('" + XSSHelper.SanitizeForScript(mailUrl) + "', 800, 700, '" + XSSHelper.SanitizeForScript(guid.Replace("-", "")) + "')";
 
                 // Disable delete button
                 this.btnDelete.Visible = false;
