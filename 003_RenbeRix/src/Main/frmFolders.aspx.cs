@@ -88,7 +88,7 @@ namespace RenbeRix.Main
 
             row[PAGE_Folder] = string.Format("<a href='{2}?folder={0}'>{1}</a>",
                 System.Web.HttpUtility.UrlEncode(f.Name),
-                f.Name.Replace(@"\", " \\ "),
+                System.Web.HttpUtility.HtmlEncode(f.Name.Replace(@"\", " \\ ")),
                 RenbeRix.HelperClasses.UserInformation.UsersMailPage);
 
             row["ItemCount"] = (f.TotalMessages).ToString("N0");
@@ -114,7 +114,7 @@ namespace RenbeRix.Main
 				del = AppendReturnPath(del, PagePathAndQuery);
 				row["DeleteLink"] = string.Format("<a href='{0}' onclick=\"javascript: return confirm('{1}');\">{2}</a>", 
 					del, 
-					string.Format(PageString("DeleteConfirmation"), f.Name.Replace("\\", "\\\\").Replace("'", "\\'")),
+					System.Web.HttpUtility.HtmlEncode(string.Format(PageString("DeleteConfirmation"), f.Name.Replace("\\", "\\\\").Replace("'", "\\'"))),
 					GlobalString("@Delete"));
 			}
 
