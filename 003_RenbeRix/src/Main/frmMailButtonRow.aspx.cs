@@ -64,7 +64,7 @@ namespace RenbeRix.Main
 			if(!IsPostBack)
 			{
 				string folder = Request.QueryString["folder"];
-				this.Title = "ZallaLio – Read Message from Folder " + folder;
+				this.Title = "ZallaLio – Read Message from Folder " + HttpUtility.HtmlEncode(folder);
 				btnBack.Text = "Back to " + HttpUtility.HtmlEncode(folder);
         
 				//Populate folders
