@@ -136,7 +136,7 @@ namespace RenbeRix.Main
           if(part.type.ToLower() == "message" && part.subType.ToLower() == "rfc822")
             filename += ".eml";
 
-          sbAttachments.AppendFormat(attString, HttpUtility.UrlEncode(currentFolder),msg.uid,part.partID,HttpUtility.UrlEncode(filename), filename);
+          sbAttachments.AppendFormat(attString, HttpUtility.UrlEncode(currentFolder),msg.uid,part.partID,HttpUtility.UrlEncode(filename), htmlString(filename));
         }
       }
 
