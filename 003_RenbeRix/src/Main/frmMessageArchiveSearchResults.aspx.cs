@@ -137,7 +137,7 @@ namespace RenbeRix.Main
 			if (id1 == -1 || id2 == -1 || id1 > id2)
 				return new List<string>();
 
-			return uids.GetRange(id1, id2 - id1);
+			return uids.GetRange(id1, id2 - id1 + 1);
 		}
 
 		private void btnRefresh_Click(object sender, EventArgs e)
