@@ -181,6 +181,8 @@ namespace RenbeRix.Main
 							break;
 					}
 				}
+				// A saved account keeps its retrieval type; only a new account can choose one.
+				ddRetrievalType.ReadOnly = useAccountValues;
 				// Called directly with null arguments so the first render shows the right fields
 				// for the selected type. For a new account it also runs the domain limit check
 				// before the user enters anything.
