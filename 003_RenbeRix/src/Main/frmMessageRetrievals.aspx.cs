@@ -186,7 +186,8 @@ namespace RenbeRix.Main
 
         protected void btnEdit_Click(object sender, EventArgs e)
         {
-            Response.Redirect(WebPath.VirtualAppPath + "Main/frmMessageRetrieval.aspx");
+            string editId = HyperGrid1.CheckedRows.Cast<string>().FirstOrDefault();
+            Response.Redirect(WebPath.VirtualAppPath + "Main/frmMessageRetrieval.aspx" + (editId != null ? "?editid=" + editId : string.Empty));
         }
 
         protected void btnNew_Click(object sender, EventArgs e)
