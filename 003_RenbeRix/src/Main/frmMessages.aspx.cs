@@ -1059,9 +1059,8 @@ namespace RenbeRix.Main
             {
                 foreach (var uid in list.selected)
                 {
-                    // Sender lookups always use the signed-in user's mailbox and the current
-                    // folder, whatever owner and folder the group names.
-                    var message = RemoteWrapper.GetMessageInfo(MMD.CurrentUser, MMD.CurrentUser.EmailAddress, MMD.Folder.Name, uid);
+                    // Sender lookups use the owner and folder that each group names.
+                    var message = RemoteWrapper.GetMessageInfo(MMD.CurrentUser, list.owner, list.folder, uid);
                     var tmpFrom = EmailParser.GetEmailAddress(message.From);
                     if (!senders.Contains(tmpFrom))
                         senders.Add(tmpFrom);
