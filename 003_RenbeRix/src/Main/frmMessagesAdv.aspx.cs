@@ -405,7 +405,7 @@ namespace RenbeRix.Main
 				Session["__FUNCOLORS"] = Request.QueryString["FUNCOLORS"];
 			string funcColors = string.Empty;
 			if(Session["__FUNCOLORS"]!=null)
-				funcColors = ",'" + Session["__FUNCOLORS"] + "'";
+				funcColors = ",'" + EscapeForScriptAttribute((string)Session["__FUNCOLORS"]) + "'";
 			if(UserCache.GetUsersMailSettings(RenbeRix.Global.CurrentUser, RenbeRix.Global.CurrentUser.EmailAddress).previewLines == 0)
 			{
 				((ClientTemplate)Grid1.ClientTemplates[6]).Text = "";
@@ -508,6 +508,19 @@ namespace RenbeRix.Main
 				Grid1.Levels[0].ConditionalFormats[3].SelectedHoverRowCssClass = "";
 			}
 			#endregion
+		}
+
+		private static string EscapeForScriptAttribute(string value)
+		{
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			foreach(char c in value)
+			{
+				if((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9'))
+					sb.Append(c);
+				else
+					sb.Append("\\u" + ((int)c).ToString("x4"));
+			}
+			return sb.ToString();
 		}
 
 		public string GenerateFixGrid()
