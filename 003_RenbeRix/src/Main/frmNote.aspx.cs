@@ -63,10 +63,10 @@ namespace RenbeRix.Main
         {
             get
             {
-                string categoryQs = Request.QueryString["category"] == null ? "" : "&category=" + Request.QueryString["category"];
                 string colorQs = Request.QueryString["color"] == null ? "" : "&color=" + Request.QueryString["color"];
                 string noCat = Request.QueryString["nocategory"] == null ? "" : "&nocategory=" + Request.QueryString["nocategory"];
-                return categoryQs + noCat + colorQs;
+                // category is already carried in the save link's own query string
+                return noCat + colorQs;
             }
         }
 
@@ -197,11 +197,14 @@ namespace RenbeRix.Main
             }
 
             //build satus string
-            string linkUrl = string.Format("frmNotes.aspx{0}", qs);
+            string returnQs = ReturnQS;
+            if (returnQs.Length > 0 && qs.Length == 0)
+                returnQs = "?" + returnQs.Substring(1);
+            string linkUrl = string.Format("frmNotes.aspx{0}", qs + returnQs);
 
             if (readOnly)
             {
-                Response.Redirect(linkUrl + ReturnQS);
+                Response.Redirect(linkUrl);
                 return;
             }
             else
@@ -226,7 +229,7 @@ namespace RenbeRix.Main
             if(Request.QueryString["popup"].HasValue())
                 ScriptManager.RegisterStartupScript(Page, this.GetType(), "CloseWindow", "if (window.opener.UpdateGrid) window.opener.UpdateGrid(); window.close();", true);
             else
-                Response.Redirect(linkUrl + ReturnQS);
+                Response.Redirect(linkUrl);
         }
 
         private void SetNoteValues(Note note)
