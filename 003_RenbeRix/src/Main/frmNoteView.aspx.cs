@@ -109,8 +109,8 @@ namespace RenbeRix.Main
 
             var note = RemoteWrapper.GetNote(Global.CurrentUser, user, guid);
 
-            var engLink = string.Format("{0}Main/frmNote.aspx?edit={1}&user={2}&mapped={3}", WebPath.VirtualAppPath, guid, username, (!username.EqualsInvariant(Global.CurrentUser.UserName)).ToString().ToLowerInvariant());
-            btnEdit.ClientSideCommand = "OpenUniqueNewMessage('" + engLink + "', 600, 400, '" + guid.Replace("-", "") + "')";
+            var engLink = string.Format("{0}Main/frmNote.aspx?edit={1}&user={2}&mapped={3}", WebPath.VirtualAppPath, System.Web.HttpUtility.UrlEncode(guid), System.Web.HttpUtility.UrlEncode(username), (!username.EqualsInvariant(Global.CurrentUser.UserName)).ToString().ToLowerInvariant());
+            btnEdit.ClientSideCommand = "OpenUniqueNewMessage('" + System.Web.HttpUtility.JavaScriptStringEncode(engLink) + "', 600, 400, '" + System.Web.HttpUtility.JavaScriptStringEncode(guid.Replace("-", "")) + "')";
 
             tiledDetails.HeaderText = GlobalStrings.Details;
             var color = note.color.HasValue() ? note.color : "white";
@@ -162,6 +162,13 @@ namespace RenbeRix.Main
                 {
                     // Swallow.
                 }
+
+                // Scripts and other unsafe markup go, whether or not the note parsed above.
+                content = EvbeDex.Web.Utility.HtmlSanitizer.Sanitize(content).Html;
+            }
+            else
+            {
+                content = System.Web.HttpUtility.HtmlEncode(content);
             }
 
             noteContent.Text = content;
