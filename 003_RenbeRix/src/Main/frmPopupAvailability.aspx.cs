@@ -102,7 +102,7 @@ namespace RenbeRix.Main {
                 foreach (ShareConnectorData scdtmp in scd) {
                     if (thisPublicAvail)
                         break;
-                    if (scdtmp.OwnerUsername == s && scdtmp.ShareType == SharingItem.Availability)
+                    if (scdtmp.OwnerUsername == s.Split('@')[0] && scdtmp.ShareType == SharingItem.Availability)
                         thisPublicAvail = true;
                 }
                 ImageLiteral.Text += string.Format("<tr><td class=\"AvailabilityLabel\">{0}{2}</td><td class=\"AvailabilitySetting\">{1}</td></tr>", System.Web.HttpUtility.HtmlEncode(s.Split('@')[0]), GenerateImage(s, ColorScheme.Others), thisPublicAvail ? "" : "*");
@@ -162,47 +162,53 @@ namespace RenbeRix.Main {
         /// narrower, so the shadow shows on the right edge.
         /// </summary>
         void DrawSemi3dBlock(Graphics g, Color inner, Color border, Color shadow, int x, int y, int width, int height) {
-            g.FillRectangle(new SolidBrush(shadow), new Rectangle(x + 1, y - 1, width - 1, height + 1));
-            g.FillRectangle(new SolidBrush(inner), new Rectangle(x, y, width - 2, height));
-            g.DrawRectangle(new Pen(new SolidBrush(border), 1), new Rectangle(x, y, width - 2, height));
+            using (SolidBrush shadowBrush = new SolidBrush(shadow))
+            using (SolidBrush innerBrush = new SolidBrush(inner))
+            using (Pen borderPen = new Pen(border, 1)) {
+                g.FillRectangle(shadowBrush, new Rectangle(x + 1, y - 1, width - 1, height + 1));
+                g.FillRectangle(innerBrush, new Rectangle(x, y, width - 2, height));
+                g.DrawRectangle(borderPen, new Rectangle(x, y, width - 2, height));
+            }
         }
 
         string GenerateHeader() {
             string filename = Guid.NewGuid().ToString("n") + ".png";
             
-            Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppArgb);
-            Graphics g = Graphics.FromImage(bmp);
-            g.PageUnit = GraphicsUnit.Pixel;
-            g.PageScale = 1;
-            g.FillRectangle(new SolidBrush(System.Drawing.Color.White), 0, 0, width, height);
+            using (Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppArgb))
+            using (Graphics g = Graphics.FromImage(bmp))
+            using (SolidBrush whiteBrush = new SolidBrush(System.Drawing.Color.White))
+            using (SolidBrush blackBrush = new SolidBrush(System.Drawing.Color.Black))
+            using (Font font = new Font("Arial", 9)) {
+                g.PageUnit = GraphicsUnit.Pixel;
+                g.PageScale = 1;
+                g.FillRectangle(whiteBrush, 0, 0, width, height);
 
-            Font font = new Font("Arial", 9);
+                int section = 0;
+                // One label per hour, centred in its 20 px section.
+                for (DateTime dt = thedate; dt < thedate.AddDays(1); dt = dt.AddHours(1)) {
+                    string header = dt.ToString("hh");
+                    try {
+                        // The hour is cut from the culture's long time pattern so it follows the local
+                        // 12 or 24 hour style; if there is no colon the hh value stays.
+                        string time = dt.ToString("T");
+                        header = time.Substring(0, time.IndexOf(':'));
+                    }
+                    catch { }
+                    float width = g.MeasureString(header, font).Width;
+                    float x = (section * sectionWidth + sectionWidth / 2 - width / 2);
+                    g.DrawString(header, font, blackBrush, x, 4);
+                    section++;
+                }
 
-            int section = 0;
-            // One label per hour, centred in its 20 px section.
-            for (DateTime dt = thedate; dt < thedate.AddDays(1); dt = dt.AddHours(1)) {
-                string header = dt.ToString("hh");
+                g.Dispose();
+                string filepath = System.IO.Path.Combine(RenbeRix.HelperClasses.Misc.ZallaLioPaths.MailProcessingPath, filename);
+                // The saving error is ignored, so the img tag is returned even when no file was
+                // written.
                 try {
-                    // The hour is cut from the culture's long time pattern so it follows the local
-                    // 12 or 24 hour style; if there is no colon the hh value stays.
-                    string time = dt.ToString("T");
-                    header = time.Substring(0, time.IndexOf(':'));
+                    bmp.Save(filepath, ImageFormat.Png);
                 }
                 catch { }
-                float width = g.MeasureString(header, font).Width;
-                float x = (section * sectionWidth + sectionWidth / 2 - width / 2);
-                g.DrawString(header, font, new SolidBrush(System.Drawing.Color.Black), x, 4);
-                section++;
             }
-
-            g.Dispose();
-            string filepath = System.IO.Path.Combine(RenbeRix.HelperClasses.Misc.ZallaLioPaths.MailProcessingPath, filename);
-            // The saving error is ignored, so the img tag is returned even when no file was
-            // written.
-            try {
-                bmp.Save(filepath, ImageFormat.Png);
-            }
-            catch { }
             return string.Format("<img src=\"{1}MailProcessing/{0}\">", filename, WebPath.VirtualAppPath);
         }
 
@@ -210,23 +216,26 @@ namespace RenbeRix.Main {
             string filename = Guid.NewGuid().ToString("n") + ".png";
             string domain = Global.CurrentUser.Domain;
             
-            Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppArgb);
-            Graphics g = Graphics.FromImage(bmp);
-            g.PageUnit = GraphicsUnit.Pixel;
-            g.PageScale = 1;
-            g.FillRectangle(new SolidBrush(System.Drawing.Color.White), 0, 0, width, height);
-            DrawSemi3dBlock(g, System.Drawing.Color.LightGray, System.Drawing.Color.Black, System.Drawing.Color.DarkGray, 0, 7, width, 4);
-            for (int i = 1; i < 24; i++) {
-                g.DrawLine(new Pen(new SolidBrush(System.Drawing.Color.Black), 1), i * sectionWidth, 7, i * sectionWidth, 10);
-            }
+            using (Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppArgb))
+            using (Graphics g = Graphics.FromImage(bmp))
+            using (SolidBrush whiteBrush = new SolidBrush(System.Drawing.Color.White))
+            using (Pen blackPen = new Pen(System.Drawing.Color.Black, 1)) {
+                g.PageUnit = GraphicsUnit.Pixel;
+                g.PageScale = 1;
+                g.FillRectangle(whiteBrush, 0, 0, width, height);
+                DrawSemi3dBlock(g, System.Drawing.Color.LightGray, System.Drawing.Color.Black, System.Drawing.Color.DarkGray, 0, 7, width, 4);
+                for (int i = 1; i < 24; i++) {
+                    g.DrawLine(blackPen, i * sectionWidth, 7, i * sectionWidth, 10);
+                }
 
-            GetDomainResourceTimes(domainResourceID, domain, g, cs);
-            g.Dispose();
-            string filepath = System.IO.Path.Combine(RenbeRix.HelperClasses.Misc.ZallaLioPaths.MailProcessingPath, filename);
-            try {
-                bmp.Save(filepath, ImageFormat.Png);
+                GetDomainResourceTimes(domainResourceID, domain, g, cs);
+                g.Dispose();
+                string filepath = System.IO.Path.Combine(RenbeRix.HelperClasses.Misc.ZallaLioPaths.MailProcessingPath, filename);
+                try {
+                    bmp.Save(filepath, ImageFormat.Png);
+                }
+                catch { }
             }
-            catch { }
             return string.Format("<img src=\"{1}MailProcessing/{0}\">", filename, WebPath.VirtualAppPath);
         }
 
@@ -242,26 +251,29 @@ namespace RenbeRix.Main {
                 domain = Split[1];
             }
             
-            Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppArgb);
-            Graphics g = Graphics.FromImage(bmp);
-            g.PageUnit = GraphicsUnit.Pixel;
-            g.PageScale = 1;
-            g.FillRectangle(new SolidBrush(System.Drawing.Color.White), 0, 0, width, height);
-            DrawSemi3dBlock(g, System.Drawing.Color.LightGray, System.Drawing.Color.Black, System.Drawing.Color.DarkGray, 0, 7, width, 4);
-            for (int i = 1; i < 24; i++) {
-                g.DrawLine(new Pen(new SolidBrush(System.Drawing.Color.Black), 1), i * sectionWidth, 7, i * sectionWidth, 10);
-            }
+            using (Bitmap bmp = new Bitmap(width, height, PixelFormat.Format32bppArgb))
+            using (Graphics g = Graphics.FromImage(bmp))
+            using (SolidBrush whiteBrush = new SolidBrush(System.Drawing.Color.White))
+            using (Pen blackPen = new Pen(System.Drawing.Color.Black, 1)) {
+                g.PageUnit = GraphicsUnit.Pixel;
+                g.PageScale = 1;
+                g.FillRectangle(whiteBrush, 0, 0, width, height);
+                DrawSemi3dBlock(g, System.Drawing.Color.LightGray, System.Drawing.Color.Black, System.Drawing.Color.DarkGray, 0, 7, width, 4);
+                for (int i = 1; i < 24; i++) {
+                    g.DrawLine(blackPen, i * sectionWidth, 7, i * sectionWidth, 10);
+                }
 
-            if (cs == ColorScheme.Group)
-                DrawGroup(g, cs);
-            else
-                GetTimes(user, domain, g, cs);
-            g.Dispose();
-            string filepath = System.IO.Path.Combine(RenbeRix.HelperClasses.Misc.ZallaLioPaths.MailProcessingPath, filename);
-            try {
-                bmp.Save(filepath, ImageFormat.Png);
+                if (cs == ColorScheme.Group)
+                    DrawGroup(g, cs);
+                else
+                    GetTimes(user, domain, g, cs);
+                g.Dispose();
+                string filepath = System.IO.Path.Combine(RenbeRix.HelperClasses.Misc.ZallaLioPaths.MailProcessingPath, filename);
+                try {
+                    bmp.Save(filepath, ImageFormat.Png);
+                }
+                catch { }
             }
-            catch { }
             return string.Format("<img src=\"{1}MailProcessing/{0}\">", filename, WebPath.VirtualAppPath);
         }
 
@@ -422,7 +434,7 @@ namespace RenbeRix.Main {
                             }
                             for (int i = 1; i < 24; i++) {
                                 if (i * sectionWidth > begin && i * sectionWidth < begin + length) {
-                                    g.DrawLine(new Pen(new SolidBrush(System.Drawing.Color.Black), 1), i * sectionWidth, 4, i * sectionWidth, 15);
+                                    g.DrawLine(Pens.Black, i * sectionWidth, 4, i * sectionWidth, 15);
                                 }
                             }
                         }
@@ -471,7 +483,7 @@ namespace RenbeRix.Main {
                         // block has covered them.
                         for (int i = 1; i < 24; i++) {
                             if (i * sectionWidth > begin && i * sectionWidth < begin + length) {
-                                g.DrawLine(new Pen(new SolidBrush(System.Drawing.Color.Black), 1), i * sectionWidth, 4, i * sectionWidth, 15);
+                                g.DrawLine(Pens.Black, i * sectionWidth, 4, i * sectionWidth, 15);
                             }
                         }
                     }
