@@ -269,7 +269,7 @@ namespace RenbeRix.Main
 
 			if (blnAddressFound)
 			{
-				this.Response.Write(strScript.Replace("{0}", to.ToString()));
+				this.Response.Write(strScript.Replace("{0}", HttpUtility.JavaScriptStringEncode(to.ToString())));
 			}
 			else
 			{
