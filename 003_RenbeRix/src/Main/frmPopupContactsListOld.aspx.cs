@@ -172,7 +172,7 @@ top.opener.document.Form1['{0}'].value += '; {1}; ';
             }
 
             if (blnAddressFound) {
-                this.Response.Write(strScript.Replace("{0}", EncodeScriptString(findType)).Replace("{1}", to.ToString()));
+                this.Response.Write(strScript.Replace("{0}", EncodeScriptString(findType)).Replace("{1}", EncodeScriptString(to.ToString())));
             } else {
                 this.Response.Write(@"<script language=javascript>
 window.parent.close();
