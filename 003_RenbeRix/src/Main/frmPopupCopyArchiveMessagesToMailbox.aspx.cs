@@ -83,7 +83,7 @@ namespace RenbeRix.Main
             Title = GlobalStrings.CopyToMailbox;
             // Non-admins enter only a username, because the domain is appended in
             // GetDestinationEmailAddress.
-            if (!IsPostBack && !IsSystemAdmin)
+            if (!IsPostBack && Global.CurrentAdmin == null && !IsSystemAdmin)
             {
                 this.txtDestMailbox.LabelResourceID = @"@Username";
             }
