@@ -164,7 +164,8 @@ namespace RenbeRix.Main
                     // open.
                     if (hiddenField.Value == "goback")
                     {
-                        FolderTrace = FolderTrace.Substring(0, FolderTrace.LastIndexOf(','));
+                        int lastComma = FolderTrace.LastIndexOf(',');
+                        FolderTrace = lastComma >= 0 ? FolderTrace.Substring(0, lastComma) : "dropbox";
                     }
                     else
                     {
