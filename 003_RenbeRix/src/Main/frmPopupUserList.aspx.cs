@@ -110,13 +110,13 @@ namespace RenbeRix.Main
             if (sb.Length > 0)
               sb.Append("\\r\\n");
 
-            sb.AppendFormat("{0}", email);
+            sb.AppendFormat("{0}", HttpUtility.JavaScriptStringEncode(email));
           }
 
 
         if (selected)
           {
-            // Addresses go into a double-quoted script string unescaped.
+            // Addresses go into a double-quoted script string, each encoded for JavaScript.
             string script = "GetRadWindow().element.value = \"" + sb.ToString() + "\"; ClosePopup();";
             ScriptManager.RegisterStartupScript(Page, GetType(), "close", script, true);
           }
