@@ -226,11 +226,13 @@ namespace RenbeRix.Main
     {
       var uid = "";
 
-      // With no id, uid stays empty and only a feed with an empty UID matches.
+      // With no id, the first feed is used, as in GenerateGrid; an empty id matches only a feed with an empty UID.
       if (Request.QueryString["id"] != null && Request.QueryString["id"] != "")
         uid = Request.QueryString["id"];
 
       RSSFeed feed = RemoteWrapper.GetRSSFeeds(Global.CurrentUser, Global.CurrentUser.Domain, Global.CurrentUser.UserName);
+      if (Request.QueryString["id"] == null && feed.Feeds.Count > 0)
+        uid = ((RSSFeedItem)feed.Feeds[0]).UID;
       // SingleOrDefault throws when two feeds share the UID; the loop below covers that case.
       RSSFeedItem item = feed.Feeds.Cast<RSSFeedItem>().SingleOrDefault(p => p.UID == uid);
       if (item != null)
