@@ -156,9 +156,9 @@ namespace RenbeRix.Main
             {
                 // SelectedItem can be null when no list entry matched the stored skin; the stored
                 // skin is then kept.
-                if (lstSkins.SelectedItem != null && (DomainSettings.DefaultSkin != lstSkins.SelectedItem.Text || DomainSettings.AllowSkinSettingForUsers != chkEnableOverride.Checked))
+                if (lstSkins.SelectedItem != null && (DomainSettings.DefaultSkin != lstSkins.SelectedItem.Value || DomainSettings.AllowSkinSettingForUsers != chkEnableOverride.Checked))
                 {
-                    DomainSettings.DefaultSkin = lstSkins.SelectedItem.Text;
+                    DomainSettings.DefaultSkin = lstSkins.SelectedItem.Value;
                 }
 
                 DomainSettings.AllowSkinSettingForUsers = chkEnableOverride.Checked;
@@ -227,7 +227,7 @@ namespace RenbeRix.Main
             else if (_isDomainLevel)
             {
                 // The first entry's text comes from a localized string while its value is a fixed
-                // English phrase; the matching loop below compares item.Text with the stored
+                // English phrase; the matching loop below compares item.Value with the stored
                 // DefaultSkin.
                 lstSkins.Items.Add(new System.Web.UI.WebControls.ListItem(GlobalStrings.UseServerDefault, "Use Server Default"));
                 foreach (string skin in SkinXml.GetSTIF3Skins())
@@ -235,9 +235,9 @@ namespace RenbeRix.Main
 
                 foreach (System.Web.UI.WebControls.ListItem item in lstSkins.Items)
                 {
-                    if (item.Text == DomainSettings.DefaultSkin)
+                    if (item.Value == DomainSettings.DefaultSkin)
                     {
-                        lstSkins.SelectedValue = item.Text;
+                        lstSkins.SelectedValue = item.Value;
                         break;
                     }
                 }
@@ -249,10 +249,11 @@ namespace RenbeRix.Main
             {
                 lstSkins.Visible = false;
                 chkEnableOverride.Visible = false;
-                // Both radios get the same value here; SetSkinSettings below overwrites them with
-                // opposite values when the theme is not null.
-                OverrideOnRadio.Checked = UserSettings.Theme.useDefault;
-                OverrideOffRadio.Checked = UserSettings.Theme.useDefault;
+                // Both radios get the same value here when the theme is not null, and
+                // SetSkinSettings below overwrites them with opposite values; with no theme the
+                // override-off radio is checked.
+                OverrideOnRadio.Checked = UserSettings.Theme?.useDefault ?? false;
+                OverrideOffRadio.Checked = UserSettings.Theme?.useDefault ?? true;
                 SetSkinSettings(UserSettings.Theme);
             }
         }
