@@ -90,13 +90,13 @@ namespace RenbeRix.Main
                         moreInfoLink = "#";
                         // Parse by variables
                         ParseProductVariables(info.Variables, ref downloadLink, ref moreInfoLink);
-                        // Product names and URLs from the remote service are inserted into the
-                        // HTML as they are, without encoding.
-                        linkText = string.Format("<a href=\"{0}\">{1}</a>", downloadLink, PageString("Download"));
-                        moreInfoText = string.Format("<a href=\"{0}\" target=\"moreInfoWindow\">{1}</a>", moreInfoLink, PageString("MoreInfo"));
+                        // Product names and URLs from the remote service are HTML-encoded before
+                        // being inserted into the HTML; a URL with a script scheme becomes "#".
+                        linkText = string.Format("<a href=\"{0}\">{1}</a>", EvbeDex.Common.XSS.XSSHelper.SanitizeForAHref(downloadLink), PageString("Download"));
+                        moreInfoText = string.Format("<a href=\"{0}\" target=\"moreInfoWindow\">{1}</a>", EvbeDex.Common.XSS.XSSHelper.SanitizeForAHref(moreInfoLink), PageString("MoreInfo"));
 
                         tableBuilder.AppendFormat("<tr><td>{0}&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;</td><td>{1}&nbsp;&nbsp;</td><td>{2}</td></tr>",
-                            info.ProductName, linkText, moreInfoText);
+                            HttpUtility.HtmlEncode(info.ProductName), linkText, moreInfoText);
                     }
                     tableBuilder.Append("</table>");
                     tdProducts.Controls.Add(new LiteralControl(tableBuilder.ToString()));
