@@ -376,9 +376,9 @@ namespace RenbeRix.Main
                     continue;
 
                 // Upcoming keeps tasks due from today up to UpcomingDays ahead. Due.Date is
-                // midnight, while TodaysDateTime includes the time of day. So a task due today is
-                // left out once the day has started, and one due on day +3 is kept.
-                if (SearchType == "Upcoming" && ((todo.Due.Date > TodaysDateTime.AddDays(UpcomingDays)) || (todo.Due.Date < TodaysDateTime)))
+                // midnight, while TodaysDateTime includes the time of day. The lower bound uses
+                // the start of today, so a task due today is kept, and one due on day +3 is kept.
+                if (SearchType == "Upcoming" && ((todo.Due.Date > TodaysDateTime.AddDays(UpcomingDays)) || (todo.Due.Date < TodaysDateTime.Date)))
                     continue;
 
                 row = table.NewRow();
