@@ -131,7 +131,7 @@ namespace RenbeRix.Main
                     if (trustedDomains.Any(p => p.Value.EqualsInvariant(input)))
                         return;
 
-                    trustedAddresses.Add(IsFullAddress(input.Trim()) ? new EmailWhiteListEntry(AddressOrDomain.Address, input.Trim()) : new EmailWhiteListEntry(AddressOrDomain.Domain, input.Trim()));
+                    trustedDomains.Add(IsFullAddress(input.Trim()) ? new EmailWhiteListEntry(AddressOrDomain.Address, input.Trim()) : new EmailWhiteListEntry(AddressOrDomain.Domain, input.Trim()));
                 }
             }
             // Several entries were given, so add them as new items
@@ -149,7 +149,7 @@ namespace RenbeRix.Main
                     if (trustedDomains.Any(p => p.Value.EqualsInvariant(input)))
                         return;
 
-                    trustedAddresses.Add(IsFullAddress(input.Trim()) ? new EmailWhiteListEntry(AddressOrDomain.Address, input.Trim()) : new EmailWhiteListEntry(AddressOrDomain.Domain, input.Trim()));
+                    trustedDomains.Add(IsFullAddress(input.Trim()) ? new EmailWhiteListEntry(AddressOrDomain.Address, input.Trim()) : new EmailWhiteListEntry(AddressOrDomain.Domain, input.Trim()));
                 }
             }
             else
@@ -191,7 +191,7 @@ namespace RenbeRix.Main
                     if (trustedDomains.Any(p => p.Value.EqualsInvariant(input)))
                         return;
 
-                    trustedAddresses.Add(IsFullAddress(input.Trim()) ? new EmailWhiteListEntry(AddressOrDomain.Address, input.Trim()) : new EmailWhiteListEntry(AddressOrDomain.Domain, input.Trim()));
+                    trustedDomains.Add(IsFullAddress(input.Trim()) ? new EmailWhiteListEntry(AddressOrDomain.Address, input.Trim()) : new EmailWhiteListEntry(AddressOrDomain.Domain, input.Trim()));
                 }
             }
             // Several entries were given, so add them as new items
@@ -209,7 +209,7 @@ namespace RenbeRix.Main
                     if (trustedDomains.Any(p => p.Value.EqualsInvariant(input)))
                         return;
 
-                    trustedAddresses.Add(IsFullAddress(input.Trim()) ? new EmailWhiteListEntry(AddressOrDomain.Address, input.Trim()) : new EmailWhiteListEntry(AddressOrDomain.Domain, input.Trim()));
+                    trustedDomains.Add(IsFullAddress(input.Trim()) ? new EmailWhiteListEntry(AddressOrDomain.Address, input.Trim()) : new EmailWhiteListEntry(AddressOrDomain.Domain, input.Trim()));
                 }
             }
             else
