@@ -20,7 +20,7 @@ namespace RenbeRix.MasterPages
         protected override void OnInit(EventArgs e)
         {
 
-            string url = Request.Url.ToString();
+            string url = Request.FilePath;
 
             if (!UserHelper.IsAuthenticated && !url.ContainsInvariant("login.aspx"))
                 Response.Redirect(string.Format("{0}Mobile/Login.aspx", EvbeDex.Web.WebPath.VirtualAppPath));
