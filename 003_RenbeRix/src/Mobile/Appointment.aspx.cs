@@ -1084,7 +1084,7 @@ namespace RenbeRix.Mobile
                             string attendees = "";
                             foreach (Attendee invited in item.AttendeeList)
                             {
-                                string invitedName = (invited.CommonName == "") ? "\"" + invited.CommonName + "\" " : ""; //Attendee's email as seen in clients such as outlook
+                                string invitedName = (invited.CommonName != "") ? "\"" + invited.CommonName + "\" " : ""; //Attendee's email as seen in clients such as outlook
                                 string invitedAddress = invited.AddressStripped;
 
                                 if (String.Compare(invitedAddress, Global.CurrentUser.EmailAddress, true, CultureInfo.InvariantCulture) == 0)
@@ -1777,7 +1777,7 @@ namespace RenbeRix.Mobile
                                     for (int i = 0; i < monthlyDays.Count; i++)
                                     {
                                         DayOfWeek buff = (DayOfWeek)Enum.Parse(typeof(DayOfWeek), monthlyDays[i]);
-                                        if (recurrRule.Days.Contains(buff))
+                                        if (recurrRule.XthDays[0].Day == buff)
                                         {
                                             eventBuilder.AppendFormat(String.Format("<option selected=\"selected\" value=\"{0}\">{1}</option>", monthlyDays[i], monthlyDays[i]));
                                         }
