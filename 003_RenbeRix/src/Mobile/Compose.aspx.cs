@@ -264,7 +264,9 @@ namespace RenbeRix.Mobile
             switch (accountSplit[0].ToLowerInvariant())
             {
                 case "domainalias":
-                    messageArgs.senderAddress = accountSplit[1];
+                    if (RemoteWrapper.GetDomainAliases(Global.CurrentUser, Global.CurrentUser.Domain)
+                        .Any(da => string.Format("{0}@{1}", Global.CurrentUser.UserName, da.Name).Equals(accountSplit[1], StringComparison.InvariantCultureIgnoreCase)))
+                        messageArgs.senderAddress = accountSplit[1];
                     break;
                 case "smtpaccount":
                     SmtpAccountConfig sac = RemoteWrapper.GetUsersSmtpAccount(Global.CurrentUser, Global.CurrentUser.EmailAddress, accountSplit[1]);
