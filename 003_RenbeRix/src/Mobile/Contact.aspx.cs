@@ -119,6 +119,18 @@ namespace RenbeRix.Mobile
             return MobilePage.ValidatePermissions(contactParameters, action, SharingItem.AddressBook);
         }
 
+        // The owner, or a user the owner's item of that type is shared with: to read, or with
+        // full access to write.
+        internal static bool CanAccessShare(string ownerUsername, SharingItem type, bool write)
+        {
+            if (ownerUsername.EqualsInvariant(Global.CurrentUser.UserName))
+            {
+                return true;
+            }
+
+            return UserCache.GetUsersShareConnectors(Global.CurrentUser).Any(p => p.ShareType == type && p.OwnerUsername.EqualsInvariant(ownerUsername) && (p.Access == ShareAccess.Full || (!write && p.Access == ShareAccess.Read)));
+        }
+
         [WebMethod]
         public static GenericResult AddCategory(string newCategoryEntry)
         {
@@ -236,6 +248,10 @@ namespace RenbeRix.Mobile
                 }
 
                 var signedInUserUsername = contactParams.ResourceOwner.Split('@')[0];
+                if (!CanAccessShare(signedInUserUsername, SharingItem.AddressBook, true))
+                {
+                    throw new UnauthorizedAccessException();
+                }
                 var addressBook = WebHelper.Current.GetUserAddressBook(signedInUserUsername);
 
                 addressBook.AddContact(contact);
@@ -289,6 +305,10 @@ namespace RenbeRix.Mobile
                     if (OwnerID.HasValue())
                     {
                         ownContact = false;
+                        if (!CanAccessShare(OwnerID, SharingItem.AddressBook, false))
+                        {
+                            throw new UnauthorizedAccessException();
+                        }
                         emailAddress = OwnerID + "@" + Global.CurrentUser.Domain;
                         NavHistory.Value = OwnerID + "," + Guid;
                         contactInfo.IsShared = true;
@@ -318,48 +338,48 @@ namespace RenbeRix.Mobile
                     // DisplayName
                     sb.AppendFormat("<li>");
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.DisplayName);
-                    sb.AppendFormat("<input id=\"contactDisplayName\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.DisplayAs);
+                    sb.AppendFormat("<input id=\"contactDisplayName\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.DisplayAs));
                     sb.AppendFormat("<div name=\"displayNameTooltip\" class=\"tooltip\"></div>");
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     //Title
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.ContactTitle);
-                    sb.AppendFormat("<input id=\"contactTitle\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.Title);
+                    sb.AppendFormat("<input id=\"contactTitle\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.Title));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // First name
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.FirstName);
-                    sb.AppendFormat("<input id=\"contactFirstName\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.FirstName);
+                    sb.AppendFormat("<input id=\"contactFirstName\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.FirstName));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Middle name
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.MiddleName);
-                    sb.AppendFormat("<input id=\"contactMName\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.MiddleName);
+                    sb.AppendFormat("<input id=\"contactMName\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.MiddleName));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
                     // Last name
 
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.LastName);
-                    sb.AppendFormat("<input id=\"contactLName\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.LastName);
+                    sb.AppendFormat("<input id=\"contactLName\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.LastName));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Suffix
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.Suffix);
-                    sb.AppendFormat("<input id=\"contactSuffix\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.Suffix);
+                    sb.AppendFormat("<input id=\"contactSuffix\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.Suffix));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Email address
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.EmailAddress);
-                    sb.AppendFormat("<input id=\"contactEmail\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.EmailAddressList.FirstOrDefault() ?? string.Empty);
+                    sb.AppendFormat("<input id=\"contactEmail\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.EmailAddressList.FirstOrDefault() ?? string.Empty));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // IM
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.InstantMessenger);
-                    sb.AppendFormat("<input id=\"contactIM\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.IM);
+                    sb.AppendFormat("<input id=\"contactIM\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.IM));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Web Page
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.HomePage);
-                    sb.AppendFormat("<input id=\"contactWebPage\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.WebPage);
+                    sb.AppendFormat("<input id=\"contactWebPage\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.WebPage));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Build Date picker
@@ -369,7 +389,7 @@ namespace RenbeRix.Mobile
                     sb.AppendFormat("</div>");
                     sb.AppendFormat("<div class=\"ui-block-b inline-input-adjust\">");
                     string dateoptions = "'{ \"mode\": \"datebox\", \"centerWindow\": true, \"dateFormat\": \"mm/dd/YYYY\" }'";
-                    sb.AppendFormat("<input id=\"contactDateOfBirth\" data-shadow=\"false\" type=\"date\" data-position=\"inline\" data-role=\"datebox\" data-options={0} value=\"{1}\"/>", dateoptions, contact.BirthDate);
+                    sb.AppendFormat("<input id=\"contactDateOfBirth\" data-shadow=\"false\" type=\"date\" data-position=\"inline\" data-role=\"datebox\" data-options={0} value=\"{1}\"/>", dateoptions, HttpUtility.HtmlEncode(contact.BirthDate));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
                     sb.AppendFormat("</div>");
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
@@ -391,57 +411,57 @@ namespace RenbeRix.Mobile
                     // Home Phone
                     sb.AppendFormat("<li>");
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.HomePhone);
-                    sb.AppendFormat("<input id=\"contactHomePhone\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.HomePhones.FirstOrDefault() ?? string.Empty);
+                    sb.AppendFormat("<input id=\"contactHomePhone\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.HomePhones.FirstOrDefault() ?? string.Empty));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Work Phone
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.WorkPhone);
-                    sb.AppendFormat("<input id=\"contactWorkPhone\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.BusinessPhones.FirstOrDefault() ?? string.Empty);
+                    sb.AppendFormat("<input id=\"contactWorkPhone\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.BusinessPhones.FirstOrDefault() ?? string.Empty));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Mobile Phone
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.MobilePhone);
-                    sb.AppendFormat("<input id=\"contactMobilePhone\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.MobilePhones.FirstOrDefault() ?? string.Empty);
+                    sb.AppendFormat("<input id=\"contactMobilePhone\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.MobilePhones.FirstOrDefault() ?? string.Empty));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Pager
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.Pager);
-                    sb.AppendFormat("<input id=\"contactPager\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.BusinessPagers.FirstOrDefault() ?? string.Empty);
+                    sb.AppendFormat("<input id=\"contactPager\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.BusinessPagers.FirstOrDefault() ?? string.Empty));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Home Fax
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.HomeFax);
-                    sb.AppendFormat("<input id=\"contactHomeFax\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.PersonalFaxNumbers.FirstOrDefault() ?? string.Empty);
+                    sb.AppendFormat("<input id=\"contactHomeFax\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.PersonalFaxNumbers.FirstOrDefault() ?? string.Empty));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Work Fax
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.WorkFax);
-                    sb.AppendFormat("<input id=\"contactWorkFax\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.CompanyFaxNumbers.FirstOrDefault() ?? string.Empty);
+                    sb.AppendFormat("<input id=\"contactWorkFax\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.CompanyFaxNumbers.FirstOrDefault() ?? string.Empty));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Home Address
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.HomeAddress);
-                    sb.AppendFormat("<input id=\"contactHomeAddress\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.HomeStreet);
+                    sb.AppendFormat("<input id=\"contactHomeAddress\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.HomeStreet));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Home City
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.HomeCity);
-                    sb.AppendFormat("<input id=\"contactHomeCity\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.HomeCity);
+                    sb.AppendFormat("<input id=\"contactHomeCity\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.HomeCity));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Home State
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.HomeState);
-                    sb.AppendFormat("<input id=\"contactHomeState\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.HomeState);
+                    sb.AppendFormat("<input id=\"contactHomeState\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.HomeState));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Home Zip
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.HomeZip);
-                    sb.AppendFormat("<input id=\"contactHomeZip\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.HomeZip);
+                    sb.AppendFormat("<input id=\"contactHomeZip\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.HomeZip));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Home Country
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.HomeCountry);
-                    sb.AppendFormat("<input id=\"contactHomeCountry\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.HomeCountry);
+                    sb.AppendFormat("<input id=\"contactHomeCountry\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.HomeCountry));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     sb.AppendFormat("</li>");
@@ -460,42 +480,42 @@ namespace RenbeRix.Mobile
                     sb.AppendFormat("<li>");
                     // Company
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.Company);
-                    sb.AppendFormat("<input id=\"contactCompany\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.Company);
+                    sb.AppendFormat("<input id=\"contactCompany\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.Company));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Job Title
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.JobTitle);
-                    sb.AppendFormat("<input id=\"contactJobTitle\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.JobTitle);
+                    sb.AppendFormat("<input id=\"contactJobTitle\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.JobTitle));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Department
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.Department);
-                    sb.AppendFormat("<input id=\"contactDepartment\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.CompanyDepartment);
+                    sb.AppendFormat("<input id=\"contactDepartment\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.CompanyDepartment));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Business Address
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.BusinessAddress);
-                    sb.AppendFormat("<input id=\"contactBusinessAddress\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.BusStreet);
+                    sb.AppendFormat("<input id=\"contactBusinessAddress\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.BusStreet));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Business City
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.BusinessCity);
-                    sb.AppendFormat("<input id=\"contactBusinessCity\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.BusCity);
+                    sb.AppendFormat("<input id=\"contactBusinessCity\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.BusCity));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
                     
                     // Business State
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.BusinessState);
-                    sb.AppendFormat("<input id=\"contactBusinessState\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.BusState);
+                    sb.AppendFormat("<input id=\"contactBusinessState\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.BusState));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Business Zip
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.BusinessZip);
-                    sb.AppendFormat("<input id=\"contactBusinessZip\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.BusZip);
+                    sb.AppendFormat("<input id=\"contactBusinessZip\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.BusZip));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // Business Country
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.BusinessCountry);
-                    sb.AppendFormat("<input id=\"contactBusinessCountry\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", contact.BusCountry);
+                    sb.AppendFormat("<input id=\"contactBusinessCountry\" type=\"text\" placeholder=\"\" data-position=\"inline\" value=\"{0}\"/>", HttpUtility.HtmlEncode(contact.BusCountry));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // contactWorkInfo
@@ -547,11 +567,11 @@ namespace RenbeRix.Mobile
                     {
                         if (formattedContactCategories.Contains(category))
                         {
-                            sb.AppendFormat("<option selected=\"selected\" value=\"{0}\">{0}</option>", category);
+                            sb.AppendFormat("<option selected=\"selected\" value=\"{0}\">{0}</option>", HttpUtility.HtmlEncode(category));
                         }
                         else
                         {
-                            sb.AppendFormat("<option value=\"{0}\">{0}</option>", category);
+                            sb.AppendFormat("<option value=\"{0}\">{0}</option>", HttpUtility.HtmlEncode(category));
                         }
                     }
 
@@ -564,7 +584,7 @@ namespace RenbeRix.Mobile
                     sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.Description);
                     sb.AppendFormat("</div>");
 
-                    sb.AppendFormat("<textarea id=\"contactAdditionalInfo\" class=\"compose-input-adjust-textarea\">{0}</textarea>", contact.AdditionalInfo);
+                    sb.AppendFormat("<textarea id=\"contactAdditionalInfo\" class=\"compose-input-adjust-textarea\">{0}</textarea>", HttpUtility.HtmlEncode(contact.AdditionalInfo));
                     sb.AppendFormat("<div class=\"ui-li-item-spacing-extra\"></div>");
 
                     // additionalInfo
