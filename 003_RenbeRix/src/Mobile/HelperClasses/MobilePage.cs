@@ -98,12 +98,12 @@ namespace RenbeRix.Mobile.HelperClasses
 
         public static string ToBase64String(string text)
         {
-            return Convert.ToBase64String(Encoding.Default.GetBytes(text));
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
         }
 
         public static string FromBase64String(string text)
         {
-            return Encoding.Default.GetString(Convert.FromBase64String(text));
+            return Encoding.UTF8.GetString(Convert.FromBase64String(text));
         }
 
         #endregion
