@@ -324,7 +324,8 @@ namespace RenbeRix.Mobile.HelperClasses
                         // Create the cookie
                         DateTime now = DateTime.UtcNow;
                         HttpCookie authCookie = HttpContext.Current.Request.Cookies[MobileCookieName];
-                        if (authCookie == null || string.IsNullOrEmpty(authCookie.Value))
+                        if (authCookie == null || string.IsNullOrEmpty(authCookie.Value) ||
+                            !TicketMatches(authCookie.Value, MobilePage.ToBase64String(username) + "_" + MobilePage.ToBase64String(password)))
                         {
                             FormsAuthenticationTicket authTicket = new FormsAuthenticationTicket(
                                     1,
@@ -432,6 +433,19 @@ namespace RenbeRix.Mobile.HelperClasses
             catch { }
 
             return false;
+        }
+
+        private static bool TicketMatches(string cookieValue, string ticketName)
+        {
+            try
+            {
+                FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(cookieValue);
+                return ticket != null && ticket.Name == ticketName;
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         private static UserData login(string email, string password, string visitorIpAddress)
