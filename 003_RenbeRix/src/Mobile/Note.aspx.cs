@@ -115,6 +115,7 @@ namespace RenbeRix.Mobile
 					noteInfo = (NoteInfo)jss.Deserialize(noteParamters, typeof(NoteInfo));
 				}
 
+				noteInfo.ResourceOwner = noteInfo.ResourceOwner.Split('@')[0] + "@" + Global.CurrentUser.Domain;
 				var noteAddAccess = WebHelper.GetAccessToShareWS(Global.CurrentUser, noteInfo.ResourceOwner.Split('@')[0], SharingItem.Notes, String.Empty);
 				if (noteAddAccess == ShareAccess.None || noteAddAccess == ShareAccess.Read)
 				{
