@@ -281,7 +281,7 @@ using System;
                     {
                         if (emailContact.HasValue())
                         {
-                            emailBuilder.Append(string.Format("<p class=\"clear ui-li-left-align\">{0}</p>", emailContact));
+                            emailBuilder.Append(string.Format("<p class=\"clear ui-li-left-align\">{0}</p>", System.Web.HttpUtility.HtmlEncode(emailContact)));
                         }
                     }
                     email = emailBuilder.ToString();
@@ -291,7 +291,7 @@ using System;
                     email = string.Format("<p class=\"clear ui-li-left-align\">{0}</p>", string.Format("<i>{0}</i>", GlobalStrings.EmailAddress));
                 }
 
-                string company = string.Format("<p class=\"clear ui-li-left-align\">{0}</p>", String.IsNullOrEmpty(contact.Company) ? string.Format("<i>{0}</i>", GlobalStrings.Company) : contact.Company);
+                string company = string.Format("<p class=\"clear ui-li-left-align\">{0}</p>", String.IsNullOrEmpty(contact.Company) ? string.Format("<i>{0}</i>", GlobalStrings.Company) : System.Web.HttpUtility.HtmlEncode(contact.Company));
 
                 string workPhone = "";
                 if (contact.BusinessPhones.Count > 0)
@@ -301,7 +301,7 @@ using System;
                     {
                         if (phone.HasValue())
                         {
-                            workPhoneBuilder.Append(string.Format("<p class=\"clear ui-li-left-align\">{0}</p>", phone));
+                            workPhoneBuilder.Append(string.Format("<p class=\"clear ui-li-left-align\">{0}</p>", System.Web.HttpUtility.HtmlEncode(phone)));
                         }
                     }
                     workPhone = workPhoneBuilder.ToString();
@@ -319,7 +319,7 @@ using System;
                     {
                         if (phone.HasValue())
                         {
-                            mobileBuilder.Append(string.Format("<p class=\"clear ui-li-left-align\">{0}</p>", phone));
+                            mobileBuilder.Append(string.Format("<p class=\"clear ui-li-left-align\">{0}</p>", System.Web.HttpUtility.HtmlEncode(phone)));
                         }
                     }
                     mobilePhone = mobileBuilder.ToString();
@@ -330,7 +330,7 @@ using System;
                 }
 
                 sb.AppendFormat("<li data-role\"fieldcontain\" data-icon=\"false\">");
-                sb.AppendFormat("<h3 class=\"ui-li-inline-header ui-li-text-truncate-two\">{0}</h3>", contact.DisplayAs);
+                sb.AppendFormat("<h3 class=\"ui-li-inline-header ui-li-text-truncate-two\">{0}</h3>", System.Web.HttpUtility.HtmlEncode(contact.DisplayAs));
                 sb.AppendFormat(email);
                 sb.AppendFormat(company);
                 sb.AppendFormat(workPhone);
@@ -340,14 +340,14 @@ using System;
                 sb.AppendFormat("<div id=\"personalInfo\" data-collapsed=\"false\" data-theme=\"b\" data-iconpos=\"right\" data-content-theme=\"d\"data-role=\"collapsible\" data-mini=\"true\" class=\"ui-collapsible-width-full\">");
                 sb.AppendFormat("<h3>{0}</h3>", GlobalStrings.PersonalInfo);
                 sb.AppendFormat("<ul data-role=\"listview\" data-inset=\"false\" data-shadow=\"false\" data-theme=\"d\">");
-                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.ContactTitle, contact.Title.IsNullOrEmpty() ? " -" : contact.Title);
-                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.FirstName, contact.FirstName.IsNullOrEmpty() ? " -" : contact.FirstName);
-                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.MiddleName, contact.MiddleName.IsNullOrEmpty() ? " -" : contact.MiddleName);
-                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.LastName, contact.LastName.IsNullOrEmpty() ? " -" : contact.LastName);
-                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.Suffix, contact.Suffix.IsNullOrEmpty() ? " -" : contact.Suffix);
-                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.EmailAddress, contact.EmailAddressList.FirstOrDefault().IsNullOrEmpty() ? " -" : contact.EmailAddressList.FirstOrDefault());
-                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.InstantMessenger, contact.IM.IsNullOrEmpty() ? " -" : contact.IM);
-                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.HomePage, contact.WebPage.IsNullOrEmpty() ? " -" : contact.WebPage);              
+                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.ContactTitle, contact.Title.IsNullOrEmpty() ? " -" : System.Web.HttpUtility.HtmlEncode(contact.Title));
+                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.FirstName, contact.FirstName.IsNullOrEmpty() ? " -" : System.Web.HttpUtility.HtmlEncode(contact.FirstName));
+                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.MiddleName, contact.MiddleName.IsNullOrEmpty() ? " -" : System.Web.HttpUtility.HtmlEncode(contact.MiddleName));
+                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.LastName, contact.LastName.IsNullOrEmpty() ? " -" : System.Web.HttpUtility.HtmlEncode(contact.LastName));
+                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.Suffix, contact.Suffix.IsNullOrEmpty() ? " -" : System.Web.HttpUtility.HtmlEncode(contact.Suffix));
+                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.EmailAddress, contact.EmailAddressList.FirstOrDefault().IsNullOrEmpty() ? " -" : System.Web.HttpUtility.HtmlEncode(contact.EmailAddressList.FirstOrDefault()));
+                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.InstantMessenger, contact.IM.IsNullOrEmpty() ? " -" : System.Web.HttpUtility.HtmlEncode(contact.IM));
+                sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.HomePage, contact.WebPage.IsNullOrEmpty() ? " -" : System.Web.HttpUtility.HtmlEncode(contact.WebPage));              
                 sb.AppendFormat("<p class=\"ui-li-left-align-black\"><b>{0}:</b> {1}</p>", GlobalStrings.Birthday, contact.BirthDate.IsNullOrEmpty() ? " -" : contact.BirthDate.ToDateTime().ToString("M/d/yyyy"));
                 sb.AppendFormat("</ul>");
                 sb.AppendFormat("</div>");
@@ -485,7 +485,7 @@ using System;
                     foreach (string category in contact.categories)
                     {
                         sb.AppendFormat("<li data-role=\"fieldcontain\" data-inline=\"false\" class=\"ui-li-height\">");
-                        sb.AppendFormat("<p class=\"ui-li-inline-header ui-li-text-truncate\">{0}</p>", category);
+                        sb.AppendFormat("<p class=\"ui-li-inline-header ui-li-text-truncate\">{0}</p>", System.Web.HttpUtility.HtmlEncode(category));
                         sb.AppendFormat("</li>");
                     }
                     sb.AppendFormat("</ul>");
