@@ -528,7 +528,7 @@ namespace RenbeRix.Mobile
                                                         DateTime[] v = cEvent.Constrain(candidate, startDate);
                                                         if (v != null)
                                                         {
-                                                            if (DateTime.Compare(startDate, v[0]) == 1 || DateTime.Compare(endDate, v[1]) == 1)
+                                                            if (DateTime.Compare(startDate, v[0]) == 0 || DateTime.Compare(endDate, v[1]) == 0)
                                                             {
                                                                 if (cEvent.UID == UID) //skip the one that's being edited
                                                                     break;
