@@ -123,7 +123,7 @@ namespace RenbeRix.Reports.Controls
                 MenuItemCollection itms = rootMenuItem.Items;
                 if (set.ShowAsSubMenu)
                 {
-                    MenuItem smi = new MenuItem() { ID = "SMI", Text = set.MenuText, Mode = MenuItem.Modes.Standard };
+                    MenuItem smi = new MenuItem() { ID = "SMI" + grpCounter, Text = set.MenuText, Mode = MenuItem.Modes.Standard };
                     rootMenuItem.Items.Add(smi);
                     itms = smi.Items;
                 }
@@ -161,7 +161,7 @@ namespace RenbeRix.Reports.Controls
                 HyperMenuItemCollection itms = SelectionControl.Items;
                 if (set.ShowAsSubMenu)
                 {
-                    HyperMenuItem smi = new HyperMenuItem() { ID = "SMI", Text = set.MenuText, Checkable = false, ClientSideCommand = "return false;" };
+                    HyperMenuItem smi = new HyperMenuItem() { ID = "SMI" + grpCounter, Text = set.MenuText, Checkable = false, ClientSideCommand = "return false;" };
                     SelectionControl.Items.Add(smi);
                     itms = smi.Items;
                 }
