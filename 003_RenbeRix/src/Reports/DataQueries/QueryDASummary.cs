@@ -17,12 +17,13 @@ namespace RenbeRix.Reports.DataQueries
             // The caller's table is cleared and refilled, so it must already have User, LastLogin,
             // TotalDisk and MaxDisk columns.
             e.DataTbl.Rows.Clear();
-            // Disk usage comes from the impersonated domain, but the login times below are
-            // filtered to the current user's own domain.
+            // Disk usage comes from the impersonated domain, and the login times below are
+            // filtered to the same domain (the current user's own domain when none is given).
             var diskUsages = RenbeRix.HelperClasses.RemoteWrapper.GetDiskSpaceByUser(Global.CurrentUser, e.ImpDomainName);
+            var loginDomain = string.IsNullOrWhiteSpace(e.ImpDomainName) ? Global.CurrentUser.Domain : e.ImpDomainName;
             System.Data.DataRow dr;
             var lastLogins = RenbeRix.HelperClasses.RemoteWrapper.GetLastLoginTimes(Global.CurrentUser, System.DateTime.MaxValue)
-                .Where(p => p.User.EndsWithInvariant("@" + Global.CurrentUser.Domain))
+                .Where(p => p.User.EndsWithInvariant("@" + loginDomain))
                 .ToDictionary(k => k.User.Split('@')[0], v => v.Time);
             foreach (var diskusage in diskUsages)
             {
@@ -290,7 +291,7 @@ namespace RenbeRix.Reports.DataQueries
                 else
                 {
                     // Users with no results get zero in every statistic column.
-                    for (int j = fieldOffset; j < lesserbounds; j++)
+                    for (int j = fieldOffset; j < fieldOffset + lesserbounds; j++)
                     {
                         dr[j] = 0;
                     }
