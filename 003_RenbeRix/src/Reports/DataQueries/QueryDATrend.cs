@@ -40,19 +40,21 @@ namespace RenbeRix.Reports.DataQueries {
             DomainStatDataResult stats = GetStatisticResultForDomain(e, tmp);
             List<double> vals = new List<double>();
             int messagesProcTmp = 0;
+            List<int> messagesProc = new List<int>();
             for (int i = 0; i < stats.Results.Length; i++) {
                 for (int j = 0; j < stats.Results[i].Values.Length; j++) {
                     // Results are read in order, so the MessagesOut series must come before
                     // SpamOut_Blocked for the divisor to be set when percentages are
                     // computed.
                     if (stats.Results[i].StatType == DomainStatType.MessagesOut) {
-                        messagesProcTmp = stats.Results[i].Values[j];
+                        messagesProc.Add(stats.Results[i].Values[j]);
                     }
                     //now use it for our calculation
                     if (stats.Results[i].StatType == DomainStatType.SpamOut_Blocked) {
                         // Percentage blocked is blocked / processed * 100. For example, 5 blocked
                         // of 200 processed gives 2.5. A zero divisor yields 0 instead of dividing
                         // by zero.
+                        messagesProcTmp = j < messagesProc.Count ? messagesProc[j] : 0;
                         vals.Add((messagesProcTmp != 0 ? (((double)(stats.Results[i].Values[j]) / messagesProcTmp) * 100) : 0));
                     }
                 }
@@ -90,13 +92,15 @@ namespace RenbeRix.Reports.DataQueries {
             DomainStatDataResult stats = GetStatisticResultForDomain(e, tmp);
             Dictionary<DomainStatType, List<double>> perc = new Dictionary<DomainStatType, List<double>>();
             int messagesInTmp = 0;
+            List<int> messagesIn = new List<int>();
             for (int i = 0; i < stats.Results.Length; i++) {
                 for (int j = 0; j < stats.Results[i].Values.Length; j++) {
                     // As in GetOutSpamPerc, the MessagesIn series must come first to set the divisor.
                     if (stats.Results[i].StatType == DomainStatType.MessagesIn) {
-                        messagesInTmp = stats.Results[i].Values[j];
+                        messagesIn.Add(stats.Results[i].Values[j]);
                         continue;
                     }
+                    messagesInTmp = j < messagesIn.Count ? messagesIn[j] : 0;
                     if (!perc.ContainsKey(stats.Results[i].StatType))
                         perc[stats.Results[i].StatType] = new List<double>();
                     perc[stats.Results[i].StatType].Add(messagesInTmp != 0 ? (((double)(stats.Results[i].Values[j]) / messagesInTmp) * 100) : 0);
@@ -247,9 +251,9 @@ namespace RenbeRix.Reports.DataQueries {
 							quarterDateE = DateTime.Parse("12/31/" + yearStr.Trim());
 						}
 
-						// Both comparisons are strict, so a result date falling exactly on a
-						// quarter's start or end bound counts as outside it.
-						if (stats.ResultDates[k] > quarterDateS && stats.ResultDates[k] < quarterDateE) {
+						// The start bound is inclusive and the end bound strict, so a result date
+						// falling exactly on a quarter's end bound counts as outside it.
+						if (stats.ResultDates[k] >= quarterDateS && stats.ResultDates[k] < quarterDateE) {
 							e.DataTbl.Rows[k][i + j] = stats.Results[i].Values[k];
 						} else {
 							e.DataTbl.Rows[k][i + j] = "0";
@@ -348,7 +352,7 @@ namespace RenbeRix.Reports.DataQueries {
 							quarterDateE = DateTime.Parse("12/31/" + yearStr.Trim());
 						}
 
-						if (stats.ResultDates[i] > quarterDateS && stats.ResultDates[i] < quarterDateE) {
+						if (stats.ResultDates[i] >= quarterDateS && stats.ResultDates[i] < quarterDateE) {
 							e.DataTbl.Rows[i][colName] = usedData[i];
 						} else {
 							e.DataTbl.Rows[i][colName] = "0";
