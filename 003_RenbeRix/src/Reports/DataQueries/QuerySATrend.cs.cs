@@ -410,8 +410,15 @@ namespace RenbeRix.Reports.DataQueries
                         { "BlockedMessagesPerc", calcListData },
                     };
 
-            // Uses the already fetched result, so the percentage is written without a second
-            // remote call.
+            // Uses the already fetched result, so the counts and the percentage are written
+            // without a second remote call.
+            if (!ReportingHelper.IsHistogram(e.GroupBy, e.DataTbl, statResult.ResultDates, statResult.Results))
+            {
+                for (var x = 0; x < statResult.Results.Length; x++)
+                {
+                    AdjustRows(e, statResult, x);
+                }
+            }
             return GetDataTableForSystem(e, statResult, calcResults);
         }
 
@@ -606,9 +613,9 @@ namespace RenbeRix.Reports.DataQueries
                                 startDate = DateTime.Parse("10/1/" + yearString.Trim());
                                 endDate = DateTime.Parse("12/31/" + yearString.Trim());
                             }
-                            // Both bounds are strict, so a result date at exactly midnight on the
-                            // quarter's first or last day falls outside and gets "0".
-                            if (stats.ResultDates[i] > startDate && stats.ResultDates[i] < endDate)
+                            // The start bound is inclusive and the end bound strict, so a result
+                            // date at exactly midnight on the quarter's last day falls outside and gets "0".
+                            if (stats.ResultDates[i] >= startDate && stats.ResultDates[i] < endDate)
                             {
                                 e.DataTbl.Rows[i][x + firstDataCol] = stats.Results[x].Values[i];
                             }
@@ -755,7 +762,7 @@ namespace RenbeRix.Reports.DataQueries
                                 startDate = DateTime.Parse("10/1/" + yearString.Trim());
                                 endDate = DateTime.Parse("12/31/" + yearString.Trim());
                             }
-                            if (stats.ResultDates[i] > startDate && stats.ResultDates[i] < endDate)
+                            if (stats.ResultDates[i] >= startDate && stats.ResultDates[i] < endDate)
                             {
                                 e.DataTbl.Rows[i][colName] = usedData[i];
                             }
