@@ -467,10 +467,9 @@ namespace RenbeRix.Reports.DataQueries
 							qStart = DateTime.Parse("10/1/" + qYear.Trim());
 							qStop = DateTime.Parse("12/31/" + qYear.Trim());
 						}
-						// Both bounds are strict, so a result date falling exactly on the
-						// quarter's first or last day at midnight counts as outside and writes
-						// "0".
-						if (stats.ResultDates[iRows] > qStart && stats.ResultDates[iRows] < qStop)
+						// The range runs from the quarter's first day at midnight through the
+						// end of its last day; result dates outside it write "0".
+						if (stats.ResultDates[iRows] >= qStart && stats.ResultDates[iRows] < qStop.AddDays(1))
 							e.DataTbl.Rows[iRows][i + datatableOffset] = stats.Results[i].Values[iRows];
 						else
 							e.DataTbl.Rows[iRows][i + datatableOffset] = "0";
@@ -572,7 +571,7 @@ namespace RenbeRix.Reports.DataQueries
 							qStart = DateTime.Parse("10/1/" + qYear.Trim());
 							qStop = DateTime.Parse("12/31/" + qYear.Trim());
 						}
-						if (stats.ResultDates[iRows] > qStart && stats.ResultDates[iRows] < qStop)
+						if (stats.ResultDates[iRows] >= qStart && stats.ResultDates[iRows] < qStop.AddDays(1))
 							e.DataTbl.Rows[iRows][colName] = usedData[iRows];
 						else
 							e.DataTbl.Rows[iRows][colName] = "0";
