@@ -225,9 +225,13 @@ namespace RenbeRix.Reports.DataQueries
             }
 
             // On a hit the cached name, or NA, is returned straight away with no DNS traffic.
-            if (rDNSCache.ContainsKey(ipAddress))
+            string cachedName;
+            bool cached;
+            lock (rDNSCache)
+                cached = rDNSCache.TryGetValue(ipAddress, out cachedName);
+            if (cached)
             {
-                return rDNSCache[ipAddress];
+                return cachedName;
             }
             else
             {
@@ -252,11 +256,13 @@ namespace RenbeRix.Reports.DataQueries
                     // Dictionary.Add throws when the key is already present, for example when two
                     // tasks were started for the same IP. The catch below then drops this result
                     // and the first stored value stays.
-                    rDNSCache.Add(ipAddress, hostname);
+                    lock (rDNSCache)
+                        rDNSCache.Add(ipAddress, hostname);
                 }
                 else
                 {
-                    rDNSCache.Add(ipAddress, GlobalStrings.NA);
+                    lock (rDNSCache)
+                        rDNSCache.Add(ipAddress, GlobalStrings.NA);
                 }
             }
             catch (Exception) { }
@@ -266,7 +272,8 @@ namespace RenbeRix.Reports.DataQueries
         {
             // After this clear, every IP shows the Loading placeholder again on its next request
             // while its lookup repeats.
-            rDNSCache.Clear();
+            lock (rDNSCache)
+                rDNSCache.Clear();
         }
 
 
@@ -500,10 +507,9 @@ namespace RenbeRix.Reports.DataQueries
             var timestamps = new List<string>();
             var spamValues = new List<string>();
 
-            // Unlike the traffic chart, this reads indices 6 down to 0, the first seven entries of
-            // the array. It stops early when fewer than seven exist, so an empty array yields an
-            // empty chart.
-            for (var i = 6; i >= 0 && i < ss.DataEvery10Minutes.Length; i--)
+            // Like the traffic chart, this reads the seven newest entries from newest to oldest.
+            // It stops early when fewer than seven exist, so an empty array yields an empty chart.
+            for (var i = ss.DataEvery10Minutes.Length - 1; i >= 0 && i >= ss.DataEvery10Minutes.Length - 7; i--)
             {
 
                 // Labels start at DTStart and step back 10 minutes per sample, matching the order
@@ -785,6 +791,7 @@ namespace RenbeRix.Reports.DataQueries
         public static DataTable GetOnlineUsers(ReportConsoleEventArgs e)
         {
             // Only the display columns are filled here, with no ticks, identifier or location.
+            e.DataTbl.Rows.Clear();
             var onlineUsers = Global.GetOnlineUsers();
             foreach (var item in onlineUsers)
             {
