@@ -86,9 +86,8 @@ namespace RenbeRix.Reports
                     }
                 case "WEEKTODATE":
                     {
-                        // This preset starts from server time, not LocalDate, so it can be a day
-                        // off for users in other time zones.
-                        dtStart = DateTime.Today;
+                        // This preset starts from LocalDate, like the other presets.
+                        dtStart = LocalDate;
                         while (dtStart.DayOfWeek != DayOfWeek.Sunday)
                         {
                             dtStart = dtStart.AddDays(-1);
@@ -135,7 +134,7 @@ namespace RenbeRix.Reports
                             dtEnd = dtEnd.AddDays(-1);
                         }
                         dtEnd = dtEnd.AddDays(-1);
-                        dtStart = dtEnd;
+                        dtStart = dtEnd.Date;
                         while (dtStart.DayOfWeek != DayOfWeek.Sunday)
                         {
                             dtStart = dtStart.AddDays(-1);
@@ -154,9 +153,9 @@ namespace RenbeRix.Reports
                         {
                             dtStart = new DateTime(dtStart.Year, dtStart.Month - 1, 1);
                         }
-                        // This end is midnight at the start of the last day, unlike the end-of-day
+                        // This end is the last millisecond of the last day, like the end-of-day
                         // value the other presets use.
-                        dtEnd = new DateTime(dtStart.Year, dtStart.Month, DateTime.DaysInMonth(dtStart.Year, dtStart.Month));
+                        dtEnd = new DateTime(dtStart.Year, dtStart.Month, DateTime.DaysInMonth(dtStart.Year, dtStart.Month)).AddDays(1).AddMilliseconds(-1);
                         break;
                     }
                 case "LASTQUARTER":
@@ -187,9 +186,9 @@ namespace RenbeRix.Reports
                         dtStart = LocalDate;
                         dtEnd = LocalDate.AddMilliseconds(-1);
                         dtStart = new DateTime(dtStart.Year - 1, 1, 1);
-                        // Runs from 1 January to midnight at the start of 31 December of the
+                        // Runs from 1 January to the last millisecond of 31 December of the
                         // previous year.
-                        dtEnd = new DateTime(dtStart.Year, 12, 31);
+                        dtEnd = new DateTime(dtStart.Year, 12, 31).AddDays(1).AddMilliseconds(-1);
                         break;
                     }
                 default:
