@@ -58,6 +58,7 @@ namespace RenbeRix.Reports
                     {
                         case XmlNodeType.Element: // The node is an element.
                             ListItem li = new ListItem();
+                            bool isEmptyElement = reader.IsEmptyElement;
                             while (reader.MoveToNextAttribute())
                             {
                                 // Any break in this loop stops reading further attributes of the
@@ -74,9 +75,9 @@ namespace RenbeRix.Reports
                                 {
                                     break;
                                 }
-                                // The lowercased URL is checked against a pattern with a capital
-                                // "I", so every element with a NavigateUrl ends the loop here.
-                                if (reader["NavigateUrl"] != null && !reader["NavigateUrl"].ToLowerInvariant().Contains("?reportId=")) //If navigate url is not equal to current webpage
+                                // The lowercased URL is checked against a lowercase pattern, so
+                                // elements whose NavigateUrl has no report id end the loop here.
+                                if (reader["NavigateUrl"] != null && !reader["NavigateUrl"].ToLowerInvariant().Contains("?reportid=")) //If navigate url is not equal to current webpage
                                 {
                                     break;
                                 }
@@ -100,7 +101,7 @@ namespace RenbeRix.Reports
                                     string index = check.Substring(posReportId, check.Length - posReportId); //Gets the report id part of the url and sets it as the value
                                     li.Value = index;
                                 }
-                                if (reader["Expanded"] != null) //Add space to tabs that aren't expanded (sub menu)
+                                if (reader.Name == "Expanded" && !isEmptyElement) //Add space to tabs that aren't expanded (sub menu)
                                 {
                                     listSpace += "--";
                                 }
