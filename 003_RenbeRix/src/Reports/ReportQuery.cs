@@ -494,7 +494,7 @@ namespace RenbeRix.Reports
 
         /// <summary>
         /// Builds chart JSON with cols and rows arrays. Captions and cell values are written into
-        /// the quoted strings as they are.
+        /// the quoted strings escaped.
         /// </summary>
         public static string ConvertDataReportToJSON(Report DataReport)
         {
@@ -510,7 +510,7 @@ namespace RenbeRix.Reports
                 i--;
                 // Each column's type comes from its .NET type name, mapped by
                 // ConvertSystemTypeToJavascript.
-                jsonString.Append("{\"id\":\"\",\"label\":\"" + dc.Caption + "\",\"pattern\":\"\",\"type\":\"" + ConvertSystemTypeToJavascript(dc.DataType.ToString()) + "\"}");
+                jsonString.Append("{\"id\":\"\",\"label\":\"" + HttpUtility.JavaScriptStringEncode(dc.Caption) + "\",\"pattern\":\"\",\"type\":\"" + ConvertSystemTypeToJavascript(dc.DataType.ToString()) + "\"}");
                 if (i > 0)
                 {
                     jsonString.Append(",");
@@ -527,7 +527,7 @@ namespace RenbeRix.Reports
                 // Each row writes only its first two items, both as strings, whatever the column
                 // count. The table therefore needs at least two columns, otherwise ItemArray[1]
                 // throws. The "f" value is always null, so no formatted text is sent.
-                jsonString.Append("{\"c\":[{\"v\":\"" + dr.ItemArray[0].ToString() + "\",\"f\":null},{\"v\":\"" + dr.ItemArray[1].ToString() + "\",\"f\":null}]}");
+                jsonString.Append("{\"c\":[{\"v\":\"" + HttpUtility.JavaScriptStringEncode(dr.ItemArray[0].ToString()) + "\",\"f\":null},{\"v\":\"" + HttpUtility.JavaScriptStringEncode(dr.ItemArray[1].ToString()) + "\",\"f\":null}]}");
                 if (i > 0)
                 {
                     jsonString.Append(",");
