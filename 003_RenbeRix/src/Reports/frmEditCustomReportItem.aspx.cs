@@ -513,7 +513,7 @@ namespace RenbeRix.Reports
                     }
                 }
 
-                if (drpGroupBy.Items.Count >= 2)
+                if (drpGroupBy.Items.Count > 2)
                 {
                     drpGroupBy.SelectedIndex = 2;
                 }
