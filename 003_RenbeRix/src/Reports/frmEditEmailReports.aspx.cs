@@ -174,7 +174,13 @@ namespace RenbeRix.Reports
                         DateRange = er.Frequency.ToString()
                     });
                 }
-                catch { ReportHelper.DeleteEmailReport(er.ID, isUser); }
+                catch (Exception ex)
+                {
+                    // Only an email report whose report no longer exists is deleted; after any
+                    // other error it is kept and left out of the list.
+                    if (ex.Message.IndexOf("does not exist") != -1)
+                        ReportHelper.DeleteEmailReport(er.ID, isUser);
+                }
             }
             // Binds the trimmed ModifiedEmailReport rows rather than EmailReport, so the grid gets
             // only these four fields.
