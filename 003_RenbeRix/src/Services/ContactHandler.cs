@@ -35,7 +35,7 @@ namespace RenbeRix.Services
             }
             ZallaLio.RemoteInterface.Sharing.ShareAccess share = WebHelper.GetAccessToShareWS(user,
                                                                                                  cld.ShareOwner,
-                                                                                                 ZallaLio.RemoteInterface.Sharing.SharingItem.Calendar,
+                                                                                                 ZallaLio.RemoteInterface.Sharing.SharingItem.AddressBook,
                                                                                                  cld.CalendarName);
             if (cld.ShareOwner != "" && share == ZallaLio.RemoteInterface.Sharing.ShareAccess.None)
             {
