@@ -55,7 +55,10 @@ namespace RenbeRix.Services.StsSync
 								GetXmlMonthlyByDay(xmlWriter);
 							break;
 						case RecurringRule.FrequencyTypes.Yearly:
-							GetXmlYearly(xmlWriter);
+							if (monthDay != -1 || monthWeek == -1)
+								GetXmlYearly(xmlWriter);
+							else
+								GetXmlYearlyByDay(xmlWriter);
 							break;
 					}
 					// Only one end condition is written, with a count taking priority over an end
@@ -304,8 +307,8 @@ namespace RenbeRix.Services.StsSync
 				rule.SetMonths(new int[] { month });
 			if (monthDay != -1)
 				rule.SetMonthDays(new int[] { monthDay });
-			if (monthDay != -1 && daysOfWeek.Length != 0)
-				rule.SetXthDays(new XthDay[] { new XthDay(daysOfWeek[0], monthDay) });
+			else if (monthWeek != -1 && daysOfWeek.Length != 0)
+				rule.SetXthDays(new XthDay[] { new XthDay(daysOfWeek[0], monthWeek) });
 		}
 
 		private void SetFields(UserData userData, VCalendar vCal, CalendarEvent vCalEvent)
@@ -397,6 +400,9 @@ namespace RenbeRix.Services.StsSync
 				else if (recRule.XthDays != null && recRule.XthDays.Length != 0)
 				{
 					monthWeek = recRule.XthDays[0].Occurence;
+					// As for monthly rules, the last week (-1) is 5 on the XML side.
+					if (monthWeek == -1)
+						monthWeek = 5;
 					daysOfWeek = new DayOfWeek[] { recRule.XthDays[0].Day };
 				}
 			}
