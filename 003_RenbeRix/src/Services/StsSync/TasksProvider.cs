@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 
@@ -343,7 +344,7 @@ namespace RenbeRix.Services.StsSync {
 
 		private static int GetCompletionPercentage(string percentageText) {
 			float completion;
-			if (!float.TryParse(percentageText, out completion)) return 0;
+			if (!float.TryParse(percentageText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out completion)) return 0;
 			// SharePoint sends a fraction, so 0.5 becomes 50. Values above 1 are capped at 100,
 			// but negative values are not raised to 0.
 			int val = (int)(completion * 100);
