@@ -1021,7 +1021,7 @@ namespace RenbeRix.Services {
 			// Only the first alarm is read. A relative trigger is turned into positive minutes
 			// before the event. For example, a trigger of -15 minutes gives a reminder of 15. An
 			// absolute trigger leaves the reminder at 0.
-			Alarm be = evt.AlarmList[0];
+			Alarm be = evt.AlarmList.Count > 0 ? evt.AlarmList[0] : null;
 			ci.reminder = 0;
 			if(be != null) {
 				if(!be.Trigger.UseAbsolute) {
