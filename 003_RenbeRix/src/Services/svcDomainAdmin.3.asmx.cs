@@ -52,9 +52,9 @@ namespace RenbeRix.Services
 					switch( setting.Trim( ).ToLowerInvariant( ) )
 					{
 						case "autoresponderrestriction":
-							// This emits AllowUnlimitedAutoResponders unchanged. The default
+							// This emits AllowUnlimitedAutoResponders negated. The default
 							// setter below negates the value it receives under its matching key.
-							domainSettings.Add( string.Format( "autoresponderrestriction={0}", settings.AllowUnlimitedAutoResponders ) );
+							domainSettings.Add( string.Format( "autoresponderrestriction={0}", !settings.AllowUnlimitedAutoResponders ) );
 							break;
 						case "bypassgreylisting":
 							domainSettings.Add( string.Format( "bypassgreylisting={0}", settings.BypassGreyListing ) );
