@@ -565,6 +565,7 @@ namespace RenbeRix.Services
                 try
                 {
                     DomainData data = RemoteWrapper.GetDomain(user, domainName);
+                    r.Path = data.Path;
                 }
                 catch
                 {
@@ -619,6 +620,7 @@ namespace RenbeRix.Services
                     r.LastChanged = data.LastChanged;
                     r.ListCount = data.ListCount;
                     r.Name = data.Name;
+                    r.Path = data.Path;
                     r.SizeMb = data.SizeMb;
                     r.Status = data.Status;
                     r.UserCount = data.UserCount;
