@@ -521,7 +521,7 @@ namespace RenbeRix.Services
                     List<SmartHost> globalSmartHosts = RemoteWrapper.GetSmarterhostServers(user);
                     // The list is saved whole after filtering. When no host has this address, the
                     // list is written back unchanged.
-                    globalSmartHosts = globalSmartHosts.Where(d => !d.Address.EqualsInvariant(targetAddress)).ToList();
+                    globalSmartHosts = globalSmartHosts.Where(d => !(d.Type == SmartHostType.DomainForward && d.Address.EqualsInvariant(targetAddress))).ToList();
                     RemoteWrapper.SetSmarthostServers(user, globalSmartHosts);
                 }
                 catch (Exception)
