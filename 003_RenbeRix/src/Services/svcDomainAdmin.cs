@@ -89,8 +89,8 @@ namespace RenbeRix.Services
 					{
 						// This inner catch makes each entry independent. A value that fails to
 						// parse, such as "maxusers=ten", leaves only that setting unchanged and
-						// processing moves on to the next entry. The call can still report
-						// success.
+						// processing moves on to the next entry. The call then reports -4 with
+						// Result false.
 						try
 						{
 							// Keys are trimmed and lower-cased before matching, so " MaxUsers "
@@ -353,6 +353,9 @@ namespace RenbeRix.Services
 						}
 						catch
 						{
+							retVal.ResultCode = -4;
+							retVal.Message = "One or more of the settings you have specified is invalid.";
+							retVal.Result = false;
 						}
 					}
 				}
