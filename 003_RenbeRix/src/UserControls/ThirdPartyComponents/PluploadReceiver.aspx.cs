@@ -119,8 +119,8 @@ try {
             }
             else
             {
-                // existing file (chunked)
-                u = AttachmentsHelper.UserUploadedAttachments(InstanceGuid).FirstOrDefault(p => p.ActualFileName == FileName);
+                // existing file (chunked): the latest unfinished upload of that name
+                u = AttachmentsHelper.UserUploadedAttachments(InstanceGuid).LastOrDefault(p => p.ActualFileName == FileName && !p.IsDone);
                 if (u == null)
                 {
                     WriteLog("{0}: {1}/{2} Existing attachment not found", FileName, Chunk, Chunks);
