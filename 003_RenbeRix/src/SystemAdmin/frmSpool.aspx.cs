@@ -123,8 +123,8 @@ namespace RenbeRix.SystemAdmin
 			if (HyperGrid1.CheckedRows.Count != 0)
 				return true;
 
-			// The alert text is placed inside a single-quoted script literal without escaping.
-			ClientScript.RegisterStartupScript(GetType(), "NoItemScript", "ShowAlertWindow('" + GlobalStrings.NoItemSelected + "');", true);
+			// The alert text is placed inside a single-quoted script literal, escaped for it.
+			ClientScript.RegisterStartupScript(GetType(), "NoItemScript", "ShowAlertWindow('" + HttpUtility.JavaScriptStringEncode(GlobalStrings.NoItemSelected) + "');", true);
 			return false;
 		}
 
