@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Web;
 using System.Web.UI;
 using ZallaLio.RemoteInterface.DataClasses;
 using RenbeRix.HelperClasses;
@@ -23,7 +24,7 @@ namespace RenbeRix.SystemAdmin
             Title = GlobalStrings.Import + " " + GlobalStrings.SpamSettings;
             string dzErrorMsg = GlobalStrings.Error + ". " + GlobalStrings.TryAgain + ".<br>" + GlobalStrings.DropOrClickToUpload;
             string dzSuccessMsg = GlobalStrings.ImportSuccess + "<br>" + GlobalStrings.DropOrClickToUpload;
-            ScriptManager.RegisterStartupScript(Page, GetType(), "CreateDZ", "CreateDropzone('" + GlobalStrings.DropOrClickToUpload + "', '" + dzErrorMsg + "', '" + dzSuccessMsg + "');", true);
+            ScriptManager.RegisterStartupScript(Page, GetType(), "CreateDZ", "CreateDropzone('" + HttpUtility.JavaScriptStringEncode(GlobalStrings.DropOrClickToUpload) + "', '" + HttpUtility.JavaScriptStringEncode(dzErrorMsg) + "', '" + HttpUtility.JavaScriptStringEncode(dzSuccessMsg) + "');", true);
         }
 
         /// <summary>
