@@ -220,7 +220,7 @@ namespace RenbeRix.Services
                 // all of them, so the rest are never toasted on later polls.
                 foreach (var message in since.Messages.Take(3))
                 {
-                    sb.AppendLine("SpawnHyperToast('" + GlobalStrings.MessageReceived + "','" + XSSHelper.SanitizeForScript(XSSHelper.SanitizeForHtml(CommonTextConverter.FindAndDecodeWords(message.Subject))) + " (" + XSSHelper.SanitizeForScript(XSSHelper.SanitizeForHtml(CommonTextConverter.FindAndDecodeWords(message.From))) + ")','toast',function() { OpenUniqueNewMessage('" + EvbeDex.Web.WebPath.VirtualAppPath + "Main/frmMessage.aspx?folder=Inbox&messageid=" + message.UID + "', 800, 600, '" + message.UID + "'); });");
+                    sb.AppendLine("SpawnHyperToast('" + XSSHelper.SanitizeForScript(GlobalStrings.MessageReceived) + "','" + XSSHelper.SanitizeForScript(XSSHelper.SanitizeForHtml(CommonTextConverter.FindAndDecodeWords(message.Subject))) + " (" + XSSHelper.SanitizeForScript(XSSHelper.SanitizeForHtml(CommonTextConverter.FindAndDecodeWords(message.From))) + ")','toast',function() { OpenUniqueNewMessage('" + EvbeDex.Web.WebPath.VirtualAppPath + "Main/frmMessage.aspx?folder=Inbox&messageid=" + message.UID + "', 800, 600, '" + message.UID + "'); });");
                 }
                 res.newMessages += sb.ToString();
             }
