@@ -251,7 +251,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                 if (numDeleted == 0)
                 {
                     //Show message stating no contacts were deleted
-                    ScriptManager.RegisterStartupScript(Page, GetType(), "ErrorDeleting", "ShowAlertWindow('" + GlobalStrings.GenericDeleteAllFailed + "');", true);
+                    ScriptManager.RegisterStartupScript(Page, GetType(), "ErrorDeleting", "ShowAlertWindow('" + XSSHelper.SanitizeForScript(GlobalStrings.GenericDeleteAllFailed) + "');", true);
                 }
                 else if (numDeleted != selCount)
                 {
@@ -581,7 +581,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
         {
             if (grdContacts.CheckedRows.Count == 0)
             {
-                ScriptManager.RegisterStartupScript(Page, GetType(), "NoItemsSelected", "ShowAlertWindow('" + GlobalStrings.NoItemSelected + "');", true);
+                ScriptManager.RegisterStartupScript(Page, GetType(), "NoItemsSelected", "ShowAlertWindow('" + XSSHelper.SanitizeForScript(GlobalStrings.NoItemSelected) + "');", true);
                 return false;
             }
 
@@ -592,7 +592,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
         {
             if (grdContacts.TotalRows == 0)
             {
-                ScriptManager.RegisterStartupScript(Page, GetType(), "NoItemsInView", "ShowAlertWindow('" + GlobalStrings.NoItemsInThisView + "');", true);
+                ScriptManager.RegisterStartupScript(Page, GetType(), "NoItemsInView", "ShowAlertWindow('" + XSSHelper.SanitizeForScript(GlobalStrings.NoItemsInThisView) + "');", true);
                 return false;
             }
 
