@@ -114,6 +114,30 @@ namespace ZallaLio.Tests.Web
 			Assert.Equal(sentItems + 1, Uids("wendy", "Sent Items").Length);
 		}
 
+		// Two files of one name, each uploaded in two chunks, go out as two whole attachments.
+		[Fact]
+		public void ComposeKeepsTwoChunkedUploadsOfOneNameApart()
+		{
+			SiteBrowser wendy = new SiteBrowser(port, "wendy", "Secret-88y");
+			string token = Guid.NewGuid().ToString("N");
+			wendy.Get("Main/frmCompose.aspx");
+			string page = wendy.Html;
+			string guid = Regex.Match(page, "name=\"ctl00\\$MPH\\$HiddenGuid\" value=\"([^\"]*)\"").Groups[1].Value;
+			string receiver = "UserControls/ThirdPartyComponents/PluploadReceiver.aspx?InstanceGuid=" + guid + "&name=notes.txt&chunks=2&chunk=";
+			wendy.Send(receiver + 0, "application/x-www-form-urlencoded", "alpha ");
+			wendy.Send(receiver + 1, "application/x-www-form-urlencoded", "one");
+			wendy.Send(receiver + 0, "application/x-www-form-urlencoded", "beta ");
+			wendy.Send(receiver + 1, "application/x-www-form-urlencoded", "two");
+			wendy.Html = page;
+			wendy.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSend", "ctl00$MPH$txtTo=xavier@" + ServerStore.Domain, "ctl00$MPH$txtSubject=" + token, "ctl00$MPH$ckeditor=<p>Hello</p>");
+
+			string sent = Directory.GetFiles(store.Root, "*", SearchOption.AllDirectories).Where(f => f.Contains("Spool") || f.Contains("xavier"))
+				.Select(f => File.ReadAllText(f)).FirstOrDefault(t => t.Contains("Subject: " + token));
+			Assert.NotNull(sent);
+			Assert.Contains(Convert.ToBase64String(Encoding.ASCII.GetBytes("alpha one")), sent);
+			Assert.Contains(Convert.ToBase64String(Encoding.ASCII.GetBytes("beta two")), sent);
+		}
+
 		// The search bar lists the folder's messages that hold the text, and only those.
 		[Fact]
 		public void SearchListsOnlyMatchingMessages()
