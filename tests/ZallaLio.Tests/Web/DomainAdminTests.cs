@@ -283,6 +283,12 @@ namespace ZallaLio.Tests.Web
 			mail.DeleteDomainResource(new UserData { userName = Admin, domain = ServerStore.Domain, sessionStr = pass }, ServerStore.Domain, id);
 		}
 		[Fact]
+		public void ResourceRenameWithNoRowChosenShowsTheError()
+		{
+			const string page = "DomainAdmin/frmDomainResources.aspx";
+			Assert.Equal("[@EditErrorText]", Notice(Post(page, Get(page), "ctl00$BPH$btnRename", new NameValueCollection())));
+		}
+		[Fact]
 		public void ImGroupIsAddedWithAMemberOnTheImServerReplacement()
 		{
 			const string access = "DomainAdmin/IMAdmin/frmEditUserAccess.aspx";
