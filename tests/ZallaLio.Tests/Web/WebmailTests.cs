@@ -114,6 +114,16 @@ namespace ZallaLio.Tests.Web
 			Assert.Equal(sentItems + 1, Uids("wendy", "Sent Items").Length);
 		}
 
+		// The compose page still defines its delete confirmation texts after a full postback.
+		[Fact]
+		public void ComposeKeepsTheDeleteConfirmationTextsAfterAPostBack()
+		{
+			SiteBrowser wendy = new SiteBrowser(port, "wendy", "Secret-88y");
+			wendy.Get("Main/frmCompose.aspx");
+			wendy.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSend", "ctl00$MPH$txtTo=", "ctl00$MPH$txtSubject=Draft");
+			Assert.Contains("confirmationDialogKeys['@DeleteConfirm']", wendy.Html);
+		}
+
 		// Two files of one name, each uploaded in two chunks, go out as two whole attachments.
 		[Fact]
 		public void ComposeKeepsTwoChunkedUploadsOfOneNameApart()
