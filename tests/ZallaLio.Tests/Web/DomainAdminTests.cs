@@ -229,6 +229,25 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void SubscriberSearchIsDroppedByTheClearButton()
+		{
+			mail.AddMailList(pass, ServerStore.Domain, new global::ZallaLio.Config.MailingLists.MailingList { ListAddress = "clearing", ModeratorAddress = Admin + "@" + ServerStore.Domain });
+			try
+			{
+				mail.AddMailListSubscribers(pass, "clearing@" + ServerStore.Domain, new[] { "alice@example.net", "bob@example.org" }, global::ZallaLio.Config.MailingLists.ListSubscriberType.Subscriber);
+				string page = "DomainAdmin/frmListSubscribers.aspx?list=subscribers&listid=" + mail.GetMailListByName(pass, ServerStore.Domain, "clearing").ID;
+				string html = Post(page, Get(page), "ctl00$MPH$SearchBar$btnGo", new NameValueCollection { { "ctl00$MPH$SearchBar$FilterBox", "alice" } });
+				Assert.Contains("<td>alice@example.net</td>", html);
+				Assert.DoesNotContain("<td>bob@example.org</td>", html);
+				Assert.Contains("<td>bob@example.org</td>", Post(page, html, "ctl00$MPH$SearchBar$btnClear", new NameValueCollection()));
+			}
+			finally
+			{
+				mail.DeleteMailListByName(pass, ServerStore.Domain, "clearing");
+			}
+		}
+
+		[Fact]
 		public void OlderListPagesSetADigestSettingAndASubscriber()
 		{
 			Domain domain;
