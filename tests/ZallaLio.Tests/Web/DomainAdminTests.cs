@@ -248,6 +248,16 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void EmptyPosterListUploadShowsTheError()
+		{
+			const string page = "DomainAdmin/frmListedUpload.aspx?listid=1&listtype=whitelist";
+			SiteBrowser admin = new SiteBrowser(port, Admin, Password);
+			admin.Get(page);
+			admin.Upload(page, "ctl00$BPH$UploadButton", "ctl00$MPH$FileUploader$fileInput", "posters.csv", "text/csv", "");
+			Assert.Equal("[DomainAdmin.frmListedUpload_UnableToImportInvalidFile]", Notice(admin.Html));
+		}
+
+		[Fact]
 		public void OlderListPagesSetADigestSettingAndASubscriber()
 		{
 			Domain domain;
