@@ -215,7 +215,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
             if (rootFolder.AbsoluteDenominatorSpecified)
                 xmlWriter.WriteAttributeString("AbsoluteDenominator", rootFolder.AbsoluteDenominator.ToString());
             if (rootFolder.IncludesLastItemInRangeSpecified)
-                xmlWriter.WriteAttributeString("IncludesLastItemInRange", rootFolder.IncludesLastItemInRange.ToString());
+                xmlWriter.WriteAttributeString("IncludesLastItemInRange", rootFolder.IncludesLastItemInRange.ToString().ToLowerInvariant());
             if (rootFolder.IndexedPagingOffsetSpecified)
                 xmlWriter.WriteAttributeString("IndexedPagingOffset", rootFolder.IndexedPagingOffset.ToString());
             if (rootFolder.NumeratorOffsetSpecified)
