@@ -207,7 +207,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
             }
             if (rootFolder.IncludesLastItemInRangeSpecified)
             {
-                xmlWriter.WriteAttributeString("IncludesLastItemInRange", rootFolder.IncludesLastItemInRange.ToString());
+                xmlWriter.WriteAttributeString("IncludesLastItemInRange", rootFolder.IncludesLastItemInRange.ToString().ToLowerInvariant());
             }
             if (rootFolder.IndexedPagingOffsetSpecified)
             {
