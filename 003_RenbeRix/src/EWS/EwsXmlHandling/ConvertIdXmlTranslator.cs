@@ -175,7 +175,7 @@ namespace RenbeRix.EWS.EwsXmlHandling
             // IsArchive is written only when flagged as specified, so false and absent stay
             // distinct.
             if(alternateId.IsArchiveSpecified)
-                xmlWriter.WriteAttributeString("IsArchive", alternateId.IsArchive.ToString());
+                xmlWriter.WriteAttributeString("IsArchive", alternateId.IsArchive.ToString().ToLowerInvariant());
 
             xmlWriter.WriteAttributeString("Mailbox", alternateId.Mailbox);
 
