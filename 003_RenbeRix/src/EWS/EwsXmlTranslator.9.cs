@@ -352,7 +352,7 @@ namespace RenbeRix.EWS
 
 				case UnindexedFieldURIType.itemHasAttachments: // "HasAttachments"
 					if (task.HasAttachmentsSpecified)
-						xmlWriter.WriteElementString("HasAttachments", nsTypes, task.HasAttachments.ToString());
+						xmlWriter.WriteElementString("HasAttachments", nsTypes, task.HasAttachments.ToString().ToLowerInvariant());
 
 					break;
 
@@ -374,7 +374,7 @@ namespace RenbeRix.EWS
 
 				case UnindexedFieldURIType.itemReminderIsSet: // "ReminderIsSet"
 					if (task.ReminderIsSetSpecified)
-						xmlWriter.WriteElementString("ReminderIsSet", nsTypes, task.ReminderIsSet.ToString());
+						xmlWriter.WriteElementString("ReminderIsSet", nsTypes, task.ReminderIsSet.ToString().ToLowerInvariant());
 
 					break;
 
@@ -492,7 +492,7 @@ namespace RenbeRix.EWS
 
 			// IsInline
 			if (attachment.IsInlineSpecified)
-				xmlWriter.WriteElementString("IsInline", nsTypes, attachment.IsInline.ToString());
+				xmlWriter.WriteElementString("IsInline", nsTypes, attachment.IsInline.ToString().ToLowerInvariant());
 
 			// Content is base64-encoded only when asked for; attachment listings call this with
 			// false, and then only the metadata is written.
@@ -588,11 +588,11 @@ namespace RenbeRix.EWS
 			xmlWriter.WriteElementString("ID", nsTypes, calEventDetails.ID);
 			xmlWriter.WriteElementString("Subject", nsTypes, calEventDetails.Subject);
 			xmlWriter.WriteElementString("Location", nsTypes, calEventDetails.Location);
-			xmlWriter.WriteElementString("IsException", nsTypes, calEventDetails.IsException.ToString());
-			xmlWriter.WriteElementString("IsMeeting", nsTypes, calEventDetails.IsMeeting.ToString());
-			xmlWriter.WriteElementString("IsPrivate", nsTypes, calEventDetails.IsPrivate.ToString());
-			xmlWriter.WriteElementString("IsRecurring", nsTypes, calEventDetails.IsRecurring.ToString());
-			xmlWriter.WriteElementString("IsReminderSet", nsTypes, calEventDetails.IsReminderSet.ToString());
+			xmlWriter.WriteElementString("IsException", nsTypes, calEventDetails.IsException.ToString().ToLowerInvariant());
+			xmlWriter.WriteElementString("IsMeeting", nsTypes, calEventDetails.IsMeeting.ToString().ToLowerInvariant());
+			xmlWriter.WriteElementString("IsPrivate", nsTypes, calEventDetails.IsPrivate.ToString().ToLowerInvariant());
+			xmlWriter.WriteElementString("IsRecurring", nsTypes, calEventDetails.IsRecurring.ToString().ToLowerInvariant());
+			xmlWriter.WriteElementString("IsReminderSet", nsTypes, calEventDetails.IsReminderSet.ToString().ToLowerInvariant());
 			xmlWriter.WriteEndElement();
 		}
 
