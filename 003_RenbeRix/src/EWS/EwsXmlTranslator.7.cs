@@ -358,7 +358,7 @@ namespace RenbeRix.EWS
                     break;
                 case UnindexedFieldURIType.messageIsDeliveryReceiptRequested:
                     if (message.IsDeliveryReceiptRequestedSpecified)
-                        xmlWriter.WriteElementString("IsDeliveryReceiptRequested", nsTypes, message.IsDeliveryReceiptRequested.ToString());
+                        xmlWriter.WriteElementString("IsDeliveryReceiptRequested", nsTypes, message.IsDeliveryReceiptRequested.ToString().ToLowerInvariant());
                     break;
                 case UnindexedFieldURIType.itemIsDraft:
                     if (message.IsDraftSpecified)
@@ -370,7 +370,7 @@ namespace RenbeRix.EWS
                     break;
                 case UnindexedFieldURIType.messageIsReadReceiptRequested:
                     if (message.IsReadReceiptRequestedSpecified)
-                        xmlWriter.WriteElementString("IsReadReceiptRequested", nsTypes, message.IsReadReceiptRequested.ToString());
+                        xmlWriter.WriteElementString("IsReadReceiptRequested", nsTypes, message.IsReadReceiptRequested.ToString().ToLowerInvariant());
                     break;
                 case UnindexedFieldURIType.messageReceivedBy:
                     if (message.ReceivedBy != null)
