@@ -261,14 +261,14 @@ namespace RenbeRix.EWS
 					xmlWriter.WriteElementString("OriginalStart", nsTypes, calEvent.OriginalStart.ToString(dateAndTimeFormat));
 					break;
 				case UnindexedFieldURIType.calendarIsMeeting:
-					xmlWriter.WriteElementString("IsMeeting", nsTypes, calEvent.IsMeeting.ToString());
+					xmlWriter.WriteElementString("IsMeeting", nsTypes, calEvent.IsMeeting.ToString().ToLowerInvariant());
 					break;
 				case UnindexedFieldURIType.calendarIsResponseRequested:
-					xmlWriter.WriteElementString("IsResponseRequested", nsTypes, calEvent.IsResponseRequested.ToString());
+					xmlWriter.WriteElementString("IsResponseRequested", nsTypes, calEvent.IsResponseRequested.ToString().ToLowerInvariant());
 					break;
 				case UnindexedFieldURIType.calendarAllowNewTimeProposal:
 					if (calEvent.AllowNewTimeProposalSpecified)
-						xmlWriter.WriteElementString("AllowNewTimeProposal", nsTypes, calEvent.AllowNewTimeProposal.ToString());
+						xmlWriter.WriteElementString("AllowNewTimeProposal", nsTypes, calEvent.AllowNewTimeProposal.ToString().ToLowerInvariant());
 					break;
 				#endregion
 			}
@@ -285,12 +285,12 @@ namespace RenbeRix.EWS
 		protected void WriteResponse(XmlWriter xmlWriter, EffectiveRightsType effectiveRights)
 		{
 			xmlWriter.WriteStartElement("EffectiveRights", nsTypes);
-			xmlWriter.WriteElementString("CreateAssociated", nsTypes, effectiveRights.CreateAssociated.ToString());
-			xmlWriter.WriteElementString("CreateContents", nsTypes, effectiveRights.CreateContents.ToString());
-			xmlWriter.WriteElementString("CreateHierarchy", nsTypes, effectiveRights.CreateHierarchy.ToString());
-			xmlWriter.WriteElementString("Delete", nsTypes, effectiveRights.Delete.ToString());
-			xmlWriter.WriteElementString("Modify", nsTypes, effectiveRights.Modify.ToString());
-			xmlWriter.WriteElementString("Read", nsTypes, effectiveRights.Read.ToString());
+			xmlWriter.WriteElementString("CreateAssociated", nsTypes, effectiveRights.CreateAssociated.ToString().ToLowerInvariant());
+			xmlWriter.WriteElementString("CreateContents", nsTypes, effectiveRights.CreateContents.ToString().ToLowerInvariant());
+			xmlWriter.WriteElementString("CreateHierarchy", nsTypes, effectiveRights.CreateHierarchy.ToString().ToLowerInvariant());
+			xmlWriter.WriteElementString("Delete", nsTypes, effectiveRights.Delete.ToString().ToLowerInvariant());
+			xmlWriter.WriteElementString("Modify", nsTypes, effectiveRights.Modify.ToString().ToLowerInvariant());
+			xmlWriter.WriteElementString("Read", nsTypes, effectiveRights.Read.ToString().ToLowerInvariant());
 			xmlWriter.WriteEndElement();
 		}
 
