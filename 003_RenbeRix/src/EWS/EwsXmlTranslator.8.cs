@@ -333,9 +333,7 @@ namespace RenbeRix.EWS
 		private void WriteResponse(XmlWriter xmlWriter, DeletedOccurrenceInfoType deletedOccurrence)
 		{
 			xmlWriter.WriteStartElement("DeletedOccurrence", nsTypes);
-			// This overload takes no namespace, so each DeletedOccurrence's Start element is
-			// written without nsTypes, unlike its parent and siblings.
-			xmlWriter.WriteElementString("Start", deletedOccurrence.Start.ToString(dateAndTimeFormat));
+			xmlWriter.WriteElementString("Start", nsTypes, deletedOccurrence.Start.ToString(dateAndTimeFormat));
 			xmlWriter.WriteEndElement();
 		}
 
