@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.RemoteInterface.DataClasses;
 using ZallaLio.Tests.Remoting;
@@ -9,14 +12,99 @@ using Xunit;
 namespace ZallaLio.Tests.Web
 {
 	// What the web's EWS pull sync gets from the service: the items deleted after a sync state,
-	// by kind, until the user's EWS sync is deleted; and pull subscriptions to folders.
+	// by kind, until the user's EWS sync is deleted; and pull subscriptions to folders. And what
+	// an EWS client gets from the item requests, sent to the handler as HandlersTests sends them.
 	[Collection("Servers")]
 	public class EwsItemTests
 	{
 		private static readonly string Carol = "carol@" + ServerStore.Domain;
 
+		private readonly ServerStore store;
+
 		public EwsItemTests(ServerStore store)
 		{
+			this.store = store;
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RemoteMailTests).TypeHandle);
+		}
+
+		// Carol's messages with these subjects in a folder of her own; its folder ID.
+		private string AddFolder(string folder, params string[] subjects)
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager(Carol, out mm));
+			foreach (string subject in subjects)
+			{
+				string text = "From: a@remote.test\r\nSubject: " + subject + "\r\n\r\nbody\r\n";
+				mm.AddMessage(ref text, folder, true);
+			}
+			Mail mail = new Mail();
+			return mail.GetFolderID(MailSessionTests.Login(mail, "admin", "admin").sessionStr, Carol, folder);
+		}
+
+		// The body of the EWS answer to the operation, sent by Carol as an EWS client sends it.
+		private static string Ews(string operation)
+		{
+			string envelope = "<soap:Envelope xmlns:soap='http://schemas.xmlsoap.org/soap/envelope/' xmlns:t='http://schemas.microsoft.com/exchange/services/2006/types' xmlns:m='http://schemas.microsoft.com/exchange/services/2006/messages'>" +
+				"<soap:Header><t:RequestServerVersion Version='Exchange2010_SP2'/></soap:Header><soap:Body>" + operation + "</soap:Body></soap:Envelope>";
+			return HandlersTests.RunAsync(new RenbeRix.EWS.ExchangeHandler(), new HandlersTests.Request("POST", "/EWS/Exchange.asmx", envelope, "text/xml", HandlersTests.Basic(Carol, "carol-pw"))).Body;
+		}
+
+		private static string[] Matches(string body, string pattern)
+		{
+			return Regex.Matches(body, pattern).Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+		}
+
+		// EWS behind the licence and the domain's setting, as an administrator enables it.
+		private void WithEws(Action test)
+		{
+			global::EvbeDex.ZallaLio.MailStore.Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			domain.settings.enableEWS = true;
+			HandlersTests.SetLicence(new RenbeRix.HelperClasses.LicensingDetails { HasEnterpriseFunctionality = true, IsExchangeWebServicesEnabled = true });
+			try
+			{
+				test();
+			}
+			finally
+			{
+				HandlersTests.SetLicence(null);
+				domain.settings.enableEWS = false;
+			}
+		}
+
+		[Fact]
+		public void PagedFindItemGoesOnFromEachPagesOffsetToTheOlderMessages()
+		{
+			string folderId = AddFolder("EwsPaging", "first", "second", "third");
+			WithEws(() =>
+			{
+				List<string> subjects = new List<string>();
+				string offset = "0";
+				for (int page = 0; page < 2; page++)
+				{
+					string body = Ews("<m:FindItem Traversal='Shallow'><m:ItemShape><t:BaseShape>Default</t:BaseShape></m:ItemShape>" +
+						"<m:IndexedPageItemView MaxEntriesReturned='2' Offset='" + offset + "' BasePoint='Beginning'></m:IndexedPageItemView>" +
+						"<m:ParentFolderIds><t:FolderId Id='" + folderId + "'/></m:ParentFolderIds></m:FindItem>");
+					subjects.AddRange(Matches(body, "<t:Subject>([^<]*)</t:Subject>"));
+					offset = Matches(body, "IndexedPagingOffset=\"([0-9]+)\"").Single();
+				}
+				Assert.Equal(new[] { "first", "second", "third" }, subjects.OrderBy(s => s));
+			});
+		}
+
+		[Fact]
+		public void SyncFolderItemsLeavesOutTheIgnoredItemsAndKeepsToMaxChangesReturned()
+		{
+			string folderId = AddFolder("EwsSyncIgnore", "one", "two", "three");
+			WithEws(() =>
+			{
+				string sync = "<m:SyncFolderItems><m:ItemShape><t:BaseShape>IdOnly</t:BaseShape></m:ItemShape><m:SyncFolderId><t:FolderId Id='" + folderId + "'/></m:SyncFolderId>";
+				string[] ids = Matches(Ews(sync + "<m:MaxChangesReturned>10</m:MaxChangesReturned></m:SyncFolderItems>"), "<t:ItemId Id=\"([^\"]+)\"");
+				Assert.Equal(3, ids.Length);
+
+				string body = Ews(sync + "<m:Ignore><t:ItemId Id='" + ids[0] + "'/></m:Ignore><m:MaxChangesReturned>1</m:MaxChangesReturned></m:SyncFolderItems>");
+				Assert.Equal(new[] { ids[1] }, Matches(body, "<t:ItemId Id=\"([^\"]+)\""));
+			});
 		}
 
 		[Fact]
