@@ -12,7 +12,8 @@ using Xunit;
 namespace ZallaLio.Tests.Web
 {
 	// What the EWS folder functions keep through the service: a calendar an EWS client creates is
-	// found again by its view setting, and free/busy times are cut to the asked range.
+	// found again by its view setting, and free/busy times are cut to the asked range. And what an
+	// EWS client gets from GetFolder, sent to the handler as EwsItemTests sends it.
 	[Collection("Servers")]
 	public class EwsFolderTests
 	{
@@ -22,6 +23,18 @@ namespace ZallaLio.Tests.Web
 		public EwsFolderTests(ServerStore store)
 		{
 			this.store = store;
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
+		}
+
+		[Fact]
+		public void GetFolderAnswersAFolderIdAskedForWithTheIdOnlyShape()
+		{
+			string inboxId = new Mail().GetFolderID(session, "carol@" + ServerStore.Domain, "Inbox");
+			EwsItemTests.WithEws(store, () =>
+			{
+				string body = EwsItemTests.Ews("<m:GetFolder><m:FolderShape><t:BaseShape>IdOnly</t:BaseShape></m:FolderShape><m:FolderIds><t:FolderId Id='" + inboxId + "'/></m:FolderIds></m:GetFolder>");
+				Assert.Equal(new[] { inboxId }, EwsItemTests.Matches(body, "<t:FolderId Id=\"([^\"]+)\""));
+			});
 		}
 
 		[Fact]

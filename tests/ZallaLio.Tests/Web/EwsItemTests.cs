@@ -42,20 +42,20 @@ namespace ZallaLio.Tests.Web
 		}
 
 		// The body of the EWS answer to the operation, sent by Carol as an EWS client sends it.
-		private static string Ews(string operation)
+		internal static string Ews(string operation)
 		{
 			string envelope = "<soap:Envelope xmlns:soap='http://schemas.xmlsoap.org/soap/envelope/' xmlns:t='http://schemas.microsoft.com/exchange/services/2006/types' xmlns:m='http://schemas.microsoft.com/exchange/services/2006/messages'>" +
 				"<soap:Header><t:RequestServerVersion Version='Exchange2010_SP2'/></soap:Header><soap:Body>" + operation + "</soap:Body></soap:Envelope>";
 			return HandlersTests.RunAsync(new RenbeRix.EWS.ExchangeHandler(), new HandlersTests.Request("POST", "/EWS/Exchange.asmx", envelope, "text/xml", HandlersTests.Basic(Carol, "carol-pw"))).Body;
 		}
 
-		private static string[] Matches(string body, string pattern)
+		internal static string[] Matches(string body, string pattern)
 		{
 			return Regex.Matches(body, pattern).Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
 		}
 
 		// EWS behind the licence and the domain's setting, as an administrator enables it.
-		private void WithEws(Action test)
+		internal static void WithEws(ServerStore store, Action test)
 		{
 			global::EvbeDex.ZallaLio.MailStore.Domain domain;
 			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
@@ -76,7 +76,7 @@ namespace ZallaLio.Tests.Web
 		public void PagedFindItemGoesOnFromEachPagesOffsetToTheOlderMessages()
 		{
 			string folderId = AddFolder("EwsPaging", "first", "second", "third");
-			WithEws(() =>
+			WithEws(store, () =>
 			{
 				List<string> subjects = new List<string>();
 				string offset = "0";
@@ -96,7 +96,7 @@ namespace ZallaLio.Tests.Web
 		public void SyncFolderItemsLeavesOutTheIgnoredItemsAndKeepsToMaxChangesReturned()
 		{
 			string folderId = AddFolder("EwsSyncIgnore", "one", "two", "three");
-			WithEws(() =>
+			WithEws(store, () =>
 			{
 				string sync = "<m:SyncFolderItems><m:ItemShape><t:BaseShape>IdOnly</t:BaseShape></m:ItemShape><m:SyncFolderId><t:FolderId Id='" + folderId + "'/></m:SyncFolderId>";
 				string[] ids = Matches(Ews(sync + "<m:MaxChangesReturned>10</m:MaxChangesReturned></m:SyncFolderItems>"), "<t:ItemId Id=\"([^\"]+)\"");
