@@ -93,6 +93,33 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void ATentativeAcceptStoresTheInvitationAsTentative()
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager(Carol, out mm));
+			string text = "From: org@remote.test\r\nTo: " + Carol + "\r\nSubject: Planning\r\nMIME-Version: 1.0\r\nContent-Type: text/calendar; method=REQUEST; charset=utf-8\r\n\r\n" +
+				"BEGIN:VCALENDAR\r\nMETHOD:REQUEST\r\nBEGIN:VEVENT\r\nUID:ews-tentative\r\nDTSTART:20270105T100000Z\r\nDTEND:20270105T110000Z\r\nSUMMARY:Planning\r\n" +
+				"ORGANIZER:mailto:org@remote.test\r\nATTENDEE;PARTSTAT=NEEDS-ACTION:mailto:" + Carol + "\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
+			mm.AddMessage(ref text, "EwsInvite", true);
+			uint uid = mm.GetMailbox("EwsInvite").MessageArr.Max(m => m.Uid);
+			string itemId = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(AddFolder("EwsInvite") + "|" + uid));
+			WithEws(store, () =>
+				Ews("<m:CreateItem MessageDisposition='SaveOnly'><m:Items><t:TentativelyAcceptItem><t:ReferenceItemId Id='" + itemId + "'/></t:TentativelyAcceptItem></m:Items></m:CreateItem>"));
+
+			Mail mail = new Mail();
+			global::ZallaLio.Config.Calendaring.CalendarData calendar = mail.GetCalendarEvents(MailSessionTests.Login(mail, "admin", "admin").sessionStr, ServerStore.Domain, "carol", "");
+			string stored = calendar.Events.Cast<global::ZallaLio.Config.Calendaring.CalendarEventData>().Single(e => e.UID == "ews-tentative").Data;
+			Assert.Contains("PARTSTAT=TENTATIVE", stored);
+
+			// The reply to the organizer waits in the spool, as no relay runs here: it is taken out.
+			foreach (string header in System.IO.Directory.GetFiles(store.Mailman.settings.PathSettings.spoolPath, "*.hdr", System.IO.SearchOption.AllDirectories).Where(f => System.IO.File.ReadAllText(f).Contains("org@remote.test")))
+			{
+				System.IO.File.Delete(System.IO.Path.ChangeExtension(header, ".eml"));
+				System.IO.File.Delete(header);
+			}
+		}
+
+		[Fact]
 		public void SyncFolderItemsLeavesOutTheIgnoredItemsAndKeepsToMaxChangesReturned()
 		{
 			string folderId = AddFolder("EwsSyncIgnore", "one", "two", "three");
