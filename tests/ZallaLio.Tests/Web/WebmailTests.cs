@@ -148,6 +148,28 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains(Convert.ToBase64String(Encoding.ASCII.GetBytes("beta two")), sent);
 		}
 
+		// An outgoing account mapped to one of the user's signatures: chosen as the From address, it
+		// puts that signature in the message with its placeholders filled in.
+		[Fact]
+		public void SmtpAccountSignatureFillsItsPlaceholders()
+		{
+			MailboxManager mm;
+			if (!store.Mailman.GetMailboxManager("vera@" + ServerStore.Domain, out mm))
+				store.Mailman.AddUser(ServerStore.Domain, "vera", "Secret-88y", "vera", SecurityFlags.BasicUser, false, 0, "");
+			ZallaLio.RemoteInterface.DataClasses.UserData user = RenbeRix.HelperClasses.LoginHelper.DoLogin("vera@" + ServerStore.Domain, "Secret-88y", false, "");
+			var signature = new ZallaLio.Config.Signatures.SignatureConfig { guid = Guid.NewGuid().ToString("N"), name = "Outgoing", text = "Sent as #SendingEmail#" };
+			RenbeRix.HelperClasses.RemoteWrapper.AddUserSignature(user, "vera@" + ServerStore.Domain, signature);
+			var account = new ZallaLio.Config.SmtpAccount.SmtpAccountConfig { guid = Guid.NewGuid().ToString("N"), emailAddress = "vera.out@elsewhere.test",
+				signatureOption = ZallaLio.Config.Signatures.SignatureMapOption.SignatureSpecified, signatureGuid = signature.guid };
+			RenbeRix.HelperClasses.RemoteWrapper.AddUserSmtpAccount(user, "vera@" + ServerStore.Domain, account);
+			SiteBrowser vera = new SiteBrowser(port, "vera", "Secret-88y");
+			vera.Get("Main/frmCompose.aspx");
+
+			vera.Post("Main/frmCompose.aspx", "ctl00$MPH$ddFromList", "ctl00$MPH$ddFromList=SmtpAccount:" + account.guid);
+
+			Assert.Contains("ReplaceSignature('Sent as vera.out@elsewhere.test')", vera.Html);
+		}
+
 		// The search bar lists the folder's messages that hold the text, and only those.
 		[Fact]
 		public void SearchListsOnlyMatchingMessages()
