@@ -339,6 +339,17 @@ namespace ZallaLio.Tests.Web
 			});
 		}
 
+		// The blacklist page's list, asked for once the admin's session has timed out: the wrapper
+		// logs in again and gives the list.
+		[Fact]
+		public void IpAccessListIsReadAfterTheSessionTimedOut()
+		{
+			ZallaLio.RemoteInterface.DataClasses.UserData admin = RenbeRix.HelperClasses.LoginHelper.DoLogin("admin", "admin", false, "");
+			admin.SessionStr = Guid.NewGuid().ToString("N");
+
+			Assert.NotNull(RenbeRix.HelperClasses.RemoteWrapper.GetIpAccessList(admin, false));
+		}
+
 		[Fact]
 		public void BlockedIpIsRefusedByTheSmtpListener()
 		{
