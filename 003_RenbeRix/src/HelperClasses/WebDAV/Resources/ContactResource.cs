@@ -163,12 +163,12 @@ namespace RenbeRix.HelperClasses.WebDAV.Resources
 			Properties.Add(new WebDAVProperty("getcontentlength", "DAV:", text.Length.ToString()));
 			Properties.Add(new WebDAVProperty("address-data", "urn:ietf:params:xml:ns:carddav", text));
 			var property = new WebDAVProperty("current-user-privilege-set", "DAV:", "");
-			var webDavProperty = new WebDAVProperty("privilege", "DAV:", "");
-			webDavProperty.SubProperties.Add(new WebDAVProperty("read", "DAV:", ""));
-			webDavProperty.SubProperties.Add(new WebDAVProperty("write", "DAV:", ""));
-			webDavProperty.SubProperties.Add(new WebDAVProperty("write-properties", "DAV:", ""));
-			webDavProperty.SubProperties.Add(new WebDAVProperty("write-content", "DAV:", ""));
-			property.SubProperties.Add(webDavProperty);
+			foreach (var right in new[] { "read", "write", "write-properties", "write-content" })
+			{
+				var webDavProperty = new WebDAVProperty("privilege", "DAV:", "");
+				webDavProperty.SubProperties.Add(new WebDAVProperty(right, "DAV:", ""));
+				property.SubProperties.Add(webDavProperty);
+			}
 			Properties.Add(property);
 		}
 
