@@ -153,12 +153,12 @@ namespace RenbeRix.HelperClasses.WebDAV.Resources
             Properties.Add(new WebDAVProperty("getcontentlength", Namespaces.DAV, Encoding.UTF8.GetByteCount(text).ToString()));
             Properties.Add(new WebDAVProperty("calendar-data", Namespaces.CalDAV, text));
             var privilegeSet = new WebDAVProperty("current-user-privilege-set", Namespaces.DAV, "");
-            var privilege = new WebDAVProperty("privilege", Namespaces.DAV, "");
-            privilege.SubProperties.Add(new WebDAVProperty("read", Namespaces.DAV, ""));
-            privilege.SubProperties.Add(new WebDAVProperty("write", Namespaces.DAV, ""));
-            privilege.SubProperties.Add(new WebDAVProperty("write-properties", Namespaces.DAV, ""));
-            privilege.SubProperties.Add(new WebDAVProperty("write-content", Namespaces.DAV, ""));
-            privilegeSet.SubProperties.Add(privilege);
+            foreach (var right in new[] { "read", "write", "write-properties", "write-content" })
+            {
+                var privilege = new WebDAVProperty("privilege", Namespaces.DAV, "");
+                privilege.SubProperties.Add(new WebDAVProperty(right, Namespaces.DAV, ""));
+                privilegeSet.SubProperties.Add(privilege);
+            }
             Properties.Add(privilegeSet);
         }
     }
