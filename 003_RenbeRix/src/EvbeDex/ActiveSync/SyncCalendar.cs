@@ -188,7 +188,7 @@ namespace EvbeDex.ActiveSync
                     dateEnd = GetDate(new DateTimeZone(end.Subtract(bias), "UTC"));
                 }
 
-                if (appt.AlarmList[0] != null)
+                if (appt.AlarmList.Count > 0 && appt.AlarmList[0] != null)
                 {
                     hasReminder = true;
                     reminderMins = (int)Math.Abs(appt.AlarmList[0].Trigger.Relative.TotalMinutes);
@@ -376,7 +376,7 @@ namespace EvbeDex.ActiveSync
             bool hasReminder = false;
             int reminderMins = 0;
 
-            if (appt.AlarmList[0] != null)
+            if (appt.AlarmList.Count > 0 && appt.AlarmList[0] != null)
             {
                 hasReminder = true;
                 reminderMins = (int)Math.Abs(appt.AlarmList[0].Trigger.Relative.TotalMinutes);
