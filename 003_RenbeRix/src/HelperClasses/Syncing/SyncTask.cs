@@ -336,7 +336,7 @@ namespace RenbeRix.HelperClasses.Syncing
 
             string startDate = GetDate(todo.DateStart);
             string dueDate = GetDate(todo.Due);
-            if (todo.AlarmList[0] != null)
+            if (todo.AlarmList.Count > 0 && todo.AlarmList[0] != null)
             {
                 alarmSet = true;
                 // A trigger before the task is stored as a negative offset; negating it gives
