@@ -189,5 +189,88 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains(Carol, message.Header["from"]);
 			Assert.True(string.IsNullOrEmpty(message.Header["bcc"]));
 		}
+
+		private string FolderId(string name)
+		{
+			string folders = Command("FolderSync", "<FolderSync xmlns=\"FolderHierarchy\"><SyncKey>0</SyncKey></FolderSync>");
+			return Regex.Match(folders, "<ServerId>([^<]*)</ServerId><ParentId>[^<]*</ParentId><DisplayName>" + name + "</DisplayName>").Groups[1].Value;
+		}
+
+		// A later page of a mailbox search: the service returns that page, and the answer reports where it lies.
+		[Fact]
+		public void ASearchForALaterPageReturnsAndReportsThatPage()
+		{
+			string word = "page" + device;
+			for (int i = 0; i < 3; i++)
+				store.AddInboxMessage("carol", word + " " + i, "body " + word);
+			string found = Command("Search", "<Search xmlns=\"Search\"><Store><Name>Mailbox</Name><Query><And><CollectionId xmlns=\"AirSync\">" + FolderId("Inbox") +
+				"</CollectionId><FreeText>" + word + "</FreeText></And></Query><Options><Range>1-5</Range></Options></Store></Search>");
+			Assert.Equal("3", Value(found, "Total"));
+			Assert.Equal("1-2", Value(found, "Range"));
+			Assert.Equal(2, Regex.Matches(found, "<Result>").Count);
+		}
+
+		// An event with no reminder reaches the phone with its fields.
+		[Fact]
+		public void AnEventWithoutAReminderIsSyncedWithItsFields()
+		{
+			var user = RenbeRix.HelperClasses.RemoteWrapper.Login(Carol, "carol-pw", false);
+			var calendar = RenbeRix.HelperClasses.RemoteWrapper.GetCalendarEvents(user, ServerStore.Domain, "carol", "");
+			string uid = "plain-" + device;
+			calendar.SetEvent(new global::ZallaLio.Config.Calendaring.CalendarEventData { UID = uid, Data = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nUID:" + uid +
+				"\r\nDTSTART:20261220T100000Z\r\nDTEND:20261220T110000Z\r\nSUMMARY:No reminder\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n" });
+			RenbeRix.HelperClasses.RemoteWrapper.UpdateCalendarEvents(user, ServerStore.Domain, "carol", "", calendar);
+			global::EvbeDex.ZallaLio.MailStore.Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			domain.settings.showCalendar = true;
+			try
+			{
+				string id = FolderId("Calendar");
+				string first = Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>0</SyncKey><CollectionId>" + id + "</CollectionId></Collection></Collections></Sync>");
+				string items = Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>" + Value(first, "SyncKey") + "</SyncKey><CollectionId>" + id +
+					"</CollectionId><GetChanges/></Collection></Collections></Sync>");
+				Assert.Contains(">No reminder</Subject>", items);
+			}
+			finally
+			{
+				domain.settings.showCalendar = false;
+				calendar = RenbeRix.HelperClasses.RemoteWrapper.GetCalendarEvents(user, ServerStore.Domain, "carol", "");
+				calendar.RemoveEvents(uid);
+				RenbeRix.HelperClasses.RemoteWrapper.UpdateCalendarEvents(user, ServerStore.Domain, "carol", "", calendar);
+			}
+		}
+
+		// A contact added on the phone is written into the address book with its groups kept.
+		[Fact]
+		public void AContactAddedOnThePhoneKeepsTheAddressBooksGroups()
+		{
+			var user = RenbeRix.HelperClasses.RemoteWrapper.Login(Carol, "carol-pw", false);
+			var ann = new global::ZallaLio.RemoteInterface.DataClasses.ContactData { FirstName = "Ann", DisplayAs = "Ann", email = "ann@remote.test" };
+			var team = new global::ZallaLio.RemoteInterface.DataClasses.ContactGroupData { Name = "Team", ContactIDs = new[] { ann.guid } };
+			RenbeRix.HelperClasses.RemoteWrapper.SetAddressBook(user, Carol, new[] { ann }, new[] { team }, new global::ZallaLio.RemoteInterface.DataClasses.ContactGroupData());
+			global::EvbeDex.ZallaLio.MailStore.Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			domain.settings.showContacts = true;
+			try
+			{
+				string contacts = FolderId("Contacts");
+				string first = Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>0</SyncKey><CollectionId>" + contacts + "</CollectionId></Collection></Collections></Sync>");
+				Command("Sync", "<Sync xmlns=\"AirSync\"><Collections><Collection><SyncKey>" + Value(first, "SyncKey") + "</SyncKey><CollectionId>" + contacts +
+					"</CollectionId><Commands><Add><ClientId>c1</ClientId><ApplicationData><FirstName xmlns=\"Contacts\">Dan</FirstName><Email1Address xmlns=\"Contacts\">dan@remote.test</Email1Address></ApplicationData></Add></Commands></Collection></Collections></Sync>");
+
+				global::ZallaLio.RemoteInterface.DataClasses.ContactData[] book;
+				global::ZallaLio.RemoteInterface.DataClasses.ContactGroupData[] groups;
+				global::ZallaLio.RemoteInterface.DataClasses.ContactGroupData favorites;
+				RenbeRix.HelperClasses.RemoteWrapper.GetAddressBook(user, Carol, out book, out groups, out favorites);
+				Assert.Equal(2, book.Length);
+				Assert.Equal(new[] { ann.guid }, Assert.Single(groups).ContactIDs);
+			}
+			finally
+			{
+				domain.settings.showContacts = false;
+				RenbeRix.HelperClasses.RemoteWrapper.SetAddressBook(user, Carol, new global::ZallaLio.RemoteInterface.DataClasses.ContactData[0],
+					new global::ZallaLio.RemoteInterface.DataClasses.ContactGroupData[0], new global::ZallaLio.RemoteInterface.DataClasses.ContactGroupData());
+			}
+		}
 	}
 }
