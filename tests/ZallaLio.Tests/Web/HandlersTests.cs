@@ -158,6 +158,30 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
+		// The sync tool lists the user's events, one without a reminder among them.
+		[Fact]
+		public void SyncToolListsAnEventWithoutAReminder()
+		{
+			UserData ivy = RemoteWrapper.Login("ivy@" + ServerStore.Domain, "ivy-pw", false);
+			CalendarData calendar = RemoteWrapper.GetCalendarEvents(ivy, ServerStore.Domain, "ivy", "");
+			calendar.SetEvent(new CalendarEventData { UID = "plain-1", Data = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nUID:plain-1\r\nDTSTART:20261221T100000Z\r\nDTEND:20261221T110000Z\r\nSUMMARY:Plain\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n" });
+			RemoteWrapper.UpdateCalendarEvents(ivy, ServerStore.Domain, "ivy", "", calendar);
+			HttpContext.Current = new Request("POST", "/Services/Syncronize.asmx", "", "text/xml", null).Context;
+			try
+			{
+				RenbeRix.Services.Syncronize.CalendarListRequest list = new RenbeRix.Services.Syncronize().RequestCalendarList("ivy@" + ServerStore.Domain, "ivy-pw");
+				Assert.True(list.Result, list.Message);
+				Assert.Contains(list.List, m => m.Guid == "plain-1");
+			}
+			finally
+			{
+				HttpContext.Current = null;
+				calendar = RemoteWrapper.GetCalendarEvents(ivy, ServerStore.Domain, "ivy", "");
+				calendar.RemoveEvents("plain-1");
+				RemoteWrapper.UpdateCalendarEvents(ivy, ServerStore.Domain, "ivy", "", calendar);
+			}
+		}
+
 		[Fact]
 		public void SharePointListSyncGivesACalendarsEventOnceUntilItChanges()
 		{
