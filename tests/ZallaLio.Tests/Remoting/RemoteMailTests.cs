@@ -68,6 +68,30 @@ namespace ZallaLio.Tests.Remoting
             System.Web.HttpContext.Current = null;
         }
 
+        // The domain admin service reads the auto-responder restriction back as it was set, and a
+        // value that does not parse is reported.
+        [Fact]
+        public void SoapDomainSettingsReadBackAsSetAndReportABadValue()
+        {
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.Hosting.SimpleWorkerRequest(
+                "/", AppDomain.CurrentDomain.BaseDirectory, "Services/svcDomainAdmin.asmx", "", new System.IO.StringWriter()));
+            var service = new RenbeRix.Services.svcDomainAdmin();
+            string[] key = { "autoresponderrestriction" };
+            string[] before = service.GetAllDomainsWithProperties("admin", "admin", key).Data.Single(d => d.Name == ServerStore.Domain).Properties;
+            try
+            {
+                var set = service.SetRequestedDomainSettings("admin", "admin", ServerStore.Domain, new[] { "autoresponderrestriction=true", "maxusers=ten" });
+                Assert.False(set.Result);
+                Assert.Equal(-4, set.ResultCode);
+                Assert.Equal(new[] { "autoresponderrestriction=True" }, service.GetAllDomainsWithProperties("admin", "admin", key).Data.Single(d => d.Name == ServerStore.Domain).Properties);
+            }
+            finally
+            {
+                service.SetRequestedDomainSettings("admin", "admin", ServerStore.Domain, before);
+                System.Web.HttpContext.Current = null;
+            }
+        }
+
         [Fact]
         public void UserLogsInAndReadsFoldersAndMessages()
         {
