@@ -211,15 +211,16 @@ namespace RenbeRix.Reports.DataQueries
             var hiSpamTot = new List<double>();
             var totSpamTot = new List<double>();
             int msgAccTot = 0;
+            var msgAcc = new List<int>();
             for (int i = 0; i < stats.Results.Length; i++)
             {
                 for (int counter = 0; counter < stats.Results[i].Values.Length; counter++)
                 {
-                    // msgAccTot changes only while the MessagesAccepted series is walked. Each
-                    // spam value is divided by whatever it holds at that moment, so the order of
-                    // the returned series affects the divisor.
+                    // Each spam value is divided by the MessagesAccepted value of the same period,
+                    // so that series must come back before the spam series.
                     if (stats.Results[i].DataType == ServerStatisticsDataType.MessagesAccepted)
-                        msgAccTot = stats.Results[i].Values[counter];
+                        msgAcc.Add(stats.Results[i].Values[counter]);
+                    msgAccTot = counter < msgAcc.Count ? msgAcc[counter] : 0;
                     if (stats.Results[i].DataType == ServerStatisticsDataType.SpamAssassinScoreLow)
                         lowSpamTot.Add(msgAccTot != 0 ? (double)stats.Results[i].Values[counter] / msgAccTot : 0);
                     if (stats.Results[i].DataType == ServerStatisticsDataType.SpamAssassinScoreMedium)
