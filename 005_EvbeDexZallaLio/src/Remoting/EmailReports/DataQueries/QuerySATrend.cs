@@ -251,15 +251,16 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
             var hiSpamTot = new List<double>();
             var totSpamTot = new List<double>();
             int msgAccTot = 0;
+            var msgAcc = new List<int>();
             for (int i = 0; i < stats.results.Length; i++)
             {
                 for (int counter = 0; counter < stats.results[i].values.Length; counter++)
                 {
-                    // msgAccTot changes only while the MessagesAccepted series is walked. Each
-                    // spam value is divided by whatever it holds at that moment, so the order of
-                    // the returned series affects the divisor.
+                    // Each spam value is divided by the MessagesAccepted value of the same period,
+                    // so that series must come back before the spam series.
                     if (stats.results[i].type == StatisticData2Type.MessagesAccepted)
-                        msgAccTot = stats.results[i].values[counter];
+                        msgAcc.Add(stats.results[i].values[counter]);
+                    msgAccTot = counter < msgAcc.Count ? msgAcc[counter] : 0;
                     if (stats.results[i].type == StatisticData2Type.SpamAssassinScoreLow)
                         lowSpamTot.Add(msgAccTot != 0 ? (double)stats.results[i].values[counter] / msgAccTot : 0);
                     if (stats.results[i].type == StatisticData2Type.SpamAssassinScoreMedium)
@@ -293,12 +294,14 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
             StatisticDataResult stats = GetStatisticResultForSystem(e, types);
             var blockedPerc = new List<double>();
             int msgAccTot = 0;
+            var msgSent = new List<int>();
             for (int i = 0; i < stats.results.Length; i++)
             {
                 for (int counter = 0; counter < stats.results[i].values.Length; counter++)
                 {
                     if (stats.results[i].type == StatisticData2Type.MessagesSent)
-                        msgAccTot = stats.results[i].values[counter];
+                        msgSent.Add(stats.results[i].values[counter]);
+                    msgAccTot = counter < msgSent.Count ? msgSent[counter] : 0;
                     if (stats.results[i].type == StatisticData2Type.MessagesBlocked)
                         blockedPerc.Add(msgAccTot != 0 ? (double)stats.results[i].values[counter] / msgAccTot : 0);
 
