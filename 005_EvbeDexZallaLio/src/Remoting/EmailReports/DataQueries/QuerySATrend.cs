@@ -502,7 +502,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                             qStartDate = DateTime.Parse("10/1/" + year.Trim());
                             qEndDate = DateTime.Parse("12/31/" + year.Trim());
                         }
-                        if (stats.resultDates[j] > qStartDate && stats.resultDates[j] < qEndDate)
+                        if (stats.resultDates[j] >= qStartDate && stats.resultDates[j] < qEndDate)
                             e.DataTbl.Rows[j][i + startOfResultValues] = stats.results[i].values[j];
                         else
                             e.DataTbl.Rows[j][i + startOfResultValues] = "0";
@@ -678,7 +678,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                             qStartDate = DateTime.Parse("10/1/" + year.Trim());
                             qEndDate = DateTime.Parse("12/31/" + year.Trim());
                         }
-                        if (stats.resultDates[j] > qStartDate && stats.resultDates[j] < qEndDate)
+                        if (stats.resultDates[j] >= qStartDate && stats.resultDates[j] < qEndDate)
                             e.DataTbl.Rows[j][colName] = usedData[j];
                         else
                             e.DataTbl.Rows[j][colName] = "0";
