@@ -448,11 +448,10 @@ public class QueryUR : QueryBase
 								endRange = DateTime.Parse("12/31/" + year.Trim());
 							}
 
-							// Both bounds are exclusive and each is midnight of its day, so only
-							// dates after the quarter's first midnight and before the start of its
-							// last day are counted. A label with none of q1 to q4 leaves both
+							// The range runs from the quarter's first day at midnight through the
+							// end of its last day. A label with none of q1 to q4 leaves both
 							// bounds at DateTime.MinValue, and every cell becomes "0".
-							if (stats.resultDates[b] > startRange && stats.resultDates[b] < endRange)
+							if (stats.resultDates[b] >= startRange && stats.resultDates[b] < endRange.AddDays(1))
 								e.DataTbl.Rows[b][j + rowOffset] = stats.results[j].values[b];
 							else
 								e.DataTbl.Rows[b][j + rowOffset] = "0";
@@ -665,7 +664,7 @@ public class QueryUR : QueryBase
 							endRange = DateTime.Parse("12/31/" + year.Trim());
 						}
 
-						if (stats.resultDates[row] > startRange && stats.resultDates[row] < endRange)
+						if (stats.resultDates[row] >= startRange && stats.resultDates[row] < endRange.AddDays(1))
 							e.DataTbl.Rows[row][colName] = usedData[row];
 						else
 							e.DataTbl.Rows[row][colName] = "0";
