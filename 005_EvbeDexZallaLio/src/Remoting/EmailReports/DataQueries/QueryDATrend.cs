@@ -214,8 +214,8 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 
         /// <summary>
         /// Whether a row label (a date, or "Q3 2023" for quarterly) names the period of the date.
-        /// Weeks start on Sunday; a quarter's first and last days are outside it, as in the other
-        /// trend queries.
+        /// Weeks start on Sunday; a quarter runs from its first day at midnight to the end of its
+        /// last day.
         /// </summary>
         private static bool SamePeriod(string groupBy, string label, DateTime date)
         {
@@ -238,7 +238,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                     int year = int.Parse(label.Substring(label.IndexOf('Q') + 2).Trim());
                     DateTime start = new DateTime(year, quarter * 3 - 2, 1);
                     DateTime end = new DateTime(year, quarter * 3, DateTime.DaysInMonth(year, quarter * 3));
-                    return date > start && date < end;
+                    return date >= start && date < end.AddDays(1);
                 default:
                     return true;
             }
