@@ -301,8 +301,8 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                 }
                 else
                 {
-                    // When the server returns no totals, cells from start up to end are set to 0.
-                    for (int j = start; j < end; j++)
+                    // When the server returns no totals, the end stat cells from start are set to 0.
+                    for (int j = start; j < start + end; j++)
                         dr[j] = 0;
                 }
                 e.DataTbl.Rows.Add(dr);
