@@ -65,7 +65,7 @@ namespace RenbeRix.Reports
                 
                 // The reload and redirect URL carries "level=user&" only for user reports, so the
                 // edit page opens at the same level as the add page.
-                ClientScript.RegisterClientScriptBlock(GetType(), "UpdateRedirect", "parent.UpdateSection('reload'); parent.UpdateFrame('" + EvbeDex.Web.WebPath.VirtualAppPath + "Reports/frmEditCustomReport.aspx?" + (isUser ? "level=user&" : "") + "customID=" + customReport.id + "');", true);
+                ClientScript.RegisterClientScriptBlock(GetType(), "UpdateRedirect", "parent.UpdateSection('reload'); parent.UpdateFrame('" + EvbeDex.Web.WebPath.VirtualAppPath + "Reporting/frmEditCustomReport.aspx?" + (isUser ? "level=user&" : "") + "customID=" + customReport.id + "');", true);
             }
         }
     }
