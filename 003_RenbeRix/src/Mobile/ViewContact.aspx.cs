@@ -97,6 +97,9 @@ using System;
             {
                 var oSerializer = new JavaScriptSerializer();
                 var ContactInfo = (ContactInfo)oSerializer.Deserialize(contactParameters, typeof(ContactInfo));
+                ContactInfo.ResourceOwner = ContactInfo.ResourceOwner.Split('@')[0] + "@" + Global.CurrentUser.Domain;
+                if (!ContactInfo.GalUserID.HasValue() && !Contact.CanAccessShare(ContactInfo.ResourceOwner.Split('@')[0], SharingItem.AddressBook, false))
+                    throw new UnauthorizedAccessException();
 
                 bool success = true;
                 string formattedUrl = "";
@@ -164,7 +167,9 @@ using System;
                 var ContactInfo = (ContactInfo)oSerializer.Deserialize(contactParameters, typeof(ContactInfo));
 
                 var guid = ContactInfo.Guid;
-                var resourceOwner = ContactInfo.ResourceOwner;
+                var resourceOwner = ContactInfo.ResourceOwner.Split('@')[0] + "@" + Global.CurrentUser.Domain;
+                if (!Contact.CanAccessShare(resourceOwner.Split('@')[0], SharingItem.AddressBook, true))
+                    throw new UnauthorizedAccessException();
 
                 RemoteWrapper.OnDeletedContacts(Global.CurrentUser, resourceOwner, new List<string>() { guid });
 
@@ -238,6 +243,8 @@ using System;
 
                 if (OwnerID.HasValue())
                 {
+                    if (!Contact.CanAccessShare(OwnerID, SharingItem.AddressBook, false))
+                        throw new UnauthorizedAccessException();
                     NavHistory.Value = "SharedContacts," + OwnerID;
                     isShared = true;
                     ownerID = OwnerID + "@" + Global.CurrentUser.Domain;
