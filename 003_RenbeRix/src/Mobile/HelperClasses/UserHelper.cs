@@ -109,8 +109,8 @@ namespace RenbeRix.Mobile.HelperClasses
                 {
 
                     // when user is not exists - redirect to login page
-                    if (!context.Request.Url.ToString().ContainsInvariant("login.aspx") &&
-                        !context.Request.Url.ToString().ContainsInvariant("LicenseError.aspx"))
+                    if (!context.Request.FilePath.ContainsInvariant("login.aspx") &&
+                        !context.Request.FilePath.ContainsInvariant("LicenseError.aspx"))
                     {
                         context.Response.Redirect(string.Format("{0}Mobile/Login.aspx", WebPath.VirtualAppPath), true);
                     }
