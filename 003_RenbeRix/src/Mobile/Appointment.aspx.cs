@@ -1007,7 +1007,7 @@ namespace RenbeRix.Mobile
 
                         if (selectedCalendar != null)
                         {
-                            headerTitle.Append(" - " + selectedCalendar.FriendlyName);
+                            headerTitle.Append(" - " + HttpUtility.HtmlEncode(selectedCalendar.FriendlyName));
                         }
                     }
                     else
@@ -1015,7 +1015,7 @@ namespace RenbeRix.Mobile
                         var sharedUser = UserCache.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.ShareType == SharingItem.Calendar && p.OwnerUsername == OwnerId);
                         if (sharedUser != null)
                         {
-                            headerTitle.Append(" - " + sharedUser.FriendlyName);
+                            headerTitle.Append(" - " + HttpUtility.HtmlEncode(sharedUser.FriendlyName));
                         }
                     }
 
