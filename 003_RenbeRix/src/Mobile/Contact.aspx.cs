@@ -290,7 +290,7 @@ namespace RenbeRix.Mobile
                         var ownerContacts = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.AddressBook).FirstOrDefault(p => p.OwnerUsername == OwnerID);
                         if (null != ownerContacts)
                         {
-                            headerTitle.Append(" - " + ownerContacts.FriendlyName);
+                            headerTitle.Append(" - " + HttpUtility.HtmlEncode(ownerContacts.FriendlyName));
                         }
                     }
                 }
