@@ -200,7 +200,7 @@ namespace RenbeRix.Mobile
 							.FirstOrDefault(p => p.OwnerUsername == OwnerID);
 						if (selectedConnector != null)
 						{
-							sb.Append(" - " + selectedConnector.FriendlyName);
+							sb.Append(" - " + HttpUtility.HtmlEncode(selectedConnector.FriendlyName));
 						}
 					}
 				}
