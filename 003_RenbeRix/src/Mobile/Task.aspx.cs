@@ -368,7 +368,7 @@ namespace RenbeRix.Mobile
                                                     .FirstOrDefault(p => p.OwnerUsername == OwnerId);
                         if (sharedReferenceTask != null)
                         {
-                            title.Append(" - " + sharedReferenceTask.FriendlyName);
+                            title.Append(" - " + HttpUtility.HtmlEncode(sharedReferenceTask.FriendlyName));
                         }
                     }
                 }
