@@ -205,7 +205,7 @@ using System;
                         var shareConnector = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.AddressBook).FirstOrDefault(p => p.OwnerUsername == OwnerID);
                         if (shareConnector != null)
                         {
-                            headerTitle.Append(" - " + shareConnector.FriendlyName);
+                            headerTitle.Append(" - " + System.Web.HttpUtility.HtmlEncode(shareConnector.FriendlyName));
                         }
                     }
                     else if (GalUserID.HasValue())
