@@ -167,14 +167,14 @@ namespace RenbeRix.Mobile
                             calSetting = calSettings.FirstOrDefault(p => p.IsDefault == false && p.UID == CalID);
 
                         if (calSetting != null)
-                            headerTitle.Append(" - " + calSetting.FriendlyName);
+                            headerTitle.Append(" - " + HttpUtility.HtmlEncode(calSetting.FriendlyName));
 
                     }
                     else
                     {
                         var contactGroupSetting = UserCache.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.ShareType == SharingItem.Calendar && p.OwnerUsername == OwnerID);
                         if (contactGroupSetting != null)
-                            headerTitle.Append(" - " + contactGroupSetting.FriendlyName);
+                            headerTitle.Append(" - " + HttpUtility.HtmlEncode(contactGroupSetting.FriendlyName));
                     }
                 }
                 finally
