@@ -144,7 +144,7 @@ namespace RenbeRix.Mobile
                         var shareConnector = UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.Tasks).Where(p => p.OwnerUsername == OwnerID).FirstOrDefault();
                         if (shareConnector != null)
                         {
-                            headerTitle.Append(" - " + shareConnector.FriendlyName);
+                            headerTitle.Append(" - " + HttpUtility.HtmlEncode(shareConnector.FriendlyName));
                         }
                     }
                     else
