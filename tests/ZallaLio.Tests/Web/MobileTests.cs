@@ -134,6 +134,9 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void LoginLeadsToTheStartPageAndAWrongPasswordShowsTheError()
         {
+            // A page opened before login goes to the login page, whatever its query names.
+            Assert.Equal("/Mobile/Login.aspx", Request("Mobile/Navigation.aspx?level=Root&from=Login.aspx"));
+
             Assert.Equal("/Mobile/Login.aspx", LogIn("wrong"));
             Assert.Contains("Login_ErrorUsernameNotFound", page);
 
@@ -204,6 +207,33 @@ namespace ZallaLio.Tests.Web
             OpenFirst("Mobile/Navigation.aspx?level=MyEvents&calIndex=0", "ViewEvent");
             Assert.Contains("Dentist", page);
             Assert.Contains("Main St", page);
+        }
+
+        [Fact]
+        public void AttendeeWithoutANameIsShownByAddressWhenTheAppointmentIsEdited()
+        {
+            LogIn("mobile-pw");
+            Request("Mobile/Appointment.aspx");
+            string day = DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            JObject saved = Call("Mobile/Appointment.aspx", "SaveEvent", new
+            {
+                eventParameters = Hidden("ctl00_MPH_EventParameters"), summary = "Planning", attendees = "ann@remote.test", location = "", doNotification = false, notifyEmail = "",
+                availability = "Opaque", reminder = 0, categories = "", isAllDay = false, startDate = day + " 15:00", endDate = day + " 16:00", description = "",
+                recurrenceInfo = "once", endrecurrenceInfo = "", calId = "", isPrivate = "false",
+            });
+            Assert.True((bool)saved["Result"]);
+
+            // The listed event opened in its edit page, at the address Navigation gives it.
+            Request("Mobile/Navigation.aspx?level=MyEvents&calIndex=0");
+            Request("Mobile/Appointment.aspx?guid=" + Regex.Match(page, "ViewEvent\\.aspx\\?guid=(\\w+)").Groups[1].Value);
+            Assert.Equal("ann@remote.test;", Hidden("eventAttendees").Trim());
+
+            // The invitation to the attendee waits in the spool, as no relay runs here: it is taken out.
+            foreach (string header in Directory.GetFiles(store.Mailman.settings.PathSettings.spoolPath, "*.hdr", SearchOption.AllDirectories).Where(f => File.ReadAllText(f).Contains("ann@remote.test")))
+            {
+                File.Delete(Path.ChangeExtension(header, ".eml"));
+                File.Delete(header);
+            }
         }
 
         [Fact]

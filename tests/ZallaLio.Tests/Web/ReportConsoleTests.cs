@@ -69,6 +69,18 @@ namespace ZallaLio.Tests.Web
 			Assert.False(ReportingHelper.IsHistogram("hourday", table, dates, results));
 		}
 
+		// A spool table's sender address carries quotes; the chart must still get valid JSON.
+		[Fact]
+		public void ChartJsonKeepsQuotedSenderAddresses()
+		{
+			Report report = new Report { DT = new DataTable() };
+			report.DT.Columns.Add("Sender", typeof(string));
+			report.DT.Columns.Add("Messages", typeof(int));
+			report.DT.Rows.Add("\"Ann Lee\" <ann@example.com>", 3);
+			Newtonsoft.Json.Linq.JObject chart = Newtonsoft.Json.Linq.JObject.Parse(RenbeRix.Reports.ReportQuery.ConvertDataReportToJSON(report));
+			Assert.Equal("\"Ann Lee\" <ann@example.com>", (string)chart["rows"][0]["c"][0]["v"]);
+		}
+
 		[Fact]
 		public void SpoolStatisticsNeedAValidSession()
 		{
