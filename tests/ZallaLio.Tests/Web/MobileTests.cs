@@ -104,13 +104,13 @@ namespace ZallaLio.Tests.Web
             return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : "";
         }
 
-        private string LogIn(string password)
+        private string LogIn(string password, string user = User)
         {
             Assert.Equal("/Mobile/Login.aspx", Request("m/"));
             NameValueCollection form = HttpUtility.ParseQueryString("");
             foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\""))
                 form[m.Groups[1].Value] = HttpUtility.HtmlDecode(m.Groups[2].Value);
-            form["ctl00$MPH$txtUserName"] = User + "@" + ServerStore.Domain;
+            form["ctl00$MPH$txtUserName"] = user + "@" + ServerStore.Domain;
             form["ctl00$MPH$txtPassword"] = password;
             form["ctl00$MPH$btnLogin"] = "Login";
             return Request("Mobile/Login.aspx", form.ToString());
@@ -188,6 +188,56 @@ namespace ZallaLio.Tests.Web
             Assert.Contains("Carol Cook", page);
             Assert.Contains("carol.cook@remote.test", page);
             Assert.Contains("555-0100", page);
+        }
+
+        // Another user's address book: its contacts show when it is shared with the user, and are
+        // written only with full access.
+        [Fact]
+        public void ContactsOfAnotherUsersAddressBookFollowItsShare()
+        {
+            string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
+            global::EvbeDex.ZallaLio.Remoting.Mail mail = new global::EvbeDex.ZallaLio.Remoting.Mail();
+            global::ZallaLio.RemoteInterface.DataClasses.UserData ivy = new global::ZallaLio.RemoteInterface.DataClasses.UserData { userName = "ivy", domain = ServerStore.Domain, sessionStr = session };
+            global::ZallaLio.RemoteInterface.DataClasses.UserData bob = new global::ZallaLio.RemoteInterface.DataClasses.UserData { userName = "bob", domain = ServerStore.Domain, sessionStr = session };
+            mail.AddContactToAddressBook(session, ivy.EmailAddress, new global::ZallaLio.RemoteInterface.DataClasses.ContactData { Guid = "mobile-ivy-1", DisplayAs = "Dora Dale", email = "dora@remote.test" });
+            mail.AddContactToAddressBook(session, "carol@" + ServerStore.Domain, new global::ZallaLio.RemoteInterface.DataClasses.ContactData { Guid = "mobile-carol-1", DisplayAs = "Cora Cole", email = "cora@remote.test" });
+            try
+            {
+                mail.ShareItem(ivy, global::ZallaLio.RemoteInterface.Sharing.SharingItem.AddressBook, "", new[] { new global::ZallaLio.RemoteInterface.Sharing.ShareUser { User = "bob", Access = global::ZallaLio.RemoteInterface.Sharing.ShareAccess.Read } });
+                Assert.True(mail.ConnectToShare(bob, mail.GetSharesAvailableToUser(bob).Single(c => c.OwnerUsername == "ivy" && c.ShareType == global::ZallaLio.RemoteInterface.Sharing.SharingItem.AddressBook)));
+                LogIn("bob-pw", "bob");
+                foreach (string path in new[] { "Mobile/Navigation.aspx?level=SharedContacts&ownerId=", "Mobile/Contact.aspx?guid=mobile-{0}-1&ownerId=" })
+                {
+                    Request(string.Format(path, "ivy") + "ivy");
+                    Assert.Contains("Dora Dale", page);
+                    Request(string.Format(path, "carol") + "carol");
+                    Assert.DoesNotContain("Cora Cole", page);
+                }
+
+                foreach (string owner in new[] { "ivy", "carol" })
+                {
+                    JObject saved = Call("Mobile/Contact.aspx", "SaveContact", new
+                    {
+                        contactParameters = "{\"ResourceOwner\":\"" + owner + "@" + ServerStore.Domain + "\"}", displayName = "Carl Cook", title = "", firstName = "Carl", middleName = "", lastName = "Cook", suffix = "",
+                        emailAddress = "carl.cook@remote.test", im = "", homePage = "", dateOfBirth = "", homePhone = "", workPhone = "", mobilePhone = "", pager = "", homeFax = "", workFax = "",
+                        homeAddress = "", homeCity = "", homeState = "", homeZip = "", homeCountry = "", company = "", jobTitle = "", department = "",
+                        workAddress = "", workCity = "", workState = "", workZip = "", workCountry = "", categories = "", additonalInfo = "",
+                    });
+                    Assert.False((bool)saved["Result"]);
+                    global::ZallaLio.RemoteInterface.DataClasses.ContactData[] contacts;
+                    global::ZallaLio.RemoteInterface.DataClasses.ContactGroupData[] groups;
+                    global::ZallaLio.RemoteInterface.DataClasses.ContactGroupData favorites;
+                    mail.GetAddressBook(session, owner + "@" + ServerStore.Domain, out contacts, out groups, out favorites);
+                    Assert.DoesNotContain(contacts, c => c.DisplayAs == "Carl Cook");
+                }
+            }
+            finally
+            {
+                mail.RemoveShareuserFromShare(ivy, global::ZallaLio.RemoteInterface.Sharing.SharingItem.AddressBook, "", false, "bob");
+                mail.DisconnectFromShare(bob, "ivy", global::ZallaLio.RemoteInterface.Sharing.SharingItem.AddressBook, "");
+                mail.DeleteContactFromAddressBook(session, ivy.EmailAddress, "mobile-ivy-1");
+                mail.DeleteContactFromAddressBook(session, "carol@" + ServerStore.Domain, "mobile-carol-1");
+            }
         }
 
         [Fact]
