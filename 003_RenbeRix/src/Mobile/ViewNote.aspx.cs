@@ -88,6 +88,9 @@ namespace RenbeRix.Mobile
                 var javaScriptSerializer = new JavaScriptSerializer();
                 var noteInfo = new NoteInfo();
                 noteInfo = (NoteInfo)javaScriptSerializer.Deserialize(noteParameters, typeof(NoteInfo));
+                noteInfo.ResourceOwner = noteInfo.ResourceOwner.Split('@')[0] + "@" + Global.CurrentUser.Domain;
+                if (!Contact.CanAccessShare(noteInfo.ResourceOwner.Split('@')[0], SharingItem.Notes, true))
+                    throw new UnauthorizedAccessException();
 
                 RemoteWrapper.RemoveNote(Global.CurrentUser, noteInfo.ResourceOwner, noteInfo.NoteID);
                 result.Result = true;
@@ -151,6 +154,8 @@ namespace RenbeRix.Mobile
 
                 if (OwnerID.HasValue())
                 {
+                    if (!Contact.CanAccessShare(OwnerID, SharingItem.Notes, false))
+                        throw new UnauthorizedAccessException();
                     NavHistory.Value = "SharedNotes," + OwnerID;
                     noteInfo.ResourceOwner = OwnerID + "@" + Global.CurrentUser.Domain;
                     note = RemoteWrapper.GetNote(Global.CurrentUser, noteInfo.ResourceOwner, noteIdStr);
