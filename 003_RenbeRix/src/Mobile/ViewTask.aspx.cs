@@ -86,6 +86,8 @@ namespace RenbeRix.Mobile
             {
                 var javaScriptSerializer = new JavaScriptSerializer();
                 var taskInfo = (TaskInfo)javaScriptSerializer.Deserialize(taskParameters, typeof(TaskInfo));
+                if (!Contact.CanAccessShare(taskInfo.ResourceOwner.Split('@')[0], SharingItem.Tasks, true))
+                    throw new UnauthorizedAccessException();
                 var myTasks = RemoteWrapper.GetTasks(Global.CurrentUser, Global.CurrentUser.Domain, taskInfo.ResourceOwner.Split('@')[0], "");
 
                 // Find task and remove them
@@ -172,6 +174,8 @@ namespace RenbeRix.Mobile
 
                 if (OwnerID.HasValue())
                 {
+                    if (!Contact.CanAccessShare(OwnerID, SharingItem.Tasks, false))
+                        throw new UnauthorizedAccessException();
                     NavHistory.Value = "SharedTasks," + OwnerID;
                     taskInfo.ResourceOwner = OwnerID + "@" + Global.CurrentUser.Domain;
                     task = RemoteWrapper.GetTasks(Global.CurrentUser, Global.CurrentUser.Domain, OwnerID, "");
