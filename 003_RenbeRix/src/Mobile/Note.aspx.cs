@@ -212,6 +212,8 @@ namespace RenbeRix.Mobile
 					var resourceOwner = String.Empty;
 					if (!String.IsNullOrEmpty(OwnerID))
 					{
+						if (!Contact.CanAccessShare(OwnerID, SharingItem.Notes, false))
+							throw new UnauthorizedAccessException();
 						showCategory = false;
 						resourceOwner = OwnerID + "@" + Global.CurrentUser.Domain;
 						NavHistory.Value = OwnerID + "," + NoteID;
