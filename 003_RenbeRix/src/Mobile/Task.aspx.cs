@@ -388,6 +388,8 @@ namespace RenbeRix.Mobile
                     // Shared must also be true.
                     if (OwnerId.HasValue())
                     {
+                        if (!Contact.CanAccessShare(OwnerId, SharingItem.Tasks, false))
+                            throw new UnauthorizedAccessException();
                         showCategories = false;
                         // A shared owner is assumed to be in the current user's domain.
                         owner = OwnerId + "@" + Global.CurrentUser.Domain;
