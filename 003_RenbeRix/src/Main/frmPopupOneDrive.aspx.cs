@@ -145,7 +145,7 @@ namespace RenbeRix.Main
                     
                     if (hiddenField.Value == "goback")
                     {
-                        FolderTrace = FolderTrace.Substring(0, FolderTrace.LastIndexOf(','));
+                        FolderTrace = FolderTrace.Substring(0, Math.Max(0, FolderTrace.LastIndexOf(',')));
                     }
                     else 
                     {
