@@ -119,7 +119,7 @@ namespace RenbeRix.Main
                 {
                     // Going back drops the last segment; for example, "root folder,Docs" becomes
                     // "root folder".
-                    this.FolderTrace = this.FolderTrace.Substring(0, this.FolderTrace.LastIndexOf(',')); // Go back
+                    this.FolderTrace = this.FolderTrace.Substring(0, Math.Max(0, this.FolderTrace.LastIndexOf(','))); // Go back
                 }
                 else
                 {
