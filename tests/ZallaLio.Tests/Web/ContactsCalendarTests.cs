@@ -362,6 +362,30 @@ namespace ZallaLio.Tests.Web
             Assert.Contains("SUMMARY:" + subject, rita.Html);
         }
 
+        // A task due today, at an hour already past, is among the upcoming tasks.
+        [Fact]
+        public void TaskDueTodayIsUpcoming()
+        {
+            SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
+            string subject = "Due " + Guid.NewGuid().ToString("N").Substring(0, 8), today = DateTime.Now.ToString("yyyy-MM-dd");
+            rita.Get("Main/frmTask.aspx?popup=true");
+            rita.Post("Main/frmTask.aspx?popup=true", "ctl00$BPH$btnSaveText", "ctl00$MPH$SubjectBox_SettingText=" + subject,
+                "ctl00$MPH$TaskTimePicker_SettingStart=" + today + "T00:00", "ctl00$MPH$TaskTimePicker_SettingEnd=" + today + "T00:00");
+            rita.Get("Main/frmTasks.aspx?statusType=Upcoming");
+            Assert.Contains(subject, rita.Html);
+        }
+
+        // A note saved from the notes of one color goes back to that list.
+        [Fact]
+        public void NoteSavedFromAColorListGoesBackToIt()
+        {
+            SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
+            rita.Get("Main/frmNote.aspx?color=yellow");
+            rita.Post("Main/frmNote.aspx?color=yellow", "ctl00$BPH$btnSave", "ctl00$MPH$lstAccounts_SettingDropDown=" + User,
+                "ctl00$MPH$lstColors_SettingDropDown=yellow", "ctl00$MPH$ckeditor=<p>Paint</p>");
+            Assert.Equal("/Main/frmNotes.aspx?color=yellow", rita.Url);
+        }
+
         // The Events panel's event group popup adds a group to the user's list, renames it and deletes it.
         [Fact]
         public void EventGroupIsAddedRenamedAndDeleted()

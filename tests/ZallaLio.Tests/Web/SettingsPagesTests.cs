@@ -189,6 +189,26 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
+		// Edit with an account checked opens that account's settings, not a new blank account.
+		[Fact]
+		public void EditOpensTheCheckedRetrievalAccount()
+		{
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			domain.settings.enablePopRetrieval = true;
+			global::EvbeDex.ZallaLio.MailStore.User user;
+			Assert.True(store.Mailman.GetUser(ServerStore.Domain, User, out user));
+			user.enablePopRetrieval = true;
+			const string field = "ctl00$MPH$";
+			Browser browser = new Browser();
+			browser.Get("Main/frmMessageRetrieval.aspx");
+			browser.Post("Main/frmMessageRetrieval.aspx", "ctl00$BPH$btnSave", field + "ddRetrievalType_SettingDropDown=POP", field + "txtServerAddress_SettingText=127.0.0.1",
+				field + "txtPort_SettingText=110", field + "txtUserName_SettingText=edited", field + "txtPassword_SettingText=secret", field + "ddRetrievalMethod_SettingDropDown=Manual", field + "ddFolders_SettingDropDown=Inbox");
+			string guid = Regex.Match(browser.Html, "data-id=\"(\\w+)\"").Groups[1].Value;
+			browser.Post("Main/frmMessageRetrievals.aspx", "ctl00$BPH$btnEdit", "ctl00$MPH$HyperGrid1$cb=" + guid);
+			Assert.Contains("value=\"edited\"", browser.Html);
+		}
+
 		[Fact]
 		public void AlertCreatedWithAConditionAndAnAction()
 		{
