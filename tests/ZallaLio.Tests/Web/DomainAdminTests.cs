@@ -387,5 +387,26 @@ namespace ZallaLio.Tests.Web
 				domain.settings.spamFilters = new SpamFilter[0];
 			}
 		}
+
+		// The server's default skin picked by the domain admin is stored as its fixed value, the one the skin
+		// lookup knows, not as the list's text.
+		[Fact]
+		public void ServerDefaultSkinIsStoredByItsValue()
+		{
+			const string page = "Main/frmSkinning.aspx?level=domain";
+			Domain domain;
+			Assert.True(store.Mailman.GetDomain(ServerStore.Domain, out domain));
+			string skin = domain.settings.defaultSkin;
+			try
+			{
+				Post(page, Get(page), "ctl00$BPH$btnSave", new NameValueCollection { { "ctl00$MPH$lstSkins_SettingDropDown", "Use Server Default" },
+					{ "ctl00$MPH$titleBarColor_SettingText", "#336699" }, { "ctl00$MPH$buttonBarColor_SettingText", "#336699" }, { "ctl00$MPH$linkColor_SettingText", "#336699" } });
+				Assert.Equal("Use Server Default", domain.settings.defaultSkin);
+			}
+			finally
+			{
+				domain.settings.defaultSkin = skin;
+			}
+		}
 	}
 }
