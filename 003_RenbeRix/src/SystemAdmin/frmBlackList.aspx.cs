@@ -385,7 +385,7 @@ namespace RenbeRix.SystemAdmin
             // An unknown start or end, or a reversed pair, selects nothing.
             if (first == -1 || last == -1 || first > last)
                 return new List<string>();
-            return allIps.GetRange(first, last - first);
+            return allIps.GetRange(first, last - first + 1);
         }
 
         /// <summary>
