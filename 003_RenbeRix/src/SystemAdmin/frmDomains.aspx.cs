@@ -168,7 +168,7 @@ namespace RenbeRix.SystemAdmin
 			if (startIndex == -1 || endIndex == -1 || startIndex > endIndex)
 				return new List<string>();
 
-			return domains.GetRange(startIndex, endIndex - startIndex);
+			return domains.GetRange(startIndex, endIndex - startIndex + 1);
 		}
 		#endregion
 
