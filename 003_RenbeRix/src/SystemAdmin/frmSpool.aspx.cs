@@ -378,11 +378,11 @@ namespace RenbeRix.SystemAdmin
 			int startPos = uids.IndexOf(start);
 			int endPos = uids.IndexOf(end);
 
-			// GetRange takes endPos minus startPos items, so the end uid itself is left out.
-			// Selecting from the row at index 3 to the row at index 7 returns indexes 3 through 6.
-			// A missing uid, or an end before the start, gives an empty list.
+			// The end uid is included: selecting from the row at index 3 to the row at index 7
+			// returns indexes 3 through 7. A missing uid, or an end before the start, gives an
+			// empty list.
 			if (startPos != -1 && endPos != -1 && startPos <= endPos)
-				return uids.GetRange(startPos, endPos - startPos);
+				return uids.GetRange(startPos, endPos - startPos + 1);
 			
 			return new List<string>();
 		}
