@@ -65,7 +65,7 @@ namespace RenbeRix.UserControls.Calendar
             if (startIdx == -1 || endIdx == -1 || startIdx > endIdx)
                 return new List<string>();
 
-            return vals.GetRange(startIdx, endIdx - startIdx);
+            return vals.GetRange(startIdx, endIdx - startIdx + 1);
         }
 
         private void grdAllAppts_SortChanged(object sender, SuperHyperGrid.SortChangedEventArgs args)
