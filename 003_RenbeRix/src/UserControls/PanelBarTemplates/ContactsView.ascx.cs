@@ -124,10 +124,10 @@ namespace RenbeRix.UserControls.PanelBarTemplates
             if (startIndex == -1 || endIndex == -1 || startIndex > endIndex)
                 return new List<string>();
 
-            // The range is half-open: the row whose guid is end is left out. Example: with guids
-            // [a,b,c,d], start "b" and end "d" give [b,c]. Either guid missing, or start after
-            // end, gives an empty list.
-            return allGuids.GetRange(startIndex, endIndex - startIndex);
+            // The range includes the row whose guid is end. Example: with guids [a,b,c,d],
+            // start "b" and end "d" give [b,c,d]. Either guid missing, or start after end, gives
+            // an empty list.
+            return allGuids.GetRange(startIndex, endIndex - startIndex + 1);
         }
 
         private void SetupOutlookButton()
