@@ -509,10 +509,9 @@ namespace RenbeRix.UserControls.PanelBarTemplates
 			if (startIndex == -1 || endIndex == -1 || startIndex > endIndex)
 				return new List<string>();
 
-			// GetRange takes endIndex - startIndex items, so the row named by end is left out; for
-			// start at 2 and end at 5 it returns the names at 2, 3 and 4. When start and end are
-			// the same name the list is empty.
-			return list.GetRange(startIndex, endIndex - startIndex);
+			// The row named by end is included; for start at 2 and end at 5 it returns the names
+			// at 2, 3, 4 and 5. When start and end are the same name the list holds that name.
+			return list.GetRange(startIndex, endIndex - startIndex + 1);
 		}
 
         /// <summary>Generates the data source for the domains grid</summary>
