@@ -189,7 +189,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
             if (startIndex == -1 || endIndex == -1 || startIndex > endIndex)
                 return new List<string>();
 
-            return uids.GetRange(startIndex, endIndex - startIndex);
+            return uids.GetRange(startIndex, endIndex - startIndex + 1);
         }
 
         private void btnDelete_Click(object sender, EventArgs e)
