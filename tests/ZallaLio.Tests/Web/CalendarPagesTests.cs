@@ -109,6 +109,25 @@ namespace ZallaLio.Tests.Web
             Assert.Contains("[Main.frmCalendarSettings_DeleteErrorMessage]", user.Html);
         }
 
+        // A reminder of an event of a calendar added on the settings, opened with that calendar as "cal", shows the event.
+        [Fact]
+        public void ReminderOfAnAddedCalendarShowsItsEvent()
+        {
+            Browser user = new Browser();
+            user.Get("Main/frmCalendarEdit.aspx");
+            user.Post("Main/frmCalendarEdit.aspx", "ctl00$BPH$btnSave", "ctl00$MPH$txtName_SettingText=Projects");
+            user.Get("Main/frmCalendarSettings.aspx");
+            string projects = Regex.Match(user.Html, "data-id=\"Calendar\\|" + User + "\\|(\\w+)\"").Groups[1].Value;
+            Assert.NotEmpty(projects);
+
+            string uid = Guid.NewGuid().ToString("N");
+            StoredCalendar calendar = Calendar(projects);
+            calendar.Events.Add(new CalendarEventData { UID = uid, Data = string.Format(Calendar1, uid, "Sprint review"), NextEvent = DateTime.UtcNow });
+            calendar.Save();
+            user.Get("Main/Calendar/frmReminder.aspx?view=E" + uid + "&cal=" + projects);
+            Assert.Contains("Sprint review", user.Html);
+        }
+
         // The month view's event menu (as its right click posts the items): Delete instance leaves out the
         // occurrence clicked, Delete takes the whole weekly event.
         [Fact]

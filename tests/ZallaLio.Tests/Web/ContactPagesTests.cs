@@ -80,6 +80,18 @@ namespace ZallaLio.Tests.Web
             Assert.Contains("value=\"Linked\"", cara.Html);
         }
 
+        // An address with a plus tag, not in the book, reaches the new contact as it is.
+        [Fact]
+        public void ContactLinkKeepsTheAddressPlusTag()
+        {
+            SiteBrowser cara = new SiteBrowser(port, User, "Secret-88y");
+            cara.Get("Main/frmContactLinkGen.aspx?email=" + HttpUtility.UrlEncode("ann+news@other.test") + "&displ=Ann");
+            cara.Post(cara.Url.TrimStart('/'), "ctl00$BPH$btnSavePopup");
+            global::EvbeDex.ZallaLio.MailStore.User user;
+            Assert.True(store.Mailman.GetUser(ServerStore.Domain, User, out user));
+            Assert.Contains(user.AddressBook.GetContacts(), c => c.Name.DisplayAs == "Ann" && c.EmailAddress.Contains("ann+news@other.test"));
+        }
+
         // The recipients popup lists the contacts' addresses (a category's contacts only, once chosen) and hands
         // the checked ones back to its opener.
         [Fact]

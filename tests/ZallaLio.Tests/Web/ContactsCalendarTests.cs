@@ -317,6 +317,34 @@ namespace ZallaLio.Tests.Web
             Assert.DoesNotContain(subject, rita.Html);
         }
 
+        // Another user's events list, not shared with the user, is refused; a search posted on it lists none of
+        // that user's events either.
+        [Fact]
+        public void EventsOfAnUnsharedCalendarStayHiddenOnASearch()
+        {
+            const string other = "otis";
+            Assert.True(store.Mailman.AddUser(ServerStore.Domain, other, "Secret-88y", other, SecurityFlags.BasicUser, false, 0, ""));
+            try
+            {
+                SiteBrowser otis = new SiteBrowser(port, other, "Secret-88y");
+                otis.Get("Main/Calendar/frmEvent.aspx?popup=true");
+                otis.Post("Main/Calendar/frmEvent.aspx?popup=true", "ctl00$BPH$btnSave", "ctl00$MPH$txtSubject_SettingText=Private review",
+                    "ctl00$MPH$EventTimePicker_SettingStart=2027-03-03T10:00", "ctl00$MPH$EventTimePicker_SettingEnd=2027-03-03T11:00");
+                Assert.Contains("ClosePopup", otis.Html);
+
+                SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
+                const string page = "Main/Calendar/frmEvents.aspx?user=" + other;
+                rita.Get(page);
+                Assert.DoesNotContain("Private review", rita.Html);
+                rita.Post(page, "ctl00$SPH$btnGo", "ctl00$SPH$txtSearchString=review");
+                Assert.DoesNotContain("Private review", rita.Html);
+            }
+            finally
+            {
+                store.Mailman.DeleteUser(ServerStore.Domain, other);
+            }
+        }
+
         // An event whose 15-minute reminder falls due before the service's next reminder run (every 15 minutes)
         // is among the user's reminders after that run.
         [Fact]

@@ -265,6 +265,24 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains("Form1.txtCC.value += '; " + address + "; '", wendy.Html);
 		}
 
+		// An address with an apostrophe goes back to the compose field with it.
+		[Fact]
+		public void AddressPickerHandsBackAnAddressWithAnApostrophe()
+		{
+			string mailbox = "neil" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@elsewhere.test";
+			ZallaLio.RemoteInterface.DataClasses.UserData user = RenbeRix.HelperClasses.LoginHelper.DoLogin("wendy@" + ServerStore.Domain, "Secret-88y", false, "");
+			RenbeRix.HelperClasses.RemoteWrapper.AddContactToAddressBook(user, "wendy@" + ServerStore.Domain,
+				new ZallaLio.RemoteInterface.DataClasses.ContactData { DisplayAs = "Neil O'Neil", FirstName = "Neil", LastName = "O'Neil", email = "o'" + mailbox });
+			SiteBrowser wendy = new SiteBrowser(port, "wendy", "Secret-88y");
+
+			wendy.Get("Main/frmComposeAddressesInner.aspx?cname=txtCC");
+			Match row = Regex.Match(wendy.Html, "name=\"(dgContacts\\$ctl\\d+\\$chkSelect)\"(?:(?!</tr>).)*" + Regex.Escape(mailbox) + "<", RegexOptions.Singleline);
+			Assert.True(row.Success);
+			wendy.Post("Main/frmComposeAddressesInner.aspx?cname=txtCC", "", "doit=true", row.Groups[1].Value + "=on");
+
+			Assert.Contains("Form1.txtCC.value += '; o\\'" + mailbox + "; '", wendy.Html);
+		}
+
 		// A domain admin's archive search finds an archived message, which opens from the results
 		// with its attachment.
 		[Fact]
