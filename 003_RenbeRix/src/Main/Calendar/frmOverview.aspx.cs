@@ -488,7 +488,8 @@ namespace RenbeRix.Main.Calendar
         {
             List<DayEvent> ret = new List<DayEvent>();
 
-            if (this.calData != null)
+            // A calendar that SetupSharing refused (no access) shows no events.
+            if (this.calData != null && m_access != ShareAccess.None)
             {
                 if (!preloaded)
                     PreloadDates();
