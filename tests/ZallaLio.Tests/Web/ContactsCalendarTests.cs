@@ -317,19 +317,20 @@ namespace ZallaLio.Tests.Web
             Assert.DoesNotContain(subject, rita.Html);
         }
 
-        // Another user's events list, not shared with the user, is refused; a search posted on it lists none of
-        // that user's events either.
+        // Another user's calendar, not shared with the user, is refused on the events list and the overview: neither
+        // shows that user's event, nor does a search posted on the list.
         [Fact]
-        public void EventsOfAnUnsharedCalendarStayHiddenOnASearch()
+        public void EventsOfAnUnsharedCalendarStayHidden()
         {
             const string other = "otis";
             Assert.True(store.Mailman.AddUser(ServerStore.Domain, other, "Secret-88y", other, SecurityFlags.BasicUser, false, 0, ""));
             try
             {
+                string today = DateTime.Now.ToString("yyyy-MM-dd");
                 SiteBrowser otis = new SiteBrowser(port, other, "Secret-88y");
                 otis.Get("Main/Calendar/frmEvent.aspx?popup=true");
                 otis.Post("Main/Calendar/frmEvent.aspx?popup=true", "ctl00$BPH$btnSave", "ctl00$MPH$txtSubject_SettingText=Private review",
-                    "ctl00$MPH$EventTimePicker_SettingStart=2027-03-03T10:00", "ctl00$MPH$EventTimePicker_SettingEnd=2027-03-03T11:00");
+                    "ctl00$MPH$EventTimePicker_SettingStart=" + today + "T10:00", "ctl00$MPH$EventTimePicker_SettingEnd=" + today + "T11:00");
                 Assert.Contains("ClosePopup", otis.Html);
 
                 SiteBrowser rita = new SiteBrowser(port, User, "Secret-88y");
@@ -337,6 +338,8 @@ namespace ZallaLio.Tests.Web
                 rita.Get(page);
                 Assert.DoesNotContain("Private review", rita.Html);
                 rita.Post(page, "ctl00$SPH$btnGo", "ctl00$SPH$txtSearchString=review");
+                Assert.DoesNotContain("Private review", rita.Html);
+                rita.Get("Main/Calendar/frmOverview.aspx?user=" + other);
                 Assert.DoesNotContain("Private review", rita.Html);
             }
             finally
