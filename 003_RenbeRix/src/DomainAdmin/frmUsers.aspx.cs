@@ -776,7 +776,7 @@ namespace RenbeRix.DomainAdmin
 			// start comes after end.
 			if (low == -1 || high == -1 || low > high)
 				return new List<string>();
-			return results.GetRange(low, high - low);
+			return results.GetRange(low, high - low + 1);
 		}
 
 		public static List<GridEmailUser> GetGridDataSource(string sessionKey, out int virtualCount, out long lastUpdate, int low, int high)
