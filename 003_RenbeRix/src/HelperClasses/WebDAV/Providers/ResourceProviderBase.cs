@@ -193,7 +193,10 @@ namespace RenbeRix.HelperClasses.WebDAV.Providers
             return privilegeSet;
         }
 
-        private static WebDAVProperty CreatePrivilege(string right)
+        /// <summary>
+        /// One right in its own privilege element, as a privilege set holds it.
+        /// </summary>
+        internal static WebDAVProperty CreatePrivilege(string right)
         {
             var privilege = new WebDAVProperty("privilege", "DAV:", "");
             privilege.SubProperties.Add(new WebDAVProperty(right, "DAV:", ""));

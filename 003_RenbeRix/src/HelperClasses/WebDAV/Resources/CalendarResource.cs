@@ -154,11 +154,7 @@ namespace RenbeRix.HelperClasses.WebDAV.Resources
             Properties.Add(new WebDAVProperty("calendar-data", Namespaces.CalDAV, text));
             var privilegeSet = new WebDAVProperty("current-user-privilege-set", Namespaces.DAV, "");
             foreach (var right in new[] { "read", "write", "write-properties", "write-content" })
-            {
-                var privilege = new WebDAVProperty("privilege", Namespaces.DAV, "");
-                privilege.SubProperties.Add(new WebDAVProperty(right, Namespaces.DAV, ""));
-                privilegeSet.SubProperties.Add(privilege);
-            }
+                privilegeSet.SubProperties.Add(Providers.ResourceProviderBase.CreatePrivilege(right));
             Properties.Add(privilegeSet);
         }
     }

@@ -164,11 +164,7 @@ namespace RenbeRix.HelperClasses.WebDAV.Resources
 			Properties.Add(new WebDAVProperty("address-data", "urn:ietf:params:xml:ns:carddav", text));
 			var property = new WebDAVProperty("current-user-privilege-set", "DAV:", "");
 			foreach (var right in new[] { "read", "write", "write-properties", "write-content" })
-			{
-				var webDavProperty = new WebDAVProperty("privilege", "DAV:", "");
-				webDavProperty.SubProperties.Add(new WebDAVProperty(right, "DAV:", ""));
-				property.SubProperties.Add(webDavProperty);
-			}
+				property.SubProperties.Add(Providers.ResourceProviderBase.CreatePrivilege(right));
 			Properties.Add(property);
 		}
 
