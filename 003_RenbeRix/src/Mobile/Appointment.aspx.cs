@@ -213,7 +213,7 @@ namespace RenbeRix.Mobile
                 if (!String.IsNullOrEmpty(eventParameters))
                     info = (EventInfo)jss.Deserialize(eventParameters, typeof(EventInfo));
 
-                if (!Contact.CanAccessShare(info.ResourceOwner.Split('@')[0], SharingItem.Calendar, true))
+                if (!CanAccessShare(info.ResourceOwner.Split('@')[0], SharingItem.Calendar, true))
                     throw new UnauthorizedAccessException();
 
                 // Confirm Edit

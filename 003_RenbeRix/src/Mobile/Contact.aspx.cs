@@ -119,18 +119,6 @@ namespace RenbeRix.Mobile
             return MobilePage.ValidatePermissions(contactParameters, action, SharingItem.AddressBook);
         }
 
-        // The owner, or a user the owner's item of that type is shared with: to read, or with
-        // full access to write.
-        internal static bool CanAccessShare(string ownerUsername, SharingItem type, bool write)
-        {
-            if (ownerUsername.EqualsInvariant(Global.CurrentUser.UserName))
-            {
-                return true;
-            }
-
-            return UserCache.GetUsersShareConnectors(Global.CurrentUser).Any(p => p.ShareType == type && p.OwnerUsername.EqualsInvariant(ownerUsername) && (p.Access == ShareAccess.Full || (!write && p.Access == ShareAccess.Read)));
-        }
-
         [WebMethod]
         public static GenericResult AddCategory(string newCategoryEntry)
         {

@@ -655,7 +655,7 @@ namespace RenbeRix.Mobile
 
                 nav.AppendFormat("<ul data-role=\"listview\" data-inset=\"true\" data-theme=\"d\" data-divider-theme=\"b\">");
 
-                if (NavArgs.ownerUserName.HasValue() && Contact.CanAccessShare(NavArgs.ownerUserName, SharingItem.Tasks, false))
+                if (NavArgs.ownerUserName.HasValue() && CanAccessShare(NavArgs.ownerUserName, SharingItem.Tasks, false))
                 {
                     var tasks = RemoteWrapper.GetTasks(Global.CurrentUser, Global.CurrentUser.Domain, NavArgs.ownerUserName, "");
                     var completed = new List<Todo>();
@@ -809,7 +809,7 @@ namespace RenbeRix.Mobile
 
                 nav.AppendFormat("<ul data-role=\"listview\" data-theme=\"d\" data-inset=\"true\" data-divider-theme=\"b\">");
 
-                if (NavArgs.ownerUserName.HasValue() && Contact.CanAccessShare(NavArgs.ownerUserName, SharingItem.Notes, false))
+                if (NavArgs.ownerUserName.HasValue() && CanAccessShare(NavArgs.ownerUserName, SharingItem.Notes, false))
                 {
                     var notes = RemoteWrapper.GetNotes(Global.CurrentUser, NavArgs.ownerUserName + "@" + Global.CurrentUser.Domain);
                     if (notes.Length == 0)
@@ -1041,7 +1041,7 @@ namespace RenbeRix.Mobile
                 }
                 nav.AppendFormat("<ul data-role=\"listview\" data-inset=\"true\" data-theme=\"d\" data-divider-theme=\"b\">");
 
-                if (NavArgs.ownerUserName.HasValue() && Contact.CanAccessShare(NavArgs.ownerUserName, SharingItem.AddressBook, false))
+                if (NavArgs.ownerUserName.HasValue() && CanAccessShare(NavArgs.ownerUserName, SharingItem.AddressBook, false))
                 {
                     ContactData[] addressFolder;
                     ContactGroupData contactGroup;

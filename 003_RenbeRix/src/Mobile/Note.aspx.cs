@@ -212,7 +212,7 @@ namespace RenbeRix.Mobile
 					var resourceOwner = String.Empty;
 					if (!String.IsNullOrEmpty(OwnerID))
 					{
-						if (!Contact.CanAccessShare(OwnerID, SharingItem.Notes, false))
+						if (!CanAccessShare(OwnerID, SharingItem.Notes, false))
 							throw new UnauthorizedAccessException();
 						showCategory = false;
 						resourceOwner = OwnerID + "@" + Global.CurrentUser.Domain;

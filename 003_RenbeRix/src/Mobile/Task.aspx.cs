@@ -388,7 +388,7 @@ namespace RenbeRix.Mobile
                     // Shared must also be true.
                     if (OwnerId.HasValue())
                     {
-                        if (!Contact.CanAccessShare(OwnerId, SharingItem.Tasks, false))
+                        if (!CanAccessShare(OwnerId, SharingItem.Tasks, false))
                             throw new UnauthorizedAccessException();
                         showCategories = false;
                         // A shared owner is assumed to be in the current user's domain.

@@ -98,7 +98,7 @@ using System;
                 var oSerializer = new JavaScriptSerializer();
                 var ContactInfo = (ContactInfo)oSerializer.Deserialize(contactParameters, typeof(ContactInfo));
                 ContactInfo.ResourceOwner = ContactInfo.ResourceOwner.Split('@')[0] + "@" + Global.CurrentUser.Domain;
-                if (!ContactInfo.GalUserID.HasValue() && !Contact.CanAccessShare(ContactInfo.ResourceOwner.Split('@')[0], SharingItem.AddressBook, false))
+                if (!ContactInfo.GalUserID.HasValue() && !CanAccessShare(ContactInfo.ResourceOwner.Split('@')[0], SharingItem.AddressBook, false))
                     throw new UnauthorizedAccessException();
 
                 bool success = true;
@@ -168,7 +168,7 @@ using System;
 
                 var guid = ContactInfo.Guid;
                 var resourceOwner = ContactInfo.ResourceOwner.Split('@')[0] + "@" + Global.CurrentUser.Domain;
-                if (!Contact.CanAccessShare(resourceOwner.Split('@')[0], SharingItem.AddressBook, true))
+                if (!CanAccessShare(resourceOwner.Split('@')[0], SharingItem.AddressBook, true))
                     throw new UnauthorizedAccessException();
 
                 RemoteWrapper.OnDeletedContacts(Global.CurrentUser, resourceOwner, new List<string>() { guid });
@@ -243,7 +243,7 @@ using System;
 
                 if (OwnerID.HasValue())
                 {
-                    if (!Contact.CanAccessShare(OwnerID, SharingItem.AddressBook, false))
+                    if (!CanAccessShare(OwnerID, SharingItem.AddressBook, false))
                         throw new UnauthorizedAccessException();
                     NavHistory.Value = "SharedContacts," + OwnerID;
                     isShared = true;

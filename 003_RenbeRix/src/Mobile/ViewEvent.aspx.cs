@@ -116,7 +116,7 @@ namespace RenbeRix.Mobile
             {
                 var serializer = new JavaScriptSerializer();
                 var eventInfo = (EventInfo)serializer.Deserialize(eventParameters, typeof(EventInfo));
-                if (!Contact.CanAccessShare(eventInfo.ResourceOwner.Split('@')[0], SharingItem.Calendar, true))
+                if (!CanAccessShare(eventInfo.ResourceOwner.Split('@')[0], SharingItem.Calendar, true))
                     throw new UnauthorizedAccessException();
                 var data = RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, eventInfo.ResourceOwner.Split('@')[0], eventInfo.CalID);
                 VCalendar vcal = null;

@@ -89,7 +89,7 @@ namespace RenbeRix.Mobile
                 var noteInfo = new NoteInfo();
                 noteInfo = (NoteInfo)javaScriptSerializer.Deserialize(noteParameters, typeof(NoteInfo));
                 noteInfo.ResourceOwner = noteInfo.ResourceOwner.Split('@')[0] + "@" + Global.CurrentUser.Domain;
-                if (!Contact.CanAccessShare(noteInfo.ResourceOwner.Split('@')[0], SharingItem.Notes, true))
+                if (!CanAccessShare(noteInfo.ResourceOwner.Split('@')[0], SharingItem.Notes, true))
                     throw new UnauthorizedAccessException();
 
                 RemoteWrapper.RemoveNote(Global.CurrentUser, noteInfo.ResourceOwner, noteInfo.NoteID);
@@ -154,7 +154,7 @@ namespace RenbeRix.Mobile
 
                 if (OwnerID.HasValue())
                 {
-                    if (!Contact.CanAccessShare(OwnerID, SharingItem.Notes, false))
+                    if (!CanAccessShare(OwnerID, SharingItem.Notes, false))
                         throw new UnauthorizedAccessException();
                     NavHistory.Value = "SharedNotes," + OwnerID;
                     noteInfo.ResourceOwner = OwnerID + "@" + Global.CurrentUser.Domain;

@@ -86,7 +86,7 @@ namespace RenbeRix.Mobile
             {
                 var javaScriptSerializer = new JavaScriptSerializer();
                 var taskInfo = (TaskInfo)javaScriptSerializer.Deserialize(taskParameters, typeof(TaskInfo));
-                if (!Contact.CanAccessShare(taskInfo.ResourceOwner.Split('@')[0], SharingItem.Tasks, true))
+                if (!CanAccessShare(taskInfo.ResourceOwner.Split('@')[0], SharingItem.Tasks, true))
                     throw new UnauthorizedAccessException();
                 var myTasks = RemoteWrapper.GetTasks(Global.CurrentUser, Global.CurrentUser.Domain, taskInfo.ResourceOwner.Split('@')[0], "");
 
@@ -174,7 +174,7 @@ namespace RenbeRix.Mobile
 
                 if (OwnerID.HasValue())
                 {
-                    if (!Contact.CanAccessShare(OwnerID, SharingItem.Tasks, false))
+                    if (!CanAccessShare(OwnerID, SharingItem.Tasks, false))
                         throw new UnauthorizedAccessException();
                     NavHistory.Value = "SharedTasks," + OwnerID;
                     taskInfo.ResourceOwner = OwnerID + "@" + Global.CurrentUser.Domain;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Web;
 using RenbeRix.HelperClasses;
@@ -109,6 +110,18 @@ namespace RenbeRix.Mobile.HelperClasses
         #endregion
 
         #region Structures
+
+        // The owner, or a user the owner's item of that type is shared with: to read, or with
+        // full access to write.
+        protected static bool CanAccessShare(string ownerUsername, SharingItem type, bool write)
+        {
+            if (ownerUsername.EqualsInvariant(Global.CurrentUser.UserName))
+            {
+                return true;
+            }
+
+            return UserCache.GetUsersShareConnectors(Global.CurrentUser).Any(p => p.ShareType == type && p.OwnerUsername.EqualsInvariant(ownerUsername) && (p.Access == ShareAccess.Full || (!write && p.Access == ShareAccess.Read)));
+        }
 
         public static GenericResult ValidatePermissions(string parameters, string action, ZallaLio.RemoteInterface.Sharing.SharingItem itemType)
         {
