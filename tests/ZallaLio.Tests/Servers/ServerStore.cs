@@ -55,6 +55,18 @@ namespace ZallaLio.Tests.Servers
 			mm.AddMessage(ref text, "Inbox", false);
 		}
 
+		// Takes out of the spool the messages to a recipient that no relay here reaches.
+		public void RemoveSpooled(string recipient)
+		{
+			foreach (string header in Directory.GetFiles(Mailman.settings.PathSettings.spoolPath, "*.hdr", SearchOption.AllDirectories))
+			{
+				if (!File.ReadAllText(header).Contains(recipient))
+					continue;
+				File.Delete(Path.ChangeExtension(header, ".eml"));
+				File.Delete(header);
+			}
+		}
+
 		// An IMAP listener over this store on the loopback port, started and answering.
 		public PooledIMAPServer StartImapServer(int port)
 		{

@@ -112,11 +112,7 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains("PARTSTAT=TENTATIVE", stored);
 
 			// The reply to the organizer waits in the spool, as no relay runs here: it is taken out.
-			foreach (string header in System.IO.Directory.GetFiles(store.Mailman.settings.PathSettings.spoolPath, "*.hdr", System.IO.SearchOption.AllDirectories).Where(f => System.IO.File.ReadAllText(f).Contains("org@remote.test")))
-			{
-				System.IO.File.Delete(System.IO.Path.ChangeExtension(header, ".eml"));
-				System.IO.File.Delete(header);
-			}
+			store.RemoveSpooled("org@remote.test");
 		}
 
 		[Fact]

@@ -279,11 +279,7 @@ namespace ZallaLio.Tests.Web
             Assert.Equal("ann@remote.test;", Hidden("eventAttendees").Trim());
 
             // The invitation to the attendee waits in the spool, as no relay runs here: it is taken out.
-            foreach (string header in Directory.GetFiles(store.Mailman.settings.PathSettings.spoolPath, "*.hdr", SearchOption.AllDirectories).Where(f => File.ReadAllText(f).Contains("ann@remote.test")))
-            {
-                File.Delete(Path.ChangeExtension(header, ".eml"));
-                File.Delete(header);
-            }
+            store.RemoveSpooled("ann@remote.test");
         }
 
         [Fact]
