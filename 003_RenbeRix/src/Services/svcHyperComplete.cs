@@ -74,7 +74,7 @@ namespace RenbeRix.Services
                 case "mobilemail":
                     // For the mobile form, empty or whitespace-only text returns null instead of
                     // default suggestions.
-                    if (!string.IsNullOrEmpty(text.Trim()))
+                    if (!string.IsNullOrEmpty((text ?? "").Trim()))
                     {
                         List<string> emailData = GetEmailAddressData(text);
                         if (emailData != null)
@@ -102,6 +102,7 @@ namespace RenbeRix.Services
                 return null;
 
             // Get the matched text value and trim white space
+            text = text ?? "";
             int spliti = text.LastIndexOfAny(EmailAddressSeparators) + 1;
             string searchText = ((spliti > 0) ? text.Substring(spliti, text.Length - spliti) : text).ToLowerInvariant().Trim();
 
