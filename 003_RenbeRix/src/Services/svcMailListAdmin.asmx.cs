@@ -1795,9 +1795,9 @@ namespace RenbeRix.Services
                 string fullListName = ListName.Split(new char[] { '@' })[0] + "@" + DomainName;
                 try
                 {
-                    // The whole array is passed to SetMailListSubscribers in one call, so any
+                    // The whole array is passed to AddMailListSubscribers in one call, so any
                     // failure reports one code for the whole batch.
-                    RemoteWrapper.SetMailListSubscribers(USER, fullListName, Subscriber, listType);
+                    RemoteWrapper.AddMailListSubscribers(USER, fullListName, Subscriber, listType);
                     returnResult.Message = "Success";
                 }
                 catch (EvbeDex.ZallaLio.MailStore.NameInUseException)
