@@ -301,7 +301,7 @@ namespace RenbeRix.Services
                 catch (Exception)
                 {
                     result.ResultCode = -2;
-                    result.Message = "Failed to dismiss the active reminders for user '" + dataUser.EmailAddress + "'";
+                    result.Message = "Failed to dismiss the active reminders for user '" + (dataUser != null ? dataUser.EmailAddress : authUser.EmailAddress) + "'";
                     result.Result = false;
                 }
             }
@@ -403,7 +403,7 @@ namespace RenbeRix.Services
                 catch (Exception)
                 {
                     result.ResultCode = -2;
-                    result.Message = "Failed to dismiss the active reminder for user '" + dataUser.EmailAddress + "'";
+                    result.Message = "Failed to dismiss the active reminder for user '" + (dataUser != null ? dataUser.EmailAddress : authUser.EmailAddress) + "'";
                     result.Result = false;
                 }
             }
@@ -530,7 +530,7 @@ namespace RenbeRix.Services
                 catch (Exception)
                 {
                     result.ResultCode = -2;
-                    result.Message = "Failed to snooze the reminder you specified for user '" + dataUser.EmailAddress + "'";
+                    result.Message = "Failed to snooze the reminder you specified for user '" + (dataUser != null ? dataUser.EmailAddress : authUser.EmailAddress) + "'";
                     result.Result = false;
                 }
             }
@@ -596,7 +596,7 @@ namespace RenbeRix.Services
                 catch (Exception)
                 {
                     result.ResultCode = -2;
-                    result.Message = "Failed to get the number of active reminders for user '" + dataUser.EmailAddress + "'";
+                    result.Message = "Failed to get the number of active reminders for user '" + (dataUser != null ? dataUser.EmailAddress : authUser.EmailAddress) + "'";
                     result.Result = false;
                 }
             }
@@ -688,7 +688,7 @@ namespace RenbeRix.Services
                 catch (Exception)
                 {
                     result.ResultCode = -2;
-                    result.Message = "Failed to get the number of new reminders for user '" + dataUser.EmailAddress + "'";
+                    result.Message = "Failed to get the number of new reminders for user '" + (dataUser != null ? dataUser.EmailAddress : authUser.EmailAddress) + "'";
                     result.Result = false;
                 }
             }
