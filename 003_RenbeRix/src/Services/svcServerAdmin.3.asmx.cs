@@ -154,7 +154,7 @@ namespace RenbeRix.Services
             {
                 // Each dotted group accepts 0-255 in one, two or three digits, for example
                 // 192.168.1.10.
-                const string ipv4AddressRegexPattern = @"([01]?[0-9]?[0-9]|2[0-4][0-9]|25[0-5])\.([01]?[0-9]?[0-9]|2[0-4][0-9]|25[0-5])\.([01]?[0-9]?[0-9]|2[0-4][0-9]|25[0-5])\.([01]?[0-9]?[0-9]|2[0-4][0-9]|25[0-5])";
+                const string ipv4AddressRegexPattern = @"^([01]?[0-9]?[0-9]|2[0-4][0-9]|25[0-5])\.([01]?[0-9]?[0-9]|2[0-4][0-9]|25[0-5])\.([01]?[0-9]?[0-9]|2[0-4][0-9]|25[0-5])\.([01]?[0-9]?[0-9]|2[0-4][0-9]|25[0-5])\z";
                 if (!Regex.Match(s, ipv4AddressRegexPattern).Success)
                     return false;
                 return true;
