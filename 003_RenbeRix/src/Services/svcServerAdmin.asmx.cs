@@ -329,6 +329,9 @@ namespace RenbeRix.Services
 						case "spool_isrunning":
 							stats.Add("Spool_IsRunning=" + RemoteServers.IsSpoolRunning.ToString());
 							break;
+						case "spool_threadcount":
+							stats.Add("Spool_ThreadCount=" + servStats.CurrentStats.RelayThreadCount);
+							break;
 						case "spool_messagecount":
 							stats.Add("Spool_MessageCount=" + RemoteWrapper.GetSpoolMessageCount(olUserLogin, false));
 							break;
