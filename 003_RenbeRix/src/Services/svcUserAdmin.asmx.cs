@@ -81,7 +81,7 @@ namespace RenbeRix.Services
             Dictionary<string, string> retVal = new Dictionary<string, string>();
             foreach(string parameter in parameters)
             {
-                string[] s = parameter.Split('=');
+                string[] s = parameter.Split(new char[] { '=' }, 2);
                 if (s.Length == 2)
                 {
                     retVal.Add(s[0].Trim().ToUpper(), s[1].Trim());
@@ -811,7 +811,8 @@ namespace RenbeRix.Services
                 }
 
                 well.FullName = (NewFirstName + " " + NewLastName).Trim();
-                well.Password = NewPassword;
+                if (NewPassword.Length > 0)
+                    well.Password = NewPassword;
                 well.SecurityFlags = new ZallaLio.RemoteInterface.DataClasses.SecurityFlagsData(false, IsDomainAdmin); ;
 
                 RemoteWrapper.UpdateUser(USER, well.EmailAddress, well);
@@ -1361,7 +1362,7 @@ namespace RenbeRix.Services
                             result.lastUserLogins = loginInfoList.ToArray();
                         }
                     }
-                    else if(dateStart!=DateTime.MinValue && DateEnd!=DateTime.MaxValue && string.IsNullOrWhiteSpace(EmailAddress))
+                    else if((dateStart!=DateTime.MinValue || dateEnd!=DateTime.MaxValue) && string.IsNullOrWhiteSpace(EmailAddress))
                     {
                         ZallaLio.RemoteInterface.DataClasses.LastLoginUser[] temp = RemoteWrapper.GetLastLoginTimes(USER, DateTime.MaxValue);
                         if (temp != null)
@@ -1642,7 +1643,7 @@ namespace RenbeRix.Services
                                 settingValues.Add(string.Format("maxsize={0}", UMSD.MaxSize.ToString()));
                                 break;
                             case "password":
-                                settingValues.Add(string.Format("password={0}", USER.SecurityFlags.IsSystemAdmin ? well.Password : ""));
+                                settingValues.Add(string.Format("password={0}", ((USER.SecurityFlags.IsSystemAdmin && RemoteWrapper.GetSystemAdminLoginByID(USER, USER.AdminId).AllowPasswordsInAPI) || USER.SecurityFlags.IsPrimarySystemAdmin) ? well.Password : ""));
                                 break;
                             case "passwordlocked":
                                 settingValues.Add(string.Format("passwordlocked={0}", well.PasswordLocked.ToString()));
@@ -1901,12 +1902,15 @@ namespace RenbeRix.Services
                                     break;
                                 case "enablepopretrieval":
                                     well.EnablePopRetrieval = Convert.ToBoolean(settingValue[1].Trim());
+                                    RemoteWrapper.UpdateUser(USER, well.EmailAddress, well);
                                     break;
                                 case "enableimapretrieval":
                                     well.EnableImapRetrieval = Convert.ToBoolean(settingValue[1].Trim());
+                                    RemoteWrapper.UpdateUser(USER, well.EmailAddress, well);
                                     break;
                                 case "enablesmtpaccounts":
                                     well.EnableSmtpAccounts = Convert.ToBoolean(settingValue[1].Trim());
+                                    RemoteWrapper.UpdateUser(USER, well.EmailAddress, well);
                                     break;
                                 case "enabletoasts":
                                     UMSD.EnableToasts = Convert.ToBoolean(settingValue[1].Trim());
