@@ -130,7 +130,7 @@ namespace RenbeRix.Services
 			{
 				result.Result = false;
 				result.ResultCode = -2;
-				result.Message = e.ToString();
+				result.Message = "An internal error occurred.";
 				return result;
 			}
 		}
@@ -167,7 +167,7 @@ namespace RenbeRix.Services
 			{
 				result.Result = false;
 				result.ResultCode = -2;
-				result.Message = e.ToString();
+				result.Message = "An internal error occurred.";
 				return result;
 			}
 		}
@@ -207,7 +207,7 @@ namespace RenbeRix.Services
 			{
 				result.Result = false;
 				result.ResultCode = -2;
-				result.Message = e.ToString();
+				result.Message = "An internal error occurred.";
 				return result;
 			}
 		}
@@ -244,7 +244,7 @@ namespace RenbeRix.Services
 			{
 				result.Result = false;
 				result.ResultCode = -2;
-				result.Message = e.ToString();
+				result.Message = "An internal error occurred.";
 				return result;
 			}
 		}
@@ -280,7 +280,7 @@ namespace RenbeRix.Services
 			{
 				result.Result = false;
 				result.ResultCode = -2;
-				result.Message = e.ToString();
+				result.Message = "An internal error occurred.";
 				return result;
 			}
 		}
@@ -311,7 +311,7 @@ namespace RenbeRix.Services
 			{
 				result.Result = false;
 				result.ResultCode = -2;
-				result.Message = e.ToString();
+				result.Message = "An internal error occurred.";
 				return result;
 			}
 		}
@@ -361,7 +361,7 @@ namespace RenbeRix.Services
 			{
 				result.Result = false;
 				result.ResultCode = -2;
-				result.Message = e.ToString();
+				result.Message = "An internal error occurred.";
 				return result;
 			}
 		}
@@ -409,7 +409,7 @@ namespace RenbeRix.Services
 			{
 				result.Result = false;
 				result.ResultCode = -2;
-				result.Message = e.ToString();
+				result.Message = "An internal error occurred.";
 				return result;
 			}
 		}
@@ -460,7 +460,7 @@ namespace RenbeRix.Services
 			{
 				result.Result = false;
 				result.ResultCode = -2;
-				result.Message = e.ToString();
+				result.Message = "An internal error occurred.";
 				return result;
 			}
 		}
@@ -512,7 +512,7 @@ namespace RenbeRix.Services
 			{
 				result.Result = false;
 				result.ResultCode = -2;
-				result.Message = e.ToString();
+				result.Message = "An internal error occurred.";
 				return result;
 			}
 		}
