@@ -94,9 +94,8 @@ namespace RenbeRix.Skins._controls
 			get
 			{
 				object message = this.ParentPage.TipText;
-				// The tip text is read and then overwritten on the next line, so only the success
-				// or failure message reaches the output.
-				message = message != null ? (string)message : string.Empty;
+				// The tip text is shown only when neither a success nor a failure message is set.
+				string tip = message != null ? (string)message : string.Empty;
 
 				message = this.ParentPage.ResultSuccess;
 				string success = message != null ? (string)message : string.Empty;
@@ -114,6 +113,10 @@ namespace RenbeRix.Skins._controls
 				else if (failure.Length > 0)
 				{
 					ret.AppendFormat("<div class='tiptextfailure'>{0}</div>", failure);
+				}
+				else if (tip.Length > 0)
+				{
+					ret.AppendFormat("<div class='tiptext'>{0}</div>", tip);
 				}
 
 				return ret.ToString();
