@@ -55,14 +55,14 @@ namespace RenbeRix.Skins._controls
 				string domainAdmin = "";
                 if (Global.CurrentUser.securityFlags.IsDomainAdmin)
                     domainAdmin = string.Format("<tr><td class=lbitem colspan=2>{0}</td></tr>", PageString("DomainAdmin"));
-				// The user name goes into the markup without HTML encoding.
+				// The user name is HTML encoded before it goes into the markup.
 				sb.AppendFormat(@"
 				<table cellpadding=0 cellspacing=0 class=lbgroup>
 					<tr><th class=lbgroupl>&nbsp;</th><th class=lbgroup>{0}</th><th class=lbgroupr>&nbsp;</th></tr>
 					<tr><td class=lbgroup colspan=3>
 						<table class=lbitem cellpadding=2 cellspacing=0 width=100%>
 							<tr><td class=lbitem colspan=2><b>{1}</b></td></tr>", 
-					PageString("LoggedInAs"), Global.CurrentUser.UserName);
+					PageString("LoggedInAs"), HttpUtility.HtmlEncode(Global.CurrentUser.UserName));
 				// The domain admin row is appended after the user name row and before the shared
 				// sign-out row, so it only shows for the standard skin.
 				sb.Append(domainAdmin);
