@@ -154,7 +154,7 @@ namespace RenbeRix.Skins._controls
                 URL = Request.RawUrl.Remove(position, Request.RawUrl.ToString().Length - position);
             else
 				URL = Request.RawUrl;
-            lblNextMonth.Text = "<a class='caltopbutton' href=\"" + URL + "?date=" + Script + "&formloc=" + HttpUtility.UrlEncode(Request.QueryString["formloc"]) + 
+            lblNextMonth.Text = "<a class='caltopbutton' href=\"" + HttpUtility.HtmlEncode(URL) + "?date=" + Script + "&formloc=" + HttpUtility.UrlEncode(Request.QueryString["formloc"]) + 
 					"\">" + GlobalString(GLOBAL_Next) + " <img align=absmiddle border=0 alt='" + GlobalString(GLOBAL_Next) + "' src='" + Global.SelectedSkinVPath + "Images/Icons/ArrowRight.gif'></a>";
 
             Script = PreviousMonthDate.ToShortDateString();
@@ -164,7 +164,7 @@ namespace RenbeRix.Skins._controls
                 URL = Request.RawUrl.Remove(position, Request.RawUrl.ToString().Length - position);
             else
 				URL = Request.RawUrl;
-            lblPrevMonth.Text = "<a class='caltopbutton' href=\"" + URL + "?date=" + Script + "&formloc=" + HttpUtility.UrlEncode(Request.QueryString["formloc"]) + 
+            lblPrevMonth.Text = "<a class='caltopbutton' href=\"" + HttpUtility.HtmlEncode(URL) + "?date=" + Script + "&formloc=" + HttpUtility.UrlEncode(Request.QueryString["formloc"]) + 
 					"\"><img align=absmiddle border=0 alt='" + GlobalString("@Prev") + "' src='" + Global.SelectedSkinVPath + "Images/Icons/ArrowLeft.gif'> " + GlobalString("@Prev") + "</a>";
 		}
 			
