@@ -83,6 +83,8 @@ namespace RenbeRix.Skins._controls
 			CustomPage cp = ParentPage;
 			M1.Items.Clear();
 			M2.Items.Clear();
+			if (cp == null)
+				return;
 
 			// Case-sensitive match; any other SkinPart leaves both menus empty.
 			if (cp.SkinPart == "SystemAdmin")
