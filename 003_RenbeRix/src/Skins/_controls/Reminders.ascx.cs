@@ -240,8 +240,8 @@ namespace RenbeRix.Skins._controls
 				sl = new SortedList();
 
 				// Tasks are added first, and both tasks and events share one DateTime key space. A
-				// reminder whose time equals an earlier entry overwrites it, so only one of them
-				// is shown.
+				// reminder whose time equals an earlier entry is moved one tick later, so both are
+				// shown.
 				UpdateRemindersTasks(ref sl);
 
 				foreach (CalendarEventData t in ad.Events)
@@ -249,7 +249,7 @@ namespace RenbeRix.Skins._controls
                     if (ad.ActiveReminders[t.UID] != null)
                     {
                         // Only the first event of the stored iCalendar data is shown for each UID.
-                        sl[ad.ActiveReminders[t.UID]] = VCalendar.Parse(t.Data).EventList[0];
+                        AddReminder(sl, (DateTime)ad.ActiveReminders[t.UID], VCalendar.Parse(t.Data).EventList[0]);
                     }
 				}
 
@@ -435,11 +435,21 @@ namespace RenbeRix.Skins._controls
                 if (ad.ActiveReminders[t.UID] != null)
 				{
 					// Only the first to-do in each task's iCalendar data is used.
-					sl[ad.ActiveReminders[t.UID]] = VCalendar.Parse(t.Data).TodoList[0];
+					AddReminder(sl, (DateTime)ad.ActiveReminders[t.UID], VCalendar.Parse(t.Data).TodoList[0]);
 				}
 			}			
 		}
 		#endregion
+
+		/// <summary>
+		/// Adds a reminder to the list, moving its key one tick later while the time is taken.
+		/// </summary>
+		private static void AddReminder(SortedList sl, DateTime key, object item)
+		{
+			while (sl.ContainsKey(key))
+				key = key.AddTicks(1);
+			sl.Add(key, item);
+		}
 
 		/// <summary>
 		/// Escapes a value for use inside a quoted JavaScript string within an HTML attribute.
