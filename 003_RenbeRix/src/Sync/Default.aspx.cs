@@ -134,7 +134,7 @@ namespace RenbeRix.Sync
             string response = clientAgent.GetSyncMLResponse().OuterXml.Replace("<Final />", "<Final/>");
 
             XmlDocument docXml = new XmlDocument();
-            docXml.Load(new MemoryStream(Encoding.Default.GetBytes(response)));
+            docXml.LoadXml(response);
             using (StringWriter sw = new StringWriter())
             {
                 docXml.Save(sw);
