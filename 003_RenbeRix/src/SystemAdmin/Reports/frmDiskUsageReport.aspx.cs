@@ -121,6 +121,8 @@ namespace RenbeRix.SystemAdmin.Reports
 		private void GenerateDataGrid(bool fromBtn)
 		{
 			string sortData = SortList.SelectedValue;
+			if( SortDescendingCheck.Checked != sortData.ToLower().EndsWith(" desc") )
+				sortData = SwitchSortOrder(sortData);
 			
 			// Validate the input
 			if( VerifyDates() == false )
