@@ -172,6 +172,8 @@ namespace RenbeRix.SystemAdmin.Reports
 			string sortString;
 			
 			sortString = SortList.SelectedValue;
+			if(SortDescendingCheck.Checked && !sortString.ToLower().EndsWith(" desc"))
+				sortString = SwitchSortOrder(sortString);
 
 			if(!VerifyDates())
 				return;
