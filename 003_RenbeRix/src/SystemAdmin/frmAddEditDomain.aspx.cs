@@ -568,8 +568,17 @@ namespace RenbeRix.SystemAdmin
 					UserData update = new UserData(SecurityFlagsData.BasicDomainAdmin, (txtAdminEditFirstName.Text + " " + txtAdminEditLastName.Text).Trim(), this.txtAdminEditUserName.Text, CurrentDomain, txtAdminEditPassword.Text, ZallaLio.Config.Security.UserServicePermissions.All);
 					// The user is added before being made primary admin, because
 					// SetPrimaryDomainAdmin takes an existing username.
-					RemoteWrapper.AddUser(Global.CurrentUser, CurrentDomain, update);
-					RemoteWrapper.SetPrimaryDomainAdmin(Global.CurrentUser, CurrentDomain, update.userName);
+					try
+					{
+						RemoteWrapper.AddUser(Global.CurrentUser, CurrentDomain, update);
+						RemoteWrapper.SetPrimaryDomainAdmin(Global.CurrentUser, CurrentDomain, update.userName);
+					}
+					catch(Exception x)
+					{
+						Utility.LogError(x, "failed to create the primary domain admin");
+						this.ErrorText = "Failed to create the admin user.  Your settings were not saved.";
+						return;
+					}
 				}
 
 				try
@@ -690,7 +699,7 @@ namespace RenbeRix.SystemAdmin
 						}
 
 						// if we did not have an error go to domain manage page
-						if(!error)
+						if(!error && (this.ErrorText == null || this.ErrorText.Length == 0))
 							Response.Redirect("frmManageDomains.aspx", false);						
 					}
 					catch
