@@ -180,8 +180,8 @@ namespace RenbeRix.SystemAdmin
         }
 
         /// <summary>
-        /// LDAP is the only protocol without encryption. Hiding the list leaves its selected value
-        /// in place, so a value chosen earlier is still saved.
+        /// LDAP is the only protocol without encryption. Hiding the list also clears its selected
+        /// value, so a value chosen earlier is not saved.
         /// </summary>
         private void HideOrShowEncryption()
         {
@@ -196,6 +196,7 @@ namespace RenbeRix.SystemAdmin
                     break;
                 default:
                     ddEncryption.Visible = false;
+                    ddEncryption.SelectedValue = "";
                     txtCertificate.Visible = false;
                     btnVerify.Visible = false;
                     break;
