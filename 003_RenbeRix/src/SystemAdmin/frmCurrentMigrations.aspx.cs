@@ -81,7 +81,10 @@ namespace RenbeRix.SystemAdmin
         {
             var migrationsData = RemoteWrapper.GetCurrentMigrations(Global.CurrentUser);
             // ToList keeps a Count available for the item count shown in the secondary title.
-            var results = migrationsData.AsQueryable().OrderBy(SortString).ToList();
+            var query = migrationsData.AsQueryable();
+            if (!string.IsNullOrEmpty(SearchString))
+                query = query.Where("DestinationAddress != null && DestinationAddress.ToLower().Contains(@0)", SearchString.ToLower());
+            var results = query.OrderBy(SortString).ToList();
             ShowGridFooter = true;
 
             // Passing the sort back lets the grid mark the column currently sorted.
