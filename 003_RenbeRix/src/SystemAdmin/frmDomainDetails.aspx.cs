@@ -266,16 +266,9 @@ namespace RenbeRix.SystemAdmin
                 tiledStats.AddSubHeader(GlobalStrings.Size, HttpUtility.HtmlEncode(string.Format(GlobalStrings.FormattedOf, domain.SizeMb, $"{Convert.ToString(domainSettings.MaxSize / 1024)} {GlobalStrings.MB}")));
             }
 
-            // The file storage row tests the domain's FileStorageSize for zero but shows
-            // FileStorageSizeMb; no domain-setting limit is used here.
-            if (domain.FileStorageSize == 0)
-            {
-                tiledStats.AddSubHeader(GlobalStrings.FileStorage, HttpUtility.HtmlEncode(GlobalStrings.Unlimited));
-            }
-            else
-            {
-                tiledStats.AddSubHeader(GlobalStrings.FileStorage, HttpUtility.HtmlEncode($"{domain.FileStorageSizeMb} {GlobalStrings.MB}"));
-            }
+            // The file storage row shows the space used, zero included; no domain-setting limit
+            // is used here.
+            tiledStats.AddSubHeader(GlobalStrings.FileStorage, HttpUtility.HtmlEncode($"{domain.FileStorageSizeMb} {GlobalStrings.MB}"));
 
             tiledStats.AddSubHeader(GlobalStrings.DomainAliases, HttpUtility.HtmlEncode(string.Format(GlobalStrings.FormattedOf, domain.DomainAliasCount, domainSettings.MaxDomainAliases != 0 ? Convert.ToString(domainSettings.MaxDomainAliases) : GlobalStrings.Unlimited)));
 
