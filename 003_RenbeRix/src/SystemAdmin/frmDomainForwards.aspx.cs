@@ -72,7 +72,7 @@ namespace RenbeRix.SystemAdmin
 				ArrayList NotNullDomains = new ArrayList();
 				foreach (string domain in domains){
 					if (domain.Trim().Length > 0){
-						NotNullDomains.Add(domain);
+						NotNullDomains.Add(domain.Trim());
 					}
 				}
 				RemoteWrapper.AddDomainForwardingBlock(Global.CurrentUser, target, (string[])NotNullDomains.ToArray(typeof(string)));
@@ -83,7 +83,7 @@ namespace RenbeRix.SystemAdmin
 					domainsToKeep[domain] = 1;
 				}
 				foreach(string domain in domains){
-					domainsToKeep[domain] = 1;
+					domainsToKeep[domain.Trim()] = 1;
 				}
 				ArrayList NotNullDomains = new ArrayList();
 				foreach (string domain in domainsToKeep.Keys){
@@ -102,7 +102,7 @@ namespace RenbeRix.SystemAdmin
 			block.targetAddress = target;
 			Hashtable domainsToKeep = CollectionsUtil.CreateCaseInsensitiveHashtable();
 			foreach(string domain in domains){
-				domainsToKeep[domain] = 1;
+				domainsToKeep[domain.Trim()] = 1;
 			}
 			ArrayList NotNullDomains = new ArrayList();
 			foreach (string domain in domainsToKeep.Keys){
