@@ -222,6 +222,11 @@ namespace RenbeRix.SystemAdmin
         {
             // Options are saved first, and settings are then read again so the delete works on the
             // stored copy that includes them.
+            if (!ValidateSettings())
+            {
+                ResultFailure = GlobalStrings.FailedToSaveSettings;
+                return;
+            }
             SaveOptions();
             GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
             
