@@ -129,11 +129,14 @@ namespace RenbeRix.SystemAdmin
             {
                 // Ids are added from the row after start up to and including the row whose id is
                 // end.
-                while (startIndex < items.Count && !items[startIndex].Identifier.EqualsInvariant(end))
+                while (startIndex + 1 < items.Count && !items[startIndex].Identifier.EqualsInvariant(end))
                 {
                     startIndex++;
                     ids.Add(items[startIndex].Identifier);
                 }
+                // An end that is absent or above start selects nothing.
+                if (!items[startIndex].Identifier.EqualsInvariant(end))
+                    ids.Clear();
             }
 
             return ids;
