@@ -138,7 +138,7 @@ namespace RenbeRix.SystemAdmin
                         string newdomain = d.Trim().ToLowerInvariant();
                         // Names already present, trimmed and ignoring case, are skipped. Each new
                         // name is stored trimmed but with its original case.
-                        if (GlobalSettings.ServerSettings.reservedDomainNames.Where(dom => dom.Trim().EqualsInvariant(newdomain)).ToList().Count == 0)
+                        if (newdomain.Length > 0 && GlobalSettings.ServerSettings.reservedDomainNames.Where(dom => dom.Trim().EqualsInvariant(newdomain)).ToList().Count == 0)
                         {
                             GlobalSettings.ServerSettings.reservedDomainNames.Add(d.Trim());
                         }
