@@ -37,6 +37,7 @@ namespace RenbeRix.SystemAdmin
 		protected ComponentArt.Web.UI.TabStrip TabStrip1;
 		protected ComponentArt.Web.UI.MultiPage MultiPage1;
 		protected HtmlTable AddTable;
+		private bool addFailed;
 
 		public frmSmarthost()
 		{
@@ -104,8 +105,11 @@ namespace RenbeRix.SystemAdmin
                     RemoteWrapper.SetSmarthostServers(Global.CurrentUser, (string[])listAssignedServices.ToArray(typeof(string)));
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                addFailed = true;
+                ResultFailure = ex.Message;
+            }
         }
 
         /// <summary>
@@ -220,6 +224,8 @@ namespace RenbeRix.SystemAdmin
 				rule = AddIPRangeStart.Text.Trim() + "-" + AddIPRangeStop.Text.Trim();
 
 			this.AddRule(rule);
+			if (addFailed)
+				return;
 
 			AddTable.Visible = false;
 			ListTable.Visible = true;
