@@ -69,8 +69,15 @@ namespace RenbeRix.SystemAdmin
                 items.Add(rule);
                 RemoteWrapper.SetSMTPAuthWhiteList(Global.CurrentUser, items);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ResultFailure = ex.Message;
+                addRuleFailed = true;
+            }
         }
+
+        /// <summary> Set when the last AddRule call could not store the rule </summary>
+        private bool addRuleFailed;
 
         /// <summary> Displays the provided rule if user is editing </summary>
         private void EditIfRequested()
@@ -114,6 +121,8 @@ namespace RenbeRix.SystemAdmin
 
             // The add comes last so that the removals above cannot delete the new rule.
             AddRule(rule);
+            if (addRuleFailed)
+                return;
 
             if (Request.QueryString["edit"] != null && Request.QueryString["edit"] != "")
                 AdministrativeLog.Instance.Log(string.Format("SMTP auth bypass rule edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Information);
