@@ -378,7 +378,7 @@ namespace RenbeRix.SystemAdmin
                 RemoteWrapper.GetSystemAdminLogins(Global.CurrentUser, string.Empty, string.Empty)
                     .FirstOrDefault(sal => sal.Username == txtAdminUsername.Text);
             _currentId = _currentLogin.ID;
-            ViewState["requestedAction"] = "edit";
+            if (ViewState["requestedAction"] as string == "new") ViewState["requestedAction"] = "edit";
             ViewState["currentId"] = _currentId;
 
             return true;
