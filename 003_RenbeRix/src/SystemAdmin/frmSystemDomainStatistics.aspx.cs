@@ -246,6 +246,10 @@ namespace RenbeRix.SystemAdmin
 			// Setting SortString already rebuilds the grid once from the session table; the grid
 			// is then rebuilt again from fresh data so the totals are filled.
 			SortString = e.SortExpression;
+			if (!VerifyDates())
+			{
+				return;
+			}
 			DateTime startDate = DateTime.Parse(calStartDate.DateValue);
 			// Adding one day and then taking off a millisecond makes the range run to the last
 			// moment of the end date. Example: an end date of the 10th becomes 23:59:59.999 on the
@@ -284,6 +288,10 @@ namespace RenbeRix.SystemAdmin
 		{
 			// The swap has to happen before parsing, or PopulateData would receive a reversed
 			// range.
+			if (!VerifyDates())
+			{
+				return;
+			}
 			SwitchIfNeeded();
 			DateTime startDate = DateTime.Parse(calStartDate.DateValue);
 			DateTime endDate = DateTime.Parse(calEndDate.DateValue).AddDays(1);
@@ -327,9 +335,9 @@ namespace RenbeRix.SystemAdmin
 
 		private void preGenerateChart(DataTable data, string sortString)
 		{
-			// This exact comparison matches only "DomainName" as stored, so names are never
-			// charted and bytes received is charted instead.
-			if (sortString == "DomainName")
+			// A sort on the domain name, in either direction, charts bytes received instead, so
+			// names are never charted.
+			if (sortString.ToLower().StartsWith("domainname"))
 			{
 				sortString = "BytesReceived";
 			}
