@@ -140,8 +140,8 @@ namespace RenbeRix.UserControls.Calendar
                     }
 
                     //save them each individually in case part of it fails
-                    RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, currUser, currCalName, origCal, "WebInterface-CalenderAll", false);
                     RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, destUser, destCalName, destCal, "WebInterface-CalenderAll", false);
+                    RemoteWrapper.UpdateCalendarEvents(Global.CurrentUser, Global.CurrentUser.Domain, currUser, currCalName, origCal, "WebInterface-CalenderAll", false);
                 }
                 catch { }//swallow the error so we show an error with numbers
             }
@@ -284,6 +284,9 @@ namespace RenbeRix.UserControls.Calendar
                 string calname = moveEvents.Key.Split('|')[1];
                 if (owner.EqualsInvariant(Global.CurrentUser.Domain))
                 {
+                    var resShare = RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser).FirstOrDefault(p => p.OwnerUsername.EqualsInvariant(owner) && p.ItemID.EqualsInvariant(calname));
+                    if (resShare == null || resShare.Access != ShareAccess.Full)
+                        continue;
                     CalendarData cd = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, calname);
                     foreach (var uid in moveEvents.Value)
                     {
@@ -542,7 +545,11 @@ namespace RenbeRix.UserControls.Calendar
 
         #region UI Methods
 
-        public static RenbeRix.HelperClasses.Calendar.CalendarState AllCalendarSettings { get; set; }
+        public static RenbeRix.HelperClasses.Calendar.CalendarState AllCalendarSettings
+        {
+            get { return HttpContext.Current.Session["CalendarAllSettings"] as RenbeRix.HelperClasses.Calendar.CalendarState; }
+            set { HttpContext.Current.Session["CalendarAllSettings"] = value; }
+        }
 
         private void SetupMetadata()
         {
@@ -671,7 +678,7 @@ namespace RenbeRix.UserControls.Calendar
                         if (share.IsDomainResource)
                             cd = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, share.ItemID);
                         else
-                            cd = RenbeRix.HelperClasses.Users.UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, share.OwnerUsername, "");
+                            cd = RenbeRix.HelperClasses.Users.UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, share.OwnerUsername, share.ItemID == "Calendar_" ? "" : share.ItemID);
 
                         //In the case where someone calls show=all the outlook connector calls which creates 3 new calendars(main, contacts, tasks) with share names that we don't have passwords for in mapi
                         if (cd != null)
