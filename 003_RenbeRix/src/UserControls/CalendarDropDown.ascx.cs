@@ -106,7 +106,7 @@ namespace RenbeRix.UserControls
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			// The function name carries the control's UniqueID with ':' changed to '_' so that
+			// The function name carries the control's UniqueID with ':' and '$' changed to '_' so that
 			// several calendars on one page each get their own script function. The {2} and {3}
 			// arguments supply the literal braces that String.Format would otherwise read as
 			// placeholders.
@@ -118,7 +118,7 @@ namespace RenbeRix.UserControls
 				"    nWindow = window.open(\"{1}Calendar/frmPopupCalendar.aspx?date=\"+caldate+\"&formloc=\"+formloc, \"PopupCalendar\", \"toolbar=0,width=255,height=250,resizable=0\"); {4}" +
 				"  {3}{4}" +
 				"</SCRIPT>{4}",
-				UniqueID.Replace(':', '_'),
+				UniqueID.Replace(':', '_').Replace('$', '_'),
 				EvbeDex.Web.WebPath.VirtualAppPath,
 				"{",
 				"}",
@@ -130,7 +130,7 @@ namespace RenbeRix.UserControls
 			lblDate.Text = string.Format("<a onclick=\"show_calendar{2}(\'{0}.{2}_txtDate\', {0}.{2}_txtDate.value)\"  onmouseover='document[\"{2}_DateDropdownButtonImg\"].src = \"{1}images/BTN-calenderdrop-h.gif\"; return true;'  onmouseout='document[\"{2}_DateDropdownButtonImg\"].src = \"{1}images/BTN-calenderdrop-n.gif\"; return true;'  name=\"{2}_DateDropdownButton\"><IMG align=\"absmiddle\" name=\"{2}_DateDropdownButtonImg\" src=\"{1}images/BTN-calenderdrop-n.gif\" border=\"0\"></A>",
 				FormName,
 				EvbeDex.Web.WebPath.VirtualAppPath,
-				this.UniqueID.Replace(':', '_'));
+				this.UniqueID.Replace(':', '_').Replace('$', '_'));
 
 			// Setting the value to itself copies any posted text into the read-only label and
 			// applies the "no date" handling again.
