@@ -1,6 +1,7 @@
 using System;
 using EvbeDex.Common;
 using EvbeDex.Web.Controls;
+using System.Web;
 using System.Web.UI;
 
 namespace RenbeRix.UserControls
@@ -16,12 +17,12 @@ namespace RenbeRix.UserControls
         {
             HeaderText.Text = EvbeDex.Common.ResourceManager.GetGlobalResourceString("@Message");
             
-            // The script is registered only on the first full page load, not on postbacks,
+            // The script is registered on every full page load, including postbacks, but not on
             // callbacks or async requests.
-            if (!Page.IsAsync && !Page.IsCallback && !Page.IsPostBack)
+            if (!Page.IsAsync && !Page.IsCallback)
             {
                 // The format placeholders {0}-{3} must match the argument order in the
-                // string.Format call below; texts are placed inside single quotes unescaped.
+                // string.Format call below; texts are placed inside single quotes, script-encoded.
                 string script = "var confirmationDialogKeys = new Object(); \r\n" +
                     "confirmationDialogKeys['@Delete'] = '{0}';\r\n" +
                     "confirmationDialogKeys['@GenericDelete'] = confirmationDialogKeys['@Delete'];\r\n" +
@@ -35,7 +36,7 @@ namespace RenbeRix.UserControls
                 string deleteConfirmMessage = EvbeDex.Common.ResourceManager.GetGlobalResourceString("@DeleteConfirm");
                 string purgeConfirmMessage = EvbeDex.Common.ResourceManager.GetGlobalResourceString("@PurgeConfirm");
                 string blockConfirmMessage = EvbeDex.Common.ResourceManager.GetGlobalResourceString("@BlockConfirm");
-                script = string.Format(script, message, deleteConfirmMessage, purgeConfirmMessage, blockConfirmMessage);
+                script = string.Format(script, HttpUtility.JavaScriptStringEncode(message), HttpUtility.JavaScriptStringEncode(deleteConfirmMessage), HttpUtility.JavaScriptStringEncode(purgeConfirmMessage), HttpUtility.JavaScriptStringEncode(blockConfirmMessage));
                 // Registering under the fixed key "DeleteConfirmation" means two instances on one
                 // page add the script only once.
                 ScriptManager.RegisterStartupScript(Page, GetType(), "DeleteConfirmation", script, true);
