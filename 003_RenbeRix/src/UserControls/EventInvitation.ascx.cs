@@ -344,13 +344,12 @@ namespace RenbeRix.UserControls
             EventWhenLabel.Text = start.ToLongDateString();
             if (isAllDay)
             {
-                // A second day is taken off for this check only, so the range suffix shows only
-                // when the event runs at least three calendar days. For example, 10 to 13 May
-                // (exclusive) becomes an end of 12 May here, checked as 11 May > 10 May, and 11
-                // May is shown as the end.
-                if (end.AddDays(-1).Date > start.Date)
+                // The range suffix shows only when the event runs at least two calendar days. For
+                // example, 10 to 13 May (exclusive) becomes an end of 12 May here, checked as
+                // 12 May > 10 May, and 12 May is shown as the end.
+                if (end.Date > start.Date)
                 {
-                    EventWhenLabel.Text += " - " + end.AddDays(-1).ToLongDateString();
+                    EventWhenLabel.Text += " - " + end.ToLongDateString();
                 }
             }
             else
@@ -468,9 +467,9 @@ namespace RenbeRix.UserControls
             EventWhenLabel.Text = start.ToLongDateString();
             if (isAllDay)
             {
-                if (end.AddDays(-1).Date > start.Date)
+                if (end.Date > start.Date)
                 {
-                    EventWhenLabel.Text += " - " + end.AddDays(-1).ToLongDateString();
+                    EventWhenLabel.Text += " - " + end.ToLongDateString();
                 }
             }
             else
@@ -577,9 +576,9 @@ namespace RenbeRix.UserControls
             EventWhenLabel.Text = start.ToLongDateString();
             if (isAllDay)
             {
-                if (end.AddDays(-1).Date > start.Date)
+                if (end.Date > start.Date)
                 {
-                    EventWhenLabel.Text += " - " + end.AddDays(-1).ToLongDateString();
+                    EventWhenLabel.Text += " - " + end.ToLongDateString();
                 }
             }
             else
@@ -728,8 +727,10 @@ namespace RenbeRix.UserControls
                 if (DeleteMessage != null)
                     DeleteMessage.Invoke();
             }
-            catch
+            catch (Exception ex)
             {
+                AcceptedLabel.Visible = true;
+                AcceptedLabel.Text = HttpUtility.HtmlEncode(ex.Message);
             }
         }
 
@@ -807,8 +808,10 @@ namespace RenbeRix.UserControls
                 if (DeleteMessage != null)
                     DeleteMessage.Invoke();
             }
-            catch
+            catch (Exception ex)
             {
+                AcceptedLabel.Visible = true;
+                AcceptedLabel.Text = HttpUtility.HtmlEncode(ex.Message);
             }
         }
 
