@@ -232,13 +232,13 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                 if(displayFolderName.StartsWith("@"))
                     displayFolderName = GlobalString(topFolderName);
 
-				// Only the display text is HTML-encoded; the URL and the "folder" attribute keep
-				// the raw name, e.g. "@DefaultEventGroup" gives
-				// "Main/Alerts/frmAlerts.aspx?level=system&bygroup=@DefaultEventGroup".
+				// The display text is HTML-encoded and the URL carries the URL-encoded name; the
+				// "folder" attribute keeps the raw name, e.g. "@DefaultEventGroup" gives
+				// "Main/Alerts/frmAlerts.aspx?level=system&bygroup=%40DefaultEventGroup".
 				displayFolderName = HttpUtility.HtmlEncode(displayFolderName);
                 // Passing true marks event groups as the only editable nodes; every header and
                 // category node is created with false.
-                HyperTreeViewNode node = CreateNode(displayFolderName, "folder.gif", true, "Main/Alerts/frmAlerts.aspx?level=system&bygroup=" + topFolderName, parent.Nodes);
+                HyperTreeViewNode node = CreateNode(displayFolderName, "folder.gif", true, "Main/Alerts/frmAlerts.aspx?level=system&bygroup=" + HttpUtility.UrlEncode(topFolderName), parent.Nodes);
 				// Client script reads "folder" and "level" to fill the rename and delete popups'
 				// editfolder and level parameters.
 				node.Attributes["folder"] = topFolderName;
@@ -263,7 +263,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                     displayFolderName = GlobalString(topFolderName);
 
 				displayFolderName = HttpUtility.HtmlEncode(displayFolderName);
-                HyperTreeViewNode node = CreateNode(displayFolderName, "folder.gif", true, "Main/Alerts/frmAlerts.aspx?level=domain&bygroup=" + topFolderName, parent.Nodes);
+                HyperTreeViewNode node = CreateNode(displayFolderName, "folder.gif", true, "Main/Alerts/frmAlerts.aspx?level=domain&bygroup=" + HttpUtility.UrlEncode(topFolderName), parent.Nodes);
 				node.Attributes["folder"] = topFolderName;
 				node.Attributes["level"] = "domain";
             }
@@ -286,7 +286,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                     displayFolderName = GlobalString(topFolderName);
 
 				displayFolderName = HttpUtility.HtmlEncode(displayFolderName);
-                HyperTreeViewNode node = CreateNode(displayFolderName, "folder.gif", true, "Main/Alerts/frmAlerts.aspx?level=user&bygroup=" + topFolderName, parent.Nodes);
+                HyperTreeViewNode node = CreateNode(displayFolderName, "folder.gif", true, "Main/Alerts/frmAlerts.aspx?level=user&bygroup=" + HttpUtility.UrlEncode(topFolderName), parent.Nodes);
 				node.Attributes["folder"] = topFolderName;
 				node.Attributes["level"] = "user";
             }
