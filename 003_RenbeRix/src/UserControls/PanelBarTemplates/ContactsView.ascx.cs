@@ -534,6 +534,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                     break;
                 case "clear":
                     hfCatFilter.Value = null;
+                    metadata.Category = "";
                     break;
                 case "overlaycontacts":
                     metadata.OverlayContacts = !metadata.OverlayContacts;
