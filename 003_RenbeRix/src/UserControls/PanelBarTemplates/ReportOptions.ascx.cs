@@ -196,7 +196,7 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                     else if (RadDatePicker.Visible) //start-end time
                     {
                         // Value throws when a picker is empty; the catch below then keeps the
-                        // MinValue placeholders.
+                        // range already stored.
                         dtStart = RadStartDate.SelectedDate.Value;
                         dtEnd = RadEndDate.SelectedDate.Value;
                     }
@@ -226,6 +226,10 @@ namespace RenbeRix.UserControls.PanelBarTemplates
             catch //date isn't valid
             {
                 string s = HelperClasses.Strings.UserControls.PanelBarTemplates.ReportOptions.ErrorDatesInvalid;
+                if (Page is HelperClasses.CustomPage)
+                    ((HelperClasses.CustomPage)Page).ResultFailure = s;
+                dtStart = EvbeDex.ReportEngine.ReportUpdater.StartDate;
+                dtEnd = EvbeDex.ReportEngine.ReportUpdater.EndDate;
             }
             //save them to class dates so the class can use them
             EvbeDex.ReportEngine.ReportUpdater.StartDate = dtStart;
