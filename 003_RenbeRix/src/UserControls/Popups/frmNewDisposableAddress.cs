@@ -175,6 +175,12 @@ namespace RenbeRix.UserControls.Popups
 
 		private void ExtendTimeButton_Click(object sender, EventArgs e)
 		{
+			if (alias == null)
+			{
+				Reset();
+				return;
+			}
+
 			//Give the address 4 more hours to live.
 			if (alias.DisposeExpireTime > DateTime.Now)
 			{
