@@ -261,6 +261,11 @@ namespace RenbeRix.UserControls
         /// </summary>
         public void ShowVariables()
         {
+            if (variableDropdown == null)
+            {
+                variableDropdown = new EditorDropDown("VariableDropDown") { Text = ResourceManager.GetGlobalResourceString("@Variables") };
+            }
+
             if (variableDropdown != null)
             {
                 variableDropdown.Visible = true;
@@ -274,7 +279,7 @@ namespace RenbeRix.UserControls
             }
 
             // Every call adds another tool group, so calling this more than once gives duplicate
-            // groups. If OnLoad has not yet run, variableDropdown is null and this block throws.
+            // groups. If OnLoad has not yet run, the dropdown is created above.
             if (Variables.Count > 0)
             {
                 var toolgroup = new EditorToolGroup();
