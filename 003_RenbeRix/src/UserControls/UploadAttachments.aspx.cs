@@ -227,6 +227,11 @@ namespace RenbeRix.UserControls
 				NoAttachmentsLabel.Visible = true;
 				tblAttachments.Visible = false;
 			}
+			else
+			{
+				NoAttachmentsLabel.Visible = false;
+				tblAttachments.Visible = true;
+			}
 			foreach( AttachmentItem attItem in AttachmentList )
 			{
 				WriteAttachment( attItem );
