@@ -513,7 +513,7 @@ namespace RenbeRix.WebServices
             try
             {
                 // Verify that input values aren't negative anywhere
-                if ((MaxAliases < 0) || (MaxDomainSizeInMB < 0) || (MaxMessageSize < 0) || (MaxRecipients < 0) || (MaxDomainUsers < 0) || (MaxDomainAliases < 0) || (MaxLists < 0))
+                if ((MaxAliases < 0) || (MaxDomainSizeInMB < 0) || (MaxMailboxSizeInMB < 0) || (MaxMessageSize < 0) || (MaxRecipients < 0) || (MaxDomainUsers < 0) || (MaxDomainAliases < 0) || (MaxLists < 0))
                 {
                     Result.ResultCode = -7;
                     Result.Message = "A negative number was given for a maximum value setting.";
@@ -572,6 +572,8 @@ namespace RenbeRix.WebServices
                 Settings.maxSize = MaxDomainSizeInMB * 1024;
                 // A product that wrapped to a negative number is stored as int.MaxValue KB.
                 if (Settings.maxSize < 0) Settings.maxSize = int.MaxValue;
+                Settings.maxMailboxSize = MaxMailboxSizeInMB * 1024;
+                if (Settings.maxMailboxSize < 0) Settings.maxMailboxSize = int.MaxValue;
                 Settings.maxUsers = MaxDomainUsers;
                 Settings.maxMessageSize = MaxMessageSize;
                 Settings.maxRecipients = MaxRecipients;
@@ -919,7 +921,7 @@ namespace RenbeRix.WebServices
             try
             {
                 // Verify that input values aren't negative anywhere
-                if ((MaxAliases < 0) || (MaxDomainSizeInMB < 0) || (MaxMessageSize < 0) || (MaxRecipients < 0) || (MaxDomainUsers < 0) || (MaxDomainAliases < 0) || (MaxLists < 0))
+                if ((MaxAliases < 0) || (MaxDomainSizeInMB < 0) || (MaxMailboxSizeInMB < 0) || (MaxMessageSize < 0) || (MaxRecipients < 0) || (MaxDomainUsers < 0) || (MaxDomainAliases < 0) || (MaxLists < 0))
                 {
                     Result.ResultCode = -7;
                     Result.Message = "A negative number was given for a maximum value setting.";
@@ -941,6 +943,8 @@ namespace RenbeRix.WebServices
                 // and a wrapped negative result is stored as int.MaxValue.
                 Settings.maxSize = MaxDomainSizeInMB * 1024;
                 if (Settings.maxSize < 0) Settings.maxSize = int.MaxValue;
+                Settings.maxMailboxSize = MaxMailboxSizeInMB * 1024;
+                if (Settings.maxMailboxSize < 0) Settings.maxMailboxSize = int.MaxValue;
                 Settings.maxUsers = MaxDomainUsers;
                 Settings.maxMessageSize = MaxMessageSize;
                 Settings.maxRecipients = MaxRecipients;
