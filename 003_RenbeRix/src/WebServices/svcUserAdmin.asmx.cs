@@ -345,7 +345,7 @@ namespace RenbeRix.WebServices
 				UserData existingUser = RemoteWrapper.GetUser(d, EmailAddress);
 				existingUser.fullName = (NewFirstName + " " + NewLastName).Trim();
 				existingUser.password = NewPassword;
-				existingUser.securityFlags = new SecurityFlagsData(false, IsDomainAdmin);
+				existingUser.securityFlags = new SecurityFlagsData(existingUser.securityFlags.IsSystemAdmin, IsDomainAdmin);
 				
 				RemoteWrapper.UpdateUser(d, existingUser.EmailAddress, existingUser);
 			}
@@ -398,7 +398,7 @@ namespace RenbeRix.WebServices
 				existingUser.fullName = (NewFirstName + " " + NewLastName).Trim();
 				existingUser.password = NewPassword;
 				existingUser.maxMailboxSize = maxMailboxSize;
-				existingUser.securityFlags = new SecurityFlagsData(false, IsDomainAdmin);
+				existingUser.securityFlags = new SecurityFlagsData(existingUser.securityFlags.IsSystemAdmin, IsDomainAdmin);
 				
 				RemoteWrapper.UpdateUser(d, existingUser.EmailAddress, existingUser);
 			}
