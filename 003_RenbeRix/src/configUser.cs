@@ -51,8 +51,14 @@ namespace RenbeRix{
 
 		public static configUser[] GetAll(string domainName, string searchString)
 		{
-			UserData[] users = RemoteMail.ListUsers(domainName, "");
-			return (configUser[])users;
+			UserData[] users = RemoteMail.ListUsers(Global.CurrentUser.sessionStr, domainName, searchString);
+			configUser[] cUsers = new configUser[users.Length];
+			for (int i = 0; i < users.Length; i++)
+			{
+				cUsers[i] = new configUser(users[i]);
+				cUsers[i].domain = domainName;
+			}
+			return cUsers;
 		}
 	}
 
