@@ -192,7 +192,7 @@ namespace RenbeRix
         private void btnSetAsPrimaryUser_Click( object sender, System.EventArgs e )
         {
             if ( lbUsers.SelectedIndex != -1 )
-                   RemoteWrapper.SetPrimaryDomainAdmin( Global.CurrentUser, Global.CurrentUser.domain, lbUsers.SelectedItem.Value );
+                   RemoteWrapper.SetPrimaryDomainAdmin( Global.CurrentUser, CurrentDomain, lbUsers.SelectedItem.Value );
         }
     }
 }
