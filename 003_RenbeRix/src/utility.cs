@@ -469,6 +469,7 @@ namespace RenbeRix
 		/// <returns></returns>
 		public static bool IsProtectedFolder(string path)
 		{
+			if(Path.IsPathRooted(path)) path = Path.GetFullPath(path);
 			path = path.ToLower(System.Globalization.CultureInfo.InvariantCulture);
 			// A blank system path is skipped, because StartsWith("") would flag every path.
 			string special = System.Environment.GetFolderPath(Environment.SpecialFolder.System).ToLower(System.Globalization.CultureInfo.InvariantCulture);
