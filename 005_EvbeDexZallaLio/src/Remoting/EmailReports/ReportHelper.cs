@@ -95,6 +95,8 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
 					start = i + 1;
 				}
 			}
+			if (start < filters.Length)
+				filterList.Add(filters.Substring(start));
 			return filterList;
 		}
 
