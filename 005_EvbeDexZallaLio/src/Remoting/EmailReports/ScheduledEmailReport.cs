@@ -103,9 +103,10 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
             // unknown name throws there.
             xmlWriter.WriteElementString("frequency", frequency.ToString());
             // Stored as a UTC file-time count and read back with FromFileTime as local time. The
-            // default DateTime.MinValue is before the file-time range, so ToFileTime throws unless
-            // a real period has been set.
-            xmlWriter.WriteElementString("nextReportPeriod", nextReportPeriod.ToFileTime().ToString());
+            // default DateTime.MinValue is before the file-time range, so the element is omitted
+            // until a real period has been set, and the loader then keeps the default.
+            if (nextReportPeriod != DateTime.MinValue)
+                xmlWriter.WriteElementString("nextReportPeriod", nextReportPeriod.ToFileTime().ToString());
 
             xmlWriter.WriteEndElement();
         }
