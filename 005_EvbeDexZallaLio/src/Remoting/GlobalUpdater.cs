@@ -198,15 +198,31 @@ namespace EvbeDex.ZallaLio.Remoting
                         User[] users = domain.ListUsers(userName);
                         for (int i = 0; i < users.Length; i++)
                         {
-                            // Listed users may not be loaded yet. Each one is loaded before
-                            // ChangeUserSettings reads or writes its settings and saves it.
-                            if (!users[i].IsLoaded)
-                                users[i].Load();
+                            try
+                            {
+                                // Listed users may not be loaded yet. Each one is loaded before
+                                // ChangeUserSettings reads or writes its settings and saves it.
+                                if (!users[i].IsLoaded)
+                                    users[i].Load();
 
-                            ChangeUserSettings(users[i], domain);
-                            // Set after ChangeUserSettings has saved the user, so the index points
-                            // at the last user whose changes are stored.
-                            globalUpdateIndex = i;
+                                ChangeUserSettings(users[i], domain);
+                                // Set after ChangeUserSettings has saved the user, so the index points
+                                // at the last user whose changes are stored.
+                                globalUpdateIndex = i;
+                            }
+                            catch (System.Exception)
+                            { }
+                        }
+                        if (users.Length == 0 && (userUpdateType == GlobalUserUpdateType.DefaultUserSettingsOnly || userUpdateType == GlobalUserUpdateType.DefaultsAndUserSettings))
+                        {
+                            try
+                            {
+                                foreach (GlobalUpdate updateItem in globalDomainUpdateItems)
+                                    UpdateDomainUserDefaults(domain, updateItem);
+                                domain.SaveSettings();
+                            }
+                            catch (System.Exception)
+                            { }
                         }
                     }
                 }
