@@ -72,7 +72,7 @@ namespace EvbeDex.ZallaLio
                     // Lower-cased so the key matches the "year.month" form built in GetStatFile.
                     string key = Path.GetFileNameWithoutExtension(filepath).ToLowerInvariant();
                     string[] split = key.Split('.');
-                    if (split.Length != 3)
+                    if (split.Length == 2)
                     {
                         int year = -1;
                         int month = -1;
