@@ -65,7 +65,7 @@ namespace EvbeDex.HyperControls
             else if (o is string)
             {
                 bool b;
-                // A string that does not parse falls through and is formatted as its raw text,
+                // A string that does not parse falls through and is formatted as its HTML-encoded text,
                 // e.g. "yes" renders as "yes", not a checkbox.
                 if (bool.TryParse((string)o, out b))
                 {
@@ -77,7 +77,7 @@ namespace EvbeDex.HyperControls
             }
             // Any other type, such as an int 1, is formatted directly and shows as text rather
             // than a checkbox.
-            string str = String.Format(DataFormatString, o);
+            string str = String.Format(DataFormatString, o is string ? (object)System.Web.HttpUtility.HtmlEncode((string)o) : o);
 
             return str;
         }
