@@ -1,3 +1,4 @@
+using System;
 using System.Web.UI;
 
 namespace EvbeDex.HyperControls
@@ -21,14 +22,14 @@ namespace EvbeDex.HyperControls
 			{
 				if (string.IsNullOrEmpty(AltField)) 
 					return "alt";
-				// A null property value throws here instead of giving an empty class.
-				return DataBinder.GetPropertyValue(dataItem, AltField).ToString();
+				// A null property value gives an empty class.
+				return Convert.ToString(DataBinder.GetPropertyValue(dataItem, AltField));
 			}
 			else
 			{
 				if (string.IsNullOrEmpty(StandardField))
 					return "";
-				return DataBinder.GetPropertyValue(dataItem, StandardField).ToString();
+				return Convert.ToString(DataBinder.GetPropertyValue(dataItem, StandardField));
 			}
 		}
 	}
