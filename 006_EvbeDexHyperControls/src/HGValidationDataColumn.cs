@@ -37,6 +37,13 @@ namespace EvbeDex.HyperControls
 
         private string clientID = "";
 
+        // Column-level settings restored before each row is read
+        private bool defaultsSaved;
+        private string defaultValue;
+        private int defaultMaxValue;
+        private int defaultMinValue;
+        private InputModes defaultInputMode;
+
         //=========
 
         public HGValidationDataColumn()
@@ -71,6 +78,19 @@ namespace EvbeDex.HyperControls
             string keyin = string.Empty;
 
             keyin = DataBinder.GetPropertyValue(dataItem, "Key", DataFormatString);
+
+            if (!defaultsSaved)
+            {
+                defaultValue = Value;
+                defaultMaxValue = RequiredMaxValue;
+                defaultMinValue = RequiredMinValue;
+                defaultInputMode = InputMode;
+                defaultsSaved = true;
+            }
+            Value = defaultValue;
+            RequiredMaxValue = defaultMaxValue;
+            RequiredMinValue = defaultMinValue;
+            InputMode = defaultInputMode;
 
             string[] props = field.SplitAndTrim(',');
             string[] pv;
