@@ -257,11 +257,11 @@ namespace EvbeDex.HyperControls.HyperValidatedControls
                 if (RequiresValue && TextBox.Text.Trim().IsNullOrEmpty()) //If this is an empty check, no need to check anymore
                     return false;
 
-                // Email rules are only applied together with RequiresValue; with RequiresValue off
-                // an address is never checked on the server.
-                if (RequiresValue && RequiresEmail && !EmailParser.IsValidEmail(TextBox.Text))
+                // Email rules are applied to any non-empty value; with RequiresValue off an empty
+                // value is allowed.
+                if (RequiresEmail && !TextBox.Text.IsNullOrEmpty() && !EmailParser.IsValidEmail(TextBox.Text))
                     return false;
-                if (RequiresValue && RequiresSingleEmail && !EmailParser.IsValidSingleEmail(TextBox.Text))
+                if (RequiresSingleEmail && !TextBox.Text.IsNullOrEmpty() && !EmailParser.IsValidSingleEmail(TextBox.Text))
                     return false;
                 if (RequiresNotEmail && TextBox.Text.Contains("@"))
                     return false;
