@@ -89,9 +89,8 @@ namespace EvbeDex.HyperControls
             get
             {
                 double number;
-                // Uses the current culture, while Validate uses Locale; "1,5" can validate under a
-                // comma-decimal locale yet read differently here.
-                bool result = Double.TryParse(this.Text, out number);
+                // Parses with Locale and the same number styles as Validate.
+                bool result = Double.TryParse(this.Text, NumberStyles.Any, CultureInfo.GetCultureInfo(this.Locale), out number);
                 if (!result)
                     return null;
                 else
