@@ -854,14 +854,13 @@ namespace EvbeDex.Web
                             switch (template)
                             {
                                 case LineChartTemplate.DateOnX:
-                                    // The X value is converted from its string form with the
-                                    // invariant culture, so dates stored as DateTime objects do
-                                    // not convert here. The X value must already be a numeric
-                                    // string.
-                                    series3.AddXY(Convert.ToDouble(gRow[columnName], CultureInfo.InvariantCulture), Convert.ToDouble(gRow[fieldXColumn].ToString(), CultureInfo.InvariantCulture));
+                                    // The X value is converted with the invariant culture, so
+                                    // dates stored as DateTime objects do not convert here. The
+                                    // X value must already be numeric.
+                                    series3.AddXY(Convert.ToDouble(gRow[columnName], CultureInfo.InvariantCulture), Convert.ToDouble(gRow[fieldXColumn], CultureInfo.InvariantCulture));
                                     break;
                                 default:
-                                    series3.AddXY(Convert.ToDouble(gRow[columnName], CultureInfo.InvariantCulture), Convert.ToDouble(gRow[fieldXColumn].ToString(), CultureInfo.InvariantCulture), gRow[labelField].ToString());
+                                    series3.AddXY(Convert.ToDouble(gRow[columnName], CultureInfo.InvariantCulture), Convert.ToDouble(gRow[fieldXColumn], CultureInfo.InvariantCulture), gRow[labelField].ToString());
                                     break;
                             }
                         }
