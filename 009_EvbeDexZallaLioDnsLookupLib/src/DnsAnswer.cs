@@ -338,10 +338,12 @@ namespace EvbeDex.ZallaLio.DnsLookupLib
 					length = data[index];
 					charStrArr.Clear();
 
-					if (index++ < rr.rDataIndex + rr.rDataLength)
+					while (index < rr.rDataIndex + rr.rDataLength)
 					{
+						length = data[index++];
 						charStr = new byte[length];
 						Array.Copy(data, index, charStr, 0, length);
+						index += length;
 
 						charStrArr.Add(Encoding.ASCII.GetString(charStr));
 					}
@@ -399,12 +401,12 @@ namespace EvbeDex.ZallaLio.DnsLookupLib
 
 					ipInt = GetInt(data, index);
 
-					prot = Get16bitInt(data, index);
+					prot = data[index + 4];
 
-					index += 6;
+					index += 5;
 
-					bitmap = new byte[rr.rDataLength - 6];
-					Array.Copy(data, index, bitmap, 0, rr.rDataLength - 6);
+					bitmap = new byte[rr.rDataLength - 5];
+					Array.Copy(data, index, bitmap, 0, rr.rDataLength - 5);
 
 					wksRecords.Add(new WksRecord(ipInt, prot, bitmap));
 				}
