@@ -53,6 +53,7 @@ namespace EvbeDex.ZallaLio.DnsLookupLib
 			bytes[i++] = 0x00;	//class
 			bytes[i++] = (byte)_class;
 
+			Array.Resize(ref bytes, i);
 			return bytes;
 		}
 
