@@ -199,9 +199,8 @@ namespace EvbeDex.MailStore.Data.SQLite
             {
                 foreach (IDataParameter parmObj in commandParameters)
                 {
-                    // Each IDataParameter object becomes the value of a new positional parameter;
-                    // its name and own value are not used to bind.
-                    cmd.Parameters.Add(new SQLiteParameter(String.Empty, (object)parmObj));
+                    // Each IDataParameter object is bound by its own name and value.
+                    cmd.Parameters.Add(new SQLiteParameter(parmObj.ParameterName, parmObj.Value));
                 }
             }
 
@@ -224,8 +223,7 @@ namespace EvbeDex.MailStore.Data.SQLite
         }
 
         /// <summary>
-        /// The adapter only gets a select command, so Update works only if the rows need no insert,
-        /// update or delete commands beyond what it can run.
+        /// A command builder derives the insert, update and delete commands from the select command.
         /// </summary>
         public static void UpdateDataSet(string connectionString, String commandText, DataSet ds, String tablename)
         {
@@ -233,6 +231,7 @@ namespace EvbeDex.MailStore.Data.SQLite
             conn.Open();
 
             SQLiteDataAdapter da = new SQLiteDataAdapter(commandText, conn);
+            SQLiteCommandBuilder cb = new SQLiteCommandBuilder(da);
             da.Update(ds, tablename);
 
             // The connection stays open if Update throws, because Close is not in a finally block.
