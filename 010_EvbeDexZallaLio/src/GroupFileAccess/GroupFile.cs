@@ -355,6 +355,7 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -399,6 +400,7 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
             }
             catch (Exception)
             {
+                throw;
             }
 		}
 
@@ -441,6 +443,7 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
                 }
                 catch (Exception )
                 {
+                    throw;
                 }
             }
         }
@@ -495,6 +498,7 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
                 }
                 catch (Exception )
                 {
+                    throw;
                 }
             }
         }
@@ -691,6 +695,13 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
 							// Add the message to the new file
 							lstUidsToKeep.Add(items[i].uid);
 						}
+					}
+
+					if(lstUidsToKeep.Count == 0)
+					{
+						File.Delete(filePath);
+						Unload();
+						return;
 					}
 
 					// The kept messages are copied into a temporary .grptemp file beside the
