@@ -146,6 +146,17 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
 				}
 			}
 			
+			//store stuff from the last field
+			fieldValue = sb.ToString();
+			if (fieldValue.Length > 0 && fieldValue.IndexOf(":") > 0)
+			{
+				if (fieldValue.ToLowerInvariant().StartsWith("content-"))
+				{
+					this.fields.Add(new MimeHeaderField(fieldValue));
+				}
+			}
+			sb.Length = 0;
+
 			foreach (MimeHeaderField mimeField in this.fields)
 			{
 				if (mimeField.Name.ToUpperInvariant() == "CONTENT-TYPE")
