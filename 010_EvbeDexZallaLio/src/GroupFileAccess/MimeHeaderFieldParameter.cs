@@ -67,9 +67,9 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
         /// </summary>
         public MimeHeaderFieldParameter(string rawParameter)
         {
-            // A value that itself contains '=' splits into more than two parts and is rejected, as
-            // is a pair with no '='.
-            string[] bits = rawParameter.Split(new char[] { '=' });
+            // Only the first '=' separates the attribute from the value; a pair with no '=' is
+            // rejected.
+            string[] bits = rawParameter.Split(new char[] { '=' }, 2);
             if (bits.Length != 2)
                 throw new Exception("malformed mime header field parameter");
 
