@@ -178,10 +178,11 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			string subnet = GetSubnet( IP );
 			string[] subsets = subnet.Split( '.' );
-			if( subsets.Length != 3)
+			uint first, second, third;
+			if( subsets.Length != 3 || !uint.TryParse( subsets[ 0 ], out first ) || !uint.TryParse( subsets[ 1 ], out second ) || !uint.TryParse( subsets[ 2 ], out third ) )
 				return (uint)TextHelper.HashString( IP );
 
-			return uint.Parse( subsets[ 0 ] ) | ( uint.Parse( subsets[ 1 ] ) << 8 ) | ( uint.Parse( subsets[ 2 ] ) << 16 );
+			return first | ( second << 8 ) | ( third << 16 );
 		}
 
 		/// <summary>
