@@ -20,8 +20,8 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <returns>ASCII string that conforms to RFC 2047</returns>
         public string Get7bitSubject()
         {
-            // Sized for the worst case, where every character becomes "=XX".
-            StringBuilder sb = new StringBuilder(subject.Length * 3);
+            // Sized for the worst case, where every character becomes up to three "=XX" escapes.
+            StringBuilder sb = new StringBuilder(subject.Length * 9);
             bool needsEncoding = false;
 
             for(int i = 0; i < subject.Length; i++)
@@ -32,7 +32,10 @@ namespace EvbeDex.ZallaLio.MailStore
                 else if(subject[i] > 127)
                 {
                     needsEncoding = true;
-                    sb.AppendFormat("={0:X2}", (int)subject[i]);
+                    int len = (char.IsHighSurrogate(subject[i]) && i + 1 < subject.Length && char.IsLowSurrogate(subject[i + 1])) ? 2 : 1;
+                    foreach(byte b in Encoding.UTF8.GetBytes(subject.Substring(i, len)))
+                        sb.AppendFormat("={0:X2}", b);
+                    i += len - 1;
                 }
                 else if(subject[i] == ' ')
                     sb.Append("_");
@@ -43,7 +46,7 @@ namespace EvbeDex.ZallaLio.MailStore
             // The escaped text is used only when a non-ASCII character is present; otherwise the
             // subject is returned unchanged.
             if(needsEncoding)
-                return string.Format("=?ISO-8859-1?Q?{0}?=", sb.ToString());
+                return string.Format("=?UTF-8?Q?{0}?=", sb.ToString());
 
             return subject;
         }
