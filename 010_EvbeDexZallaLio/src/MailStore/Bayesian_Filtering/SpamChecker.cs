@@ -55,11 +55,16 @@ namespace EvbeDex.ZallaLio.MailStore.Bayesian_Filtering
 			double thisTokenStrength = Math.Abs(thisTokenProbability - 0.5);
 			for (int i = 0; i < 15; i++)
 			{
-				// The token goes into the first slot whose strength it beats and overwrites it;
-				// the displaced value is lost rather than moved down, so the slots are not kept
-				// sorted.
+				// The token goes into the first slot whose strength it beats; weaker entries
+				// move down one slot and the weakest is dropped, so the slots stay sorted.
 				if (thisTokenStrength > probabilities[i, 0])
 				{
+					for (int j = 14; j > i; j--)
+					{
+						probabilities[j, 0] = probabilities[j - 1, 0];
+						probabilities[j, 1] = probabilities[j - 1, 1];
+						mostSignificantTokens[j] = mostSignificantTokens[j - 1];
+					}
 					probabilities[i, 0] = thisTokenStrength;
 					probabilities[i, 1] = thisTokenProbability;
 					// Token names are recorded only when a listener was attached before analysis
