@@ -93,9 +93,11 @@ namespace EvbeDex.ZallaLio.MailStore.Calendaring
 		/// <param name="deletedLinks">The links to be deleted</param>
 		public void Update(StsLink[] linksToUpdate, StsLink[] deletedLinks)
 		{
+			lock (stsMapLockObj)
+			{
 			int nextIdToUse = 1;
 
-			// Builds a new list outside the lock and swaps it in at the end, so readers of Links
+			// Builds a new list and swaps it in at the end, so readers of Links
 			// always see either the old or the new list whole.
 			var newList = Links.Where(c => !ContainsId(deletedLinks, c.id)).ToList();
 			var newListHT = new Dictionary<int, StsLink>();
@@ -131,6 +133,7 @@ namespace EvbeDex.ZallaLio.MailStore.Calendaring
 			lock (stsMapLockObj)
 			{
 				linkList = newList;
+			}
 			}
 		}
 
