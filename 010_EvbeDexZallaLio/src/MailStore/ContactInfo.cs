@@ -27,8 +27,8 @@ namespace EvbeDex.ZallaLio.MailStore
         public string Username = string.Empty;
 
         /// <summary>
-        /// Defaults to -1, but Read sets 1 when the stored value cannot be parsed. Write never
-        /// emits this field.
+        /// Defaults to -1, but Read sets 1 when the stored value cannot be parsed. Write emits
+        /// this field only when it differs from -1.
         /// </summary>
         public int FavoriteRating = -1;
 
@@ -268,6 +268,10 @@ namespace EvbeDex.ZallaLio.MailStore
             if (this.AdditionalInfo.Length > 0)
             {
                 writer.WriteElementString("AdditionalInfo", this.AdditionalInfo.Trim());
+            }
+            if (this.FavoriteRating != -1)
+            {
+                writer.WriteElementString("FavoriteRating", this.FavoriteRating.ToString());
             }
             // Always written, unlike the optional text fields, as "True" or "False".
             writer.WriteElementString("HideFromLdap", this.HideFromLdap.ToString().Trim());
