@@ -44,8 +44,8 @@ namespace EvbeDex.ZallaLio.MailStore.Data.SQLite
 
         public SQLiteQuickQuery Column(string columnName)
         {
-            // Column text is appended to the FROM clause, not the SELECT clause.
-            builder.FromClause.AppendFormat("{0} ", columnName);
+            // Column text is appended to the SELECT clause.
+            builder.SelectClause.AppendFormat("{0} ", columnName);
             return this;
         }
 
