@@ -511,15 +511,20 @@ namespace EvbeDex.ZallaLio.MailStore
             string dataSetFilePath = Path.Combine(directory, string.Format("{0}.xml", fileName));
             string dataSetBakFilePath = Path.Combine(directory, string.Format("{0}_bak.xml", fileName));
 
-            // The backup is used only when the main file is missing. A main file that fails to
-            // parse leaves the data set empty and the backup untouched.
+            // The backup is used when the main file is missing or fails to parse. A main file
+            // that fails to parse is read from the backup instead, without replacing it.
             if (File.Exists(dataSetFilePath))
             {
                 try
                 {
                     dataSet.ReadXml(dataSetFilePath);
                 }
-                catch { }
+                catch
+                {
+                    dataSet.Clear();
+                    if (File.Exists(dataSetBakFilePath))
+                        dataSet.ReadXml(dataSetBakFilePath);
+                }
             }
             else if (File.Exists(dataSetBakFilePath))
             {
@@ -587,8 +592,8 @@ namespace EvbeDex.ZallaLio.MailStore
                 {
                     // Rotation order matters. The old backup is removed, then the current file
                     // becomes the backup, then the temp file becomes current. A failure between
-                    // the moves leaves the data in the backup, where ReadDataSet finds it only if
-                    // the main file is missing.
+                    // the moves leaves the data in the backup, where ReadDataSet finds it if the
+                    // main file is missing or unreadable.
                     if (File.Exists(dataSetBakFilePath))
                         File.Delete(dataSetBakFilePath);
 
