@@ -334,19 +334,31 @@ namespace EvbeDex.ZallaLio.MailStore
                     sw.Write(header.ToString());
                     sw.Write("This is a multi-part message in MIME format.\r\n\r\n");
 
+                    bool bothBodies = htmlOnly != true && textOnly != true;
+                    string bodyBoundary = Boundary;
+                    if (bothBodies)
+                    {
+                        bodyBoundary = string.Format("----SM_{0}", Guid.NewGuid().ToString());
+                        sw.Write(string.Format("\r\n--{0}\r\n", Boundary));
+                        sw.Write("Content-Type: multipart/alternative;\r\n\tboundary=" + bodyBoundary + "\r\n\r\n");
+                    }
                     if (htmlOnly != true)
                     {
-                        sw.Write(string.Format("\r\n--{0}\r\n", Boundary));
+                        sw.Write(string.Format("\r\n--{0}\r\n", bodyBoundary));
                         sw.Write("Content-Type: text/plain;\r\n\tcharset=\"utf-8\"\r\nContent-Transfer-Encoding: quoted-printable\r\n\r\n");
                         content = WritePlain(messages);
                         sw.Write(content);
                     }
                     if (textOnly != true)
                     {
-                        sw.Write(string.Format("\r\n--{0}\r\n", Boundary));
+                        sw.Write(string.Format("\r\n--{0}\r\n", bodyBoundary));
                         sw.Write("Content-Type: text/html;\r\n\tcharset=\"utf-8\"\r\nContent-Transfer-Encoding: quoted-printable\r\n\r\n");
                         content = WriteHTML(messages);
                         sw.Write(content);
+                    }
+                    if (bothBodies)
+                    {
+                        sw.Write(string.Format("\r\n--{0}--\r\n", bodyBoundary));
                     }
                     if (stripAttachments == false)
                     {
