@@ -50,7 +50,10 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <param name="address"></param>
         public void AddAddress(string address)
         {
-            emailAddresses.Add(address);
+            lock (this)
+            {
+                emailAddresses.Add(address);
+            }
         }
 
         /// <summary>
