@@ -219,10 +219,10 @@ namespace EvbeDex.ZallaLio.MailStore
             System.IO.StreamWriter writer = null;
             try
             {
-                // FileMode.Create truncates any existing file. On .NET Framework, Encoding.Default
-                // is the machine's ANSI code page.
+                // FileMode.Create truncates any existing file. Text is written as UTF-8 without
+                // a byte order mark.
                 System.IO.Stream createStream = new System.IO.BufferedStream(new System.IO.FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write));
-                writer = new System.IO.StreamWriter(createStream, System.Text.Encoding.Default);
+                writer = new System.IO.StreamWriter(createStream, new System.Text.UTF8Encoding(false));
 
                 writer.Write(text);
             }
