@@ -28,7 +28,10 @@ namespace EvbeDex.ZallaLio.MailStore
             else
                 isFirstDataItem = false;
 
-            sb.AppendFormat("{0} {1}", dataItem, dataValue);
+            if (containsCrLf)
+                sb.AppendFormat("{0} {1}", dataItem, ImapHelper.WrapInLiteral(dataValue));
+            else
+                sb.AppendFormat("{0} {1}", dataItem, dataValue);
 
             if (mustWrapInLiteral)
                 sb.Append("\r\n");
