@@ -46,6 +46,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 if (user.email == email)
                 {
                     user.DisplayAs = display;
+                    user.HideFromLdap = hiddenfromldap;
                     user.guid = guid;
                     user.FullName = fullname;
                     Save();
