@@ -115,7 +115,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public void WriteToXml(XmlWriter xmlWriter)
 		{
 			xmlWriter.WriteStartElement("GatewayList");
-			foreach (GatewayConfig gateway in gatewayList)
+			foreach (GatewayConfig gateway in Gateways)
 				gateway.SaveToXml(xmlWriter);
 			xmlWriter.WriteEndElement();
 		}
