@@ -350,6 +350,7 @@ namespace EvbeDex.ZallaLio.MailStore.GeoIP
 						hasStructureInfo = true;
 						break;
 					}
+					file.Seek( -4, SeekOrigin.Current );
 				}
 				if (hasStructureInfo) 
 				{
