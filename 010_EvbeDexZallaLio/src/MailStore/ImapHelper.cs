@@ -41,8 +41,9 @@ namespace EvbeDex.ZallaLio.MailStore
         public static string WrapInLiteral(string text)
         {
             // Builds an IMAP literal, where the length in braces prefixes the text. For example,
-            // "abc" becomes "{3}\r\nabc".
-            return string.Format("{{{0}}}\r\n{1}", text.Length, text);
+            // "abc" becomes "{3}\r\nabc". The length counts the octets of Encoding.Default, which
+            // ImapMessageWrapper sends the literal in.
+            return string.Format("{{{0}}}\r\n{1}", System.Text.Encoding.Default.GetByteCount(text), text);
         }
     }
 }
