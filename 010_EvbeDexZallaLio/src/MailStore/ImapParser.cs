@@ -104,6 +104,8 @@ namespace EvbeDex.ZallaLio.MailStore
             // The response name drops the length and keeps only the start, for example BODY[]<0>,
             // which is the form the reply uses.
             result.responseItem = partItem.Substring(0, partItem.IndexOf("]") + 1);
+            if (result.responseItem.StartsWith("BODY.PEEK", StringComparison.OrdinalIgnoreCase))
+                result.responseItem = "BODY" + result.responseItem.Substring(9);
             if (result.startOffset != -1)
                 result.responseItem += $"<{result.startOffset}>";
             else
