@@ -44,6 +44,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// </summary>
         public LdapGroup()
         {
+            this.m_domains = new ArrayList();
         }
 
         /// <summary>
