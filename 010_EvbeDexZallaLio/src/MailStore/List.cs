@@ -427,6 +427,8 @@ namespace EvbeDex.ZallaLio.MailStore
 			// can add the same address in between.
 			lock (this.subscriberFileLockObj)
 			{
+				for (int i = 0; i < newSubscribers.Length; i++)
+					newSubscribers[i] = newSubscribers[i].Trim().ToLower();
 				using (StreamReader stream = new StreamReader(this.subscribedFilePath, Encoding.Default))
 				{
 					s = stream.ReadLine();
@@ -668,6 +670,8 @@ namespace EvbeDex.ZallaLio.MailStore
 
             lock (this.digestSubscriberFileLockObj)
             {
+                for (int i = 0; i < newDigestSubscribers.Length; i++)
+                    newDigestSubscribers[i] = newDigestSubscribers[i].Trim().ToLower();
                 using (StreamReader stream = new StreamReader(this.digestSubscribedFilePath, Encoding.Default))
                 {
                     s = stream.ReadLine();
@@ -849,6 +853,10 @@ namespace EvbeDex.ZallaLio.MailStore
                     }
                 }
                 catch { }
+                finally
+                {
+                    xReader.Close();
+                }
 
                 // Both arrays are replaced after parsing and hold whatever addresses were
                 // collected before any error.
