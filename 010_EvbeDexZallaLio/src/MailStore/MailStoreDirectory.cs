@@ -426,6 +426,7 @@ namespace EvbeDex.ZallaLio.MailStore
 	{
 		public int nextBlockID = 0;
 		public DomainForwardingBlock[] blocks = new DomainForwardingBlock[]{};
+		private readonly object blocksLock = new object();
 		
 		public DomainForwarding()
 		{
@@ -433,12 +434,13 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		public void AddBlock(string targetAddress, string[] domains)
 		{
-			// The new array is sized before the lock. It is only correct if no other add runs
-			// between sizing and copying.
-			DomainForwardingBlock[] newBlocks = new DomainForwardingBlock[this.blocks.Length + 1];
+			// The new array is sized inside the lock, so no other add runs between sizing and
+			// copying.
+			DomainForwardingBlock[] newBlocks;
 			DomainForwardingBlock newBlock;
-			lock (this.blocks.SyncRoot)
+			lock (this.blocksLock)
 			{
+				newBlocks = new DomainForwardingBlock[this.blocks.Length + 1];
 				// nextBlockID++ hands out increasing ids for blocks created here.
 				newBlock = new DomainForwardingBlock(nextBlockID++, targetAddress, domains);
 				for (int k = 0; k < blocks.Length; k++)
@@ -450,10 +452,11 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		public void AddBlock(string targetAddress, ArrayList domainList)
 		{
-			DomainForwardingBlock[] newBlocks = new DomainForwardingBlock[this.blocks.Length + 1];
+			DomainForwardingBlock[] newBlocks;
 			DomainForwardingBlock newBlock;
-			lock (this.blocks.SyncRoot)
+			lock (this.blocksLock)
 			{
+				newBlocks = new DomainForwardingBlock[this.blocks.Length + 1];
 				newBlock = new DomainForwardingBlock(nextBlockID++, targetAddress, domainList);
 				for (int k = 0; k < blocks.Length; k++)
 					newBlocks[k] = blocks[k];
@@ -463,21 +466,22 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 		public void AddBlock(DomainForwardingBlock block)
 		{
-			DomainForwardingBlock[] newBlocks = new DomainForwardingBlock[this.blocks.Length + 1];
+			DomainForwardingBlock[] newBlocks;
 			// Keeps nextBlockID above every existing id and the new block's id, so later generated
 			// ids do not collide with loaded ones.
 			int nextID = block.id;
-			lock (this.blocks.SyncRoot)
+			lock (this.blocksLock)
 			{
+				newBlocks = new DomainForwardingBlock[this.blocks.Length + 1];
 				for (int k = 0; k < blocks.Length; k++)
 				{
 					newBlocks[k] = blocks[k];
 					nextID = (blocks[k].id > nextID ? blocks[k].id : nextID);
 				}
 				nextBlockID = nextID + 1;
+				newBlocks[newBlocks.Length - 1] = block;
+				this.blocks = newBlocks;
 			}
-			newBlocks[newBlocks.Length - 1] = block;
-			this.blocks = newBlocks;
 		}
 
 		private void LoadBlock(int blockID)
@@ -508,7 +512,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public  void DeleteBlock(int blockID)
 		{
 			ArrayList blockList = new ArrayList();
-			lock (this.blocks.SyncRoot)
+			lock (this.blocksLock)
 			{
 				for (int k = 0; k < this.blocks.Length; k++)
 				{
@@ -516,8 +520,8 @@ namespace EvbeDex.ZallaLio.MailStore
 					// contents unchanged but still installs a new array.
 					if (this.blocks[k].id != blockID) blockList.Add(this.blocks[k]);
 				}
+				this.blocks = (DomainForwardingBlock[])blockList.ToArray(typeof(DomainForwardingBlock));
 			}
-			this.blocks = (DomainForwardingBlock[])blockList.ToArray(typeof(DomainForwardingBlock));
 		}
 
 		public  bool GetTargetAddress(string domainName, out string targetAddress)
