@@ -303,12 +303,12 @@ namespace EvbeDex.ZallaLio.MailStore {
         /// Serializes the config information for the mailbox to the hard drive
         /// </summary>
         private void Serialize() {
-            // The whole file is recreated from the in-memory list. Any write error is swallowed,
-            // and the previous on-disk state may then be lost.
+            // The whole file is recreated from the in-memory list in a temporary file, which then
+            // replaces the config. Any write error is swallowed, and the previous on-disk state is kept.
             try {
                 lock (messageArr) {
                     lock (serialLockObj) {
-                        using (Stream configStream = new BufferedStream(new FileStream(ConfigFilePath, FileMode.Create, FileAccess.Write, FileShare.None))) {
+                        using (Stream configStream = new BufferedStream(new FileStream(ConfigFilePath + ".tmp", FileMode.Create, FileAccess.Write, FileShare.None))) {
                             using (BinaryWriter writer = new BinaryWriter(configStream, System.Text.Encoding.Default)) {
                                 writer.Write(ID);
                                 writer.Write(uidValidityValue);
@@ -324,6 +324,12 @@ namespace EvbeDex.ZallaLio.MailStore {
                                     writer.Write(message.Flags.FullValue);
                                 }
                             }
+                        }
+                        if (File.Exists(ConfigFilePath)) {
+                            File.Replace(ConfigFilePath + ".tmp", ConfigFilePath, null);
+                        }
+                        else {
+                            File.Move(ConfigFilePath + ".tmp", ConfigFilePath);
                         }
                     }
                 }
@@ -503,6 +509,7 @@ namespace EvbeDex.ZallaLio.MailStore {
                 // Any read failure falls back to rebuilding the index from the .grp and .eml files
                 // in the folder.
                 Rebuild();
+                totalSize = size;
             }
             // The stored size is replaced by the sum of the loaded record sizes, so a wrong header
             // total corrects itself on load.
@@ -1083,8 +1090,8 @@ namespace EvbeDex.ZallaLio.MailStore {
         /// <param name="sizeInMB">Size in MegaBytes to make the mailbox</param>
         public void Trim(int sizeInMB) {
             // The limit in bytes is sizeInMB * 1048576; for example, 50 becomes 52428800. This is
-            // an int, so values of 2048 and above overflow.
-            int sizeLimit = sizeInMB * 1024 * 1024;
+            // a long, so values of 2048 and above do not overflow.
+            long sizeLimit = (long)sizeInMB * 1024 * 1024;
             Dictionary<DateTime, List<MailMessage>> messagesToRewrite = new Dictionary<DateTime, List<MailMessage>>();
             List<MailMessage> messages;
             uint[] uidsToRewrite;
@@ -1407,9 +1414,11 @@ namespace EvbeDex.ZallaLio.MailStore {
         /// </summary>
         /// <returns>UID numeric value to use for a new message</returns>
         public uint GetUid() {
-            // This increments and returns the value without a lock, and the new UID is only saved
+            // This increments and returns the value under a lock, and the new UID is only saved
             // to disk when the config is next written.
-            return lastUid = lastUid + 1;
+            lock (uidLockObj) {
+                return lastUid = lastUid + 1;
+            }
         }
 
         /// <summary>
@@ -2101,5 +2110,6 @@ namespace EvbeDex.ZallaLio.MailStore {
         private Object sharingFileLockObject;
         private Hashtable sharesHT;
         private bool sharesLoaded = false;
+        private object uidLockObj = new object();
     }
 }
