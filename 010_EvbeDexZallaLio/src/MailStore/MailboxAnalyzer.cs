@@ -579,6 +579,7 @@ namespace EvbeDex.ZallaLio.MailStore
             // example, start 2 and end 4 return the 3rd to 5th matches.
             if (startIndex < 0) startIndex = 0;
             if (endIndex < 0) endIndex = messageList.Count - 1;
+            if (searchKeys.Count == 0 && (hasSeqKey || hasUidKey)) searchKeys.Add(new AllKey());
             var matchCount = 0;
 
             MailMessage m = null;
@@ -597,8 +598,8 @@ namespace EvbeDex.ZallaLio.MailStore
                         continue;
 
                     // Each key is tested in order and the first failure stops. A message counts
-                    // only when the last key matches. With an empty key list the loop never runs,
-                    // so a search made only of sets matches nothing.
+                    // only when the last key matches. A search made only of sets gets an AllKey,
+                    // so every message in the sets matches.
                     for (var a = 0; a < searchKeys.Count; a++)
                     {
                         k = (SearchKey)searchKeys[a];
