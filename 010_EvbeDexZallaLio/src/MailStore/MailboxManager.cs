@@ -1024,7 +1024,8 @@ namespace EvbeDex.ZallaLio.MailStore
 				return false;
 			}
 			if (newMailboxName.IndexOf("..") != -1
-				|| newMailboxName.StartsWith(@"."))
+				|| newMailboxName.StartsWith(@".")
+				|| newMailboxName.StartsWith(@"\"))
 			{
 				return false;
 			}
@@ -1059,7 +1060,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				//start by getting all of the instanced mailboxes involved
 				foreach (MailboxInfo info in subMailboxPaths)
 				{
-					if (info.name.ToUpperInvariant().StartsWith(exMbUppercase))
+					if (info.name.ToUpperInvariant() == exMbUppercase || info.name.ToUpperInvariant().StartsWith(exMbUppercase + @"\"))
 					{
 						if (info.name.ToUpperInvariant() == newMailboxName.ToUpperInvariant())
 							return false;//move similar to new name
@@ -1085,7 +1086,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				for (int i = 0; i < subMailboxPaths.Count; i++)
 				{
 					MailboxInfo temp = subMailboxPaths[i];
-					if (temp.name.ToUpperInvariant().StartsWith(exMbUppercase))
+					if (temp.name.ToUpperInvariant() == exMbUppercase || temp.name.ToUpperInvariant().StartsWith(exMbUppercase + @"\"))
 					{
 						tempStr = newMailboxName + temp.name.Substring(exMbUppercase.Length);
 						temp.name = tempStr;
@@ -1182,6 +1183,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			subscribedList.Add(mailboxName);
 			mailbox.SaveState(true);
+			Save();
 			return true;
 		}
 
@@ -1212,7 +1214,9 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 
 			mailbox = GetMailbox(mailboxName);
-			mailbox.SaveState(true);
+			if (mailbox != null)
+				mailbox.SaveState(true);
+			Save();
 			return removed;
 		}
 
@@ -1227,7 +1231,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			lastAccessDate = System.DateTime.Now;
 			string tmp = "";
-			return AddMessageToMailbox(messagePath, subFolderName, new MessageFlags(false, false, false, false, false, false, true), size, true, ref tmp);
+			return AddMessageToMailbox(messagePath, subFolderName, new MessageFlags(false, false, false, false, false, false, true), size, createMailbox, ref tmp);
 		}
 
 		public bool AddMessage(string messagePath, string subFolderName, int size, ref string headerText)
