@@ -28,9 +28,8 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
 
 			try
 			{
-				// The list name ends at the first '-', so a list name that contains '-' will not
-				// parse.
-				int metaPos = address.IndexOf( "-" );
+				// The list name ends at the last '-' before the '@', since the "N" Guid holds no '-'.
+				int metaPos = address.LastIndexOf( "-", address.IndexOf( "@" ) < 0 ? address.Length - 1 : address.IndexOf( "@" ) );
 
 				if( metaPos == -1 )
 				{
