@@ -148,7 +148,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
                 toSave.Description,
                 toSave.ModeratorAddress,
                 toSave.PostingPermissions,
-                false,
+                toSave.ReplyToList,
                 toSave.DisableListCommand,
                 toSave.DisableSubscriptions,
                 toSave.EnableDigest,
