@@ -141,9 +141,9 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 		/// <returns>a list of message templates</returns>
 		public List<MessageTemplate> GetAllForUser( string username )
 		{
-			// LIKE is used rather than '=', so the match ignores ASCII case, and '%' or '_' in the
-			// username act as wildcards.
-			IDataReader reader = SQLiteHelper.ExecuteReader( this.ConnectionString, "SELECT * FROM MessageTemplate WHERE OwnerUsername like ? ORDER BY Name", username );
+			// '=' with NOCASE is used, so the match ignores ASCII case as user names do, and '%' or
+			// '_' in the username are matched literally.
+			IDataReader reader = SQLiteHelper.ExecuteReader( this.ConnectionString, "SELECT * FROM MessageTemplate WHERE OwnerUsername = ? COLLATE NOCASE ORDER BY Name", username );
 			return this.DefaultReaderMethod( reader ).ToList();
 		}
 
