@@ -95,11 +95,10 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 
 			if (toSave.ID == 0)
 			{
-				// INSERT OR IGNORE means a row skipped by a constraint inserts nothing, and
-				// last_insert_rowid() then returns the id of an earlier insert on that connection,
-				// or 0 on a new connection, instead of this subscriber's id.
+				// INSERT OR IGNORE means a row skipped by a constraint inserts nothing, so the id
+				// is read back by email address and is the stored subscriber's id either way.
 				sql =
-					"INSERT OR IGNORE INTO Subscriber (EmailAddress, BounceCount, BounceAddress, EditedOn, CreatedOn) VALUES (?,?,?,?,?); SELECT last_insert_rowid();";
+					"INSERT OR IGNORE INTO Subscriber (EmailAddress, BounceCount, BounceAddress, EditedOn, CreatedOn) VALUES (?,?,?,?,?); SELECT ID FROM Subscriber WHERE EmailAddress = ?;";
 			}
 			else
 			{
@@ -132,7 +131,8 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 							toSave.BounceCount, 
 							toSave.BounceAddress, 
 							toSave.EditedOn.Ticks, 
-							toSave.CreatedOn.Ticks));
+							toSave.CreatedOn.Ticks,
+							toSave.EmailAddress));
 			}
 
 			// Updates keep the caller's CreatedOn and write it back unchanged; only EditedOn is
@@ -518,10 +518,14 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 				}
 			}
 
-			// A list id filter without a known list type refers to the mls alias, which exists
-			// only when listType is non-empty.
+			// A list id filter refers to the mls alias, which is joined here when listType is
+			// empty.
 			if (filterByListId != 0)
 			{
+				if (listType == string.Empty)
+				{
+					queryBuilder.JoinClause.Append("INNER JOIN MailingListSubscribers mls on mls.SubscriberID = s.ID");
+				}
 				if (addedList)
 				{
 					queryBuilder.WhereClause.AppendFormat(" AND ");
@@ -944,7 +948,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 			// Build out the where clauses
 			if ((int)subscriberType != 999)
 			{
-				queryBuilder.WhereClause.Append(" MLS.SubscriberType = ? ");
+				queryBuilder.WhereClause.Append(listId > 0 ? " MLS.SubscriberType = ? " : " s.ID IN (SELECT SubscriberID FROM MailingListSubscribers WHERE SubscriberType = ?) ");
 				parameters.Add((int)subscriberType);
 			}
 
@@ -952,9 +956,9 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 			{
 				// Set up the join between the mapping table
 				queryBuilder.JoinClause.Append(" INNER JOIN MailingListSubscribers MLS on MLS.SubscriberID = s.ID ");
-				// The where text begins with AND, so it relies on the subscriber type condition
-				// already being present.
-				queryBuilder.WhereClause.Append(" AND MLS.MailingListID = ? ");
+				// The where text begins with AND only when a subscriber type condition is
+				// already present.
+				queryBuilder.WhereClause.Append(queryBuilder.WhereClause.Length > 0 ? " AND MLS.MailingListID = ? " : " MLS.MailingListID = ? ");
 
 				// Set the list ID as a where clause
 				parameters.Add(listId);
@@ -1062,8 +1066,8 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 			ListSubscriber existingSubscriber = GetSubscriberByEmailAddress(subscriber.EmailAddress);
 
 			// An existing email address is saved onto the existing subscriber's data path;
-			// subscriber.ID is not set from existingSubscriber here, so Save and the mapping
-			// update use whatever ID the caller passed in.
+			// subscriber.ID is set from existingSubscriber after Save, so a new object (ID 0)
+			// leaves the stored row as it is and the mapping update uses the stored subscriber's ID.
 			if (existingSubscriber != null)
 			{
 				// Insert the new mappings for the subscriber                 
@@ -1080,6 +1084,7 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists.Data
 				subscriber.FieldValues.Each(f => f.SubscriberID = existingSubscriber.ID);
 
 				Save(subscriber);
+				subscriber.ID = existingSubscriber.ID;
 				// This update always uses the Subscribers type, while the mappings built above use
 				// the type passed in.
 				_subscriberMailingListRepository.UpdateMailingListsForUser(subscriber.ID, subscriber.SubscribedLists, ListSubscriberType.Subscriber, true);
