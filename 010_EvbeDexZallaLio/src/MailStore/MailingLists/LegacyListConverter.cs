@@ -214,8 +214,8 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
             {
                 MailingListID = listId,
                 Name = "listoflists",
-                Subject = "The following lists are available for {0}:\r\n\r\n",
-                Value = "Mailing lists for {0}"
+                Subject = "Mailing lists for {0}",
+                Value = "The following lists are available for {0}:\r\n\r\n"
             };
             systemMessageRepository.Save(listOfListsMessage);
 
@@ -342,11 +342,17 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
                 // closing tag, and the outer loop then continues with the next section.
                 if (xmlRead.NodeType == XmlNodeType.Element && xmlRead.LocalName == "ListInfo")
                 {
-                    while (xmlRead.Read())
+                    xmlRead.Read();
+                    while (!xmlRead.EOF)
                     {
+                        xmlRead.MoveToContent();
                         if (xmlRead.NodeType == XmlNodeType.EndElement && xmlRead.LocalName == "ListInfo")
                             break;
-                        xmlRead.MoveToContent();
+                        if (xmlRead.NodeType != XmlNodeType.Element)
+                        {
+                            xmlRead.Read();
+                            continue;
+                        }
                         // Element names are matched in lower case. "subject", "useheader" and
                         // "usetrailer" appear both here and under DigestOptions. They set
                         // different properties depending on the section that encloses them.
@@ -358,16 +364,25 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
                             case "moderator":
                                 importedList.ModeratorAddress = xmlRead.ReadInnerXml();
                                 break;
+                            default:
+                                xmlRead.Skip();
+                                break;
                         }
                     }
                 }
                 else if (xmlRead.NodeType == XmlNodeType.Element && xmlRead.LocalName == "ListOptions")
                 {
-                    while (xmlRead.Read())
+                    xmlRead.Read();
+                    while (!xmlRead.EOF)
                     {
+                        xmlRead.MoveToContent();
                         if (xmlRead.NodeType == XmlNodeType.EndElement && xmlRead.LocalName == "ListOptions")
                             break;
-                        xmlRead.MoveToContent();
+                        if (xmlRead.NodeType != XmlNodeType.Element)
+                        {
+                            xmlRead.Read();
+                            continue;
+                        }
                         string NodeName = xmlRead.LocalName.ToLowerInvariant();
                         switch (NodeName)
                         {
@@ -439,17 +454,26 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
                             case "sendunsubscribeemail":
                                 importedList.SendUnsubscribeEmail = xmlRead.ReadInnerXml().ToBool();
                                 break;
+                            default:
+                                xmlRead.Skip();
+                                break;
 
                         }
                     }
                 }
                 else if (xmlRead.NodeType == XmlNodeType.Element && xmlRead.LocalName == "PostList")
                 {
-                    while (xmlRead.Read())
+                    xmlRead.Read();
+                    while (!xmlRead.EOF)
                     {
+                        xmlRead.MoveToContent();
                         if (xmlRead.NodeType == XmlNodeType.EndElement && xmlRead.LocalName == "PostList")
                             break;
-                        xmlRead.MoveToContent();
+                        if (xmlRead.NodeType != XmlNodeType.Element)
+                        {
+                            xmlRead.Read();
+                            continue;
+                        }
                         if (xmlRead.LocalName.ToLowerInvariant() == "address")
                         {
                             postWhitelist.Add(new PosterWhitelistEntry
@@ -457,15 +481,23 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
                                 EmailAddress = xmlRead.ReadInnerXml()
                             });
                         }
+                        else
+                            xmlRead.Skip();
                     }
                 }
                 else if (xmlRead.NodeType == XmlNodeType.Element && xmlRead.LocalName == "KillList")
                 {
-                    while (xmlRead.Read())
+                    xmlRead.Read();
+                    while (!xmlRead.EOF)
                     {
+                        xmlRead.MoveToContent();
                         if (xmlRead.NodeType == XmlNodeType.EndElement && xmlRead.LocalName == "KillList")
                             break;
-                        xmlRead.MoveToContent();
+                        if (xmlRead.NodeType != XmlNodeType.Element)
+                        {
+                            xmlRead.Read();
+                            continue;
+                        }
                         if (xmlRead.LocalName.ToLowerInvariant() == "address")
                         {
                             postBlacklist.Add(new PosterBlacklistEntry
@@ -473,15 +505,23 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
                                 EmailAddress = xmlRead.ReadInnerXml()
                             });
                         }
+                        else
+                            xmlRead.Skip();
                     }
                 }
                 else if (xmlRead.NodeType == XmlNodeType.Element && xmlRead.LocalName == "DigestOptions")
                 {
-                    while (xmlRead.Read())
+                    xmlRead.Read();
+                    while (!xmlRead.EOF)
                     {
+                        xmlRead.MoveToContent();
                         if (xmlRead.NodeType == XmlNodeType.EndElement && xmlRead.LocalName == "DigestOptions")
                             break;
-                        xmlRead.MoveToContent();
+                        if (xmlRead.NodeType != XmlNodeType.Element)
+                        {
+                            xmlRead.Read();
+                            continue;
+                        }
                         switch (xmlRead.LocalName.ToLowerInvariant())
                         {
                             case "mailbox":
@@ -523,6 +563,9 @@ namespace EvbeDex.ZallaLio.MailStore.MailingLists
                                 break;
                             case "usetrailer":
                                 importedList.DigestUseTrailer = Convert.ToBoolean(xmlRead.ReadInnerXml());
+                                break;
+                            default:
+                                xmlRead.Skip();
                                 break;
                         }
                     }
