@@ -931,7 +931,9 @@ namespace EvbeDex.ZallaLio.MailStore
             {
                 if (a.Action != null)
                 {
-                    string body = string.Format(a.Description, actual.ToString("g"), Location, Description);
+                    string body;
+                    try { body = string.Format(a.Description, actual.ToString("g"), Location, Description); }
+                    catch (FormatException) { body = a.Description; }
                     if (string.IsNullOrEmpty(body) || string.IsNullOrEmpty(body.Trim()))
                         body = string.Format(ResourceManager.GetGlobalResourceString("@EmailReminderBody"), actual.ToString("g"), Location, Description);
                     string subject = string.Format(a.Summary, Summary);
