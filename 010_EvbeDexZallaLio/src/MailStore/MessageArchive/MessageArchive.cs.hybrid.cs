@@ -619,6 +619,7 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
                 catch (Exception ex)
                 {
                     string error = ex.Message;
+                    throw;
                 }
             }
             finally
@@ -653,8 +654,13 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
                 if (File.Exists(currentWorkItemfilePath))
                     filesToIndex.Insert(0, currentWorkItemfilePath);
             }
+            string resumeWorkItem = indexingProgressFile.CurrentWorkItem;
+            uint resumeWorkCounter = indexingProgressFile.WorkCounter;
             foreach (string zipFilePath in filesToIndex)
-                IndexZipFile(zipFilePath, indexingProgressFile.WorkCounter);
+            {
+                bool isResumedWorkItem = resumeWorkItem.HasValue() && Path.GetFileName(zipFilePath).EqualsInvariant(resumeWorkItem);
+                IndexZipFile(zipFilePath, isResumedWorkItem ? resumeWorkCounter : 0);
+            }
         }
 
         private void IndexZipFile(string zipFilePath, uint startWorkIndex)
@@ -910,6 +916,8 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
 
             // Zip and re-index folder
             string[] zipFilePaths = ZipAndReindexCurrentFolder(folderPath, indexFilePath, tempIndexFilePath);
+            if (zipFilePaths.Length == 0)
+                return false;
             foreach (string zipFilePath in zipFilePaths)
             {
                 string zipFileName = Path.GetFileName(zipFilePath);
@@ -954,6 +962,8 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
         private void ClearFolder(string directoryPath)
         {
             // Delete all files and folders in folder
+            if (!Directory.Exists(directoryPath))
+                return;
             string[] filePaths = Directory.GetFiles(directoryPath);
             string[] folderPaths = Directory.GetDirectories(directoryPath);
 
