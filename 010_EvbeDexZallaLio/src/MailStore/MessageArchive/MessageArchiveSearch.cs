@@ -65,8 +65,8 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
         private bool matchEverything;
 
         /// <summary>
-        /// Entry n (counting from zero) holds the file position that is current when match number
-        /// (n + 1) * 100 is counted. It is read under searchLockObj.
+        /// Entry n (counting from zero) holds the file position of the match at zero-based
+        /// position (n + 1) * 100. It is read under searchLockObj.
         /// </summary>
         private List<IndexFileSeekOffset> offsetList = new List<IndexFileSeekOffset>();
 
@@ -398,29 +398,45 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
 
             string destMailboxPath = destMailbox.RootDirectory;
 
-            ArchiveIndexFileEntryConfig[] indexEntries = new ArchiveIndexFileEntryConfig[0];
-            if (copyMessagesIndexArr.Length > 0)
-                indexEntries = GetIndexEntries(copyMessagesIndexArr);
-            else
-                indexEntries = GetAllIndexEntries();
-
-            string tempFilePath;
-
-            DateTime receivedDateLocal;
-            FileInfo fileInfo;
-
-            foreach (ArchiveIndexFileEntryConfig indexEntry in indexEntries)
+            try
             {
-                tempFilePath = ExtractMessage(indexEntry, tempFolder);
-                if (File.Exists(tempFilePath))
+                ArchiveIndexFileEntryConfig[] indexEntries = new ArchiveIndexFileEntryConfig[0];
+                if (copyMessagesIndexArr.Length > 0)
+                    indexEntries = GetIndexEntries(copyMessagesIndexArr);
+                else
+                    indexEntries = GetAllIndexEntries();
+
+                string tempFilePath;
+
+                DateTime receivedDateLocal;
+                FileInfo fileInfo;
+
+                foreach (ArchiveIndexFileEntryConfig indexEntry in indexEntries)
                 {
-                    receivedDateLocal = indexEntry.receivedDateUtc.ToLocalTime();
+                    tempFilePath = ExtractMessage(indexEntry, tempFolder);
+                    if (File.Exists(tempFilePath))
+                    {
+                        receivedDateLocal = indexEntry.receivedDateUtc.ToLocalTime();
 
-                    fileInfo = new FileInfo(tempFilePath);
+                        fileInfo = new FileInfo(tempFilePath);
 
-                    // The mailbox keeps the original received time, converted from UTC to local
-                    // time, and all flags are cleared.
-                    destMailbox.AddMessageWithDate(tempFilePath, new MessageFlags(false, false, false, false, false, false, false), (int)fileInfo.Length, receivedDateLocal);
+                        // The mailbox keeps the original received time, converted from UTC to local
+                        // time, and all flags are cleared.
+                        destMailbox.AddMessageWithDate(tempFilePath, new MessageFlags(false, false, false, false, false, false, false), (int)fileInfo.Length, receivedDateLocal);
+                    }
+                }
+            }
+            catch
+            {
+            }
+            finally
+            {
+                try
+                {
+                    Directory.Delete(tempFolder, true);
+                }
+                catch
+                {
                 }
             }
         }
@@ -444,7 +460,23 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
             string zipFileName = string.Format("{0}.zip", Guid.NewGuid().ToString("N"));
             string saveFileName = Path.Combine(TempDirectory, zipFileName);
 
-            ZipHelper.ZipFiles(messagePaths, saveFileName);
+            try
+            {
+                ZipHelper.ZipFiles(messagePaths, saveFileName);
+            }
+            finally
+            {
+                foreach (string messagePath in messagePaths)
+                {
+                    try
+                    {
+                        File.Delete(messagePath);
+                    }
+                    catch
+                    {
+                    }
+                }
+            }
 
             return saveFileName;
         }
@@ -768,13 +800,13 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
         private void AddMatchedIndexEntry(BinaryWriter binaryWriter, ArchiveIndexFileEntryConfig entry)
         {
             // The seek position is recorded before the write, so it points at the start of the
-            // entry that makes the count a multiple of 100.
-            matchCount++;
-            if ((matchCount % 100) == 0)
+            // entry whose zero-based position is a multiple of 100.
+            if (matchCount > 0 && (matchCount % 100) == 0)
             {
                 binaryWriter.BaseStream.Seek(0, SeekOrigin.End);
                 offsetList.Add(new IndexFileSeekOffset(matchCount, binaryWriter.BaseStream.Position));
             }
+            matchCount++;
 
             // Each entry is written with its one-based match number.
             MessageArchiveIndexFile.WriteEntry(binaryWriter, matchCount, entry);
