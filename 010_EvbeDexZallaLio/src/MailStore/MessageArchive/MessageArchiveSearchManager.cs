@@ -66,9 +66,14 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
             // callers until StartSearch has returned.
             archiveSearch.StartSearch();
 
-            // Add to dictionary
+            // Drop expired searches and add to dictionary
             lock (searchLockObj)
+            {
+                DateTime expiry = DateTime.Now.AddHours(-2);
+                foreach (string expiredKey in searchDict.Where(kvp => kvp.Value.dateLastAccess <= expiry).Select(kvp => kvp.Key).ToList())
+                    searchDict.Remove(expiredKey);
                 searchDict[newSearchGUID] = new ArchiveSearchItem(archiveSearch);
+            }
 
             // Return search guid
             return newSearchGUID;
