@@ -208,12 +208,28 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
         {
             OpenFile();
 
+            byte[] savedItems = new byte[0];
+            if (fileStream.Length > 0)
+            {
+                fileStream.Seek(0, SeekOrigin.Begin);
+                BinaryReader binaryReader = new BinaryReader(fileStream, Encoding.UTF8);
+                binaryReader.ReadInt32();
+                binaryReader.ReadByte();
+                binaryReader.ReadUInt32();
+                binaryReader.ReadUInt32();
+                binaryReader.ReadString();
+                savedItems = binaryReader.ReadBytes((int)(fileStream.Length - fileStream.Position));
+            }
+
             binaryWriter.Seek(0, SeekOrigin.Begin);
 			binaryWriter.Write(1); // version
             binaryWriter.Write((byte)processingStatus);
             binaryWriter.Write((UInt32)itemCount);
             binaryWriter.Write(workCounter);
             binaryWriter.Write(currentWorkItem);
+            binaryWriter.Write(savedItems);
+            binaryWriter.Flush();
+            fileStream.SetLength(fileStream.Position);
         }
 
         /// <summary>
