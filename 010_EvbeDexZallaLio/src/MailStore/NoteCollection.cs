@@ -156,7 +156,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
             lock (notesFileLockObj)
             {
-                // Loads only once per instance. Later calls return, even if the first load failed.
+                // Loads only once per instance. Later calls return, even if the file was missing.
                 if (isLoaded)
                     return;
 
@@ -197,17 +197,24 @@ namespace EvbeDex.ZallaLio.MailStore
                     }
 
                     notes = (Note[])noteList.ToArray(typeof(Note));
+                    isLoaded = true;
                 }
                 catch (Exception)
                 {
+                    // A missing file counts as an empty collection; an unreadable one is reported.
+                    if (File.Exists(xmlFilePath))
+                    {
+                        noteList.Clear();
+                        notesHT.Clear();
+                        notes = null;
+                        throw;
+                    }
+                    isLoaded = true;
                 }
                 finally
                 {
                     if (reader != null)
                         reader.Close();
-
-                    // Set even on failure, so a missing or corrupt file is never retried.
-                    isLoaded = true;
                 }
             }
         }

@@ -169,9 +169,12 @@ namespace EvbeDex.ZallaLio.MailStore
 			{
 				if (notes == null)
 				{
-					notes = new NoteCollection();
+					// Kept only once loaded, so a notes.xml that fails to load is read again on the
+					// next call rather than replaced by an empty collection.
+					NoteCollection loadedNotes = new NoteCollection();
 					if (File.Exists(Path.Combine(directory, "notes.xml")))
-						notes.Load(Path.Combine(directory, "notes.xml"));
+						loadedNotes.Load(Path.Combine(directory, "notes.xml"));
+					notes = loadedNotes;
 				}
 				return notes;
 			}
