@@ -150,10 +150,12 @@ namespace EvbeDex.ZallaLio.MailStore
                             {
                                 case "priorityoverride":
                                     if (PriorityOverride.LoadFromXml(reader, out tmpOverride))
+                                    {
                                         priorityList.Add(tmpOverride);
 
-                                    // Set the dict value anyway, unfound priority overrides should be ignored
-                                    priorityDict[tmpOverride.GetHashKey()] = tmpOverride;
+                                        // Set the dict value only for loaded entries, unfound priority overrides should be ignored
+                                        priorityDict[tmpOverride.GetHashKey()] = tmpOverride;
+                                    }
                                     break;
                             }
                         }
