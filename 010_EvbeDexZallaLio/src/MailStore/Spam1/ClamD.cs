@@ -339,10 +339,11 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
                         }
                         catch
                         {
+                            throw;
                         }
                         finally
                         {
-                            // Errors while sending are swallowed, and the verdict is still awaited
+                            // Errors while sending are passed on, and no verdict is then awaited
                             // on the command socket.
                             if (clamStreamSocket != null)
                                 clamStreamSocket.Close();
