@@ -111,12 +111,12 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
                                             messageContext = new MessageContext();
                                             messageContext.Load(args.messagePath);
                                         }
-                                        DoURIBLCheck(resultList, messageContext, checkItem, rbl);
+                                        DoURIBLCheck(resultList, messageContext, checkItem.Trim(), rbl);
                                     }
                                 }
                                 else
                                 {
-                                    DoRBLCheck(args, resultList, checkItem, rbl);
+                                    DoRBLCheck(args, resultList, checkItem.Trim(), rbl);
                                 }
                             }
                             break;
