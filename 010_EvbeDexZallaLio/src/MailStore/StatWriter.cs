@@ -348,20 +348,22 @@ namespace EvbeDex.ZallaLio.MailStore
 			if(!File.Exists(statPath))
 				return retVal;
 
-			position = GetFilePosition(date.Day, date.Hour, StatisticDataType.BytesReceived);
+			StatHeader header = LoadHeader(statPath);
+
+			position = GetFilePosition(header, date.Day, date.Hour, StatisticDataType.BytesReceived);
 			// A missing type, which returns -1, leaves that counter at zero.
 			if(position > 0)
 				retVal.bytesReceived = Read(position, statPath);
 
-			position = GetFilePosition(date.Day, date.Hour, StatisticDataType.BytesSent);
+			position = GetFilePosition(header, date.Day, date.Hour, StatisticDataType.BytesSent);
 			if(position > 0)
 				retVal.bytesSent = Read(position, statPath);
 
-			position = GetFilePosition(date.Day, date.Hour, StatisticDataType.MessagesReceived);
+			position = GetFilePosition(header, date.Day, date.Hour, StatisticDataType.MessagesReceived);
 			if(position > 0)
 				retVal.messagesReceived = Read(position, statPath);
 
-			position = GetFilePosition(date.Day, date.Hour, StatisticDataType.MessagesSent);
+			position = GetFilePosition(header, date.Day, date.Hour, StatisticDataType.MessagesSent);
 			if(position > 0)
 				retVal.messagesSent = Read(position, statPath);
 
@@ -397,11 +399,38 @@ namespace EvbeDex.ZallaLio.MailStore
 			return string.Format("{0}{1}.stat", directory, date.ToString("yyyyMM"));
 		}
 		
+		private StatHeader LoadHeader(string filePath)
+		{
+			StatHeader header = new StatHeader();
+			FileStream fs = null;
+			BinaryReader br = null;
+
+			try
+			{
+				fs = File.OpenRead(filePath);
+				br = new BinaryReader(fs);
+				header.Load(br);
+			}
+			finally
+			{
+				if(br != null)
+					br.Close();
+				else if(fs != null)
+					fs.Close();
+			}
+
+			return header;
+		}
+
 		private int GetFilePosition(int day, int hour, StatisticDataType statData)
 		{
-			// Uses the current header for every date, so reading another month assumes the same
-			// layout.
-			int position = currentHeader.GetBlockStart(statData);
+			return GetFilePosition(currentHeader, day, hour, statData);
+		}
+
+		private int GetFilePosition(StatHeader header, int day, int hour, StatisticDataType statData)
+		{
+			// Uses the given header, so each file's own layout is followed.
+			int position = header.GetBlockStart(statData);
 			if(position == -1)
 				return -1;
 
