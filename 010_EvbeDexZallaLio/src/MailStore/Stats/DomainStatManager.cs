@@ -49,6 +49,9 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
         {
             lock (statFileDictLockObject)
             {
+                if (loaded)
+                    return;
+
                 if (!Directory.Exists(statDirectory))
                 {
                     Directory.CreateDirectory(statDirectory);
@@ -105,8 +108,8 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
         /// </summary>
         public void WriteStats(List<DomainStatsFrame> statFramesToWriteList)
         {
-            // Load is entered without the lock, so two first callers can both run it and the
-            // second Add of the same key throws.
+            // Load checks the flag again under the lock, so when two first callers both enter
+            // it only one indexes the files.
             if (!loaded)
                 Load();
 
