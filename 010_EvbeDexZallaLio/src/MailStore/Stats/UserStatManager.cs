@@ -65,7 +65,7 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
                 {
                     string lowerFileName = Path.GetFileNameWithoutExtension(eachStatFile).ToLowerInvariant();
                     string[] fileNameParts = lowerFileName.Split('.');
-                    if (fileNameParts.Length != 3)
+                    if (fileNameParts.Length == 2)
                     {
                         int yearTemp = -1;
                         int monthTemp = -1;
