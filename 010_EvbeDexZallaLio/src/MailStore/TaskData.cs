@@ -127,8 +127,8 @@ namespace EvbeDex.ZallaLio.MailStore
 					return;
 				}
 
-				// A malformed file stops the read at the point of the error. Items read before
-				// that point are kept.
+				// A malformed file stops the read at the point of the error, and the error is
+				// passed to the caller.
 				try
 				{
 					using (XmlTextReader reader = new XmlTextReader(EventsConfigFile))
@@ -196,7 +196,8 @@ namespace EvbeDex.ZallaLio.MailStore
 				}
 				catch
 				{
-					// ignore the exception that may happen when trying to read a bad file
+					// pass on the exception so a partly read file is not taken as complete
+					throw;
 				}
             }
         }
@@ -207,8 +208,8 @@ namespace EvbeDex.ZallaLio.MailStore
         /// <param name="reader"></param>
         private void Load_Event(XmlTextReader reader)
         {
-            // Reads child text nodes until the closing Event tag. Parse errors here escape to the
-            // catch in Load and end the whole load.
+            // Reads child text nodes until the closing Event tag. A value that cannot be parsed
+            // leaves that field at its default and the rest of the event is kept.
             TaskEventData item = new TaskEventData();
             string currentElement = "";
 
@@ -241,15 +242,15 @@ namespace EvbeDex.ZallaLio.MailStore
                             item.UID = reader.Value;
                             break;
                         case "nextevent":
-                            item.NextEvent = DateTime.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            try { item.NextEvent = DateTime.Parse(reader.Value, CultureInfo.InvariantCulture); } catch { }
                             break;
                         case "lastmodifiedutc":
                             // Saved as Ticks but read with FromBinary, so the loaded value comes
                             // back with DateTimeKind Unspecified.
-                            item.LastModifiedUTC = DateTime.FromBinary(long.Parse(reader.Value));
+                            try { item.LastModifiedUTC = DateTime.FromBinary(long.Parse(reader.Value)); } catch { }
                             break;
                         case "dataversion":
-                            item.DataVersion = int.Parse(reader.Value);
+                            try { item.DataVersion = int.Parse(reader.Value); } catch { }
                             break;
                         case "attachedmessageid":
                             item.AttachedMessageID = reader.Value;
