@@ -154,20 +154,24 @@ namespace EvbeDex.ZallaLio.MailStore
 					fqdn = "LDAP://" + fqdn;
 
 				// Binds with the process's own credentials, not the user's.
-				DirectorySearcher ds = new DirectorySearcher(new DirectoryEntry(fqdn));
-				ds.Filter = "(&(objectClass=person))";
-				SearchResultCollection results = ds.FindAll();
-
-				ArrayList users = new ArrayList();
-				foreach (SearchResult result in results)
+				using (DirectoryEntry entry = new DirectoryEntry(fqdn))
+				using (DirectorySearcher ds = new DirectorySearcher(entry))
 				{
-					ContactInfo ci = BuildContactInfo(result);
-					if (ci.Name.DisplayAs.Length == 0)
-						ci.Name.DisplayAs = ci.Username + "@" + fqdn;
-					users.Add(ci);
-				}
+					ds.Filter = "(&(objectClass=person))";
+					using (SearchResultCollection results = ds.FindAll())
+					{
+						ArrayList users = new ArrayList();
+						foreach (SearchResult result in results)
+						{
+							ContactInfo ci = BuildContactInfo(result);
+							if (ci.Name.DisplayAs.Length == 0)
+								ci.Name.DisplayAs = ci.Username + "@" + fqdn;
+							users.Add(ci);
+						}
 
-				return users.ToArray(typeof(ContactInfo)) as ContactInfo[];
+						return users.ToArray(typeof(ContactInfo)) as ContactInfo[];
+					}
+				}
 			}
 			catch (Exception ex)
 			{
