@@ -247,6 +247,7 @@ namespace EvbeDex.ZallaLio.SPF
             type    = MechanismType.Unknown;
             result  = MechanismResult.NotMatch;
             prefix  = MechanismPrefix.Pass;
+            ipAddress = null;
         }
 
         public MechanismResult MatchAll()
@@ -302,9 +303,11 @@ namespace EvbeDex.ZallaLio.SPF
             if (ValidateHostname(hostName, ip) == false)
                 return MechanismResult.NotMatch;
 
-            // This is a plain suffix test on the lowercased host name. The domain is not
-            // lowercased, so a mixed-case domain never matches.
-            if (hostName.ToLowerInvariant().EndsWith(matchDomain) == true)
+            // The lowercased host name must equal the lowercased domain or end with it on a
+            // label boundary.
+            string lowerHost = hostName.ToLowerInvariant();
+            string lowerDomain = matchDomain.ToLowerInvariant();
+            if (lowerHost == lowerDomain || lowerHost.EndsWith("." + lowerDomain) == true)
                 return MechanismResult.Match;
                 
             return MechanismResult.NotMatch;
@@ -365,6 +368,9 @@ namespace EvbeDex.ZallaLio.SPF
             if (indexOfForwardSlash != -1)
             {
                 string cidrStr = text.Substring(indexOfForwardSlash + 1);
+                int secondSlash = cidrStr.IndexOf('/');
+                if (secondSlash != -1)
+                    cidrStr = cidrStr.Substring(0, secondSlash);
                 cidr = int.Parse(cidrStr);
             }
 
