@@ -313,8 +313,8 @@ namespace EvbeDex.ZallaLio.SPF
 				amountClosingCount = macroSplit.Length;
 
 			StringBuilder sb = new StringBuilder();
-			for (int i = 0; i < amountClosingCount; i++)
-				if (i != amountClosingCount - 1)
+			for (int i = macroSplit.Length - amountClosingCount; i < macroSplit.Length; i++)
+				if (i != macroSplit.Length - 1)
 					sb.AppendFormat("{0}.", macroSplit[i]);
 				else
 					sb.Append(macroSplit[i]);
@@ -396,6 +396,7 @@ namespace EvbeDex.ZallaLio.SPF
 					subChecker.recursiveCount = recursiveCount + 1;
 					subChecker.callCount = callCount;
 					subChecker.DoCheck();
+					callCount = subChecker.callCount;
 					checkResult = subChecker.result;
 
 					//Handle the pathways of the returned value.  The easiest way is just to have the switch build the
