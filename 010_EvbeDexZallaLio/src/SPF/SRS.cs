@@ -78,7 +78,7 @@ namespace EvbeDex.ZallaLio.SPF
                 {
                     bForwardingDomain = srs0.SendingServer,
                     bHHH = srs0.HHH,
-                    bTT = TimeStamp.Generate(),
+                    bTT = srs0.TT,
                     OriginalSenderServer = srs0.OriginalSenderServer,
                     OriginalSenderUser = srs0.OriginalSenderUser,
                     SendingServer = thisDomainName
@@ -154,7 +154,7 @@ namespace EvbeDex.ZallaLio.SPF
 
                 if (string.Compare(hash, HHH, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
                 {
-                    return true;
+                    return TimeStamp.Validate(TT);
                 }
 
                 return false;
@@ -194,7 +194,7 @@ namespace EvbeDex.ZallaLio.SPF
                 {
                     HHH = GenerateHash();
                 }
-                return string.Format("{0}={1}={2}={3}={4}@{5}", SRSVersion, HHH, TimeStamp.Generate(),
+                return string.Format("{0}={1}={2}={3}={4}@{5}", SRSVersion, HHH, TT,
                                      OriginalSenderServer, OriginalSenderUser, SendingServer);
             }
 
