@@ -664,17 +664,26 @@ namespace CyrenClient
 	public class TrackedThread
 	{
 		public static List<TrackedThread> Threads = new List<TrackedThread>();
+		private static readonly object ThreadsLock = new object();
 		public static bool processing = false;
 		public static void AddTrackedThread(Thread t, string mId)
 		{
-			Threads.Add(new TrackedThread()
+			bool startLoop = false;
+			lock (ThreadsLock)
 			{
-				thread = t,
-				messageId = mId
-			});
-			if (!processing)
+				Threads.Add(new TrackedThread()
+				{
+					thread = t,
+					messageId = mId
+				});
+				if (!processing)
+				{
+					processing = true;
+					startLoop = true;
+				}
+			}
+			if (startLoop)
 			{
-				processing = true;
 				// Not awaited. The loop runs synchronously up to its first Delay, on the calling
 				// pipe thread.
 				TrackThreads();
@@ -682,7 +691,10 @@ namespace CyrenClient
 		}
 		public static void RemoveThread(Thread t)
 		{
-			Threads.RemoveAll(x => x.thread == t);
+			lock (ThreadsLock)
+			{
+				Threads.RemoveAll(x => x.thread == t);
+			}
 		}
 		public static async System.Threading.Tasks.Task TrackThreads()
 		{
@@ -691,7 +703,12 @@ namespace CyrenClient
 			{
 				try
 				{
-					foreach (TrackedThread t in Threads) {
+					TrackedThread[] snapshot;
+					lock (ThreadsLock)
+					{
+						snapshot = Threads.ToArray();
+					}
+					foreach (TrackedThread t in snapshot) {
 						// This only checks time elapsed since creation. Example:
 						// MaxSecondsToSpendChecking = 5 flags a thread on the first pass after it
 						// is about 6 seconds old.
@@ -716,11 +733,14 @@ namespace CyrenClient
 
 				}
 				await System.Threading.Tasks.Task.Delay(1000);
-				// The list is shared with the scan and pipe threads without a lock. Changing it
-				// during the foreach throws, and the empty catch above swallows that error.
-				Threads.RemoveAll(x => x.killed || !x.thread.IsAlive);
-				shouldContinue = Threads.Count > 0;
-				processing = shouldContinue;
+				// The list is shared with the scan and pipe threads, so every access takes
+				// ThreadsLock.
+				lock (ThreadsLock)
+				{
+					Threads.RemoveAll(x => x.killed || !x.thread.IsAlive);
+					shouldContinue = Threads.Count > 0;
+					processing = shouldContinue;
+				}
 			} while (shouldContinue);
 		}
 
