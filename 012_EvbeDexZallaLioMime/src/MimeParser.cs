@@ -60,9 +60,15 @@ namespace EvbeDex.ZallaLio.Mime
 					if (part.Header.ContentSubtype.ToLower() == "rfc822")
 					{
 						//read this message (recursive)
+						string savedContentType = defaultContentType;
+						string savedContentSubtype = defaultContentSubtype;
+						defaultContentType = "text";
+						defaultContentSubtype = "plain";
 						newPart = new MimePart();
 						part.Parts.Add(newPart);
 						ReadPart(newPart, depth + 1);
+						defaultContentType = savedContentType;
+						defaultContentSubtype = savedContentSubtype;
 					}
 					else
 					{
