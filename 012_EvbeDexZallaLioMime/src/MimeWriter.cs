@@ -27,7 +27,7 @@ namespace EvbeDex.ZallaLio.Mime
 			try
 			{
 				fs = new BufferedStream(new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read));
-				sr = new StreamReader(fs);
+				sr = new StreamReader(fs, Encoding.Default);
 			
 				line = sr.ReadLine();
 				while(line != "" && line != null)
