@@ -35,6 +35,7 @@ namespace EvbeDex.ZallaLio.Mime
 			int start;
 			string[] addressParts;
 			string tokenText;
+			bool nameStarted = false;
 			RFC2822Address addr = new RFC2822Address();
 						
 			parseIndex = 0;
@@ -81,9 +82,10 @@ namespace EvbeDex.ZallaLio.Mime
 					case ',':
 						addressList.Add(addr);
 						addr = new RFC2822Address();
+						nameStarted = false;
 						break;
-					// A bare word with '@' sets the address; any other word replaces the display
-					// name, so with several words only the last is kept.
+					// A bare word with '@' sets the address; any other word is added to the display
+					// name, so several words are joined with a space.
 					default:
 						start = parseIndex;
 						parseIndex = RFC2822Helper.GetAtomEndIndex(addressLine, parseIndex);
@@ -95,7 +97,10 @@ namespace EvbeDex.ZallaLio.Mime
 							addr.domain = addressParts[1];
 						}
 						else
-							addr.displayName = tokenText;
+						{
+							addr.displayName = nameStarted ? addr.displayName + " " + tokenText : tokenText;
+							nameStarted = true;
+						}
 						break;
 				}
 			}
