@@ -225,6 +225,18 @@ namespace EvbeDex.ZallaLio.Mime
 			
 			bool addField = true;
 			fieldName = fieldName.Replace(":", "").Trim();
+			if(fieldName.ToUpper() == "RETURN-PATH" && returnPathField != null)
+			{
+				returnPathField.Value = newValue;
+				addField = false;
+				ExtractReturnPath();
+			}
+			else if(fieldName.ToUpper() == "RECEIVED" && traceFields.Length > 0)
+			{
+				traceFields[0].Value = newValue;
+				addField = false;
+				ExtractSendersIp();
+			}
 			foreach(RFC2822HeaderField field in fields)
 			{
 				if(fieldName.ToUpper() == field.Name.ToUpper())
