@@ -88,8 +88,8 @@ namespace Nevron.GLCore
 		}
 
 		/// <summary>
-		/// A resize rebuilds the bitmap at the new client size, and old selection results no longer
-		/// match it.
+		/// A resize rebuilds the bitmap at the new client size, limited to the tile size as in Init,
+		/// and old selection results no longer match it.
 		/// </summary>
 		public virtual void OnResize(object sender, EventArgs e)
 		{
@@ -103,8 +103,15 @@ namespace Nevron.GLCore
 
 			m_DisplayDimensions = newSize;
 
+			// Adjust the bitmap size according the maximum bitmap size
+			Size bitmapSize = m_DisplayDimensions;
+			if(bitmapSize.Width > nMaxBitmapWidth)
+				bitmapSize.Width = nMaxBitmapWidth;
+			if(bitmapSize.Height > nMaxBitmapHeight)
+				bitmapSize.Height = nMaxBitmapHeight;
+
 			// Reallocate the dib surface
-			CreateDIBSurface(m_DisplayDimensions, nOutputColorDepth);
+			CreateDIBSurface(bitmapSize, nOutputColorDepth);
 
 			//Clear the selection on resize
 			pDevice.ClearSelectionState();
