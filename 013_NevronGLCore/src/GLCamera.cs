@@ -501,6 +501,7 @@ namespace Nevron.GLCore
 			Module1.MtxMutable(m_pProjectionMtx, 2, 3, -(fFar * fNear * 2.0f / fDepthRange));
 
 			Module1.MtxMutable(m_pProjectionMtx, 3, 2, -1.0f);
+			Module1.MtxMutable(m_pProjectionMtx, 3, 3, 0.0f);
 
 			//load identity
 			Module1.glLoadIdentity();
