@@ -143,13 +143,14 @@ namespace Nevron.GLCore
 			// Create a render context for the GL
 			bool bFirstTime = false;
 
-			// On the first call there is no surface yet, so the shared shape primitives are built
-			// once. On later calls the old surface's textures and fonts are released while its
-			// context still exists, and then the surface is disposed.
+			// When no primitives exist yet, the shared shape primitives are built once. When a
+			// surface exists, its textures and fonts are released while its context still
+			// exists, and then the surface is disposed.
 			if (this.m_pRenderSurface == null)
 			{
-                bFirstTime = true;
-                CreateGLPrimitives();
+                bFirstTime = (this.Sphere == null);
+                if (bFirstTime)
+                    CreateGLPrimitives();
 			}
 			else
 			{
