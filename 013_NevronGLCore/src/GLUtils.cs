@@ -49,9 +49,9 @@ namespace Nevron.GLCore
 		public static unsafe void GetArrayOfColorComponentsFromColor(ref Color rgbColor, float* arrColors)
 		{
 			*(float *)arrColors = rgbColor.R * 3.92157005E-3F;
-			*(float *)((int)arrColors + 4) = rgbColor.G * 3.92157005E-3F;
-			*(float *)((int)arrColors + 8) = rgbColor.B * 3.92157005E-3F;
-			*(float *)((int)arrColors + 12) = rgbColor.A * 3.92157005E-3F;
+			*(float *)((byte *)arrColors + 4) = rgbColor.G * 3.92157005E-3F;
+			*(float *)((byte *)arrColors + 8) = rgbColor.B * 3.92157005E-3F;
+			*(float *)((byte *)arrColors + 12) = rgbColor.A * 3.92157005E-3F;
 		}
 
 		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
@@ -59,7 +59,7 @@ namespace Nevron.GLCore
 		{
 			// Input is R, G, B, A; FromArgb takes alpha first. Values are truncated, and anything
 			// outside 0-1 gives out-of-range bytes, which FromArgb rejects.
-			Color colorValue = Color.FromArgb((int)((double)(*(float *)((int)arrColors + 12)) * 255.0), (int)((double)*(float *)arrColors * 255.0), (int)((double)(*(float *)((int)arrColors + 4)) * 255.0),(int)((double)(*(float *)((int)arrColors + 8)) * 255.0));
+			Color colorValue = Color.FromArgb((int)((double)(*(float *)((byte *)arrColors + 12)) * 255.0), (int)((double)*(float *)arrColors * 255.0), (int)((double)(*(float *)((byte *)arrColors + 4)) * 255.0),(int)((double)(*(float *)((byte *)arrColors + 8)) * 255.0));
 			Color result;
 			Color colorCopy = colorValue;
 			result = colorCopy;
@@ -71,8 +71,8 @@ namespace Nevron.GLCore
 		public static unsafe void GetArrayOfCoordinatesFromVector(ref GLVector vecVector, float *arrCoordinates)
 		{
 			*(float *)arrCoordinates = vecVector.x;
-			*(float *)((int)arrCoordinates + 4) = vecVector.y;
-			*(float *)((int)arrCoordinates + 8) = vecVector.z;
+			*(float *)((byte *)arrCoordinates + 4) = vecVector.y;
+			*(float *)((byte *)arrCoordinates + 8) = vecVector.z;
 		}
 		#endregion Converting
 	}
