@@ -23,6 +23,7 @@ namespace Nevron.GLCore
 	{
 		public GLLightModel()
 		{
+			LightSources = new ArrayList();
 		}
 
 		public bool	EnableLighting;
