@@ -966,10 +966,10 @@ namespace Nevron.GLCore
 					color = InterpolateColor(i, j, colorInner, colorOuter);
 
 					brshGrad = new SolidBrush(color);
-					nExtent = l2 + i;
+					nExtent = 2 * i;
 					// Both offsets start at l2 - j, which is 0, so nDelta is 0 and the rectangle
-					// at step i spans from nOffset to nOffset + l2 + i. For nSize 10: l2 = 5,
-					// first rectangle 0..10 wide, last (i = 0) starts at 5 and is 5 wide.
+					// at step i spans from nOffset to nOffset + 2 * i. For nSize 10: l2 = 5,
+					// first rectangle 0..10 wide, last (i = 0) starts at 5 and is 0 wide.
 					pGraphics.FillRectangle(brshGrad, nOffset, nDelta + nOffset, nExtent, nDelta + nExtent);
 					brshGrad.Dispose();
 
