@@ -43,7 +43,7 @@ namespace Nevron.GLCore
 
 			// The pointer walks rows back to back, so this assumes the locked stride equals Width
 			// * 4, which holds for 32 bit pixels.
-			byte* pImagePtr		= (byte*)pBitmapData.Scan0.ToInt32();
+			byte* pImagePtr		= (byte*)pBitmapData.Scan0.ToPointer();
 
 			for(int y = 0 ; y < m_pImage.Height ; y++)
 			{
@@ -96,7 +96,7 @@ namespace Nevron.GLCore
 
 				// The destination must hold Width * Height * 4 bytes; nothing here checks its
 				// size.
-				byte* pImagePtr = (byte*)pBitmapData.Scan0.ToInt32();
+				byte* pImagePtr = (byte*)pBitmapData.Scan0.ToPointer();
 
 				// Convert the image format from ARGB to RGBA
 				if(nTotalByteCount > 0)
@@ -131,9 +131,9 @@ namespace Nevron.GLCore
 													 ImageLockMode.ReadOnly,
 													 PixelFormat.Format24bppRgb);
 
-				// Copies as if rows were packed, but 24 bit rows are padded to 4 bytes, so widths
-				// not divisible by 4 read padding bytes into the output.
-				byte* pImagePtr = (byte*)pBitmapData.Scan0.ToInt32();
+				// 24 bit rows are padded to 4 bytes, so the padding is skipped at the end of each
+				// row.
+				byte* pImagePtr = (byte*)pBitmapData.Scan0.ToPointer();
 				
 				// Convert the image format from BGR to RGB
 				if(nTotalByteCount > 0)
@@ -141,6 +141,9 @@ namespace Nevron.GLCore
 					// Same per-pixel count for 3 byte pixels, e.g. 6 bytes give (5 / 3) + 1 = 2
 					// iterations.
 					uint nIterationCount = (unchecked(((uint)(nTotalByteCount - 1))) / 3) + 1;
+					int nWidth = m_pImage.Width;
+					int nRowPadding = pBitmapData.Stride - nWidth * 3;
+					int nColumn = 0;
 					do
 					{
 						*pImage = *(pImagePtr + 2);
@@ -151,6 +154,11 @@ namespace Nevron.GLCore
 						pImage++;
 
 						pImagePtr += 3;
+						if(++nColumn == nWidth)
+						{
+							nColumn = 0;
+							pImagePtr += nRowPadding;
+						}
 					} while(--nIterationCount != 0);
 				}
 			}
@@ -174,7 +182,7 @@ namespace Nevron.GLCore
 														ImageLockMode.ReadOnly,
 														PixelFormat.Format32bppRgb);
 
-			byte* pImagePtr = (byte*)pBitmapData.Scan0.ToInt32();
+			byte* pImagePtr = (byte*)pBitmapData.Scan0.ToPointer();
 
 			int nRed	= rgbColor.R;
 			int nGreen	= rgbColor.G;
@@ -188,8 +196,7 @@ namespace Nevron.GLCore
 					byte Red	= (byte)nRed;
 					byte Green	= (byte)nGreen;
 					byte Blue	= (byte)nBlue;
-					// In this branch the read starts at byte 3 of each pixel instead of byte 0.
-					pImagePtr += 3;
+					// In this branch the read starts at byte 0 of each pixel, as in the other branch.
 
 					// Copy individual bytes
 					uint nIterationCount = (unchecked(((uint)(nTotalByteCount - 1))) >> 2) + 1;
