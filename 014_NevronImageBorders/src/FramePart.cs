@@ -46,7 +46,11 @@ namespace Nevron.ImageBorders
 		///           <p>This is done automatically when the destructor is called.</p></summary>
 		public void Clear()
 		{
-			m_ColorBitmap.Dispose();
+			if( m_ColorBitmap != null )
+			{
+				m_ColorBitmap.Dispose();
+				m_ColorBitmap = null;
+			}
 
 		if( m_ShadowBitmap != null )
 			{
@@ -99,6 +103,7 @@ namespace Nevron.ImageBorders
 		public void SetBitmap( Bitmap pBitmap )
 		{
 			m_ColorBitmap = pBitmap;
+			if(m_ColorTexture!=null) { m_ColorTexture.Release();m_ColorTexture=null; }
 		}
 		/// <summary>Render the background.</summary>
 		/// <param name="device">GL device to use.</param>
