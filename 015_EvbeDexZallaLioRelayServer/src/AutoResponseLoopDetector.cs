@@ -126,9 +126,9 @@ namespace EvbeDex.ZallaLio.RelayServer
 		public string Dump()
 		{
 			StringBuilder sb = new StringBuilder();
-			// Locks the table itself rather than SyncRoot, which is the object AllowResponse locks
+			// Locks SyncRoot, which is the same object AllowResponse locks
 			// on.
-			lock (arHash)
+			lock (arHash.SyncRoot)
 			{
 				foreach (string key in arHash.Keys)
 				{
