@@ -231,6 +231,9 @@ namespace EvbeDex.ZallaLio.RelayServer
 
                     // The first argument selects the domain list or the user list. Any other
                     // value, or a domain or user that cannot be loaded, gives false.
+                    if (filter.searchArguments.Length == 0)
+                        return false;
+
                     if (filter.searchArguments[0] == "domain")
                     {
                         EvbeDex.ZallaLio.MailStore.Domain domain;
