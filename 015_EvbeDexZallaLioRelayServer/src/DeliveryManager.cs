@@ -1529,13 +1529,14 @@ namespace EvbeDex.ZallaLio.RelayServer
                         }
                     }
 
+                    bool filterActionsLoaded = localRecipient.deliveryActions != null;
                     if (mailman.settings.SysAdminSettings.globalFilter_EnableSubjectFilter)
                         this.LoadGlobalFilterActions(spoolMessage, localRecipient);
 
                     bool deletedOrForwarded = false;
                     // Filter actions are loaded once. Catch-all and postmaster paths already set
                     // them, and retries reuse the completion flags.
-                    if (localRecipient.deliveryActions == null)
+                    if (!filterActionsLoaded)
                         this.LoadFilterActions(spoolMessage, localRecipient);
 
                     // First pass handles only actions that change the recipient's copy: delete,
