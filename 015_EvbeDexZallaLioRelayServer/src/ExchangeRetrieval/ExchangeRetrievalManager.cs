@@ -161,6 +161,8 @@ namespace EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval
 
 							Thread.Sleep(100);
 						}
+						if (!isRunning)
+							break;
 						ProcessExchangeUser(userItem, exchangeRetrievalPath);
 					}
 
