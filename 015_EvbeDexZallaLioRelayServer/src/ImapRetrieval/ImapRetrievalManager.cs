@@ -198,6 +198,8 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
                                 break;
                             Thread.Sleep(100);
                         }
+                        if (!isRunning)
+                            break;
                         ProcessImapUser(userItem, imapRetrievalPath);
                     }
 
