@@ -163,11 +163,9 @@ namespace EvbeDex.ZallaLio.RelayServer {
                 for (i = 0; i < tempArr.Count; i++) {
                     temp = (MailMessage) tempArr[i];
                     dB.AddMessage((GroupFileAccess.MimeReader) temp);
-                    // Messages are only flagged here; they are removed by the second Expunge,
-                    // which runs only after subscribers have been fed. If building or feeding
-                    // fails, the flagged messages stay in the mailbox until the next run's first
-                    // Expunge removes them, without a digest having gone out.
-                    temp.Flags.isDeleted = true;
+                    // Messages are flagged deleted and expunged only after subscribers have been
+                    // fed. If building or feeding fails, they stay in the mailbox unflagged and
+                    // go into the digest on the next run.
                 }
 
                 header = new RFC2822Header("From: <" + listAddress + ">\r\nTo: <" + listAddress + ">\r\nSubject: " + string.Format("digest for {0}", listAddress) + "\r\n\r\n");
@@ -187,6 +185,9 @@ namespace EvbeDex.ZallaLio.RelayServer {
                     // Each digest subscriber batch, of at most recipientsPerMessage addresses,
                     // gets its own spool copy of the one written digest file.
                     list.FeedDigestSubscribers(new ListSubcriberFeederDelegate(msgCopier.AddCopyToSpool), list.settings.recipientsPerMessage);
+                    for (i = 0; i < tempArr.Count; i++) {
+                        ((MailMessage) tempArr[i]).Flags.isDeleted = true;
+                    }
                     mb.Expunge();
                     // The next send date is advanced and saved only after feeding has succeeded,
                     // so a failure keeps the digest due.
