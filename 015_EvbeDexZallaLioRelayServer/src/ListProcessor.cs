@@ -580,6 +580,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                         break;
                                     }
                                     list.AddSubscribers(new string[] { from });
+                                    list.RemoveDigestSubscribers(new string[] { from });
                                     SpoolMessage.AddMessageToSpool(spoolManager.NextPath, sendTo, new string[] { from }, String.Format("Standard mode has been set for {0}", sendTo), new string[0], String.Format("Standard mode has been set for {0}", sendTo));
                                 }
                             }
