@@ -236,6 +236,11 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
                     File.Delete(tempDigestMessagePath);
                 }
                 catch{}
+
+                foreach (MailMessage message in digestBox.MessageArr)
+                {
+                    message.Flags.isDeleted = false;
+                }
                 
                 if (log != null) log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), Logging.LogLevels.Exception);
                 return;
