@@ -88,8 +88,8 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
                 ? "{0}public/list.aspx?action=unsubscribe&email={1}&domain={2}&list={3}"
                 : "<a href=\"{0}public/list.aspx?action=unsubscribe&email={1}&domain={2}&list={3}\">{0}public/list.aspx?action=unsubscribe&email={1}&domain={2}&list={3}</a>";
 
-            // The address and names are inserted unescaped into the URL and HTML.
-            string replaced = part.Replace("#UnsubscribeLink#", string.Format(unsubscribeFormat, baseUrl, subscriber.EmailAddress, currentDomain.name, list));
+            // The address and names are percent-encoded as query values before insertion.
+            string replaced = part.Replace("#UnsubscribeLink#", string.Format(unsubscribeFormat, baseUrl, Uri.EscapeDataString(subscriber.EmailAddress), Uri.EscapeDataString(currentDomain.name), Uri.EscapeDataString(list)));
 
             part = replaced;
             return replaced;
