@@ -287,10 +287,10 @@ namespace EvbeDex.ZallaLio.RelayServer
                     if (workItem.spoolMessage.DeliveryStatus == DeliveryStatus.RemoteDeliveryProcessing)
                         workItem.spoolMessage.DeliveryStatus = DeliveryStatus.RemoteDelivery;
 
-                    // Items that failed spam checking are moved to LocalDelivery and leave the
+                    // Items whose spam check could not start return to SpamCheck and leave the
                     // queue; adding them again later lets them be picked up.
                     if (workItem.spoolMessage.DeliveryStatus == DeliveryStatus.SpamCheckProcessing)
-                        workItem.spoolMessage.DeliveryStatus = DeliveryStatus.LocalDelivery;
+                        workItem.spoolMessage.DeliveryStatus = DeliveryStatus.SpamCheck;
 
                     RemoveMessageFromQueue(workItem.spoolMessage);
                 }
