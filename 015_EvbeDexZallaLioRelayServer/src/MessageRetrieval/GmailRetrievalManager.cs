@@ -186,13 +186,15 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval
                     {
                         while (!ThreadsAvailable())
                         {
-                            // When stopped, this exits only the wait. ProcessGmailUser is still
-                            // called for the current user before the outer loop ends.
+                            // When stopped, this exits the wait and no further users are processed.
                             if (!(isRunning))
                                 break;
 
                             Thread.Sleep(100);
                         }
+
+                        if (!(isRunning))
+                            break;
 
                         ProcessGmailUser(userCacheItem, downloadPath);
                     }
