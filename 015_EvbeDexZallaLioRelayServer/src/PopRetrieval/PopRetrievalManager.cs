@@ -212,7 +212,7 @@ namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 					foreach(UserCacheItem popUser in assignedPopUsers)
 					{
 						// Waits in 100 ms steps for a free slot. If stopped while waiting, the
-						// inner loop breaks but the current user is still processed.
+						// inner loop breaks and the pass ends without processing further users.
 						while(!ThreadsAvailable())
 						{
 							if(!isRunning)
@@ -220,6 +220,9 @@ namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 
 							Thread.Sleep(100);
 						}
+
+						if(!isRunning)
+							break;
 
 						ProcessPopUser(popUser, downloadPath);
 					}
