@@ -332,10 +332,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                 if (remRecip.customHeader != null)
                     addCustomHeaders = true;
 
-                // The forward flag is cleared after the blacklist check. Every Recipient built
-                // below therefore carries isForward = false, while the SRS wrap in
-                // SendCustomEmails reads the flag from the RemoteRecipient.
-                remRecip.irs.isForward = false;
+                // The forward flag is kept after the blacklist check. Every Recipient built
+                // below carries it, and the SRS wrap in SendCustomEmails reads the flag from
+                // the RemoteRecipient.
 
                 // Returning true means the recipient was blocked or rerouted and added to
                 // blockedList, so it must not be queued for sending. The call can also set
@@ -391,6 +390,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             try
             {
                 List<Recipient> sendList = new List<Recipient>();
+                string defaultHeaderText = messageSender.CustomHeaderText;
 
                 for (int i = 0; i < customSendList.Count; i++)
                 {
@@ -404,13 +404,16 @@ namespace EvbeDex.ZallaLio.RelayServer
                         sendList.Clear();
                         sendList.Add(recip);
 						
-                        // CustomHeaderText is set only when a header exists. The sender object is
-                        // shared across iterations, so an earlier recipient's header text stays in
-                        // place otherwise.
+                        // CustomHeaderText is set when a header exists. The sender object is
+                        // shared across iterations, so otherwise it is put back to its original value.
                         if (remRecip.customHeader != null)
                         {
                             // so we're clear, the customHeader is just the text of the header.  it does not include the message body and does not need or desire any additional carriage returns or line feeds on it.
                             messageSender.CustomHeaderText = remRecip.customHeader.ToString();
+                        }
+                        else
+                        {
+                            messageSender.CustomHeaderText = defaultHeaderText;
                         }
 
                         string UserName = spoolMessage.HeaderFile.ReturnPath;
