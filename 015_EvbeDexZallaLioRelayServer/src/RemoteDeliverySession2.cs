@@ -202,7 +202,6 @@ namespace EvbeDex.ZallaLio.RelayServer
             hasCustomHeader = true;
 
           // Check for any domain routing
-          remoteRecipient.irs.isForward = false;
           if (Mailman.settings.domainForwarding.GetTargetAddress(remoteRecipient.DomainName, out newTarget))
           {
             remoteRecipient.targetServer = newTarget;
@@ -272,7 +271,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             try
             {
               // Each recipient gets its own session because CustomHeaderText and the gateway are
-              // set on the shared messageSender and persist into later iterations.
+              // set on the shared messageSender, and both are set again for every recipient.
               irec = (Recipient)customHeaderList[i];
               remoteRecipient = spoolMessage.GetRemoteRecipient(irec.address);
               curRecipientItem = new ArrayList();
@@ -281,6 +280,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 
               if (remoteRecipient.customHeader != null)
                 messageSender.CustomHeaderText = remoteRecipient.customHeader.ToString();
+              else
+                messageSender.CustomHeaderText = "";
 
               string sendFrom = spoolMessage.HeaderFile.ReturnPath;
               if (remoteRecipient.irs.isForward && remoteRecipient.irs.fwdDomain.Length > 0)
@@ -295,6 +296,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 
               if (remoteRecipient.targetServer.Length > 0)
                 messageSender.SetGatewayAddress(remoteRecipient.targetServer);
+              else
+                messageSender.SetGatewayAddress("");
 
               // An exception for one recipient is swallowed, so the others still get sent and the
               // outer catch is rarely hit.
