@@ -696,6 +696,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 // Cleared before the key lines are read again, so a repeated Load does not stack
                 // spam check entries twice.
                 spamCheckList.Clear();
+                SpamDetails.Clear();
                 while (tempLine != null)
                 {
                     LoadVariableItem(tempLine);
@@ -790,6 +791,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                         break;
                     case "spamcheck":
                         this.spamCheckList.Add(new SpoolHeaderKeyValuePair(val));
+                        break;
+                    case "spamdetail":
+                        this.SpamDetails.Add(val);
                         break;
                     case "dksignature":
                         dkSignature = val;
