@@ -123,8 +123,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
                 return true;
             }
 
-            // A null lhs with a non-null rhs falls through and throws on lhs.name.
-            if ((object)rhs == null)
+            // A null on either side with a non-null other side is not equal.
+            if ((object)rhs == null || (object)lhs == null)
             {
                 return false;
             }
