@@ -363,9 +363,9 @@ namespace ZallaLio.RemoteInterface.DataClasses
                 return true;
             }
 
-            // A null lhs with a non-null rhs throws. This operator skips TotalMessages and UnRead,
+            // A null on only one side gives false. This operator skips TotalMessages and UnRead,
             // which Equals compares.
-            if ((object)rhs == null)
+            if ((object)rhs == null || (object)lhs == null)
             {
                 return false;
             }
