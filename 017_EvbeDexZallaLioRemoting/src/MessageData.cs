@@ -292,8 +292,8 @@ namespace ZallaLio.RemoteInterface.DataClasses
                 return true;
             }
 
-            // A null lhs with a non-null rhs throws on lhs.UidValidityValue.
-            if ((object)rhs == null)
+            // A null on one side with a non-null on the other is unequal.
+            if ((object)rhs == null || (object)lhs == null)
             {
                 return false;
             }
