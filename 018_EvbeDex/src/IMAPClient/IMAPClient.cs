@@ -160,7 +160,7 @@ namespace EvbeDex.IMAPClient
                 // Lines are split on '\n' only, so a line cut off inside a read is carried in
                 // previousUnfinishedLine and joined to the next read. For example, "* OK\r\nSM0 O"
                 // queues "* OK" and keeps "SM0 O".
-                string buffer = previousUnfinishedLine + Encoding.ASCII.GetString(memoryStream.ToArray());
+                string buffer = previousUnfinishedLine + Encoding.GetEncoding("iso-8859-1").GetString(memoryStream.ToArray());
                 string reallyUnbufferedText = buffer;
                 previousUnfinishedLine = "";
                 memoryStream = new MemoryStream();
