@@ -201,10 +201,10 @@ namespace RenbeRix.Services
             catch (Exception ex)
             {
                 // Any exception, including one thrown while saving, is turned into code -2 instead
-                // of being raised to the SOAP caller. ex.ToString() includes the stack trace.
+                // of being raised to the SOAP caller. The message does not carry the exception text.
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -317,7 +317,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -387,7 +387,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -438,7 +438,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -497,7 +497,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -536,7 +536,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -772,7 +772,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -845,7 +845,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -884,7 +884,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -980,7 +980,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1024,7 +1024,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1135,7 +1135,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1185,7 +1185,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1265,7 +1265,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1304,7 +1304,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1366,7 +1366,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1402,7 +1402,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1508,7 +1508,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1554,7 +1554,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1595,7 +1595,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1636,7 +1636,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1691,7 +1691,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1729,7 +1729,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1815,7 +1815,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -1857,7 +1857,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -2008,7 +2008,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -2164,7 +2164,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
@@ -2261,7 +2261,7 @@ namespace RenbeRix.Services
             {
                 result.Result = false;
                 result.ResultCode = -2;
-                result.Message = ex.ToString();
+                result.Message = "An internal error occurred.";
 
                 return result;
             }
