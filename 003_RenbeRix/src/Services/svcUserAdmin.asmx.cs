@@ -813,7 +813,7 @@ namespace RenbeRix.Services
                 well.FullName = (NewFirstName + " " + NewLastName).Trim();
                 if (NewPassword.Length > 0)
                     well.Password = NewPassword;
-                well.SecurityFlags = new ZallaLio.RemoteInterface.DataClasses.SecurityFlagsData(false, IsDomainAdmin); ;
+                well.SecurityFlags = new ZallaLio.RemoteInterface.DataClasses.SecurityFlagsData(well.SecurityFlags.IsSystemAdmin, IsDomainAdmin); ;
 
                 RemoteWrapper.UpdateUser(USER, well.EmailAddress, well);
             }
