@@ -1037,11 +1037,12 @@ namespace RenbeRix.HelperClasses
 		
 		/// <summary>
 		/// True when the path lies under the system folder or under c:\windows or c:\winnt. This is
-		/// a case-insensitive prefix test on the text of the path; it does not resolve the path on
-		/// disk.
+		/// a case-insensitive prefix test on the text of the path (a rooted path has its . and ..
+		/// segments resolved first); it does not resolve the path on disk.
 		/// </summary>
 		public static bool IsProtectedFolder( string path )
 		{
+			if( Path.IsPathRooted( path ) ) path = Path.GetFullPath( path );
 			path = path.ToLower( CultureInfo.InvariantCulture );
 			
 			string sys32 = Environment.GetFolderPath( Environment.SpecialFolder.System ).ToLower( CultureInfo.InvariantCulture );
