@@ -625,6 +625,7 @@ namespace RenbeRix.HelperClasses.Misc
         /// </summary>
         public static bool IsProtectedFolder(string path)
         {
+            if (Path.IsPathRooted(path)) path = Path.GetFullPath(path);
             path = path.ToLower(CultureInfo.InvariantCulture);
             string systemFolderPath =
                 Environment.GetFolderPath(Environment.SpecialFolder.System).ToLower(CultureInfo.InvariantCulture);
