@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using EvbeDex.ZallaLio;
+using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Remoting;
+using ZallaLio.Config.MailingLists;
 using ZallaLio.Tests.Servers;
 using Xunit;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -88,6 +90,31 @@ namespace ZallaLio.Tests.Remoting
             finally
             {
                 service.SetRequestedDomainSettings("admin", "admin", ServerStore.Domain, before);
+                System.Web.HttpContext.Current = null;
+            }
+        }
+
+        // The mailing-list service's call that adds subscribers adds them to those the list has.
+        [Fact]
+        public void SoapAddSubscribersKeepsTheListsSubscribers()
+        {
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.Hosting.SimpleWorkerRequest(
+                "/", AppDomain.CurrentDomain.BaseDirectory, "Services/svcMailListAdmin.asmx", "", new System.IO.StringWriter()));
+            Mail mail = new Mail();
+            string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
+            MailingList list = mail.AddMailList(session, ServerStore.Domain, new MailingList { ListAddress = "mlsoap", ModeratorAddress = "carol", Description = "test list" });
+            string address = "mlsoap@" + ServerStore.Domain;
+            try
+            {
+                mail.AddMailListSubscribers(session, address, new[] { "old@remote.test" }, ListSubscriberType.Subscriber);
+
+                Assert.True(new RenbeRix.Services.svcMailListAdmin().AddSubscriber2("admin", "admin", ServerStore.Domain, "mlsoap", new[] { "new@remote.test" }).Result);
+                Assert.Equal(new[] { "new@remote.test", "old@remote.test" }, mail.GetMailListSubscribers(session, ServerStore.Domain, address).Select(s => s.EmailAddress).OrderBy(s => s).ToArray());
+            }
+            finally
+            {
+                mail.DeleteMailListSubscribers(session, ServerStore.Domain, mail.GetMailListSubscribers(session, ServerStore.Domain, "").Where(s => s.EmailAddress == "old@remote.test" || s.EmailAddress == "new@remote.test").Select(s => s.ID).ToList());
+                mail.DeleteMailListById(session, ServerStore.Domain, list.ID);
                 System.Web.HttpContext.Current = null;
             }
         }
