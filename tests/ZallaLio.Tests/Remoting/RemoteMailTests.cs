@@ -119,6 +119,41 @@ namespace ZallaLio.Tests.Remoting
             }
         }
 
+        // The user service's update with a blank password keeps the password and the system-admin
+        // right, and a retrieval switch set on its own is saved.
+        [Fact]
+        public void SoapUserUpdatesKeepWhatTheCallLeavesOutAndSaveASwitchSetAlone()
+        {
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.Hosting.SimpleWorkerRequest(
+                "/", AppDomain.CurrentDomain.BaseDirectory, "Services/svcUserAdmin.asmx", "", new System.IO.StringWriter()));
+            Mail mail = new Mail();
+            string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
+            string email = "keeper@" + ServerStore.Domain;
+            Assert.True(store.Mailman.AddUser(ServerStore.Domain, "keeper", "Keeper-Pass-8", "Keeper Example", new SecurityFlags(true, false), false, 0, ""));
+            try
+            {
+                var service = new RenbeRix.Services.svcUserAdmin();
+#pragma warning disable 618
+                var updated = service.UpdateUser("admin", "admin", email, "", "Keeper", "Example", false);
+                Assert.True(updated.Result, updated.Message);
+#pragma warning restore 618
+                UserData user = mail.GetUser(session, email);
+                Assert.Equal("Keeper-Pass-8", user.password);
+                Assert.True(user.securityFlags.IsSystemAdmin);
+
+                // The call's result is not checked: its last step, the mail settings' web cache,
+                // needs the site's own host, which this bare HttpContext is not.
+                Assert.False(mail.GetUser(session, email).enablePopRetrieval);
+                service.SetRequestedUserSettings("admin", "admin", email, new[] { "enablepopretrieval=true" });
+                Assert.True(mail.GetUser(session, email).enablePopRetrieval);
+            }
+            finally
+            {
+                store.Mailman.DeleteUser(ServerStore.Domain, "keeper");
+                System.Web.HttpContext.Current = null;
+            }
+        }
+
         [Fact]
         public void UserLogsInAndReadsFoldersAndMessages()
         {

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Web;
 using System.Web.Hosting;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Tests.Remoting;
 using ZallaLio.Tests.Servers;
 using Xunit;
@@ -15,8 +17,11 @@ namespace ZallaLio.Tests.Web
 	[Collection("Servers")]
 	public class OlderServicesTests
 	{
+		private readonly ServerStore store;
+
 		public OlderServicesTests(ServerStore store)
 		{
+			this.store = store;
 			// RemoteMailTests hosts the service's remoting objects once for the whole collection.
 			RuntimeHelpers.RunClassConstructor(typeof(RemoteMailTests).TypeHandle);
 		}
@@ -43,6 +48,30 @@ namespace ZallaLio.Tests.Web
 			}
 			finally
 			{
+				HttpContext.Current = null;
+			}
+		}
+
+		// The older user service's updates keep a system admin's right.
+		[Fact]
+		public void OlderUserUpdatesKeepTheSystemAdminRight()
+		{
+			HttpContext.Current = new HttpContext(new SimpleWorkerRequest("/", AppDomain.CurrentDomain.BaseDirectory, "WebServices/svcUserAdmin.asmx", "", new StringWriter()));
+			Mail mail = new Mail();
+			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
+			string email = "olderkeeper@" + ServerStore.Domain;
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "olderkeeper", "Older-Pass-8", "Older Keeper", new SecurityFlags(true, false), false, 0, ""));
+			try
+			{
+				var service = new RenbeRix.WebServices.svcUserAdmin();
+				Assert.True(service.UpdateUser("admin", "admin", email, "Older-Pass-8", "Older", "Keeper", false).Result);
+				Assert.True(mail.GetUser(session, email).securityFlags.IsSystemAdmin);
+				Assert.True(service.UpdateUser2("admin", "admin", email, "Older-Pass-8", "Older", "Keeper", false, 0).Result);
+				Assert.True(mail.GetUser(session, email).securityFlags.IsSystemAdmin);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, "olderkeeper");
 				HttpContext.Current = null;
 			}
 		}
