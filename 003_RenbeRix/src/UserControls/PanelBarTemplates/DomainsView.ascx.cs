@@ -149,18 +149,22 @@ namespace RenbeRix.UserControls.PanelBarTemplates
 			if (IsPanelLoaded("Domains", out checkedRow))
 				grdDomains._actualCheckedRows.Add(checkedRow);
 
-            // Sort and search are reset to name ascending with no filter on every load, so state
+            // Sort and search are reset to name ascending with no filter on the first load, so state
             // saved in session only lasts for postbacks and callbacks of the current page view.
             var gridData = GetDomainMetaData(SessionKey);
             gridData.SkinPath = SkinPath;
-            gridData.SortType = "Name";
-            gridData.SortAscending = true;
-            gridData.SearchString = "";
+            if (!Page.IsPostBack)
+            {
+                gridData.SortType = "Name";
+                gridData.SortAscending = true;
+                gridData.SearchString = "";
+            }
 
 
             grdDomains.ClearInternalCheckedRows();
             grdDomains.UseAutoSelect = true;
-            searchBarDomains.TextBox.Text = gridData.SearchString;
+            if (!Page.IsPostBack)
+                searchBarDomains.TextBox.Text = gridData.SearchString;
 
             GenerateGrid(grdDomains, false, SessionKey);
             SetControlTitle();
