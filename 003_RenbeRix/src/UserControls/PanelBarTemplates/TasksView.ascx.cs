@@ -728,8 +728,8 @@ namespace RenbeRix.UserControls.PanelBarTemplates
                     };
                     umsd.CalendarSettings.ViewSettings.Add(viewSettings);
                 }
-                RemoteWrapper.SetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress, umsd);
             }
+            RemoteWrapper.SetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress, umsd);
         }
 
         public static SuperHyperGrid GenerateGrid(SuperHyperGrid grdTasks, bool isCallback, string sessionKey)
