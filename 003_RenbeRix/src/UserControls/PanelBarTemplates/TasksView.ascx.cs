@@ -609,13 +609,16 @@ namespace RenbeRix.UserControls.PanelBarTemplates
 				metadata.SkinPath = SkinPath;
 				if (metadata.SortType.IsNullOrEmpty())
 					metadata.SortType = "subject";
-				// Without the delete flag, every load resets search, category, completion filters
-				// and sort direction. Only the sort type survives.
+				// Without the delete flag, every load resets category, completion filters and sort
+				// direction, and a first load the search. Only the sort type survives.
 				metadata.SortAscending = false;
-				metadata.SearchString = "";
 				metadata.ShowCompleted = true;
 				metadata.ShowIncomplete = true;
-				searchBarTasks.TextBox.Text = metadata.SearchString;
+				if (!IsPostBack)
+				{
+					metadata.SearchString = "";
+					searchBarTasks.TextBox.Text = metadata.SearchString;
+				}
 				GenerateGrid(grdTasks, false, SessionKey);
 				lblCount.Text = grdTasks.TotalRows.ToString();
 			}
