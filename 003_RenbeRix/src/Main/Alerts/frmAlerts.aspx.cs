@@ -126,7 +126,7 @@ namespace RenbeRix.Main.Alerts
                 qs = "?level=system";
 
             if (!string.IsNullOrEmpty(Request.QueryString["bygroup"]))
-                qs += "&bygroup=" + Request.QueryString["bygroup"];
+                qs += "&bygroup=" + HttpUtility.UrlEncode(Request.QueryString["bygroup"]);
 
             btnAdd.NavigateUrl = "frmAlert.aspx" + qs;
 
@@ -259,7 +259,7 @@ namespace RenbeRix.Main.Alerts
                 qs += "&level=user";
 
             if (byGroup)
-                qs += "&bygroup=" + group;
+                qs += "&bygroup=" + HttpUtility.UrlEncode(group);
 
             if (byCategory)
                 qs += "&bycat=" + category;
