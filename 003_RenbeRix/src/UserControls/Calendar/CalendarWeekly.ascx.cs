@@ -218,10 +218,9 @@ namespace RenbeRix.UserControls.Calendar
                         }
                         else
                         {
-                            // Shared non-resource calendars always load the owner's default
-                            // calendar (empty UID), while share.ItemID is passed on for colour
-                            // lookup.
-                            items = UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, share.OwnerUsername, "").ParsedEvents.Cast<VCalendar>().ToList();
+                            // A shared non-resource calendar loads the shared one, "Calendar_"
+                            // (or an empty ID) standing for the owner's default calendar.
+                            items = UserCache.GetUsersCalendar(Global.CurrentUser, Global.CurrentUser.Domain, share.OwnerUsername, share.ItemID == "Calendar_" ? "" : share.ItemID).ParsedEvents.Cast<VCalendar>().ToList();
                         }
                         
                         // get the events
