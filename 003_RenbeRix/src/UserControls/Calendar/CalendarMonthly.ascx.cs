@@ -160,10 +160,10 @@ namespace RenbeRix.UserControls.Calendar
 						calEventsDict[dictKey] = calEvents = RemoteWrapper.GetDomainResourceCalendarData(Global.CurrentUser, calId).ParsedEvents.Cast<VCalendar>().ToList();
 					break;
 				case "sharedcalendar":
-					// Shared calendar key omits calId, so one entry per owner and domain.
-					dictKey = string.Format("sharedcalendar|{0}|{1}", userName, domainName);
+					// One entry per owner, domain and shared calendar ("Calendar_" is the owner's default).
+					dictKey = string.Format("sharedcalendar|{0}|{1}|{2}", userName, domainName, calId);
 					if (!calEventsDict.TryGetValue(dictKey, out calEvents))
-						calEventsDict[dictKey] = calEvents = UserCache.GetUsersCalendar(Global.CurrentUser, domainName, userName, "").ParsedEvents.Cast<VCalendar>().ToList();
+						calEventsDict[dictKey] = calEvents = UserCache.GetUsersCalendar(Global.CurrentUser, domainName, userName, calId == "Calendar_" ? "" : calId).ParsedEvents.Cast<VCalendar>().ToList();
 					break;
 				case "sharedtasks":
 					dictKey = string.Format("sharedtasks|{0}|{1}", userName, domainName);
