@@ -73,5 +73,19 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains(Directory.GetFiles(store.Root, "*", SearchOption.AllDirectories).Where(f => f.Contains("Spool") || f.Contains("alice")),
 				f => File.ReadAllText(f).Contains("METHOD:REPLY") && File.ReadAllText(f).Contains(uid));
 		}
+
+		// An all-day invitation over two days (its end the day after the last) shows its first and last day.
+		[Fact]
+		public void TwoDayAllDayInvitationShowsItsLastDay()
+		{
+			string uid = Guid.NewGuid().ToString("N");
+			uint invitation = AddInboxMessage("text/calendar; method=REQUEST", "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nMETHOD:REQUEST\r\nBEGIN:VEVENT\r\nUID:" + uid
+				+ "\r\nDTSTAMP:20270301T080000Z\r\nDTSTART;VALUE=DATE:20270310\r\nDTEND;VALUE=DATE:20270312\r\nSUMMARY:Offsite\r\n"
+				+ "ORGANIZER:MAILTO:alice@" + ServerStore.Domain + "\r\nATTENDEE;RSVP=TRUE;PARTSTAT=NEEDS-ACTION:MAILTO:" + User + "@" + ServerStore.Domain
+				+ "\r\nSEQUENCE:0\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
+			SiteBrowser user = new SiteBrowser(port, User, "Secret-88y");
+			user.Get("Main/frmMessage.aspx?folder=Inbox&messageid=" + invitation);
+			Assert.Contains("EventInvitation1_EventWhenLabel_ReadOnlyLabel\">" + new DateTime(2027, 3, 10).ToLongDateString() + " - " + new DateTime(2027, 3, 11).ToLongDateString() + "<", user.Html);
+		}
 	}
 }
