@@ -209,6 +209,15 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains("value=\"edited\"", browser.Html);
 		}
 
+		// The alerts of an event group whose name holds '&' link their New page to that whole group.
+		[Fact]
+		public void AlertsOfAGroupLinkTheNewAlertToTheGroup()
+		{
+			Browser browser = new Browser();
+			browser.Get("Main/Alerts/frmAlerts.aspx?level=user&bygroup=Sales+%26+Support");
+			Assert.Matches("frmAlert\\.aspx\\?level=user(&amp;|&)bygroup=Sales\\+%26\\+Support\"", browser.Html);
+		}
+
 		[Fact]
 		public void AlertCreatedWithAConditionAndAnAction()
 		{
