@@ -396,12 +396,14 @@ namespace RenbeRix.SystemAdmin
 			Title = Filter.StartsWith("quarantine") ? GlobalStrings.Quarantine : GlobalStrings.Spool;
 			InitializeMenu();
 			SetExtraHelpId();
+			// Filter and skin are stored in the metadata on every load, and the sort is restored
+			// from the grid if the cached copy has expired.
+			PageMetaData.Filter = Filter;
+			PageMetaData.SkinPath = SkinImages;
+			if (string.IsNullOrEmpty(PageMetaData.SortString))
+				PageMetaData.SortString = string.IsNullOrEmpty(HyperGrid1.SortString) ? "filename asc" : HyperGrid1.SortString;
 			if (!IsPostBack)
 			{
-				// Filter and sort are stored in the metadata only on first load. Later postbacks
-				// rely on the cached copy.
-				PageMetaData.Filter = Filter;
-				PageMetaData.SkinPath = SkinImages;
 				PageMetaData.SearchString = "";
 				// The initial sort is set on both the grid and the cached metadata, so the
 				// server-side paging and the column headers agree.
