@@ -223,9 +223,11 @@ namespace RenbeRix.DomainAdmin
 		/// </summary>
 		private void BindToDataTable(string gridName, DataTable data, ZallaLio.RemoteInterface.DataClasses.StatisticData total, string sortString)
 		{
-			// The charts and row ordering follow the drop-down choice. The per-grid sort string is
-			// passed in but is not used here.
+			// The charts and row ordering follow the drop-down choice; the Descending box turns the
+			// rows of an ascending choice around. The per-grid sort string is passed in but is not
+			// used here.
 			string chartSort = this.SortList.SelectedValue;
+			string rowSort = SortDescendingCheck.Checked && !chartSort.ToLower().EndsWith(" desc") ? SwitchSortOrder(chartSort) : chartSort;
 			int rows = data.Rows.Count;
 
 			// For empty datasets
@@ -242,7 +244,7 @@ namespace RenbeRix.DomainAdmin
 
 			// sort the data table
 			if (grid != HoverGridTotals)
-				data = Utility.SortDataTable(data, chartSort);
+				data = Utility.SortDataTable(data, rowSort);
 
 			// The chart is drawn from the sorted table. Because of the blank row, preGenerateChart
 			// always sees at least one row and shows its table. The visibility set just below then
