@@ -158,6 +158,48 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void DomainWizardTellsWhenItsAdminCannotBeCreated()
+		{
+			const string page = "SystemAdmin/frmAddEditDomain.aspx";
+			int maxDomains = store.Mailman.settings.ServerSettings.maxDomains, maxUsers = store.Mailman.settings.ServerSettings.maxUsers;
+			// A second domain is allowed, but no further user: the server refuses the admin.
+			store.Mailman.settings.ServerSettings.maxDomains = -1;
+			store.Mailman.settings.ServerSettings.maxUsers = store.Mailman.UserCount;
+			try
+			{
+				string step = Post(page, Get(page), "ctl00$MPH$btnNext", new NameValueCollection { { "ctl00$MPH$txtDomainName", "noadmin.test" } });
+				step = Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection { { "ctl00$MPH$txtDomainPath", Path.Combine(store.Root, "noadmin.test") }, { "ctl00$MPH$txtAdminNewUserName", "boss" }, { "ctl00$MPH$txtAdminNewPassword", "Boss#2026pw" } });
+				step = Post(page, step, "ctl00$MPH$btnNext", new NameValueCollection());
+				Assert.Equal("Failed to create the admin user", Notice(Post(page, step, "ctl00$MPH$btnSave", new NameValueCollection())));
+			}
+			finally
+			{
+				store.Mailman.settings.ServerSettings.maxDomains = maxDomains;
+				store.Mailman.settings.ServerSettings.maxUsers = maxUsers;
+				store.Mailman.DeleteDomain("noadmin.test", true);
+			}
+		}
+
+		// An emptied size box is refused before anything is saved, the blacklist entry included.
+		[Fact]
+		public void FileStorageBlacklistDeleteWithAnEmptySizeTellsTheFailure()
+		{
+			string page = Get("SystemAdmin/frmFileStorage.aspx");
+			int entries = store.Mailman.settings.FileStorageSettings.FileRestriction.BlackList.Count;
+			string id = Regex.Match(page, "name=\"ctl00\\$MPH\\$BlackListGrid\\$cb\" value=\"([^\"]+)\"").Groups[1].Value;
+			string deleted = Post("SystemAdmin/frmFileStorage.aspx", page, "ctl00$BPH$btnDelete", new NameValueCollection { { "ctl00$MPH$MaxFileSize_SettingText", "" }, { "ctl00$MPH$BlackListGrid$cb", id } });
+			Assert.Contains("FailedToSaveSettings", Notice(deleted));
+			Assert.Equal(entries, store.Mailman.settings.FileStorageSettings.FileRestriction.BlackList.Count);
+		}
+
+		[Fact]
+		public void DomainStatisticsReportTellsAnUnreadableDate()
+		{
+			const string report = "SystemAdmin/frmSystemDomainStatistics.aspx";
+			Assert.Equal("Please provide valid dates or use the calendar to select a date.", Notice(Post(report, Get(report), "ctl00$MPH$btnGetReport", new NameValueCollection { { "ctl00$MPH$calStartDate$txtDate", "someday" } })));
+		}
+
+		[Fact]
 		public void LogLevelSavedOnTheLoggingPageReachesTheService()
 		{
 			// Saving sets the service's settings and reloads them from its file: the store's other
