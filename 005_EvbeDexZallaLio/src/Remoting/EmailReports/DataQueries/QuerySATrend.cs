@@ -392,6 +392,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                 // Once rows exist, column 0 holds the period label and each further column holds
                 // one series. With no rows yet, every column counts.
                 int loopCount = e.DataTbl.Columns.Count;
+                bool hadRows = e.DataTbl.Rows.Count > 0;
                 if (e.DataTbl.Rows.Count > 0)
                     loopCount = e.DataTbl.Columns.Count - 1;
 
@@ -402,7 +403,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                 {
                     // A table already prepared with period rows is updated in place. Otherwise
                     // rows are created from the values.
-                    if (e.DataTbl.Rows.Count > 0)
+                    if (hadRows)
                     {
                         AdjustRows(e, statsToAdjust, counter);
                     }
@@ -410,9 +411,10 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                     {
                         for (int result = 0; result < statsToAdjust.results[counter].values.Length; result++)
                         {
-                            DataRow row = e.DataTbl.NewRow();
+                            DataRow row = result < e.DataTbl.Rows.Count ? e.DataTbl.Rows[result] : e.DataTbl.NewRow();
                             row[counter] = statsToAdjust.results[counter].values[result];
-                            e.DataTbl.Rows.Add(row);
+                            if (row.RowState == DataRowState.Detached)
+                                e.DataTbl.Rows.Add(row);
                         }
                     }
                 }
@@ -502,7 +504,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                             qStartDate = DateTime.Parse("10/1/" + year.Trim());
                             qEndDate = DateTime.Parse("12/31/" + year.Trim());
                         }
-                        if (stats.resultDates[j] >= qStartDate && stats.resultDates[j] < qEndDate)
+                        if (stats.resultDates[j] >= qStartDate && stats.resultDates[j] < qEndDate.AddDays(1))
                             e.DataTbl.Rows[j][i + startOfResultValues] = stats.results[i].values[j];
                         else
                             e.DataTbl.Rows[j][i + startOfResultValues] = "0";
@@ -678,7 +680,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                             qStartDate = DateTime.Parse("10/1/" + year.Trim());
                             qEndDate = DateTime.Parse("12/31/" + year.Trim());
                         }
-                        if (stats.resultDates[j] >= qStartDate && stats.resultDates[j] < qEndDate)
+                        if (stats.resultDates[j] >= qStartDate && stats.resultDates[j] < qEndDate.AddDays(1))
                             e.DataTbl.Rows[j][colName] = usedData[j];
                         else
                             e.DataTbl.Rows[j][colName] = "0";
