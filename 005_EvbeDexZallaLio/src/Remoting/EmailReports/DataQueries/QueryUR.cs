@@ -3,6 +3,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using EvbeDex.ReportEngine;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Remoting;
@@ -314,14 +315,18 @@ public class QueryUR : QueryBase
 					// for every value we got back in the array, build a new entry in the datatable
 					for (int ii = 0; ii < stats.results[i].values.Length; ii++)
 					{
-						// On an empty table only the first result set creates rows, one per value.
-						// After that Rows.Count is no longer zero, so the remaining sets go
-						// through AdjustRows.
+						// On an empty table the first result set creates rows, one per value, and
+						// every result set fills its own column in those rows.
 						DataRow newRow = e.DataTbl.NewRow();
-						// The value is stored in column i, the position of its result set.
-						newRow[i] = stats.results[i].values[ii];
+						// Each value is stored in column k, the position of its result set.
+						for (int k = 0; k < stats.results.Length; k++)
+							if (ii < stats.results[k].values.Length)
+								newRow[k] = stats.results[k].values[ii];
 						e.DataTbl.Rows.Add(newRow);
 					}
+
+					// All result sets are written, so none of them go through AdjustRows.
+					break;
 				}
 			}
 		}
@@ -428,24 +433,24 @@ public class QueryUR : QueryBase
 							if (compareValue.ToLowerInvariant().Contains("q1"))
 							{
 								// The date strings are written month/day/year and parsed with the
-								// current culture.
-								startRange = DateTime.Parse("1/1/" + year.Trim());
-								endRange = DateTime.Parse("3/31/" + year.Trim());
+								// invariant culture.
+								startRange = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+								endRange = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
 							}
 							else if (compareValue.ToLowerInvariant().Contains("q2"))
 							{
-								startRange = DateTime.Parse("4/1/" + year.Trim());
-								endRange = DateTime.Parse("6/30/" + year.Trim());
+								startRange = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+								endRange = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
 							}
 							else if (compareValue.ToLowerInvariant().Contains("q3"))
 							{
-								startRange = DateTime.Parse("7/1/" + year.Trim());
-								endRange = DateTime.Parse("9/30/" + year.Trim());
+								startRange = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+								endRange = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
 							}
 							else if (compareValue.ToLowerInvariant().Contains("q4"))
 							{
-								startRange = DateTime.Parse("10/1/" + year.Trim());
-								endRange = DateTime.Parse("12/31/" + year.Trim());
+								startRange = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+								endRange = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
 							}
 
 							// The range runs from the quarter's first day at midnight through the
@@ -645,23 +650,23 @@ public class QueryUR : QueryBase
 
 						if (compareValue.ToLowerInvariant().Contains("q1"))
 						{
-							startRange = DateTime.Parse("1/1/" + year.Trim());
-							endRange = DateTime.Parse("3/31/" + year.Trim());
+							startRange = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							endRange = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (compareValue.ToLowerInvariant().Contains("q2"))
 						{
-							startRange = DateTime.Parse("4/1/" + year.Trim());
-							endRange = DateTime.Parse("6/30/" + year.Trim());
+							startRange = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							endRange = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (compareValue.ToLowerInvariant().Contains("q3"))
 						{
-							startRange = DateTime.Parse("7/1/" + year.Trim());
-							endRange = DateTime.Parse("9/30/" + year.Trim());
+							startRange = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							endRange = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (compareValue.ToLowerInvariant().Contains("q4"))
 						{
-							startRange = DateTime.Parse("10/1/" + year.Trim());
-							endRange = DateTime.Parse("12/31/" + year.Trim());
+							startRange = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							endRange = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 
 						if (stats.resultDates[row] >= startRange && stats.resultDates[row] < endRange.AddDays(1))
