@@ -5,6 +5,7 @@ using System;
 using EvbeDex.ZallaLio.MailServer_2._0;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using ZallaLio.RemoteInterface.DataClasses;
 
 
@@ -486,23 +487,23 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                                             (currentDate.Length - (currentDate.IndexOf('Q') + 2)));
                         if (currentDate.ToLowerInvariant().Contains("q1"))
                         {
-                            qStartDate = DateTime.Parse("1/1/" + year.Trim());
-                            qEndDate = DateTime.Parse("3/31/" + year.Trim());
+                            qStartDate = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            qEndDate = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currentDate.ToLowerInvariant().Contains("q2"))
                         {
-                            qStartDate = DateTime.Parse("4/1/" + year.Trim());
-                            qEndDate = DateTime.Parse("6/30/" + year.Trim());
+                            qStartDate = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            qEndDate = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currentDate.ToLowerInvariant().Contains("q3"))
                         {
-                            qStartDate = DateTime.Parse("7/1/" + year.Trim());
-                            qEndDate = DateTime.Parse("9/30/" + year.Trim());
+                            qStartDate = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            qEndDate = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currentDate.ToLowerInvariant().Contains("q4"))
                         {
-                            qStartDate = DateTime.Parse("10/1/" + year.Trim());
-                            qEndDate = DateTime.Parse("12/31/" + year.Trim());
+                            qStartDate = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            qEndDate = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         if (stats.resultDates[j] >= qStartDate && stats.resultDates[j] < qEndDate.AddDays(1))
                             e.DataTbl.Rows[j][i + startOfResultValues] = stats.results[i].values[j];
@@ -662,23 +663,23 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                                             (currentDate.Length - (currentDate.IndexOf('Q') + 2)));
                         if (currentDate.ToLowerInvariant().Contains("q1"))
                         {
-                            qStartDate = DateTime.Parse("1/1/" + year.Trim());
-                            qEndDate = DateTime.Parse("3/31/" + year.Trim());
+                            qStartDate = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            qEndDate = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currentDate.ToLowerInvariant().Contains("q2"))
                         {
-                            qStartDate = DateTime.Parse("4/1/" + year.Trim());
-                            qEndDate = DateTime.Parse("6/30/" + year.Trim());
+                            qStartDate = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            qEndDate = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currentDate.ToLowerInvariant().Contains("q3"))
                         {
-                            qStartDate = DateTime.Parse("7/1/" + year.Trim());
-                            qEndDate = DateTime.Parse("9/30/" + year.Trim());
+                            qStartDate = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            qEndDate = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currentDate.ToLowerInvariant().Contains("q4"))
                         {
-                            qStartDate = DateTime.Parse("10/1/" + year.Trim());
-                            qEndDate = DateTime.Parse("12/31/" + year.Trim());
+                            qStartDate = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            qEndDate = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         if (stats.resultDates[j] >= qStartDate && stats.resultDates[j] < qEndDate.AddDays(1))
                             e.DataTbl.Rows[j][colName] = usedData[j];
