@@ -4,6 +4,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Web;
 
@@ -593,26 +594,26 @@ namespace RenbeRix.Reports.DataQueries
                             // check for Q1
                             if (val.ContainsInvariant("q1"))
                             {
-                                startDate = DateTime.Parse("1/1/" + yearString.Trim());
-                                endDate = DateTime.Parse("3/31/" + yearString.Trim());
+                                startDate = DateTime.Parse("1/1/" + yearString.Trim(), CultureInfo.InvariantCulture);
+                                endDate = DateTime.Parse("3/31/" + yearString.Trim(), CultureInfo.InvariantCulture);
                             }
                             // check for Q2
                             else if (val.ContainsInvariant("q2"))
                             {
-                                startDate = DateTime.Parse("4/1/" + yearString.Trim());
-                                endDate = DateTime.Parse("6/30/" + yearString.Trim());
+                                startDate = DateTime.Parse("4/1/" + yearString.Trim(), CultureInfo.InvariantCulture);
+                                endDate = DateTime.Parse("6/30/" + yearString.Trim(), CultureInfo.InvariantCulture);
                             }
                             // check for Q3
                             else if (val.ContainsInvariant("q3"))
                             {
-                                startDate = DateTime.Parse("7/1/" + yearString.Trim());
-                                endDate = DateTime.Parse("9/30/" + yearString.Trim());
+                                startDate = DateTime.Parse("7/1/" + yearString.Trim(), CultureInfo.InvariantCulture);
+                                endDate = DateTime.Parse("9/30/" + yearString.Trim(), CultureInfo.InvariantCulture);
                             }
                             // check for Q4
                             else if (val.ContainsInvariant("q4"))
                             {
-                                startDate = DateTime.Parse("10/1/" + yearString.Trim());
-                                endDate = DateTime.Parse("12/31/" + yearString.Trim());
+                                startDate = DateTime.Parse("10/1/" + yearString.Trim(), CultureInfo.InvariantCulture);
+                                endDate = DateTime.Parse("12/31/" + yearString.Trim(), CultureInfo.InvariantCulture);
                             }
                             // The start bound is inclusive and the end bound strict, so a result
                             // date at exactly midnight on the quarter's last day falls outside and gets "0".
@@ -742,26 +743,26 @@ namespace RenbeRix.Reports.DataQueries
                             // check for Q1
                             if (val.ContainsInvariant("q1"))
                             {
-                                startDate = DateTime.Parse("1/1/" + yearString.Trim());
-                                endDate = DateTime.Parse("3/31/" + yearString.Trim());
+                                startDate = DateTime.Parse("1/1/" + yearString.Trim(), CultureInfo.InvariantCulture);
+                                endDate = DateTime.Parse("3/31/" + yearString.Trim(), CultureInfo.InvariantCulture);
                             }
                             // check for Q2
                             else if (val.ContainsInvariant("q2"))
                             {
-                                startDate = DateTime.Parse("4/1/" + yearString.Trim());
-                                endDate = DateTime.Parse("6/30/" + yearString.Trim());
+                                startDate = DateTime.Parse("4/1/" + yearString.Trim(), CultureInfo.InvariantCulture);
+                                endDate = DateTime.Parse("6/30/" + yearString.Trim(), CultureInfo.InvariantCulture);
                             }
                             // check for Q3
                             else if (val.ContainsInvariant("q3"))
                             {
-                                startDate = DateTime.Parse("7/1/" + yearString.Trim());
-                                endDate = DateTime.Parse("9/30/" + yearString.Trim());
+                                startDate = DateTime.Parse("7/1/" + yearString.Trim(), CultureInfo.InvariantCulture);
+                                endDate = DateTime.Parse("9/30/" + yearString.Trim(), CultureInfo.InvariantCulture);
                             }
                             // check for Q4
                             else if (val.ContainsInvariant("q4"))
                             {
-                                startDate = DateTime.Parse("10/1/" + yearString.Trim());
-                                endDate = DateTime.Parse("12/31/" + yearString.Trim());
+                                startDate = DateTime.Parse("10/1/" + yearString.Trim(), CultureInfo.InvariantCulture);
+                                endDate = DateTime.Parse("12/31/" + yearString.Trim(), CultureInfo.InvariantCulture);
                             }
                             if (stats.ResultDates[i] >= startDate && stats.ResultDates[i] < endDate)
                             {
