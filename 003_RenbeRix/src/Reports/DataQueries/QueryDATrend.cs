@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -236,19 +237,19 @@ namespace RenbeRix.Reports.DataQueries {
 						string yearStr = temp.Substring(temp.IndexOf('Q') + 2, temp.Length - (temp.IndexOf('Q') + 2));
 
 						if (temp.ContainsInvariant("q1")) {
-							// The quarter bounds are built as month/day/year strings, so
-							// DateTime.Parse depends on the current culture reading that order.
-							quarterDateS = DateTime.Parse("1/1/" + yearStr.Trim());
-							quarterDateE = DateTime.Parse("3/31/" + yearStr.Trim());
+							// The quarter bounds are built as month/day/year strings and
+							// parsed with the invariant culture, which reads that order.
+							quarterDateS = DateTime.Parse("1/1/" + yearStr.Trim(), CultureInfo.InvariantCulture);
+							quarterDateE = DateTime.Parse("3/31/" + yearStr.Trim(), CultureInfo.InvariantCulture);
 						} else if (temp.ContainsInvariant("q2")) {
-							quarterDateS = DateTime.Parse("4/1/" + yearStr.Trim());
-							quarterDateE = DateTime.Parse("6/30/" + yearStr.Trim());
+							quarterDateS = DateTime.Parse("4/1/" + yearStr.Trim(), CultureInfo.InvariantCulture);
+							quarterDateE = DateTime.Parse("6/30/" + yearStr.Trim(), CultureInfo.InvariantCulture);
 						} else if (temp.ContainsInvariant("q3")) {
-							quarterDateS = DateTime.Parse("7/1/" + yearStr.Trim());
-							quarterDateE = DateTime.Parse("9/30/" + yearStr.Trim());
+							quarterDateS = DateTime.Parse("7/1/" + yearStr.Trim(), CultureInfo.InvariantCulture);
+							quarterDateE = DateTime.Parse("9/30/" + yearStr.Trim(), CultureInfo.InvariantCulture);
 						} else if (temp.ContainsInvariant("q4")) {
-							quarterDateS = DateTime.Parse("10/1/" + yearStr.Trim());
-							quarterDateE = DateTime.Parse("12/31/" + yearStr.Trim());
+							quarterDateS = DateTime.Parse("10/1/" + yearStr.Trim(), CultureInfo.InvariantCulture);
+							quarterDateE = DateTime.Parse("12/31/" + yearStr.Trim(), CultureInfo.InvariantCulture);
 						}
 
 						// The start bound is inclusive and the end bound strict, so a result date
@@ -339,17 +340,17 @@ namespace RenbeRix.Reports.DataQueries {
 						string yearStr = temp.Substring(temp.IndexOf('Q') + 2, temp.Length - (temp.IndexOf('Q') + 2));
 
 						if (temp.ContainsInvariant("q1")) {
-							quarterDateS = DateTime.Parse("1/1/" + yearStr.Trim());
-							quarterDateE = DateTime.Parse("3/31/" + yearStr.Trim());
+							quarterDateS = DateTime.Parse("1/1/" + yearStr.Trim(), CultureInfo.InvariantCulture);
+							quarterDateE = DateTime.Parse("3/31/" + yearStr.Trim(), CultureInfo.InvariantCulture);
 						} else if (temp.ContainsInvariant("q2")) {
-							quarterDateS = DateTime.Parse("4/1/" + yearStr.Trim());
-							quarterDateE = DateTime.Parse("6/30/" + yearStr.Trim());
+							quarterDateS = DateTime.Parse("4/1/" + yearStr.Trim(), CultureInfo.InvariantCulture);
+							quarterDateE = DateTime.Parse("6/30/" + yearStr.Trim(), CultureInfo.InvariantCulture);
 						} else if (temp.ContainsInvariant("q3")) {
-							quarterDateS = DateTime.Parse("7/1/" + yearStr.Trim());
-							quarterDateE = DateTime.Parse("9/30/" + yearStr.Trim());
+							quarterDateS = DateTime.Parse("7/1/" + yearStr.Trim(), CultureInfo.InvariantCulture);
+							quarterDateE = DateTime.Parse("9/30/" + yearStr.Trim(), CultureInfo.InvariantCulture);
 						} else if (temp.ContainsInvariant("q4")) {
-							quarterDateS = DateTime.Parse("10/1/" + yearStr.Trim());
-							quarterDateE = DateTime.Parse("12/31/" + yearStr.Trim());
+							quarterDateS = DateTime.Parse("10/1/" + yearStr.Trim(), CultureInfo.InvariantCulture);
+							quarterDateE = DateTime.Parse("12/31/" + yearStr.Trim(), CultureInfo.InvariantCulture);
 						}
 
 						if (stats.ResultDates[i] >= quarterDateS && stats.ResultDates[i] < quarterDateE) {
