@@ -3,6 +3,7 @@ namespace RenbeRix.Reports.DataQueries
 	using System;
 	using System.Collections.Generic;
 	using System.Data;
+	using System.Globalization;
 	using System.Linq;
 
 	using global::ZallaLio.Config.FileStorage;
@@ -446,26 +447,26 @@ namespace RenbeRix.Reports.DataQueries
 						if (checkDate.ContainsInvariant("q1"))
 						{
 							//[Q1]-2008
-							qStart = DateTime.Parse("1/1/" + qYear.Trim());
-							qStop = DateTime.Parse("3/31/" + qYear.Trim());
+							qStart = DateTime.Parse("1/1/" + qYear.Trim(), CultureInfo.InvariantCulture);
+							qStop = DateTime.Parse("3/31/" + qYear.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (checkDate.ContainsInvariant("q2"))
 						{
 							//[Q2]-2008
-							qStart = DateTime.Parse("4/1/" + qYear.Trim());
-							qStop = DateTime.Parse("6/30/" + qYear.Trim());
+							qStart = DateTime.Parse("4/1/" + qYear.Trim(), CultureInfo.InvariantCulture);
+							qStop = DateTime.Parse("6/30/" + qYear.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (checkDate.ContainsInvariant("q3"))
 						{
 							//[Q3]-2008
-							qStart = DateTime.Parse("7/1/" + qYear.Trim());
-							qStop = DateTime.Parse("9/30/" + qYear.Trim());
+							qStart = DateTime.Parse("7/1/" + qYear.Trim(), CultureInfo.InvariantCulture);
+							qStop = DateTime.Parse("9/30/" + qYear.Trim(), CultureInfo.InvariantCulture);
                         }
 						else if (checkDate.ContainsInvariant("q4"))
 						{
 							//[Q4]-2008
-							qStart = DateTime.Parse("10/1/" + qYear.Trim());
-							qStop = DateTime.Parse("12/31/" + qYear.Trim());
+							qStart = DateTime.Parse("10/1/" + qYear.Trim(), CultureInfo.InvariantCulture);
+							qStop = DateTime.Parse("12/31/" + qYear.Trim(), CultureInfo.InvariantCulture);
 						}
 						// The range runs from the quarter's first day at midnight through the
 						// end of its last day; result dates outside it write "0".
@@ -550,26 +551,26 @@ namespace RenbeRix.Reports.DataQueries
 						if (checkDate.ContainsInvariant("q1"))
 						{
 							//[Q1]-2008
-							qStart = DateTime.Parse("1/1/" + qYear.Trim());
-							qStop = DateTime.Parse("3/31/" + qYear.Trim());
+							qStart = DateTime.Parse("1/1/" + qYear.Trim(), CultureInfo.InvariantCulture);
+							qStop = DateTime.Parse("3/31/" + qYear.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (checkDate.ContainsInvariant("q2"))
 						{
 							//[Q2]-2008
-							qStart = DateTime.Parse("4/1/" + qYear.Trim());
-							qStop = DateTime.Parse("6/30/" + qYear.Trim());
+							qStart = DateTime.Parse("4/1/" + qYear.Trim(), CultureInfo.InvariantCulture);
+							qStop = DateTime.Parse("6/30/" + qYear.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (checkDate.ContainsInvariant("q3"))
 						{
 							//[Q3]-2008
-							qStart = DateTime.Parse("7/1/" + qYear.Trim());
-							qStop = DateTime.Parse("9/30/" + qYear.Trim());
+							qStart = DateTime.Parse("7/1/" + qYear.Trim(), CultureInfo.InvariantCulture);
+							qStop = DateTime.Parse("9/30/" + qYear.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (checkDate.ContainsInvariant("q4"))
 						{
 							//[Q4]-2008
-							qStart = DateTime.Parse("10/1/" + qYear.Trim());
-							qStop = DateTime.Parse("12/31/" + qYear.Trim());
+							qStart = DateTime.Parse("10/1/" + qYear.Trim(), CultureInfo.InvariantCulture);
+							qStop = DateTime.Parse("12/31/" + qYear.Trim(), CultureInfo.InvariantCulture);
 						}
 						if (stats.ResultDates[iRows] >= qStart && stats.ResultDates[iRows] < qStop.AddDays(1))
 							e.DataTbl.Rows[iRows][colName] = usedData[iRows];
