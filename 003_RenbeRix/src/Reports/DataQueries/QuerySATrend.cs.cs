@@ -478,6 +478,7 @@ namespace RenbeRix.Reports.DataQueries
             if (!ReportingHelper.IsHistogram(e.GroupBy, e.DataTbl, stats.ResultDates, stats.Results))
             {
                 var cols = e.DataTbl.Columns.Count;
+                var hadRows = e.DataTbl.Rows.Count > 0;
                 // When rows already exist, column 0 holds the period label, so only the remaining
                 // columns count as data columns.
                 if (e.DataTbl.Rows.Count > 0)
@@ -488,24 +489,24 @@ namespace RenbeRix.Reports.DataQueries
                 // count; a mismatch leaves the table unchanged.
                 for (var x = 0; x < stats.Results.Length && stats.Results.Length == cols; x++)
                 {
-                    if (e.DataTbl.Rows.Count > 0)
+                    if (hadRows)
                     {
                         AdjustRows(e, stats, x);
                     }
                     else
                     {
-                        // With an empty table, one row is added per value of each series, and only
-                        // column x is set in it; each series therefore appends its own block of
-                        // rows.
+                        // With an empty table, the first series adds one row per value, and each
+                        // series sets its own column x in those rows.
                         for (var i = 0; i < stats.Results[x].Values.Length; i++)
                         {
-                            var newRow = e.DataTbl.NewRow();
+                            var newRow = i < e.DataTbl.Rows.Count ? e.DataTbl.Rows[i] : e.DataTbl.NewRow();
 
                             // assign the next columns
                             newRow[x] = stats.Results[x].Values[i];
 
                             // add this new row back in
-                            e.DataTbl.Rows.Add(newRow);
+                            if (newRow.RowState == DataRowState.Detached)
+                                e.DataTbl.Rows.Add(newRow);
                         }
                     }
                 }
