@@ -152,18 +152,20 @@ namespace RenbeRix.Reports.DataQueries {
                 // Once rows exist, the first column holds the group label (hour, date, etc.), so
                 // only the remaining columns count as stat columns.
                 int cols = e.DataTbl.Columns.Count;
+                bool hadRows = e.DataTbl.Rows.Count > 0;
                 if (e.DataTbl.Rows.Count > 0) {
                     cols = e.DataTbl.Columns.Count - 1;
                 }
                 // Nothing is filled unless there is exactly one stats result per stat column.
                 for (int i = 0; i < stats.Results.Length && stats.Results.Length == cols; i++) {
-                    if (e.DataTbl.Rows.Count > 0) {
+                    if (hadRows) {
                         AdjustRows(e, stats, i);
                     } else {
                         for (int j = 0; j < stats.Results[i].Values.Length; j++) {
-                            DataRow newRow = e.DataTbl.NewRow();
+                            DataRow newRow = j < e.DataTbl.Rows.Count ? e.DataTbl.Rows[j] : e.DataTbl.NewRow();
                             newRow[i] = stats.Results[i].Values[j];
-                            e.DataTbl.Rows.Add(newRow);
+                            if (newRow.RowState == DataRowState.Detached)
+                                e.DataTbl.Rows.Add(newRow);
                         }
                     }
                 }
