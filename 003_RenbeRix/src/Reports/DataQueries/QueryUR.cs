@@ -355,6 +355,7 @@ namespace RenbeRix.Reports.DataQueries
 				// column, so it is left out of the count that must match the number of returned
 				// series.
 				int columnCount = e.DataTbl.Columns.Count;
+				bool hadRows = e.DataTbl.Rows.Count > 0;
 				if (e.DataTbl.Rows.Count > 0)
 				{
 					columnCount = e.DataTbl.Columns.Count - 1;
@@ -363,19 +364,20 @@ namespace RenbeRix.Reports.DataQueries
 				// the table comes back unchanged.
 				for (int x = 0; x < stats.Results.Length && stats.Results.Length == columnCount; x++)
 				{
-					if (e.DataTbl.Rows.Count > 0)
+					if (hadRows)
 					{
 						AdjustRows(e, stats, x);
 					}
 					else
 					{
-						// With no label rows yet, one row is created per value and the value goes
-						// in column x, so each series adds its own set of rows.
+						// With no label rows yet, the first series creates one row per value and
+						// each series puts its values in its own column x of those rows.
 						for (int iRowValues = 0; iRowValues < stats.Results[x].Values.Length; iRowValues++)
 						{
-							DataRow currentRow = e.DataTbl.NewRow();
+							DataRow currentRow = iRowValues < e.DataTbl.Rows.Count ? e.DataTbl.Rows[iRowValues] : e.DataTbl.NewRow();
 							currentRow[x] = stats.Results[x].Values[iRowValues];
-							e.DataTbl.Rows.Add(currentRow);
+							if (currentRow.RowState == DataRowState.Detached)
+								e.DataTbl.Rows.Add(currentRow);
 						}
 					}
 				}
