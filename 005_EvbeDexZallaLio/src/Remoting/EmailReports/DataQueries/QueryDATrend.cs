@@ -128,8 +128,8 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
         }
 
         /// <summary>
-        /// Series i goes to column i + 1. With no period rows yet, one row is added per value with
-        /// series i in column i. Nothing is written unless there is one series per column.
+        /// Series i goes to column i + 1. With no period rows yet, one row is added per value, with
+        /// series i in column i of it. Nothing is written unless there is one series per column.
         /// </summary>
         private static DataTable GetDataTableForDomain(ReportConsoleEventArgs e, DomainStatType[] types)
         {
@@ -138,11 +138,12 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
             {
                 for (int i = 0; i < stats.results.Length && stats.results.Length == e.DataTbl.Columns.Count; i++)
                 {
-                    foreach (int value in stats.results[i].values)
+                    for (int j = 0; j < stats.results[i].values.Length; j++)
                     {
-                        DataRow row = e.DataTbl.NewRow();
-                        row[i] = value;
-                        e.DataTbl.Rows.Add(row);
+                        DataRow row = j < e.DataTbl.Rows.Count ? e.DataTbl.Rows[j] : e.DataTbl.NewRow();
+                        row[i] = stats.results[i].values[j];
+                        if (row.RowState == DataRowState.Detached)
+                            e.DataTbl.Rows.Add(row);
                     }
                 }
                 return e.DataTbl;
