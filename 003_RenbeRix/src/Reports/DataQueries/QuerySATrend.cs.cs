@@ -616,9 +616,9 @@ namespace RenbeRix.Reports.DataQueries
                                 startDate = DateTime.Parse("10/1/" + yearString.Trim(), CultureInfo.InvariantCulture);
                                 endDate = DateTime.Parse("12/31/" + yearString.Trim(), CultureInfo.InvariantCulture);
                             }
-                            // The start bound is inclusive and the end bound strict, so a result
-                            // date at exactly midnight on the quarter's last day falls outside and gets "0".
-                            if (stats.ResultDates[i] >= startDate && stats.ResultDates[i] < endDate)
+                            // The start bound is inclusive and the range runs to the end of the
+                            // quarter's last day.
+                            if (stats.ResultDates[i] >= startDate && stats.ResultDates[i] < endDate.AddDays(1))
                             {
                                 e.DataTbl.Rows[i][x + firstDataCol] = stats.Results[x].Values[i];
                             }
@@ -765,7 +765,7 @@ namespace RenbeRix.Reports.DataQueries
                                 startDate = DateTime.Parse("10/1/" + yearString.Trim(), CultureInfo.InvariantCulture);
                                 endDate = DateTime.Parse("12/31/" + yearString.Trim(), CultureInfo.InvariantCulture);
                             }
-                            if (stats.ResultDates[i] >= startDate && stats.ResultDates[i] < endDate)
+                            if (stats.ResultDates[i] >= startDate && stats.ResultDates[i] < endDate.AddDays(1))
                             {
                                 e.DataTbl.Rows[i][colName] = usedData[i];
                             }
