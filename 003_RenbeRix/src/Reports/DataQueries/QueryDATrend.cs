@@ -254,9 +254,9 @@ namespace RenbeRix.Reports.DataQueries {
 							quarterDateE = DateTime.Parse("12/31/" + yearStr.Trim(), CultureInfo.InvariantCulture);
 						}
 
-						// The start bound is inclusive and the end bound strict, so a result date
-						// falling exactly on a quarter's end bound counts as outside it.
-						if (stats.ResultDates[k] >= quarterDateS && stats.ResultDates[k] < quarterDateE) {
+						// The start bound is inclusive and the range runs to the end of the
+						// quarter's last day.
+						if (stats.ResultDates[k] >= quarterDateS && stats.ResultDates[k] < quarterDateE.AddDays(1)) {
 							e.DataTbl.Rows[k][i + j] = stats.Results[i].Values[k];
 						} else {
 							e.DataTbl.Rows[k][i + j] = "0";
@@ -355,7 +355,7 @@ namespace RenbeRix.Reports.DataQueries {
 							quarterDateE = DateTime.Parse("12/31/" + yearStr.Trim(), CultureInfo.InvariantCulture);
 						}
 
-						if (stats.ResultDates[i] >= quarterDateS && stats.ResultDates[i] < quarterDateE) {
+						if (stats.ResultDates[i] >= quarterDateS && stats.ResultDates[i] < quarterDateE.AddDays(1)) {
 							e.DataTbl.Rows[i][colName] = usedData[i];
 						} else {
 							e.DataTbl.Rows[i][colName] = "0";
