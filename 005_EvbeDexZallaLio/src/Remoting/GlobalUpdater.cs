@@ -236,10 +236,26 @@ namespace EvbeDex.ZallaLio.Remoting
                         User[] users = domainsList[j].ListUsers(userName);
                         for (int i = 0; i < users.Length; i++)
                         {
-                            if (!users[i].IsLoaded)
-                                users[i].Load();
-                            ChangeUserSettings(users[i], domainsList[j]);
-                            globalUpdateIndex = i;
+                            try
+                            {
+                                if (!users[i].IsLoaded)
+                                    users[i].Load();
+                                ChangeUserSettings(users[i], domainsList[j]);
+                                globalUpdateIndex = i;
+                            }
+                            catch (System.Exception)
+                            { }
+                        }
+                        if (users.Length == 0 && (userUpdateType == GlobalUserUpdateType.DefaultUserSettingsOnly || userUpdateType == GlobalUserUpdateType.DefaultsAndUserSettings))
+                        {
+                            try
+                            {
+                                foreach (GlobalUpdate updateItem in globalDomainUpdateItems)
+                                    UpdateDomainUserDefaults(domainsList[j], updateItem);
+                                domainsList[j].SaveSettings();
+                            }
+                            catch (System.Exception)
+                            { }
                         }
                     }
                 }
