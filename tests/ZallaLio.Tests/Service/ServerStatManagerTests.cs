@@ -39,5 +39,33 @@ namespace ZallaLio.Tests.Service
 					Directory.Delete(dir, true);
 			}
 		}
+
+		// A month file left in the older "yyyymm" name form is skipped when the directory is
+		// read, so stats are still written and read back.
+		[Fact]
+		public void OlderMonthFileNameDoesNotStopStats()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "serverstats-" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				Directory.CreateDirectory(dir);
+				File.WriteAllBytes(Path.Combine(dir, "202402.stat3"), new byte[0]);
+				int slot = ServerStatManager.CalculateSlotOffset(3, 14, 37);
+				ServerStatsFrame frame = new ServerStatsFrame(2024, 3, slot);
+				frame.messagesIncoming = 5;
+				ServerStatManager manager = new ServerStatManager(dir);
+				manager.WriteStats(frame, 2024, 3, slot);
+
+				ServerStatManagerFileReadItem[] read = manager.ReadStats(new[] { ServerStatType.MessagesIn },
+					new DateTime(2024, 3, 3, 14, 30, 0), new DateTime(2024, 3, 3, 14, 39, 59));
+
+				Assert.Equal(new[] { 6 }, read[0].results);
+			}
+			finally
+			{
+				if (Directory.Exists(dir))
+					Directory.Delete(dir, true);
+			}
+		}
 	}
 }
