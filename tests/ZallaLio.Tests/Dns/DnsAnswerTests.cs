@@ -62,5 +62,30 @@ namespace ZallaLio.Tests.Dns
 			Exception e = Assert.Throws<Exception>(() => answer.Parse());
 			Assert.Equal("NameError", e.Message);
 		}
+
+		// A TXT record made of several character-strings, as long SPF or DKIM records are.
+		[Fact]
+		public void TxtRecordKeepsEveryString()
+		{
+			DnsQuery query = new DnsQuery();
+			query.name = "example.test";
+			query.type = QueryType.TXT;
+			List<byte> reply = new List<byte>(query.GetQueryBytes(0x1234));
+			int questionEnd = 12 + "example.test".Length + 2 + 4;
+			reply.RemoveRange(questionEnd, reply.Count - questionEnd);
+			reply[2] = 0x81;
+			reply[3] = 0x80;
+			reply[7] = 1;
+			reply.AddRange(new byte[] { 0xC0, 0x0C, 0, 16, 0, 1, 0, 0, 0x0E, 0x10, 0, 16 });
+			reply.Add(8);
+			reply.AddRange(System.Text.Encoding.ASCII.GetBytes("v=spf1 a"));
+			reply.Add(6);
+			reply.AddRange(System.Text.Encoding.ASCII.GetBytes(" -all."));
+
+			TxtRecord[] records = new DnsAnswer(reply.ToArray()).GetTxtRecords();
+
+			Assert.Single(records);
+			Assert.Equal(new[] { "v=spf1 a", " -all." }, records[0].textArr);
+		}
 	}
 }
