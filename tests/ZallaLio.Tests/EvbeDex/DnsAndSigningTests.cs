@@ -5,6 +5,9 @@ using EvbeDex.DNS;
 using EvbeDex.MailSigning;
 using EvbeDex.MailSigning.DKIM;
 using EvbeDex.ZallaLio.DnsLookupLib;
+using SPFChecker = EvbeDex.ZallaLio.SPF.SPFChecker;
+using SPFCheckResultType = EvbeDex.ZallaLio.SPF.SPFCheckResultType;
+using SRS = EvbeDex.ZallaLio.SPF.SRS;
 using Xunit;
 
 namespace ZallaLio.Tests.EvbeDex
@@ -93,6 +96,40 @@ namespace ZallaLio.Tests.EvbeDex
 
 			string signed = field.GetHeaderString() + "\r\n" + Message;
 			Assert.Equal(VerificationResult.Pass, global::EvbeDex.MailSigning.DomainKeys.DomainKeys.VerifySignature(ref signed));
+		}
+
+		// A %{d2} macro in a sender policy keeps the domain's two rightmost labels.
+		[Fact]
+		public void SpfMacroWithALabelCountKeepsTheRightmostLabels()
+		{
+			dns.Txt["mail.a.spfmacro.test"] = "v=spf1 a:%{d2} -all";
+			dns.A["spfmacro.test"] = "192.0.2.7";
+			SPFChecker checker = new SPFChecker("192.0.2.7", "ann@mail.a.spfmacro.test", "mail.a.spfmacro.test", "ann@mail.a.spfmacro.test");
+
+			checker.DoCheck();
+
+			Assert.Equal(SPFCheckResultType.Pass, checker.result);
+		}
+
+		// A rewritten sender address keeps the day it was made: a bounce to it is accepted for a
+		// few days, also when it comes back through a second forwarder, and refused weeks later.
+		[Fact]
+		public void RewrittenSenderAddressKeepsItsDay()
+		{
+			string first = new SRS.SRS0 { TT = SrsStamp(DateTime.UtcNow.AddDays(-1)), OriginalSenderServer = "example.org", OriginalSenderUser = "ann", SendingServer = "fwd.test" }.ToString();
+			Assert.Equal("ann@example.org", SRS.UnWrapToBounce(first, "fwd.test"));
+			Assert.Equal(first, SRS.UnWrapToBounce(SRS.WrapToForward(first, "next.test"), "next.test"));
+
+			string old = new SRS.SRS0 { TT = SrsStamp(DateTime.UtcNow.AddDays(-30)), OriginalSenderServer = "example.org", OriginalSenderUser = "ann", SendingServer = "fwd.test" }.ToString();
+			Assert.Throws<Exception>(() => SRS.UnWrapToBounce(old, "fwd.test"));
+		}
+
+		// The day stamp SRS addresses carry: two base-32 digits of a day count modulo 1024.
+		private static string SrsStamp(DateTime day)
+		{
+			const string digits = "0123456789ACDEFHJKLMNPQRSTUVWXYZ";
+			int stamp = (day.Year * 366 + day.DayOfYear + 124) % 1024;
+			return "" + digits[stamp / 32] + digits[stamp % 32];
 		}
 	}
 }
