@@ -103,6 +103,15 @@ namespace ZallaLio.Tests.Servers
 			}
 		}
 
+		[Fact]
+		public void GreylistTakesTheAddressADualStackListenerGives()
+		{
+			// A listener on both IPv6 and IPv4 reports an IPv4 client as "::ffff:192.0.2.10".
+			// The first message of a new sender, return path and recipient is held back.
+			TimeSpan left;
+			Assert.True(new GreyListManager().IsBlocked("::ffff:192.0.2.10", "sender@remote.test", "bob@" + ServerStore.Domain, out left));
+		}
+
 		public void Dispose()
 		{
 			server.Stop();
