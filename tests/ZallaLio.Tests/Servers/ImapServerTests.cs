@@ -70,6 +70,38 @@ namespace ZallaLio.Tests.Servers
 			}
 		}
 
+		[Fact]
+		public void HeaderLiteralCountsTheBytesItSends()
+		{
+			// An 8-bit subject and sender name, in the header and the whole message: the size in braces must count the bytes that follow,
+			// or the client reads the literal short and the rest of the reply as a new line.
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager("ivy@" + ServerStore.Domain, out mm));
+			string text = "From: J\u00fcrgen <sender@remote.test>\r\nSubject: Gr\u00fc\u00dfe aus K\u00f6ln\r\n\r\nthree\r\n";
+			mm.AddMessage(ref text, "Greetings", true);
+
+			using (LineClient c = new LineClient(port))
+			{
+				Assert.StartsWith("* OK", c.ReadLine());
+				Ok(c, "h1", "LOGIN ivy@" + ServerStore.Domain + " ivy-pw");
+				Ok(c, "h2", "SELECT Greetings");
+				foreach (string item in new[] { "RFC822.HEADER", "BODY.PEEK[HEADER]", "BODY.PEEK[HEADER.FIELDS (FROM SUBJECT)]", "BODY.PEEK[]" })
+				{
+					List<string> lines = Ok(c, "h3", "FETCH 1 (" + item + ")");
+					int start = lines.FindIndex(l => l.EndsWith("}"));
+					int size = int.Parse(lines[start].Substring(lines[start].LastIndexOf('{') + 1).TrimEnd('}'));
+					int end = lines.FindIndex(start, l => l == ")");
+					// The client reads with one character a byte, so each line counts its bytes and CRLF.
+					Assert.Equal(size, lines.Skip(start + 1).Take(end - start - 1).Sum(l => l.Length + 2));
+				}
+				// In the envelope the sender's name is a literal of its own, then " NIL" and the address.
+				List<string> envelope = Ok(c, "h4", "FETCH 1 (ENVELOPE)");
+				int named = envelope.FindIndex(l => l.EndsWith("}"));
+				int nameSize = int.Parse(envelope[named].Substring(envelope[named].LastIndexOf('{') + 1).TrimEnd('}'));
+				Assert.StartsWith(" NIL", envelope[named + 1].Substring(nameSize));
+			}
+		}
+
 		public void Dispose()
 		{
 			server.Stop();
