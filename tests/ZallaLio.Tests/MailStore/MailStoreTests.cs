@@ -109,6 +109,25 @@ namespace ZallaLio.Tests.MailStore
 		}
 
 		[Fact]
+		public void DigestGivesItsTextAndHtmlBodiesAsAlternatives()
+		{
+			// A list's digest sent inline: the reader shows one of the two bodies, not both.
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager("dave@" + DomainName, out mm));
+			string text = "From: sender@remote.test\r\nSubject: digest item\r\n\r\nBody line\r\n";
+			mm.AddMessage(ref text, "Inbox", false);
+
+			DigestBuilder builder = new DigestBuilder(false, false, false);
+			builder.AddMessage(mm.Inbox.MessageArr.Find(m => m.Header["subject"] == "digest item"));
+			string path = Path.Combine(store.Root, "digest-" + Guid.NewGuid().ToString("N") + ".eml");
+			builder.Write(path, new global::EvbeDex.ZallaLio.Mime.RFC2822Header("From: <list@" + DomainName + ">\r\nSubject: digest\r\n\r\n"));
+
+			global::EvbeDex.ZallaLio.Mime.MimePart body = new global::EvbeDex.ZallaLio.Mime.MimeReader(path).MainPart.Parts[0];
+			Assert.Equal("alternative", body.Header.ContentSubtype.ToLowerInvariant());
+			Assert.Equal(2, body.Parts.Count);
+		}
+
+		[Fact]
 		public void MailingListDatabaseIsCreatedWithItsSchemaVersion()
 		{
 			Domain domain;
