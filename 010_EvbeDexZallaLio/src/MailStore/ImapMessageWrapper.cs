@@ -234,9 +234,8 @@ namespace EvbeDex.ZallaLio.MailStore
 					{
 						case "HEADER":
 							response = message.Header.ToString();
-							// The count comes from the string length, which equals the byte count
-							// only while Encoding.Default maps each character to one byte.
-							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, response.Length);
+							// The count is of the bytes Encoding.Default sends for the text.
+							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, Encoding.Default.GetByteCount(response));
 							byteFeeder(Encoding.Default.GetBytes(partValue));
 							byteFeeder(Encoding.Default.GetBytes(response));
 							break;
@@ -251,7 +250,7 @@ namespace EvbeDex.ZallaLio.MailStore
 							// The trailing blank line closes the header block and is included in
 							// the announced length.
 							httpWriter.Append("\r\n");
-							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, httpWriter.Length);
+							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, Encoding.Default.GetByteCount(httpWriter.ToString()));
 							byteFeeder(Encoding.Default.GetBytes(partValue));
 						    byteFeeder(Encoding.Default.GetBytes(httpWriter.ToString()));
 							break;
@@ -275,7 +274,7 @@ namespace EvbeDex.ZallaLio.MailStore
 									httpWriter.AppendFormat("{0}\r\n", field.ToString());
 							}
 							httpWriter.Append("\r\n");
-							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, httpWriter.Length);
+							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, Encoding.Default.GetByteCount(httpWriter.ToString()));
 							byteFeeder(Encoding.Default.GetBytes(partValue));
 							byteFeeder(Encoding.Default.GetBytes(httpWriter.ToString()));
 							break;
