@@ -19,8 +19,8 @@ namespace EvbeDex.ZallaLio.Mime
 				return string.Format("(NIL NIL \"{0}\" \"{1}\")", localPart, domain);
 
 			// The display name is sent as a literal, "{5}\r\nAlice", so quotes and other special
-			// characters need no escaping.
-			return string.Format("({{{0}}}\r\n{1} NIL \"{2}\" \"{3}\")", displayName.Length, displayName, localPart, domain);
+			// characters need no escaping. The count is of the bytes Encoding.Default sends.
+			return string.Format("({{{0}}}\r\n{1} NIL \"{2}\" \"{3}\")", System.Text.Encoding.Default.GetByteCount(displayName), displayName, localPart, domain);
 		}
 	}
 }
