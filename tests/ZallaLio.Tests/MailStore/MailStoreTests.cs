@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.MailStore.Bayesian_Filtering;
 using EvbeDex.ZallaLio.MailStore.MailingLists;
 using EvbeDex.ZallaLio.MailStore.MailingLists.Data;
 using ZallaLio.Tests.Servers;
@@ -125,6 +126,21 @@ namespace ZallaLio.Tests.MailStore
 			global::EvbeDex.ZallaLio.Mime.MimePart body = new global::EvbeDex.ZallaLio.Mime.MimeReader(path).MainPart.Parts[0];
 			Assert.Equal("alternative", body.Header.ContentSubtype.ToLowerInvariant());
 			Assert.Equal(2, body.Parts.Count);
+		}
+
+		[Fact]
+		public void BayesianScoreWeighsEveryStrongWord()
+		{
+			// A word of ham and a stronger word of spam: both count, so the message is not
+			// scored as spam by its spam word alone.
+			string dir = Directory.CreateDirectory(Path.Combine(store.Root, "bayes-" + Guid.NewGuid().ToString("N"))).FullName;
+			File.WriteAllText(Path.Combine(dir, "bayes.dat"), "subject\t0.5\nmeeting\t0.05\nwinner\t0.99\n");
+			File.WriteAllText(Path.Combine(dir, "message.eml"), "Subject: meeting winner\r\n\r\n");
+			BayesianFilter filter = new BayesianFilter(Path.Combine(dir, "bayes.dat"));
+			filter.Load();
+
+			float score = new SpamChecker(Path.Combine(dir, "message.eml"), filter).GetSpamProbability();
+			Assert.Equal(BayesianFilter.CalculateSpamProbability(new[] { 0.99f, 0.05f }), score);
 		}
 
 		[Fact]
