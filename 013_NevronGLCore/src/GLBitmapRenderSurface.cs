@@ -191,7 +191,7 @@ namespace Nevron.GLCore
 
 			IntPtr hdcHandle;
 			hdcHandle = pDC;
-			paintDC = (HDC__*)hdcHandle.ToInt32();
+			paintDC = (HDC__*)hdcHandle.ToPointer();
 
 			if(bDirty)
 			{
