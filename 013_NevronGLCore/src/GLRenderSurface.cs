@@ -294,8 +294,8 @@ namespace Nevron.GLCore
 			uint pixelColor = Module1.GetPixel(hDC, (nX - GetWidthValue(nX)), (nY - GetHeightValue(nY)));
 
 			*( sbyte *)arrColor = (sbyte)pixelColor;
-			*( sbyte *)((int)arrColor + 1) = (sbyte)((ushort)pixelColor >> 8);
-			*( sbyte *)((int)arrColor + 2) = (sbyte)((int)pixelColor >> 16);
+			*( sbyte *)((byte *)arrColor + 1) = (sbyte)((ushort)pixelColor >> 8);
+			*( sbyte *)((byte *)arrColor + 2) = (sbyte)((int)pixelColor >> 16);
 		}
 
 		#endregion Internal Utility
