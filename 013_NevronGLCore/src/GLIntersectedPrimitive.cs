@@ -48,7 +48,7 @@ namespace Nevron.GLCore
 			else
 				fLower = fBottom;
 
-			*(float*)(int)ri = fLower;
+			*(float*)ri = fLower;
 
 			float fUpper;
 			if (fMaxIntersect < fTop)
@@ -56,24 +56,24 @@ namespace Nevron.GLCore
 			else
 				fUpper = fTop;
 
-			*( float *)((int)ri + 4) = fUpper;
+			*( float *)((byte *)ri + 4) = fUpper;
 			// A zero height would divide by zero in the ratios below, so flat shapes take fixed
 			// half-extents directly.
 			if(Dimensions.y == (float)0.0)
 			{
 				if(m_bInverted)
 				{
-			*( float *)((int)ri + 8) = 0.5F * Dimensions.x;
-			*( float *)((int)ri + 12) = 0.5F * Dimensions.z;
-					*( float *)((int)ri + 16) = (float)0.0;
-					*( float *)((int)ri + 20) = (float)0.0;
+			*( float *)((byte *)ri + 8) = 0.5F * Dimensions.x;
+			*( float *)((byte *)ri + 12) = 0.5F * Dimensions.z;
+					*( float *)((byte *)ri + 16) = (float)0.0;
+					*( float *)((byte *)ri + 20) = (float)0.0;
 				}
 				else
 				{
-					*( float *)((int)ri + 8) = (float)0.0;
-					*( float *)((int)ri + 12) = (float)0.0;
-			*( float *)((int)ri + 16) = 0.5F * Dimensions.x;
-			*( float *)((int)ri + 20) = 0.5F * Dimensions.z;
+					*( float *)((byte *)ri + 8) = (float)0.0;
+					*( float *)((byte *)ri + 12) = (float)0.0;
+			*( float *)((byte *)ri + 16) = 0.5F * Dimensions.x;
+			*( float *)((byte *)ri + 20) = 0.5F * Dimensions.z;
 				}
 			}
 			else
@@ -87,22 +87,22 @@ namespace Nevron.GLCore
 				if(m_bInverted)
 				{
 					float fUpperDistance = fUpper - fBottom;
-					*( float *)((int)ri + 8) = fUpperDistance * fXRatio;
-					*( float *)((int)ri + 12) = fUpperDistance * fZRatio;
+					*( float *)((byte *)ri + 8) = fUpperDistance * fXRatio;
+					*( float *)((byte *)ri + 12) = fUpperDistance * fZRatio;
 
 					float fLowerDistance = fLower - fBottom;
-					*( float *)((int)ri + 16) = fLowerDistance * fXRatio;
-					*( float *)((int)ri + 20) = fLowerDistance * fZRatio;
+					*( float *)((byte *)ri + 16) = fLowerDistance * fXRatio;
+					*( float *)((byte *)ri + 20) = fLowerDistance * fZRatio;
 				}
 				else
 				{
 					float fUpperDistance = fTop - fUpper;
-					*( float *)((int)ri + 8) = fUpperDistance * fXRatio;
-					*( float *)((int)ri + 12) = fUpperDistance * fZRatio;
+					*( float *)((byte *)ri + 8) = fUpperDistance * fXRatio;
+					*( float *)((byte *)ri + 12) = fUpperDistance * fZRatio;
 
 					float fLowerDistance = fTop - fLower;
-					*( float *)((int)ri + 16) = fLowerDistance * fXRatio;
-					*( float *)((int)ri + 20) = fLowerDistance * fZRatio;
+					*( float *)((byte *)ri + 16) = fLowerDistance * fXRatio;
+					*( float *)((byte *)ri + 20) = fLowerDistance * fZRatio;
 				}
 			}
 		}
