@@ -172,7 +172,8 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
                         break;
 
                     string filePath = Path.Combine(downloadPath, uid + ".eml");
-                    File.WriteAllText(filePath, text, System.Text.Encoding.Default);
+                    // The client gives one character per byte read, so ISO-8859-1 writes the bytes back unchanged.
+                    File.WriteAllText(filePath, text, System.Text.Encoding.GetEncoding("iso-8859-1"));
                     MessageFlags flags = new MessageFlags(false, false, false, false, false, false, false);
                     if (!destination.AddMessageWithDate(filePath, flags, (int)new FileInfo(filePath).Length, DateTime.Now))
                         break;
