@@ -146,5 +146,40 @@ namespace ZallaLio.Tests.Relay
 				store.Mailman.DeleteUser(ServerStore.Domain, "gmsrc");
 			}
 		}
+
+		[Fact]
+		public void ImapRetrievalKeepsTheNonAsciiTextOfAMessage()
+		{
+			int port = ServerStore.FreePort();
+			PooledIMAPServer server = store.StartImapServer(port);
+			Mail mail = new Mail();
+			string email = "imutf@" + ServerStore.Domain;
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "imutf", "imutf-pw", "Im Utf", SecurityFlags.BasicUser, false, 0, ""));
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "imsrc", "imsrc-pw", "Im Src", SecurityFlags.BasicUser, false, 0, ""));
+			try
+			{
+				// Added from a file of UTF-8 bytes, so the store counts its size in bytes.
+				string source = Path.Combine(store.Root, "imsrc-menu.eml");
+				File.WriteAllText(source, "From: sender@remote.test\r\nSubject: Menu\r\n\r\nCaf\u00e9 cr\u00e8me at noon.\r\n", new System.Text.UTF8Encoding(false));
+				MailboxManager sourceBoxes;
+				Assert.True(store.Mailman.GetMailboxManager("imsrc@" + ServerStore.Domain, out sourceBoxes));
+				Assert.True(sourceBoxes.GetMailbox("Inbox").AddMessageWithDate(source, new MessageFlags(false, false, false, false, false, false, false),
+					(int)new FileInfo(source).Length, DateTime.Now));
+				ImapAccountConfig account = new ImapAccountConfig { ServerAddress = "127.0.0.1", ServerPort = port, Username = "imsrc@" + ServerStore.Domain, Password = "imsrc-pw",
+					Guid = Guid.NewGuid().ToString("N"), UseOnlyOnce = true, IsManualRetrieval = true, AccountTypeDescription = "Other" };
+
+				MailboxImportStatus status = Import(mail, email, () => mail.DoOneTimeImapRetrieval(session, email, account));
+				Assert.Equal(1, status.Status["email"].NumberImported);
+				MailboxManager mm;
+				Assert.True(store.Mailman.GetMailboxManager(email, out mm));
+				Assert.True(mm.GetMailbox("Inbox").MessageArr.Single().Contains("Caf\u00e9 cr\u00e8me"));
+			}
+			finally
+			{
+				server.Stop();
+				store.Mailman.DeleteUser(ServerStore.Domain, "imutf");
+				store.Mailman.DeleteUser(ServerStore.Domain, "imsrc");
+			}
+		}
 	}
 }
