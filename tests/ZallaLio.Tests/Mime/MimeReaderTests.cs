@@ -97,5 +97,55 @@ namespace ZallaLio.Tests.Mime
 			Assert.Equal("plain", header.ContentSubtype);
 			Assert.Equal("7bit", header["content-transfer-encoding"].Value);
 		}
+
+		[Fact]
+		public void DigestEntryWithoutContentTypeHoldsAPlainTextMessage()
+		{
+			string path = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllText(path,
+					"Content-Type: multipart/digest; boundary=\"d1\"\r\n" +
+					"\r\n" +
+					"--d1\r\n" +
+					"\r\n" +
+					"From: Bob <bob@example.test>\r\n" +
+					"Subject: first\r\n" +
+					"\r\n" +
+					"Body one\r\n" +
+					"--d1--\r\n");
+				MimePart entry = (MimePart)Assert.Single(new MimeReader(path).MainPart.Parts);
+				Assert.Equal("message", entry.Header.ContentType);
+
+				MimePart message = (MimePart)Assert.Single(entry.Parts);
+				Assert.Equal("text", message.Header.ContentType);
+				Assert.Equal("plain", message.Header.ContentSubtype);
+				Assert.Empty(message.Parts);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void UnquotedDisplayNameKeepsAllItsWords()
+		{
+			RFC2822Address address = new RFC2822AddressLine("John Q Smith <john@example.test>").Addresses[0];
+
+			Assert.Equal("John Q Smith", address.displayName);
+			Assert.Equal("john", address.localPart);
+			Assert.Equal("example.test", address.domain);
+		}
+
+		[Fact]
+		public void SettingReturnPathReplacesTheOneThereIs()
+		{
+			RFC2822Header header = new RFC2822Header("Return-Path: <a@example.test>\r\nSubject: hi\r\n\r\n");
+			header["Return-Path"] = "<b@example.test>";
+
+			Assert.Equal("Return-Path: <b@example.test>\r\nSubject: hi\r\n\r\n", header.ToString());
+			Assert.Equal("b@example.test", header.ReturnPath);
+		}
 	}
 }
