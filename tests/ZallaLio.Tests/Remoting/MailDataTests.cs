@@ -60,5 +60,17 @@ namespace ZallaLio.Tests.Remoting
             string weight = text.Substring(text.LastIndexOf('=') + 1);
             Assert.Equal("12", weight.Substring(0, weight.IndexOf(']')).Trim());
         }
+
+        [Fact]
+        public void ANullDataObjectOnTheLeftIsUnequalToAnother()
+        {
+            AliasData noAlias = null;
+            Folder noFolder = null;
+            MessageInfo noMessage = null;
+
+            Assert.False(noAlias == new AliasData("sales", new string[0], false));
+            Assert.False(noFolder == new Folder("Inbox", 1, 0, "Inbox"));
+            Assert.True(noMessage != new MessageInfo(1, 1));
+        }
     }
 }
