@@ -121,7 +121,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// </summary>
         public void Clear()
         {
-            lock(ipHT)
+            lock(ipHT.SyncRoot)
                 ipHT.Clear();
             lock(ipRanges)
                 ipRanges = new IPRange[0];
