@@ -958,7 +958,7 @@ namespace EvbeDex.ZallaLio.RelayServer
         public void ReportDeliveries()
         {
             Domain domain = null;
-            lock (namesList)
+            lock (namesList.SyncRoot)
             {
                 foreach (MessageTrackItem item in namesList)
                 {
