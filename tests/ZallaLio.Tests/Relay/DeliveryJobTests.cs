@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.MailingLists;
+using ZallaLio.Config.ContentFilters;
 using ZallaLio.Config.MailingLists;
 using ZallaLio.Config.PopRetrieval;
 using EvbeDex.ZallaLio.RelayServer;
@@ -87,6 +88,29 @@ namespace ZallaLio.Tests.Relay
 
 			Deliver("rl-sender@" + ServerStore.Domain, "rl-owner@" + ServerStore.Domain, "for the owner",
 				() => HasSubject(Mailbox("rl-owner"), "for the owner") && HasSubject(Mailbox("rl-target"), "for the owner") && HasSubject(Mailbox("rl-sender"), "away"));
+		}
+
+		[Fact]
+		public void UsersFilterStillRunsWhenTheGlobalSubjectFilterMatches()
+		{
+			User owner = NewUser("rl-owner");
+			NewUser("rl-target");
+			ContentFilterGroup group = new ContentFilterGroup(1, "clearance to target");
+			group.filters = new[] { new ContentFilter2(new[] { "clearance" }, ContentFilterFieldType2.WordsInSubject, ContentFilterType2.Contains) };
+			group.actions = new[] { new ContentFilterAction2(ContentFilterActionType2.Forward, "rl-target@" + ServerStore.Domain) };
+			owner.Settings.contentFilterGroups = new[] { group };
+			store.Mailman.settings.SysAdminSettings.globalFilter_SubjectSearchText = "clearance";
+			store.Mailman.settings.SysAdminSettings.globalFilter_EnableSubjectFilter = true;
+			try
+			{
+				Deliver("shop@remote.test", "rl-owner@" + ServerStore.Domain, "clearance sale",
+					() => HasSubject(Mailbox("rl-target"), "clearance sale"));
+			}
+			finally
+			{
+				store.Mailman.settings.SysAdminSettings.globalFilter_EnableSubjectFilter = false;
+				store.Mailman.settings.SysAdminSettings.globalFilter_SubjectSearchText = string.Empty;
+			}
 		}
 
 		// An SMTP server on 127.0.0.1:25, the port MX delivery uses, taking every recipient
