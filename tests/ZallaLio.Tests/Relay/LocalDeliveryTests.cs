@@ -1,3 +1,4 @@
+using System.IO;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer;
 using ZallaLio.Tests.Servers;
@@ -38,6 +39,18 @@ namespace ZallaLio.Tests.Relay
 			{
 				delivery.Stop();
 			}
+		}
+
+		[Fact]
+		public void SpamDetailsInASpoolHeaderSurviveItsReloadAndRewrite()
+		{
+			string path = Path.Combine(store.Root, "spamdetail.hdr");
+			File.WriteAllText(path, "Written \r\nsender@remote.test\r\ncarol@" + ServerStore.Domain + ",dave@" + ServerStore.Domain + "\r\nretry: 0\r\nspamdetail: SPF: fail\r\n");
+			SpoolHeader header = new SpoolHeader(path);
+			// A delivered recipient leaves the header, which is written again.
+			header.RemoveRecipient("carol@" + ServerStore.Domain, true, false);
+			Assert.Equal(new[] { "SPF: fail" }, header.SpamDetails);
+			Assert.Contains("spamdetail: SPF: fail\r\n", File.ReadAllText(path));
 		}
 	}
 }
