@@ -6,6 +6,7 @@ using EvbeDex.ZallaLio.MailStore.MailingLists;
 using ZallaLio.Config.ContentFilters;
 using ZallaLio.Config.MailingLists;
 using ZallaLio.Config.PopRetrieval;
+using ZallaLio.Config.Smarthost;
 using EvbeDex.ZallaLio.RelayServer;
 using EvbeDex.ZallaLio.RelayServer.PopRetrieval;
 using ZallaLio.Tests.EvbeDex;
@@ -165,6 +166,29 @@ namespace ZallaLio.Tests.Relay
 			using (MxServer())
 				Deliver("rl-sender@" + ServerStore.Domain, "reject@remote.test", "will bounce",
 					() => HasSubject(Mailbox("rl-sender"), "Delivery Failure"));
+		}
+
+		[Fact]
+		public void ForwardSentThroughADomainForwardGatewayGetsAnSrsSender()
+		{
+			User owner = NewUser("rl-owner");
+			owner.ForwardList = new[] { "someone@remote.test" };
+			store.Mailman.settings.smartHostManager.Add(new SmartHost { Type = SmartHostType.DomainForward, Address = "127.0.0.1", DomainsToForward = new[] { "remote.test" } });
+			try
+			{
+				using (Dns())
+				using (ScriptedServer mx = MxServer())
+				{
+					Deliver("far@elsewhere.test", "rl-owner@" + ServerStore.Domain, "forwarded on",
+						() => { lock (mx.Received) return mx.Received.Contains("Subject: forwarded on") && mx.Received.Contains("QUIT"); });
+					lock (mx.Received)
+						Assert.Contains(mx.Received, line => line.StartsWith("MAIL FROM:<SRS0="));
+				}
+			}
+			finally
+			{
+				store.Mailman.settings.smartHostManager.Clear();
+			}
 		}
 
 		[Fact]
