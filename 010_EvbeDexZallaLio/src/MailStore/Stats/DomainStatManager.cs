@@ -68,9 +68,9 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
                     // key GetStatFile builds.
                     string filename = Path.GetFileNameWithoutExtension(statFilePath).ToLowerInvariant();
                     string[] parts = filename.Split(new char[] { '.' });
-                    // Only names that do not split into three parts are indexed; "2023.4" gives
-                    // parts "2023" and "4".
-                    if (parts.Length != 3)
+                    // Only names that split into two parts are indexed; "2023.4" gives parts
+                    // "2023" and "4".
+                    if (parts.Length == 2)
                     {
                         int year = -1;
                         int month = -1;
