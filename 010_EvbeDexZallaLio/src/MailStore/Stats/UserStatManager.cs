@@ -53,6 +53,9 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
         {
             lock (statFileDictLockObject)
             {
+                if (loaded)
+                    return;
+
                 if (!Directory.Exists(statDirectory))
                 {
                     Directory.CreateDirectory(statDirectory);
