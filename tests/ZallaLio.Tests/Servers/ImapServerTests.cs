@@ -61,6 +61,23 @@ namespace ZallaLio.Tests.Servers
 		}
 
 		[Fact]
+		public void SearchOfOnlyAMessageSetFindsItsMessages()
+		{
+			store.Mailman.AddUser(ServerStore.Domain, "sid", "sid-pw", "sid Example", SecurityFlags.BasicUser, false, 0, "");
+			store.AddInboxMessage("sid", "setsearch", "one");
+
+			using (LineClient c = new LineClient(port))
+			{
+				Assert.StartsWith("* OK", c.ReadLine());
+				Ok(c, "s1", "LOGIN sid@" + ServerStore.Domain + " sid-pw");
+				Ok(c, "s2", "SELECT INBOX");
+				Assert.Contains("* SEARCH 1", Ok(c, "s3", "SEARCH 1"));
+				Assert.Contains(Ok(c, "s4", "UID SEARCH 1:*"), l => l.StartsWith("* SEARCH ") && l.Length > "* SEARCH ".Length);
+				Ok(c, "s5", "LOGOUT");
+			}
+		}
+
+		[Fact]
 		public void WrongPasswordIsRefused()
 		{
 			using (LineClient c = new LineClient(port))
