@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.Bayesian_Filtering;
 using EvbeDex.ZallaLio.MailStore.MailingLists;
@@ -141,6 +142,44 @@ namespace ZallaLio.Tests.MailStore
 
 			float score = new SpamChecker(Path.Combine(dir, "message.eml"), filter).GetSpamProbability();
 			Assert.Equal(BayesianFilter.CalculateSpamProbability(new[] { 0.99f, 0.05f }), score);
+		}
+
+		[Fact]
+		public void TrimToALimitOf2048MBOrMoreKeepsASmallMailbox()
+		{
+			string dir = Path.Combine(store.Root, "trim-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			Mailbox inbox;
+			Assert.True(Mailbox.Create(dir, "Inbox", out inbox));
+			for (int i = 0; i < 3; i++)
+			{
+				string text = "Subject: t" + i + "\r\n\r\nbody\r\n";
+				inbox.AddMessage(ref text, new MessageFlags(), true);
+			}
+
+			inbox.Trim(2048);
+
+			Assert.Equal(3, inbox.MessageArr.Count);
+		}
+
+		[Fact]
+		public void RenamingAFolderLeavesItsNamesakeAndUnsubscribingIsKeptOnDisk()
+		{
+			string dir = Path.Combine(store.Root, "folders-" + Guid.NewGuid().ToString("N"));
+			string rejection;
+			MailboxManager mm = new MailboxManager("fay@" + DomainName, dir);
+			Assert.True(mm.CreateMailbox("Work"));
+			Assert.True(mm.CreateMailbox("Workshop"));
+			string text = "Subject: tools\r\n\r\nbody\r\n";
+			mm.AddMessage(ref text, "Workshop", false);
+
+			Assert.True(mm.RenameMailbox("Work", "Job", out rejection));
+			Assert.NotNull(mm.GetMailbox("Job"));
+			Assert.NotNull(mm.GetMailbox("Workshop"));
+			Assert.Equal(1, mm.GetMailbox("Workshop").MessageArr.Count);
+
+			Assert.True(mm.Unsubscribe("Workshop", out rejection));
+			Assert.DoesNotContain("Workshop", new MailboxManager("fay@" + DomainName, dir).SubscribedList.Cast<string>());
 		}
 
 		[Fact]
