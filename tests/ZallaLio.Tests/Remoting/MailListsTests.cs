@@ -58,6 +58,56 @@ namespace ZallaLio.Tests.Remoting
         }
 
         [Fact]
+        public void ReplyToListIsKeptAndAListsSubscribersArePagedWithoutAType()
+        {
+            Mail mail = new Mail();
+            MailingList settings = NewList("mlreply");
+            settings.ReplyToList = true;
+            MailingList list = mail.AddMailList(session, ServerStore.Domain, settings);
+            try
+            {
+                Assert.True(mail.GetMailListById(session, ServerStore.Domain, list.ID).ReplyToList);
+
+                mail.AddMailListSubscribers(session, "mlreply@" + ServerStore.Domain, new[] { "pager@remote.test" }, ListSubscriberType.Subscriber);
+                long total;
+                var page = mail.GetPagedMailListSubscribersForGrid(session, ServerStore.Domain, 0, 10, "s.EmailAddress", list.ID, "", out total);
+
+                Assert.Equal(1, total);
+                Assert.Equal("pager@remote.test", page.Single().EmailAddress);
+            }
+            finally
+            {
+                Remove(mail, list, "pager@remote.test");
+            }
+        }
+
+        [Fact]
+        public void SavingASubscriberWhoseAddressIsStoredMovesTheStoredOneAndKeepsItsBounceAddress()
+        {
+            Mail mail = new Mail();
+            MailingList first = mail.AddMailList(session, ServerStore.Domain, NewList("mlfirst"));
+            MailingList second = mail.AddMailList(session, ServerStore.Domain, NewList("mlsecond"));
+            try
+            {
+                mail.AddMailListSubscribers(session, "mlfirst@" + ServerStore.Domain, new[] { "same@remote.test" }, ListSubscriberType.Subscriber);
+                ListSubscriber stored = mail.GetMailListSubscribers(session, ServerStore.Domain, "").Single(s => s.EmailAddress == "same@remote.test");
+
+                ListSubscriber again = new ListSubscriber("same@remote.test");
+                again.SubscribedLists.Add(second);
+                mail.SaveMailListSubscriberWithDetails(session, ServerStore.Domain, again, ListSubscriberType.Subscriber);
+
+                Assert.Empty(mail.GetMailListSubscribers(session, ServerStore.Domain, "mlfirst@" + ServerStore.Domain));
+                Assert.Equal(new[] { "same@remote.test" }, mail.GetMailListSubscribers(session, ServerStore.Domain, "mlsecond@" + ServerStore.Domain).Select(s => s.EmailAddress).ToArray());
+                Assert.Equal(stored.BounceAddress, mail.GetMailListSubscribers(session, ServerStore.Domain, "").Single(s => s.EmailAddress == "same@remote.test").BounceAddress);
+            }
+            finally
+            {
+                Remove(mail, first, "same@remote.test");
+                mail.DeleteMailListById(session, ServerStore.Domain, second.ID);
+            }
+        }
+
+        [Fact]
         public void SetSubscribersReplacesTheSetAndNonAdminsSeeOnlyListsTheyModerate()
         {
             Mail mail = new Mail();
