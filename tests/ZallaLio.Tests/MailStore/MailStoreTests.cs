@@ -183,6 +183,37 @@ namespace ZallaLio.Tests.MailStore
 		}
 
 		[Fact]
+		public void ADamagedNotesFileIsNotOverwritten()
+		{
+			string dir = Path.Combine(store.Root, "notes-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			string notesFile = Path.Combine(dir, "notes.xml");
+			string damaged = "<notes><note><uid>n1</uid><data>kept</data></note><note><uid>n2";
+			File.WriteAllText(notesFile, damaged);
+			User user = new User(dir, "nina", DomainName);
+
+			Assert.ThrowsAny<Exception>(() => user.GetNotes("default"));
+			Assert.ThrowsAny<Exception>(() => user.SaveNotes());
+
+			Assert.Equal(damaged, File.ReadAllText(notesFile));
+		}
+
+		[Fact]
+		public void ATaskWithAnUnreadableValueDoesNotEndTheLoad()
+		{
+			string dir = Path.Combine(store.Root, "tasks-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "default_taskData.xml"),
+				"<tasks><event><uid>t1</uid><dataversion>x</dataversion></event><event><uid>t2</uid></event></tasks>");
+			TaskData tasks = new TaskData();
+			tasks.MailboxTaskPath = Path.Combine(dir, "default");
+
+			tasks.Load();
+
+			Assert.Equal(new[] { "t1", "t2" }, tasks.Events.Select(e => e.UID).ToArray());
+		}
+
+		[Fact]
 		public void MailingListDatabaseIsCreatedWithItsSchemaVersion()
 		{
 			Domain domain;
