@@ -214,6 +214,19 @@ namespace ZallaLio.Tests.MailStore
 		}
 
 		[Fact]
+		public void TheBounceAddressOfAListWithAHyphenIsRecognised()
+		{
+			var list = new global::ZallaLio.Config.MailingLists.MailingList { ListAddress = "team-news" };
+			var subscriber = new global::ZallaLio.Config.MailingLists.ListSubscriber("x@remote.test") { BounceAddress = BounceAddressGenerator.Generate() };
+			BounceAddressDetails details;
+
+			Assert.True(BounceAddressGenerator.TryParse(BounceAddressGenerator.GetForSubscriber(subscriber, list, DomainName), out details));
+			Assert.Equal("team-news", details.ListName);
+			Assert.Equal(DomainName, details.DomainName);
+			Assert.Equal(subscriber.BounceAddress, details.BounceAddressIdentifier.ToString("N"));
+		}
+
+		[Fact]
 		public void MailingListDatabaseIsCreatedWithItsSchemaVersion()
 		{
 			Domain domain;
