@@ -722,7 +722,7 @@ namespace EvbeDex.ZallaLio.MailStore {
                 GroupFile groupFile = GetGroupFile(creation);
                 groupFile.AddFromText(ref messageText, uid);
 
-                MailMessage newMailMessage = new MailMessage(groupFile, uid, creation, messageText.Length, flags);
+                MailMessage newMailMessage = new MailMessage(groupFile, uid, creation, System.Text.Encoding.Default.GetByteCount(messageText), flags);
 
                 AddMessage(newMailMessage);
             }
@@ -830,7 +830,7 @@ namespace EvbeDex.ZallaLio.MailStore {
 
                 groupFile.AddFromText(ref messageText, uid);
 
-                MailMessage newMailMessage = new MailMessage(groupFile, uid, creation, messageText.Length, flags);
+                MailMessage newMailMessage = new MailMessage(groupFile, uid, creation, System.Text.Encoding.Default.GetByteCount(messageText), flags);
 
                 AddMessage(newMailMessage);
             }
@@ -1273,8 +1273,7 @@ namespace EvbeDex.ZallaLio.MailStore {
                             break;
                     }
                 }
-                // The size recorded is the text length in characters.
-                MailMessage newMailMessage = new MailMessage(groupFile, uid, internalDate, messageText.Length, messageFlags);
+                MailMessage newMailMessage = new MailMessage(groupFile, uid, internalDate, System.Text.Encoding.Default.GetByteCount(messageText), messageFlags);
                 this.AddMessage(newMailMessage);
             }
         }
