@@ -265,11 +265,7 @@ namespace RenbeRix.UserControls
             {
                 variableDropdown = new EditorDropDown("VariableDropDown") { Text = ResourceManager.GetGlobalResourceString("@Variables") };
             }
-
-            if (variableDropdown != null)
-            {
-                variableDropdown.Visible = true;
-            }
+            variableDropdown.Visible = true;
 
             // Raised here as well as in OnLoad, which lets callers show variables on a postback,
             // when OnLoad skipped setup.
