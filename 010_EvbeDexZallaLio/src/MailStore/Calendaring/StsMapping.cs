@@ -130,10 +130,7 @@ namespace EvbeDex.ZallaLio.MailStore.Calendaring
 			if (linksToUpdate.Length + deletedLinks.Length > 0)
 				changeVersion += 1;
 
-			lock (stsMapLockObj)
-			{
-				linkList = newList;
-			}
+			linkList = newList;
 			}
 		}
 
