@@ -193,37 +193,7 @@ namespace EvbeDex.ZallaLio.Remoting
                     // clearing.
                     if (Mail.mailman.GetDomain(domainName, out domain))
                     {
-                        // userName is the filter handed to ListUsers. The all-users path passes
-                        // "*", and the single-user path passes the local part of the address.
-                        User[] users = domain.ListUsers(userName);
-                        for (int i = 0; i < users.Length; i++)
-                        {
-                            try
-                            {
-                                // Listed users may not be loaded yet. Each one is loaded before
-                                // ChangeUserSettings reads or writes its settings and saves it.
-                                if (!users[i].IsLoaded)
-                                    users[i].Load();
-
-                                ChangeUserSettings(users[i], domain);
-                                // Set after ChangeUserSettings has saved the user, so the index points
-                                // at the last user whose changes are stored.
-                                globalUpdateIndex = i;
-                            }
-                            catch (System.Exception)
-                            { }
-                        }
-                        if (users.Length == 0 && (userUpdateType == GlobalUserUpdateType.DefaultUserSettingsOnly || userUpdateType == GlobalUserUpdateType.DefaultsAndUserSettings))
-                        {
-                            try
-                            {
-                                foreach (GlobalUpdate updateItem in globalDomainUpdateItems)
-                                    UpdateDomainUserDefaults(domain, updateItem);
-                                domain.SaveSettings();
-                            }
-                            catch (System.Exception)
-                            { }
-                        }
+                        UpdateDomainUsers(domain);
                     }
                 }
                 else
@@ -232,32 +202,7 @@ namespace EvbeDex.ZallaLio.Remoting
                     // the total.
                     domainsList = Mail.mailman.DomainsArr;
                     for (int j = 0; j < domainsList.Count; j++)
-                    {
-                        User[] users = domainsList[j].ListUsers(userName);
-                        for (int i = 0; i < users.Length; i++)
-                        {
-                            try
-                            {
-                                if (!users[i].IsLoaded)
-                                    users[i].Load();
-                                ChangeUserSettings(users[i], domainsList[j]);
-                                globalUpdateIndex = i;
-                            }
-                            catch (System.Exception)
-                            { }
-                        }
-                        if (users.Length == 0 && (userUpdateType == GlobalUserUpdateType.DefaultUserSettingsOnly || userUpdateType == GlobalUserUpdateType.DefaultsAndUserSettings))
-                        {
-                            try
-                            {
-                                foreach (GlobalUpdate updateItem in globalDomainUpdateItems)
-                                    UpdateDomainUserDefaults(domainsList[j], updateItem);
-                                domainsList[j].SaveSettings();
-                            }
-                            catch (System.Exception)
-                            { }
-                        }
-                    }
+                        UpdateDomainUsers(domainsList[j]);
                 }
             }
             finally
@@ -265,6 +210,45 @@ namespace EvbeDex.ZallaLio.Remoting
                 // Cleared in finally so status stops reporting a run once the worker body leaves,
                 // whether it finishes normally or by an exception.
                 globalUpdateIsRunning = false;
+            }
+        }
+
+        /// <summary>
+        /// Changes the settings of the domain's users that userName lists, one at a time; a domain
+        /// without such users still gets its new-user defaults.
+        /// </summary>
+        private static void UpdateDomainUsers(Domain domain)
+        {
+            // userName is the filter handed to ListUsers. The all-users path passes
+            // "*", and the single-user path passes the local part of the address.
+            User[] users = domain.ListUsers(userName);
+            for (int i = 0; i < users.Length; i++)
+            {
+                try
+                {
+                    // Listed users may not be loaded yet. Each one is loaded before
+                    // ChangeUserSettings reads or writes its settings and saves it.
+                    if (!users[i].IsLoaded)
+                        users[i].Load();
+
+                    ChangeUserSettings(users[i], domain);
+                    // Set after ChangeUserSettings has saved the user, so the index points
+                    // at the last user whose changes are stored.
+                    globalUpdateIndex = i;
+                }
+                catch (System.Exception)
+                { }
+            }
+            if (users.Length == 0 && (userUpdateType == GlobalUserUpdateType.DefaultUserSettingsOnly || userUpdateType == GlobalUserUpdateType.DefaultsAndUserSettings))
+            {
+                try
+                {
+                    foreach (GlobalUpdate updateItem in globalDomainUpdateItems)
+                        UpdateDomainUserDefaults(domain, updateItem);
+                    domain.SaveSettings();
+                }
+                catch (System.Exception)
+                { }
             }
         }
 
