@@ -229,15 +229,17 @@ namespace EvbeDex.ZallaLio.MailStore
 				if (partItem.StartsWith("BODY"))
 				{
 					string partValue;
+					byte[] literal;
 					BodySection bodySection = ImapParser.ParseBodySection(partItem);
 					switch (bodySection.sectionName)
 					{
 						case "HEADER":
 							response = message.Header.ToString();
 							// The count is of the bytes Encoding.Default sends for the text.
-							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, Encoding.Default.GetByteCount(response));
+							literal = Encoding.Default.GetBytes(response);
+							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, literal.Length);
 							byteFeeder(Encoding.Default.GetBytes(partValue));
-							byteFeeder(Encoding.Default.GetBytes(response));
+							byteFeeder(literal);
 							break;
 						case "HEADER.FIELDS":
 							httpWriter = new StringBuilder();
@@ -250,9 +252,10 @@ namespace EvbeDex.ZallaLio.MailStore
 							// The trailing blank line closes the header block and is included in
 							// the announced length.
 							httpWriter.Append("\r\n");
-							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, Encoding.Default.GetByteCount(httpWriter.ToString()));
+							literal = Encoding.Default.GetBytes(httpWriter.ToString());
+							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, literal.Length);
 							byteFeeder(Encoding.Default.GetBytes(partValue));
-						    byteFeeder(Encoding.Default.GetBytes(httpWriter.ToString()));
+						    byteFeeder(literal);
 							break;
 						case "HEADER.FIELDS.NOT":
 							httpWriter = new StringBuilder();
@@ -274,9 +277,10 @@ namespace EvbeDex.ZallaLio.MailStore
 									httpWriter.AppendFormat("{0}\r\n", field.ToString());
 							}
 							httpWriter.Append("\r\n");
-							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, Encoding.Default.GetByteCount(httpWriter.ToString()));
+							literal = Encoding.Default.GetBytes(httpWriter.ToString());
+							partValue = string.Format("{0} {{{1}}}\r\n", bodySection.responseItem, literal.Length);
 							byteFeeder(Encoding.Default.GetBytes(partValue));
-							byteFeeder(Encoding.Default.GetBytes(httpWriter.ToString()));
+							byteFeeder(literal);
 							break;
 						case "TEXT":
 							// The start offset is clamped to the body size and the length to what
