@@ -26,9 +26,6 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			string statPath = GetFilePath(DateTime.Now);
 
-			FileStream fs = null;
-			BinaryReader br = null;
-
 			//If the stat file for the month doesn't exist, create
 			//it and return.  We're already to go to write stats
 			if(!File.Exists(statPath))
@@ -40,19 +37,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				return;
 			}
 			
-			try
-			{
-				fs = File.Open(statPath, System.IO.FileMode.Open);
-				br = new BinaryReader(fs);
-				currentHeader.Load(br);
-			}
-			finally
-			{
-                if(br != null)
-                    br.Close();
-                else if(fs != null)
-				    fs.Close();
-			}
+			currentHeader = LoadHeader(statPath);
 
 			//initialize our traffic so we can increment
 			//incoming messages, instead of writing each message
