@@ -181,14 +181,26 @@ namespace EvbeDex.ZallaLio.SmtpClient
             while (true)
             {
                 // Available counts raw socket bytes, so under TLS it counts encrypted data.
-                if (this.socket.Available > 0)
+                if (this.useSsl || this.socket.Available > 0)
                 {
                     if (this.useSsl)
                     {
                         // A fixed 8192-byte buffer is used because Available does not give the
-                        // decrypted size.
+                        // decrypted size. The TLS stream may hold decrypted data that the socket
+                        // no longer reports, so it is read directly with the command timeout.
                         b = new Byte[8192];
-                        int cnt = this.sslStream.Read(b, 0, 8192);
+                        int cnt;
+                        this.sslStream.ReadTimeout = Math.Max(commandTimeOut, 1);
+                        try
+                        {
+                            cnt = this.sslStream.Read(b, 0, 8192);
+                        }
+                        catch (IOException)
+                        {
+                            break;
+                        }
+                        if (cnt == 0)
+                            break;
                         totalBytesReceived = totalBytesReceived + cnt;
                         memStream.Seek(0, SeekOrigin.End);
                         memStream.Write(b, 0, cnt);
