@@ -130,7 +130,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
                 }
 
                 if (useSsl)
-                    clientConnection.InitiateSsl(false);
+                    clientConnection.InitiateSsl(validateAllCerts);
 
 
                 if (recipientList.Count == 0)
