@@ -61,31 +61,31 @@ namespace ZallaLio.Config.AutoClean
 		/// <summary>
 		/// The processing goal of the auto clean (in bytes)
 		/// </summary>
-		public int ProcessGoalBytes {
+		public long ProcessGoalBytes {
 			get {
 				if (_processGoalBytes == -1) {
-					// The multiplication is int arithmetic, e.g. 5 MB gives 5 * 1024 * 1024 =
-					// 5242880 bytes; values of 2048 MB or more overflow int.
-					_processGoalBytes = ProcessGoalMB * 1024 * 1024;
+					// The multiplication is long arithmetic, e.g. 5 MB gives 5 * 1024 * 1024 =
+					// 5242880 bytes; values of 2048 MB or more do not overflow.
+					_processGoalBytes = (long)ProcessGoalMB * 1024 * 1024;
 				}
 				return _processGoalBytes;
 			}
 		}
-		private int _processGoalBytes = -1;
+		private long _processGoalBytes = -1;
 		
 		/// <summary>
 		/// The processing threshold of the auto clean (in bytes)
 		/// </summary>
-		public int ProcessThresholdBytes {
+		public long ProcessThresholdBytes {
 			get {
 				if (_processThresholdBytes == -1) {
-					// Same int arithmetic as the goal: the default 10 MB gives 10485760 bytes.
-					_processThresholdBytes = ProcessThresholdMB * 1024 * 1024;
+					// Same arithmetic as the goal: the default 10 MB gives 10485760 bytes.
+					_processThresholdBytes = (long)ProcessThresholdMB * 1024 * 1024;
 				}
 				return _processThresholdBytes;
 			}
 		}
-		private int _processThresholdBytes = -1;
+		private long _processThresholdBytes = -1;
 		
 		/// <summary>
 		/// The guid of the setting
