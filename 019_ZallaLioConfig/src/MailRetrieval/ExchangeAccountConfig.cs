@@ -66,7 +66,7 @@ namespace ZallaLio.Config.MailRetrieval
         /// <summary>EWS Url</summary>
         public string WebServiceUrl
         {
-            get { return String.Format("{0}://{1}:{2}/EWS/Exchange.asmx", (UseSsl ? "https" : "http"), ServerAddress, (UseSsl ? 443 : 80)); }
+            get { return String.Format("{0}://{1}:{2}/EWS/Exchange.asmx", (UseSsl ? "https" : "http"), ServerAddress, (ServerPort != 80 ? ServerPort : (UseSsl ? 443 : 80))); }
         }
 
         /// <summary>
