@@ -118,10 +118,10 @@ namespace EvbeDex.ZallaLio.SmtpClient
         {
             get
             {
-                // Reads the field directly and does not trigger the lazy load, so it throws if
-                // DnsServers has never been read or was reset to null.
-                if (_dnsServers.Length > 0)
-                    return _dnsServers[0];
+                // Goes through DnsServers, so the list is loaded on first use or after a reset.
+                string[] servers = DnsServers;
+                if (servers.Length > 0)
+                    return servers[0];
                 else
                     return "";
             }
@@ -140,7 +140,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
         /// </summary>
         static private MXRecord[] ResolveInternalMXRecords(string domainName)
         {
-            Dns dns = new Dns();
+            Dart.PowerTCP.Sockets.Dns dns = new Dart.PowerTCP.Sockets.Dns();
             ArrayList alMXRecords = new ArrayList(16);
             foreach (string dnsServer in DnsServers)
             {
