@@ -262,7 +262,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 				SRS1 nextSRS1 = new SRS1();
 				nextSRS1.bForwardingDomain = newSRS0.SendingServer;
 				nextSRS1.bHHH = newSRS0.HHH;
-				nextSRS1.bTT = TimeStamp.Generate();
+				nextSRS1.bTT = newSRS0.TT;
 				nextSRS1.OriginalSenderServer = newSRS0.OriginalSenderServer;
 				nextSRS1.OriginalSenderUser = newSRS0.OriginalSenderUser;
 				nextSRS1.SendingServer = thisDomainName;
@@ -301,6 +301,8 @@ namespace EvbeDex.ZallaLio.SmtpClient
 			{
 				if(!newSRS1.ValidateHash())
 					throw new Exception("BOUNCE FAILED VALIDATION on " + thisDomainName);	// bounce failed validation
+				if(!TimeStamp.Validate(newSRS1.bTT))
+					throw new Exception("BOUNCE FAILED VALIDATION on " + thisDomainName);	// bounce failed validation
 
 				newPath.HHH = newSRS1.bHHH;
 				newPath.OriginalSenderServer = newSRS1.OriginalSenderServer;
@@ -312,6 +314,8 @@ namespace EvbeDex.ZallaLio.SmtpClient
 			else if(newPath.Parse(email))
 			{
 				if(!newPath.ValidateHash())
+					throw new Exception("BOUNCE FAILED VALIDATION on " + thisDomainName);	// bounce failed validation
+				if(!TimeStamp.Validate(newPath.TT))
 					throw new Exception("BOUNCE FAILED VALIDATION on " + thisDomainName);	// bounce failed validation
 				return newPath.OriginalSenderUser + "@" + newPath.OriginalSenderServer;
 			}
