@@ -187,7 +187,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 			try
 			{
 				mxRecords = MXLookupDart.GetMXRecords(domainName);
-				// A null or empty result is logged as a failure. Null is still returned to the
+				// A null or empty result is logged as a failure. An empty list is returned to the
 				// caller.
 				if (mxRecords == null || mxRecords.Length == 0)
 					throw new Exception("Could not resolve " + domainName);
@@ -197,7 +197,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 				if (logHandler != null)
 					logHandler(e.Message);
 			}
-			return mxRecords;
+			return mxRecords == null ? new MXRecord[0] : mxRecords;
 		}
 
 		private void DoSend(string domainName, MXRecord[] mxRecords)
