@@ -135,6 +135,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 					try
 					{	
 						recipientList.Clear();
+						recipientsAccepted = false;
 						currentRecipient = currentRecipientBatch.CurrentRecipient;
 						StartSession(currentRecipientBatch.Domain);
 					}
@@ -286,6 +287,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 			for(int i=0; i<recipientList.Count; i++)
 			{
 				Recipient recipient = (Recipient)recipientList[i];
+				if(!recipient.result.succeeded) continue;
 				recipient.result.succeeded = false;
 				recipient.result.errorCode = errorCode;
 				recipient.result.errorText = errorText;
@@ -388,7 +390,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
 			}
 			else
 			{
-				string text = emailText.Replace("\n", "");
+				string text = emailText.Replace("\r\n", "\r").Replace("\n", "\r");
 				string[] dataLines = text.Split('\r');
 
 				int curIndex = 0;
