@@ -261,7 +261,7 @@ namespace TcpServerLib
         {
             try
             {
-                bool quit = false;
+                this.quit = false;
 
                 this.serverState = IMAP.ServerStateType.NonAuthenticated;
                 if (this.log != null)
@@ -331,6 +331,14 @@ namespace TcpServerLib
                 this.clientSocket.Close();
                 if (this.mailboxManager != null)
                 {
+                    try
+                    {
+                        this.mailboxManager.sessionPingEvent -= new SessionPingDelegate(MailboxPingHandler);
+                    }
+                    catch
+                    {
+                    }
+
                     this.mailboxManager.Save();
                     this.mailboxManager.FreeMemory();
                     this.mailboxManager.ReleaseAccess(this.sessionID);
@@ -1490,13 +1498,16 @@ namespace TcpServerLib
                     this.BadCommand(tag + " BAD APPEND could not retrieve literal argument\r\n");
                     return;
                 }
+                bool readOnlyBackup = this.isMailboxReadOnly;
                 mailbox = GetMailbox(mailboxName);
+                bool appendReadOnly = this.isMailboxReadOnly;
+                this.isMailboxReadOnly = readOnlyBackup;
                 if (mailbox == null)
                 {
                     this.SendData(string.Format("{0} NO [TRYCREATE] APPEND mailbox does not exist\r\n", tag));
                     return;
                 }
-                if (isMailboxReadOnly)
+                if (appendReadOnly)
                 {
                     this.BadCommand(string.Format("{0} BAD APPEND mailbox is readonly\r\n", tag));
                     return;
@@ -2187,8 +2198,7 @@ namespace TcpServerLib
                         rejectionInfo = "Bad Arguments";
                         return IMAP.CommandReplyType.BAD;
                     }
-                    StoreMessageFlags(arguments[1], arguments[2], arguments[3], true, out responseArr, out rejectionInfo);
-                    break;
+                    return StoreMessageFlags(arguments[1], arguments[2], arguments[3], true, out responseArr, out rejectionInfo);
 
                 case "COPY":
                     if (arguments.Length != 3 || arguments[1][0] == '(' || arguments[2][0] == '(')
@@ -2659,7 +2669,9 @@ namespace TcpServerLib
         {
             string[] dataItems = null;
             bool firstParameter = true;
+            bool readOnlyBackup = this.isMailboxReadOnly;
             Mailbox mailbox = this.GetMailbox(mailboxName);
+            this.isMailboxReadOnly = readOnlyBackup;
             if (mailboxName.IndexOf(" ") != -1)
             {
                 mailboxName = string.Format("\"{0}\"", mailboxName);
@@ -2912,6 +2924,7 @@ namespace TcpServerLib
             this.isMailboxReadOnly = readOnly;
 
             this.selectedMailbox = GetMailbox(mailbox);
+            this.isMailboxReadOnly = this.isMailboxReadOnly || readOnly;
             if (this.selectedMailbox == null)
             {
                 rejectionInfo = "mailbox does not exist";
@@ -3122,7 +3135,7 @@ namespace TcpServerLib
             }
             catch
             {
-                return false;
+                return true;
             }
         }
 
