@@ -23,9 +23,9 @@ namespace TcpServerLib.LDAP.BER
     public Bool (bool value, bool includeTypeDefinition)
     {
       if (includeTypeDefinition)
-        BuildBasicType (new byte[]{1}, DataType.Boolean, Encoding.Primitive);
+        BuildBasicType (new byte[]{(byte)(value ? 1 : 0)}, DataType.Boolean, Encoding.Primitive);
       else
-        BuildBasicType (new byte[]{1});
+        BuildBasicType (new byte[]{(byte)(value ? 1 : 0)});
 
       _value = value;
     }
