@@ -24,6 +24,7 @@ namespace TcpServerLib.LDAP.ClientApplications.SearchUtils
 				// substring choice tag follow.
 				theIndex = theIndex + _name.AllBytes.Length + 1;
 				DataLength length = new DataLength(container, theIndex);
+				int sequenceEnd = theIndex + length.Bytes.Length + length.Value;
 				theIndex = theIndex + length.Bytes.Length;
 
 				byte mapping = container[theIndex++];
@@ -45,7 +46,8 @@ namespace TcpServerLib.LDAP.ClientApplications.SearchUtils
 				}
 
 				_value = new Utf8String(container, theIndex, false);
-				theIndex = theIndex + _value.AllBytes.Length;
+				// Only the first substring is kept; any further substrings in the sequence are passed over.
+				theIndex = sequenceEnd;
 			}
 			else
 			{
