@@ -51,6 +51,7 @@ namespace TcpServerLib.LDAP
             int sessionStart = Environment.TickCount;
             int lastActive = sessionStart;
             LdapSwitchboard switchboard = new LdapSwitchboard( this );
+            byte[] pending = new byte[ 0 ];
 
             // Keep reading and processing client requests until either our session limit is up or
             // our command limit is up...
@@ -71,12 +72,22 @@ namespace TcpServerLib.LDAP
 
                 // Read socket...
                 byte[] data = ReadFromSocket();
-                // One read can hold several LDAP messages, or part of one; the queue below splits
-                // them.
+                // One read can hold several LDAP messages, or part of one; partial messages wait in
+                // pending and the queue below splits the complete ones.
                 Utilities.Debugging.ToOutputWindow( "Session; received bytes: " + data.Length );
 
                 // Build queue of messages contained in the data we read...
-                ClientMessageQueue queue = new ClientMessageQueue( data );
+                byte[] buffer = new byte[ pending.Length + data.Length ];
+                Buffer.BlockCopy( pending, 0, buffer, 0, pending.Length );
+                Buffer.BlockCopy( data, 0, buffer, pending.Length, data.Length );
+                int complete = CompleteMessagesLength( buffer );
+                pending = new byte[ buffer.Length - complete ];
+                Buffer.BlockCopy( buffer, complete, pending, 0, pending.Length );
+                if( complete == 0 )
+                    continue;
+                byte[] messages = new byte[ complete ];
+                Buffer.BlockCopy( buffer, 0, messages, 0, complete );
+                ClientMessageQueue queue = new ClientMessageQueue( messages );
 
                 // Process messages...
                 while( !queue.Empty )
@@ -123,6 +134,35 @@ namespace TcpServerLib.LDAP
             byte[] b = new byte[ clientSocket.Available ];
             clientSocket.Receive( b );
             return b;
+        }
+
+        static int CompleteMessagesLength( byte[] buffer )
+        {
+            int offset = 0;
+            while( offset + 2 <= buffer.Length )
+            {
+                int lenByte = buffer[ offset + 1 ];
+                int header = 2;
+                long length;
+                if( (lenByte & 0x80) == 0 )
+                    length = lenByte;
+                else
+                {
+                    int count = lenByte & 0x7F;
+                    if( count == 0 || count > 4 )
+                        return buffer.Length;
+                    if( offset + 2 + count > buffer.Length )
+                        break;
+                    length = 0;
+                    for( int i = 0; i < count; i++ )
+                        length = (length << 8) | buffer[ offset + 2 + i ];
+                    header += count;
+                }
+                if( offset + header + length > buffer.Length )
+                    break;
+                offset += header + (int)length;
+            }
+            return offset;
         }
 
         internal void LogError( Exception ex, global::ZallaLio.Config.Logging.LogLevels level )
