@@ -22,18 +22,20 @@ namespace TcpServerLib.LDAP.Utilities
 		public static bool ContainerContainsParts(string[] container, string[] parts, bool ignoreCase , bool trim)
 		{
 			ArrayList matches = new ArrayList();
-			foreach (string cItem in container)
+			foreach (string pItem in parts)
 			{
-				foreach (string pItem in parts)
+				bool found = false;
+				foreach (string cItem in container)
 				{
-					// Every equal pair between the two arrays adds a true, and nothing ever adds a
-					// false. The result therefore depends on how Boolean.Evaluate treats an array
-					// that is all true or empty.
+					// Each part adds one entry: true if some container item equals it, false
+					// otherwise. The result therefore depends on how Boolean.Evaluate treats an
+					// array that is empty.
 					if (trim == true && string.Compare(cItem.Trim() , pItem.Trim() , ignoreCase , CultureInfo.InvariantCulture) == 0)
-						matches.Add(true);
+						found = true;
 					else if (string.Compare(cItem , pItem , ignoreCase , CultureInfo.InvariantCulture) == 0)
-						matches.Add(true);
+						found = true;
 				}
+				matches.Add(found);
 			}
 
 			return Boolean.Evaluate(Boolean.Operator.And , matches.ToArray(typeof(bool)) as bool[]);
