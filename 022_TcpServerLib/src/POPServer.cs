@@ -52,10 +52,10 @@ namespace TcpServerLib
 				String ip = "";
 
 				ip = socket.RemoteEndPoint.ToString();
-				int comma = ip.IndexOf( ":" );
+				int comma = ip.LastIndexOf( ":" );
 				if( comma > -1 )
 				{
-					ip = ip.Substring( 0, comma );
+					ip = ip.Substring( 0, comma ).Trim( '[', ']' );
 				}
 
 				if( mailman.settings.AccessManagers_Pop.IsBlackListed( ip ) )
