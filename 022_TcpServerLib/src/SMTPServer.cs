@@ -17,7 +17,11 @@ namespace TcpServerLib
 				mailman = EvbeDex.ZallaLio.MailStore.Mailman.Get();
 				Log = new EvbeDex.ZallaLio.MailStore.Log( tcpSettings.LogFilePath , mailman.settings.LogSettings.smtpLogLevel );
 			}
-			catch{}
+			catch
+			{
+				if( mailman == null )
+					throw;
+			}
 		}
 
 		public MailSessionInfo[] GetConnectionInfo()
@@ -56,10 +60,10 @@ namespace TcpServerLib
 				String ip = "";
 
 				ip = socket.RemoteEndPoint.ToString();
-				int comma = ip.IndexOf( ":" );
+				int comma = ip.LastIndexOf( ":" );
 				if( comma > -1 )
 				{
-					ip = ip.Substring( 0, comma );
+					ip = ip.Substring( 0, comma ).Trim( '[', ']' );
 				}
 
 				if( socket.LocalEndPoint.ToString() != mailman.settings.SMTPSettings.SubPortIP + ":" + mailman.settings.SMTPSettings.SubPort.ToString() || !mailman.settings.SMTPSettings.SubEnabled )
