@@ -324,7 +324,10 @@ namespace TcpServerLib
 
 		private void AddSession(string sessionID, TcpSession tcpSession)
 		{
-			sessionsHash.Add(sessionID, tcpSession);
+			lock(this)
+			{
+				sessionsHash.Add(sessionID, tcpSession);
+			}
 			if (clientConnectedEvent != null) clientConnectedEvent(this, new ClientConnectedEventArgs(sessionID,tcpSession.connectedIP));
 			totalConnectionsSinceStart++;
 		}
