@@ -48,15 +48,15 @@ namespace TcpServerLib
 
             this.connectedIP = this.clientSocket.RemoteEndPoint.ToString();
 
-            int portIndex = this.connectedIP.IndexOf(":");
+            int portIndex = this.connectedIP.LastIndexOf(":");
 
             if (portIndex > -1)
             {
-                this.connectedIP = this.connectedIP.Substring(0, portIndex);
+                this.connectedIP = this.connectedIP.Substring(0, portIndex).Trim('[', ']');
             }
 
             this.localIP = this.clientSocket.LocalEndPoint.ToString();
-            portIndex = this.localIP.IndexOf(":");
+            portIndex = this.localIP.LastIndexOf(":");
 
             if (portIndex > -1)
             {
@@ -65,7 +65,7 @@ namespace TcpServerLib
                     this.localPort = int.Parse(this.localIP.Substring(portIndex + 1));
                 }
                 catch { }
-                this.localIP = this.localIP.Substring(0, portIndex);
+                this.localIP = this.localIP.Substring(0, portIndex).Trim('[', ']');
             }
 
         }
@@ -162,12 +162,21 @@ namespace TcpServerLib
             startTickCount = Environment.TickCount;
             while (true)
             {
-                if (clientSocket.Available > 0)
+                if (isSSL || clientSocket.Available > 0)
                 {
                     if (isSSL)
                     {
                         buffer = new byte[8192];
-                        lastReceivedByteCount = sslStream.Read(buffer, 0, 8192);
+                        sslStream.ReadTimeout = Math.Max(commandTimeOut, 1);
+                        try
+                        {
+                            lastReceivedByteCount = sslStream.Read(buffer, 0, 8192);
+                        }
+                        catch (IOException)
+                        {
+                            break;
+                        }
+                        if (lastReceivedByteCount == 0) break;
                         totalBytes += lastReceivedByteCount;
                     }
                     else
