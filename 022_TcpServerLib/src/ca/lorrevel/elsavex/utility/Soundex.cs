@@ -13,10 +13,11 @@ namespace ca.lorrevel.elsavex.utility
 			StringBuilder output = new StringBuilder();
 			int stringLength = work.Length;
 			output.Append(work.Substring(0,1));
+			string previous = Transform(work.Substring(0,1));
 			for ( int i=1; i<stringLength; i++ )
 			{
 				string nextChar = Transform(work.Substring(i,1));
-				if ( !nextChar.Equals(output.ToString().Substring(output.Length-1)) )
+				if ( !nextChar.Equals(previous) )
 				{
 					if ( !nextChar.Equals("A") )
 					{
@@ -28,6 +29,10 @@ namespace ca.lorrevel.elsavex.utility
 							}
 						}
 					}
+				}
+				if ( !nextChar.Equals("S") && !nextChar.Equals(" ") )
+				{
+					previous = nextChar;
 				}
 			}
 			output.Append( "0000" );
