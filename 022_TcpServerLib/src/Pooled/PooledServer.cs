@@ -898,8 +898,8 @@ namespace TcpServerLib.Pooled
                 string connectedIP = "";
                 connectedIP = socket.RemoteEndPoint.ToString();
 
-                int index = connectedIP.IndexOf(":");
-                if (index > -1) connectedIP = connectedIP.Substring(0, index);
+                int index = connectedIP.LastIndexOf(":");
+                if (index > -1) connectedIP = connectedIP.Substring(0, index).Trim('[', ']');
                 if (mailman.settings.AccessManagers_Pop.IsBlackListed(connectedIP))
                 {
                     mailman.settings.AccessManagers_Pop.BlockedConnections++;
