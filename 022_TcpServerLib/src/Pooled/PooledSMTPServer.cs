@@ -241,10 +241,10 @@ namespace TcpServerLib.Pooled
             {
                 string remoteEndpoint = "";
                 remoteEndpoint = socket.RemoteEndPoint.ToString();
-                int portIndex = remoteEndpoint.IndexOf(":");
+                int portIndex = remoteEndpoint.LastIndexOf(":");
                 if (portIndex > -1)
                 {
-                    remoteEndpoint = remoteEndpoint.Substring(0, portIndex);
+                    remoteEndpoint = remoteEndpoint.Substring(0, portIndex).Trim('[', ']');
                 }
 
                 // Blacklist and harvesting checks are skipped only when submission is enabled and
