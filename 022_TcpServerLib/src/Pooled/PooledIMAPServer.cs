@@ -111,9 +111,9 @@ namespace TcpServerLib.Pooled
 			{
 				string ipAddress = "";
 				ipAddress = socket.RemoteEndPoint.ToString();
-				int pos = ipAddress.IndexOf(":");
+				int pos = ipAddress.LastIndexOf(":");
 				if (pos> -1)
-					ipAddress = ipAddress.Substring(0, pos);
+					ipAddress = ipAddress.Substring(0, pos).Trim('[', ']');
 				if (this.mailman.settings.AccessManagers_Imap.IsBlackListed(ipAddress))
 				{
 					// All block counters are updated before the socket is refused.
