@@ -69,9 +69,9 @@ namespace TcpServerLib.LDAP
 			if(_mailman == null)
 				return false;
 			string remoteEndpoint = socket.RemoteEndPoint.ToString();
-			int i = remoteEndpoint.IndexOf(":");
+			int i = remoteEndpoint.LastIndexOf(":");
 			if (i > -1)
-				remoteEndpoint = remoteEndpoint.Substring(0, i);
+				remoteEndpoint = remoteEndpoint.Substring(0, i).Trim('[', ']');
 			if (_mailman.settings.AccessManagers_Ldap.IsBlackListed(remoteEndpoint))
 				return false;
 			return true;
