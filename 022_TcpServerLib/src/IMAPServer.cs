@@ -15,7 +15,11 @@ namespace TcpServerLib
 				mailman = EvbeDex.ZallaLio.MailStore.Mailman.Get();
 				Log = new EvbeDex.ZallaLio.MailStore.Log( tcpSettings.LogFilePath , mailman.settings.LogSettings.imapLogLevel );
 			}
-			catch{}
+			catch
+			{
+				if( mailman == null )
+					throw;
+			}
 		}
 
 		public MailSessionInfo[] GetConnectionInfo()
