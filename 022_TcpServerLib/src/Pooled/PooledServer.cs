@@ -850,7 +850,11 @@ namespace TcpServerLib.Pooled
                 this.mailman = Mailman.Get();
                 this.Log = new Log(tcpSettings.logFilePath, this.mailman.settings.LogSettings.popLogLevel);
             }
-            catch { }
+            catch
+            {
+                if (this.mailman == null)
+                    throw;
+            }
         }
 
 
