@@ -43,15 +43,18 @@ namespace TcpServerLib.Pooled
         public PooledIMAPServer(PooledTcpServerSettings tcpSettings)
 			: base(tcpSettings)
 		{
-			// A failure to get the mailman or to open the log is swallowed. The mailman then stays
-			// null, and AcceptSocket accepts every socket without checking the black list.
+			// A failure to open the log is swallowed. Without a mailman the server is not built, as
+			// AcceptSocket could not check the black list.
 			try
 			{
                 mailman = Mailman.Get();
                 Log = new Log(tcpSettings.logFilePath, ((GlobalMailSettingsData)mailman.settings).LogSettings.imapLogLevel);
 			}
 			catch
-			{ }
+			{
+				if (mailman == null)
+					throw;
+			}
 		}
 		/// <summary>
 		/// Get accumulated connection/response/transaction time of all the IMAPSessions
