@@ -18,8 +18,8 @@ namespace TcpServerLib.Pooled
         private object terminationLockObj = new object();
 
         /// <summary>
-        /// If any step here throws, the exception is swallowed and mailman may stay null.
-        /// AcceptSocket then admits every connection without blacklist checks.
+        /// A failure to open a log is swallowed. Without a mailman the server is not built, as
+        /// AcceptSocket could not check the blacklists.
         /// </summary>
         public PooledSMTPServer(PooledTcpServerSettings tcpSettings)
             : base(tcpSettings)
@@ -34,6 +34,8 @@ namespace TcpServerLib.Pooled
             }
             catch
             {
+                if (this.mailman == null)
+                    throw;
             }
         }
 
