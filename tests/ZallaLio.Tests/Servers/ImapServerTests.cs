@@ -119,6 +119,34 @@ namespace ZallaLio.Tests.Servers
 			}
 		}
 
+		[Fact]
+		public void ExaminedMailboxRefusesStoresUntilSelected()
+		{
+			store.Mailman.AddUser(ServerStore.Domain, "eve", "eve-pw", "eve Example", SecurityFlags.BasicUser, false, 0, "");
+			store.AddInboxMessage("eve", "examined", "one");
+
+			try
+			{
+				using (LineClient c = new LineClient(port))
+				{
+					Assert.StartsWith("* OK", c.ReadLine());
+					Ok(c, "e1", "LOGIN eve@" + ServerStore.Domain + " eve-pw");
+					Ok(c, "e2", "EXAMINE INBOX");
+					Ok(c, "e2s", "STATUS INBOX (MESSAGES)");
+					Assert.StartsWith("e3 BAD", c.Command("e3 STORE 1 +FLAGS (\\Flagged)"));
+					Assert.StartsWith("e4 BAD", c.Command("e4 UID STORE 1:* +FLAGS (\\Flagged)"));
+					// SELECT opens the same mailbox for writing again; the reply lists every flag the message has.
+					Ok(c, "e5", "SELECT INBOX");
+					Assert.Contains("* 1 FETCH (FLAGS (\\SEEN))", Ok(c, "e6", "UID STORE 1:* +FLAGS (\\Seen)"));
+					Ok(c, "e7", "LOGOUT");
+				}
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, "eve");
+			}
+		}
+
 		public void Dispose()
 		{
 			server.Stop();
