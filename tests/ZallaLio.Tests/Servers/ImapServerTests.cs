@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using EvbeDex.ZallaLio.MailStore;
+using TcpServerLib;
 using TcpServerLib.Pooled;
 using Xunit;
 
@@ -144,6 +145,34 @@ namespace ZallaLio.Tests.Servers
 			finally
 			{
 				store.Mailman.DeleteUser(ServerStore.Domain, "eve");
+			}
+		}
+
+		[Fact]
+		public void SynchronousSessionClosesAfterTooManyBadCommands()
+		{
+			// TcpServer runs each session on a thread of its own through IMAPSession.StartProcessing.
+			int syncPort = ServerStore.FreePort();
+			IMAPServer sync = new IMAPServer(new TcpServerSettings() { Name = "imap-sync", LogFilePath = Path.Combine(store.Mailman.settings.PathSettings.logPath, "imapSync.log") });
+			sync.AddEndPoint(new IPEndPoint(IPAddress.Loopback, syncPort));
+			sync.Start();
+			try
+			{
+				ServerStore.WaitUntil(() => sync.IsRunning);
+				using (LineClient c = new LineClient(syncPort))
+				{
+					Assert.StartsWith("* OK", c.ReadLine());
+					int max = store.Mailman.settings.IMAPSettings.imapMaxBadCommands;
+					for (int i = 1; i < max; i++)
+						Assert.StartsWith("x" + i + " BAD", c.Command("x" + i + " BOGUS"));
+					Assert.StartsWith("* BAD Too many bad commands", c.Command("x" + max + " BOGUS"));
+					Assert.Null(c.ReadLine());
+				}
+			}
+			finally
+			{
+				sync.Stop();
+				sync.KillSessions();
 			}
 		}
 
