@@ -223,6 +223,8 @@ namespace TcpServerLib
 				
 				if (this.mailboxManager != null)
 				{
+					try {this.mailboxManager.sessionPingEvent -= new SessionPingDelegate(MailboxPingHandler);} catch {}
+
 					this.mailboxManager.Save();
 					this.mailboxManager.FreeMemory();
 					this.mailboxManager.ReleaseAccess(this.sessionID);
