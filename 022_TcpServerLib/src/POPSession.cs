@@ -175,7 +175,7 @@ namespace TcpServerLib
                         ReadLineFromSocket(this.commandIdleTimeOut, out commandStr);
                         ProcessCommand(commandStr);
                         this.lastCommandTime = Environment.TickCount;
-                        if (commandStr.ToUpperInvariant().StartsWith("QUIT"))
+                        if (commandStr.ToUpperInvariant().StartsWith("QUIT") || this.quit)
                             break;
                     }
 
