@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using EvbeDex.ZallaLio.MailStore;
+using TcpServerLib;
 using TcpServerLib.Pooled;
 using Xunit;
 
@@ -67,6 +68,34 @@ namespace ZallaLio.Tests.Servers
 				Assert.StartsWith("+OK", c.ReadLine());
 				Assert.StartsWith("+OK", c.Command("USER paul@" + ServerStore.Domain));
 				Assert.StartsWith("-ERR", c.Command("PASS wrong"));
+			}
+		}
+
+		[Fact]
+		public void SynchronousSessionClosesAfterTooManyBadCommands()
+		{
+			// TcpServer runs each session on a thread of its own through POPSession.StartProcessing.
+			int syncPort = ServerStore.FreePort();
+			POPServer sync = new POPServer(new TcpServerSettings() { Name = "pop-sync", LogFilePath = Path.Combine(store.Mailman.settings.PathSettings.logPath, "popSync.log") });
+			sync.AddEndPoint(new IPEndPoint(IPAddress.Loopback, syncPort));
+			sync.Start();
+			try
+			{
+				ServerStore.WaitUntil(() => sync.IsRunning);
+				using (LineClient c = new LineClient(syncPort))
+				{
+					Assert.StartsWith("+OK", c.ReadLine());
+					int max = store.Mailman.settings.POPSettings.popMaxBadCommands;
+					for (int i = 1; i < max; i++)
+						Assert.StartsWith("-ERR Invalid command", c.Command("BOGUS"));
+					Assert.StartsWith("-ERR Too many bad commands", c.Command("BOGUS"));
+					Assert.Null(c.ReadLine());
+				}
+			}
+			finally
+			{
+				sync.Stop();
+				sync.KillSessions();
 			}
 		}
 
