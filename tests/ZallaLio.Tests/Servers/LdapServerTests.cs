@@ -66,10 +66,45 @@ namespace ZallaLio.Tests.Servers
 		// Search of the global address book (empty base) for every entry that has a mail value.
 		private static byte[] SearchAll(int id)
 		{
+			return Search(id, Tlv(0x87, Text("mail")));
+		}
+
+		// Search of the global address book (empty base) with the given filter.
+		private static byte[] Search(int id, byte[] filter)
+		{
 			return Tlv(0x30, Tlv(0x02, new byte[] { (byte)id }),
 				Tlv(0x63, Tlv(0x04), Tlv(0x0a, new byte[] { 2 }), Tlv(0x0a, new byte[] { 0 }),
 					Tlv(0x02, new byte[] { 0 }), Tlv(0x02, new byte[] { 0 }), Tlv(0x01, new byte[] { 0 }),
-					Tlv(0x87, Text("mail")), Tlv(0x30)));
+					filter, Tlv(0x30)));
+		}
+
+		// Binds as alice on a new connection.
+		private NetworkStream Connect(TcpClient client)
+		{
+			client.Connect(IPAddress.Loopback, port);
+			NetworkStream stream = client.GetStream();
+			stream.ReadTimeout = 15000;
+			byte[] bind = Bind(1, "alice@" + ServerStore.Domain, "alice-pw");
+			stream.Write(bind, 0, bind.Length);
+			Assert.Equal(0, ResultCode(ReadUntil(stream, 0x61).Single()));
+			return stream;
+		}
+
+		// Sends a search with the filter and gives the users (of the five in the store) that it
+		// returns.
+		private static string[] Found(NetworkStream stream, int id, byte[] filter)
+		{
+			byte[] search = Search(id, filter);
+			stream.Write(search, 0, search.Length);
+			List<byte[]> replies = ReadUntil(stream, 0x65);
+			Assert.Equal(0, ResultCode(replies.Last()));
+			string entries = Encoding.UTF8.GetString(replies.Take(replies.Count - 1).SelectMany(m => m).ToArray());
+			return new[] { "alice", "bob", "carol", "paul", "ivy" }.Where(u => entries.Contains(u + "@" + ServerStore.Domain)).ToArray();
+		}
+
+		private static byte[] EqualityFilter(string attribute, string value)
+		{
+			return Tlv(0xa3, Tlv(0x04, Text(attribute)), Tlv(0x04, Text(value)));
 		}
 
 		// Reads whole LDAPMessages until one with the given protocolOp tag arrives.
@@ -150,6 +185,60 @@ namespace ZallaLio.Tests.Servers
 				byte[] bind = Bind(1, "alice@" + ServerStore.Domain, "wrong");
 				stream.Write(bind, 0, bind.Length);
 				Assert.Equal(49, ResultCode(ReadUntil(stream, 0x61).Single()));
+			}
+		}
+
+		[Fact]
+		public void RequestSplitOverTwoWritesIsAnswered()
+		{
+			using (TcpClient client = new TcpClient())
+			{
+				client.NoDelay = true;
+				client.Connect(IPAddress.Loopback, port);
+				NetworkStream stream = client.GetStream();
+				stream.ReadTimeout = 15000;
+
+				byte[] bind = Bind(1, "alice@" + ServerStore.Domain, "alice-pw");
+				stream.Write(bind, 0, 10);
+				System.Threading.Thread.Sleep(300);
+				stream.Write(bind, 10, bind.Length - 10);
+				Assert.Equal(0, ResultCode(ReadUntil(stream, 0x61).Single()));
+			}
+		}
+
+		[Fact]
+		public void SubstringFilterWithInitialAndFinalPartsIsAnswered()
+		{
+			using (TcpClient client = new TcpClient())
+			{
+				NetworkStream stream = Connect(client);
+				// (cn=al*ple)
+				byte[] filter = Tlv(0xa4, Tlv(0x04, Text("cn")), Tlv(0x30, Tlv(0x80, Text("al")), Tlv(0x82, Text("ple"))));
+				Assert.Equal(new[] { "alice" }, Found(stream, 2, filter));
+			}
+		}
+
+		[Fact]
+		public void EqualityFilterNeedsEveryWordOfTheName()
+		{
+			using (TcpClient client = new TcpClient())
+			{
+				NetworkStream stream = Connect(client);
+				Assert.Equal(new[] { "alice" }, Found(stream, 2, EqualityFilter("cn", "Example alice")));
+				Assert.Empty(Found(stream, 3, EqualityFilter("cn", "alice Nobody")));
+			}
+		}
+
+		[Fact]
+		public void ApproximateValueMatchesBySoundexCode()
+		{
+			using (TcpClient client = new TcpClient())
+			{
+				NetworkStream stream = Connect(client);
+				// Pfaul and paul are both P400: F has the code of the first letter P.
+				Assert.Equal(new[] { "paul" }, Found(stream, 2, EqualityFilter("cn", "~Pfaul")));
+				// Exaxmple is E225, as the vowel between the two X keeps both; Example is E251.
+				Assert.Empty(Found(stream, 3, EqualityFilter("cn", "~Exaxmple")));
 			}
 		}
 
