@@ -1121,7 +1121,7 @@ namespace EvbeDex.ZallaLio.SmtpClient
             }
             else
             {
-                string data = emailText.Replace("\n", "");
+                string data = emailText.Replace("\r\n", "\r").Replace("\n", "\r");
                 string[] emailLines = data.Split('\r');
                 int index;
                 if (dkSignature.Length > 0)
