@@ -56,5 +56,33 @@ namespace ZallaLio.Tests.Relay
                 File.Delete(messagePath);
             }
         }
+
+        [Fact]
+        public void TextWithLineFeedEndingsIsSentLineByLine()
+        {
+            bool inData = false;
+            using (ScriptedServer server = new ScriptedServer("220 test ready", line =>
+            {
+                if (inData)
+                {
+                    inData = line != ".";
+                    return inData ? "" : "250 queued";
+                }
+                inData = line.ToUpperInvariant() == "DATA";
+                return inData ? "354 go ahead" : line.ToUpperInvariant() == "QUIT" ? "221 bye" : "250 ok";
+            }))
+            {
+                SmtpClientSession session = new SmtpClientSession { targetPort = server.Port, lookupDelegate = endPoint => "client.test" };
+                Recipient recipient = new Recipient("someone@remote.test");
+                string text = "Subject: hi\n\nhello\nsecond line\n";
+
+                session.SendText("sender@local.test", new List<Recipient> { recipient }, "127.0.0.1", "", false, "", "", ref text);
+
+                Assert.True(recipient.result.succeeded);
+                Assert.Contains("Subject: hi", server.Received);
+                Assert.Contains("hello", server.Received);
+                Assert.Contains("second line", server.Received);
+            }
+        }
     }
 }
