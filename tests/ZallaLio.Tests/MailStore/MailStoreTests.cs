@@ -244,5 +244,27 @@ namespace ZallaLio.Tests.MailStore
 			// Run again, the database is left as it is.
 			Assert.Equal(version, upgrader.CreateOrUpdateDatabaseIfNecessary());
 		}
+
+		[Fact]
+		public void SizeAutoCleanOfMoreThan2048MBStartsOnlyAboveItsThreshold()
+		{
+			Domain domain;
+			User user;
+			Assert.True(store.Mailman.GetDomain(DomainName, out domain));
+			Assert.True(store.Mailman.GetUser("dave@" + DomainName, out user));
+			var settings = store.Mailman.settings.AutoCleanSettings;
+			var old = settings.autoCleanGlobalSettings;
+			settings.autoCleanGlobalSettings = new[] { new global::ZallaLio.Config.AutoClean.AutoCleanSetting("big", "Sent Items", true, 3000, 2500) };
+			try
+			{
+				global::ZallaLio.Config.AutoClean.AutoCleanSetting found;
+				Assert.False(MailboxCleaner.GetAutoCleanSetting(domain, user, "Sent Items", 2500L * 1024 * 1024, out found));
+				Assert.True(MailboxCleaner.GetAutoCleanSetting(domain, user, "Sent Items", 3500L * 1024 * 1024, out found));
+			}
+			finally
+			{
+				settings.autoCleanGlobalSettings = old;
+			}
+		}
 	}
 }
