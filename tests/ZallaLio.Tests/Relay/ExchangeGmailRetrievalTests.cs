@@ -105,6 +105,33 @@ namespace ZallaLio.Tests.Relay
 		}
 
 		[Fact]
+		public void ExchangeImportReachesTheEndpointOnTheAccountsPort()
+		{
+			string mailbox = Path.Combine(store.Root, "exchange-port");
+			Directory.CreateDirectory(Path.Combine(mailbox, "Inbox"));
+			File.WriteAllText(Path.Combine(mailbox, "Inbox", "1.eml"), "From: a@x.test\r\nSubject: Elsewhere\r\n\r\nOn another port.\r\n");
+			Mail mail = new Mail();
+			string email = "export@" + ServerStore.Domain;
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "export", "export-pw", "Ex Port", SecurityFlags.BasicUser, false, 0, ""));
+			int port = ServerStore.FreePort();
+			EwsEndpoint.Endpoint endpoint = new EwsEndpoint.Endpoint(mailbox, "jo", "jo-pw", "http://127.0.0.1:" + port + "/EWS/");
+			endpoint.Start();
+			try
+			{
+				ExchangeAccountConfig account = Exchange("jo-pw");
+				account.ServerPort = port;
+				account.ItemsToImport = MailboxImportItem.Email;
+				MailboxImportStatus status = Import(mail, email, () => mail.DoOneTimeExchangeRetrieval(session, email, account));
+				Assert.Equal(1, status.Status["email"].NumberImported);
+			}
+			finally
+			{
+				endpoint.Stop();
+				store.Mailman.DeleteUser(ServerStore.Domain, "export");
+			}
+		}
+
+		[Fact]
 		public void AStoredExchangeAccountIsReadBackAfterTheEmptyAccountListsBeforeIt()
 		{
 			string folder = Path.Combine(store.Root, "reload-user");
