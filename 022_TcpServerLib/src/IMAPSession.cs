@@ -1498,10 +1498,8 @@ namespace TcpServerLib
                     this.BadCommand(tag + " BAD APPEND could not retrieve literal argument\r\n");
                     return;
                 }
-                bool readOnlyBackup = this.isMailboxReadOnly;
-                mailbox = GetMailbox(mailboxName);
-                bool appendReadOnly = this.isMailboxReadOnly;
-                this.isMailboxReadOnly = readOnlyBackup;
+                bool appendReadOnly;
+                mailbox = GetMailbox(mailboxName, out appendReadOnly);
                 if (mailbox == null)
                 {
                     this.SendData(string.Format("{0} NO [TRYCREATE] APPEND mailbox does not exist\r\n", tag));
@@ -2331,17 +2329,15 @@ namespace TcpServerLib
         private IMAP.CommandReplyType CopyMessagesToMailbox(string messageSetStr, string destMailboxName, bool byUID, out string rejectionInfo)
         {
             MessageID[] messagePositions;
-            bool readOnlyBackup = this.isMailboxReadOnly;
-            this.isMailboxReadOnly = false;
-            Mailbox destinationMailbox = this.GetMailbox(destMailboxName);
+            bool destinationReadOnly;
+            Mailbox destinationMailbox = this.GetMailbox(destMailboxName, out destinationReadOnly);
             MailMessage tempMessage = null;
             rejectionInfo = "";
-            if (this.isMailboxReadOnly)
+            if (destinationReadOnly)
             {
                 rejectionInfo = "destination mailbox is readonly";
                 return IMAP.CommandReplyType.BAD;
             }
-            this.isMailboxReadOnly = readOnlyBackup;
             if (destinationMailbox == null)
             {
                 rejectionInfo = "[TRYCREATE] destination mailbox does not exist";
@@ -2669,9 +2665,7 @@ namespace TcpServerLib
         {
             string[] dataItems = null;
             bool firstParameter = true;
-            bool readOnlyBackup = this.isMailboxReadOnly;
-            Mailbox mailbox = this.GetMailbox(mailboxName);
-            this.isMailboxReadOnly = readOnlyBackup;
+            Mailbox mailbox = this.GetMailbox(mailboxName, out _);
             if (mailboxName.IndexOf(" ") != -1)
             {
                 mailboxName = string.Format("\"{0}\"", mailboxName);
@@ -2921,10 +2915,9 @@ namespace TcpServerLib
             mailbox = mailbox.Replace("/", @"\");
             rejectionInfo = "";
             mailboxInfo = new IMAP.MailboxInfo();
-            this.isMailboxReadOnly = readOnly;
-
-            this.selectedMailbox = GetMailbox(mailbox);
-            this.isMailboxReadOnly = this.isMailboxReadOnly || readOnly;
+            bool mailboxReadOnly;
+            this.selectedMailbox = GetMailbox(mailbox, out mailboxReadOnly);
+            this.isMailboxReadOnly = readOnly || mailboxReadOnly;
             if (this.selectedMailbox == null)
             {
                 rejectionInfo = "mailbox does not exist";
@@ -2997,10 +2990,11 @@ namespace TcpServerLib
         /// Returns a mailbox object given its name. The mailbox must be a member of the user's mailbox
         /// </summary>
         /// <param name="mailboxName">The name of the Mailbox</param>
+        /// <param name="readOnly">True if the user may only read the mailbox</param>
         /// <returns></returns>
-        private Mailbox GetMailbox(string mailboxName)
+        private Mailbox GetMailbox(string mailboxName, out bool readOnly)
         {
-            this.isMailboxReadOnly = false;
+            readOnly = false;
             Mailbox mailbox = null;
             if (this.mailboxManager != null)
             {
@@ -3010,7 +3004,7 @@ namespace TcpServerLib
             //Try again as a shared mailbox by name
             if (mailbox == null)
             {
-                mailbox = this.GetSharedMailbox(mailboxName);
+                mailbox = this.GetSharedMailbox(mailboxName, out readOnly);
             }
 
             return mailbox;
@@ -3020,9 +3014,11 @@ namespace TcpServerLib
         /// Returns a mailbox object given its name formatted as a shared mailbox of the logged in user.
         /// </summary>
         /// <param name="mailboxName">The name of the Mailbox</param>
+        /// <param name="readOnly">True if the user's share permission doesn't give full access</param>
         /// <returns></returns>
-        private Mailbox GetSharedMailbox(string mailboxName)
+        private Mailbox GetSharedMailbox(string mailboxName, out bool readOnly)
         {
+            readOnly = false;
             string requestedMailboxName = mailboxName.Trim().ToLowerInvariant();
             Mailbox requestedMailbox = null;
             MailboxManager mbMgr = null;
@@ -3037,11 +3033,11 @@ namespace TcpServerLib
                     requestedMailbox = mbMgr.GetMailbox(sharedItem.ItemOriginalName);
 
                     //Abort loop if user determined from another shared item
-                    if (this.isMailboxReadOnly)
+                    if (readOnly)
                         break;
 
                     //Determine if the user has readonly permissions
-                    this.isMailboxReadOnly = this.IsSharedMailboxReadOnly(sharedItem, requestedMailbox);
+                    readOnly = this.IsSharedMailboxReadOnly(sharedItem, requestedMailbox);
 
                     break;
                 }
