@@ -136,31 +136,22 @@ namespace TcpServerLib.LDAP
             return b;
         }
 
+        // The length of the whole messages at the start of buffer: each a tag, a length read as the
+        // queue reads it, and that much content. A message whose length bytes or content have not
+        // all arrived yet waits for the next read.
         static int CompleteMessagesLength( byte[] buffer )
         {
             int offset = 0;
-            while( offset + 2 <= buffer.Length )
+            while( offset + 1 < buffer.Length )
             {
-                int lenByte = buffer[ offset + 1 ];
-                int header = 2;
-                long length;
-                if( (lenByte & 0x80) == 0 )
-                    length = lenByte;
-                else
-                {
-                    int count = lenByte & 0x7F;
-                    if( count == 0 || count > 4 )
-                        return buffer.Length;
-                    if( offset + 2 + count > buffer.Length )
-                        break;
-                    length = 0;
-                    for( int i = 0; i < count; i++ )
-                        length = (length << 8) | buffer[ offset + 2 + i ];
-                    header += count;
-                }
-                if( offset + header + length > buffer.Length )
+                int lengthBytes = buffer[ offset + 1 ] < 0x80 ? 0 : buffer[ offset + 1 ] & 0x7F;
+                if( lengthBytes <= 4 && offset + 1 + lengthBytes >= buffer.Length )
                     break;
-                offset += header + (int)length;
+                BER.DataLength length = new BER.DataLength( buffer, offset + 1 );
+                long end = offset + 1L + length.Bytes.Length + length.Value;
+                if( end > buffer.Length )
+                    break;
+                offset = (int)end;
             }
             return offset;
         }
