@@ -63,12 +63,6 @@ namespace ZallaLio.Tests.Servers
 				Tlv(0x60, Tlv(0x02, new byte[] { 3 }), Tlv(0x04, Text(name)), Tlv(0x80, Text(password))));
 		}
 
-		// Search of the global address book (empty base) for every entry that has a mail value.
-		private static byte[] SearchAll(int id)
-		{
-			return Search(id, Tlv(0x87, Text("mail")));
-		}
-
 		// Search of the global address book (empty base) with the given filter.
 		private static byte[] Search(int id, byte[] filter)
 		{
@@ -154,22 +148,11 @@ namespace ZallaLio.Tests.Servers
 		{
 			using (TcpClient client = new TcpClient())
 			{
-				client.Connect(IPAddress.Loopback, port);
-				NetworkStream stream = client.GetStream();
-				stream.ReadTimeout = 15000;
-
-				byte[] bind = Bind(1, "alice@" + ServerStore.Domain, "alice-pw");
-				stream.Write(bind, 0, bind.Length);
-				Assert.Equal(0, ResultCode(ReadUntil(stream, 0x61).Single()));
-
-				byte[] search = SearchAll(2);
-				stream.Write(search, 0, search.Length);
-				List<byte[]> replies = ReadUntil(stream, 0x65);
-				Assert.Equal(0, ResultCode(replies.Last()));
-
-				string entries = Encoding.UTF8.GetString(replies.Take(replies.Count - 1).SelectMany(m => m).ToArray());
+				NetworkStream stream = Connect(client);
+				// Every entry that has a mail value.
+				string[] found = Found(stream, 2, Tlv(0x87, Text("mail")));
 				foreach (string user in new[] { "alice", "bob", "carol" })
-					Assert.Contains(user + "@" + ServerStore.Domain, entries);
+					Assert.Contains(user, found);
 			}
 		}
 
