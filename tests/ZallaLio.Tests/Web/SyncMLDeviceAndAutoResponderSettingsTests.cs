@@ -7,11 +7,11 @@ using SyncMLDevice = ZallaLio.RemoteInterface.DataClasses.SyncMLDevice;
 namespace ZallaLio.Tests.Web
 {
     [Collection("Servers")]
-    public class PagesMainbTests
+    public class SyncMLDeviceAndAutoResponderSettingsTests
     {
         private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
 
-        public PagesMainbTests(ServerStore store)
+        public SyncMLDeviceAndAutoResponderSettingsTests(ServerStore store)
         {
         }
 

@@ -7,11 +7,11 @@ using ZallaLio.Tests.Servers;
 namespace ZallaLio.Tests.Web
 {
     [Collection("Servers")]
-    public class PagesMainaTests
+    public class ActiveSyncDevicePageTests
     {
         private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
 
-        public PagesMainaTests(ServerStore store)
+        public ActiveSyncDevicePageTests(ServerStore store)
         {
         }
 

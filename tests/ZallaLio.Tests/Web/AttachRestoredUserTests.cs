@@ -9,11 +9,11 @@ namespace ZallaLio.Tests.Web
 	// The restore page's "attach user" (frmRestoreUser): a user folder put back under the domain's
 	// Users folder joins the account list, within the licence's user limit.
 	[Collection("Servers")]
-	public class PagesSysbTests
+	public class AttachRestoredUserTests
 	{
 		private readonly ServerStore store;
 
-		public PagesSysbTests(ServerStore store)
+		public AttachRestoredUserTests(ServerStore store)
 		{
 			this.store = store;
 		}

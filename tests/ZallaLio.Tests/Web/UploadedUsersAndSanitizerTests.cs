@@ -4,7 +4,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Web
 {
-    public class PagesDomTests
+    public class UploadedUsersAndSanitizerTests
     {
         [Fact]
         public void UploadedUsersKeepTheirColumnsForMapping()

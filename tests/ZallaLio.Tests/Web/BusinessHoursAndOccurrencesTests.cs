@@ -9,7 +9,7 @@ namespace ZallaLio.Tests.Web
 {
 	// The calendar views (UserControls/Calendar): the user's business hours by day, and the occurrences
 	// an event's rule gives, worked out once for the shown range and then per day.
-	public class PagesUcTests
+	public class BusinessHoursAndOccurrencesTests
 	{
 		[Fact]
 		public void BusinessHoursByDayFillTheMissingDaysAndChangeTheStoredOnes()

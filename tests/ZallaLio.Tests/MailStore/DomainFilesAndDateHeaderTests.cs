@@ -15,14 +15,14 @@ namespace ZallaLio.Tests.MailStore
 	// writes mail into, and the Date header of the service's own messages. A domain of its own,
 	// deleted after each test (the free edition keeps one domain besides the servers' one).
 	[Collection("Servers")]
-	public class ServiceMendsTests : IDisposable
+	public class DomainFilesAndDateHeaderTests : IDisposable
 	{
 		private const string DomainName = "mends.test";
 		private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
 		private readonly ServerStore store;
 		private readonly string domainPath;
 
-		public ServiceMendsTests(ServerStore store)
+		public DomainFilesAndDateHeaderTests(ServerStore store)
 		{
 			this.store = store;
 			domainPath = Path.Combine(store.Root, "Domains", DomainName);

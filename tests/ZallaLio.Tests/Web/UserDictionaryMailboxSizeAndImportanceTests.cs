@@ -9,12 +9,12 @@ using ZallaLio.Tests.Servers;
 namespace ZallaLio.Tests.Web
 {
     [Collection("Servers")]
-    public class PagesMiscTests
+    public class UserDictionaryMailboxSizeAndImportanceTests
     {
         private readonly ServerStore store;
         private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
 
-        public PagesMiscTests(ServerStore store)
+        public UserDictionaryMailboxSizeAndImportanceTests(ServerStore store)
         {
             this.store = store;
         }

@@ -9,11 +9,11 @@ namespace ZallaLio.Tests.Web
 {
 	// The bindings pages (frmBindings, frmBinding, frmBindingPort): the check of a port's certificate file.
 	[Collection("Servers")]
-	public class PagesSysaTests
+	public class BindingsCertificateCheckTests
 	{
 		private readonly ServerStore store;
 
-		public PagesSysaTests(ServerStore store)
+		public BindingsCertificateCheckTests(ServerStore store)
 		{
 			this.store = store;
 		}

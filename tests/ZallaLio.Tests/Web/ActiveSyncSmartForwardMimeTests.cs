@@ -10,7 +10,7 @@ namespace ZallaLio.Tests.Web
 	/// The MIME members ActiveSync's SmartForward and SmartReply build on: a device's message is read
 	/// for its bodies and attachments, and a new message carries the attachments over as they stand.
 	/// </summary>
-	public class ActiveSyncMendTests
+	public class ActiveSyncSmartForwardMimeTests
 	{
 		private const string Message =
 			"From: Alice <alice@example.test>\r\n" +

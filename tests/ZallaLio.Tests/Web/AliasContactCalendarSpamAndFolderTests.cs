@@ -13,11 +13,11 @@ namespace ZallaLio.Tests.Web
 {
 	// The service members the newer web wrapper (RemoteWrapper .4 to .9) calls, in this process.
 	[Collection("Servers")]
-	public class Wrap2Tests
+	public class AliasContactCalendarSpamAndFolderTests
 	{
 		private readonly ServerStore store;
 
-		public Wrap2Tests(ServerStore store)
+		public AliasContactCalendarSpamAndFolderTests(ServerStore store)
 		{
 			this.store = store;
 		}

@@ -15,11 +15,11 @@ namespace ZallaLio.Tests.Web
 {
 	// The service members the newer web wrapper (RemoteWrapper, .2, .2.3) calls, in this process.
 	[Collection("Servers")]
-	public class Wrap1Tests
+	public class AdminLoginMessagesFilesAndPasswordTests
 	{
 		private readonly ServerStore store;
 
-		public Wrap1Tests(ServerStore store)
+		public AdminLoginMessagesFilesAndPasswordTests(ServerStore store)
 		{
 			this.store = store;
 		}
