@@ -17,7 +17,7 @@ namespace ZallaLio.Tests.MailStore
 	[Collection("Servers")]
 	public class DomainFilesAndDateHeaderTests : IDisposable
 	{
-		private const string DomainName = "mends.test";
+		private const string DomainName = "ondisk.test";
 		private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
 		private readonly ServerStore store;
 		private readonly string domainPath;

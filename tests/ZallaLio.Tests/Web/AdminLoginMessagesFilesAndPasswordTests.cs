@@ -44,9 +44,9 @@ namespace ZallaLio.Tests.Web
 			ZallaLio.Config.Messages.MessagesSince first = mail.GetMessagesSince(session, email, "Inbox", uint.MaxValue);
 			Assert.Empty(first.Messages);
 
-			store.AddInboxMessage("bob", "wrap1 since", "body");
+			store.AddInboxMessage("bob", "arrived after poll", "body");
 			ZallaLio.Config.Messages.MessagesSince next = mail.GetMessagesSince(session, email, "Inbox", first.HighestUID);
-			Assert.Equal("wrap1 since", next.Messages.Single().Subject);
+			Assert.Equal("arrived after poll", next.Messages.Single().Subject);
 			Assert.Equal(next.Messages.Single().UID, next.HighestUID);
 		}
 
@@ -56,16 +56,16 @@ namespace ZallaLio.Tests.Web
 			Mail mail = new Mail();
 			string email = "carol@" + ServerStore.Domain;
 			string session = MailSessionTests.Login(mail, email, "carol-pw").sessionStr;
-			mail.AddFolder(session, email, "Wrap1Moved");
-			store.AddInboxMessage("carol", "wrap1 move", "body");
-			uint uid = mail.GetMessagesAfterUID(session, email, "Inbox", 0).Messages.Single(m => m.Subject == "wrap1 move").UID;
+			mail.AddFolder(session, email, "MoveTarget");
+			store.AddInboxMessage("carol", "moved away", "body");
+			uint uid = mail.GetMessagesAfterUID(session, email, "Inbox", 0).Messages.Single(m => m.Subject == "moved away").UID;
 
 			bool updateFolders = true;
-			uint[] copies = mail.CopyMessageAndDeleteOriginal(session, email, email, "Inbox", email, "Wrap1Moved", new[] { uid }, true, ref updateFolders);
+			uint[] copies = mail.CopyMessageAndDeleteOriginal(session, email, email, "Inbox", email, "MoveTarget", new[] { uid }, true, ref updateFolders);
 
 			Assert.Single(copies);
 			Assert.DoesNotContain(mail.GetMessagesAfterUID(session, email, "Inbox", 0).Messages, m => m.UID == uid);
-			Assert.Equal("wrap1 move", mail.GetMessagesAfterUID(session, email, "Wrap1Moved", 0).Messages.Single().Subject);
+			Assert.Equal("moved away", mail.GetMessagesAfterUID(session, email, "MoveTarget", 0).Messages.Single().Subject);
 		}
 
 		[Fact]

@@ -27,21 +27,21 @@ namespace ZallaLio.Tests.Web
 		{
 			Mail mail = new Mail();
 			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
-			mail.AddDomainAlias(session, "wrap2-old.test", ServerStore.Domain, false);
+			mail.AddDomainAlias(session, "alias-old.test", ServerStore.Domain, false);
 			try
 			{
-				mail.EditDomainAlias(session, "wrap2-old.test", "wrap2-new.test", ServerStore.Domain, false);
+				mail.EditDomainAlias(session, "alias-old.test", "alias-new.test", ServerStore.Domain, false);
 				string[] names = mail.GetDomainAliases(session, ServerStore.Domain).Select(a => a.Name).ToArray();
-				Assert.Contains("wrap2-new.test", names);
-				Assert.DoesNotContain("wrap2-old.test", names);
+				Assert.Contains("alias-new.test", names);
+				Assert.DoesNotContain("alias-old.test", names);
 
-				Assert.ThrowsAny<Exception>(() => { mail.EditDomainAlias(session, "wrap2-new.test", ServerStore.Domain, ServerStore.Domain, false); });
-				Assert.Contains("wrap2-new.test", mail.GetDomainAliases(session, ServerStore.Domain).Select(a => a.Name));
+				Assert.ThrowsAny<Exception>(() => { mail.EditDomainAlias(session, "alias-new.test", ServerStore.Domain, ServerStore.Domain, false); });
+				Assert.Contains("alias-new.test", mail.GetDomainAliases(session, ServerStore.Domain).Select(a => a.Name));
 			}
 			finally
 			{
-				mail.DeleteDomainAlias(session, "wrap2-old.test");
-				mail.DeleteDomainAlias(session, "wrap2-new.test");
+				mail.DeleteDomainAlias(session, "alias-old.test");
+				mail.DeleteDomainAlias(session, "alias-new.test");
 			}
 		}
 
@@ -72,11 +72,11 @@ namespace ZallaLio.Tests.Web
 			Assert.False(mail.RemoveUsersCalendar(session, ServerStore.Domain, "carol", ""));
 
 			DateTime before = DateTime.UtcNow.AddSeconds(-2);
-			mail.UpdateCalendarEvents(session, ServerStore.Domain, "carol", "wrap2work", new CalendarData());
+			mail.UpdateCalendarEvents(session, ServerStore.Domain, "carol", "extracal", new CalendarData());
 			Assert.True(mail.GetLastServiceSideCalendarUpdateUtc(session, ServerStore.Domain, "carol") >= before);
 
-			Assert.True(mail.RemoveUsersCalendar(session, ServerStore.Domain, "carol", "wrap2work"));
-			Assert.Empty(Directory.GetFiles(store.Root, "wrap2work_calendarData*", SearchOption.AllDirectories));
+			Assert.True(mail.RemoveUsersCalendar(session, ServerStore.Domain, "carol", "extracal"));
+			Assert.Empty(Directory.GetFiles(store.Root, "extracal_calendarData*", SearchOption.AllDirectories));
 		}
 
 		[Fact]
@@ -84,15 +84,15 @@ namespace ZallaLio.Tests.Web
 		{
 			string before = store.Mailman.settings.VirusSettings.virusQuarentineDirectory;
 			string quarantine = Directory.CreateDirectory(Path.Combine(store.Root, "Quarantine")).FullName;
-			File.WriteAllText(Path.Combine(quarantine, "wrap2msg.eml"), "From: bad@remote.test\r\nTo: ivy@" + ServerStore.Domain + "\r\nSubject: infected\r\n\r\nbody\r\n");
+			File.WriteAllText(Path.Combine(quarantine, "quarantined-msg.eml"), "From: bad@remote.test\r\nTo: ivy@" + ServerStore.Domain + "\r\nSubject: infected\r\n\r\nbody\r\n");
 			try
 			{
 				store.Mailman.settings.VirusSettings.virusQuarentineDirectory = quarantine;
 				// The service's spool object (005); RenbeRix's 008 client bears the same name.
 				ISpool spool = (ISpool)Activator.CreateInstance(typeof(Mail).Assembly.GetType("EvbeDex.ZallaLio.Remoting.RemoteSpool", true));
-				Assert.Equal("infected", spool.GetQuarantinedMessage(null, "wrap2msg", "").subject);
+				Assert.Equal("infected", spool.GetQuarantinedMessage(null, "quarantined-msg", "").subject);
 				Assert.ThrowsAny<Exception>(() => { spool.GetQuarantinedMessage(null, "no-such-msg", ""); });
-				Assert.ThrowsAny<Exception>(() => { spool.ResendQuarantineMessage(null, "wrap2msg", ""); });
+				Assert.ThrowsAny<Exception>(() => { spool.ResendQuarantineMessage(null, "quarantined-msg", ""); });
 			}
 			finally
 			{
@@ -131,8 +131,8 @@ namespace ZallaLio.Tests.Web
 			Mail mail = new Mail();
 			string email = "bob@" + ServerStore.Domain;
 			string session = MailSessionTests.Login(mail, email, "bob-pw").sessionStr;
-			store.AddInboxMessage("bob", "wrap2 search", "the word quokkaberry is in here");
-			store.AddInboxMessage("bob", "wrap2 other", "nothing to see");
+			store.AddInboxMessage("bob", "search hit", "the word quokkaberry is in here");
+			store.AddInboxMessage("bob", "search miss", "nothing to see");
 
 			global::ZallaLio.Config.Searching.EmailSearchQuery query = new global::ZallaLio.Config.Searching.EmailSearchQuery(email);
 			query.Query = "quokkaberry";
@@ -151,15 +151,15 @@ namespace ZallaLio.Tests.Web
 			Mail mail = new Mail();
 			string email = "ivy@" + ServerStore.Domain;
 			string session = MailSessionTests.Login(mail, email, "ivy-pw").sessionStr;
-			string id = mail.GetFolderID(session, email, "Wrap2Old");
-			string subId = mail.GetFolderID(session, email, "Wrap2Old\\Sub");
-			Assert.Equal(id, mail.GetFolderID(session, email, "wrap2old"));
+			string id = mail.GetFolderID(session, email, "RenamedFrom");
+			string subId = mail.GetFolderID(session, email, "RenamedFrom\\Sub");
+			Assert.Equal(id, mail.GetFolderID(session, email, "renamedfrom"));
 
-			mail.UpdateFolderIDEntry(session, email, "Wrap2Old", "Wrap2New");
-			Assert.Equal("Wrap2New", mail.GetFolderPathFromID(session, email, id));
-			Assert.Equal("Wrap2New\\Sub", mail.GetFolderPathFromID(session, email, subId));
+			mail.UpdateFolderIDEntry(session, email, "RenamedFrom", "RenamedTo");
+			Assert.Equal("RenamedTo", mail.GetFolderPathFromID(session, email, id));
+			Assert.Equal("RenamedTo\\Sub", mail.GetFolderPathFromID(session, email, subId));
 
-			mail.RemoveFolderIDEntry(session, email, "Wrap2New");
+			mail.RemoveFolderIDEntry(session, email, "RenamedTo");
 			Assert.Null(mail.GetFolderPathFromID(session, email, subId));
 			Assert.DoesNotContain(id, mail.GetAllFolderIds(session, email));
 		}

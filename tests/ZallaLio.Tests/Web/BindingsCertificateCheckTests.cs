@@ -23,7 +23,7 @@ namespace ZallaLio.Tests.Web
 		{
 			Mail mail = new Mail();
 			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
-			string path = Path.Combine(store.Root, "sysa-not-a-certificate.pfx");
+			string path = Path.Combine(store.Root, "not-a-certificate.pfx");
 
 			Assert.Equal(CertificateTestResult.FileNotFound, mail.VerifyCertificate(session, path, "pw"));
 			File.WriteAllText(path, "this is no certificate");
