@@ -13,7 +13,8 @@ using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Web
 {
-	// The service members the newer web wrapper (RemoteWrapper, .2, .2.3) calls, in this process.
+	// The service members the newer web wrapper (RemoteWrapper) calls for the system admin login, new and moved
+	// messages, stored files and password rules, in this process.
 	[Collection("Servers")]
 	public class AdminLoginMessagesFilesAndPasswordTests
 	{

@@ -11,7 +11,8 @@ using CalendarData = ZallaLio.Config.Calendaring.CalendarData;
 
 namespace ZallaLio.Tests.Web
 {
-	// The service members the newer web wrapper (RemoteWrapper .4 to .9) calls, in this process.
+	// The service members the newer web wrapper (RemoteWrapper) calls for domain aliases, contacts, calendars, the
+	// quarantine, spam settings, search and folder IDs, in this process.
 	[Collection("Servers")]
 	public class AliasContactCalendarSpamAndFolderTests
 	{

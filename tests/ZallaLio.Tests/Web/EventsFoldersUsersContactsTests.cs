@@ -9,7 +9,7 @@ using CalendarEventData = ZallaLio.Config.Calendaring.CalendarEventData;
 namespace ZallaLio.Tests.Web
 {
     /// <summary>
-    /// Faults met by use of the web screens, posted as a browser does: an event's recurrence and the ICS export, the
+    /// The web screens, posted as a browser does: an event's recurrence and the ICS export, the
     /// webmail's move tree, folder delete and search, the domain admin's user and spam-weight pages, the contact form
     /// and the sync tool's contacts.
     /// </summary>
