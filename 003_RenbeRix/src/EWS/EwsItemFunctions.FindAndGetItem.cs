@@ -194,7 +194,7 @@ namespace RenbeRix.EWS
                         frmt.ResponseCode = ResponseCodeType.NoError;
                         frmt.ResponseCodeSpecified = true;
 
-                        responseMessages.Add((ResponseMessageType)frmt);
+                        responseMessages.Add(frmt);
                         responseTypes.Add(ItemsChoiceType4.FindItemResponseMessage);
                     }
                     else if (realFolderPath == "contacts*")
@@ -229,7 +229,7 @@ namespace RenbeRix.EWS
                         frmt.ResponseClass = ResponseClassType.Success;
                         frmt.ResponseCode = ResponseCodeType.NoError;
                         frmt.ResponseCodeSpecified = true;
-                        responseMessages.Add((ResponseMessageType)response);
+                        responseMessages.Add(response);
                         responseTypes.Add(ItemsChoiceType4.FindItemResponseMessage);
                     }
                     else if (realFolderPath == "globaladdresslist*")
@@ -255,7 +255,7 @@ namespace RenbeRix.EWS
                         frmt.ResponseClass = ResponseClassType.Success;
                         frmt.ResponseCode = ResponseCodeType.NoError;
                         frmt.ResponseCodeSpecified = true;
-                        responseMessages.Add((ResponseMessageType)itrMessage);
+                        responseMessages.Add(itrMessage);
                         responseTypes.Add(ItemsChoiceType4.FindItemResponseMessage);
                     }
                     else if (realFolderPath == "tasks*")
@@ -293,7 +293,7 @@ namespace RenbeRix.EWS
                         frmt.ResponseClass = ResponseClassType.Success;
                         frmt.ResponseCode = ResponseCodeType.NoError;
                         frmt.ResponseCodeSpecified = true;
-                        responseMessages.Add((ResponseMessageType)itrMessage);
+                        responseMessages.Add(itrMessage);
                         responseTypes.Add(ItemsChoiceType4.FindItemResponseMessage);
                     }
                     else
@@ -304,7 +304,7 @@ namespace RenbeRix.EWS
                         itrMessage2.ResponseClass = ResponseClassType.Error;
                         itrMessage2.MessageText = "The specified object was not found in the store.";
                         itrMessage2.ResponseCodeSpecified = true;
-                        responseMessages.Add((ResponseMessageType)itrMessage2);
+                        responseMessages.Add(itrMessage2);
                         responseTypes.Add(ItemsChoiceType4.FindItemResponseMessage);
                     }
 
@@ -327,7 +327,7 @@ namespace RenbeRix.EWS
                     itrMessage.ResponseClass = ResponseClassType.Success;
                     itrMessage.ResponseCode = ResponseCodeType.NoError;
                     itrMessage.ResponseCodeSpecified = true;
-                    responseMessages.Add((ResponseMessageType)itrMessage);
+                    responseMessages.Add(itrMessage);
                     responseTypes.Add(ItemsChoiceType4.FindItemResponseMessage);
                 }
 
