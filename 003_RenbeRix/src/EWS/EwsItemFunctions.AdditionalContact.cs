@@ -646,7 +646,7 @@ namespace RenbeRix.EWS
                                     // Read depends on the numeric order of ShareAccess values,
                                     // needing at least Full. Delete and Modify depend only on an
                                     // exact Full match. Renumbering the enum changes who may read.
-                                    contactItem.EffectiveRights.Read = ((int)share.Access >= (int)ShareAccess.Full);
+                                    contactItem.EffectiveRights.Read = (share.Access >= ShareAccess.Full);
                                 }
                                 else
                                 {
