@@ -103,12 +103,11 @@ namespace RenbeRix.EWS
                 // Save message without sending
                 case MessageDispositionType.SaveOnly:
                     // Get extended properties
-                    MessageType mt = createItem;
                     bool isRead = true;
                     DateTime dt = DateTime.Now;
-                    if (mt.ExtendedProperty != null)
+                    if (createItem.ExtendedProperty != null)
                     {
-                        foreach (ExtendedPropertyType extProp in mt.ExtendedProperty)
+                        foreach (ExtendedPropertyType extProp in createItem.ExtendedProperty)
                         {
                             // Get DateTimeSent property
                             if (extProp.ExtendedFieldURI.PropertyTag == "3590")
@@ -120,13 +119,13 @@ namespace RenbeRix.EWS
                     }
 
                     // If message is marked as read
-                    if (mt.IsReadSpecified)
+                    if (createItem.IsReadSpecified)
                     {
-                        isRead = mt.IsRead; // Use property
+                        isRead = createItem.IsRead; // Use property
                     }
-                    else if (mt.ExtendedProperty != null)
+                    else if (createItem.ExtendedProperty != null)
                     {
-                        foreach (ExtendedPropertyType extProp in mt.ExtendedProperty)
+                        foreach (ExtendedPropertyType extProp in createItem.ExtendedProperty)
                         {
                             // Check extended property
                             if (extProp.ExtendedFieldURI.PropertyTag == "0xe07") // PR_MESSAGE_FLAGS
