@@ -352,19 +352,18 @@ namespace RenbeRix.EWS
                     {
                         if (item.GetType() == typeof(ItemIdType))
                         {
-                            string chkey = ((ItemIdType)item).ChangeKey;
                             sen = ExchangeHelpers.SeperateMessageID(((ItemIdType)item).Id);
 
-                            var moveMessage = RemoteWrapper.GetFolderFromID(user, sen.FolderID);
+                            var sourceFolder = RemoteWrapper.GetFolderFromID(user, sen.FolderID);
                             var receiverFolder = RemoteWrapper.GetFolderFromID(user, ((FolderIdType)request.ToFolderId.Item).Id);
                             uint[] newMessageUID;
 
-                            RemoteWrapper.MoveMessagesWithDelete(user, user.EmailAddress, moveMessage.Path,
+                            RemoteWrapper.MoveMessagesWithDelete(user, user.EmailAddress, sourceFolder.Path,
                                 user.EmailAddress, receiverFolder.Path, new[] { sen.Uid }, out newMessageUID);
 
                             if (newMessageUID.Length == 0)
                             {
-                                Utility.AddEWSLog(string.Format("MoveCopy was not able to move message [{0}] from folder [{1}] to folder [{2}]", sen.Uid, moveMessage.Name, receiverFolder.Name));
+                                Utility.AddEWSLog(string.Format("MoveCopy was not able to move message [{0}] from folder [{1}] to folder [{2}]", sen.Uid, sourceFolder.Name, receiverFolder.Name));
 
                                 ErrorType = new ItemInfoResponseMessageType();
                                 ErrorType.ResponseClass = ResponseClassType.Error;
@@ -525,7 +524,7 @@ namespace RenbeRix.EWS
         /// <param name="uid"></param>
         private void UpdateMessageProperties(ItemChangeDescriptionType[] updates, string folderPath, string ownerEmail, uint uid)
         {
-            var fx = new MessageFlagsUpdateData();
+            var flags = new MessageFlagsUpdateData();
             foreach (ItemChangeDescriptionType update in updates)
             {
                 if (update.GetType() == typeof(AppendToItemFieldType))
@@ -541,7 +540,7 @@ namespace RenbeRix.EWS
                         // Unflags the message
                         if (propTag == "4240" || propTag == "0x1090")
                         {
-                            fx.IsFlagged = MessageFlagUpdateType.False;
+                            flags.IsFlagged = MessageFlagUpdateType.False;
                         }
                     }
                 }
@@ -557,7 +556,7 @@ namespace RenbeRix.EWS
 
                         if (indexType == UnindexedFieldURIType.messageIsRead)
                         {
-                            fx.IsSeen = ((MessageType)item.Item1).IsRead ? MessageFlagUpdateType.True : MessageFlagUpdateType.False;
+                            flags.IsSeen = ((MessageType)item.Item1).IsRead ? MessageFlagUpdateType.True : MessageFlagUpdateType.False;
                         }
                     }
 
@@ -571,7 +570,7 @@ namespace RenbeRix.EWS
                             // If contains =2 (followup) flags it set flag, else if 0 then unflag (complete not set false)
                             if (propTag == "4240" || propTag == "0x1090")
                             {
-                                fx.IsFlagged = (string)item.Item1.ExtendedProperty[0].Item == "2" ? MessageFlagUpdateType.True : MessageFlagUpdateType.False;
+                                flags.IsFlagged = (string)item.Item1.ExtendedProperty[0].Item == "2" ? MessageFlagUpdateType.True : MessageFlagUpdateType.False;
                             }
                         }
                     }
@@ -580,7 +579,7 @@ namespace RenbeRix.EWS
 
             try
             {
-                RemoteWrapper.StoreMessageFlags(_currentUser, ownerEmail, folderPath, uid, fx, true);
+                RemoteWrapper.StoreMessageFlags(_currentUser, ownerEmail, folderPath, uid, flags, true);
             }
             catch (Exception ex)
             {
