@@ -176,8 +176,6 @@ namespace RenbeRix.EWS {
                     Accepted = DateTime.Now.ToString()
                 };
 
-                var em = ce;
-
                 foreach (var cle in calData.EventList) {
                     foreach (var a in cle.AttendeeList) {
                         var to = a.AddressStripped;
@@ -272,18 +270,17 @@ namespace RenbeRix.EWS {
                     }
                 }
 
-                // em is the same object as ce, so this replaces the data captured before the
-                // attendee loop; without this line the saved event would still carry the original
-                // RSVP request.
-                em.Data = calData.ToString();
+                // This replaces the data captured in ce before the attendee loop; without this
+                // line the saved event would still carry the original RSVP request.
+                ce.Data = calData.ToString();
 
                 // The event replaces any stored event with the same UID, so accepting the
                 // same invitation twice leaves one entry, not two.
-                apptInvite.SetEvent(em);
+                apptInvite.SetEvent(ce);
 
                 RemoteWrapper.UpdateCalendarEvents(user, user.Domain, user.UserName, "Calendar_", apptInvite, "Sync-EWS-AcceptInvite", false);
 
-                return em.UID;
+                return ce.UID;
             }
             catch (Exception ex) {
                 Utility.AddEWSLog("Exception [" + MethodBase.GetCurrentMethod().Name + "]: " + ex.Message + "\r\n" + ex.StackTrace);
