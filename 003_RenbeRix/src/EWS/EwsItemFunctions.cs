@@ -214,11 +214,11 @@ namespace RenbeRix.EWS {
                                 };
 
                                 newC.EventList.Add(newEvent);
-                                var with3 = RemoteWrapper.GetUsersMailSettings(user, user.EmailAddress);
+                                var settings = RemoteWrapper.GetUsersMailSettings(user, user.EmailAddress);
                                 // The configured reply-to address is used only as the Reply-To
                                 // header; when it is blank the user's own address stands in, so
                                 // the header is never empty.
-                                var from = with3.ReplyToAddress.Trim();
+                                var from = settings.ReplyToAddress.Trim();
                                 if (from.Length == 0) {
                                     from = user.EmailAddress;
                                 }
@@ -227,7 +227,7 @@ namespace RenbeRix.EWS {
                                 // swallowed here, so the accepted event is still saved to the
                                 // calendar even when no reply could be sent.
                                 try {
-                                    var fullName = with3.UserContactInfo.DisplayAs.Trim();
+                                    var fullName = settings.UserContactInfo.DisplayAs.Trim();
                                     var email = user.EmailAddress;
 
                                     // With a display name the From header becomes a quoted name
@@ -237,11 +237,11 @@ namespace RenbeRix.EWS {
                                         email = "\"" + fullName + "\" <" + email + ">";
                                     }
 
-                                    var mMsg = new MimeMessageCreator("text", @"calendar; method=REPLY", with3.TextEncoding, MIMETransferEncoding.Base64) {
+                                    var mMsg = new MimeMessageCreator("text", @"calendar; method=REPLY", settings.TextEncoding, MIMETransferEncoding.Base64) {
                                         Data = newC.ToString(),
                                         Date = TextHelper.GetRFC822Date(),
                                         From = email,
-                                        Subject = Encoder.EncodeHeaderString(GlobalStrings.Accepted + " " + newEvent.Summary, with3.TextEncoding, "Subject: ").text,
+                                        Subject = Encoder.EncodeHeaderString(GlobalStrings.Accepted + " " + newEvent.Summary, settings.TextEncoding, "Subject: ").text,
                                         To = replyTo
                                     };
                                     mMsg.SetHeader("Reply-To", from);
