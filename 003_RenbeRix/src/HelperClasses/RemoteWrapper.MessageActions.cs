@@ -193,16 +193,12 @@ namespace RenbeRix.HelperClasses
         /// </summary>
         public static void MoveMessagesWithDelete(ZallaLio.RemoteInterface.DataClasses.UserData usr, string sourceOwnerEmail, string sourceFolder, string destOwnerEmail, string destFolder, uint[] messageIDs, out uint[] newUids)
         {
-            uint[] retMessages;
-
             bool updateUserFolder = false;
             try
             {
                 // CopyMessageAndDeleteOriginal retries once on its own. This catch adds one more
                 // refresh and attempt, and a failure there goes to the caller.
-                retMessages = CopyMessageAndDeleteOriginal(usr, sourceOwnerEmail, sourceFolder, messageIDs, destFolder, destOwnerEmail, true, out updateUserFolder);
-
-                newUids = retMessages;
+                newUids = CopyMessageAndDeleteOriginal(usr, sourceOwnerEmail, sourceFolder, messageIDs, destFolder, destOwnerEmail, true, out updateUserFolder);
 
                 // The cache is refreshed only after the server call returns, so a failed move
                 // leaves the cache as it was.
@@ -213,8 +209,7 @@ namespace RenbeRix.HelperClasses
             {
                 RefreshSession(ref usr);
 
-                retMessages = CopyMessageAndDeleteOriginal(usr, sourceOwnerEmail, sourceFolder, messageIDs, destFolder, destOwnerEmail, true, out updateUserFolder);
-                newUids = retMessages;
+                newUids = CopyMessageAndDeleteOriginal(usr, sourceOwnerEmail, sourceFolder, messageIDs, destFolder, destOwnerEmail, true, out updateUserFolder);
                 if (updateUserFolder)
                     HelperClasses.Users.UserCache.UpdateFolderNames(usr, sourceOwnerEmail);
             }

@@ -159,10 +159,9 @@ namespace RenbeRix.HelperClasses
         /// <returns>CachedIp4rLookups</returns>
         public static Ip4rLookup[] GetSpamIp4rList(UserData usr)
         {
-            var settingsData = GetGlobalSpamSettings(usr);
             // ToArray returns a new array, so changes made to it do not reach the cached settings
             // list.
-            return settingsData.SpamCheckSettings.spamIp4rLookups.ToArray();
+            return GetGlobalSpamSettings(usr).SpamCheckSettings.spamIp4rLookups.ToArray();
         }
 
         /// <summary>
