@@ -105,11 +105,11 @@ namespace RenbeRix.HelperClasses
 		/// Sets the greylist bypass of the server to the passed array
 		/// </summary>
 		/// <param name="usr">The logged in Session User.</param>
-		/// <param name="setVal">The array to set the greylist bypass to</param>
-		public static void SetGreylistBypass(UserData usr, GreylistBypassConfig setVal)
+		/// <param name="greylistBypass">The array to set the greylist bypass to</param>
+		public static void SetGreylistBypass(UserData usr, GreylistBypassConfig greylistBypass)
 		{
-			// The whole bypass configuration is replaced with setVal.
-			SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetGreylistBypass(sessionStr, setVal));
+			// The whole bypass configuration is replaced with greylistBypass.
+			SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.SetGreylistBypass(sessionStr, greylistBypass));
 		}
 
 		#endregion

@@ -800,7 +800,7 @@ namespace RenbeRix.HelperClasses
             // object sent to the service never carries it while the caller still gets it back. If
             // the call throws, ParsedHt stays null on the caller's object and the cache is not
             // invalidated.
-            var pro = data.ParsedHt;
+            var parsedHt = data.ParsedHt;
 
             data.ParsedHt = null;
             SessionCallWithConnection(usr, sessionStr => RemoteMail.mail.UpdateCalendarEvents(sessionStr, domainName, userName, calendarName, data, source, isDomainResource));
@@ -810,7 +810,7 @@ namespace RenbeRix.HelperClasses
 
             // Restores the value removed before the call; this only runs when the call and the
             // cache invalidation did not throw.
-            data.ParsedHt = pro;
+            data.ParsedHt = parsedHt;
         }
 
         /// <summary>
