@@ -49,9 +49,9 @@ namespace EvbeDex.ZallaLio.Remoting
             UserSettingsSpool(sendArgs.senderAddress, sendArgs.recipients, messageText, sendArgs.requestingUsersAddress, extra);
             if (sendArgs.recipients.Length == 0 || !GetUser(sendArgs.requestingUsersAddress).Settings.saveCopyAsSent)
                 return;
-            uint uid = Wrap1SaveSent(sendArgs.requestingUsersAddress, messageText);
+            uint uid = SaveInSentItems(sendArgs.requestingUsersAddress, messageText);
             if (sendArgs.markForFollowUp)
-                StoreMessageFlags(sessionStr, sendArgs.requestingUsersAddress, Wrap1SentItems, new[] { uid }, new MessageFlagsUpdateData { IsFlagged = MessageFlagUpdateType.True });
+                StoreMessageFlags(sessionStr, sendArgs.requestingUsersAddress, SentItemsFolder, new[] { uid }, new MessageFlagsUpdateData { IsFlagged = MessageFlagUpdateType.True });
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
-	/// Members the newer web wrapper (RenbeRix.HelperClasses.RemoteWrapper .4 to .9) calls.
+	/// Members the newer web wrapper (RenbeRix.HelperClasses.RemoteWrapper) calls.
 	/// </summary>
 	public partial interface IMail
 	{

@@ -12,7 +12,7 @@ using CalendarEventData = global::ZallaLio.Config.Calendaring.CalendarEventData;
 namespace EvbeDex.ZallaLio.Remoting
 {
     /// <summary>
-    /// The IMail members the newer web wrapper calls (RemoteWrapper .4 to .9): forms of existing
+    /// The IMail members the newer web wrapper (RemoteWrapper) calls: forms of existing
     /// members with other arguments; reads over the address book, calendars, folders and list
     /// database; the web's WebDAV log, system theme, calendar property cache and the EWS folder
     /// IDs.
@@ -25,15 +25,15 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         public void AddMailListSubscriberWithOptInCheck(string emailAddress, string listName, string domainName)
         {
-            AddMailListSubscriberWithOptInCheck(emailAddress, Wrap2ListAddress(listName, domainName));
+            AddMailListSubscriberWithOptInCheck(emailAddress, FullListAddress(listName, domainName));
         }
 
         public void UnsubscribeSubscribersFromListViaPublicInterface(string emailAddress, string listName, string domainName)
         {
-            UnsubscribeSubscribersFromListViaPublicInterface(emailAddress, Wrap2ListAddress(listName, domainName));
+            UnsubscribeSubscribersFromListViaPublicInterface(emailAddress, FullListAddress(listName, domainName));
         }
 
-        private static string Wrap2ListAddress(string listName, string domainName)
+        private static string FullListAddress(string listName, string domainName)
         {
             if (string.IsNullOrEmpty(domainName) || listName.IndexOf('@') >= 0)
                 return listName;
@@ -175,7 +175,7 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             User user = ListsGetUser(domainName, userName);
             HashSet<string> calendars = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "" };
-            foreach (string file in Wrap2CalendarFiles(user))
+            foreach (string file in CalendarFiles(user))
             {
                 string name = Path.GetFileName(file);
                 calendars.Add(name.Substring(0, name.Length - "_calendarData.xml".Length));
@@ -198,7 +198,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             CheckSession(sessionStr);
             DateTime last = DateTime.MinValue;
-            foreach (string file in Wrap2CalendarFiles(ListsGetUser(domainName, userName)))
+            foreach (string file in CalendarFiles(ListsGetUser(domainName, userName)))
             {
                 DateTime written = File.GetLastWriteTimeUtc(file);
                 if (written > last)
@@ -285,16 +285,16 @@ namespace EvbeDex.ZallaLio.Remoting
         public global::ZallaLio.Config.Messages.AttachmentData[] GetAttachmentInfo(string sessionStr, string email, string folder, uint uid)
         {
             List<global::ZallaLio.Config.Messages.AttachmentData> attachments = new List<global::ZallaLio.Config.Messages.AttachmentData>();
-            Wrap2AddAttachments(GetMessage(sessionStr, email, folder, uid, false).mainPart, attachments);
+            AddAttachments(GetMessage(sessionStr, email, folder, uid, false).mainPart, attachments);
             return attachments.ToArray();
         }
 
-        private static void Wrap2AddAttachments(global::ZallaLio.Config.Messages.MessagePartData part, List<global::ZallaLio.Config.Messages.AttachmentData> attachments)
+        private static void AddAttachments(global::ZallaLio.Config.Messages.MessagePartData part, List<global::ZallaLio.Config.Messages.AttachmentData> attachments)
         {
             if (part.fileName.Length > 0 || string.Equals(part.disposition, "attachment", StringComparison.OrdinalIgnoreCase))
                 attachments.Add(new global::ZallaLio.Config.Messages.AttachmentData());
             foreach (global::ZallaLio.Config.Messages.MessagePartData child in part.MessageParts)
-                Wrap2AddAttachments(child, attachments);
+                AddAttachments(child, attachments);
         }
 
         /// <summary>
@@ -397,10 +397,10 @@ namespace EvbeDex.ZallaLio.Remoting
         public void GetUpdatedSelfBlacklistResults(string sessionStr)
         {
             CheckSession(sessionStr);
-            System.Threading.ThreadPool.QueueUserWorkItem(state => Wrap2CheckSelfBlacklists());
+            System.Threading.ThreadPool.QueueUserWorkItem(state => CheckSelfBlacklists());
         }
 
-        private static void Wrap2CheckSelfBlacklists()
+        private static void CheckSelfBlacklists()
         {
             foreach (System.Net.IPAddress address in mailman.settings.LocalIpList)
             {
@@ -442,7 +442,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             CheckSession(sessionStr);
             Dictionary<string, string> paths = new Dictionary<string, string>();
-            foreach (KeyValuePair<string, string> entry in Wrap2ReadFolderIds(email))
+            foreach (KeyValuePair<string, string> entry in ReadFolderIds(email))
                 paths[entry.Key] = entry.Value;
             return paths;
         }
@@ -453,7 +453,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public string GetFolderPathFromID(string sessionStr, string email, string id)
         {
             CheckSession(sessionStr);
-            foreach (KeyValuePair<string, string> entry in Wrap2ReadFolderIds(email))
+            foreach (KeyValuePair<string, string> entry in ReadFolderIds(email))
             {
                 if (entry.Key == id)
                     return entry.Value;
@@ -470,7 +470,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public string[] GetAllFolderIds(string sessionStr, string email)
         {
             CheckSession(sessionStr);
-            return Wrap2ReadFolderIds(email).Select(entry => entry.Key).ToArray();
+            return ReadFolderIds(email).Select(entry => entry.Key).ToArray();
         }
 
         /// <summary>
@@ -481,9 +481,9 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             lock (folderIdsLock)
             {
-                List<KeyValuePair<string, string>> entries = Wrap2ReadFolderIds(email);
-                entries.RemoveAll(entry => Wrap2IsFolderOrBelow(entry.Value, folderPath));
-                Wrap2WriteFolderIds(email, entries);
+                List<KeyValuePair<string, string>> entries = ReadFolderIds(email);
+                entries.RemoveAll(entry => IsFolderOrBelow(entry.Value, folderPath));
+                WriteFolderIds(email, entries);
             }
         }
 
@@ -504,13 +504,13 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             lock (folderIdsLock)
             {
-                List<KeyValuePair<string, string>> entries = Wrap2ReadFolderIds(email);
+                List<KeyValuePair<string, string>> entries = ReadFolderIds(email);
                 for (int i = 0; i < entries.Count; i++)
                 {
-                    if (Wrap2IsFolderOrBelow(entries[i].Value, folderPath))
+                    if (IsFolderOrBelow(entries[i].Value, folderPath))
                         entries[i] = new KeyValuePair<string, string>(entries[i].Key, newPath + entries[i].Value.Substring(folderPath.Length));
                 }
-                Wrap2WriteFolderIds(email, entries);
+                WriteFolderIds(email, entries);
             }
         }
 
@@ -527,7 +527,7 @@ namespace EvbeDex.ZallaLio.Remoting
             CheckSession(sessionStr);
             lock (folderIdsLock)
             {
-                List<KeyValuePair<string, string>> entries = Wrap2ReadFolderIds(email);
+                List<KeyValuePair<string, string>> entries = ReadFolderIds(email);
                 foreach (KeyValuePair<string, string> entry in entries)
                 {
                     if (string.Equals(entry.Value, folderPath, StringComparison.OrdinalIgnoreCase))
@@ -535,22 +535,22 @@ namespace EvbeDex.ZallaLio.Remoting
                 }
                 string id = Guid.NewGuid().ToString("N");
                 entries.Add(new KeyValuePair<string, string>(id, folderPath));
-                Wrap2WriteFolderIds(email, entries);
+                WriteFolderIds(email, entries);
                 return id;
             }
         }
 
         private static readonly object folderIdsLock = new object();
 
-        private static string Wrap2FolderIdsFile(string email)
+        private static string FolderIdsFile(string email)
         {
             return Path.Combine(GetUser(email).MailboxPath, "folderIDs.txt");
         }
 
-        private static List<KeyValuePair<string, string>> Wrap2ReadFolderIds(string email)
+        private static List<KeyValuePair<string, string>> ReadFolderIds(string email)
         {
             List<KeyValuePair<string, string>> entries = new List<KeyValuePair<string, string>>();
-            string file = Wrap2FolderIdsFile(email);
+            string file = FolderIdsFile(email);
             if (!File.Exists(file))
                 return entries;
             foreach (string line in File.ReadAllLines(file))
@@ -562,12 +562,12 @@ namespace EvbeDex.ZallaLio.Remoting
             return entries;
         }
 
-        private static void Wrap2WriteFolderIds(string email, List<KeyValuePair<string, string>> entries)
+        private static void WriteFolderIds(string email, List<KeyValuePair<string, string>> entries)
         {
-            File.WriteAllLines(Wrap2FolderIdsFile(email), entries.Select(entry => entry.Key + "\t" + entry.Value).ToArray());
+            File.WriteAllLines(FolderIdsFile(email), entries.Select(entry => entry.Key + "\t" + entry.Value).ToArray());
         }
 
-        private static bool Wrap2IsFolderOrBelow(string path, string folderPath)
+        private static bool IsFolderOrBelow(string path, string folderPath)
         {
             if (string.Equals(path, folderPath, StringComparison.OrdinalIgnoreCase))
                 return true;
@@ -599,7 +599,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public ThemeSettings GetSystemTheme(string sessionStr)
         {
             CheckSession(sessionStr);
-            string path = Wrap2SystemThemePath();
+            string path = SystemThemePath();
             if (!File.Exists(path))
                 return new ThemeSettings();
             using (FileStream stream = File.OpenRead(path))
@@ -609,11 +609,11 @@ namespace EvbeDex.ZallaLio.Remoting
         public void SetSystemTheme(string sessionStr, ThemeSettings theme)
         {
             CheckSession(sessionStr);
-            using (FileStream stream = File.Create(Wrap2SystemThemePath()))
+            using (FileStream stream = File.Create(SystemThemePath()))
                 new XmlSerializer(typeof(ThemeSettings)).Serialize(stream, theme);
         }
 
-        private static string Wrap2SystemThemePath()
+        private static string SystemThemePath()
         {
             return Path.Combine(DataManager.mailRootPath, "systemTheme.xml");
         }
@@ -621,7 +621,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// The calendar files in the user's directory (CalendarData.Load reads "name_calendarData.xml").
         /// </summary>
-        private static string[] Wrap2CalendarFiles(User user)
+        private static string[] CalendarFiles(User user)
         {
             if (!Directory.Exists(user.MailboxPath))
                 return new string[0];

@@ -6,7 +6,7 @@ using FileSenderBasedOnStream = RenbeRix.HelperClasses.FileStorage.FileSenderBas
 namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
-	/// Members the newer web wrapper (RemoteWrapper.cs, .2, .2.3) calls: message copies, sends and
+	/// Members the newer web wrapper (RemoteWrapper) calls: message copies, sends and
 	/// saves that answer with uids, log searches over days, the licensed add-ons and the server's
 	/// drives.
 	/// </summary>

@@ -15,7 +15,7 @@ namespace EvbeDex.ZallaLio.Remoting
 {
     public partial class Mail
     {
-        private const string Wrap1SentItems = "Sent Items";
+        private const string SentItemsFolder = "Sent Items";
 
         public void StoreMessageFlags(string sessionStr, string email, string folderName, uint uid, MessageFlagsUpdateData messageFlags, bool ignoreEvent)
         {
@@ -52,7 +52,7 @@ namespace EvbeDex.ZallaLio.Remoting
         {
             SendMessage(sessionStr, email, recipientsArr, messageText);
             if (saveInSentItems)
-                Wrap1SaveSent(email, messageText);
+                SaveInSentItems(email, messageText);
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public string SendMessageGetID(string sessionStr, string email, string[] recipientsArr, string messageText)
         {
             SendMessage(sessionStr, email, recipientsArr, messageText);
-            return Wrap1SentItems + "|" + Wrap1SaveSent(email, messageText);
+            return SentItemsFolder + "|" + SaveInSentItems(email, messageText);
         }
 
         /// <summary>
@@ -118,14 +118,14 @@ namespace EvbeDex.ZallaLio.Remoting
             return since;
         }
 
-        private static uint Wrap1SaveSent(string email, string messageText)
+        private static uint SaveInSentItems(string email, string messageText)
         {
             MailboxManager mm = FoldersGetManager(email);
-            Mailbox sent = mm.GetMailbox(Wrap1SentItems);
+            Mailbox sent = mm.GetMailbox(SentItemsFolder);
             if (sent == null)
             {
-                mm.CreateMailbox(Wrap1SentItems);
-                sent = mm.GetMailbox(Wrap1SentItems);
+                mm.CreateMailbox(SentItemsFolder);
+                sent = mm.GetMailbox(SentItemsFolder);
             }
             StoreFlags flags = StoreFlags.Empty;
             flags.isSeen = true;
@@ -149,7 +149,7 @@ namespace EvbeDex.ZallaLio.Remoting
         public FileSenderBasedOnStream GetLogFileSender(string sessionStr, DateTime day, string type)
         {
             CheckSession(sessionStr);
-            return Wrap1ZipLogs(DomainsLogFiles(day, type), type);
+            return ZipLogs(DomainsLogFiles(day, type), type);
         }
 
         /// <summary>
@@ -170,14 +170,14 @@ namespace EvbeDex.ZallaLio.Remoting
                         files.Add(file);
                 }
             }
-            return Wrap1ZipLogs(files, type);
+            return ZipLogs(files, type);
         }
 
         /// <summary>
         /// Zips the files into MailProcessing/{type}-logs.zip beside the service (the zip is deleted
         /// when the sender is disposed).
         /// </summary>
-        private static FileSenderBasedOnStream Wrap1ZipLogs(List<string> files, string type)
+        private static FileSenderBasedOnStream ZipLogs(List<string> files, string type)
         {
             if (files.Count == 0)
                 return null;
