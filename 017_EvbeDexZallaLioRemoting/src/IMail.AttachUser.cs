@@ -3,7 +3,7 @@ using System;
 namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
-	/// Members the system admin pages (second half) call.
+	/// Members the system admin pages call.
 	/// </summary>
 	public partial interface IMail
 	{
