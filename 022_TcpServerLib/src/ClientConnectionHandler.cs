@@ -1,9 +1,7 @@
 namespace TcpServerLib
 {
     /// <summary>
-    /// Handler to open a client connection with the TCP server thread which
-    ///  can also be used to close the connection 
+    /// Arguments that indicate a connection state change with the TCP server thread
     /// </summary>
-    public delegate void ClientConnectionOpenedHandler(string sessionID);
-
+    public delegate void ClientConnectionHandler(object sender, ClientConnectedEventArgs args);
 }
