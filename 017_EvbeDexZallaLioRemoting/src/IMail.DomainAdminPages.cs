@@ -2,7 +2,7 @@ namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
 	/// The members the domain administration pages (003 DomainAdmin) call through
-	/// RemoteWrapper.PagesDom.cs.
+	/// RemoteWrapper.
 	/// </summary>
 	public partial interface IMail
 	{

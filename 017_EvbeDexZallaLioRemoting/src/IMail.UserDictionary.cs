@@ -2,7 +2,7 @@ namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
 	/// The members the spell checker page (003 Common/Controls/Keyoti) calls through
-	/// RemoteWrapper.PagesMisc.cs.
+	/// RemoteWrapper.
 	/// </summary>
 	public partial interface IMail
 	{
