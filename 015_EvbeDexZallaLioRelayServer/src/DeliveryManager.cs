@@ -4153,7 +4153,7 @@ NotifyClamd {3}".Replace("\r\n", "\n"),
             }
 
             // maxSize is in KB, and integer division gives whole MB: 1536 KB shows as 1.
-            string limit = string.Format("{0:0.##}", (object)(domain.settings.maxSize / 1024), domain.name);
+            string limit = string.Format("{0:0.##}", domain.settings.maxSize / 1024, domain.name);
             // The X-ZallaLio-SizeLimitExceeded header lets DoLocalDelivery skip quota checks,
             // so the alert can reach a full mailbox.
             SpoolMessage.AddMessageToSpool(this.spoolManager.NextPath, "", "System Administrator", new string[] { sendTo }, "Domain size limit exceeded", new string[] { "X-ZallaLio-SizeLimitExceeded: true" },

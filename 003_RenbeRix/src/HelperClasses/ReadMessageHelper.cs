@@ -86,7 +86,7 @@ namespace RenbeRix.HelperClasses
                             attachInfo.Filename = attachment.FileName;
                             // This is integer division by 1401, so for example 2802 bytes gives 2
                             // and 1400 bytes gives 0.
-                            attachInfo.Size = (int)attachment.Data.Length / 1401;
+                            attachInfo.Size = attachment.Data.Length / 1401;
                             if (attachInfo.Size == 0 && attachment.Data.Length > 0)
                                 attachInfo.Size = 1; // minimum size if not 0
                             attachments.Add(attachInfo);
@@ -208,7 +208,7 @@ namespace RenbeRix.HelperClasses
                             // attachfilename slot.
                             attachInfo.Link = string.Format(winMailAttachedMessageLink, part.partID, HttpUtility.UrlEncode(attachment.FileName), attachedMessageFilename);
                             attachInfo.Filename = attachment.FileName;
-                            attachInfo.Size = (int)attachment.Data.Length / 1401;
+                            attachInfo.Size = attachment.Data.Length / 1401;
                             if (attachInfo.Size == 0 && attachment.Data.Length > 0)
                                 attachInfo.Size = 1; // minimum size if not 0
                             attachments.Add(attachInfo);
@@ -276,7 +276,7 @@ namespace RenbeRix.HelperClasses
                             // argument is surplus.
                             attachInfo.Link = string.Format(winMailAttStringLink_MessageArchive, searchGuid, messageIndex, part.partID, HttpUtility.UrlEncode(attachment.FileName), attachment.FileName);
                             attachInfo.Filename = attachment.FileName;
-                            attachInfo.Size = (int)attachment.Data.Length / 1401;
+                            attachInfo.Size = attachment.Data.Length / 1401;
                             if (attachInfo.Size == 0 && attachment.Data.Length > 0)
                                 attachInfo.Size = 1; // minimum size if not 0
                             attachments.Add(attachInfo);
@@ -340,7 +340,7 @@ namespace RenbeRix.HelperClasses
                         {
                             if (attachment.IsValid)
                             {
-                                size += (int)attachment.Data.Length / 1401;
+                                size += attachment.Data.Length / 1401;
                                 attachmentCount++;
                             }
                         }

@@ -38,7 +38,7 @@ namespace RenbeRix.HelperClasses
 					file.Content = StreamUtils.StreamToBytesNoSeek(zip.GetInputStream(entry));
 					// Size is the number of bytes actually read from the entry, not the size
 					// recorded in the zip.
-					file.Size = (int)file.Content.Length;
+					file.Size = file.Content.Length;
 					m_files.Add(file);
 				}
 				catch

@@ -447,7 +447,7 @@ namespace RenbeRix.Main {
 
         private void menuMove_Click(object sender, EventArgs e) {
             if (this.hfSelectedCalendar.Value != null) {
-                var eventArgs = (MenuItemEventArgs)((object)e);
+                var eventArgs = (MenuItemEventArgs)e;
                 var eventUrl = eventArgs.argument;
 
                 MoveEvent(eventUrl, this.hfSelectedCalendar.Value);

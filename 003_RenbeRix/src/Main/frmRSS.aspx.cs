@@ -58,7 +58,7 @@ namespace RenbeRix.Main
       get
       {
         // Reading before anything was saved yields 0 rather than failing on the unboxing cast.
-        if ((object) Session["LastRSSSavedPageNum"] == null)
+        if (Session["LastRSSSavedPageNum"] == null)
           return 0;
         return (int) Session["LastRSSSavedPageNum"];
       }

@@ -55,7 +55,7 @@ namespace RenbeRix.WebServices
 		{
 			GenericResult result = new GenericResult();
 			result.Message = "";
-			result.ResultCode = (int)0;
+			result.ResultCode = 0;
 			result.Result = true;
 
 			UserData sdAuth = RemoteWrapper.Login(AuthUserName, AuthPassword);
@@ -125,7 +125,7 @@ namespace RenbeRix.WebServices
 		{
 			GenericResult result = new GenericResult();
 			result.Message = "";
-			result.ResultCode = (int)0;
+			result.ResultCode = 0;
 			result.Result = true;
 
 			UserData sdAuth = RemoteWrapper.Login(AuthUserName, AuthPassword);
@@ -195,7 +195,7 @@ namespace RenbeRix.WebServices
 
 			GenericResult result = new GenericResult();
 			result.Message = "";
-			result.ResultCode = (int)0;
+			result.ResultCode = 0;
 			result.Result = true;
 
 			UserData sdAuth = RemoteWrapper.Login(AuthUserName, AuthPassword);
@@ -259,7 +259,7 @@ namespace RenbeRix.WebServices
 		{
 			DomainAliasInfoListResult result = new DomainAliasInfoListResult();
 			result.Message = "";
-			result.ResultCode = (int)0;
+			result.ResultCode = 0;
 			result.Result = true;
 
 			UserData sdAuth = RemoteWrapper.Login(AuthUserName, AuthPassword);

@@ -140,7 +140,7 @@ namespace ZallaLio.Config.Messages
 			// again.
 			if (((object)rhs) == ((object)lhs))
 				return true;
-			else if (((object)rhs) == (MessageData)null || ((object)lhs) == null)
+			else if (((object)rhs) == null || ((object)lhs) == null)
 				return false; 
 
 			// Unlike Equals, == uses header and uid only, so two objects can be == and still

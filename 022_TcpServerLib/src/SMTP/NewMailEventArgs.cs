@@ -101,7 +101,7 @@ namespace TcpServerLib.SMTP
         if(messageStream!=null)
           return messageStream.Length;
         else
-          return (long)0;
+          return 0;
       }
     }
 
