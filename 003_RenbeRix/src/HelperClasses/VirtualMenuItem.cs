@@ -116,37 +116,37 @@ namespace RenbeRix.HelperClasses
 			item.Label = MenuTitle;
 			item.CssClass = "mainmenuitem";
 			item.CssClassOver = "mainmenuitemover";
-			MenuGroup item2 = item.AddSubGroup();
-			item2.ID = "g_" + MenuTitle.Replace(" ","");
+			MenuGroup subGroup = item.AddSubGroup();
+			subGroup.ID = "g_" + MenuTitle.Replace(" ","");
 			
-			AddMenuBreak(item2);
+			AddMenuBreak(subGroup);
 
 			foreach(VirtualMenuItem vitem in items)
 			{
 				if(vitem.IsMenuBreakDark)
 				{
-					AddMenuBreakDark(item2);
+					AddMenuBreakDark(subGroup);
 				}
 				else
 				{
-					MenuItem item3 = item2.Items.Add();
-					item3.ID = "i_aspnm" + AutoIncNumber.ToString().Replace("-","_");
-					item3.Label = vitem.Text;
+					MenuItem menuItem = subGroup.Items.Add();
+					menuItem.ID = "i_aspnm" + AutoIncNumber.ToString().Replace("-","_");
+					menuItem.Label = vitem.Text;
 					if(vitem.ClientSideOnclick.Length == 0)
 					{
-						item3.ClientSideOnClick = "top.location='" + vitem.URL.Replace("'","%27") + "'";
+						menuItem.ClientSideOnClick = "top.location='" + vitem.URL.Replace("'","%27") + "'";
 					}
 					else
 					{
-						item3.ClientSideOnClick = vitem.ClientSideOnclick;
+						menuItem.ClientSideOnClick = vitem.ClientSideOnclick;
 					}
 					if(vitem.AddDarkMenuBreak)
 					{
-						AddMenuBreakDark(item2);
+						AddMenuBreakDark(subGroup);
 					}
 					else
 					{
-						AddMenuBreak(item2);
+						AddMenuBreak(subGroup);
 					}
 				}
 			}

@@ -278,22 +278,22 @@ namespace RenbeRix.Main
             }
             if (searchResults != null)
             {
-                var list2 = (List<ExpandedMessageInfo>)searchResults;
+                var cachedMessages = (List<ExpandedMessageInfo>)searchResults;
                 if (all)
                 {
-                    list.AddRange(list2.Select(mess => mess.Guid));
+                    list.AddRange(cachedMessages.Select(mess => mess.Guid));
                     return list;
                 }
 
-                var flag = false;
-                foreach (ExpandedMessageInfo item in list2)
+                var inRange = false;
+                foreach (ExpandedMessageInfo item in cachedMessages)
                 {
                     if (item.Guid == start)
                     {
-                        flag = true;
+                        inRange = true;
                     }
 
-                    if (flag)
+                    if (inRange)
                     {
                         list.Add(item.Guid);
                     }
@@ -301,13 +301,13 @@ namespace RenbeRix.Main
                     // The end row is included before the loop stops. When start and end are the
                     // same item, exactly that one Guid is returned.
                     if (item.Guid != end) continue;
-                    flag = false;
+                    inRange = false;
                     break;
                 }
 
                 // If the start row was found but the end row never was, the range is unmatched and
                 // an empty list is returned, so a partial range is never acted on.
-                if (flag && list.Count > 0)
+                if (inRange && list.Count > 0)
                 {
                     list.Clear();
                 }
@@ -326,10 +326,10 @@ namespace RenbeRix.Main
                 endUid = uint.Parse(end.Split('*')[2]);
             }
 
-            var list3 = RemoteWrapper.GetMessageUIDs(MMD.CurrentUser, MMD.ResourceOwnerEmail, MMD.Folder.Name, startUid, endUid, all, MMD.SortType, MMD.SortAscending);
+            var uids = RemoteWrapper.GetMessageUIDs(MMD.CurrentUser, MMD.ResourceOwnerEmail, MMD.Folder.Name, startUid, endUid, all, MMD.SortType, MMD.SortAscending);
             // These ids rebuild the "folder*owner*uid" format that GetSelectedMessages splits on
             // '*' and expects to have exactly three parts.
-            list.AddRange(list3.Select(id => MMD.Folder.Name + "*" + MMD.ResourceOwnerName + "*" + id));
+            list.AddRange(uids.Select(id => MMD.Folder.Name + "*" + MMD.ResourceOwnerName + "*" + id));
 
             return list;
         }

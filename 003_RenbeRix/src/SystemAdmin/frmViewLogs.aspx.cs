@@ -176,11 +176,11 @@ namespace RenbeRix.SystemAdmin
         {
             string selectedValue = this.ddType.SelectedValue;
             // StartDate and EndDate must both be set, since .Value throws on an empty date.
-            DateTime dt = this.ViewLogsDateRange.StartDate.Value;
+            DateTime start = this.ViewLogsDateRange.StartDate.Value;
             // Stretches the end date to the last minute of that day, so a range of one day covers
             // all of it; an end of 5 March becomes 23:59 on 5 March.
-            DateTime time2 = this.ViewLogsDateRange.EndDate.Value.AddDays(1.0).AddMinutes(-1.0);
-            FileSenderBasedOnStream fileSenderBasedOnStream = this.IsWebType(selectedValue) ? HelperClasses.Misc.Utility.GetLogFilesSender(dt, time2, selectedValue) : RemoteWrapper.GetLogFilesSender(Global.CurrentAdmin, dt, time2, selectedValue);
+            DateTime end = this.ViewLogsDateRange.EndDate.Value.AddDays(1.0).AddMinutes(-1.0);
+            FileSenderBasedOnStream fileSenderBasedOnStream = this.IsWebType(selectedValue) ? HelperClasses.Misc.Utility.GetLogFilesSender(start, end, selectedValue) : RemoteWrapper.GetLogFilesSender(Global.CurrentAdmin, start, end, selectedValue);
             // A null sender means no log file exists for the range; the page stays rendered with
             // an error.
             if (fileSenderBasedOnStream == null)
@@ -219,33 +219,33 @@ namespace RenbeRix.SystemAdmin
             // Client script resizes the results box once the partial postback returns.
             ScriptManager.RegisterClientScriptBlock(this, base.GetType(), "resize", "setLogViewHeight();", true);
             string selectedValue = this.ddType.SelectedValue;
-            string text = this.txtSearchString.Text;
-            bool checked1 = this.txtSearchString.Checked;
-            DateTime dt = this.ViewLogsDateRange.StartDate.Value;
-            DateTime time2 = this.ViewLogsDateRange.EndDate.Value.AddDays(1.0).AddMinutes(-1.0);
+            string query = this.txtSearchString.Text;
+            bool related = this.txtSearchString.Checked;
+            DateTime start = this.ViewLogsDateRange.StartDate.Value;
+            DateTime end = this.ViewLogsDateRange.EndDate.Value.AddDays(1.0).AddMinutes(-1.0);
             // The search text is lower-cased before the call; only the remote path receives the
             // check box value.
-            string str3 = this.IsWebType(selectedValue) ? HelperClasses.Misc.Utility.SearchLogFiles(dt, time2, selectedValue, text.ToLowerInvariant()) : RemoteWrapper.SearchLogFiles(Global.CurrentAdmin, dt, time2, selectedValue, text.ToLowerInvariant(), checked1);
+            string results = this.IsWebType(selectedValue) ? HelperClasses.Misc.Utility.SearchLogFiles(start, end, selectedValue, query.ToLowerInvariant()) : RemoteWrapper.SearchLogFiles(Global.CurrentAdmin, start, end, selectedValue, query.ToLowerInvariant(), related);
             // "filenotfound" is a sentinel string from the readers and must be tested before the
             // empty check.
-            if (str3 == "filenotfound")
+            if (results == "filenotfound")
             {
                 // A single space rather than empty text clears old results shown in the box.
                 this.txtResults.Text = " ";
                 base.ResultFailure = Strings.SystemAdmin.frmViewLogs.NoFileFound;
             }
-            else if (string.IsNullOrEmpty(str3))
+            else if (string.IsNullOrEmpty(results))
             {
                 this.txtResults.Text = " ";
                 base.ResultFailure = Strings.SystemAdmin.frmViewLogs.NoResults;
             }
             else
             {
-                this.txtResults.Text = str3;
+                this.txtResults.Text = results;
                 this.tblResults.Visible = true;
                 // A result of exactly 1 MB (0x100000 characters) is taken as cut at the limit, so
                 // the admin is told it was truncated.
-                if (str3.Length == 0x100000)
+                if (results.Length == 0x100000)
                 {
                     base.ResultFailure = Strings.SystemAdmin.frmViewLogs.LimitedTo1MB;
                 }

@@ -131,12 +131,12 @@ namespace RenbeRix.SystemAdmin.Reports
                 // Key layout is "address|port|ssl" as built in GetDataTable; an address that holds
                 // '|' would shift the fields.
                 string[] strArray = pair.Key.Split(new char[] { '|' });
-                int num;
+                int port;
                 // A port that fails to parse shows as 0.
-                int.TryParse(strArray[1], out num);
+                int.TryParse(strArray[1], out port);
                 list.Add(new GridData { 
                     ip = strArray[0],
-                    port = num,
+                    port = port,
                     ssl = strArray[2].EqualsInvariant("true") ? GlobalStrings.Yes : GlobalStrings.No,
                     count = pair.Value
                 });
@@ -144,26 +144,26 @@ namespace RenbeRix.SystemAdmin.Reports
             // Reread from session each time so refresh and sort keep the current order.
             this.HyperGrid1.SortString = GetConnectionsMetaData(this.SessionKey).SortString;
             HyperGrid grid = this.HyperGrid1;
-            List<HGDataColumn> list2 = new List<HGDataColumn>();
-            list2.Add(new HGCheckBoxColumn("ip") {
+            List<HGDataColumn> columns = new List<HGDataColumn>();
+            columns.Add(new HGCheckBoxColumn("ip") {
                 HtmlEncode = true
             });
-            list2.Add(new HGDataColumn("ip", GlobalStrings.IPAddress) {
+            columns.Add(new HGDataColumn("ip", GlobalStrings.IPAddress) {
                 AutoSort = "ip",
                 HtmlEncode = true
             });
-            list2.Add(new HGNumberColumn("port", GlobalStrings.Port) {
+            columns.Add(new HGNumberColumn("port", GlobalStrings.Port) {
                 AutoSort = "port",
                 DataFormatString = "{0}"
             });
-            list2.Add(new HGNumberColumn("count", GlobalStrings.Connections) {
+            columns.Add(new HGNumberColumn("count", GlobalStrings.Connections) {
                 AutoSort = "count"
             });
-            list2.Add(new HGDataColumn("ssl", $"{GlobalStrings.SSL}/{GlobalStrings.TLS}") {
+            columns.Add(new HGDataColumn("ssl", $"{GlobalStrings.SSL}/{GlobalStrings.TLS}") {
                 AutoSort = "ssl",
                 HorizontalAlign = HorizontalAlign.Center
             });
-            grid.Columns = list2;
+            grid.Columns = columns;
             // Dynamic LINQ sort string such as "ip asc", naming GridData properties; a name that
             // is not a property throws.
             this.HyperGrid1.DataSource = list.AsQueryable<GridData>().OrderBy<GridData>(this.PageMetaData.SortString).ToList<GridData>();

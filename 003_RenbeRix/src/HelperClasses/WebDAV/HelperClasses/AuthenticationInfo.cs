@@ -23,24 +23,24 @@ namespace RenbeRix.HelperClasses.WebDAV.HelperClasses
 				string text = Encoding.UTF8.GetString(Convert.FromBase64String(base64));
 				// Splits at the first colon only, so a password may itself contain colons; with no
 				// colon the fields stay empty.
-				string[] array = text.Split(new[] { ':' }, 2);
-				if (array.Length != 2)
+				string[] userAndPassword = text.Split(new[] { ':' }, 2);
+				if (userAndPassword.Length != 2)
 				{
 					return;
 				}
 				// A '*' in the user name is read as '@'.
-				UserName = array[0].Replace('*', '@');
-				Password = array[1];
+				UserName = userAndPassword[0].Replace('*', '@');
+				Password = userAndPassword[1];
 				if (UserName.Contains("\\"))
 				{
-					string[] array2 = UserName.Split('\\');
-					if (array2[1].Contains("@"))
+					string[] domainAndUser = UserName.Split('\\');
+					if (domainAndUser[1].Contains("@"))
 					{
-						UserName = array2[1];
+						UserName = domainAndUser[1];
 					}
 					else
 					{
-						UserName = array2[1] + "@" + array2[0];
+						UserName = domainAndUser[1] + "@" + domainAndUser[0];
 					}
 				}
 			}

@@ -35,21 +35,21 @@ namespace RenbeRix.HelperClasses.WebDAV.HelperClasses
         /// <returns></returns>
 		public static string RelativePath(this HttpApplication context)
 		{
-			string text = context.VirtualAppPath();
-			string text2 = context.Request.Path;
+			string appPath = context.VirtualAppPath();
+			string requestPath = context.Request.Path;
 			// Cuts the file name off and keeps the trailing '/', e.g. "/app/dav/a.vcf" gives
 			// "/app/dav/", so the result below is "dav/".
-			int val = text2.LastIndexOf('/');
-			if (val >= 0)
+			int lastSlash = requestPath.LastIndexOf('/');
+			if (lastSlash >= 0)
 			{
-				text2 = text2.Substring(0, val + 1);
+				requestPath = requestPath.Substring(0, lastSlash + 1);
 			}
 			// A path outside the application is returned whole, still with its leading '/'.
-			if (!text2.StartsWith(text))
+			if (!requestPath.StartsWith(appPath))
 			{
-				return text2;
+				return requestPath;
 			}
-			return text2.Substring(text.Length);
+			return requestPath.Substring(appPath.Length);
 		}
         /// <summary>
         /// Gets the relative path of the requested file without a starting '/'
@@ -58,14 +58,14 @@ namespace RenbeRix.HelperClasses.WebDAV.HelperClasses
         /// <returns></returns>
 		public static string RelativeFilePath(this HttpApplication context)
 		{
-			string text = context.VirtualAppPath();
-			string text2 = context.Request.Path;
+			string appPath = context.VirtualAppPath();
+			string requestPath = context.Request.Path;
 			// Like RelativePath but keeps the file name, e.g. "/app/dav/a.vcf" gives "dav/a.vcf".
-			if (!text2.StartsWith(text))
+			if (!requestPath.StartsWith(appPath))
 			{
-				return text2;
+				return requestPath;
 			}
-			return text2.Substring(text.Length);
+			return requestPath.Substring(appPath.Length);
 		}
 	}
 }
