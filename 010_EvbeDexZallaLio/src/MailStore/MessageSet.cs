@@ -103,8 +103,8 @@ namespace EvbeDex.ZallaLio.MailStore
                 // returns false.
                 string[] vals = sequenceSetStr.Trim().Split(new char[] { ',' });
 
-                UInt32 num1 = 0;
-                UInt32 num2 = 0;
+                UInt32 first = 0;
+                UInt32 last = 0;
 
                 foreach (string val in vals)
                 {
@@ -115,8 +115,8 @@ namespace EvbeDex.ZallaLio.MailStore
                             all = true;
                         else
                         {
-                            num1 = UInt32.Parse(val);
-                            messageSequenceHT[num1] = num1;
+                            first = UInt32.Parse(val);
+                            messageSequenceHT[first] = first;
                         }
                     }
                     else
@@ -133,24 +133,24 @@ namespace EvbeDex.ZallaLio.MailStore
                                 // "*:5" and "5:*" are both stored as 5 and upward.
                                 if (innerVals[0] == "*")
                                 {
-                                    num1 = UInt32.Parse(innerVals[1]);
-                                    messageSequenceRangeList.Add(new MessageRange(num1, num1, true));
+                                    first = UInt32.Parse(innerVals[1]);
+                                    messageSequenceRangeList.Add(new MessageRange(first, first, true));
                                 }
                                 else
                                 {
                                     if (innerVals[1] == "*")
                                     {
-                                        num1 = UInt32.Parse(innerVals[0]);
-                                        messageSequenceRangeList.Add(new MessageRange(num1, num1, true));
+                                        first = UInt32.Parse(innerVals[0]);
+                                        messageSequenceRangeList.Add(new MessageRange(first, first, true));
                                     }
                                     else
                                     {
-                                        num1 = UInt32.Parse(innerVals[0]);
+                                        first = UInt32.Parse(innerVals[0]);
                                         // A reversed range such as "9:3" is kept as given, so it
                                         // matches nothing.
-                                        num2 = UInt32.Parse(innerVals[1]);
+                                        last = UInt32.Parse(innerVals[1]);
 
-                                        messageSequenceRangeList.Add(new MessageRange(num1, num2, false));
+                                        messageSequenceRangeList.Add(new MessageRange(first, last, false));
                                     }
                                 }
                             }
@@ -177,8 +177,8 @@ namespace EvbeDex.ZallaLio.MailStore
             {
                 string[] vals = uidSetStr.Trim().Split(new char[] { ',' });
 
-                UInt32 num1 = 0;
-                UInt32 num2 = 0;
+                UInt32 first = 0;
+                UInt32 last = 0;
 
                 foreach (string val in vals)
                 {
@@ -189,8 +189,8 @@ namespace EvbeDex.ZallaLio.MailStore
                             all = true;
                         else
                         {
-                            num1 = UInt32.Parse(val);
-                            uidHT[num1] = num1;
+                            first = UInt32.Parse(val);
+                            uidHT[first] = first;
                         }
                     }
                     else
@@ -204,22 +204,22 @@ namespace EvbeDex.ZallaLio.MailStore
                             {
                                 if (innerVals[0] == "*")
                                 {
-                                    num1 = UInt32.Parse(innerVals[1]);
-                                    uidRangeList.Add(new MessageRange(num1, num1, true));
+                                    first = UInt32.Parse(innerVals[1]);
+                                    uidRangeList.Add(new MessageRange(first, first, true));
                                 }
                                 else
                                 {
                                     if (innerVals[1] == "*")
                                     {
-                                        num1 = UInt32.Parse(innerVals[0]);
-                                        uidRangeList.Add(new MessageRange(num1, num1, true));
+                                        first = UInt32.Parse(innerVals[0]);
+                                        uidRangeList.Add(new MessageRange(first, first, true));
                                     }
                                     else
                                     {
-                                        num1 = UInt32.Parse(innerVals[0]);
-                                        num2 = UInt32.Parse(innerVals[1]);
+                                        first = UInt32.Parse(innerVals[0]);
+                                        last = UInt32.Parse(innerVals[1]);
 
-                                        uidRangeList.Add(new MessageRange(num1, num2, false));
+                                        uidRangeList.Add(new MessageRange(first, last, false));
                                     }
                                 }
                             }

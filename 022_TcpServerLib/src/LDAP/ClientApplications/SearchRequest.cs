@@ -49,12 +49,12 @@ namespace TcpServerLib.LDAP.ClientApplications
 			if (ob.Length > 0)
 			{
 				string[] entries = ob.Split(',');
-				foreach (string s1 in entries)
+				foreach (string part in entries)
 				{
-					string[] s2 = s1.Split('=');
-					if (s2.Length == 2 && s2[0].Trim().ToLowerInvariant() == "addressbook")
+					string[] keyAndValue = part.Split('=');
+					if (keyAndValue.Length == 2 && keyAndValue[0].Trim().ToLowerInvariant() == "addressbook")
 					{
-						addressBookName = s2[1].Trim();
+						addressBookName = keyAndValue[1].Trim();
 					}
 				}
 			}
