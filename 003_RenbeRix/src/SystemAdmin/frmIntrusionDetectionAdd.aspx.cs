@@ -176,7 +176,7 @@ namespace RenbeRix.SystemAdmin
             }
             TemporaryIPBlocking[] temporaryIPBlockingList = HelperClasses.RemoteWrapper.GetTemporaryIPBlockingList(Global.CurrentUser);
             TemporaryIPBlocking[] temporaryIPList = temporaryIPBlockingList;
-            bool flag = false;
+            bool edited = false;
             // A non-empty id means an edit. The matching rule is replaced in place, so its
             // position in the list stays the same.
             if (b.UniqueId.Length > 0)
@@ -186,7 +186,7 @@ namespace RenbeRix.SystemAdmin
                     if (temporaryIPBlockingList[i].UniqueId.EqualsInvariant(b.UniqueId))
                     {
                         temporaryIPBlockingList[i] = b;
-                        flag = true;
+                        edited = true;
                         break;
                     }
                 }
@@ -195,7 +195,7 @@ namespace RenbeRix.SystemAdmin
             // Also reached when an id was given but no stored rule matched it; the rule is then
             // added as new. For example, with 3 existing rules a 4-item array is built and the new
             // rule goes at index 3.
-            if (!flag)
+            if (!edited)
             {
                 temporaryIPList = new TemporaryIPBlocking[temporaryIPBlockingList.Length + 1];
                 Array.Copy(temporaryIPBlockingList, 0, temporaryIPList, 0, temporaryIPBlockingList.Length);
@@ -206,7 +206,7 @@ namespace RenbeRix.SystemAdmin
             HelperClasses.RemoteWrapper.SetTemporaryIPBlockingList(Global.CurrentUser, temporaryIPList);
             // Edits are logged at Warning and additions at Notice, naming the admin who made the
             // change.
-            if (flag)
+            if (edited)
             {
                 HelperClasses.Logs.AdministrativeLog.Instance.Log(string.Format("Intrusion detection rule edited by '{0}'", Global.CurrentAdmin), EvbeDex.Common.Logging.LogLevels.Warning);
             }
