@@ -622,9 +622,9 @@ namespace RenbeRix.HelperClasses
             return fullPath;
         }
 
-        private static string GlobalString(string p)
+        private static string GlobalString(string key)
         {
-            return EvbeDex.Common.ResourceManager.GetGlobalResourceString(p);
+            return EvbeDex.Common.ResourceManager.GetGlobalResourceString(key);
         }
     }
 }

@@ -155,16 +155,16 @@ namespace RenbeRix.SystemAdmin
 			Response.Redirect("frmGatewayList.aspx");
 		}
 
-	    private string CleanURL(string p)
+	    private string CleanURL(string url)
 	    {
-	        p = p.Trim();
-	        if (p.EndsWithInvariant("/login.aspx") && p.Length > 11)
-	            return p.Substring(0, p.Length - 11);
+	        url = url.Trim();
+	        if (url.EndsWithInvariant("/login.aspx") && url.Length > 11)
+	            return url.Substring(0, url.Length - 11);
 
-	        if (p.EndsWithInvariant("/default.aspx") && p.Length > 13)
-                return p.Substring(0, p.Length - 13);
+	        if (url.EndsWithInvariant("/default.aspx") && url.Length > 13)
+                return url.Substring(0, url.Length - 13);
 
-	        return p;
+	        return url;
 	    }
 
         /// <summary>

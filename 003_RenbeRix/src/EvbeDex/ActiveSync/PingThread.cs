@@ -138,9 +138,9 @@ namespace EvbeDex.ActiveSync
       RemoteWrapper.RegisterActiveSyncPingRequest(user, longtermPing);
     }
 
-    public static void DeRegisterLongtermPing(string guid, UserData user, string p)
+    public static void DeRegisterLongtermPing(string guid, UserData user, string requestGuid)
     {
-      RemoteWrapper.DeRegisterActiveSyncPingRequest(user, p);
+      RemoteWrapper.DeRegisterActiveSyncPingRequest(user, requestGuid);
     }
 
     /// <summary>

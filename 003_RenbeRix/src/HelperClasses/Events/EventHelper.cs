@@ -138,17 +138,17 @@ namespace RenbeRix.HelperClasses.Events
     /// Turns a profile id into its display name at the matching level, and returns the id unchanged
     /// if the lookup fails.
     /// </summary>
-    public static string GetAlertProfile(string p, bool domainLevel, bool systemLevel)
+    public static string GetAlertProfile(string profileId, bool domainLevel, bool systemLevel)
     {
       try
       {
         string ret = "";
         if (systemLevel)
-          ret = RemoteWrapper.GetSystemAlertProfile(Global.CurrentUser, p).Name;
+          ret = RemoteWrapper.GetSystemAlertProfile(Global.CurrentUser, profileId).Name;
         else if (domainLevel)
-          ret = RemoteWrapper.GetDomainAlertProfile(Global.CurrentUser, Global.CurrentUser.domain, p).Name;
+          ret = RemoteWrapper.GetDomainAlertProfile(Global.CurrentUser, Global.CurrentUser.domain, profileId).Name;
         else
-          ret = RemoteWrapper.GetUserAlertProfile(Global.CurrentUser, Global.CurrentUser.EmailAddress, p).Name;
+          ret = RemoteWrapper.GetUserAlertProfile(Global.CurrentUser, Global.CurrentUser.EmailAddress, profileId).Name;
 
         // The built-in default profile stores a resource key as its name, so it is translated
         // before display.
@@ -158,7 +158,7 @@ namespace RenbeRix.HelperClasses.Events
         return ret;
       }
       catch { }
-      return p;
+      return profileId;
     }
   }
 }

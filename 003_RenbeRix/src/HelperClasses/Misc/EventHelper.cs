@@ -81,11 +81,11 @@ namespace RenbeRix.HelperClasses.Misc
         /// Resolves an alert profile ID to its display name at the chosen scope, with system taking
         /// priority over domain.
         /// </summary>
-        public static string GetAlertProfile(string p, bool domainLevel, bool systemLevel)
+        public static string GetAlertProfile(string profileId, bool domainLevel, bool systemLevel)
         {
             try
             {
-                var name = systemLevel ? RemoteWrapper.GetSystemAlertProfile(Global.CurrentUser, p).Name : domainLevel ? RemoteWrapper.GetDomainAlertProfile(Global.CurrentUser, Global.CurrentUser.Domain, p).Name : RemoteWrapper.GetUserAlertProfile(Global.CurrentUser, Global.CurrentUser.EmailAddress, p).Name;
+                var name = systemLevel ? RemoteWrapper.GetSystemAlertProfile(Global.CurrentUser, profileId).Name : domainLevel ? RemoteWrapper.GetDomainAlertProfile(Global.CurrentUser, Global.CurrentUser.Domain, profileId).Name : RemoteWrapper.GetUserAlertProfile(Global.CurrentUser, Global.CurrentUser.EmailAddress, profileId).Name;
                 // The reserved "@defaultnotifprofile" name is replaced with its localized label.
                 return name.EqualsInvariant("@defaultnotifprofile") ? GlobalStrings.DefaultNotifProfile : name;
 
@@ -93,7 +93,7 @@ namespace RenbeRix.HelperClasses.Misc
             catch
             {
                 // On any lookup failure the raw identifier is shown instead of a name.
-                return p;
+                return profileId;
             }
         }
     }
