@@ -13,7 +13,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		List<EwsStreamingEventsResponse> EwsGetStreamingEventsResponses(string sessionStr, EwsStreamingEventsRequest[] requests);
 		void EwsUnregisterStreamingSubscription(string sessionStr, string subscriptionId);
 
-		// EWS pull sync (RemoteWrapper.5.cs and .8.cs): deletions of the user's items, folder
+		// EWS pull sync (RemoteWrapper.AddressBook.cs and RemoteWrapper.MessagesAndFolders.cs): deletions of the user's items, folder
 		// changes, pull subscriptions and the time the user last synced over EWS.
 		void OnDeletedNoteEWS(string sessionStr, string email, string guid);
 		void OnDeletedTaskEWS(string sessionStr, string email, string guid);

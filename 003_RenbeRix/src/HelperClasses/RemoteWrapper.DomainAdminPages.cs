@@ -6,7 +6,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 namespace RenbeRix.HelperClasses
 {
 	/// <summary>
-	/// The service calls of the domain administration pages (003 DomainAdmin).
+	/// The service calls of the domain administration pages (DomainAdmin/).
 	/// </summary>
 	public static partial class RemoteWrapper
 	{

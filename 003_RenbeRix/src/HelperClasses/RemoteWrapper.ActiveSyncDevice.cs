@@ -5,7 +5,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 namespace RenbeRix.HelperClasses
 {
 	/// <summary>
-	/// The service calls of the user's pages (003 Main, first half).
+	/// The service calls of the user's pages (Main/).
 	/// </summary>
 	public static partial class RemoteWrapper
 	{
