@@ -391,7 +391,7 @@ namespace RenbeRix.HelperClasses
 		}
 		#endregion
 
-		#region Folder Falues
+		#region Folder Values
 		/// <summary>
 		/// List folders for the folders in the root folder
 		/// </summary>
