@@ -15,7 +15,7 @@ namespace WebHost
     {
         public static void Main(string[] args)
         {
-            string site = Path.GetFullPath(args.Length > 0 ? args[0] : "003_RenbeRix/src");
+            string site = Path.GetFullPath(args.Length > 0 ? args[0] : "src/RenbeRix");
             int port = args.Length > 1 ? int.Parse(args[1]) : 8080;
             // ASP.NET unloads the site's domain when its bin or web.config changes: the host then
             // starts the site again in a new domain.

@@ -27,7 +27,7 @@ namespace ZallaLio.Tests.Web
         public MobileHost()
         {
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
-            string site = Path.Combine(root, "003_RenbeRix", "src");
+            string site = Path.Combine(root, "src", "RenbeRix");
             int port = ServerStore.FreePort();
             Url = "http://127.0.0.1:" + port + "/";
             process = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(site, "bin", "WebHost.exe") + "\" \"" + site + "\" " + port)

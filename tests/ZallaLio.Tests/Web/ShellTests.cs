@@ -50,12 +50,12 @@ namespace ZallaLio.Tests.Web
 		}
 	}
 
-	// The web interface's shell as a browser meets it: the site (003_RenbeRix/src) served by the
+	// The web interface's shell as a browser meets it: the site (src/RenbeRix) served by the
 	// README's web host, talking to the service objects this process hosts (RemoteMailTests).
 	[Collection("Servers")]
 	public class MainPageTests
 	{
-		private static readonly string siteFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
+		private static readonly string siteFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "src", "RenbeRix"));
 		private static readonly string site = Site(siteFolder);
 
 		private static string Site(string folder)

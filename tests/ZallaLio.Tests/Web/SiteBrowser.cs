@@ -22,13 +22,13 @@ namespace ZallaLio.Tests.Web
 		public string Url;
 		public string Disposition;
 
-		// Hosts 003_RenbeRix/src on a free port, and gives the port.
+		// Hosts src/RenbeRix on a free port, and gives the port.
 		public static int HostSite()
 		{
 			// The IM server replacement that the domain admin tests start takes 17002 before any site's
 			// two-way remoting does (a site takes the first free port from 17002).
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DomainAdminTests).TypeHandle);
-			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "003_RenbeRix", "src"));
+			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "src", "RenbeRix"));
 			WebHost.SiteHost host = (WebHost.SiteHost)ApplicationHost.CreateApplicationHost(typeof(WebHost.SiteHost), "/", site);
 			int free = ServerStore.FreePort();
 			host.Start(free);

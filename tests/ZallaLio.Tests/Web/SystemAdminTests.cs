@@ -38,7 +38,7 @@ namespace ZallaLio.Tests.Web
 		private static int StartSite()
 		{
 			RuntimeHelpers.RunClassConstructor(typeof(ZallaLio.Tests.Remoting.RemoteMailTests).TypeHandle);
-			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../003_RenbeRix/src"));
+			string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src/RenbeRix"));
 			Type hostType = Assembly.LoadFrom(Path.Combine(site, "bin", "WebHost.exe")).GetType("WebHost.SiteHost");
 			object host = ApplicationHost.CreateApplicationHost(hostType, "/", site);
 			int free = ServerStore.FreePort();
