@@ -1,7 +1,7 @@
 namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
-	/// The members the user's pages (003 Main) call through RemoteWrapper.
+	/// The members the user's pages (src/RenbeRix/Main) call through RemoteWrapper.
 	/// </summary>
 	public partial interface IMail
 	{

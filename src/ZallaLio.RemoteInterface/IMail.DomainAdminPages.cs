@@ -1,7 +1,7 @@
 namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
-	/// The members the domain administration pages (003 DomainAdmin) call through
+	/// The members the domain administration pages (src/RenbeRix/DomainAdmin) call through
 	/// RemoteWrapper.
 	/// </summary>
 	public partial interface IMail

@@ -1,7 +1,7 @@
 namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
-	/// The members the spell checker page (003 Common/Controls/Keyoti) calls through
+	/// The members the spell checker page (src/RenbeRix/Common/Controls/Keyoti) calls through
 	/// RemoteWrapper.
 	/// </summary>
 	public partial interface IMail

@@ -1,4 +1,4 @@
-// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in src/RenbeRix/EWS/ only.
 namespace EWS
 {
     public enum ItemQueryTraversalType

@@ -1,4 +1,4 @@
-// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in 003 EWS/ only.
+// Stands in for the EWS schema proxy classes (Exchange Web Services types): written from the callers in src/RenbeRix/EWS/ only.
 namespace EWS
 {
     // (MonthNamesType)(month - 1) in the callers: January is 0. The names are the element text Enum.TryParse reads.

@@ -1,6 +1,6 @@
 // Stand-in for RemoteIMInterface.IInstantMessenger, the remoting interface of the outside
 // instant-messaging server (tcp://127.0.0.1:17002/InstantMessenger). Only the members the web
-// interface's client (016 RemoteIM) calls; Server/InstantMessenger implements it.
+// interface's client (RemoteIM in src/EvbeDex.ZalsaNix.Remoting) calls; Server/InstantMessenger implements it.
 
 namespace RemoteIMInterface
 {

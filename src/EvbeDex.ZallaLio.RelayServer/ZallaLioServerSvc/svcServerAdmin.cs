@@ -5,7 +5,7 @@ using System.Web.Services.Protocols;
 namespace EvbeDex.ZallaLio.RelayServer.ZallaLioServerSvc
 {
     /// <summary>
-    /// SOAP client of the web interface's Services/svcServerAdmin.asmx (003).
+    /// SOAP client of the web interface's Services/svcServerAdmin.asmx (src/RenbeRix).
     /// </summary>
     [WebServiceBinding(Name = "svcServerAdminSoap", Namespace = "http://tempuri.org/")]
     public class svcServerAdmin : SoapHttpClientProtocol

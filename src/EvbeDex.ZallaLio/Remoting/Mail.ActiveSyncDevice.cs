@@ -6,7 +6,7 @@ using ZallaLio.Common.RemoteInterface.DataClasses.ActiveSync;
 namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
-	/// The IMail members of the user's pages (003 Main), over the user's files in the mail store.
+	/// The IMail members of the user's pages (src/RenbeRix/Main), over the user's files in the mail store.
 	/// </summary>
 	public partial class Mail
 	{

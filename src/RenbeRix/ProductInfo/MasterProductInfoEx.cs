@@ -1,5 +1,5 @@
 // Stand-in for the product information service's MasterProductInfoEx, the result type the web
-// reference's GetZallaLioSyncProductsEx event arguments name (003 ProductInfo/Reference.cs).
+// reference's GetZallaLioSyncProductsEx event arguments name (src/RenbeRix/ProductInfo/Reference.cs).
 using System;
 
 namespace RenbeRix.ProductInfo

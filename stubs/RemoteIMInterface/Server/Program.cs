@@ -1,5 +1,5 @@
 // The instant-messaging server replacement's start: `mono stubs/RemoteIMInterface/Server/bin/Debug/RemoteIMServer.exe`
-// hosts one InstantMessenger on tcp://127.0.0.1:17002/InstantMessenger, where 016 RemoteIM connects.
+// hosts one InstantMessenger on tcp://127.0.0.1:17002/InstantMessenger, where RemoteIM (src/EvbeDex.ZalsaNix.Remoting) connects.
 // It runs until it is stopped (Ctrl+C or SIGTERM); what it holds is gone then.
 
 using System;

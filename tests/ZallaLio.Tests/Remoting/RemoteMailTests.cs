@@ -10,7 +10,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Remoting
 {
-    // The web interface's side: 008's RemoteMail and RemoteServers over tcp://127.0.0.1:17001, to
+    // The web interface's side: src/EvbeDex.ZallaLio.Remoting's RemoteMail and RemoteServers over tcp://127.0.0.1:17001, to
     // the objects the service's RemoteManager hosts in this process.
     [Collection("Servers")]
     public class RemoteMailTests

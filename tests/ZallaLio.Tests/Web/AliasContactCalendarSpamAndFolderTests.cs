@@ -89,7 +89,7 @@ namespace ZallaLio.Tests.Web
 			try
 			{
 				store.Mailman.settings.VirusSettings.virusQuarentineDirectory = quarantine;
-				// The service's spool object (005); RenbeRix's 008 client bears the same name.
+				// The service's spool object (src/EvbeDex.ZallaLio); RenbeRix's src/EvbeDex.ZallaLio.Remoting client bears the same name.
 				ISpool spool = (ISpool)Activator.CreateInstance(typeof(Mail).Assembly.GetType("EvbeDex.ZallaLio.Remoting.RemoteSpool", true));
 				Assert.Equal("infected", spool.GetQuarantinedMessage(null, "quarantined-msg", "").subject);
 				Assert.ThrowsAny<Exception>(() => { spool.GetQuarantinedMessage(null, "no-such-msg", ""); });

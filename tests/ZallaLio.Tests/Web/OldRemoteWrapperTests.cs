@@ -17,7 +17,7 @@ namespace ZallaLio.Tests.Web
     // service: its login, whose user name and password go encrypted with CryptographyHelper's
     // instance API keyed by new Random(key.GetHashCode()) (the key is the characters of
     // InitializeSession's base64 string), and the members only it calls (008's
-    // RemoteMail.WebServices.cs over remoting, 005's Mail.WebServices.cs in process).
+    // RemoteMail.WebServices.cs over remoting, src/EvbeDex.ZallaLio's Mail.WebServices.cs in process).
     [Collection("Servers")]
     public class OldRemoteWrapperTests
     {

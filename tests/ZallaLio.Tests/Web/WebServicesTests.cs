@@ -10,7 +10,7 @@ using ZallaLio.RemoteInterface.DataClasses;
 
 namespace ZallaLio.Tests.Web
 {
-	// What the older SOAP services (003 WebServices/) read from the service, in this process: the
+	// What the older SOAP services (src/RenbeRix/WebServices/) read from the service, in this process: the
 	// older user settings and the domain's mailbox limit.
 	[Collection("Servers")]
 	public class WebServicesTests
