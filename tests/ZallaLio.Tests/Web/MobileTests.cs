@@ -224,11 +224,14 @@ namespace ZallaLio.Tests.Web
                         workAddress = "", workCity = "", workState = "", workZip = "", workCountry = "", categories = "", additonalInfo = "",
                     });
                     Assert.False((bool)saved["Result"]);
+                    JObject deleted = Call("Mobile/ViewContact.aspx", "DeleteContact", new { contactParameters = "{\"Guid\":\"mobile-" + owner + "-1\",\"ResourceOwner\":\"" + owner + "@" + ServerStore.Domain + "\"}" });
+                    Assert.False((bool)deleted["Result"]);
                     global::ZallaLio.RemoteInterface.DataClasses.ContactData[] contacts;
                     global::ZallaLio.RemoteInterface.DataClasses.ContactGroupData[] groups;
                     global::ZallaLio.RemoteInterface.DataClasses.ContactGroupData favorites;
                     mail.GetAddressBook(session, owner + "@" + ServerStore.Domain, out contacts, out groups, out favorites);
                     Assert.DoesNotContain(contacts, c => c.DisplayAs == "Carl Cook");
+                    Assert.Contains(contacts, c => c.Guid == "mobile-" + owner + "-1");
                 }
             }
             finally
