@@ -814,6 +814,8 @@ namespace RenbeRix.Mobile
                         StringBuilder msgInfo = new StringBuilder();
                         bool isHTML;
                         string temp = message.GetHTML(out isHTML, "utf-8");
+                        if (!isHTML)
+                            temp = EvbeDex.ZallaLio.MailStore.HtmlConverter.PlainTextToHtml(temp);
                         HtmlSanitizerResults santize = HtmlSanitizer.Sanitize(temp, null, null);
                         if (santize.HadUnsafeCode)
                         {

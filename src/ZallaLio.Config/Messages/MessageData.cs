@@ -232,8 +232,8 @@ namespace ZallaLio.Config.Messages
 		}
 
 		/// <summary>
-		/// HTML parts win; the plain text is used only when no HTML part exists, with CRLF turned
-		/// into &lt;br&gt;.
+		/// HTML parts win; the plain text is used only when no HTML part exists, HTML-encoded with
+		/// CRLF turned into &lt;br&gt;.
 		/// </summary>
 		public string GetHTML(string defaultEncoding)
 		{
@@ -247,7 +247,7 @@ namespace ZallaLio.Config.Messages
 			if (sbHTMLBody.Length > 0)
 				return sbHTMLBody.ToString();
 			else
-				return sbTextBody.ToString().Replace("\r\n", "<br>");
+				return System.Web.HttpUtility.HtmlEncode(sbTextBody.ToString()).Replace("\r\n", "<br>");
 		}
 
 		/// <summary>

@@ -148,11 +148,12 @@ namespace ZallaLio.Tests.Web
         [Fact]
         public void MessageIsReadAndAReplyIsSentFromCompose()
         {
-            store.AddInboxMessage(User, "Mobile hello", "Lunch at noon?");
+            store.AddInboxMessage(User, "Mobile hello", "Lunch at noon?\r\nTom & <b>Jerry</b> come too.");
             LogIn("mobile-pw");
             OpenFirst("Mobile/Navigation.aspx?level=Messages&folderId=Inbox&name=Inbox", "ViewMessage");
             Assert.Contains("Mobile hello", page);
             Assert.Contains("Lunch at noon?", page);
+            Assert.Contains("Tom &amp; &lt;b&gt;Jerry&lt;/b&gt; come too.", page);
 
             Request("Mobile/Compose.aspx");
             JObject sent = Call("Mobile/Compose.aspx", "SendMessage", new

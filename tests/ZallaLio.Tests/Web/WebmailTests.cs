@@ -86,6 +86,21 @@ namespace ZallaLio.Tests.Web
 			Assert.Equal("quarterly numbers", xavier.Html);
 		}
 
+		// A plain-text message read in the HTML view shows its text as written, markup and all.
+		[Fact]
+		public void PlainTextMessageShowsItsMarkupAsText()
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager("xavier@" + ServerStore.Domain, out mm));
+			string text = "From: wendy@" + ServerStore.Domain + "\r\nSubject: Markup\r\n\r\nTom & <b>Jerry</b>\r\n";
+			mm.AddMessage(ref text, "Inbox", false);
+			SiteBrowser xavier = new SiteBrowser(port, "xavier", "Secret-88y");
+
+			xavier.Get("Main/frmMessage.aspx?mode=preview&folder=Inbox&messageid=" + Uids("xavier", "Inbox").Max());
+			string view = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Regex.Match(xavier.Html, "createHtmlView\\((\"(?:[^\"\\\\]|\\\\.)*\")\\)").Groups[1].Value);
+			Assert.Contains("Tom &amp; &lt;b&gt;Jerry&lt;/b&gt;", view);
+		}
+
 		// Compose: a file uploaded through the Plupload receiver goes out attached, and a copy is kept
 		// in Sent Items; with no recipient the page shows the code's error and sends nothing.
 		[Fact]
