@@ -138,8 +138,8 @@ namespace RenbeRix.EWS
                     {
                         IsSeen = (isRead) ? MessageFlagUpdateType.True : MessageFlagUpdateType.False
                     };
-                    // Get folder path
-                    string folderPath = RemoteWrapper.GetFolderFromID(user, (request.SavedItemFolderId.Item as FolderIdType).Id).Path;
+                    // Get folder path: a folder ID or a distinguished folder, Drafts when none is given
+                    string folderPath = request.SavedItemFolderId == null || request.SavedItemFolderId.Item == null ? "Drafts" : SyncFolderPath(user, request.SavedItemFolderId.Item);
                     // Save message
                     string[] result = RemoteWrapper.SaveNewMessage(user, mimeDataRaw, flags, folderPath, dt).Split('|');
 
@@ -196,7 +196,7 @@ namespace RenbeRix.EWS
 
         private void CreateTaskItem(CreateItemType request, UserData user, TaskType taskItem, List<ResponseMessageType> rmt, List<ItemsChoiceType4> ict)
         {
-            string path = RemoteWrapper.GetFolderPathFromID(user, (request.SavedItemFolderId.Item as FolderIdType).Id);
+            string path = request.SavedItemFolderId == null || request.SavedItemFolderId.Item == null ? "tasks*" : SyncFolderPath(user, request.SavedItemFolderId.Item);
 
             // Query users task list
             string ownerEmail = user.EmailAddress;

@@ -115,6 +115,31 @@ namespace ZallaLio.Tests.Web
 			store.RemoveSpooled("org@remote.test");
 		}
 
+		// A saved message goes to the distinguished folder named, or to Drafts when none is named; a
+		// task to the distinguished task list.
+		[Fact]
+		public void SaveOnlyCreatesGoToADistinguishedOrTheDefaultFolder()
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager(Carol, out mm));
+			if (mm.GetMailbox("Drafts") == null)
+				mm.CreateMailbox("Drafts");
+			Func<string, string> message = subject => "<t:Message><t:MimeContent CharacterSet='UTF-8'>" +
+				Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("From: " + Carol + "\r\nTo: a@remote.test\r\nSubject: " + subject + "\r\n\r\nbody\r\n")) + "</t:MimeContent></t:Message>";
+			WithEws(store, () =>
+			{
+				Ews("<m:CreateItem MessageDisposition='SaveOnly'><m:SavedItemFolderId><t:DistinguishedFolderId Id='drafts'/></m:SavedItemFolderId><m:Items>" + message("Draft named") + "</m:Items></m:CreateItem>");
+				Ews("<m:CreateItem MessageDisposition='SaveOnly'><m:Items>" + message("Draft unnamed") + "</m:Items></m:CreateItem>");
+				Ews("<m:CreateItem><m:SavedItemFolderId><t:DistinguishedFolderId Id='tasks'/></m:SavedItemFolderId><m:Items><t:Task><t:Subject>Ews task</t:Subject></t:Task></m:Items></m:CreateItem>");
+			});
+
+			string[] subjects = mm.GetMailbox("Drafts").MessageArr.Cast<MailMessage>().Select(m => m.Header["Subject"]).ToArray();
+			Assert.Contains("Draft named", subjects);
+			Assert.Contains("Draft unnamed", subjects);
+			Mail mail = new Mail();
+			Assert.Contains(mail.GetTasks(MailSessionTests.Login(mail, "admin", "admin").sessionStr, ServerStore.Domain, "carol", "").Events, t => t.Data.Contains("Ews task"));
+		}
+
 		[Fact]
 		public void SyncFolderItemsLeavesOutTheIgnoredItemsAndKeepsToMaxChangesReturned()
 		{
