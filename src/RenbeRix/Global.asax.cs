@@ -659,12 +659,12 @@ namespace RenbeRix
                     System.Collections.IDictionary props = new System.Collections.Hashtable();
 
                     //Set the typefilterlevel
-                    serverProv.TypeFilterLevel = TypeFilterLevel.Full;
+                    serverProv.TypeFilterLevel = TypeFilterLevel.Low;
 
                     //set the remoting name (MUST be unique)
                     props["name"] = "RenbeRix" + counter;
                     props["portName"] = "RenbeRix" + counter;
-                    props["typeFilterLevel"] = "Full";
+                    props["typeFilterLevel"] = "Low";
 
                     IChannel chan;
                     if (IPToConnect != "IPC")
