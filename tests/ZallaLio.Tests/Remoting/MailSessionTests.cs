@@ -61,5 +61,14 @@ namespace ZallaLio.Tests.Remoting
             Assert.True(user == UserData.Empty);
             Assert.Throws<SessionTimeOutException>(() => mail.GetUser(user.sessionStr, email));
         }
+
+        [Fact]
+        public void SpoolTakesOnlyAValidSession()
+        {
+            // The service's spool object (src/EvbeDex.ZallaLio); RenbeRix's client bears the same name.
+            ISpool spool = (ISpool)Activator.CreateInstance(typeof(Mail).Assembly.GetType("EvbeDex.ZallaLio.Remoting.RemoteSpool", true));
+            spool.GetSpoolMessageCount(Login(new Mail(), email, "paul-pw").sessionStr, false);
+            Assert.Throws<SessionTimeOutException>(() => spool.GetSpoolMessageCount("not-a-session", false));
+        }
     }
 }

@@ -91,9 +91,10 @@ namespace ZallaLio.Tests.Web
 				store.Mailman.settings.VirusSettings.virusQuarentineDirectory = quarantine;
 				// The service's spool object (src/EvbeDex.ZallaLio); RenbeRix's src/EvbeDex.ZallaLio.Remoting client bears the same name.
 				ISpool spool = (ISpool)Activator.CreateInstance(typeof(Mail).Assembly.GetType("EvbeDex.ZallaLio.Remoting.RemoteSpool", true));
-				Assert.Equal("infected", spool.GetQuarantinedMessage(null, "quarantined-msg", "").subject);
-				Assert.ThrowsAny<Exception>(() => { spool.GetQuarantinedMessage(null, "no-such-msg", ""); });
-				Assert.ThrowsAny<Exception>(() => { spool.ResendQuarantineMessage(null, "quarantined-msg", ""); });
+				string session = MailSessionTests.Login(new Mail(), "admin", "admin").sessionStr;
+				Assert.Equal("infected", spool.GetQuarantinedMessage(session, "quarantined-msg", "").subject);
+				Assert.ThrowsAny<Exception>(() => { spool.GetQuarantinedMessage(session, "no-such-msg", ""); });
+				Assert.ThrowsAny<Exception>(() => { spool.ResendQuarantineMessage(session, "quarantined-msg", ""); });
 			}
 			finally
 			{
