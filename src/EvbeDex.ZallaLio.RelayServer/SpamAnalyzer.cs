@@ -135,7 +135,9 @@ namespace EvbeDex.ZallaLio.RelayServer
 				string smartHostSalt = spoolMessage.Message.Header["X-ZallaLio-SmartHostSpamSalt"];
 				int receivingSmartHostSpamWeight = 0;
 				int.TryParse(spoolMessage.Message.Header["X-ZallaLio-SmartHostSpamWeight"], out receivingSmartHostSpamWeight);
-				return receivingSmartHostSpamWeight;
+				// the salt and key as the smart host's RemoteDeliverySession writes them
+				if (smartHostSalt == TextHelper.HashStringSafe(spoolMessage.Message.Header["X-ZallaLio-SmartHostSpam"]).ToString() && smartHostKey == TextHelper.HashStringSafe(smartHostSalt + receivingSmartHostSpamWeight.ToString()).ToString())
+					return receivingSmartHostSpamWeight;
 			}
 
 			return GetSpamWeightFromChecks(spoolMessage, systemSpfSettings, systemDkSettings, systemDkimSettings, failedChecks, checks, false);

@@ -1,8 +1,10 @@
 using System.IO;
+using EvbeDex.Common;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer;
 using ZallaLio.Tests.Servers;
 using Xunit;
+using SpamAnalyzer = EvbeDex.ZallaLio.RelayServer.SpamAnalyzer;
 
 namespace ZallaLio.Tests.Relay
 {
@@ -51,6 +53,27 @@ namespace ZallaLio.Tests.Relay
 			header.RemoveRecipient("carol@" + ServerStore.Domain, true, false);
 			Assert.Equal(new[] { "SPF: fail" }, header.SpamDetails);
 			Assert.Contains("spamdetail: SPF: fail\r\n", File.ReadAllText(path));
+		}
+
+		// A message passed on by a smart host carries the weight found there, with the salt and
+		// key that RemoteDeliverySession computes from it.
+		private int SmartHostWeight(string key)
+		{
+			string path = Path.Combine(store.Root, "smarthost.hdr");
+			File.WriteAllText(path, "Written \r\nsender@remote.test\r\ncarol@" + ServerStore.Domain + "\r\nretry: 0\r\n");
+			File.WriteAllText(Path.ChangeExtension(path, "eml"), "From: sender@remote.test\r\nTo: carol@" + ServerStore.Domain + "\r\nSubject: weighed\r\n" +
+				"X-ZallaLio-SmartHostSpam: SPF: fail\r\nX-ZallaLio-SmartHostSpamWeight: 77\r\nX-ZallaLio-SmartHostSpamSalt: " + TextHelper.HashStringSafe("SPF: fail") +
+				"\r\nX-ZallaLio-SmartHostSpamKey: " + key + "\r\n\r\nbody\r\n");
+			bool whiteListed;
+			string reason;
+			return SpamAnalyzer.GetSpamWeight(new SpoolMessage(path), new LocalRecipient("carol@" + ServerStore.Domain), out whiteListed, out reason);
+		}
+
+		[Fact]
+		public void SmartHostSpamWeightCountsOnlyWithItsKey()
+		{
+			Assert.Equal(77, SmartHostWeight(TextHelper.HashStringSafe(TextHelper.HashStringSafe("SPF: fail") + "77").ToString()));
+			Assert.NotEqual(77, SmartHostWeight("12345"));
 		}
 	}
 }
