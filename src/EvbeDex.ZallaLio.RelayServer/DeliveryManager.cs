@@ -1423,7 +1423,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                 if (log != null)
                                     log.Add(string.Format("[{0}] Processing list command for the {1} mailing list", spoolMessage.ID, localRecipient.RecipientAddress), LogLevels.Detailed);
 
-                                MailingList.MailingListProcessor.ProcessCommand(spoolMessage.Message, localRecipient.RecipientAddress);
+                                MailingList.MailingListProcessor.ProcessCommand(spoolMessage.Message, localRecipient.RecipientAddress, spoolMessage.HeaderFile.AuthenticatedUser);
                             }
                             finally
                             {

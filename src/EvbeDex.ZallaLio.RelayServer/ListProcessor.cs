@@ -372,7 +372,7 @@ namespace EvbeDex.ZallaLio.RelayServer
         #endregion
 
         #region "Command Processing"
-        public static void ProcessCommand(MimeReader message, string commandAddress)
+        public static void ProcessCommand(MimeReader message, string commandAddress, string authenticatedUser)
         {
             // extract the command from the message
             string commandDomain = Parser.StripDomain(commandAddress);
@@ -453,9 +453,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                         if (parts.Length > 1 && domain.GetList(listName, out list) == true)
                         {
                             sendTo = String.Format("{0}@{1}", list.name, domain.name);
-                            // check to see if the moderator is sending an unsubscribe command
+                            // check to see if the moderator, logged in as the moderator, is sending an unsubscribe command
                             // format is: unsubscribe listname email address to unsubscribe
-                            if (list.moderator == from.Trim().ToLower() && parts.Length > 2)
+                            if (list.moderator == from.Trim().ToLower() && list.moderator == authenticatedUser.Trim().ToLower() && parts.Length > 2)
                             {
                                 // remove the target sender from the list
                                 list.RemoveSubscribers(new string[] { parts[2] });

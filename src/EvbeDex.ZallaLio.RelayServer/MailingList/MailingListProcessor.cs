@@ -631,7 +631,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 		#endregion
 
 		#region Process Command
-		public static void ProcessCommand( MimeReader message, string commandAddress )
+		public static void ProcessCommand( MimeReader message, string commandAddress, string authenticatedUser )
 		{
 			var domainName = Parser.StripDomain( commandAddress );
 
@@ -727,7 +727,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 					{
 						listName = string.Format( "{0}@{1}", mml.List.ListAddress, domain.name );
 
-						if( mml.List.ModeratorAddress == fromAddress.Trim().ToLowerInvariant() && tokens.Length > 2 )
+						if( mml.List.ModeratorAddress == fromAddress.Trim().ToLowerInvariant() && mml.List.ModeratorAddress.EqualsInvariant( authenticatedUser ) && tokens.Length > 2 )
 						{
 							mml.UnsubscribeSubscribers( new[] { tokens[2] }, ListSubscriberType.Subscriber );
 							mml.UnsubscribeSubscribers( new[] { tokens[2] }, ListSubscriberType.Digest );

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.MailingLists;
@@ -7,7 +8,9 @@ using ZallaLio.Config.ContentFilters;
 using ZallaLio.Config.MailingLists;
 using ZallaLio.Config.PopRetrieval;
 using ZallaLio.Config.Smarthost;
+using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.RelayServer;
+using EvbeDex.ZallaLio.RelayServer.MailingList;
 using EvbeDex.ZallaLio.RelayServer.PopRetrieval;
 using ZallaLio.Tests.EvbeDex;
 using ZallaLio.Tests.Servers;
@@ -204,6 +207,27 @@ namespace ZallaLio.Tests.Relay
 
 			Deliver("poster@remote.test", "rl-list@" + ServerStore.Domain, "list post",
 				() => HasSubject(Mailbox("rl-sender"), "list post") && HasSubject(Mailbox("rl-target"), "list post"));
+		}
+
+		// The moderator's command takes out another member (here a list of the same name elsewhere),
+		// but only from a sender logged in as the moderator.
+		[Fact]
+		public void ModeratorUnsubscribesAMemberOnlyWhenLoggedIn()
+		{
+			NewUser("rl-sender");
+			string moderator = "rl-sender@" + ServerStore.Domain;
+			Assert.True(store.Mailman.AddList(ServerStore.Domain, new MailingList { ListAddress = "rl-news", ModeratorAddress = moderator, PostingPermissions = MailingListPostingPermissions.Anyone }));
+			MailingListManager manager;
+			Assert.True(store.Mailman.GetMailingListManager(ServerStore.Domain, "rl-news", out manager));
+			manager.AddSubscribers(new[] { "rl-news@remote.test" }, ListSubscriberType.Subscriber);
+			string path = Path.Combine(store.Root, "command.eml");
+			File.WriteAllText(path, "From: " + moderator + "\r\nTo: lists@" + ServerStore.Domain + "\r\nSubject: command\r\n\r\nunsubscribe rl-news rl-news@remote.test\r\n");
+
+			MailingListProcessor.ProcessCommand(new MimeReader(path), "lists@" + ServerStore.Domain, "");
+			Assert.True(manager.IsSubscriber("rl-news@remote.test"));
+			MailingListProcessor.ProcessCommand(new MimeReader(path), "lists@" + ServerStore.Domain, moderator);
+			Assert.False(manager.IsSubscriber("rl-news@remote.test"));
+			store.RemoveSpooled(moderator);
 		}
 
 		[Fact]
