@@ -62,14 +62,14 @@ namespace RenbeRix.DomainAdmin
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            // Do The Authentication, on every request so that the save's postback is checked too
+            MailingList associatedList = HelperClasses.RemoteWrapper.GetMailListById(Global.CurrentUser, PassedListId);
+
+            DoSecurityCheck
+                (ud => ud.SecurityFlags.IsDomainAdmin || associatedList.ModeratorAddress.EqualsInvariant(ud.EmailAddress));
+
             if (!IsPostBack)
             {
-                // Do The Authentication
-                MailingList associatedList = HelperClasses.RemoteWrapper.GetMailListById(Global.CurrentUser, PassedListId);
-
-                DoSecurityCheck
-                    (ud => ud.SecurityFlags.IsDomainAdmin || associatedList.ModeratorAddress.EqualsInvariant(ud.EmailAddress));
-
                 if (PassedEntryId != 0)
                 {
                     EmailAddressSetting.Text = PassedListType == "blacklist" ? _blacklistEntry.EmailAddress : _whitelistEntry.EmailAddress;
