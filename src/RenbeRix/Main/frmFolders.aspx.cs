@@ -66,8 +66,11 @@ namespace RenbeRix.Main
                     Utility.LogError(err, "Error loading folders");
                     ResultFailure = PageString(PAGE_ErrorLoading);
                 }
-
-                string delfolder = Request.QueryString["deletefolder"];
+            }
+            else if (Request.Form["__EVENTTARGET"] == "deletefolder")
+            {
+                // The row's Delete link posts the page back with the folder's name in base64.
+                string delfolder = FromBase64String(Request.Form["__EVENTARGUMENT"]);
                 if (delfolder != null && delfolder.Length > 0)
                     this.DeleteFolder(delfolder);
             }
@@ -110,9 +113,8 @@ namespace RenbeRix.Main
 
 			if (f.DeletingEnabled)
 			{
-				string del = @"frmFolders.aspx?deletefolder=" + System.Web.HttpUtility.UrlEncode( f.Name ).Replace( "'", "%27" );
-				del = AppendReturnPath(del, PagePathAndQuery);
-				row["DeleteLink"] = string.Format("<a href='{0}' onclick=\"javascript: return confirm('{1}');\">{2}</a>", 
+				string del = "javascript:__doPostBack('deletefolder', '" + ToBase64String( f.Name ) + "')";
+				row["DeleteLink"] = string.Format("<a href=\"{0}\" onclick=\"javascript: return confirm('{1}');\">{2}</a>", 
 					del, 
 					System.Web.HttpUtility.HtmlEncode(string.Format(PageString("DeleteConfirmation"), f.Name.Replace("\\", "\\\\").Replace("'", "\\'"))),
 					GlobalString("@Delete"));

@@ -113,7 +113,8 @@ namespace ZallaLio.Tests.Web
             Assert.Empty(browser.Html);
         }
 
-        // The move-to-folder tree shows the folders' names; a folder deleted on the folders page goes with its
+        // The move-to-folder tree shows the folders' names; a folder deleted on the folders page (its row's Delete
+        // link posts the page back; opening the page with a deletefolder address deletes nothing) goes with its
         // subfolders.
         [Fact]
         public void MoveTreeShowsFolderNamesAndAFolderIsDeletedWithItsSubfolders()
@@ -126,6 +127,10 @@ namespace ZallaLio.Tests.Web
             Assert.DoesNotContain("&lt;span", browser.Html);
 
             browser.Get("Main/frmFolders.aspx?deletefolder=Projects");
+            Assert.Contains("folder=Projects'", browser.Html);
+            string argument = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("Projects"));
+            Assert.Contains("javascript:__doPostBack('deletefolder', '" + argument + "')", browser.Html);
+            browser.Post("Main/frmFolders.aspx", "deletefolder", "__EVENTARGUMENT=" + argument);
             Assert.DoesNotContain("folder=Projects'", browser.Html);
             Assert.DoesNotContain(Mailbox().MailboxNames, m => m.name.StartsWith("Projects", StringComparison.OrdinalIgnoreCase));
         }

@@ -257,7 +257,7 @@ namespace ZallaLio.Tests.Web
 			xavier.Post("Main/frmFolder.aspx", "ctl00$BPH$SaveTextImageButton", "ctl00$MPH$txtFolderName=Invoices");
 			Assert.Contains("<a href='frmMessages.aspx?folder=Invoices'>Invoices</a>", xavier.Html);
 			Assert.Contains("frmFolderRename.aspx?folder=Invoices", xavier.Html);
-			xavier.Get("Main/frmFolders.aspx?deletefolder=Invoices");
+			xavier.Post("Main/frmFolders.aspx", "deletefolder", "__EVENTARGUMENT=" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Invoices")));
 			Assert.DoesNotContain("folder=Invoices'", xavier.Html);
 		}
 
