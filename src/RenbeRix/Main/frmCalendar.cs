@@ -346,7 +346,7 @@ namespace RenbeRix.Main {
             string UID = query["edit"];
             string user = query["user"];
 
-            if (!HasFullAccessToUser(user)) {
+            if (!HasFullAccessToUser(user, query["cal"])) {
                 this.ResultFailure = string.Format(failureMessage, "Access denied.");
                 return;
             }
@@ -475,7 +475,7 @@ namespace RenbeRix.Main {
             var sourceUser = query["user"];
             var sourceCal = query["cal"];
             var UID = query["edit"];
-            if (!HasFullAccessToUser(sourceUser) || !HasFullAccessToUser(destUser)) {
+            if (!HasFullAccessToUser(sourceUser, sourceCal) || !HasFullAccessToUser(destUser, destCal)) {
                 return;
             }
 
@@ -527,7 +527,7 @@ namespace RenbeRix.Main {
 
             var user = query["user"];
 
-            if (!HasFullAccessToUser(user)) {
+            if (!HasFullAccessToUser(user, cal)) {
                 return;
             }
 
@@ -664,11 +664,12 @@ namespace RenbeRix.Main {
         }
 
         /// <summary>
-        /// Determines whether the current user may modify the calendars of the given user
+        /// Determines whether the current user may modify the given calendar of the given user
         /// </summary>
         /// <param name="user">The owner of the calendar</param>
-        /// <returns>True if the user is the current user or has shared full access, false otherwise</returns>
-        private static bool HasFullAccessToUser(string user) {
+        /// <param name="cal">The calendar ("", "default" and "Calendar_" name the owner's default one)</param>
+        /// <returns>True if the user is the current user or has full access to that shared calendar, false otherwise</returns>
+        private static bool HasFullAccessToUser(string user, string cal) {
             if (user == null) {
                 return false;
             }
@@ -677,9 +678,11 @@ namespace RenbeRix.Main {
                 return true;
             }
 
-            // Other users' calendars may be changed only through a share with Full access. Read or
-            // Availability shares are not enough.
-            return UserCache.GetUsersShareConnectors(Global.CurrentUser).Any(p => p.OwnerUsername == user && p.Access == ShareAccess.Full);
+            // Other users' calendars may be changed only through a share with Full access of that
+            // calendar. Read or Availability shares, or shares of the owner's other items, are not enough.
+            Func<string, bool> isDefault = c => c.IsNullOrEmpty() || c.EqualsInvariant("default") || c.EqualsInvariant("Calendar_");
+            return UserCache.GetUsersShareConnectors(Global.CurrentUser).Any(p => p.OwnerUsername == user && p.ShareType == SharingItem.Calendar
+                && (p.ItemID.EqualsInvariant(cal) || (isDefault(p.ItemID) && isDefault(cal))) && p.Access == ShareAccess.Full);
         }
 
         /// <summary>

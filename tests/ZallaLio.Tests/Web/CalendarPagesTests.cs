@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
+using ZallaLio.RemoteInterface.DataClasses;
+using ZallaLio.RemoteInterface.Sharing;
 using ZallaLio.Tests.Servers;
 using Xunit;
 using StoredCalendar = EvbeDex.ZallaLio.MailStore.Calendaring.CalendarData;
@@ -150,6 +152,43 @@ namespace ZallaLio.Tests.Web
 
             user.Post("Main/frmCalendar.aspx", "ctl00$BPH$menuDelete", "ctl00$MPH$MenuID=" + uid + "|" + User + "|");
             Assert.Null(Event("", uid));
+        }
+
+        // Another user's calendars: the event menu's Delete instance changes the one shared with full access, not the
+        // default one shared to read.
+        [Fact]
+        public void SharedCalendarIsChangedOnlyWithFullAccessToIt()
+        {
+            string owner = "own" + Guid.NewGuid().ToString("N").Substring(0, 6), uid = Guid.NewGuid().ToString("N");
+            Assert.True(store.Mailman.AddUser(ServerStore.Domain, owner, Password, owner, global::EvbeDex.ZallaLio.MailStore.SecurityFlags.BasicUser, false, 0, ""));
+            try
+            {
+                string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
+                global::EvbeDex.ZallaLio.Remoting.Mail mail = new global::EvbeDex.ZallaLio.Remoting.Mail();
+                UserData ownerData = new UserData { userName = owner, domain = ServerStore.Domain, sessionStr = session }, userData = new UserData { userName = User, domain = ServerStore.Domain, sessionStr = session };
+                global::EvbeDex.ZallaLio.MailStore.User stored;
+                Assert.True(store.Mailman.GetUser(ServerStore.Domain, owner, out stored));
+                foreach (string cal in new[] { "", "projects" })
+                {
+                    StoredCalendar calendar = stored.GetCalendarEventList(cal);
+                    calendar.Events.Add(new CalendarEventData { UID = uid, Data = string.Format(Calendar1.Replace("END:VEVENT", "RRULE:FREQ=WEEKLY\r\nEND:VEVENT"), uid, "Standup"), NextEvent = DateTime.UtcNow });
+                    calendar.Save();
+                    mail.ShareItem(ownerData, SharingItem.Calendar, cal, new[] { new ShareUser { User = User, Access = cal == "" ? ShareAccess.Read : ShareAccess.Full } });
+                    Assert.True(mail.ConnectToShare(userData, mail.GetAvailableShare(userData, owner, SharingItem.Calendar, cal)));
+                }
+
+                Browser user = new Browser();
+                user.Get("Main/frmCalendar.aspx");
+                foreach (string cal in new[] { "projects", "" })
+                    user.Post("Main/frmCalendar.aspx", "ctl00$BPH$menuDeleteInstance", "__EVENTARGUMENT=edit=" + uid + "&user=" + owner + "&cal=" + cal + "&occurStart=" + new DateTime(2026, 12, 22, 14, 0, 0, DateTimeKind.Utc).ToBinary());
+                Func<string, string> data = cal => stored.GetCalendarEventList(cal).Events.Cast<CalendarEventData>().Single(e => e.UID == uid).Data;
+                Assert.Contains("EXDATE", data("projects"));
+                Assert.DoesNotContain("EXDATE", data(""));
+            }
+            finally
+            {
+                store.Mailman.DeleteUser(ServerStore.Domain, owner);
+            }
         }
 
         // The settings' options and business hours are saved, and the calendar page opens on the chosen view.
