@@ -172,12 +172,10 @@ namespace RenbeRix.DomainAdmin
 
 			var domainSettings = DATA.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.Domain);
 
-			// still need to verify stuff for windows users or users with smtp ad accounts
-			if(UserData.SecurityFlags.AuthType != AuthenticationType.ZallaLio)
+			// still need to verify stuff for windows users or users with smtp ad accounts; without AD
+			// integration there is nothing to verify, our current users only use AD integration for auth
+			if(UserData.SecurityFlags.AuthType != AuthenticationType.ZallaLio && domainSettings.ActiveDirectoryIntegration)
 			{
-				if(!domainSettings.ActiveDirectoryIntegration)
-					return; // nothing else to do, our current users only use AD integration for auth
-
 				ContactData[] users = DATA.GetActiveDirectoryUsers(Global.CurrentUser, UserData.SecurityFlags.AuthenticatingWindowsDomain, true);
 				// The AD username wins over the mailbox name when set; the match ignores culture.
 				string authUsername = user.AdUsername.HasValue() ? user.AdUsername : user.UserName;

@@ -183,6 +183,29 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
+		// A user who signs in through the directory is edited on the user page too while the domain has no
+		// directory integration.
+		[Fact]
+		public void UserPageSavesADirectoryUsersSettings()
+		{
+			const string field = "ctl00$MPH$wucUserSettings$";
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "directory", "Kite#2026pw", "Directory User", SecurityFlags.BasicUser, false, 0, ""));
+			try
+			{
+				global::EvbeDex.ZallaLio.MailStore.User user;
+				Assert.True(store.Mailman.GetUser(ServerStore.Domain, "directory", out user));
+				user.Security.AuthType = global::ZallaLio.Config.AuthenticationType.MicrosoftActiveDirectory;
+				user.Save();
+				const string page = "DomainAdmin/frmUser.aspx?username=directory";
+				Post(page, Get(page), "ctl00$BPH$btnSave", new NameValueCollection { { field + "txtReplyIndicator_SettingText", "]]" } });
+				Assert.Equal("]]", mail.GetUsersMailSettings(pass, "directory@" + ServerStore.Domain).replyMessageIndicator);
+			}
+			finally
+			{
+				store.Mailman.DeleteUser(ServerStore.Domain, "directory");
+			}
+		}
+
 		[Fact]
 		public void AliasIsMadeToTwoUsers()
 		{
