@@ -189,7 +189,8 @@ namespace ZallaLio.Tests.Web
 		public void UserPageSavesADirectoryUsersSettings()
 		{
 			const string field = "ctl00$MPH$wucUserSettings$";
-			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "directory", "Kite#2026pw", "Directory User", SecurityFlags.BasicUser, false, 0, ""));
+			// Flags of its own: SecurityFlags.BasicUser is shared by the users added with it.
+			Assert.True(store.Mailman.AddUser(ServerStore.Domain, "directory", "Kite#2026pw", "Directory User", new SecurityFlags(false, false), false, 0, ""));
 			try
 			{
 				global::EvbeDex.ZallaLio.MailStore.User user;
