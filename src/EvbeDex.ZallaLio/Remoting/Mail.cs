@@ -201,7 +201,7 @@ namespace EvbeDex.ZallaLio.Remoting
             return user;
         }
 
-        private static void CheckSession(string sessionStr)
+        internal static void CheckSession(string sessionStr)
         {
             if (!RemoteSecurity.IsSessionValid(sessionStr))
                 throw new SessionTimeOutException();

@@ -22,7 +22,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         public MessageData GetQuarantinedMessage(string sessionStr, string fileName, string spoolName)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             string path = QuarantinePath(fileName);
             if (!File.Exists(path))
                 throw new Exception("Quarantined message no longer exists.");
@@ -45,7 +45,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         public void ResendQuarantineMessage(string sessionStr, string fileName, string spoolName)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             string path = QuarantinePath(fileName);
             SpoolMessage spoolMessage = null;
             foreach (SpoolMessage sm in deliveryManager.SpoolMessages)
@@ -66,7 +66,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         public void DeleteSpoolMessages(string sessionStr, string search, SpoolStatType type)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             foreach (SpoolMessage sm in MatchingMessages(search, type))
                 sm.Kill = true;
         }
@@ -77,7 +77,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         public void MoveSpoolMessages(string sessionStr, string search, SpoolStatType type, string moveLocation)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             Directory.CreateDirectory(moveLocation);
             foreach (SpoolMessage sm in MatchingMessages(search, type))
             {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using EvbeDex.ZallaLio.MailStore.Mime;
 using EvbeDex.ZallaLio.RelayServer;
-using ZallaLio.Config.Exceptions;
 using ZallaLio.Config.Gateway;
 using ZallaLio.Config.Messages;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -28,7 +27,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>message with only header and structure</returns>
         public MessageData GetSpoolMessage(string sessionStr, string fileName, string spoolName)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             MessageData messageData = new MessageData();
 
             SpoolMessage sm = null;
@@ -73,7 +72,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>Total number of spooled messages.</returns>
         public int GetSpoolMessageCount(string sessionStr, bool reload)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             return deliveryManager.GetMessageCount(reload);
         }
 
@@ -85,7 +84,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>Total number of spooled decludes.</returns>
         public int GetDecludeMessageCount(string sessionStr, bool reload)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             return deliveryManager.GetDecludeMessageCount(reload);
         }
 
@@ -96,7 +95,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>An array of gateway stats</returns>
         public GatewayStats[] GetGatewaySpoolCounts(string sessionStr)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             List<GatewayStats> stats = new List<GatewayStats>();
 
             GatewayStats stat;
@@ -134,7 +133,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>message information collection</returns>
         public SpoolListData GetSpoolMessages(string sessionStr, int count, string sortStr, string search, string filter)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             SpoolListData data = new SpoolListData();
             List<SpoolMessageData> list = new List<SpoolMessageData>();
 
@@ -242,7 +241,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>spooled message pending and completed recipients</returns>
         public SpoolMessageRecipient[] ListRecipients(string sessionStr, string fileName, string spoolName)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             ArrayList recipients = new ArrayList();
             SpoolMessage sm = null;
 
@@ -287,7 +286,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="spoolName">message spool</param>
         public void RemoveMessage(string sessionStr, string fileName, string spoolName)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             foreach (SpoolMessage sm in deliveryManager.SpoolMessages)
                 if (sm.FileName == fileName)
                     sm.Kill = true;
@@ -299,7 +298,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="sessionStr">login session string</param>
         public void RemoveAllMessages(string sessionStr)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             SpoolMessage[] sms = deliveryManager.SpoolMessages;
 
             foreach (SpoolMessage sm in sms)
@@ -312,7 +311,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="sessionStr">login session string</param>
         public void ResetAllMessages(string sessionStr)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             deliveryManager.ResetRetries();
         }
 
@@ -324,14 +323,14 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="spoolName">Message spool</param>
         public void PushMessageDelivery(string sessionStr, string fileName, string spoolName)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             deliveryManager.PushDelivery(fileName, spoolName);
         }
 
 
         public void SetMessagePriority(string sessionStr, string fileName, string spoolName, int priority)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             deliveryManager.SetMessagePriority(fileName, spoolName, priority);
         }
 
@@ -341,7 +340,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="sessionStr">Login session string</param>
         public void SendMailListDigest(string sessionStr, string listAddress)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             deliveryManager.SendMailListDigest(listAddress);
         }
 
@@ -352,14 +351,8 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>True if the manager is running.</returns>
         public bool IsRunning(string sessionStr)
         {
-            CheckSession(sessionStr);
+            Mail.CheckSession(sessionStr);
             return deliveryManager.IsRunning;
-        }
-
-        private static void CheckSession(string sessionStr)
-        {
-            if (!RemoteSecurity.IsSessionValid(sessionStr))
-                throw new SessionTimeOutException();
         }
     }
 }
