@@ -353,6 +353,9 @@ namespace EvbeDex.ZallaLio.MailStore
                                     case "filestorage":
                                         Load_FileStorageSettings(reader);
                                         break;
+                                    case "whitelist":
+                                        LoadSection_WhiteList(reader);
+                                        break;
                                     // Unknown sections are consumed up to their end tag so their
                                     // children are not taken for top-level sections.
                                     default:

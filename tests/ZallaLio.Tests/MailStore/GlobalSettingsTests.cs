@@ -32,6 +32,7 @@ namespace ZallaLio.Tests.MailStore
 				settings.SMTPSettings.smtpMaxBadCommands = 7;
 				settings.DeliverySettings.dnsLookupType = global::ZallaLio.Config.Delivery.DnsLookupOption.OnlyDart;
 				settings.SysAdminSettings.sysAdminPassword = "s3cret-pw";
+				settings.emailWhitelist.SetList(new[] { "friend@trusted.test" });
 				settings.Save();
 
 				string file = Path.Combine(root, "mailConfig.xml");
@@ -45,6 +46,7 @@ namespace ZallaLio.Tests.MailStore
 				Assert.Equal(7, loaded.SMTPSettings.smtpMaxBadCommands);
 				Assert.Equal(global::ZallaLio.Config.Delivery.DnsLookupOption.OnlyDart, loaded.DeliverySettings.dnsLookupType);
 				Assert.Equal("s3cret-pw", loaded.SysAdminSettings.sysAdminPassword);
+				Assert.Equal(new[] { "friend@trusted.test" }, loaded.emailWhitelist.EmailAddresses);
 			}
 			finally
 			{
