@@ -89,6 +89,14 @@ namespace ZallaLio.Tests.Web
 			ContactGroupData favorites;
 			RemoteWrapper.GetAddressBook(paul, Paul, out contacts, out groups, out favorites);
 			Assert.Contains(contacts, c => c.email == "pete@phone.example");
+
+			// The device sends its item again (a re-sync): it is stored anew once, with one status.
+			string third = Post(next, Message(3, "<Sync><CmdID>4</CmdID><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source>" +
+				"<Add><CmdID>5</CmdID><Meta><Type xmlns='syncml:metinf'>text/x-vcard</Type></Meta><Item><Source><LocURI>77</LocURI></Source>" +
+				"<Data>BEGIN:VCARD\r\nVERSION:2.1\r\nN:Phone;Pete\r\nFN:Pete Phone\r\nEMAIL;INTERNET:pete@phone.example\r\nEND:VCARD\r\n</Data></Item></Add></Sync>"));
+			Assert.Single(Regex.Matches(third, "<Cmd>Add</Cmd><Data>201</Data>").Cast<Match>());
+			RemoteWrapper.GetAddressBook(paul, Paul, out contacts, out groups, out favorites);
+			Assert.Single(contacts, c => c.email == "pete@phone.example");
 		}
 
 		[Fact]

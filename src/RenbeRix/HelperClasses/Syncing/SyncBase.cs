@@ -429,7 +429,7 @@ namespace RenbeRix.HelperClasses.Syncing
                                 UserSession.DeviceSettings.AddMapping(SMGuid, itemId, SyncType());
 
                                 ret += SyncMlXml.GetSyncCmdStatusXml((lastCmdID++), Header.messageID, cmdid, 201, "Add", itemId);
-
+                                continue;
                             }
                             // The device id's old mapping is dropped before the mapping is written
                             // again below.
