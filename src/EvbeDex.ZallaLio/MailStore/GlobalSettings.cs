@@ -279,6 +279,7 @@ namespace EvbeDex.ZallaLio.MailStore
                                     case "imapipaccesslist":
                                         Load_IPAccessList(reader, reader.Name.ToLowerInvariant(), imapIPAccessList);
                                         break;
+                                    case "ldapipaccesslist":
                                     case "ldap_ipaccesslist":
                                         Load_IPAccessList(reader, reader.Name.ToLowerInvariant(), LDAP_IPAccessList);
                                         break;

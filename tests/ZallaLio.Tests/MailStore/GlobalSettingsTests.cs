@@ -33,6 +33,7 @@ namespace ZallaLio.Tests.MailStore
 				settings.DeliverySettings.dnsLookupType = global::ZallaLio.Config.Delivery.DnsLookupOption.OnlyDart;
 				settings.SysAdminSettings.sysAdminPassword = "s3cret-pw";
 				settings.emailWhitelist.SetList(new[] { "friend@trusted.test" });
+				settings.LDAP_IPAccessList.Add(new IPAccess("10.1.2.3", IPAccessType.BlackList));
 				settings.Save();
 
 				string file = Path.Combine(root, "mailConfig.xml");
@@ -47,6 +48,7 @@ namespace ZallaLio.Tests.MailStore
 				Assert.Equal(global::ZallaLio.Config.Delivery.DnsLookupOption.OnlyDart, loaded.DeliverySettings.dnsLookupType);
 				Assert.Equal("s3cret-pw", loaded.SysAdminSettings.sysAdminPassword);
 				Assert.Equal(new[] { "friend@trusted.test" }, loaded.emailWhitelist.EmailAddresses);
+				Assert.Equal("10.1.2.3", Assert.Single(loaded.LDAP_IPAccessList).ip);
 			}
 			finally
 			{
