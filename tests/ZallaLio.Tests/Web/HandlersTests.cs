@@ -335,12 +335,14 @@ namespace ZallaLio.Tests.Web
 		{
 			UserData bob = RemoteWrapper.Login("bob@" + ServerStore.Domain, "bob-pw", false);
 			RemoteWrapper.AddContactToAddressBook(bob, bob.EmailAddress, new ContactData { Guid = "dav-contact-2", DisplayAs = "Paula Param", email = "paula@dav.example" });
+			RemoteWrapper.AddContactToAddressBook(bob, bob.EmailAddress, new ContactData { Guid = "dav-contact-3", DisplayAs = "Otto Other", email = "otto@dav.example" });
 
 			// A param-filter the card does not meet, then a text-match on the property's value (anyof).
 			var report = Dav("REPORT", "/WebDAV/ab/", "<B:addressbook-query xmlns:D='DAV:' xmlns:B='urn:ietf:params:xml:ns:carddav'><D:prop><D:getetag/></D:prop>" +
 				"<B:filter><B:prop-filter name='EMAIL'><B:param-filter name='X-NONE'/><B:text-match>paula</B:text-match></B:prop-filter></B:filter></B:addressbook-query>", bob.EmailAddress, "bob-pw");
 			Assert.Equal(207, report.ResultCode);
 			Assert.Contains("dav-contact-2", report.ResultXML);
+			Assert.DoesNotContain("dav-contact-3", report.ResultXML);
 
 			// RFC 3744 5.4: one privilege element a right, for the collection and for its cards.
 			var listing = Dav("PROPFIND", "/WebDAV/ab/", "<D:propfind xmlns:D='DAV:'><D:prop><D:current-user-privilege-set/></D:prop></D:propfind>", bob.EmailAddress, "bob-pw");

@@ -114,9 +114,7 @@ namespace RenbeRix.HelperClasses.WebDAV.Resources
 				return true;
 			case ABQueryFilterType.Text:
 				var searchType = filter.Attributes["type"];
-				// The search text passed here is always empty, so only the match type from the
-				// filter is used.
-				var result = SearchContext(context, searchType, "");
+				var result = SearchContext(context, searchType, filter.Attributes["text"]);
 				if (filter.Attributes["negate"] == "yes")
 				{
 					return !result;
