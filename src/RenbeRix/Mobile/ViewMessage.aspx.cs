@@ -955,7 +955,7 @@ namespace RenbeRix.Mobile
                                             // Figure out what we can accept here
                                             bool isMyEvent = calInfo.OrganizedBy.AddressStripped.EqualsInvariant(ownerEmail);
                                             bool EventHasBeenAccepted = eventData.Accepted.HasValue() && !eventData.Accepted.StartsWith("!");
-                                            bool EventHasBeenDeclined = inBoxCalendarData.DeclinedEvents.ContainsKey(calInfo.UID);
+                                            bool EventHasBeenDeclined = inBoxCalendarData.DeclinedEvents.ContainsKey(calInfo.UID) || (eventData.Accepted.HasValue() && eventData.Accepted.StartsWith("!"));
                                             bool AcceptButtonVisible = false;
                                             bool DeclineButtonVisible = false;
                                             if (!isMyEvent)
@@ -993,8 +993,7 @@ namespace RenbeRix.Mobile
                                                         eventStatus = string.Format(GlobalStrings.DeclinedOn, eventData.Accepted.Substring(1));
                                                     }
                                                 }
-
-                                                if (existingEvent != null && existingEvent.Sequence == calInfo.Sequence)
+                                                else if (existingEvent != null && existingEvent.Sequence == calInfo.Sequence)
                                                 {
                                                     AcceptButtonVisible = false;
                                                     DeclineButtonVisible = false;

@@ -263,6 +263,29 @@ namespace ZallaLio.Tests.Web
             Assert.Contains("Main St", page);
         }
 
+        // An invitation declined elsewhere (its event kept with "!" and the time) reads as declined, Accept still offered.
+        [Fact]
+        public void DeclinedInvitationIsShownAsDeclined()
+        {
+            string ics = "BEGIN:VCALENDAR\r\nMETHOD:REQUEST\r\nBEGIN:VEVENT\r\nUID:mobile-declined-1\r\nORGANIZER:MAILTO:org@remote.test\r\nATTENDEE;RSVP=TRUE:MAILTO:" + User + "@" + ServerStore.Domain +
+                "\r\nDTSTART:20261221T090000Z\r\nDTEND:20261221T100000Z\r\nSUMMARY:Planning\r\nSEQUENCE:0\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
+            string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
+            global::EvbeDex.ZallaLio.Remoting.Mail mail = new global::EvbeDex.ZallaLio.Remoting.Mail();
+            global::ZallaLio.Config.Calendaring.CalendarData calendar = mail.GetCalendarEvents(session, ServerStore.Domain, User, "");
+            calendar.SetEvent(new global::ZallaLio.Config.Calendaring.CalendarEventData { UID = "mobile-declined-1", Data = ics, Accepted = "!" + DateTime.UtcNow });
+            mail.UpdateCalendarEvents(session, ServerStore.Domain, User, "", calendar);
+            global::EvbeDex.ZallaLio.MailStore.MailboxManager mm;
+            Assert.True(store.Mailman.GetMailboxManager(User + "@" + ServerStore.Domain, out mm));
+            string text = "From: org@remote.test\r\nTo: " + User + "@" + ServerStore.Domain + "\r\nSubject: Planning\r\nContent-Type: text/calendar; method=REQUEST\r\n\r\n" + ics;
+            mm.AddMessage(ref text, "Inbox", false);
+
+            LogIn("mobile-pw");
+            OpenFirst("Mobile/Navigation.aspx?level=Messages&folderId=Inbox&name=Inbox", "ViewMessage");
+            Assert.Contains("[@DeclinedOn]", page);
+            Assert.Contains("CalEventAccept", page);
+            Assert.DoesNotContain("CalEventDecline", page);
+        }
+
         [Fact]
         public void AttendeeWithoutANameIsShownByAddressWhenTheAppointmentIsEdited()
         {
