@@ -146,8 +146,9 @@ namespace RenbeRix
 			try
 			{
 				// The key must match GetUsersCalendar exactly, including the time-zone index, or
-				// the entry is not removed. An empty calendar name is not mapped to "Default"
-				// here.
+				// the entry is not removed. An empty calendar name is mapped to "Default" as there.
+				if (calendarName == "")
+					calendarName = "Default";
 				string key = domainName+userName+calendarName+"--UserCalendar--" + GetUsersMailSettings(USER, userName+"@"+domainName).timeZoneIndex;
 				cache.Remove(key);
 			}
