@@ -29,12 +29,11 @@ namespace RenbeRix.HelperClasses
         }
 
         /// <summary>
-        /// The getter reads by StrName but the setter writes by Key, so a read returns what was set
-        /// only when both hold the same string; items are held at low priority for five minutes.
+        /// Read and written by Key; items are held at low priority for five minutes.
         /// </summary>
         public UserMailSettingsData tmpUser
         {
-            get { return (UserMailSettingsData)HttpContext.Current.Cache[StrName]; }
+            get { return (UserMailSettingsData)HttpContext.Current.Cache[Key]; }
             set { HttpContext.Current.Cache.Insert(Key, value, null, DateTime.Now.AddMinutes(5), TimeSpan.Zero, System.Web.Caching.CacheItemPriority.Low, null); }
         }
     }

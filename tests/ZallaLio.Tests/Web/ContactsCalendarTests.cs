@@ -166,6 +166,20 @@ namespace ZallaLio.Tests.Web
             Assert.Contains("bread", listed.text);
             Assert.Equal("yellow", listed.color);
         }
+
+        // Mail settings kept in the site's cache under a key read back under that key.
+        [Fact]
+        public void MailSettingsKeptUnderAKeyReadBack()
+        {
+            SignIn("Main/frmSettings.aspx");
+            HttpContext context = HttpContext.Current;
+            HttpContext.Current = null; // ASP.NET makes a page before its request is current
+            CacheSetup setup = new CacheSetup { Key = Email + "--settings" };
+            HttpContext.Current = context;
+            UserMailSettingsData settings = new UserMailSettingsData();
+            setup.tmpUser = settings;
+            Assert.Same(settings, setup.tmpUser);
+        }
     }
 }
 
