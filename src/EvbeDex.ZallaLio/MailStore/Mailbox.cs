@@ -406,14 +406,25 @@ namespace EvbeDex.ZallaLio.MailStore {
                             newId = sr.ReadInt64();
 
                             // An unknown marker means the file is in the older formatter layout.
-                            // It is loaded by Deserialize_old, rewritten by SaveState, and the
-                            // loop below then moves the per-UID .eml files into group files.
+                            // It is loaded by Deserialize_old, rewritten by SaveState and marked
+                            // with IDOld, then read again, so the loop below moves the per-UID
+                            // .eml files into group files.
                             if (newId != this.ID && newId != this.IDOld) {
                                 sr.Close();
                                 Deserialize_old();
                                 SaveState(true);
-                                shouldResave = true;
-                                configStream.Seek(0, SeekOrigin.Begin);
+                                // An old file that could not be read leaves no messages: the folder is
+                                // rebuilt from its files, as below for any other read failure.
+                                if (messageArr.Count == 0) {
+                                    throw new InvalidDataException("Mailbox config in the old layout could not be read");
+                                }
+                                using (BinaryWriter writer = new BinaryWriter(new FileStream(ConfigFilePath, FileMode.Open, FileAccess.Write, FileShare.Read))) {
+                                    writer.Write(this.IDOld);
+                                }
+                                messageArr.Clear();
+                                messageHash.Clear();
+                                Deserialize();
+                                return;
                             }
                             else if (newId == this.IDOld) {
                                 shouldResave = true;

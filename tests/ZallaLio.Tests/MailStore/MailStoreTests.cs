@@ -111,6 +111,26 @@ namespace ZallaLio.Tests.MailStore
 		}
 
 		[Fact]
+		public void AMailboxInTheOldLayoutKeepsItsFlagsAndDates()
+		{
+			string dir = Directory.CreateDirectory(Path.Combine(store.Root, "old-" + Guid.NewGuid().ToString("N"))).FullName;
+			string text = "Subject: old\r\n\r\nbody\r\n";
+			DateTime date = new DateTime(2010, 5, 6, 7, 8, 9);
+			MessageFlags flags = new MessageFlags { isFlagged = true };
+			using (FileStream cfg = File.Create(Path.Combine(dir, "mailbox.cfg")))
+				foreach (object value in new object[] { 3u, 7u, false, (long)text.Length, 1, 7u, text.Length, date, flags })
+					new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(cfg, value);
+			File.WriteAllText(Path.Combine(dir, "message_3_7.eml"), text);
+
+			MailMessage m = Assert.Single(new Mailbox(dir, "Inbox").MessageArr);
+			Assert.Equal(7u, m.Uid);
+			Assert.Equal(date, m.InternalDate);
+			Assert.True(m.Flags.isFlagged);
+			Assert.False(m.Flags.isSeen);
+			Assert.Equal("old", Assert.Single(new Mailbox(dir, "Inbox").MessageArr).Header["subject"]);
+		}
+
+		[Fact]
 		public void DigestGivesItsTextAndHtmlBodiesAsAlternatives()
 		{
 			// A list's digest sent inline: the reader shows one of the two bodies, not both.
