@@ -79,9 +79,9 @@ namespace EvbeDex.ZallaLio.Remoting
             try
             {
                 StringBuilder sb = new StringBuilder();
+                int i = 0;
                 foreach (Domain dEn in Mailman.Get().DomainsArr)
                 {
-                    int i = 0;
                     foreach (AccountItem user in dEn.AccountList.UserList)
                     {
                         // Addresses are joined with ';' into one BCC list per batch.
@@ -111,9 +111,9 @@ namespace EvbeDex.ZallaLio.Remoting
             try
             {
                 StringBuilder sb = new StringBuilder();
+                int i = 0;
                 foreach (Domain domain in Mailman.Get().DomainsArr)
                 {
-                    int i = 0;
                     foreach (User user in domain.UsersArr)
                     {
                         // Only domain admins count toward a batch.

@@ -106,6 +106,39 @@ namespace ZallaLio.Tests.Remoting
         }
 
         [Fact]
+        public void SendingToAllUsersKeepsEachBatchWithinItsLimit()
+        {
+            // Two domains of 300 users each: their 600 addresses go out in more than one batch.
+            string subject = "all users " + System.Guid.NewGuid().ToString("N");
+            string[] names = { "batch1.test", "batch2.test" };
+            try
+            {
+                foreach (string name in names)
+                {
+                    Domain domain;
+                    Assert.True(store.Mailman.AddDomain(name, Path.Combine(store.Root, "Domains", name)));
+                    Assert.True(store.Mailman.GetDomain(name, out domain));
+                    for (int i = 0; i < 300; i++)
+                        domain.AccountList.AddUser("u" + i);
+                }
+                new EmailSender(false, "none", "admin@" + ServerStore.Domain, "", "all", subject, "body").SendToAllUsers();
+
+                string[] batches = Directory.GetFiles(store.Mailman.settings.PathSettings.spoolPath, "*.hdr", SearchOption.AllDirectories)
+                    .Where(f => File.ReadAllText(Path.ChangeExtension(f, ".eml")).Contains(subject)).ToArray();
+                Assert.True(batches.Length > 1);
+                Assert.All(batches, f => Assert.True(File.ReadAllLines(f)[2].Split(',').Length <= 501));
+            }
+            finally
+            {
+                foreach (string name in names)
+                {
+                    store.Mailman.DeleteDomain(name, true);
+                    store.RemoveSpooled("@" + name);
+                }
+            }
+        }
+
+        [Fact]
         public void SendMessageLeavesHeaderAndMessageInTheSpool()
         {
             string spool = store.Mailman.settings.PathSettings.spoolPath;
