@@ -126,10 +126,14 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			var hashKey = accountItem.GetHashKey();
 
+			// Each kind takes all three locks, always in the same order, so a name is checked and
+			// added while no account of another kind is added or removed.
 			switch (accountItem.type)
 			{
 				case AccountType.User:
 					lock (userLockObj)
+					lock (aliasLockObj)
+					lock (listLockObj)
 					{
 						// add it to the account list only if a user, list, or alias account with matching name doesn't already exist
 						if (!userHT.ContainsKey(hashKey) && !listHT.ContainsKey(hashKey) && !aliasHT.ContainsKey(hashKey))
@@ -143,7 +147,9 @@ namespace EvbeDex.ZallaLio.MailStore
 					break;
 
 				case AccountType.Alias:
+					lock (userLockObj)
 					lock (aliasLockObj)
+					lock (listLockObj)
 					{
 						// add it to the account list only if a user, list, or alias account with matching name doesn't already exist
 						if (!userHT.ContainsKey(hashKey) && !listHT.ContainsKey(hashKey) && !aliasHT.ContainsKey(hashKey))
@@ -155,6 +161,8 @@ namespace EvbeDex.ZallaLio.MailStore
 					break;
 
 				case AccountType.List:
+					lock (userLockObj)
+					lock (aliasLockObj)
 					lock (listLockObj)
 					{
 						// add it to the account list only if a user, list, or alias account with matching name doesn't already exist
