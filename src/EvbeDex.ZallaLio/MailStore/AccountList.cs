@@ -58,18 +58,18 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		public List<AccountItem> UserList
 		{
-			// Returns copies, but they are taken without holding the matching lock.
-			get { return userList.Clone(); }
+			// Returns copies, taken under the matching lock.
+			get { lock (userLockObj) { return userList.Clone(); } }
 		}
 
 		public List<AccountItem> AliasList
 		{
-			get { return aliasList.Clone(); }
+			get { lock (aliasLockObj) { return aliasList.Clone(); } }
 		}
 
 		public List<AccountItem> ListList
 		{
-			get { return listList.Clone(); }
+			get { lock (listLockObj) { return listList.Clone(); } }
 		}
 
 		#endregion Public Properties
