@@ -1,5 +1,6 @@
 namespace RenbeRix.Main {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Collections.Specialized;
     using System.ComponentModel;
@@ -124,7 +125,7 @@ namespace RenbeRix.Main {
         /// "room|owner|itemID", so the first color recorded for a room key stays, even if that
         /// room's view settings change later.
         /// </summary>
-        private static Dictionary<string, string> roomCalendarColors = new Dictionary<string, string>();
+        private static ConcurrentDictionary<string, string> roomCalendarColors = new ConcurrentDictionary<string, string>();
 
         /// <summary>
         /// Gets ResourceOwner.
@@ -231,9 +232,7 @@ namespace RenbeRix.Main {
                         // GetRoomCalendarColor.
                         string uid = $"room|{share.OwnerUsername}|{share.ItemID}";
 
-                        if (!roomCalendarColors.ContainsKey(uid)) {
-                            roomCalendarColors.Add(uid, share.CalendarColor);
-                        }
+                        roomCalendarColors.TryAdd(uid, share.CalendarColor);
                     }
                 }
 
