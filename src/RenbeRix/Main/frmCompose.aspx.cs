@@ -1256,10 +1256,8 @@ namespace RenbeRix.Main
                 contents = Session["CurrentStyleSheetDef"] + contents;
 
             SaveAsDraftResult result = DraftHelper.SaveDraft(new DraftHelper.SaveDraftParams(Context, SelectedFromID, true, contents, AttachmentsHelper.UserUploadedAttachments(InstanceGuid), txtSubject.Text, txtTo.Text, txtCC.Text, txtBCC.Text, SelectedMessagePriority, SelectedReturnReceiptRecipient, CurrentMessageID, PassedDraftIndicator, PassedMessageID, SelectedMarkedForFollowUp, PassedOriginalMessageID, PassedAction, PassedFolder));
-            // The returned id is kept only when auto-save is on. Otherwise each save goes out
-            // without reusing the previous draft id.
-            if (UserSettings.AutoSaveDraftTime != 0)
-                CurrentMessageID = result.MessageID;
+            // The returned id is kept so the next save or the send replaces this draft.
+            CurrentMessageID = result.MessageID;
 
             return result.Success;
         }

@@ -139,6 +139,37 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains("confirmationDialogKeys['@DeleteConfirm']", wendy.Html);
 		}
 
+		// With auto-save off, a draft saved twice is one draft, and sending the message removes it.
+		[Fact]
+		public void ManualDraftIsReplacedAndRemovedOnSend()
+		{
+			MailboxManager mm;
+			ZallaLio.RemoteInterface.DataClasses.UserData user = RenbeRix.HelperClasses.LoginHelper.DoLogin("xavier@" + ServerStore.Domain, "Secret-88y", false, "");
+			var settings = RenbeRix.HelperClasses.RemoteWrapper.GetUsersMailSettings(user, user.EmailAddress);
+			int autoSave = settings.AutoSaveDraftTime;
+			settings.AutoSaveDraftTime = 0;
+			RenbeRix.HelperClasses.RemoteWrapper.SetUsersMailSettings(user, user.EmailAddress, settings);
+			try
+			{
+				SiteBrowser xavier = new SiteBrowser(port, "xavier", "Secret-88y");
+				string token = Guid.NewGuid().ToString("N");
+				string[] fields = { "ctl00$MPH$txtTo=wendy@" + ServerStore.Domain, "ctl00$MPH$txtSubject=" + token, "ctl00$MPH$ckeditor=<p>Hello</p>" };
+				Func<int> drafts = () => { store.Mailman.GetMailboxManager("xavier@" + ServerStore.Domain, out mm); return mm.GetMailbox("Drafts").MessageArr.Cast<MailMessage>().Count(m => !m.Flags.isDeleted && m.Header["Subject"] == token); };
+				xavier.Get("Main/frmCompose.aspx");
+
+				xavier.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSaveAsDraft", fields);
+				xavier.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSaveAsDraft", fields);
+				Assert.Equal(1, drafts());
+				xavier.Post("Main/frmCompose.aspx", "ctl00$BPH$btnSend", fields);
+				Assert.Equal(0, drafts());
+			}
+			finally
+			{
+				settings.AutoSaveDraftTime = autoSave;
+				RenbeRix.HelperClasses.RemoteWrapper.SetUsersMailSettings(user, user.EmailAddress, settings);
+			}
+		}
+
 		// Two files of one name, each uploaded in two chunks, go out as two whole attachments.
 		[Fact]
 		public void ComposeKeepsTwoChunkedUploadsOfOneNameApart()

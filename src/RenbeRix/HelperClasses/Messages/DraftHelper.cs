@@ -24,10 +24,9 @@ namespace RenbeRix.HelperClasses.Messages
             try
             {
                 ZallaLio.RemoteInterface.DataClasses.UserMailSettingsData ums = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
-                // An empty current ID means nothing has been saved during this edit yet. When
-                // auto-save is off (AutoSaveDraftTime is 0), no intermediate copy exists, so only
+                // An empty current ID means nothing has been saved during this edit yet, so only
                 // the passed draft can be removed.
-                if ((currentMessageID != "") && (ums.AutoSaveDraftTime != 0))
+                if (currentMessageID != "")
                 {
                     // A missing session key counts as false, so the auto-saved copy may be deleted
                     // unless the session explicitly protects it.
@@ -243,9 +242,9 @@ namespace RenbeRix.HelperClasses.Messages
                 else
                     DeleteOldDraft(false, saveDraftParams.Context, saveDraftParams.CurrentMessageID, saveDraftParams.PassedDraftIndicator, saveDraftParams.PassedMessageID);
 
-                // With auto-save on, the new ID becomes the current ID, so the next save deletes
-                // this copy instead of leaving duplicates.
-                if ((ums.AutoSaveDraftTime != 0) && (newDraftMessageID != uint.MaxValue))
+                // The new ID becomes the current ID, so the next save deletes this copy instead
+                // of leaving duplicates.
+                if (newDraftMessageID != uint.MaxValue)
                 {
                     saveDraftParams.CurrentMessageID = newDraftMessageID.ToString();
                 }
