@@ -86,9 +86,9 @@ namespace RenbeRix.Main
                 return;   
             }
 
-            // Only contact shares whose access equals ViewItems are listed, with the owner's user
-            // name as the value.
-            foreach (var connector in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.AddressBook && p.Access == ShareAccess.Read))
+            // Only contact shares with full access, which can take the imported contacts, are
+            // listed, with the owner's user name as the value.
+            foreach (var connector in UserCache.GetUsersShareConnectors(Global.CurrentUser).Where(p => p.ShareType == SharingItem.AddressBook && p.Access == ShareAccess.Full))
             {
                 ContactListDropDown.Items.Add(connector.FriendlyName, connector.OwnerUsername);
             }

@@ -16,6 +16,7 @@ using Xunit;
 using ZallaLio.RemoteInterface.DataClasses;
 using WebHelper = RenbeRix.HelperClasses.Misc.WebHelper;
 using AddressBook = RenbeRix.HelperClasses.Contacts.AddressBook;
+using Sharing = ZallaLio.RemoteInterface.Sharing;
 
 namespace ZallaLio.Tests.Web
 {
@@ -103,6 +104,45 @@ namespace ZallaLio.Tests.Web
 
             ContactData back = WebHelper.Current.GetUserAddressBook().GetContacts().Single(c => c.Email == "eve@other.test");
             Assert.Equal("Card", back.LastName);
+        }
+
+        // The import page offers the books shared with the user with full access, which take the contacts, and not the view-only ones.
+        [Fact]
+        public void ImportOffersOnlyTheWritableSharedBooks()
+        {
+            Domain domain;
+            Assert.True(Mailman.Get().GetDomain(ServerStore.Domain, out domain));
+            SignIn("Main/frmUploadContacts.aspx");
+            UserData ivy = LoginHelper.DoLogin("ivy@" + ServerStore.Domain, "ivy-pw", false, ""), carol = LoginHelper.DoLogin("carol@" + ServerStore.Domain, "carol-pw", false, "");
+            UserData paul = SignIn("Main/frmUploadContacts.aspx");
+            RemoteWrapper.ShareItem(ivy, Sharing.SharingItem.AddressBook, "", new[] { new Sharing.ShareUser { User = "paul", Access = Sharing.ShareAccess.Full } });
+            RemoteWrapper.ShareItem(carol, Sharing.SharingItem.AddressBook, "", new[] { new Sharing.ShareUser { User = "paul", Access = Sharing.ShareAccess.Read } });
+            foreach (string owner in new[] { "ivy", "carol" })
+                Assert.True(RemoteWrapper.ConnectToShare(paul, new Sharing.ShareConnectorData { ShareType = Sharing.SharingItem.AddressBook, ItemID = "", OwnerUsername = owner, FriendlyName = owner }));
+            HandlersTests.SetLicence(new LicensingDetails { HasEnterpriseFunctionality = true });
+            bool shared = domain.settings.sharedContacts;
+            domain.settings.sharedContacts = true;
+            try
+            {
+                RenbeRix.HelperClasses.Users.UserCache.UpdateDomainSettings(paul, paul.Domain);
+                RenbeRix.HelperClasses.Users.UserCache.UpdateUsersShareConnectors(paul);
+                object page = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(RenbeRix.Main.frmUploadContacts));
+                var list = new global::EvbeDex.HyperControls.DropDownSetting();
+                typeof(RenbeRix.Main.frmUploadContacts).GetField("ContactListDropDown", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, list);
+                typeof(RenbeRix.Main.frmUploadContacts).GetMethod("PopulateDropDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+                Assert.Equal(new[] { "paul", "ivy" }, list.Items.Cast<System.Web.UI.WebControls.ListItem>().Select(i => i.Value));
+            }
+            finally
+            {
+                HandlersTests.SetLicence(null);
+                domain.settings.sharedContacts = shared;
+                RenbeRix.HelperClasses.Users.UserCache.UpdateDomainSettings(paul, paul.Domain);
+                foreach (UserData owner in new[] { ivy, carol })
+                {
+                    RemoteWrapper.RemoveShareuserFromShare(owner, Sharing.SharingItem.AddressBook, "", false, "paul");
+                    RemoteWrapper.DisconnectFromShare(paul, owner.UserName, Sharing.SharingItem.AddressBook, "");
+                }
+            }
         }
 
         // frmEvent's save stores a weekly event with a 15-minute reminder as the calendar's VEVENT; the calendar
