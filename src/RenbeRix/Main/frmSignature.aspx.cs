@@ -95,8 +95,8 @@ namespace RenbeRix.Main
 		/// </summary>
 		private void LoadSignature()
 		{
-			// The stored name "--primary--" is shown as the localized primary label; saving trims
-			// and writes back whatever the box holds, so the label replaces the marker.
+			// The stored name "--primary--" is shown as the localized primary label; saving keeps
+			// the marker while the box still holds that label.
 			txtName.Text = EditSignature.name.EqualsInvariant("--primary--") ? GlobalStrings.PrimarySignature : EditSignature.name;
 			ckeditor.Text = EditSignature.text;
 		}
@@ -197,7 +197,7 @@ namespace RenbeRix.Main
 		/// <param name="signature">Signature to set</param>
 		private void SetSignatureSettings(SignatureConfig signature)
 		{
-			signature.name = txtName.Text.Trim();
+			signature.name = signature.name.EqualsInvariant("--primary--") && txtName.Text.Trim() == GlobalStrings.PrimarySignature ? signature.name : txtName.Text.Trim();
 			signature.text = ckeditor.Text;
 		}
 

@@ -216,6 +216,23 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains("ReplaceSignature('Sent as vera.out@elsewhere.test')", vera.Html);
 		}
 
+		// The primary signature, opened and saved unchanged, keeps its primary name.
+		[Fact]
+		public void PrimarySignatureSavedKeepsItsName()
+		{
+			ZallaLio.RemoteInterface.DataClasses.UserData user = RenbeRix.HelperClasses.LoginHelper.DoLogin("wendy@" + ServerStore.Domain, "Secret-88y", false, "");
+			var signature = new ZallaLio.Config.Signatures.SignatureConfig { guid = Guid.NewGuid().ToString("N"), name = "--primary--", text = "Regards" };
+			RenbeRix.HelperClasses.RemoteWrapper.AddUserSignature(user, user.EmailAddress, signature);
+			SiteBrowser wendy = new SiteBrowser(port, "wendy", "Secret-88y");
+			wendy.Get("Main/frmSignature.aspx?guid=" + signature.guid);
+			string name = HttpUtility.HtmlDecode(Regex.Match(wendy.Html, "value=\"([^\"]*)\" name=\"ctl00\\$MPH\\$txtName_SettingText\"").Groups[1].Value);
+			Assert.Contains("PrimarySignature", name);
+
+			wendy.Post("Main/frmSignature.aspx?guid=" + signature.guid, "ctl00$BPH$btnSave", "ctl00$MPH$txtName_SettingText=" + name, "ctl00$MPH$ckeditor=Regards");
+
+			Assert.Equal("--primary--", RenbeRix.HelperClasses.RemoteWrapper.GetUsersSignature(user, user.EmailAddress, signature.guid).name);
+		}
+
 		// The search bar lists the folder's messages that hold the text, and only those.
 		[Fact]
 		public void SearchListsOnlyMatchingMessages()
