@@ -309,8 +309,8 @@ namespace RenbeRix.Main
                             switch (td.Status)
                             {
                                 // These indexes follow the save switch (0 InProcess, 1 Completed,
-                                // 2 Cancelled, 3 NeedsAction), not the order in which SetLinks
-                                // adds the labels.
+                                // 2 Cancelled, 3 NeedsAction), the order in which SetLinks adds
+                                // the labels.
                                 case EventStatus.NotStarted:   ComboStatus.SelectedIndex = 3; break;
                                 case EventStatus.InProgress:     ComboStatus.SelectedIndex = 0; break;
                                 case EventStatus.Completed:     ComboStatus.SelectedIndex = 1; break;
@@ -666,8 +666,6 @@ namespace RenbeRix.Main
                 this.ComboPriority.Items.Add(a.ToString());
             }
 
-            // Only index 0 and 3 disagree with the save mapping (0 becomes InProcess, 3 becomes
-            // NeedsAction), so the label shown may not match the status saved.
             // In the order of the indexes the task is loaded and saved by (0 in process ... 3 needs action).
             this.ComboStatus.Items.Add(GlobalStrings.InProcess);
             this.ComboStatus.Items.Add(GlobalStrings.Completed);
