@@ -2905,9 +2905,8 @@ namespace RenbeRix.Main
                 if (uid == uint.MaxValue)
                     failedToSaveDraft = true;
 
-                // The new uid is remembered only when auto-save is on, so the next auto-save or
-                // cancel can delete it.
-                if (UserSettings.autoSaveDraftTime != 0 && uid != uint.MaxValue)
+                // The new uid is remembered, so the next save, send or cancel can delete it.
+                if (uid != uint.MaxValue)
                 {
                     CurrentMessageID = uid.ToString();
                 }
@@ -2930,8 +2929,8 @@ namespace RenbeRix.Main
             try
             {
                 // The second condition compares the session value with itself, so in effect this
-                // runs whenever a current id exists and auto-save is on.
-                if (CurrentMessageID != "" && Session["ComposeMessage" + HiddenGuid.Value].ToString() == CurrentMessageID && UserSettings.autoSaveDraftTime != 0)
+                // runs whenever a current id exists.
+                if (CurrentMessageID != "" && Session["ComposeMessage" + HiddenGuid.Value].ToString() == CurrentMessageID)
                 {
                     bool doNotDeleteDraft = (bool)(Session["DoNotDeleteDraft" + CurrentMessageID] ?? false);
                     // Cancel (OnlyDeleteAutoSaved) keeps a draft that the user explicitly saved;
