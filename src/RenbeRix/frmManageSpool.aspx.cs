@@ -284,7 +284,7 @@ namespace RenbeRix {
                 case("force"):
                     foreach(System.Web.UI.WebControls.DataGridItem i in this.dgMessages.Items) {
                         if(((System.Web.UI.WebControls.CheckBox)((System.Web.UI.WebControls.TableRow)i).Cells[0].Controls[1]).Checked) {
-                            RemoteWrapper.RemoveSpoolMessage(Global.CurrentAdmin, ((System.Web.UI.WebControls.TableRow)i).Cells[2].Text, "");
+                            RemoteWrapper.PushSpoolMessageDelivery(Global.CurrentAdmin, ((System.Web.UI.WebControls.TableRow)i).Cells[2].Text, "");
                         }
                     }
                     break;

@@ -478,6 +478,32 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void ForcedMessageOfTheOlderSpoolPageStaysQueuedAndIsDue()
+		{
+			SpoolMessage.AddMessageToSpool(store.Mailman.settings.PathSettings.spoolPath, "forced@remote.test", new[] { "someone@remote.example" }, "Subject: forced\r\n\r\nforced\r\n");
+			int interval = store.Mailman.settings.DeliverySettings.relayInterval;
+			store.Mailman.settings.DeliverySettings.relayInterval = 600000;
+			DeliveryManager delivery = DeliveryManager.Get();
+			delivery.Start();
+			try
+			{
+				ServerStore.WaitUntil(() => delivery.SpoolMessages.Length == 1);
+				string page = Get("frmManageSpool.aspx");
+				Post("frmManageSpool.aspx", page, "ctl00$MPH$btnDoAction", new NameValueCollection { { Regex.Match(page, "name=\"([^\"]+chkSelect)\"").Groups[1].Value, "on" }, { "ctl00$MPH$lstActions", "force" } });
+				SpoolMessage forced = delivery.SpoolMessages[0];
+				Assert.False(forced.Kill);
+				Assert.True(forced.BypassThrottling);
+				forced.Kill = true;
+				ServerStore.WaitUntil(() => delivery.SpoolMessages.Length == 0);
+			}
+			finally
+			{
+				delivery.Stop();
+				store.Mailman.settings.DeliverySettings.relayInterval = interval;
+			}
+		}
+
+		[Fact]
 		public void TrustedSenderIsAddedListedAndDeleted()
 		{
 			KeepingSettings(() =>
