@@ -315,10 +315,9 @@ namespace RenbeRix.SystemAdmin
         {
             try
             {
-                // The value arrives Base64-encoded, as in the "item" query string, and is decoded
-                // before matching. A decode or remote failure is caught below, so the lists stay
-                // as they were and the caller is not told.
-                itemval = FromBase64String(itemval);
+                // The value arrives as a plain address or range, as the form shows it. A remote
+                // failure is caught below, so the lists stay as they were and the caller is not
+                // told.
                 var ipFilterService = RemoteWrapper.GetIpAccess(RenbeRix.Global.CurrentUser, st);
                 var items = ipFilterService.ToList();
                 var item = items.FirstOrDefault(p => p.Address == itemval && p.DataType == dt);
@@ -424,7 +423,7 @@ namespace RenbeRix.SystemAdmin
             var addEntry = isSingleIp ?
                 AddIPAddress.Text.Trim() : AddIPRange.Text.Trim() + "-" + AddIPRange.Text2.Trim();
 
-            var itemValue = Request.QueryString["item"];
+            var itemValue = ItemIpVal;
 
             if (IsAddMode)
             {
@@ -551,7 +550,7 @@ namespace RenbeRix.SystemAdmin
 
         /// <summary>
         /// Removes the edited entry from every service that applies to the list type, whatever the
-        /// checkboxes say. The value passed in is still Base64-encoded.
+        /// checkboxes say. The value passed in is the decoded "item" query value.
         /// </summary>
         private void RemoveIpEntry(string entry)
         {

@@ -424,6 +424,27 @@ namespace ZallaLio.Tests.Web
 			}
 		}
 
+		// Adding an address again with a service unchecked takes it off that service's list.
+		[Fact]
+		public void UncheckedServiceOfTheBlacklistPopupLosesTheAddress()
+		{
+			const string popup = "SystemAdmin/frmBlackListAdd.aspx?add=blacklist";
+			try
+			{
+				Post(popup, Get(popup), "ctl00$BPH$SaveTextImageButton", new NameValueCollection { { "ctl00$MPH$AddIPAddress_SettingText", "127.0.0.9" }, { "ctl00$MPH$AddSMTPBox_SettingCheck", "on" }, { "ctl00$MPH$AddPOPBox_SettingCheck", "on" } });
+				Assert.Single(store.Mailman.settings.popIPAccessList);
+				Post(popup, Get(popup), "ctl00$BPH$SaveTextImageButton", new NameValueCollection { { "ctl00$MPH$AddIPAddress_SettingText", "127.0.0.9" }, { "ctl00$MPH$AddSMTPBox_SettingCheck", "on" } });
+				Assert.Empty(store.Mailman.settings.popIPAccessList);
+				Assert.Single(store.Mailman.settings.smtpIPAccessList);
+			}
+			finally
+			{
+				store.Mailman.settings.smtpIPAccessList.Clear();
+				store.Mailman.settings.popIPAccessList.Clear();
+				store.Mailman.settings.Save();
+			}
+		}
+
 		[Fact]
 		public void AttackLimitOfTheIpAccessPageBlocksAnAddressUntilItIsRemoved()
 		{
