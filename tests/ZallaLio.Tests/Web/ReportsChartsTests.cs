@@ -139,5 +139,14 @@ namespace ZallaLio.Tests.Web
 			Assert.Equal(4, Regex.Matches(dashboard, "<h2 class='reportTitle'>").Count);
 			Assert.Contains("[@LocalDeliveries]", HttpUtility.HtmlDecode(dashboard));
 		}
+
+		// The add-to-favorites popup saves a report that has no rows option (its rows dropdown empty).
+		[Fact]
+		public void AddFavoriteReportPopupSavesTheFavorite()
+		{
+			LogIn("admin", "admin");
+			const string popup = "UserControls/Popups/frmAddFavoriteReport.aspx?reportID=BF3BFA7232F04E30B2C1162117C50623";
+			Assert.Contains("ReloadLeftBar();", Post(popup, Get(popup), "ctl00$BPH$AddFavoriteButton", new NameValueCollection { { "ctl00$MPH$txtName_SettingText", "My database" } }));
+		}
 	}
 }

@@ -186,9 +186,10 @@ namespace RenbeRix.UserControls.Popups
             // Sort order is stored as 1 or 0 from the helper's boolean.
             fr.sortOrder = ReportUpdater.DetermineDBSortOrder(drpSortOrder.SelectedValue) ? 1 : 0;
             fr.defaultDateRange = drpDateRange.SelectedValue;
-            // Throws if the rows dropdown is empty, which happens when the report has no MaxRows
-            // option.
-            fr.rowsToShow = int.Parse(drpRows.SelectedValue);
+            // A report with no MaxRows option leaves the rows dropdown empty and keeps the
+            // favorite's default row count.
+            if (drpRows.Items.Count > 0)
+                fr.rowsToShow = int.Parse(drpRows.SelectedValue);
             // An empty group-by means the report has no grouping option.
             fr.groupBy = drpGroupBy.Visible ? drpGroupBy.SelectedValue : "";
             InjectScript.Text = "<script>ReloadLeftBar();</script>";
