@@ -140,13 +140,17 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains("[@LocalDeliveries]", HttpUtility.HtmlDecode(dashboard));
 		}
 
-		// The add-to-favorites popup saves a report that has no rows option (its rows dropdown empty).
+		// The add-to-favorites popup saves a report that has no rows option (its rows dropdown empty),
+		// among the server's favorites under the name given.
 		[Fact]
 		public void AddFavoriteReportPopupSavesTheFavorite()
 		{
 			LogIn("admin", "admin");
 			const string popup = "UserControls/Popups/frmAddFavoriteReport.aspx?reportID=BF3BFA7232F04E30B2C1162117C50623";
 			Assert.Contains("ReloadLeftBar();", Post(popup, Get(popup), "ctl00$BPH$AddFavoriteButton", new NameValueCollection { { "ctl00$MPH$txtName_SettingText", "My database" } }));
+			var favorite = Array.Find(store.Mailman.FavoriteReports.FavoriteReports, f => f.name == "My database");
+			Assert.NotNull(favorite);
+			store.Mailman.FavoriteReports.RemoveReport(favorite.id);
 		}
 	}
 }

@@ -192,6 +192,11 @@ namespace RenbeRix.UserControls.Popups
                 fr.rowsToShow = int.Parse(drpRows.SelectedValue);
             // An empty group-by means the report has no grouping option.
             fr.groupBy = drpGroupBy.Visible ? drpGroupBy.SelectedValue : "";
+            // The system administrator's favorites are the server's; a user's are kept with the mailbox.
+            if (!isUser && Global.CurrentAdmin != null)
+                RemoteServers.AddFavoriteReport(Global.CurrentUser.sessionStr, fr);
+            else
+                RemoteMail.AddFavoriteReport(Global.CurrentUser.sessionStr, Global.CurrentUser.EmailAddress, fr);
             InjectScript.Text = "<script>ReloadLeftBar();</script>";
         }        
     }
