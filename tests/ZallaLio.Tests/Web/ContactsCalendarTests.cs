@@ -220,6 +220,26 @@ namespace ZallaLio.Tests.Web
             setup.tmpUser = settings;
             Assert.Same(settings, setup.tmpUser);
         }
+
+        // The share check gives a user the full access another user's task list is shared with.
+        [Fact]
+        public void TasksSharedWithFullAccessGiveFullAccess()
+        {
+            UserData paul = SignIn("Mobile/Task.aspx");
+            Mail mail = new Mail();
+            UserData ivy = new UserData { userName = "ivy", domain = ServerStore.Domain, sessionStr = paul.sessionStr };
+            mail.ShareItem(ivy, ZallaLio.RemoteInterface.Sharing.SharingItem.Tasks, "work", new[] { new ZallaLio.RemoteInterface.Sharing.ShareUser { User = "paul", Access = ZallaLio.RemoteInterface.Sharing.ShareAccess.Full } });
+            try
+            {
+                Assert.True(mail.ConnectToShare(paul, mail.GetAvailableShare(paul, "ivy", ZallaLio.RemoteInterface.Sharing.SharingItem.Tasks, "work")));
+                Assert.Equal(ZallaLio.RemoteInterface.Sharing.ShareAccess.Full, WebHelper.GetAccessToShareWS(paul, "ivy", ZallaLio.RemoteInterface.Sharing.SharingItem.Tasks, "work"));
+            }
+            finally
+            {
+                mail.RemoveShareuserFromShare(ivy, ZallaLio.RemoteInterface.Sharing.SharingItem.Tasks, "work", false, "paul");
+                mail.DisconnectFromShare(paul, "ivy", ZallaLio.RemoteInterface.Sharing.SharingItem.Tasks, "work");
+            }
+        }
     }
 }
 

@@ -245,9 +245,9 @@ namespace RenbeRix.HelperClasses.Misc
                         continue;
 
                     // && binds tighter than ||, so calendars always qualify and other types
-                    // qualify only without Full (write) access. The break takes the first qualifying
+                    // qualify with any access but Create. The break takes the first qualifying
                     // share, not the highest.
-                    if (share.Access != ShareAccess.Full && shareType != SharingItem.Calendar || (shareType == SharingItem.Calendar))
+                    if (share.Access != ShareAccess.Create && shareType != SharingItem.Calendar || (shareType == SharingItem.Calendar))
                         if (shareAccess == null || shareAccess.Access < share.Access)
                         {
                             shareAccess = share;
