@@ -66,6 +66,19 @@ namespace ZallaLio.Tests.Web
             Assert.Equal(new[] { category }, user.AddressBook.GetContacts().Single(c => c.Name.DisplayAs == "Cat Person").Categories);
         }
 
+        // The grid setup's up arrow of the first column leaves it first, and the second column's then puts that one first.
+        [Fact]
+        public void GridSetupUpArrowOfTheFirstColumnKeepsTheOrder()
+        {
+            SiteBrowser cara = new SiteBrowser(port, User, "Secret-88y");
+            const string page = "UserControls/Popups/frmGridSetup.aspx?type=contacts";
+            cara.Get(page);
+            foreach (int id in new[] { 1, 2 })
+                cara.Post(page, "ctl00$MPH$lnkRefreshGrid", "__EVENTARGUMENT=ctl00_MPH_HyperGrid1_moveup," + id);
+            int second = cara.Html.IndexOf("chk_column_2\"");
+            Assert.True(second > 0 && second < cara.Html.IndexOf("chk_column_1\""), cara.Html);
+        }
+
         // The contact link opens the contact of an address in the book, and a new contact for one not in it.
         [Fact]
         public void ContactLinkOpensTheAddressContactOrANewOne()

@@ -280,9 +280,8 @@ namespace RenbeRix.UserControls.Popups
             // First throws if no column has this ID.
             var colToMove = columns.First(p => p.ID == id);
             // This is a swap of SortOrder with the neighbour whose order differs by 1. For
-            // example, moving order 3 up makes the order-2 column 3 and this one 2. At the top or
-            // bottom there is no neighbour, yet the moved column's order still shifts past the
-            // end.
+            // example, moving order 3 up makes the order-2 column 3 and this one 2. The first
+            // column moved up, or the last moved down, keeps its order.
             switch (type)
             {
                 case MoveType.MoveUp:
@@ -293,7 +292,7 @@ namespace RenbeRix.UserControls.Popups
                         col.SortOrder++;
                     }
 
-                    foreach (var col in columns.Where(t => t.ID == id))
+                    foreach (var col in columns.Where(t => t.ID == id && columns.Any(c => c.ID != id && c.SortOrder <= t.SortOrder)))
                     {
                         col.SortOrder--;
                     }
@@ -304,7 +303,7 @@ namespace RenbeRix.UserControls.Popups
                         col.SortOrder--;
                     }
 
-                    foreach (var col in columns.Where(t => t.ID == id))
+                    foreach (var col in columns.Where(t => t.ID == id && columns.Any(c => c.ID != id && c.SortOrder >= t.SortOrder)))
                     {
                         col.SortOrder++;
                     }
