@@ -23,7 +23,6 @@ namespace RenbeRix.HelperClasses.Messages
         {
             try
             {
-                ZallaLio.RemoteInterface.DataClasses.UserMailSettingsData ums = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
                 // An empty current ID means nothing has been saved during this edit yet, so only
                 // the passed draft can be removed.
                 if (currentMessageID != "")
