@@ -1,5 +1,8 @@
+using System;
+using System.IO;
 using System.Linq;
 using EvbeDex.ZallaLio.Remoting;
+using EvbeDex.ZallaLio.Remoting.EmailReports;
 using ZallaLio.Tests.Servers;
 using Xunit;
 using ZallaLio.RemoteInterface.DataClasses;
@@ -32,6 +35,24 @@ namespace ZallaLio.Tests.Remoting
                 mail.RemoveUserGroup(session, ServerStore.Domain, group.guid);
             }
             Assert.Null(mail.GetUserGroup(session, ServerStore.Domain, group.guid));
+        }
+
+        [Fact]
+        public void ADamagedScheduledReportsFileIsNotOverwritten()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "ScheduledReports-" + Guid.NewGuid().ToString("N") + ".xml");
+            string damaged = "<ScheduledReports><ScheduledEmailReport><idEmailReport>r1</idEmailReport><frequency>Daily</frequency></ScheduledEmailReport>"
+                + "<ScheduledEmailReport><idEmailReport>r2";
+            File.WriteAllText(file, damaged);
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => new ScheduledReportManager(file).RemoveEmailReport("r3"));
+                Assert.Equal(damaged, File.ReadAllText(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }

@@ -299,11 +299,15 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
                         }
                     }
                 }
-                catch { }
-                finally
+                catch
                 {
-                    this.isLoaded = true;
+                    // A file that cannot be read whole is not taken as loaded, so no save
+                    // overwrites it with the part that was read.
+                    this.scheduledReportList.Clear();
+                    this.scheduledReportDict.Clear();
+                    throw;
                 }
+                this.isLoaded = true;
             }
         }
 
