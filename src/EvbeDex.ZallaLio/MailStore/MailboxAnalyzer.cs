@@ -48,6 +48,9 @@ namespace EvbeDex.ZallaLio.MailStore
             // A copy of the mailbox's message array. Positions in this list give sequence numbers,
             // with index d being message d + 1.
             var messageList = new List<MailMessage>(mailbox.MessageArr);
+            // "*" in a set stands for the last message: its sequence number is the count and,
+            // the list being in UID order, its UID is the last one.
+            var lastUid = messageList.Count > 0 ? messageList[messageList.Count - 1].Uid : 0;
             var searchKeys = new ArrayList();
             matchedMessages = new ArrayList();
             rejectionInfo = "";
@@ -518,7 +521,7 @@ namespace EvbeDex.ZallaLio.MailStore
                             // A UID set that AddUIDSet rejects is silently ignored rather than
                             // refused. In that case UID filtering stays off, unless an earlier set
                             // was accepted.
-                            if (messageSet.AddUIDSet(s)) hasUidKey = true;
+                            if (messageSet.AddUIDSet(s, lastUid)) hasUidKey = true;
                         }
                         else
                         {
@@ -563,7 +566,7 @@ namespace EvbeDex.ZallaLio.MailStore
                     // Any unrecognized word is treated as a message sequence set. If it is not
                     // one, the search is refused.
                     default:
-                        if (messageSet.AddSequenceSet(searchArguments[x].Trim()))
+                        if (messageSet.AddSequenceSet(searchArguments[x].Trim(), (uint)messageList.Count))
                             hasSeqKey = true;
                         else
                         {

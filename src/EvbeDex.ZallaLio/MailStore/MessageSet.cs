@@ -90,7 +90,7 @@ namespace EvbeDex.ZallaLio.MailStore
             return false;
         }
 
-        public bool AddSequenceSet(string sequenceSetStr)
+        public bool AddSequenceSet(string sequenceSetStr, UInt32 largest)
         {
             // Only digits, commas, colons and "*" pass. Spaces inside the string make the whole
             // set invalid.
@@ -112,7 +112,7 @@ namespace EvbeDex.ZallaLio.MailStore
                     if (colon == -1)
                     {
                         if (val == "*")
-                            all = true;
+                            messageSequenceHT[largest] = largest;
                         else
                         {
                             first = UInt32.Parse(val);
@@ -124,10 +124,9 @@ namespace EvbeDex.ZallaLio.MailStore
                         string[] innerVals = val.Split(new char[] { ':' });
                         if (innerVals.Length == 2)
                         {
-                            // A lone "*" or "*:*" sets all, ignoring the largest-number meaning of
-                            // "*".
+                            // A lone "*" or "*:*" is the largest number only.
                             if (innerVals[0] == "*" && innerVals[1] == "*")
-                                all = true;
+                                messageSequenceHT[largest] = largest;
                             else
                             {
                                 // "*:5" and "5:*" are both stored as 5 and upward.
@@ -168,7 +167,7 @@ namespace EvbeDex.ZallaLio.MailStore
             return true;
         }
 
-        public bool AddUIDSet(string uidSetStr)
+        public bool AddUIDSet(string uidSetStr, UInt32 largest)
         {
             if (IsValidSequenceSet(uidSetStr.Trim()) == false)
                 return false;
@@ -186,7 +185,7 @@ namespace EvbeDex.ZallaLio.MailStore
                     if (colon == -1)
                     {
                         if (val == "*")
-                            all = true;
+                            uidHT[largest] = largest;
                         else
                         {
                             first = UInt32.Parse(val);
@@ -199,7 +198,7 @@ namespace EvbeDex.ZallaLio.MailStore
                         if (innerVals.Length == 2)
                         {
                             if (innerVals[0] == "*" && innerVals[1] == "*")
-                                all = true;
+                                uidHT[largest] = largest;
                             else
                             {
                                 if (innerVals[0] == "*")

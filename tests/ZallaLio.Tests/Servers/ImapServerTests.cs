@@ -78,6 +78,36 @@ namespace ZallaLio.Tests.Servers
 			}
 		}
 
+		// Three messages in a new folder of ivy's; returns the folder and the last message's UID.
+		private string FolderOfThree(out uint lastUid)
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager("ivy@" + ServerStore.Domain, out mm));
+			string folder = "Three" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			for (int i = 1; i <= 3; i++)
+			{
+				string text = "From: sender@remote.test\r\nSubject: m" + i + "\r\n\r\nbody\r\n";
+				mm.AddMessage(ref text, folder, true);
+			}
+			lastUid = mm.GetMailbox(folder).MessageArr.Last().Uid;
+			return folder;
+		}
+
+		[Fact]
+		public void SearchForTheAsteriskAloneFindsOnlyTheLastMessage()
+		{
+			uint lastUid;
+			string folder = FolderOfThree(out lastUid);
+			using (LineClient c = new LineClient(port))
+			{
+				Assert.StartsWith("* OK", c.ReadLine());
+				Ok(c, "l1", "LOGIN ivy@" + ServerStore.Domain + " ivy-pw");
+				Ok(c, "l2", "SELECT " + folder);
+				Assert.Contains("* SEARCH 3", Ok(c, "l3", "SEARCH *"));
+				Assert.Contains("* SEARCH " + lastUid, Ok(c, "l4", "UID SEARCH UID *"));
+			}
+		}
+
 		[Fact]
 		public void WrongPasswordIsRefused()
 		{
