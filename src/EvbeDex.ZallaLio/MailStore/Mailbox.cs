@@ -1511,9 +1511,10 @@ namespace EvbeDex.ZallaLio.MailStore {
                 else {
                     msg1Str = msg2Str = part;
                 }
-                // "*" at the start of a range means the lowest message.
+                // "*" at the start of a range, as anywhere, means the highest message; "*:4" is
+                // swapped below into 4 through the highest.
                 if (msg1Str == "*") {
-                    msg1 = this.LowMessage.Uid;
+                    msg1 = this.HighMessage.Uid;
                 }
                 else {
                     try {

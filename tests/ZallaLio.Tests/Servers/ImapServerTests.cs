@@ -109,6 +109,21 @@ namespace ZallaLio.Tests.Servers
 		}
 
 		[Fact]
+		public void FetchOfTheAsteriskAloneReturnsOnlyTheLastMessage()
+		{
+			uint lastUid;
+			string folder = FolderOfThree(out lastUid);
+			using (LineClient c = new LineClient(port))
+			{
+				Assert.StartsWith("* OK", c.ReadLine());
+				Ok(c, "f1", "LOGIN ivy@" + ServerStore.Domain + " ivy-pw");
+				Ok(c, "f2", "SELECT " + folder);
+				Assert.Equal(new[] { "* 3 FETCH (UID " + lastUid + ")" }, Ok(c, "f3", "FETCH * (UID)").Where(l => l.StartsWith("* ")).ToArray());
+				Assert.Equal(new[] { "* 3 FETCH (UID " + lastUid + ")" }, Ok(c, "f4", "UID FETCH * (UID)").Where(l => l.StartsWith("* ")).ToArray());
+			}
+		}
+
+		[Fact]
 		public void WrongPasswordIsRefused()
 		{
 			using (LineClient c = new LineClient(port))
