@@ -1,3 +1,4 @@
+using EvbeDex.ZallaLio.MailStore.MessageRetrieval;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Tests.Servers;
 using global::ZallaLio.Config.PopRetrieval;
@@ -40,6 +41,15 @@ namespace ZallaLio.Tests.Remoting
             }
             Assert.Empty(mail.GetUsersPopAccounts(session, email));
             Assert.Equal(0, mail.GetPopRetrievalCountForDomain(session, ServerStore.Domain));
+        }
+
+        [Fact]
+        public void RemovingAUserWithANegativeCountTakesOnlyItsOwnCountOffTheDomain()
+        {
+            UserCache cache = new UserCache();
+            cache.UpdateCache("paul@" + ServerStore.Domain, 2);
+            cache.UpdateCache("paul@" + ServerStore.Domain, -1);
+            Assert.Equal(0, cache.GetDomainRetrievalCount(ServerStore.Domain));
         }
     }
 }

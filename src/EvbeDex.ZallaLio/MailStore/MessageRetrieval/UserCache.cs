@@ -80,10 +80,11 @@ namespace EvbeDex.ZallaLio.MailStore.MessageRetrieval
             lock (cacheLockObj)
             {
                 // On removal oldCount stays 0 if the user isn't found, so the domain total is
-                // unchanged; when found, the total drops by the stored count plus any negative
-                // count passed in.
+                // unchanged; when found, the total drops by the stored count only, a negative
+                // count passed in being taken as 0.
                 if (count <= 0)
                 {
+                    count = 0;
                     //remove user from cache
                     if (usersDict.ContainsKey(key))
                         usersDict.Remove(key);
