@@ -506,7 +506,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
                 {
 					if( !mailman.GetMailboxManager( listAddress, out mailbox ) )
 					{
-						mailbox = new MailboxManager(listAddress, mailbox.Path);
+						mailbox = new MailboxManager(listAddress, list.ListDirectory);
 						mailbox.Rebuild();
 						mailbox.CreateMailbox("Inbox");
 						mailbox.CreateMailbox("Digest");
