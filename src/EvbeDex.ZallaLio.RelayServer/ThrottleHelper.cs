@@ -306,11 +306,13 @@ namespace EvbeDex.ZallaLio.RelayServer
             string eventKey = string.Format("{0}_{1}", type.ToString(), entityName.Trim().ToLowerInvariant());
             // A violation for the same type and entity within one hour of the last one handled is
             // ignored entirely. It does not count, record stats or fire an event.
-            if (throttleEventDict.ContainsKey(eventKey))
+            // Stamped here, under the lock, for every level handled, including System, which fires no event.
+            lock (throttleEventDict)
             {
-                DateTime lastEventSent = throttleEventDict[eventKey];
-                if (DateTime.Now < lastEventSent.AddHours(1))
+                DateTime lastEventSent;
+                if (throttleEventDict.TryGetValue(eventKey, out lastEventSent) && DateTime.Now < lastEventSent.AddHours(1))
                     return;
+                throttleEventDict[eventKey] = DateTime.Now;
             }
 
             switch (type)
@@ -346,9 +348,6 @@ namespace EvbeDex.ZallaLio.RelayServer
                     mailman.eventManager.FireEvent(20008, args); // firing user throttle event
                     break;
             }
-
-            // Stamped for every level handled, including System, which fires no event.
-            throttleEventDict[eventKey] = DateTime.Now;
         }
 
         /// <summary>
