@@ -588,7 +588,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 		{
 			subjectLine = CommonTextConverter.FindAndDecodeWords( subjectLine );
 			var start = subjectLine.IndexOf( "[:" );
-			var end = subjectLine.IndexOf( ":]" );
+			var end = start == -1 ? -1 : subjectLine.IndexOf( ":]" );
 			if( end > start + 1 )
 				return subjectLine.Substring( start + 2, end - start - 2 ).Trim();
 
@@ -605,7 +605,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 			subjectLine = CommonTextConverter.FindAndDecodeWords( subjectLine );
 			var lastPart = "";
 			var start = subjectLine.IndexOf( "[:" );
-			var end = subjectLine.IndexOf( ":]" );
+			var end = start == -1 ? -1 : subjectLine.IndexOf( ":]" );
 			if( end > start + 1 )
 			{
 				lastPart = subjectLine.Substring( 0, start ).Trim();

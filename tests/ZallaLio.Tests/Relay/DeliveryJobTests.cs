@@ -207,6 +207,9 @@ namespace ZallaLio.Tests.Relay
 
 			Deliver("poster@remote.test", "rl-list@" + ServerStore.Domain, "list post",
 				() => HasSubject(Mailbox("rl-sender"), "list post") && HasSubject(Mailbox("rl-target"), "list post"));
+			// A ":]" with no "[:" before it holds no list password.
+			Deliver("poster@remote.test", "rl-list@" + ServerStore.Domain, "smiling post :]",
+				() => HasSubject(Mailbox("rl-sender"), "smiling post :]") && HasSubject(Mailbox("rl-target"), "smiling post :]"));
 		}
 
 		// The moderator's command takes out another member (here a list of the same name elsewhere),
