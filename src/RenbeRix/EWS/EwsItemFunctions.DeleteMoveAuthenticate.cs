@@ -306,9 +306,10 @@ namespace RenbeRix.EWS
                     {
                         Utility.AddEWSLog("Exception [" + MethodBase.GetCurrentMethod().Name + "]: " + ex.Message + "\r\n" + ex.StackTrace);
                         DeleteItemResponseMessageType itemResponse = new DeleteItemResponseMessageType();
-                        itemResponse.ResponseClass = ResponseClassType.Success;
-                        itemResponse.ResponseCode = ResponseCodeType.NoError;
+                        itemResponse.ResponseClass = ResponseClassType.Error;
+                        itemResponse.ResponseCode = ResponseCodeType.ErrorDeleteItemsFailed;
                         itemResponse.ResponseCodeSpecified = true;
+                        itemResponse.MessageText = "Failed to delete the specified item.";
 
                         ResponseMessages.Add(itemResponse);
                         ResponseMessagesChoice.Add(ItemsChoiceType4.DeleteItemResponseMessage);

@@ -140,6 +140,18 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains(mail.GetTasks(MailSessionTests.Login(mail, "admin", "admin").sessionStr, ServerStore.Domain, "carol", "").Events, t => t.Data.Contains("Ews task"));
 		}
 
+		// An item whose folder is no longer known is not deleted, and the client is told so.
+		[Fact]
+		public void ADeleteThatFailsIsAnsweredWithAnError()
+		{
+			string itemId = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("no-such-folder-id|1"));
+			WithEws(store, () =>
+			{
+				string body = Ews("<m:DeleteItem DeleteType='HardDelete'><m:ItemIds><t:ItemId Id='" + itemId + "'/></m:ItemIds></m:DeleteItem>");
+				Assert.Equal(new[] { "Error" }, Matches(body, "<m:DeleteItemResponseMessage ResponseClass=\"([^\"]+)\""));
+			});
+		}
+
 		[Fact]
 		public void SyncFolderItemsLeavesOutTheIgnoredItemsAndKeepsToMaxChangesReturned()
 		{
