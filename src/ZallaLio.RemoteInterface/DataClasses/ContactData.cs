@@ -975,11 +975,11 @@ namespace ZallaLio.RemoteInterface.DataClasses
         vc.URL = webPage.Length > 0 ? webPage : CompanyUrl;
       }
 
-      // CompanyOffice triggers a work address but is not written into it, so an office with no
-      // street data gives an empty work address.
+      // CompanyOffice is written as the work address's extended address, so an office alone still
+      // gives a work address.
       if (CompanyOffice.Length > 0 || busStreet.Length > 0 || busCity.Length > 0 || busState.Length > 0 || busZip.Length > 0 || busCountry.Length > 0)
       {
-        Address wa = new Address("", "", busStreet, busCity, busState, busZip, busCountry);
+        Address wa = new Address("", CompanyOffice, busStreet, busCity, busState, busZip, busCountry);
         wa.AddType(AddressTypes.Work);
         vc.AllAddresses.Add(wa);
       }
@@ -1143,9 +1143,6 @@ namespace ZallaLio.RemoteInterface.DataClasses
       {
         retVal.CompanyDepartment = vc.Org.Department;
         retVal.company = vc.Org.Name;
-        // The first Org value is taken as the office, the reverse of ToVCard, which puts the
-        // department first. A round trip can therefore copy the department into CompanyOffice.
-        retVal.CompanyOffice = vc.Org.Values != null && vc.Org.Values.Count > 0 ? (string)vc.Org.Values[0] : "";
       }
       retVal.jobTitle = vc.Title;
       // The display name is chosen in order: First plus Last, then company, then email, then
@@ -1188,6 +1185,7 @@ namespace ZallaLio.RemoteInterface.DataClasses
         retVal.busState = vc.WorkAddress.State;
         retVal.busZip = vc.WorkAddress.PostalCode;
         retVal.busCountry = vc.WorkAddress.Country;
+        retVal.CompanyOffice = vc.WorkAddress.ExtendedAddress;
       }
       return retVal;
     }

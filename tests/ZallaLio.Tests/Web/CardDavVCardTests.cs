@@ -52,6 +52,15 @@ namespace ZallaLio.Tests.Web
         }
 
         [Fact]
+        public void OfficeAndDepartmentComeBackFromTheExportedCard()
+        {
+            ContactData contact = new ContactData { FirstName = "Jane", company = "Acme", CompanyDepartment = "Sales", CompanyOffice = "Room 12" };
+            ContactData read = ContactData.FromVCard(VCard.Parse(contact.ToVCard("3.0").ToString()));
+            Assert.Equal("Sales", read.CompanyDepartment);
+            Assert.Equal("Room 12", read.CompanyOffice);
+        }
+
+        [Fact]
         public void TextMatchFollowsMatchTypeAndParameter()
         {
             VCard card = VCard.Parse(ClientCard);
