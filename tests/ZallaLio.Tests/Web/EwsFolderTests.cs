@@ -38,6 +38,24 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void AFolderDeletedSinceTheSyncStateIsReportedByItsFolderId()
+		{
+			Mail mail = new Mail();
+			string carol = "carol@" + ServerStore.Domain;
+			mail.AddFolder(session, carol, "EwsGone");
+			string goneId = mail.GetFolderID(session, carol, "EwsGone");
+			EwsItemTests.WithEws(store, () =>
+			{
+				Func<string, string> sync = state => EwsItemTests.Ews("<m:SyncFolderHierarchy><m:FolderShape><t:BaseShape>IdOnly</t:BaseShape></m:FolderShape>" +
+					(state == null ? "" : "<m:SyncState>" + state + "</m:SyncState>") + "</m:SyncFolderHierarchy>");
+				string syncState = EwsItemTests.Matches(sync(EwsItemTests.Matches(sync(null), "<m:SyncState>([^<]+)<").Single()), "<m:SyncState>([^<]+)<").Single();
+				mail.DeleteFolder(session, carol, "EwsGone");
+				mail.RemoveFolderIDEntry(session, carol, "EwsGone");
+				Assert.Contains(goneId, EwsItemTests.Matches(sync(syncState), "<t:Delete><t:FolderId Id=\"([^\"]+)\""));
+			});
+		}
+
+		[Fact]
 		public void ACalendarsViewSettingSavedWithTheUsersSettingsIsFoundAgainByItsUid()
 		{
 			Mail mail = new Mail();

@@ -221,10 +221,8 @@ namespace RenbeRix.EWS.EwsXmlHandling
 
 		private void WriteResponse(XmlWriter xmlWriter, SyncFolderHierarchyDeleteType deleteChange)
 		{
-			// A deleted folder is reported by its id only, wrapped in a Folder element.
-			xmlWriter.WriteStartElement("Folder", nsTypes);
+			// A deleted folder is reported by its id only, as a FolderId element in the Delete.
 			WriteResponse(xmlWriter, deleteChange.FolderId);
-			xmlWriter.WriteEndElement();
 		}
 	}
 }
