@@ -99,6 +99,40 @@ namespace ZallaLio.Tests.Web
 			Assert.Single(contacts, c => c.email == "pete@phone.example");
 		}
 
+		// The device's first message (a contact sync alert) and the address its next messages go to.
+		private string Open()
+		{
+			string first = Post("/Sync/Default.aspx", Message(1, "<Alert><CmdID>1</CmdID><Data>200</Data><Item><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source>" +
+				"<Meta><Anchor xmlns='syncml:metinf'><Last>0</Last><Next>1001</Next></Anchor></Meta></Item></Alert>"));
+			string next = HttpUtility.HtmlDecode(Regex.Match(first, "<RespURI>([^<]*)</RespURI>").Groups[1].Value);
+			return next.Substring(next.IndexOf("/Sync/", StringComparison.Ordinal));
+		}
+
+		private static string ContactSync(string commands)
+		{
+			return "<Sync><CmdID>2</CmdID><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source>" + commands + "</Sync>";
+		}
+
+		[Fact]
+		public void ReplaceOfANewDeviceItemMatchingAServerContactIsMappedToItAndNotDeletedOnTheDevice()
+		{
+			UserData paul = RemoteWrapper.Login(Paul, "paul-pw", false);
+			string guid = "syncml-match-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			RemoteWrapper.AddContactToAddressBook(paul, Paul, new ContactData { Guid = guid, DisplayAs = "Mara Match", FirstName = "Mara", LastName = "Match", email = "mara@match.example" });
+			try
+			{
+				string answer = Post(Open(), Message(2, ContactSync("<Replace><CmdID>3</CmdID><Meta><Type xmlns='syncml:metinf'>text/x-vcard</Type></Meta><Item><Source><LocURI>99</LocURI></Source>" +
+					"<Data>BEGIN:VCARD\r\nVERSION:2.1\r\nN:Match;Mara\r\nFN:Mara Match\r\nEMAIL;INTERNET:mara@match.example\r\nEND:VCARD\r\n</Data></Item></Replace>")));
+				Assert.Contains("<Cmd>Replace</Cmd><Data>201</Data><SourceRef>99</SourceRef>", answer);
+				// The server's changes that follow must not tell the device to delete the item it just sent.
+				Assert.DoesNotContain("<Delete>", answer);
+			}
+			finally
+			{
+				RemoteWrapper.DeleteContactFromAddressBook(paul, Paul, guid);
+			}
+		}
+
 		[Fact]
 		public void AFreeEditionAnswersNothingAndADomainWithoutSyncMLRefusesTheLogin()
 		{

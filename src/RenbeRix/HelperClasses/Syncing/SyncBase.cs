@@ -675,9 +675,9 @@ namespace RenbeRix.HelperClasses.Syncing
                                 else
                                 {
                                     AddItem(newItem);
+                                    UserSession.DeviceSettings.AddMapping(itemNewId, itemId, SyncType());
                                 }
                                  
-                                UserSession.DeviceSettings.AddMapping(itemNewId, itemId, SyncType());
                                 // 201 is sent whether the item was newly added or mapped to an
                                 // existing match.
                                 replies.Add(new ItemUpdateResultInfo( lastCmdID++, Header.messageID, cmdid, 201, "Replace", itemId));
