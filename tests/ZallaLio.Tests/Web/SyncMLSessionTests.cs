@@ -134,6 +134,32 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void DeleteOfAContactChangedOnTheServerIsAnsweredWithTheServersWin()
+		{
+			UserData paul = RemoteWrapper.Login(Paul, "paul-pw", false);
+			string guid = "syncml-kept-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			RemoteWrapper.AddContactToAddressBook(paul, Paul, new ContactData { Guid = guid, DisplayAs = "Kim Kept", FirstName = "Kim", LastName = "Kept", email = "kim@kept.example" });
+			try
+			{
+				// The device knows the contact as 88 and deletes it; it changed on the server since the last sync, and the server wins.
+				string answer = Post(Open(), Message(2, "<Map><CmdID>5</CmdID><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source>" +
+					"<MapItem><Target><LocURI>" + guid + "</LocURI></Target><Source><LocURI>88</LocURI></Source></MapItem></Map>" +
+					ContactSync("<Delete><CmdID>3</CmdID><Item><Source><LocURI>88</LocURI></Source></Item></Delete>")));
+				Assert.Contains("<Cmd>Delete</Cmd><Data>419</Data><SourceRef>88</SourceRef>", answer);
+				Assert.DoesNotContain("<Cmd>Delete</Cmd><Data>200</Data>", answer);
+				ContactData[] contacts;
+				ContactGroupData[] groups;
+				ContactGroupData favorites;
+				RemoteWrapper.GetAddressBook(paul, Paul, out contacts, out groups, out favorites);
+				Assert.Contains(contacts, c => c.Guid == guid);
+			}
+			finally
+			{
+				RemoteWrapper.DeleteContactFromAddressBook(paul, Paul, guid);
+			}
+		}
+
+		[Fact]
 		public void AFreeEditionAnswersNothingAndADomainWithoutSyncMLRefusesTheLogin()
 		{
 			string alert = Message(1, "<Alert><CmdID>1</CmdID><Data>200</Data><Item><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source></Item></Alert>");

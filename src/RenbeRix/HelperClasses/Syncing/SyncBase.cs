@@ -482,10 +482,6 @@ namespace RenbeRix.HelperClasses.Syncing
                         string itemId = XmlHelper.GetNodeValue("source", "locuri", item);
                         string SMGuid = UserSession.DeviceSettings.GetZallaLioGuid(itemId);
 
-                        // Every deleted device id goes into one shared status, and the status code
-                        // is that of the last item processed.
-                        itemList += "<Item><Source><LocURI>" + CommonTextConverter.XmlEncode(itemId) + "</LocURI></Source></Item>";
-
                         if (String.IsNullOrEmpty(SMGuid))
                         {
                             // The item was deleted on the server and device, so we return no error 211
@@ -501,7 +497,9 @@ namespace RenbeRix.HelperClasses.Syncing
                         }
                         else if (ItemHasChanged(SMGuid) && ConflictFavorsServer())
                         {
+                            // The server's copy wins: the item is kept and gets its own 419 status.
                             ret += SyncMlXml.GetSyncCmdStatusXml((lastCmdID++), Header.messageID, cmdid, 419, "Delete", itemId);
+                            continue;
                         }
                         else
                         {
@@ -509,13 +507,18 @@ namespace RenbeRix.HelperClasses.Syncing
                             UserSession.DeviceSettings.DeleteMappingByDeviceGuid(itemId);
                             status = 200;
                         }
+
+                        // Every other deleted device id goes into one shared status, and the status
+                        // code is that of the last item processed.
+                        itemList += "<Item><Source><LocURI>" + CommonTextConverter.XmlEncode(itemId) + "</LocURI></Source></Item>";
                     }
                 }
 
-                ret = SyncMlXml.GetSyncCmdStatusXml((lastCmdID++), Header.messageID, cmdid, status, "Delete", "");
-                // The item list is inserted just before the closing Status tag, so it becomes part
-                // of the one status element.
-                ret = ret.Replace("</Status>", itemList + "</Status>");
+                // The shared status is left out when every item had its own 419 status.
+                if (itemList.Length > 0 || ret.Length == 0)
+                    // The item list is inserted just before the closing Status tag, so it becomes
+                    // part of the one status element.
+                    ret += SyncMlXml.GetSyncCmdStatusXml((lastCmdID++), Header.messageID, cmdid, status, "Delete", "").Replace("</Status>", itemList + "</Status>");
             }
             catch (Exception ex)
             {
