@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Xml;
 using RenbeRix.HelperClasses.Syncing;
 using Xunit;
 
@@ -35,6 +37,13 @@ namespace ZallaLio.Tests.Web
 			string read = new SyncMLWbXmlParser(SyncMLWbXmlTokens.Get()).Translate(wbxml);
 
 			Assert.Contains("<Data><DevInf xmlns=\"syncml:devinf\"><VerDTD>1.1</VerDTD><DataStore><SourceRef>card</SourceRef><Rx-Pref><CTType>text/x-vcard</CTType></Rx-Pref></DataStore></DevInf></Data>", read);
+		}
+
+		[Fact]
+		public void SifTaskWithReminderSetOffGetsNoAlarm()
+		{
+			string sif = "<task><Subject>Call Bob</Subject><ReminderSet>0</ReminderSet><ReminderTime>20240109T083000</ReminderTime><StartDate>20240110T000000</StartDate></task>";
+			Assert.Empty(SyncTask.XmlToTask(new XmlTextReader(new StringReader(sif)), "task-1").AlarmList);
 		}
 	}
 }

@@ -493,8 +493,8 @@ namespace RenbeRix.HelperClasses.Syncing
                             alarmTime = GetDate(reader.Value).Date;
                             break;
                         case "reminderset":
-                            // Any text inside ReminderSet, even "0", turns the alarm on.
-                            alarm = true;
+                            // "1" (or "true") turns the alarm on; "0" leaves it off.
+                            alarm = reader.Value == "1" || reader.Value.EqualsInvariant("true");
                             break;
                         case "subject":
                             todo.Summary = reader.Value;
