@@ -45,5 +45,14 @@ namespace ZallaLio.Tests.Web
 			string sif = "<task><Subject>Call Bob</Subject><ReminderSet>0</ReminderSet><ReminderTime>20240109T083000</ReminderTime><StartDate>20240110T000000</StartDate></task>";
 			Assert.Empty(SyncTask.XmlToTask(new XmlTextReader(new StringReader(sif)), "task-1").AlarmList);
 		}
+
+		[Fact]
+		public void SifTaskReminderSentToADeviceReadsBackAsTheSameAlarm()
+		{
+			string sif = "<task><Subject>Call Bob</Subject><ReminderSet>1</ReminderSet><ReminderTime>20240110T084500</ReminderTime><StartDate>20240110T090000</StartDate></task>";
+			string sent = SyncTask.TaskToXml(SyncTask.XmlToTask(new XmlTextReader(new StringReader(sif)), "task-2"));
+			Assert.Contains("<ReminderTime>20240110T084500</ReminderTime>", sent);
+			Assert.Equal(TimeSpan.FromMinutes(-15), SyncTask.XmlToTask(new XmlTextReader(new StringReader(sent)), "task-2").AlarmList[0].Trigger.Relative);
+		}
 	}
 }

@@ -332,16 +332,17 @@ namespace RenbeRix.HelperClasses.Syncing
         {
 
             bool alarmSet = false;
-            int alarmTime = 0;
+            string alarmTime = "";
 
             string startDate = GetDate(todo.DateStart);
             string dueDate = GetDate(todo.Due);
             if (todo.AlarmList.Count > 0 && todo.AlarmList[0] != null)
             {
                 alarmSet = true;
-                // A trigger before the task is stored as a negative offset; negating it gives
-                // minutes ahead, e.g. -15 min gives 15.
-                alarmTime = (int)todo.AlarmList[0].Trigger.Relative.Negate().TotalMinutes;
+                // ReminderTime is a date-time, read back by XmlToTask: the start moved by the
+                // trigger's offset, e.g. -15 min before a 09:00 start gives 08:45.
+                if (todo.DateStart.IsSet)
+                    alarmTime = GetDate(new DateTimeZone(todo.DateStart.Date.Add(todo.AlarmList[0].Trigger.Relative), todo.DateStart.TimeZone));
             }
 
             StringWriter sw = new StringWriter();
@@ -354,7 +355,7 @@ namespace RenbeRix.HelperClasses.Syncing
             writer.WriteElementString("ReminderSet", alarmSet ? "1" : "0");
             writer.WriteElementString("Complete", "");
             writer.WriteElementString("TeamTask", "");
-            writer.WriteElementString("ReminderTime", alarmTime.ToString());
+            writer.WriteElementString("ReminderTime", alarmTime);
             writer.WriteElementString("StartDate", startDate);
             writer.WriteElementString("DueDate", dueDate);
             writer.WriteElementString("Sensitivity", "0");
