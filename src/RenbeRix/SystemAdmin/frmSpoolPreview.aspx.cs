@@ -190,9 +190,9 @@ namespace RenbeRix.SystemAdmin
 
         protected void IPBlockToggle(string ip)
         {
-            // This toggles a blacklist entry for the Web service only, matching the address
-            // exactly.
-            var list = RemoteWrapper.GetIpAccess(Global.CurrentAdmin, ServiceType.Webmail).ToList();
+            // This toggles a blacklist entry for the SMTP service, where the spool's mail comes
+            // from, matching the address exactly.
+            var list = RemoteWrapper.GetIpAccess(Global.CurrentAdmin, ServiceType.Smtp).ToList();
             var found = list.FirstOrDefault(s => s.Address == ip);
             if (found != null)
                 list.Remove(found);
@@ -203,7 +203,7 @@ namespace RenbeRix.SystemAdmin
                     DataType = IPAccessDataType.BlackList,
                     Description = "Block from Spool Dashboard"
                 });
-            RemoteWrapper.SetIpAccess(Global.CurrentAdmin, list.ToArray(), ServiceType.Webmail);
+            RemoteWrapper.SetIpAccess(Global.CurrentAdmin, list.ToArray(), ServiceType.Smtp);
         }
     }
 }

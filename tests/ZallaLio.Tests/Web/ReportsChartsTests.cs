@@ -140,6 +140,23 @@ namespace ZallaLio.Tests.Web
 			Assert.Contains("[@LocalDeliveries]", HttpUtility.HtmlDecode(dashboard));
 		}
 
+		// Blocking a sending IP from the spool dashboard blacklists it for SMTP, where its mail comes in.
+		[Fact]
+		public void SpoolPreviewBlocksTheIpForSmtp()
+		{
+			LogIn("admin", "admin");
+			const string spool = "SystemAdmin/frmSpoolPreview.aspx";
+			try
+			{
+				Post(spool, Get(spool), "IPBlock", new NameValueCollection { { "__EVENTARGUMENT", "192.0.2.7" } });
+				Assert.Contains(store.Mailman.settings.smtpIPAccessList, a => a.ip == "192.0.2.7" && a.type == IPAccessType.BlackList);
+			}
+			finally
+			{
+				store.Mailman.settings.smtpIPAccessList.RemoveAll(a => a.ip == "192.0.2.7");
+			}
+		}
+
 		// The add-to-favorites popup saves a report that has no rows option (its rows dropdown empty),
 		// among the server's favorites under the name given.
 		[Fact]
