@@ -14,6 +14,10 @@ namespace ZallaLio.Config
         public string AccountType { get; set; }
         public MailboxImportItem ItemsImported { get; set; }
         public Dictionary<string, MailboxImportItemStatus> Status { get; set; }
+        /// <summary>
+        /// The guid of the account being imported, which ends the import when its migration is ended.
+        /// </summary>
+        public string AccountGuid { get; set; }
 
         public MailboxImportStatus(string accountType, MailboxImportItem itemsImported)
         {

@@ -111,7 +111,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ExchangeRetrieval
             // An account read back from the user's file has no items to import kept: all of them.
             MailboxImportItem items = account.ItemsToImport == MailboxImportItem.None ? ExchangeAccountConfig.ImportCapabilities : account.ItemsToImport;
             if (account.UseOnlyOnce)
-                mailman.MailboxImportManager.AddNewImport(zallaLioAddress, account.AccountTypeDescription, items);
+                mailman.MailboxImportManager.AddNewImport(zallaLioAddress, account.AccountTypeDescription, items, account.Guid);
             Dictionary<string, int> counts = new Dictionary<string, int>();
             try
             {

@@ -99,7 +99,7 @@ namespace EvbeDex.ZallaLio.RelayServer.ImapRetrieval
                     {
                         // A one-time account reports its progress to the mailbox import status.
                         if (account.UseOnlyOnce)
-                            mailman.MailboxImportManager.AddNewImport(zallaLioAddress, account.AccountTypeDescription, MailboxImportItem.Email);
+                            mailman.MailboxImportManager.AddNewImport(zallaLioAddress, account.AccountTypeDescription, MailboxImportItem.Email, account.Guid);
                         ProcessAccount(user, account);
                         if (account.UseOnlyOnce)
                             mailman.MailboxImportManager.SetAsDone(zallaLioAddress);

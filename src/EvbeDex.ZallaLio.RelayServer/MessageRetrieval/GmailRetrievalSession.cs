@@ -101,7 +101,7 @@ namespace EvbeDex.ZallaLio.RelayServer.MessageRetrieval
 		private void ProcessAccount(User user, GmailAccountConfig account)
 		{
 			if (account.UseOnlyOnce)
-				mailman.MailboxImportManager.AddNewImport(zallaLioAddress, account.AccountTypeDescription, MailboxImportItem.Email);
+				mailman.MailboxImportManager.AddNewImport(zallaLioAddress, account.AccountTypeDescription, MailboxImportItem.Email, account.Guid);
 			try
 			{
 				ImapRetrievalSession imapSession = new ImapRetrievalSession(zallaLioAddress, userName, domainName);

@@ -408,7 +408,7 @@ namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 			// Import progress is tracked only for one-time accounts. Each downloaded message adds
 			// one to the "email" count.
 			if (popAccount.UseOnlyOnce)
-                mailman.MailboxImportManager.AddNewImport(zallaLioAddress, popAccount.AccountTypeDescription, MailboxImportItem.Email);
+                mailman.MailboxImportManager.AddNewImport(zallaLioAddress, popAccount.AccountTypeDescription, MailboxImportItem.Email, popAccount.Guid);
 			popClient.MessageDownloaded += new EventHandler((object sender, EventArgs args) =>
 			{
 				if (!popAccount.UseOnlyOnce)

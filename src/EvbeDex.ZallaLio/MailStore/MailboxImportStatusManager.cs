@@ -17,14 +17,14 @@ namespace EvbeDex.ZallaLio.MailStore
 
         #region Methods
 
-        public void AddNewImport(string emailAddress, string accountType, MailboxImportItem itemsImported)
+        public void AddNewImport(string emailAddress, string accountType, MailboxImportItem itemsImported, string accountGuid)
         {
             lock (currentStatus)
             {
                 // A second import for an address already present is ignored and its existing
                 // status is kept.
                 if (!currentStatus.ContainsKey(emailAddress))
-                    currentStatus[emailAddress] = new global::ZallaLio.Config.MailboxImportStatus(accountType, itemsImported);
+                    currentStatus[emailAddress] = new global::ZallaLio.Config.MailboxImportStatus(accountType, itemsImported) { AccountGuid = accountGuid };
             }
         }
 

@@ -253,8 +253,10 @@ namespace RenbeRix.Main
 
         private void CancelButton_Click(object sender, EventArgs e)
         {
-            //Stops mailbox migration
-            RemoteWrapper.KillMigration(Global.CurrentUser, MigrationGuid);
+            //Stops mailbox migration; a page reopened during the import has no guid of its own and
+            //stops the running import it shows
+            var running = string.IsNullOrEmpty(MigrationGuid) ? RemoteWrapper.GetMailboxImportStatus(Global.CurrentUser, Global.CurrentUser.EmailAddress) : null;
+            RemoteWrapper.KillMigration(Global.CurrentUser, running != null ? running.AccountGuid : MigrationGuid);
             // Clearing the status and step means the wizard starts over if the page stays open.
             CurrentMailImportStatus = null;
             CurrentStepNumber = 0;

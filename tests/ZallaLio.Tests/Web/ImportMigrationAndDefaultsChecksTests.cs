@@ -1,7 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
 using EvbeDex.ZallaLio.MailStore;
 using TcpServerLib.Pooled;
+using ZallaLio.Config.MailRetrieval;
+using ZallaLio.Tests.Relay;
 using ZallaLio.Tests.Servers;
 using Xunit;
 
@@ -52,6 +55,35 @@ namespace ZallaLio.Tests.Web
 			{
 				server.Stop();
 				store.Mailman.DeleteUser(ServerStore.Domain, "importer");
+			}
+		}
+
+		// The page reopened while an import runs shows its progress, and Cancel there stops that import.
+		[Fact]
+		public void AccountImportReopenedDuringTheImportCancelsIt()
+		{
+			// An IMAP server that lists one message and never sends it.
+			using (ScriptedServer server = new ScriptedServer("* OK IMAP ready", line =>
+				line.Contains("UID FETCH") ? "" : (line.Contains("FETCH 1:*") ? "* 1 FETCH (UID 1)\r\n" : "") + line.Split(' ')[0] + " OK done"))
+			{
+				string email = "importer@" + ServerStore.Domain;
+				Assert.True(store.Mailman.AddUser(ServerStore.Domain, "importer", "Kite#2026pw", "Importer", SecurityFlags.BasicUser, false, 0, ""));
+				try
+				{
+					mail.DoOneTimeImapRetrieval(pass, email, new ImapAccountConfig { ServerAddress = "127.0.0.1", ServerPort = server.Port, Username = "old", Password = "old-pw",
+						Guid = Guid.NewGuid().ToString("N"), IsManualRetrieval = true, UseOnlyOnce = true, AccountTypeDescription = "Other" });
+					ServerStore.WaitUntil(() => { lock (server.Received) return server.Received.Any(l => l.Contains("UID FETCH")); });
+
+					SiteBrowser user = new SiteBrowser(port, "importer", "Kite#2026pw");
+					user.Get("Main/frmAccountImport.aspx");
+					user.Post("Main/frmAccountImport.aspx", "ctl00$BPH$CancelButton");
+					Assert.Null(mail.GetMailboxImportStatus(pass, email));
+				}
+				finally
+				{
+					store.Mailman.MailboxImportManager.RemoveImport(email);
+					store.Mailman.DeleteUser(ServerStore.Domain, "importer");
+				}
 			}
 		}
 
