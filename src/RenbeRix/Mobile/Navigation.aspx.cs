@@ -1803,7 +1803,7 @@ namespace RenbeRix.Mobile
             localView = localView.AddMonths(monthRelative);
             state = UserInformation.ConvertLocalToUtc(localView);
             FocusedDate = state;
-            return state;
+            return localView;
         }
 
         private String StripAngleBrackets(String s)

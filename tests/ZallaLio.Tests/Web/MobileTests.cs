@@ -263,6 +263,23 @@ namespace ZallaLio.Tests.Web
             Assert.Contains("Main St", page);
         }
 
+        // A user east of UTC (Tonga, UTC+13) sees the month it is for them; from 11:00 UTC the first of
+        // their month, at the hour it is for them, is still the month before in UTC.
+        [Fact]
+        public void AppointmentsShowTheMonthOfAUserEastOfUtc()
+        {
+            string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
+            global::EvbeDex.ZallaLio.Remoting.Mail mail = new global::EvbeDex.ZallaLio.Remoting.Mail();
+            var settings = mail.GetUsersMailSettings(session, User + "@" + ServerStore.Domain);
+            settings.timeZoneIndex = 300;
+            mail.SetUsersMailSettings(session, User + "@" + ServerStore.Domain, settings);
+
+            LogIn("mobile-pw");
+            Request("Mobile/Navigation.aspx?level=MyEvents&calIndex=0");
+            DateTime local = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "Pacific/Tongatapu");
+            Assert.Contains(">" + local.ToString("MMMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + "</h3>", page);
+        }
+
         // An invitation declined elsewhere (its event kept with "!" and the time) reads as declined, Accept still offered.
         [Fact]
         public void DeclinedInvitationIsShownAsDeclined()
