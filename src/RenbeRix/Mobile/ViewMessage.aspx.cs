@@ -997,7 +997,7 @@ namespace RenbeRix.Mobile
                                                 {
                                                     AcceptButtonVisible = false;
                                                     DeclineButtonVisible = false;
-                                                    eventStatus = string.Format(GlobalStrings.AcceptedOn, eventData.Accepted.Substring(1));
+                                                    eventStatus = string.Format(GlobalStrings.AcceptedOn, eventData.Accepted);
                                                 }
                                                 else if (existingEvent != null && existingEvent.Sequence < calInfo.Sequence)
                                                 {

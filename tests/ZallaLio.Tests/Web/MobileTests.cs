@@ -303,6 +303,29 @@ namespace ZallaLio.Tests.Web
             Assert.DoesNotContain("CalEventDecline", page);
         }
 
+        // An invitation the user organizes (its event kept with no answer) shows its details.
+        [Fact]
+        public void OwnInvitationShowsItsDetails()
+        {
+            string email = User + "@" + ServerStore.Domain;
+            string ics = "BEGIN:VCALENDAR\r\nMETHOD:REQUEST\r\nBEGIN:VEVENT\r\nUID:mobile-own-1\r\nORGANIZER:MAILTO:" + email + "\r\nATTENDEE;RSVP=TRUE:MAILTO:ann@remote.test" +
+                "\r\nDTSTART:20261221T090000Z\r\nDTEND:20261221T100000Z\r\nSUMMARY:Planning\r\nSEQUENCE:0\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
+            string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
+            global::EvbeDex.ZallaLio.Remoting.Mail mail = new global::EvbeDex.ZallaLio.Remoting.Mail();
+            global::ZallaLio.Config.Calendaring.CalendarData calendar = mail.GetCalendarEvents(session, ServerStore.Domain, User, "");
+            calendar.SetEvent(new global::ZallaLio.Config.Calendaring.CalendarEventData { UID = "mobile-own-1", Data = ics });
+            mail.UpdateCalendarEvents(session, ServerStore.Domain, User, "", calendar);
+            global::EvbeDex.ZallaLio.MailStore.MailboxManager mm;
+            Assert.True(store.Mailman.GetMailboxManager(email, out mm));
+            string text = "From: " + email + "\r\nTo: " + email + "\r\nSubject: Planning\r\nContent-Type: text/calendar; method=REQUEST\r\n\r\n" + ics;
+            mm.AddMessage(ref text, "Inbox", false);
+
+            LogIn("mobile-pw");
+            OpenFirst("Mobile/Navigation.aspx?level=Messages&folderId=Inbox&name=Inbox", "ViewMessage");
+            Assert.Contains("[@When]", page);
+            Assert.Contains("ann@remote.test", page);
+        }
+
         [Fact]
         public void AttendeeWithoutANameIsShownByAddressWhenTheAppointmentIsEdited()
         {
