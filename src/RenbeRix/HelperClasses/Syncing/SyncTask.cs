@@ -489,8 +489,8 @@ namespace RenbeRix.HelperClasses.Syncing
                                 todo.Status = EventStatus.InProgress;
                             break;
                         case "remindertime":
-                            // Only the date part of the reminder is kept, so its time of day is
-                            // lost.
+                            // The reminder's date and its time of day (DateTimeZone.Date holds
+                            // both).
                             alarmTime = GetDate(reader.Value).Date;
                             break;
                         case "reminderset":
