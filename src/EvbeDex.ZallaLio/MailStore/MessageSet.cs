@@ -14,7 +14,6 @@ namespace EvbeDex.ZallaLio.MailStore
     /// </summary>
 	public class MessageSet
 	{
-        private bool all = false;
         private Hashtable messageSequenceHT = new Hashtable();
         private Hashtable uidHT = new Hashtable();
         private ArrayList messageSequenceRangeList = new ArrayList();
@@ -56,9 +55,6 @@ namespace EvbeDex.ZallaLio.MailStore
 
         public bool IsSequenceNumberInMessageSet(UInt32 checkValue)
         {
-            if (all == true)
-                return true;
-
             // Single values are checked in the table first, and ranges are scanned linearly after
             // that.
             if (messageSequenceHT.Contains(checkValue))
@@ -75,9 +71,6 @@ namespace EvbeDex.ZallaLio.MailStore
 
         public bool IsUIDInMessageSet(UInt32 checkValue)
         {
-            if (all == true)
-                return true;
-
             if (uidHT.Contains(checkValue))
                 return true;
 
