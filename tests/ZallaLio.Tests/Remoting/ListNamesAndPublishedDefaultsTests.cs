@@ -51,8 +51,14 @@ namespace ZallaLio.Tests.Remoting
             string config = Path.Combine(domain.Path, "domainConfig.xml");
             foreach (bool on in new[] { true, false })
             {
-                WebRemoteWrapper.UpdateAllDomainSettings(admin, new[] { new GlobalUpdate(GlobalUpdateFieldType.EnableFileStorageMenu, on), new GlobalUpdate(GlobalUpdateFieldType.EnableGoogleDriveIntegration, on) });
-                ServerStore.WaitUntil(() => !GlobalUpdater.GetGlobalUpdateStatus().isRunning && Saved(config, "<enableFileStorage>" + on + "<") && Saved(config, "<enableGoogleDriveIntegration>" + on + "<"));
+                ServerStore.WaitUntil(() =>
+                {
+                    bool saved = Saved(config, "<enableFileStorage>" + on + "<") && Saved(config, "<enableGoogleDriveIntegration>" + on + "<");
+                    // A call made while an earlier update's worker is still alive is dropped without a word: it is made again.
+                    if (!saved && !GlobalUpdater.GetGlobalUpdateStatus().isRunning)
+                        WebRemoteWrapper.UpdateAllDomainSettings(admin, new[] { new GlobalUpdate(GlobalUpdateFieldType.EnableFileStorageMenu, on), new GlobalUpdate(GlobalUpdateFieldType.EnableGoogleDriveIntegration, on) });
+                    return saved && !GlobalUpdater.GetGlobalUpdateStatus().isRunning;
+                });
                 Assert.True(domain.settings.enableFileStorage == on && domain.settings.enableGoogleDriveIntegration == on);
             }
         }
