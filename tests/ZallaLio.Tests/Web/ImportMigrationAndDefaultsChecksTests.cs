@@ -49,7 +49,8 @@ namespace ZallaLio.Tests.Web
 				user.Post(page, "ctl00$BPH$FinishButton");
 
 				Assert.Contains("{\"enabled\":true,\"interval\":5000,\"uniqueID\":\"ctl00$MPH$RefreshSummaryTimer\"}", user.Html);
-				ServerStore.WaitUntil(() => mail.GetMailboxImportStatus(pass, "importer@" + ServerStore.Domain).Status.Values.All(v => v.Done));
+				// The import's status appears once the retrieval session has started.
+				ServerStore.WaitUntil(() => mail.GetMailboxImportStatus(pass, "importer@" + ServerStore.Domain)?.Status.Values.All(v => v.Done) == true);
 			}
 			finally
 			{

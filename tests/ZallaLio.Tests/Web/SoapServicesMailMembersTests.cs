@@ -64,6 +64,8 @@ namespace ZallaLio.Tests.Web
 			long before = mail.GetLastFolderChangeDateUtc(admin.sessionStr, ServerStore.Domain, "carol", "Realtime");
 			System.Threading.Thread.Sleep(20);
 			text = "From: a@remote.test\r\nSubject: two\r\n\r\nbody\r\n";
+			// The manager is fetched again, as delivery does: the cache may have dropped the first one.
+			Assert.True(store.Mailman.GetMailboxManager("carol@" + ServerStore.Domain, out mm));
 			mm.AddMessage(ref text, "Realtime", false);
 
 			long after = mail.GetLastFolderChangeDateUtc(admin.sessionStr, ServerStore.Domain, "carol", "Realtime");
