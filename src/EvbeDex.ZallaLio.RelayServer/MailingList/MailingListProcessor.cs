@@ -398,6 +398,8 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 			// Write the message part
             if (mimePart != messageReader.MainPart)
 				writer.Write( mimePart.Header.Text );
+			else
+				writer.Write( header );
 			writer.Write( messageReader.ExtractPart( mimePart ) );
 		}
 

@@ -59,10 +59,10 @@ namespace ZallaLio.Tests.Relay
 			return mm.Inbox.MessageArr.Exists(m => m.Header["subject"].Contains(subject));
 		}
 
-		private void Deliver(string from, string to, string subject, Func<bool> done)
+		private void Deliver(string from, string to, string subject, Func<bool> done, string headers = "")
 		{
 			SpoolMessage.AddMessageToSpool(store.Mailman.settings.PathSettings.spoolPath, from, new[] { to },
-				"From: " + from + "\r\nTo: " + to + "\r\nSubject: " + subject + "\r\n\r\nhello\r\n");
+				"From: " + from + "\r\nTo: " + to + "\r\nSubject: " + subject + "\r\n" + headers + "\r\nhello\r\n");
 			// relayInterval is the wait before a new message's spam stage: 15 s by default.
 			store.Mailman.settings.DeliverySettings.relayInterval = 100;
 			DeliveryManager delivery = DeliveryManager.Get();
@@ -210,6 +210,10 @@ namespace ZallaLio.Tests.Relay
 			// A ":]" with no "[:" before it holds no list password.
 			Deliver("poster@remote.test", "rl-list@" + ServerStore.Domain, "smiling post :]",
 				() => HasSubject(Mailbox("rl-sender"), "smiling post :]") && HasSubject(Mailbox("rl-target"), "smiling post :]"));
+			// A post that is one attachment, neither text nor multipart, keeps its header in each copy.
+			Deliver("poster@remote.test", "rl-list@" + ServerStore.Domain, "attached post",
+				() => HasSubject(Mailbox("rl-sender"), "attached post") && HasSubject(Mailbox("rl-target"), "attached post"),
+				"Content-Type: application/octet-stream\r\n");
 		}
 
 		// The moderator's command takes out another member (here a list of the same name elsewhere),
