@@ -731,8 +731,8 @@ namespace EvbeDex.ZallaLio.RelayServer.MailingList
 
 						if( mml.List.ModeratorAddress == fromAddress.Trim().ToLowerInvariant() && mml.List.ModeratorAddress.EqualsInvariant( authenticatedUser ) && tokens.Length > 2 )
 						{
-							mml.UnsubscribeSubscribers( new[] { tokens[2] }, ListSubscriberType.Subscriber );
-							mml.UnsubscribeSubscribers( new[] { tokens[2] }, ListSubscriberType.Digest );
+							mml.UnsubscribeSubscribers( new[] { tokens[1] }, ListSubscriberType.Subscriber );
+							mml.UnsubscribeSubscribers( new[] { tokens[1] }, ListSubscriberType.Digest );
 							return;
 						}
 

@@ -216,7 +216,7 @@ namespace ZallaLio.Tests.Relay
 				"Content-Type: application/octet-stream\r\n");
 		}
 
-		// The moderator's command takes out another member (here a list of the same name elsewhere),
+		// The moderator's command "unsubscribe address listname" takes out another member,
 		// but only from a sender logged in as the moderator.
 		[Fact]
 		public void ModeratorUnsubscribesAMemberOnlyWhenLoggedIn()
@@ -226,14 +226,14 @@ namespace ZallaLio.Tests.Relay
 			Assert.True(store.Mailman.AddList(ServerStore.Domain, new MailingList { ListAddress = "rl-news", ModeratorAddress = moderator, PostingPermissions = MailingListPostingPermissions.Anyone }));
 			MailingListManager manager;
 			Assert.True(store.Mailman.GetMailingListManager(ServerStore.Domain, "rl-news", out manager));
-			manager.AddSubscribers(new[] { "rl-news@remote.test" }, ListSubscriberType.Subscriber);
+			manager.AddSubscribers(new[] { "rl-member@remote.test" }, ListSubscriberType.Subscriber);
 			string path = Path.Combine(store.Root, "command.eml");
-			File.WriteAllText(path, "From: " + moderator + "\r\nTo: lists@" + ServerStore.Domain + "\r\nSubject: command\r\n\r\nunsubscribe rl-news rl-news@remote.test\r\n");
+			File.WriteAllText(path, "From: " + moderator + "\r\nTo: lists@" + ServerStore.Domain + "\r\nSubject: command\r\n\r\nunsubscribe rl-member@remote.test rl-news\r\n");
 
 			MailingListProcessor.ProcessCommand(new MimeReader(path), "lists@" + ServerStore.Domain, "");
-			Assert.True(manager.IsSubscriber("rl-news@remote.test"));
+			Assert.True(manager.IsSubscriber("rl-member@remote.test"));
 			MailingListProcessor.ProcessCommand(new MimeReader(path), "lists@" + ServerStore.Domain, moderator);
-			Assert.False(manager.IsSubscriber("rl-news@remote.test"));
+			Assert.False(manager.IsSubscriber("rl-member@remote.test"));
 			store.RemoveSpooled(moderator);
 		}
 
