@@ -97,10 +97,10 @@ namespace RenbeRix.EWS
 						xmlWriter.WriteElementString("End", nsTypes, calEvent.End.ToString(dateAndTimeFormat));
 					break;
 				case UnindexedFieldURIType.calendarEndTimeZone:
-					// No null check is made here or in the time zone writer, so a requested time
-					// zone must be present on the event, along with its Periods, TransitionsGroups
-					// and Transitions.
-					WriteResponse(xmlWriter, calEvent.EndTimeZone, "EndTimeZone");
+					// An event without a time zone writes no element; a time zone that is present
+					// must carry its Periods, TransitionsGroups and Transitions.
+					if (calEvent.EndTimeZone != null)
+						WriteResponse(xmlWriter, calEvent.EndTimeZone, "EndTimeZone");
 					break;
 				case UnindexedFieldURIType.calendarIsAllDayEvent:
 					if (calEvent.IsAllDayEventSpecified)
@@ -166,7 +166,8 @@ namespace RenbeRix.EWS
 						xmlWriter.WriteElementString("Start", nsTypes, calEvent.Start.ToString(dateAndTimeFormat));
 					break;
 				case UnindexedFieldURIType.calendarStartTimeZone:
-					WriteResponse(xmlWriter, calEvent.StartTimeZone, "StartTimeZone");
+					if (calEvent.StartTimeZone != null)
+						WriteResponse(xmlWriter, calEvent.StartTimeZone, "StartTimeZone");
 					break;
 				case UnindexedFieldURIType.calendarUID:
 					xmlWriter.WriteElementString("UID", nsTypes, calEvent.UID);

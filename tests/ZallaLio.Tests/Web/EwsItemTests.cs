@@ -152,6 +152,37 @@ namespace ZallaLio.Tests.Web
 			});
 		}
 
+		// Writes a calendar item as the item requests' answers do.
+		private class CalendarWriter : RenbeRix.EWS.EwsXmlTranslator
+		{
+			public CalendarWriter() : base(null, null) { }
+
+			public string Write(global::EWS.CalendarItemType item, global::EWS.ItemResponseShapeType shape)
+			{
+				System.IO.StringWriter text = new System.IO.StringWriter();
+				using (System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(text))
+					WriteResponse(writer, item, shape);
+				return text.ToString();
+			}
+		}
+
+		// A calendar item asked for with its time zones, which it has none of, is written without them.
+		[Fact]
+		public void ACalendarItemWithoutTimeZonesIsWrittenWithoutThem()
+		{
+			string xml = new CalendarWriter().Write(new global::EWS.CalendarItemType { ItemId = new global::EWS.ItemIdType { Id = "cal-1" } }, new global::EWS.ItemResponseShapeType
+			{
+				BaseShape = global::EWS.DefaultShapeNamesType.IdOnly,
+				AdditionalProperties = new global::EWS.BasePathToElementType[]
+				{
+					new global::EWS.PathToUnindexedFieldType { FieldURI = global::EWS.UnindexedFieldURIType.calendarStartTimeZone },
+					new global::EWS.PathToUnindexedFieldType { FieldURI = global::EWS.UnindexedFieldURIType.calendarEndTimeZone }
+				}
+			});
+			Assert.Contains("cal-1", xml);
+			Assert.DoesNotContain("TimeZone", xml);
+		}
+
 		[Fact]
 		public void SyncFolderItemsLeavesOutTheIgnoredItemsAndKeepsToMaxChangesReturned()
 		{
