@@ -65,15 +65,14 @@ namespace RenbeRix.EWS
                             string[] decoded = ExchangeHelpers.DecodeFrom64(idType.RecurringMasterId).Split('|');
                             string folderPath = RemoteWrapper.GetFolderPathFromID(user, decoded[0]);
 
-
-                            string calname = folderPath.IndexOf('|') > -1 ? folderPath.Split('|')[1] : "Calendar_";
-
                             if (folderPath.StartsWith("publicfoldersroot*\\"))
                             {
                                 var tokens = folderPath.Replace("publicfoldersroot*\\", "").Split('|');
-                                ownerEmail = tokens[0];
+                                ownerEmail = tokens[0] + "@" + user.Domain;
                                 folderPath = tokens[1];
                             }
+
+                            string calname = folderPath.IndexOf('|') > -1 ? folderPath.Split('|')[1] : "Calendar_";
 
                             var ownerUser = RemoteWrapper.GetUser(user, ownerEmail);
 

@@ -152,6 +152,33 @@ namespace ZallaLio.Tests.Web
 			});
 		}
 
+		// An occurrence deleted from a calendar shared with Carol is left out of its owner's series.
+		[Fact]
+		public void AnOccurrenceDeletedFromASharedCalendarIsExcludedFromTheOwnersSeries()
+		{
+			Mail mail = new Mail();
+			string session = MailSessionTests.Login(mail, "admin", "admin").sessionStr;
+			global::ZallaLio.Config.Calendaring.CalendarData calendar = mail.GetCalendarEvents(session, ServerStore.Domain, "bob", "");
+			calendar.SetEvent(new global::ZallaLio.Config.Calendaring.CalendarEventData { UID = "ews-series", Data = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nUID:ews-series\r\n" +
+				"DTSTART:20270104T100000Z\r\nDTEND:20270104T110000Z\r\nRRULE:FREQ=DAILY;COUNT=5\r\nSUMMARY:Daily\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n" });
+			mail.UpdateCalendarEvents(session, ServerStore.Domain, "bob", "", calendar);
+			string masterId = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(mail.GetFolderID(session, Carol, "publicfoldersroot*\\bob|calendar*") + "|ews-series"));
+			WithEws(store, () =>
+			{
+				System.Web.HttpContext.Current = new HandlersTests.Request("POST", "/EWS/Exchange.asmx", "", "text/xml", HandlersTests.Basic(Carol, "carol-pw")).Context;
+				try
+				{
+					new RenbeRix.EWS.EwsItemFunctions().DeleteItem(new global::EWS.DeleteItemType { ItemIds = new global::EWS.BaseItemIdType[] { new global::EWS.OccurrenceItemIdType { RecurringMasterId = masterId, InstanceIndex = 2 } } });
+				}
+				finally
+				{
+					System.Web.HttpContext.Current = null;
+				}
+			});
+			string stored = mail.GetCalendarEvents(session, ServerStore.Domain, "bob", "").Events.Cast<global::ZallaLio.Config.Calendaring.CalendarEventData>().Single(e => e.UID == "ews-series").Data;
+			Assert.Contains("EXDATE", stored);
+		}
+
 		// Writes a calendar item as the item requests' answers do.
 		private class CalendarWriter : RenbeRix.EWS.EwsXmlTranslator
 		{
