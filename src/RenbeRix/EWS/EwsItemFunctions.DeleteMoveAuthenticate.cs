@@ -355,7 +355,9 @@ namespace RenbeRix.EWS
                             sen = ExchangeHelpers.SeperateMessageID(((ItemIdType)item).Id);
 
                             var sourceFolder = RemoteWrapper.GetFolderFromID(user, sen.FolderID);
-                            var receiverFolder = RemoteWrapper.GetFolderFromID(user, ((FolderIdType)request.ToFolderId.Item).Id);
+                            // The target is a folder ID or a distinguished folder such as deleteditems.
+                            string receiverPath = SyncFolderPath(user, request.ToFolderId.Item);
+                            var receiverFolder = RemoteWrapper.GetFolder(user, user.EmailAddress, receiverPath);
                             uint[] newMessageUID;
 
                             RemoteWrapper.MoveMessagesWithDelete(user, user.EmailAddress, sourceFolder.Path,
@@ -379,7 +381,7 @@ namespace RenbeRix.EWS
                             {
                                 ItemId = new ItemIdType
                                 {
-                                    Id = ExchangeHelpers.GenerateMessageID(((FolderIdType)request.ToFolderId.Item).Id, newMessageUID[0]),
+                                    Id = ExchangeHelpers.GenerateMessageID(RemoteWrapper.GetFolderID(user, receiverPath), newMessageUID[0]),
                                     ChangeKey = ExchangeHelpers.EncodeTo64(DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture))
                                 }
                             });

@@ -152,6 +152,39 @@ namespace ZallaLio.Tests.Web
 			});
 		}
 
+		// The EWS id of Carol's message with this subject in the folder.
+		private string ItemId(string folderId, string folder, string subject)
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager(Carol, out mm));
+			uint uid = mm.GetMailbox(folder).MessageArr.Cast<MailMessage>().Single(m => m.Header["Subject"] == subject).Uid;
+			return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(folderId + "|" + uid));
+		}
+
+		private string[] Subjects(string folder)
+		{
+			MailboxManager mm;
+			Assert.True(store.Mailman.GetMailboxManager(Carol, out mm));
+			if (mm.GetMailbox(folder) == null)
+				mm.CreateMailbox(folder);
+			return mm.GetMailbox(folder).MessageArr.Cast<MailMessage>().Select(m => m.Header["Subject"]).ToArray();
+		}
+
+		// A message moved to a distinguished folder lands there.
+		[Fact]
+		public void AMoveToADistinguishedFolderPutsTheMessageThere()
+		{
+			Assert.DoesNotContain("Moved to trash", Subjects("Deleted Items"));
+			string itemId = ItemId(AddFolder("EwsMoveOut", "Moved to trash"), "EwsMoveOut", "Moved to trash");
+			WithEws(store, () =>
+			{
+				string body = Ews("<m:MoveItem><m:ToFolderId><t:DistinguishedFolderId Id='deleteditems'/></m:ToFolderId><m:ItemIds><t:ItemId Id='" + itemId + "'/></m:ItemIds></m:MoveItem>");
+				Assert.Equal(new[] { "Success" }, Matches(body, "<m:MoveItemResponseMessage ResponseClass=\"([^\"]+)\""));
+			});
+			Assert.Contains("Moved to trash", Subjects("Deleted Items"));
+			Assert.Empty(Subjects("EwsMoveOut"));
+		}
+
 		// An occurrence deleted from a calendar shared with Carol is left out of its owner's series.
 		[Fact]
 		public void AnOccurrenceDeletedFromASharedCalendarIsExcludedFromTheOwnersSeries()
