@@ -346,8 +346,11 @@ namespace RenbeRix.EWS
                 ItemInfoResponseMessageType ErrorType = null;
                 ExchangeHelpers.SeparatedMessageId sen = null;
 
+                // Each item is answered with its own response message, in the order of the ids.
                 foreach (BaseItemIdType item in request.ItemIds)
                 {
+                    ErrorType = null;
+                    MoveCopyMessages.Clear();
                     try
                     {
                         if (item.GetType() == typeof(ItemIdType))
@@ -374,17 +377,18 @@ namespace RenbeRix.EWS
                                 ErrorType.MessageText = "The move or copy failed.";
                                 ErrorType.DescriptiveLinkKey = 0;
                                 ErrorType.DescriptiveLinkKeySpecified = true;
-                                break;
                             }
-
-                            MoveCopyMessages.Add(new MessageType
+                            else
                             {
-                                ItemId = new ItemIdType
+                                MoveCopyMessages.Add(new MessageType
                                 {
-                                    Id = ExchangeHelpers.GenerateMessageID(RemoteWrapper.GetFolderID(user, receiverPath), newMessageUID[0]),
-                                    ChangeKey = ExchangeHelpers.EncodeTo64(DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture))
-                                }
-                            });
+                                    ItemId = new ItemIdType
+                                    {
+                                        Id = ExchangeHelpers.GenerateMessageID(RemoteWrapper.GetFolderID(user, receiverPath), newMessageUID[0]),
+                                        ChangeKey = ExchangeHelpers.EncodeTo64(DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture))
+                                    }
+                                });
+                            }
                         }
                     }
                     catch (Exception ex)
@@ -399,25 +403,24 @@ namespace RenbeRix.EWS
                         ErrorType.DescriptiveLinkKey = 0;
                         ErrorType.DescriptiveLinkKeySpecified = true;
                     }
-                }
 
-                if (ErrorType == null)
-                {
-                    ErrorType = new ItemInfoResponseMessageType() 
+                    if (ErrorType == null)
                     {
-                        Items = new ArrayOfRealItemsType()
+                        ErrorType = new ItemInfoResponseMessageType() 
                         {
-                            Items = MoveCopyMessages.ToArray()
-                        },
-                        ResponseClass = ResponseClassType.Success,
-                        ResponseCode = ResponseCodeType.NoError,
-                        ResponseCodeSpecified = true
-                    };
+                            Items = new ArrayOfRealItemsType()
+                            {
+                                Items = MoveCopyMessages.ToArray()
+                            },
+                            ResponseClass = ResponseClassType.Success,
+                            ResponseCode = ResponseCodeType.NoError,
+                            ResponseCodeSpecified = true
+                        };
+                    }
+
+                    ResponseMessages.Add(ErrorType);
+                    ResponseMessagesChoice.Add(ItemsChoiceType4.MoveItemResponseMessage);
                 }
-
-                ResponseMessages.Add(ErrorType);
-                ResponseMessagesChoice.Add(ItemsChoiceType4.MoveItemResponseMessage);
-
 
                 response.ResponseMessages.Items = ResponseMessages.ToArray();
                 response.ResponseMessages.ItemsElementName = ResponseMessagesChoice.ToArray();

@@ -185,6 +185,26 @@ namespace ZallaLio.Tests.Web
 			Assert.Empty(Subjects("EwsMoveOut"));
 		}
 
+		// Each moved item is answered on its own: one that fails does not stop or hide the others.
+		[Fact]
+		public void AMoveOfSeveralItemsAnswersEachItem()
+		{
+			Subjects("EwsMoveTo");
+			string toId = AddFolder("EwsMoveTo");
+			string fromId = AddFolder("EwsMoveFrom", "first", "second");
+			string unknown = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("no-such-folder-id|1"));
+			string ids = string.Join("", new[] { ItemId(fromId, "EwsMoveFrom", "first"), unknown, ItemId(fromId, "EwsMoveFrom", "second") }.Select(id => "<t:ItemId Id='" + id + "'/>"));
+			WithEws(store, () =>
+			{
+				string body = Ews("<m:MoveItem><m:ToFolderId><t:FolderId Id='" + toId + "'/></m:ToFolderId><m:ItemIds>" + ids + "</m:ItemIds></m:MoveItem>");
+				Assert.Equal(new[] { "Success", "Error", "Success" }, Matches(body, "<m:MoveItemResponseMessage ResponseClass=\"([^\"]+)\""));
+				string[] moved = Matches(body, "<t:ItemId Id=\"([^\"]+)\"");
+				Assert.Equal(2, moved.Length);
+				Assert.All(moved, id => Assert.StartsWith(toId + "|", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(id))));
+			});
+			Assert.Equal(new[] { "first", "second" }, Subjects("EwsMoveTo").OrderBy(s => s));
+		}
+
 		// An occurrence deleted from a calendar shared with Carol is left out of its owner's series.
 		[Fact]
 		public void AnOccurrenceDeletedFromASharedCalendarIsExcludedFromTheOwnersSeries()
