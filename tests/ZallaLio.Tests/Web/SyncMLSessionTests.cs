@@ -160,6 +160,21 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void ItemsThatFailAndThoseAfterThemAreEachAnswered500()
+		{
+			// The first item's data is not base64 although its format says so.
+			string items = "<Meta><Type xmlns='syncml:metinf'>text/x-vcard</Type><Format xmlns='syncml:metinf'>b64</Format></Meta>" +
+				"<Item><Source><LocURI>61</LocURI></Source><Data>not base64!</Data></Item>" +
+				"<Item><Source><LocURI>62</LocURI></Source><Data>" + Convert.ToBase64String(Encoding.UTF8.GetBytes("BEGIN:VCARD\r\nVERSION:2.1\r\nN:Later;Lu\r\nEND:VCARD\r\n")) + "</Data></Item>";
+			string answer = Post(Open(), Message(2, ContactSync("<Add><CmdID>3</CmdID>" + items + "</Add><Replace><CmdID>4</CmdID>" + items + "</Replace>")));
+			foreach (string cmd in new[] { "Add", "Replace" })
+			{
+				Assert.Contains("<Cmd>" + cmd + "</Cmd><Data>500</Data><SourceRef>61</SourceRef>", answer);
+				Assert.Contains("<Cmd>" + cmd + "</Cmd><Data>500</Data><SourceRef>62</SourceRef>", answer);
+			}
+		}
+
+		[Fact]
 		public void AFreeEditionAnswersNothingAndADomainWithoutSyncMLRefusesTheLogin()
 		{
 			string alert = Message(1, "<Alert><CmdID>1</CmdID><Data>200</Data><Item><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source></Item></Alert>");

@@ -344,6 +344,7 @@ namespace RenbeRix.HelperClasses.Syncing
             // The command id is read outside the try block, so a missing or non-numeric cmdid
             // throws to the caller instead of being swallowed.
             int cmdid = Convert.ToInt32(XmlHelper.GetNodeValue("add", "cmdid", addXML));
+            XmlNode current = addXML.FirstChild;
             try
             {
                 XmlNode node = addXML;
@@ -355,6 +356,7 @@ namespace RenbeRix.HelperClasses.Syncing
                     // Read new item from synced database.
                     if (String.Compare(item.Name, "item", true, CultureInfo.InvariantCulture) == 0)
                     {
+                        current = item;
                         string itemId = XmlHelper.GetNodeValue("source", "locuri", item);
                         string itemData = XmlHelper.GetNodeValue("item", "data", item);
                         string format = XmlHelper.GetNodeValue("meta", "format", item);
@@ -452,6 +454,9 @@ namespace RenbeRix.HelperClasses.Syncing
             catch (Exception ex)
             {
                 string sex = ex.Message;
+                // The item that failed and those after it, never reached, are each answered 500.
+                foreach (string failedId in ItemIdsFrom(current))
+                    ret += SyncMlXml.GetSyncCmdStatusXml((lastCmdID++), Header.messageID, cmdid, 500, "Add", failedId);
             }
             finally
             {
@@ -533,6 +538,20 @@ namespace RenbeRix.HelperClasses.Syncing
         }
 
         
+        /// <summary>
+        /// The device ids (Source LocURI) of the given Item node and of the Item nodes after it.
+        /// </summary>
+        private static List<string> ItemIdsFrom(XmlNode node)
+        {
+            List<string> ids = new List<string>();
+            for (; node != null; node = node.NextSibling)
+            {
+                if (String.Compare(node.Name, "item", true, CultureInfo.InvariantCulture) == 0)
+                    ids.Add(XmlHelper.GetNodeValue("source", "locuri", node));
+            }
+            return ids;
+        }
+
         /// <summary>
         /// Picks the first match that has no device mapping, so one server item is never tied to
         /// two device items. Returns false with an empty guid when nothing is free.
@@ -635,6 +654,7 @@ namespace RenbeRix.HelperClasses.Syncing
             // A malformed cmdid throws here, before any item is read.
             int cmdid = Convert.ToInt32(XmlHelper.GetNodeValue("replace", "cmdid", replaceXML));
             List<ItemUpdateResultInfo> replies = new List<ItemUpdateResultInfo>();
+            XmlNode current = replaceXML.FirstChild;
 
             try
             {
@@ -646,6 +666,7 @@ namespace RenbeRix.HelperClasses.Syncing
                     // Read replace from synced database.
                     if (String.Compare(item.Name, "item", true, CultureInfo.InvariantCulture) == 0)
                     {
+                        current = item;
                         string itemId = XmlHelper.GetNodeValue("source", "locuri", item);
                         string itemData = XmlHelper.GetNodeValue("item", "data", item);
                         string format = XmlHelper.GetNodeValue("meta", "format", item);
@@ -741,6 +762,9 @@ namespace RenbeRix.HelperClasses.Syncing
             }
             catch
             {
+                // The item that failed and those after it, never reached, are each answered 500.
+                foreach (string failedId in ItemIdsFrom(current))
+                    replies.Add(new ItemUpdateResultInfo(lastCmdID++, Header.messageID, cmdid, 500, "Replace", failedId));
             }
             finally
             {
