@@ -474,6 +474,7 @@ namespace RenbeRix.HelperClasses.Syncing
             int cmdid = Convert.ToInt32(XmlHelper.GetNodeValue("delete", "cmdid", deleteXML));
             int status = 200;// successful delete
             string itemList = string.Empty;
+            XmlNode current = deleteXML.FirstChild;
 
             try
             {
@@ -484,6 +485,7 @@ namespace RenbeRix.HelperClasses.Syncing
                     // Read delete from synced database.
                     if (String.Compare(item.Name, "item", true, CultureInfo.InvariantCulture) == 0)
                     {
+                        current = item;
                         string itemId = XmlHelper.GetNodeValue("source", "locuri", item);
                         string SMGuid = UserSession.DeviceSettings.GetZallaLioGuid(itemId);
 
@@ -528,6 +530,12 @@ namespace RenbeRix.HelperClasses.Syncing
             catch (Exception ex)
             {
                 string sex = ex.Message;
+                // The items handled before the failure keep their shared status; the item that
+                // failed and those after it are each answered 500.
+                if (itemList.Length > 0)
+                    ret += SyncMlXml.GetSyncCmdStatusXml((lastCmdID++), Header.messageID, cmdid, status, "Delete", "").Replace("</Status>", itemList + "</Status>");
+                foreach (string failedId in ItemIdsFrom(current))
+                    ret += SyncMlXml.GetSyncCmdStatusXml((lastCmdID++), Header.messageID, cmdid, 500, "Delete", failedId);
             }
             finally
             {
