@@ -424,13 +424,12 @@ namespace RenbeRix.HelperClasses.Syncing
                             newItem = ParseItem(itemData, type, SMGuid);
                             if (ItemExists(SMGuid))
                             {
-                                DeleteItem(SMGuid);
-                                // Add the item with the new data
-                                AddItem(newItem);
+                                // Add the item with the new data; a failed delete or add is answered 500.
+                                bool added = DeleteItem(SMGuid) && AddItem(newItem);
                                 // Set a SYNC header response
                                 UserSession.DeviceSettings.AddMapping(SMGuid, itemId, SyncType());
 
-                                ret += SyncMlXml.GetSyncCmdStatusXml((lastCmdID++), Header.messageID, cmdid, 201, "Add", itemId);
+                                ret += SyncMlXml.GetSyncCmdStatusXml((lastCmdID++), Header.messageID, cmdid, added ? 201 : 500, "Add", itemId);
                                 continue;
                             }
                             // The device id's old mapping is dropped before the mapping is written
@@ -698,21 +697,25 @@ namespace RenbeRix.HelperClasses.Syncing
                             if (TryGetItem(itemData, itemId, type, itemNewId, moreData, out newItem))
                             {
                                 string mapToGuid;
+                                int status = 201;
                                 // Reuses an existing server item that no device item maps to yet.
                                 // This stops a re-sent item from becoming a duplicate.
                                 if (TryFindUnmappedMatch(newItem, out mapToGuid))
                                 {
                                     UserSession.DeviceSettings.AddMapping(mapToGuid, itemId, SyncType());
                                 }
+                                else if (AddItem(newItem))
+                                {
+                                    UserSession.DeviceSettings.AddMapping(itemNewId, itemId, SyncType());
+                                }
                                 else
                                 {
-                                    AddItem(newItem);
-                                    UserSession.DeviceSettings.AddMapping(itemNewId, itemId, SyncType());
+                                    status = 500;
                                 }
                                  
                                 // 201 is sent whether the item was newly added or mapped to an
-                                // existing match.
-                                replies.Add(new ItemUpdateResultInfo( lastCmdID++, Header.messageID, cmdid, 201, "Replace", itemId));
+                                // existing match; an item that could not be added gets 500.
+                                replies.Add(new ItemUpdateResultInfo( lastCmdID++, Header.messageID, cmdid, status, "Replace", itemId));
                             }
                         }
                         else
@@ -734,9 +737,9 @@ namespace RenbeRix.HelperClasses.Syncing
                                     else
                                     {
                                         // if it's been deleted and we favor the client, we need to add it and create a mapping for it
-                                        AddItem(newItem);
+                                        bool added = AddItem(newItem);
                                         UserSession.DeviceSettings.AddMapping(itemOldId, itemId, SyncType());
-                                        replies.Add(new ItemUpdateResultInfo(lastCmdID++, Header.messageID, cmdid, 208, "Replace", itemId));
+                                        replies.Add(new ItemUpdateResultInfo(lastCmdID++, Header.messageID, cmdid, added ? 208 : 500, "Replace", itemId));
                                     }
                                 }
                                 else
@@ -755,11 +758,13 @@ namespace RenbeRix.HelperClasses.Syncing
                                         // The non-synced fields must be read from the stored item
                                         // before DeleteItem removes it.
                                         CopyNonSyncFields(itemOldId, newItem);
-                                        DeleteItem(itemOldId);
-                                        AddItem(newItem);
                                         // 208 means the client's version won a conflict with a
-                                        // server change. 200 means there was no conflict.
-                                        status = smHasChanged ? 208 : 200;
+                                        // server change. 200 means there was no conflict, and 500
+                                        // that the delete or the add failed.
+                                        if (DeleteItem(itemOldId) && AddItem(newItem))
+                                            status = smHasChanged ? 208 : 200;
+                                        else
+                                            status = 500;
                                     }
                                     replies.Add(new ItemUpdateResultInfo(lastCmdID++, Header.messageID, cmdid, status, "Replace", itemId));
                                 }
