@@ -58,12 +58,13 @@ namespace ZallaLio.Tests.Web
 			return request.Output.Length == 0 ? "" : new SyncMLWbXmlParser(SyncMLWbXmlTokens.Get()).Translate(request.Output);
 		}
 
-		private string Message(int id, string body)
+		// A message of Paul's device, or with user ("bob") of that user's own device.
+		private string Message(int id, string body, string user = null)
 		{
 			return "<SyncML><SyncHdr><VerDTD>1.1</VerDTD><VerProto>SyncML/1.1</VerProto><SessionID>1</SessionID><MsgID>" + id + "</MsgID>" +
-				"<Target><LocURI>http://127.0.0.1/Sync/Default.aspx</LocURI></Target><Source><LocURI>" + device + "</LocURI></Source>" +
+				"<Target><LocURI>http://127.0.0.1/Sync/Default.aspx</LocURI></Target><Source><LocURI>" + device + user + "</LocURI></Source>" +
 				"<Cred><Meta><Type xmlns='syncml:metinf'>syncml:auth-basic</Type><Format xmlns='syncml:metinf'>b64</Format></Meta><Data>" +
-				Convert.ToBase64String(Encoding.UTF8.GetBytes(Paul + ":paul-pw")) + "</Data></Cred></SyncHdr><SyncBody>" + body + "<Final/></SyncBody></SyncML>";
+				Convert.ToBase64String(Encoding.UTF8.GetBytes(user == null ? Paul + ":paul-pw" : user + "@" + ServerStore.Domain + ":" + user + "-pw")) + "</Data></Cred></SyncHdr><SyncBody>" + body + "<Final/></SyncBody></SyncML>";
 		}
 
 		[Fact]
@@ -99,11 +100,11 @@ namespace ZallaLio.Tests.Web
 			Assert.Single(contacts, c => c.email == "pete@phone.example");
 		}
 
-		// The device's first message (a contact sync alert) and the address its next messages go to.
-		private string Open()
+		// The device's first message (a contact sync alert, or one for the store given) and the address its next messages go to.
+		private string Open(string store = "contact", string user = null)
 		{
-			string first = Post("/Sync/Default.aspx", Message(1, "<Alert><CmdID>1</CmdID><Data>200</Data><Item><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source>" +
-				"<Meta><Anchor xmlns='syncml:metinf'><Last>0</Last><Next>1001</Next></Anchor></Meta></Item></Alert>"));
+			string first = Post("/Sync/Default.aspx", Message(1, "<Alert><CmdID>1</CmdID><Data>200</Data><Item><Target><LocURI>" + store + "</LocURI></Target><Source><LocURI>./" + store + "s</LocURI></Source>" +
+				"<Meta><Anchor xmlns='syncml:metinf'><Last>0</Last><Next>1001</Next></Anchor></Meta></Item></Alert>", user));
 			string next = HttpUtility.HtmlDecode(Regex.Match(first, "<RespURI>([^<]*)</RespURI>").Groups[1].Value);
 			return next.Substring(next.IndexOf("/Sync/", StringComparison.Ordinal));
 		}
@@ -172,6 +173,33 @@ namespace ZallaLio.Tests.Web
 				Assert.Contains("<Cmd>" + cmd + "</Cmd><Data>500</Data><SourceRef>61</SourceRef>", answer);
 				Assert.Contains("<Cmd>" + cmd + "</Cmd><Data>500</Data><SourceRef>62</SourceRef>", answer);
 			}
+		}
+
+		[Fact]
+		public void ChunkedItemsOfTwoUsersWithTheSameDeviceIdStayApart()
+		{
+			UserData paul = RemoteWrapper.Login(Paul, "paul-pw", false);
+			UserData bob = RemoteWrapper.Login("bob@" + ServerStore.Domain, "bob-pw", false);
+			string paulNext = Open(), bobNext = Open("contact", "bob");
+			Func<string, string, string> chunk = (data, more) => ContactSync("<Replace><CmdID>3</CmdID><Meta><Type xmlns='syncml:metinf'>text/x-s4j-sifc</Type></Meta>" +
+				"<Item><Source><LocURI>70</LocURI></Source><Data>" + HttpUtility.HtmlEncode(data) + "</Data>" + more + "</Item></Replace>");
+			Post(paulNext, Message(2, chunk("<contact><FirstName>Pia</FirstName>", "<MoreData/>")));
+			Post(bobNext, Message(2, chunk("<contact><FirstName>Bo</FirstName>", "<MoreData/>"), "bob"));
+			string paulAnswer = Post(paulNext, Message(3, chunk("<LastName>Part</LastName><Email1Address>pia@part.example</Email1Address></contact>", "")));
+			string bobAnswer = Post(bobNext, Message(3, chunk("<LastName>Bit</LastName><Email1Address>bo@bit.example</Email1Address></contact>", ""), "bob"));
+			ContactData[] contacts;
+			ContactGroupData[] groups;
+			ContactGroupData favorites;
+			RemoteWrapper.GetAddressBook(paul, Paul, out contacts, out groups, out favorites);
+			ContactData pia = contacts.FirstOrDefault(c => c.email == "pia@part.example");
+			RemoteWrapper.GetAddressBook(bob, bob.EmailAddress, out contacts, out groups, out favorites);
+			ContactData bo = contacts.FirstOrDefault(c => c.email == "bo@bit.example");
+			if (pia != null) RemoteWrapper.DeleteContactFromAddressBook(paul, Paul, pia.Guid);
+			if (bo != null) RemoteWrapper.DeleteContactFromAddressBook(bob, bob.EmailAddress, bo.Guid);
+			Assert.Contains("<Cmd>Replace</Cmd><Data>201</Data><SourceRef>70</SourceRef>", paulAnswer);
+			Assert.Contains("<Cmd>Replace</Cmd><Data>201</Data><SourceRef>70</SourceRef>", bobAnswer);
+			Assert.Equal("Pia", pia.FirstName);
+			Assert.Equal("Bo", bo.FirstName);
 		}
 
 		[Fact]

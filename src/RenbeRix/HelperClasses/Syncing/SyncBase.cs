@@ -591,13 +591,16 @@ namespace RenbeRix.HelperClasses.Syncing
         private bool TryGetItem(string itemData, string itemId, string type, string SMGuid, bool moreData, out object item)
         {
             item = null;
+            // The store is shared by all users and devices, so the chunks are kept under the user,
+            // the device and the device's item id.
+            string chunkKey = MemberData.EmailAddress + "\n" + UserSession.DeviceName + "\n" + itemId;
             try
             {
                 // A chunk flagged MoreData is stored, not parsed. The item is only complete once a
                 // later chunk arrives without the flag.
                 if (moreData)
                 {
-                    moreDataStore.SetMoreData(itemId, itemData);
+                    moreDataStore.SetMoreData(chunkKey, itemData);
                     return false;
                 }
                 else
@@ -613,7 +616,7 @@ namespace RenbeRix.HelperClasses.Syncing
                 try
                 {
                     string storedData;
-                    if (moreDataStore.TryGetMoreData(itemId, out storedData))
+                    if (moreDataStore.TryGetMoreData(chunkKey, out storedData))
                     {
                         string combined = storedData + itemData;
                         item = ParseItem(combined, type, SMGuid);
@@ -652,7 +655,7 @@ namespace RenbeRix.HelperClasses.Syncing
 
         /// <summary>
         /// Static, so partial MoreData chunks are kept across requests and shared by every SyncBase
-        /// instance. They are keyed only by the device item id.
+        /// instance. They are keyed by user, device and device item id.
         /// </summary>
         private static SyncMoreDataStore moreDataStore = new SyncMoreDataStore();
 
