@@ -203,6 +203,23 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void ADevicesVTodoIsStoredUnderTheServerIdItIsMappedTo()
+		{
+			UserData paul = RemoteWrapper.Login(Paul, "paul-pw", false);
+			string summary = "Water plants " + device;
+			string answer = Post(Open("task"), Message(2, "<Sync><CmdID>2</CmdID><Target><LocURI>task</LocURI></Target><Source><LocURI>./tasks</LocURI></Source>" +
+				"<Add><CmdID>3</CmdID><Meta><Type xmlns='syncml:metinf'>text/x-vtodo</Type></Meta><Item><Source><LocURI>55</LocURI></Source>" +
+				"<Data>BEGIN:VCALENDAR\r\nVERSION:1.0\r\nBEGIN:VTODO\r\nUID:phone-" + device + "\r\nSUMMARY:" + summary + "\r\nEND:VTODO\r\nEND:VCALENDAR\r\n</Data></Item></Add></Sync>"));
+			global::EvbeDex.ZallaLio.MailStore.TaskData tasks = RemoteWrapper.GetTasks(paul, paul.Domain, paul.UserName, "");
+			tasks.ParseAllEvents();
+			global::EvbeDex.Standards.Calendaring.Todo stored = tasks.ParsedEvents.Cast<global::EvbeDex.Standards.Calendaring.VCalendar>().SelectMany(v => v.TodoList).Single(t => t.Summary == summary);
+			SyncTask.DeleteTask(paul, stored.UID);
+			Assert.Contains("<Cmd>Add</Cmd><Data>201</Data><SourceRef>55</SourceRef>", answer);
+			// The stored task is the one the device's item is mapped to, so it is not sent back as a new item.
+			Assert.DoesNotContain("<LocURI>" + stored.UID + "</LocURI>", answer);
+		}
+
+		[Fact]
 		public void AFreeEditionAnswersNothingAndADomainWithoutSyncMLRefusesTheLogin()
 		{
 			string alert = Message(1, "<Alert><CmdID>1</CmdID><Data>200</Data><Item><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source></Item></Alert>");

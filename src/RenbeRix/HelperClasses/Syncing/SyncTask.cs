@@ -63,10 +63,14 @@ namespace RenbeRix.HelperClasses.Syncing
                 default:
                     VCalendar vCal = VCalendar.Parse(itemData);
                     if (vCal.TodoList.Count > 0)
+                    {
+                        // The task is kept under the server id it is mapped to.
+                        vCal.TodoList[0].UID = SMGuid;
                         return vCal.TodoList[0];
+                    }
                     break;
             }
-            return new Todo();
+            return new Todo { UID = SMGuid };
         }
 
         /// <summary>
