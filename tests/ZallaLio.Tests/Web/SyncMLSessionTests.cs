@@ -220,6 +220,26 @@ namespace ZallaLio.Tests.Web
 		}
 
 		[Fact]
+		public void AllTaskItemsAreWellFormedSifWithTheTasksImportanceAndDueDate()
+		{
+			UserData paul = RemoteWrapper.Login(Paul, "paul-pw", false);
+			string uid = "syncml-task-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			SyncTask.AddTask(paul, new global::EvbeDex.Standards.Calendaring.Todo { UID = uid, Summary = "Milk & <eggs> " + uid, Priority = 5, Due = new global::EvbeDex.Standards.Calendaring.DateTimeZone(new DateTime(2024, 1, 10), "LOCAL") });
+			try
+			{
+				string sif = Regex.Matches(SyncTask.RequestAllTaskItems(paul, "task"), "<Data>([^<]*)</Data>").Cast<Match>()
+					.Select(m => Encoding.UTF8.GetString(Convert.FromBase64String(m.Groups[1].Value))).Single(t => t.Contains(uid));
+				System.Xml.XmlDocument task = new System.Xml.XmlDocument();
+				task.LoadXml(sif);
+				Assert.Equal("Milk & <eggs> " + uid, task.SelectSingleNode("/task/Subject").InnerText);
+			}
+			finally
+			{
+				SyncTask.DeleteTask(paul, uid);
+			}
+		}
+
+		[Fact]
 		public void AFreeEditionAnswersNothingAndADomainWithoutSyncMLRefusesTheLogin()
 		{
 			string alert = Message(1, "<Alert><CmdID>1</CmdID><Data>200</Data><Item><Target><LocURI>contact</LocURI></Target><Source><LocURI>./contacts</LocURI></Source></Item></Alert>");

@@ -5,6 +5,7 @@ using System.Web;
 using ZallaLio.RemoteInterface.DataClasses;
 using System.Xml;
 using EvbeDex.Common;
+using EvbeDex.Common.Text;
 using ZallaLio.Config.Calendaring;
 using EvbeDex.Standards.Calendaring;
 using TaskData = EvbeDex.ZallaLio.MailStore.TaskData;
@@ -414,8 +415,7 @@ namespace RenbeRix.HelperClasses.Syncing
                         // The start date is put in compact form, e.g. 2000-01-02T00:00:00 gives
                         // 20000102T000000, and is also used as PatternStartDate.
                         string due = todo.DateStart.Date.ToString("s").Replace("-", "").Replace(":", "");
-                        // Values are inserted without escaping, so text holding '<' or '&' gives
-                        // XML that is not well formed.
+                        // Text values are XML-escaped, so '<' or '&' in them keeps the XML well formed.
                         string body = String.Format("<task>" +
                             "<Subject>{0}</Subject>" +
                             "<Categories>{1}</Categories>" +
@@ -428,9 +428,9 @@ namespace RenbeRix.HelperClasses.Syncing
                             "<Sensitivity>0</Sensitivity>" +
                             "<Importance>{6}</Importance>" +
                             "<IsRecurring>{7}</IsRecurring><Interval>{8}</Interval><MonthOfYear>{9}</MonthOfYear><DayOfMonth>{10}</DayOfMonth><DayOfWeekMask>{11}</DayOfWeekMask><PatternStartDate>{12}</PatternStartDate><NoEndDate>True</NoEndDate><PatternEndDate/></task>",
-                                todo.Summary,
-                                todo.Categories,
-                                todo.Description,
+                                CommonTextConverter.XmlEncode(todo.Summary),
+                                CommonTextConverter.XmlEncode(todo.Categories),
+                                CommonTextConverter.XmlEncode(todo.Description),
                                 Convert.ToBoolean(todo.AlarmList.Count),
                                 due,
                                 todo.Due.ToString(),
