@@ -232,6 +232,7 @@ namespace ZallaLio.Tests.Web
 				System.Xml.XmlDocument task = new System.Xml.XmlDocument();
 				task.LoadXml(sif);
 				Assert.Equal("Milk & <eggs> " + uid, task.SelectSingleNode("/task/Subject").InnerText);
+				Assert.Equal("1", task.SelectSingleNode("/task/Importance").InnerText);
 			}
 			finally
 			{

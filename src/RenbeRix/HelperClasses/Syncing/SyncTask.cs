@@ -434,7 +434,7 @@ namespace RenbeRix.HelperClasses.Syncing
                                 Convert.ToBoolean(todo.AlarmList.Count),
                                 due,
                                 todo.Due.ToString(),
-                                todo.Priority, Convert.ToBoolean(todo.RRule.Count), todo.RRule.Interval, todo.TimeStamp.Date.Month, todo.TimeStamp.Date.Day, todo.TimeStamp.Date.DayOfWeek, due);
+                                todo.Priority / 5, Convert.ToBoolean(todo.RRule.Count), todo.RRule.Interval, todo.TimeStamp.Date.Month, todo.TimeStamp.Date.Day, todo.TimeStamp.Date.DayOfWeek, due);
                         taskItem += SyncMlXml.GetItemXml(targetURI, body, "b64");
                     }
                 }
