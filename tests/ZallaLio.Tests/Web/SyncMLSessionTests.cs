@@ -233,6 +233,7 @@ namespace ZallaLio.Tests.Web
 				task.LoadXml(sif);
 				Assert.Equal("Milk & <eggs> " + uid, task.SelectSingleNode("/task/Subject").InnerText);
 				Assert.Equal("1", task.SelectSingleNode("/task/Importance").InnerText);
+				Assert.StartsWith("20240110", task.SelectSingleNode("/task/DueDate").InnerText);
 			}
 			finally
 			{

@@ -433,7 +433,7 @@ namespace RenbeRix.HelperClasses.Syncing
                                 CommonTextConverter.XmlEncode(todo.Description),
                                 Convert.ToBoolean(todo.AlarmList.Count),
                                 due,
-                                todo.Due.ToString(),
+                                GetDate(todo.Due),
                                 todo.Priority / 5, Convert.ToBoolean(todo.RRule.Count), todo.RRule.Interval, todo.TimeStamp.Date.Month, todo.TimeStamp.Date.Day, todo.TimeStamp.Date.DayOfWeek, due);
                         taskItem += SyncMlXml.GetItemXml(targetURI, body, "b64");
                     }
