@@ -788,8 +788,8 @@ namespace RenbeRix.Mobile
                                     var attachmentInfo = file.Split(':');
                                     sb.AppendFormat("<a href=\"{0}Mobile/MobileAttachment.aspx?folder={1}&uid={2}&partid={3}&filename={4}&user={5}&mapped={6}{7}\"" +
                                                     "style=\"padding-bottom:1px;\" data-icon=\"false\">",
-                                                    WebPath.VirtualAppPath, HttpUtility.HtmlAttributeEncode(info.FolderName), info.MessageID, HttpUtility.HtmlAttributeEncode(attachmentInfo[2]),
-                                                    HttpUtility.HtmlAttributeEncode(attachmentInfo[0]), HttpUtility.HtmlAttributeEncode(info.ResourceOwnerEmail.ReplaceInvariant("@" + Global.CurrentUser.Domain, "")), false,
+                                                    WebPath.VirtualAppPath, HttpUtility.UrlEncode(info.FolderName), info.MessageID, HttpUtility.HtmlAttributeEncode(attachmentInfo[2]),
+                                                    HttpUtility.UrlEncode(attachmentInfo[0]), HttpUtility.UrlEncode(info.ResourceOwnerEmail.ReplaceInvariant("@" + Global.CurrentUser.Domain, "")), false,
                                                     attachmentInfo.Length > 3 ? "&winmaildat=true" : "");
 
                                     sb.AppendFormat("<li id=\"attachmentItem\" data-role=\"fieldcontain\" data-inline=\"false\" data-icon=\"attachment\" class=\"ui-li-height\" value=\"{0}\">", HttpUtility.HtmlAttributeEncode(attachmentInfo[0]));

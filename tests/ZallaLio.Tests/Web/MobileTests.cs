@@ -171,6 +171,26 @@ namespace ZallaLio.Tests.Web
             Assert.Contains("Yes, noon.", text);
         }
 
+        // An attachment's link carries its name whole, whatever characters the name has.
+        [Fact]
+        public void AttachmentLinkCarriesTheWholeFileName()
+        {
+            global::EvbeDex.ZallaLio.MailStore.MailboxManager mm;
+            Assert.True(store.Mailman.GetMailboxManager(User + "@" + ServerStore.Domain, out mm));
+            string text = "From: sender@remote.test\r\nTo: " + User + "@" + ServerStore.Domain + "\r\nSubject: Minutes\r\nMIME-Version: 1.0\r\nContent-Type: multipart/mixed; boundary=\"b1\"\r\n\r\n" +
+                "--b1\r\nContent-Type: text/plain\r\n\r\nSee the file.\r\n--b1\r\nContent-Type: text/plain; name=\"Q&A #2.txt\"\r\nContent-Disposition: attachment; filename=\"Q&A #2.txt\"\r\n\r\nAnswers\r\n--b1--\r\n";
+            mm.AddMessage(ref text, "Inbox", false);
+
+            LogIn("mobile-pw");
+            OpenFirst("Mobile/Navigation.aspx?level=Messages&folderId=Inbox&name=Inbox", "ViewMessage");
+            Match link = Regex.Match(page, "href=\"/(Mobile/MobileAttachment\\.aspx\\?[^\"]+)\"");
+            Assert.True(link.Success, page);
+            // The query as a browser sends it: up to the first "#", its "&" separating the values.
+            NameValueCollection query = HttpUtility.ParseQueryString(new Uri(new Uri(host.Url), HttpUtility.HtmlDecode(link.Groups[1].Value)).Query);
+            Assert.Equal("Q&A #2.txt", query["filename"]);
+            Assert.Equal(User, query["user"]);
+        }
+
         [Fact]
         public void ContactIsAddedAndViewed()
         {
