@@ -476,7 +476,7 @@ namespace RenbeRix.Mobile
                     if (folder.SubFolders.Length > 0)
                         AddFolderNavItem(folder.Name, folder.UnRead, String.Format("Navigation.aspx?level=SubFolders&folderId={0}", Uri.EscapeDataString(folder.Name)), nav);
                     else
-                        AddFolderNavItem(NavArgs.subId, folder.Recent, String.Format("Navigation.aspx?level=Messages&folderId={0}", Uri.EscapeDataString(folder.Name)), nav);
+                        AddFolderNavItem(folder.Name, folder.UnRead, String.Format("Navigation.aspx?level=Messages&folderId={0}", Uri.EscapeDataString(folder.Name)), nav);
                 }
             }
             catch
