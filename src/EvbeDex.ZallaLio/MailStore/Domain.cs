@@ -3296,15 +3296,15 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			lock (addressesLockObj)
 			{
-				// Removes the user's address from every alias target list; the match is a contains
-				// test, so a target that merely contains the address is dropped too.
+				// Removes the user's address from every alias target list; only a target equal to
+				// the address, case ignored, is dropped.
 				foreach (Alias targetAlias in AliasArr)
 				{
 					List<string> newEmails = new List<string>();
 					bool deleted = false;
 					foreach (string email in targetAlias.AliasTargetList)
 					{
-						if (!email.ContainsInvariant(user.UserName + "@" + name))
+						if (!email.EqualsInvariant(user.UserName + "@" + name))
 							newEmails.Add(email);
 						else
 							deleted = true;

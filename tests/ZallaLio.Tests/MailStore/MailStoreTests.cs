@@ -57,6 +57,19 @@ namespace ZallaLio.Tests.MailStore
 		}
 
 		[Fact]
+		public void DeletingAUserTakesOnlyItsOwnAddressOutOfAnAlias()
+		{
+			Assert.True(store.Mailman.AddUser(DomainName, "al", "al-pw", "Al Example", SecurityFlags.BasicUser, false, 0, ""));
+			Assert.True(store.Mailman.AddAlias(DomainName, "team", new[] { "dave@" + DomainName, "al@" + DomainName, "val@" + DomainName }, false));
+
+			store.Mailman.DeleteUser(DomainName, "al");
+
+			Alias alias;
+			Assert.True(store.Mailman.GetAlias(DomainName, "team", out alias));
+			Assert.Equal(new[] { "dave@" + DomainName, "val@" + DomainName }, alias.AliasTargetList);
+		}
+
+		[Fact]
 		public void LoginChecksThePassword()
 		{
 			User user;
