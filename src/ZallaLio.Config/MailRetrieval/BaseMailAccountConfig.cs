@@ -65,6 +65,7 @@ namespace ZallaLio.Config.MailRetrieval
             writer.WriteElementString("DownloadToFolder", this.DownloadToFolder);
             writer.WriteElementString("IsManualRetrieval", this.IsManualRetrieval.ToString());
             writer.WriteElementString("EnableSpamFilter", this.EnableSpamFilter.ToString());
+            writer.WriteElementString("ItemsToImport", ((int)this.ItemsToImport).ToString());
         }
 
         /// <summary>
@@ -132,6 +133,7 @@ namespace ZallaLio.Config.MailRetrieval
                 case "useonlyonce": accountConfig.UseOnlyOnce = bool.Parse(value); break;
                 case "deleteallemailbeforeimporting": accountConfig.DeleteEverythingBeforeImport = bool.Parse(value); break;
                 case "accounttypedescription": accountConfig.AccountTypeDescription = value; break;
+                case "itemstoimport": accountConfig.ItemsToImport = (MailboxImportItem)int.Parse(value); break;
             }
         }
 

@@ -1,6 +1,11 @@
+using System;
+using System.IO;
+using System.Linq;
+using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.MessageRetrieval;
 using EvbeDex.ZallaLio.Remoting;
 using ZallaLio.Tests.Servers;
+using global::ZallaLio.Config.MailRetrieval;
 using global::ZallaLio.Config.PopRetrieval;
 using Xunit;
 
@@ -10,9 +15,11 @@ namespace ZallaLio.Tests.Remoting
     public class MailRetrievalTests
     {
         private readonly string session = global::EvbeDex.ZallaLio.Remoting.EmailReports.RemoteWrapper.passStr;
+        private readonly ServerStore store;
 
         public MailRetrievalTests(ServerStore store)
         {
+            this.store = store;
         }
 
         [Fact]
@@ -41,6 +48,21 @@ namespace ZallaLio.Tests.Remoting
             }
             Assert.Empty(mail.GetUsersPopAccounts(session, email));
             Assert.Equal(0, mail.GetPopRetrievalCountForDomain(session, ServerStore.Domain));
+        }
+
+        [Fact]
+        public void TheItemsToImportOfAStoredAccountAreReadBack()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(store.Root, "import-items-" + Guid.NewGuid().ToString("N"))).FullName;
+            User user = new User(folder, "importer", ServerStore.Domain);
+            user.exchangeAccountCollection.AddExchangeAccount(new ExchangeAccountConfig { Username = "jo", Guid = Guid.NewGuid().ToString("N"), ItemsToImport = MailboxImportItem.Email | MailboxImportItem.Tasks });
+            user.gmailAccountCollection.AddGmailAccount(new GmailAccountConfig { Username = "jo", Guid = Guid.NewGuid().ToString("N"), ItemsToImport = MailboxImportItem.Contacts });
+            user.Save();
+
+            User loaded = new User(folder, "importer", ServerStore.Domain);
+            loaded.Load();
+            Assert.Equal(MailboxImportItem.Email | MailboxImportItem.Tasks, loaded.exchangeAccountCollection.ExchangeAccounts.Single().ItemsToImport);
+            Assert.Equal(MailboxImportItem.Contacts, loaded.gmailAccountCollection.GmailAccounts.Single().ItemsToImport);
         }
 
         [Fact]
