@@ -2469,7 +2469,10 @@ namespace EvbeDex.ZallaLio.MailStore
                                 break;
                             case "dnslookuptypeex":
                                 if (reader.Value.ToLowerInvariant() == "dart")
+                                {
                                     DeliverySettings.dnsLookupType = DnsLookupOption.Dart;
+                                    break;
+                                }
                                 if (reader.Value.ToLowerInvariant() == "evbedex")
                                 {
                                     DeliverySettings.dnsLookupType = DnsLookupOption.EvbeDex;

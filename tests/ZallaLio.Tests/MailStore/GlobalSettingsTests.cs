@@ -55,5 +55,25 @@ namespace ZallaLio.Tests.MailStore
 				DataManager.mailRootPath = savedRoot;
 			}
 		}
+
+		[Fact]
+		public void DartLookupIsLoadedBack()
+		{
+			string savedRoot = DataManager.mailRootPath;
+			DataManager.mailRootPath = Directory.CreateDirectory(Path.Combine(store.Root, "config-" + Guid.NewGuid().ToString("N"))).FullName;
+			try
+			{
+				GlobalSettings settings = new GlobalSettings();
+				settings.DeliverySettings.dnsLookupType = global::ZallaLio.Config.Delivery.DnsLookupOption.Dart;
+				settings.Save();
+
+				GlobalSettings loaded = new GlobalSettings();
+				Assert.Equal(global::ZallaLio.Config.Delivery.DnsLookupOption.Dart, loaded.DeliverySettings.dnsLookupType);
+			}
+			finally
+			{
+				DataManager.mailRootPath = savedRoot;
+			}
+		}
 	}
 }
