@@ -845,7 +845,7 @@ namespace EvbeDex.ZallaLio.MailStore
                         case "defaultmaxpopretrievalaccounts":
                             domainDefaultSettings.MaxPopRetrievalAccounts = int.Parse(reader.Value);
                             break;
-                        case "defaultmaximapretrievalaccoutns":
+                        case "defaultmaximapretrievalaccounts":
                             domainDefaultSettings.MaxImapRetrievalAccounts = int.Parse(reader.Value);
                             break;
                         case "defaultmaxmessagesperhour":

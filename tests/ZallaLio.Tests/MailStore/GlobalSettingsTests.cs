@@ -57,7 +57,7 @@ namespace ZallaLio.Tests.MailStore
 		}
 
 		[Fact]
-		public void DartLookupIsLoadedBack()
+		public void DartLookupAndDefaultImapAccountsAreLoadedBack()
 		{
 			string savedRoot = DataManager.mailRootPath;
 			DataManager.mailRootPath = Directory.CreateDirectory(Path.Combine(store.Root, "config-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -65,10 +65,12 @@ namespace ZallaLio.Tests.MailStore
 			{
 				GlobalSettings settings = new GlobalSettings();
 				settings.DeliverySettings.dnsLookupType = global::ZallaLio.Config.Delivery.DnsLookupOption.Dart;
+				settings.domainDefaultSettings.MaxImapRetrievalAccounts = 9;
 				settings.Save();
 
 				GlobalSettings loaded = new GlobalSettings();
 				Assert.Equal(global::ZallaLio.Config.Delivery.DnsLookupOption.Dart, loaded.DeliverySettings.dnsLookupType);
+				Assert.Equal(9, loaded.domainDefaultSettings.MaxImapRetrievalAccounts);
 			}
 			finally
 			{
