@@ -2474,9 +2474,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						case "previewautomarkasread":
 							settings.previewAutoMarkAsRead = bool.Parse(reader.Value);
 							break;
-						// Reads "prewviewonright" while SaveSettings writes "PreviewOnRight", so
-						// that saved value is not read back.
-						case "prewviewonright":
+						case "previewonright":
 							settings.previewOnRight = bool.Parse(reader.Value);
 							break;
 						case "usepreviewpane":

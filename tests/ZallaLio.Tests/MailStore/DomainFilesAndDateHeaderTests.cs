@@ -56,6 +56,18 @@ namespace ZallaLio.Tests.MailStore
 		}
 
 		[Fact]
+		public void NewUserDefaultsAreReadBackAfterReload()
+		{
+			Mail mail = new Mail();
+			mail.UpdateDomain(session, DomainName, new global::ZallaLio.RemoteInterface.DataClasses.UserSettings { previewOnRight = false });
+			store.Mailman.UnloadDomain(DomainName);
+			store.Mailman.LoadDomain(DomainName);
+
+			var loaded = mail.GetNewUserDefaultSettings(session, DomainName);
+			Assert.False(loaded.previewOnRight);
+		}
+
+		[Fact]
 		public void MailAndListsAreStoredInRealFoldersAndFoundAgain()
 		{
 			Assert.True(store.Mailman.AddUser(DomainName, "frank", "frank-pw", "Frank Example", SecurityFlags.BasicUser, false, 0, ""));
