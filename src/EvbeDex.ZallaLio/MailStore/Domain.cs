@@ -2623,6 +2623,9 @@ namespace EvbeDex.ZallaLio.MailStore
 						case "forwardingaddress":
 							settings.forwardingAddress = reader.Value;
 							break;
+						case "forwardoption":
+							settings.spamForwardOption = reader.Value;
+							break;
 						case "authtype":
 							settings.AuthType = (AuthenticationType)Enum.Parse(typeof(AuthenticationType), reader.Value, true);
 							break;

@@ -59,12 +59,13 @@ namespace ZallaLio.Tests.MailStore
 		public void NewUserDefaultsAreReadBackAfterReload()
 		{
 			Mail mail = new Mail();
-			mail.UpdateDomain(session, DomainName, new global::ZallaLio.RemoteInterface.DataClasses.UserSettings { previewOnRight = false });
+			mail.UpdateDomain(session, DomainName, new global::ZallaLio.RemoteInterface.DataClasses.UserSettings { previewOnRight = false, spamForwardOption = "medium" });
 			store.Mailman.UnloadDomain(DomainName);
 			store.Mailman.LoadDomain(DomainName);
 
 			var loaded = mail.GetNewUserDefaultSettings(session, DomainName);
 			Assert.False(loaded.previewOnRight);
+			Assert.Equal("medium", loaded.spamForwardOption);
 		}
 
 		[Fact]
