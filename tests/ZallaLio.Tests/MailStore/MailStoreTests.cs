@@ -1,10 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.Bayesian_Filtering;
 using EvbeDex.ZallaLio.MailStore.MailingLists;
 using EvbeDex.ZallaLio.MailStore.MailingLists.Data;
+using EvbeDex.ZallaLio.MailStore.MessageArchive;
+using ZallaLio.Config.MessageArchive;
 using ZallaLio.Tests.Servers;
 using Xunit;
 
@@ -276,6 +279,25 @@ namespace ZallaLio.Tests.MailStore
 			Assert.Equal(version, new DBMetadataRepository(path).GetDatabaseVersion());
 			// Run again, the database is left as it is.
 			Assert.Equal(version, upgrader.CreateOrUpdateDatabaseIfNecessary());
+		}
+
+		// The archiver holds today's index file open while it writes: the search that meets it
+		// reports the failure instead of staying short of 100% with no results.
+		[Fact]
+		public void AnArchiveSearchThatCannotReadAnIndexFileReportsTheError()
+		{
+			string current = Directory.CreateDirectory(Path.Combine(store.Root, "archive-" + Guid.NewGuid().ToString("N"), "Current")).FullName;
+			ArchiveIndexFileEntryConfig entry = new ArchiveIndexFileEntryConfig { archiveFileName = "a.zip", messageFileName = "1.eml", receivedDateUtc = DateTime.UtcNow, subject = "minutes" };
+			MessageArchiveIndexFile.WriteEntry(current, entry);
+
+			using (File.Open(MessageArchiveIndexFile.GetIndexFilePath(current, entry.receivedDateUtc), FileMode.Open, FileAccess.Write))
+			{
+				string guid = MessageArchiveSearchManager.BeginNewSearch(Path.GetDirectoryName(current), new MessageArchiveSearchArgs());
+				Exception error = null;
+				for (int tries = 0; tries < 50 && error == null; tries++, Thread.Sleep(100))
+					error = Record.Exception(() => MessageArchiveSearchManager.GetSearchResults(guid, 0, 10));
+				Assert.IsType<IOException>(error);
+			}
 		}
 
 		[Fact]

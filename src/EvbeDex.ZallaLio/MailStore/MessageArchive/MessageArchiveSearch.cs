@@ -74,6 +74,10 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
         private Thread copyMessagesToMailboxThread;
 
         private bool searchRun;
+        /// <summary>
+        /// The error that ended the search thread early; GetSearchResults passes it on.
+        /// </summary>
+        private Exception searchError;
 
         private string searchDirectory = "";
         /// <summary>
@@ -638,6 +642,9 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
 
         public MessageArchiveSearchResults GetSearchResults(int startIndex, int count)
         {
+            if (searchError != null)
+                throw new IOException("The archive search failed: " + searchError.Message, searchError);
+
             MessageArchiveSearchResults retResults = new MessageArchiveSearchResults();
             // Example: 3 of 4 index files searched gives 75. With no files to search, progress is
             // reported as 100.
@@ -762,8 +769,9 @@ namespace EvbeDex.ZallaLio.MailStore.MessageArchive
                     }
                 }
             }
-            catch
+            catch (Exception exc)
             {
+                searchError = exc;
             }
         }
 
